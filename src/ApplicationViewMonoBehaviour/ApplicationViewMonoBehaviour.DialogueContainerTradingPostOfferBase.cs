@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Linq;
+using LifeViewMonoBehaviour;
+
+using Life.Model;
+using Life.Model.Data;
+
+namespace ApplicationViewMonoBehaviour {
+	public abstract partial class DialogueContainerTradingPostOfferBase : DialogueBase {
+		/// <summary>
+		/// With a demand offer item, the container shows the first invoice of its parent that is
+		/// visible in the recipe plus that parent as the only offer; without one, both are cleared.
+		/// </summary>
+		void UpdateChargeInvoiceContainer() {
+			if( null != demandOfferItem ) {
+				ChargeInvoiceContainer.UpdateChargeInvoice( demandOfferItem.Parent.Invoices.FirstOrDefault( f => f.IsVisibleInRecipe ) );
+				ChargeInvoiceContainer.UpdateDemandOfferItems( new OfferItem[] { demandOfferItem.Parent } );
+			} else {
+				ChargeInvoiceContainer.UpdateChargeInvoice( ( ChargeDefinition.ChargeInvoice )null );
+				ChargeInvoiceContainer.UpdateDemandOfferItems( ( IEnumerable<OfferItem> )null );
+			}
+
+			// Without a dialogue parent the container registers as an instance of this dialogue;
+			// otherwise it takes over the parent.
+			if( null == DialogueParent ) {
+				AddDialogueInstance( ChargeInvoiceContainer );
+			} else {
+				ChargeInvoiceContainer.UpdateDialogueParent( DialogueParent );
+			}
+		}
+	}
+}

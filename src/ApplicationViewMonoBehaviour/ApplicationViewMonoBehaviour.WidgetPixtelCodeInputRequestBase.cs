@@ -1,0 +1,18 @@
+using Life.Model;
+using Life.Model.Data;
+using LifeViewMonoBehaviour;
+using ServerCommon.Events;
+
+namespace ApplicationViewMonoBehaviour {
+	public abstract partial class WidgetPixtelCodeInputRequestBase : ButtonTriggerableBase {
+		protected WidgetPixtelCodeInputRequestBase() {
+		}
+
+		/// <summary>
+		/// Delegates entirely to the SMS payment mediator; the button carries no state.
+		/// </summary>
+		public override void TriggerExecution() {
+			CastleLife.View.PixtelSmsPaymentMediator.b();
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using Life.Model;
+using Life.Model.Data;
+using LifeViewMonoBehaviour;
+using ServerCommon.Events;
+
+namespace ApplicationViewMonoBehaviour {
+	public abstract partial class WidgetPixtelOpenPurchaseBase : ButtonTriggerableBase {
+		protected WidgetPixtelOpenPurchaseBase() {
+		}
+
+		public override void TriggerExecution() {
+			// The offer container is looked up from the parent; without one the tap does nothing.
+			var dialogue = transform.parent.gameObject.FindComponent<DialogueShopOfferContainerBase>( true );
+			if( null != dialogue ) {
+				CastleLife.View.PixtelSmsPaymentMediator.A( dialogue.D() );
+			}
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Model;
+using LifeViewMonoBehaviour;
+using ServerCommon.Events;
+
+namespace ApplicationViewMonoBehaviour {
+	public abstract partial class WidgetPixtelOpenWebViewBase : ButtonTriggerableBase {
+		public UnityPixtelSmsPayment.WebViewType WebViewType;
+
+		protected WidgetPixtelOpenWebViewBase() {
+		}
+
+		/// <summary>
+		/// Opens the web view of the type configured on this button.
+		/// </summary>
+		public override void TriggerExecution() {
+			CastleLife.View.PixtelSmsPaymentMediator.A( WebViewType );
+		}
+	}
+}

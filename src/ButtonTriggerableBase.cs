@@ -1,0 +1,28 @@
+using Life.Unity.Model;
+using Life.Unity.Utility;
+using System;
+
+public partial class LifeViewMonoBehaviour
+{
+	public abstract class ButtonTriggerableBase : RefreshableBase
+	{
+		public abstract void Trigger();
+
+		protected override void Awake()
+		{
+			base.Awake();
+
+			// Objects with no UIButton still get base setup but never call Trigger from a click.
+			UIButton button = UnityComponentHelper.FindComponent<UIButton>(this, true);
+			if (button == null)
+				return;
+
+			button.onClick.Add(new EventDelegate(Trigger));
+		}
+
+		protected override void ContentLoader_OnPreloadComplete(object sender, EventArgs e)
+		{
+
+		}
+	}
+}

@@ -1,0 +1,528 @@
+using System;
+using CastleLife.View;
+using Common.Linq;
+using Common.Math;
+using Common.Tree;
+using Common.Utility;
+using Life.Controller;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Model;
+using Life.Unity.View;
+using LifeViewMonoBehaviour;
+
+namespace CastleLife.Model.Behaviour
+{
+	/// <summary>
+	/// Base for the quest book behaviour tree. Subclasses build the tree in Root, and every node
+	/// reaches the UI through the shared Mediator.
+	/// </summary>
+	public abstract class QuestBookBehaviourBase
+	{
+		#region Comparison schemes
+
+		/// <summary>
+		/// Matches only notification events that carry an open-quest-book request. Any other
+		/// argument, including null, fails the check rather than throwing.
+		/// </summary>
+		internal sealed class IsOpenQuestBookNotificationDecorator : Decorator
+		{
+			private static bool Evaluate(object arguments)
+			{
+				return arguments != null &&
+				       arguments is NotificationEvent &&
+				       (arguments as NotificationEvent).Notification is UnityOpenQuestBookNotification;
+			}
+		}
+
+		/// <summary>
+		/// Passes when the event's quest item is in the configured view state. A task entity in the
+		/// event is resolved to its parent quest item, so quest rows and task rows are checked the
+		/// same way. The argument must be a ViewEventArguments whose parameter is a QuestItem or a
+		/// ViewQuestTaskEntity.
+		/// </summary>
+		internal sealed class IsEventQuestItemViewStateDecorator : Decorator
+		{
+			private Life.Model.QuestViewState state;
+
+			private bool Evaluate(object arguments)
+			{
+				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				if (null == questItem)
+				{
+					// This path is taken when the parameter is a task rather than a quest. The
+					// task's parent quest supplies the state.
+					questItem = ((arguments as ViewEventArguments).B() as ViewQuestTaskEntity).A();
+				}
+				return null != questItem && this.state == questItem.b();
+			}
+		}
+
+		/// <summary>
+		/// Passes only when the quest's definition has a non-empty Be value. A task parameter is
+		/// resolved to its parent quest first, as in the state check.
+		/// </summary>
+		internal sealed class HasEventQuestItemOutroDecorator : Decorator
+		{
+			private static bool Evaluate(object arguments)
+			{
+				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				if (null == questItem)
+				{
+					questItem = ((arguments as ViewEventArguments).B() as ViewQuestTaskEntity).A();
+				}
+				return null != questItem && !string.IsNullOrEmpty(questItem.c().Be);
+			}
+		}
+
+		internal sealed class IsEventObjectParameterTypeTaskDecorator : Decorator
+		{
+			private static bool Evaluate(object arguments)
+			{
+				return (arguments as ViewEventArguments).B() is ViewQuestTaskEntity;
+			}
+		}
+
+		internal sealed class IsEventObjectParameterTypeQuestItemDecorator : Decorator
+		{
+			private static bool Evaluate(object arguments)
+			{
+				return (arguments as ViewEventArguments).B() is QuestItem;
+			}
+		}
+
+		/// <summary>
+		/// Expects a QuestViewStateChangedNotification. The changed quest's definition is matched
+		/// against the configured category string.
+		/// </summary>
+		internal sealed class IsChangedQuestItemCategoryDecorator : Decorator
+		{
+			private string category;
+
+			private bool Evaluate(object arguments)
+			{
+				QuestViewStateChangedNotification notification =
+					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
+				return notification.QuestItem.c().A(this.category);
+			}
+		}
+
+		/// <summary>
+		/// Compares the configured flag with the mediator's D() result, so one class covers both
+		/// the open and the not-open branch.
+		/// </summary>
+		internal sealed class IsQuestItemOpenDecorator : Decorator
+		{
+			private bool state;
+
+			private QuestBookBehaviourBase behaviour;
+
+			private bool Evaluate(object arguments)
+			{
+				return this.state == this.behaviour.Mediator.D();
+			}
+		}
+
+		/// <summary>
+		/// Two checks share one node. IsEmpty looks at the single container in name; AreAllEmpty
+		/// looks at every container in names.
+		/// </summary>
+		internal sealed class IsUIContainerEmptyDecorator : Decorator
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private string name;
+
+			private string[] names;
+
+			private bool IsEmpty(object arguments)
+			{
+				return 0 ==
+				       ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)
+					       ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).C().F().b(this.name)).a().Count;
+			}
+
+			/// <summary>
+			/// Stops at the first container that still has elements. An empty names array therefore
+			/// counts as all empty and returns true.
+			/// </summary>
+			private bool AreAllEmpty(object arguments)
+			{
+				string[] array = this.names;
+				for (int i = 0; i < array.Length; i++)
+				{
+					string containerName = array[i];
+					if (0 != ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)
+						         ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).C().F().b(containerName))
+					         .a().Count)
+					{
+						return false;
+					}
+				}
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// Reference comparison: only the mediator that started the publish reacts to the result.
+		/// Publishes from other parents fall through.
+		/// </summary>
+		internal sealed class IsRewardPublishedParentDecorator : Decorator
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private bool Evaluate(object arguments)
+			{
+				SocialPublishedNotification notification =
+					(arguments as NotificationEvent).Notification as SocialPublishedNotification;
+				return (object)this.behaviour.Mediator == notification.Parent;
+			}
+		}
+
+		internal sealed class IsOpenQuestItemNotificationDecorator : Decorator
+		{
+			private static bool Evaluate(object arguments)
+			{
+				return arguments != null &&
+				       arguments is NotificationEvent &&
+				       (arguments as NotificationEvent).Notification is UnityOpenQuestItemNotification;
+			}
+		}
+
+		#endregion
+
+		#region Actions
+
+		internal sealed class OpenQuestBookAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				UnityOpenQuestBookNotification notification =
+					(arguments as NotificationEvent).Notification as UnityOpenQuestBookNotification;
+				this.behaviour.Mediator.A(notification.AssetName);
+			}
+		}
+
+		internal sealed class CloseQuestBookAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				this.behaviour.Mediator.e();
+			}
+		}
+
+		internal sealed class CloseRewardAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				this.behaviour.Mediator.F();
+			}
+		}
+
+		internal sealed class CloseAllAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				this.behaviour.Mediator.E();
+			}
+		}
+
+		/// <summary>
+		/// Stores the quest for a later StartSelectedQuestItemAction. The event parameter must be a
+		/// QuestItem, otherwise the selection becomes null.
+		/// </summary>
+		internal sealed class SetSelectedQuestItemAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				this.behaviour.selectedQuestItem = questItem;
+			}
+		}
+
+		internal sealed class SetChangedSelectedQuestItemAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				QuestViewStateChangedNotification notification =
+					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
+				this.behaviour.selectedQuestItem = notification.QuestItem;
+			}
+		}
+
+		/// <summary>
+		/// Acts on whatever was last stored in selectedQuestItem, so a selecting action must run
+		/// earlier in the same sequence. The ApplyEvent is routed through the controller instead of
+		/// being applied here.
+		/// </summary>
+		internal sealed class StartSelectedQuestItemAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				Common.Mvc.IController controller = this.behaviour.Mediator.b();
+				BehaviourFireEventRegisteredNotification notification = new BehaviourFireEventRegisteredNotification();
+				notification.BehaviourTreeEvent = new ApplyEvent();
+				notification.BehaviourActor = this.behaviour.selectedQuestItem;
+				controller.A(notification);
+			}
+		}
+
+		internal sealed class ApplyStoryRewardAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				Common.Mvc.IController controller = this.behaviour.Mediator.b();
+				BehaviourFireEventRegisteredNotification notification = new BehaviourFireEventRegisteredNotification();
+				notification.BehaviourTreeEvent = new ApplyEvent();
+				notification.BehaviourActor = questItem;
+				controller.A(notification);
+			}
+		}
+
+		internal sealed class OpenQuestItemViewAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private string asset;
+
+			private void Execute(object arguments)
+			{
+				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				this.behaviour.Mediator.A(questItem, this.asset);
+			}
+		}
+
+		internal sealed class OpenNotifcationQuestItemViewAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				UnityOpenQuestItemNotification notification =
+					(arguments as NotificationEvent).Notification as UnityOpenQuestItemNotification;
+				// The selection is stored before the view opens, so a start triggered from that
+				// view applies to this quest.
+				this.behaviour.selectedQuestItem = notification.QuestItem;
+				this.behaviour.Mediator.A(notification.QuestItem, notification.Asset);
+			}
+		}
+
+		internal sealed class OpenChangedQuestItemViewAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private string asset;
+
+			private void Execute(object arguments)
+			{
+				QuestViewStateChangedNotification notification =
+					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
+				this.behaviour.Mediator.A(notification.QuestItem, this.asset);
+			}
+		}
+
+		internal sealed class OpenQuestRewardViewAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private string asset;
+
+			private void Execute(object arguments)
+			{
+				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				this.behaviour.Mediator.a(questItem, this.asset);
+			}
+		}
+
+		internal sealed class AutoOpenQuestRewardViewAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private string asset;
+
+			private void Execute(object arguments)
+			{
+				QuestViewStateChangedNotification notification =
+					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
+				this.behaviour.Mediator.a(notification.QuestItem, this.asset);
+			}
+		}
+
+		internal sealed class TaskOfferExecuteAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				ViewQuestTaskEntity taskEntity = (arguments as ViewEventArguments).B() as ViewQuestTaskEntity;
+				// Offers are sent only when the entity's b() is true. Otherwise the click does
+				// nothing.
+				if (taskEntity != null && taskEntity.b())
+				{
+					Common.Mvc.IController controller = this.behaviour.Mediator.b();
+					QuestTaskOfferExecuteNotification notification = new QuestTaskOfferExecuteNotification();
+					notification.OfferItem = taskEntity.B();
+					notification.TaskDefinition = taskEntity.a();
+					notification.ParentQuestItem = taskEntity.A();
+					controller.A(notification);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Prefers focusing the camera on a placed object the task needs. If none is found, it
+		/// falls back to opening the shop category.
+		/// </summary>
+		internal sealed class TakeMeThereTaskAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				ViewQuestTaskEntity taskEntity = (arguments as ViewEventArguments).B() as ViewQuestTaskEntity;
+				if (taskEntity != null)
+				{
+					TaskDefinition task = taskEntity.a();
+					// Both values are required up front because the shop fallback uses e() as the
+					// shop and d() as the category. Without them neither branch runs.
+					if (null != task.e() && null != task.d())
+					{
+						TileObjectItem tileObjectItem = null;
+						// The playfield is searched only for QuestNpc quests. Every other family
+						// goes straight to the shop.
+						if (taskEntity.A().c().y == Life.Model.Family.QuestNpc)
+						{
+							PlayfieldItem playfield = this.behaviour.Mediator.a().A<Life.Model.PlayfieldProxy>().c();
+							// Only tile object definitions among the requirements are tried. The
+							// first one that resolves to an item on the playfield wins.
+							foreach (RootDefinition current in Common.Linq.Enumerable.H<RootDefinition>(
+								((RequirementDefinition)task).D(), ObjectHelper.B<TileObjectDefinition>))
+							{
+								tileObjectItem = (current as TileObjectDefinition).a(playfield, true);
+								if (null != tileObjectItem)
+								{
+									break;
+								}
+							}
+						}
+						if (null != tileObjectItem)
+						{
+							// The camera focus is sent before the one-shot icon, and both target
+							// the same tile object. The icon is offset by -2 on the y axis.
+							Common.Mvc.IView focusView = this.behaviour.Mediator.B();
+							UnityCameraFocusTileObjectNotification focusNotification = new UnityCameraFocusTileObjectNotification();
+							focusNotification.TileObjectItem = tileObjectItem;
+							focusNotification.Duration = 0.75f;
+							focusView.A(focusNotification);
+							Common.Mvc.IView iconView = this.behaviour.Mediator.B();
+							UnityIngameIconOneShotItemNotification iconNotification = new UnityIngameIconOneShotItemNotification();
+							iconNotification.Item = tileObjectItem;
+							iconNotification.Asset = "prop.object.request";
+							iconNotification.Offset = new Vector3F(0f, -2f, 0f);
+							iconView.A(iconNotification);
+						}
+						else
+						{
+							Common.Mvc.IView shopView = this.behaviour.Mediator.B();
+							UnityShopEventNotification shopNotification = new UnityShopEventNotification();
+							shopNotification.Event = ViewEventAction.SelectCategory;
+							shopNotification.ShopDefinition = task.e();
+							// The shop receives the category first, then the result of
+							// Enumerable.I applied to the task's offers.
+							shopNotification.ObjectParameters = new object[]
+							{
+								task.d(),
+								Common.Linq.Enumerable.I<OfferDefinition>(task.B())
+							};
+							shopView.A(shopNotification);
+						}
+					}
+				}
+			}
+		}
+
+		internal sealed class PublishStoryRewardAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				this.behaviour.Mediator.A(questItem);
+			}
+		}
+
+		internal sealed class RewardPublishedAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				this.behaviour.Mediator.C();
+			}
+		}
+
+		internal sealed class RewardPublishFailedAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				this.behaviour.Mediator.c();
+			}
+		}
+
+		/// <summary>
+		/// Sends two view notifications in order: a custom event, then the disable of tile object
+		/// place offers.
+		/// </summary>
+		public sealed class TileObjectToolDisableAction : TreeAction
+		{
+			private QuestBookBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				Common.Mvc.IView view = this.behaviour.Mediator.B();
+				UnityDefaultCustomEventNotification unityDefaultCustomEventNotification =
+					new UnityDefaultCustomEventNotification();
+				unityDefaultCustomEventNotification.Parameter = za.bhw.iJ();
+				view.A(unityDefaultCustomEventNotification);
+				this.behaviour.Mediator.B().A(new UnityTileObjectPlaceOfferDisableNotification());
+			}
+		}
+
+		#endregion
+
+		#region Implementation
+
+		/// <summary>
+		/// Written by the selection actions and read by StartSelectedQuestItemAction. It stays null
+		/// until one of them runs.
+		/// </summary>
+		private QuestItem selectedQuestItem;
+
+		public abstract Composite<object> Root { get; }
+
+		public UnityQuestMediator Mediator { get; set; }
+
+		#endregion
+	}
+}

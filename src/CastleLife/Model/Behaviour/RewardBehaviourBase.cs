@@ -1,0 +1,178 @@
+using System;
+using Common.Linq;
+using Common.Tree;
+using Life.Controller;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Model;
+using Life.Unity.Model.Behaviour.GeneralComposites;
+
+namespace CastleLife.Model.Behaviour
+{
+	/// <summary>
+	/// Base for the reward popup behaviour tree. Subclasses build the tree in Root, and every node
+	/// reaches the UI through Mediator.
+	/// </summary>
+	public abstract class RewardBehaviourBase
+	{
+		#region Comparison schemes
+
+		/// <summary>
+		/// The null check comes first because the reward list is passed to Extensions.A together
+		/// with the parent quest's B() value. A task with no reward definitions always fails.
+		/// </summary>
+		internal sealed class HasQuestTaskFinishedRewardsDecorator : Decorator
+		{
+			private static bool Evaluate(object arguments)
+			{
+				QuestTaskFinishedNotification notification =
+					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
+				return notification.TaskDefinition.C() != null &&
+				       Common.Linq.Enumerable.A<RewardDefinition>(Life.Model.Extensions.A(notification.TaskDefinition.C(),
+					       ((EntityItemBase)notification.ParentQuestItem).B()));
+			}
+		}
+
+		/// <summary>
+		/// This check is null-safe on ParentQuestItem. Placed above the asset and mapping checks,
+		/// it shields them, because they dereference the parent without checking.
+		/// </summary>
+		internal sealed class IsFinishedTaskAchievementItemDecorator : Decorator
+		{
+			private static bool Evaluate(object arguments)
+			{
+				QuestTaskFinishedNotification notification =
+					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
+				return null != notification.ParentQuestItem && notification.ParentQuestItem.c().y == Family.QuestAchievement;
+			}
+		}
+
+		internal sealed class IsFinishedTaskQuestAssetNameDecorator : Decorator
+		{
+			private string asset;
+
+			private bool Evaluate(object arguments)
+			{
+				QuestTaskFinishedNotification notification =
+					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
+				return string.Equals(this.asset, notification.ParentQuestItem.c().ao);
+			}
+		}
+
+		/// <summary>
+		/// Delegates to the mediator, which decides whether this quest and task pair has a mapped
+		/// popup.
+		/// </summary>
+		internal sealed class IsFinishedTaskQuestContainedInMappingTableDecorator : Decorator
+		{
+			private RewardBehaviourBase behaviour;
+
+			private bool Evaluate(object arguments)
+			{
+				QuestTaskFinishedNotification notification =
+					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
+				return this.behaviour.Mediator.A(notification.ParentQuestItem, notification.TaskDefinition);
+			}
+		}
+
+		/// <summary>
+		/// Reference comparison: only the reward mediator that published reacts to the result.
+		/// </summary>
+		internal sealed class IsRewardPublishedParentDecorator : Decorator
+		{
+			private RewardBehaviourBase behaviour;
+
+			private bool Evaluate(object arguments)
+			{
+				SocialPublishedNotification notification =
+					(arguments as NotificationEvent).Notification as SocialPublishedNotification;
+				return (object)this.behaviour.Mediator == notification.Parent;
+			}
+		}
+
+		#endregion
+
+		#region Actions
+
+		/// <summary>
+		/// The popup asset is fixed per node, so the same action opens different popups depending
+		/// on the tree.
+		/// </summary>
+		internal sealed class OpenAction : TreeAction
+		{
+			private RewardBehaviourBase behaviour;
+
+			private string asset;
+
+			private void Execute(object arguments)
+			{
+				QuestTaskFinishedNotification notification =
+					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
+				this.behaviour.Mediator.A(notification.ParentQuestItem, notification.TaskDefinition, this.asset);
+			}
+		}
+
+		internal sealed class OpenMappedAction : TreeAction
+		{
+			private RewardBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				QuestTaskFinishedNotification notification =
+					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
+				this.behaviour.Mediator.a(notification.ParentQuestItem, notification.TaskDefinition);
+			}
+		}
+
+		internal sealed class CloseAction : TreeAction
+		{
+			private RewardBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				this.behaviour.Mediator.C();
+			}
+		}
+
+		internal sealed class PublishAction : TreeAction
+		{
+			private RewardBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				this.behaviour.Mediator.c();
+			}
+		}
+
+		internal sealed class RewardPublishedAction : TreeAction
+		{
+			private RewardBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				this.behaviour.Mediator.D();
+			}
+		}
+
+		internal sealed class RewardPublishFailedAction : TreeAction
+		{
+			private RewardBehaviourBase behaviour;
+
+			private void Execute(object arguments)
+			{
+				this.behaviour.Mediator.d();
+			}
+		}
+
+		#endregion
+
+		#region Implementation
+
+		public abstract Composite<object> Root { get; }
+
+		public CastleLife.View.UnityRewardMediator Mediator { get; set; }
+
+		#endregion
+	}
+}

@@ -1,0 +1,441 @@
+using CastleLife.View;
+
+using Common.Decorator;
+using Common.Linq;
+using Common.Mvc;
+using Common.Tree;
+
+using Life.Controller;
+using Life.Decorator;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Lib.Service;
+using Life.Unity.Model;
+using Life.Unity.Model.Behaviour.GeneralComposites;
+using Life.Unity.Model.Behaviour.TileObjectCompositeBaseView;
+using Life.Unity.View;
+using Life.Unity.View.ViewComponent;
+
+using System;
+
+using UnityEngine;
+using Unity = UnityEngine;
+
+namespace CastleLife.Model.Behaviour
+{
+	public abstract partial class UIPopupItemInfoBehaviourBase
+	{
+		public UnityPopupTileObjectMediator DefaultItemMediator { get; set; }
+
+		public abstract Composite<object> Behaviour { get; }
+		
+		internal partial class IsOpenPopupItemInfoNotificationDecorator : Decorator
+		{
+			private static Func< object, Boolean > condition = delegate( object obj )
+			{
+				// The null check and the type test guard the cast, so any other event simply fails
+				// this condition instead of throwing.
+				return null != obj && obj is NotificationEvent && ( obj as NotificationEvent ).Notification is UnityOpenPopupTileObjectNotification;
+			};
+		}
+		
+		internal partial class HasNoOpenPopupsDecorator : Decorator
+		{
+			internal sealed class Condition
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+                internal Boolean evaluate( object evt )
+				{
+					// Opening only proceeds when the mediator holds no popups; a second open
+					// notification while one is showing is ignored by this branch.
+					return 0 == behaviour.DefaultItemMediator.getPopups().Count;
+				}
+			}
+		}
+		
+		internal sealed partial class IsOfferCreatedOwnerDecorator : Decorator
+		{
+			internal sealed class Condition
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+                internal Boolean evaluate( object obj )
+				{
+					// Assumes the event is a NotificationEvent carrying an
+					// OfferCreatedNotification; it must sit under the created-notification
+					// decorator, or the casts give null and the property read throws.
+					return behaviour.DefaultItemMediator == ( ( obj as NotificationEvent ).Notification as OfferCreatedNotification).Owner;
+				}
+			}
+		}
+		
+
+		/**
+		 * isExecuteOfferEvent ( w/ upgrade )
+		 * ==================================
+		 **/
+		 
+		internal sealed partial class IsExecuteOfferEventUpgradeOfferDecorator : Decorator
+		{
+            /// <summary>
+            /// Relies on an ExecuteOfferEvent; a null offer item fails the test rather than
+            /// throwing.
+            /// </summary>
+            private static Func<object, bool> condition = delegate( object evt )
+			{
+				OfferItem offerItem = ( evt as ExecuteOfferEvent ).getOfferItem();
+				return null != offerItem && offerItem.getDefinition().getFamily() == Family.OfferConstruct;
+			};
+		}
+		
+		internal sealed partial class IsExecuteOfferEventProduceOfferDecorator : Decorator
+		{
+            private static Func<object, bool> condition = delegate( object evt )
+			{
+				OfferItem offerItem = ( evt as ExecuteOfferEvent ).getOfferItem();
+				return null != offerItem && offerItem.getDefinition().getFamily() == Family.OfferProduce;
+			};
+		}
+		
+		internal sealed partial class IsExecuteOfferEventWidgetOfferChoice : Choice
+		{
+            private static Func<object, bool> condition = delegate( object evt )
+            {
+                var offerItem = (evt as ExecuteOfferEvent).getOfferItem();
+                // Matches any offer whose default item is a widget definition; offers without a
+                // default item fall through to the other branches.
+                return null != offerItem && null != offerItem.getDefinition().getDefaultItem() && offerItem.getDefinition().getDefaultItem() is WidgetDefinition;
+            };
+		}
+		
+		internal sealed partial class IsWidgetOfferValidDecorator : Decorator
+		{
+			internal sealed class Condition
+			{
+				/// <summary>
+				/// Upper bound, exclusive: with a value of 3, execution is allowed while at most 2
+				/// widgets of the current item's definition are on the playfield.
+				/// </summary>
+				internal int maxWidgets;
+				internal UIPopupItemInfoBehaviourBase behaviour;
+			
+				internal Boolean evaluate( object obj )
+				{
+					// Counts only widgets whose definition is the same object as the current
+					// item's, not all widgets on the playfield.
+					return maxWidgets > behaviour.DefaultItemMediator.getItem().getPlayfield().getWidgetItems().Where(b => b.getDefinition() == behaviour.DefaultItemMediator.getItem().getDefinition()).Count();
+				}
+			}
+		}
+
+		internal sealed partial class IsCustomEventOwnerDecorator : Decorator
+		{
+			internal sealed class Condition
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+                internal Boolean evaluate( object obj )
+				{
+					return ( ( obj as NotificationEvent ).Notification as UnityDefaultCustomEventNotification).Owner == behaviour.DefaultItemMediator;
+				}
+			}
+		}
+
+		internal sealed partial class IsCurrentItemFamilyDecorator : Decorator
+		{
+			internal sealed class Condition
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				internal Family family;
+				
+                internal Boolean evaluate( object obj )
+				{
+					// An item with no definition family match, or no item at all, yields false
+					// instead of throwing.
+					return null != behaviour.DefaultItemMediator.getItem() && family == behaviour.DefaultItemMediator.getItem().getDefinition().getFamily();
+				}
+			}
+		}
+		
+		internal sealed partial class OpenAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+                internal void execute( object obj )
+				{
+					// The notification carries everything the popup needs; identifier, asset, item
+					// and placeholders are passed through unchanged.
+					var n = (obj as NotificationEvent).Notification as UnityOpenPopupTileObjectNotification;
+                    behaviour.DefaultItemMediator.openPopup(n.Identifier, n.Asset, n.Item, n.I18nPlaceholders);
+				}
+			}
+		}
+		
+		internal sealed partial class OpenResourceInfoAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				internal String asset;
+				
+				internal void execute( object obj )
+				{
+					ViewEventArguments vea = obj as ViewEventArguments;
+					
+					// The prompt's view component is the clicked view component cast to
+					// RootDefinition; anything else passes null to it.
+					behaviour.DefaultItemMediator.getNotifier().notify( new UnityOpenPromptNotification( new UnityPromptCurrencyInfoViewComponent( behaviour.DefaultItemMediator, behaviour.DefaultItemMediator.getConnection(), behaviour.DefaultItemMediator.getController(), asset, string.Empty, vea.getViewComponent() as RootDefinition ), behaviour.DefaultItemMediator, null ) );
+				}
+			}
+		}
+		
+		internal sealed partial class CloseActionLast : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object evt )
+				{
+					// Closes only the current popup, unlike the close-all action used after
+					// executing offers.
+					behaviour.DefaultItemMediator.closePopup();
+				}
+			}
+		}
+		
+		internal sealed partial class CloseAllAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object evt )
+				{
+					behaviour.DefaultItemMediator.closeAll();
+				}
+			}
+		}
+		
+		internal sealed partial class CreateZeroOfferItemsAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+					// An empty request still produces an empty offer list, so the popup's offer
+					// state is reset rather than left as before.
+					behaviour.DefaultItemMediator.createOfferItems( new OfferItem[]{} );
+				}
+			}
+		}
+		
+		internal sealed partial class HandleOfferCreatedAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+					OfferCreatedNotification n = (obj as NotificationEvent).Notification as OfferCreatedNotification;
+					// Replaces the popup's offers with the ones from the notification addressed to
+					// this mediator.
+					behaviour.DefaultItemMediator.setOfferItems( n.OfferItems );
+				}
+			}
+		}
+		
+		internal sealed partial class HandleOfferExecutedAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+					OfferExecutedNotification n = (obj as NotificationEvent).Notification as OfferExecutedNotification;
+					// Builds the view for the booked item once the offer has run.
+					behaviour.DefaultItemMediator.createView( n.OfferItem, n.BookedItem, n.ParentOwner );
+				}
+			}
+		}
+		
+		internal sealed partial class CloseDependingViewStateAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+					PlayfieldTileObjectViewStateChangedNotification notification = (obj as NotificationEvent).Notification as PlayfieldTileObjectViewStateChangedNotification;
+					
+					behaviour.DefaultItemMediator.closeDependingBrowserContent( notification.TileObjectItem, notification.PreviousViewState );
+				}
+			}
+		}
+		 
+		internal sealed partial class SendCreateEventOfferItems : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+                
+				internal void execute( object evt )
+				{
+                    // Splits the requested definitions into two lists so upgrades and the rest go
+                    // out as separate create notifications.
+                    CreateOfferItemsEvent coie =evt as CreateOfferItemsEvent;
+				
+					// Create Offers #242184
+					var upgradeOfferDefinitions = coie.getOfferDefinitions().Where(b => b.getFamily() == Family.OfferConstruct).ToList();
+					
+					// Only upgrade requests carry the trade-ins; nothing is sent when the list is
+					// empty.
+					if( 0 < upgradeOfferDefinitions.Count ){
+						behaviour.DefaultItemMediator.getController().notify( new OfferCreateListNotification(){ Definitions = upgradeOfferDefinitions, Owner = behaviour.DefaultItemMediator, TradeIns = coie.getTradeIns() } ) ;
+                    }
+                    
+					// Create Produce #242217
+					var produceOfferDefinitions = coie.getOfferDefinitions().Where(b => !upgradeOfferDefinitions.Contains( b ) ).ToList();
+					
+					if( 0 < produceOfferDefinitions.Count ){
+						behaviour.DefaultItemMediator.getController().notify( new OfferCreateListNotification(){ Definitions = produceOfferDefinitions, Owner = behaviour.DefaultItemMediator } ) ;
+                    }
+				}
+			}
+		}
+		
+		internal sealed partial class ExecuteOfferAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+                    ExecuteOfferEvent eoe = obj as ExecuteOfferEvent;
+                    
+					behaviour.DefaultItemMediator.execute( eoe.getOfferItem(), eoe.getParentOwner() );
+				}
+			}
+		}
+		
+		internal sealed partial class ExecuteUpgradeOfferAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+					behaviour.DefaultItemMediator.executeUpgradeOffer( ( obj as ExecuteOfferEvent ).getOfferItem() );
+				}
+			}
+		}
+		
+		internal sealed partial class ExecuteProduceOfferAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+					behaviour.DefaultItemMediator.executeProduceOffer( ( obj as ExecuteOfferEvent).getOfferItem() );
+				}
+			}
+		}
+		
+		internal sealed partial class ExecuteWidgetOfferAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+					behaviour.DefaultItemMediator.executeWidgetOffer( (obj as ExecuteOfferEvent).getOfferItem() );
+				}
+			}
+		}
+
+		internal sealed partial class RemoveWidgetAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+                internal void execute(object obj)
+                {
+                    behaviour.DefaultItemMediator.removeWidgetItem((obj as ViewEventArguments).getViewComponent() as WidgetItem);
+				}
+			}
+		}
+		
+		internal sealed partial class ApplyEventAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+					behaviour.DefaultItemMediator.apply( (obj as ViewEventArguments).getViewComponent() as OfferItem );
+				}
+			}
+		}
+		
+		internal sealed partial class BoostEventAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+					behaviour.DefaultItemMediator.boost( (obj as ViewEventArguments).getViewComponent() as OfferItem );
+				}
+			}
+		}
+
+		internal sealed partial class UpdateBoostEventOfferAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				
+				internal void execute( object obj )
+				{
+					OfferItem offerItem = (obj as ViewEventArguments).getViewComponent() as OfferItem;
+					// Sent after boosting so listeners refresh this single offer with its boosted
+					// state.
+					behaviour.DefaultItemMediator.getController().notify( new OfferUpdateSingleNotification() { OfferItem = offerItem, Owner = behaviour.DefaultItemMediator } );
+				}
+			}
+		}
+		
+		internal sealed partial class OpenDeficienciesPromptAction : TreeAction
+		{
+			internal sealed class Handler
+			{
+				internal UIPopupItemInfoBehaviourBase behaviour;
+				internal String asset, icon;
+				
+				internal void execute( object obj )
+				{
+					OfferItem offerItem = (obj as ExecuteOfferEvent).getOfferItem();
+					// The offer item goes into the prompt and also as the notification's argument,
+					// so the prompt can refer back to the offer that failed.
+					behaviour.DefaultItemMediator.getNotifier().notify( new UnityOpenPromptNotification( new UnityPromptChargeDeficienciesViewComponent( behaviour.DefaultItemMediator, behaviour.DefaultItemMediator.getConnection(), asset, icon, offerItem, null ), behaviour.DefaultItemMediator, new object[]{ offerItem } ) );
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,830 @@
+using Life.Controller;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Model;
+using Life.Unity.Model.Behaviour;
+using Life.Unity.View;
+using System.Collections.Generic;
+using CastleLife.View;
+using Common.Linq;
+using Common.Mvc;
+using Common.Tree;
+
+namespace CastleLife.Model.Behaviour
+{
+	/// <summary>
+	/// The mediator, inherence, active category and offers are held here. The predicates and
+	/// handlers below read them through the accessors, so they must be set before the tree runs.
+	/// </summary>
+	public abstract class UIShopBehaviourBase : IViewBehaviour
+	{
+		[System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+		private UnityShopMediator mediator;
+		[System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+		private InherenceDefinition inherence;
+		[System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+		private CategoryDefinition category;
+		[System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+		private OfferDefinition[] offers;
+		
+		/// <summary>
+		/// Each concrete shop screen supplies its own tree, and the nested decorators, conditions
+		/// and actions serve as its nodes.
+		/// </summary>
+		public abstract Composite<object> a();
+		
+		public IView A()
+		{
+			// The mediator must also be a CustomMediator<UnityShopMediator>. Otherwise this cast
+			// throws.
+			return ((CustomMediator<UnityShopMediator>) B()).B();
+		}
+		
+		public UnityShopMediator B() {
+			return mediator;
+		}
+		public void A(UnityShopMediator value) {
+			mediator = value;
+		}
+		
+		public InherenceDefinition b() {
+			return inherence;
+		}
+		public void A(InherenceDefinition value) {
+			inherence = value;
+		}
+		
+		public CategoryDefinition C() {
+			return category;
+		}
+		public void A(CategoryDefinition value) {
+			category = value;
+		}
+		
+		public OfferDefinition[] c() {
+			return offers;
+		}
+		public void A(OfferDefinition[] value) {
+			offers = value;
+		}
+		
+		internal class IsOfferCreatedOwnerDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal bool Evaluate(object context) {
+					// Only notifications whose Owner equals this screen's inherence pass. If the
+					// context or notification has another type, the 'as' casts give null and the
+					// member access throws.
+					return behaviour.b().Equals(((context as NotificationEvent).Notification as OfferCreatedNotification).Owner);
+				}
+			}
+		}
+		
+		internal class IsOfferUpdatedOwnerDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal bool Evaluate(object context) {
+					return behaviour.b().Equals(((context as NotificationEvent).Notification as OfferUpdatedNotification).Owner);
+				}
+			}
+		}
+		
+		internal class IsCustomEventOwnerDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal bool Evaluate(object context) {
+					return behaviour.b().Equals(((context as NotificationEvent).Notification as UnityDefaultCustomEventNotification).Owner);
+				}
+			}
+		}
+		
+		internal class IsPaymentRetrievedOwnerDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal bool Evaluate(object context) {
+					return behaviour.b().Equals(((context as NotificationEvent).Notification as PaymentRetrievedNotification).Owner);
+				}
+			}
+		}
+		
+		internal class IsShopEventDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal ViewEventAction evt;
+				
+				internal bool Evaluate(object context) {
+					// The type test comes first, so any other context returns false instead of
+					// throwing.
+					return context is ViewEventArguments && evt == (context as ViewEventArguments).A();
+				}
+			}
+		}
+		
+		internal class IsShopEventParameterNameDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal string name;
+				
+				internal bool Evaluate(object context) {
+					// The type test comes first, so any other context returns false instead of
+					// throwing.
+					return context is ViewEventArguments && name.Equals((context as ViewEventArguments).a());
+				}
+			}
+		}
+		
+		internal class HasPaymentOffersDecorator : Decorator
+		{
+			
+			static System.Func<object, bool> evaluateCache;
+			
+			
+			static System.Func<OfferItem, bool> requiresPaymentCache;
+			
+			
+			static bool Evaluate(object context) {
+				var notif = (context as NotificationEvent).Notification as OfferCreatedNotification;
+				var offers = notif.OfferItems;
+				// The predicate delegate is created once and cached statically, so it is shared by
+				// every instance and never reallocated.
+				return offers.a(requiresPaymentCache ?? (requiresPaymentCache = RequiresPayment));
+			}
+			
+			static bool RequiresPayment(OfferItem item) {
+				return OfferState.RequiresPayment == item.B();
+			}
+		}
+		
+		internal class IsSelectedOfferedItemTileObjectDecorator : Decorator
+		{
+			
+			static System.Func<object, bool> evaluateCache;
+			
+			static bool Evaluate(object context) {
+				var data = context as ViewEventArguments;
+				var args = data.B() as object[];
+				var evt = args[0] as OfferItem;
+				return evt.e().B() is TileObjectDefinition;
+			}
+		}
+		
+		internal class IsSelectedOfferedItemFamilyDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal Family family;
+				
+				internal bool Evaluate(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var evt = args[0] as OfferItem;
+					// Without this null check, reading y would throw for offers that have no
+					// entity definition. Such offers never match any family.
+					if ((EntityDefinitionBase) null == (EntityDefinitionBase) evt.e().B()) {
+						return false;
+					}
+					return family == evt.e().B().y;
+				}
+			}
+		}
+		
+		internal class IsSelectedOfferedItemResourceDecorator : Decorator
+		{
+			
+			static System.Func<object, bool> evaluateCache;
+			
+			static bool Evaluate(object context) {
+				var data = context as ViewEventArguments;
+				var args = data.B() as object[];
+				var evt = args[0] as OfferItem;
+				return evt.e().B() is ResourceDefinition;
+			}
+		}
+		
+		internal class IsSelectedOfferedIdDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal uint id;
+				
+				internal bool Evaluate(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var evt = args[0] as OfferItem;
+					// Offers without an entity definition never match, which avoids reading X from
+					// null.
+					if ((EntityDefinitionBase) null == (EntityDefinitionBase) evt.e().B()) {
+						return false;
+					}
+					return id == evt.e().B().X;
+				}
+			}
+		}
+		
+		internal class IsSelectedOfferNpcRequirementDecorator : Decorator
+		{
+			
+			static System.Func<object, bool> evaluateCache;
+			
+			
+			static System.Func<RequirementDefinition, bool> hasNpcRootCache;
+			
+			
+			static System.Func<RootDefinition, bool> isNpcCache;
+			
+			static bool Evaluate(object context) {
+				var data = context as ViewEventArguments;
+				var args = data.B() as object[];
+				var offer = args[0] as OfferItem;
+				var requirements = offer.e().B().C();
+				// True when any requirement of the offered entity has a root in the QuestNpc
+				// family.
+				return requirements.a(hasNpcRootCache ?? (hasNpcRootCache = HasNpcRoot));
+			}
+			
+			static bool HasNpcRoot(RequirementDefinition requirement) {
+				var roots = requirement.D();
+				return roots.a(isNpcCache ?? (isNpcCache = IsNpc));
+			}
+			
+			static bool IsNpc(RootDefinition root) {
+				return root.y==Family.QuestNpc;
+			}
+		}
+		
+		internal class IsSelectedOfferAssetNameDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal string asset;
+				
+				internal bool Evaluate(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var offer = args[0] as OfferItem;
+					// Treat an empty or null asset on both sides as a match. If only one side is
+					// empty, the check below returns false.
+					if (string.IsNullOrEmpty(asset) && string.IsNullOrEmpty(offer.e().ao)) {
+						return true;
+					}
+					return !string.IsNullOrEmpty(offer.e().ao) && offer.e().ao.Equals(asset);
+				}
+			}
+		}
+		
+		internal sealed class IsSelectedItemDefinitionIdDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal uint definitionId;
+				
+				internal bool Evaluate(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var offer = args[0] as OfferItem;
+					return offer.e().X == definitionId;
+				}
+			}
+		}
+		
+		internal class IsSelectedOfferItemStateDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal OfferState state;
+				
+				internal bool Evaluate(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var offer = args[0] as OfferItem;
+					return offer.B() == state;
+				}
+			}
+		}
+		
+		internal sealed class HasSelectedItemOwnerDefinitionIdDecorator : Decorator
+		{
+			internal sealed class Predicate {
+				
+				internal uint definitionId;
+				
+				internal bool Evaluate(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var offer = args[0] as OfferItem;
+					// True when any root returned by c() has the configured definition id.
+					return offer.e().c().a(new System.Func<RootDefinition, bool>(HasDefinitionId));
+				}
+				
+				internal bool HasDefinitionId(RootDefinition root) {
+					return root.X == definitionId;
+				}
+			}
+		}
+		
+		internal class HasMultipleCategoriesChoice : Choice
+		{
+			internal sealed class Predicate {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal bool Evaluate(object context) {
+					// Either flag on the active category selects the multi-category branch. The
+					// active category must have been set before this runs.
+					return behaviour.C().a() || behaviour.C().B();
+				}
+			}
+		}
+		
+		internal class HasSubCategoryCondition : Condition
+		{
+			
+			static System.Func<object, bool> evaluateCache;
+			
+			static bool Evaluate(object context) {
+				// A null context or one of another type counts as having no sub-category.
+				if (null != context && context is ViewEventArguments) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var category = args[0] as CategoryDefinition;
+					return category.B();
+				}
+				return false;
+			}
+		}
+		
+		internal class IsSubCategoryCondition : Condition
+		{
+			
+			static System.Func<object, bool> evaluateCache;
+			
+			static bool Evaluate(object context) {
+				// A null context or one of another type counts as not being a sub-category.
+				if (null != context && context is ViewEventArguments) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var category = args[0] as CategoryDefinition;
+					return category.a();
+				}
+				return false;
+			}
+		}
+		
+		internal class IsSelectedItemPaymentProductChoice : Choice
+		{
+			
+			
+			static System.Func<object, bool> evaluateCache;
+			
+			static bool Evaluate(object context) {
+				var data = context as ViewEventArguments;
+				var args = data.B() as object[];
+				var paymentProduct = args[0] as PaymentProduct;
+				// The choice depends only on whether args[0] is a PaymentProduct. Any other type,
+				// or null, takes the other branch.
+				return paymentProduct != null;
+			}
+		}
+		
+		internal class SetActiveCategoryAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					if (null != context && context is ViewEventArguments) {
+						var data = context as ViewEventArguments;
+						var args = data.B() as object[];
+						// The category is only replaced when the first argument really is a
+						// CategoryDefinition. Otherwise the previous category stays active.
+						if (0 < args.Length && args[0] is CategoryDefinition) {
+							behaviour.A(args[0] as CategoryDefinition);
+						}
+						// The offers are always overwritten. A missing or mistyped second argument
+						// clears them to null, so offers from an earlier selection are not carried
+						// into the new category.
+						if (1 < args.Length && args[1] is OfferDefinition[]) {
+							behaviour.A(args[1] as OfferDefinition[]);
+						}
+						else {
+							behaviour.A((OfferDefinition[]) null);
+						}
+					}
+				}
+			}
+		}
+		
+		internal sealed class OpenOverviewAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal string asset;
+				
+				static System.Func<CategoryDefinition, bool> isRootCategoryCache;
+				
+				internal void Execute(object context) {
+					var categories = behaviour.b().B().c().C();
+					// Keep only categories whose a() is false. The overview lists these and leaves
+					// out the rest.
+					var list = categories.H(isRootCategoryCache ?? (isRootCategoryCache = IsRootCategory)).I();
+					behaviour.B().A(list, behaviour.b(), asset);
+				}
+				
+				static bool IsRootCategory(CategoryDefinition category) {
+					return !category.a();
+				}
+			}
+		}
+		
+		internal sealed class OpenCategoryAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal string asset;
+				
+				internal void Execute(object context) {
+					var notif = (context as NotificationEvent).Notification as OfferCreatedNotification;
+					behaviour.B().A(behaviour.C(), behaviour.B().C()[behaviour.b()], notif.OfferItems, behaviour.b(), asset, behaviour.c());
+				}
+			}
+		}
+		
+		internal sealed class OpenItemAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal string asset;
+				
+				internal void Execute(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var item = args[0] as OfferItem;
+					behaviour.B().A(item, behaviour.b(), asset);
+				}
+			}
+		}
+		
+		internal sealed class CreateParentOfferListAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var category = args[0] as CategoryDefinition;
+					var parent = category.b().D();
+					// Rebuild the arguments around the parent category, keeping the original event
+					// action and parameter name. The shared CreateOfferListAction can then read
+					// the category from args[0] as usual.
+					CreateOfferListAction.Execute(behaviour, new ViewEventArguments(data.A(), data.a(), new object[] { parent }));
+				}
+			}
+		}
+		
+		internal class CreateOfferListAction : TreeAction
+		{
+			internal static void Execute(UIShopBehaviourBase behaviour, object context) {
+				var data = context as ViewEventArguments;
+				var args = data.B() as object[];
+				var category = args[0] as CategoryDefinition;
+				// The 'as' cast yields null if the result is not this dictionary type, and the
+				// loop below would then throw.
+				var offerDefinitions = category.A(behaviour.b()) as IDictionary<CategoryDefinition, IEnumerable<OfferDefinition>>;
+				var visibleCategories = new List<CategoryDefinition>();
+				var visibleItems = new LinkedList<OfferDefinition>();
+				var fetch = false;
+				foreach (var pair in offerDefinitions) {
+					
+					// A category that fails this check is skipped entirely. Its offers are neither
+					// counted nor requested, and it never appears in the stored category list.
+					if (!pair.Key.A(((ViewProxy) ((UnityMediator<UnityShopMediator>) behaviour.B()).C()).D(), new Family[0])) {
+						continue;
+					}
+					
+					// Record the count before adding, so the difference below counts only this
+					// category's offers. For example, with 3 offers already listed and 2 added
+					// here, the count goes to 5 and the difference is 2.
+					var numVisibleItems = visibleItems.Count;
+					foreach (var def in pair.Value) {
+						visibleItems.AddLast(def);
+					}
+					numVisibleItems = visibleItems.Count - numVisibleItems; // number of added offers
+					var isLeaf = pair.Key.a();
+					if (!(0 >= numVisibleItems && isLeaf)) { // only add non-empty or top-level categories
+						visibleCategories.Add(pair.Key);
+						if (!fetch) { // fetch if any added category is top-level
+							fetch = !isLeaf;
+						}
+					}
+				}
+				// If no added category has a false a(), nothing is stored and no request is sent.
+				// The stored list for this inherence then keeps its earlier value.
+				if (fetch) {
+					// Store the visible categories under this inherence before sending the
+					// request. OpenCategoryAction reads this entry back when the matching
+					// OfferCreatedNotification arrives, so reordering these steps would show an
+					// older list.
+					behaviour.B().C()[behaviour.b()] = visibleCategories;
+					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).b();
+					var notif = new OfferCreateListNotification();
+					// The request holds every visible offer from all accepted categories, in the
+					// order their categories were enumerated.
+					notif.Definitions = visibleItems.C().i();
+					notif.Owner = behaviour.b();
+					controller.A(notif);
+				}
+			}
+			
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					CreateOfferListAction.Execute(behaviour, context);
+				}
+			}
+		}
+		
+		internal sealed class UpdateOfferItemAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var item = args[0] as OfferItem;
+					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).b();
+					var notif = new OfferUpdateSingleNotification();
+					notif.OfferItem = item;
+					notif.Owner = behaviour.b();
+					controller.A(notif);
+				}
+			}
+		}
+		
+		internal sealed class CheckUpdatedOfferAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					var notif = (context as NotificationEvent).Notification as OfferUpdatedNotification;
+					behaviour.B().A(notif.OfferItem, notif.Owner);
+				}
+			}
+		}
+		
+		internal sealed class ExecuteViewEventOfferAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					// The payload here is the OfferItem itself, not an object[] with the item at
+					// index 0 as in the other handlers.
+					var evt = (context as ViewEventArguments).B() as OfferItem;
+					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).b();
+					var notif = new OfferExecuteNotification();
+					notif.OfferItem = evt;
+					notif.Owner = behaviour.B();
+					controller.A(notif);
+				}
+			}
+		}
+		
+		internal sealed class PurchaseSelectedItemAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var item = args[0] as PaymentProduct;
+					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).b();
+					var notif = new PaymentPurchaseNotification();
+					notif.PaymentProduct = item;
+					controller.A(notif);
+				}
+			}
+		}
+		
+		internal sealed class SendSelectedPaymentProductAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					var data = context as ViewEventArguments;
+					var args = data.B() as object[];
+					var item = args[0] as OfferItem;
+					var presenter = ((CustomMediator<UnityShopMediator>) behaviour.B()).B();
+					var notif = new UnityShopOfferItemSelectedNotification();
+					notif.OfferItem = item;
+					presenter.A(notif);
+				}
+			}
+		}
+		
+		internal sealed class OpenPurchasePromptAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal string asset;
+				
+				internal string icon;
+				
+				internal void Execute(object context) {
+					var notif = (context as NotificationEvent).Notification as OfferUpdatedNotification;
+					// The offer item goes both into the prompt component and into the argument
+					// array, so the prompt and its handlers see the same item.
+					behaviour.A().A(new UnityOpenPromptNotification(
+						new UnityPromptPurchaseViewComponent(behaviour.b(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), asset, icon, notif.OfferItem), 
+						behaviour.b(), new object[] { notif.OfferItem }));
+				}
+			}
+		}
+		
+		internal sealed class OpenResourceBoughtSuccessAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					behaviour.A().A(new UnityOpenPromptNotification(
+						new UnityPromptGenericAlertViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), za.bhw.HT(), za.bhw.Ht(), za.bhw.Ho(), za.bhw.HP(), za.bhw.HU()), 
+						behaviour.B(), null));
+				}
+			}
+		}
+		
+		internal sealed class OpenUpdatedOfferDeficienciesPromptAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal string asset;
+				
+				internal string icon;
+				
+				internal void Execute(object context) {
+					var notif = (context as NotificationEvent).Notification as OfferUpdatedNotification;
+					// This prompt is built with the mediator but addressed to the inherence, and
+					// the offer item is passed again as an argument.
+					behaviour.A().A(new UnityOpenPromptNotification(
+						new UnityPromptChargeDeficienciesViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), asset, icon, notif.OfferItem, null),
+						behaviour.b(), new object[] { notif.OfferItem }));
+				}
+			}
+		}
+		
+		internal sealed class OpenViewEventOfferDeficienciesPromptAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal string asset;
+				
+				internal string icon;
+				
+				internal void Execute(object context) {
+					// The payload is read directly as an OfferItem, as in
+					// ExecuteViewEventOfferAction.
+					var evt = (context as ViewEventArguments).B() as OfferItem;
+					behaviour.A().A(new UnityOpenPromptNotification(
+						new UnityPromptChargeDeficienciesViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), asset, icon, evt, null),
+						behaviour.b(), new object[] { evt }));
+				}
+			}
+		}
+		
+		internal sealed class RetrievePaymentAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				static System.Func<OfferItem, bool> requiresPaymentCache;
+				
+				internal void Execute(object context) {
+					var notif = (context as NotificationEvent).Notification as OfferCreatedNotification;
+					// Only offers in the RequiresPayment state are sent to the payment request.
+					var items = notif.OfferItems.H(requiresPaymentCache ?? (requiresPaymentCache = RequiresPayment)).i();
+					// When no offer needs payment, no request is sent, so no
+					// PaymentRetrievedNotification should follow for this batch.
+					if (0 < items.Count) {
+						var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).b();
+						var req = new PaymentRetrieveNotification();
+						req.OfferItems = items;
+						req.Owner = behaviour.b();
+						controller.A(req);
+					}
+				}
+				
+				static bool RequiresPayment(OfferItem item) {
+					return item.B() == OfferState.RequiresPayment;
+				}
+			}
+		}
+		
+		internal sealed class UpdateRetrievedPaymentOffersAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					var notif = (context as NotificationEvent).Notification as PaymentRetrievedNotification;
+					behaviour.B().A(notif.PaymentProducts, behaviour.b());
+				}
+			}
+		}
+		
+		internal sealed class PlaceOfferStartAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					behaviour.A().A(new UnityTileObjectPlaceOfferEnableNotification());
+				}
+			}
+		}
+		
+		internal sealed class PlaceOfferSetItemAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					var item = (context as ViewEventArguments).B() as OfferItem;
+					var view = behaviour.A();
+					var notif = new UnityTileObjectPlaceOfferSetItemNotification();
+					notif.OfferItem = item;
+					view.A(notif);
+				}
+			}
+		}
+		
+		internal sealed class BackAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					behaviour.B().A(behaviour.b());
+				}
+			}
+		}
+		
+		internal sealed class CloseAction : TreeAction
+		{
+			internal sealed class Handler {
+				
+				internal UIShopBehaviourBase behaviour;
+				
+				internal void Execute(object context) {
+					behaviour.B().a(behaviour.b());
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,284 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using com.sponsorpay.sdk.android.publisher;
+using Common.Collection;
+using Common.ExceptionHandling;
+using Common.GoogleAnalytics;
+using Common.Mvc;
+using Common.Util;
+using Common.WwwAccess;
+using Ionic.Zip;
+using JetBrains.Annotations;
+using Life.Asyn;
+using Life.Asyn.ItemAsynIven;
+using Life.Asynchronous;
+using Life.Asynchronous.Tile;
+using Life.Behaviour;
+using Life.Behaviour.BehaviourCommands;
+using Life.CommandTargeting;
+using Life.Controller;
+using Life.Controller.Command;
+using Life.Land;
+using Life.Model;
+using Life.Model.Asset;
+using Life.Model.Data;
+using Life.Model.Factory;
+using Life.Model.Validation;
+using Life.Model.Validation.Util;
+using Life.Request;
+using Life.Tilegrid;
+using Life.Unity;
+using Life.Unity.Common.Mvb;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Model;
+using Life.Unity.Systems.UM.Model;
+using Life.Unity.Systems.UM.View;
+using Life.Unity.Systems.UM.View.Specialized;
+using Life.Unity.View;
+using Life.Unity.View.Specialized;
+using NGUI;
+using NGUI.Game;
+using NGUI.Login;
+using NGUI.Mvc;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.X509;
+using P31Unity.Extras;
+using ProtoBuf;
+using RestKit;
+using UnityEngine;
+
+namespace CastleLife.View
+{
+	internal sealed class SupportHotfixMediator : UnityMediator<SupportHotfixMediator>
+    {
+        /// <summary>
+        /// Last seen item count per campaign definition, so each new campaign item triggers the
+        /// timer reset once.
+        /// </summary>
+        private readonly SafeDictionary<CampaignFloatingDefinition, int> cached = new SafeDictionary<CampaignFloatingDefinition, int>();
+        
+        public SupportHotfixMediator()
+        {
+        }
+
+        public override void startListening()
+        {
+            this.messenger().addListener(this, UserUpdateManagerEntryNotification.ID);
+        }
+
+        public override void onNotification(IViewNotification e)
+        {
+            if (e.ID == UserUpdateManagerEntryNotification.ID)
+            {
+                UserUpdateManagerEntryNotification entry = e as UserUpdateManagerEntryNotification;
+
+                if (entry.AffectedItemTypes.Contains(typeof(CampaignFloatingItem)))
+                {
+                    // A new item of this campaign clears every pending timer with no lead time.
+                    if (0 < this.check(9353))
+                    {
+                        this.update(0);
+                    }
+                    if (0 < this.check(9354))
+                    {
+                        // Lead time of 6,048,000,000,000 in the same unit as now():
+                        // 1000*1000*60*60*24*7*10, i.e. ten weeks if the unit is microseconds.
+                        // Only timers beyond it are cut.
+                        this.update(1000L * 1000 * 60 * 60 * 24 * 7 * 10);
+                    }
+                }
+            }
+        }
+
+        private int check(uint id)
+        {
+            CampaignFloatingDefinition definition = this.view().gameData().Definitions.Property(id);
+
+            if (null != definition)
+            {
+                int known = 0;
+
+                // An unseen definition leaves known at 0, so any existing items count as new.
+                this.cached.TryGetValue(definition, out known);
+                ICollection<CampaignFloatingItem> item = this.view().player().campaigns().items((RootDefinition)definition, false);
+
+                // Counts that stay the same or shrink return 0 and leave the cached value
+                // unchanged.
+                if (item.Count > known)
+                {
+                    this.cached.SetValue(definition, item.Count);
+
+                    return item.Count - known;
+                }
+            }
+
+            return 0;
+        }
+
+        /// <summary>
+        /// Any timer ending later than now + veil is set to end now; earlier timers stay untouched.
+        /// </summary>
+        private void update(long veil)
+        {
+            TileObjectItemGroup landbase = this.view().player().landscape();
+            long now = this.view().player().now();
+
+            foreach (TileObjectItem tileObjectItem in landbase)
+            {
+                if ((now + veil) < tileObjectItem.buildEnd())
+                {
+                    tileObjectItem.buildEnd(now);
+                }
+                if ((now + veil) < tileObjectItem.accelerationBaseTime())
+                {
+                    tileObjectItem.accelerationBaseTime(now);
+                }
+
+                // Harvest buildings also carry collect timers, which get the same clamping.
+                HarvestBuildingItem harvest = tileObjectItem as HarvestBuildingItem;
+                if (null != harvest)
+                {
+                    if ((now + veil) < harvest.collectAvailable())
+                    {
+                        harvest.collectAvailable(now);
+                    }
+                    if ((now + veil) < harvest.nextCollect())
+                    {
+                        harvest.nextCollect(now);
+                    }
+                }
+            }
+        }
+    }
+}
+
+namespace CastleLife.View
+{
+    /// <summary>Responsible for the logic and triggering of the tapjoy advertisement.</summary>
+    internal sealed class TapjoyMediator : UnityMediator<TapjoyMediator>
+    {
+        /// <summary>
+        /// One reward awaiting confirmation of its spend by the plugin.
+        /// </summary>
+        private struct Job
+        {
+            public int SpendAmount;
+        }
+
+        ///<summary>
+        ///Identifies what currency the player will be rewarded with.
+        ///</summary>
+        private const UInt32 CurrencyHardId = 13;
+        private readonly UnityAdvertisementTapjoy plugin;
+        private readonly Queue<Job> jobs = new Queue<Job>();
+
+        public TapjoyMediator(UnityAdvertisementTapjoy advertisementPlugin)
+        {
+            plugin = advertisementPlugin;
+        }
+
+        public override void startListening()
+        {
+            this.messenger().addListener(this,
+                UnityShopOfferItemSelectedNotification.ID,
+                UnityFocusRegainedNotification.ID,
+                ViewStartedNotification.ID);
+        }
+
+        public override void onRegister()
+        {
+            // Reward reports spend requests; the currency callback confirms the spend, which then
+            // credits the player.
+            plugin.tapjoyReward += onTapjoyReward;
+            plugin.tapjoyCurrencyCb += onTapjoyCurrencyCB;
+
+            base.onRegister();
+        }
+
+        public override void onRemove()
+        {
+            plugin.tapjoyReward -= onTapjoyReward;
+            plugin.tapjoyCurrencyCb -= onTapjoyCurrencyCB;
+            
+            // Unlike onRegister, base.onRemove is not called here.
+            plugin.Dispose();
+        }
+
+        public override void onNotification(IViewNotification e)
+        {
+            if (UnityFocusRegainedNotification.ID == e.ID)
+            {
+                plugin.queryCurrency();
+            }
+            else if (UnityShopOfferItemSelectedNotification.ID == e.ID)
+            {
+                UnityShopOfferItemSelectedNotification notification = e as UnityShopOfferItemSelectedNotification;
+
+                if (notification.OfferItem.Definition.ID == 8052)
+                {
+                    plugin.showOfferwallWithCurrencyID();
+                }
+            }
+            else if (ViewStartedNotification.ID == e.ID)
+            {
+                // Queries in both non-blocking and blocking form at view start.
+                plugin.queryCurrencyNonBlocking();
+                plugin.queryCurrency();
+            }
+        }
+
+        private void onTapjoyReward(object _, UnityAdvertisementTapjoy.CoinsArgs args)
+        {
+            if (0 < args.Coins())
+            {
+                // Only rewards above zero are queued.
+                jobs.Enqueue(new Job() {SpendAmount = args.Coins()});
+
+                // Spends run one at a time: a new job is pushed only if the queue was empty,
+                // otherwise the completion of the previous one pushes it.
+                if (jobs.Count == 1)
+                {
+                    pushCurrentJob();
+                }
+            }
+        }
+
+        private void onTapjoyCurrencyCB(object _, UnityAdvertisementTapjoy.CoinsArgs args)
+        {
+            // Every currency callback dequeues one job; a callback with an empty queue makes
+            // Dequeue throw.
+            completeCurrentJob();
+        }
+
+        private void pushCurrentJob()
+        {
+            if (0 < jobs.Count)
+            {
+                // Peek leaves the job queued until the currency callback confirms it.
+                var job = jobs.Peek();
+                plugin.spendCurrency(job.SpendAmount);
+            }
+        }
+
+        private void completeCurrentJob()
+        {
+            // Credit happens only after the plugin reports the spend, one job per callback, then
+            // the next job is pushed.
+            Job job = jobs.Dequeue();
+
+            this.controller().sendNotification(new PlayerBookNotification()
+            {
+                Amount = job.SpendAmount,
+                DefinitionId = CurrencyHardId
+            });
+            this.controller().sendNotification(new ProgressPushScoreNotification()
+            {
+                Weight = ProgressScoreWeight.Immediate
+            });
+
+            pushCurrentJob();
+        }
+    }
+}

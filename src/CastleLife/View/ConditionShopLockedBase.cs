@@ -1,0 +1,104 @@
+namespace CastleLife.View
+{
+    using Common.Linq;
+    using Life.Model;
+    using Life.Model.Data;
+    using Life.Unity.Model;
+    using Life.Unity.Utility;
+    using System;
+    using UnityEngine;
+
+    /// <summary>Checks whether an offer is enabled or not</summary>
+    public abstract class ConditionShopLockedBase : ConditionPlaceholderBase
+    {
+        #region Constant
+
+        /// <summary>Market house (market)</summary>
+        private const uint MerchantHouseDefinitionId = 5620;
+
+        /// <summary>Market license</summary>
+        private const uint MarketLicenseDefinitionId = 5655;
+
+        #endregion Constant
+
+        #region Definition
+
+        /// <summary>Defines the section which implements the condition</summary>
+        public enum ConditionSection
+        {
+            /// <summary>Undefined</summary>
+            Undefined,
+
+            /// <summary>Category popup</summary>
+            Category,
+
+            /// <summary>Offer popup</summary>
+            Offer
+        }
+
+        #endregion Definition
+
+        #region Var
+
+        /// <summary>Indicates where the condition is implemented</summary>
+        public ConditionSection Section;
+
+        #endregion Var
+
+        #region Event/ Delegates
+
+        /// <see cref="ConditionBase.OnChange(object, EventArgs)"/>
+        protected override void A(object sender, EventArgs e)
+        {
+            // The lock hint is set up before the base placeholder handling runs, so the
+            // placeholder values are ready when the base applies them.
+            UnityViewProxy unityViewProxy = ((RefreshableBase)this).a().a();
+
+            OfferItem offerItem = null;
+            if (ConditionSection.Category == this.Section)
+            {
+                // The category and offer popups keep the offer in different parent containers, so
+                // Section must match the popup this object sits in.
+                offerItem = this.gameObject.FindParentComponent<DialogueShopOfferContainerBase>(true).c();
+            }
+            else
+            {
+                offerItem = this.gameObject.FindParentComponent<DialogueShopOfferBase>(true).c();
+            }
+
+            if (null != offerItem)
+            {
+                // Only offers that charge a positive amount of market license need the
+                // merchant-house check.
+                ChargeDefinition chargeDefinition = offerItem.e().d().C(d => MarketLicenseDefinitionId == d.B().X && 0L < d.A(1, 1f));
+                if (null != chargeDefinition)
+                {
+                    // Owning at least one license skips the check; a missing item counts the same
+                    // as owning zero.
+                    ResourceItem marketLicenseResourceItem = unityViewProxy.D().C().C(MarketLicenseDefinitionId);
+                    if (null == marketLicenseResourceItem || 0L >= marketLicenseResourceItem.B())
+                    {
+                        uint checkId = MerchantHouseDefinitionId;
+                        // The merchant house counts if it is a placed object itself or if it
+                        // appears among a placed object's children.
+                        bool hasMerchantHouse = unityViewProxy.D().c().a(d => (checkId == d.B().X) || d.T().a(d1 => (checkId == d1.F().X)));
+                        if (!hasMerchantHouse)
+                        {
+                            // The hint is filled with the merchant-house name so the player knows
+                            // which building unlocks the offer.
+                            TileObjectDefinition merchantDefinition = unityViewProxy.c().g().A(checkId);
+                            ((RefreshableBase)this).a().A().A(
+                                za.bhw.Zm(),
+                                merchantDefinition.aq.A());
+                        }
+                    }
+                }
+            }
+
+            // The base runs on every path, including when no offer is found or nothing is locked.
+            base.A(sender, e);
+        }
+
+        #endregion Event/ Delegates
+    }
+}

@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using Life.Model;
+
+namespace CastleLife.View
+{
+  /// <summary>
+  /// Carries video-ad offers and reward notifications between the fortune wheel screen and the rest
+  /// of the game.
+  /// </summary>
+  public class FortuneWheelBridge
+  {
+    private System.Action OffersUpdatedEvent;
+    private System.Action<IList<RewardDefinition.RewardStruct>> UserRewardedEvent;
+    private System.Action BoostOfferClickedEvent;
+    /// <summary>
+    /// A public flag that this class never reads or writes itself.
+    /// </summary>
+    public bool AnimationRunning;
+
+    public OfferItem IncentivizedVideoOffer { get; private set; }
+
+    public OfferItem InterstitialVideoOffer { get; private set; }
+
+    public DemandItem CurrentDemand { get; private set; }
+
+    public FortuneWheelBridge(DemandItem demand)
+    {
+      this.CurrentDemand = demand;
+    }
+
+    public event System.Action OffersUpdated
+    {
+      add
+      {
+        this.OffersUpdatedEvent += value;
+      }
+      remove
+      {
+        this.OffersUpdatedEvent -= value;
+      }
+    }
+
+    public event System.Action<IList<RewardDefinition.RewardStruct>> UserRewarded
+    {
+      add
+      {
+        this.UserRewardedEvent += value;
+      }
+      remove
+      {
+        this.UserRewardedEvent -= value;
+      }
+    }
+
+    public event System.Action BoostOfferClicked
+    {
+      add
+      {
+        this.BoostOfferClickedEvent += value;
+      }
+      remove
+      {
+        this.BoostOfferClickedEvent -= value;
+      }
+    }
+
+    /// <summary>
+    /// Both offers get replaced together, even when either one is null, and listeners are told only
+    /// afterwards, so they see the new pair.
+    /// </summary>
+    public void SetOffers(OfferItem incentivized, OfferItem interstitial)
+    {
+      this.IncentivizedVideoOffer = incentivized;
+      this.InterstitialVideoOffer = interstitial;
+      // With no subscribers the offers are still stored; only the notification is skipped.
+      if (this.OffersUpdatedEvent == null)
+        return;
+      this.OffersUpdatedEvent();
+    }
+
+    /// <summary>
+    /// The rewards list reaches listeners as given, without being copied or checked.
+    /// </summary>
+    public void NotifyUserRewarded(IList<RewardDefinition.RewardStruct> rewards)
+    {
+      if (this.UserRewardedEvent == null)
+        return;
+      this.UserRewardedEvent(rewards);
+    }
+
+    public void NotifyBoostOfferClicked()
+    {
+      if (this.BoostOfferClickedEvent == null)
+        return;
+      this.BoostOfferClickedEvent();
+    }
+  }
+}

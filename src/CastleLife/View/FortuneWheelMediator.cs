@@ -1,0 +1,416 @@
+namespace CastleLife.View
+{
+	public sealed class FortuneWheelMediator : global::Life.Unity.Common.Mvc.UnityMediator<global::CastleLife.View.FortuneWheelMediator>
+	{
+		private string representationAssetName;
+		private string representationZoomedAssetName;
+		private string uiAssetName;
+		private global::TileObjectFortuneWheelBase representation;
+		private global::Life.Unity.Model.IDisplayObject representationZoomed;
+		private global::Life.Unity.Model.IUnityScene scene;
+		private global::Life.Unity.View.UnityUISimpleViewComponent uiComponent;
+		private global::UnityEngine.Vector3 storedCameraPosition;
+		private float storedCameraOrthographicsize;
+		private global::CastleLife.View.FortuneWheelBridge bridge;
+		private global::Life.Model.Family executeOfferFamily;
+		private global::Life.Model.Family boostOfferFamily;
+		public FortuneWheelMediator(string representationAssetName, string representationZoomedAssetName, string uiAssetName, global::Life.Unity.Model.IUnityScene scene, global::Life.Model.Family executeOfferFamily, global::Life.Model.Family boostOfferFamily, global::Life.Unity.Controller.UnityInputHandler inputHandler)
+		{
+			this.representationAssetName = representationAssetName;
+			this.representationZoomedAssetName = representationZoomedAssetName;
+			this.uiAssetName = uiAssetName;
+			this.scene = scene;
+			this.executeOfferFamily = executeOfferFamily;
+			this.boostOfferFamily = boostOfferFamily;
+			inputHandler.A(new global::Life.Unity.Controller.UnityInputHandler.UpdateCallback(this.OnInputUpdate));
+			this.representationPosition = new global::Common.Math.Vector3F(13.2f, 1.1f, 5f);
+		}
+
+		private global::Common.Math.Vector3F representationPosition;
+		private global::Life.Model.I18nPlaceholders i18nPlaceholders = new global::Life.Model.I18nPlaceholders();
+		public override void A()
+		{
+			this.B().A(this, new string[]
+			{
+				global::Life.Model.UserRewardedNotification.ID,
+				global::Life.Model.OfferExecutedNotification.ID,
+				global::Life.Model.ViewStartedNotification.ID
+			});
+		}
+
+		public override void A(global::Common.Mvc.IViewNotification viewNotification)
+		{
+			if (viewNotification.A().Equals(global::Life.Model.UserRewardedNotification.ID))
+			{
+				global::Life.Model.UserRewardedNotification userRewardedNotification = viewNotification as global::Life.Model.UserRewardedNotification;
+				if (this.HasBridge())
+				{
+					this.bridge.A(userRewardedNotification.Rewarded);
+				}
+			}
+			else
+			{
+				if (viewNotification.A().Equals(global::Life.Model.OfferExecutedNotification.ID))
+				{
+					global::Life.Model.OfferExecutedNotification offerExecutedNotification = viewNotification as global::Life.Model.OfferExecutedNotification;
+					// HasBridge may build the bridge here as a side effect. Both offers must
+					// exist, because their families are needed to recreate them.
+					if (this.HasBridge() && this.bridge.A() != null && this.bridge.a() != null)
+					{
+						// The reward is granted only when the executed offer is one of the
+						// bridge's two current offers, and this check runs before they are
+						// replaced.
+						if (offerExecutedNotification.OfferItem == this.bridge.A() || offerExecutedNotification.OfferItem == this.bridge.a())
+						{
+							this.GrantRandomReward(this.bridge.B());
+						}
+						// Both offers are rebuilt after every executed offer, not only the wheel's
+						// own, so their availability follows any resource change. Reading the
+						// families back from the old offers keeps the execute and boost slots in
+						// order.
+						this.bridge.A(this.CreateOffer(this.bridge.A().e().y, this.bridge.B(), true), this.CreateOffer(this.bridge.a().e().y, this.bridge.B(), true));
+					}
+					return;
+				}
+				if (viewNotification.A().Equals(global::Life.Model.ViewStartedNotification.ID))
+				{
+					global::System.Collections.Generic.List<global::UnityEngine.Vector2> list = new global::System.Collections.Generic.List<global::UnityEngine.Vector2>();
+					list.Add(new global::UnityEngine.Vector2(19f, 1f));
+					list.Add(new global::UnityEngine.Vector2(16f, 2f));
+					list.Add(new global::UnityEngine.Vector2(17f, 4f));
+					// Once the view has started, environment tiles at the three grid cells in the
+					// list are hidden. The cells are compared as float Vector2 values built from
+					// the tile's integer coordinates, so only an exact cell match counts.
+					using (global::System.Collections.Generic.IEnumerator<global::Life.Model.IdleBuildingItem> enumerator = global::Common.Linq.Enumerable.H(((global::Life.Model.ViewProxy)this.C()).D().c(), new global::System.Func<global::Life.Model.IdleBuildingItem, bool>(global::CastleLife.View.FortuneWheelMediator.IsHiddenEnvironmentTile)).GetEnumerator())
+					{
+						while (enumerator.MoveNext())
+						{
+							global::Life.Model.IdleBuildingItem current = enumerator.Current;
+							if (list.Contains(new global::UnityEngine.Vector2((float)current.h(), (float)current.i())))
+							{
+								this.C().D().B(current).C().gameObject.SetActive(false);
+							}
+						}
+					}
+				}
+			}
+		}
+
+		public override void a()
+		{
+			this.C().c().A(this.representationAssetName, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.GameObject>(this.OnRepresentationLoaded), true);
+			this.C().c().A(this.representationZoomedAssetName, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.GameObject>(this.OnRepresentationZoomedLoaded), true);
+		}
+
+		private void OnRepresentationLoaded(global::System.Collections.Generic.Dictionary<string, global::UnityEngine.GameObject> objectDictionary, object[] varArgs)
+		{
+			this.representation = global::Common.Linq.Enumerable.c<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.GameObject>>(objectDictionary).Value.GetComponent<global::TileObjectFortuneWheelBase>();
+			this.representation.A(false);
+			this.representation.A(this.representationPosition);
+			this.representation.A(this.scene);
+			if (this.HasBridge())
+			{
+				this.representation.A(this.bridge);
+			}
+			this.d();
+		}
+
+		private void OnRepresentationZoomedLoaded(global::System.Collections.Generic.Dictionary<string, global::UnityEngine.GameObject> objectDictionary, object[] varArgs)
+		{
+			this.representationZoomed = global::Common.Linq.Enumerable.c<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.GameObject>>(objectDictionary).Value.GetComponent<global::Life.Unity.Model.IDisplayObject>();
+			this.representationZoomed.A(this.representationPosition);
+			this.representationZoomed.A(this.scene);
+			this.representationZoomed.C().gameObject.SetActive(false);
+		}
+
+		/// <summary>
+		/// The bridge is created lazily and cached. While no DemandCustom demand exists it stays
+		/// null and creation is attempted again on each call.
+		/// </summary>
+		private bool HasBridge()
+		{
+			if (this.bridge != null)
+			{
+				return true;
+			}
+			this.bridge = this.CreateBridge();
+			return !(this.bridge == null);
+		}
+
+		private global::CastleLife.View.FortuneWheelBridge CreateBridge()
+		{
+			global::Life.Model.DemandItem demandItem = global::Common.Linq.Enumerable.C(((global::Life.Model.ViewProxy)this.C()).D().m(), new global::System.Func<global::Life.Model.DemandItem, bool>(global::CastleLife.View.FortuneWheelMediator.IsBridgeDemand));
+			if (demandItem == null)
+			{
+				return null;
+			}
+			global::CastleLife.View.FortuneWheelBridge fortuneWheelBridge = new global::CastleLife.View.FortuneWheelBridge(demandItem);
+			// The bridge begins with one offer from the execute family and one from the boost
+			// family. Either can be null when no definition matches.
+			fortuneWheelBridge.A(this.CreateOffer(this.executeOfferFamily, demandItem, true), this.CreateOffer(this.boostOfferFamily, demandItem, true));
+			return fortuneWheelBridge;
+		}
+
+		/// <summary>
+		/// Returns null when no definition matches or when the create notification never calls
+		/// back. The offer is only set by a synchronous callback, so it has to arrive before the
+		/// return.
+		/// </summary>
+		private global::Life.Model.OfferItem CreateOffer(global::Life.Model.Family family, global::Life.Model.DemandItem item, bool haveToFulFillRequirements = true)
+		{
+			global::Life.Model.OfferItem offer = null;
+			global::Life.Model.OfferDefinition offerDefinition = global::Common.Linq.Enumerable.C(((global::Life.Model.ViewProxy)this.C()).D().Definitions.G().C(), new global::System.Func<global::Life.Model.OfferDefinition, bool>(delegate(global::Life.Model.OfferDefinition d)
+			{
+				// A definition qualifies when its family matches, one of its requirements is the
+				// demand's definition, and its requirements are met. With
+				// haveToFulFillRequirements set to false, the last condition is skipped.
+				return d.y == family && global::Common.Linq.Enumerable.a(d.c(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition requirementItem) => requirementItem == item.c())) && (d.A(((global::Life.Model.ViewProxy)this.C()).D(), new global::Life.Model.Family[0]) || !haveToFulFillRequirements);
+			}));
+			if (offerDefinition != null)
+			{
+				this.b().A(new global::Life.Controller.OfferCreateSingleNotification
+				{
+					Definition = offerDefinition,
+					Owner = null,
+					Callback = delegate(global::Life.Model.OfferItem i)
+					{
+						offer = i;
+					}
+				});
+			}
+			return offer;
+		}
+
+		private void OnInputUpdate(global::Life.Unity.Controller.UnityInputHandler inputHandler, float deltaTime)
+		{
+			if (inputHandler.a() == global::Life.Unity.Controller.UnityInputHandler.EventTarget.World)
+			{
+				UnityEngine.Ray ray = this.C().d().A().a(inputHandler.B());
+				global::Life.Unity.Common.Collision.UnityRaycastHit unityRaycastHit;
+				// Only a world tap whose ray hits the unzoomed wheel's transform counts.
+				if (global::Life.Unity.Common.Collision.UnityCollision.A(ray, out unityRaycastHit, this.C().d().A().E()) && unityRaycastHit.Transform == this.representation.C())
+				{
+					if (this.HasBridge())
+					{
+						// The offers are rebuilt on every tap so the affordability check below
+						// sees current resources.
+						this.bridge.A(this.CreateOffer(this.executeOfferFamily, this.bridge.B(), true), this.CreateOffer(this.boostOfferFamily, this.bridge.B(), true));
+						// The camera position and size are stored before zooming so that closing
+						// the view can restore them.
+						if (this.bridge.A() != null && this.bridge.A().a(((global::Life.Model.ViewProxy)this.C()).D()))
+						{
+							this.storedCameraPosition = this.C().d().A().A();
+							this.storedCameraOrthographicsize = this.C().d().A().a();
+							this.MoveCamera(new global::UnityEngine.Vector3(this.representation.C().position.x, this.representation.C().position.y, this.C().d().A().A().z), 3f, true);
+							return;
+						}
+						// The execute offer exists but cannot be afforded, so the missing-resource
+						// prompt opens instead of the zoom.
+						if (this.bridge.A() != null)
+						{
+							this.ShowMissingResourceAlert(this.bridge.A());
+							return;
+						}
+					}
+					// This runs when there is no bridge or no execute offer. A requirement-free
+					// offer is built only to fill the prompt.
+					global::Life.Model.DemandItem demandItem = global::Common.Linq.Enumerable.C(((global::Life.Model.ViewProxy)this.C()).D().m(), new global::System.Func<global::Life.Model.DemandItem, bool>(global::CastleLife.View.FortuneWheelMediator.IsFallbackDemand));
+					if (demandItem != null)
+					{
+						this.ShowMissingResourceAlert(this.CreateOffer(this.executeOfferFamily, demandItem, false));
+					}
+				}
+			}
+		}
+
+		private void MoveCamera(global::UnityEngine.Vector3 targetPostion, float orthographicsize, bool openView)
+		{
+			float num = 0.5f;
+			if (openView)
+			{
+				// On opening, the zoomed model is swapped in before the tween. The size is also
+				// set immediately, so the size tween below starts from the target size and has
+				// nothing left to animate.
+				this.representation.C().gameObject.SetActive(false);
+				this.representationZoomed.C().gameObject.SetActive(true);
+				this.C().d().A().c(orthographicsize);
+			}
+			else
+			{
+				// On closing, the UI is hidden first and the model swap waits for OnCameraMoved.
+				this.HideView();
+			}
+			// The position and size tweens each last 0.5 seconds. Only the position tween reports
+			// completion.
+			global::DG.Tweening.TweenSettingsExtensions.OnComplete(global::DG.Tweening.DOTween.To(() => this.C().d().A().A(), delegate(global::UnityEngine.Vector3 x)
+			{
+				this.C().d().A().A(x);
+			}, targetPostion, num), delegate
+			{
+				this.OnCameraMoved(openView);
+			});
+			global::DG.Tweening.DOTween.To(() => this.C().d().A().a(), delegate(float x)
+			{
+				this.C().d().A().A(x);
+			}, orthographicsize, num);
+		}
+
+		private void OnCameraMoved(bool productionContainerOpened)
+		{
+			if (productionContainerOpened)
+			{
+				this.ShowView();
+				return;
+			}
+			this.representation.C().gameObject.SetActive(true);
+			this.representationZoomed.C().gameObject.SetActive(false);
+			this.C().d().A().e();
+		}
+
+		private void ShowMissingResourceAlert(global::Life.Model.OfferItem offer)
+		{
+			// Definition id 100 is the same resource that RequiresPrimaryResource matches.
+			global::Life.Model.ResourceItem resourceItem = ((global::Life.Model.RootDefinition)((global::Life.Model.ViewProxy)this.C()).c().B().A(100u)).aq;
+			this.i18nPlaceholders.A(global::za.bhw.Hm(), ((global::Life.Model.ViewProxy)this.C()).d().B(resourceItem));
+			// This takes the first requirement that involves definition id 100. An offer without
+			// such a requirement does not fit this lookup.
+			this.i18nPlaceholders.A(global::za.bhw.HN(), global::Common.Linq.Enumerable.b(offer.e().C(), new global::System.Func<global::Life.Model.RequirementDefinition, bool>(global::CastleLife.View.FortuneWheelMediator.RequiresPrimaryResource)).Bg);
+			this.B().A(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptGenericAlertViewComponent(this, this.C(), global::za.bhw.Hn(), ((global::Life.Model.ViewProxy)this.C()).d().A(global::za.bhw.HO(), this.i18nPlaceholders), global::za.bhw.Ho(), global::za.bhw.HP(), global::za.bhw.Ga()), this, null));
+		}
+
+		private void ShowView()
+		{
+			// The UI is built once, with the bridge passed in as custom data. Later openings
+			// refresh the execute offer and re-show the existing component.
+			if (this.uiComponent == null)
+			{
+				this.uiComponent = new global::Life.Unity.View.UnityUISimpleViewComponent(this.C(), this.uiAssetName, new global::Life.Unity.View.UnityUISimpleViewComponent.Settings
+				{
+					Callback = new global::System.Action<object, global::Life.Unity.Model.ViewEventArguments>(this.OnViewEvent)
+				});
+				this.uiComponent.A(new global::Life.Unity.Model.ViewCustomDataSet
+				{
+					{
+						global::za.bhw.Hp(),
+						this.bridge
+					}
+				});
+				this.uiComponent.b();
+				return;
+			}
+			this.b().A(new global::Life.Controller.OfferUpdateSingleNotification
+			{
+				OfferItem = this.bridge.A()
+			});
+			this.uiComponent.A(true);
+		}
+
+		private void HideView()
+		{
+			if (this.uiComponent != null)
+			{
+				this.uiComponent.A(false);
+			}
+		}
+
+		private void OnViewEvent(object sender, global::Life.Unity.Model.ViewEventArguments args)
+		{
+			// All input is ignored while the spin animation runs, so the camera cannot move and
+			// offers cannot be executed mid-spin.
+			if (!this.bridge.AnimationRunning)
+			{
+				switch (args.A())
+				{
+				case global::Life.Unity.Model.ViewEventAction.Close:
+				case global::Life.Unity.Model.ViewEventAction.Back:
+				case global::Life.Unity.Model.ViewEventAction.Cancel:
+					this.MoveCamera(this.storedCameraPosition, this.storedCameraOrthographicsize, false);
+					break;
+				case global::Life.Unity.Model.ViewEventAction.Apply:
+					this.ExecuteOffer(this.bridge.A());
+					break;
+				case global::Life.Unity.Model.ViewEventAction.Boost:
+					// Boost executes only when the offer state is OK. Any other state opens the
+					// charge-deficiency prompt for that offer.
+					if (this.bridge.a().B() == global::Life.Model.OfferState.OK)
+					{
+						this.bridge.b();
+						this.ExecuteOffer(this.bridge.a());
+					}
+					else
+					{
+						this.B().A(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptChargeDeficienciesViewComponent(this, this.C(), global::za.bhw.HQ(), global::za.bhw.Hq(), this.bridge.a(), null), null, new object[]
+						{
+							this.bridge.a()
+						}));
+					}
+					break;
+				default:
+					break;
+				}
+			}
+		}
+
+		private void GrantRandomReward(global::Life.Model.DemandItem demandItem)
+		{
+			// The reward candidates are the entries whose d() equals the demand's an value.
+			global::System.Collections.Generic.List<global::Life.Model.RewardItem> list = global::Common.Linq.Enumerable.i<global::Life.Model.RewardItem>(global::Common.Linq.Enumerable.H(demandItem.B().d(), new global::System.Func<global::Life.Model.RewardItem, bool>(delegate(global::Life.Model.RewardItem r)
+			{
+				return r.d() == demandItem.an;
+			})));
+			if (list.Count > 0)
+			{
+				// If RandomHelper.A has an inclusive upper bound, every index from 0 to Count-1
+				// can be picked. With one reward, the index is always 0.
+				int num = global::Common.Utility.RandomHelper.A(0, list.Count - 1);
+				this.b().A(new global::Life.Controller.PlayerBookNotification
+				{
+					Amount = list[num].c(),
+					DefinitionId = list[num].B().b().X
+				});
+				this.bridge.A(new global::System.Collections.Generic.List<global::Life.Model.RewardDefinition.RewardStruct>
+				{
+					new global::Life.Model.RewardDefinition.RewardStruct
+					{
+						TotalAmount = list[num].c(),
+						Definition = list[num].B().b()
+					}
+				});
+			}
+		}
+
+		private void ExecuteOffer(global::Life.Model.OfferItem offer)
+		{
+			this.b().A(new global::Life.Controller.BehaviourFireEventRegisteredNotification
+			{
+				BehaviourActor = this.bridge.B(),
+				BehaviourTreeEvent = new global::Life.Model.ExecuteEvent
+				{
+					Item = offer
+				}
+			});
+		}
+
+		private static bool IsHiddenEnvironmentTile(global::Life.Model.IdleBuildingItem idleBuildingItem)
+		{
+			// Tiles qualify only in the default environment family, with column strictly between
+			// 10 and 30, row strictly between 0 and 10, and the tag from za.bhw.HR().
+			return idleBuildingItem.B().y == global::Life.Model.Family.IdleBuildingEnvironmentDefault && idleBuildingItem.h() > 10 && idleBuildingItem.h() < 30 && idleBuildingItem.i() > 0 && idleBuildingItem.i() < 10 && idleBuildingItem.B().ao.Contains(global::za.bhw.HR());
+		}
+
+		private static bool IsBridgeDemand(global::Life.Model.DemandItem demandItem)
+		{
+			return demandItem.c().y == global::Life.Model.Family.DemandCustom;
+		}
+
+		private static bool IsFallbackDemand(global::Life.Model.DemandItem demandItem)
+		{
+			return demandItem.c().y == global::Life.Model.Family.DemandCustom;
+		}
+
+		private static bool RequiresPrimaryResource(global::Life.Model.RequirementDefinition req)
+		{
+			return global::Common.Linq.Enumerable.a(req.D(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition item) => item.X == 100u));
+		}
+	}
+}

@@ -1,0 +1,96 @@
+namespace CastleLife.View
+{
+    using System;
+    using System.Collections.Generic;
+    using ApplicationViewMonoBehaviour;
+    using CastleLife.Controller.Command;
+    using Common.Mvc;
+    using Life.Model.Remote;
+    using Life.Unity.Common.Mvc;
+    using Life.Unity.Model;
+    using Life.Unity.Utility;
+    using Life.Unity.View;
+    using UnityEngine;
+
+    /// <summary>
+    /// Friends dialogue view. The user and friends are kept so they can be applied once the view
+    /// finishes loading.
+    /// </summary>
+    public class FriendsListViewComponent : UnityUIViewComponentBase
+    {
+        private DialogueFriendsListBase dialogue;
+        private IController controller;
+        private UnitySocialProfile user;
+        private ICollection<FriendAsset> friends;
+        private bool enableLoadingController;
+
+        public FriendsListViewComponent(IUnityModuleMediator mediator, string asset, UnitySocialProfile user, ICollection<FriendAsset> friends) : base(mediator.Facade)
+        {
+            this.controller = mediator.Controller;
+            this.user = user;
+            this.friends = friends;
+
+            SetupController(asset);
+        }
+
+        /// <summary>
+        /// The data is always stored. The view is rebuilt only when the dialogue exists and lists
+        /// no friends.
+        /// </summary>
+        public void SetupFacebookProfile(UnitySocialProfile user, ICollection<FriendAsset> friends)
+        {
+            this.user = user;
+            this.friends = friends;
+
+            if (null == dialogue || 0 < dialogue.Friends.Count)
+                return;
+
+            RefreshView();
+        }
+
+        public override void RefreshView()
+        {
+            base.RefreshView();
+            SetupFacebookProfile();
+        }
+
+        public void EnableLoadingController(bool enable)
+        {
+            // The value is stored so that a dialogue found later in OnInitializeView starts in the
+            // same state.
+            enableLoadingController = enable;
+            if (null != dialogue)
+                dialogue.EnableLoadingController(enable);
+        }
+
+        protected override void OnInitializeView()
+        {
+            base.OnInitializeView();
+            Controller.ViewComponent.OnLoadComplete += OnLoadComplete;
+
+            // The background stays off until OnLoadComplete turns it on after the data is applied.
+            Controller.SetBackgroundState(false);
+            Controller.SetActive(true);
+
+            dialogue = UnityComponentHelper.FindComponent<DialogueFriendsListBase>(Controller.ViewComponent, true);
+            dialogue.EnableLoadingController(enableLoadingController);
+
+            Controller.ViewComponent.ConnectHud(Facade);
+        }
+
+        private void OnLoadComplete(object sender, EventArgs e)
+        {
+            // It unsubscribes first, so a second load completion does not apply the data again.
+            Controller.ViewComponent.OnLoadComplete -= OnLoadComplete;
+            SetupFacebookProfile(user, friends);
+            Controller.SetBackgroundState(true);
+        }
+
+        private void SetupFacebookProfile()
+        {
+            // Does nothing until the dialogue has been found.
+            if (null != dialogue)
+                dialogue.SetupView(user, friends, controller);
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using LifeView;
+using Common.Mvc;
+using UIElement;
+
+using Life.Unity.View;
+using Life.Unity.Utility;
+using Life.Unity.Model;
+
+using UnityEngine;
+
+namespace CastleLife.View
+{
+	public sealed class PollViewComponent : UnityUIViewComponentBase
+	{
+		
+		private PollData data;
+		
+
+		private ApplicationViewMonoBehaviour.DialoguePollBase dialogue;
+
+		private ApplicationViewMonoBehaviour.BridgePollDataBase pollBridge;
+		
+		public PollViewComponent (UnityViewProxy module,PollData data,string assetName):base(module)
+		{
+			this.data = data;
+			
+			Initialize(assetName);
+		}
+		
+		
+		public override void Dispose ()
+		{
+			dialogue = null;
+			
+			data.Dispose();
+			data = null;
+
+			base.Dispose ();
+		}
+		
+		
+		protected override void BLOCKED_BetweenLoadingAndInitialization ()
+		{
+			base.UnitView.RenderComponent.SetRenderMode (Facade);
+			base.UnitView.SetEventBarrierVisibility (true);
+			base.UnitView.SetEventBarrierPass(true);
+
+
+			dialogue = base.UnitView.GetComponentInChildren<ApplicationViewMonoBehaviour.DialoguePollBase>(false) as ApplicationViewMonoBehaviour.DialoguePollBase;
+			// The bridge is looked up from the dialogue, so a missing dialogue or bridge fails
+			// here.
+			pollBridge = UnityComponentHelper.FindComponent<ApplicationViewMonoBehaviour.BridgePollDataBase>( dialogue, true );
+			pollBridge.LoadData( data );
+			// The dialog starts closed; PollMediator opens it through OpenView right after
+			// construction.
+			dialogue.ClickClose();
+		}
+		
+		
+		public void CloseView ()
+		{
+			// Before the view has finished loading, dialogue is null, so both calls do nothing.
+			if (null != dialogue) {
+				dialogue.ClickClose();
+			}
+		}
+		
+		public void OpenView()
+		{
+			if (null != dialogue) {
+				dialogue.ClickOpen();
+			}
+		}
+		
+		protected override bool ShouldBlockViewTransitionWhileAsynchronLoading ()
+		{
+			return true; 
+		}
+	}
+}

@@ -1,0 +1,110 @@
+using System;
+using Common.Mvc;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Model;
+using Life.Unity.Utility;
+using Life.Unity.View;
+using LifeViewMonoBehaviour;
+using UnityEngine;
+
+namespace CastleLife.View
+{
+    /// <summary>
+    /// Starter pack widget placed in the offer grid, which is repositioned when it is added or
+    /// removed.
+    /// </summary>
+    internal sealed class PromoStarterPackViewComponent : UnityUIViewComponentBase
+    {
+        public event Action Selected;
+        public bool Activated { get; private set; }
+        private bool activeState;
+        private UIRepositionGrid parentView;
+
+        public PromoStarterPackViewComponent(IUnityModuleMediator mediator, String asset)
+            : base(mediator.Facade)
+        {
+            this.Setup(asset);
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+
+            if (null != parentView)
+            {
+                // Disposing takes the widget out of the grid, so the layout is refreshed.
+                parentView.Reposition();
+            }
+            parentView = null;
+        }
+
+        internal void Activate()
+        {
+            this.Activated = true;
+            this.Activate(true);
+        }
+
+        internal void Activate(bool active)
+        {
+            this.activeState = active;
+
+            if (null != this.Instantiated)
+            {
+                this.Instantiated.UpdateActiveState(active);
+            }
+        }
+
+        protected override void SetupWindow()
+        {
+            base.SetupWindow();
+            // HACK because setup of UI widgets only works (partially) after
+            // the call to HandleShopLoad.
+            this.Instantiated.GenericContainer.HandleShopLoad(Facade);
+
+            GameObject asWidget = this.Instantiated.Self.gameObject;
+            ButtonCustomEventBase[] customButtonEvents = asWidget.FindComponentsRecursively<ButtonCustomEventBase>(true);
+            foreach (ButtonCustomEventBase eventButton in customButtonEvents)
+            {
+                eventButton.OnTriggerEvent += WidgetOnEvent;
+            }
+
+            GameObject parentGameObject = GameObject.Find(NestedObjectPath.ParentOffer);
+            if (null != parentGameObject)
+            {
+                this.parentView = parentGameObject.FindComponent<UIRepositionGrid>(true);
+                if (null != parentView)
+                {
+                    // Every instance gets the same name, "Promo0".
+                    this.Instantiated.Self.gameObject.name = String.Format("Promo{0}", 0);
+                    this.Instantiated.Self.transform.parent = parentGameObject.transform;
+                    // Repositions after reparenting so the grid makes room for the new widget.
+                    parentView.Reposition();
+                }
+            }
+
+            this.Instantiated.GenericContainer.OnLoadComplete += _OnLoadComplete;
+            this.Instantiated.GenericContainer.HandleShopLoad(Facade);
+        }
+
+        private void _OnLoadComplete(object sender, EventArgs e)
+        {
+            // Unsubscribes so the stored state is reapplied only once, after loading completes.
+            this.Instantiated.GenericContainer.OnLoadComplete -= _OnLoadComplete;
+
+            Activate(this.activeState);
+        }
+
+        private void WidgetOnEvent(object sender, ViewEventArguments e)
+        {
+            if (null != this.Selected)
+            {
+                this.Selected();
+            }
+        }
+
+        protected override bool MakeAdopted()
+        {
+            return false;
+        }
+    }
+}

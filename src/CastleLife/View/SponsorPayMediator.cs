@@ -1,0 +1,474 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using com.sponsorpay.sdk.android.publisher;
+using Common.Collection;
+using Common.ExceptionHandling;
+using Common.GoogleAnalytics;
+using Common.Mvc;
+using Common.Util;
+using Common.WwwAccess;
+using Ionic.Zip;
+using JetBrains.Annotations;
+using Life.Asyn;
+using Life.Asyn.ItemAsynIven;
+using Life.Asynchronous;
+using Life.Asynchronous.Tile;
+using Life.Behaviour;
+using Life.Behaviour.BehaviourCommands;
+using Life.CommandTargeting;
+using Life.Controller;
+using Life.Controller.Command;
+using Life.Land;
+using Life.Model;
+using Life.Model.Asset;
+using Life.Model.Data;
+using Life.Model.Factory;
+using Life.Model.Validation;
+using Life.Model.Validation.Util;
+using Life.Request;
+using Life.Tilegrid;
+using Life.Unity;
+using Life.Unity.Common.Mvb;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Model;
+using Life.Unity.Systems.UM.Model;
+using Life.Unity.Systems.UM.View;
+using Life.Unity.Systems.UM.View.Specialized;
+using Life.Unity.View;
+using Life.Unity.View.Specialized;
+using NGUI;
+using NGUI.Game;
+using NGUI.Login;
+using NGUI.Mvc;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.X509;
+using P31Unity.Extras;
+using ProtoBuf;
+using RestKit;
+using UnityEngine;
+
+namespace CastleLife.View
+{
+    /// <summary>Responsible for the logic and triggering of the advertisement video.</summary>
+    internal sealed class SponsorPayMediator : UnityMediator<SponsorPayMediator>
+    {
+        /// <summary>
+        /// Premium currency definition credited with the coins reported by the ad network.
+        /// </summary>
+        private const UInt32 CurrencyHardId = 13;
+        private const string VideoAdOpenEventName = "OpenVideoAd";
+        private const String KeyDisplayedOfferWallInfo = "sp_displayed_offer_wall_info";
+
+        /// <summary>
+        /// Floating campaign whose presence enables the video ad; while it is absent no requirement
+        /// polling runs.
+        /// </summary>
+        [UsedImplicitlyAttribute(ImplicitUseKindFlags.Assign)] private readonly UInt32 videoAdCampaignId = 9175;
+        /// <summary>
+        /// Floating campaign that gates interstitial caching; it is looked up only when the video
+        /// campaign first appears.
+        /// </summary>
+        [UsedImplicitlyAttribute(ImplicitUseKindFlags.Assign)] private readonly UInt32 interstitialAdCampaignId = 9681;
+        private readonly UnityAdvertisementSponsorPay plugin;
+        private readonly UpdateHandler updateHandler;
+        private readonly String currencyName;
+        private readonly string videoAdUIAsset = "VideoAd";
+
+        private CampaignFloatingItem videoCampaignItem;
+        private UnityUISimpleViewComponent videoAdViewComponent;
+        /// <summary>
+        /// Last requirement result, kept so the ad is requested only on a false-to-true transition
+        /// rather than on every update tick.
+        /// </summary>
+        private bool videoAdLastRequirementCheckResult;
+
+	    private bool interstitialAvailable;
+	    private CampaignFloatingItem interstitialCampaignItem;
+        private bool interstitialAdLastRequirementCheckResult;
+
+        public SponsorPayMediator(UnityAdvertisementSponsorPay advertisementPlugin, UpdateHandler handler)
+        {
+            plugin = advertisementPlugin;
+            updateHandler = handler;
+        }
+
+        public override void startListening()
+        {
+            this.messenger().addListener(this,
+                ViewStartedNotification.ID,
+                UserUpdateManagerEntryNotification.ID,
+                UnityShopOfferItemSelectedNotification.ID,
+                UnityFocusRegainedNotification.ID);
+        }
+
+        public override void onNotification(IViewNotification e)
+        {
+            if (UserUpdateManagerEntryNotification.ID == e.ID)
+            {
+                UserUpdateManagerEntryNotification updateManagerEntryNotification =
+                    e as UserUpdateManagerEntryNotification;
+
+                // Only campaign changes can add or remove the ad campaigns, so other user updates
+                // are ignored.
+                if (updateManagerEntryNotification.AffectedItemTypes.Contains(typeof (CampaignFloatingItem)))
+                {
+                    tryResolveCampaign();
+                }
+            }
+            else if (UnityFocusRegainedNotification.ID == e.ID)
+            {
+                // Returning from background re-prepares the plugin, then OnResume forces a fresh
+                // requirement check.
+                plugin.prepareAdvertisement(currencyName);
+                OnResume();
+            }
+            else if (UnityShopOfferItemSelectedNotification.ID == e.ID)
+            {
+                UnityShopOfferItemSelectedNotification notification = e as UnityShopOfferItemSelectedNotification;
+                // Selecting this shop offer books one unit of a definition for the player before
+                // opening the offer wall.
+                if (notification.OfferItem.Definition.ID == 5310)
+                {
+                    this.controller().sendNotification(new PlayerBookNotification()
+                    {
+                        Amount = 1,
+                        DefinitionId = 9129,
+                        Silent = false
+                    });
+                    plugin.showOfferWall(currencyName);
+                }
+            }
+            else if (ViewStartedNotification.ID == e.ID)
+            {
+                plugin.prepareAdvertisement(currencyName);
+
+                // At view start the campaign may not be resolved yet; OnResume would do nothing
+                // without it.
+                if (null != videoCampaignItem)
+                {
+                    OnResume();
+                }
+            }
+        }
+
+        // Called when the mediator is registered.
+        public override void onRegister()
+        {
+            // Handlers are attached before initialize so callbacks raised during initialization
+            // are not lost.
+            plugin.videoAdStartedCB += onVideoStartedCB;
+            plugin.coinDeltaCB += onDeltaCB;
+            plugin.setVideoAdCaching(true);
+            plugin.setInterstitialAdCaching(true);
+            plugin.VideoAdCacheAvailabilityChangedCB += onVideoCachingInfo;
+            plugin.videoAdClosedCB += onClosedCB;
+            plugin.offerWallOpenCB += onOfferWallOpenCB;
+            plugin.offerwallCachingAvailabilityChangedCB += onOfferWallCachingInfo;
+            plugin.offerWallCachingRequestErrorCB += onOfferWallFetchErrorCB;
+            plugin.UserDidNotCompleteOfferCB += onVideoUnavailableCB;
+            plugin.UserDidCompleteOfferCB += onVideoCompletedCB;
+            // Initialization runs last, after caching flags and all handlers are in place.
+            plugin.initialize();
+            base.onRegister();
+        }
+
+        // Called when the mediator is removed.
+        public override void onRemove()
+        {
+            plugin.videoAdStartedCB -= onVideoStartedCB;
+            plugin.coinDeltaCB -= onDeltaCB;
+            plugin.VideoAdCacheAvailabilityChangedCB -= onVideoCachingInfo;
+            plugin.videoAdClosedCB -= onClosedCB;
+            plugin.offerWallOpenCB -= onOfferWallOpenCB;
+            plugin.offerwallCachingAvailabilityChangedCB -= onOfferWallCachingInfo;
+            plugin.offerWallCachingRequestErrorCB -= onOfferWallFetchErrorCB;
+            plugin.UserDidNotCompleteOfferCB -= onVideoUnavailableCB;
+            plugin.UserDidCompleteOfferCB -= onVideoCompletedCB;
+            // Handlers are detached before Dispose so no callback reaches this mediator during
+            // teardown.
+            plugin.Dispose();
+            base.onRemove();
+        }
+
+        private void tryResolveCampaign()
+        {
+            CampaignFloatingItem newCampaignItem = view().player().campaigns().findFloatingItem(videoAdCampaignId);
+            CampaignFloatingItem newInterstitialCampaignItem =
+                view().player().campaigns().findFloatingItem(interstitialAdCampaignId);
+            // The update method is registered only when the campaign goes from absent to present,
+            // so it is never registered twice.
+            if (null == videoCampaignItem)
+            {
+                if (null != newCampaignItem)
+                {
+                    videoCampaignItem = newCampaignItem;
+                    interstitialCampaignItem = newInterstitialCampaignItem;
+                    // Polls the requirements through the update handler with an interval argument
+                    // of 1.
+                    updateHandler.registerOptimizedUpdateMethod(OptimizedUpdateMethod, 1);
+                }
+            }
+            else if (null == newCampaignItem)
+            {
+                // The campaign vanished: polling stops and any visible video button is torn down.
+                updateHandler.unregisterOptimizedUpdateMethod(OptimizedUpdateMethod);
+                videoCampaignItem = null;
+                interstitialCampaignItem = null;
+                if (null != videoAdViewComponent)
+                {
+                    videoAdViewComponent.Dispose();
+                    videoAdViewComponent = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Relies on videoCampaignItem being non-null, which holds only while this method is
+        /// registered or called from OnResume.
+        /// </summary>
+        private void OptimizedUpdateMethod(float deltaTime)
+        {
+            showVideoAdAdperCurrentRequirements();
+            showInterstitialAdAdperCurrentRequirements();
+        }
+
+        private void OnResume()
+        {
+            if (null != videoCampaignItem)
+            {
+                // Clearing both last results makes a currently met requirement count as a new
+                // transition, so the ad is requested again after resume.
+                videoAdLastRequirementCheckResult = false;
+                interstitialAdLastRequirementCheckResult = false;
+                OptimizedUpdateMethod(0);
+            }
+        }
+
+        private void showVideoAdAdperCurrentRequirements()
+        {
+            bool videoAdRequirementCheckResult = videoCampaignItem.requirement().check(view().player());
+
+            // Rising edge requests a video; falling edge hides the button. An unchanged result
+            // does nothing.
+            if (!videoAdLastRequirementCheckResult && videoAdRequirementCheckResult)
+            {
+                runVideoAd();
+            }
+            else if (videoAdLastRequirementCheckResult && !videoAdRequirementCheckResult)
+            {
+                VideoAdRevealTest(false);
+            }
+
+            videoAdLastRequirementCheckResult = videoAdRequirementCheckResult;
+        }
+
+        private void showInterstitialAdAdperCurrentRequirements()
+        {
+            // The interstitial campaign is optional; without it the state resets so a later
+            // appearance counts as a rising edge.
+            if (null == interstitialCampaignItem)
+            {
+                interstitialAdLastRequirementCheckResult = false;
+                return;
+            }
+
+            bool interstitialAdRequirementCheckResult =
+                interstitialCampaignItem.requirement().check(view().player());
+
+            // Interstitial ads are only cached on a rising edge; a falling edge needs no action.
+            if (!interstitialAdLastRequirementCheckResult)
+            {
+                if (interstitialAdRequirementCheckResult)
+                {
+                    runInterstitialAd();
+                }
+            }
+            interstitialAdLastRequirementCheckResult = interstitialAdRequirementCheckResult;
+        }
+
+        private void onVideoStartedCB(string obj)
+        {
+            _showOfferWallFeaturedTabTooltipAsTemplate();
+            plugin.prepareAdvertisement(currencyName);
+        }
+
+        private void onDeltaCB(object _, UnityAdvertisementSponsorPay.CoinDeltaArgs args)
+        {
+            // Rounds half away from zero, e.g. 2.5 coins become 3 and 0.4 become 0, which books
+            // nothing.
+            long amountEarned = Convert.ToInt64(System.Math.Round(args.Coins(), MidpointRounding.AwayFromZero));
+            if (0 < amountEarned)
+            {
+                // Books the rounded amount and asks for an immediate progress score push.
+                this.controller().sendNotification(new PlayerBookNotification() {Amount = amountEarned, DefinitionId = CurrencyHardId});
+                this.controller().sendNotification(new ProgressPushScoreNotification()
+                {
+                    Weight = ProgressScoreWeight.Immediate
+                });
+            }
+        }
+
+        /* SPONSORPAY > START > OFFERWALL > OFFER_WALL_NOTIFICATIONS
+
+        Notification for displaying the offerwall tab "Featured".
+
+        This method can be used to implement special "first time message" events, to show 
+        the user small hints how to use the "pull-to-refresh" feature.
+
+        Note: It is not a guarantee that offers can actually be displayed. You will get this
+        notification even if currently no offers are available. */
+
+        private void _showOfferWallFeaturedTabTooltipAsTemplate()
+        {
+            // The prompt shows until its callback stores 1 under this key, i.e. once per device
+            // rather than per account.
+            bool doesNotContainOfferWallInfo = (0 == PlayerPrefs.GetInt(KeyDisplayedOfferWallInfo, 0));
+
+            if (doesNotContainOfferWallInfo)
+            {
+                var offerWallPrompt = new UnityUISimpleViewComponent.Settings()
+                {
+                    I18NPlaceholders = new I18nPlaceholders()
+                    {
+                        {"$title", view().localization().localize("9681-0-UIOpenPrompt-Upsale_Personal_Space_Header")},
+                        {"$text", view().localization().localize(ApiKeys.PERSONALSPACE_DESCRIPTION)},
+                        {"$buttonText", view().localization().localize("morefreeoffers-0-UIText-CTA_continue")}
+                    },
+                    Buttons = new[]
+                    {
+                        new UnityUISimpleViewComponent.Button() {Sprite = "Btn_GREEN_S_PSZeit-Den-Himmel"}
+                    },
+                    Callback = Callback
+                };
+
+                // The prompt is opened through the messenger; this mediator keeps no reference to
+                // it.
+                messenger().notify(new UnityOpenPromptNotification(
+                    new UnityUISimpleViewComponent(view(), "Prompt", offerWallPrompt)));
+            }
+        }
+
+        /// <summary>
+        /// Any button action on the prompt marks it as seen.
+        /// </summary>
+        private static void Callback(object _, ViewEventArguments __)
+        {
+            PlayerPrefs.SetInt(KeyDisplayedOfferWallInfo, 1);
+        }
+
+        /* SPONSORPAY > END > OFFERWALL > OFFER_WALL_NOTIFICATIONS */
+
+        private void onVideoCachingInfo(bool b)
+        {
+            // The video button is shown only while a video is cached and hidden when the cache
+            // empties.
+            if (b)
+            {
+                VideoAdRevealTest(true);
+            }
+            else
+            {
+                VideoAdRevealTest(false);
+            }
+        }
+
+        private void onOfferWallCachingInfo(string _)
+        {
+            // Any offer wall caching change marks the interstitial as unavailable until the error
+            // callback reports otherwise.
+            interstitialAvailable = false;
+        }
+
+        private void onOfferWallFetchErrorCB(bool b)
+        {
+            // The flag passed here decides whether a click on the video button shows an
+            // interstitial instead of requesting a video.
+            interstitialAvailable = b;
+        }
+
+        private void onClosedCB(string _)
+        {
+            // After a video closes, another interstitial is cached and a new video requested so
+            // the button can reappear.
+            this.runInterstitialAd();
+            plugin.requestVideo();
+        }
+
+        private void onVideoUnavailableCB(string _)
+        {
+            plugin.requestVideo();
+        }
+
+        private void runVideoAd()
+        {
+            plugin.requestVideoWithCurrencyID(currencyName, true);
+        }
+
+        private void onOfferWallOpenCB(string _)
+        {
+            VideoAdRevealTest(false);
+        }
+
+        private void onVideoCompletedCB(string b)
+        {
+            // After a completed offer the button hides until caching reports a new video.
+            plugin.prepareAdvertisement(currencyName);
+            VideoAdRevealTest(false);
+            runVideoAd();
+        }
+
+        private void runInterstitialAd()
+        {
+            // Cleared before caching so a click cannot show an interstitial that is still being
+            // fetched.
+            interstitialAvailable = false;
+            plugin.cacheInterstitialAd(currencyName);
+        }
+
+        private void VideoAdRevealTest(bool show)
+        {
+
+            if (show)
+            {
+                // Creation happens only once; repeated show calls keep the existing component.
+                if (videoAdViewComponent == null)
+                {
+                    videoAdViewComponent = new UnityUISimpleViewComponent(view(), videoAdUIAsset,
+                        new UnityUISimpleViewComponent.Settings()
+                        {
+                            Callback = ClickedVideoAd
+                        });
+
+                    videoAdViewComponent.start();
+                }
+            }
+            else
+            {
+                if (videoAdViewComponent != null)
+                {
+                    videoAdViewComponent.Dispose();
+                    videoAdViewComponent = null;
+                }
+            }
+        }
+
+        private void ClickedVideoAd(object _, ViewEventArguments args)
+        {
+            // Other actions from the asset are ignored; only the open action triggers an ad.
+            if (string.Equals(args.action(), VideoAdOpenEventName))
+            {
+                // A ready interstitial takes precedence and is consumed by one click.
+                if (interstitialAvailable)
+                {
+                    interstitialAvailable = false;
+                    plugin.showInterstitialAd();
+                }
+                else
+                {
+                    plugin.requestVideo();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,59 @@
+namespace CastleLife.View.Tutorial
+{
+	using Life.Model;
+	
+	using Common.Linq;
+	/// <summary>
+	/// Tutorial step that highlights idle buildings of the target definition and blocks the
+	/// crafting produce button.
+	/// </summary>
+	internal class TutorialStepBakeBread : CastleLife.View.Tutorial.TutorialStepBase
+	{
+		readonly CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId;
+		bool done;
+		
+		internal TutorialStepBakeBread(CastleLife.View.Tutorial.TutorialMediator mediator, CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId) : base(mediator)
+		{
+			this.currentTileObjectDefinitionId = currentTileObjectDefinitionId;
+		}
+		
+		internal override void Begin()
+		{
+			this.TryToHighlightCurrentTileObject();
+		}
+		
+		internal override void End()
+		{
+			// Set first so that state notifications arriving during teardown do not highlight
+			// again.
+			this.done = true;
+			// All objects of the definition are un-highlighted, not only the idle ones, since the
+			// highlighted set may have changed since Begin.
+			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.currentTileObjectDefinitionId)), false));
+			this.Highlight(false, tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.Clear();
+		}
+		
+		internal void OnTileObjectViewStateChangeNotification(Life.Model.PlayfieldTileObjectViewStateChangedNotification notification)
+		{
+			if (((false == this.done) && (notification.TileObjectItem.Definition.stringIdAsULong == (uint)this.currentTileObjectDefinitionId)))
+			{
+				if ((notification.TileObjectItem.ViewState() == Life.Model.TileObjectViewState.Producing))
+				{
+					// Entering Producing triggers a new search for buildings that are still idle.
+					this.TryToHighlightCurrentTileObject();
+				}
+			}
+		}
+		
+		void TryToHighlightCurrentTileObject()
+		{
+			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(Common.Linq.Enumerable.Where<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.currentTileObjectDefinitionId)), false), ((Life.Model.TileObjectItem item) => 
+      (item.ViewState() == Life.Model.TileObjectViewState.Idle)
+      )));
+			this.Highlight(true, tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.StartTimerForTarget((uint)(this.currentTileObjectDefinitionId));
+			ApplicationViewMonoBehaviour.TutorialConditionBase.DenyClick(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.CraftingPopupProduceButton);
+		}
+	}
+}

@@ -1,0 +1,37 @@
+namespace CastleLife.View.Tutorial
+{
+	using Life.Model;
+	
+	using Common.Linq;
+	internal class TutorialStepBoostConstructing : CastleLife.View.Tutorial.TutorialStepBase
+	{
+		/// <summary>
+		/// Tile objects of this definition that were under construction when Begin ran. End clears
+		/// exactly this set.
+		/// </summary>
+		protected readonly CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId CurrentTileObjectDefinitionId;
+		Life.Model.TileObjectItem[] tileObjects;
+		
+		internal TutorialStepBoostConstructing(CastleLife.View.Tutorial.TutorialMediator mediator, CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId) : base(mediator)
+		{
+			this.CurrentTileObjectDefinitionId = currentTileObjectDefinitionId;
+		}
+		
+		internal override void Begin()
+		{
+			this.tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(Common.Linq.Enumerable.Where<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.CurrentTileObjectDefinitionId)), false), ((Life.Model.TileObjectItem item) => 
+      (item.ViewState() == Life.Model.TileObjectViewState.Constructing)
+      )));
+			this.Highlight(true, this.tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.StartTimerForTarget((uint)(this.CurrentTileObjectDefinitionId));
+			ApplicationViewMonoBehaviour.TutorialConditionBase.DenyClick(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupConstructionBoostButton);
+		}
+		
+		internal override void End()
+		{
+			// Relies on Begin having run; if End comes first the array is null.
+			this.Highlight(false, this.tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.Clear();
+		}
+	}
+}

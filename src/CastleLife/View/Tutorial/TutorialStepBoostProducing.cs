@@ -1,0 +1,61 @@
+namespace CastleLife.View.Tutorial
+{
+	using Life.Model;
+	
+	using Common.Linq;
+	
+	/// <summary>
+	/// Tutorial step that highlights producing buildings of the target definition and blocks the
+	/// producing boost button.
+	/// </summary>
+	internal class TutorialStepBoostProducing : CastleLife.View.Tutorial.TutorialStepBase
+	{
+		protected readonly CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId CurrentTileObjectDefinitionId;
+		bool done;
+		
+		internal TutorialStepBoostProducing(CastleLife.View.Tutorial.TutorialMediator mediator, CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId) : base(mediator)
+		{
+			this.CurrentTileObjectDefinitionId = currentTileObjectDefinitionId;
+		}
+		
+		internal override void Begin()
+		{
+			this.TryToHighlightCurrentTileObject();
+		}
+		
+		internal override void End()
+		{
+			// Set first so that later Producing notifications cannot start the highlight again
+			// after the step ends.
+			this.done = true;
+			// Un-highlights every object of the definition, because more may have been highlighted
+			// as they started producing.
+			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.CurrentTileObjectDefinitionId)), false));
+			this.Highlight(false, tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.Clear();
+		}
+		
+		internal void OnTileObjectViewStateChangeNotification(Life.Model.PlayfieldTileObjectViewStateChangedNotification notification)
+		{
+			if (((false == this.done) && (notification.TileObjectItem.Definition.stringIdAsULong == (uint)this.CurrentTileObjectDefinitionId)))
+			{
+				if ((notification.TileObjectItem.ViewState() == Life.Model.TileObjectViewState.Producing))
+				{
+					// A building that starts producing is added by searching again; the ones
+					// already highlighted are highlighted again.
+					this.TryToHighlightCurrentTileObject();
+				}
+			}
+		}
+		
+		void TryToHighlightCurrentTileObject()
+		{
+			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(Common.Linq.Enumerable.Where<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.CurrentTileObjectDefinitionId)), false), ((Life.Model.TileObjectItem item) => 
+      (item.ViewState() == Life.Model.TileObjectViewState.Producing)
+      )));
+			this.Highlight(true, tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.StartTimerForTarget((uint)(this.CurrentTileObjectDefinitionId));
+			ApplicationViewMonoBehaviour.TutorialConditionBase.DenyClick(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupProducingBoostButton);
+		}
+	}
+}

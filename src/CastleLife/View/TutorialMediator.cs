@@ -1,0 +1,519 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CastleLife.Model;
+using CastleLife.Model.Data;
+using CastleLife.View.Tutorial;
+using Common.Mvc;
+using Life.Controller;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Frontend;
+using Life.Unity.Model;
+using Life.Unity.View;
+using Life.Unity.View.Asset;
+using Life.View;
+using Life.View.Effects;
+using Life.View.FloatingText;
+using Life.View.ViewEffects;
+using Mono.Common.View.Steam;
+using UnityEngine;
+using View2.Orders;
+
+namespace CastleLife.View
+{
+	/// <summary>
+	/// Mediator that maps tutorial quest definition ids to step observers. Only one observer is
+	/// "current" at a time; it receives tile and custom events, while task progress goes to
+	/// whichever configured quest owns the task.
+	/// </summary>
+	internal sealed class TutorialMediator : UnityMediator<TutorialMediator>
+	{
+		/// <summary>
+		/// Bundle of optional callbacks for one tutorial quest. Any field may be null, and every
+		/// call site checks before invoking.
+		/// </summary>
+		private class TutorialObserver
+		{
+			internal Action Enable;
+
+			internal Action Disable;
+
+			internal Action<uint> TaskProgress;
+
+			internal Action<PlayfieldTileObjectViewStateChangedNotification> TileObjectViewStateChanged;
+
+			internal Action<ViewEventAction, string, object[], object> HandleCustomEvent;
+		}
+
+		/// <summary>
+		/// Artifact definition id handed back to the player when the move tool is used without one
+		/// in stock.
+		/// </summary>
+		private const uint MoveToolArtifactDefinitionId = 9179u;
+		/// <summary>
+		/// Keyed by quest definition id. An entry is removed once its quest yields or completes, so
+		/// each step is disabled at most once and never re-enabled by a later Running notification.
+		/// </summary>
+		private readonly Dictionary<uint,TutorialObserver> configuration = new Dictionary<uint, TutorialObserver>();
+		private TutorialObserver currentObserver;
+		internal InherenceDefinition InherenceShopDefinition { get; private set; }
+		internal PlayfieldItem Playfield { get; set; }
+		/// <summary>
+		/// Set and cleared by custom events in the notification handler; read when a placement
+		/// comes back to the same repository item.
+		/// </summary>
+		internal bool MoveToolActive { get; private set; }
+		/// <summary>
+		/// Subscribes to the five notification types dispatched below; a type missing here never
+		/// reaches the handler.
+		/// </summary>
+		public override void A()
+		{
+			base.B().A(this, CustomNotificationBase<QuestViewStateChangedNotification>.ID, CustomNotificationBase<QuestTaskFinishedNotification>.ID, CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID, CustomNotificationBase<PlayfieldTileObjectPlacedNotification>.ID, CustomNotificationBase<UnityDefaultCustomEventNotification>.ID);
+		}
+		public override void A(IViewNotification notification)
+		{
+			if (CustomNotificationBase<UnityDefaultCustomEventNotification>.ID == notification.A())
+			{
+				// The id check above guarantees the type, so the cast after "as" cannot produce
+				// null.
+				UnityDefaultCustomEventNotification unityDefaultCustomEventNotification = (UnityDefaultCustomEventNotification)(notification as UnityDefaultCustomEventNotification);
+				// Move tool state is tracked before the observer is called, so the observer and
+				// the placement check see the updated flag.
+				if (unityDefaultCustomEventNotification.Parameter == za.bhw.ii())
+				{
+					this.MoveToolActive = true;
+				}
+				else
+				{
+					if (unityDefaultCustomEventNotification.Parameter == za.bhw.iJ())
+					{
+						this.MoveToolActive = false;
+					}
+				}
+				// Custom events go only to the current observer, not to every configured one.
+				if (this.currentObserver != null && this.currentObserver.HandleCustomEvent != null)
+				{
+					this.currentObserver.HandleCustomEvent(unityDefaultCustomEventNotification.Event, unityDefaultCustomEventNotification.Parameter, unityDefaultCustomEventNotification.ObjectParameters, unityDefaultCustomEventNotification.Owner);
+				}
+			}
+			else
+			{
+				if (CustomNotificationBase<QuestViewStateChangedNotification>.ID == notification.A())
+				{
+					QuestViewStateChangedNotification questViewStateChangedNotification = (QuestViewStateChangedNotification)(notification as QuestViewStateChangedNotification);
+					// Quests without an entry are ignored here, but the marketplace check below
+					// still runs for them.
+					if (this.configuration.ContainsKey(questViewStateChangedNotification.QuestItem.c().X))
+					{
+						if (questViewStateChangedNotification.QuestItem.b() == QuestViewState.Running)
+						{
+							// A newly running quest replaces the current observer without
+							// disabling the previous one; the previous step stays enabled until
+							// its own quest yields or completes.
+							this.currentObserver = this.configuration[questViewStateChangedNotification.QuestItem.c().X];
+							if (this.currentObserver.Enable != null)
+							{
+								this.currentObserver.Enable();
+							}
+						}
+						else
+						{
+							// Yield and Completed are handled alike: disable, drop as current if
+							// it is current, then forget the entry. Remove must come last because
+							// the earlier lines look the entry up by the same key.
+							if (questViewStateChangedNotification.QuestItem.b() == QuestViewState.Yield || questViewStateChangedNotification.QuestItem.b() == QuestViewState.Completed)
+							{
+								if (this.configuration[questViewStateChangedNotification.QuestItem.c().X].Disable != null)
+								{
+									this.configuration[questViewStateChangedNotification.QuestItem.c().X].Disable();
+								}
+								// Current is cleared only when it is this quest's observer, so
+								// ending a background quest leaves the active step in place.
+								if (this.currentObserver == this.configuration[questViewStateChangedNotification.QuestItem.c().X])
+								{
+									this.currentObserver = null;
+								}
+								this.configuration.Remove(questViewStateChangedNotification.QuestItem.c().X);
+							}
+						}
+					}
+					// Runs on every state change of this quest, even after its entry was removed.
+					// UpdateMarketPlaceBehaviour decides from the quest's own state whether to
+					// switch behaviours.
+					if (questViewStateChangedNotification.QuestItem.c().X == 6653u)
+					{
+						this.UpdateMarketPlaceBehaviour(false);
+					}
+				}
+				else
+				{
+					if (CustomNotificationBase<QuestTaskFinishedNotification>.ID == notification.A())
+					{
+						QuestTaskFinishedNotification questTaskFinishedNotification = (QuestTaskFinishedNotification)(notification as QuestTaskFinishedNotification);
+						// Task progress is routed by the parent quest id, not to the current
+						// observer, so a configured quest gets progress even when another step is
+						// current.
+						if (this.configuration.ContainsKey(questTaskFinishedNotification.ParentQuestItem.c().X) && this.configuration[questTaskFinishedNotification.ParentQuestItem.c().X].TaskProgress != null)
+						{
+							// Receives the finished task's definition id, not the quest's.
+							this.configuration[questTaskFinishedNotification.ParentQuestItem.c().X].TaskProgress(questTaskFinishedNotification.TaskDefinition.X);
+						}
+					}
+					else
+					{
+						if (CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID == notification.A())
+						{
+							PlayfieldTileObjectViewStateChangedNotification playfieldTileObjectViewStateChangedNotification = (PlayfieldTileObjectViewStateChangedNotification)(notification as PlayfieldTileObjectViewStateChangedNotification);
+							// Tile view state changes are sent only to the current observer.
+							if (this.currentObserver != null && this.currentObserver.TileObjectViewStateChanged != null)
+							{
+								this.currentObserver.TileObjectViewStateChanged(playfieldTileObjectViewStateChangedNotification);
+							}
+						}
+						else
+						{
+							if (CustomNotificationBase<PlayfieldTileObjectPlacedNotification>.ID == notification.A())
+							{
+								PlayfieldTileObjectPlacedNotification playfieldTileObjectPlacedNotification = (PlayfieldTileObjectPlacedNotification)(notification as PlayfieldTileObjectPlacedNotification);
+								// Returns one move tool artifact only when all of these hold: the
+								// placed item is the one just taken from the repository, the move
+								// tool is active, and the player has none in stock. Otherwise the
+								// tool would be used up during the tutorial.
+								if (playfieldTileObjectPlacedNotification.PlayfieldItem != null && playfieldTileObjectPlacedNotification.PlayfieldItem.Equals(playfieldTileObjectPlacedNotification.PreviousRepositoryItem) && this.MoveToolActive && null == ((ViewProxy)base.C()).D().j().C(MoveToolArtifactDefinitionId))
+								{
+									base.b().A(new PlayerBookNotification
+									{
+										DefinitionId = MoveToolArtifactDefinitionId,
+										Amount = 1L
+									});
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Builds all tutorial steps and the quest-to-observer table, then swaps in the tutorial
+		/// behaviours. Dictionary.Add throws on a duplicate key, so each quest id may appear only
+		/// once below.
+		/// </summary>
+		public override void a()
+		{
+			// Takes the shop definition whose family is InherenceShop; steps can reach it through
+			// this mediator.
+			this.InherenceShopDefinition = Common.Linq.Enumerable.b(((ViewProxy)base.C()).D().Definitions.f().C(), _ => _.y == Family.InherenceShop);
+			// Must be set before the steps are created, in case their constructors read it.
+			this.Playfield = base.a().A<PlayfieldProxy>().c();
+			TutorialStepUpgradeCastle tutorialStepUpgradeCastle = new TutorialStepUpgradeCastle(this);
+			TutorialStepQuestBook tutorialStepQuestBook = new TutorialStepQuestBook(this, new TutorialStepBase.TargetDefinitionId[]
+			{
+				TutorialStepBase.TargetDefinitionId.ACabinStory
+			});
+			TutorialStepBuyFromMarket tutorialStepBuyFromMarket = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Industrial, new TutorialStepBase.TargetDefinitionId[]
+			{
+				TutorialStepBase.TargetDefinitionId.Cabin
+			});
+			TutorialStepTaxes tutorialStepTaxes = new TutorialStepTaxes(this, TutorialStepBase.CategoryDefinitionId.Industrial, TutorialStepBase.TargetDefinitionId.Cabin);
+			TutorialStepBuyFromMarket tutorialStepBuyFromMarket2 = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.Bakery01, new TutorialStepBase.CategoryDefinitionId[]
+			{
+				TutorialStepBase.CategoryDefinitionId.Crafting
+			});
+			TutorialStepMoveTool tutorialStepMoveTool = new TutorialStepMoveTool(this);
+			TutorialStepBuyFromMarket tutorialStepBuyFromMarket3 = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.ClayPit, new TutorialStepBase.CategoryDefinitionId[]
+			{
+				TutorialStepBase.CategoryDefinitionId.ProductionMaterials,
+				TutorialStepBase.CategoryDefinitionId.Production
+			});
+			TutorialStepBoostConstructing tutorialStepBoostConstructing = new TutorialStepBoostConstructing(this, TutorialStepBase.TargetDefinitionId.ClayPit);
+			TutorialStepBoostProducing tutorialStepBoostProducing = new TutorialStepBoostProducing(this, TutorialStepBase.TargetDefinitionId.ClayPit);
+			TutorialStepBuyFromMarket tutorialStepBuyFromMarket4 = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Industrial, new TutorialStepBase.TargetDefinitionId[]
+			{
+				TutorialStepBase.TargetDefinitionId.All
+			});
+			TutorialStepUpgradeCastle tutorialStepUpgradeCastle2 = new TutorialStepUpgradeCastle(this);
+			TutorialStepBuyFromMarket tutorialStepBuyFromMarket5 = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.Farm, new TutorialStepBase.CategoryDefinitionId[]
+			{
+				TutorialStepBase.CategoryDefinitionId.ProductionProducts,
+				TutorialStepBase.CategoryDefinitionId.Production
+			});
+			TutorialStepBuyFromMarket tutorialStepBuyFromMarket6 = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.Cistern, new TutorialStepBase.CategoryDefinitionId[]
+			{
+				TutorialStepBase.CategoryDefinitionId.ProductionProducts,
+				TutorialStepBase.CategoryDefinitionId.Production
+			});
+			TutorialStepBakeBread tutorialStepBakeBread = new TutorialStepBakeBread(this, TutorialStepBase.TargetDefinitionId.Bakery01);
+			TutorialStepHighlight tutorialStepHighlight = new TutorialStepHighlight(this, TutorialStepBase.TargetDefinitionId.OrkShop);
+			TutorialStepHudButton tutorialStepHudButton = new TutorialStepHudButton(this, ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.NewsHudButton);
+			TutorialStepUpgradeBuilding tutorialStepUpgradeBuilding = new TutorialStepUpgradeBuilding(this, TutorialStepBase.TargetDefinitionId.Cabin, TutorialStepBase.TargetDefinitionId.CabinLevel2, 1);
+			TutorialStepUpgradeBuilding tutorialStepUpgradeBuilding2 = new TutorialStepUpgradeBuilding(this, TutorialStepBase.TargetDefinitionId.Farm, TutorialStepBase.TargetDefinitionId.FarmLevel2, 1);
+			TutorialStepUpgradeBuilding tutorialStepUpgradeBuilding3 = new TutorialStepUpgradeBuilding(this, TutorialStepBase.TargetDefinitionId.Cistern, TutorialStepBase.TargetDefinitionId.CisternLevel2, 1);
+			TutorialStepBuyFromMarket tutorialStepBuyFromMarket7 = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Decoration, new TutorialStepBase.TargetDefinitionId[]
+			{
+				TutorialStepBase.TargetDefinitionId.Path
+			});
+			TutorialStepDestruct tutorialStepDestruct = new TutorialStepDestruct(this, new TutorialStepBase.TargetDefinitionId[]
+			{
+				TutorialStepBase.TargetDefinitionId.Shroom01
+			});
+			TutorialStepQuestBook tutorialStepQuestBook2 = new TutorialStepQuestBook(this, new TutorialStepBase.TargetDefinitionId[]
+			{
+				TutorialStepBase.TargetDefinitionId.Income01Story
+			});
+			TutorialStepPlayfieldZone tutorialStepPlayfieldZone = new TutorialStepPlayfieldZone(this);
+			TutorialStepRefreshBuilding tutorialStepRefreshBuilding = new TutorialStepRefreshBuilding(this, TutorialStepBase.TargetDefinitionId.SwampCottage);
+			TutorialStepRefreshBuilding tutorialStepRefreshBuilding2 = new TutorialStepRefreshBuilding(this, TutorialStepBase.TargetDefinitionId.WizardTower);
+			TutorialStepRefreshBuilding tutorialStepRefreshBuilding3 = new TutorialStepRefreshBuilding(this, TutorialStepBase.TargetDefinitionId.GoblinMainBuildingBuildingSite01);
+			TutorialStepBuyFromMarket tutorialStepBuyFromMarket8 = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Decoration, new TutorialStepBase.TargetDefinitionId[]
+			{
+				TutorialStepBase.TargetDefinitionId.Hedge,
+				TutorialStepBase.TargetDefinitionId.Fence,
+				TutorialStepBase.TargetDefinitionId.KeepOffSign,
+				TutorialStepBase.TargetDefinitionId.DragonSkeletonPremium,
+				TutorialStepBase.TargetDefinitionId.Flowers01
+			});
+			TutorialStepDestruct tutorialStepDestruct2 = new TutorialStepDestruct(this, new TutorialStepBase.TargetDefinitionId[]
+			{
+				TutorialStepBase.TargetDefinitionId.BoxTrasure01,
+				TutorialStepBase.TargetDefinitionId.BoxTrasure02,
+				TutorialStepBase.TargetDefinitionId.BoxTrasure03,
+				TutorialStepBase.TargetDefinitionId.BoxTrasure04,
+				TutorialStepBase.TargetDefinitionId.BoxTrasure05,
+				TutorialStepBase.TargetDefinitionId.BoxTrasure06,
+				TutorialStepBase.TargetDefinitionId.BoxTrasure07,
+				TutorialStepBase.TargetDefinitionId.BoxTrasure08,
+				TutorialStepBase.TargetDefinitionId.BoxTrasure09,
+				TutorialStepBase.TargetDefinitionId.BoxTrasure10,
+				TutorialStepBase.TargetDefinitionId.BoxTrasure11
+			});
+			this.configuration.Add(4452u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepUpgradeCastle.A),
+				Disable = new Action(tutorialStepUpgradeCastle.a)
+			});
+			this.configuration.Add(7962u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepQuestBook.A),
+				Disable = new Action(tutorialStepQuestBook.a)
+			});
+			this.configuration.Add(4434u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBuyFromMarket.A),
+				Disable = new Action(tutorialStepBuyFromMarket.a)
+			});
+			this.configuration.Add(4440u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepTaxes.A),
+				Disable = new Action(tutorialStepTaxes.a),
+				TaskProgress = new Action<uint>(((TutorialStepBase)tutorialStepTaxes).A),
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepTaxes.A)
+			});
+			this.configuration.Add(6659u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBuyFromMarket2.A),
+				Disable = new Action(tutorialStepBuyFromMarket2.a),
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepBuyFromMarket2.A)
+			});
+			this.configuration.Add(9178u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepMoveTool.A),
+				Disable = new Action(tutorialStepMoveTool.a),
+				HandleCustomEvent = new Action<ViewEventAction, string, object[], object>(tutorialStepMoveTool.A)
+			});
+			this.configuration.Add(4436u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBuyFromMarket3.A),
+				Disable = new Action(tutorialStepBuyFromMarket3.a)
+			});
+			this.configuration.Add(4447u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBoostConstructing.A),
+				Disable = new Action(tutorialStepBoostConstructing.a)
+			});
+			this.configuration.Add(4445u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBoostProducing.A),
+				Disable = new Action(tutorialStepBoostProducing.a),
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepBoostProducing.A)
+			});
+			this.configuration.Add(4443u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBuyFromMarket4.A),
+				Disable = new Action(tutorialStepBuyFromMarket4.a)
+			});
+			this.configuration.Add(4461u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepUpgradeCastle2.A),
+				Disable = new Action(tutorialStepUpgradeCastle2.a)
+			});
+			this.configuration.Add(6651u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBuyFromMarket5.A),
+				Disable = new Action(tutorialStepBuyFromMarket5.a)
+			});
+			this.configuration.Add(6665u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBuyFromMarket6.A),
+				Disable = new Action(tutorialStepBuyFromMarket6.a)
+			});
+			this.configuration.Add(7816u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBakeBread.A),
+				Disable = new Action(tutorialStepBakeBread.a)
+			});
+			this.configuration.Add(6653u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepHighlight.A),
+				Disable = new Action(tutorialStepHighlight.a)
+			});
+			this.configuration.Add(7957u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepHudButton.A),
+				Disable = new Action(tutorialStepHudButton.a)
+			});
+			// One quest drives three upgrade steps. The multicast delegates call them in the order
+			// they were added, Cabin, then Farm, then Cistern, for enable, disable and tile events
+			// alike.
+			TutorialMediator.TutorialObserver tutorialObserver = new TutorialMediator.TutorialObserver
+			{
+				Enable = new Action(tutorialStepUpgradeBuilding.A),
+				Disable = new Action(tutorialStepUpgradeBuilding.a),
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepUpgradeBuilding.A)
+			};
+			tutorialObserver.Enable += new Action(tutorialStepUpgradeBuilding2.A);
+			tutorialObserver.Disable += new Action(tutorialStepUpgradeBuilding2.a);
+			tutorialObserver.TileObjectViewStateChanged += new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepUpgradeBuilding2.A);
+			tutorialObserver.Enable += new Action(tutorialStepUpgradeBuilding3.A);
+			tutorialObserver.Disable += new Action(tutorialStepUpgradeBuilding3.a);
+			tutorialObserver.TileObjectViewStateChanged += new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepUpgradeBuilding3.A);
+			this.configuration.Add(4059u, tutorialObserver);
+			this.configuration.Add(5193u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBuyFromMarket7.A),
+				Disable = new Action(tutorialStepBuyFromMarket7.a)
+			});
+			this.configuration.Add(5171u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepDestruct.A),
+				Disable = new Action(tutorialStepDestruct.a),
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepDestruct.A)
+			});
+			this.configuration.Add(5205u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepQuestBook2.A),
+				Disable = new Action(tutorialStepQuestBook2.a)
+			});
+			this.configuration.Add(5179u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepPlayfieldZone.A),
+				Disable = new Action(tutorialStepPlayfieldZone.a)
+			});
+			this.configuration.Add(5181u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepBuyFromMarket8.A),
+				Disable = new Action(tutorialStepBuyFromMarket8.a)
+			});
+			this.configuration.Add(5219u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepDestruct2.A),
+				Disable = new Action(tutorialStepDestruct2.a),
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepDestruct2.A)
+			});
+			this.configuration.Add(5405u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepRefreshBuilding.A),
+				Disable = new Action(tutorialStepRefreshBuilding.a)
+			});
+			this.configuration.Add(5404u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepRefreshBuilding2.A),
+				Disable = new Action(tutorialStepRefreshBuilding2.a)
+			});
+			this.configuration.Add(5516u, new TutorialObserver
+			{
+				Enable = new Action(tutorialStepRefreshBuilding3.A),
+				Disable = new Action(tutorialStepRefreshBuilding3.a)
+			});
+			// Runs after the table is filled, so the behaviours can refer to a fully configured
+			// mediator.
+			this.RegisterMainBuildingBehaviour();
+			// With initializing set to true, a finished marketplace quest leaves the existing
+			// behaviour alone instead of re-registering the standard one.
+			this.UpdateMarketPlaceBehaviour(true);
+		}
+		/// <summary>
+		/// Swaps the main building's behaviour for the tutorial composite. The unregister must come
+		/// first so the building never has two behaviours registered. Does nothing if building 4121
+		/// is not found.
+		/// </summary>
+		private void RegisterMainBuildingBehaviour()
+		{
+			IdleBuildingItem idleBuildingItem = ((ViewProxy)base.C()).D().c().C(4121u);
+			if (null != idleBuildingItem)
+			{
+				base.B().A(new UnityTileObjectUnregisterBehaviourNotification
+				{
+					TileObjectItem = idleBuildingItem
+				});
+				TutorialMainBuildingComposite tutorialMainBuildingComposite = new TutorialMainBuildingComposite();
+				tutorialMainBuildingComposite.A(this);
+				tutorialMainBuildingComposite.A(idleBuildingItem);
+				base.B().A(new UnityTileObjectRegisterBehaviourNotification
+				{
+					TileObjectItem = idleBuildingItem,
+					Composite = tutorialMainBuildingComposite.a()
+				});
+			}
+		}
+		/// <summary>
+		/// Chooses the marketplace behaviour from the state of quest 6653. If the quest is missing
+		/// or C() is false, the tutorial behaviour is installed. If C() is true and this is not the
+		/// first setup, the standard marketplace behaviour is restored. If C() is true during
+		/// initialization, nothing changes.
+		/// </summary>
+		private void UpdateMarketPlaceBehaviour(bool initializing)
+		{
+			QuestItem questItem = ((ViewProxy)base.C()).D().J().C(6653u);
+			IdleBuildingItem idleBuildingItem = ((ViewProxy)base.C()).D().c().C(5185u);
+			// Unlike the main building, the building item is not null-checked here.
+			if (null == questItem || !questItem.C())
+			{
+				base.B().A(new UnityTileObjectUnregisterBehaviourNotification
+				{
+					TileObjectItem = idleBuildingItem
+				});
+				TutorialMarketPlaceBehaviour tutorialMarketPlaceBehaviour = new TutorialMarketPlaceBehaviour();
+				tutorialMarketPlaceBehaviour.A(this);
+				tutorialMarketPlaceBehaviour.A(idleBuildingItem);
+				base.B().A(new UnityTileObjectRegisterBehaviourNotification
+				{
+					TileObjectItem = idleBuildingItem,
+					Composite = tutorialMarketPlaceBehaviour.a()
+				});
+				// Returns so the restore branch below is not evaluated after the tutorial
+				// behaviour is installed.
+				return;
+			}
+			// The questItem.C() test is always true here, because the branch above returned
+			// otherwise. What matters is the initializing flag.
+			if (!initializing && questItem.C())
+			{
+				base.B().A(new UnityTileObjectUnregisterBehaviourNotification
+				{
+					TileObjectItem = idleBuildingItem
+				});
+				CastleLife.Model.Behaviour.UnityMarketPlaceBuildingBehaviour unityMarketPlaceBuildingBehaviour = new CastleLife.Model.Behaviour.UnityMarketPlaceBuildingBehaviour();
+				unityMarketPlaceBuildingBehaviour.A(this);
+				unityMarketPlaceBuildingBehaviour.A(idleBuildingItem);
+				base.B().A(new UnityTileObjectRegisterBehaviourNotification
+				{
+					TileObjectItem = idleBuildingItem,
+					Composite = unityMarketPlaceBuildingBehaviour.a()
+				});
+			}
+		}
+	}
+}

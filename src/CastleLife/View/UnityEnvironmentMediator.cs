@@ -1,0 +1,51 @@
+using System;
+using Common.Mvc;
+using Life.Model;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Model;
+using UnityEngine;
+
+namespace CastleLife.View
+{
+  /// <summary>
+  /// Defers building the environment view until the view reports it has started.
+  /// </summary>
+  public sealed class UnityEnvironmentMediator : UnityMediator<UnityEnvironmentMediator>
+  {
+    private readonly Func<IUnityModuleMediator, UnityEnvironmentViewComponent> viewComponentDelegate;
+    private UnityEnvironmentViewComponent viewComponent;
+
+    public UnityEnvironmentMediator(Func<IUnityModuleMediator, UnityEnvironmentViewComponent> createViewComponent)
+    {
+      this.viewComponentDelegate = createViewComponent;
+    }
+
+    public override void A()
+    {
+      ((CustomMediator<UnityEnvironmentMediator>) this).B().A((IViewMediator) this, new string[1]
+      {
+        CustomNotificationBase<ViewStartedNotification>.ID
+      });
+    }
+
+    /// <summary>
+    /// Every notification other than ViewStartedNotification is ignored.
+    /// </summary>
+    public override void A(IViewNotification notification)
+    {
+      if (((INotification) notification).A() != CustomNotificationBase<ViewStartedNotification>.ID)
+        return;
+      // Runs again on each start notification, replacing the previous view component reference.
+      this.viewComponent = this.viewComponentDelegate((IUnityModuleMediator) this);
+    }
+
+    public override void a()
+    {
+      this.d();
+    }
+
+    public override void B()
+    {
+    }
+  }
+}

@@ -1,0 +1,169 @@
+namespace CastleLife.View
+{
+    using System;
+    using System.Linq;
+    using System.Collections.Generic;
+    using Common.Mvc;
+    using Life.Controller;
+    using Life.Model;
+    using Life.Model.Data;
+    using Life.Model.Spatial;
+    using Life.Unity.Common.Mvc;
+    using Life.Unity.Model;
+    using Life.Unity.View;
+    using Life.View;
+
+    /// <summary>
+    /// Carries inventory popup events, such as Open with optional data.
+    /// </summary>
+    public sealed class UnityInventoryEventNotification : UnityCustomEventNotification<UnityInventoryEventNotification>
+    {
+    }
+
+    public sealed class UnityInventoryMediator : UnityMediator<UnityInventoryMediator>
+    {
+        /// <summary>
+        /// Definition id of the repository that collects tile objects not placed on the playfield.
+        /// </summary>
+        private const uint TileObjectsRepositoryId = 9120u;
+
+        private readonly Func<IUnityModuleMediator, ICollection<RepositoryItem>, string, UnityPopupInventoryViewComponent> viewComponentDelegate;
+
+        private UnityPopupInventoryViewComponent viewComponent;
+
+        public UnityInventoryMediator(Func<IUnityModuleMediator, ICollection<RepositoryItem>, string, UnityPopupInventoryViewComponent> viewComponentDelegate)
+        {
+            this.viewComponentDelegate = viewComponentDelegate;
+        }
+
+        public override void OnRegister()
+        {
+            Widget.OnRegister(this, UnityInventoryEventNotification.ID);
+        }
+
+        public override void OnNotification(IViewNotification notification)
+        {
+            // Evento llegado por Unity
+            if (notification is UnityInventoryEventNotification)
+            {
+                var customEvent = notification as UnityInventoryEventNotification;
+                switch (customEvent.Event)
+                {
+                    case ViewEventAction.Open:
+
+                        // Only one popup exists at a time, so Open events are ignored while it is
+                        // open.
+                        if (viewComponent == null)
+                        {
+                            // Construccion del bolso
+                            var items = new List<RepositoryItem>();
+                            var playerInventories = Facade.Player.Inventory;
+                            // Lists only RespositoryInventory repositories whose definition Check
+                            // passes for the player with no families.
+                            foreach (var inventory in playerInventories.Where(x => x.Definition.family == Family.RespositoryInventory))
+                            {
+                                if (!inventory.Definition.Check(Facade.Player, new Family[0]))
+                                    continue;
+
+                                items.Add(inventory);
+                            }
+
+                            viewComponent = viewComponentDelegate(this, items, "-- BOLSO --");
+                            viewComponent.OnCustomEvent += OnCustomEvent;
+
+                            // The optional key "selectedInventoryId" holds a definition id. The
+                            // matching listed repository is added as a group, or nothing is added
+                            // if none matches.
+                            if (customEvent.Data == null || !customEvent.Data.Contains("selectedInventoryId"))
+                                break;
+
+                            // The value is cast with (uint), so it must be a boxed uint. Any other
+                            // boxed type throws InvalidCastException.
+                            var selectedInventoryItem = items.FirstOrDefault(x => x.Definition.id == (uint)customEvent.Data["selectedInventoryId"]);
+                            if (selectedInventoryItem != null)
+                            {
+                                viewComponent.AddInventoryItem(selectedInventoryItem);
+                            }
+                        }
+                        break;
+                }
+            }
+        }
+
+        public override void OnActivate()
+        {
+            // Before activation, every non-static tile object that is in neither the playfield nor
+            // this repository is moved silently into the repository. The repository is expected to
+            // be in the player inventory.
+            var tileObjectsRepository = Facade.Player.Inventory.FirstOrDefault(x => x.Definition.id == TileObjectsRepositoryId);
+            var pendingTileObjects = Facade.Player.TileObjects.All().Where(item => !item.IsStatic
+                && !Model.Retrieve<PlayfieldProxy>().Playfield.Items.Contains(item)
+                && !tileObjectsRepository.Items.Contains(item));
+
+            foreach (var tileObject in pendingTileObjects)
+            {
+                Controller.SendNotification(new PlayerSwitchRepositoryNotification
+                {
+                    Item = tileObject,
+                    Target = tileObjectsRepository,
+                    Silent = true
+                });
+            }
+
+            // The base activation runs only after all the moves have been sent.
+            base.OnActivate();
+        }
+
+        /// <summary>
+        /// Metodo que escucha todos los eventos del original Inventory.
+        /// </summary>
+        /// <param name="sender">Inventario.</param>
+        /// <param name="ee">Evento.</param>
+        private void OnCustomEvent(object sender, ViewEventArguments ee)
+        {
+            // A "TileObjectItem" parameter takes priority over the action. Other events close the
+            // popup only on Back or Close.
+            if (ee.Param == "TileObjectItem")
+            {
+                InventoryPlayTileObject(ee.CustomData as TileObjectItem);
+            }
+            else
+            {
+                var action = ee.ViewAction;
+                if (action == ViewEventAction.Back || action == ViewEventAction.Close)
+                {
+                    CloseInventory();
+                }
+            }
+        }
+
+        private void CloseInventory()
+        {
+            if (viewComponent != null)
+            {
+                viewComponent.Dispose();
+                viewComponent = null;
+            }
+        }
+
+        public override void OnDeactivate()
+        {
+            CloseInventory();
+        }
+
+        /// <summary>
+        /// Placement targets the current playfield, and the popup closes afterwards.
+        /// </summary>
+        private void InventoryPlayTileObject(TileObjectItem tileObjectItem)
+        {
+            Widget.SendNotification(new UnityTileObjectPlaceOnPlayfieldNotification
+            {
+                TileObjectItem = tileObjectItem,
+                TargetPlayfieldItem = Model.Retrieve<PlayfieldProxy>().Playfield
+            });
+
+            // El inventario se cierra al poner un objeto en el mundo.
+            CloseInventory();
+        }
+    }
+}

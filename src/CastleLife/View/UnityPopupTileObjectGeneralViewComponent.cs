@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Common.Linq;
+using Common.Utility;
+using ApplicationViewMonoBehaviour;
+using Life.Controller;
+using Life.Model;
+using Life.Unity.Common.Resource;
+using Life.Unity.Model;
+using Life.Unity.Utility;
+using Life.Unity.View;
+using LifeViewMonoBehaviour;
+using UnityEngine;
+
+namespace CastleLife.View
+{
+  /// <summary>
+  /// Shows the tile's offers together with extra offers made from their selected invoices. The view
+  /// loads only once every requested item has arrived.
+  /// </summary>
+  public class UnityPopupTileObjectGeneralViewComponent : UnityPopupTileObjectComponentBase
+  {
+    // MARK: -
+    private List<OfferItem> offerItems = new List<OfferItem>();
+    private List<OfferItem> invoiceOfferItems = new List<OfferItem>();
+
+    // MARK: -
+
+    public UnityPopupTileObjectGeneralViewComponent(UnityPopupTileObjectMediator parentMediator, string asset, TileObjectItem toItem) : base(parentMediator, asset, toItem)
+    {
+    }
+    #region Protected Methods
+    protected override void Prepare()
+    {
+      var offerDefinitions = ((RootDefinition)this.tileObjectItemComputed.F()).a();
+
+      this.offerItems.Clear();
+      this.invoiceOfferItems.Clear();
+      
+      // A tile with no offer definitions loads the view straight away. Otherwise loading waits for
+      // UpdateOffers.
+      if (0 < offerDefinitions.Count)
+      {
+        this.RequestOffers(offerDefinitions);
+      }
+      else
+      {
+        this.A(Asset);
+      }
+    }
+
+    public override void UpdateOffers(ICollection<OfferItem> updatedItems)
+    {
+      // Offers may arrive in several batches. They build up here until the count matches the
+      // definitions.
+      this.offerItems.AddRange(updatedItems);
+
+      // Returns until all offers have arrived. Example: with 3 definitions, batches of 2 and then
+      // 1 run the rest of this method on the second call.
+      if (this.offerItems.Count != ((RootDefinition)this.tileObjectItemComputed.F()).a().Count)
+        return;
+
+      var notifications = new List<OfferCreateSingleNotification>();
+      foreach(var offerItem in offerItems)
+      {
+        foreach(var invoice in offerItem.Invoices.Where(IsSelectedInvoice))
+        {
+          var invoiceOfferDefinition = ((Life.Model.ViewProxy)this.Facade).c().G().A(invoice.a(), (Func<OfferDefinition, bool>)null);
+          // Invoices with no matching offer definition are skipped. They are not counted in the
+          // expected total.
+          if(null == invoiceOfferDefinition)
+            continue;
+
+          notifications.Add(new OfferCreateSingleNotification
+          {
+            Definition = ((Life.Model.ViewProxy)this.Facade).c().G().A(invoice.a(), (Func<OfferDefinition, bool>)null),
+            Count = (ushort)invoice.B(),
+            Callback = (OfferItem item) =>
+            {
+              invoiceOfferItems.Add(item);
+              // Compares against the full list, which is complete by the time the callbacks run.
+              // The view loads once, after the last invoice offer arrives.
+              if(invoiceOfferItems.Count == notifications.Count)
+              {
+                this.A(this.Asset);
+              }
+            },
+          });          
+        }
+      }
+
+      // With no invoice offers there is nothing to wait for, so the view loads now.
+      if(0 != notifications.Count)
+      {
+        foreach(var notification in notifications)
+        {
+          this.ParentMediator.b().A(notification);
+        }
+      }
+      else
+      {
+        this.A(this.Asset);
+      }
+    }
+
+    public override void UpdateOffer(OfferItem offerItem, RootItem owner, object obj)
+    {
+      this.UpdateOfferItems();
+
+      if(this.b() != null)
+      {
+        var gameObject = ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)this.b()).B().gameObject;
+        var aop = UnityGameObjectHelper.FindComponent<ApplicationViewMonoBehaviour.DialogueTileObjectBase>(gameObject, false);
+
+        if(null != aop)
+        {
+          aop.A(offerItem, owner, obj);
+        }
+      }
+
+        base.UpdateOffer(offerItem, owner, obj);
+    }
+
+    protected override void A()
+    {
+      // Both processors must be present on the view. A missing one gives null and then an
+      // exception.
+      var generalProcessor = this.b().A<IUnityGeneralOfferItemsProcessor>(false) as IUnityGeneralOfferItemsProcessor;
+      generalProcessor.a(this.offerItems.AsReadOnly());
+
+     var customProcessor = this.b().A<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
+     customProcessor.A(this.invoiceOfferItems);
+
+      // The processors are filled before base.A(), because the base starts loading the view.
+      base.A();
+    }
+    #endregion
+
+    #region Private Methods
+
+    private void UpdateOfferItems()
+    {
+      this.ParentMediator.b().A(new OfferUpdateListNotification
+      {
+        OfferItems = this.offerItems,
+        Callback = this.OnOfferItemsUpdated,
+      });
+    }
+
+    private static bool IsSelectedInvoice(Life.Model.ChargeDefinition.ChargeInvoice inv)
+    {
+      return inv.b();
+    }
+
+    private void OnLoad(object sender, EventArgs eventArgs)
+    {
+      if (this.b().D() && this.b().E())
+      {
+        this.UpdateOfferItems();
+      }
+    }
+
+    private void OnOfferItemsUpdated(IEnumerable<OfferItem> items)
+    {
+      if(this.b() != null)
+      {
+        var component = UnityGameObjectHelper.FindComponent<DialogueBase>(((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)this.b()).B().gameObject, true);
+        component.b();
+      }
+    }
+    #endregion
+  }
+}

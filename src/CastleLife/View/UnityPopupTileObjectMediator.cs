@@ -1,0 +1,391 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Common.Linq;
+using Common.Mvc;
+using Life.Controller;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Common.Resource;
+using Life.Unity.Common.Tree;
+using Life.Unity.Model;
+using Life.Unity.View;
+
+namespace CastleLife.View
+{
+  /// <summary>
+  /// Mediator for one tile popup. It keeps a stack of view components; the newest one, the last in
+  /// the list, gets offer updates and is closed first by DestroyTool.
+  /// </summary>
+  public sealed class UnityPopupTileObjectMediator : UnityMediator<UnityPopupTileObjectMediator>
+  {
+    // MARK: -
+
+    private readonly Func<string, UnityPopupTileObjectMediator, string, RootItem, IUnityUIViewComponent> viewComponentDelegate;
+    private readonly Model.Behaviour.UIPopupItemInfoBehaviourBase behaviour;
+
+    /// <summary>
+    /// Stays null until a() runs. Until then notifications are dropped, and calls that use tree
+    /// directly would throw.
+    /// </summary>
+    private QueuedTreeExecuter tree;
+    private List<UnityPopupTileObjectComponentBase> viewComponents;
+    private RootItem view;
+
+    // MARK: -
+
+    public UnityPopupTileObjectMediator(Func<string, UnityPopupTileObjectMediator, string, RootItem, IUnityUIViewComponent> vvcDelegate, Model.Behaviour.UIPopupItemInfoBehaviourBase behaviour) : base()
+    {
+      this.viewComponents = new List<UnityPopupTileObjectComponentBase>();
+
+      this.viewComponentDelegate = vvcDelegate;
+      this.behaviour = behaviour;
+    }
+
+    // MARK: -
+
+    internal List<UnityPopupTileObjectComponentBase> viewComponentsComputed { get { return this.viewComponents; } private set { this.viewComponents = value; } }
+
+    public RootItem viewComputed { get { return this.view; } private set { this.view = value; } }
+
+    // MARK: -
+
+    public override void A()
+    {
+      // Subscribes to these notification ids only. Any other notification never reaches the tree.
+      this.B().A(this, new string[]
+      {
+        CustomNotificationBase<UnityOpenPopupTileObjectNotification>.ID,
+        CustomNotificationBase<OfferCreatedNotification>.ID,
+        CustomNotificationBase<OfferExecutedNotification>.ID,
+        CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID,
+        CustomNotificationBase<UnityDefaultCustomEventNotification>.ID,
+      });
+    }
+
+    public override void A(IViewNotification notification)
+    {
+      // A notification that arrives before a() has built the tree is dropped. It is not queued.
+      if (null != this.tree)
+      {
+        this.tree.A(new NotificationEvent {Notification = notification});
+      }
+    }
+    
+    // MARK: -
+
+    public override void a()
+    {
+      // The behaviour is given this mediator before its tree is built, so the tree is created
+      // already bound to it.
+      this.behaviour.A(this);
+      this.tree = new QueuedTreeExecuter(new TreeExecuter(this.behaviour.A()), this.OnTick); 
+      base.d();
+    }
+
+    // MARK: -
+
+    internal void CreateNewView(string vv, string asset, RootItem parent, I18nPlaceholders placeholders)
+    {
+      // Only a TileObjectItem parent opens a view. Any other parent is ignored, and viewComputed
+      // is left unchanged.
+      if (parent is TileObjectItem)
+      {
+        this.viewComputed = parent;
+        
+        // The cast gives null if the delegate returns another component type, and the next line
+        // then throws.
+        var viewComponent = viewComponentDelegate(vv, this, asset, parent) as UnityPopupTileObjectComponentBase;
+        viewComponent.A(new EventHandler<Life.Unity.Model.ViewEventArguments>(OnRequestViewEvent));
+        viewComponent.OnRequestOffers += new EventHandler<UnityPopupTileObjectComponentBase.RequestOffersEventArgs>(OnRequestCreateOffers);
+        viewComponent.A(placeholders);
+        // The component is added before Open. Open may request offers at once, and UpdateList and
+        // OnUpdateOffer look at the last entry in the list.
+        this.viewComponentsComputed.Add(viewComponent);  
+        viewComponent.Open();
+      }
+    }
+
+    /// <summary>
+    /// Closes every component showing this item. A ToList copy is taken first because the loop
+    /// removes from the list it is reading.
+    /// </summary>
+    internal void CreateToolbarSubView(TileObjectItem item)
+    {
+      if (0 < this.viewComponentsComputed.Count) 
+      {
+        var toolbarViewComponents =
+          from pac in this.viewComponentsComputed where pac.tileObjectItemComputed == item select pac;
+        foreach (var tovc in  toolbarViewComponents.ToList()) 
+        {
+          this.viewComponentsComputed.Remove(tovc);
+          // Handlers are detached before Close, so a closing component cannot raise events back
+          // into this mediator.
+          tovc.a(new EventHandler<Life.Unity.Model.ViewEventArguments>(OnRequestViewEvent));
+          tovc.OnRequestOffers -= new EventHandler<UnityPopupTileObjectComponentBase.RequestOffersEventArgs>(OnRequestCreateOffers);
+          tovc.Close();
+        }
+      }
+    }
+    
+    internal void DestroyTool()
+    {
+      if (0 < this.viewComponentsComputed.Count) 
+      {
+        var toolbarViewComponent = this.viewComponentsComputed.Last();
+        this.viewComponentsComputed.Remove(toolbarViewComponent);
+        toolbarViewComponent.a(new EventHandler<Life.Unity.Model.ViewEventArguments>(OnRequestViewEvent));
+        toolbarViewComponent.OnRequestOffers -= new EventHandler<UnityPopupTileObjectComponentBase.RequestOffersEventArgs>(OnRequestCreateOffers);
+        toolbarViewComponent.Close();  
+      }
+    }
+    
+    internal void OnRequestDestroyView()
+    {
+      // Each pass removes at least the first component, because it is matched by its own item.
+      // This keeps the loop finite.
+      while (0 < this.viewComponentsComputed.Count) 
+      {
+        this.CreateToolbarSubView(viewComponentsComputed[0].tileObjectItemComputed);
+      }
+    }
+
+    private void OnRequestCreateOffers(object sender, UnityPopupTileObjectComponentBase.RequestOffersEventArgs e)
+    {
+      // The sender is passed along so the tree can send the created offers back to the component
+      // that asked for them.
+      tree.A(new CreateOfferItemsEvent(e.OffersReceived, new RootItem[] {this.viewComputed}, sender));
+    }
+    
+    /// <summary>
+    /// Only the newest component gets the offers. Older stacked components are not updated.
+    /// </summary>
+    internal void UpdateList(ICollection<OfferItem> updatedItems)
+    {
+      if (0 < this.viewComponentsComputed.Count) 
+      {
+        var toolbarViewComponent = this.viewComponentsComputed.Last();
+          toolbarViewComponent.UpdateOffers(updatedItems);  
+      }
+    }
+    
+    internal void OnUpdateOffer(OfferItem offerItem, RootItem owner, object obj)
+    {
+      if (0 < this.viewComponentsComputed.Count) 
+      {
+        var toolbarViewComponent = this.viewComponentsComputed.Last();
+          toolbarViewComponent.UpdateOffer(offerItem, owner, obj);
+      }
+    }
+
+    internal void OnUpdateView(TileObjectItem item, TileObjectViewState state)
+    {
+      // Leaving the producing and waiting-for-harvest states closes the popup for this item.
+      if (state != TileObjectViewState.WaitForHarvestHalf 
+          && state != TileObjectViewState.WaitForHarvestFull 
+            && state != TileObjectViewState.Producing)
+      {
+        CreateToolbarSubView(item);
+      }
+
+      // This checks the item's current state, not the state passed in. A full harvest wait closes
+      // the popup even though the check above kept it open.
+      if (item.C() == TileObjectViewState.WaitForHarvestFull)
+      {
+        CreateToolbarSubView(item);
+      }
+    }
+
+    private void OnRequestViewEvent(object sender, ViewEventArguments e)
+    {
+      tree.A(e);
+    }
+
+    internal void OnExecuteOffer(OfferItem offerItem, IBehaviourTreeEvent eventToFire)
+    {
+      // The registered tree event fires only after the offer has executed. It fires whether the
+      // execution succeeded or failed.
+      this.b().A(new OfferExecuteNotification
+                    {
+                      OfferItem = offerItem,
+                      Callback = (success, items) =>
+                        {
+                          this.b().A(new BehaviourFireEventRegisteredNotification
+                                        {
+                                          BehaviourActor = this.viewComputed,
+                                          BehaviourTreeEvent = eventToFire,
+                                        });
+                        },
+                      Owner = this.viewComputed,
+                    });
+    }
+
+    private void OnTick(QueuedTreeExecuter treeExecuter)
+    {
+      // Advances the queue only when A() reports false.
+      if (!treeExecuter.A())
+      {
+        treeExecuter.B();
+      }
+    }
+
+    internal void OnRequestOfferConstructPlot(OfferItem offerItem)
+    {
+      // Offers of the wrong family are rejected before any notification is sent.
+      if (((EntityDefinitionBase)offerItem.e()).y != Family.OfferConstruct) throw new ArgumentException(za.bhw.Jk());
+
+      this.b()
+        .A(new PlayfieldTileObjectReplaceOfferNotification
+                    {
+                      OfferItem = offerItem,
+                      PlayfieldItem = ((CustomMediator<UnityPopupTileObjectMediator>)this).a().A<PlayfieldProxy>().c(),
+                      ReplaceTileObjectItem = this.viewComputed as TileObjectItem,
+                    });
+    }
+
+    internal void OnRequestOfferProduce(OfferItem offerItem)
+    {
+      if (((EntityDefinitionBase)offerItem.e()).y != Family.OfferProduce) throw new ArgumentException(za.bhw.Jk());
+
+      // A cast with 'as': a viewComputed that is not a HarvestBuildingItem gives null, and the
+      // next line then throws.
+      var harvestBuilding = this.viewComputed as HarvestBuildingItem;
+      var offerHarvestBuilding = harvestBuilding.A(offerItem.e());
+      
+      this.b()
+        .A(new PlayfieldHarvestBuildingExecuteProduceOfferNotification
+                    {
+                      OfferItem = offerItem,
+                      OfferHarvestBuildingItem = offerHarvestBuilding,
+                      ParentHarvestBuildingItem = harvestBuilding,
+                    });
+    }
+
+    internal void OnRequestOfferGamble(OfferItem offerItem)
+    {
+      Action<object, ViewEventArguments> onRequestOfferGambleCompletion = (snds, args) =>
+        {
+          // Only Apply books the widget. Any other answer leaves things unchanged. After booking,
+          // every popup component is closed.
+          if (args.A() == ViewEventAction.Apply)
+          {
+            this.b().A(new PlayfieldTileObjectBookWidgetNotification { OfferItem = offerItem, Owner = this.viewComputed as TileObjectItem });
+            this.OnRequestDestroyView();
+          }
+        };
+
+      ((INotifier)behaviour.a().B()).A(
+        new UnityOpenPromptNotification(
+          new UnityPromptOfferItemViewComponent(
+            behaviour.a(),
+            behaviour.a().C(),
+            za.bhw.JL(),
+            offerItem,
+            onRequestOfferGambleCompletion),
+            behaviour.a(),
+            null));
+    }
+
+    internal void OnRequestDestruct(WidgetItem item)
+    {
+      // Takes the first destruct offer that lists this widget's definition and passes the check on
+      // the widget's data. If there is none, nothing is shown.
+      var destructOffer = ((DefinitionGroupCollection<OfferDefinition>)((EntityDefinitionBase)item.B()).B().G())
+                            .A(Family.OfferDestruct)
+                            .FirstOrDefault(
+                              o => o.c().Contains((RootDefinition)item.B()) &&
+                                   o.A(((EntityItemBase)item).B(), new Family[0]));
+
+      if (null == destructOffer) return;
+
+      // The widget is removed only when the created offer comes back in the OK state.
+      Action<OfferItem> onOfferReceived = (OfferItem offer) =>
+        {
+          if (offer.B() == OfferState.OK)
+          {
+            this.b().A(new PlayfieldTileObjectRemoveWidgetNotification {OfferItem = offer, Owner = this.viewComputed as TileObjectItem, WidgetItem = item} );
+          }
+        };
+        
+      Action<object, ViewEventArguments> onRequestOfferDestructCompletion = (snds, args) =>
+        {
+          if (args.A() != ViewEventAction.Apply) return;
+
+          this.b().A(new OfferCreateSingleNotification
+                              {
+                                Definition = destructOffer,
+                                Owner = this.viewComputed,
+                                Callback = onOfferReceived,
+                              });
+          
+          // The debit is sent right after the create request. It does not wait for the offer
+          // callback.
+          this.b().A(new PlayerDebitSingleNotification 
+                              { 
+                                ItemId = ((EntityItemBase)item).an,
+                              });
+        };
+
+      // The prompt text is filled from four localized strings.
+      var placeholders = new I18nPlaceholders(new I18nPlaceholders[0]);
+      placeholders.A(za.bhw.IN(), ((Life.Model.ViewProxy)this.C()).d().B(za.bhw.Jl()));
+      placeholders.A(za.bhw.IO(), ((Life.Model.ViewProxy)this.C()).d().B(za.bhw.JM()));
+      placeholders.A(za.bhw.IW(), ((Life.Model.ViewProxy)this.C()).d().B(za.bhw.fm()));
+      placeholders.A(za.bhw.IP(), ((Life.Model.ViewProxy)this.C()).d().B(za.bhw.fN()));
+
+      ((INotifier)behaviour.a().B())
+        .A(
+          new UnityOpenPromptNotification(
+              new UnityPromptSimpleViewComponent(
+                behaviour.a(),
+                behaviour.a().C(),
+                za.bhw.Iu(),
+                null,
+                placeholders,
+                onRequestOfferDestructCompletion),
+                behaviour.a(),
+            null)); 
+    }
+
+    internal void OnRequestOfferShareUpdate(OfferItem item, float share)
+    {
+      this.b().A(new OfferUpdateSingleNotification
+      {
+        OfferItem = item,
+        Share = share,
+      });
+    }
+
+    internal void OnRequestOfferUpdate(OfferItem offerItem)
+    {
+      this.b().A(new OfferUpdateSingleNotification
+      {
+        OfferItem = offerItem,
+        Callback = this.OnOfferUpdated,
+      });
+    }
+
+    /// <summary>
+    /// Once the update finishes, the offer is executed at once through the tree, with an apply step
+    /// added.
+    /// </summary>
+    private void OnOfferUpdated(OfferItem offerItem)
+    {
+      var evt = new ExecuteOfferEvent();
+      evt.A(offerItem);
+      evt.A(new ApplyEvent());
+      this.tree.A(evt);
+    }
+
+    internal void OnInvokeFastForwardHarvest(OfferItem offerItem)
+    {
+      var evt = new ExecuteOfferEvent();
+      evt.A(offerItem);
+      // The boost factor comes from the offer's booster definition. The 'as' cast gives null for
+      // any other definition type, and reading By then throws.
+      evt.A(new BoostEvent { BoostFactor = (offerItem.e().B() as BoosterDefinition).By }); 
+      tree.A(evt);
+    }
+  }
+}

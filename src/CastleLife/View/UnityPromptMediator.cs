@@ -1,0 +1,261 @@
+using System;
+using System.Linq;
+using ApplicationViewMonoBehaviour;
+using Common.Mvc;
+using Life;
+using Life.Controller;
+using Life.Extension;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Common;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Controller;
+using Life.Unity.Model;
+using Life.Unity.View;
+using UnityEngine;
+
+namespace CastleLife.View
+{
+    /// <summary>
+    /// Mediator for controlling prompt dialog.
+    /// </summary>
+    public sealed class UnityPromptMediator : UnityPromptMediatorBase
+    {
+        /// <summary>
+        /// Creates an instance of this type.
+        /// </summary>
+        public UnityPromptMediator() : base(PackageProvider.DialoguePrompt)
+        {
+        }
+
+        /// <summary>
+        /// Handle view event.
+        /// </summary>
+        /// <param name="sender">An instance of component in view.</param>
+        /// <param name="args">The view event arguments.</param>
+        protected override void OnEvent(object sender, ViewEventArguments args)
+        {
+            // Throws if the sender was not registered as a view component of this mediator.
+            var currentData = this.viewComponents[sender as UnityUIViewComponentBase];
+
+            if (args.GetAction() == ViewEventAction.SelectCategory)
+            {
+                // Looks up the shop whose key equals the action parameter; if none matches, the
+                // shop is null and is passed on as is.
+                InherenceDefinition shop =
+                    this.GetViewProxy()
+                        .GetGameDefinitionStorage()
+                        .GetShops()
+                        .Where(e => e.family == Family.InherenceShop && e.key.Equals(args.GetActionParameter()))
+                        .FirstOrDefault();
+
+                this.Notify(
+                    new UnityShopEventNotification
+                    {
+                        Event = args.GetAction(),
+                        ShopDefinition = shop,
+                        ObjectParameters = new [] {args.GetObjectMessage()},
+                    }
+                );
+            }
+            else
+            {
+                if (args.GetAction() == ViewEventAction.TakeMeThere)
+                {
+                    switch (args.GetActionParameter())
+                    {
+                        case PackageProvider.TARGET_RESOURCE:
+                        {
+                            // The prompt is closed first, then the resource category is opened
+                            // through a recursive SelectCategory event.
+                            this.Notify(
+                                new UnityDefaultCustomEventNotification
+                                {
+                                    Event = ViewEventAction.Close,
+                                    ObjectParameters = currentData.Arguments,
+                                    Owner = currentData.Owner,
+                                }
+                            );
+
+                            CategoryDefinition categoryDefinition =
+                                this.GetViewProxy()
+                                    .GetGameDefinitionStorage()
+                                    .GetCategories()
+                                    .Where(e => e.id == PackageProvider.ShopResourceCategory)
+                                    .FirstOrDefault();
+
+                            // The recursive call also ends by closing the sender, so OnClose runs
+                            // twice for this component.
+                            this.OnEvent(sender,
+                                new ViewEventArguments(ViewEventAction.SelectCategory, PackageProvider.ShopResource,
+                                    categoryDefinition));
+
+                            break;
+                        }
+                        case PackageProvider.TARGET_OFFERS:
+                        {
+                            // The focus list may get a null item if no building with the offer key
+                            // exists; unlike TARGET_MARKET this case does not check.
+                            this.GetController()
+                                .HandleNotification(
+                                    new PlayfieldChangeFocusListNotification
+                                    {
+                                        Change = PlayfieldChangeFocusListNotification.ChangeMode.Set,
+                                        Items = new[] {
+                                            this.GetViewProxy().GetIdle()
+                                                .GetAll()
+                                                .Where(e => e.GetEntityDefinition().key == PackageProvider.ShopOfferId)
+                                                .FirstOrDefault()
+                                        },
+                                    }
+                                );
+
+                            this.Notify(
+                                new UnityShopEventNotification
+                                {
+                                    Event = ViewEventAction.Close,
+                                    ShopDefinition = currentData.Owner as InherenceDefinition,
+                                    ObjectParameters = currentData.Arguments,
+                                    Owner = currentData.Owner,
+                                }
+                            );
+
+                            break;
+                        }
+                        case PackageProvider.TARGET_MARKET:
+                        {
+                            IdleBuildingItem idleBuildingItem = this.GetViewProxy()
+                                .GetIdle()
+                                .GetAll()
+                                .Where(e => e.GetEntityDefinition().key == PackageProvider.ShopMarketId)
+                                .FirstOrDefault();
+
+                            // If the market building is missing nothing is focused or closed, but
+                            // the prompt itself still closes below.
+                            if (null != idleBuildingItem)
+                            {
+                                this.GetController()
+                                    .HandleNotification(
+                                        new PlayfieldChangeFocusListNotification
+                                        {
+                                            Change = PlayfieldChangeFocusListNotification.ChangeMode.Set,
+                                            Items = new[] {idleBuildingItem},
+                                        }
+                                    );
+
+                                this.Notify(
+                                    new UnityShopEventNotification
+                                    {
+                                        Event = ViewEventAction.Close,
+                                        ShopDefinition = currentData.Owner as InherenceDefinition,
+                                        ObjectParameters = currentData.Arguments,
+                                        Owner = currentData.Owner,
+                                    }
+                                );
+                            }
+
+                            break;
+                        }
+                        case PackageProvider.TARGET_OFFER:
+                        {
+                            OfferItem offerItem = args.GetObjectMessage() as OfferItem;
+
+                            // Each missing piece stops the jump quietly; the prompt still closes.
+                            if (null == offerItem)
+                            {
+                                break;
+                            }
+
+                            // The first InherenceDefinition among the offer's translation
+                            // definitions is taken as the shop to open.
+                            InherenceDefinition inherenceDefinition =
+                                offerItem.GetEntityDefinition().GetTranslationDefinitions()
+                                    .Where(e => e is InherenceDefinition)
+                                    .FirstOrDefault() as InherenceDefinition;
+
+                            if (null == inherenceDefinition)
+                            {
+                                break;
+                            }
+
+                            CategoryDefinition categoryDefinition =
+                                offerItem.GetEntityDefinition().GetModifierDefinitions().FirstOrDefault();
+
+                            if (null == categoryDefinition)
+                            {
+                                break;
+                            }
+
+                            this.Notify(
+                                new UnityShopEventNotification
+                                {
+                                    Event = ViewEventAction.SelectCategory,
+                                    ShopDefinition = inherenceDefinition,
+                                    ObjectParameters = new object[] {categoryDefinition, new[] {offerItem.GetEntityDefinition()}},
+                                }
+                            );
+
+                            break;
+                        }
+                        // Any other target focuses the building with the watch key, and that item
+                        // may be null.
+                        default:
+                        {
+                            IdleBuildingItem idleBuildingItem = this.GetViewProxy()
+                                .GetIdle()
+                                .GetAll()
+                                .Where(e => e.GetEntityDefinition().key == PackageProvider.ShopWatchId)
+                                .FirstOrDefault();
+
+                            this.GetController()
+                                .HandleNotification(
+                                    new PlayfieldChangeFocusListNotification
+                                    {
+                                        Change = PlayfieldChangeFocusListNotification.ChangeMode.Set,
+                                        Items = new[] {idleBuildingItem},
+                                    }
+                                );
+
+                            this.Notify(
+                                new UnityShopEventNotification
+                                {
+                                    Event = ViewEventAction.Close,
+                                    ShopDefinition = currentData.Owner as InherenceDefinition,
+                                    ObjectParameters = currentData.Arguments,
+                                    Owner = currentData.Owner,
+                                }
+                            );
+
+                            break;
+                        }
+                    }
+                }
+                else
+                {
+                    // forward event
+                    this.Notify(
+                        new UnityDefaultCustomEventNotification
+                        {
+                            Event = args.GetAction(),
+                            Parameter = args.GetActionParameter(),
+                            ObjectParameters = currentData.Arguments,
+                            Owner = currentData.Owner,
+                        }
+                    );
+
+                    if (args.GetAction() == ViewEventAction.Open)
+                    {
+                        // handle inplace transaction case
+                        if (string.Compare(args.GetActionParameter(), PackageProvider.ShopMarket) == 0)
+                        {
+                            return;
+                        }
+                    }
+                }
+            }
+
+            // Reached by every path except the market Open return above.
+            this.OnClose(sender as UnityUIViewComponentBase);
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using Life.Model;
+using Life.Unity.Model;
+using Life.Unity.View;
+using UnityEngine;
+using ApplicationViewMonoBehaviour;
+using Life;
+using Life.Extension;
+
+namespace CastleLife.View
+{
+    /// <summary>
+    /// UI notification for opening quest book dialog.
+    /// </summary>
+    public class UnityOpenQuestBookNotification : Common.Mvc.CustomViewNotification<UnityOpenQuestBookNotification>
+    {
+        /// <summary>
+        ///     Asset name of the dialog.
+        /// </summary>
+        /// <value>The name of the asset.</value>
+        public string AssetName = string.Empty;
+    }
+
+    /// <summary>
+    /// View component.
+    /// </summary>
+    public sealed class UnityQuestBookViewComponent : UnityUIViewComponentBase
+    {
+        /// <summary>
+        /// Full asset path: the dialogue root prefix plus the given asset name.
+        /// </summary>
+        private readonly string asset;
+
+        public UnityQuestBookViewComponent(UnityViewProxy viewProxy, string asset) : base(viewProxy)
+        {
+            // Listening starts at construction and stops either on load completion or on Dispose.
+            this.Facade.GetEvent().Listen(this);
+            this.asset = PackageProvider.DialogueAssetRoot + asset;
+            this.Remember(this.asset);
+        }
+
+        public override void Dispose()
+        {
+            this.Facade.GetEvent().Unlisten(this);
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// Load the view component.
+        /// </summary>
+        protected override void Load()
+        {
+            var dialogueData = this.GetComponent().FindCast<IUnityQuestListProcessor>() as IUnityQuestListProcessor;
+
+            var source = this.Facade.GetIdle().GetQuests();
+
+            // Only story quests are listed; other quest families are left out.
+            var items =
+                source.Where(e => e.GetEntityDefinition().family == Family.QuestStory)
+                    .ToList<QuestItem>();
+
+            dialogueData.UpdateList(items);
+
+            // Children stay hidden until the behaviour reports load complete.
+            this.GetComponent().SwitchChildren(false);
+            this.GetComponent().Switch(true);
+
+            this.GetComponent().GetBehaviour().OnLoadComplete += this.OnComponentLoaded;
+            this.GetComponent().GetBehaviour().Load(this.Facade);
+        }
+
+        /// <summary>
+        /// Called when UI component loaded.
+        /// </summary>
+        /// <param name="sender">The component.</param>
+        /// <param name="args">Event arguments.</param>
+        private void OnComponentLoaded(object sender, System.EventArgs args)
+        {
+            this.GetComponent().GetBehaviour().OnLoadComplete -= this.OnComponentLoaded;
+            this.GetComponent().SwitchChildren(true);
+            // Listening stops once loaded; Dispose unlistens again.
+            this.Facade.GetEvent().Unlisten(this);
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using Common.Mvc;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Controller.Module;
+using Life.Unity.Model;
+using Life.Unity.View;
+using UnityEngine;
+using Life.Extension;
+using Life;
+using ApplicationViewMonoBehaviour;
+using Life.Controller;
+using System.Collections.Generic;
+using System.Linq;
+using Life.Unity.Common;
+using Life.Unity.Module;
+
+namespace CastleLife.View
+{
+    /// <summary>
+    /// View component.
+    /// </summary>
+    public sealed class UnityQuestItemViewComponent : UnityUIViewComponentBase
+    {
+        public readonly string Asset;
+        private readonly IUnityModuleMediator parentMediator;
+        private readonly QuestItem item;
+
+        /// <summary>
+        /// The parent mediator provides the controller used to create task offers.
+        /// </summary>
+        public UnityQuestItemViewComponent(IUnityModuleMediator mediatoerParent, QuestItem item,
+            String asset) : base(mediatoerParent.GetViewProxy())
+        {
+            this.parentMediator = mediatoerParent;
+            this.Asset = PackageProvider.DialogueAssetRoot + asset;
+            this.item = item;
+
+            this.Remember(this.Asset);
+        }
+
+        /// <summary>
+        /// Load the view component.
+        /// </summary>
+        protected override void Load()
+        {
+            this.GetComponent().SwitchChildren(false);
+            this.GetComponent().Switch(true);
+
+            var component = this.GetComponent().FindCast<IUnityQuestProcessor>() as IUnityQuestProcessor;
+
+            component.UpdateItem(this.item);
+            // Offers are optional; without an offers processor, task offers are skipped.
+            IUnityQuestTaskOffersProcessor componentOffers =
+                this.GetComponent().FindCast<IUnityQuestTaskOffersProcessor>(true) as IUnityQuestTaskOffersProcessor;
+
+            if (null != componentOffers)
+            {
+                // Tasks without a quest offer have no entry, so the processor must handle missing
+                // keys.
+                Dictionary<TaskDefinition, OfferItem> taskOfferItems = new Dictionary<TaskDefinition, OfferItem>();
+
+                // setup task offers display
+                foreach (TaskDefinition taskDefinition in this.item.GetEntityDefinition().GetTaskDefinitions())
+                {
+                    // Only the first offer child of the quest-task family is used per task.
+                    OfferDefinition offerDefinition =
+                        taskDefinition.GetChildren(Family.OfferQuestTask).OfType<OfferDefinition>().FirstOrDefault();
+
+                    // setup request - fetch offer item to retrieve resource definition
+                    if (null != offerDefinition)
+                    {
+                        this.parentMediator.GetController()
+                            .HandleNotification(
+                                new OfferCreateSingleNotification
+                                {
+                                    Definition = offerDefinition,
+                                    Callback = (OfferItem offerItem) =>
+                                    {
+                                        taskOfferItems.Add(taskDefinition, offerItem);
+                                    },
+                                }
+                            );
+                    }
+                }
+
+                // The dictionary is passed as is, so entries added by later callbacks also reach
+                // the processor.
+                componentOffers.UpdateInfo(taskOfferItems);
+            }
+
+            this.GetComponent().GetBehaviour().OnLoadComplete += this.OnComponentLoaded;
+            this.GetComponent().GetBehaviour().Load(this.Facade);
+        }
+
+        /// <summary>
+        /// Called when UI component loaded.
+        /// </summary>
+        /// <param name="sender">The component.</param>
+        /// <param name="args">Event arguments.</param>
+        private void OnComponentLoaded(object sender, System.EventArgs args)
+        {
+            this.GetComponent().GetBehaviour().OnLoadComplete -= this.OnComponentLoaded;
+            this.GetComponent().SwitchChildren(true);
+        }
+    }
+}

@@ -1,0 +1,184 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using com.sponsorpay.sdk.android.publisher;
+using Common.Collection;
+using Common.ExceptionHandling;
+using Common.GoogleAnalytics;
+using Common.Mvc;
+using Common.Util;
+using Common.WwwAccess;
+using Ionic.Zip;
+using JetBrains.Annotations;
+using Life.Asyn;
+using Life.Asyn.ItemAsynIven;
+using Life.Asynchronous;
+using Life.Asynchronous.Tile;
+using Life.Behaviour;
+using Life.Behaviour.BehaviourCommands;
+using Life.CommandTargeting;
+using Life.Controller;
+using Life.Controller.Command;
+using Life.Land;
+using Life.Model;
+using Life.Model.Asset;
+using Life.Model.Data;
+using Life.Model.Factory;
+using Life.Model.Validation;
+using Life.Model.Validation.Util;
+using Life.Request;
+using Life.Tilegrid;
+using Life.Unity;
+using Life.Unity.Common.Mvb;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Model;
+using Life.Unity.Systems.UM.Model;
+using Life.Unity.Systems.UM.View;
+using Life.Unity.Systems.UM.View.Specialized;
+using Life.Unity.View;
+using Life.Unity.View.Specialized;
+using NGUI;
+using NGUI.Game;
+using NGUI.Login;
+using NGUI.Mvc;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.X509;
+using P31Unity.Extras;
+using ProtoBuf;
+using RestKit;
+using UnityEngine;
+
+namespace CastleLife.View
+{
+    /// <summary>Wrapper to provide tile edit mode with point of view from mediator.</summary>
+    public sealed class UnityTileObjectEditMediator : UnityMediator<UnityTileObjectEditMediator>
+    {
+        /// <summary>
+        /// Factory called in onRegister with this mediator, so the component is null until
+        /// registration.
+        /// </summary>
+        private readonly Func<UnityTileObjectEditMediator, UnityTileObjectEditViewComponent> tileObjectsEditComponentDelegate;
+        private UnityTileObjectEditViewComponent tileObjectsEditComponent;
+
+        public UnityTileObjectEditMediator(Func<UnityTileObjectEditMediator, UnityTileObjectEditViewComponent> componentFactory)
+        {
+            tileObjectsEditComponentDelegate = componentFactory;
+        }
+
+        public override void startListening()
+        {
+            this.messenger().addListener(this,
+                UnityTileObjectEditEnableNotification.ID,
+                UnityTileObjectEditDisableNotification.ID,
+                UnityTileObjectEditSetItemNotification.ID, UnityTileObjectEditItemFinishedNotification.ID);
+        }
+
+        public override void onNotification(IViewNotification e)
+        {
+            if (e.ID == UnityTileObjectEditEnableNotification.ID)
+            {
+                // Enabling twice has no effect; the started state guards the hiding of the HUD.
+                if (!tileObjectsEditComponent.started())
+                {
+                    tileObjectsEditComponent.start(true);
+
+                    // While editing, the offer box and all HUD button groups are hidden; disabling
+                    // restores them in the same order.
+                    this.view().unity().ScreenLockOfferBox(ApiKeys.ITEM_HEADLINE).setActive(false);
+                    this.view().uiManager().setUiFunctionButtonsVisibility(false);
+                    this.view().uiManager().setUiFloatingButtonsVisibility(false);
+                    this.view().uiManager().setUiMiniMenuButtonsVisibility(false);
+                }
+            }
+            else if (e.ID == UnityTileObjectEditDisableNotification.ID)
+            {
+                if (tileObjectsEditComponent.started())
+                {
+                    tileObjectsEditComponent.start(false);
+
+                    this.view().unity().ScreenLockOfferBox(ApiKeys.ITEM_HEADLINE).setActive(true);
+                    this.view().uiManager().setUiFunctionButtonsVisibility(true);
+                    this.view().uiManager().setUiFloatingButtonsVisibility(true);
+                    this.view().uiManager().setUiMiniMenuButtonsVisibility(true);
+                }
+            }
+            else if (e.ID == UnityTileObjectEditSetItemNotification.ID)
+            {
+                UnityTileObjectEditSetItemNotification n = e as UnityTileObjectEditSetItemNotification;
+
+                tileObjectsEditComponent.shake(n.Item, n.Options);
+            }
+            else if (e.ID == UnityTileObjectEditItemFinishedNotification.ID)
+            {
+                // Null item and options stop the highlighted object and clear the edit target.
+                tileObjectsEditComponent.shake(null, null);
+            }
+        }
+
+        // Called when the mediator is registered.
+        public override void onRegister()
+        {
+            tileObjectsEditComponent = tileObjectsEditComponentDelegate(this);
+        }
+
+        // Called when the mediator is removed.
+        public override void onRemove()
+        {
+        }
+
+        /// <summary>
+        /// Raises a place event for the watched object at the tile and rotation on the selected
+        /// playfield.
+        /// </summary>
+        internal void place(ViewPlayfieldTile tile, byte rotation)
+        {
+            this.messenger().notify(new UnityTileObjectFireEventNotification()
+            {
+                Item = tileObjectsEditComponent.WatchedTileObject,
+                BehaviourTreeEvent = new TileObjectPlaceEvent()
+                {
+                    PlayfieldItem = this.resolveDependency<PlayfieldProxy>().selected(),
+                    PositionTileX = tile.X,
+                    PositionTileZ = tile.Z,
+                    Rotation = rotation
+                }
+            });
+        }
+
+        /// <summary>
+        /// Opens the destruct option for the watched object.
+        /// </summary>
+        internal void destruct()
+        {
+            this.messenger().notify(new UnityTileObjectOptionOpenNotification()
+            {
+                Item = tileObjectsEditComponent.WatchedTileObject,
+                Action = ViewEventAction.Destruct
+            });
+        }
+
+        /// <summary>
+        /// Opens the move-to-inventory option for the watched object.
+        /// </summary>
+        internal void inventory()
+        {
+            this.messenger().notify(new UnityTileObjectOptionOpenNotification()
+            {
+                Item = tileObjectsEditComponent.WatchedTileObject,
+                Action = ViewEventAction.Inventory
+            });
+        }
+
+        /// <summary>
+        /// Sends a cancel event so the watched object's behaviour tree leaves edit placement.
+        /// </summary>
+        internal void cancel()
+        {
+            this.messenger().notify(new UnityTileObjectFireEventNotification()
+            {
+                Item = tileObjectsEditComponent.WatchedTileObject,
+                BehaviourTreeEvent = new CancelEvent()
+            });
+        }
+    }
+}

@@ -1,0 +1,272 @@
+namespace CastleLife.View
+{
+	/// <summary>
+	/// Keeps the list of tile objects shown on the playfield and loads their representations. A
+	/// load that is superseded or removed before it finishes is dropped by its callback.
+	/// </summary>
+	public sealed class UnityTileObjectMainViewComponent
+	{
+		readonly System.Collections.Generic.List<Life.Model.TileObjectItem> items = new System.Collections.Generic.List<Life.Model.TileObjectItem>();
+		
+		/// <summary>
+		/// Ties one asynchronous load to its item. IsValid goes false when a newer load or a
+		/// removal replaces it, so a late result is destroyed rather than shown.
+		/// </summary>
+		private class LoadJob
+		{
+			public Life.Model.TileObjectItem Item;
+			public bool IsValid;
+		}
+		
+		/// <summary>
+		/// Holds at most one job per item, the latest one. Older jobs stay referenced only by their
+		/// pending load callbacks.
+		/// </summary>
+		readonly System.Collections.Generic.Dictionary<Life.Model.TileObjectItem, CastleLife.View.UnityTileObjectMainViewComponent.LoadJob> loadJobs = new System.Collections.Generic.Dictionary<Life.Model.TileObjectItem, CastleLife.View.UnityTileObjectMainViewComponent.LoadJob>();
+		readonly CastleLife.View.UnityTileObjectMainMediator mediator;
+		readonly Life.Unity.Model.UnityViewProxy facade;
+		readonly Life.Unity.Model.IUnityScene scene;
+		readonly System.Collections.Generic.IEnumerable<Life.Unity.Model.UnityWindowElement> windowElements;
+		public event System.EventHandler<CastleLife.View.UnityTileObjectMainViewComponent.LoadedEventArgs> RepresentationLoaded;
+		
+		public class LoadedEventArgs : System.EventArgs
+		{
+			public LoadedEventArgs(Life.Model.RootItem item, Life.Unity.Model.IDisplayObject display)
+			{
+				this.Item = item;
+				this.Display = display;
+			}
+			
+			public Life.Model.RootItem Item { get; private set; }
+			public Life.Unity.Model.IDisplayObject Display { get; private set; }
+		}
+		
+		public UnityTileObjectMainViewComponent(CastleLife.View.UnityTileObjectMainMediator mediator, Life.Unity.Model.IUnityScene scene, System.Collections.Generic.IEnumerable<Life.Unity.Model.UnityWindowElement> windowElements)
+		{
+			this.mediator = mediator;
+			this.facade = mediator.ViewFacade();
+			this.scene = scene;
+			this.windowElements = windowElements;
+			// Each window element forwards its input here, so world clicks on any of them can
+			// reach Input.
+			foreach (Life.Unity.Model.UnityWindowElement item in this.windowElements)
+			{
+				item.UnityInput += this.Input;
+			}
+		}
+		
+		internal void ItemAdd(Life.Model.TileObjectItem item)
+		{
+			// The parent is the single tracked item listed among this item's children.
+			// SingleOrDefault throws if more than one tracked item matches.
+			if ((0 < item.ChildTileObjects.Count))
+			{
+				Life.Model.TileObjectItem parent = Common.Linq.Enumerable.SingleOrDefault<Life.Model.TileObjectItem>(this.items, ((Life.Model.TileObjectItem item1) => 
+        item.ChildTileObjects.Contains(item1)
+        ));
+				if ((null != parent))
+				{
+					// The parent's display is handed over to the new item instead of being
+					// released.
+					this.ItemChildAdd(parent, item);
+				}
+			}
+			this.items.Add(item);
+		}
+		
+		internal void ItemRemove(Life.Model.TileObjectItem item)
+		{
+			// Releases the display before dropping the item from the list.
+			this.ItemRemove(item, true);
+			this.items.Remove(item);
+		}
+		
+		internal void ItemsRemove(System.Collections.Generic.IEnumerable<Life.Model.TileObjectItem> items)
+		{
+			foreach (Life.Model.TileObjectItem item in items)
+			{
+				this.ItemRemoveRequest(item);
+			}
+		}
+		
+		internal void ItemRemoveRequest(Life.Model.TileObjectItem item)
+		{
+			// Snaps an owned display back to the item's model position, with Y fixed at 0, and to
+			// its rotation. Items without a display are ignored.
+			if (this.facade.WorldFacade().OwnsDisplay(item))
+			{
+				Life.Unity.Model.IDisplayObject display = this.facade.WorldFacade().GetDisplay(item);
+				display.Position = new Common.Math.Vector3F(item.PositionX, 0.0f, item.PositionZ);
+				display.Rotation = LifeViewMonoBehaviour.TileObjectDisplayObjectBase.DegreeToDirection(item.Rotation);
+			}
+		}
+		
+		internal bool ItemsContains(Life.Model.TileObjectItem item)
+		{
+			return this.items.Contains(item);
+		}
+		
+		internal Life.Unity.Model.IDisplayObject ItemGetDisplay(Life.Model.TileObjectItem item)
+		{
+			return this.facade.WorldFacade().GetDisplay(item);
+		}
+		
+		internal void ItemChangeRepresentation(Life.Model.TileObjectItem item, string bundle, ushort stage)
+		{
+			// Getting the job first invalidates any earlier pending load for this item. Only this
+			// newest result will be applied.
+			CastleLife.View.UnityTileObjectMainViewComponent.LoadJob job = this.GetLoadJobForItem(item);
+			Life.Unity.Model.UnityTileObjectRepresentationFactory.Load(new Life.Model.TileObjectItem[] {
+        item
+      }, new string[] {
+        bundle
+      }, new ushort[] {
+        stage
+      }, this.RepresentationLoadedCallback, new object[] {
+        job
+      }, this.facade.AssetsFacade());
+		}
+		
+		void ItemChangeRepresentation(Life.Model.TileObjectItem item, Life.Unity.Model.IDisplayObject display)
+		{
+			display.ParentScene = this.scene;
+			this.facade.WorldFacade().AddDisplay(item, display);
+		}
+		
+		/// <summary>
+		/// When remove is false the display is only detached from the world so the caller can reuse
+		/// it. When true it is also released.
+		/// </summary>
+		void ItemRemove(Life.Model.TileObjectItem item, bool remove)
+		{
+			this.invalidateLoadJob(item);
+			if (this.facade.WorldFacade().OwnsDisplay(item))
+			{
+				Life.Unity.Model.IDisplayObject display = this.facade.WorldFacade().RemoveDisplay(item);
+				if (remove)
+				{
+					display.Release();
+				}
+			}
+		}
+		
+		void ItemChildAdd(Life.Model.TileObjectItem item, Life.Model.TileObjectItem itemNew)
+		{
+			if (this.facade.WorldFacade().OwnsDisplay(item))
+			{
+				Life.Unity.Model.IDisplayObject display = this.facade.WorldFacade().GetDisplay(item);
+				// Detach without release, because the same display object is re-registered under
+				// the new item next.
+				this.ItemRemove(item, false);
+				this.ItemChangeRepresentation(itemNew, display);
+			}
+		}
+		
+		void RepresentationLoadedCallback(System.Collections.Generic.Dictionary<string, UnityEngine.GameObject> results, object[] data)
+		{
+			// Assumes results enumerate in the same order and count as the data array passed to
+			// Load. A mismatch would pair results with the wrong jobs.
+			int dataIndex = 0;
+			foreach (System.Collections.Generic.KeyValuePair<string, UnityEngine.GameObject> pair in results)
+			{
+				CastleLife.View.UnityTileObjectMainViewComponent.LoadJob job = data[dataIndex++] as CastleLife.View.UnityTileObjectMainViewComponent.LoadJob;
+				if (job.IsValid)
+				{
+					LifeViewMonoBehaviour.TileObjectDisplayObjectBase display = Life.Unity.Utility.UnityGameObjectHelper.FindComponent<LifeViewMonoBehaviour.TileObjectDisplayObjectBase>(pair.Value, true);
+					Life.Model.TileObjectItem item = display.Item;
+					// Clears any display already registered for the item before adding the new
+					// one. This call also drops the item from the list, so it is re-added below.
+					if (this.facade.WorldFacade().OwnsDisplay(item))
+					{
+						this.ItemRemove(item);
+					}
+					this.ItemChangeRepresentation(item, display);
+					if ((false == this.items.Contains(item)))
+					{
+						this.items.Add(item);
+					}
+					// Applies the model position and rotation to the new display.
+					this.ItemRemoveRequest(item);
+					if ((null != this.RepresentationLoaded))
+					{
+						this.RepresentationLoaded(this, new CastleLife.View.UnityTileObjectMainViewComponent.LoadedEventArgs(item, display));
+					}
+				}
+				else
+				{
+					// The load was superseded or cancelled, so the instantiated object is
+					// destroyed rather than leaked.
+					UnityEngine.Object.Destroy(pair.Value);
+				}
+			}
+		}
+		
+		void Input(object sender, Life.Unity.Model.UnityWindowElement.InputEventArgs eventArgs)
+		{
+			if ((eventArgs.InputInfo().EventTarget == Life.Unity.Controller.UnityInputHandler.EventTarget.World))
+			{
+				UnityEngine.Ray ray = this.facade.UnityView().UnityScene().ScreenPointToRay(eventArgs.InputInfo().WorldPosition);
+				System.Collections.Generic.IEnumerable<Life.Unity.Common.Collision.UnityRaycastHit> result = Life.Unity.Common.Collision.UnityCollision.RaycastAll(ray, this.facade.UnityView().UnityScene().Collider());
+				Life.Model.PlayfieldItem playfield = this.mediator.Facade().GetFacade<Life.Model.PlayfieldProxy>().GetPlayfield();
+				foreach (Life.Unity.Common.Collision.UnityRaycastHit hit in result)
+				{
+					// A hit collider may sit on a child object, so the parent transform is
+					// searched as well.
+					LifeViewMonoBehaviour.TileObjectDisplayObjectBase display = Life.Unity.Utility.UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.TileObjectDisplayObjectBase>(hit.Transform, true);
+					if ((null == display))
+					{
+						display = Life.Unity.Utility.UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.TileObjectDisplayObjectBase>(hit.Transform.parent, true);
+					}
+					// Scanning stops at the first hit that is not a tile object. Hits beyond it
+					// cannot claim the click.
+					if (((null != display) && (null != display.Item)))
+					{
+						if (display.Item.IsFirst(playfield))
+						{
+							// Only the item for which IsFirst holds takes the click. Blocking
+							// stops other handlers from receiving it.
+							eventArgs.Block();
+							UnityEngine.Vector3 v = ray.origin;
+							// Z is zeroed before the isometric conversion. The mediator gets a
+							// delta from the display's current position, not an absolute target.
+							v.z = 0f;
+							Common.Math.Vector3F newPosition = Life.Unity.Application.UnityConfig.IsometricTransform.XZToXY(Life.Unity.Utility.UnityConversionHelper.UnityToCommon(v));
+							this.mediator.UpdateItemPosition(display.Item, (newPosition - display.Position));
+							return;
+						}
+					}
+					else
+					{
+						break;
+					}
+				}
+			}
+		}
+		
+		CastleLife.View.UnityTileObjectMainViewComponent.LoadJob GetLoadJobForItem(Life.Model.TileObjectItem item)
+		{
+			CastleLife.View.UnityTileObjectMainViewComponent.LoadJob job = new CastleLife.View.UnityTileObjectMainViewComponent.LoadJob();
+			job.Item = item;
+			job.IsValid = true;
+			// Marks any pending job for this item stale before the new job replaces it in the map.
+			this.invalidateLoadJob(item);
+			if ((false == this.loadJobs.ContainsKey(item)))
+			{
+				this.loadJobs.Add(item, job);
+			}
+			else
+			{
+				this.loadJobs[item] = job;
+			}
+			return job;
+		}
+		
+		void invalidateLoadJob(Life.Model.TileObjectItem item)
+		{
+			if (this.loadJobs.ContainsKey(item))
+			{
+				this.loadJobs[item].IsValid = false;
+			}
+		}
+	}
+}

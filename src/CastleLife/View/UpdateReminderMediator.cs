@@ -1,0 +1,62 @@
+namespace CastleLife.View
+{
+	using Common.Mvc;
+	using Life.Model;
+	using Life.Model.Remote;
+	using Life.Unity;
+	using Life.Unity.Common.Mvc;
+	using Life.Unity.Controller;
+	using Life.Unity.Controller.Module;
+	using Life.Unity.Model;
+	using Life.Unity.View;
+
+	/// <summary>
+	/// Mediator for the update reminder.
+	/// </summary>
+	internal sealed class UpdateReminderMediator : UnityMediator<UpdateReminderMediator>
+	{
+		private readonly int currentVersionCode;
+
+		public UpdateReminderMediator(int currentVersionCode)
+		{
+			this.currentVersionCode = currentVersionCode;
+		}
+
+		public override void A()
+		{
+			this.B().A(this, CustomNotificationBase<UnityDefaultCustomEventNotification>.ID, CustomNotificationBase<RemoteSessionRequestedNotification>.ID);
+		}
+
+		public override void A(IViewNotification notification)
+		{
+			if (notification.Id == CustomNotificationBase<RemoteSessionRequestedNotification>.ID)
+			{
+				var sessionReceivedNotification = notification as RemoteSessionRequestedNotification;
+
+				// Prompts only when the session succeeded and reports a positive code above the
+				// running version; 0 means no version was sent.
+				if ((int)sessionReceivedNotification.Result == (int)RemoteOperationResultType.Success && 0 < sessionReceivedNotification.Session.aI && this.currentVersionCode < sessionReceivedNotification.Session.aI)
+				{
+					this.B().A(new UnityOpenPromptNotification(
+							new UnityPromptSimpleViewComponent(this, this.C(), Lbl.UnityPromptUpdate_Name, null, null, null), this));
+				}
+			}
+			else if (notification.Id == CustomNotificationBase<UnityDefaultCustomEventNotification>.ID)
+			{
+				var eventNotification = notification as UnityDefaultCustomEventNotification;
+
+				// Only events from this mediator's own prompt are handled; Open goes to the store,
+				// and any event shuts the view.
+				if (this.Equals(eventNotification.Owner))
+				{
+					if (eventNotification.Event == ViewEventAction.Open)
+					{
+						this.C().E().OpenMarket(string.Empty);
+					}
+
+					this.b().A(new UnityViewShutdownInvokeNotification());
+				}
+			}
+		}
+	}
+}

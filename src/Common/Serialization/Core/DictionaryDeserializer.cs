@@ -1,0 +1,105 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Common.Collection;
+using Common.Linq;
+using Common.Utility;
+
+namespace Common.Serialization.Core
+{
+    using System.Reflection;
+
+    internal sealed class DictionaryDeserializer : DeserializerBase
+    {
+        public DictionaryDeserializer(Options options, SafeDictionary<Type, Deserialize> customDeserializer = null)
+            : base(options, customDeserializer)
+        {
+        }
+
+        public override object Deserialize(object obj, Type targetType)
+        {
+            Assertion.Assert(targetType, "targetType");
+
+            if (obj == null)
+            {
+                return null;
+            }
+
+            var dictionary = obj as DecodedDictionary;
+
+            if (dictionary != null)
+            {
+                return DictionaryDeserialize(dictionary, targetType, null);
+            }
+            else if (obj is DecodedList && ReflectionHelper.IsTypeAssignableFrom(targetType, typeof (IList)))
+            {
+                // List elements are assumed to be dictionaries; an entry that is not one arrives
+                // here as null.
+                Type[] gtypes = targetType.GetGenericArguments();
+
+                var o = (IList)ReflectionHelper.CreateInstance(targetType);
+
+                foreach (var entry in (IList)obj)
+                {
+                    var instance = DictionaryDeserialize(entry as DecodedDictionary, gtypes[0], null);
+                    
+                    o.Add(instance);
+                }
+                return o;
+            }
+
+            return obj;
+        }
+
+        public override object Deserialize(object target, DecodedDictionary result)
+        {
+            return DictionaryDeserialize(result, target.GetType(), target as IDictionary);
+        }
+        
+        private object DictionaryDeserialize(DecodedDictionary dic, Type type, IDictionary target)
+        {
+            var instance = target;
+
+            if (instance == null)
+            {
+                // When the target accepts IDictionary<String, Object>, the decoded dictionary
+                // itself is returned with no copy and no key or value conversion.
+                if (ReflectionHelper.IsTypeAssignableFrom(type, typeof(IDictionary<String, Object>)))
+                {
+                    return dic;
+                }
+            }
+
+            if (instance == null)
+            {
+                instance = (IDictionary)ReflectionHelper.CreateInstance(type);
+            }
+
+            // The first generic argument is used as the value type, so this suits dictionaries
+            // with one type argument, and a non-generic type gives null here.
+            Type valueType = type.GetGenericArguments().FirstOrDefault();
+
+            foreach (var entry in dic)
+            {
+
+                string key = entry.Key;
+                object value = entry.Value;
+
+                if (DeserializeOptions.IgnoreCase)
+                {
+                    // Lowercasing can turn two keys into one, and Add then throws on the
+                    // duplicate.
+                    key = key.ToLower();
+                }
+
+                if (valueType != typeof(Object))
+                {
+                    value = ChangePrimitive(value, valueType);
+                }
+
+                instance.Add(key, value);
+            }
+            return instance;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+namespace Common.Serialization
+{
+    using Common.Serialization.Json;
+
+    public static class Extensions
+    {
+        /// <summary>
+        /// One shared handler with no custom deserializers serves every call in the process.
+        /// </summary>
+        private static readonly JsonHandler jsonHandler = new JsonHandler(null);
+
+        public static string ToJson(this object obj)
+        {
+            return jsonHandler.ToJson(obj);
+        }
+
+        public static JsonDictionary ToJsonDictionary(this string json)
+        {
+            return jsonHandler.ParseJsonDictionary(json, null);
+        }
+
+        public static T ToObject<T>(this string json)
+        {
+            return jsonHandler.ParseJson<T>(json, null);
+        }
+    }
+}

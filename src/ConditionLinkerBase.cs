@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using Common.Collection;
+using Common.Linq;
+using UnityEngine;
+
+public partial class LifeViewMonoBehaviour
+{
+    /// <summary>
+    /// Links several conditions so they open or close together once every registered condition has
+    /// reported back.
+    /// </summary>
+    public abstract class ConditionLinkerBase : MonoBehaviour
+    {
+        public enum LinkType
+        {
+            Default,
+            RequireAll,
+            RequireAny
+        }
+
+        public LinkType CheckLinkType;
+
+        private readonly List<ConditionBase> registeredConditions = new List<ConditionBase>();
+
+        /// <summary>
+        /// Evaluation waits until each registered condition has called back at least once; later
+        /// callbacks re-evaluate every time because the set stays empty.
+        /// </summary>
+        private readonly EnhancedHashSet<ConditionBase> awaitingCallback = new EnhancedHashSet<ConditionBase>();
+
+        public void Register(ConditionBase condition)
+        {
+            registeredConditions.Add(condition);
+
+            awaitingCallback.Add(condition);
+        }
+
+        public void Callback(ConditionBase condition)
+        {
+            awaitingCallback.Remove(condition);
+
+            if (0 == awaitingCallback.Count)
+            {
+                bool conditionMeetsCriteria;
+
+                if (LinkType.RequireAll == CheckLinkType)
+                {
+                    // RequireAll is checked by value; Default is turned into RequireAll in Awake,
+                    // so RequireAny is the only path to Any.
+                    conditionMeetsCriteria = registeredConditions.All(c => true == c.State);
+                }
+
+                else
+                {
+                    conditionMeetsCriteria = registeredConditions.Any(c => true == c.State);
+                }
+
+                if (conditionMeetsCriteria)
+                {
+                    registeredConditions.ForEach(c => c.Open());
+                }
+
+                else
+                {
+                    registeredConditions.ForEach(c => c.Close());
+                }
+            }
+        }
+
+        protected void Awake()
+        {
+            // Unset inspector values fall back to RequireAll.
+            if (default(LinkType) == CheckLinkType)
+            {
+                CheckLinkType = LinkType.RequireAll;
+            }
+        }
+    }
+}

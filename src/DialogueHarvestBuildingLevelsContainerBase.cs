@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using Common.Linq;
+using CastleLife.View;
+using Life.Model.Data;
+using Life.Model;
+using Life.Unity.View;
+using Life.Unity.Utility;
+
+public partial class ApplicationViewMonoBehaviour
+{
+	public abstract partial class DialogueHarvestBuildingLevelsContainerBase : LifeViewMonoBehaviour.DialogueBase, IUnityTileObjectItemsProcessor, IUnitySelectedObjectsProcessor
+	{
+		private void Refresh()
+		{
+			if (null == harvestBuildingItem)
+			{
+				throw new ArgumentNullException(GetType().Name + " requires " + typeof(IUnityTileObjectItemsProcessor).Name + " and containes one item " + typeof(HarvestBuildingItem).Name + ".");
+			}
+			// Existing tab views are snapshotted before the map is cleared so they can be reused
+			// in order; new ones are created only when there are more levels than old tabs.
+			DialogueHarvestBuildingLevelTabContainerBase[] array = dialogueByHarvestBuildingDefinition.Values.ToArray();
+			// Levels are re-read each refresh, so the tab count follows the building's current
+			// offers.
+			harvestBuildingDefinitions = GetHarvestBuildingsLevels();
+			dialogueByHarvestBuildingDefinition.Clear();
+			int num = 0;
+			foreach (HarvestBuildingDefinition harvestBuildingDefinition in harvestBuildingDefinitions)
+			{
+				// A selected level becomes SELECTED, another level in the produce offers becomes
+				// UNSELECTED, and every later upgrade level becomes LOCKED.
+				Action<DialogueHarvestBuildingLevelTabContainerBase> action = delegate(DialogueHarvestBuildingLevelTabContainerBase dialogue)
+				{
+					IUnityHarvestBuildingDefinitionsProcessor unityHarvestBuildingDefinitionsProcessor = dialogue.GetComponent(typeof(IUnityHarvestBuildingDefinitionsProcessor)) as IUnityHarvestBuildingDefinitionsProcessor;
+					unityHarvestBuildingDefinitionsProcessor.SetHarvestBuildingDefinitions(new HarvestBuildingDefinition[1] { harvestBuildingDefinition });
+					if (IsSelected(harvestBuildingDefinition))
+					{
+						dialogue.SetState(DialogueHarvestBuildingLevelTabContainerBase.State.SELECTED);
+					}
+					else if (IsCurrentlySelected(harvestBuildingDefinition))
+					{
+						dialogue.SetState(DialogueHarvestBuildingLevelTabContainerBase.State.UNSELECTED);
+					}
+					else
+					{
+						dialogue.SetState(DialogueHarvestBuildingLevelTabContainerBase.State.LOCKED);
+					}
+				};
+				DialogueHarvestBuildingLevelTabContainerBase dialogueHarvestBuildingLevelTabContainerBase = null;
+				// Reused tabs keep their old name and are not added to Contents again; only new
+				// tabs are named and added.
+				if (num < array.Length)
+				{
+					dialogueHarvestBuildingLevelTabContainerBase = array[num++];
+					action(dialogueHarvestBuildingLevelTabContainerBase);
+					dialogueHarvestBuildingLevelTabContainerBase.Refresh();
+				}
+				else
+				{
+					dialogueHarvestBuildingLevelTabContainerBase = UnityGameObjectHelper.FindComponent<DialogueHarvestBuildingLevelTabContainerBase>(UnityUIHelper.CreateChild(ItemsGrid.gameObject, ItemPrefab.gameObject));
+					// Names get a two-digit running index, for example the third tab becomes
+					// "<TypeName>-02".
+					dialogueHarvestBuildingLevelTabContainerBase.name = string.Format(GetType().Name + "-{0:00}", num++);
+					action(dialogueHarvestBuildingLevelTabContainerBase);
+					Contents.Add(dialogueHarvestBuildingLevelTabContainerBase);
+				}
+				// Reused tabs may have been hidden, so every tab used this round is activated
+				// again. Surplus old tabs beyond the level count are left as they are.
+				dialogueHarvestBuildingLevelTabContainerBase.gameObject.SetActive(true);
+				// Add throws if the same definition appears twice in the level list.
+				dialogueByHarvestBuildingDefinition.Add(harvestBuildingDefinition, dialogueHarvestBuildingLevelTabContainerBase);
+			}
+			ItemsGrid.Reposition();
+		}
+
+		private void HidePrefabs()
+		{
+			UnityUIHelper.HidePrefabs(ItemPrefab.gameObject);
+		}
+
+		/// <summary>
+		/// Builds the level chain: the produce-offer buildings sorted by category, then each next
+		/// upgrade found through the last level's construct offers.
+		/// </summary>
+		private IEnumerable<HarvestBuildingDefinition> GetHarvestBuildingsLevels()
+		{
+			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> dictionary = harvestBuildingItem.CollectOfferItems<HarvestBuildingItem>(Family.OfferProduce);
+			HarvestBuildingItem[] array = dictionary.Keys.ToArray();
+			Array.Sort(array, delegate(HarvestBuildingItem a, HarvestBuildingItem b)
+			{
+				return a.Definition.Category.CompareTo(b.Definition.Category);
+			});
+			List<HarvestBuildingDefinition> list = new List<HarvestBuildingDefinition>();
+			HarvestBuildingItem[] array2 = array;
+			foreach (HarvestBuildingItem harvestBuildingItem in array2)
+			{
+				list.Add(harvestBuildingItem.Definition);
+			}
+			// The loop stops only when the last level has no construct offer leading to a building
+			// definition, so a cycle in the data would never end. An empty produce-offer map makes
+			// Last() throw.
+			while (true)
+			{
+				IList<OfferDefinition> offerDefinitions = ((HarvestBuildingDefinition)list.Last()).CollectOfferDefinitions(Family.OfferConstruct);
+				OfferDefinition offerDefinition = offerDefinitions.FirstOrDefault((OfferDefinition o) => o.AsCachedObject is HarvestBuildingDefinition);
+				if (null == offerDefinition)
+				{
+					break;
+				}
+				list.Add(offerDefinition.AsCachedObject as HarvestBuildingDefinition);
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// True when the definition belongs to one of the buildings in the current produce offers.
+		/// </summary>
+		private bool IsCurrentlySelected(HarvestBuildingDefinition harvestBuildingDefinition)
+		{
+			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> dictionary = harvestBuildingItem.CollectOfferItems<HarvestBuildingItem>(Family.OfferProduce);
+			return dictionary.Any(delegate(KeyValuePair<HarvestBuildingItem, IList<OfferDefinition>> i)
+			{
+				return i.Key.Definition == harvestBuildingDefinition;
+			});
+		}
+
+		private bool IsSelected(HarvestBuildingDefinition harvestBuildingDefinition)
+		{
+			return selectedharvestBuildingDefinition == harvestBuildingDefinition;
+		}
+	}
+}

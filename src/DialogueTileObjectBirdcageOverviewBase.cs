@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Common.Linq;
+using CastleLife.View;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Common.Resource;
+using Life.Unity.Model;
+using Life.Unity.View;
+using Life.Unity.Utility;
+using UnityEngine;
+
+public partial class ApplicationViewMonoBehaviour
+{
+	/// <summary>
+	/// Cage overview: a fixed set of widget slots, offer views built from general offers, and a
+	/// shop panel that is closed by default.
+	/// </summary>
+	public abstract class DialogueTileObjectBirdcageOverviewBase : DialogueTileObjectBase, IUnityCustomOfferItemsProcessor, IUnityGeneralOfferItemsProcessor
+	{
+		public DialogueAdvancedOfferItemContainerBase OfferPrefab;
+
+		public DialogueAdvancedOfferItemContainerBase OfferNoRequirementPrefab;
+
+		public DialogueAdvancedOfferItemContainerBase OfferLimitExceededPrefab;
+
+		public DialogueWidgetItemContainerBase[] WidgetItemContainers;
+
+		public GameObject ShopGameObject;
+
+		private Dictionary<OfferItem, DialogueAdvancedOfferItemContainerBase> objectByItem = new Dictionary<OfferItem, DialogueAdvancedOfferItemContainerBase>();
+
+		private Transform offerPrefabParentTransform;
+
+		private IEnumerable<UnityUIHelper.ResetScrollViewHelper> resetScrollViewHelpers;
+
+		public override void Initialize(UnityViewProxy viewProxy)
+		{
+			if (null == offerPrefabParentTransform)
+			{
+				offerPrefabParentTransform = OfferPrefab.transform.parent;
+			}
+			UnityUIHelper.HidePrefabs(OfferPrefab.gameObject);
+			UnityUIHelper.HidePrefabs(OfferNoRequirementPrefab.gameObject);
+			UnityUIHelper.HidePrefabs(OfferLimitExceededPrefab.gameObject);
+			if (null == resetScrollViewHelpers)
+			{
+				resetScrollViewHelpers = UnityUIHelper.ResetScrollViewHelper.CollectScrollViews(base.gameObject);
+			}
+			base.Initialize(viewProxy);
+			RefreshWidgets();
+			// Widgets are filled before offers, and the shop is closed after both.
+			RefreshContent();
+			CloseShop();
+			base.RefreshButtons();
+			base.RefreshAnimations();
+		}
+
+		public override void Finish()
+		{
+			// GetDialogueKeys skips widget offers, so only keys that got a view are finished and
+			// destroyed. Any widget-offer keys are just cleared from the map.
+			foreach (OfferItem item in GetDialogueKeys())
+			{
+				objectByItem[item].Finish();
+				UnityEngine.Object.Destroy(objectByItem[item].gameObject);
+			}
+			objectByItem.Clear();
+			UnityUIHelper.ResetScrollViewHelper.ResetScrollViewHelpers(resetScrollViewHelpers);
+			base.Finish();
+		}
+
+		public override void RefreshOffer(OfferItem offerItem, RootItem sourceItem, object sourceParameter)
+		{
+			RefreshWidgets();
+			// Any offer refresh closes the shop so it is not left open over changed content.
+			CloseShop();
+			base.RefreshOffer(offerItem, sourceItem, sourceParameter);
+		}
+
+		[ObfuscationAttribute(Exclude = true)]
+		public void OpenShop()
+		{
+			ShopGameObject.SetActive(true);
+		}
+
+		[ObfuscationAttribute(Exclude = true)]
+		public void CloseShop()
+		{
+			ShopGameObject.SetActive(false);
+		}
+
+		/// <summary>
+		/// Meant as a button handler. The slot holding UIButton.current is highlighted and every
+		/// other slot goes back to Normal or Empty.
+		/// </summary>
+		[ObfuscationAttribute(Exclude = true)]
+		public void HighlightWidget()
+		{
+			DialogueWidgetItemContainerBase[] widgetItemContainers = WidgetItemContainers;
+			foreach (DialogueWidgetItemContainerBase dialogueWidgetItemContainerBase in widgetItemContainers)
+			{
+				UIButton[] componentsRecursively = UnityComponentHelper.FindComponentsRecursively<UIButton>(dialogueWidgetItemContainerBase.transform);
+				if (componentsRecursively.Any((UIButton b) => b == UIButton.current))
+				{
+					dialogueWidgetItemContainerBase.SetState(DialogueWidgetItemContainerBase.State.Highlight);
+				}
+				else if (null != dialogueWidgetItemContainerBase.WidgetItem)
+				{
+					dialogueWidgetItemContainerBase.SetState(DialogueWidgetItemContainerBase.State.Normal);
+				}
+				else
+				{
+					dialogueWidgetItemContainerBase.SetState(DialogueWidgetItemContainerBase.State.Empty);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Fills slots in order with widgets placed at GenericContent. Extra widgets beyond the
+		/// slot count are dropped, and unused slots are emptied.
+		/// </summary>
+		private void RefreshWidgets()
+		{
+			int num = 0;
+			foreach (WidgetItem item in from w in TileObjectItem.Contents
+				where w.PlacedAt == TileObjectItem.GenericContent
+				select w)
+			{
+				if (num >= WidgetItemContainers.Length)
+				{
+					break;
+				}
+				DialogueWidgetItemContainerBase dialogueWidgetItemContainerBase = WidgetItemContainers[num];
+				dialogueWidgetItemContainerBase.SetWidget(item, DialogueWidgetItemContainerBase.State.Normal);
+				// With a content parent, slots are attached to it rather than added to this
+				// dialog's Contents.
+				if (base.ContentParent != null)
+				{
+					dialogueWidgetItemContainerBase.SetContentParent(base.ContentParent);
+				}
+				else
+				{
+					Contents.Add(dialogueWidgetItemContainerBase);
+				}
+				num++;
+			}
+			for (int i = num; i < WidgetItemContainers.Length; i++)
+			{
+				DialogueWidgetItemContainerBase dialogueWidgetItemContainerBase2 = WidgetItemContainers[i];
+				dialogueWidgetItemContainerBase2.SetWidget(null, DialogueWidgetItemContainerBase.State.Empty);
+				if (base.ContentParent != null)
+				{
+					dialogueWidgetItemContainerBase2.SetContentParent(base.ContentParent);
+				}
+				else
+				{
+					Contents.Add(dialogueWidgetItemContainerBase2);
+				}
+			}
+			// States are reapplied from each slot's widget, which clears any earlier highlight.
+			DialogueWidgetItemContainerBase[] widgetItemContainers = WidgetItemContainers;
+			foreach (DialogueWidgetItemContainerBase dialogueWidgetItemContainerBase3 in widgetItemContainers)
+			{
+				if (null != dialogueWidgetItemContainerBase3.WidgetItem)
+				{
+					dialogueWidgetItemContainerBase3.SetState(DialogueWidgetItemContainerBase.State.Normal);
+				}
+				else
+				{
+					dialogueWidgetItemContainerBase3.SetState(DialogueWidgetItemContainerBase.State.Empty);
+				}
+			}
+		}
+
+		private void RefreshContent()
+		{
+			int num = 0;
+			foreach (OfferItem item2 in GetDialogueKeys().OrderBy(delegate(OfferItem item)
+			{
+				return ((EntityDefinitionBase)item.OfferDefinition).Entry;
+			}))
+			{
+				DialogueAdvancedOfferItemContainerBase dialogueAdvancedOfferItemContainerBase;
+				if (item2.State == OfferState.NoOfferedRequirements)
+				{
+					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferNoRequirementPrefab.gameObject));
+				}
+				else if (item2.State == OfferState.LimitExceeded)
+				{
+					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferLimitExceededPrefab.gameObject));
+				}
+				else
+				{
+					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferPrefab.gameObject));
+				}
+				if (null != UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueAdvancedOfferItemContainerBase))
+				{
+					UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueAdvancedOfferItemContainerBase).ObjectParameter = item2;
+				}
+				dialogueAdvancedOfferItemContainerBase.name = string.Format(GetType().Name + "-{0:00}", num++);
+				dialogueAdvancedOfferItemContainerBase.SetOfferItem(item2, null, item2.OfferDefinition.Rewards.CollectRewardDefinitions());
+				dialogueAdvancedOfferItemContainerBase.gameObject.SetActive(true);
+				objectByItem[item2] = dialogueAdvancedOfferItemContainerBase;
+				if (base.ContentParent != null)
+				{
+					dialogueAdvancedOfferItemContainerBase.SetContentParent(base.ContentParent);
+				}
+				else
+				{
+					Contents.Add(dialogueAdvancedOfferItemContainerBase);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Custom offers are ignored here; only general offers fill the map.
+		/// </summary>
+		public void SetCustomOfferItems(IEnumerable<OfferItem> offerItems)
+		{
+			foreach (OfferItem offerItem in offerItems)
+			{
+			}
+		}
+
+		public void SetGeneralOfferItems(IEnumerable<OfferItem> offerItems)
+		{
+			foreach (OfferItem offerItem in offerItems)
+			{
+				objectByItem.Add(offerItem, null);
+			}
+		}
+
+		/// <summary>
+		/// Widget offers are left out, so no offer view is made for them. ToArray makes a snapshot,
+		/// so the map can be changed while the result is iterated.
+		/// </summary>
+		private IEnumerable<OfferItem> GetDialogueKeys()
+		{
+			Dictionary<OfferItem, DialogueAdvancedOfferItemContainerBase>.KeyCollection keys = objectByItem.Keys;
+			return keys.Where((OfferItem o) => !(o.OfferDefinition.AsCachedObject is WidgetDefinition)).ToArray();
+		}
+	}
+}

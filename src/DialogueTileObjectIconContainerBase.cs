@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using CastleLife.View;
+using Common.Linq;
+using Life.Model;
+using Life.Unity.Common.Resource;
+using Life.Unity.Model;
+using Life.Unity.View;
+using Life.Unity.Utility;
+using UnityEngine;
+
+public partial class ApplicationViewMonoBehaviour
+{
+	/// <summary>
+	/// Shows the sprite of one tile object on a UIAdvancedTexture, or, if set, the sprite of the
+	/// item it upgrades from.
+	/// </summary>
+	public abstract class DialogueTileObjectIconContainerBase : LifeViewMonoBehaviour.DialogueBase, IUnityTileObjectItemsProcessor
+	{
+		public bool DisplayUpgradeFromItem;
+
+		private TileObjectItem tileObjectItem;
+
+		private IViewLoadJob loadJob;
+
+		public override void Initialize(UnityViewProxy viewProxy)
+		{
+			base.Initialize(viewProxy);
+			// Without a texture nothing is loaded and buttons and animations are refreshed at
+			// once. Otherwise they wait for the load callback.
+			if (null == GetComponent<UIAdvancedTexture>())
+			{
+				RefreshButtons();
+				RefreshAnimations();
+				return;
+			}
+			TileObjectDefinition tileObjectDefinition = tileObjectItem.Definition;
+			// The last entry of UpgradableFrom is used, and only when the list is non-empty.
+			if (DisplayUpgradeFromItem && 0 < tileObjectItem.UpgradableFrom.Count)
+			{
+				tileObjectDefinition = tileObjectItem.UpgradableFrom.Last().Definition;
+			}
+			loadJob = UnityTileObjectRepresentationFactory.FetchSprite(new TileObjectDefinition[1] { tileObjectDefinition }, OnSuccessLoad, null, GetViewLoadJobCallback());
+		}
+
+		public override void Finish()
+		{
+			// A pending load is finished so its callback cannot fire after close.
+			if (loadJob != null)
+			{
+				loadJob.Finish();
+				loadJob = null;
+			}
+			base.Finish();
+		}
+
+		public void SetTileObjects(IEnumerable<TileObjectItem> tileObjectItems)
+		{
+			// Only the first item is kept. An empty sequence makes First() throw.
+			tileObjectItem = tileObjectItems.First();
+		}
+
+		private void OnSuccessLoad(Dictionary<string, Texture2D> result, object[] parameters)
+		{
+			loadJob = null;
+			// An empty result keeps the old texture but still refreshes buttons and animations.
+			if (0 < result.Count)
+			{
+				KeyValuePair<string, Texture2D> keyValuePair = result.First();
+				GetComponent<UIAdvancedTexture>().mainTexture = keyValuePair.Value;
+				UnityUIHelper.MakePixelPerfect(base.transform);
+			}
+			RefreshButtons();
+			RefreshAnimations();
+		}
+	}
+}

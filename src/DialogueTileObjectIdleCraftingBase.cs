@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using Common.Linq;
+using CastleLife.View;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Model;
+using Life.Unity.View;
+using Life.Unity.Utility;
+
+public partial class ApplicationViewMonoBehaviour
+{
+	public abstract partial class DialogueTileObjectIdleCraftingBase : DialogueTileObjectBase, IUnityCustomOfferItemsProcessor, IUnityProduceOfferItemsProcessor, IUnityUpgradeOfferItemsProcessor, IUnitySelectedObjectsProcessor
+	{
+		public LifeViewMonoBehaviour.DialogueBase[] ProduceOfferItemsContainers;
+
+		public LifeViewMonoBehaviour.DialogueBase[] UpgradeOfferItemsContainers;
+
+		public DialogueHarvestBuildingLevelsContainerBase[] BuildingLevelsContainers;
+
+		private IEnumerable<OfferItem> upgradeOfferItems;
+
+		private IEnumerable<OfferItem> produceOfferItems;
+
+		private IEnumerable<OfferItem> customOfferItems;
+
+		private HarvestBuildingDefinition selectedHarvestBuildingDefinition;
+
+		public override void Initialize(UnityViewProxy viewProxy)
+		{
+			// The selection and levels are set before base initialization, and the items,
+			// selection and content after it. Buttons are refreshed before items and animations
+			// come last.
+			RefreshSelectedHarvestBuildings();
+			RefreshLevels();
+			base.Initialize(viewProxy);
+			base.RefreshButtons();
+			RefreshHarvestBuildingItems();
+			RefreshSelection();
+			RefreshContent();
+			base.RefreshAnimations();
+		}
+	}
+}

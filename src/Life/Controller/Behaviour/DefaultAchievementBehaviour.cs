@@ -1,0 +1,68 @@
+namespace Life.Controller.Behaviour
+{
+    using Common.Linq;
+
+
+    using Common.Tree;
+
+    using Life.Model;
+
+    //
+    // Check the tasks of an achievement.
+    internal sealed class DefaultAchievementBehaviour : QuestBehaviourBase
+    {
+        public DefaultAchievementBehaviour()
+        {
+        }
+
+        public override Composite<QuestBehaviourContext> A()
+        {
+            return new PrioritySelector<QuestBehaviourContext>
+
+            (
+
+                new IsUnacceptedCondition(this, new RestartAction(this)),
+
+                new Sequence<QuestBehaviourContext>
+                (
+
+                    new DecoratorContinue<QuestBehaviourContext>(new Sequence<QuestBehaviourContext>
+                    (
+
+                        // Check the next task in chain...
+                        new DynamicMultiplexSequence<QuestBehaviourContext, TaskDefinition>
+                        (
+
+                            startup: new CheckTaskSelector(this),
+
+                            activator: delegate(TaskDefinition task, QuestBehaviourContext context)
+                            {
+                                // The task is stored on the shared context, which is returned as
+                                // is; each task reuses the same context object.
+                                context.A(task);
+
+                                return context;
+                            },
+
+                            construct: delegate(QuestBehaviourContext context)
+                            {
+                                // Supplies the task sequence the multiplex sequence iterates.
+                                return context.a().c().f().I();
+                            }
+
+                        ),
+
+                        // Remove the behaviour.
+                        new RemoveBehaviourAction(this)
+
+                    )),
+
+                    // Notify the last completed task and flush.
+                    new NotifyLastCompletedTaskAndFlushAction(this)
+
+                )
+
+            );
+        }
+    }
+}

@@ -1,0 +1,591 @@
+using System;
+using Common.Linq;
+using Common.Tree;
+using Common.Utility;
+using Life.Model;
+using Life.Controller.Module;
+using Life.Model.Data;
+
+namespace Life.Controller.Behaviour
+{
+    abstract partial class HarvestBuildingBehaviourBase : TileObjectBehaviourBase
+    {
+        /// <summary>
+        /// A building that is not yet constructed takes one of two paths. If construction is
+        /// already running, it applies any boost and then checks whether it has finished. Otherwise
+        /// it starts construction and grants the start reward first, so a construction that is
+        /// instant can also finish in this same tick.
+        /// </summary>
+        protected sealed class ConstructAndRepairDecorator : Decorator<TileObjectBehaviourContext>
+        {
+            public ConstructAndRepairDecorator(HarvestBuildingBehaviourBase b, TileObjectViewState c)
+                : base(new IsUnconstructedCondition(
+                    b, 
+                    new IsConstructingChoice(
+                        b, 
+                        new Sequence<TileObjectBehaviourContext>(
+                            new ConstructBoostDecoratorContinue(b), 
+                            new FinishConstructionAndRepairSelector(b, c)), 
+                        new Sequence<TileObjectBehaviourContext>(
+                            new ConstructStartAction(b),
+                            new ConstructStartRewardDecoratorContinue(b), 
+                            new FinishConstructionAndRepairSelector(b, c)))))
+            {
+            }
+        }
+
+        /// <summary>
+        /// If construction has finished, this stops it, grants the finish reward and sets the final
+        /// view state; otherwise it only shows the Constructing state. RepairStopAction runs here
+        /// too, so repair fields are settled when construction completes.
+        /// </summary>
+        sealed class FinishConstructionAndRepairSelector : PrioritySelector<TileObjectBehaviourContext>
+        {
+            public FinishConstructionAndRepairSelector(HarvestBuildingBehaviourBase b, TileObjectViewState c, bool d = true)
+                : base(new IsConstructFinishCondition(b,
+                            new Sequence<TileObjectBehaviourContext>(
+                            new ConstructStopAction(b), 
+                            new ConstructFinishRewardDecoratorContinue(b, d),
+                            new RepairStopAction(b), 
+                            new SetViewStateDecoratorContinue(b, c))), 
+                       new SetViewStateDecoratorContinue(b, TileObjectViewState.Constructing))
+            {
+            }
+        }
+
+        protected sealed class DestructRunningAndProduceDecorator : Decorator<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// A remove event during destruction cancels it. Destruction is reset and production
+            /// restarts with Source.None, so the new cycle is timed from the current timestamp.
+            /// </summary>
+            public DestructRunningAndProduceDecorator(HarvestBuildingBehaviourBase b)
+                : base(new IsDestructingCondition(
+                    b, 
+                    new PrioritySelector<TileObjectBehaviourContext>(
+                        new IsRemoveEventCondition(
+                            new Sequence<TileObjectBehaviourContext>(
+                                new DestructResetAction(b), 
+                                new ProduceRestartAction(b, ProduceRestartAction.Source.None))), 
+                        new Sequence<TileObjectBehaviourContext>(
+                            new DestructBoostDecoratorContinue(b),
+                            new PrioritySelector<TileObjectBehaviourContext>(
+                                new IsDestructFinishCondition(
+                                    b, 
+                                    new Sequence<TileObjectBehaviourContext>(
+                                        new SetViewStateDecoratorContinue(b, TileObjectViewState.Destructed),
+                                        new DestructFinishRewardDecoratorContinue(b),
+                                        new DestructStopAction(b))),
+                                new SetViewStateDecoratorContinue(b, TileObjectViewState.Destructing)))))
+                    )
+            {
+            }
+        }
+
+        protected sealed class ProductionSingleDecorator : Decorator<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// Runs one production cycle at a time. When an apply event arrives after the cycle
+            /// finishes, the building harvests, stops and returns to Idle. A new cycle begins only
+            /// on a start-production event.
+            /// </summary>
+            public ProductionSingleDecorator(HarvestBuildingBehaviourBase b)
+                : base(new IsProducingChoice(
+                    b,
+                    new Sequence<TileObjectBehaviourContext>(
+                        new ProduceBoostAction(b),
+                        new PrioritySelector<TileObjectBehaviourContext>(
+                            new IsProduceFinishCondition(b,
+                                new PrioritySelector<TileObjectBehaviourContext>(
+                                    new IsApplyEventCondition(
+                                        new Sequence<TileObjectBehaviourContext>(
+                                            new ProduceHarvestAndRewardsAction(b),
+                                            new ProduceStopAction(b),
+                                            new SetViewStateDecoratorContinue(b, TileObjectViewState.Idle))),
+                                    new SetViewStateDecoratorContinue(b, TileObjectViewState.WaitForHarvestFull))),
+                            new SetViewStateDecoratorContinue(b, TileObjectViewState.Producing))), 
+                    new PrioritySelector<TileObjectBehaviourContext>(
+                        new IsStartProductionEventCondition(
+                            new ProductionStartSequence(b, ProduceRestartAction.Source.None)),
+                         new SetViewStateDecoratorContinue(b, TileObjectViewState.Idle))))
+            {
+            }
+        }
+
+        protected sealed partial class ProductionLoopDecorator : Decorator<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// Production counts as long-running from 900 seconds of ProductionDuration upward;
+            /// durations are in seconds because they are added with AddSeconds.
+            /// </summary>
+            private static bool IsLongRunning(TileObjectBehaviourContext a)
+            {
+                return 900f <= a.GetItem<HarvestBuildingItem>().GetBehaviour().ProductionDuration
+                    && 0f <= a.GetItem<HarvestBuildingItem>().GetBehaviour().RepairDuration;
+            }
+        }
+
+        protected sealed class ProductionLoopNeverBrokenDecorator : Decorator<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// Used for buildings that never break. Harvesting restarts the next cycle straight
+            /// away, and while the building is still unharvested the view state follows progress:
+            /// Producing, then WaitForHarvestHalf, then WaitForHarvestFull.
+            /// </summary>
+            public ProductionLoopNeverBrokenDecorator(HarvestBuildingBehaviourBase b, float c)
+                : base(new IsNotHarvestedCondition(
+                    b,
+                    new IsProducingChoice(
+                        b,
+                        new Sequence<TileObjectBehaviourContext>(
+                            new PrioritySelector<TileObjectBehaviourContext>(
+                                new IsProduceFinishCondition(b, null),
+                                new ProduceBoostAction(b)),
+                            new PrioritySelector<TileObjectBehaviourContext>(
+                                new Sequence<TileObjectBehaviourContext>(
+                                    new IsReadyForHarvestCondition(b, c, null),
+                                    new IsApplyEventCondition(
+                                        new Sequence<TileObjectBehaviourContext>(
+                                            new ProduceHarvestAndRewardsAction(b),
+                                            new ProductionStartSequence(b, ProduceRestartAction.Source.Harvest)))),
+                                new IsProduceFinishCondition(b,
+                                    new SetViewStateDecoratorContinue(b, TileObjectViewState.WaitForHarvestFull)),
+                                new IsReadyForHarvestCondition(b, c,
+                                    new SetViewStateDecoratorContinue(b, TileObjectViewState.WaitForHarvestHalf)),
+                                new SetViewStateDecoratorContinue(b, TileObjectViewState.Producing))),
+                        new ProductionStartSequence(b, ProduceRestartAction.Source.Constructing))))
+            {
+            }
+        }
+
+        protected sealed class ProductionDecayLoopDecorator : Decorator<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// Works like the never-broken loop, except that harvesting sets the view to Destructed
+            /// and downgrades the behaviour instead of starting a new cycle.
+            /// </summary>
+            public ProductionDecayLoopDecorator(HarvestBuildingBehaviourBase b, float c)
+                : base(new IsNotHarvestedCondition(
+                    b,
+                    new IsProducingChoice(
+                        b,
+                        new Sequence<TileObjectBehaviourContext>(
+                            new PrioritySelector<TileObjectBehaviourContext>(
+                                new IsProduceFinishCondition(b, null),
+                                new ProduceBoostAction(b)),
+                            new PrioritySelector<TileObjectBehaviourContext>(
+                                new Sequence<TileObjectBehaviourContext>(
+                                    new IsReadyForHarvestCondition(b, c, null),
+                                    new IsApplyEventCondition(
+                                        new Sequence<TileObjectBehaviourContext>(
+                                            new ProduceHarvestAndRewardsAction(b), 
+                                            new SetViewStateDecoratorContinue(b, TileObjectViewState.Destructed), 
+                                            new DowngradeBehaviourAction(b)))),
+                                new IsProduceFinishCondition(b,
+                                    new SetViewStateDecoratorContinue(b, TileObjectViewState.WaitForHarvestFull)),
+                                new IsReadyForHarvestCondition(b, c,
+                                    new SetViewStateDecoratorContinue(b, TileObjectViewState.WaitForHarvestHalf)),
+                                new SetViewStateDecoratorContinue(b, TileObjectViewState.Producing))),
+                        new ProductionStartSequence(b, ProduceRestartAction.Source.Constructing))))
+            {
+            }
+        }
+
+        protected sealed class ProductionStartSequence : Sequence<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// Every new cycle goes through this sequence, so the stored times are set before the
+            /// view switches to Producing.
+            /// </summary>
+            public ProductionStartSequence(HarvestBuildingBehaviourBase b, ProduceRestartAction.Source c)
+                : base(
+                    new ProduceRestartAction(b, c), 
+                    new SetViewStateDecoratorContinue(b, TileObjectViewState.Producing))
+            {
+            }
+        }
+
+        protected sealed partial class IsStartProductionEventCondition : Condition<TileObjectBehaviourContext>
+        {
+            private static bool Evaluate(TileObjectBehaviourContext a)
+            {
+                return a.HasEvent<PlayfieldStartProductionEvent>();
+            }
+        }
+
+        protected sealed partial class IsNotHarvestedCondition : Condition<TileObjectBehaviourContext>
+        {
+            private static bool Evaluate(TileObjectBehaviourContext a)
+            {
+                // A harvest time of 0 means the current cycle has not been harvested.
+                // ProduceRestartAction resets it to 0 for each new cycle.
+                return 0 == a.GetItem<HarvestBuildingItem>().GetHarvestTime();
+            }
+        }
+
+        protected sealed partial class ProduceRestartAction : TreeAction<TileObjectBehaviourContext>
+        {
+            public enum Source
+            {
+                None,
+                Harvest,
+                Repairing,
+                Constructing
+            }
+
+            /// <summary>
+            /// Picks the start of the new cycle according to its source. Harvest uses the last
+            /// harvest time, Repairing uses the Broken value, Constructing uses the last-modified
+            /// time, and None uses the current timestamp. The end time is the start plus
+            /// ProductionDuration, with times stored in ticks. For example, a start tick of T with
+            /// a duration of 3600 s gives an end of T + 36,000,000,000 ticks.
+            /// </summary>
+            private static void Execute(TileObjectBehaviourContext a, Source source)
+            {
+                var x = a.GetEvent<PlayfieldStartProductionEvent>();
+                // The source id is taken from the start-production event when one exists;
+                // otherwise it is cleared to null.
+                a.GetItem<HarvestBuildingItem>().SetSourceId(
+                    x == null ? (LongGuid?)null : x.GetLastHarvestDeveloperGUID());
+                var earliestStart = a.GetUnixTimeStamp();
+                switch (source)
+                {
+                    case Source.Harvest: earliestStart = a.GetItem<HarvestBuildingItem>().GetLastHarvestTime(); break;
+                    case Source.Repairing: earliestStart = a.GetItem<HarvestBuildingItem>().GetBroken(); break;
+                    case Source.Constructing: earliestStart = ((TileObjectItem)a.GetItem<HarvestBuildingItem>()).GetLastModified(); break;
+                }
+                a.GetItem<HarvestBuildingItem>().SetProductionStartTime(earliestStart);
+                a.GetItem<HarvestBuildingItem>().SetProductionEndTime(
+                    new DateTime(a.GetItem<HarvestBuildingItem>().GetProductionStartTime())
+                        .AddSeconds(a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().ProductionDuration).Ticks);
+                a.GetItem<HarvestBuildingItem>().SetHarvestTime(0);
+            }
+        }
+
+        protected sealed partial class ProduceResumeDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
+        {
+            private static bool Evaluate(TileObjectBehaviourContext a)
+            {
+                // A previous cycle can be resumed only if a history entry exists and its end time
+                // is positive.
+                var lastHarvest = a.GetItem<HarvestBuildingItem>().GetHistory().OfType<HarvestBuildingItem>().GetFirstEntryOrNull();
+                return null != lastHarvest && 0 < lastHarvest.GetProductionEndTime();
+            }
+
+            /// <summary>
+            /// Copies the cycle fields (source id, start, end and harvest time) back from history,
+            /// so the cycle continues from where it was rather than starting again.
+            /// </summary>
+            private static void DecorateSuccess(TileObjectBehaviourContext a)
+            {
+                var lastHarvest = a.GetItem<HarvestBuildingItem>().GetHistory().OfType<HarvestBuildingItem>().GetLastEntryOrNull();
+                a.GetItem<HarvestBuildingItem>().SetSourceId(lastHarvest.GetSourceId());
+                a.GetItem<HarvestBuildingItem>().SetProductionStartTime(lastHarvest.GetProductionStartTime());
+                a.GetItem<HarvestBuildingItem>().SetProductionEndTime(lastHarvest.GetProductionEndTime());
+                a.GetItem<HarvestBuildingItem>().SetHarvestTime(lastHarvest.GetHarvestTime());
+            }
+        }
+
+        protected sealed partial class IsProducingChoice : Choice<TileObjectBehaviourContext>
+        {
+            private static bool Evaluate(TileObjectBehaviourContext a)
+            {
+                // An end time of 0 means the building is not producing; ProduceStopAction writes 0
+                // there.
+                return 0 < a.GetItem<HarvestBuildingItem>().GetProductionEndTime();
+            }
+        }
+
+        protected sealed partial class ProduceBoostAction : TreeAction<TileObjectBehaviourContext>
+        {
+            private static bool Check(TileObjectBehaviourContext a)
+            {
+                return a.HasEvent<BoostEvent>();
+            }
+
+            /// <summary>
+            /// A boost pulls the end time earlier by ProductionDuration times BoostFactor, but
+            /// never before the current timestamp. For example, with a duration of 600 s, a factor
+            /// of 0.5 and 400 s left, 100 s remain. With a factor of 1, the end is clamped to now.
+            /// The boost count goes up even when the clamp applies.
+            /// </summary>
+            private static void Execute(TileObjectBehaviourContext a)
+            {
+                var boostedProductionDuration = a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().ProductionDuration *
+                                                (a.GetEvent() as BoostEvent).BoostFactor;
+
+                a.GetItem<HarvestBuildingItem>().SetProductionEndTime(
+                    Math.Max(new DateTime(a.GetItem<HarvestBuildingItem>().GetProductionEndTime()).AddSeconds(boostedProductionDuration * -1).Ticks, 
+                        a.GetUnixTimeStamp()));
+
+                a.GetItem<HarvestBuildingItem>().SetBoostCount(a.GetItem<HarvestBuildingItem>().GetBoostCount() + 1);
+                a.GetItem<HarvestBuildingItem>().SetLastModified(a.GetUnixTimeStamp());
+            }
+        }
+
+        protected sealed partial class IsProduceFinishCondition : Condition<TileObjectBehaviourContext>
+        {
+            private static bool Evaluate(TileObjectBehaviourContext a)
+            {
+                // The context timestamp is compared directly with stored ticks, so both must use
+                // the same unit.
+                return a.GetUnixTimeStamp() >= a.GetItem<HarvestBuildingItem>().GetProductionEndTime();
+            }
+        }
+
+        protected sealed partial class IsReadyForHarvestCondition : Condition<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// The cycle start is rebuilt as the end time minus the duration, and the cycle is
+            /// ready once the factor's share of the duration has passed. For example, with a
+            /// duration of 1000 s and a factor of 0.7, it is ready 700 s after the start. A factor
+            /// of 1.0 makes this the same as the end time. Because the start is derived from the
+            /// end time, a boost moves this threshold earlier too.
+            /// </summary>
+            private static bool Evaluate(TileObjectBehaviourContext a, float mininumCapacityFactor)
+            {
+                var productionDuration = a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().ProductionDuration;
+                var elementWindow = new DateTime(a.GetItem<HarvestBuildingItem>().GetProductionEndTime())
+                                        .AddSeconds(productionDuration * -1).AddSeconds(productionDuration * mininumCapacityFactor).Ticks;
+                return a.GetUnixTimeStamp() >= elementWindow;
+            }
+        }
+
+        protected sealed partial class ProduceStopAction : TreeAction<TileObjectBehaviourContext>
+        {
+            private static void Execute(TileObjectBehaviourContext a)
+            {
+                a.GetItem<HarvestBuildingItem>().SetProductionEndTime(0);
+                a.GetItem<HarvestBuildingItem>().SetHarvestTime(a.GetItem<HarvestBuildingItem>().GetProductionEndTime());
+            }
+        }
+
+        protected sealed partial class ProduceHarvestAndRewardsAction : TreeAction<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// Rewards are sent only when gear reward definitions exist. They are scaled by the
+            /// harvest factor, and a factor below 1 counts as an ideal harvest rather than a full
+            /// one. The last harvest time and the production count are always updated.
+            /// BecomeBrokenChoice reads that count.
+            /// </summary>
+            private static void Execute(TileObjectBehaviourContext a, HarvestBuildingBehaviourBase behaviour)
+            {
+                if (0 < a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().GetGearRewardDefinitions().Count)
+                {
+                    var harvestFactor = a.GetItem<HarvestBuildingItem>().GetProductionHarvestFactor(a.GetUnixTimeStamp());
+                    if (harvestFactor < 1)
+                    {
+                        a.GetItem<HarvestBuildingItem>().SetIdealHarvestCount(a.GetItem<HarvestBuildingItem>().GetIdealHarvestCount() + 1);
+                    }
+                    else
+                    {
+                        a.GetItem<HarvestBuildingItem>().SetFullHarvestCount(a.GetItem<HarvestBuildingItem>().GetFullHarvestCount() + 1);
+                    }
+                    behaviour.GetControllerInstance().SendNotification(
+                        new PlayerRewardsNotification
+                        {
+                            RewardDefinitions = a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().GetGearRewardDefinitions(),
+                            Factor = harvestFactor,
+                            ParentItem = a.GetItem<HarvestBuildingItem>()
+                        });
+                }
+                a.GetItem<HarvestBuildingItem>().SetLastHarvestTime(a.GetUnixTimeStamp());
+                a.GetItem<HarvestBuildingItem>().SetProductionCount(a.GetItem<HarvestBuildingItem>().GetProductionCount() + 1);
+            }
+        }
+
+        protected sealed partial class BecomeBrokenChoice : Choice<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// While the production count is at or below the minimum, the building never breaks.
+            /// Above it, a threshold is drawn in two steps: first a lower bound between min and min
+            /// + (max − min) × chanceToSurvive, then a value between that bound and max. The
+            /// building breaks when the count exceeds the threshold. For example, with min 2, max
+            /// 10 and chance 0.5, the lower bound falls between 2 and 6.
+            /// </summary>
+            private static bool Evaluate(TileObjectBehaviourContext a, int minimumSuccessCount, int maximumSuccessCount, double chanceToSurvive)
+            {
+                if (a.GetItem<HarvestBuildingItem>().GetProductionCount() <= minimumSuccessCount)
+                {
+                    return false;
+                }
+
+                var minimumSuccessChance = (maximumSuccessCount - minimumSuccessCount) * chanceToSurvive;
+                var minimumSuccess = RandomHelper.GetDouble(minimumSuccessCount, minimumSuccessCount + minimumSuccessChance);
+                var chanceChangedToDecay = RandomHelper.GetDouble(minimumSuccess, maximumSuccessCount);
+                return a.GetItem<HarvestBuildingItem>().GetProductionCount() > chanceChangedToDecay;
+            }
+        }
+
+        protected sealed class RepairDecorator : Decorator<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// Runs only while the Broken value is 0. During an active repair, it applies boosts
+            /// and restarts production once the repair has finished. Otherwise an apply event
+            /// starts the repair: a booked offer in the OK state repairs at once, and without it a
+            /// timed repair begins. With no event, the view waits for repair.
+            /// </summary>
+            public RepairDecorator(HarvestBuildingBehaviourBase b)
+                : base(new IsUnrepairedCondition(b,
+                        new IsRepairingChoice(b,
+                            new Sequence<TileObjectBehaviourContext>(
+                                new RepairBoostDecoratorContinue(b),
+                                new PrioritySelector<TileObjectBehaviourContext>(
+                                    new IsRepairFinishCondition(b, new Sequence<TileObjectBehaviourContext>(
+                                                                        new RepairStopAction(b),
+                                                                        new ProductionStartSequence(b, ProduceRestartAction.Source.Repairing))),
+                                    new SetViewStateDecoratorContinue(b, TileObjectViewState.Repairing))),
+                            new PrioritySelector<TileObjectBehaviourContext>(
+                                new IsApplyEventCondition(
+                                    new IsOfferStateChoice(b, 9275u, OfferState.OK,
+                                        new Sequence<TileObjectBehaviourContext>(
+                                            new BookOfferAction(b, 9275u), 
+                                            new RepairAutoAction(b), 
+                                            new RepairStartRewardDecoratorContinue(b), 
+                                            new SetViewStateDecoratorContinue(b, TileObjectViewState.Idle)),
+                                        new Sequence<TileObjectBehaviourContext>(
+                                            new RepairStartAction(b), 
+                                            new RepairStartRewardDecoratorContinue(b), 
+                                            new SetViewStateDecoratorContinue(b, TileObjectViewState.Repairing)))), 
+                                new SetViewStateDecoratorContinue(b, TileObjectViewState.WaitForRepair)))))
+            {
+            }
+        }
+
+        protected sealed partial class IsUnrepairedCondition : Condition<TileObjectBehaviourContext>
+        {
+            private static bool Evaluate(TileObjectBehaviourContext a)
+            {
+                return 0 == a.GetItem<HarvestBuildingItem>().GetBroken();
+            }
+        }
+
+        protected sealed partial class IsRepairFinishCondition : Condition<TileObjectBehaviourContext>
+        {
+            private static bool Evaluate(TileObjectBehaviourContext a)
+            {
+                return a.GetUnixTimeStamp() >= a.GetItem<HarvestBuildingItem>().GetRepairTime();
+            }
+        }
+
+        protected sealed partial class IsRepairingChoice : Choice<TileObjectBehaviourContext>
+        {
+            private static bool Evaluate(TileObjectBehaviourContext a)
+            {
+                // A repair time greater than 0 means a repair is in progress.
+                return 0 < a.GetItem<HarvestBuildingItem>().GetRepairTime();
+            }
+        }
+
+        protected sealed partial class RepairStartAction : TreeAction<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// Repair completes RepairDuration seconds after the current timestamp.
+            /// </summary>
+            private static void Execute(TileObjectBehaviourContext a)
+            {
+                var repairCompletionTime = new DateTime(a.GetUnixTimeStamp()).AddSeconds(a.GetItem<HarvestBuildingItem>().GetBehaviour().RepairDuration);
+                a.GetItem<HarvestBuildingItem>().SetRepairTime(repairCompletionTime.Ticks);
+                a.GetItem<HarvestBuildingItem>().SetBroken(0);
+            }
+        }
+
+        protected sealed partial class RepairBoostDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
+        {
+            private static bool Evaluate(TileObjectBehaviourContext a)
+            {
+                return a.HasEvent<BoostEvent>();
+            }
+
+            private static void DecorateSuccess(TileObjectBehaviourContext a)
+            {
+                // Uses the same clamped shortening as the production boost, so a boosted repair
+                // never ends before now.
+                var boostedRepairDuration = a.GetItem<HarvestBuildingItem>().GetBehaviour().RepairDuration *
+                                            (a.GetEvent() as BoostEvent).BoostFactor;
+
+                a.GetItem<HarvestBuildingItem>().SetRepairTime(
+                    System.Math.Max(new DateTime(a.GetItem<HarvestBuildingItem>().GetRepairTime()).AddSeconds(boostedRepairDuration * -1).Ticks,
+                        a.GetUnixTimeStamp()));
+
+                a.GetItem<HarvestBuildingItem>().SetRepairBoostCount(a.GetItem<HarvestBuildingItem>().GetRepairBoostCount() + 1);
+            }
+        }
+
+        protected sealed partial class RepairStopAction : TreeAction<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// Broken takes the repair time. The repair count goes up only when a repair actually
+            /// ran, meaning the repair time was positive.
+            /// </summary>
+            private static void Execute(TileObjectBehaviourContext a)
+            {
+                a.GetItem<HarvestBuildingItem>().SetBroken(a.GetItem<HarvestBuildingItem>().GetRepairTime());
+                if (0 < a.GetItem<HarvestBuildingItem>().GetRepairTime())
+                {
+                    var tileObjectItem = (TileObjectItem)a.GetItem<HarvestBuildingItem>();
+                    tileObjectItem.SetRepairCount(tileObjectItem.GetRepairCount() + 1);
+                }
+            }
+        }
+
+        protected sealed partial class RepairResetAction : TreeAction<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// A book notification is sent only for a non-zero meter id. Zeroing the production
+            /// count makes BecomeBrokenChoice's minimum apply again.
+            /// </summary>
+            private static void Execute(TileObjectBehaviourContext a, HarvestBuildingBehaviourBase behaviour, uint meterDefinitionId)
+            {
+                if (meterDefinitionId != 0u)
+                {
+                    behaviour.GetControllerInstance().SendNotification(
+                            new PlayerBookNotification { DefinitionId = meterDefinitionId });    
+                }
+                a.GetItem<HarvestBuildingItem>().SetHealTime(0);
+                a.GetItem<HarvestBuildingItem>().SetRepairTime(0);
+                a.GetItem<HarvestBuildingItem>().SetBroken(0);
+                a.GetItem<HarvestBuildingItem>().SetProductionCount(0);
+            }
+        }
+
+        protected sealed partial class RepairAutoAction : TreeAction<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// Setting the repair time to now lets IsRepairFinishCondition pass on the next
+            /// evaluation, so the repair completes at once.
+            /// </summary>
+            private static void Execute(TileObjectBehaviourContext a)
+            {
+                a.GetItem<HarvestBuildingItem>().SetRepairTime(a.GetUnixTimeStamp());
+            }
+        }    
+
+        protected sealed partial class RepairStartRewardDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
+        {
+            /// <summary>
+            /// The heal reward is granted only while heal time is 0. Setting it here keeps the
+            /// reward to once, until RepairResetAction clears it.
+            /// </summary>
+            private static bool Evaluate(TileObjectBehaviourContext a)
+            {
+                return 0 == a.GetItem<HarvestBuildingItem>().GetHealTime();
+            }
+
+            private static void DecorateSuccess(TileObjectBehaviourContext a, HarvestBuildingBehaviourBase behaviour)
+            {
+                if (0 < a.GetItem<HarvestBuildingItem>().GetBehaviour().GetHealRewardDefinitions().Count)
+                {
+                    behaviour.GetControllerInstance().SendNotification(
+                        new PlayerRewardsNotification
+                            {
+                                RewardDefinitions = a.GetItem<HarvestBuildingItem>().GetBehaviour().GetHealRewardDefinitions(),
+                                Factor = 1,
+                                ParentItem = a.GetItem<HarvestBuildingItem>()
+                            });
+                }
+                a.GetItem<HarvestBuildingItem>().SetHealTime(a.GetUnixTimeStamp());
+            }
+        }
+    }
+}

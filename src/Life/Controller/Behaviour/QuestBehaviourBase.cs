@@ -1,0 +1,642 @@
+using System;
+using Common.Linq;
+using Common.Mvc;
+using Common.Tree;
+using Common.Tree.Base;
+using Common.Utility;
+using Life.Controller.Module;
+using Life.Model;
+using Life.Model.Data;
+
+namespace Life.Controller.Behaviour
+{
+	/// <summary>
+	/// Base class for all quest behaviours.
+	/// </summary>
+	internal abstract class QuestBehaviourBase : IBehaviourContainer
+	{
+		/// <summary>
+		/// Null until the first call to A, which fills it from CreateComposite.
+		/// </summary>
+		protected Composite<QuestBehaviourContext> composite;
+
+		/// <summary>
+		/// Called at most once per instance, lazily from A, so subclasses can rely on Controller
+		/// and ItemManager being set by then if they are assigned before the first event.
+		/// </summary>
+		public abstract Composite<QuestBehaviourContext> CreateComposite();
+
+		#region Conditions
+		/// <summary>
+		/// True if quest event is an apply event.
+		/// </summary>
+		protected sealed class IsApplyEventCondition : Condition<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				return c.IsEvent<ApplyEvent>();
+			}
+		}
+		/// <summary>
+		/// True if quest event is a cancel event.
+		/// </summary>
+		protected sealed class IsCancelEventCondition : Condition<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				return c.IsEvent<CancelEvent>();
+			}
+		}
+		/// <summary>
+		/// True if quest event is a task event and the task of the event belongs to the context quest.
+		/// </summary>
+		protected sealed class IsQuestTaskFinishEventCondition : Condition<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				// The second test only runs once the first is true, so the cast cannot yield null
+				// here.
+				return c.IsEvent<QuestTaskFinishEvent>() &&
+				       c.Task == (c.Event as QuestTaskFinishEvent).A();
+			}
+		}
+		/// <summary>
+		/// True if quest has not been completed yet.
+		/// </summary>
+		protected sealed class IsUncompletedCondition : Condition<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				return 0L == c.Quest.F();
+			}
+		}
+		/// <summary>
+		/// True if quest has not been accepted yet and the requirements are met.
+		/// </summary>
+		protected sealed class IsAvailableCondition : Condition<QuestBehaviourContext>
+		{
+			public IsAvailableCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(context =>
+				{
+					// A nonzero value selects one availability check; zero selects a two-part
+					// check against the definition returned by c(), with an empty Family array as
+					// the second argument.
+					if (0L < context.Quest.I())
+					{
+						return context.Quest.a(behaviour.ItemManager);
+					}
+					else
+					{
+						return context.Quest.c().A(behaviour.ItemManager) && 
+						       context.Quest.c().A(behaviour.ItemManager, new Family[0]);
+					}
+				}, child)
+			{
+			}
+		}
+		/// <summary>
+		/// True if quest has not been accepted yet.
+		/// </summary>
+		protected sealed class IsUnacceptedCondition : Condition<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				return 0L == c.Quest.I();
+			}
+		}
+		/// <summary>
+		/// True if quests requires to wait for confirmation.
+		/// </summary>
+		protected sealed class IsAwaitingConfirmationChoice : Choice<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				return true == c.Quest.c().BD;
+			}
+		}
+		/// <summary>
+		/// True if quest is running (and not completed).
+		/// </summary>
+		protected sealed class IsRunningCondition : Condition<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				return false == c.Quest.G().HasValue;
+			}
+		}
+		/// <summary>
+		/// True if quest has not been waiting yet for the proper date - so it needs to wait
+		/// </summary>
+		protected sealed class IsWaitingCondition : Condition<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				// A later value than the context time means the quest is still before its
+				// scheduled moment.
+				return c.A() < c.Quest.I();
+			}
+		}
+		/// <summary>
+		/// True if quest has (previously) been declined
+		/// </summary>
+		protected sealed class IsDeclinedCondition : Condition<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				return 0L < c.Quest.K();
+			}
+		}
+		/// <summary>
+		/// True if quest expires if not completed on time
+		/// </summary>
+		protected sealed class IsTimeoutChoice : Choice<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				var iq = c.Quest;
+				// Zero or a negative value disables the timeout, so only a positive value can
+				// expire the quest; the context time must be strictly past it.
+				return 0L < iq.E() && c.A() > iq.E();
+			}
+		}
+		/// <summary>
+		/// True if quest has success or failure rewards defined.
+		/// </summary>
+		protected sealed class HasRewardsCondition : Condition<QuestBehaviourContext>
+		{
+			public HasRewardsCondition(QuestBehaviourBase behaviour, bool includeNonPublic, Composite<QuestBehaviourContext> child) :
+				base(context =>
+				{
+					var iqQuestItem = context.Quest;
+					if (includeNonPublic)
+					{
+						// With includeNonPublic, any defined reward counts; otherwise both lists
+						// are first filtered against Quest.B() and only a remaining match counts.
+						return 0 < iqQuestItem.c().D().Count ||
+						       0 < iqQuestItem.c().E().Count;
+					}
+					else
+					{
+						return iqQuestItem.c().D().
+							   A(context.Quest.B()).
+							   A() ||
+							   iqQuestItem.c().E().
+							   A(context.Quest.B()).
+							   A();
+					}
+				}, child)
+			{
+			}
+		}
+		/// <summary>
+		/// True if quest loops and has not reached its loop limit yet.
+		/// </summary>
+		protected sealed class HasLoopChoice : Choice<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				// A limit of zero means no looping. With a limit of 3, the choice holds while H()
+				// is 0 to 3, so H() values up to the limit itself still loop.
+				return 0u < c.Quest.c().az &&
+				       c.Quest.H() < c.Quest.c().az + 1u;
+			}
+		}
+		#endregion
+
+		#region Decorators & Selectors
+		/// <summary>
+		/// Filter context before stopping and processing a quest task.
+		/// </summary>
+		protected sealed class CheckTaskAndNotifyDecorator : Decorator<QuestBehaviourContext>
+		{
+			/// <summary>
+			/// Runs two selectors in order: the first stops the task if it is not yet in the
+			/// finished list, the second rewards and notifies a finished task that is not yet
+			/// rewarded. Optional tasks let the second selector succeed without a reward, so the
+			/// sequence does not fail on them.
+			/// </summary>
+			public CheckTaskAndNotifyDecorator(QuestBehaviourBase c) : 
+				base(new Sequence<QuestBehaviourContext>(
+					new PrioritySelector<QuestBehaviourContext>(
+						new IsTaskFinishedCondition(c, null),
+						new IsTaskCompletedSwitch(c, 
+							new StopTaskAction(c)
+					)),
+					new PrioritySelector<QuestBehaviourContext>(
+						new IsTaskRewardedCondition(c, null),
+						new IsTaskFinishedCondition(c,
+							new Sequence<QuestBehaviourContext>(
+								new FinishTaskRewardAction(c), 
+								new NotifyLastCompletedTaskAndFlushAction(c))
+						),
+						new IsTaskFamilyCondition(c, Family.TaskOptional, null)
+					)
+				)
+			)
+			{
+			}
+		}
+
+		/// <summary>
+		/// Filter context before stopping and processing a quest task.
+		/// </summary>
+		protected sealed class CheckTaskSelector : PrioritySelector<QuestBehaviourContext>
+		{
+			/// <summary>
+			/// Stops and rewards in one step, without the notification flush that
+			/// CheckTaskAndNotifyDecorator adds.
+			/// </summary>
+			public CheckTaskSelector(QuestBehaviourBase c) : 
+				base(
+					new IsTaskFinishedCondition(c, null),
+					new IsTaskCompletedSwitch(c, new Sequence<QuestBehaviourContext>(
+						new StopTaskAction(c),
+						new FinishTaskRewardAction(c)
+					))
+				)
+			{
+			}
+		}
+		#endregion
+
+		#region Task conditions
+		/// <summary>
+		/// True if task is in completed tasks list already.
+		/// </summary>
+		protected sealed class IsTaskFinishedCondition : Condition<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				return c.Quest.i().Contains(c.Task.X);
+			}
+		}
+		/// <summary>
+		/// True if task has been rewarded already.
+		/// </summary>
+		protected sealed class IsTaskRewardedCondition : Condition<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				return c.Quest.k().Contains(c.Task.X);
+			}
+		}
+		/// <summary>
+		/// Switches task completion family.
+		/// </summary>
+		protected sealed class IsTaskCompletedSwitch : Switch<QuestBehaviourContext, Family>
+		{
+			private static Family Evaluate(QuestBehaviourContext c)
+			{
+				return c.Task.y;
+			}
+		}
+		/// <summary>
+		/// True if task has a family equal to specified (ie. Optional or Required Tasks)
+		/// </summary>
+		protected sealed class IsTaskFamilyCondition : Condition<QuestBehaviourContext>
+		{
+			public IsTaskFamilyCondition(QuestBehaviourBase behaviour, Family targetFamily, Composite<QuestBehaviourContext> child) :
+				base(context => context.Task.y == targetFamily, child)
+			{
+			}
+		}
+		#endregion
+
+		#region Task decorators
+		/// <summary>
+		/// True if task - not neceesarily quest task - is completed.
+		/// Use it when checking the result of an optional task, do not use it to
+		/// filter the result of a required task (if quest checks only optional tasks, required tasks - that coul be finished -
+		/// will be ignored!)
+		/// </summary>
+		protected sealed class IsOptionalTaskCompletedDecoratorContinue : DecoratorContinue<QuestBehaviourContext>
+		{
+			public IsOptionalTaskCompletedDecoratorContinue(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(context => context.Task.A(behaviour.ItemManager, context.Quest.I()), child)
+			{
+			}
+		}
+		/// <summary>
+		/// True if task - not neceesarily quest task - is completed.
+		/// Use it when checking the result of a required task.
+		/// </summary>
+		protected sealed class IsRequiredTaskCompletedDecorator : Decorator<QuestBehaviourContext>
+		{
+			public IsRequiredTaskCompletedDecorator(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(context => context.Task.A(behaviour.ItemManager, context.Quest.I()), child)
+			{
+			}
+		}
+		#endregion
+
+		#region Actions
+		/// <summary>
+		/// Sets quest view state.
+		/// </summary>
+		protected sealed class SetViewStateDecoratorContinue : DecoratorContinue<QuestBehaviourContext>
+		{
+			/// <summary>
+			/// The notification is only sent when the view state actually changes; the child is
+			/// skipped if it already matches.
+			/// </summary>
+			public SetViewStateDecoratorContinue(QuestBehaviourBase behaviour, QuestViewState viewState) :
+				base(context => viewState != context.Quest.b(),
+					new TreeAction<QuestBehaviourContext>(context =>
+					{
+						behaviour.Controller.A(new QuestSetViewStateNotification
+						{
+							QuestItem = context.Quest,
+							ViewState = viewState
+						});
+					}))
+			{
+			}
+		}
+		/// <summary>
+		/// Sets quest result.
+		/// </summary>
+		protected sealed class SetResultAction : TreeAction<QuestBehaviourContext>
+		{
+			public SetResultAction(QuestBehaviourBase behaviour, bool result) :
+				base(context => context.Quest.a(result))
+			{
+			}
+		}
+
+		/// <summary>
+		/// True if quest final result is successful.
+		/// </summary>
+		protected sealed class IsSuccessChoice : Choice<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				// Reads Value without a HasValue check, so this choice must only be evaluated
+				// after a result has been set.
+				return true == c.Quest.G().Value;
+			}
+		}
+		/// <summary>
+		/// Stops quest.
+		/// </summary>
+		protected sealed class StopAction : TreeAction<QuestBehaviourContext>
+		{
+			private static void Perform(QuestBehaviourContext c)
+			{
+				var iq = c.Quest;
+				// With no positive expiry the stop time is the current context time; otherwise the
+				// stop is stamped with the expiry time.
+				iq.b(0L >= iq.E() ? c.A() : iq.E());
+			}
+		}
+		/// <summary>
+		/// Declines quest.
+		/// </summary>
+		protected sealed class DeclineAction : TreeAction<QuestBehaviourContext>
+		{
+			private static void Perform(QuestBehaviourContext c)
+			{
+				c.Quest.d(c.A());
+			}
+		}
+		/// <summary>
+		/// Removes complete behaviour if quest type is non-persistent.
+		/// </summary>
+		protected sealed class RemoveBehaviourAction : TreeAction<QuestBehaviourContext>
+		{
+			public RemoveBehaviourAction(QuestBehaviourBase behaviour) :
+				base(context =>
+				{
+					behaviour.Controller.A(new BehaviourUnregisterQuestNotification
+					{
+						QuestItem = context.Quest
+					});
+				})
+			{
+			}
+		}
+		/// <summary>
+		/// Restarts quest.
+		/// </summary>
+		protected sealed class RestartAction : TreeAction<QuestBehaviourContext>
+		{
+			private static void Perform(QuestBehaviourContext c)
+			{
+				var iq = c.Quest;
+				// The next start is the current context time plus the definition's aZ seconds. For
+				// example, aZ = 3600 puts the restart one hour later.
+				var time = new DateTime(c.A()).AddSeconds(iq.c().aZ);
+				iq.c(time.Ticks);
+				// The stop time and result are cleared so IsRunningCondition and
+				// IsUncompletedCondition hold again after the restart.
+				iq.b(0L);
+				iq.a(null);
+				// A positive Bb gives the restarted quest an expiry Bb seconds after the new
+				// start; otherwise zero disables the timeout check.
+				if (0f < iq.c().Bb)
+				{
+					iq.a(time.AddSeconds(iq.c().Bb).Ticks);
+				}
+				else
+				{
+					iq.a(0L);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Replicate user reward point for quest.
+		/// But instead of adding the reward directly to the user entity iteself (as UserItem's reward behaviour does)
+		/// it notifies the first flush which sends the player rewards together with the quest response
+		/// (This way it guarantees that the rewards are subscribed before sending the response!)
+		/// </summary>
+		protected sealed class FirstStartRewardAction : TreeAction<QuestBehaviourContext>
+		{
+			private static bool Evaluate(QuestBehaviourContext c)
+			{
+				// Zero or negative means the start reward has not been marked yet.
+				return 0L >= c.Quest.M();
+			}
+
+			private static void GiveRewards(QuestBehaviourBase behaviour, QuestBehaviourContext context)
+			{
+				var iq = context.Quest;
+				if (0 < iq.c().k().Count)
+				{
+					// Rewards are not retrieved directly into user's inventory, but
+					// send first to display reward views and then flush the inventory
+					behaviour.Controller.A(new PlayerRewardsNotification
+					{
+						RewardDefinitions = iq.c().k(),
+						Factor = 1f,
+						ParentItem = iq
+					});
+				}
+				// Mark reward
+				iq.e(behaviour.ItemManager.a());
+			}
+		}
+		/// <summary>
+		/// Replicate user reward point for quest success.
+		/// </summary>
+		protected sealed class SuccessRewardAction : TreeAction<QuestBehaviourContext>
+		{
+			public SuccessRewardAction(QuestBehaviourBase behaviour) :
+				base(context =>
+				{
+					var iq = context.Quest;
+					if (0 < iq.c().D().Count)
+					{
+						// Rewards are not retrieved directly into user's inventory, but
+						// send first to display reward views and then flush the inventory
+						behaviour.Controller.A(new PlayerRewardsNotification
+						{
+							RewardDefinitions = iq.c().D(),
+							Factor = 1f,
+							ParentItem = iq
+						});
+					}
+				})
+			{
+			}
+		}
+		/// <summary>
+		/// Replicate user reward point for quest failure.
+		/// </summary>
+		protected sealed class FailureRewardAction : TreeAction<QuestBehaviourContext>
+		{
+			public FailureRewardAction(QuestBehaviourBase behaviour) :
+				base(context =>
+				{
+					var iq = context.Quest;
+					if (0 < iq.c().E().Count)
+					{
+						// Rewards are not retrieved directly into user's inventory, but
+						// send first to display reward views and then flush the inventory
+						behaviour.Controller.A(new PlayerRewardsNotification
+						{
+							RewardDefinitions = iq.c().E(),
+							Factor = 1f,
+							ParentItem = iq
+						});
+					}
+				})
+			{
+			}
+		}
+		/// <summary>
+		/// Replicate user reward point for a quest task finish. 
+		/// Also flags the task as rewarded in quest.
+		/// </summary>
+		protected sealed class FinishTaskRewardAction : TreeAction<QuestBehaviourContext>
+		{
+			public FinishTaskRewardAction(QuestBehaviourBase behaviour) :
+				base(context =>
+				{
+					var td = context.Task;
+					if (0 < td.C().Count)
+					{
+						// Rewards are not retrieved directly into user's inventory, but
+						// send first to display reward views and then flush the inventory
+						behaviour.Controller.A(new PlayerRewardsNotification
+						{
+							RewardDefinitions = td.C(),
+							Factor = 1f,
+							ParentItem = context.Quest
+						});
+					}
+					// The check keeps the rewarded list free of duplicates when the action runs
+					// again for the same task.
+					if (!context.Quest.k().Contains(td.X))
+					{
+						context.Quest.k().Add(td.X);
+					}
+				})
+			{
+			}
+		}
+
+		/// <summary>
+		/// Stops quest task.
+		/// </summary>
+		protected sealed class StopTaskAction : TreeAction<QuestBehaviourContext>
+		{
+			private static void Perform(QuestBehaviourContext c)
+			{
+				var td = c.Task;
+				// The task is pushed only on its first addition to the finished list, so a
+				// repeated stop sends no second notification.
+				if (!c.Quest.i().Contains(td.X))
+				{
+					c.Quest.i().Add(td.X);
+					if (!c.CompletedTaskDefinitions.Contains(td))
+					{
+						c.CompletedTaskDefinitions.Push(td);
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Sends quest task completed notification for the last completed task.
+		/// Resets completed tasks list.
+		/// </summary>
+		protected sealed class NotifyLastCompletedTaskAndFlushAction : TreeAction<QuestBehaviourContext>
+		{
+			public NotifyLastCompletedTaskAndFlushAction(QuestBehaviourBase behaviour) :
+				base(context =>
+				{
+					if (0 < context.CompletedTaskDefinitions.Count)
+					{
+						// Only the most recently stopped task is announced; any older entries are
+						// discarded by the Clear below.
+						var iiTaskDefinition = context.CompletedTaskDefinitions.Pop();
+						behaviour.Controller.A(new QuestFinishTaskNotification
+						{
+							TaskDefinition = iiTaskDefinition,
+							ParentQuestItem = context.Quest
+						});
+						context.CompletedTaskDefinitions.Clear();
+					}
+				})
+			{
+			}
+		}
+		#endregion
+
+		#region Properties
+		public IController Controller
+		{
+			get;
+			internal set;
+		}
+		public UserItem User
+		{
+			get;
+			internal set;
+		}
+		public ItemManager ItemManager
+		{
+			get;
+			internal set;
+		}
+		#endregion
+
+		#region Overrides
+		public virtual void A(IMvcHandler handler, IBehaviourActor actor, IBehaviourTreeEvent treeEvent = null)
+		{
+			var iqc = new QuestBehaviourContext
+			{
+				Event = treeEvent,
+				Quest = actor as QuestItem
+			};
+			// The tree is built once, on the first call, and reused for every later call; each
+			// call gets a fresh context, so per-event state such as the completed task stack never
+			// carries over between calls.
+			if (null == composite)
+			{
+				composite = CreateComposite();
+			}
+			composite.a(iqc);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,67 @@
+using Life.Controller.Module;
+using Life.Controller.UI;
+using Life.Model;
+using Life.Controller;
+using Common.Mvc;
+using CastleLife.Controller;
+using Life.Model.Data;
+using System;
+using Common.Linq;
+using Common.Serialization;
+using Life.Data.Data;
+using Life.Model.Data.Events;
+using Life.Model.Data.Transaction;
+using CastleLife.Controller.Behaviour;
+using Common.Utility;
+using Common.Collections;
+using Life.Model.Repository;
+using Life.Model.Services;
+using Life.Model.Oven.Handler;
+using Common.Oven.Handler;
+using Common.Oven;
+using Life.Model.Oven;
+using System.Collections.Generic;
+
+namespace Life.Controller.Module
+{
+    /// <summary>
+    /// Registers the start-up command on creation and removes it on Dispose, so one live module
+    /// owns that notification ID.
+    /// </summary>
+    public sealed class FortuneWheelModule : IModule, IDisposable
+    {
+        private IMvcHandler mvcHandler;
+
+        private string userProxyName;
+
+        public FortuneWheelModule(IMvcHandler mvcHandler, string userProxyName)
+        {
+            this.mvcHandler = mvcHandler;
+            this.userProxyName = userProxyName;
+
+            this.mvcHandler.Controller().Register(FortuneWheelStartUpNotification.ID, new CastleLife.Controller.Commands.FortuneWheelCommands(this));
+        }
+
+        public void Dispose()
+        {
+            this.mvcHandler.Controller().Remove(FortuneWheelStartUpNotification.ID);
+        }
+
+        public void StartUp(uint entityDefinitionId)
+        {
+            var userProxy = this.mvcHandler.Model().Retrieve(this.userProxyName) as IUserProxy;
+            // Looks up an existing demand with this definition before booking a new one.
+            var fortuneWheelDemand = userProxy.User().AllDemand().ItemById(entityDefinitionId);
+
+            if(fortuneWheelDemand == null)
+            {
+                // Relies on the callback running before TriggerNotification returns; otherwise the
+                // registration below receives null.
+                this.mvcHandler.Controller().TriggerNotification(new PlayerBookNotification{ DefinitionId = entityDefinitionId, Callback=(IList<RootItem> items) => { fortuneWheelDemand = items.FirstOrNull() as DemandItem; }});
+            }
+
+            // A fresh behaviour is registered on every start-up call.
+            this.mvcHandler.Controller().TriggerNotification(new BehaviourRegisterDemandNotification{ DemandItem=fortuneWheelDemand, Behaviour = new CastleLife.Controller.Behaviour.DemandFortuneWheelBehaviour(mvcHandler.Controller())});
+        }
+    }
+}

@@ -1,0 +1,1171 @@
+using System;
+using System.Collections.Generic;
+using Common.Linq;
+using Common.Mvc;
+using Common.Utility;
+using Life.Controller.Commands;
+using Life.Model;
+
+namespace Life.Controller.Module
+{
+
+    /// <summary>
+    /// A controller module holding the player's proxy. It registers the proxy and
+    /// the player commands to the MVC loop and keeps the proxy's time up to date.
+    /// </summary>
+    public sealed class PlayerModule : IModule, IDisposable
+    {
+        /// <summary>
+        /// Returns the maximum number of loan deepth.
+        /// Reward (parent) --> 0 (depth)
+        /// |
+        /// --Loan #0 (child and parent) --> 1
+        ///    |
+        ///    --Loan #0_1 (child and parent) --> 2
+        ///       |
+        ///       --Loan #0_1_1 (child and parent) --> 3
+        ///          |
+        ///          --Loan #0_1_1_1 (child and parent) --> 4
+        ///             |
+        ///             --Loan #0_1_1_1_1 (child and parent) --> 5
+        /// </summary>
+        internal const int MaxBookLoanDepth = 5;
+
+        /// <summary>
+        /// Transaction id that marks an item as not linked to any server transaction.
+        /// StoreTransaction is only called for ids greater than this.
+        /// </summary>
+        internal const long DefaultTransaction = 0;
+
+        /// <summary>
+        /// Expiration value meaning the item never expires. HandleTransactions stores an expiration
+        /// only when the value is greater than this.
+        /// </summary>
+        internal const long InfinityExpiration = 0;
+
+        /// <summary>
+        /// Guards only the resource removal in CollectCountableItem. The other container changes in
+        /// this class are not locked.
+        /// </summary>
+        readonly object syncRoot = new object();
+        internal readonly PlayerProxy PlayerProxy;
+        private readonly IMvcHandler mvc;
+        private Random random = new Random();
+        private readonly Func<long> getTickDelegate;
+        private readonly UpdateHandler updateHandler;
+
+        public PlayerModule(IMvcHandler mvc, ItemManager itemManager, UpdateHandler updateHandler, TransactionManager transactionManager, Func<long> tickDelegate, uint container)
+        {
+            this.mvc = mvc;
+            this.getTickDelegate = tickDelegate;
+            this.updateHandler = updateHandler;
+
+            this.PlayerProxy = new PlayerProxy(itemManager, transactionManager, container);
+            this.PlayerProxy.SetTime(getTickDelegate());
+            this.mvc.Model.Register(PlayerProxy);
+
+            if (this.updateHandler != null)
+            {
+                this.updateHandler.Register(this.Update);
+                this.updateHandler.Register(this.UpdateMinute);
+            }
+
+            // Charges.
+            this.mvc.Controller.Register(PlayerChargesDebitNotification.ID, new PlayerChargeCommand(this));
+            this.mvc.Controller.Register(PlayerChargesBailmentNotification.ID, new PlayerChargeCommand(this));
+            this.mvc.Controller.Register(PlayerChargesRefundNotification.ID, new PlayerChargeCommand(this));
+
+            // Rewards.
+            this.mvc.Controller.Register(PlayerRewardUpfrontNotification.ID, new PlayerRewardUpfrontCommand(this));
+            this.mvc.Controller.Register(PlayerRewardsNotification.ID, new PlayerRewardCommand(this));
+            this.mvc.Controller.Register(PlayerBookNotification.ID, new PlayerBookCommand(this));
+            this.mvc.Controller.Register(PlayerDebitSingleNotification.ID, new PlayerDebitCommand(this));
+            this.mvc.Controller.Register(PlayerDebitListNotification.ID, new PlayerDebitCommand(this));
+            this.mvc.Controller.Register(PlayerDismissRewardsNotification.ID, new PlayerRewardCommand(this));
+
+            // Repositories.
+            this.mvc.Controller.Register(PlayerSwitchRepositoryNotification.ID, new PlayerSwitchRepositoryCommand(this));
+            this.mvc.Controller.Register(PlayerRemoveFromRepositoriesNotification.ID, new PlayerRemoveFromRepositoriesCommand(this));
+
+            // Collection.
+            this.mvc.Controller.Register(PlayerHandleTransactionsNotification.ID, new PlayerHandleTransactionsCommand(this));
+
+            // Start up.
+            this.mvc.Controller.Register(PlayerSetupRepositoriesNotification.ID, new PlayerSetupRepositoriesCommand(this));
+            this.mvc.Controller.Register(PlayerSetupTileObjectsNotification.ID, new PlayerSetupTileObjectsCommand(this));
+            this.mvc.Controller.Register(PlayerExpireDurationNotification.ID, new PlayerExpireCommand(this));
+            this.mvc.Controller.Register(PlayerExpireFixedNotification.ID, new PlayerExpireCommand(this));
+
+
+            // Bank.
+            this.mvc.Controller.Register(PlayerTrustAccountStoreNotification.ID, new PlayerTrustAccountCommand(this));
+            this.mvc.Controller.Register(PlayerTrustAccountClearNotification.ID, new PlayerTrustAccountCommand(this));
+            this.mvc.Controller.Register(PlayerTrustAccountDebitNotification.ID, new PlayerTrustAccountCommand(this));
+        }
+
+        #region Dispose
+
+        /// <inheritdoc />
+        public void Dispose()
+        {
+            this.mvc.Controller.Remove(PlayerChargesDebitNotification.ID,
+                PlayerChargesBailmentNotification.ID,
+                PlayerChargesRefundNotification.ID,
+                PlayerRewardUpfrontNotification.ID,
+                PlayerRewardsNotification.ID,
+                PlayerBookNotification.ID,
+                PlayerDebitSingleNotification.ID,
+                PlayerDebitListNotification.ID,
+                PlayerDismissRewardsNotification.ID,
+                PlayerSwitchRepositoryNotification.ID,
+                PlayerRemoveFromRepositoriesNotification.ID,
+                PlayerHandleTransactionsNotification.ID,
+                PlayerSetupRepositoriesNotification.ID,
+                PlayerSetupTileObjectsNotification.ID,
+                PlayerExpireDurationNotification.ID,
+                PlayerExpireFixedNotification.ID,
+                PlayerTrustAccountStoreNotification.ID,
+                PlayerTrustAccountClearNotification.ID,
+                PlayerTrustAccountDebitNotification.ID
+                );
+
+            if (this.updateHandler != null)
+            {
+                this.updateHandler.Remove(this.Update);
+                this.updateHandler.Remove(this.UpdateMinute);
+            }
+
+            this.mvc.Model.Remove<PlayerProxy>();
+        }
+
+        #endregion
+
+        #region Rewards
+
+        /// <summary>
+        /// Books every reward in each rank-valid definition's loan chain as new items. Amounts
+        /// below the loan's Min are raised to Min, and amounts that stay at zero or below are
+        /// skipped. Achievements are stored on sourceItem only when store is set and sourceItem is
+        /// not null.
+        /// </summary>
+        internal void BookReward(ICollection<RewardDefinition> definitions, RootItem sourceItem, float chance, bool store = true)
+        {
+            if (definitions == null)
+            {
+                throw new ArgumentNullException("definitions");
+            }
+
+            List<RewardDefinition.RewardStruct> achievements = new List<RewardDefinition.RewardStruct>();
+
+            foreach (RewardDefinition definition in definitions)
+            {
+                if (!definition.Valid(PlayerProxy.Rank))
+                {
+                    continue;
+                }
+
+                List<RewardDefinition> loans = new List<RewardDefinition>();
+                RecursiveReward(definition, loans, false);
+
+                foreach (RewardDefinition loan in loans)
+                {
+                    if (null == loan.ItemDefinition)
+                    {
+                        continue;
+                    }
+
+                    long availableAmount = loan.CalculateReward(chance);
+
+                    if (availableAmount < loan.Min)
+                    {
+                        availableAmount = loan.Min;
+                    }
+
+                    if (0 >= availableAmount)
+                    {
+                        continue;
+                    }
+
+                    // Booking also checks the deposit tree and books each created item's own
+                    // deposits through BookLoans. A definition whose tree does not resolve books
+                    // nothing.
+                    BookCountableItem(loan.ItemDefinition.Id, availableAmount, 0, 0);
+
+                    if (store && true == loan.Achievement)
+                    {
+                        achievements.Add(
+                            new RewardDefinition.RewardStruct
+                            {
+                                Definition = loan.ItemDefinition,
+                                TotalAmount = availableAmount
+                            }
+                        );
+                    }
+                }
+            }
+
+            if (store && null != sourceItem)
+            {
+                PlayerProxy.Store(achievements, sourceItem);
+            }
+        }
+
+        /// <summary>
+        /// Books already-rolled reward items. An item that produced nothing, because its deposit
+        /// tree did not resolve, adds no achievement.
+        /// </summary>
+        internal void BookRewardItem(ICollection<RewardItem> items, RootItem targetItem, bool store = true)
+        {
+            if (items == null)
+            {
+                throw new ArgumentNullException("items");
+            }
+
+            List<RewardDefinition.RewardStruct> achievements = new List<RewardDefinition.RewardStruct>();
+
+            foreach (RewardItem item in items)
+            {
+                List<RootItem> loaded = BookCountableItem(item.Definition, item.Amount, 0, 0);
+
+                if (0 == loaded.Count)
+                {
+                    continue;
+                }
+
+                if (store && true == item.RewardDefinition.Achievement)
+                {
+                    achievements.Add(
+                        new RewardDefinition.RewardStruct
+                        {
+                            Definition = PlayerProxy.ItemManager.Definitions.RootDefinitions[item.Definition],
+                            TotalAmount = item.Amount
+                        }
+                        );
+                }
+            }
+
+            if (store && null != targetItem)
+            {
+                PlayerProxy.Store(achievements, targetItem);
+            }
+        }
+
+        /// <summary>
+        /// Unlike BookReward, this throws on a null sourceItem. It also skips definitions whose
+        /// deposit tree does not resolve before walking the loan chain. The chain is built with
+        /// validateLoan set, so only resolvable deposits can be picked.
+        /// </summary>
+        internal void CollectReward(ICollection<RewardDefinition> definitions, RootItem sourceItem, float chance, bool store = true)
+        {
+            if (definitions == null)
+            {
+                throw new ArgumentNullException("definitions");
+            }
+
+            if (null == sourceItem)
+            {
+                throw new ArgumentNullException("sourceItem");
+            }
+
+            List<RewardDefinition.RewardStruct> achievements = new List<RewardDefinition.RewardStruct>();
+
+            foreach (RewardDefinition definition in definitions)
+            {
+                if (!definition.Valid(PlayerProxy.Rank))
+                {
+                    continue;
+                }
+
+                if (!DepositExist(definition.Id))
+                {
+                    continue;
+                }
+
+                // Recursively resolve loans.
+                List<RewardDefinition> rewards = new List<RewardDefinition>();
+                RecursiveReward(definition, rewards, true);
+
+                // Collect them.
+                foreach (RewardDefinition reward in rewards)
+                {
+                    long availableAmount = reward.CalculateReward(chance);
+
+                    if (availableAmount < reward.Min)
+                    {
+                        availableAmount = reward.Min;
+                    }
+
+                    // Each created item gets a kind-1 RewardItem pointing at it with sourceItem as
+                    // the source. Those items then have their own deposits booked with a chance of
+                    // 1.
+                    List<RootItem> items = CollectReward(reward, availableAmount, sourceItem);
+
+                    if (null != items)
+                    {
+                        BookLoans(items, availableAmount);
+                    }
+
+                    if (store && true == reward.Achievement)
+                    {
+                        achievements.Add(
+                            new RewardDefinition.RewardStruct
+                            {
+                                Definition = reward.ItemDefinition,
+                                TotalAmount = availableAmount
+                            }
+                        );
+                    }
+                }
+            }
+
+            // Achievements are stored even when the list is empty, because sourceItem is known to
+            // be non-null here.
+            if (store)
+            {
+                PlayerProxy.Store(achievements, sourceItem);
+            }
+        }
+
+        /// <summary>
+        /// Records kind-2 RewardItems that hold a definition and amount, and creates no items. The
+        /// chain is built without validateLoan, so deposits with unresolved trees can still be
+        /// recorded.
+        /// </summary>
+        internal void CollectRewardItem(ICollection<RewardDefinition> definitions, RootItem sourceItem, float chance)
+        {
+            if (definitions == null)
+            {
+                throw new ArgumentNullException("definitions");
+            }
+
+            if (null == sourceItem)
+            {
+                throw new ArgumentNullException("sourceItem");
+            }
+
+            foreach (RewardDefinition definition in definitions)
+            {
+                if(!definition.Valid(PlayerProxy.Rank))
+                {
+                    continue;
+                }
+
+                List<RewardDefinition> rewards = new List<RewardDefinition>();
+                RecursiveReward(definition, rewards, false);
+
+                foreach (RewardDefinition reward in rewards)
+                {
+                    if (null == reward.ItemDefinition)
+                    {
+                        continue;
+                    }
+
+                    long availableAmount = reward.CalculateReward(chance);
+
+                    if (availableAmount < reward.Min)
+                    {
+                        availableAmount = reward.Min;
+                    }
+
+                    CollectRewardItem(reward, availableAmount, sourceItem);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds the definition, then follows at most one randomly picked deposit per level. The
+        /// result is a single chain from the reward down through its loans, not a tree. The chain
+        /// stops at a definition with no deposits, a failed trigger roll or no eligible deposit.
+        /// </summary>
+        private void RecursiveReward(RewardDefinition definition, ICollection<RewardDefinition> rewards, bool validateLoan)
+        {
+            // The definition is added before any checks, so the list always holds at least the
+            // starting definition.
+            rewards.Add(definition);
+
+            // Shortcut.
+            if (0 == definition.Deposits.Count)
+            {
+                return;
+            }
+
+            // Trigger.Chance is compared on a 0..100 scale. For example, a Chance of 30 continues
+            // the chain only when the roll lands at or below 30, so roughly 30% of the time. When
+            // there is no trigger, the chain always continues.
+            if (null != definition.Trigger && random.NextDouble() * 100d > definition.Trigger.Chance)
+            {
+                return;
+            }
+
+            // Only deposits that are valid for the current rank are kept. When validateLoan is
+            // set, a deposit is also kept only if its whole definition tree resolves. Its weights
+            // are then handed to RandomHelper.Pick.
+            Dictionary<RewardDefinition, double> temp = definition.Deposits.
+                Where(item => item.Key.Valid(PlayerProxy.Rank) && (!validateLoan || DepositExist(item.Key.Id))).
+                ToDictionary(item => item.Key, item => item.Value);
+
+            if (0 == temp.Count)
+            {
+                return;
+            }
+
+            RewardDefinition randomReward = RandomHelper.Pick(temp, random);
+
+            RecursiveReward(randomReward, rewards, validateLoan);
+        }
+
+        /// <summary>
+        /// Only rewards whose Source is the parent's own id are debited. When no such reward
+        /// exists, no notification is sent.
+        /// </summary>
+        internal void DebitRewards(RootItem parentItem, bool silent = true)
+        {
+            List<RewardItem> rewards = parentItem.Inventory.RewardItems.
+                Where(reward => reward.Source == parentItem.Id).
+                ToList();
+
+            if (0 < rewards.Count)
+            {
+                this.mvc.Controller.Notify(
+                    new PlayerDebitListNotification
+                    {
+                        ItemIds = rewards.Select(reward => reward.Id),
+                        Silent = silent
+                    });
+            }
+        }
+
+        internal List<RootItem> BookCountableItem(uint definitionId, long amount, long transactionId = 0)
+        {
+            return BookCountableItem(definitionId, amount, 0, transactionId);
+        }
+
+        /// <summary>
+        /// Returns the looted items followed by every item booked from their deposits. The list is
+        /// empty when the definition's deposit tree does not resolve.
+        /// </summary>
+        internal List<RootItem> BookCountableItem(uint definitionId, long amount, long parentId, long transactionId)
+        {
+            List<RootItem> result = new List<RootItem>();
+
+            if (!DepositExist(definitionId))
+            {
+                return result;
+            }
+
+            List<RootItem> items = PrepareLoot(definitionId, amount, parentId);
+
+            if (null != items)
+            {
+                // Only positive ids are stored, so DefaultTransaction (0) and negative values
+                // never link items to a transaction.
+                if (0 < transactionId)
+                {
+                    foreach (RootItem item in items)
+                    {
+                        PlayerProxy.StoreTransaction(item, transactionId);
+                    }
+                }
+
+
+                result.AddRange(items);
+                List<RootItem> loans = BookLoans(items, amount, 0);
+
+                if (null != loans)
+                {
+                    result.AddRange(loans);
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Loots items by definition id. It considers optional parent items.
+        /// </summary>
+        private List<RootItem> PrepareLoot(uint definitionId, long amount, long parentId)
+        {
+            // An unknown id throws ArgumentException. The callers that refund charges or import
+            // transactions catch this and carry on.
+            RootDefinition apply = PlayerProxy.ItemManager.Definitions.RootDefinitions[definitionId];
+
+            if (null == apply)
+            {
+                throw new ArgumentException(string.Format("Tried to collect an unknown root definition by '{0}' @ '{1}'!", definitionId, parentId));
+            }
+
+            List<RootItem> rootItems = new List<RootItem>();
+
+            ResourceDefinition resource = apply as ResourceDefinition;
+
+            // Resources should always 'stack up'.
+            if (null != resource)
+            {
+                ResourceItem resourceItem = PlayerProxy.ResourceContainer.Add(resource, amount);
+                rootItems.Add(resourceItem);
+            }
+            else
+            {
+                // Non-resource definitions create one item per unit, so an amount of 3 gives three
+                // separate items. An amount of 0 or less creates none.
+                for (int i = 0; i < amount; i++)
+                {
+                    RootItem rootItem = PlayerProxy.Create<RootItem>(apply);
+                    rootItems.Add(rootItem);
+                }
+            }
+
+
+            // Newly created items are added to every repository their template names, before
+            // callers move them elsewhere.
+            SetupRepositories(rootItems);
+
+            return rootItems;
+        }
+
+        /// <summary>
+        /// Runs three steps in order and stops at the first false. The item is removed first, then
+        /// its booked loans, then its lender charges. CollectCountableItem either returns true or
+        /// throws.
+        /// </summary>
+        internal bool CollectCountableItem(uint definitionId, long amount = 1)
+        {
+            RootItem rootItem = PlayerProxy.ItemManager.RootItems.Get(definitionId);
+
+            return CollectCountableItem(rootItem, amount) && CollectBookLoans(rootItem) && CollectCharges(rootItem);
+        }
+
+        /// <summary>
+        /// Collects the given item.
+        /// </summary>
+        /// <param name="rootItem">Root item.</param>
+        private bool CollectCountableItem(RootItem rootItem, long amount)
+        {
+            if (null == rootItem)
+            {
+                throw new ArgumentNullException("rootItem");
+            }
+
+            // Zero is allowed. For a resource it removes nothing, while a non-resource item is
+            // still removed whatever the amount.
+            if (0 > amount)
+            {
+                 throw new ArgumentException("Value must not be negativ!");
+            }
+
+            ResourceItem resource = rootItem as ResourceItem;
+
+            if (null != resource)
+            {
+                lock (this.syncRoot)
+                {
+                    long toRemove = amount;
+
+                    PlayerProxy.ResourceContainer.Remove(resource.Definition, toRemove);
+                }
+            }
+            else
+            {
+                PlayerProxy.Remove(rootItem);
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Collects all charges connected to the given item (e.g. loans).
+        /// </summary>
+        private bool CollectCharges(RootItem rootItem)
+        {
+            if (null == rootItem)
+            {
+                throw new ArgumentNullException("rootItem");
+            }
+
+            bool valid = true;
+
+            // This goes from bottom, to the top.
+            IEnumerable<ChargeItem> charges = PlayerProxy.PlayerChargeContainer.ByLender(rootItem);
+
+            foreach (ChargeItem charge in charges)
+            {
+                PlayerProxy.Delete(charge);
+
+                try
+                {
+                    PrepareLoot(charge.Definition, charge.Amount, 0);
+                }
+                catch (ArgumentNullException)
+                {
+                    valid = false;
+                }
+                catch (ArgumentException)
+                {
+                    valid = false;
+                }
+            }
+
+            return valid;
+        }
+
+        /// <summary>
+        /// Removes the rewards booked for the given item and collects the items they were booked as.
+        /// </summary>
+        private bool CollectBookLoans(RootItem rootItem)
+        {
+            if (null == rootItem)
+            {
+                throw new ArgumentNullException("rootItem");
+            }
+
+            bool result = true;
+
+            Action<RootItem> debitLoansDelegate = null;
+            // Walks kind-1 rewards depth-first. The loaned item's own rewards are debited before
+            // the item itself is collected, so nested loans go first. A reward whose target is
+            // missing is still deleted, and it is logged and reported as false.
+            debitLoansDelegate = delegate(RootItem item)
+            {
+                IEnumerable<RewardItem> rewards = item.Rewards;
+
+                foreach (RewardItem reward in rewards)
+                {
+                    PlayerProxy.Delete(reward);
+
+                    if (1 == reward.Kind)
+                    {
+                        try
+                        {
+                            RootItem loanedItem = PlayerProxy.ItemManager.RootItems.Get(reward.Target);
+
+                            if (null != loanedItem)
+                            {
+                                debitLoansDelegate(loanedItem);
+                                CollectCountableItem(reward.Target, reward.Amount);
+                            }
+                            else
+                            {
+                                result = false;
+                                Log.Error("PlayerModule", "Reward {0} points to a missing item {1} of {2}!", reward, reward.Target, item);
+                            }
+                        }
+                        catch (ArgumentNullException)
+                        {
+                            result = false;
+                        }
+                        catch (ArgumentException)
+                        {
+                            result = false;
+                        }
+                    }
+                }
+            };
+
+            debitLoansDelegate(rootItem);
+
+            return result;
+        }
+
+        /// <summary>
+        /// Only charges on resource definitions are taken. Charges on other item kinds are passed
+        /// over, and the method always returns true.
+        /// </summary>
+        internal bool CollectChargesByDefinition(IEnumerable<ChargeDefinition> chargeDefinition, ushort additionalCount, float additionalRatio)
+        {
+            foreach (ChargeDefinition charge in chargeDefinition)
+            {
+                long amountPerCharge = charge.Calculate(additionalCount, additionalRatio);
+
+                ResourceDefinition resourceDefinition = charge.Item as ResourceDefinition;
+
+                if (null != resourceDefinition)
+                {
+                    PlayerProxy.ResourceContainer.Remove(resourceDefinition, amountPerCharge);
+                }
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Books each charge amount as a new countable item. Item creation never depends on the
+        /// result, which is always true.
+        /// </summary>
+        internal bool BookLoans(IEnumerable<ChargeDefinition> chargeDefinition, ushort additionalCount, float additionalRatio)
+        {
+            foreach (ChargeDefinition charge in chargeDefinition)
+            {
+                long amountPerCharge = charge.Calculate(additionalCount, additionalRatio);
+
+                this.BookCountableItem(charge.Item.Id, amountPerCharge);
+            }
+
+            return true;
+        }
+
+        internal void CollectLoans(IEnumerable<ChargeDefinition> chargeDefinition, float chance, RootItem rootItem)
+        {
+            if (null == rootItem)
+            {
+                throw new ArgumentNullException("rootItem");
+            }
+
+            foreach (ChargeDefinition charge in chargeDefinition)
+            {
+                // Only bailment charges create ChargeItems. They point from the charge's item
+                // definition to rootItem, using an amount calculated for a count of 1.
+                if (charge.Family == Family.ChargeBailment)
+                {
+                    long basedAmount = charge.Calculate(1, chance);
+
+                    ChargeItem item = PlayerProxy.Create<ChargeItem>(charge);
+                    item.ChargeAmount = basedAmount;
+                    item.Source = charge.Item.Id;
+                    item.Target = rootItem.Id;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Each invoice becomes a non-premature ChargeItem that holds its total fee and targets
+        /// rootItem.
+        /// </summary>
+        internal void BookLoans(IEnumerable<ChargeDefinition.ChargeInvoice> chargeInvoices, RootItem rootItem)
+        {
+            if (null == rootItem)
+            {
+                throw new ArgumentNullException("rootItem");
+            }
+
+            foreach (ChargeDefinition.ChargeInvoice invoice in chargeInvoices)
+            {
+                ChargeItem charge = PlayerProxy.Create<ChargeItem>(invoice.ChargeDefinition);
+                charge.ChargeAmount = invoice.TotalFeeAmount;
+                charge.Source = invoice.ChargeDefinition.Item.Id;
+                charge.Target = rootItem.Id;
+                charge.Premature = false;
+            }
+        }
+
+        internal void CollectLoans(RootItem rootItem)
+        {
+            if (null == rootItem)
+            {
+                throw new ArgumentNullException("rootItem");
+            }
+
+            // Charges sourced from the item are deleted with no refund. BookPrematureLoans is the
+            // variant that gives the amounts back.
+            IEnumerable<ChargeItem> charges = PlayerProxy.PlayerChargeContainer.BySource(rootItem);
+
+            // Delete them directly.
+            foreach (ChargeItem charge in charges)
+            {
+                PlayerProxy.Delete(charge);
+            }
+        }
+
+        #endregion
+
+        #region Refund
+
+        /// <summary>
+        /// Refunds all charges sourced from the given item.
+        /// </summary>
+        internal bool BookPrematureLoans(RootItem rootItem)
+        {
+            if (null == rootItem)
+            {
+                throw new ArgumentNullException("rootItem");
+            }
+
+            bool valid = true;
+
+            IEnumerable<ChargeItem> charges = PlayerProxy.PlayerChargeContainer.BySource(rootItem);
+
+            // This goes from bottom, to the top.
+            foreach (ChargeItem charge in charges)
+            {
+                PlayerProxy.Delete(charge);
+
+                try
+                {
+                    PrepareLoot(charge.Definition, charge.Amount, 0);
+                }
+                catch (ArgumentNullException)
+                {
+                    valid = false;
+                }
+                catch (ArgumentException)
+                {
+                    valid = false;
+                }
+            }
+
+            return valid;
+        }
+
+        #endregion
+
+        #region Bank
+
+        /// <summary>
+        /// Imports each transaction in the token once. Transactions whose non-zero id is already in
+        /// the history are skipped, while id 0 is never deduplicated. Returns true only if at least
+        /// one item of a non-zero transaction was imported.
+        /// </summary>
+        internal bool HandleTransactions(string token, long expiration)
+        {
+            if (token == null)
+            {
+                throw new ArgumentNullException("token");
+            }
+
+            if (PlayerProxy.ServerTime == null)
+            {
+                throw new InvalidOperationException("Lord of rings is missing!");
+            }
+
+            Dictionary<long, uint> keys = new Dictionary<long, uint>();
+            ICollection<TransactionHistoryItem> history = PlayerProxy.Transactions.History;
+
+            // One timestamp is taken for the whole call, so all history entries written by this
+            // import share the same Imported value.
+            long ticks = DateTime.UtcNow.Ticks;
+
+            foreach (TransactionContainer transaction in PlayerProxy.ServerTime.TransactionParser(token))
+            {
+                long transactionId = transaction.TransactionId;
+
+                if (transactionId != 0 && history.Any(t => t.Key.Equals(transactionId)))
+                {
+                    continue;
+                }
+
+                // Handle all items.
+                foreach (TransactionItem item in transaction.Items)
+                {
+                    uint definitionId = item.DefinitionId;
+                    long amount = item.TransactionAmount;
+
+                    try
+                    {
+                        // The transaction id is passed in the parent-id slot of PrepareLoot, where
+                        // it only appears in the error message. Items from this path are not
+                        // linked through StoreTransaction.
+                        List<RootItem> rootItems = PrepareLoot(definitionId, amount, transactionId);
+
+                        if (null != rootItems)
+                        {
+                            foreach (RootItem rootItem in rootItems)
+                            {
+                                PlayerProxy.StoreTemplate(rootItem, item.Json);
+
+                                // Move this item into a desired repository.
+                                if (0 < item.RepositoryId)
+                                {
+                                    RepositoryItem repositoryItem = PlayerProxy.ItemManager.RepositoryItems.Get(item.RepositoryId);
+                                    if (null != repositoryItem)
+                                    {
+                                        repositoryItem.Contents.Add(rootItem);
+                                    }
+                                }
+
+                                // Set expiration date, if the given duration is greater 0.
+                                if (0 < expiration)
+                                {
+                                    PlayerProxy.StoreExpiration(rootItem, expiration);
+                                }
+
+                                if (DepositExist(definitionId))
+                                {
+                                    // This call books deposits for the whole rootItems list, and
+                                    // it sits inside the per-item loop. With N created items,
+                                    // every item's deposits are booked N times.
+                                    BookLoans(rootItems, 1f, transactionId);
+                                }
+                            }
+                        }
+
+                        // Counting happens only after the loot step succeeds, so items that throw
+                        // ArgumentException are left out of TotalItems.
+                        if (transactionId != 0)
+                        {
+                            if (!keys.ContainsKey(transactionId))
+                            {
+                                keys.Add(transactionId, 1);
+                            }
+                            else
+                            {
+                                keys[transactionId] = keys[transactionId] + 1;
+                            }
+                        }
+                    }
+                    catch (ArgumentException)
+                    {
+                        continue;
+                    }
+                }
+
+                // A history entry is written only if some item of this transaction was counted. A
+                // transaction whose items all failed can therefore come back in a later token.
+                uint numberOfItems;
+
+                if (keys.TryGetValue(transactionId, out numberOfItems))
+                {
+                    TransactionHistoryItem historyItem = PlayerProxy.CreateHistory<TransactionHistoryItem>();
+                    historyItem.Key = transactionId;
+                    historyItem.TotalItems = numberOfItems;
+                    historyItem.Imported = ticks;
+                }
+
+                PlayerProxy.ClearHistory();
+            }
+
+            // Marks the token after every transaction has been processed, including ones that were
+            // skipped or failed.
+            PlayerProxy.ServerTime.MarkTransactions(token);
+
+            return 0 < keys.Count;
+        }
+
+        #endregion
+
+        #region Repositories
+
+        /// <summary>
+        /// The item is removed from every repository first, so after a switch it lives in the
+        /// target repository only.
+        /// </summary>
+        internal void SwitchRepository(RootItem rootItem, RepositoryItem repositoryDefinition)
+        {
+            if (null == rootItem)
+            {
+                throw new ArgumentNullException("rootItem");
+            }
+
+            if (null == repositoryDefinition)
+            {
+                throw new ArgumentNullException("repositoryDefinition");
+            }
+
+            RemoveFromRepositories(rootItem);
+
+            repositoryDefinition.Contents.Add(rootItem);
+        }
+
+        /// <summary>
+        /// Removes an item from all repositories.
+        /// </summary>
+        internal void RemoveFromRepositories(RootItem rootItem)
+        {
+            if (null == rootItem)
+            {
+                throw new ArgumentNullException("rootItem");
+            }
+
+            // The matches are evaluated lazily while Contents change inside the loop. Whether that
+            // is allowed depends on how RepositoryItems enumerates.
+            IEnumerable<RepositoryItem> repositories = PlayerProxy.ItemManager.RepositoryItems.Where(r => r.Contains(rootItem));
+
+            foreach (RepositoryItem repository in repositories)
+            {
+                repository.Contents.Remove(rootItem);
+            }
+        }
+
+        #endregion
+
+        internal void SetupTileObjects()
+        {
+            ItemManager inventory = PlayerProxy.ItemManager;
+
+            IEnumerable<TileObjectItem> tileObjects = inventory.Tiles.Backpack;
+
+            // For each backpack tile, the tile is added to the Extension list of each of its
+            // extensions, which gives the reverse link. Running this twice adds the tile again.
+            foreach (TileObjectItem tileObject in tileObjects)
+            {
+                foreach (TileObjectItem extensionObject in tileObject.Extensions)
+                {
+                    extensionObject.Extension.Add(tileObject);
+                }
+            }
+        }
+
+        internal void SetupRepositories()
+        {
+            SetupRepositories(PlayerProxy.ItemManager.RootItems);
+        }
+
+        internal void SetupRepositories(IEnumerable<RootItem> items)
+        {
+            if (items == null)
+            {
+                throw new ArgumentNullException("items");
+            }
+
+            ItemManager record = PlayerProxy.ItemManager;
+
+            foreach (RootItem item in items)
+            {
+                // Items without a template are left out of all repositories.
+                if (null != item.Template)
+                {
+                    foreach (RepositoryDefinition definition in item.Template.Repositories)
+                    {
+                        // Each item goes into every existing repository item of each definition
+                        // its template lists. If none exists, nothing is added for that
+                        // definition.
+                        ICollection<RepositoryItem> list = record.RepositoryItems.ByDefinitionId(definition.Id, false);
+
+                        foreach (RepositoryItem pointer in list)
+                        {
+                            pointer.Contents.Add(item);
+                        }
+                    }
+                }
+            }
+        }
+
+        private bool DepositExist(uint definitionId)
+        {
+            bool b = true;
+
+            Action<uint, long, int> collectDelegate = null;
+            collectDelegate = delegate(uint itemId, long amount, int depth)
+            {
+                // Pre-increment: the first call passes depth 1, so the root definition is checked
+                // at depth 2. That leaves four nested deposit levels before the limit of 5 throws.
+                // A deposit cycle in the definitions therefore ends in this exception rather than
+                // in endless recursion.
+                if (++depth > MaxBookLoanDepth)
+                {
+                    throw new StackOverflowException(string.Format(
+                        "Reached the maximum loan depth ({0})! Aborting to book charges", MaxBookLoanDepth));
+                }
+
+                RootDefinition rootDefinition = PlayerProxy.ItemManager.Definitions.RootDefinitions[itemId];
+
+                if (null == rootDefinition)
+                {
+                    b = false;
+                    return;
+                }
+
+                // Every deposit branch is walked, not a random pick. One unknown definition
+                // anywhere in the tree makes the whole check false, and the walk still goes on
+                // through the other branches.
+                foreach (RewardDefinition deposit in rootDefinition.Deposits)
+                {
+                    collectDelegate(deposit.ItemDefinition.Id, deposit.BaseAmount, depth);
+                }
+            };
+
+            collectDelegate(definitionId, 1, 1);
+
+            return b;
+        }
+
+        /// <summary>
+        /// Books deposits recursively. Every item created for a deposit has its own deposits
+        /// booked, and all created items are returned in creation order. The chance argument is not
+        /// used in this method.
+        /// </summary>
+        private List<RootItem> BookLoans(IEnumerable<RootItem> rootItems, float chance, long transactionId = 0)
+        {
+            List<RootItem> bookedItems = new List<RootItem>();
+
+            Action<RootItem> bookLoansDelegate = null;
+            bookLoansDelegate = delegate(RootItem rootItem)
+            {
+                foreach (RewardDefinition bank in rootItem.Template.Deposits)
+                {
+                    // The deposit's BaseAmount is used, so the amount passed to the public callers
+                    // does not scale loan deposits.
+                    List<RootItem> loaned = CollectReward(bank, bank.BaseAmount, rootItem, transactionId);
+                    bookedItems.AddRange(loaned);
+
+                    foreach (RootItem bankedItem in loaned)
+                    {
+                        bookLoansDelegate(bankedItem);
+                    }
+                }
+            };
+
+            foreach (RootItem rootItem in rootItems)
+            {
+                bookLoansDelegate(rootItem);
+            }
+
+            return bookedItems;
+        }
+
+        private List<RootItem> CollectReward(RewardDefinition deposit, long amount, RootItem loanedFrom, long transactionId = 0)
+        {
+            RootDefinition rootDefinition = deposit.ItemDefinition;
+
+            // The transaction id lands in PrepareLoot's parent slot, so it only shows up in error
+            // messages.
+            List<RootItem> items = PrepareLoot(rootDefinition.Id, amount, transactionId);
+
+            foreach (RootItem item in items)
+            {
+                // A resource stacks into a single item that carries the full amount. Other items
+                // get one reward each, with an amount of 1.
+                long modifiedAmount = 1;
+
+                if (item is ResourceItem)
+                {
+                    modifiedAmount = amount;
+                }
+
+                RewardItem reward = PlayerProxy.Create<RewardItem>(deposit);
+                reward.Amount = modifiedAmount;
+                reward.Target = item.Id;
+                reward.Source = loanedFrom.Id;
+                reward.Kind = 1;
+            }
+
+            return items;
+        }
+
+        private RewardItem CollectRewardItem(RewardDefinition deposit, long amount, RootItem loanedFrom)
+        {
+            RootDefinition rootDefinition = deposit.ItemDefinition;
+
+            RewardItem reward = PlayerProxy.Create<RewardItem>(deposit);
+            reward.Amount = amount;
+            reward.Definition = rootDefinition.Id;
+            reward.Source = loanedFrom.Id;
+            reward.Kind = 2;
+
+            return reward;
+        }
+
+        /// <summary>
+        /// Called every update so the proxy time follows the tick delegate. The constructor sets it
+        /// once first, so the proxy already has a time before the first tick.
+        /// </summary>
+        private void Update(float time)
+        {
+            PlayerProxy.SetTime(getTickDelegate());
+        }
+
+        /// <summary>
+        /// Expired items are debited through the same list notification as rewards. Silent is left
+        /// at its default here.
+        /// </summary>
+        private void UpdateMinute(float time)
+        {
+            List<RootItem> expired;
+            if (PlayerProxy.CollectExpired(out expired))
+            {
+                this.mvc.Controller.Notify(new PlayerDebitListNotification
+                    {
+                        ItemIds = expired.Select(c => c.Id)
+                    });
+            }
+        }
+    }
+}

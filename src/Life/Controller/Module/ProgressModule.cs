@@ -1,0 +1,268 @@
+using System;
+using Common.Mvc;
+using Life.Controller;
+using Life.Controller.Commands;
+using Life.Model;
+namespace Life.Controller.Module
+{
+  /// <summary>
+  /// Owns the progress proxy and the observer. It registers a command for every progress
+  /// notification and serialises access to the proxy with syncRoot.
+  /// </summary>
+  public sealed class ProgressModule : IModule, IDisposable
+  {
+    /// <summary>
+    /// Weights at or above this value save immediately instead of adding to the score. It is twice
+    /// the observer's threshold of 16384.
+    /// </summary>
+    private const int ForcedWeight = 32768;
+    private readonly IMvcHandler mvc;
+    private readonly string playerProxyName;
+    private volatile ProgressObserverRunner observerRunner;
+    private readonly object syncRoot = new object();
+
+    public ProgressModule(IMvcHandler mvc, string playerProxyName, ProgressManager manager)
+    {
+      this.mvc = mvc;
+      this.playerProxyName = playerProxyName;
+      this.ProgressProxy = new ProgressProxy(manager);
+      // The proxy must be registered before the commands, because the commands reach it through
+      // this module.
+      this.mvc.a().A((IModelProxy) this.ProgressProxy);
+      this.mvc.A().A(CustomNotificationBase<ProgressSaveNotification>.ID, new ProgressSaveCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressSaveCloudNotification>.ID, new ProgressSaveCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressPushScoreNotification>.ID, new ProgressPushScoreCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressFetchNotification>.ID, new ProgressLoadCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressAdoptNotification>.ID, new ProgressLoadCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressBackupLocalNotification>.ID, new ProgressBackupCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressBackupSupportNotification>.ID, new ProgressBackupCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressBackupRemoteNotification>.ID, new ProgressBackupCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressStartupNotification>.ID, new ProgressStartupCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressShutdownNotification>.ID, new ProgressShutdownCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressResetNotification>.ID, new ProgressResetCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressRestoreRemoteNotification>.ID, new ProgressRestoreCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressRecheckCloudNotification>.ID, new ProgressRecheckCommand(this));
+      this.mvc.A().A(CustomNotificationBase<ProgressFetchCompareNotification>.ID, new ProgressLoadCommand(this));
+    }
+
+    /// <summary>
+    /// Looked up by name on every access, so this can return null when no PlayerProxy is registered
+    /// under that name.
+    /// </summary>
+    internal PlayerProxy PlayerProxy
+    {
+      get
+      {
+        return this.mvc.a().A(this.playerProxyName) as PlayerProxy;
+      }
+    }
+
+    internal ProgressProxy ProgressProxy { get; private set; }
+
+    internal int Score
+    {
+      get
+      {
+        return this.ObserverRunner.Score;
+      }
+    }
+
+    /// <summary>
+    /// Created lazily on first use, and created again after Dispose sets it back to null.
+    /// </summary>
+    private ProgressObserverRunner ObserverRunner
+    {
+      get
+      {
+        if (this.observerRunner == null)
+          this.observerRunner = new ProgressObserverRunner(this.PlayerProxy, this.ProgressProxy);
+        return this.observerRunner;
+      }
+      set
+      {
+        this.observerRunner = value;
+      }
+    }
+
+    public void Dispose()
+    {
+      // Unregisters the commands, removes the proxy, and then stops the observer if one was
+      // created.
+      this.mvc.A().A(new string[13]
+      {
+        CustomNotificationBase<ProgressSaveNotification>.ID,
+        CustomNotificationBase<ProgressPushScoreNotification>.ID,
+        CustomNotificationBase<ProgressFetchCompareNotification>.ID,
+        CustomNotificationBase<ProgressFetchNotification>.ID,
+        CustomNotificationBase<ProgressAdoptNotification>.ID,
+        CustomNotificationBase<ProgressBackupLocalNotification>.ID,
+        CustomNotificationBase<ProgressBackupSupportNotification>.ID,
+        CustomNotificationBase<ProgressBackupRemoteNotification>.ID,
+        CustomNotificationBase<ProgressStartupNotification>.ID,
+        CustomNotificationBase<ProgressShutdownNotification>.ID,
+        CustomNotificationBase<ProgressResetNotification>.ID,
+        CustomNotificationBase<ProgressRestoreRemoteNotification>.ID,
+        CustomNotificationBase<ProgressRecheckCloudNotification>.ID
+      });
+      this.mvc.a().a<ProgressProxy>();
+      if (this.observerRunner == null)
+        return;
+      this.observerRunner.Shutdown();
+      this.observerRunner = null;
+    }
+
+    internal void Startup()
+    {
+      this.ObserverRunner.Start();
+    }
+
+    /// <summary>
+    /// The forced save must come before the observer shutdown. Otherwise pending progress would
+    /// only be saved if it had reached the threshold.
+    /// </summary>
+    internal void Shutdown(bool forceSave)
+    {
+      if (forceSave)
+        this.PushScore(ProgressScoreWeight.Forced);
+      this.ObserverRunner.Shutdown();
+      // Removes the save and shutdown routes so that no later save request reaches a stopped
+      // observer.
+      this.mvc.A().A(new string[4]
+      {
+        CustomNotificationBase<ProgressSaveNotification>.ID,
+        CustomNotificationBase<ProgressPushScoreNotification>.ID,
+        CustomNotificationBase<ProgressShutdownNotification>.ID,
+        CustomNotificationBase<ProgressRestoreRemoteNotification>.ID
+      });
+    }
+
+    /// <summary>
+    /// Applies the fetched progress to the player. Warnings are logged and still count as success.
+    /// Any other error reports only the first queued exception.
+    /// </summary>
+    internal void Adopt(Action<bool, Exception> callback)
+    {
+      if (callback == null)
+        throw new ArgumentNullException(za.bhw.qY());
+      lock (this.syncRoot)
+      {
+        ProgressResult progressResult = this.ProgressProxy.c().a(this.PlayerProxy.A());
+        if (progressResult.A() == ProgressResult.ErrorStatus.Warnings)
+          Log.Error(za.bhw.qy(), za.bhw.qZ(), new object[1]
+          {
+            string.Join(za.bhw.P(), Common.Linq.Enumerable.I<string>(Common.Linq.Enumerable.c<Exception, string>(progressResult.a(), (Func<Exception, string>) (error => error.Message))))
+          });
+        else if (progressResult.A() != ProgressResult.ErrorStatus.NoError)
+        {
+          callback(false, progressResult.a().Peek());
+          return;
+        }
+        callback(true, null);
+        // IsLoaded is set only after a successful adopt. Until then every save is refused and
+        // logged once.
+        this.ObserverRunner.IsLoaded = true;
+      }
+    }
+
+    internal void Fetch(Action<bool> callback)
+    {
+      if (callback == null)
+        throw new ArgumentNullException(za.bhw.qY());
+      lock (this.syncRoot)
+        this.ProgressProxy.c().A(this.PlayerProxy.A(), new Action(() => callback(this.ProgressProxy.c().B())));
+    }
+
+    internal void FetchCompare(Action<bool, ProgressMeta> callback, ProgressSource source)
+    {
+      if (callback == null)
+        throw new ArgumentNullException(za.bhw.qY());
+      lock (this.syncRoot)
+        this.ProgressProxy.c().A(new Action<bool, ProgressMeta, ProgressSource>((isValid, meta, comparedSource) => callback(isValid, meta)), source);
+    }
+
+    internal void Recheck(ProgressSource source)
+    {
+      lock (this.syncRoot)
+        this.ProgressProxy.c().A(new Action<bool, ProgressMeta, ProgressSource>(this.OnCompared), source);
+    }
+
+    /// <summary>
+    /// Forced weights save synchronously. Other weights accumulate. A score check is requested only
+    /// once progress is loaded, so nothing is saved before adoption.
+    /// </summary>
+    internal void PushScore(ProgressScoreWeight weight)
+    {
+      lock (this.syncRoot)
+      {
+        if ((int) weight >= ForcedWeight)
+          this.ObserverRunner.SaveNow();
+        else
+          this.ObserverRunner.AddScore(weight);
+      }
+      if (!this.ObserverRunner.IsLoaded)
+        return;
+      this.ObserverRunner.RequestScoreCheck();
+    }
+
+    internal void Save(ProgressSource source, bool silent = false)
+    {
+      lock (this.syncRoot)
+        this.ObserverRunner.SaveAsync(source, silent);
+    }
+
+    /// <summary>
+    /// Silently does nothing if no PlayerProxy is registered; exceptions are swallowed.
+    /// </summary>
+    internal void CreateBackup(ProgressSource source)
+    {
+      try
+      {
+        if (this.PlayerProxy == null)
+          return;
+        this.ProgressProxy.c().b(source);
+      }
+      catch (Exception)
+      {
+      }
+    }
+
+    /// <summary>
+    /// The time argument is not read. The restore always copies Remote over Local.
+    /// </summary>
+    internal void RestoreRemote(long time)
+    {
+      try
+      {
+        if (this.PlayerProxy == null)
+          return;
+        this.ObserverRunner.Restore(ProgressSource.Remote, ProgressSource.Local);
+      }
+      catch (Exception)
+      {
+      }
+    }
+
+    internal void Reset(ProgressSource source)
+    {
+      try
+      {
+        if (this.PlayerProxy == null)
+          return;
+        this.ProgressProxy.c().C(source);
+      }
+      catch (Exception)
+      {
+      }
+    }
+
+    /// <summary>
+    /// Only a valid comparison marks progress as conflicted; an invalid one changes nothing.
+    /// </summary>
+    private void OnCompared(bool isValid, ProgressMeta meta, ProgressSource source)
+    {
+      if (!isValid)
+        return;
+      this.ProgressProxy.A(ProgressStatus.Conflicted, source, meta);
+    }
+  }
+}

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using Common.Log;
+using Common.Mvc;
+using Life.Application;
+using Life.Controller.Behaviour;
+using Life.Controller.Commands;
+using Life.Model;
+using Life.Model.Data;
+using Life.Types;
+
+namespace Life.Controller.Module
+{
+	/// <summary>
+	/// Owns the quest proxy and the quest commands. It registers them when built and removes them
+	/// on Dispose, so Dispose must run before a second instance is built.
+	/// </summary>
+	public sealed class QuestModule : IModule, IDisposable
+	{
+		private readonly string userProxyName;
+		private readonly IMvcHandler mvc;
+		private readonly object syncRoot = new object();
+		internal readonly QuestProxy QuestProxy;
+
+
+		/// <summary>
+		/// These behaviour instances are static and shared by all quests of a family.
+		/// SetupBehaviour overwrites their controller and settings every time it runs.
+		/// </summary>
+		private static QuestBehaviourBase defaultStoryBehaviour			= new DefaultStoryBehaviour();
+		private static QuestBehaviourBase defaultNpcBehaviour			= new DefaultNpcBehaviour();
+		private static QuestBehaviourBase defaultAchievementBehaviour	= new DefaultAchievementBehaviour();
+
+
+
+		#region Constructors
+
+		public QuestModule(IMvcHandler handler, string userProxyName)
+		{
+			this.mvc = handler;
+			this.userProxyName = userProxyName;
+
+			this.QuestProxy = new QuestProxy();
+
+			mvc.Model.RegisterModelProxy(this.QuestProxy);
+
+			// Controller Commands
+			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestSetupBehavioursNotification>.ID, new QuestSetupBehavioursCommand(this));
+			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestSetViewStateNotification>.ID, new QuestSetViewStateCommand(this));
+			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestFinishTaskNotification>.ID, new QuestFinishTaskCommand(this));
+			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestOfferExecuteNotification>.ID, new QuestOfferExecuteCommand(this));
+			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestTaskOfferExecuteNotification>.ID, new QuestTaskOfferExecuteCommand(this));
+			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestBookNotification>.ID, new QuestBookCommand(this));
+		}
+
+		#endregion
+
+		#region Properties
+
+		internal IUserProxy UserProxy
+		{
+			get
+			{
+				// Looked up again on every access, so it follows whatever proxy is registered
+				// under this name at the time.
+				return this.mvc.Model.RetrieveModelProxy(this.userProxyName) as IUserProxy;
+			}
+		}
+
+		#endregion
+
+		#region Methods
+
+		public void Dispose()
+		{
+			// This list must match the commands registered in the constructor.
+			mvc.Controller.RemoveCommandRange(
+				CustomNotificationBase<QuestSetupBehavioursNotification>.ID,
+				CustomNotificationBase<QuestSetViewStateNotification>.ID,
+				CustomNotificationBase<QuestFinishTaskNotification>.ID,
+				CustomNotificationBase<QuestOfferExecuteNotification>.ID,
+				CustomNotificationBase<QuestTaskOfferExecuteNotification>.ID,
+				CustomNotificationBase<QuestBookNotification>.ID);
+
+			mvc.Model.RemoveModelProxy<QuestProxy>();
+		}
+
+		internal void QuestBook(QuestDefinition questDefinition)
+		{
+			if(null == questDefinition)
+			{
+				throw new ArgumentNullException(Logs.Quest_CreateExecuteNotification);
+			}
+
+			// The booking callback throws if nothing was booked or the first booked item is not a
+			// quest. Only the first booked item gets a behaviour.
+			mvc.Controller.SendNotification(
+				new PlayerBookNotification
+				{
+					DefinitionId = questDefinition.Id,
+					Silent = true,
+					Callback = delegate(IList<RootItem> booked)
+					{
+						if(0 < booked.Count)
+						{
+							QuestItem bookedQuestItem = booked[0] as QuestItem;
+							if(null != bookedQuestItem)
+							{
+								// Done under the same lock as SetupBehaviours, so a quest is not
+								// registered while the full setup is running.
+								lock(this.syncRoot)
+								{
+									this.SetupBehaviour(bookedQuestItem);
+								}
+								return;
+							}
+						}
+
+						throw new QuestModuleException(string.Format(Logs.Quest_BookExecuteNotification, questDefinition.Id));
+					}
+				});
+		}
+
+		internal bool OfferExecuteNotification(OfferItem offerItem, out IList<QuestItem> created)
+		{
+			// Results
+			bool executeResult = false;
+			List<QuestItem> quests = new List<QuestItem>();
+
+			// The result and the list are read right after sending. This only works if the
+			// callback runs synchronously inside SendNotification; otherwise the caller gets false
+			// and an empty list.
+			mvc.Controller.SendNotification(
+				new OfferExecuteNotification
+				{
+					OfferItem = offerItem,
+					Callback = delegate(bool result, IList<RootItem> results)
+					{
+						executeResult = result;
+						for(int i = 0; i < results.Count; i++)
+						{
+							QuestItem qi = results[i] as QuestItem;
+							if(null != qi)
+							{
+								quests.Add(qi);
+							}
+						}
+					}
+				});
+			
+			// The caller receives a read-only view, which cannot be used to change the list.
+			created = quests.AsReadOnly();
+			return executeResult;
+		}
+
+		/// <summary>
+		/// Sets up the behaviours of the user's quests.
+		/// </summary>
+		internal void SetupBehaviours()
+		{
+			lock(this.syncRoot)
+			{
+				QuestItemGroup qig = this.UserProxy.Root.Quests;
+				foreach(QuestItem qi in qig)
+				{
+					// Only quests with zero or fewer pings get a behaviour here.
+					if(0 >= qi.Pings)
+					{
+						this.SetupBehaviour(qi);
+					}
+				}
+			}
+		}
+
+		internal void OfferExecuteNotification(OfferItem offerItem, TaskDefinition taskDefinition, QuestItem questItem)
+		{
+			if(!offerItem.Definition.Tasks.Contains(taskDefinition))
+			{
+				throw new InvalidOperationException(string.Format(Logs.Quest_TaskDefinitionNotFoundInOffer, offerItem.Definition.Id, taskDefinition.Id));
+			}
+
+			mvc.Controller.SendNotification(
+				new OfferExecuteNotification
+				{
+					OfferItem = offerItem,
+					Callback = delegate(bool result, IList<RootItem> results)
+					{
+						// The task-finish event fires only when the offer succeeds. The quest item
+						// is the actor that receives it.
+						if(result)
+						{
+							mvc.Controller.SendNotification(
+								new BehaviourFireEventRegisteredNotification
+								{
+									BehaviourTreeEvent = new QuestTaskFinishEvent(taskDefinition),
+									BehaviourActor = questItem
+								});
+						}
+					}
+				});
+		}
+
+		internal void SetupBehaviour(QuestItem qi)
+		{
+			QuestBehaviourBase questBehaviour = null;
+
+			// Quests of any other family get no behaviour and no register notification.
+			Family questFamily = qi.Definition.Family;
+			if(Family.QuestAchievement == questFamily)
+			{
+				questBehaviour = defaultAchievementBehaviour;
+			}
+			else if(Family.QuestStory == questFamily)
+			{
+				questBehaviour = defaultStoryBehaviour;
+			}
+			else if(Family.QuestNpc == questFamily)
+			{
+				questBehaviour = defaultNpcBehaviour;
+			}
+
+			if(null != questBehaviour)
+			{
+				questBehaviour.Controller = this.mvc.Controller;
+				questBehaviour.Settings = this.UserProxy.Settings;
+
+				this.mvc.Controller.SendNotification(
+					new BehaviourRegisterQuestNotification
+					{
+						QuestItem = qi,
+						Behaviour = questBehaviour
+					});
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,54 @@
+using System;
+
+using Common.Mvc;
+
+using Life.Controller.Commands;
+using Life.Controller.Module;
+
+namespace Life.Controller
+{
+  /// <summary>Player setup repositories notification.</summary>
+  public sealed class PlayerSetupRepositoriesNotification : Common.Mvc.CustomControllerNotification<PlayerSetupRepositoriesNotification>
+  {
+  }
+}
+
+namespace Life.Controller.Commands
+{
+  /// <summary>Player setup repositories command.</summary>
+  internal sealed class PlayerSetupRepositoriesCommand : SimpleCommand
+  {
+    # region Members
+
+    /// <summary>Player module.</summary>
+    private readonly PlayerModule module;
+
+    #endregion
+
+    /// <summary>Initializes a new instance of the <see cref="Life.Controller.Commands.PlayerSetupRepositoriesCommand"/> class.</summary>
+    /// <param name="module">Player module.</param>
+    public PlayerSetupRepositoriesCommand(PlayerModule module)
+    {
+      this.module = module;
+    }
+
+    #region Methods
+
+    /// <summary>Executes the specified <paramref name="notification"/>.</summary>
+    /// <param name="notification">Notification.</param>
+    /// <exception cref="Life.Controller.PlayerModuleException">Thrown if <paramref name="notification"/> is not valid.</exception>
+    public override void Execute(IControllerNotification notification)
+    {
+      try
+      {
+        module.SetupRepositories();
+      }
+      catch (Exception ex)
+      {
+        throw new PlayerModuleException("Failed to handle player setup repositories notification. " + ex.Message, ex);
+      }
+    }
+
+    #endregion
+  }
+}

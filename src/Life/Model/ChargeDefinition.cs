@@ -1,0 +1,275 @@
+using Common.Linq;
+using ProtoBuf;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+
+namespace Life.Model
+{
+  [ProtoContract]
+  public sealed class ChargeDefinition : RootDefinition
+  {
+    private RootDefinition internalFeeDefinition;
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private uint feeDefinition;
+    private long internalFeeAmount = 1L;
+    private bool? internalIsInternal = false;
+    private string internalFeeFormula = string.Empty;
+
+    internal ChargeDefinition()
+    {
+    }
+
+    /// <summary>
+    /// Groups charges by fee definition, so two charges paying in the same resource add up into one
+    /// invoice. The stock amount is read once per fee resource.
+    /// </summary>
+    public static ICollection<ChargeInvoice> Invoice(OfferItem item, ItemManager itemManager)
+    {
+      var charges = item.Definition.Charges;
+      var amount = item.Amount;
+      var weight = item.Weight;
+
+      if (null == itemManager)
+      {
+        throw new System.ArgumentNullException("itemManager");
+      }
+
+      // Amount is unsigned, so zero is the only value rejected.
+      if (amount == 0)
+      {
+        throw new System.ArgumentException("Parameter Amount must be greater than 0.");
+      }
+
+      var dictionary = new Dictionary<uint, ChargeInvoice>(charges.Count);
+
+      foreach (var charge in charges)
+      {
+        var feeDefinition = charge.FeeDefinition;
+
+        if (null == charge.FeeDefinition)
+        {
+          throw new System.InvalidOperationException("Fee definition for charge definition: " + charge.ID + " not found.");
+        }
+
+        ChargeInvoice invoice;
+
+        if (!dictionary.TryGetValue(feeDefinition.ID, out invoice))
+        {
+          var totalStockAmount = itemManager.GetTotalAmount(charge.FeeDefinition);
+
+          invoice = new ChargeInvoice
+                    {
+                        ChargeDefinition = charge,
+                        TotalStockAmount = totalStockAmount,
+                        TotalFeeAmount = 0,
+                    };
+
+          dictionary.Add(feeDefinition.ID, invoice);
+        }
+
+        invoice.TotalFeeAmount += charge.CalculateFee(amount, weight);
+      }
+
+      return dictionary.Values;
+    }
+
+    /// <summary>
+    /// With no formula the fee is feeAmount × amount × weight rounded up, e.g. 3 × 2 × 0.5 = 3. A
+    /// formula result is also rounded up, and a formula that fails to parse gives 0.
+    /// </summary>
+    public long CalculateFee(ushort itemAmount, float itemWeight)
+    {
+      long retVal;
+
+      if (string.IsNullOrEmpty(feeFormula))
+      {
+        retVal = Common.Math.MathFunctions.RoundUp(feeAmount * itemAmount * itemWeight);
+      }
+      else
+      {
+        var parser =
+          new FeeExpression(this, itemAmount, itemWeight);
+
+        retVal = (long) System.Math.Ceiling(parser.Parse(feeFormula));
+      }
+
+      return retVal;
+    }
+
+    internal static bool Remove(ItemManager itemManager, uint itemUniqueId)
+    {
+      if (null == itemManager)
+      {
+        throw new System.ArgumentNullException("itemManager");
+      }
+
+      var itemToRemove = itemManager.Charges.FirstOrDefault(x => x.id == itemUniqueId);
+
+      if (null != itemToRemove)
+      {
+        Log.Severe("Magically I removed an Item with itemUniqueId: {0} yeah! Here it comes => {1}", itemUniqueId, itemToRemove);
+        itemManager.Charges.Remove(itemToRemove.UniqueID);
+        return true;
+      }
+      return false;
+    }
+
+    public override System.Type ItemType
+    {
+      get { return typeof (ChargeItem); }
+    }
+
+    public ChargeDefinitionGroup ChargeDefinitionGroup
+    {
+      get { return Group == null ? null : Group.Charges; }
+    }
+
+    internal override void owner(DefinitionManager itemManager)
+    {
+      if (itemManager != null)
+      {
+        base.SetOwner(itemManager);
+        ChargeDefinitionGroup.Add(this);
+        itemManager.Roots.Add(this);
+      }
+    }
+
+    /// <summary>
+    /// The lookup is cached on first success; an ID of zero or an unknown ID yields null, which
+    /// Invoice turns into an exception.
+    /// </summary>
+    public RootDefinition FeeDefinition
+    {
+      get
+      {
+        if (0 < feeDefinition && null == internalFeeDefinition)
+        {
+          internalFeeDefinition = Group.Roots.Get(feeDefinition);
+        }
+
+        return internalFeeDefinition;
+      }
+    }
+
+    [DefaultValue(0)]
+    [ProtoMember(30)]
+    [Common.Serialization.Property(PropertyName = "P30")]
+    internal uint FeeDefinitionReference
+    {
+      get { return feeDefinition; }
+      set { feeDefinition = value; }
+    }
+
+    [Common.Serialization.Property(PropertyName = "P31")]
+    [DefaultValue(1)]
+    [ProtoMember(31)]
+    public long feeAmount
+    {
+      get { return internalFeeAmount; }
+      internal set { internalFeeAmount = value; }
+    }
+
+    [Common.Serialization.Property(PropertyName = "P180")]
+    [DefaultValue(false)]
+    [ProtoMember(180)]
+    internal bool? isInternal
+    {
+      get { return internalIsInternal; }
+      set { internalIsInternal = value; }
+    }
+
+    [DefaultValue("")]
+    [ProtoMember(196)]
+    [Common.Serialization.Property(PropertyName = "P196")]
+    internal string feeFormula
+    {
+      get { return internalFeeFormula; }
+      set { internalFeeFormula = value; }
+    }
+
+    public class ChargeInvoice
+    {
+      public long TotalStockAmount;
+      public long TotalFeeAmount;
+      public ChargeDefinition ChargeDefinition;
+
+      /// <summary>
+      /// A null isInternal counts as true here, as does false; only an explicit true gives false.
+      /// </summary>
+      public bool IsInternal
+      {
+        get { return true != ChargeDefinition.isInternal; }
+      }
+
+      public RootDefinition FeeDefinition
+      {
+        get { return ChargeDefinition.FeeDefinition; }
+      }
+
+      public long OriginalFeeAmount
+      {
+        // Equals fee minus stock, e.g. stock 10 and fee 4 gives -6; the value is positive only
+        // when the fee exceeds the stock, matching Underflow.
+        get { return (TotalStockAmount - TotalFeeAmount)*-1; }
+      }
+
+      public bool Underflow
+      {
+        get { return TotalStockAmount < TotalFeeAmount; }
+      }
+    }
+
+    private sealed class FeeExpression : Common.Math.RpnParser.RpnExpressionBase
+    {
+      private readonly ChargeDefinition chargeDefinition;
+      private readonly ushort count;
+      private readonly float share;
+
+      public FeeExpression(ChargeDefinition chargeDefinition, ushort count, float share)
+      {
+        this.chargeDefinition = chargeDefinition;
+        this.count = count;
+        this.share = share;
+      }
+
+      /// <summary>
+      /// Any parse failure is swallowed and gives 0.0, so a broken formula makes the charge free.
+      /// </summary>
+      public double Parse(string expression)
+      {
+        try
+        {
+          return System.Convert.ToDouble((Parse(Common.Math.RpnParser.MathParser.Singleton(), expression)));
+        }
+        catch (System.Exception)
+        {
+        }
+
+        return 0.0;
+      }
+
+      /// <summary>
+      /// Values are written with the invariant culture so the parser reads "0.5" and not "0,5".
+      /// Unknown terms evaluate to "0".
+      /// </summary>
+      protected override string Retrieve(string textTerm)
+      {
+        switch (textTerm)
+        {
+          case "amount":
+            return count.ToString(System.Globalization.CultureInfo.InvariantCulture);
+
+          case "weight":
+            return share.ToString(System.Globalization.CultureInfo.InvariantCulture);
+
+          case "fee_amount":
+            return chargeDefinition.feeAmount.ToString(System.Globalization.CultureInfo.InvariantCulture);
+
+          default:
+            return "0";
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,33 @@
+using System;
+using ProtoBuf;
+
+namespace Life.Model
+{
+    [ProtoContract]
+    public sealed class DemandOfferDefinition : RootDefinition
+    {
+        public override Type A()
+        {
+            return typeof(DemandOfferItem);
+        }
+
+        internal DemandOfferDefinition()
+        {
+        }
+
+        public DemandOfferDefinitionGroup a()
+        {
+            return (null == B()) ? null : B().n();
+        }
+
+        internal override void A(DefinitionManager manager)
+        {
+            if (manager != null)
+            {
+                ((Data.EntityDefinitionBase) this).a(manager);
+                a().A(this);
+                manager.a().A(this);
+            }
+        }
+    }
+}

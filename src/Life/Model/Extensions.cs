@@ -1,0 +1,16 @@
+namespace Life.Model
+{
+    using Common.Linq;
+    using Life.Model.Data;
+    using System.Collections.Generic;
+
+    public static class Extensions
+    {
+        /// <summary>
+        /// Keeps rewards whose Bp flag is false and that A accepts for this ItemManager with no
+        /// family filter.
+        /// </summary>
+        public static IEnumerable<RewardDefinition> A(this IEnumerable<RewardDefinition> items, ItemManager itemManager) => 
+            items.H<RewardDefinition>(reward => (reward.Bp == false) && reward.A(itemManager, new Family[0]));
+    }
+}

@@ -1,0 +1,76 @@
+namespace Life.Model.Progress {
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using Common.Serialization;
+    using Data;
+
+    /// <summary>
+    /// Rebuilds items from JSON zip entries and attaches each one to the manager.
+    /// </summary>
+    public sealed class ProgressJsonDeserializer : IProgressDeserializer, IDisposable {
+        private readonly JsonHandler jsonHandler;
+
+        public ProgressJsonDeserializer() {
+            this.jsonHandler = new JsonHandler(null);
+        }
+
+        public EntityItemBase A() {
+            return null;
+        }
+
+        public void Dispose() { }
+
+        /// <summary>
+        /// Uses the root's definition type when DefinitionId is non-zero, otherwise the item type
+        /// of the group named by the entry; unknown definitions or groups skip the root. Always
+        /// returns true.
+        /// </summary>
+        public Boolean A(ItemManager manager, IEnumerable<KeyValuePair<String, Stream>> entries) {
+            foreach (var kvp in entries) {
+                using (var reader = new StreamReader(kvp.Value)) {
+                    var serialized = reader.ReadToEnd();
+
+                    var itemManager = manager as ItemManager;
+                    var dictionaries = this.jsonHandler.a(serialized, null);
+
+                    foreach (var dictionary in dictionaries) {
+                        var items = dictionary.A();
+
+                        var rootObject = this.jsonHandler.A(items);
+                        var root = this.jsonHandler.A(rootObject, typeof(RootItem)) as RootItem;
+
+                        if (null != root) {
+                            Type type;
+
+                            if (0u < root.DefinitionId) {
+                                var rootDef = itemManager.Definitions.a().A(root.DefinitionId);
+
+                                if (null != rootDef) {
+                                    type = itemManager.Definitions.a().A(root.DefinitionId).TypeOf();
+                                } else {
+                                    continue;
+                                }
+                            } else {
+                                var itemGroup = itemManager.A(new GroupId(kvp.Key));
+
+                                if (null != itemGroup) {
+                                    type = itemGroup.ItemType;
+                                } else {
+                                    continue;
+                                }
+                            }
+
+                            var entityItem = this.jsonHandler.A(rootObject, type) as EntityItemBase;
+
+                            if (null != entityItem)
+                                entityItem.A(itemManager);
+                        }
+                    }
+                }
+            }
+
+            return true;
+        }
+    }
+}

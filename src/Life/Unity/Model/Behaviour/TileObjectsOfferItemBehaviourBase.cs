@@ -1,0 +1,196 @@
+using System;
+using Common.Mvc;
+using Common.Tree;
+using Life.Controller;
+using Life.Model;
+using Life.Model.ChargeDefinition;
+using Life.Model.Data;
+using Life.Unity.View;
+
+namespace Life.Unity.Model.Behaviour
+{
+    /// <summary>
+    /// Base for per-item offer behaviours; Controller, OfferItem and the view must be set before
+    /// the tree runs.
+    /// </summary>
+    public abstract class TileObjectsOfferItemBehaviourBase : IViewBehaviour
+    {
+        private IView view;
+
+        public abstract Composite<object> a();
+
+        protected TileObjectsOfferItemBehaviourBase()
+        {
+        }
+
+        public sealed class CustomEventBehaviour : Decorator
+        {
+            /// <summary>
+            /// Handles custom events owned by this offer item; on Cancel it first ends editing the
+            /// item, then ends the whole offer.
+            /// </summary>
+            public CustomEventBehaviour(TileObjectsOfferItemBehaviourBase behaviour)
+                : base(new GeneralComposites.IsCustomEventDecorator(
+                    new IsCustomEventOwnerDecorator(behaviour,
+                    new PrioritySelector(
+                        new GeneralComposites.IsCustomEventNameDecorator(ViewEventAction.Cancel,
+                        new Sequence(
+                            new EndEditItemAction(behaviour),
+                            new TileObjectsOfferBehaviourBase.EndOfferAction(behaviour)))))))
+            {
+            }
+        }
+
+        public sealed class IsOfferItemStateDecorator : Decorator
+        {
+            internal sealed class StateCondition
+            {
+                internal TileObjectsOfferItemBehaviourBase behaviour;
+                internal OfferState state;
+
+                internal bool Matches(object treeEvent)
+                {
+                    // Asks the controller to refresh the offer item before reading its state, so
+                    // the comparison uses current state and each check has that side effect.
+                    IController controller = this.behaviour.Controller;
+                    OfferUpdateSingleNotification updateNotification = new OfferUpdateSingleNotification();
+                    updateNotification.OfferItem = this.behaviour.OfferItem;
+                    controller.A((IControllerNotification)updateNotification);
+                    return this.state == this.behaviour.OfferItem.B();
+                }
+            }
+        }
+
+        public sealed class IsCustomEventOwnerDecorator : Decorator
+        {
+            internal sealed class OwnerCondition
+            {
+                internal TileObjectsOfferItemBehaviourBase behaviour;
+
+                internal bool Matches(object treeEvent)
+                {
+                    // Compares as EntityItemBase; if the event's owner is not an OfferItem the
+                    // right side is null and only a null OfferItem would match.
+                    return (EntityItemBase)this.behaviour.OfferItem == (EntityItemBase)(((treeEvent as NotificationEvent).Notification as UnityDefaultCustomEventNotification).Owner as OfferItem);
+                }
+            }
+        }
+
+        public sealed class OfferContainsDeficienciesDecorator : Decorator
+        {
+            internal sealed class DeficiencyCondition
+            {
+                internal TileObjectsOfferItemBehaviourBase behaviour;
+                internal string[] currencyAssets;
+
+                internal bool Matches(object treeEvent)
+                {
+                    // True when any invoice of the offer is deficient in one of the configured
+                    // currency assets; an empty invoice list gives false.
+                    bool containsDeficiencies = global::Common.Linq.Enumerable.a<ChargeInvoice>(this.behaviour.OfferItem.Invoices, new Func<ChargeInvoice, bool>(this.IsDeficientCurrency));
+                    return containsDeficiencies;
+                }
+
+                internal bool IsDeficientCurrency(ChargeInvoice invoice)
+                {
+                    // An invoice counts only when its own check passes and its asset name is in
+                    // currencyAssets.
+                    return invoice.b() && global::Common.Linq.Enumerable.a<string>(this.currencyAssets, asset => asset == invoice.a().ao);
+                }
+            }
+        }
+        
+        public sealed class PlaceOfferAction : TreeAction
+        {
+            internal sealed class PlaceStep
+            {
+                internal TileObjectsOfferItemBehaviourBase behaviour;
+
+                internal void Execute(object treeEvent)
+                {
+                    // Expects a TileObjectPlaceEvent; position and rotation are copied unchanged
+                    // into the controller request.
+                    TileObjectPlaceEvent placeEvent = treeEvent as TileObjectPlaceEvent;
+                    IController controller = this.behaviour.Controller;
+                    PlayfieldTileObjectPlaceOfferNotification placeNotification = new PlayfieldTileObjectPlaceOfferNotification();
+                    placeNotification.OfferItem = this.behaviour.OfferItem;
+                    placeNotification.PlayfieldItem = placeEvent.PlayfieldItem;
+                    placeNotification.PositionTileX = placeEvent.PositionTileX;
+                    placeNotification.PositionTileZ = placeEvent.PositionTileZ;
+                    placeNotification.Rotation = placeEvent.Rotation;
+                    controller.A((IControllerNotification)placeNotification);
+                }
+            }
+        }
+
+        public sealed class OpenDeficienciesPromptAction : TreeAction
+        {
+            internal sealed class PromptStep
+            {
+                internal TileObjectsOfferItemBehaviourBase behaviour;
+                internal string asset;
+                internal string icon;
+
+                internal void Execute(object treeEvent)
+                {
+                    ((INotifier)this.behaviour.A()).A((IViewNotification)new UnityOpenPromptNotification(
+                        new UnityPromptChargeDeficienciesViewComponent(this.behaviour.OfferItem, this.behaviour.ViewProxy, this.asset, this.icon, this.behaviour.OfferItem, null),
+                        this.behaviour.OfferItem,
+                        null));
+                }
+            }
+        }
+
+        public sealed class CreateAnotherOfferAction : TreeAction
+        {
+            internal sealed class CreateAnotherStep
+            {
+                internal TileObjectsOfferItemBehaviourBase behaviour;
+
+                internal void Execute(object treeEvent)
+                {
+                    IView currentView = this.behaviour.A();
+                    UnityTileObjectPlaceOfferSetItemNotification setItemNotification = new UnityTileObjectPlaceOfferSetItemNotification();
+                    // Re-sends the same offer item so a new placement of it starts after this one.
+                    setItemNotification.OfferItem = this.behaviour.OfferItem;
+                    ((INotifier)currentView).A((IViewNotification)setItemNotification);
+                }
+            }
+        }
+
+        public sealed class EndEditItemAction : TreeAction
+        {
+            internal sealed class EndEditStep
+            {
+                internal TileObjectsOfferItemBehaviourBase behaviour;
+
+                internal void Execute(object treeEvent)
+                {
+                    IView currentView = this.behaviour.A();
+                    UnityTileObjectEditItemFinishedNotification finishedNotification = new UnityTileObjectEditItemFinishedNotification();
+                    // Reports the edited tile object, not the offer item, as finished.
+                    finishedNotification.Item = this.behaviour.TileObjectItem;
+                    ((INotifier)currentView).A((IViewNotification)finishedNotification);
+                }
+            }
+        }
+
+        public TileObjectItem TileObjectItem { get; set; }
+
+        public OfferItem OfferItem { get; set; }
+
+        public UnityViewProxy ViewProxy { get; set; }
+
+        public IView A()
+        {
+            return this.view;
+        }
+
+        public void SetView(IView view)
+        {
+            this.view = view;
+        }
+
+        public IController Controller { get; set; }
+    }
+}

@@ -1,0 +1,68 @@
+using System.Linq;
+using Common.Mvc;
+using Life.Model;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Model;
+using UnityEngine;
+using Life.Controller;
+using Common.Math;
+
+namespace Life.Unity.View
+{ 
+   public sealed class IngameEffectsMediator : UnityMediator<IngameEffectsMediator>
+   {
+      private readonly UpdateHandler updateHandler;
+      private IngameEffectsViewComponent viewComponent;
+      
+      public IngameEffectsMediator(IngameEffectsViewComponent viewComponent, UpdateHandler updateHandler)
+      {
+          this.viewComponent = viewComponent;
+          this.updateHandler = updateHandler;
+      }
+
+      public override void OnRegister()
+      {
+         // Only these two notification kinds reach HandleViewNotification.
+         Context.RegisterNotificationInterests(this, CustomNotificationBase<IngameEffectOneShotItemNotification>.ID, CustomNotificationBase<UnityDisplayObjectChangedNotification>.ID);
+      }
+
+      public override void HandleViewNotification(IViewNotification notification)
+      {
+          // Dispatch goes by notification ID; the cast assumes the ID matches the concrete type.
+          if (CustomNotificationBase<UnityDisplayObjectChangedNotification>.ID == notification.A())
+          {
+              UnityDisplayObjectChangedNotification notification2 = notification as UnityDisplayObjectChangedNotification;
+              viewComponent.A(notification2.Item, notification2.DisplayObject);
+          }
+          else if (CustomNotificationBase<IngameEffectOneShotItemNotification>.ID == notification.A())
+          {
+              IngameEffectOneShotItemNotification notification2 = notification as IngameEffectOneShotItemNotification;
+              viewComponent.A(notification2.ParentItem, notification2.Data, notification2.Asset, notification2.Id, notification2.Offset, notification2.Alignment);
+          }
+      }
+
+      public override void PreRegister()
+      {
+          // Ties the view component's per-frame update to the handler; B removes the same
+          // callback, so the two must stay paired.
+          updateHandler.A(new UpdateHandler.UpdateCallback(viewComponent.A));
+          this.OnRender();
+      }
+
+      public override void B()
+      {
+          // Undoes the subscription made in PreRegister.
+          updateHandler.a(new UpdateHandler.UpdateCallback(viewComponent.A));
+      }
+
+      internal void PlayEffect(Vector3F from, Vector3F to, string asset)
+      {
+          viewComponent.A(from, to, asset);
+      }
+
+      internal void PlayEffect(Vector3F from, Vector3F to, string asset, ViewCustomDataSet data, string id)
+      {
+          viewComponent.A(from, to, asset, data, id);
+      }
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using Common.Algorithms;
+using Life.Controller;
+using Life.Model;
+using Life.Unity.Common.Mvc;
+using Common.Mvc;
+using Life.Unity.Common.Tree;
+using Life.Unity.Model;
+using Life.Unity.Model.Behaviour;
+using Life.Unity.Messages;
+
+namespace Life.Unity.View
+{
+	/// <summary>
+	/// Asks the citizen view to create a view for a character with an initial behaviour name.
+	/// </summary>
+	public sealed class UnityCitizenAddNotification : CustomViewNotification<UnityCitizenAddNotification>
+	{
+		public CharacterItem CharacterItem { get; private set; } 
+		public string Behaviour { get; private set; }
+
+		public UnityCitizenAddNotification(CharacterItem characterItem, string behaviour)
+		{
+			this.CharacterItem = characterItem;
+			this.Behaviour = behaviour;
+		}
+	}
+
+	public sealed class UnityCitizenRemoveNotification : CustomViewNotification<UnityCitizenRemoveNotification>
+	{
+		public CharacterItem CharacterItem { get; private set; } 
+
+		public UnityCitizenRemoveNotification(CharacterItem characterItem)
+		{
+			this.CharacterItem = characterItem;
+		}
+	}
+
+	public sealed class UnityCitizenChangeBehaviourNotification :CustomViewNotification<UnityCitizenChangeBehaviourNotification> 
+	{
+		public CharacterItem CharacterItem;
+		public string Behaviour;
+	}
+
+	public sealed class UnityCitizenOneShotBehaviourNotification : CustomViewNotification<UnityCitizenOneShotBehaviourNotification>
+	{
+		public CharacterItem CharacterItem;
+		public string Behaviour;
+	}
+
+	public sealed class UnityCitizenRepresentationMediator : UnityMediator<UnityCitizenRepresentationMediator>
+	{
+		// using delegate instead of dependency injection to eliminate the need of reflection
+		private readonly Func<IUnityModuleMediator, UnityCitizenRepresentationViewComponent> citizenComponentDelegate;
+		private readonly CitizenMainBehaviourBase behaviour;
+		private readonly UpdateHandler updateHandler;
+		
+
+
+		private UnityCitizenRepresentationViewComponent citizenComponent;
+		private QueuedTreeExecuter treeExecuter;
+
+		public UnityCitizenRepresentationMediator(Func<IUnityModuleMediator, UnityCitizenRepresentationViewComponent> citizenComponentDelegate, UpdateHandler updateHandler, CitizenMainBehaviourBase behaviour)
+		{
+			this.citizenComponentDelegate = citizenComponentDelegate;
+			this.updateHandler = updateHandler;
+			this.behaviour = behaviour;
+		}
+
+		public override void OnPrepared()
+		{
+			// Every listed notification except ViewStarted is forwarded to the behaviour tree.
+			base.NotificationListenerList.Add(this, new [] {UserUpdateItemValueNotification.ID, ViewStartedNotification.ID, UnityCitizenAddNotification.ID, UnityCitizenRemoveNotification.ID, UnityCitizenChangeBehaviourNotification.ID, UnityCitizenOneShotBehaviourNotification.ID});
+		}
+
+		public override void OnNotification(IViewNotification notification)
+		{
+			if(notification.GetID() == ViewStartedNotification.ID)
+			{
+				// Binding and first proxy creation run immediately instead of through the queued
+				// tree.
+				citizenComponent.OnBind();
+				
+				//! First character creation is executed directly
+				citizenComponent.OnCreateProxyView();
+			}
+			else if(treeExecuter != null)
+			{
+				treeExecuter.AddNewSource(new NotificationEvent
+				                          {
+				                          	Notification = notification
+				                          });
+			}
+		}
+
+		public override void OnRegistered()
+		{
+			this.citizenComponent = this.citizenComponentDelegate(this);
+			// The component gets frame updates from registration until OnRemoved takes the same
+			// method off.
+			this.updateHandler.AddUpdateCallback(this.citizenComponent.OnUpdate);
+			
+			this.behaviour.SetMediator(this);
+			// The tree executer needs the mediator set on the behaviour first, as its nodes call
+			// back into this mediator.
+			this.treeExecuter = new QueuedTreeExecuter(new TreeExecuter(this.behaviour.GetRootNode()), this.OnTickFinished);
+			
+			base.OnRegistered();
+		}
+
+		public override void OnRemoved()
+		{
+			this.updateHandler.RemoveUpdateCallback(this.citizenComponent.OnUpdate);
+		}
+		
+		private void OnTickFinished(QueuedTreeExecuter executer)
+		{
+			// Ticks again after each tick finishes, draining queued notifications one at a time
+			// until empty.
+			if(!executer.IsEmpty())
+			{
+				executer.Tick();
+			}
+		}
+
+		internal void CreateView(CharacterItem item, string behaviour)
+		{
+			citizenComponent.CreateView(item, behaviour);
+		}
+		
+		internal void DestroyView(CharacterItem item)
+		{
+			citizenComponent.DestroyView(item);
+		}
+
+		internal void ChangeBehaviour(CharacterItem item, string behaviour)
+		{
+			citizenComponent.ChangeBehaviour(item, behaviour);
+		}
+		internal void OneShotBehaviour(CharacterItem item, string behaviour)
+		{
+			citizenComponent.OneShotBehaviour(item, behaviour);
+		}
+
+		internal void ChangeVisibility()
+		{
+			citizenComponent.OnCreateProxyView();
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using System;
+using Life.Model;
+using Life.Unity.Model;
+
+namespace Life.Unity.View
+{
+	public sealed class UnityPromptGenericAlertViewComponent : UnityPromptSimpleViewComponent
+	{
+		/// <summary>
+		/// The title id fills the "message" placeholder and the message id fills "messageName". The
+		/// window prefab must use these keys.
+		/// </summary>
+		public UnityPromptGenericAlertViewComponent(Object ownerRef, UnityViewProxy facade, String titleId,
+			String messageId, String approveButtonLabelId, String asset, String iconAsset)
+			: base(ownerRef, facade, asset, iconAsset, null, null)
+		{
+			I18nPlaceholders i18nPlaceholders = new I18nPlaceholders();
+			i18nPlaceholders.A("message", facade.d().B(titleId));
+			i18nPlaceholders.A("messageName", facade.d().B(messageId));
+			i18nPlaceholders.A("buttonLabel", facade.d().B(approveButtonLabelId));
+			this.SetPlaceholders(i18nPlaceholders);
+		}
+	}
+}

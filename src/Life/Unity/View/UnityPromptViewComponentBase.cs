@@ -1,0 +1,56 @@
+using System;
+using Life.Model;
+using Common.Mvc;
+using Life.Unity.Model;
+
+namespace Life.Unity.View
+{
+    /// <summary>
+    /// Popup component that loads its asset bundle and activates itself once the representation
+    /// loads.
+    /// </summary>
+    public abstract class UnityPromptViewComponentBase : UnityUIViewComponentBase
+    {
+		protected string asset;
+
+        public UnityPromptViewComponentBase(Life.Unity.Model.UnityViewProxy facade, string asset)
+            : base(facade)
+        {
+			this.asset = asset;
+        }
+
+        public void InitializeResources()
+        {
+			AssetBundlingSetup(Common.Values.ASSETBUNDLES_PREFIX + asset);
+        }
+
+        protected override void OnViewRegistered()
+        {
+			base.OnViewRegistered();
+
+			// Stays hidden until loading completes.
+			Representation.SetActive(false);
+			Representation.SetDefaultScale(true);
+			Representation.Loader.OnLoadComplete += OnRepresentationLoaded;
+			Representation.Loader.Initialize(Facade);
+        }
+
+		/// <summary>
+		/// The handler unsubscribes itself so it runs only once; a requested activation state is
+		/// applied, otherwise the popup is shown.
+		/// </summary>
+		private void OnRepresentationLoaded(object s, EventArgs e)
+		{
+			Representation.Loader.OnLoadComplete -= OnRepresentationLoaded;
+
+			if (active != null)
+			{
+				SetActiveInternal(active.Value);
+			}
+			else
+			{
+				SetActiveInternal(true);
+			}
+		}
+    }
+}

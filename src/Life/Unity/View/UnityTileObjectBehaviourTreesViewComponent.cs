@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using Life.Model;
+using Life.Unity.Model;
+using UnityEngine;
+
+namespace Life.Unity.View
+{
+	/// <summary>
+	/// Maps each tile object item to the shared behaviour composite that handles its events.
+	/// </summary>
+	public sealed class UnityTileObjectBehaviourTreesViewComponent
+	{
+		private readonly IDictionary<TileObjectItem, SharedComposite> sharedBehaviour = new Dictionary<TileObjectItem, SharedComposite>();
+
+		public UnityTileObjectBehaviourTreesViewComponent() { }
+
+		/// <summary>
+		/// Dictionary Add throws if the item already has a tree, so remove it before adding
+		/// another.
+		/// </summary>
+		public void AddBehaviourTree(TileObjectItem item, SharedComposite sharedComposite)
+		{
+			sharedBehaviour.Add(item, sharedComposite);
+		}
+
+		public void RemoveBehaviourTree(TileObjectItem item)
+		{
+			sharedBehaviour.Remove(item);
+		}
+
+		/// <summary>
+		/// Lets callers check for a tree first, because adding twice throws.
+		/// </summary>
+		public bool HasBehavior(TileObjectItem item)
+		{
+			return sharedBehaviour.ContainsKey(item);
+		}
+
+		/// <summary>
+		/// Events for items without a registered tree are dropped silently.
+		/// </summary>
+		public void FireBehaviourTreeEvent(TileObjectItem item, IBehaviourTreeEvent evt)
+		{
+			// A null item is logged, and for a destruct event the log names the event's own item;
+			// execution still reaches the lookup below.
+			if (null == item)
+			{
+				var destructEvent = evt as ViewDestructEvent;
+
+				Log.Error("Item for event {0} can not be null;\n{1}", null == destructEvent ? evt.GetType().ToString() : "ViewDestructEvent", null == destructEvent || destructEvent.Item == null ? "Item: NULL" : destructEvent.Item.ToString());
+			}
+
+			SharedComposite composite;
+
+			if (sharedBehaviour.TryGetValue(item, out composite))
+			{
+				composite.FireEvent(item, evt);
+			}
+		}
+	}
+}

@@ -1,0 +1,123 @@
+using System;
+using Common.Linq;
+using Common.Math;
+using Common.Mvc;
+using Common.Tree;
+using Life.Model;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Common.Tree;
+using Life.Unity.Model;
+using Life.Unity.Model.Behaviour;
+
+namespace Life.Unity.View
+{
+	/// <summary>
+	/// Feeds view notifications and representation loads into a queued behaviour tree that places
+	/// offered objects.
+	/// </summary>
+	public sealed class UnityTileObjectOfferMediator : UnityMediator<UnityTileObjectOfferMediator>
+	{
+        public OfferItem CurrentOfferItem { get; internal set; }
+
+		private readonly Func<IUnityModuleMediator, UnityTileObjectOfferViewComponent> viewComponentDelegate;
+		private readonly TileObjectsOfferBehaviourBase behaviour;
+		private readonly UnityWindowElement windowElement;
+		private readonly String parentWindowElement;
+
+		private QueuedTreeExecuter treeExecuter;
+
+		private UnityTileObjectOfferViewComponent viewComponent;
+
+		public UnityTileObjectOfferMediator(Func<IUnityModuleMediator, UnityTileObjectOfferViewComponent> viewComponentDelegate, UnityWindowElement windowElement, String parentWindowElement, TileObjectsOfferBehaviourBase behaviour)
+		{
+			this.viewComponentDelegate = viewComponentDelegate;
+			this.behaviour = behaviour;
+			this.windowElement = windowElement;
+			this.parentWindowElement = parentWindowElement;
+		}
+
+		public override void OnRegister()
+		{
+			Views.AddView(this, UnityTileObjectPlaceOfferEnableNotification.ID, UnityTileObjectPlaceOfferSetItemNotification.ID, UnityTileObjectPlaceOfferDisableNotification.ID, OfferUpdatedNotification.ID, PlayfieldTileObjectCreatedNotification.ID);
+		}
+
+		public override void HandleNotification(IViewNotification note)
+		{
+			// Notifications arriving before PreRegister builds the executer are ignored.
+			if (null != treeExecuter)
+			{
+				treeExecuter.Trigger(new NotificationEvent() { Notification = note });
+			}
+		}
+
+		/// <summary>
+		/// Order matters: the view component must exist and the behaviour must be registered before
+		/// the tree is created, and the executer must exist before notifications arrive.
+		/// </summary>
+		public override void PreRegister()
+		{
+			viewComponent = viewComponentDelegate(this);
+			viewComponent.OnRepresentationLoaded += OnRepresentationLoaded;
+
+			behaviour.Register(this);
+
+			treeExecuter = new QueuedTreeExecuter(new TreeExecuter(behaviour.Create()), OnTreeExecuterTickFinished);
+
+			OnViewRegistered();
+		}
+
+		public override void PreUnregister()
+		{
+			viewComponent.OnRepresentationLoaded -= OnRepresentationLoaded;
+		}
+
+		/// <summary>
+		/// Activating creates the window element as first child of the parent element; deactivating
+		/// force-destroys it.
+		/// </summary>
+		internal void SetActiveInternal(bool active)
+		{
+			viewComponent.SetActiveInternal(active);
+
+			if (active)
+			{
+				Facade.Windows.CreateWindowElementAsFirstChildOf(windowElement, parentWindowElement);
+			}
+			else
+			{
+				Facade.Windows.ForceDestroyWindowElement(windowElement);
+			}
+		}
+
+		internal void FireRepresentationLoaded(TileObjectItem item)
+		{
+			viewComponent.SetTileObjectItem(item, true);
+		}
+
+		/// <summary>
+		/// Passing null releases the current object and destroys it, while recording its placement
+		/// for the next one.
+		/// </summary>
+		internal void CreateItem()
+		{
+			viewComponent.SetTileObjectItem(null, true);
+		}
+
+		private void OnRepresentationLoaded(object s, UnityTileObjectOfferViewComponent.LoadedEventArgs e)
+		{
+			treeExecuter.Trigger(new RepresentationLoadedEvent() { Item = e.Item });
+		}
+
+		/// <summary>
+		/// The tree restarts after each tick unless it asked to repeat the outer tick, so it keeps
+		/// running.
+		/// </summary>
+		private void OnTreeExecuterTickFinished(QueuedTreeExecuter tree)
+		{
+			if (!tree.RepeatOuterTick)
+			{
+				tree.Start();
+			}
+		}
+	}
+}

@@ -1,0 +1,146 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Common.Linq;
+using Common.Mvc;
+using Life.Model;
+using Life.Model.Data;
+using Life.Controller;
+
+/// <summary>
+/// The attribute keeps this type and its members from being renamed, so names stay stable for
+/// anything that looks them up by name.
+/// </summary>
+[Obfuscation(Exclude = true, ApplyToMembers = true)]
+public class TradingPostUI : MonoBehaviour
+{
+    private const Single Space = 20.0f;
+
+    public Life.Unity.Model.UnityViewProxy Facade;
+
+    public Common.Mvc.IController Controller;
+
+    public Action<Life.Unity.Model.ViewEventArguments> OnEvent;
+
+    public Life.Model.DemandItem DemandItem
+    {
+        get;
+        private set;
+    }
+
+    public void SetDemandItem(Life.Model.DemandItem item)
+    {
+        this.DemandItem = item;
+    }
+
+    public void HandleViewStateChanged(Life.Model.DemandViewState previousViewState)
+    {
+    }
+
+    /// <summary>
+    /// Unity can call this several times per frame, once per GUI event. The Begin and End layout
+    /// calls must stay paired on every path, or GUILayout reports a mismatch.
+    /// </summary>
+    private void OnGUI()
+    {
+        GUILayout.BeginVertical();
+        GUILayout.Space(150.0f);
+
+        // DemandItem must be set through SetDemandItem before the first GUI pass, or this line
+        // throws on null.
+        foreach (var consumable in this.DemandItem.GetOfferedItems())
+        {
+            // Every offered item opens a horizontal row, even when it gets no buttons, so each row
+            // must be closed below.
+            GUILayout.BeginHorizontal();
+
+            var text = string.Empty;
+            RootDefinition resourceDefinition = null;
+            Int64 yieldPerHour = 0L, available = 0;
+
+            if (null != consumable.GetResource())
+            {
+                // Only the first charge of the resource definition is used, both for the label and
+                // for the booked amount.
+                resourceDefinition = consumable.GetResource().Definition.GetCharges()
+                                               .First()
+                                               .Resource;
+
+                // The hourly yield depends on the current stock and the decay cursor, so it is
+                // recomputed on every GUI pass.
+                yieldPerHour = consumable.GetResource().Definition.GetCharges().First().GetAmount(
+                                              consumable.GetAmountInStock(), 
+                                              consumable.GetDecayCursor());
+
+                available = (this.Facade.GetContext()
+                                        .GetResourcesData()
+                                        .GetAmount(resourceDefinition as ResourceDefinition));
+
+                text = resourceDefinition.TemplateName + " - "
+                                                       + yieldPerHour
+                                                       + "/hr, Available: "
+                                                       + available;
+            }
+
+            // Items flagged MakeEmpty, and items without a resource, get an empty row with no Buy
+            // or Book buttons.
+            if (consumable.MakeEmpty.HasValue
+                    && consumable.MakeEmpty.Value)
+            {
+            }
+            else
+            {
+                if (null == consumable.GetResource())
+                {
+                }
+                else
+                {
+                    if (GUILayout.Button(text))
+                    {
+                        if (null != this.OnEvent)
+                        {
+                            this.OnEvent.Invoke(new Life.Unity.Model.ViewEventArguments(
+                                    Life.Unity.Model.ViewEventAction.Buy,
+                                    Res.Ida,
+                                    consumable));
+                        }
+                    }
+
+                    if (GUILayout.Button("Book"))
+                    {
+                        // Booking uses the resource definition and yield from the first charge,
+                        // computed above in this pass.
+                        this.Controller.RaiseNotification(new PlayerBookNotification
+                                {
+                                        DefinitionId = resourceDefinition.UniqueId,
+                                        Amount = yieldPerHour
+                                });
+                    }
+                }
+            }
+
+            GUILayout.EndHorizontal();
+        }
+
+        // A delete button appears only while the demand item allows deletion; otherwise a label is
+        // shown in its place.
+        if (this.DemandItem.MayDelete())
+        {
+            if (GUILayout.Button(Res.DSc))
+            {
+                if (null != this.OnEvent)
+                {
+                    this.OnEvent.Invoke(new Life.Unity.Model.ViewEventArguments(
+                            Life.Unity.Model.ViewEventAction.Apply,
+                            Res.IdP));
+                }
+            }
+        }
+        else
+        {
+            GUILayout.Label(Res.LId);
+        }
+        
+        GUILayout.EndVertical();
+    }
+}
