@@ -1,0 +1,121 @@
+// Stand-in for the game's backend: a small HTTP server on 127.0.0.1 that answers the requests RemoteClient
+// sends (POST "/?name" with the JSON {cs,vc,vn,cont}; PUT "/?resource=..." with the request in the
+// X-Application-Content header) and keeps accounts and uploaded progress in memory.
+// Response keys are the hidden string table's opaque keys, as the client reads them (za.bhw.RC() -> "RC").
+// Usage: dotnet run --project stubs/GameServer -- PORT
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        static readonly ConcurrentDictionary<string, string> AccountCodes = new ConcurrentDictionary<string, string>();
+        static readonly ConcurrentDictionary<string, (byte[] Data, string Meta)> Resources = new ConcurrentDictionary<string, (byte[], string)>();
+
+        public static void Main( string[] args )
+        {
+            var port = args.Length > 0 ? int.Parse( args[0] ) : 8123;
+            var listener = new HttpListener();
+            listener.Prefixes.Add( "http://127.0.0.1:" + port + "/" );
+            listener.Start();
+            Console.WriteLine( "game server stand-in on 127.0.0.1:" + port );
+            while ( listener.IsListening )
+            {
+                var context = listener.GetContext();
+                try
+                {
+                    Answer( context );
+                }
+                catch ( Exception e )
+                {
+                    Console.WriteLine( "request failed: " + e.Message );
+                    context.Response.StatusCode = 400;
+                }
+                context.Response.Close();
+            }
+        }
+
+        static void Answer( HttpListenerContext context )
+        {
+            var request = context.Request;
+            var name = request.Url.Query.TrimStart( '?' );
+            byte[] body;
+            using ( var input = new MemoryStream() )
+            {
+                request.InputStream.CopyTo( input );
+                body = input.ToArray();
+            }
+            var envelope = request.HttpMethod == "PUT"
+                ? Encoding.UTF8.GetString( Convert.FromBase64String( request.Headers["X-Application-Content"] ) )
+                : Encoding.UTF8.GetString( body );
+            var asset = JsonNode.Parse( envelope );
+            var container = JsonNode.Parse( (string)asset["cont"] );
+            var data = container["data"] is JsonArray list && list.Count > 0 ? list[0] : null;
+            var account = (string)container["aid"];
+            Console.WriteLine( request.HttpMethod + " /?" + name + " account " + account );
+
+            object answer;
+            if ( name.StartsWith( "resource=" ) )
+            {
+                var key = account + "/" + name.Substring( "resource=".Length );
+                if ( request.HttpMethod == "PUT" )
+                {
+                    Resources[key] = (body, (string)data?["nfo"]);
+                    answer = new JsonObject();
+                }
+                else if ( Resources.TryGetValue( key, out var stored ) )
+                {
+                    context.Response.Headers["FV"] = stored.Meta ?? string.Empty;
+                    context.Response.OutputStream.Write( stored.Data, 0, stored.Data.Length );
+                    return;
+                }
+                else
+                {
+                    context.Response.StatusCode = 404;
+                    return;
+                }
+            }
+            else
+            {
+                switch ( name )
+                {
+                    case "accountnew":
+                        answer = new JsonObject { ["RC"] = Guid.NewGuid().ToString( "N" ) };
+                        break;
+                    case "accountcode":
+                        answer = new JsonObject { ["He"] = AccountCodes.GetOrAdd( account ?? string.Empty, _ => Guid.NewGuid().ToString( "N" ).Substring( 0, 8 ) ) };
+                        break;
+                    case "accountconnect":
+                        answer = new JsonObject { ["res"] = true, ["nw"] = (string)data?["nw"], ["aid"] = account, ["cid"] = (string)data?["tok"], ["act"] = (string)data?["act"] };
+                        break;
+                    case "session":
+                        answer = new JsonObject { ["s"] = 0, ["b"] = (int)asset["vc"], ["cvc"] = (int)asset["vc"], ["suri"] = string.Empty };
+                        break;
+                    case "supportcode":
+                    case "bookingpromos":
+                    case "friendlist":
+                        answer = new JsonArray();
+                        break;
+                    case "purchasemandate":
+                        answer = new JsonObject { ["RD"] = Guid.NewGuid().ToString( "N" ) };
+                        break;
+                    case "purchaseverify":
+                        answer = new JsonObject { ["gr"] = false };
+                        break;
+                    default:
+                        answer = new JsonObject();
+                        break;
+                }
+            }
+            var bytes = Encoding.UTF8.GetBytes( ( (JsonNode)answer ).ToJsonString() );
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write( bytes, 0, bytes.Length );
+        }
+    }
+}
