@@ -440,7 +440,7 @@ public partial class ApplicationViewMonoBehaviour
 
                 // The requested picture size matches the texture widget, so the returned picture
                 // fits the slot.
-                this.controller.Notify(new Life.Controller.SocialRequestProfileSingleNotification()
+                this.controller.SendNotification(new Life.Controller.SocialRequestProfileSingleNotification()
                 {
                     Network = user.social_source,
                     NetworkId = user.user_id,

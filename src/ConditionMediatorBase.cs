@@ -1,4 +1,5 @@
     using CastleLife.View;
+    using static LifeViewMonoBehaviour;
     using Common.Linq;
     using Life.Model;
     using Life.Model.Data;

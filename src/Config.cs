@@ -79,11 +79,11 @@ internal class Config {
                 IniHandler iniHandler = new IniHandler();
                 // The 1000 is passed as the iteration count of the derivation step and must match
                 // the value the file was encrypted with.
-                string plainText = EncryptHelper.a(cipherText, key, iv, salt, salt, 1000);
+                string plainText = EncryptHelper.DecryptToString(cipherText, key, iv, salt, salt, 1000);
 
                 // The object returned by the handler becomes the shared instance, so field
                 // initialisers here only matter for entries the file leaves out.
-                config = iniHandler.b<Config>(plainText);
+                config = iniHandler.BaseDeserialize<Config>(plainText);
                 // The context is set only on the first successful load; later calls with a
                 // different context keep the first one.
                 config.applicationContext = context;

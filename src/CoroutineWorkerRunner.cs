@@ -11,8 +11,7 @@ public partial class LifeViewMonoBehaviour
     internal static class CoroutineWorkerRunner
     {
         /// <summary>
-        /// Resumes the worker once per wait until its status reaches SUCCESS or beyond, re-adding
-        /// it to its pool before each wait.
+        /// Runs the worker's job through its pool once per wait until the worker is stopping.
         /// </summary>
         public static IEnumerator Run(UnityCoroutineWorker worker)
         {
@@ -21,9 +20,9 @@ public partial class LifeViewMonoBehaviour
             // MoveNext returns false and Current keeps the last yielded value.
             var wait = CoroutineWorkerRunner.Run(pool);
 
-            while (worker.Status < UnityCoroutineWorker.UnityCoroutineWorkerStatus.SUCCESS)
+            while (worker.RunState != global::Common.Worker.WorkerRunState.Stopping)
             {
-                worker.Pool.Add(worker);
+                worker.Pool.WorkThread(worker);
                 wait.MoveNext();
                 yield return wait.Current;
             }

@@ -11,7 +11,7 @@ using Life.Unity.Collections;
 using Life.Unity.Model;
 using Life.Unity.Utility;
 using Life.View;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using UnityEngine;
 
 /// <summary>

@@ -13,7 +13,7 @@ public partial class ApplicationViewMonoBehaviour
   /// <summary>
   /// 店の予定セレクトダイアログの基底クラス。
   /// </summary>
-  public abstract class DialogueShopOverviewBase : LifeViewMonoBehaviour.DialogueBase, IUnityShopOverviewProcessor
+  public abstract partial class DialogueShopOverviewBase : LifeViewMonoBehaviour.DialogueBase, IUnityShopOverviewProcessor
   {
     protected InherenceDefinition shopDefinition;
     protected IEnumerable<CategoryDefinition> categoryDefinitions;

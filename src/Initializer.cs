@@ -69,12 +69,12 @@ public sealed class Initializer : UnityLoaderBrickBase
 		behaviourWorkerPool = new UnityCoroutineWorkerPool(unityLoader.MonoBehaviour, UnityCoroutineWorkerPool.WaitStrategyType.NULL);
 		// Behaviour workers are created up front (25 of 25). The resource pool below starts with 0
 		// and may grow to 25.
-		behaviourWorkerPool.Initialize(25, 25);
-		behaviourWorkerPool.StartInBackground();
+		behaviourWorkerPool.SetLimit(25, 25);
+		behaviourWorkerPool.Reset();
 		
 		resourceWorkerPool = new UnityCoroutineWorkerPool(unityLoader.MonoBehaviour, UnityCoroutineWorkerPool.WaitStrategyType.NULL);
-		resourceWorkerPool.Initialize(0, 25);
-		resourceWorkerPool.StartInBackground();
+		resourceWorkerPool.SetLimit(0, 25);
+		resourceWorkerPool.Reset();
 	}
 
 	public override void OnLoad()
@@ -84,12 +84,12 @@ public sealed class Initializer : UnityLoaderBrickBase
 	
 	public override void OnActiveUpdate(float deltaTime)
 	{
-		behaviourWorkerPool.Update();
+		behaviourWorkerPool.Coordinate();
 	}
 
 	public override void OnPause()
 	{
-		unityLoader.Mvc.Controller().Notify(new ProgressSaveNotification());
+		unityLoader.Mvc.GetController().SendNotification(new ProgressSaveNotification());
 	}
 
 	public override void OnShutdown()
@@ -99,12 +99,12 @@ public sealed class Initializer : UnityLoaderBrickBase
 
 	public override void OnQuit()
 	{
-		unityLoader.Mvc.Controller().Notify(new ProgressSaveNotification{ForceSave = false});
-		unityLoader.Mvc.Controller().Notify(new ProgressShutdownNotification());
-		unityLoader.Mvc.Controller().Notify(new PaymentShutdownNotification());
+		unityLoader.Mvc.GetController().SendNotification(new ProgressSaveNotification{ForceSave = false});
+		unityLoader.Mvc.GetController().SendNotification(new ProgressShutdownNotification());
+		unityLoader.Mvc.GetController().SendNotification(new PaymentShutdownNotification());
 
-		behaviourWorkerPool.Destroy();
-		resourceWorkerPool.Destroy();
+		behaviourWorkerPool.Dispose();
+		resourceWorkerPool.Dispose();
 	}
 
 	private IEnumerator InitLoad()
@@ -169,7 +169,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		// progressBehaviourActor is kept in a field because RegisterProgressCloud reuses it later.
 		// cloud may still be null here if neither cloud store is enabled.
 		progressBehaviourActor = new ProgressBehaviourActor(cloud);
-		unityLoader.Mvc.Controller().Notify(new BehaviourFireEventUnregisteredNotification
+		unityLoader.Mvc.GetController().SendNotification(new BehaviourFireEventUnregisteredNotification
 		                                    {
 		                                    	BehaviourActor = progressBehaviourActor,
 			                                    BehaviourContainer = new ProgressLoadBehaviour()
@@ -218,8 +218,8 @@ public sealed class Initializer : UnityLoaderBrickBase
 		yield return new u.WaitForSeconds(0.1f);
 
 		// The worker pools are hooked to the view update only after the mediators have loaded.
-		unityLoader.ViewUpdateHandler.AddCallback(resourceWorkerPool.Tick);
-		unityLoader.ViewLateUpdateHandler.AddCallback(behaviourWorkerPool.Tick);
+		unityLoader.ViewUpdateHandler.AddCallback(resourceWorkerPool.UpdateDeltaTime);
+		unityLoader.ViewLateUpdateHandler.AddCallback(behaviourWorkerPool.UpdateDeltaTime);
 	}
 
 	private void InitModule()
@@ -718,25 +718,25 @@ public sealed class Initializer : UnityLoaderBrickBase
 		// Each notification is followed by registering its type as a loading step, and the steps
 		// run in this order. Backup runs first, and tile objects are set up last, after the
 		// repositories.
-		unityLoader.Mvc.Controller().Notify(new ProgressBackupLocalNotification());
+		unityLoader.Mvc.GetController().SendNotification(new ProgressBackupLocalNotification());
 		unityLoader.RegisterLoadingStep(typeof(ProgressBackupLocalNotification));
 		
-		unityLoader.Mvc.Controller().Notify(new PlayerHandleTransactionsNotification{TransactionGroup = Config._TRANSACTION_GROUP_APPLICATION});
+		unityLoader.Mvc.GetController().SendNotification(new PlayerHandleTransactionsNotification{TransactionGroup = Config._TRANSACTION_GROUP_APPLICATION});
 		unityLoader.RegisterLoadingStep(typeof(PlayerHandleTransactionsNotification));
 
-		unityLoader.Mvc.Controller().Notify(new PlayfieldChangeActiveNotification {Item = unityLoader.Mvc.Proxy<PlayerProxy>().GetPlayer().GetPlayfield().GetMain()});
+		unityLoader.Mvc.GetController().SendNotification(new PlayfieldChangeActiveNotification {Item = unityLoader.Mvc.Proxy<PlayerProxy>().GetPlayer().GetPlayfield().GetMain()});
 		unityLoader.RegisterLoadingStep(typeof(PlayfieldChangeActiveNotification));
 
-		unityLoader.Mvc.Controller().Notify(new PlayerSetupRepositoriesNotification());
+		unityLoader.Mvc.GetController().SendNotification(new PlayerSetupRepositoriesNotification());
 		unityLoader.RegisterLoadingStep(typeof(PlayerSetupRepositoriesNotification));
 
-		unityLoader.Mvc.Controller().Notify(new PlayerSetupTileObjectsNotification());
+		unityLoader.Mvc.GetController().SendNotification(new PlayerSetupTileObjectsNotification());
 		unityLoader.RegisterLoadingStep(typeof(PlayerSetupTileObjectsNotification));
 	}
 
 	private void InitLoader()
 	{
-		unityLoader.Mvc.Controller().Notify(new RemoteStartupNotification{Callback = Handler});
+		unityLoader.Mvc.GetController().SendNotification(new RemoteStartupNotification{Callback = Handler});
 		unityLoader.RegisterLoadingStep(typeof(RemoteStartupNotification));
 	}
 
@@ -748,7 +748,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 			return false;
 		}
 		
-		View mvcView = unityLoader.Mvc.View();
+		View mvcView = unityLoader.Mvc.GetView();
 		
 		UnityConfig.DisplayMetrics.Refresh();
 		windowManager.ChangeOrthographicSize(UnityConfig.GetOrtographicSize());
@@ -787,18 +787,18 @@ public sealed class Initializer : UnityLoaderBrickBase
 
 	public override void OnViewLoaded()
 	{
-		unityLoader.Mvc.Controller().Notify(new QuestSetupBehavioursNotification());
-		unityLoader.Mvc.Controller().Notify(new ProgressStartupNotification());
-		unityLoader.Mvc.Controller().Notify(new ProgressPushScoreNotification
+		unityLoader.Mvc.GetController().SendNotification(new QuestSetupBehavioursNotification());
+		unityLoader.Mvc.GetController().SendNotification(new ProgressStartupNotification());
+		unityLoader.Mvc.GetController().SendNotification(new ProgressPushScoreNotification
 		                                 {
 		                                 	Weight = ProgressScoreWeight.Immediate
 		                                 });
-		unityLoader.Mvc.Controller().Notify(new PaymentStartupNotification());
-		unityLoader.Mvc.Controller().Notify(new DemandStartupNotification());
-		unityLoader.Mvc.Controller().Notify(new CastleLife.Controller.FortuneWheelStartUpNotification{DefinitionId = 9594u});
+		unityLoader.Mvc.GetController().SendNotification(new PaymentStartupNotification());
+		unityLoader.Mvc.GetController().SendNotification(new DemandStartupNotification());
+		unityLoader.Mvc.GetController().SendNotification(new CastleLife.Controller.FortuneWheelStartUpNotification{DefinitionId = 9594u});
 		
 		// Promotions are requested every 300 seconds.
-		unityLoader.Mvc.Controller().Notify(new RemotePromoRequestNotification{IntervalInSeconds = 300});
+		unityLoader.Mvc.GetController().SendNotification(new RemotePromoRequestNotification{IntervalInSeconds = 300});
 	}
 
 	private void SetupModelDone()
@@ -807,8 +807,8 @@ public sealed class Initializer : UnityLoaderBrickBase
 		// as shutting down in either case.
 		if(unityLoader.IsActive())
 		{
-			unityLoader.Mvc.Controller().Notify(new ProgressSaveNotification());
-			unityLoader.Mvc.View().Notify(new UnityFocusLostOrShuttingDownNotification());
+			unityLoader.Mvc.GetController().SendNotification(new ProgressSaveNotification());
+			unityLoader.Mvc.GetView().NotifyObservers(new UnityFocusLostOrShuttingDownNotification());
 		}
 
 		unityLoader.SetShuttingDown();
@@ -837,7 +837,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		{
 			if(!backupedProgressOnLoad)
 			{
-				unityLoader.Mvc.Controller().Notify(new ProgressBackupSupportNotification());
+				unityLoader.Mvc.GetController().SendNotification(new ProgressBackupSupportNotification());
 				backupedProgressOnLoad = true;
 			}
 			return false;
@@ -857,14 +857,14 @@ public sealed class Initializer : UnityLoaderBrickBase
 		// and shuts the view down. Cancel just saves.
 		if(behaviourTreeEvent is ApplyEvent)
 		{
-			unityLoader.Mvc.Controller().Notify(new Life.Controller.ProgressShutdownNotification{ForceSave = false});
-			unityLoader.Mvc.Controller().Notify(new Life.Controller.ProgressResetNotification{Source = ProgressSource.Local});
-			unityLoader.Mvc.Controller().Notify(new UnityViewShutdownInvokeNotification());
+			unityLoader.Mvc.GetController().SendNotification(new Life.Controller.ProgressShutdownNotification{ForceSave = false});
+			unityLoader.Mvc.GetController().SendNotification(new Life.Controller.ProgressResetNotification{Source = ProgressSource.Local});
+			unityLoader.Mvc.GetController().SendNotification(new UnityViewShutdownInvokeNotification());
 		}
 
 		if(behaviourTreeEvent is CancelEvent)
 		{
-			unityLoader.Mvc.Controller().Notify(new Life.Controller.ProgressSaveNotification());
+			unityLoader.Mvc.GetController().SendNotification(new Life.Controller.ProgressSaveNotification());
 		}
 	}
 
@@ -878,7 +878,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 
 	private void RegisterProgressCloud()
 	{
-		unityLoader.Mvc.Controller().Notify(new BehaviourFireEventUnregisteredNotification
+		unityLoader.Mvc.GetController().SendNotification(new BehaviourFireEventUnregisteredNotification
 		                                    {
 		                                    	BehaviourActor = progressBehaviourActor,
 		                                    	BehaviourContainer = new ProgressRegisterBehaviour(),

@@ -331,7 +331,7 @@ public partial class LifeViewMonoBehaviour
         {
             this.position = position;
             var iso = UnityConfig.IsometricTransform;
-            var themapPos = iso.GetIsometricVector(position);
+            var themapPos = iso.Transform(position);
             var unityPos = themapPos.CommonToUnity();
             var p = this.transform.position;
             p.x = unityPos.x;

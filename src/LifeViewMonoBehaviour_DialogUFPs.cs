@@ -4,7 +4,7 @@ using Common.Linq;
 using Common.Resource;
 using Common.Utility;
 using Life.Model;
-using Life.Model.ChargeDefinition;
+using static Life.Model.ChargeDefinition;
 using Life.Model.Data;
 using Life.Unity.Model;
 using Life.Unity.Utility;

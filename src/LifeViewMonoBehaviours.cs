@@ -5,7 +5,7 @@ using System.Linq;
 using Life.Model;
 using Life.Model.Data.ActiveSkill;
 using Life.Model.Data.Enum;
-using Life.Model.RepositoryItem;
+using static Life.Model.RepositoryItem;
 using Life.Unity.Common.Resource;
 using Life.Unity.Model;
 using Life.Unity.Model.Animation;

@@ -114,7 +114,7 @@ public partial class LifeViewMonoBehaviour
         public virtual void SetPosition(Vector3F cellBottom)
         {
             position = cellBottom;
-            Vector3 unityPosition = UnityConversionHelper.CommonToUnity(transformation.GetAbsoluteWorldPosition(cellBottom));
+            Vector3 unityPosition = UnityConversionHelper.CommonToUnity(transformation.Transform(cellBottom));
             Vector3 currentPosition = transform.position;
             currentPosition.x = unityPosition.x;
             currentPosition.y = unityPosition.y;

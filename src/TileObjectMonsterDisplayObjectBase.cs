@@ -271,7 +271,7 @@ public partial class LifeViewMonoBehaviour
 
 			while(traveledDistance < maxPathDistance * maxPathDistance)
 			{
-				Vector3 nextStep = localCenter + UnityConversionHelper.CommonToUnity(iso.AffineTransformLocalCoordinatesToScreenCoordinates(
+				Vector3 nextStep = localCenter + UnityConversionHelper.CommonToUnity(iso.Transform(
 					new Vector3F((1f - UnityEngine.Random.value * 2f) * Bounds.extents.x, 0f, (1f - UnityEngine.Random.value * 2f) * Bounds.extents.z)
 					));
 

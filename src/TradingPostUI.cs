@@ -110,7 +110,7 @@ public class TradingPostUI : MonoBehaviour
                     {
                         // Booking uses the resource definition and yield from the first charge,
                         // computed above in this pass.
-                        this.Controller.RaiseNotification(new PlayerBookNotification
+                        this.Controller.SendNotification(new PlayerBookNotification
                                 {
                                         DefinitionId = resourceDefinition.UniqueId,
                                         Amount = yieldPerHour

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 using Life.Model;
 using Life.Model.Data;
 
-namespace ApplicationViewMonoBehaviour {
+public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class DialogueContainerTradingPostOfferBase : DialogueBase {
 		/// <summary>
 		/// With a demand offer item, the container shows the first invoice of its parent that is

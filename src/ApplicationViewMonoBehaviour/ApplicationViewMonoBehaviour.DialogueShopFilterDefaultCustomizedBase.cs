@@ -6,7 +6,7 @@ using Common.Logging;
 using Life.Model;
 using ServerClientCommon;
 
-namespace ApplicationViewMonoBehaviour {
+public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class DialogueShopFilterDefaultCustomizedBase : DialogueShopFilterDefaultBase {
 		public int SponsorPayFreeOfferId;
 		public int TapjoyFreeOfferId;

@@ -13,9 +13,9 @@ using Life.Model.Network;
 using Life.Model.Scene;
 using Life.Unity.Model;
 using Life.Unity.Utility;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
-namespace ApplicationViewMonoBehaviour {
+public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class DialogueTradingPostBase : DialogueBase {
 		/// <summary>
 		/// Filled in index order from the demand item's offers; containers past the offer count

@@ -1,7 +1,7 @@
 using Common.Math;
 using UnityEngine;
 
-namespace ApplicationViewMonoBehaviour {
+public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class WidgetFloatValueProviderLocalPositionBase : MonoBehaviour {
 		public enum PositionValueEnum {
 			X,
@@ -64,7 +64,7 @@ namespace ApplicationViewMonoBehaviour {
 			var currentValue = this.RelativeTransformPosition;
 			// Fires only when the comparison reports a change; listeners receive mapped values,
 			// e.g. base 2, multiplier 3, position 1 gives 5.
-			if( false == ( MathFunctions.B( this.lastValue, currentValue ) ) ) {
+			if( false == ( MathFunctions.AreEqual( this.lastValue, currentValue ) ) ) {
 				this.InvokeValueChanged( this.lastValue, currentValue );
 				this.lastValue = currentValue;
 			}

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace ApplicationViewMonoBehaviour {
+public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class WidgetLocalPositionSetterFromFloatValueBase : MonoBehaviour {
 		public WidgetFloatValueProviderLocalPositionBase Source;
 

@@ -1,9 +1,9 @@
 using Life.Model;
 using Life.Model.Data;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using ServerCommon.Events;
 
-namespace ApplicationViewMonoBehaviour {
+public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class WidgetPixtelCodeInputRequestBase : ButtonTriggerableBase {
 		protected WidgetPixtelCodeInputRequestBase() {
 		}

@@ -1,10 +1,10 @@
 using Life.Model;
 using Life.Model.Data;
 using Life.Unity.Model;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using ServerCommon.Events;
 
-namespace ApplicationViewMonoBehaviour {
+public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class WidgetPixtelOpenWebViewBase : ButtonTriggerableBase {
 		public UnityPixtelSmsPayment.WebViewType WebViewType;
 

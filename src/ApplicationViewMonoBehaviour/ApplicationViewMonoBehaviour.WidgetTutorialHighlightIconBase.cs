@@ -1,7 +1,7 @@
 using Life.Unity.Utility;
 using UnityEngine;
 
-namespace ApplicationViewMonoBehaviour {
+public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class WidgetTutorialHighlightIconBase : MonoBehaviour {
 		public GameObject ContainerPrefab;
 		public GameObject IconObject;

@@ -429,7 +429,7 @@ namespace CastleLife.Controller
 		/// </summary>
 		private int GetAchievementLevel(long i)
 		{
-			var j = unityLoader.Mvc.a().A<UnityViewProxy>().c();
+			var j = unityLoader.Mvc.ModelHandler.GetProxy<UnityViewProxy>().c();
 			var k = Common.Linq.Enumerable.C(j.J().A(Family.QuestAchievement), delegate (QuestDefinition l)
 			{
 				return l.ao.Equals(za.bhw.fX());
@@ -467,7 +467,7 @@ namespace CastleLife.Controller
 			// search has finished.
 			long n = i;
 
-			var l = unityLoader.Mvc.a().A<UnityViewProxy>().c();
+			var l = unityLoader.Mvc.ModelHandler.GetProxy<UnityViewProxy>().c();
 			var m = Common.Linq.Enumerable.C(l.J().A(Family.QuestAchievement), delegate (QuestDefinition o)
 			{
 				return o.ao.Equals(za.bhw.fX());

@@ -52,14 +52,14 @@ namespace CastleLife.Model
 			: base(behaviourTreeEventArgs =>
 			{
 				var offerDefinition = behaviour.View.Definitions.Offer.GetByApiId(offerId);
-				behaviour.Controller.Notify(new OfferCreateSingleNotification()
+				behaviour.Controller.SendNotification(new OfferCreateSingleNotification()
 				{
 					Definition = offerDefinition,
 					Callback = (offerItem) =>
 					{
 						// The replacement runs in the callback because the offer item exists only
 						// after creation finishes.
-						behaviour.Controller.Notify(new PlayfieldTileObjectReplaceOfferNotification()
+						behaviour.Controller.SendNotification(new PlayfieldTileObjectReplaceOfferNotification()
 						{
 							OfferItem = offerItem,
 							PlayfieldItem = behaviour.View.Model.PlayfieldProxy.PlayfieldItem,

@@ -7,7 +7,7 @@ using Life.Model;
 using Life.Unity.View;
 using Life.Controller;
 using Life.Unity.Model.Behaviour;
-using Life.Unity.Model.Behaviour.GeneralComposites;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
 namespace CastleLife.Model
 {
 	/// <summary>

@@ -34,7 +34,7 @@ namespace CastleLife.View
 
         public override void OnNotification(IViewNotification notification)
         {
-            if (UnityDefaultCustomEventNotification.ID == notification.ID)
+            if (UnityDefaultCustomEventNotification.ID == notification.GetID())
             {
                 var viewNotification = notification as UnityDefaultCustomEventNotification;
                 // string.Compare without options is case-sensitive, so "achievements_popup" does

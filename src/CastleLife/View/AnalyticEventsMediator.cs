@@ -534,7 +534,7 @@ namespace CastleLife.View
                 }
             };
             // The session request is executed directly, not queued like the analytics events.
-            GetController().ExecuteCommand(sessionRequest);
+            GetController().SendNotification(sessionRequest);
 
             if (settingManager.Is(Setting.DeviceTracked)) {
                 SendAnalyticsDeviceInfo();
@@ -570,7 +570,7 @@ namespace CastleLife.View
                     deviceData.Extras.Add("resolution", string.Format("{0}x{1}", UnityConfig.DisplayMetrics.WidthPixels, UnityConfig.DisplayMetrics.HeightPixels));
                 }
 
-                GetController().ExecuteCommand(new RemoteEnqueueRequestNotification {
+                GetController().SendNotification(new RemoteEnqueueRequestNotification {
                     RequestData = deviceData
                 });
             }
@@ -638,7 +638,7 @@ namespace CastleLife.View
                 // Remote metrics are queued only when remote tracking is enabled and the
                 // controller has the enqueue command registered. Before that, events reach only
                 // the third-party services.
-                if (trackRemote && GetController().HasCommand(CustomNotificationBase<RemoteEnqueueRequestNotification>.ID)) {
+                if (trackRemote && GetController().IsRegistered(CustomNotificationBase<RemoteEnqueueRequestNotification>.ID)) {
                     var metricsData = new AnalyticsEventData {
                         Event = CreateCategory(customData, categories),
                         Level = userLevel,
@@ -647,7 +647,7 @@ namespace CastleLife.View
                         MaterialResourceAmount = ViewProxy.GetResourceManager().Entries.Get(MaterialResourceId)
                     };
 
-                    GetController().ExecuteCommand(new RemoteEnqueueRequestNotification {
+                    GetController().SendNotification(new RemoteEnqueueRequestNotification {
                         RequestData = metricsData
                     });
                 }

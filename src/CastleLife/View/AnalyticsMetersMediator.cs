@@ -66,12 +66,12 @@ namespace CastleLife.View
 			{
 				return;
 			}
-			if (((INotification)notification).Id == CustomNotificationBase<BehaviourFiredEventNotification>.ID)
+			if (((INotification)notification).GetID() == CustomNotificationBase<BehaviourFiredEventNotification>.ID)
 			{
 				BehaviourFiredEventNotification behaviourFiredEventNotification = (notification as BehaviourFiredEventNotification);
 				HandleBehaviourEvent(behaviourFiredEventNotification.BehaviourTreeEvent, behaviourFiredEventNotification.BehaviourActor);
 			}
-			else if (((INotification)notification).Id == CustomNotificationBase<OfferExecutedNotification>.ID)
+			else if (((INotification)notification).GetID() == CustomNotificationBase<OfferExecutedNotification>.ID)
 			{
 				OfferExecutedNotification offerExecutedNotification = (notification as OfferExecutedNotification);
 				// Only index 0 is counted, so an offer reported under several indices adds one,
@@ -81,7 +81,7 @@ namespace CastleLife.View
 					HandleOfferExecuted(offerExecutedNotification.OfferItem, offerExecutedNotification.BookedItem);
 				}
 			}
-			else if (((INotification)notification).Id == CustomNotificationBase<UnityFocusLostOrShuttingDownNotification>.ID)
+			else if (((INotification)notification).GetID() == CustomNotificationBase<UnityFocusLostOrShuttingDownNotification>.ID)
 			{
 				FlushMeters();
 			}

@@ -35,7 +35,7 @@ namespace CastleLife.View
 			// The extra subscriptions exist only while enabled, and the disable branch removes the
 			// same four ids. Existing quests are handled at once because no state change will
 			// arrive for them.
-			if (CustomNotificationBase<AutobotEnableNotification>.ID == ((INotification)notification).Id)
+			if (CustomNotificationBase<AutobotEnableNotification>.ID == ((INotification)notification).GetID())
 			{
 				((CustomMediator<AutobotMediator>)this).MediatorT.RegisterViewMediator((IViewMediator)this, new String[]
 				{
@@ -44,20 +44,20 @@ namespace CastleLife.View
 					CustomNotificationBase<UserUpdateManagerEntryNotification>.ID,
 					CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID
 				});
-				QuestItem[] array = ((ViewProxy)Model).Quests.List();
+				QuestItem[] array = ((ViewProxy)this.Model).Quests.List();
 				foreach (QuestItem questItem in array)
 				{
 					HandleQuest(questItem);
 				}
 			}
-			else if (CustomNotificationBase<AutobotDisableNotification>.ID == ((INotification)notification).Id)
+			else if (CustomNotificationBase<AutobotDisableNotification>.ID == ((INotification)notification).GetID())
 			{
 				((CustomMediator<AutobotMediator>)this).MediatorT.RemoveViewMediator(CustomNotificationBase<QuestViewStateChangedNotification>.ID, (IViewMediator)this);
 				((CustomMediator<AutobotMediator>)this).MediatorT.RemoveViewMediator(CustomNotificationBase<UserUpdateItemValueNotification>.ID, (IViewMediator)this);
 				((CustomMediator<AutobotMediator>)this).MediatorT.RemoveViewMediator(CustomNotificationBase<UserUpdateManagerEntryNotification>.ID, (IViewMediator)this);
 				((CustomMediator<AutobotMediator>)this).MediatorT.RemoveViewMediator(CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID, (IViewMediator)this);
 			}
-			else if (CustomNotificationBase<QuestViewStateChangedNotification>.ID == ((INotification)notification).Id)
+			else if (CustomNotificationBase<QuestViewStateChangedNotification>.ID == ((INotification)notification).GetID())
 			{
 				QuestViewStateChangedNotification questViewStateChangedNotification = (notification as QuestViewStateChangedNotification);
 				HandleQuest(questViewStateChangedNotification.QuestItem);

@@ -109,7 +109,7 @@ namespace CastleLife.View
 		/// <returns>The playfield.</returns>
 		protected PlayfieldItem GetPlayfield ()
 		{
-			return Model ().Get<PlayfieldProxy> ().Item;
+			return Model ().GetProxy<PlayfieldProxy> ().Item;
 		}
 
 		/// <summary>
@@ -200,7 +200,7 @@ namespace CastleLife.View
 					break;
 				}
 
-				Controller ().HandleNotification (new OfferCreateSingleNotification () {
+				Controller ().SendNotification (new OfferCreateSingleNotification () {
 					Definition = offerDef,
 					Callback = newOfferItem =>
 					{
@@ -208,7 +208,7 @@ namespace CastleLife.View
 						// The tile is searched only after the offer is created, so the placement
 						// uses the playfield state at that moment.
 						if (newOfferItem.State == OfferState.OK && this.TryGetPlayfieldTile (mTileObjectDefinition, out viewTile)) {
-							Controller ().HandleNotification (new PlayfieldTileObjectPlaceOfferNotification () {
+							Controller ().SendNotification (new PlayfieldTileObjectPlaceOfferNotification () {
 								OfferItem = newOfferItem,
 								PlayfieldItem = this.GetPlayfield (),
 								PositionTileX = viewTile.X,
@@ -250,12 +250,12 @@ namespace CastleLife.View
 							break;
 						}
 
-						Controller ().HandleNotification (new OfferCreateSingleNotification () {
+						Controller ().SendNotification (new OfferCreateSingleNotification () {
 							Definition = offerDef,
 							Callback = newOfferItem =>
 							{
 								if (newOfferItem.State == OfferState.OK) {
-									Controller ().HandleNotification (new PlayfieldTileObjectReplaceOfferNotification () {
+									Controller ().SendNotification (new PlayfieldTileObjectReplaceOfferNotification () {
 										OfferItem = newOfferItem,
 										PlayfieldItem = this.GetPlayfield (),
 										ReplaceTileObjectItem = tileObjectItem
@@ -274,13 +274,13 @@ namespace CastleLife.View
 						break;
 					}
 
-					Controller ().HandleNotification (new OfferCreateSingleNotification () {
+					Controller ().SendNotification (new OfferCreateSingleNotification () {
 						Definition = offerDef,
 						Callback = newOfferItem =>
 						{
 							ViewPlayfieldTile viewTile;
 							if (newOfferItem.State == OfferState.OK && this.TryGetPlayfieldTile (mTileObjectDefinition, out viewTile)) {
-								Controller ().HandleNotification (new PlayfieldTileObjectPlaceOfferNotification () {
+								Controller ().SendNotification (new PlayfieldTileObjectPlaceOfferNotification () {
 									OfferItem = newOfferItem,
 									PlayfieldItem = this.GetPlayfield (),
 									PositionTileX = viewTile.X,
@@ -306,7 +306,7 @@ namespace CastleLife.View
 		{
 			// check is harvestable
 			if (mTileObjectItem.State == TileObjectViewState.WaitForHarvestHalf || mTileObjectItem.State == TileObjectViewState.WaitForHarvestFull) {
-				this.Controller ().HandleNotification (new BehaviourFireEventRegisteredNotification () {
+				this.Controller ().SendNotification (new BehaviourFireEventRegisteredNotification () {
 					BehaviourActor = mTileObjectItem,
 					BehaviourTreeEvent = new ApplyEvent ()
 				});
@@ -325,7 +325,7 @@ namespace CastleLife.View
 					if(null != boostableOfferDef)
 					{
 						// The offer is created with a count of 3 boosts.
-						Controller().HandleNotification(new OfferCreateSingleNotification()
+						Controller().SendNotification(new OfferCreateSingleNotification()
 						                                {
 							Definition = boostableOfferDef,
 							Count = 3,
@@ -334,7 +334,7 @@ namespace CastleLife.View
 								// execute offer
 								if(newOfferItem.State == OfferState.OK)
 								{
-									this.Controller().HandleNotification(new OfferExecuteNotification()
+									this.Controller().SendNotification(new OfferExecuteNotification()
 									                                     {
 										OfferItem = newOfferItem,
 										Callback = (isSuccessExecuate, resultRoots) => 
@@ -346,7 +346,7 @@ namespace CastleLife.View
 												// harvestable state.
 												if(mTileObjectItem.State == TileObjectViewState.WaitForHarvestHalf || mTileObjectItem.State == TileObjectViewState.WaitForHarvestFull)
 												{
-													this.Controller ().HandleNotification (new BehaviourFireEventRegisteredNotification () {
+													this.Controller ().SendNotification (new BehaviourFireEventRegisteredNotification () {
 														BehaviourActor = mTileObjectItem,
 														BehaviourTreeEvent = new ApplyEvent ()
 													});
@@ -403,7 +403,7 @@ namespace CastleLife.View
 							break;
 						}
 
-						Controller().HandleNotification(new OfferCreateSingleNotification()
+						Controller().SendNotification(new OfferCreateSingleNotification()
 						{
 							Definition = offerDef,
 							Callback = (newOfferItem) =>
@@ -412,7 +412,7 @@ namespace CastleLife.View
 								{
 									// Demolition is started through the view's behaviour event
 									// with the created offer, not through the controller.
-									View().Notify(new UnityTileObjectFireEventNotification()
+									View().NotifyObservers(new UnityTileObjectFireEventNotification()
 									                    {
 										Item = tileObjectItem,
 										BehaviourTreeEvent = new ViewDestructEvent(newOfferItem)

@@ -28,7 +28,7 @@ namespace CastleLife.View
 				
 		public override void Handle(IViewNotification notification)
 		{
-			if (UnityDefaultCustomEventNotification.ID == notification.Name) 
+			if (UnityDefaultCustomEventNotification.ID == notification.GetID()) 
 			{
 				var notif = notification as UnityDefaultCustomEventNotification;
 				// Only a custom event whose parameter equals the login operation starts a social
@@ -37,7 +37,7 @@ namespace CastleLife.View
 					IxdeRixLogin ();
 				}
 			} 
-			else if (RemoteAccountConnectedNotification.ID == notification.Name) 
+			else if (RemoteAccountConnectedNotification.ID == notification.GetID()) 
 			{
 				// The connected notification is cast but not used.
 				var notif = notification as RemoteAccountConnectedNotification;

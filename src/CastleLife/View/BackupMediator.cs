@@ -50,7 +50,7 @@ namespace CastleLife.View
 
         public override void HandleViewNotification(IViewNotification note)
         {
-            if (UnityDefaultCustomEventNotification.ID == note.ID)
+            if (UnityDefaultCustomEventNotification.ID == note.GetID())
             {
                 var eventNote = note as UnityDefaultCustomEventNotification;
                 if (string.Compare(Constants.ButtonOpen, eventNote.Parameter) == 0)
@@ -64,7 +64,7 @@ namespace CastleLife.View
                     OpenView();
                 }
             }
-            else if (ProgressSaveStatusChangedNotification.ID == note.ID)
+            else if (ProgressSaveStatusChangedNotification.ID == note.GetID())
             {
                 // Status updates are dropped while no dialog is open, so a silent automatic backup
                 // never shows UI or requests a code.
@@ -82,7 +82,7 @@ namespace CastleLife.View
                     }
                 }
             }
-            else if (ViewStartedNotification.ID == note.ID)
+            else if (ViewStartedNotification.ID == note.GetID())
             {
                 // The setting holds ticks and is compared against Timer.Now, so both must use the
                 // same tick scale; with the two-day interval, a save at tick T triggers again once
@@ -93,7 +93,7 @@ namespace CastleLife.View
                 if (playerLevel >= AutoBackupLevelCap && lastTime + BackupInterval <= this.ViewProxy.Timer.Now)
                 {
                     // start backup automaticly
-                    Controller.SendNotification(new ProgressBackupRemoteNotification
+                    this.Controller.SendNotification(new ProgressBackupRemoteNotification
                     {
                         Silent = true,
                     });
@@ -105,7 +105,7 @@ namespace CastleLife.View
         {
             if (string.Compare(Constants.ButtonBackup, args.Name) == 0)
             {
-                Controller.SendNotification(new ProgressBackupRemoteNotification());
+                this.Controller.SendNotification(new ProgressBackupRemoteNotification());
             }
             else if (string.Compare(Constants.ButtonShare, args.Name) == 0)
             {
@@ -167,7 +167,7 @@ namespace CastleLife.View
             // Cleared first so sharing before the server answers sends no stale code from an
             // earlier request.
             code = null;
-            Controller.SendNotification(new RemoteAccountCodeRequestNotification
+            this.Controller.SendNotification(new RemoteAccountCodeRequestNotification
             {
                 Callback = HandleRequestCodeResult,
             });

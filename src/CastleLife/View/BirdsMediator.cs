@@ -9,7 +9,7 @@ using Life.Unity.Common;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
 using Life.Unity.Utility;
-using ApplicationViewMonoBehaviour;
+using static ApplicationViewMonoBehaviour;
 using Life.Unity.View;
 using Common.Linq;
 
@@ -65,7 +65,7 @@ namespace CastleLife.View
 
         public override void HandleViewNotification(Common.Mvc.IViewNotification note)
         {
-            if (UserUpdateManagerEntryNotification.ID == note.ID)
+            if (UserUpdateManagerEntryNotification.ID == note.GetID())
             {
                 var cast = note as UserUpdateManagerEntryNotification;
                 if (cast.AffectedItemTypes.Contains(managerEntryType))
@@ -73,7 +73,7 @@ namespace CastleLife.View
                     this.GetNewBirds();
                 }
             }
-            else if (note.ID == PlayfieldFocusListChangedNotification.ID)
+            else if (note.GetID() == PlayfieldFocusListChangedNotification.ID)
             {
                 focusList = this.Facade.GetProxy<PlayfieldProxy>().GetFocusList<TileObjectItem>();
 
@@ -85,7 +85,7 @@ namespace CastleLife.View
                     }
                 }
             }
-            else if (note.ID == ViewStartedNotification.ID)
+            else if (note.GetID() == ViewStartedNotification.ID)
             {
                 viewStarted = true;
                 this.AddMissingBirds();

@@ -69,12 +69,12 @@ namespace CastleLife.View
 		}
 		public override void OnNotification(IViewNotification notification)
 		{
-			if (CampaignBecameActiveNotification.ID == notification.ID)
+			if (CampaignBecameActiveNotification.ID == notification.GetID())
 			{
 				CampaignBecameActiveNotification notif = notification as CampaignBecameActiveNotification;
 				OnCampaignBecomeActive(notif.Campaign);
 			}
-			else if (CampaignBecameInactiveNotification.ID == notification.ID)
+			else if (CampaignBecameInactiveNotification.ID == notification.GetID())
 			{
 				CampaignBecameInactiveNotification notif = notification as CampaignBecameInactiveNotification;
 				OnCampaignBecomeInactive(notif.Campaign);
@@ -175,7 +175,7 @@ namespace CastleLife.View
 					// Passes the configured UIAsset so the window can use a campaign-specific
 					// asset.
 					CampaignOpenNotification campaignOpenNotif = new CampaignOpenNotification() { Campaign = clickedEntry.Key, CustomAsset = clickedEntry.Value.CampaignConfiguration.UIAsset };
-					view.Notify(campaignOpenNotif);
+					view.NotifyObservers(campaignOpenNotif);
 				}
 			}
 		}

@@ -65,11 +65,11 @@ namespace CastleLife.View
 		}
 		public override void OnNotification(IViewNotification notification)
 		{
-			if (QuestViewStateChangedNotification.ID == notification.ID)
+			if (QuestViewStateChangedNotification.ID == notification.GetID())
 			{
 				OnState();
 			}
-			else if (ViewStartedNotification.ID == notification.ID)
+			else if (ViewStartedNotification.ID == notification.GetID())
 			{
 				OnState();
 			}

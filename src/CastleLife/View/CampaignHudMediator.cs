@@ -33,12 +33,12 @@ namespace CastleLife.View
 		}
 		public override void OnNotification(IViewNotification notification)
 		{
-			if (CampaignBecameActiveNotification.ID == notification.ID)
+			if (CampaignBecameActiveNotification.ID == notification.GetID())
 			{
 				CampaignBecameActiveNotification notif = notification as CampaignBecameActiveNotification;
 				OnCampaignBecomeActive(notif.Campaign);
 			}
-			else if (CampaignBecameInactiveNotification.ID == notification.ID)
+			else if (CampaignBecameInactiveNotification.ID == notification.GetID())
 			{
 				CampaignBecameInactiveNotification notif = notification as CampaignBecameInactiveNotification;
 				OnCampaignBecomeInactive(notif.Campaign);
@@ -103,7 +103,7 @@ namespace CastleLife.View
 					IView view = ViewComponent;
 					// No CustomAsset is set here, unlike opening from an ambassador.
 					CampaignOpenNotification campaignOpenNotif = new CampaignOpenNotification() { Campaign = campaignItem };
-					view.Notify(campaignOpenNotif);
+					view.NotifyObservers(campaignOpenNotif);
 					}
 					break;
 			}

@@ -4,7 +4,7 @@ using Life.Unity.Model;
 using Life.Unity.Utility;
 using Life.Unity.View;
 using UnityEngine;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using Common.Linq;
 
 namespace CastleLife.View

@@ -51,7 +51,7 @@ namespace CastleLife.View
     public override void HandleNotification(
       IViewNotification notification)
     {
-      if (UserUpdateManagerEntryNotification.ID == notification.ID)
+      if (UserUpdateManagerEntryNotification.ID == notification.GetID())
       {
         UserUpdateManagerEntryNotification userUpdateNotification = notification as UserUpdateManagerEntryNotification;
         // Refresh only when at least one affected type is a campaign type, so unrelated updates
@@ -61,12 +61,12 @@ namespace CastleLife.View
           this.UpdateActiveCampaignItems();
         }
       }
-      else if (PlayfieldTileObjectViewStateChangedNotification.ID == notification.ID)
+      else if (PlayfieldTileObjectViewStateChangedNotification.ID == notification.GetID())
       {
         PlayfieldTileObjectViewStateChangedNotification viewStateNotification = notification as PlayfieldTileObjectViewStateChangedNotification;
         this.EvaluateCampaignsForRootDefinition(viewStateNotification.TileObjectItem.Definition);
       }
-      else if (PaymentRetrievedNotification.ID == notification.ID)
+      else if (PaymentRetrievedNotification.ID == notification.GetID())
       {
         PaymentRetrievedNotification paymentRetrievedNotification = notification as PaymentRetrievedNotification;
         // Payment results for other owners are ignored; only results owned by a campaign's data
@@ -77,12 +77,12 @@ namespace CastleLife.View
           data.UpdatePaymentProperties(paymentRetrievedNotification.PaymentProducts, paymentRetrievedNotification.Result);
         }
       }
-      else if (CampaignOpenNotification.ID == notification.ID)
+      else if (CampaignOpenNotification.ID == notification.GetID())
       {
         CampaignOpenNotification campaignNotification = notification as CampaignOpenNotification;
         this.OpenCampaign(campaignNotification.Campaign, campaignNotification.CustomAsset);
       }
-      else if (ViewStartedNotification.ID == notification.ID)
+      else if (ViewStartedNotification.ID == notification.GetID())
       {
         // The first refresh runs when the view starts, before the one second timer fires.
         this.UpdateActiveCampaignItems();

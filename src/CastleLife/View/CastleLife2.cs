@@ -70,7 +70,7 @@ namespace CastleLife.View
 
         public override void onNotification(IViewNotification e)
         {
-            if (e.ID == UserUpdateManagerEntryNotification.ID)
+            if (e.GetID() == UserUpdateManagerEntryNotification.ID)
             {
                 UserUpdateManagerEntryNotification entry = e as UserUpdateManagerEntryNotification;
 
@@ -208,11 +208,11 @@ namespace CastleLife.View
 
         public override void onNotification(IViewNotification e)
         {
-            if (UnityFocusRegainedNotification.ID == e.ID)
+            if (UnityFocusRegainedNotification.ID == e.GetID())
             {
                 plugin.queryCurrency();
             }
-            else if (UnityShopOfferItemSelectedNotification.ID == e.ID)
+            else if (UnityShopOfferItemSelectedNotification.ID == e.GetID())
             {
                 UnityShopOfferItemSelectedNotification notification = e as UnityShopOfferItemSelectedNotification;
 
@@ -221,7 +221,7 @@ namespace CastleLife.View
                     plugin.showOfferwallWithCurrencyID();
                 }
             }
-            else if (ViewStartedNotification.ID == e.ID)
+            else if (ViewStartedNotification.ID == e.GetID())
             {
                 // Queries in both non-blocking and blocking form at view start.
                 plugin.queryCurrencyNonBlocking();

@@ -49,7 +49,7 @@ namespace CastleLife.View
     public override void HandleNotification(
       IViewNotification notification)
     {
-      if (UnityDefaultCustomEventNotification.ID == notification.ID)
+      if (UnityDefaultCustomEventNotification.ID == notification.GetID())
       {
         UnityDefaultCustomEventNotification customEventNotification = notification as UnityDefaultCustomEventNotification;
         // Requests are ignored while the more games page is being shown.

@@ -7,6 +7,8 @@ namespace CastleLife.View
     using Life.Unity.Utility;
     using System;
     using UnityEngine;
+    using static LifeViewMonoBehaviour;
+    using static ApplicationViewMonoBehaviour;
 
     /// <summary>Checks whether an offer is enabled or not</summary>
     public abstract class ConditionShopLockedBase : ConditionPlaceholderBase

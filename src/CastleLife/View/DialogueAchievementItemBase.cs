@@ -1,14 +1,17 @@
-namespace CastleLife.View
+using Common.Linq;
+using Life.Model;
+using Life.Model.Data;
+using Life.Unity.Model;
+using Life.Unity.Utility;
+using System.Collections.Generic;
+using CastleLife.View;
+using static LifeViewMonoBehaviour;
+
+public partial class ApplicationViewMonoBehaviour
 {
-    using Common.Linq;
-    using Life.Model;
-    using Life.Model.Data;
-    using Life.Unity.Model;
-    using Life.Unity.Utility;
-    using System.Collections.Generic;
 
     /// <summary>Container for Achievement-Item</summary>
-    public abstract class DialogueAchievementItemBase : DialogueBase
+    public abstract class DialogueAchievementItemBase : LifeViewMonoBehaviour.DialogueBase
     {
         #region Var
 

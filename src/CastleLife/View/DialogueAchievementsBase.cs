@@ -1,13 +1,15 @@
-namespace CastleLife.View
+using CastleLife.View;
+using Common.Linq;
+using Life.Model;
+using Life.Unity.Model;
+using Life.Unity.Utility;
+using System.Collections.Generic;
+
+public partial class ApplicationViewMonoBehaviour
 {
-    using Common.Linq;
-    using Life.Model;
-    using Life.Unity.Model;
-    using Life.Unity.Utility;
-    using System.Collections.Generic;
 
     /// <summary>Method used for List-Container</summary>
-    public abstract partial class DialogueAchievementsBase : DialogueBase
+    public abstract partial class DialogueAchievementsBase : LifeViewMonoBehaviour.DialogueBase
     {
         #region Var
 

@@ -5,7 +5,7 @@ namespace CastleLife.View
 		private string representationAssetName;
 		private string representationZoomedAssetName;
 		private string uiAssetName;
-		private global::TileObjectFortuneWheelBase representation;
+		private global::CastleLife.View.TileObjectFortuneWheelBase representation;
 		private global::Life.Unity.Model.IDisplayObject representationZoomed;
 		private global::Life.Unity.Model.IUnityScene scene;
 		private global::Life.Unity.View.UnityUISimpleViewComponent uiComponent;
@@ -40,7 +40,7 @@ namespace CastleLife.View
 
 		public override void A(global::Common.Mvc.IViewNotification viewNotification)
 		{
-			if (viewNotification.A().Equals(global::Life.Model.UserRewardedNotification.ID))
+			if (viewNotification.GetID().Equals(global::Life.Model.UserRewardedNotification.ID))
 			{
 				global::Life.Model.UserRewardedNotification userRewardedNotification = viewNotification as global::Life.Model.UserRewardedNotification;
 				if (this.HasBridge())
@@ -50,7 +50,7 @@ namespace CastleLife.View
 			}
 			else
 			{
-				if (viewNotification.A().Equals(global::Life.Model.OfferExecutedNotification.ID))
+				if (viewNotification.GetID().Equals(global::Life.Model.OfferExecutedNotification.ID))
 				{
 					global::Life.Model.OfferExecutedNotification offerExecutedNotification = viewNotification as global::Life.Model.OfferExecutedNotification;
 					// HasBridge may build the bridge here as a side effect. Both offers must
@@ -72,7 +72,7 @@ namespace CastleLife.View
 					}
 					return;
 				}
-				if (viewNotification.A().Equals(global::Life.Model.ViewStartedNotification.ID))
+				if (viewNotification.GetID().Equals(global::Life.Model.ViewStartedNotification.ID))
 				{
 					global::System.Collections.Generic.List<global::UnityEngine.Vector2> list = new global::System.Collections.Generic.List<global::UnityEngine.Vector2>();
 					list.Add(new global::UnityEngine.Vector2(19f, 1f));
@@ -104,7 +104,7 @@ namespace CastleLife.View
 
 		private void OnRepresentationLoaded(global::System.Collections.Generic.Dictionary<string, global::UnityEngine.GameObject> objectDictionary, object[] varArgs)
 		{
-			this.representation = global::Common.Linq.Enumerable.c<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.GameObject>>(objectDictionary).Value.GetComponent<global::TileObjectFortuneWheelBase>();
+			this.representation = global::Common.Linq.Enumerable.c<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.GameObject>>(objectDictionary).Value.GetComponent<global::CastleLife.View.TileObjectFortuneWheelBase>();
 			this.representation.A(false);
 			this.representation.A(this.representationPosition);
 			this.representation.A(this.scene);

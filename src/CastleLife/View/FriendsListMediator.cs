@@ -52,7 +52,7 @@ namespace CastleLife.View
 
         public override void OnNotification(IViewNotification notification)
         {
-            if (UnityDefaultCustomEventNotification.ID == notification.ID)
+            if (UnityDefaultCustomEventNotification.ID == notification.GetID())
             {
                 var viewNotification = notification as UnityDefaultCustomEventNotification;
                 // This is ignored while the list is already open, so a repeated Open event neither
@@ -65,13 +65,13 @@ namespace CastleLife.View
                     RequestFriends();
                 }
             }
-            else if (RemoteAccountConnectedNotification.ID == notification.ID)
+            else if (RemoteAccountConnectedNotification.ID == notification.GetID())
             {
                 var viewNotification = notification as RemoteAccountConnectedNotification;
                 // A fresh connection and a reconnection both count as connected.
                 OnFacebookAccountConnected(viewNotification.Result == RemoteResult.AccountConnected || viewNotification.Result == RemoteResult.AccountReconnected);
             }
-            else if (RemoteFriendListRequestedNotification.ID == notification.ID)
+            else if (RemoteFriendListRequestedNotification.ID == notification.GetID())
             {
                 var viewNotification = notification as RemoteFriendListRequestedNotification;
                 // Replies are handled even when the popup is closed, so the job is always reset.
@@ -152,7 +152,7 @@ namespace CastleLife.View
             if (currentJob == Job.NONE && !MustRequestFacebook())
             {
                 UpdateViewState(Job.CONNECTING);
-                Controller.SendNotification(new SocialLoginNotification { Network = SocialNetwork.Facebook });
+                this.Controller.SendNotification(new SocialLoginNotification { Network = SocialNetwork.Facebook });
             }
         }
 
@@ -161,7 +161,7 @@ namespace CastleLife.View
         /// </summary>
         private void RequestInvite()
         {
-            Controller.SendNotification(new SocialOpenInviteDialogueNotification
+            this.Controller.SendNotification(new SocialOpenInviteDialogueNotification
             {
                 Network = SocialNetwork.Facebook,
                 InviteEntity = new SocialInviteEntity
@@ -195,7 +195,7 @@ namespace CastleLife.View
             if (currentJob == Job.NONE && MustRequestFacebook())
             {
                 UpdateViewState(Job.REQUESTING_FRIENDS);
-                Controller.SendNotification(new RemoteFriendListRequestNotification { Limit = FriendsLimit });
+                this.Controller.SendNotification(new RemoteFriendListRequestNotification { Limit = FriendsLimit });
             }
         }
 

@@ -2,7 +2,7 @@ namespace CastleLife.View
 {
     using System;
     using System.Collections.Generic;
-    using ApplicationViewMonoBehaviour;
+    using static ApplicationViewMonoBehaviour;
     using CastleLife.Controller.Command;
     using Common.Mvc;
     using Life.Model.Remote;
@@ -66,24 +66,24 @@ namespace CastleLife.View
         protected override void OnInitializeView()
         {
             base.OnInitializeView();
-            Controller.ViewComponent.OnLoadComplete += OnLoadComplete;
+            this.Controller.ViewComponent.OnLoadComplete += OnLoadComplete;
 
             // The background stays off until OnLoadComplete turns it on after the data is applied.
-            Controller.SetBackgroundState(false);
-            Controller.SetActive(true);
+            this.Controller.SetBackgroundState(false);
+            this.Controller.SetActive(true);
 
-            dialogue = UnityComponentHelper.FindComponent<DialogueFriendsListBase>(Controller.ViewComponent, true);
+            dialogue = UnityComponentHelper.FindComponent<DialogueFriendsListBase>(this.Controller.ViewComponent, true);
             dialogue.EnableLoadingController(enableLoadingController);
 
-            Controller.ViewComponent.ConnectHud(Facade);
+            this.Controller.ViewComponent.ConnectHud(Facade);
         }
 
         private void OnLoadComplete(object sender, EventArgs e)
         {
             // It unsubscribes first, so a second load completion does not apply the data again.
-            Controller.ViewComponent.OnLoadComplete -= OnLoadComplete;
+            this.Controller.ViewComponent.OnLoadComplete -= OnLoadComplete;
             SetupFacebookProfile(user, friends);
-            Controller.SetBackgroundState(true);
+            this.Controller.SetBackgroundState(true);
         }
 
         private void SetupFacebookProfile()

@@ -59,7 +59,7 @@ namespace CastleLife.View
         // Pass view notifications to the mediator
         public override void HandleNotification(IViewNotification notification)
         {
-            if (notification.GetId() == Life.Model.RemoteSessionRequestedNotification.ID)
+            if (notification.GetID() == Life.Model.RemoteSessionRequestedNotification.ID)
             {
                 RemoteSessionRequestedNotification remoteSessionRequestedNotification =
                     notification as RemoteSessionRequestedNotification;
@@ -73,7 +73,7 @@ namespace CastleLife.View
                     }
                 }
             }
-            else if (ProgressSaveStatusChangedNotification.ID == notification.GetId())
+            else if (ProgressSaveStatusChangedNotification.ID == notification.GetID())
             {
                 // Save status is ignored until the overlay exists, because SetStatus writes into
                 // the view component.
@@ -154,7 +154,7 @@ namespace CastleLife.View
                 this.isBusy = true;
 
                 this.GetController()
-                    .HandleNotification(
+                    .SendNotification(
                         new SocialLoginNotification()
                         {
                             Network = SocialNetwork.Facebook
@@ -169,7 +169,7 @@ namespace CastleLife.View
             {
                 this.isBusy = true;
                 this.GetController()
-                    .HandleNotification(
+                    .SendNotification(
                         new RemoteAccountCodeRequestNotification()
                         {
                             Callback = this.OnSetupCode
@@ -191,7 +191,7 @@ namespace CastleLife.View
             if (!this.isBusy)
             {
                 this.GetController()
-                    .HandleNotification(
+                    .SendNotification(
                         new ProgressBackupRemoteNotification()
                     );
             }
@@ -205,7 +205,7 @@ namespace CastleLife.View
         private void OnCancel()
         {
             this.GetController()
-                .HandleNotification(
+                .SendNotification(
                     new UnityViewShutdownInvokeNotification()
                 );
         }

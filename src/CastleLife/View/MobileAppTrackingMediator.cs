@@ -42,7 +42,7 @@ namespace CastleLife.View
 
 		public override void ReceiveNotification(IViewNotification notification)
 		{
-			if (notification.Id == QuestViewStateChangedNotification.ID)
+			if (notification.GetID() == QuestViewStateChangedNotification.ID)
 			{
 				QuestViewStateChangedNotification questViewStateChangedNotification = notification as QuestViewStateChangedNotification;
 				// Both Yield and Completed are treated as finishing the quest, so the session may
@@ -55,7 +55,7 @@ namespace CastleLife.View
 					}
 				}
 			}
-			else if (notification.Id == UserLeveledUpNotification.ID)
+			else if (notification.GetID() == UserLeveledUpNotification.ID)
 			{
 				UserLeveledUpNotification userLeveledUpNotification = notification as UserLeveledUpNotification;
 				// Only levels 1 to 5 are reported, each as an event such as "Level 3".

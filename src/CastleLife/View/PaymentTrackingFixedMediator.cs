@@ -101,7 +101,7 @@ namespace CastleLife.View
       public override void OnMediate(IViewNotification viewNotification)
       {
          // A failed retrieval leaves the previous currency choice unchanged.
-         if (viewNotification.ID == PaymentRetrievedNotification.ID)
+         if (viewNotification.GetID() == PaymentRetrievedNotification.ID)
          {
             PaymentRetrievedNotification paymentRetrievedNotification = viewNotification as PaymentRetrievedNotification;
             if (paymentRetrievedNotification.Result == PaymentResult.Success)
@@ -118,7 +118,7 @@ namespace CastleLife.View
                }
             }
          }
-         else if (viewNotification.ID == PaymentPurchasedNotification.ID)
+         else if (viewNotification.GetID() == PaymentPurchasedNotification.ID)
          {
             var notification = viewNotification as PaymentPurchasedNotification;
             // Only successful purchases that did not fail verification are tracked, so failed or

@@ -134,7 +134,7 @@ namespace CastleLife.View
       /// <param name = "viewNotification">The specific ViewNotification instance</param>
       public override void OnMediate(IViewNotification viewNotification)
       {
-         if (viewNotification.ID == PaymentPurchasedNotification.ID)
+         if (viewNotification.GetID() == PaymentPurchasedNotification.ID)
          {
             var notification = viewNotification as PaymentPurchasedNotification;
             // Unsuccessful or unverified purchases are never tracked.

@@ -27,7 +27,7 @@ namespace CastleLife.View
 		/// <param name="notification">Notification triggered</param>
 		public override void A(IViewNotification notification)
 		{
-			if (CustomNotificationBase<UnityDefaultCustomEventNotification>.ID == notification.Id)
+			if (CustomNotificationBase<UnityDefaultCustomEventNotification>.ID == notification.GetID())
 			{
 				var defaultEvent = notification as UnityDefaultCustomEventNotification;
 				if (string.Equals(this.openMoreGamesEvent, defaultEvent.Parameter))

@@ -28,7 +28,7 @@ namespace CastleLife.View
       /// <param name = "viewNotification">The specific ViewNotification instance</param>
       public override void OnMediate(IViewNotification viewNotification)
       {
-         if (ViewStartedNotification.ID == viewNotification.ID)
+         if (ViewStartedNotification.ID == viewNotification.GetID())
          {
          }
       }

@@ -84,7 +84,7 @@ namespace CastleLife.View
       /// <param name = "viewNotification">The specific ViewNotification instance</param>
       public override void OnMediate(IViewNotification viewNotification)
       {
-         if (viewNotification.ID == UnityFocusRegainedNotification.ID)
+         if (viewNotification.GetID() == UnityFocusRegainedNotification.ID)
          {
             payment.OnApplicationResume();
          }

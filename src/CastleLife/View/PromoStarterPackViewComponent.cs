@@ -4,7 +4,7 @@ using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
 using Life.Unity.Utility;
 using Life.Unity.View;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using UnityEngine;
 
 namespace CastleLife.View

@@ -8,7 +8,7 @@ using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
 using Life.Unity.Utility;
 using Life.Unity.View;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using UnityEngine;
 
 namespace CastleLife.View
@@ -161,7 +161,7 @@ namespace CastleLife.View
                 return;
             }
 
-            if (OfferExecutedNotification.ID == notification.ID)
+            if (OfferExecutedNotification.ID == notification.GetID())
             {
                 OfferExecutedNotification executedNotification = notification as OfferExecutedNotification;
                 if (offerDefinition == executedNotification.OfferItem.Definition)

@@ -37,7 +37,7 @@ namespace CastleLife.View
 
         public void HandleViewNotification(IViewNotification notification)
         {
-            if (notification.ID == OfferExecutedNotification.ID)
+            if (notification.GetID() == OfferExecutedNotification.ID)
             {
                 OfferExecutedNotification arguments = notification as OfferExecutedNotification;
                 // Matches any requirement of the executed offer that lists the campaign id.

@@ -124,14 +124,14 @@ namespace CastleLife.View
 
 			// While the view is unfinished, an item value update re-checks buyability so the view
 			// can switch once the resource condition becomes true.
-			if (!this.viewComponent.IsFinished() && UserUpdateItemValueNotification.ID == notification.Id)
+			if (!this.viewComponent.IsFinished() && UserUpdateItemValueNotification.ID == notification.GetID())
 			{
 				if (this.CanBuyStarterPack())
 				{
 					this.viewComponent.SwitchService();
 				}
 			}
-			else if (OfferExecutedNotification.ID == notification.Id)
+			else if (OfferExecutedNotification.ID == notification.GetID())
 			{
 				// The cast assumes the id match means the type matches; a mismatched type would
 				// give null and throw on OfferItem.
@@ -148,7 +148,7 @@ namespace CastleLife.View
 					this.FinishedCallback(this);
 				}
 			}
-			else if (QuestTaskFinishedNotification.ID == notification.Id)
+			else if (QuestTaskFinishedNotification.ID == notification.GetID())
 			{
 				var questTaskFinishedNotification = notification as QuestTaskFinishedNotification;
 
@@ -269,7 +269,7 @@ namespace CastleLife.View
 		/// <param name="notification">Notification to handle.</param>
 		public override void A(IViewNotification notification)
 		{
-			if (ViewStartedNotification.ID == notification.Id)
+			if (ViewStartedNotification.ID == notification.GetID())
 			{
 				// ViewStartedNotification presents every kept promotion; every other subscribed
 				// notification goes to HandleNotification.

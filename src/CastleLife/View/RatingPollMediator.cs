@@ -108,7 +108,7 @@ namespace CastleLife.View
 				return;
 			}
 
-			if (notification.Id == CustomNotificationBase<UserUpdateItemValueNotification>.ID)
+			if (notification.GetID() == CustomNotificationBase<UserUpdateItemValueNotification>.ID)
 			{
 				var userUpdatedItem = notification as UserUpdateItemValueNotification;
 				if (userUpdatedItem != null && userUpdatedItem.AffectedItemTypes.Contains(typeof(ResourceItem)))

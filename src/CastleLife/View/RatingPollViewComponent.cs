@@ -2,7 +2,7 @@ namespace CastleLife.View
 {
 	using Life.Unity.Model;
 	using Life.Unity.View;
-	using ApplicationViewMonoBehaviour;
+	using static ApplicationViewMonoBehaviour;
 	using UnityEngine;
 
 	/// <summary>

@@ -104,7 +104,7 @@ namespace CastleLife.View
 
         public override void onNotification(IViewNotification e)
         {
-            if (UserUpdateManagerEntryNotification.ID == e.ID)
+            if (UserUpdateManagerEntryNotification.ID == e.GetID())
             {
                 UserUpdateManagerEntryNotification updateManagerEntryNotification =
                     e as UserUpdateManagerEntryNotification;
@@ -116,14 +116,14 @@ namespace CastleLife.View
                     tryResolveCampaign();
                 }
             }
-            else if (UnityFocusRegainedNotification.ID == e.ID)
+            else if (UnityFocusRegainedNotification.ID == e.GetID())
             {
                 // Returning from background re-prepares the plugin, then OnResume forces a fresh
                 // requirement check.
                 plugin.prepareAdvertisement(currencyName);
                 OnResume();
             }
-            else if (UnityShopOfferItemSelectedNotification.ID == e.ID)
+            else if (UnityShopOfferItemSelectedNotification.ID == e.GetID())
             {
                 UnityShopOfferItemSelectedNotification notification = e as UnityShopOfferItemSelectedNotification;
                 // Selecting this shop offer books one unit of a definition for the player before
@@ -139,7 +139,7 @@ namespace CastleLife.View
                     plugin.showOfferWall(currencyName);
                 }
             }
-            else if (ViewStartedNotification.ID == e.ID)
+            else if (ViewStartedNotification.ID == e.GetID())
             {
                 plugin.prepareAdvertisement(currencyName);
 

@@ -1,15 +1,16 @@
-namespace CastleLife.View
+using Common.Linq;
+using DG.Tweening;
+using Life.Model;
+using Life.Unity.Model;
+using Life.Unity.Utility;
+using Life.Utility;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public partial class ApplicationViewMonoBehaviour
 {
-    using Common.Linq;
-    using DG.Tweening;
-    using Life.Model;
-    using Life.Unity.Model;
-    using Life.Unity.Utility;
-    using Life.Utility;
-    using System.Collections;
-    using System.Collections.Generic;
-    using System.Reflection;
-    using UnityEngine;
 
     /// <summary>Unhide effect for sprite trading post.</summary>
     public abstract partial class SpriteTradingPostUnhideEffectBase : MonoBehaviour
@@ -19,7 +20,7 @@ namespace CastleLife.View
         /// zero or the progress divisions produce NaN or infinity.
         /// </summary>
         [Obfuscation(Exclude = true, ApplyToMembers = true)]
-        protected IEnumerator Animate(RewardDefinition.RewardStruct reward)
+        protected IEnumerator UnhideRoutine(RewardDefinition.RewardStruct reward)
         {
             float time = 0f;
             int count = 0;

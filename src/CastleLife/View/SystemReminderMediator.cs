@@ -52,7 +52,7 @@ namespace CastleLife.View
 		/// <param name="notification"></param>
 		public override void A(IViewNotification notification)
 		{
-			if (CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID == notification.Id)
+			if (CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID == notification.GetID())
 			{
 				var stateUpdateNotification = notification as PlayfieldTileObjectViewStateChangedNotification;
 				if (null != stateUpdateNotification.TileObjectItem)
@@ -66,7 +66,7 @@ namespace CastleLife.View
 					}
 				}
 			}
-			else if (CustomNotificationBase<UnityFocusLostOrShuttingDownNotification>.ID == notification.Id && this.dirty)
+			else if (CustomNotificationBase<UnityFocusLostOrShuttingDownNotification>.ID == notification.GetID() && this.dirty)
 			{
 				this.dirty = false;
 

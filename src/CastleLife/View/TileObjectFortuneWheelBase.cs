@@ -1,7 +1,7 @@
 using CastleLife.View;
 using Life.Model;
 using Life.Model.Data;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using UnityEngine;
 namespace CastleLife.View
 {

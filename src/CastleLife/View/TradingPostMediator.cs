@@ -77,7 +77,7 @@ namespace CastleLife.View
 
         public override void OnNotification(IViewNotification notification)
         {
-            if (OfferExecutedNotification.ID == notification.Id)
+            if (OfferExecutedNotification.ID == notification.GetID())
             {
                 if (null != bridge && (null != viewComponent))
                 {
@@ -99,7 +99,7 @@ namespace CastleLife.View
                 return;
             }
 
-            if (UserRewardedNotification.ID == notification.Id)
+            if (UserRewardedNotification.ID == notification.GetID())
             {
                 if (null != bridge && (null != viewComponent))
                 {
@@ -121,7 +121,7 @@ namespace CastleLife.View
                 return;
             }
 
-            if (DemandViewStateChangedNotification.ID == notification.Id)
+            if (DemandViewStateChangedNotification.ID == notification.GetID())
             {
                 var castedNotification = notification as DemandViewStateChangedNotification;
 
@@ -154,38 +154,38 @@ namespace CastleLife.View
                 return;
             }
 
-            if (DemandExecutedIncreasedNotification.ID == notification.Id)
+            if (DemandExecutedIncreasedNotification.ID == notification.GetID())
             {
                 ShowLaborer();
                 HidePromptView();
                 return;
             }
 
-            if (DemandExpiredNotification.ID == notification.Id)
+            if (DemandExpiredNotification.ID == notification.GetID())
             {
                 StopAmbassadorBehaviour();
                 HidePromptView();
                 return;
             }
 
-            if (DemandCanceledNotification.ID == notification.Id)
+            if (DemandCanceledNotification.ID == notification.GetID())
             {
                 StopAmbassadorBehaviour();
                 HidePromptView();
                 return;
             }
 
-            if (UnityTileObjectEditEnableNotification.ID == notification.Id)
+            if (UnityTileObjectEditEnableNotification.ID == notification.GetID())
             {
                 HidePromptView();
                 return;
             }
 
-            if (ViewStartedNotification.ID == notification.Id)
+            if (ViewStartedNotification.ID == notification.GetID())
             {
                 viewStarted = true;
                 // Assumes the view is a ViewProxy; the cast throws otherwise.
-                var item = ((ViewProxy)View).DataProxy.PlayerItem.DemandItem;
+                var item = ((ViewProxy)this.View).DataProxy.PlayerItem.DemandItem;
                 PrepareSubscriptions(item);
                 UpdateAmbassadorDisplayObject(item);
                 StartAmbassadorBehaviour(item);
@@ -225,7 +225,7 @@ namespace CastleLife.View
 
             PrepareSubscriptions(item);
             viewComponent = new UnityUISimpleViewComponent(
-                View,
+                this.View,
                 NativeConstants.P31.GAMEOBJECT_NAME_VIEW_TRADING_POST,
                 new UnityUISimpleViewComponent.Settings { Callback = OnUIHandler });
             viewComponent.SetCustomData(new ViewCustomDataSet
@@ -258,7 +258,7 @@ namespace CastleLife.View
             // re-reads them.
             foreach (var item in offerItems.Where(i => false == i.Execute))
             {
-                Controller.NotifySync(new OfferUpdateSingleNotification
+                this.Controller.NotifySync(new OfferUpdateSingleNotification
                 {
                     OfferItem = item.OfferItem,
                     Count = item.Count,
@@ -289,7 +289,7 @@ namespace CastleLife.View
                 }
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_HELP:
                 {
-                    Controller.NotifySync(new BehaviourFireEventRegisteredNotification
+                    this.Controller.NotifySync(new BehaviourFireEventRegisteredNotification
                     {
                         BehaviourActor = bridge.GetDemandItem(),
                         BehaviourTreeEvent = new ExecuteEvent
@@ -301,7 +301,7 @@ namespace CastleLife.View
                 }
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_ACCEPT:
                 {
-                    Controller.NotifySync(new BehaviourFireEventRegisteredNotification
+                    this.Controller.NotifySync(new BehaviourFireEventRegisteredNotification
                     {
                         BehaviourActor = bridge.GetDemandItem(),
                         BehaviourTreeEvent = new ApplyEvent(),
@@ -323,7 +323,7 @@ namespace CastleLife.View
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_PROMPT_HOLD:
                 {
                     this.NotifySync(new UnityOpenPromptNotification(
-                        new UnityPromptCurrencyInfoViewComponent(this, View, Controller,
+                        new UnityPromptCurrencyInfoViewComponent(this, this.View, this.Controller,
                             NativeConstants.Global.PROMPT_OPEN_HANDLER_CURRENCY_INFO, string.Empty,
                             e.GetData() as RootDefinition),
                         this, null));
@@ -396,7 +396,7 @@ namespace CastleLife.View
                     .Where(i => i.ConstrainedDefinitions.Contains(item.Definition)).FirstOrDefault();
                 if (null != offer)
                 {
-                    Controller.NotifySync(new OfferCreateSingleNotification
+                    this.Controller.NotifySync(new OfferCreateSingleNotification
                     {
                         Definition = offer,
                         Callback = i => cancelOfferItem = i,
@@ -408,7 +408,7 @@ namespace CastleLife.View
                     .Where(i => i.ConstrainedDefinitions.Contains(item.Definition)).FirstOrDefault();
                 if (null != boostOffer)
                 {
-                    Controller.NotifySync(new OfferCreateSingleNotification
+                    this.Controller.NotifySync(new OfferCreateSingleNotification
                     {
                         Definition = boostOffer,
                         Owner = item,
@@ -454,7 +454,7 @@ namespace CastleLife.View
         {
             if (CanExecuteOffer(offerItem))
             {
-                Controller.NotifySync(new BehaviourFireEventRegisteredNotification
+                this.Controller.NotifySync(new BehaviourFireEventRegisteredNotification
                 {
                     BehaviourActor = item,
                     BehaviourTreeEvent = new CancelEvent(),
@@ -470,7 +470,7 @@ namespace CastleLife.View
         {
             if (CanExecuteOffer(offerItem))
             {
-                Controller.NotifySync(new BehaviourFireEventRegisteredNotification
+                this.Controller.NotifySync(new BehaviourFireEventRegisteredNotification
                 {
                     BehaviourActor = item,
                     BehaviourTreeEvent = new BoostEvent
@@ -574,14 +574,14 @@ namespace CastleLife.View
         private bool CanExecuteOffer(OfferItem offerItem)
         {
             var result = false;
-            Controller.NotifySync(new OfferUpdateSingleNotification
+            this.Controller.NotifySync(new OfferUpdateSingleNotification
             {
                 OfferItem = offerItem,
                 Callback = i =>
                 {
                     if (OfferState.OK == i.State)
                     {
-                        Controller.NotifySync(new OfferExecuteNotification
+                        this.Controller.NotifySync(new OfferExecuteNotification
                         {
                             OfferItem = i,
                             Owner = bridge.GetDemandItem(),
@@ -598,7 +598,7 @@ namespace CastleLife.View
             this.NotifySync(new UnityOpenPromptNotification(
                 new UnityPromptChargeDeficienciesViewComponent(
                     this,
-                    View,
+                    this.View,
                     NativeConstants.Global.PROMPT_CHARGE_DEFICIENCIES_VIEW_TITLE_MESSAGE,
                     NativeConstants.Global.PROMPT_CHARGE_DEFICIENCIES_VIEW_MESSAGE,
                     offerItem,
@@ -626,7 +626,7 @@ namespace CastleLife.View
         {
             // Requests the ambassador asset; OnAmbassadorLoadComplete sets up the display object
             // and behaviour when it arrives.
-            View.Asset.Get<GameObject>(ambassadorAsset, OnAmbassadorLoadComplete, true);
+            this.View.Asset.Get<GameObject>(ambassadorAsset, OnAmbassadorLoadComplete, true);
         }
 
         private void OnUpdate(UnityInputHandler inputHandler, Single timeBetweenFixedUpdate)
@@ -637,12 +637,12 @@ namespace CastleLife.View
                 return;
             }
 
-            var ray = View.Scene.Camera.ToWorldRay(inputHandler.Position);
+            var ray = this.View.Scene.Camera.ToWorldRay(inputHandler.Position);
             UnityRaycastHit hitInfo;
             if (!UnityCollision.Raycast(
                 ray,
                 out hitInfo,
-                View.Scene.Camera.CullingMask))
+                this.View.Scene.Camera.CullingMask))
             {
                 return;
             }

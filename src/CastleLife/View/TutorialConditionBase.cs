@@ -1,19 +1,22 @@
-namespace CastleLife.View
+using Common.Collection;
+using Common.Linq;
+using Common.Utility;
+using global::Life.Model;
+using global::Life.Model.Data;
+using global::Life.Unity.Model;
+using global::Life.Unity.Utility;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using CastleLife.View;
+using static LifeViewMonoBehaviour;
+
+public partial class ApplicationViewMonoBehaviour
 {
-    using Common.Collection;
-    using Common.Linq;
-    using Common.Utility;
-    using global::Life.Model;
-    using global::Life.Model.Data;
-    using global::Life.Unity.Model;
-    using global::Life.Unity.Utility;
-    using System;
-    using System.Collections.Generic;
-    using System.Linq;
-    using UnityEngine;
 
     /// <summary>Base class for the tutorial conditions</summary>
-    public abstract class TutorialConditionBase : ConditionBase
+    public abstract class TutorialConditionBase : LifeViewMonoBehaviour.ConditionBase
     {
         #region Definition
 

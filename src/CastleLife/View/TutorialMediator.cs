@@ -75,7 +75,7 @@ namespace CastleLife.View
 		}
 		public override void A(IViewNotification notification)
 		{
-			if (CustomNotificationBase<UnityDefaultCustomEventNotification>.ID == notification.A())
+			if (CustomNotificationBase<UnityDefaultCustomEventNotification>.ID == notification.GetID())
 			{
 				// The id check above guarantees the type, so the cast after "as" cannot produce
 				// null.
@@ -101,7 +101,7 @@ namespace CastleLife.View
 			}
 			else
 			{
-				if (CustomNotificationBase<QuestViewStateChangedNotification>.ID == notification.A())
+				if (CustomNotificationBase<QuestViewStateChangedNotification>.ID == notification.GetID())
 				{
 					QuestViewStateChangedNotification questViewStateChangedNotification = (QuestViewStateChangedNotification)(notification as QuestViewStateChangedNotification);
 					// Quests without an entry are ignored here, but the marketplace check below
@@ -150,7 +150,7 @@ namespace CastleLife.View
 				}
 				else
 				{
-					if (CustomNotificationBase<QuestTaskFinishedNotification>.ID == notification.A())
+					if (CustomNotificationBase<QuestTaskFinishedNotification>.ID == notification.GetID())
 					{
 						QuestTaskFinishedNotification questTaskFinishedNotification = (QuestTaskFinishedNotification)(notification as QuestTaskFinishedNotification);
 						// Task progress is routed by the parent quest id, not to the current
@@ -164,7 +164,7 @@ namespace CastleLife.View
 					}
 					else
 					{
-						if (CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID == notification.A())
+						if (CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID == notification.GetID())
 						{
 							PlayfieldTileObjectViewStateChangedNotification playfieldTileObjectViewStateChangedNotification = (PlayfieldTileObjectViewStateChangedNotification)(notification as PlayfieldTileObjectViewStateChangedNotification);
 							// Tile view state changes are sent only to the current observer.
@@ -175,7 +175,7 @@ namespace CastleLife.View
 						}
 						else
 						{
-							if (CustomNotificationBase<PlayfieldTileObjectPlacedNotification>.ID == notification.A())
+							if (CustomNotificationBase<PlayfieldTileObjectPlacedNotification>.ID == notification.GetID())
 							{
 								PlayfieldTileObjectPlacedNotification playfieldTileObjectPlacedNotification = (PlayfieldTileObjectPlacedNotification)(notification as PlayfieldTileObjectPlacedNotification);
 								// Returns one move tool artifact only when all of these hold: the

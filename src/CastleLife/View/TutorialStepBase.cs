@@ -90,7 +90,7 @@ namespace CastleLife.View {
                 Common.Math.IsometricTransformation Transform = Life.Unity.Application.UnityConfig.IsometricTransform;
                 // Aims at 85% of the object's height rather than at its base.
                 Vector3F Offset = displayObject.Transform + new Vector3F(0, displayObject.Size.Y * 0.85f, 0);
-                Vector3 positionOnScreen = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(Transform.WorldToScreen(Offset));
+                Vector3 positionOnScreen = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(Transform.Transform(Offset));
                 positionOnScreen.z = cameraPosition.z;
 
                 Vector3 screenCoordinateFromCenter = camera.ScreenToViewport(positionOnScreen);
@@ -117,7 +117,7 @@ namespace CastleLife.View {
 
                 ParentMediator.View.SendNotification(new Life.Unity.View.UnityCameraFocusTileObjectNotification() {
                     TileObjectItem = rootItem as Life.Model.TileObjectItem,
-                    Offset = Life.Unity.Utility.UnityConversionHelper.UnityToCommon(ScreenChange) + Transform.WorldToScreen(new Vector3F(0f, displayObject.Size.Y * 0.85f, 0f)),
+                    Offset = Life.Unity.Utility.UnityConversionHelper.UnityToCommon(ScreenChange) + Transform.Transform(new Vector3F(0f, displayObject.Size.Y * 0.85f, 0f)),
                     Duration = 0.75f
                 });
             }
@@ -128,7 +128,7 @@ namespace CastleLife.View {
                 Life.Unity.Model.IDisplayObject displayObject = ParentMediator.Facade.RootDisplayObjectGroup.Find(rootItem);
                 Common.Math.IsometricTransformation Transform = Life.Unity.Application.UnityConfig.IsometricTransform;
                 Vector3F Offset = displayObject.Transform + new Vector3F(0, displayObject.Size.Y * 0.85f, 0);
-                Vector3 positionOnScreen = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(Transform.WorldToScreen(Offset));
+                Vector3 positionOnScreen = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(Transform.Transform(Offset));
                 Vector3 screenCoordinateFromCenter = ParentMediator.Facade.Camera.UnityCamera.ScreenToViewport(positionOnScreen);
                 // Visible means inside the middle 60% of the viewport on both axes, 0.2 to 0.8
                 // inclusive.

@@ -35,11 +35,11 @@ namespace CastleLife.View
 
         public override void CheckNotification(IViewNotification notification)
         {
-            if (notification.ID == UnityAlertAndShutdownNotification.ID)
+            if (notification.GetID() == UnityAlertAndShutdownNotification.ID)
             {
                 this.DisplayAlert();
             }
-            else if (notification.ID == UnityDefaultCustomEventNotification.ID)
+            else if (notification.GetID() == UnityDefaultCustomEventNotification.ID)
             {
                 var defaultDialogEventNotification = notification as UnityDefaultCustomEventNotification;
 

@@ -32,7 +32,7 @@ namespace CastleLife.View
     {
         // The playfield is read at registration so edit mode has a playfield before any change
         // notification arrives.
-        this.Playfield = Model.RetrieveProxy<PlayfieldProxy>().ActivePlayfield;
+        this.Playfield = this.Model.RetrieveProxy<PlayfieldProxy>().ActivePlayfield;
 
         Facade.RegisterMediator(
         this,
@@ -50,7 +50,7 @@ namespace CastleLife.View
         // Type checks are used here instead of comparing notification IDs.
         if (notification is PlayfieldActiveChangedNotification)
         {
-            this.Playfield = Model.RetrieveProxy<PlayfieldProxy>().ActivePlayfield;
+            this.Playfield = this.Model.RetrieveProxy<PlayfieldProxy>().ActivePlayfield;
             // A change of the active playfield is passed straight to the editor component.
             this.playfieldViewComponent.SetPlayfield(Playfield);
         }

@@ -33,7 +33,7 @@ namespace CastleLife.View
     /// </summary>
     public override void A(IViewNotification notification)
     {
-      if (((INotification) notification).A() != CustomNotificationBase<ViewStartedNotification>.ID)
+      if (((INotification) notification).GetID() != CustomNotificationBase<ViewStartedNotification>.ID)
         return;
       // Runs again on each start notification, replacing the previous view component reference.
       this.viewComponent = this.viewComponentDelegate((IUnityModuleMediator) this);

@@ -48,14 +48,14 @@ namespace CastleLife.View {
         }
 
         public override void DoHandleNotification(IViewNotification viewNotification) {
-            if(QuestViewStateChangedNotification.ID == viewNotification.ID) {
+            if(QuestViewStateChangedNotification.ID == viewNotification.GetID()) {
                 QuestViewStateChangedNotification questViewStateChangedNotification = viewNotification as QuestViewStateChangedNotification;
                 foreach(UnityHudMainViewComponent viewComponent in viewComponents) {
                     viewComponent.QuestStateUpdate(questViewStateChangedNotification.QuestItem, questViewStateChangedNotification.PreviousViewState);
                 }
             }
 
-            if (QuestTaskFinishedNotification.ID == viewNotification.ID) {
+            if (QuestTaskFinishedNotification.ID == viewNotification.GetID()) {
                 QuestTaskFinishedNotification questTaskFinishedNotification = viewNotification as QuestTaskFinishedNotification;
                 // The PlayerPrefs flag limits the achievement update to the first qualifying task
                 // ever; after that, later achievements never reach the view components from this
@@ -68,7 +68,7 @@ namespace CastleLife.View {
                 }
             }
 
-            if(ViewStartedNotification.ID == viewNotification.ID) {
+            if(ViewStartedNotification.ID == viewNotification.GetID()) {
                 foreach(UnityHudMainViewComponent viewComponent in viewComponents) {
                     viewComponent.OnViewStarted();
                 }

@@ -1,4 +1,4 @@
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using Life.Model;
 using Life.Unity.Application;
 using Life.Unity.Common.Mvc;

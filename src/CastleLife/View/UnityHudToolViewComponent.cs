@@ -5,7 +5,7 @@ namespace CastleLife.View
     using Life.Unity.Common.Mvc;
     using Life.Unity.Utility;
     using Life.Unity.View;
-    using LifeViewMonoBehaviour;
+    using static LifeViewMonoBehaviour;
     using Life.Unity.Model;
 
     /// <summary>
@@ -60,13 +60,13 @@ namespace CastleLife.View
                 Facade.DEACTIVATE(windowElement);
             this.active = active;
 
-            Controller.SetActive(active);
-            Controller.SetBackgroundState(active);
+            this.Controller.SetActive(active);
+            this.Controller.SetBackgroundState(active);
         }
 
         protected override void OnInitializeView()
         {
-            var root = Controller.ViewComponent.gameObject;
+            var root = this.Controller.ViewComponent.gameObject;
             // The root starts hidden. It is shown below only if SetActive(true) was called before
             // the view loaded.
             UnityUIHelper.SetActive(root, false);
@@ -77,8 +77,8 @@ namespace CastleLife.View
             foreach (var toolButton in toolButtons)
                 toolButton.OnTriggerEvent += HANDLE_EVENT;
 
-            Controller.ViewComponent.ConnectHud(Facade);
-            Controller.SetActive(IsActive());
+            this.Controller.ViewComponent.ConnectHud(Facade);
+            this.Controller.SetActive(IsActive());
 
             // The mediator is told last, once the buttons and the HUD are connected.
             parentMediator.OnViewComponentInitialized(this);

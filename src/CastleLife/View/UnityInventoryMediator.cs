@@ -97,12 +97,12 @@ namespace CastleLife.View
             // be in the player inventory.
             var tileObjectsRepository = Facade.Player.Inventory.FirstOrDefault(x => x.Definition.id == TileObjectsRepositoryId);
             var pendingTileObjects = Facade.Player.TileObjects.All().Where(item => !item.IsStatic
-                && !Model.Retrieve<PlayfieldProxy>().Playfield.Items.Contains(item)
+                && !this.Model.Retrieve<PlayfieldProxy>().Playfield.Items.Contains(item)
                 && !tileObjectsRepository.Items.Contains(item));
 
             foreach (var tileObject in pendingTileObjects)
             {
-                Controller.SendNotification(new PlayerSwitchRepositoryNotification
+                this.Controller.SendNotification(new PlayerSwitchRepositoryNotification
                 {
                     Item = tileObject,
                     Target = tileObjectsRepository,
@@ -159,7 +159,7 @@ namespace CastleLife.View
             Widget.SendNotification(new UnityTileObjectPlaceOnPlayfieldNotification
             {
                 TileObjectItem = tileObjectItem,
-                TargetPlayfieldItem = Model.Retrieve<PlayfieldProxy>().Playfield
+                TargetPlayfieldItem = this.Model.Retrieve<PlayfieldProxy>().Playfield
             });
 
             // El inventario se cierra al poner un objeto en el mundo.

@@ -84,7 +84,7 @@ namespace CastleLife.View
         //--- Methods ---
         public override void RegisterNotifications()
         {
-            View.RegisterMediator(this, new[] {
+            this.View.RegisterMediator(this, new[] {
                 CustomNotificationBase<ViewStartedNotification>.ID,
                 CustomNotificationBase<UnityOpenMarketPlaceNotification>.ID,
                 CustomNotificationBase<UserUpdateItemValueNotification>.ID,
@@ -94,7 +94,7 @@ namespace CastleLife.View
 
         public override void HandleViewNotification(IViewNotification notification)
         {
-            if(notification.ID == CustomNotificationBase<UserUpdateItemValueNotification>.ID) {
+            if(notification.GetID() == CustomNotificationBase<UserUpdateItemValueNotification>.ID) {
                 if(isViewStarted) {
                     var userUpdateItemValueNotification = notification as UserUpdateItemValueNotification;
                     if(userUpdateItemValueNotification.AffectedItemTypes.Contains(typeof(ResourceItem))) {
@@ -112,13 +112,13 @@ namespace CastleLife.View
                         return;
                     }
                 }
-            }else if(notification.ID == CustomNotificationBase<UnityOpenMarketPlaceNotification>.ID) {
+            }else if(notification.GetID() == CustomNotificationBase<UnityOpenMarketPlaceNotification>.ID) {
                 if(isViewStarted) {
                     OpenMarketPlaceView();                    
                 }                
-            }else if(notification.ID == CustomNotificationBase<UnityTileObjectEditEnableNotification>.ID) {
+            }else if(notification.GetID() == CustomNotificationBase<UnityTileObjectEditEnableNotification>.ID) {
                 CloseMarketPlaceView();
-            }else if(notification.ID == CustomNotificationBase<ViewStartedNotification>.ID) {
+            }else if(notification.GetID() == CustomNotificationBase<ViewStartedNotification>.ID) {
                 // The flag keeps a second start notification from registering Update twice.
                 if(!updateCallbackRegistered) {
                     updateHandler.RegisterUpdateCallback(Update);
@@ -249,21 +249,21 @@ namespace CastleLife.View
 
         private void UpdateMarketPlaceOffer(ViewMarketPlaceOfferHolder marketOfferHolder)
         {
-            Controller.TryExecuteCommand(new OfferCreateSingleNotification {
+            this.Controller.TryExecuteCommand(new OfferCreateSingleNotification {
                 Definition = ViewProxy.DefinitionProxy.OfferDefinitions[BoostDefinitionId],
                 Callback = offerItem => marketOfferHolder.Offer = offerItem
             });
             foreach(var offerEntity in marketOfferHolder.OfferEntities) {
                 var entity = offerEntity;
                 if(entity.OfferItem == null) {
-                    Controller.TryExecuteCommand(new OfferCreateSingleNotification {
+                    this.Controller.TryExecuteCommand(new OfferCreateSingleNotification {
                         Definition = ViewProxy.DefinitionProxy.OfferDefinitions[entity.DefinitionId],
                         Callback = offerItem => entity.OfferItem = offerItem,
                         Count = entity.Count,
                         Share = entity.Share
                     });
                 }else {
-                    Controller.TryExecuteCommand(new OfferUpdateSingleNotification {
+                    this.Controller.TryExecuteCommand(new OfferUpdateSingleNotification {
                         OfferItem = entity.OfferItem
                     });
                 }
@@ -431,7 +431,7 @@ namespace CastleLife.View
             }
             var dataSet = new ViewCustomDataSet();
             dataSet.Add(Resources.UnityMarketPlaceMediatorRewardsKey, rewardCollectionStructs.Values);
-            View.Notify(new UnityIngameIconOneShotItemNotification {
+            this.View.Notify(new UnityIngameIconOneShotItemNotification {
                 Item = marketPlaceTileObjectItem,
                 Data = dataSet,
                 Asset = Resources.UnityMarketPlaceMediatorView
@@ -510,7 +510,7 @@ namespace CastleLife.View
             }
             var offerHolder = e.Data as ViewMarketPlaceOfferHolder;
             if(e.Action == ViewEventAction.Open) {
-                View.Notify(new UnityOpenPromptNotification(new UnityPromptCurrencyInfoViewComponent(this, ViewProxy, Controller, Resources.UnityMarketPlaceMediatorAssetPath, String.Empty, e.Data as RootDefinition), this, null));
+                this.View.Notify(new UnityOpenPromptNotification(new UnityPromptCurrencyInfoViewComponent(this, ViewProxy, this.Controller, Resources.UnityMarketPlaceMediatorAssetPath, String.Empty, e.Data as RootDefinition), this, null));
                 return;
             }
             if(offerHolder == null) {
@@ -526,7 +526,7 @@ namespace CastleLife.View
                     var offerItems = offerHolder.OfferItems.ToList();
                     var offerItemsCount = offerItems.Count;
                     foreach(var entry in offerHolder.OfferItems) {
-                        Controller.TryExecuteCommand(new OfferExecuteNotification {
+                        this.Controller.TryExecuteCommand(new OfferExecuteNotification {
                             OfferItem = entry,
                             Callback = (isSuccess, removedItems) => {
                                 // The reward message is shown only after every execution has
@@ -537,7 +537,7 @@ namespace CastleLife.View
                             }
                         });
                     }
-                    Controller.TryExecuteCommand(new PlayerBookNotification {
+                    this.Controller.TryExecuteCommand(new PlayerBookNotification {
                         DefinitionId = 7882
                     });
                     // The scores are rebuilt before the holder is refilled, since the purchase may
@@ -568,7 +568,7 @@ namespace CastleLife.View
         {
             var offerItem = marketPlaceOfferHolder.Offer;
             if(offerItem.State == OfferState.OK) {
-                Controller.TryExecuteCommand(new OfferExecuteNotification {
+                this.Controller.TryExecuteCommand(new OfferExecuteNotification {
                     OfferItem = offerItem,
                     Callback = (isSuccess, removedItems) => {
                         if(isSuccess) {
@@ -580,7 +580,7 @@ namespace CastleLife.View
                     }
                 });
             }else {
-                View.Notify(new UnityOpenPromptNotification(new UnityPromptChargeDeficienciesViewComponent(this, ViewProxy, Resources.UnityMarketPlaceMediatorInsufficientResourcesTextId, Resources.UnityMarketPlaceMediatorInsufficientResources, offerItem, null), null, new object[] { offerItem }));
+                this.View.Notify(new UnityOpenPromptNotification(new UnityPromptChargeDeficienciesViewComponent(this, ViewProxy, Resources.UnityMarketPlaceMediatorInsufficientResourcesTextId, Resources.UnityMarketPlaceMediatorInsufficientResources, offerItem, null), null, new object[] { offerItem }));
             }
         }
 

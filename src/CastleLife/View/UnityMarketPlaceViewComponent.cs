@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ApplicationViewMonoBehaviour;
+using static ApplicationViewMonoBehaviour;
 using Life.Model;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;

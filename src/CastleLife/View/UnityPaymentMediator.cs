@@ -37,7 +37,7 @@ namespace CastleLife.View
 
 		public override void ReceiveNotification(IViewNotification notification)
 		{
-			if (notification.Id == PaymentRetrievedNotification.ID)
+			if (notification.GetID() == PaymentRetrievedNotification.ID)
 			{
 				PaymentRetrievedNotification paymentRetrievedNotification = notification as PaymentRetrievedNotification;
 				// A retrieval that succeeds or is only busy needs no prompt. Every other result
@@ -47,7 +47,7 @@ namespace CastleLife.View
 					PromptToEnableBilling(null);
 				}
 			}
-			else if (notification.Id == PaymentPurchasedNotification.ID)
+			else if (notification.GetID() == PaymentPurchasedNotification.ID)
 			{
 				PaymentPurchasedNotification paymentPurchasedNotification = notification as PaymentPurchasedNotification;
 				switch (paymentPurchasedNotification.Result)

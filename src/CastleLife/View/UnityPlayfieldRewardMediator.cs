@@ -40,7 +40,7 @@ namespace CastleLife.View
 						userRewarded.ParentItem as PlayfieldZoneItem, userRewarded.Rewarded);
 					foreach (var reward in playfieldReward)
 					{
-						((INotifier)View).SendNotification( new UnityIngameIconOneShotNotification
+						((INotifier)this.View).NotifyObservers( new UnityIngameIconOneShotNotification
 								   {
 							   Position = reward.Position, 
 							   Asset =  string.Format( UnityIngameIconOneShotNotification.ConfigurationAssetName,  reward.Asset ),

@@ -54,9 +54,9 @@ namespace CastleLife.View
 			}
 					
 			var dialogPosition = new Common.Math.Vector3F(
-				minX + MathFunctions.Range( maxX - minX ) * 0.5f, 
+				minX + MathFunctions.Abs( maxX - minX ) * 0.5f, 
 				0.0f,
-				minZ + MathFunctions.Range( maxZ - minZ ) *0.5f
+				minZ + MathFunctions.Abs( maxZ - minZ ) *0.5f
 			);
 			
 			// One entry per reward; an empty list gives an empty array.

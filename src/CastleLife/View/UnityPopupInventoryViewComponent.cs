@@ -9,7 +9,7 @@ namespace CastleLife.View
     using Life.Unity.Common.Mvc;
     using Life.Unity.Model;
     using Life.Unity.View;
-    using LifeViewMonoBehaviour;
+    using static LifeViewMonoBehaviour;
 
     /// <summary>
     /// Inventory popup view. Calls made before the controller exists are queued and run once the
@@ -36,17 +36,17 @@ namespace CastleLife.View
         public void AddInventoryItem(RepositoryItem inventory)
         {
             // Queued actions are replayed in call order in OnLoadComplete.
-            if (Controller == null)
+            if (this.Controller == null)
             {
                 pendingActions.Add(() =>
                 {
-                    var inventoryGroup = Controller.Get<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
+                    var inventoryGroup = this.Controller.Get<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
                     inventoryGroup.AddGroup(inventory);
                 });
             }
             else
             {
-                var inventoryGroup = Controller.Get<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
+                var inventoryGroup = this.Controller.Get<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
                 inventoryGroup.AddGroup(inventory);
             }
         }
@@ -54,17 +54,17 @@ namespace CastleLife.View
         protected override void OnInitializeView()
         {
             base.OnInitializeView();
-            Controller.ViewComponent.OnLoadComplete += OnLoadComplete;
+            this.Controller.ViewComponent.OnLoadComplete += OnLoadComplete;
 
-            Controller.SetBackgroundState(false);
-            Controller.SetActive(true);
+            this.Controller.SetBackgroundState(false);
+            this.Controller.SetActive(true);
 
             // Groups given at construction are set up during initialization. Groups added later go
             // through AddGroup.
-            var itemInventory = Controller.Get<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
+            var itemInventory = this.Controller.Get<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
             itemInventory.SetupView(groupItems);
 
-            Controller.ViewComponent.ConnectHud(Facade);
+            this.Controller.ViewComponent.ConnectHud(Facade);
         }
 
         protected void CloseWorldBuilderAndOpenMarketPlace()
@@ -81,13 +81,13 @@ namespace CastleLife.View
         {
             // It unsubscribes before replaying, and the queue is cleared afterwards so each action
             // runs once.
-            Controller.ViewComponent.OnLoadComplete -= OnLoadComplete;
+            this.Controller.ViewComponent.OnLoadComplete -= OnLoadComplete;
             foreach (var action in pendingActions)
             {
                 action();
             }
             pendingActions.Clear();
-            Controller.SetBackgroundState(true);
+            this.Controller.SetBackgroundState(true);
         }
     }
 }

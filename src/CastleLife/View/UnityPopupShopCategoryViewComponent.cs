@@ -8,7 +8,7 @@ namespace CastleLife.View
     using Life.Unity.Model;
     using Life.Unity.Utility;
     using Life.Unity.View;
-    using LifeViewMonoBehaviour;
+    using static LifeViewMonoBehaviour;
 
     /// <summary>
     /// This view shows one shop category with its offers. Payment products that arrive before the

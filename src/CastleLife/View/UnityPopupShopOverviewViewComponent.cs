@@ -1,7 +1,7 @@
 namespace CastleLife.View
 {
     using System.Collections.Generic;
-    using ApplicationViewMonoBehaviour;
+    using static ApplicationViewMonoBehaviour;
     using Life.Model;
     using Life.Unity;
     using Life.Unity.View;

@@ -5,11 +5,11 @@ using Common.Linq;
 using Life.Unity.Common.Resource;
 using Life.Unity.Model;
 using Life.Unity.View;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using UnityEngine;
 using Life.Model;
 using Life.Unity.Utility;
-using ApplicationViewMonoBehaviour;
+using static ApplicationViewMonoBehaviour;
 
 namespace CastleLife.View
 {

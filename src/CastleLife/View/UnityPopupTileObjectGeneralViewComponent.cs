@@ -4,14 +4,14 @@ using System.Linq;
 
 using Common.Linq;
 using Common.Utility;
-using ApplicationViewMonoBehaviour;
+using static ApplicationViewMonoBehaviour;
 using Life.Controller;
 using Life.Model;
 using Life.Unity.Common.Resource;
 using Life.Unity.Model;
 using Life.Unity.Utility;
 using Life.Unity.View;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using UnityEngine;
 
 namespace CastleLife.View

@@ -275,7 +275,7 @@ namespace CastleLife.View
           }
         };
 
-      ((INotifier)behaviour.a().B()).A(
+      ((INotifier)behaviour.a().B()).NotifyObservers(
         new UnityOpenPromptNotification(
           new UnityPromptOfferItemViewComponent(
             behaviour.a(),
@@ -335,7 +335,7 @@ namespace CastleLife.View
       placeholders.A(za.bhw.IP(), ((Life.Model.ViewProxy)this.C()).d().B(za.bhw.fN()));
 
       ((INotifier)behaviour.a().B())
-        .A(
+        .NotifyObservers(
           new UnityOpenPromptNotification(
               new UnityPromptSimpleViewComponent(
                 behaviour.a(),

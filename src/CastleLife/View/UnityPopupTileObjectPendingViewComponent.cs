@@ -7,7 +7,7 @@ namespace CastleLife.View
 	using Life.Model;
 	using Life.Unity.Model;
 	using Life.Unity.View;
-	using LifeViewMonoBehaviour;
+	using static LifeViewMonoBehaviour;
 	using Common.Utility;
 
 	/// <summary>

@@ -6,7 +6,7 @@ namespace CastleLife.View
 	using Life.Model;
 	using Life.Unity.Model;
 	using Life.Unity.View;
-	using LifeViewMonoBehaviour;
+	using static LifeViewMonoBehaviour;
 	using Life.Model.Data;
 	using Common.Utility;
 

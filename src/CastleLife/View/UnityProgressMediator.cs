@@ -56,16 +56,16 @@ namespace CastleLife.View
                 return;
             }
 
-            if (ProgressRestoreStatusChangedNotification.ID == notification.ID)
+            if (ProgressRestoreStatusChangedNotification.ID == notification.GetID())
             {
                 ProgressRestoreStatusChangedNotification statusNotification = notification as ProgressRestoreStatusChangedNotification;
                 HandleStatusChange(statusNotification.RestoreStatus);
             }
-            else if (ProgressRestoredNotification.ID == notification.ID)
+            else if (ProgressRestoredNotification.ID == notification.GetID())
             {
                 OpenPromptForSave();
             }
-            else if (ProgressSavedNotification.ID == notification.ID)
+            else if (ProgressSavedNotification.ID == notification.GetID())
             {
                 ProgressSavedNotification progressNotification = notification as ProgressSavedNotification;
                 if (ProgressResult.ErrorStatus.Failure == progressNotification.Result.ErrorStatus)
@@ -74,7 +74,7 @@ namespace CastleLife.View
                     throw progressNotification.LastError;
                 }
             }
-            else if (ProgressSaveStatusChangedNotification.ID == notification.ID)
+            else if (ProgressSaveStatusChangedNotification.ID == notification.GetID())
             {
                 if (null != progressChangedRequestDelegate)
                 {
@@ -88,7 +88,7 @@ namespace CastleLife.View
                     }
                 }
             }
-            else if (ProgressCloudConnectStatusChangedNotification.ID == notification.ID)
+            else if (ProgressCloudConnectStatusChangedNotification.ID == notification.GetID())
             {
                 ProgressCloudConnectStatusChangedNotification connectNotification = notification as ProgressCloudConnectStatusChangedNotification;
                 // Status is compared to true and false in turn, so any other value changes
@@ -103,7 +103,7 @@ namespace CastleLife.View
                     CancelRecheckForCloudProgress();
                 }
             }
-            else if (ViewStartedNotification.ID == notification.ID)
+            else if (ViewStartedNotification.ID == notification.GetID())
             {
                 started = true;
             }

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using ApplicationViewMonoBehaviour;
+using static ApplicationViewMonoBehaviour;
 using Common.Mvc;
 using Life;
 using Life.Controller;
@@ -97,7 +97,7 @@ namespace CastleLife.View
                             // The focus list may get a null item if no building with the offer key
                             // exists; unlike TARGET_MARKET this case does not check.
                             this.GetController()
-                                .HandleNotification(
+                                .SendNotification(
                                     new PlayfieldChangeFocusListNotification
                                     {
                                         Change = PlayfieldChangeFocusListNotification.ChangeMode.Set,
@@ -135,7 +135,7 @@ namespace CastleLife.View
                             if (null != idleBuildingItem)
                             {
                                 this.GetController()
-                                    .HandleNotification(
+                                    .SendNotification(
                                         new PlayfieldChangeFocusListNotification
                                         {
                                             Change = PlayfieldChangeFocusListNotification.ChangeMode.Set,
@@ -208,7 +208,7 @@ namespace CastleLife.View
                                 .FirstOrDefault();
 
                             this.GetController()
-                                .HandleNotification(
+                                .SendNotification(
                                     new PlayfieldChangeFocusListNotification
                                     {
                                         Change = PlayfieldChangeFocusListNotification.ChangeMode.Set,

@@ -4,7 +4,7 @@ using Life.Model;
 using Life.Unity.Model;
 using Life.Unity.View;
 using UnityEngine;
-using ApplicationViewMonoBehaviour;
+using static ApplicationViewMonoBehaviour;
 using Life;
 using Life.Extension;
 

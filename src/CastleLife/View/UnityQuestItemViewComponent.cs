@@ -9,7 +9,7 @@ using Life.Unity.View;
 using UnityEngine;
 using Life.Extension;
 using Life;
-using ApplicationViewMonoBehaviour;
+using static ApplicationViewMonoBehaviour;
 using Life.Controller;
 using System.Collections.Generic;
 using System.Linq;

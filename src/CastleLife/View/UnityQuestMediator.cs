@@ -47,7 +47,7 @@ namespace CastleLife.View
 
 		public override void ListNotificationInterests()
 		{
-			View.RegisterViewMediator(
+			this.View.RegisterViewMediator(
 				this,
 				new[] {
 					QuestViewStateChangedNotification.ID,
@@ -177,7 +177,7 @@ namespace CastleLife.View
 			var caption = ViewProxy.I18n.WorldParameters[
 				Model.UnityI18nKeys.SocialGroupmateCaption] as string;
 
-			Controller.SendNotification(
+			this.Controller.SendNotification(
 				new SocialPublishMessageNotification
 				{
 					Parent = this,
@@ -210,7 +210,7 @@ namespace CastleLife.View
 											ViewProxy.Mapping.AssetCategoryMapping.Get(definition)))
 								select reward);
 
-							Controller.SendNotification(
+							this.Controller.SendNotification(
 								new PlayerRewardsNotification
 								{
 									RewardDefinitions = rewardDefinitions,

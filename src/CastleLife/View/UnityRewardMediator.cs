@@ -64,7 +64,7 @@ namespace CastleLife.View
 
 		public override void ListNotificationInterests()
 		{
-			View.RegisterViewMediator(
+			this.View.RegisterViewMediator(
 				this,
 				new[] {
 					QuestTaskFinishedNotification.ID,
@@ -191,7 +191,7 @@ namespace CastleLife.View
 			// With an empty queue nothing is posted.
 			if (0 < rewardVOs.Count)
 			{
-				Controller.SendNotification(
+				this.Controller.SendNotification(
 					new SocialPublishMessageNotification
 					{
 						Parent = this,
@@ -289,7 +289,7 @@ namespace CastleLife.View
 								ViewProxy.Mapping.AssetCategoryMapping.Get(definition)))
 					select reward);
 
-				Controller.SendNotification(
+				this.Controller.SendNotification(
 					new PlayerRewardsNotification
 					{
 						RewardDefinitions = rewardDefinitions,

@@ -138,7 +138,7 @@ namespace CastleLife.View
         /// <seealso cref="IViewNotifier.Notify(IViewNotification)"/>
         public override void Notify(IViewNotification notification)
         {
-            if (notification.ID == UnityShopEventNotification.ID)
+            if (notification.GetID() == UnityShopEventNotification.ID)
             {
                 // A UnityShopEventNotification without a shop definition, or with one that has no
                 // tree, is dropped without an error.

@@ -75,7 +75,7 @@ namespace CastleLife.View
 
         public override void onNotification(IViewNotification e)
         {
-            if (e.ID == UnityTileObjectEditEnableNotification.ID)
+            if (e.GetID() == UnityTileObjectEditEnableNotification.ID)
             {
                 // Enabling twice has no effect; the started state guards the hiding of the HUD.
                 if (!tileObjectsEditComponent.started())
@@ -90,7 +90,7 @@ namespace CastleLife.View
                     this.view().uiManager().setUiMiniMenuButtonsVisibility(false);
                 }
             }
-            else if (e.ID == UnityTileObjectEditDisableNotification.ID)
+            else if (e.GetID() == UnityTileObjectEditDisableNotification.ID)
             {
                 if (tileObjectsEditComponent.started())
                 {
@@ -102,13 +102,13 @@ namespace CastleLife.View
                     this.view().uiManager().setUiMiniMenuButtonsVisibility(true);
                 }
             }
-            else if (e.ID == UnityTileObjectEditSetItemNotification.ID)
+            else if (e.GetID() == UnityTileObjectEditSetItemNotification.ID)
             {
                 UnityTileObjectEditSetItemNotification n = e as UnityTileObjectEditSetItemNotification;
 
                 tileObjectsEditComponent.shake(n.Item, n.Options);
             }
-            else if (e.ID == UnityTileObjectEditItemFinishedNotification.ID)
+            else if (e.GetID() == UnityTileObjectEditItemFinishedNotification.ID)
             {
                 // Null item and options stop the highlighted object and clear the edit target.
                 tileObjectsEditComponent.shake(null, null);

@@ -324,7 +324,7 @@ namespace CastleLife.View
 					// world space. The tile is only derived from it through the isometric
 					// transform.
 					dragData.CurrentPosition += GetDragIntensity(eventArguments.InputRelation);
-					var newPosition = transformComponent.Transform(UnityConversionHelper.UnityToCommon(dragData.CurrentPosition));
+					var newPosition = transformComponent.BackwardTransform(UnityConversionHelper.UnityToCommon(dragData.CurrentPosition));
 					var newTile = UnityConversionHelper.FloatToTile(newPosition.X, 0, newPosition.Z);
 					// show the representation in the new position only of the movement is valid
 					if (IsOperationValid(newTile.X, newTile.Z))
@@ -359,7 +359,7 @@ namespace CastleLife.View
 					// While not dragging, the free-floating drag position is snapped back to the
 					// placed tile, so the next drag starts from where the object is shown rather
 					// than from a stale offset.
-					var backwardTransformedPosition = transformComponent.BackwardTransform(dragData.Representation.PlayfieldPosition);
+					var backwardTransformedPosition = transformComponent.Transform(dragData.Representation.PlayfieldPosition);
 					dragData.CurrentPosition = UnityConversionHelper.CommonToUnity(backwardTransformedPosition);
 				}
 				}
@@ -448,7 +448,7 @@ namespace CastleLife.View
 					// exactly when it lies inside an overlaid footprint.
 					bool isPositionAvailable = !toBeOverlayedItems.Any(entry => ((tileX > entry.TileX - entry.TileObjectDefinition.TileFootprintX) && tileX <= entry.TileX) && (tileZ >= entry.TileZ && tileZ < entry.TileZ + entry.TileObjectDefinition.TileFootprintZ));
 					// set the position here
-					var newPosition = UnityConversionHelper.CommonToUnity(UnityConfig.IsometricTransform.BackwardTransform(new Vector3F(tileX, 0, tileZ)));
+					var newPosition = UnityConversionHelper.CommonToUnity(UnityConfig.IsometricTransform.Transform(new Vector3F(tileX, 0, tileZ)));
 					// position the tiles
 					if (isPositionAvailable)
 					{
@@ -652,7 +652,7 @@ namespace CastleLife.View
 			var playfield = parentMediator.Proxies.GetProxy<PlayfieldProxy>().Item;
 			var playfieldTransform = UnityConfig.IsometricTransform;
 			var tilePosition = UnityConversionHelper.CommonToTile(dragData.Representation.PlayfieldPosition);
-			var tilePositionInFloat = playfieldTransform.Transform(UnityConversionHelper.UnityToCommon(dragData.CurrentPosition));
+			var tilePositionInFloat = playfieldTransform.BackwardTransform(UnityConversionHelper.UnityToCommon(dragData.CurrentPosition));
 			var tileCoordinatesInFloat = UnityConversionHelper.FloatToTile(tilePositionInFloat.X, 0, tilePositionInFloat.Z);
 			if (this.TileObjectItem.IsFootprintWithCollisionDetectionValid(playfield, tilePosition.X, tileCoordinatesInFloat.Z))
 			{

@@ -45,7 +45,7 @@ namespace CastleLife.View
 
     public override void RegisterViewNotifications()
     {
-      View.Register(this, new[]
+      this.View.Register(this, new[]
       {
           OfferCreatedNotification.ID,
           PlayfieldFocusListChangedNotification.ID,
@@ -67,7 +67,7 @@ namespace CastleLife.View
       Exception exception = null;
       try
       {
-        if (notification.ID == UnityIngameIconSelectedNotification.ID)
+        if (notification.GetID() == UnityIngameIconSelectedNotification.ID)
         {
           UnityIngameIconSelectedNotification notif = notification as UnityIngameIconSelectedNotification;
           if (null != notif.Item && notif.Item.IsType<TileObjectItem>() && string.IsNullOrEmpty(notif.IconName))
@@ -76,7 +76,7 @@ namespace CastleLife.View
             behaviourTreesViewComponent.FireEvent(notif.Item as TileObjectItem, new TileObjectBehaviourTreeEvent(TileObjectBehaviourTreeEventType.Focused));
           }
         }
-        else if (notification.ID == OfferExecutedNotification.ID)
+        else if (notification.GetID() == OfferExecutedNotification.ID)
         {
           var castedNotif = notification as OfferExecutedNotification;
 
@@ -85,14 +85,14 @@ namespace CastleLife.View
           if (this.autoRepairOfferId == castedNotif.OfferItem.Definition.Id)
           {
             // If ParentOwner is not a RootItem, ParentItem becomes null.
-            View.Notify(new IngameEffectOneShotItemNotification() { Asset = this.assetEffectAutoRepair, ParentItem = castedNotif.ParentOwner as RootItem, Alignment = IngameIconAlignment.CenteredBottom });
+            this.View.Notify(new IngameEffectOneShotItemNotification() { Asset = this.assetEffectAutoRepair, ParentItem = castedNotif.ParentOwner as RootItem, Alignment = IngameIconAlignment.CenteredBottom });
           }
           else if (castedNotif.OfferItem.Definition.RootItem is WidgetDefinition && castedNotif.OfferItem.Definition.RootItem.IdentificationName.StartsWith(za.bhw.iI())) // "bird_"
           {
-            View.Notify(new IngameEffectOneShotItemNotification() { Asset = this.assetEffectBoughtBird, ParentItem = castedNotif.ParentOwner as RootItem, Alignment = IngameIconAlignment.CenteredBottom });
+            this.View.Notify(new IngameEffectOneShotItemNotification() { Asset = this.assetEffectBoughtBird, ParentItem = castedNotif.ParentOwner as RootItem, Alignment = IngameIconAlignment.CenteredBottom });
           }
         }
-        else if (notification.ID == PlayfieldFocusListChangedNotification.ID)
+        else if (notification.GetID() == PlayfieldFocusListChangedNotification.ID)
         {
           // While access is off, focus changes are ignored and currentFocusList keeps its old
           // content. The first change after access comes back is compared against that stale list.
@@ -111,7 +111,7 @@ namespace CastleLife.View
             currentFocusList = focusList;
           }
         }
-        else if (notification.ID == PlayfieldTileObjectViewStateChangedNotification.ID)
+        else if (notification.GetID() == PlayfieldTileObjectViewStateChangedNotification.ID)
         {
           PlayfieldTileObjectViewStateChangedNotification castedNotif = notification as PlayfieldTileObjectViewStateChangedNotification;
 
@@ -123,12 +123,12 @@ namespace CastleLife.View
 
           viewStates.Add(castedNotif);
         }
-        else if (notification.ID == PlayfieldTileObjectActionStateChangedNotification.ID)
+        else if (notification.GetID() == PlayfieldTileObjectActionStateChangedNotification.ID)
         {
           PlayfieldTileObjectActionStateChangedNotification castedNotif = notification as PlayfieldTileObjectActionStateChangedNotification;
           behaviourTreesViewComponent.FireEvent(castedNotif.TileObjectItem, new TileObjectBehaviourTreeEvent(TileObjectBehaviourTreeEventType.ActionStateChanged, castedNotif.PreviousActionState));
         }
-        else if (notification.ID == PlayfieldTileObjectPlacedNotification.ID)
+        else if (notification.GetID() == PlayfieldTileObjectPlacedNotification.ID)
         {
           PlayfieldTileObjectPlacedNotification castedNotif = notification as PlayfieldTileObjectPlacedNotification;
 
@@ -144,7 +144,7 @@ namespace CastleLife.View
           if (null != castedNotif.ReplacedTileObjectItem)
             removeItems.Add(castedNotif.ReplacedTileObjectItem);
         }
-        else if (notification.ID == UnityTileObjectUseAssetNotification.ID)
+        else if (notification.GetID() == UnityTileObjectUseAssetNotification.ID)
         {
           UnityTileObjectUseAssetNotification castedNotif = notification as UnityTileObjectUseAssetNotification;
 
@@ -156,7 +156,7 @@ namespace CastleLife.View
             tileObjectsViewComponent.LoadItem(castedNotif.TileObjectItem, castedNotif.Asset, castedNotif.Level);
           }
         }
-        else if (notification.ID == UnityTileObjectRegisterBehaviourNotification.ID)
+        else if (notification.GetID() == UnityTileObjectRegisterBehaviourNotification.ID)
         {
           UnityTileObjectRegisterBehaviourNotification castedNotif = notification as UnityTileObjectRegisterBehaviourNotification;
           // The custom composite replaces whatever tree was set for the item before.
@@ -165,17 +165,17 @@ namespace CastleLife.View
           AddTileObjectBehaviourTree(castedNotif.TileObjectItem, castedNotif.Composite);
           behaviourTreesViewComponent.FireEvent(castedNotif.TileObjectItem, new InitializeEvent());
         }
-        else if (notification.ID == UnityTileObjectUnregisterBehaviourNotification.ID)
+        else if (notification.GetID() == UnityTileObjectUnregisterBehaviourNotification.ID)
         {
           UnityTileObjectUnregisterBehaviourNotification castedNotif = notification as UnityTileObjectUnregisterBehaviourNotification;
           RemoveTileObjectBehaviourTree(castedNotif.TileObjectItem);
         }
-        else if (notification.ID == UnityTileObjectFireEventNotification.ID)
+        else if (notification.GetID() == UnityTileObjectFireEventNotification.ID)
         {
           var castedNotif = notification as UnityTileObjectFireEventNotification;
           behaviourTreesViewComponent.FireEvent(castedNotif.Item as TileObjectItem, castedNotif.BehaviourTreeEvent);
         }
-        else if (notification.ID == UnityDefaultCustomEventNotification.ID)
+        else if (notification.GetID() == UnityDefaultCustomEventNotification.ID)
         {
           UnityDefaultCustomEventNotification castedNotification = notification as UnityDefaultCustomEventNotification;
 
@@ -190,7 +190,7 @@ namespace CastleLife.View
             useAccessTileObject = true;
           }
         }
-        else if (notification.ID == OfferCreatedNotification.ID)
+        else if (notification.GetID() == OfferCreatedNotification.ID)
         {
           var castedNotification = notification as OfferCreatedNotification;
           var tileObjectOwner = castedNotification.Owner as TileObjectItem;
@@ -282,7 +282,7 @@ namespace CastleLife.View
       }
 
       // set visibility to default state
-      Controller.Notify(new PlayfieldSetupTileObjectsBehaviourNotification());
+      this.Controller.Notify(new PlayfieldSetupTileObjectsBehaviourNotification());
       UpdateNotifyLevel();
     }
 
@@ -301,7 +301,7 @@ namespace CastleLife.View
       behaviourTreesViewComponent.FireEvent(tileObjectItem, new TileObjectBehaviourTreeEvent(TileObjectBehaviourTreeEventType.Selected, worldPosition));
 
       // update focus list
-      Controller.Notify(new PlayfieldChangeFocusListNotification()
+      this.Controller.Notify(new PlayfieldChangeFocusListNotification()
       {
         Change = PlayfieldChangeFocusListNotification.ChangeMode.Set,
         Items = new RootItem[] { tileObjectItem }
@@ -466,8 +466,8 @@ namespace CastleLife.View
     {
       // The display-object change is sent before the RepresentationLoaded event, so listeners
       // already know the new display object when the tree reacts.
-      View.Notify(new UnityDisplayObjectChangedNotification() { Item = e.TileObjectItem, DisplayObject = e.DisplayObject });
-      View.Notify(new UnityTileObjectFireEventNotification()
+      this.View.Notify(new UnityDisplayObjectChangedNotification() { Item = e.TileObjectItem, DisplayObject = e.DisplayObject });
+      this.View.Notify(new UnityTileObjectFireEventNotification()
       {
         BehaviourTreeEvent = new RepresentationLoadedEvent() { Item = e.TileObjectItem },
         Item = e.TileObjectItem

@@ -230,7 +230,7 @@ namespace CastleLife.View
 							// Z is zeroed before the isometric conversion. The mediator gets a
 							// delta from the display's current position, not an absolute target.
 							v.z = 0f;
-							Common.Math.Vector3F newPosition = Life.Unity.Application.UnityConfig.IsometricTransform.XZToXY(Life.Unity.Utility.UnityConversionHelper.UnityToCommon(v));
+							Common.Math.Vector3F newPosition = Life.Unity.Application.UnityConfig.IsometricTransform.BackwardTransform(Life.Unity.Utility.UnityConversionHelper.UnityToCommon(v));
 							this.mediator.UpdateItemPosition(display.Item, (newPosition - display.Position));
 							return;
 						}

@@ -21,7 +21,7 @@ namespace CastleLife.View
 		
 		public override void HandleNotification(Common.Mvc.IViewNotification notification)
 		{
-			if ((Common.Mvc.CustomNotificationBase<Life.Unity.View.UnityTileObjectOptionOpenNotification>.ID == ((Common.Mvc.INotification)notification).Id()))
+			if ((Common.Mvc.CustomNotificationBase<Life.Unity.View.UnityTileObjectOptionOpenNotification>.ID == ((Common.Mvc.INotification)notification).GetID()))
 			{
 				Life.Unity.View.UnityTileObjectOptionOpenNotification n = ((Common.Mvc.INotification)notification) as Life.Unity.View.UnityTileObjectOptionOpenNotification;
 				switch (n.Action) {

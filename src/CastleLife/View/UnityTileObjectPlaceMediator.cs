@@ -32,12 +32,12 @@ namespace CastleLife.View
 		
 		public override void HandleNotification(Common.Mvc.IViewNotification notification)
 		{
-			if ((Common.Mvc.CustomNotificationBase<Life.Unity.View.UnityTileObjectPlaceOnPlayfieldNotification>.ID == ((Common.Mvc.INotification)notification).Id()))
+			if ((Common.Mvc.CustomNotificationBase<Life.Unity.View.UnityTileObjectPlaceOnPlayfieldNotification>.ID == ((Common.Mvc.INotification)notification).GetID()))
 			{
 				Life.Unity.View.UnityTileObjectPlaceOnPlayfieldNotification n = ((Common.Mvc.INotification)notification) as Life.Unity.View.UnityTileObjectPlaceOnPlayfieldNotification;
 				this.Add(n.TileObjectItem);
 			}
-			else if ((Common.Mvc.CustomNotificationBase<Life.Unity.View.UnityTileObjectFireEventNotification>.ID == ((Common.Mvc.INotification)notification).Id()))
+			else if ((Common.Mvc.CustomNotificationBase<Life.Unity.View.UnityTileObjectFireEventNotification>.ID == ((Common.Mvc.INotification)notification).GetID()))
 			{
 				Life.Unity.View.UnityTileObjectFireEventNotification n = ((Common.Mvc.INotification)notification) as Life.Unity.View.UnityTileObjectFireEventNotification;
 				// Events for any item other than the one being placed are ignored, so several

@@ -29,7 +29,7 @@ namespace CastleLife.View
 
 		public override void A(IViewNotification notification)
 		{
-			if (notification.Id == CustomNotificationBase<RemoteSessionRequestedNotification>.ID)
+			if (notification.GetID() == CustomNotificationBase<RemoteSessionRequestedNotification>.ID)
 			{
 				var sessionReceivedNotification = notification as RemoteSessionRequestedNotification;
 
@@ -41,7 +41,7 @@ namespace CastleLife.View
 							new UnityPromptSimpleViewComponent(this, this.C(), Lbl.UnityPromptUpdate_Name, null, null, null), this));
 				}
 			}
-			else if (notification.Id == CustomNotificationBase<UnityDefaultCustomEventNotification>.ID)
+			else if (notification.GetID() == CustomNotificationBase<UnityDefaultCustomEventNotification>.ID)
 			{
 				var eventNotification = notification as UnityDefaultCustomEventNotification;
 

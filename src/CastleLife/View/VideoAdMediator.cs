@@ -99,7 +99,7 @@ namespace CastleLife.View
         /// <inheritdoc />
         public override void Notified(IViewNotification notification)
         {
-            if (ViewStartedNotification.ID == notification.ID)
+            if (ViewStartedNotification.ID == notification.GetID())
             {
                 // Initialize must run before the view starts, because it creates the HUD
                 // component.

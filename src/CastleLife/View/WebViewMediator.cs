@@ -47,12 +47,12 @@ namespace CastleLife.View
 
         public override void OnViewNotification(IViewNotification notification)
         {
-            if (UnityFocusRegainedNotification.ID == notification.ID)
+            if (UnityFocusRegainedNotification.ID == notification.GetID())
             {
                 // handle the focus gain event by again showing the web view
                 this.OnWebViewClose();
             }
-            else if (UnityWebViewOpenAddressNotification.ID == notification.ID)
+            else if (UnityWebViewOpenAddressNotification.ID == notification.GetID())
             {
                 UnityWebViewOpenAddressNotification json = notification as UnityWebViewOpenAddressNotification;
 

@@ -28,7 +28,7 @@ namespace Common.Math {
 			// Only an exact string is parsed here. A null value throws on GetType before reaching
 			// the base converter.
 			if (value.GetType() == typeof(string)) {
-				return Vector4D.A((string)value);
+				return Vector4D.Parse((string)value);
 			}
 			return base.ConvertFrom(context, culture, value);
 		}

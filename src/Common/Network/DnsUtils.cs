@@ -4,17 +4,15 @@ using Common.Linq;
 
 namespace Common.Network {
     public static class DnsUtils {
-        private delegate IPAddress[] GetAddressListHandler(string hostName);
-
         /// <seealso>http://stackoverflow.com/questions/804456/how-can-i-force-an-httpwebrequest-to-time-out-in-c-sharp</seealso>
         public static IPAddress GetIPv4Address(string hostNameOrAddress, int waitTimeInMilliseconds) {
             try {
-                var dnsResolve = new GetAddressListHandler(Dns.GetHostAddresses);
-                var asyncResult = dnsResolve.BeginInvoke(hostNameOrAddress, null, null);
+                var dnsResolve = System.Threading.Tasks.Task.Run(() => Dns.GetHostAddresses(hostNameOrAddress));
 
-                // On timeout the lookup keeps running and its result is never collected.
-                if(asyncResult.AsyncWaitHandle.WaitOne(waitTimeInMilliseconds, false)) {
-                    var addressList = dnsResolve.EndInvoke(asyncResult);
+                // On timeout the lookup keeps running and its result is never collected. 0 waits
+                // without limit, as 0 means no timeout for the sockets too.
+                if(dnsResolve.Wait(waitTimeInMilliseconds > 0 ? waitTimeInMilliseconds : System.Threading.Timeout.Infinite)) {
+                    var addressList = dnsResolve.Result;
                     var result = addressList.Where(ip => !(ip.AddressFamily == AddressFamily.InterNetworkV6)); // Remove IPV6 results
 
                     if(result != null && result.Any()) return result.First();

@@ -1,3 +1,4 @@
+using Common.Serialization;
 using Common.Utility;
 using Common.Worker;
 using System.Collections.Generic;
@@ -37,8 +38,8 @@ namespace Common.Resource {
     public void Request() {
       lock (syncRoot) {
         foreach (IResourceAsset asset in loadingAssets) {
-          if (!asset.Request(this))
-            Log.Error(S.tagResourceLoader, S.warnAddResourceToJobFailed, asset.FullName);
+          if (!asset.AddRef(this))
+            Log.Error(S.tagResourceLoader, S.warnAddResourceToJobFailed, asset.Name);
         }
 
         isLoaderStacked = true;
@@ -53,7 +54,7 @@ namespace Common.Resource {
         float loadingProgress = 0;
 
         foreach (IResourceAsset asset in loadingAssets) {
-          loadingProgress += asset.LoadingProgress;
+          loadingProgress += asset.Progress;
         }
 
         return loadingProgress;
@@ -72,7 +73,7 @@ namespace Common.Resource {
         bool assetsCompleted = true;
 
         foreach (IResourceAsset asset in loadingAssets) {
-          if (!asset.IsLoaded(this))
+          if (asset.IsDone != true)
             assetsCompleted = false;
         }
 
@@ -83,12 +84,20 @@ namespace Common.Resource {
         return assetsCompleted;
       }
     }
+
+    /// <summary>
+    /// Ends the job on its next run without waiting for its assets; the loader then gets it as
+    /// not completed.
+    /// </summary>
+    public void Cancel(bool forceLoad) {
+      IsCompleted(forceLoad);
+    }
     #endregion IResourceLoaderJob members
 
     #region InfinityJob members
 
-    public override void Do() {
-      if (IsInteraptive) {
+    public override void Run() {
+      if (CanRun) {
         lock (syncRoot) {
           if (!IsLoaderStacked) {
             Request();
@@ -98,12 +107,12 @@ namespace Common.Resource {
             if (NeedForceLoad) {
               isLoaderStacked = false;
               Loader.Handle(this, loadingAssets, false);
-              IsInteraptive = false;
+              CanRun = false;
             } else {
               int count = 0;
               foreach (IResourceAsset asset in loadingAssets) {
                 if (asset.IsDone != true) {
-                  asset.Request(this);
+                  asset.Touch(this);
                   if (asset.IsDone != true)
                     break;
                 }
@@ -113,7 +122,7 @@ namespace Common.Resource {
               if (count == loadingAssets.Count) {
                 isLoaderStacked = false;
                 Loader.Handle(this, loadingAssets, true);
-                IsInteraptive = false;
+                CanRun = false;
               }
             }
           }

@@ -9,6 +9,10 @@ namespace Common.Serialization
 		{
 		}
 
+		public JsonDictionary(bool ignoreCase) : base(ignoreCase)
+		{
+		}
+
 		/// <summary>
 		/// Converts through Convert.ChangeType, so the stored value must be IConvertible.
 		/// </summary>

@@ -11,17 +11,17 @@ namespace Common.Serialization
 
         public static string ToJson(this object obj)
         {
-            return jsonHandler.ToJson(obj);
+            return jsonHandler.Serialize(obj);
         }
 
         public static JsonDictionary ToJsonDictionary(this string json)
         {
-            return jsonHandler.ParseJsonDictionary(json, null);
+            return jsonHandler.DecodeDictionary(json, null);
         }
 
         public static T ToObject<T>(this string json)
         {
-            return jsonHandler.ParseJson<T>(json, null);
+            return jsonHandler.Deserialize<T>(json, null);
         }
     }
 }

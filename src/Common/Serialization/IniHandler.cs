@@ -62,7 +62,7 @@ namespace Common.Serialization
 			// The generic overloads map through DictionaryDeserializer; Deserialize(object, Type)
 			// uses ObjectDeserializer instead.
 			DictionaryDeserializer deserializer = new DictionaryDeserializer(this.deserializerOptions, null);
-			return (T)((object)deserializer.GetObject(this.Parse(source), typeof(T)));
+			return (T)((object)deserializer.Deserialize(this.Parse(source), typeof(T)));
 		}
 
 		public List<IniDictionary> DeserializeList(Stream source)
@@ -78,7 +78,7 @@ namespace Common.Serialization
 		public T Deserialize<T>(Stream source)
 		{
 			DictionaryDeserializer deserializer = new DictionaryDeserializer(this.deserializerOptions, null);
-			return (T)((object)deserializer.GetObject(this.Parse(source), typeof(T)));
+			return (T)((object)deserializer.Deserialize(this.Parse(source), typeof(T)));
 		}
 
 		public List<IniDictionary> DeserializeList(char[] source)
@@ -94,7 +94,7 @@ namespace Common.Serialization
 		public T Deserialize<T>(char[] source)
 		{
 			DictionaryDeserializer deserializer = new DictionaryDeserializer(this.deserializerOptions, null);
-			return (T)((object)deserializer.GetObject(this.Parse(source), typeof(T)));
+			return (T)((object)deserializer.Deserialize(this.Parse(source), typeof(T)));
 		}
 
 		public T BaseDeserialize<T>(string source)
@@ -144,7 +144,7 @@ namespace Common.Serialization
 			try
 			{
 				ObjectDeserializer deserializer = new ObjectDeserializer(this.deserializerOptions, null);
-				@object = deserializer.GetObject(reader, type);
+				@object = deserializer.Deserialize(reader, type);
 			}
 			catch (OverflowException ex)
 			{

@@ -14,7 +14,7 @@ namespace Common.Utility
 
         public static int NowInSeconds()
         {
-            return (int)Math.Floor((DateTime.UtcNow - unixEpoche).TotalSeconds);
+            return (int)System.Math.Floor((DateTime.UtcNow - unixEpoche).TotalSeconds);
         }
 
         public static long ToUnixTimeMs(long ticks)
@@ -59,7 +59,7 @@ namespace Common.Utility
         /// </summary>
         public static int ToUnixTimeSecs(this DateTime date)
         {
-            return (int)Math.Floor((date.ToUniversalTime() - unixEpoche).TotalSeconds);
+            return (int)System.Math.Floor((date.ToUniversalTime() - unixEpoche).TotalSeconds);
         }
 
         public static int GetWeekOfYear(this DateTime date)

@@ -80,7 +80,7 @@ namespace Common.Utility
 
             long length = input.Length;
             byte[] buffer = new byte[length];
-            int count = (int)Math.Min(int.MaxValue, length);
+            int count = (int)System.Math.Min(int.MaxValue, length);
             int offset = 0;
             int read;
             do
@@ -98,7 +98,7 @@ namespace Common.Utility
         {
             long length = input.Length;
             byte[] buffer = new byte[length];
-            int count = (int)Math.Min(int.MaxValue, length);
+            int count = (int)System.Math.Min(int.MaxValue, length);
             int offset = 0;
             int read;
             do
@@ -120,7 +120,7 @@ namespace Common.Utility
             {
                 using (MemoryStream output = Decrypt(input, password, ivPassword, salt, ivSalt, iterations))
                 {
-                    result = StreamHelper.ReadToEnd(output);
+                    result = StreamHelper.ToString(output);
                 }
             }
 

@@ -153,7 +153,7 @@ namespace Common.Utility
             var i     = 63;
             // Math.Abs throws OverflowException for long.MinValue, so that value cannot be
             // converted.
-            var n     = Math.Abs( b );
+            var n     = System.Math.Abs( b );
             var chars = new char[ 64 ];
 
             for ( ; n != 0; n /= c )

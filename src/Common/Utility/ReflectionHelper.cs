@@ -46,7 +46,7 @@ namespace Common.Utility
         /// <param name="t1">The type.</param>
         /// <param name="t2">The extender type.</param>
         /// <returns>Compatibility</returns>
-        public static bool IsAssignableToGenericType( this Type t1, Type t2 )
+        public static bool IsAssignableFrom( this Type t1, Type t2 )
         {
             var tmpType = t2;
 
@@ -109,7 +109,7 @@ namespace Common.Utility
             return assembly.GetTypes().Where( t => String.Equals( t.Namespace, nameSpace, StringComparison.Ordinal ) );
         }
 
-        public static Type GetTypeByName( string name )
+        public static Type GetType( string name )
         {
             if ( string.IsNullOrEmpty( name ) )
             {
@@ -152,7 +152,7 @@ namespace Common.Utility
         /// <returns>
         ///     The custom Attribute.
         /// </returns>
-        public static A GetCustomAttribute<A>( MemberInfo provider ) where A : Attribute
+        public static A GetAttribute<A>( MemberInfo provider ) where A : Attribute
         {
             return provider.GetCustomAttributes( typeof( A ), false ).FirstOrDefault() as A;
         }
@@ -214,7 +214,7 @@ namespace Common.Utility
         /// <returns>
         ///     new instance
         /// </returns>
-        public static object ConstructWith( Type self, Type[] types = null, params object[] constructorParameters )
+        public static object CreateInstance( Type self, Type[] types = null, params object[] constructorParameters )
         {
             try
             {

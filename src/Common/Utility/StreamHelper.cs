@@ -35,6 +35,13 @@ namespace Common.Utility
         /// </summary>
         /// <param name="stream">The stream.</param>
         /// <param name="stringData">The string data.</param>
+        public static void WriteUTF8( Stream stream, string stringData )
+        {
+            // Leaves the stream open, so entries can be written one after another.
+            var bytes = System.Text.Encoding.UTF8.GetBytes( stringData );
+            stream.Write( bytes, 0, bytes.Length );
+        }
+
         public static void WriteString( Stream stream, string stringData )
         {
             // Disposing the writer closes the caller's stream after writing.
@@ -95,7 +102,7 @@ namespace Common.Utility
         {
             // For seekable streams the buffer is limited to the remaining length; at the end of a
             // stream this makes a zero-length buffer, and the loop then ends after one empty read.
-            var buffer = new byte[dataStream.CanSeek ? (int) Math.Min(dataStream.Length - dataStream.Position, 8192) : 8192];
+            var buffer = new byte[dataStream.CanSeek ? (int) System.Math.Min(dataStream.Length - dataStream.Position, 8192) : 8192];
 
             if ( resetPosition && encoded.CanSeek )
             {

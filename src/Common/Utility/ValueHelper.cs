@@ -113,7 +113,7 @@ namespace Common.Utility
         /// </summary>
         /// <param name="type">The type.</param>
         /// <returns>Value of default type</returns>
-        public static object EmptyBasedValue( Type type )
+        public static object GetDefault( Type type )
         {
             // Reference types, including string, get null.
             if ( !type.IsValueType )

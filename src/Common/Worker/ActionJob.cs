@@ -27,10 +27,10 @@ namespace Common.Worker
         }
 
         /// <summary>Executes the singed job.</summary>
-        public override void Execute()
+        public override void Run()
         {
             // A disabled job, or one built with a null action, does nothing when executed.
-            if (this.IsEnabled && this.action != null)
+            if (this.CanRun && this.action != null)
             {
                 this.action();
             }

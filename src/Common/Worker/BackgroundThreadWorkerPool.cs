@@ -10,7 +10,7 @@ namespace Common.Worker
 		/// <summary>
 		/// The event handler.
 		/// </summary>
-		protected static EventWaitHandle eventHandler = new ManualResetEvent( true );
+		protected static EventWaitHandle eventHandler = new AutoResetEvent( true );
 
 		/// <summary>
 		/// The worker priority.
@@ -58,7 +58,8 @@ namespace Common.Worker
 			// Each thread is started with its own worker as the parameter, see StartCheck.
 			var bgworker = (BackgroundThreadWorker)parameter;
 
-			while( true )
+			// The loop, and with it the thread, ends once the worker is stopping.
+			while( bgworker.RunState != WorkerRunState.Stopping )
 			{
 				lock( WaitingLock )
 				{
@@ -115,9 +116,6 @@ namespace Common.Worker
 			var state = bgworker.RunState;
 			if( state == WorkerRunState.Stopping )
 			{
-				// Aborting the current thread raises ThreadAbortException here, so the false
-				// return is not normally reached.
-				bgworker.Abort();
 				return false;
 			}
 			else if( state == WorkerRunState.Suspend )

@@ -131,7 +131,7 @@ namespace Common.Worker
 		/// </summary>
 		/// <returns>The release.</returns>
 		/// <param name="job">Job.</param>
-		public bool Enqueue( IJob job )
+		public virtual bool Enqueue( IJob job )
 		{
 			// シャットダウン中の後始末と、シャットダウン後の要求拒絶
 			if( !active )

@@ -82,7 +82,7 @@ namespace Life.Controller.Commands
         var notifyProgress = new ProgressPushScoreNotification();
         notifyProgress.Weight = ProgressScoreWeight.Normal;
 
-        Controller.Notify(notifyProgress);
+        Controller.SendNotification(notifyProgress);
       }
       catch (Exception ex)
       {

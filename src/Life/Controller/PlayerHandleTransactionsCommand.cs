@@ -69,7 +69,7 @@ namespace Life.Controller.Commands
             var notifyProgress = new ProgressPushScoreNotification();
             notifyProgress.Weight = ProgressScoreWeight.High;
 
-            Controller.Notify(notifyProgress);
+            Controller.SendNotification(notifyProgress);
           }
         }
       }

@@ -64,7 +64,7 @@ namespace Life.Controller.Commands
         var notifyProgress = new ProgressPushScoreNotification();
         notifyProgress.Weight = ProgressScoreWeight.BelowLow;
 
-        Controller.Notify(notifyProgress);
+        Controller.SendNotification(notifyProgress);
       }
       catch (Exception ex)
       {

@@ -125,7 +125,7 @@ namespace Life.Controller.Commands
         var notifyProgress = new ProgressPushScoreNotification();
         notifyProgress.Weight = ProgressScoreWeight.Low;
 
-        Controller.Notify(notifyProgress);
+        Controller.SendNotification(notifyProgress);
       }
       catch (Exception ex)
       {

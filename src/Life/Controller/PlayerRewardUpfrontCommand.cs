@@ -65,7 +65,7 @@ namespace Life.Controller.Commands
           var debit = new PlayerDebitListNotification();
           debit.ItemIds = itemIds;
 
-          Controller.Notify(debit);
+          Controller.SendNotification(debit);
         }
       }
       catch (Exception ex)

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Common.Mvc;
 using Life.Model;
-using Life.Model.ChargeDefinition;
+using static Life.Model.ChargeDefinition;
 
 namespace Life.Controller
 {

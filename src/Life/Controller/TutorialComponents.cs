@@ -56,7 +56,7 @@ namespace Life.Controller.Commands
             try
             {
                 Common.Mvc.INotification notification2 = notification as Common.Mvc.INotification;
-                if (notification2.A() == CustomNotificationBase<SocialOpenInviteDialogueNotification>.ID)
+                if (notification2.GetID() == CustomNotificationBase<SocialOpenInviteDialogueNotification>.ID)
                 {
                     SocialOpenInviteDialogueNotification inviteDialogueNotification = notification as SocialOpenInviteDialogueNotification;
                     OpenInviteDialogueJob inviteJob = new OpenInviteDialogueJob();

@@ -99,7 +99,7 @@ namespace Life.Model
       {
         State = state, UserMeta = userMeta
       };
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
 
     private void OnUserMetaReceived(BackendResponseState state, BackendUserMetaObject userMeta)
@@ -109,7 +109,7 @@ namespace Life.Model
       {
         State = state, UserMeta = userMeta
       };
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
   }
 }

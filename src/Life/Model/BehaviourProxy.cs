@@ -14,7 +14,7 @@ namespace Life.Model
       {
         BehaviourTreeEvent = treeEvent, BehaviourActor = actor
       };
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
   }
 }

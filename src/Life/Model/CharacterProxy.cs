@@ -42,7 +42,7 @@ namespace Life.Model
           // shape.
           createdNotification.CharacterItems = new ReadOnlyList<CharacterItem>(items);
           notification.Owner = owner;
-          ((INotifier)view).A((IViewNotification)notification);
+          ((INotifier)view).NotifyObservers((IViewNotification)notification);
         }
       }
       return item;
@@ -79,7 +79,7 @@ namespace Life.Model
         {
           CharacterItems = new ReadOnlyList<CharacterItem>(items), Owner = owner
         };
-        ((INotifier)A()).A((IViewNotification)notification);
+        ((INotifier)A()).NotifyObservers((IViewNotification)notification);
       }
       return items;
     }

@@ -240,7 +240,7 @@ namespace Life.Model
       {
         try
         {
-          return System.Convert.ToDouble((Parse(Common.Math.RpnParser.MathParser.Singleton(), expression)));
+          return System.Convert.ToDouble((Parse(Common.Math.RpnParser.MathParser.Instance(), expression)));
         }
         catch (System.Exception)
         {
@@ -253,7 +253,7 @@ namespace Life.Model
       /// Values are written with the invariant culture so the parser reads "0.5" and not "0,5".
       /// Unknown terms evaluate to "0".
       /// </summary>
-      protected override string Retrieve(string textTerm)
+      protected override string OnGetOperand(string textTerm)
       {
         switch (textTerm)
         {

@@ -117,7 +117,7 @@ namespace Life.Model
 		public void Save(Stream dataStream, ProgressMeta metaInfo, IList<ProgressPreferenceItem> preferences, Action<bool, IProgressIO, IProgressSlot> callback)
 		{
 			var packedStream = SignaturePacker.Pack(config, metaInfo, preferences, true, dataStream);
-			var bytes = StreamHelper.ToBytes(packedStream);
+			var bytes = StreamHelper.ToByteArray(packedStream);
 
 			foreach (var item in implementors)
 			{

@@ -8,7 +8,7 @@ namespace Life.Model
   /// Owns every definition group of the catalog; each group is built lazily with this manager as
   /// its owner, so all groups share one parent.
   /// </summary>
-  public class DefinitionManager : ManagerBase<IDefinitionGroupCollection>
+  public partial class DefinitionManager : ManagerBase<IDefinitionGroupCollection>
   {
     /// <summary>
     /// Hidden from the debugger view; read it through GameVersion instead.
@@ -89,34 +89,34 @@ namespace Life.Model
     /// </summary>
     public DefinitionManager()
     {
-      Initialise(Roots);
-      Initialise(Resources);
-      Initialise(IdleBuildings);
-      Initialise(Repositories);
-      Initialise(Categories);
-      Initialise(Rewards);
-      Initialise(Charges);
-      Initialise(Requirements);
-      Initialise(Boosters);
-      Initialise(Streets);
-      Initialise(Inherences);
-      Initialise(Offers);
-      Initialise(TileObjects);
-      Initialise(Playfields);
-      Initialise(Users);
-      Initialise(PlayfieldZones);
-      Initialise(Tests);
-      Initialise(Quests);
-      Initialise(Tasks);
-      Initialise(Artifacts);
-      Initialise(Characters);
-      Initialise(HarvestBuildings);
-      Initialise(Campaigns);
-      Initialise(CampaignsFloating);
-      Initialise(Probabilities);
-      Initialise(Demands);
-      Initialise(DemandOffers);
-      Initialise(Widgets);
+      base.A(Roots);
+      base.A(Resources);
+      base.A(IdleBuildings);
+      base.A(Repositories);
+      base.A(Categories);
+      base.A(Rewards);
+      base.A(Charges);
+      base.A(Requirements);
+      base.A(Boosters);
+      base.A(Streets);
+      base.A(Inherences);
+      base.A(Offers);
+      base.A(TileObjects);
+      base.A(Playfields);
+      base.A(Users);
+      base.A(PlayfieldZones);
+      base.A(Tests);
+      base.A(Quests);
+      base.A(Tasks);
+      base.A(Artifacts);
+      base.A(Characters);
+      base.A(HarvestBuildings);
+      base.A(Campaigns);
+      base.A(CampaignsFloating);
+      base.A(Probabilities);
+      base.A(Demands);
+      base.A(DemandOffers);
+      base.A(Widgets);
     }
 
     /// <summary>

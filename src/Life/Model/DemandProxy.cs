@@ -17,7 +17,7 @@ namespace Life.Model
       view = A();
       notification = new DemandCreatedNotification();
       notification.DemandItem = demand;
-      ((INotifier)view).A((IViewNotification)notification);
+      ((INotifier)view).NotifyObservers((IViewNotification)notification);
     }
 
     public void a(DemandItem demand)
@@ -34,7 +34,7 @@ namespace Life.Model
       view = A();
       notification = new DemandExecutedIncreasedNotification();
       notification.DemandItem = demand;
-      ((INotifier)view).A((IViewNotification)notification);
+      ((INotifier)view).NotifyObservers((IViewNotification)notification);
     }
 
     public void B(DemandItem demand)
@@ -48,7 +48,7 @@ namespace Life.Model
       view = A();
       notification = new DemandCanceledNotification();
       notification.DemandItem = demand;
-      ((INotifier)view).A((IViewNotification)notification);
+      ((INotifier)view).NotifyObservers((IViewNotification)notification);
     }
 
     public void b(DemandItem demand)
@@ -62,7 +62,7 @@ namespace Life.Model
       view = A();
       notification = new DemandExpiredNotification();
       notification.DemandItem = demand;
-      ((INotifier)view).A((IViewNotification)notification);
+      ((INotifier)view).NotifyObservers((IViewNotification)notification);
     }
 
     public void A(DemandItem demand, DemandViewState viewState)
@@ -78,7 +78,7 @@ namespace Life.Model
       // value.
       notification.PreviousViewState = demand.B();
       demand.A(viewState);
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
   }
 }

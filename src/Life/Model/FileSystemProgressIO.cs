@@ -85,7 +85,7 @@ namespace Life.Model
 					// The container is packed again for each file rather than shared across the
 					// writes.
 					var packedStream = SignaturePacker.Pack(config, metaInfo, preferences, true, dataStream);
-					StreamHelper.WriteStream(packedStream, fs, true);
+					StreamHelper.Copy(packedStream, fs, true);
 					fs.Flush();
 
 					// The slot is moved only after its file has been written and flushed; a failed

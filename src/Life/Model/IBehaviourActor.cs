@@ -1,7 +1,7 @@
 namespace Life.Model
 {
 	/// <summary>
-	/// Marker interface with no members; it types the actor passed to IBehaviourContainer.Request.
+	/// Marker interface with no members; it types the actor passed to IBehaviourContainer.ExecuteBehaviourTree.
 	/// </summary>
 	public interface IBehaviourActor
 	{}

@@ -7,6 +7,6 @@ namespace Life.Model
 		/// <summary>
 		/// context may be omitted, and it then defaults to null.
 		/// </summary>
-		void Request (IMvcHandler behaviour, IBehaviourActor actor, IBehaviourTreeEvent context = null);
+		void ExecuteBehaviourTree (IMvcHandler behaviour, IBehaviourActor actor, IBehaviourTreeEvent context = null);
 	}
 }

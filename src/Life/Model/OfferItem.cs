@@ -57,9 +57,9 @@ public sealed class OfferItem : RootItem
 	
 	/// <summary>
 	/// Multiplies timeout by call count and the definition's bA, then passes the product through
-	/// MathFunctions.e before casting to uint.
+	/// MathFunctions.RoundUp before casting to uint.
 	/// </summary>
-	public uint E( ) { return (uint)Math.MathFunctions.e( this.c( ) * this.C( ) * (float)this.	e( ).	bA );	}
+	public uint E( ) { return (uint)Math.MathFunctions.RoundUp( this.c( ) * this.C( ) * (float)this.	e( ).	bA );	}
 	public override string ToString( ) { return base.ToString( ) + string.Format( za.bhw.yk( ), this.	B( ), this.	C( ), this.	c( ) );	}
 
 	private OfferDefinition castedDefinition;

@@ -84,7 +84,7 @@ namespace Life.Model
       notification = new OfferCreatedNotification();
       notification.OfferItems = offers;
       notification.Owner = owner;
-      ((INotifier)view).A((IViewNotification)notification);
+      ((INotifier)view).NotifyObservers((IViewNotification)notification);
     }
 
     public void A(OfferItem offer, object owner = null)
@@ -95,7 +95,7 @@ namespace Life.Model
       notification = new OfferUpdatedNotification();
       notification.OfferItem = offer;
       notification.Owner = owner;
-      ((INotifier)view).A((IViewNotification)notification);
+      ((INotifier)view).NotifyObservers((IViewNotification)notification);
     }
 
     public void A(OfferItem offer, RootItem bookedItem, int index, object parentOwner)
@@ -108,7 +108,7 @@ namespace Life.Model
       notification.BookedItem = bookedItem;
       notification.Index = index;
       notification.ParentOwner = parentOwner;
-      ((INotifier)view).A((IViewNotification)notification);
+      ((INotifier)view).NotifyObservers((IViewNotification)notification);
     }
 
     /// <summary>

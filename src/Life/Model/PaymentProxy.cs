@@ -38,7 +38,7 @@ namespace Life.Model
         notification.Result = result;
         notification.PaymentProducts = products;
         notification.Owner = owner;
-        ((INotifier)view).A((IViewNotification)notification);
+        ((INotifier)view).NotifyObservers((IViewNotification)notification);
       }));
     }
 
@@ -66,7 +66,7 @@ namespace Life.Model
       notification = new PaymentPurchasedNotification();
       notification.Result = result;
       notification.VerifyResult = verifyData;
-      ((INotifier)view).A((IViewNotification)notification);
+      ((INotifier)view).NotifyObservers((IViewNotification)notification);
     }
 
     private static string GetProductId(OfferItem offer)

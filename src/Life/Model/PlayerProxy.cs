@@ -98,7 +98,7 @@ namespace Life.Model
 
 		public void A(IList<RewardDefinition.RewardStruct> rewarded, RootItem parentItem)
 		{
-			base.A().A(new UserRewardedNotification
+			base.A().NotifyObservers(new UserRewardedNotification
 			{
 				Rewarded = rewarded,
 				ParentItem = parentItem
@@ -107,7 +107,7 @@ namespace Life.Model
 
 		public void A(long level)
 		{
-			base.A().A(new UserLeveledUpNotification
+			base.A().NotifyObservers(new UserLeveledUpNotification
 			{
 				Level = level
 			});
@@ -231,7 +231,7 @@ namespace Life.Model
 				// because the notification wraps the old set.
 				if (0 < this.changeValueNotificationTypeList.get_Count())
 				{
-					base.A().A(new UserUpdateItemValueNotification
+					base.A().NotifyObservers(new UserUpdateItemValueNotification
 					{
 						AffectedItemTypes = new ReadOnlyEnhancedHashSet<Type>(this.changeValueNotificationTypeList)
 					});
@@ -239,7 +239,7 @@ namespace Life.Model
 				}
 				if (0 < this.managerEntryNotificationTypeList.get_Count())
 				{
-					base.A().A(new UserUpdateManagerEntryNotification
+					base.A().NotifyObservers(new UserUpdateManagerEntryNotification
 					{
 						AffectedItemTypes = new ReadOnlyEnhancedHashSet<Type>(this.managerEntryNotificationTypeList)
 					});

@@ -73,7 +73,7 @@ namespace Life.Model
       {
         System.Threading.Monitor.Exit(syncRoot);
       }
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
 
     /// <summary>
@@ -97,7 +97,7 @@ namespace Life.Model
       {
         System.Threading.Monitor.Exit(syncRoot);
       }
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
 
     /// <summary>
@@ -125,7 +125,7 @@ namespace Life.Model
       {
         System.Threading.Monitor.Exit(syncRoot);
       }
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
 
     /// <summary>
@@ -147,7 +147,7 @@ namespace Life.Model
       {
         System.Threading.Monitor.Exit(syncRoot);
       }
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
 
     public void A(TileObjectDefinition definition, object owner)
@@ -160,7 +160,7 @@ namespace Life.Model
       notification = new PlayfieldTileObjectCreatedNotification();
       notification.TileObjectItem = tileObject;
       notification.Owner = owner;
-      ((INotifier)view).A((IViewNotification)notification);
+      ((INotifier)view).NotifyObservers((IViewNotification)notification);
     }
 
     /// <summary>
@@ -171,7 +171,7 @@ namespace Life.Model
       if ((EntityItemBase)playfield != (EntityItemBase)c())
       {
         SetActivePlayfield(playfield);
-        ((INotifier)A()).A((IViewNotification)new PlayfieldActiveChangedNotification());
+        ((INotifier)A()).NotifyObservers((IViewNotification)new PlayfieldActiveChangedNotification());
       }
     }
 
@@ -182,7 +182,7 @@ namespace Life.Model
       {
         PlayfieldItem = playfield, TileObjectItem = tileObject, ReplacedTileObjectItem = replacedTileObject, PreviousRepositoryItem = previousRepository, PreviousPositionTileX = previousTileX, PreviousPositionTileZ = previousTileZ, PreviousRotation = previousRotation
       };
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
 
     /// <summary>
@@ -196,7 +196,7 @@ namespace Life.Model
         TileObjectItem = tileObject, ViewState = viewState, PreviousViewState = tileObject.C()
       };
       tileObject.A(viewState);
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
 
     /// <summary>
@@ -210,7 +210,7 @@ namespace Life.Model
         TileObjectItem = tileObject, PreviousActionState = tileObject.c()
       };
       tileObject.A(actionState);
-      ((INotifier)A()).A((IViewNotification)notification);
+      ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
   }
 }

@@ -39,12 +39,12 @@ namespace Life.Model
 
 		public void D()
 		{
-			this.A().A(new ProgressLoadedNotification());
+			this.A().NotifyObservers(new ProgressLoadedNotification());
 		}
 
 		public void A(ProgressResult result, Exception lastError = null)
 		{
-			this.A().A(new ProgressSavedNotification
+			this.A().NotifyObservers(new ProgressSavedNotification
 			{
 				Result = result,
 				LastError = lastError
@@ -53,12 +53,12 @@ namespace Life.Model
 
 		public void d()
 		{
-			this.A().A(new ProgressRestoredNotification());
+			this.A().NotifyObservers(new ProgressRestoredNotification());
 		}
 
 		public void A(ProgressStatus restoreStatus)
 		{
-			this.A().A(new ProgressRestoreStatusChangedNotification
+			this.A().NotifyObservers(new ProgressRestoreStatusChangedNotification
 			{
 				RestoreStatus = restoreStatus
 			});
@@ -66,7 +66,7 @@ namespace Life.Model
 
 		public void E()
 		{
-			this.A().A(new ProgressBackupedNotification());
+			this.A().NotifyObservers(new ProgressBackupedNotification());
 		}
 
 		/// <summary>
@@ -74,7 +74,7 @@ namespace Life.Model
 		/// </summary>
 		public void A(ProgressStatus saveStatus, ProgressSource source, ProgressMeta comparedMeta = null)
 		{
-			this.A().A(new ProgressSaveStatusChangedNotification
+			this.A().NotifyObservers(new ProgressSaveStatusChangedNotification
 			{
 				SaveStatus = saveStatus,
 				Source = source,
@@ -88,7 +88,7 @@ namespace Life.Model
 		/// </summary>
 		public void A(bool? status)
 		{
-			this.A().A(new ProgressCloudConnectStatusChangedNotification
+			this.A().NotifyObservers(new ProgressCloudConnectStatusChangedNotification
 			{
 				Status = status
 			});

@@ -34,12 +34,12 @@ namespace Life.Model
 			questItem.A(viewState);
 			// The notification is sent only after the item holds the new state, so listeners see
 			// both the old and the current value.
-			this.A().A(notification);
+			this.A().NotifyObservers(notification);
 		}
 
 		public void A(TaskDefinition taskDefinition, QuestItem parentQuestItem)
 		{
-			this.A().A(new QuestTaskFinishedNotification
+			this.A().NotifyObservers(new QuestTaskFinishedNotification
 			{
 				TaskDefinition = taskDefinition,
 				ParentQuestItem = parentQuestItem

@@ -55,7 +55,7 @@ namespace Life.Model
 
 		public void A(RemoteResult result, string code)
 		{
-			this.A().A(new RemoteSupportRequestedNotification
+			this.A().NotifyObservers(new RemoteSupportRequestedNotification
 			{
 				Code = code,
 				Result = result
@@ -64,7 +64,7 @@ namespace Life.Model
 
 		public void A(RemoteResult result, SessionAsset session)
 		{
-			this.A().A(new RemoteSessionRequestedNotification
+			this.A().NotifyObservers(new RemoteSessionRequestedNotification
 			{
 				Session = session,
 				Result = result
@@ -73,7 +73,7 @@ namespace Life.Model
 
 		public void A(RemoteResult result, ICollection<FriendAsset> friends)
 		{
-			this.A().A(new RemoteFriendListRequestedNotification
+			this.A().NotifyObservers(new RemoteFriendListRequestedNotification
 			{
 				Friends = friends,
 				Result = result
@@ -86,7 +86,7 @@ namespace Life.Model
 			// Only status 200 counts as OK; any other code, including other 2xx codes, is reported
 			// as Error.
 			RemoteResult result = ((int)response.B() != 200) ? RemoteResult.Error : RemoteResult.OK;
-			this.A().A(new RemoteDataFiredNotification
+			this.A().NotifyObservers(new RemoteDataFiredNotification
 			{
 				RawBody = rawBody,
 				Result = result
@@ -95,7 +95,7 @@ namespace Life.Model
 
 		public void A(RemoteResult result, AccountConnectAsset accountConnect)
 		{
-			this.A().A(new RemoteAccountConnectedNotification
+			this.A().NotifyObservers(new RemoteAccountConnectedNotification
 			{
 				Result = result,
 				AccountConnect = accountConnect

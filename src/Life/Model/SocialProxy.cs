@@ -40,7 +40,7 @@ namespace Life.Model
 
 		public void A(SocialResult result, object parent)
 		{
-			this.A().A(new SocialPublishedNotification
+			this.A().NotifyObservers(new SocialPublishedNotification
 			{
 				Result = result,
 				Parent = parent

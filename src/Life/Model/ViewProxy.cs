@@ -55,7 +55,7 @@ namespace Life.Model
 
 		public virtual void A()
 		{
-			base.A().A(new ViewStartedNotification());
+			base.A().NotifyObservers(new ViewStartedNotification());
 		}
 
 		public override void b()

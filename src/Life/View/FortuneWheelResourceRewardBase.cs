@@ -1,4 +1,4 @@
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using UnityEngine;
 namespace Life.View
 {

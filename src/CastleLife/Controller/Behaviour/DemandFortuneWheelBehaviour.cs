@@ -50,7 +50,7 @@ namespace CastleLife.Controller.Behaviour
         /// The priority selector tries its children in order and stops at the first one that
         /// succeeds, so expiry is checked before rewarding.
         /// </summary>
-        protected override Composite<DemandFortuneWheelContext> Create()
+        protected override Composite<DemandFortuneWheelContext> BuildTree()
         {
             // Each sequence removes bought meters and leftover coins before anything new is
             // booked, so coins from the previous period never add up with new ones; both sequences

@@ -29,7 +29,7 @@ namespace CastleLife.Controller.Behaviour
             this.controller = clr;
         }
 
-        public void Execute(IMvcHandler mvcHandler, IBehaviourActor actor, IBehaviourTreeEvent e = null)
+        public void ExecuteBehaviourTree(IMvcHandler mvcHandler, IBehaviourActor actor, IBehaviourTreeEvent e = null)
         {
             // The actor must be a DemandItem; any other actor leaves the context with a null
             // demand.
@@ -42,7 +42,7 @@ namespace CastleLife.Controller.Behaviour
                 this.composite = this.BuildTree();
             }
 
-            this.composite.Execute(context);
+            this.composite.Tick(context);
         }
 
         /// <summary>
@@ -181,6 +181,11 @@ namespace CastleLife.Controller.Behaviour
 
         protected class IsExpiredDecorator : Decorator<DemandFortuneWheelContext>
         {
+            public IsExpiredDecorator(DemandFortuneWheelBehaviourBase behaviour, Composite<DemandFortuneWheelContext> child)
+                : base(child)
+            {
+            }
+
             protected override bool Check(DemandFortuneWheelContext context)
             {
                 // Expired once now reaches the activation ticks plus the duration, and only when
@@ -191,6 +196,11 @@ namespace CastleLife.Controller.Behaviour
 
         protected class IsRewardableDecorator : Decorator<DemandFortuneWheelContext>
         {
+            public IsRewardableDecorator(Composite<DemandFortuneWheelContext> child)
+                : base(child)
+            {
+            }
+
             protected override bool Check(DemandFortuneWheelContext context)
             {
                 // Rewardable from the activation tick onward, or immediately when no activation
@@ -201,6 +211,11 @@ namespace CastleLife.Controller.Behaviour
 
         protected class IsExecuteEventDecorator : Decorator<DemandFortuneWheelContext>
         {
+            public IsExecuteEventDecorator(Composite<DemandFortuneWheelContext> child)
+                : base(child)
+            {
+            }
+
             protected override bool Check(DemandFortuneWheelContext context)
             {
                 return context.HasEvent<ExecuteEvent>();
@@ -209,6 +224,11 @@ namespace CastleLife.Controller.Behaviour
 
         protected class IsOfferExecutable : Decorator<DemandFortuneWheelContext>
         {
+            public IsOfferExecutable(Composite<DemandFortuneWheelContext> child)
+                : base(child)
+            {
+            }
+
             protected override bool Check(DemandFortuneWheelContext context)
             {
                 var offerEvent = context.GetEvent() as ExecuteEvent;
@@ -222,6 +242,11 @@ namespace CastleLife.Controller.Behaviour
 
         protected class IsPossibleRewardEmpty : Decorator<DemandFortuneWheelContext>
         {
+            public IsPossibleRewardEmpty(Composite<DemandFortuneWheelContext> child)
+                : base(child)
+            {
+            }
+
             protected override bool Check(DemandFortuneWheelContext context)
             {
                 return context.Demand().ItemManager.AllRewardItem().Where((Temp)=> Temp.ParentId()==context.Demand().Id).Count()==0;
@@ -244,6 +269,11 @@ namespace CastleLife.Controller.Behaviour
 
         protected class ExecuteOfferAction : TreeAction<DemandFortuneWheelContext>
         {
+            public ExecuteOfferAction(IController controller)
+            {
+                this.controller = controller;
+            }
+
             public IController controller;
             protected override void Execute(DemandFortuneWheelContext context)
             {
@@ -251,30 +281,42 @@ namespace CastleLife.Controller.Behaviour
 
                 if(offerEvent != null && offerEvent.Item is OfferItem)
                 {
-                    this.controller.TriggerNotification(new OfferExecuteNotification{OfferItem = offerEvent.Item as OfferItem, Owner = context.Demand()});
+                    this.controller.SendNotification(new OfferExecuteNotification{OfferItem = offerEvent.Item as OfferItem, Owner = context.Demand()});
                 }
             }
         }
 
         protected class RenewPossibleRewards : TreeAction<DemandFortuneWheelContext>
         {
+            public RenewPossibleRewards(DemandFortuneWheelBehaviour behaviourBase, uint rewardDefinitionId)
+            {
+                this.behaviourBase = behaviourBase;
+                this.rewardDefinitionId = rewardDefinitionId;
+            }
+
             public DemandFortuneWheelBehaviour behaviourBase;
             public uint rewardDefinitionId;
             protected override void Execute(DemandFortuneWheelContext context)
             {
                 // Existing upfront rewards are dismissed silently before new ones are booked, so
                 // the two lists never stack.
-                behaviourBase.controller.TriggerNotification(new PlayerDismissRewardsNotification{ParentItem=context.Demand(), DoNotNotify=true, Silent=true});
+                behaviourBase.controller.SendNotification(new PlayerDismissRewardsNotification{ParentItem=context.Demand(), DoNotNotify=true, Silent=true});
 
                 // First throws if no capsule reward matches rewardDefinitionId.
                 var list = behaviourBase.RandomRewards(context.Demand().Definition.CapsuleRewards().First((Temp) => Temp.RewardDefinitionId==this.rewardDefinitionId), context.Demand().ItemManager);
 
-                behaviourBase.controller.TriggerNotification(new PlayerRewardsNotification { ParentItem = context.Demand(), RewardDefinitions = list, RewardType = RewardDefinition.RewardType.Upfront, DoNotNotify = true, Silent = false });
+                behaviourBase.controller.SendNotification(new PlayerRewardsNotification { ParentItem = context.Demand(), RewardDefinitions = list, RewardType = RewardDefinition.RewardType.Upfront, DoNotNotify = true, Silent = false });
             }
         }
         
         protected class BookFortuneWheelCoinAction : TreeAction<DemandFortuneWheelContext>
         {
+            public BookFortuneWheelCoinAction(IController controller, Family bookOfferFamily)
+            {
+                this.controller = controller;
+                this.bookOfferFamily = bookOfferFamily;
+            }
+
             public Family bookOfferFamily;
             public IController controller;
             protected override void Execute(DemandFortuneWheelContext context)
@@ -287,9 +329,9 @@ namespace CastleLife.Controller.Behaviour
                 {
                     // The offer is executed only from the creation callback, once the offer item
                     // exists.
-                    this.controller.TriggerNotification(new OfferCreateSingleNotification{Definition=candidateOffer, Owner=context.Demand(), Callback=((OfferItem item)=> 
+                    this.controller.SendNotification(new OfferCreateSingleNotification{Definition=candidateOffer, Owner=context.Demand(), Callback=((OfferItem item)=> 
                     {
-                        this.controller.TriggerNotification(new OfferExecuteNotification { Owner = context.Demand(), OfferItem= item });
+                        this.controller.SendNotification(new OfferExecuteNotification { Owner = context.Demand(), OfferItem= item });
                     })});
                 }
             }
@@ -297,6 +339,12 @@ namespace CastleLife.Controller.Behaviour
         
         protected class RemoveRemainingCoinsAction : TreeAction<DemandFortuneWheelContext>
         {
+            public RemoveRemainingCoinsAction(IController controller, uint fortuneWheelCoinDefinitionId)
+            {
+                this.controller = controller;
+                this.fortuneWheelCoinDefinitionId = fortuneWheelCoinDefinitionId;
+            }
+
             public uint fortuneWheelCoinDefinitionId;
             public IController controller;
             protected override void Execute(DemandFortuneWheelContext context)
@@ -306,7 +354,7 @@ namespace CastleLife.Controller.Behaviour
                 if(item != null)
                 {
                     // Debits the full remaining coin quantity, leaving the player with none.
-                    controller.TriggerNotification(new PlayerDebitSingleNotification{ItemId=item.Id, Amount= item.Quantity});
+                    controller.SendNotification(new PlayerDebitSingleNotification{ItemId=item.Id, Amount= item.Quantity});
                 }
             }
         }
@@ -314,33 +362,47 @@ namespace CastleLife.Controller.Behaviour
 
         protected class BookLoginMeterAction : TreeAction<DemandFortuneWheelContext>
         {
+            public BookLoginMeterAction(DemandFortuneWheelBehaviour behaviourBase, uint meterRewardDefinitionId, uint meterDefinitionId, uint rewardDefinitionId)
+            {
+                this.behaviourBase = behaviourBase;
+                this.meterRewardDefinitionId = meterRewardDefinitionId;
+                this.meterDefinitionId = meterDefinitionId;
+                this.rewardDefinitionId = rewardDefinitionId;
+            }
+
             public DemandFortuneWheelBehaviour behaviourBase;
             public uint rewardDefinitionId;
             public uint meterDefinitionId;
             public uint meterRewardDefinitionId;
             protected override void Execute(DemandFortuneWheelContext context)
             {
-                behaviourBase.controller.TriggerNotification(new PlayerDismissRewardsNotification{ParentItem=context.Demand(), DoNotNotify=true, Silent=true});
+                behaviourBase.controller.SendNotification(new PlayerDismissRewardsNotification{ParentItem=context.Demand(), DoNotNotify=true, Silent=true});
 
                 var list = behaviourBase.RandomRewards(context.Demand().Definition.CapsuleRewards().First((Temp) => Temp.RewardDefinitionId==this.rewardDefinitionId), context.Demand().ItemManager);
 
-                behaviourBase.controller.TriggerNotification(new PlayerRewardsNotification { ParentItem = context.Demand(), RewardDefinitions = list, RewardType = RewardDefinition.RewardType.Upfront, DoNotNotify = true, Silent = false });
+                behaviourBase.controller.SendNotification(new PlayerRewardsNotification { ParentItem = context.Demand(), RewardDefinitions = list, RewardType = RewardDefinition.RewardType.Upfront, DoNotNotify = true, Silent = false });
 
                 var loginMeterItem = context.Demand().ItemManager.AllResourceItem().ItemById(meterDefinitionId);
 
                 // The meter is cleared only once it reaches 7; below that it keeps counting.
                 if(loginMeterItem != null && loginMeterItem.Quantity >= 7)
                 {
-                    behaviourBase.controller.TriggerNotification(new PlayerDebitSingleNotification{ItemId=loginMeterItem.Id, Amount=loginMeterItem.Quantity});
+                    behaviourBase.controller.SendNotification(new PlayerDebitSingleNotification{ItemId=loginMeterItem.Id, Amount=loginMeterItem.Quantity});
                 }
 
                 // The meter reward is booked on every call, whether or not the meter was cleared.
-                behaviourBase.controller.TriggerNotification(new PlayerRewardsNotification { ParentItem = context.Demand(), RewardDefinitions = new RewardDefinition[]{context.Demand().Definition.CapsuleRewards().First((Temp) => Temp.RewardDefinitionId==this.meterRewardDefinitionId)} });
+                behaviourBase.controller.SendNotification(new PlayerRewardsNotification { ParentItem = context.Demand(), RewardDefinitions = new RewardDefinition[]{context.Demand().Definition.CapsuleRewards().First((Temp) => Temp.RewardDefinitionId==this.meterRewardDefinitionId)} });
             }
         }
 
         protected class RemoveAllMetersAction : TreeAction<DemandFortuneWheelContext>
         {
+            public RemoveAllMetersAction(IController controller, uint meterDefinitionId)
+            {
+                this.controller = controller;
+                this.meterDefinitionId = meterDefinitionId;
+            }
+
             public uint meterDefinitionId;
             public IController controller;
 
@@ -350,15 +412,21 @@ namespace CastleLife.Controller.Behaviour
 
                 if(item != null)
                 {
-                    this.controller.TriggerNotification(new PlayerDebitSingleNotification{ItemId=item.Id, Amount=item.Quantity});
+                    this.controller.SendNotification(new PlayerDebitSingleNotification{ItemId=item.Id, Amount=item.Quantity});
                     // The demand is cancelled only when a meter item exists.
-                    this.controller.TriggerNotification(new DemandCancelNotification{DemandItem=context.Demand()});
+                    this.controller.SendNotification(new DemandCancelNotification{DemandItem=context.Demand()});
                 }
             }
         }
         
         protected sealed class RemoveBoughtMetersAction : TreeAction<DemandFortuneWheelContext>
         {
+            public RemoveBoughtMetersAction(IController controller, uint boostBoughtMeterDefinitionId)
+            {
+                this.controller = controller;
+                this.boostBoughtMeterDefinitionId = boostBoughtMeterDefinitionId;
+            }
+
             public uint boostBoughtMeterDefinitionId;
             public IController controller;
             protected override void Execute(DemandFortuneWheelContext context)
@@ -367,7 +435,7 @@ namespace CastleLife.Controller.Behaviour
 
                 if(item != null)
                 {
-                    controller.TriggerNotification(new PlayerDebitSingleNotification{Amount= item.Quantity, ItemId=item.Id});
+                    controller.SendNotification(new PlayerDebitSingleNotification{Amount= item.Quantity, ItemId=item.Id});
                 }
             }
         }

@@ -17,6 +17,11 @@ namespace CastleLife.Controller.Behaviour
             this.Parent(parent);
         }
 
+        public long Id
+        {
+            get { return this.demand.Id; }
+        }
+
         public DemandItem Demand()
         {
             return this.demand;

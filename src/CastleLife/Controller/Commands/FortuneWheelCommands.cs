@@ -29,7 +29,7 @@ namespace CastleLife.Controller.Commands
 
         public override void Execute(IControllerNotification notification)
         {
-            if(notification.ID().Equals(FortuneWheelStartUpNotification.ID))
+            if(notification.GetID().Equals(FortuneWheelStartUpNotification.ID))
             {
                 // The cast succeeds only because the ID check above matched this type.
                 var startUpNotification = notification as FortuneWheelStartUpNotification;

@@ -1,5 +1,6 @@
 #region Imports
 using Life.Unity.Model.Behaviour;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
 using Common.Tree;
 #endregion
 

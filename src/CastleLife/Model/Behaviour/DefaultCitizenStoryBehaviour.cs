@@ -1,6 +1,7 @@
 #region Imports
 using Life.Model;
 using Life.Unity.Model.Behaviour;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
 using Common.Tree;
 #endregion
 

@@ -2,6 +2,7 @@
 using Life.Model;
 using Life.Unity.Model;
 using Life.Unity.Model.Behaviour;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
 using Common.Tree;
 #endregion
 

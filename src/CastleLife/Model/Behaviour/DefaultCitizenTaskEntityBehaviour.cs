@@ -6,6 +6,7 @@ using Life.Model;
 using Life.Unity;
 using Life.Unity.Model;
 using Life.Unity.Model.Behaviour;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
 #endregion
 
 

@@ -1,7 +1,7 @@
 using Common.Tree;
 using Life.Model;
 using Life.Unity.Model;
-using Life.Unity.Model.Behaviour.GeneralComposites;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
 
 namespace CastleLife.Model.Behaviour
 {

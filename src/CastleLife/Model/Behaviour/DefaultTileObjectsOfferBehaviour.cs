@@ -6,7 +6,7 @@ using Life.Model.Data;
 using Life.Unity.Common;
 using Life.Unity.Model;
 using Life.Unity.Model.Behaviour;
-using Life.Unity.Model.Behaviour.GeneralComposites;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
 using Life.Unity.View;
 
 namespace CastleLife.Model.Behaviour

@@ -1,7 +1,7 @@
 using Life.Model;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
-using Life.Unity.Model.Behaviour.GeneralComposites;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
 
 using Common.Tree;
 

@@ -10,7 +10,7 @@ using Life.Model.Data;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
 using Life.Unity.View;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 namespace CastleLife.Model.Behaviour
 {
@@ -278,7 +278,7 @@ namespace CastleLife.Model.Behaviour
 				BehaviourFireEventRegisteredNotification notification = new BehaviourFireEventRegisteredNotification();
 				notification.BehaviourTreeEvent = new ApplyEvent();
 				notification.BehaviourActor = this.behaviour.selectedQuestItem;
-				controller.A(notification);
+				controller.SendNotification(notification);
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace CastleLife.Model.Behaviour
 				BehaviourFireEventRegisteredNotification notification = new BehaviourFireEventRegisteredNotification();
 				notification.BehaviourTreeEvent = new ApplyEvent();
 				notification.BehaviourActor = questItem;
-				controller.A(notification);
+				controller.SendNotification(notification);
 			}
 		}
 
@@ -382,7 +382,7 @@ namespace CastleLife.Model.Behaviour
 					notification.OfferItem = taskEntity.B();
 					notification.TaskDefinition = taskEntity.a();
 					notification.ParentQuestItem = taskEntity.A();
-					controller.A(notification);
+					controller.SendNotification(notification);
 				}
 			}
 		}
@@ -437,7 +437,7 @@ namespace CastleLife.Model.Behaviour
 							iconNotification.Item = tileObjectItem;
 							iconNotification.Asset = "prop.object.request";
 							iconNotification.Offset = new Vector3F(0f, -2f, 0f);
-							iconView.A(iconNotification);
+							iconView.NotifyObservers(iconNotification);
 						}
 						else
 						{
@@ -452,7 +452,7 @@ namespace CastleLife.Model.Behaviour
 								task.d(),
 								Common.Linq.Enumerable.I<OfferDefinition>(task.B())
 							};
-							shopView.A(shopNotification);
+							shopView.NotifyObservers(shopNotification);
 						}
 					}
 				}
@@ -504,7 +504,7 @@ namespace CastleLife.Model.Behaviour
 				UnityDefaultCustomEventNotification unityDefaultCustomEventNotification =
 					new UnityDefaultCustomEventNotification();
 				unityDefaultCustomEventNotification.Parameter = za.bhw.iJ();
-				view.A(unityDefaultCustomEventNotification);
+				view.NotifyObservers(unityDefaultCustomEventNotification);
 				this.behaviour.Mediator.B().A(new UnityTileObjectPlaceOfferDisableNotification());
 			}
 		}

@@ -6,7 +6,7 @@ using Life.Model;
 using Life.Model.Data;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
-using Life.Unity.Model.Behaviour.GeneralComposites;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
 
 namespace CastleLife.Model.Behaviour
 {

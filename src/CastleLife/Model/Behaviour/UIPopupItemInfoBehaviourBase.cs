@@ -1,18 +1,16 @@
 using CastleLife.View;
 
-using Common.Decorator;
 using Common.Linq;
 using Common.Mvc;
 using Common.Tree;
 
 using Life.Controller;
-using Life.Decorator;
 using Life.Model;
 using Life.Model.Data;
 using Life.Unity.Lib.Service;
 using Life.Unity.Model;
-using Life.Unity.Model.Behaviour.GeneralComposites;
-using Life.Unity.Model.Behaviour.TileObjectCompositeBaseView;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
+using static Life.Unity.Model.Behaviour.TileObjectCompositeBaseView;
 using Life.Unity.View;
 using Life.Unity.View.ViewComponent;
 

@@ -670,7 +670,7 @@ namespace CastleLife.Model.Behaviour
 					var notif = (context as NotificationEvent).Notification as OfferUpdatedNotification;
 					// The offer item goes both into the prompt component and into the argument
 					// array, so the prompt and its handlers see the same item.
-					behaviour.A().A(new UnityOpenPromptNotification(
+					behaviour.A().NotifyObservers(new UnityOpenPromptNotification(
 						new UnityPromptPurchaseViewComponent(behaviour.b(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), asset, icon, notif.OfferItem), 
 						behaviour.b(), new object[] { notif.OfferItem }));
 				}
@@ -684,7 +684,7 @@ namespace CastleLife.Model.Behaviour
 				internal UIShopBehaviourBase behaviour;
 				
 				internal void Execute(object context) {
-					behaviour.A().A(new UnityOpenPromptNotification(
+					behaviour.A().NotifyObservers(new UnityOpenPromptNotification(
 						new UnityPromptGenericAlertViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), za.bhw.HT(), za.bhw.Ht(), za.bhw.Ho(), za.bhw.HP(), za.bhw.HU()), 
 						behaviour.B(), null));
 				}
@@ -705,7 +705,7 @@ namespace CastleLife.Model.Behaviour
 					var notif = (context as NotificationEvent).Notification as OfferUpdatedNotification;
 					// This prompt is built with the mediator but addressed to the inherence, and
 					// the offer item is passed again as an argument.
-					behaviour.A().A(new UnityOpenPromptNotification(
+					behaviour.A().NotifyObservers(new UnityOpenPromptNotification(
 						new UnityPromptChargeDeficienciesViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), asset, icon, notif.OfferItem, null),
 						behaviour.b(), new object[] { notif.OfferItem }));
 				}
@@ -726,7 +726,7 @@ namespace CastleLife.Model.Behaviour
 					// The payload is read directly as an OfferItem, as in
 					// ExecuteViewEventOfferAction.
 					var evt = (context as ViewEventArguments).B() as OfferItem;
-					behaviour.A().A(new UnityOpenPromptNotification(
+					behaviour.A().NotifyObservers(new UnityOpenPromptNotification(
 						new UnityPromptChargeDeficienciesViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), asset, icon, evt, null),
 						behaviour.b(), new object[] { evt }));
 				}
@@ -782,7 +782,7 @@ namespace CastleLife.Model.Behaviour
 				internal UIShopBehaviourBase behaviour;
 				
 				internal void Execute(object context) {
-					behaviour.A().A(new UnityTileObjectPlaceOfferEnableNotification());
+					behaviour.A().NotifyObservers(new UnityTileObjectPlaceOfferEnableNotification());
 				}
 			}
 		}
@@ -798,7 +798,7 @@ namespace CastleLife.Model.Behaviour
 					var view = behaviour.A();
 					var notif = new UnityTileObjectPlaceOfferSetItemNotification();
 					notif.OfferItem = item;
-					view.A(notif);
+					view.NotifyObservers(notif);
 				}
 			}
 		}

@@ -3,7 +3,7 @@ using Common.Tree.Conditions;
 using Life.Model;
 using Life.Unity.Model;
 using Life.Unity.Model.Behaviour;
-using Life.Unity.Model.Behaviour.GeneralComposites;
+using static Life.Unity.Model.Behaviour.GeneralComposites;
 using Life.Unity.SmoothMoves.Behaviour;
 using Life.Unity.View;
 using UnityEngine;

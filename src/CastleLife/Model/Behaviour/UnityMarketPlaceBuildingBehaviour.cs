@@ -7,7 +7,7 @@ using Life;
 using Life.Model;
 using Life.Unity.Model;
 using Life.Unity.Model.Behaviour;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using UnityEngine;
 
 namespace CastleLife.Model.Behaviour
@@ -122,7 +122,7 @@ namespace CastleLife.Model.Behaviour
 			public SendOpenMarketPlaceAction(TileObjectCompositeBaseView behaviour, string actionName)
 				: base(e =>
 				{
-					((INotifier)behaviour.model).FireNotification(new UnityOpenMarketPlaceNotification());
+					((INotifier)behaviour.model).NotifyObservers(new UnityOpenMarketPlaceNotification());
 				})
 			{
 			}

@@ -7,12 +7,12 @@ namespace CastleLife.View.Tutorial
 	/// Tutorial step that highlights idle buildings of the target definition and blocks the
 	/// crafting produce button.
 	/// </summary>
-	internal class TutorialStepBakeBread : CastleLife.View.Tutorial.TutorialStepBase
+	internal class TutorialStepBakeBread : CastleLife.View.TutorialStepBase
 	{
-		readonly CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId;
+		readonly CastleLife.View.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId;
 		bool done;
 		
-		internal TutorialStepBakeBread(CastleLife.View.Tutorial.TutorialMediator mediator, CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId) : base(mediator)
+		internal TutorialStepBakeBread(CastleLife.View.TutorialMediator mediator, CastleLife.View.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId) : base(mediator)
 		{
 			this.currentTileObjectDefinitionId = currentTileObjectDefinitionId;
 		}

@@ -3,16 +3,16 @@ namespace CastleLife.View.Tutorial
 	using Life.Model;
 	
 	using Common.Linq;
-	internal class TutorialStepBoostConstructing : CastleLife.View.Tutorial.TutorialStepBase
+	internal class TutorialStepBoostConstructing : CastleLife.View.TutorialStepBase
 	{
 		/// <summary>
 		/// Tile objects of this definition that were under construction when Begin ran. End clears
 		/// exactly this set.
 		/// </summary>
-		protected readonly CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId CurrentTileObjectDefinitionId;
+		protected readonly CastleLife.View.TutorialStepBase.TargetDefinitionId CurrentTileObjectDefinitionId;
 		Life.Model.TileObjectItem[] tileObjects;
 		
-		internal TutorialStepBoostConstructing(CastleLife.View.Tutorial.TutorialMediator mediator, CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId) : base(mediator)
+		internal TutorialStepBoostConstructing(CastleLife.View.TutorialMediator mediator, CastleLife.View.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId) : base(mediator)
 		{
 			this.CurrentTileObjectDefinitionId = currentTileObjectDefinitionId;
 		}

@@ -8,12 +8,12 @@ namespace CastleLife.View.Tutorial
 	/// Tutorial step that highlights producing buildings of the target definition and blocks the
 	/// producing boost button.
 	/// </summary>
-	internal class TutorialStepBoostProducing : CastleLife.View.Tutorial.TutorialStepBase
+	internal class TutorialStepBoostProducing : CastleLife.View.TutorialStepBase
 	{
-		protected readonly CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId CurrentTileObjectDefinitionId;
+		protected readonly CastleLife.View.TutorialStepBase.TargetDefinitionId CurrentTileObjectDefinitionId;
 		bool done;
 		
-		internal TutorialStepBoostProducing(CastleLife.View.Tutorial.TutorialMediator mediator, CastleLife.View.Tutorial.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId) : base(mediator)
+		internal TutorialStepBoostProducing(CastleLife.View.TutorialMediator mediator, CastleLife.View.TutorialStepBase.TargetDefinitionId currentTileObjectDefinitionId) : base(mediator)
 		{
 			this.CurrentTileObjectDefinitionId = currentTileObjectDefinitionId;
 		}

@@ -37,7 +37,7 @@ namespace CastleLife.View.Tutorial {
 				targetTileObjectDefinitionId = definitionIds[index];
 				currentTileObjectDefinitionId = definitionIds[--index];
 				// 배열에 있는 타일 오브젝트가 현재 플레이어의 성 안에는 존재하지 않는 경우, 다른 타일 오브젝트에 건설 or 업그레이드 효과가 출력되도록 함.
-				if(null != Tutorial.Player.TileObjectContainer.Find((uint)currentTileObjectDefinitionId))
+				if(null != ParentMediator.Player.TileObjectContainer.Find((uint)currentTileObjectDefinitionId))
 					break;
 			}
 
@@ -58,7 +58,7 @@ namespace CastleLife.View.Tutorial {
 		// 타일 오브젝트가 건설 or 업그레이드 할 수 있는지 알려준다.
 		void EntitySpawnEffector() {
 			// Only items that are already built and not busy get the effect.
-			var items = Tutorial.Player.TileObjectContainer.Get((uint)currentTileObjectDefinitionId);
+			var items = ParentMediator.Player.TileObjectContainer.Get((uint)currentTileObjectDefinitionId);
 			var productItems = items.Where(item => item.State == TileObjectViewState.Producing
 												|| item.State == TileObjectViewState.Idle
 												|| item.State == TileObjectViewState.WaitForHarvestHalf
@@ -103,7 +103,7 @@ namespace CastleLife.View.Tutorial {
 		}
 
 		void TileObjectItemEffectDelegation() {
-			var items = Tutorial.Player.TileObjectContainer.Get((uint)currentTileObjectDefinitionId);
+			var items = ParentMediator.Player.TileObjectContainer.Get((uint)currentTileObjectDefinitionId);
 			TileObjectItemEffect(false, items.ToArray());
 		}
 	}

@@ -26,7 +26,7 @@ namespace Common.Maintain.Logger
                 yield break;
             }
 
-            var chunkCount = Math.Ceiling((double)msgLength / maxLength);
+            var chunkCount = System.Math.Ceiling((double)msgLength / maxLength);
 
             for (int i = 0; i < chunkCount; ++i)
             {

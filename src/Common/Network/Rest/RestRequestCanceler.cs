@@ -45,7 +45,7 @@ namespace Common.Network.Rest {
     /// </summary>
     public void Cancel() {
       if (request != null) {
-        request.Abort();
+        request.CancelAsync();
       }
     }
 

@@ -19,7 +19,7 @@ namespace Common.Serialization.Core
         public abstract object Deserialize(object result, Type type);
         public abstract object Deserialize(object target, DecodedDictionary result);
 
-        protected object ChangePrimitive(object token, Type targetType)
+        protected object Convert(object token, Type targetType)
         {
             // Non-string integer tokens must arrive boxed as long; the cast is unchecked, so
             // 4294967296 becomes 0 as an int.
@@ -43,23 +43,23 @@ namespace Common.Serialization.Core
             }
             else if (targetType == typeof(Guid))
             {
-                return GuidParse((string)token);
+                return CreateGuid((string)token);
             }
             else if (targetType.IsEnum)
             {
-                return ParseEnum(targetType, token);
+                return CreateEnum(targetType, token);
             }
             else if (CustomDeserializer != null && CustomDeserializer.ContainsKey(targetType))
             {
-                return DeserializeCustomDeserializer((string)token, targetType);
+                return CustomDeserialize((string)token, targetType);
             }
             else
             {
-                return Convert.ChangeType(token, targetType, CultureInfo.InvariantCulture);
+                return System.Convert.ChangeType(token, targetType, CultureInfo.InvariantCulture);
             }
         }
 
-        protected object DeserializeCustomDeserializer(string token, Type targetType)
+        protected object CustomDeserialize(string token, Type targetType)
         {
             Deserialize d;
             CustomDeserializer.TryGetValue(targetType, out d);
@@ -70,7 +70,7 @@ namespace Common.Serialization.Core
         /// Every other character is treated as a digit without checking, and the last sign seen
         /// wins: "-12" gives -12 and "1-2" gives -12.
         /// </summary>
-        protected long CreateLong(string s)
+        protected long ParseInt(string s)
         {
             long num = 0;
             bool neg = false;
@@ -94,7 +94,7 @@ namespace Common.Serialization.Core
             return neg ? -num : num;
         }
 
-        protected object ParseEnum(Type targetType, object token)
+        protected object CreateEnum(Type targetType, object token)
         {
             if (token is string)
             {
@@ -108,7 +108,7 @@ namespace Common.Serialization.Core
             }
         }
 
-        protected Guid GuidParse(string str)
+        protected Guid CreateGuid(string str)
         {
             // Longer strings are parsed as text Guids, and shorter ones as Base64 of the 16 raw
             // bytes, which is 24 characters.
@@ -118,7 +118,7 @@ namespace Common.Serialization.Core
             }
             else
             {
-                return new Guid(Convert.FromBase64String(str));
+                return new Guid(System.Convert.FromBase64String(str));
             }
         }
 

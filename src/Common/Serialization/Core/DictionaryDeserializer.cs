@@ -18,7 +18,7 @@ namespace Common.Serialization.Core
 
         public override object Deserialize(object obj, Type targetType)
         {
-            Assertion.Assert(targetType, "targetType");
+            Assertion.AssertNotNull(targetType, "targetType");
 
             if (obj == null)
             {
@@ -31,7 +31,7 @@ namespace Common.Serialization.Core
             {
                 return DictionaryDeserialize(dictionary, targetType, null);
             }
-            else if (obj is DecodedList && ReflectionHelper.IsTypeAssignableFrom(targetType, typeof (IList)))
+            else if (obj is DecodedList && ReflectionHelper.IsAssignableFrom(targetType, typeof (IList)))
             {
                 // List elements are assumed to be dictionaries; an entry that is not one arrives
                 // here as null.
@@ -64,7 +64,7 @@ namespace Common.Serialization.Core
             {
                 // When the target accepts IDictionary<String, Object>, the decoded dictionary
                 // itself is returned with no copy and no key or value conversion.
-                if (ReflectionHelper.IsTypeAssignableFrom(type, typeof(IDictionary<String, Object>)))
+                if (ReflectionHelper.IsAssignableFrom(type, typeof(IDictionary<String, Object>)))
                 {
                     return dic;
                 }
@@ -94,7 +94,7 @@ namespace Common.Serialization.Core
 
                 if (valueType != typeof(Object))
                 {
-                    value = ChangePrimitive(value, valueType);
+                    value = Convert(value, valueType);
                 }
 
                 instance.Add(key, value);

@@ -50,11 +50,11 @@ namespace Common.Serialization.Core
 		/// <summary>
 		/// Shared by every deserializer and keyed by the type's full name. The member set is built
 		/// once under the options of whichever instance first sees a type, and stays until
-		/// ClearPropertyCache rebuilds it.
+		/// ClearReflectionCache rebuilds it.
 		/// </summary>
 		private static readonly SafeDictionary<string, SafeDictionary<string, PropertyInfoStruct>> propertyCache = new SafeDictionary<string, SafeDictionary<string, PropertyInfoStruct>>();
 
-		public static void ClearPropertyCache()
+		public static void ClearReflectionCache()
 		{
 			propertyCache.Clear();
 		}
@@ -65,7 +65,7 @@ namespace Common.Serialization.Core
 		/// dictionary of k/v pairs, a typed list, or object[]. A scalar is converted only when its
 		/// runtime type differs from the target.
 		/// </summary>
-		public override object GetObject(object value, Type type)
+		public override object Deserialize(object value, Type type)
 		{
 			if (value == null)
 			{
@@ -107,7 +107,7 @@ namespace Common.Serialization.Core
 		/// Fills an existing object. value must not be null, because its runtime type drives the
 		/// member lookup.
 		/// </summary>
-		public override object GetObject(object value, DecodedDictionary decoded)
+		public override object Deserialize(object value, DecodedDictionary decoded)
 		{
 			object res = GetDictionary(decoded, null, value.GetType(), value);
 			return res;

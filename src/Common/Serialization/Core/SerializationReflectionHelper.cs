@@ -43,7 +43,7 @@ namespace Common.Serialization.Core
         /// The type parameter is unused; each call goes through reflection, and the target is
         /// returned so a boxed struct can be handed back after it is changed.
         /// </summary>
-        public static GenericSetter CreateSetField(Type type, FieldInfo field)
+        public static GenericSetter CreateSetter(Type type, FieldInfo field)
         {
             return delegate(object target, object value) {
             field.SetValue(target, value);
@@ -51,7 +51,7 @@ namespace Common.Serialization.Core
         };
         }
 
-        public static GenericSetter CreateSetProperty(Type type, PropertyInfo p)
+        public static GenericSetter CreateSetter(Type type, PropertyInfo p)
         {
             return delegate(object target, object value) {
             p.SetValue(target, value, null);
@@ -59,14 +59,14 @@ namespace Common.Serialization.Core
         };
         }
 
-        public static GenericGetter CreateGetField(Type type, FieldInfo field)
+        public static GenericGetter CreateGetter(Type type, FieldInfo field)
         {
             return delegate(object target) {
             return field.GetValue(target);
         };
         }
 
-        public static GenericGetter CreateGetProperty(Type type, PropertyInfo p)
+        public static GenericGetter CreateGetter(Type type, PropertyInfo p)
         {
             return delegate(object target) {
             return p.GetValue(target, null);
@@ -95,14 +95,14 @@ namespace Common.Serialization.Core
             return ValueHelper.GetDefault(p.FieldType);
         }
 
-        public static PropertyAttribute GetSerializeMethod(MemberInfo member)
+        public static PropertyAttribute GetPropertyAttribute(MemberInfo member)
         {
             return ReflectionHelper.GetAttribute<PropertyAttribute>(member);
         }
 
         public static IEnumerable<FieldInfo> GetFields(Type type)
         {
-            var fields = ReflectionHelper.GetFields(type).ToArray();
+            var fields = ReflectionHelper.GetAllFields(type).ToArray();
 
             // Ordinal sorting fixes the field order, because the binary stream has no names and
             // depends on this order alone.
@@ -118,7 +118,7 @@ namespace Common.Serialization.Core
 
         public static IEnumerable<PropertyInfo> GetProperties(Type type)
         {
-            var properties = ReflectionHelper.GetProperties(type).ToArray();
+            var properties = ReflectionHelper.GetAllProperties(type).ToArray();
 
             Array.Sort(properties, (propertyInfo1, propertyInfo2) => String.Compare(propertyInfo1.Name, propertyInfo2.Name, StringComparison.Ordinal));
 

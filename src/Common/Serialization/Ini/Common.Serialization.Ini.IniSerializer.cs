@@ -10,11 +10,11 @@ namespace Common.Serialization.Ini
 		/// <summary>
 		/// Turns one entry back into a line. White lines and any other type give an empty string.
 		/// </summary>
-		internal static string Serialize(IniEntry entry)
+		internal static string GetString(IniEntry entry)
 		{
 			var result = string.Empty;
 
-			string keyValue = entry.Key;
+			string keyValue = entry.Name;
 			object value = entry.Value;
 			var entryType = entry.Type;
 
@@ -66,7 +66,7 @@ namespace Common.Serialization.Ini
 							{
 								// Only non-value types such as strings are escaped, and only when
 								// they hold a tab, space, backslash, quote, bracket, ';' or '='.
-								bool requireEscape = !ObjectHelper.IsValueType(value) &&
+								bool requireEscape = !value.GetType().IsValueType &&
 								                     valueString.IndexOfAny(new[]
 								                     {
 									                     '\t', ' ', '\\', '"', '[', ']', ';', '='

@@ -31,7 +31,7 @@ namespace Common.Serialization.Ini
 			DecodedDictionary dict = decodedDictionary;
 			foreach (IniParser parser1 in this.parsers)
 			{
-				ICollection<IniEntry> entries = parser1.Parse();
+				ICollection<IniEntry> entries = parser1.Decode();
 				foreach (IniEntry entry in entries)
 				{
 					switch (entry.Type)

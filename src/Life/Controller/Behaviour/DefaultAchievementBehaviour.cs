@@ -15,7 +15,7 @@ namespace Life.Controller.Behaviour
         {
         }
 
-        public override Composite<QuestBehaviourContext> A()
+        public override Composite<QuestBehaviourContext> CreateComposite()
         {
             return new PrioritySelector<QuestBehaviourContext>
 

@@ -9,7 +9,7 @@ namespace Life.Controller.Behaviour
         /// Children are tried in order, and the first one that succeeds wins. Production is
         /// therefore reached only when construction, destruction, editing and repair all decline.
         /// </summary>
-        public override Composite<TileObjectBehaviourContext> BuildTree()
+        public override Composite<TileObjectBehaviourContext> GetRootComposite()
         {
             return new PrioritySelector<TileObjectBehaviourContext>(
                 new ConstructAndRepairDecorator(this, TileObjectViewState.Idle), 

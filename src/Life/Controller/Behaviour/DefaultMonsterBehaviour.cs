@@ -9,7 +9,7 @@ namespace Life.Controller.Behaviour
         /// There is no repair branch, and the loop factor of 1.0 means the building can be
         /// harvested only when output is full.
         /// </summary>
-        public override Composite<TileObjectBehaviourContext> BuildTree()
+        public override Composite<TileObjectBehaviourContext> GetRootComposite()
         {
             return new PrioritySelector<TileObjectBehaviourContext>(
                 new ConstructAndRepairDecorator(this, TileObjectViewState.Idle), 

@@ -25,7 +25,7 @@ namespace Life.Controller.Behaviour
 
 		public abstract Composite<DemandBehaviourContext> CreateComposite();
 
-		public virtual void Tick( IMvcHandler handler, IBehaviourActor actor, IBehaviourTreeEvent treeEvent = null )
+		public virtual void ExecuteBehaviourTree( IMvcHandler handler, IBehaviourActor actor, IBehaviourTreeEvent treeEvent = null )
 		{
 			// A fresh context per tick; if the actor is not a DemandItem, Demand is null and any
 			// node reading it throws.
@@ -45,6 +45,11 @@ namespace Life.Controller.Behaviour
 
 		protected sealed partial class NeedsSetupDecoratorContinue : DecoratorContinue<DemandBehaviourContext>
 		{
+			public NeedsSetupDecoratorContinue( DemandBehaviourBase behaviour, Composite<DemandBehaviourContext> child )
+				: base( NeedsSetup, child )
+			{
+			}
+
 			static bool NeedsSetup( DemandBehaviourContext context )
 			{
 				return !context.Demand.IsSetup;
@@ -54,7 +59,7 @@ namespace Life.Controller.Behaviour
 		protected sealed class SetupAction : TreeAction<DemandBehaviourContext>
 		{
 			public SetupAction( DemandBehaviourBase behaviour, int absenceDurationInSeconds, int runningDurationInSeconds )
-				: base( context => behaviour.Controller.Notify( new DemandSetupItemNotification
+				: base( context => behaviour.Controller.SendNotification( new DemandSetupItemNotification
 				{
 					DemandItem = context.Demand,
 					DemandAbsenceDuration = TimeSpan.FromSeconds( absenceDurationInSeconds ).Ticks,
@@ -67,7 +72,7 @@ namespace Life.Controller.Behaviour
 		protected sealed class SetupWithoutWaitingAction : TreeAction<DemandBehaviourContext>
 		{
 			public SetupWithoutWaitingAction( DemandBehaviourBase behaviour, int runningDurationInSeconds )
-				: base( context => behaviour.Controller.Notify( new DemandSetupItemNotification
+				: base( context => behaviour.Controller.SendNotification( new DemandSetupItemNotification
 				{
 					DemandItem = context.Demand,
 					DemandAbsenceDuration = 0L,
@@ -79,6 +84,11 @@ namespace Life.Controller.Behaviour
 
 		protected sealed partial class HasExistingOffersChoice : Choice<DemandBehaviourContext>
 		{
+			public HasExistingOffersChoice( DemandBehaviourBase behaviour, Composite<DemandBehaviourContext> first, Composite<DemandBehaviourContext> second )
+				: base( HasExistingOffers, first, second )
+			{
+			}
+
 			static bool HasExistingOffers( DemandBehaviourContext context )
 			{
 				return 0 != context.Demand.Offers.Count;
@@ -86,6 +96,11 @@ namespace Life.Controller.Behaviour
 		}
 		protected sealed partial class IsSetupDecoratorContinue : DecoratorContinue<DemandBehaviourContext>
 		{
+			public IsSetupDecoratorContinue( DemandBehaviourBase behaviour, Composite<DemandBehaviourContext> child )
+				: base( IsDemandSetup, child )
+			{
+			}
+
 			static bool IsDemandSetup( DemandBehaviourContext context )
 			{
 				return context.Demand.IsSetup;
@@ -94,6 +109,15 @@ namespace Life.Controller.Behaviour
 
 		protected sealed partial class AbsenceBoostAction : TreeAction<DemandBehaviourContext>
 		{
+			public AbsenceBoostAction( DemandBehaviourBase behaviour )
+				: base( context =>
+				{
+					if( IsBoostEvent( context ) )
+						ApplyBoost( context );
+				} )
+			{
+			}
+
 			static bool IsBoostEvent( DemandBehaviourContext context )
 			{
 				return context.IsEvent<BoostEvent>();
@@ -117,6 +141,11 @@ namespace Life.Controller.Behaviour
 
 		protected sealed partial class IsApplyEventDecoratorContinue : DecoratorContinue<DemandBehaviourContext>
 		{
+			public IsApplyEventDecoratorContinue( Composite<DemandBehaviourContext> child )
+				: base( IsApplyEvent, child )
+			{
+			}
+
 			static bool IsApplyEvent( DemandBehaviourContext context )
 			{
 				return context.IsEvent<ApplyEvent>();
@@ -124,6 +153,11 @@ namespace Life.Controller.Behaviour
 		}
 		protected sealed partial class IsCancelEventDecoratorContinue : DecoratorContinue<DemandBehaviourContext>
 		{
+			public IsCancelEventDecoratorContinue( Composite<DemandBehaviourContext> child )
+				: base( IsCancelEvent, child )
+			{
+			}
+
 			static bool IsCancelEvent( DemandBehaviourContext context )
 			{
 				return context.IsEvent<CancelEvent>();
@@ -131,6 +165,11 @@ namespace Life.Controller.Behaviour
 		}
 		protected sealed partial class IsExecuteEventDecoratorContinue : DecoratorContinue<DemandBehaviourContext>
 		{
+			public IsExecuteEventDecoratorContinue( Composite<DemandBehaviourContext> child )
+				: base( IsExecuteEvent, child )
+			{
+			}
+
 			static bool IsExecuteEvent( DemandBehaviourContext context )
 			{
 				return context.IsEvent<ExecuteEvent>();
@@ -139,6 +178,11 @@ namespace Life.Controller.Behaviour
 
 		protected sealed partial class CanFinishDecoratorContinue : DecoratorContinue<DemandBehaviourContext>
 		{
+			public CanFinishDecoratorContinue( DemandBehaviourBase behaviour, Composite<DemandBehaviourContext> child )
+				: base( CanFinish, child )
+			{
+			}
+
 			static bool CanFinish( DemandBehaviourContext context )
 			{
 				return context.Demand.AllOffersExecuted;
@@ -147,6 +191,11 @@ namespace Life.Controller.Behaviour
 
 		protected sealed partial class AllOffersExecutedChoice : Choice<DemandBehaviourContext>
 		{
+			public AllOffersExecutedChoice( DemandBehaviourBase behaviour, Composite<DemandBehaviourContext> first, Composite<DemandBehaviourContext> second )
+				: base( AllOffersExecuted, first, second )
+			{
+			}
+
 			static bool AllOffersExecuted( DemandBehaviourContext context )
 			{
 				return context.Demand.AllOffersExecuted;
@@ -162,7 +211,7 @@ namespace Life.Controller.Behaviour
 					// null and the Notify dereference throws.
 					var demandOfferItem = ( context.Event as ExecuteEvent ).Item as DemandOfferItem;
 
-					behaviour.Controller.Notify( new OfferExecuteNotification
+					behaviour.Controller.SendNotification( new OfferExecuteNotification
 					{
 						OfferItem = demandOfferItem.Offer,
 						Owner = demandOfferItem,
@@ -191,12 +240,12 @@ namespace Life.Controller.Behaviour
 
 					// Rewards held for this demand are dismissed before the cancel notification
 					// goes out.
-					behaviour.Controller.Notify( new PlayerDismissRewardsNotification
+					behaviour.Controller.SendNotification( new PlayerDismissRewardsNotification
 					{
 						ParentItem = context.Demand
 					} );
 
-					behaviour.Controller.Notify( new DemandCancelNotification
+					behaviour.Controller.SendNotification( new DemandCancelNotification
 					{
 						DemandItem = context.Demand
 					} );
@@ -208,7 +257,7 @@ namespace Life.Controller.Behaviour
 		protected sealed class RenewDemandAction : TreeAction<DemandBehaviourContext>
 		{
 			public RenewDemandAction( DemandBehaviourBase behaviour, int absenceDurationInSeconds, int runningDurationInSeconds )
-				: base( context => behaviour.Controller.Notify( new DemandRenewNotification
+				: base( context => behaviour.Controller.SendNotification( new DemandRenewNotification
 				{
 					DemandItem = context.Demand,
 					DemandAbsenceDuration = TimeSpan.FromSeconds( absenceDurationInSeconds ).Ticks,
@@ -224,7 +273,7 @@ namespace Life.Controller.Behaviour
 				{
 					// Rewards are granted before the end time is set, so a handler of this
 					// notification still sees the demand unfinished.
-					behaviour.Controller.Notify( new PlayerRewardUpfrontNotification
+					behaviour.Controller.SendNotification( new PlayerRewardUpfrontNotification
 					{
 						ParentItem = context.Demand
 					} );
@@ -232,7 +281,7 @@ namespace Life.Controller.Behaviour
 					context.Demand.EndTime = context.CurrentTime;
 					context.Demand.FinishedTime = context.Demand.EndTime;
 
-					behaviour.Controller.Notify( new DemandIncreaseExecutedNotification
+					behaviour.Controller.SendNotification( new DemandIncreaseExecutedNotification
 					{
 						DemandItem = context.Demand
 					} );
@@ -245,12 +294,12 @@ namespace Life.Controller.Behaviour
 			public ExpireDemandAction( DemandBehaviourBase behaviour )
 				: base( context =>
 				{
-					behaviour.Controller.Notify( new PlayerDismissRewardsNotification
+					behaviour.Controller.SendNotification( new PlayerDismissRewardsNotification
 					{
 						ParentItem = context.Demand
 					} );
 
-					behaviour.Controller.Notify( new DemandExpireNotification
+					behaviour.Controller.SendNotification( new DemandExpireNotification
 					{
 						DemandItem = context.Demand
 					} );
@@ -260,6 +309,11 @@ namespace Life.Controller.Behaviour
 		}
 		protected sealed partial class HasExpiredChoice : Choice<DemandBehaviourContext>
 		{
+			public HasExpiredChoice( DemandBehaviourBase behaviour, Composite<DemandBehaviourContext> first, Composite<DemandBehaviourContext> second )
+				: base( HasExpired, first, second )
+			{
+			}
+
 			static bool HasExpired( DemandBehaviourContext context )
 			{
 				// Strictly less than now, unlike IsFinished, so a demand whose end equals now is
@@ -269,6 +323,11 @@ namespace Life.Controller.Behaviour
 		}
 		protected sealed partial class IsRunningChoice : Choice<DemandBehaviourContext>
 		{
+			public IsRunningChoice( DemandBehaviourBase behaviour, Composite<DemandBehaviourContext> first, Composite<DemandBehaviourContext> second )
+				: base( IsRunning, first, second )
+			{
+			}
+
 			static bool IsRunning( DemandBehaviourContext context )
 			{
 				// The running window is half-open: it includes the start tick and excludes the end
@@ -279,6 +338,11 @@ namespace Life.Controller.Behaviour
 		}
 		protected sealed partial class IsFinishedChoice : Choice<DemandBehaviourContext>
 		{
+			public IsFinishedChoice( DemandBehaviourBase behaviour, Composite<DemandBehaviourContext> first, Composite<DemandBehaviourContext> second )
+				: base( IsFinished, first, second )
+			{
+			}
+
 			static bool IsFinished( DemandBehaviourContext context )
 			{
 				return context.Demand.EndTime <= context.CurrentTime;
@@ -293,7 +357,7 @@ namespace Life.Controller.Behaviour
 			public SetViewStateDecoratorContinue( DemandBehaviourBase behaviour, DemandViewState viewState )
 				: base(
 					context => viewState != context.Demand.ViewState,
-					context => behaviour.Controller.Notify( new DemandSetViewStateNotification
+					context => behaviour.Controller.SendNotification( new DemandSetViewStateNotification
 					{
 						DemandItem = context.Demand,
 						ViewState = viewState

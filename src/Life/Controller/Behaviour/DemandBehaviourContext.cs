@@ -7,6 +7,8 @@ namespace Life.Controller.Behaviour
 	{
 		#region members
 
+		public long Id { get { return this.Demand.Id; } }
+
 		internal DemandItem Demand { get; set; }
 
 		internal IBehaviourTreeEvent Event { get; set; }

@@ -32,7 +32,7 @@ namespace Life.Controller.Behaviour
 
         //
         // Setup a behaviour context for the current container then execute the container composite.
-        public void A(IMvcHandler controller, IBehaviourActor actor, IBehaviourTreeEvent evnt = null)
+        public void ExecuteBehaviourTree(IMvcHandler controller, IBehaviourActor actor, IBehaviourTreeEvent evnt = null)
         {
             // The context is rebuilt on every call, so actor, event and handler always reflect
             // this tick; only the tree itself is kept between calls.
@@ -53,7 +53,7 @@ namespace Life.Controller.Behaviour
 
             // Runs the tree synchronously; asynchronous actions resume it later by posting a fresh
             // fire-event notification rather than by returning a status here.
-            composite.a(context);
+            composite.Tick(context);
         }
 
         //
@@ -207,7 +207,7 @@ namespace Life.Controller.Behaviour
                     // one is registered, so both hold the same tri-state value.
                     context.BehaviourActor.A(value);
 
-                    ProgressProxy progress = context.MvcHandler.a().A<ProgressProxy>();
+                    ProgressProxy progress = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>();
 
                     // The proxy lookup can return null; then only the actor is updated.
                     if (null != progress)
@@ -292,7 +292,7 @@ namespace Life.Controller.Behaviour
                         delegate(IBehaviourTreeEvent evnt)
                         {
                             // Next behaviour tick
-                            context.MvcHandler.A().A(new BehaviourFireEventUnregisteredNotification()
+                            context.MvcHandler.GetController().SendNotification(new BehaviourFireEventUnregisteredNotification()
                             {
                                 BehaviourActor = context.BehaviourActor,
                                 BehaviourContainer = context.BehaviourContainer,
@@ -307,6 +307,11 @@ namespace Life.Controller.Behaviour
         // @Action - logout from the progress behaviour actor.
         protected sealed class LogoutAction : TreeAction<ProgressBehaviourContext>
         {
+            public LogoutAction()
+                : base(Execute)
+            {
+            }
+
             private static void Execute(ProgressBehaviourContext context)
             {
                 // Only logs out the actor; expected identifier and local progress are handled by
@@ -346,11 +351,16 @@ namespace Life.Controller.Behaviour
         // @Action - Ticks the current state of the progress behaviour to the next state.
         protected sealed class ReTickAction : TreeAction<ProgressBehaviourContext>
         {
+            public ReTickAction()
+                : base(Execute)
+            {
+            }
+
             private static void Execute(ProgressBehaviourContext context)
             {
                 // Posts a notification with no event, so the next tick matches none of the event
                 // conditions and takes the event-free branches.
-                context.MvcHandler.A().A(new BehaviourFireEventUnregisteredNotification()
+                context.MvcHandler.GetController().SendNotification(new BehaviourFireEventUnregisteredNotification()
                 {
                     BehaviourActor = context.BehaviourActor,
                     BehaviourContainer = context.BehaviourContainer
@@ -364,7 +374,7 @@ namespace Life.Controller.Behaviour
         {
             private static bool Evaluate(ProgressBehaviourContext context)
             {
-                ProgressProxy proxy = context.MvcHandler.a().A<ProgressProxy>();
+                ProgressProxy proxy = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>();
 
                 // The proxy is not null-checked here, unlike in the setter and prompt actions.
                 return proxy.c().B();
@@ -377,7 +387,7 @@ namespace Life.Controller.Behaviour
         {
             private static bool Evaluate(ProgressBehaviourContext context)
             {
-                ProgressProxy proxy = context.MvcHandler.a().A<ProgressProxy>();
+                ProgressProxy proxy = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>();
 
                 return proxy.c().C();
             }
@@ -398,7 +408,7 @@ namespace Life.Controller.Behaviour
                 {
                     // Filters the manager's list in place to the given source; later nodes read
                     // the filtered result.
-                    context.MvcHandler.a().A<ProgressProxy>().c().B(source);
+                    context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>().c().B(source);
                 }
             }
         }
@@ -407,9 +417,14 @@ namespace Life.Controller.Behaviour
         // @Action - Adopt the local identifier.
         protected sealed class ProgressAdoptAction : TreeAction<ProgressBehaviourContext>
         {
+            public ProgressAdoptAction()
+                : base(Execute)
+            {
+            }
+
             private static void Execute(ProgressBehaviourContext context)
             {
-                context.MvcHandler.A().A(new ProgressAdoptNotification()
+                context.MvcHandler.GetController().SendNotification(new ProgressAdoptNotification()
                 {
                     Callback = delegate(bool result, Exception exception)
                     {
@@ -426,9 +441,14 @@ namespace Life.Controller.Behaviour
         // @Action - Save the local progress.
         protected sealed class ProgressSaveAction : TreeAction<ProgressBehaviourContext>
         {
+            public ProgressSaveAction()
+                : base(Execute)
+            {
+            }
+
             private static void Execute(ProgressBehaviourContext context)
             {
-                context.MvcHandler.A().A(new ProgressSaveNotification());
+                context.MvcHandler.GetController().SendNotification(new ProgressSaveNotification());
             }
         }
 
@@ -447,12 +467,12 @@ namespace Life.Controller.Behaviour
                 {
                     // Shutdown is posted before reset and with ForceSave false, so the current
                     // progress is not written out before it is reset.
-                    context.MvcHandler.A().A(new ProgressShutdownNotification()
+                    context.MvcHandler.GetController().SendNotification(new ProgressShutdownNotification()
                     {
                         ForceSave = false
                     });
 
-                    context.MvcHandler.A().A(new ProgressResetNotification()
+                    context.MvcHandler.GetController().SendNotification(new ProgressResetNotification()
                     {
                         Source = source
                     });
@@ -464,15 +484,20 @@ namespace Life.Controller.Behaviour
         // @Action - Fetches a list of progresses.
         protected sealed class ProgressCreateListAction : TreeAction<ProgressBehaviourContext>
         {
+            public ProgressCreateListAction()
+                : base(Execute)
+            {
+            }
+
             private static void Execute(ProgressBehaviourContext context)
             {
                 // The fetch result flag is ignored; the tree is re-ticked either way and later
                 // nodes decide from the fetched list.
-                context.MvcHandler.A().A(new ProgressFetchNotification()
+                context.MvcHandler.GetController().SendNotification(new ProgressFetchNotification()
                 {
                     Callback = delegate(bool result)
                     {
-                        context.MvcHandler.A().A(new BehaviourFireEventUnregisteredNotification()
+                        context.MvcHandler.GetController().SendNotification(new BehaviourFireEventUnregisteredNotification()
                         {
                             BehaviourActor = context.BehaviourActor,
                             BehaviourContainer = context.BehaviourContainer
@@ -486,9 +511,14 @@ namespace Life.Controller.Behaviour
         // @Action - Fetch a progress from the cloud and tests whether a progress is available.
         protected sealed class ProgressFetchCompareAction : TreeAction<ProgressBehaviourContext>
         {
+            public ProgressFetchCompareAction()
+                : base(Execute)
+            {
+            }
+
             private static void Execute(ProgressBehaviourContext context)
             {
-                context.MvcHandler.A().A(new ProgressFetchCompareNotification()
+                context.MvcHandler.GetController().SendNotification(new ProgressFetchCompareNotification()
                 {
                     Callback = delegate(bool result, ProgressMeta meta)
                     {
@@ -499,7 +529,7 @@ namespace Life.Controller.Behaviour
 
                         // Re-ticks only after both values are stored, so the next tick sees a
                         // consistent comparison result.
-                        context.MvcHandler.A().A(new BehaviourFireEventUnregisteredNotification()
+                        context.MvcHandler.GetController().SendNotification(new BehaviourFireEventUnregisteredNotification()
                         {
                             BehaviourActor = context.BehaviourActor,
                             BehaviourContainer = context.BehaviourContainer
@@ -515,9 +545,14 @@ namespace Life.Controller.Behaviour
         // @Action - Set the progress lists filtered by source.
         protected sealed class SetCurrentProgressesAction : TreeAction<ProgressBehaviourContext>
         {
+            public SetCurrentProgressesAction()
+                : base(Execute)
+            {
+            }
+
             private static void Execute(ProgressBehaviourContext context)
             {
-                ProgressManager manager = context.MvcHandler.a().A<ProgressProxy>().c();
+                ProgressManager manager = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>().c();
 
                 // Cloud and local lists are both taken from the same manager in one step.
                 context.BehaviourActor.A(manager.a(ProgressSource.Cloud));
@@ -538,7 +573,7 @@ namespace Life.Controller.Behaviour
 
                 internal void Invoke(ProgressBehaviourContext context)
                 {
-                    ProgressProxy proxy = context.MvcHandler.a().A<ProgressProxy>();
+                    ProgressProxy proxy = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>();
 
                     // With no proxy, no prompt is shown and no follow-up tick is posted, so the
                     // tree waits until another event arrives.
@@ -551,7 +586,7 @@ namespace Life.Controller.Behaviour
                             delegate(IBehaviourTreeEvent evnt)
                             {
                                 // Next behaviour tick
-                                context.MvcHandler.A().A(new BehaviourFireEventUnregisteredNotification()
+                                context.MvcHandler.GetController().SendNotification(new BehaviourFireEventUnregisteredNotification()
                                 {
                                     BehaviourActor = context.BehaviourActor,
                                     BehaviourContainer = context.BehaviourContainer,

@@ -17,7 +17,7 @@ namespace Life.Controller.Behaviour
 
 		public abstract Composite<PlayfieldZoneBehaviourContext> CreateComposite();
 
-		public virtual void Tick( IMvcHandler handler, IBehaviourActor actor, IBehaviourTreeEvent treeEvent = null )
+		public virtual void ExecuteBehaviourTree( IMvcHandler handler, IBehaviourActor actor, IBehaviourTreeEvent treeEvent = null )
 		{
 			// If the actor is not a PlayfieldZoneItem, Zone is null and the tree throws on first
 			// access.
@@ -38,6 +38,11 @@ namespace Life.Controller.Behaviour
 
 		protected sealed partial class UnlockRewardDecoratorContinue : DecoratorContinue<PlayfieldZoneBehaviourContext>
 		{
+			public UnlockRewardDecoratorContinue( PlayfieldZoneBehaviourBase behaviour )
+				: base( IsLocked, context => UnlockReward( behaviour, context ) )
+			{
+			}
+
 			static bool IsLocked( PlayfieldZoneBehaviourContext context )
 			{
 				// An unlock time of zero means locked, so a zone unlocked at time zero would look
@@ -50,7 +55,7 @@ namespace Life.Controller.Behaviour
 				// Zones without unlock rewards send no notification but are still marked unlocked.
 				if( 0 < context.Zone.Definition.UnlockRewards.Count )
 				{
-					behaviour.Controller.Notify( new PlayerRewardsNotification
+					behaviour.Controller.SendNotification( new PlayerRewardsNotification
 					{
 						RewardDefinitions = context.Zone.Definition.UnlockRewards,
 						Factor = 1f,

@@ -13,6 +13,8 @@ namespace Life.Controller.Behaviour
 
 		#region members
 
+		public long Id { get { return this.Zone.Id; } }
+
 		internal PlayfieldZoneItem Zone { get; set; }
 
 		internal IBehaviourTreeEvent Event { get; set; }

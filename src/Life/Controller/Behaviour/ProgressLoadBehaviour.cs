@@ -8,7 +8,7 @@ namespace Life.Controller.Behaviour
 {
 	public sealed class ProgressLoadBehaviour : ProgressBehaviourBase
 	{
-		public override Composite<ProgressBehaviourContext> CreateComposite()
+		public override Composite<ProgressBehaviourContext> A()
 		{
 			// Once loading is allowed, the progress list is loaded; with several owners, a remove
 			// event keeps local, an apply event keeps cloud, and otherwise the user is asked.

@@ -32,6 +32,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsApplyEventCondition : Condition<QuestBehaviourContext>
 		{
+			public IsApplyEventCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				return c.IsEvent<ApplyEvent>();
@@ -42,6 +47,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsCancelEventCondition : Condition<QuestBehaviourContext>
 		{
+			public IsCancelEventCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				return c.IsEvent<CancelEvent>();
@@ -52,6 +62,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsQuestTaskFinishEventCondition : Condition<QuestBehaviourContext>
 		{
+			public IsQuestTaskFinishEventCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				// The second test only runs once the first is true, so the cast cannot yield null
@@ -65,6 +80,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsUncompletedCondition : Condition<QuestBehaviourContext>
 		{
+			public IsUncompletedCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				return 0L == c.Quest.F();
@@ -99,6 +119,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsUnacceptedCondition : Condition<QuestBehaviourContext>
 		{
+			public IsUnacceptedCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				return 0L == c.Quest.I();
@@ -109,6 +134,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsAwaitingConfirmationChoice : Choice<QuestBehaviourContext>
 		{
+			public IsAwaitingConfirmationChoice(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> first, Composite<QuestBehaviourContext> second) :
+				base(Evaluate, first, second)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				return true == c.Quest.c().BD;
@@ -119,6 +149,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsRunningCondition : Condition<QuestBehaviourContext>
 		{
+			public IsRunningCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				return false == c.Quest.G().HasValue;
@@ -129,6 +164,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsWaitingCondition : Condition<QuestBehaviourContext>
 		{
+			public IsWaitingCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				// A later value than the context time means the quest is still before its
@@ -141,6 +181,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsDeclinedCondition : Condition<QuestBehaviourContext>
 		{
+			public IsDeclinedCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				return 0L < c.Quest.K();
@@ -151,6 +196,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsTimeoutChoice : Choice<QuestBehaviourContext>
 		{
+			public IsTimeoutChoice(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> first, Composite<QuestBehaviourContext> second) :
+				base(Evaluate, first, second)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				var iq = c.Quest;
@@ -193,6 +243,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class HasLoopChoice : Choice<QuestBehaviourContext>
 		{
+			public HasLoopChoice(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> first, Composite<QuestBehaviourContext> second) :
+				base(Evaluate, first, second)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				// A limit of zero means no looping. With a limit of 3, the choice holds while H()
@@ -265,6 +320,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsTaskFinishedCondition : Condition<QuestBehaviourContext>
 		{
+			public IsTaskFinishedCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				return c.Quest.i().Contains(c.Task.X);
@@ -275,6 +335,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsTaskRewardedCondition : Condition<QuestBehaviourContext>
 		{
+			public IsTaskRewardedCondition(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				return c.Quest.k().Contains(c.Task.X);
@@ -285,6 +350,13 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsTaskCompletedSwitch : Switch<QuestBehaviourContext, Family>
 		{
+			public IsTaskCompletedSwitch(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
+				base(Evaluate,
+					new SwitchArgument<QuestBehaviourContext, Family>(Family.TaskRequired, new IsRequiredTaskCompletedDecorator(behaviour, child)),
+					new SwitchArgument<QuestBehaviourContext, Family>(Family.TaskOptional, new IsOptionalTaskCompletedDecoratorContinue(behaviour, child)))
+			{
+			}
+
 			private static Family Evaluate(QuestBehaviourContext c)
 			{
 				return c.Task.y;
@@ -343,7 +415,7 @@ namespace Life.Controller.Behaviour
 				base(context => viewState != context.Quest.b(),
 					new TreeAction<QuestBehaviourContext>(context =>
 					{
-						behaviour.Controller.A(new QuestSetViewStateNotification
+						behaviour.Controller.SendNotification(new QuestSetViewStateNotification
 						{
 							QuestItem = context.Quest,
 							ViewState = viewState
@@ -368,6 +440,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class IsSuccessChoice : Choice<QuestBehaviourContext>
 		{
+			public IsSuccessChoice(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> first, Composite<QuestBehaviourContext> second) :
+				base(Evaluate, first, second)
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				// Reads Value without a HasValue check, so this choice must only be evaluated
@@ -380,6 +457,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class StopAction : TreeAction<QuestBehaviourContext>
 		{
+			public StopAction(QuestBehaviourBase behaviour) :
+				base(Perform)
+			{
+			}
+
 			private static void Perform(QuestBehaviourContext c)
 			{
 				var iq = c.Quest;
@@ -393,6 +475,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class DeclineAction : TreeAction<QuestBehaviourContext>
 		{
+			public DeclineAction(QuestBehaviourBase behaviour) :
+				base(Perform)
+			{
+			}
+
 			private static void Perform(QuestBehaviourContext c)
 			{
 				c.Quest.d(c.A());
@@ -406,7 +493,7 @@ namespace Life.Controller.Behaviour
 			public RemoveBehaviourAction(QuestBehaviourBase behaviour) :
 				base(context =>
 				{
-					behaviour.Controller.A(new BehaviourUnregisterQuestNotification
+					behaviour.Controller.SendNotification(new BehaviourUnregisterQuestNotification
 					{
 						QuestItem = context.Quest
 					});
@@ -419,6 +506,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class RestartAction : TreeAction<QuestBehaviourContext>
 		{
+			public RestartAction(QuestBehaviourBase behaviour) :
+				base(Perform)
+			{
+			}
+
 			private static void Perform(QuestBehaviourContext c)
 			{
 				var iq = c.Quest;
@@ -451,6 +543,17 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class FirstStartRewardAction : TreeAction<QuestBehaviourContext>
 		{
+			public FirstStartRewardAction(QuestBehaviourBase behaviour) :
+				base(context =>
+				{
+					if (Evaluate(context))
+					{
+						GiveRewards(behaviour, context);
+					}
+				})
+			{
+			}
+
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				// Zero or negative means the start reward has not been marked yet.
@@ -464,7 +567,7 @@ namespace Life.Controller.Behaviour
 				{
 					// Rewards are not retrieved directly into user's inventory, but
 					// send first to display reward views and then flush the inventory
-					behaviour.Controller.A(new PlayerRewardsNotification
+					behaviour.Controller.SendNotification(new PlayerRewardsNotification
 					{
 						RewardDefinitions = iq.c().k(),
 						Factor = 1f,
@@ -488,7 +591,7 @@ namespace Life.Controller.Behaviour
 					{
 						// Rewards are not retrieved directly into user's inventory, but
 						// send first to display reward views and then flush the inventory
-						behaviour.Controller.A(new PlayerRewardsNotification
+						behaviour.Controller.SendNotification(new PlayerRewardsNotification
 						{
 							RewardDefinitions = iq.c().D(),
 							Factor = 1f,
@@ -512,7 +615,7 @@ namespace Life.Controller.Behaviour
 					{
 						// Rewards are not retrieved directly into user's inventory, but
 						// send first to display reward views and then flush the inventory
-						behaviour.Controller.A(new PlayerRewardsNotification
+						behaviour.Controller.SendNotification(new PlayerRewardsNotification
 						{
 							RewardDefinitions = iq.c().E(),
 							Factor = 1f,
@@ -537,7 +640,7 @@ namespace Life.Controller.Behaviour
 					{
 						// Rewards are not retrieved directly into user's inventory, but
 						// send first to display reward views and then flush the inventory
-						behaviour.Controller.A(new PlayerRewardsNotification
+						behaviour.Controller.SendNotification(new PlayerRewardsNotification
 						{
 							RewardDefinitions = td.C(),
 							Factor = 1f,
@@ -560,6 +663,11 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		protected sealed class StopTaskAction : TreeAction<QuestBehaviourContext>
 		{
+			public StopTaskAction(QuestBehaviourBase behaviour) :
+				base(Perform)
+			{
+			}
+
 			private static void Perform(QuestBehaviourContext c)
 			{
 				var td = c.Task;
@@ -589,7 +697,7 @@ namespace Life.Controller.Behaviour
 						// Only the most recently stopped task is announced; any older entries are
 						// discarded by the Clear below.
 						var iiTaskDefinition = context.CompletedTaskDefinitions.Pop();
-						behaviour.Controller.A(new QuestFinishTaskNotification
+						behaviour.Controller.SendNotification(new QuestFinishTaskNotification
 						{
 							TaskDefinition = iiTaskDefinition,
 							ParentQuestItem = context.Quest
@@ -621,7 +729,7 @@ namespace Life.Controller.Behaviour
 		#endregion
 
 		#region Overrides
-		public virtual void A(IMvcHandler handler, IBehaviourActor actor, IBehaviourTreeEvent treeEvent = null)
+		public virtual void ExecuteBehaviourTree(IMvcHandler handler, IBehaviourActor actor, IBehaviourTreeEvent treeEvent = null)
 		{
 			var iqc = new QuestBehaviourContext
 			{
@@ -635,7 +743,7 @@ namespace Life.Controller.Behaviour
 			{
 				composite = CreateComposite();
 			}
-			composite.a(iqc);
+			composite.Tick(iqc);
 		}
 		#endregion
 	}

@@ -18,6 +18,10 @@ namespace Life.Controller.Behaviour
 		{
 			return Quest.B().a();
 		}
+		public long Id
+		{
+			get { return this.Quest.Id; }
+		}
 		internal QuestItem Quest
 		{
 			get;

@@ -14,7 +14,7 @@ namespace Life.Controller.Behaviour
     private IController controller;
     protected Composite<TileObjectBehaviourContext> composite;
 
-    public abstract Composite<TileObjectBehaviourContext> A();
+    public abstract Composite<TileObjectBehaviourContext> GetRootComposite();
 
     protected TileObjectBehaviourBase()
     {
@@ -30,7 +30,7 @@ namespace Life.Controller.Behaviour
       this.controller = controller;
     }
 
-    public virtual void A(IMvcHandler handler, IBehaviourActor actor, IBehaviourTreeEvent treeEvent = null)
+    public virtual void ExecuteBehaviourTree(IMvcHandler handler, IBehaviourActor actor, IBehaviourTreeEvent treeEvent = null)
     {
       // The actor is offered both as a TileObjectItem and as a HarvestBuildingItem; whichever cast
       // does not apply yields null.
@@ -42,8 +42,8 @@ namespace Life.Controller.Behaviour
       // The tree is built lazily on the first call and then reused for every later actor and event
       // this instance handles.
       if (null == (CompositeBase) this.composite)
-        this.composite = this.A();
-      this.composite.a(context);
+        this.composite = this.GetRootComposite();
+      this.composite.Tick(context);
     }
 
     protected sealed class ConstructDecorator : Decorator<TileObjectBehaviourContext>
@@ -196,7 +196,7 @@ namespace Life.Controller.Behaviour
           PlayerTrustAccountClearNotification accountClearNotification = new PlayerTrustAccountClearNotification();
           accountClearNotification.ParentItem = (RootItem) context.a();
           IController controller2 = controller1;
-          controller2.A((IControllerNotification) accountClearNotification);
+          controller2.SendNotification((IControllerNotification) accountClearNotification);
           // The j/k stamping below only runs when T() is empty or all of its members are building
           // sites. When any other member is present, the value that ConstructStartAction stored in
           // k stays.
@@ -238,7 +238,7 @@ namespace Life.Controller.Behaviour
             rewardsNotification.Factor = 1f;
             rewardsNotification.ParentItem = (RootItem) context.a();
             IController controller2 = controller1;
-            controller2.A((IControllerNotification) rewardsNotification);
+            controller2.SendNotification((IControllerNotification) rewardsNotification);
           }
           // The stamp is written even when there are no rewards to pay, so the check above does
           // not run again.
@@ -272,7 +272,7 @@ namespace Life.Controller.Behaviour
             // Regular finish rewards respect the notify flag, so callers can grant them silently.
             rewardsNotification.DoNotNotify = !this.notify;
             IController controller2 = controller1;
-            controller2.A((IControllerNotification) rewardsNotification);
+            controller2.SendNotification((IControllerNotification) rewardsNotification);
           }
           if (0 < context.a().F().j().Count)
           {
@@ -286,7 +286,7 @@ namespace Life.Controller.Behaviour
             rewardsNotification.DoNotNotify = true;
             rewardsNotification.RewardType = RewardDefinition.RewardType.Loan;
             IController controller2 = controller1;
-            controller2.A((IControllerNotification) rewardsNotification);
+            controller2.SendNotification((IControllerNotification) rewardsNotification);
           }
           context.a().c(context.A());
         }
@@ -437,7 +437,7 @@ namespace Life.Controller.Behaviour
             rewardsNotification.Factor = 1f;
             rewardsNotification.ParentItem = (RootItem) context.a();
             IController controller2 = controller1;
-            controller2.A((IControllerNotification) rewardsNotification);
+            controller2.SendNotification((IControllerNotification) rewardsNotification);
           }
           context.a().f(context.A());
         }
@@ -466,7 +466,7 @@ namespace Life.Controller.Behaviour
             rewardsNotification.Factor = 1f;
             rewardsNotification.ParentItem = (RootItem) context.a();
             IController controller2 = controller1;
-            controller2.A((IControllerNotification) rewardsNotification);
+            controller2.SendNotification((IControllerNotification) rewardsNotification);
           }
           context.a().e(context.A());
         }
@@ -562,7 +562,7 @@ namespace Life.Controller.Behaviour
           objectSetViewStateNotification.TileObjectItem = context.a();
           objectSetViewStateNotification.ViewState = this.viewState;
           IController controller2 = controller1;
-          controller2.A((IControllerNotification) objectSetViewStateNotification);
+          controller2.SendNotification((IControllerNotification) objectSetViewStateNotification);
         }
       }
     }
@@ -588,7 +588,7 @@ namespace Life.Controller.Behaviour
           actionStateNotification.TileObjectItem = context.a();
           actionStateNotification.ActionState = this.actionState;
           IController controller2 = controller1;
-          controller2.A((IControllerNotification) actionStateNotification);
+          controller2.SendNotification((IControllerNotification) actionStateNotification);
         }
       }
     }
@@ -635,7 +635,7 @@ namespace Life.Controller.Behaviour
           offerCreateSingleNotification.Definition = offerDefinition;
           offerCreateSingleNotification.Callback = new Action<OfferItem>(receiver.Receive);
           IController controller2 = controller1;
-          controller2.A((IControllerNotification) offerCreateSingleNotification);
+          controller2.SendNotification((IControllerNotification) offerCreateSingleNotification);
           // The check below reads the receiver as soon as the notification returns. If the
           // callback runs later, the receiver is still null and the match fails.
           if ((EntityItemBase) null == (EntityItemBase) receiver.offerItem)
@@ -675,7 +675,7 @@ namespace Life.Controller.Behaviour
           offerCreateSingleNotification.Definition = offerDefinition;
           offerCreateSingleNotification.Callback = new Action<OfferItem>(executor.Execute);
           IController controller2 = controller1;
-          controller2.A((IControllerNotification) offerCreateSingleNotification);
+          controller2.SendNotification((IControllerNotification) offerCreateSingleNotification);
         }
 
         internal sealed class OfferExecutor
@@ -690,7 +690,7 @@ namespace Life.Controller.Behaviour
             offerExecuteNotification.OfferItem = offerItem;
             offerExecuteNotification.Owner = (RootItem) this.context.a();
             IController controller2 = controller1;
-            controller2.A((IControllerNotification) offerExecuteNotification);
+            controller2.SendNotification((IControllerNotification) offerExecuteNotification);
           }
         }
       }
@@ -708,7 +708,7 @@ namespace Life.Controller.Behaviour
           BehaviourUnregisterTileObjectNotification objectNotification = new BehaviourUnregisterTileObjectNotification();
           objectNotification.TileObjectItem = context.a();
           IController controller2 = controller1;
-          controller2.A((IControllerNotification) objectNotification);
+          controller2.SendNotification((IControllerNotification) objectNotification);
         }
       }
     }
@@ -745,7 +745,7 @@ namespace Life.Controller.Behaviour
           offerCreateSingleNotification.Definition = offerDefinition1;
           offerCreateSingleNotification.Callback = new Action<OfferItem>(replace.Execute);
           IController controller2 = controller1;
-          controller2.A((IControllerNotification) offerCreateSingleNotification);
+          controller2.SendNotification((IControllerNotification) offerCreateSingleNotification);
         }
 
         internal sealed class DefinitionFilter
@@ -778,7 +778,7 @@ namespace Life.Controller.Behaviour
             offerNotification.ReplaceTileObjectItem = this.filter.context.a();
             offerNotification.IsDowngrade = true;
             IController controller2 = controller1;
-            controller2.A((IControllerNotification) offerNotification);
+            controller2.SendNotification((IControllerNotification) offerNotification);
           }
         }
       }

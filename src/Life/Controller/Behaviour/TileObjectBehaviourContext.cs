@@ -53,10 +53,10 @@ namespace Life.Controller.Behaviour
 		/// <summary>
 		/// 得到該Tileの種別標識。
 		/// </summary>
-		public long ClassId
+		public long Id
 		{
 			// Throws if TileObjectItem or its SimpleItem has not been set, so assign
-			// TileObjectItem before reading ClassId.
+			// TileObjectItem before reading Id.
 			get { return this.TileObjectItem.SimpleItem.Id; }
 		}
 

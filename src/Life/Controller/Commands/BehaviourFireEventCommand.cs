@@ -28,7 +28,7 @@ namespace Life.Controller.Commands
 			try
 			{
 				// Any notification key other than Registered falls into the Unregistered branch.
-				if (null != ((INotification)a).Key() && BehaviourFireEventRegisteredNotification.ID == ((INotification)a).Key())
+				if (null != ((INotification)a).GetID() && BehaviourFireEventRegisteredNotification.ID == ((INotification)a).GetID())
 				{
 					BehaviourFireEventRegisteredNotification item = a as BehaviourFireEventRegisteredNotification;
 					this.module.FireEvent(item.BehaviourActor, item.BehaviourTreeEvent);

@@ -65,7 +65,7 @@ namespace Life.Controller.Commands
 									PlayfieldTileObjectSetViewStateNotification n = new PlayfieldTileObjectSetViewStateNotification();
 									n.TileObjectItem = tileObject;
 									n.ViewState = tileObject.ViewState();
-									c.Controll(n);
+									c.SendNotification(n);
 								}
 							}
 						}

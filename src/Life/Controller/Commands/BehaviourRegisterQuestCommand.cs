@@ -50,7 +50,7 @@ namespace Life.Controller.Commands
 					ProgressPushScoreNotification n = new ProgressPushScoreNotification();
 					n.Weight = ProgressScoreWeight.Normal;
 					// The push is sent even if the quest was never registered.
-					c.Controll(n);
+					c.SendNotification(n);
 					return;
 				}
 			}

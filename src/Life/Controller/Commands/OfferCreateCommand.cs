@@ -23,7 +23,7 @@ namespace Life.Controller.Commands
         {
             try
             {
-                if (notification.GetName() == CustomNotificationBase<OfferCreateSingleNotification>.ID)
+                if (notification.GetID() == CustomNotificationBase<OfferCreateSingleNotification>.ID)
                 {
                     // The name check above guarantees the cast succeeds, so no null test follows.
                     OfferCreateSingleNotification create = notification as OfferCreateSingleNotification;
@@ -33,7 +33,7 @@ namespace Life.Controller.Commands
                         create.Callback(offerItem);
                     }
                 }
-                else if (notification.GetName() == CustomNotificationBase<OfferCreateListNotification>.ID)
+                else if (notification.GetID() == CustomNotificationBase<OfferCreateListNotification>.ID)
                 {
                     // The list variant has no Count or Share; each created item gets whatever
                     // defaults the proxy applies.

@@ -19,7 +19,7 @@ namespace Life.Controller.Commands
         /// </summary>
         public override void DoCommand(IControllerNotification notification)
         {
-            if (notification.GetName() == CustomNotificationBase<OfferUpdateSingleNotification>.ID)
+            if (notification.GetID() == CustomNotificationBase<OfferUpdateSingleNotification>.ID)
             {
                 OfferUpdateSingleNotification notification2 = notification as OfferUpdateSingleNotification;
                 try
@@ -35,7 +35,7 @@ namespace Life.Controller.Commands
                     throw new OfferModuleException(UpdateCmdException.MESSAGE + exception.Message, exception);
                 }
             }
-            else if (notification.GetName() == CustomNotificationBase<OfferUpdateListNotification>.ID)
+            else if (notification.GetID() == CustomNotificationBase<OfferUpdateListNotification>.ID)
             {
                 OfferUpdateListNotification notification3 = notification as OfferUpdateListNotification;
                 try

@@ -21,17 +21,17 @@ namespace Life.Controller.Commands
 
                 // Dispatch is by notification ID; an ID matching none of the three branches still
                 // runs B, D, the score push and c.
-                if (notification.A() == PlayerTrustAccountStoreNotification.ID)
+                if (notification.GetID() == PlayerTrustAccountStoreNotification.ID)
                 {
                     var storeNotification = notification as PlayerTrustAccountStoreNotification;
                     module.A(storeNotification.Invoices, storeNotification.ParentItem);
                 }
-                else if (notification.A() == PlayerTrustAccountClearNotification.ID)
+                else if (notification.GetID() == PlayerTrustAccountClearNotification.ID)
                 {
                     var clearNotification = notification as PlayerTrustAccountClearNotification;
                     module.B(clearNotification.ParentItem);
                 }
-                else if (notification.A() == PlayerTrustAccountDebitNotification.ID)
+                else if (notification.GetID() == PlayerTrustAccountDebitNotification.ID)
                 {
                     var debitNotification = notification as PlayerTrustAccountDebitNotification;
                     module.b(debitNotification.ParentItem);

@@ -53,7 +53,7 @@ namespace Life.Controller.Commands
                 module.PlayerModule.LockInput();
 
                 //Unterscheidung der Notifications ueber die ID im Trigger-Attribut
-                if ( notification.TriggerId == CustomNotificationBase<PlayfieldHarvestBuildingExecuteProduceOfferNotification>.ID )
+                if ( notification.GetID() == CustomNotificationBase<PlayfieldHarvestBuildingExecuteProduceOfferNotification>.ID )
                 {
                     //angebotene Items 
                     PlayfieldHarvestBuildingExecuteProduceOfferNotification n = notification as PlayfieldHarvestBuildingExecuteProduceOfferNotification;
@@ -61,7 +61,7 @@ namespace Life.Controller.Commands
                     // items, and the offer item travels with them.
                     module.StartHarvestBuildingProduceOffer( n.OfferItem, n.ParentHarvestBuildingItem, n.OfferHarvestBuildingItem );
                 }
-                else if ( notification.TriggerId == CustomNotificationBase<PlayfieldHarvestBuildingCancelProduceOfferNotification>.ID )
+                else if ( notification.GetID() == CustomNotificationBase<PlayfieldHarvestBuildingCancelProduceOfferNotification>.ID )
                 {
                     //angebotene Items 
                     PlayfieldHarvestBuildingCancelProduceOfferNotification n = notification as PlayfieldHarvestBuildingCancelProduceOfferNotification;

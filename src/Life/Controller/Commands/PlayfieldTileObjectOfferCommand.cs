@@ -53,7 +53,7 @@ namespace Life.Controller.Commands
                 module.PlayerModule.LockInput();
                 
                 //Unterscheidung der Notifications ueber die ID im Trigger-Attribut
-                if ( notification.TriggerId == CustomNotificationBase<PlayfieldTileObjectReplaceOfferNotification>.ID )
+                if ( notification.GetID() == CustomNotificationBase<PlayfieldTileObjectReplaceOfferNotification>.ID )
                 {
                     //angebotene Items 
                     PlayfieldTileObjectReplaceOfferNotification n = notification as PlayfieldTileObjectReplaceOfferNotification;
@@ -65,7 +65,7 @@ namespace Life.Controller.Commands
                     //Objekt auf Verhalten setzen
                     module.SetTileObjectBehaviour( item );
                 }
-                else if ( notification.TriggerId == CustomNotificationBase<PlayfieldTileObjectPlaceOfferNotification>.ID )
+                else if ( notification.GetID() == CustomNotificationBase<PlayfieldTileObjectPlaceOfferNotification>.ID )
                 {
                     //angebotene Items 
                     PlayfieldTileObjectPlaceOfferNotification n = notification as PlayfieldTileObjectPlaceOfferNotification;
@@ -82,7 +82,7 @@ namespace Life.Controller.Commands
                         module.SetTileObjectBehaviour( item );
                     }
                 }
-                else if ( notification.TriggerId == CustomNotificationBase<PlayfieldTileObjectCancelOfferNotification>.ID )
+                else if ( notification.GetID() == CustomNotificationBase<PlayfieldTileObjectCancelOfferNotification>.ID )
                 {
                     //angebotenes Item
                     PlayfieldTileObjectCancelOfferNotification n = notification as PlayfieldTileObjectCancelOfferNotification;

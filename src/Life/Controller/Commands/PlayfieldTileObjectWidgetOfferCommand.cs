@@ -53,7 +53,7 @@ namespace Life.Controller.Commands
                 module.PlayerModule.LockInput();
 
                 //Unterscheidung der Notifications ueber die ID im Trigger-Attribut
-                if ( notification.TriggerId == CustomNotificationBase<PlayfieldTileObjectBookWidgetNotification>.ID )
+                if ( notification.GetID() == CustomNotificationBase<PlayfieldTileObjectBookWidgetNotification>.ID )
                 {
                     //angebotene Items 
                     PlayfieldTileObjectBookWidgetNotification n = notification as PlayfieldTileObjectBookWidgetNotification;
@@ -61,7 +61,7 @@ namespace Life.Controller.Commands
                     // is made from the offer.
                     module.StartWidgetPlaceOffer( n.OfferItem, n.Owner );
                 }
-                else if ( notification.TriggerId == CustomNotificationBase<PlayfieldTileObjectRemoveWidgetNotification>.ID )
+                else if ( notification.GetID() == CustomNotificationBase<PlayfieldTileObjectRemoveWidgetNotification>.ID )
                 {
                     //angebotenes Item
                     PlayfieldTileObjectRemoveWidgetNotification n = notification as PlayfieldTileObjectRemoveWidgetNotification;

@@ -24,11 +24,11 @@ namespace Life.Controller.Commands
     {
       try
       {
-        if (((INotification) notification).A() == ProgressBackupLocalNotification.ID)
+        if (((INotification) notification).GetID() == ProgressBackupLocalNotification.ID)
         {
           this.module.CreateBackup(ProgressSource.Local);
         }
-        else if (((INotification) notification).A() == ProgressBackupSupportNotification.ID)
+        else if (((INotification) notification).GetID() == ProgressBackupSupportNotification.ID)
         {
           // The support notification backs up from the Remote source, not from a separate source
           // of its own.
@@ -36,7 +36,7 @@ namespace Life.Controller.Commands
         }
         else
         {
-          if (!(((INotification) notification).A() == ProgressBackupRemoteNotification.ID))
+          if (!(((INotification) notification).GetID() == ProgressBackupRemoteNotification.ID))
             return;
           // This is a plain save to Remote, not a backup, and it honours the notification's Silent
           // flag.

@@ -22,7 +22,7 @@ namespace Life.Controller.Commands
       {
         // On adopt, PlayerProxy.B() runs before the work and PlayerProxy.c() runs afterwards,
         // whether the work succeeds or fails.
-        if (((INotification) notification).A() == ProgressAdoptNotification.ID)
+        if (((INotification) notification).GetID() == ProgressAdoptNotification.ID)
         {
           this.module.PlayerProxy.B();
           ProgressAdoptNotification notification1 = notification as ProgressAdoptNotification;
@@ -30,14 +30,14 @@ namespace Life.Controller.Commands
           // the proxies react to it.
           this.module.Adopt(notification1.Callback + new Action<bool, Exception>(this.OnAdopted));
         }
-        else if (((INotification) notification).A() == ProgressFetchNotification.ID)
+        else if (((INotification) notification).GetID() == ProgressFetchNotification.ID)
         {
           ProgressFetchNotification notification1 = notification as ProgressFetchNotification;
           this.module.Fetch(notification1.Callback);
         }
         else
         {
-          if (!(((INotification) notification).A() == ProgressFetchCompareNotification.ID))
+          if (!(((INotification) notification).GetID() == ProgressFetchCompareNotification.ID))
             return;
           ProgressFetchCompareNotification notification1 = notification as ProgressFetchCompareNotification;
           this.module.FetchCompare(notification1.Callback, notification1.Source);
@@ -47,7 +47,7 @@ namespace Life.Controller.Commands
       {
         // This releases the B() call above when Adopt throws before OnAdopted can run its own
         // finally.
-        if (((INotification) notification).A() == ProgressAdoptNotification.ID)
+        if (((INotification) notification).GetID() == ProgressAdoptNotification.ID)
           this.module.PlayerProxy.c();
         throw new ProgressModuleException(za.bhw.WF() + ex.Message, ex);
       }

@@ -18,7 +18,7 @@ namespace Life.Controller.Commands
     public override void A(IControllerNotification notification)
     {
       // Other notifications are ignored before the try block, so nothing is wrapped for them.
-      if (!(((INotification) notification).A() == ProgressRecheckCloudNotification.ID))
+      if (!(((INotification) notification).GetID() == ProgressRecheckCloudNotification.ID))
         return;
       try
       {

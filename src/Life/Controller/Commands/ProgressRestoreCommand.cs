@@ -19,7 +19,7 @@ namespace Life.Controller.Commands
     {
       try
       {
-        if (!(((INotification) notification).A() == ProgressRestoreRemoteNotification.ID))
+        if (!(((INotification) notification).GetID() == ProgressRestoreRemoteNotification.ID))
           return;
         // The shutdown happens first so the background loop does not save local progress while the
         // restore overwrites it.

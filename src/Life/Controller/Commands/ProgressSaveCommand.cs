@@ -18,7 +18,7 @@ namespace Life.Controller.Commands
 
     public override void A(IControllerNotification notification)
     {
-      if (CustomNotificationBase<ProgressSaveNotification>.ID == ((INotification) notification).A())
+      if (CustomNotificationBase<ProgressSaveNotification>.ID == ((INotification) notification).GetID())
       {
         ProgressSaveNotification notification1 = notification as ProgressSaveNotification;
         if (notification1.ForceSave || 0 < this.module.Score)

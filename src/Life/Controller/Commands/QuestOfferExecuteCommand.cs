@@ -30,7 +30,7 @@ namespace Life.Controller.Commands
 
 		public override void Execute(IControllerNotification note)
 		{
-			if(CustomNotificationBase<QuestOfferExecuteNotification>.ID == note.Id)
+			if(CustomNotificationBase<QuestOfferExecuteNotification>.ID == note.GetID())
 			{
 				try
 				{

@@ -26,12 +26,12 @@ namespace Life.Controller.Commands
 			try
 			{
 				// The note's id decides which request runs; an id that matches none does nothing.
-				if(note.Id == CustomNotificationBase<RemoteAccountConnectRequestNotification>.ID)
+				if(note.GetID() == CustomNotificationBase<RemoteAccountConnectRequestNotification>.ID)
 				{
 					RemoteAccountConnectRequestNotification exec = note as RemoteAccountConnectRequestNotification;
 					module.Connect(exec.Network, exec.Token, exec.Action);
 				}
-				else if(note.Id == CustomNotificationBase<RemoteAccountCodeRequestNotification>.ID)
+				else if(note.GetID() == CustomNotificationBase<RemoteAccountCodeRequestNotification>.ID)
 				{
 					RemoteAccountCodeRequestNotification exec = note as RemoteAccountCodeRequestNotification;
 					
@@ -47,7 +47,7 @@ namespace Life.Controller.Commands
 						exec.Callback(code, action);
 					}
 				}
-				else if(note.Id == CustomNotificationBase<RemoteAccountSwitchRequestNotification>.ID)
+				else if(note.GetID() == CustomNotificationBase<RemoteAccountSwitchRequestNotification>.ID)
 				{
 					RemoteAccountSwitchRequestNotification exec = note as RemoteAccountSwitchRequestNotification;
 					module.SwitchAccount(exec.AccountId, exec.ContactId, null);

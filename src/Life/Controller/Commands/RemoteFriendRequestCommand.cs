@@ -27,7 +27,7 @@ namespace Life.Controller.Commands
 			try
 			{
 				// Notes of any other type are ignored.
-				if(note.Id == CustomNotificationBase<RemoteFriendListRequestNotification>.ID)
+				if(note.GetID() == CustomNotificationBase<RemoteFriendListRequestNotification>.ID)
 				{
 					var exec = note as RemoteFriendListRequestNotification;
 					module.FriendList(exec.Limit, exec.Offset);

@@ -24,7 +24,7 @@ namespace Life.Controller.Commands
 		{
 			try
 			{
-				if(note.Id == CustomNotificationBase<RemotePurchaseMandateRequestNotification>.ID)
+				if(note.GetID() == CustomNotificationBase<RemotePurchaseMandateRequestNotification>.ID)
 				{
 					var exec = note as RemotePurchaseMandateRequestNotification;
 					// The mandate call runs before the callback, and its action is forwarded
@@ -36,7 +36,7 @@ namespace Life.Controller.Commands
 						exec.Callback(exec.Package, action);
 					}
 				}
-				else if(note.Id == CustomNotificationBase<RemotePurchaseVerifyRequestNotification>.ID)
+				else if(note.GetID() == CustomNotificationBase<RemotePurchaseVerifyRequestNotification>.ID)
 				{
 					var exec = note as RemotePurchaseVerifyRequestNotification;
 					// Purchase data, receipt and signature go to the module together for

@@ -81,7 +81,7 @@ namespace Life.Controller.Commands
 				notification.Action = Strings.PR_Connect;
 				notification.Network = Network;
 				notification.Token = token;
-				controller.Execute(notification);
+				controller.SendNotification(notification);
 			}
 
 			/// <summary>

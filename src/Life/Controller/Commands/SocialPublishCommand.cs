@@ -23,7 +23,7 @@ namespace Life.Controller.Commands
 		public override void Execute(IControllerNotification notification)
 		{
 			try {
-				if (notification.Id != SocialPublishMessageNotification.ID) {
+				if (notification.GetID() != SocialPublishMessageNotification.ID) {
 					return;
 				}
 				SocialPublishMessageNotification publishNotification = notification as SocialPublishMessageNotification;

@@ -43,7 +43,7 @@ namespace Life.Controller.Module
 		{
 			this.mvc = a;
 			this.BehaviourProxy = new BehaviourProxy();
-			this.mvc.Model().RegisterModelProxy(this.BehaviourProxy);
+			this.mvc.ModelHandler.RegisterModelProxy(this.BehaviourProxy);
 			// With a null pool, Normal is left unmapped, so registered components get no ticking
 			// job until a pool is added.
 			if (null != b)
@@ -53,16 +53,16 @@ namespace Life.Controller.Module
 
 			// Register and unregister IDs map to the same command type, which tells them apart by
 			// the notification's runtime type.
-			this.mvc.Controller().RegisterCommand(BehaviourRegisterDemandNotification.ID, new Life.Controller.Commands.BehaviourRegisterDemandCommand(this));
-			this.mvc.Controller().RegisterCommand(BehaviourUnregisterDemandNotification.ID, new Life.Controller.Commands.BehaviourRegisterDemandCommand(this));
-			this.mvc.Controller().RegisterCommand(BehaviourRegisterTileObjectNotification.ID, new Life.Controller.Commands.BehaviourRegisterTileObjectCommand(this));
-			this.mvc.Controller().RegisterCommand(BehaviourUnregisterTileObjectNotification.ID, new Life.Controller.Commands.BehaviourRegisterTileObjectCommand(this));
-			this.mvc.Controller().RegisterCommand(BehaviourRegisterQuestNotification.ID, new Life.Controller.Commands.BehaviourRegisterQuestCommand(this));
-			this.mvc.Controller().RegisterCommand(BehaviourUnregisterQuestNotification.ID, new Life.Controller.Commands.BehaviourRegisterQuestCommand(this));
-			this.mvc.Controller().RegisterCommand(BehaviourRegisterPlayfieldZoneNotification.ID, new Life.Controller.Commands.BehaviourRegisterPlayfieldZoneCommand(this));
-			this.mvc.Controller().RegisterCommand(BehaviourUnregisterPlayfieldZoneNotification.ID, new Life.Controller.Commands.BehaviourRegisterPlayfieldZoneCommand(this));
-			this.mvc.Controller().RegisterCommand(BehaviourFireEventRegisteredNotification.ID, new Life.Controller.Commands.BehaviourFireEventCommand(this));
-			this.mvc.Controller().RegisterCommand(BehaviourFireEventUnregisteredNotification.ID, new Life.Controller.Commands.BehaviourFireEventCommand(this));
+			this.mvc.GetController().RegisterCommand(BehaviourRegisterDemandNotification.ID, new Life.Controller.Commands.BehaviourRegisterDemandCommand(this));
+			this.mvc.GetController().RegisterCommand(BehaviourUnregisterDemandNotification.ID, new Life.Controller.Commands.BehaviourRegisterDemandCommand(this));
+			this.mvc.GetController().RegisterCommand(BehaviourRegisterTileObjectNotification.ID, new Life.Controller.Commands.BehaviourRegisterTileObjectCommand(this));
+			this.mvc.GetController().RegisterCommand(BehaviourUnregisterTileObjectNotification.ID, new Life.Controller.Commands.BehaviourRegisterTileObjectCommand(this));
+			this.mvc.GetController().RegisterCommand(BehaviourRegisterQuestNotification.ID, new Life.Controller.Commands.BehaviourRegisterQuestCommand(this));
+			this.mvc.GetController().RegisterCommand(BehaviourUnregisterQuestNotification.ID, new Life.Controller.Commands.BehaviourRegisterQuestCommand(this));
+			this.mvc.GetController().RegisterCommand(BehaviourRegisterPlayfieldZoneNotification.ID, new Life.Controller.Commands.BehaviourRegisterPlayfieldZoneCommand(this));
+			this.mvc.GetController().RegisterCommand(BehaviourUnregisterPlayfieldZoneNotification.ID, new Life.Controller.Commands.BehaviourRegisterPlayfieldZoneCommand(this));
+			this.mvc.GetController().RegisterCommand(BehaviourFireEventRegisteredNotification.ID, new Life.Controller.Commands.BehaviourFireEventCommand(this));
+			this.mvc.GetController().RegisterCommand(BehaviourFireEventUnregisteredNotification.ID, new Life.Controller.Commands.BehaviourFireEventCommand(this));
 		}
 
 		/// <summary>
@@ -151,8 +151,8 @@ namespace Life.Controller.Module
 		{
 			// The demand notification IDs are not in this list, so those commands stay registered
 			// after Dispose.
-			this.mvc.Controller().RemoveCommand(BehaviourRegisterTileObjectNotification.ID, BehaviourUnregisterTileObjectNotification.ID, BehaviourRegisterQuestNotification.ID, BehaviourUnregisterQuestNotification.ID, BehaviourRegisterPlayfieldZoneNotification.ID, BehaviourUnregisterPlayfieldZoneNotification.ID, BehaviourFireEventRegisteredNotification.ID, BehaviourFireEventUnregisteredNotification.ID);
-			this.mvc.Model().RemoveModelProxy<BehaviourProxy>();
+			this.mvc.GetController().RemoveCommand(BehaviourRegisterTileObjectNotification.ID, BehaviourUnregisterTileObjectNotification.ID, BehaviourRegisterQuestNotification.ID, BehaviourUnregisterQuestNotification.ID, BehaviourRegisterPlayfieldZoneNotification.ID, BehaviourUnregisterPlayfieldZoneNotification.ID, BehaviourFireEventRegisteredNotification.ID, BehaviourFireEventUnregisteredNotification.ID);
+			this.mvc.ModelHandler.RemoveModelProxy<BehaviourProxy>();
 
 			lock (this.jobList)
 			{
@@ -214,7 +214,7 @@ namespace Life.Controller.Module
 				// reaches it through ScheduleUpdate.
 				if (this.workerPools.TryGetValue(c, out targetPool))
 				{
-					targetPool.Enter(tickJob);
+					targetPool.Enqueue(tickJob);
 				}
 			}
 		}

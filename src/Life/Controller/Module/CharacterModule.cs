@@ -35,10 +35,10 @@ namespace Life.Controller.Module
 			this.mvc = a;
 			this.userProxyName = b;
 			this.characterProxy = new CharacterProxy();
-			this.mvc.Model().RegisterModelProxy(this.characterProxy);
+			this.mvc.ModelHandler.RegisterModelProxy(this.characterProxy);
 
-			this.mvc.Controller().RegisterCommand(CharacterCreateSingleNotification.ID, new Life.Controller.Commands.CharacterCreateCommand(this));
-			this.mvc.Controller().RegisterCommand(CharacterCreateListNotification.ID, new Life.Controller.Commands.CharacterCreateCommand(this));
+			this.mvc.GetController().RegisterCommand(CharacterCreateSingleNotification.ID, new Life.Controller.Commands.CharacterCreateCommand(this));
+			this.mvc.GetController().RegisterCommand(CharacterCreateListNotification.ID, new Life.Controller.Commands.CharacterCreateCommand(this));
 		}
 
 		private IUserProxy UserProxy
@@ -47,7 +47,7 @@ namespace Life.Controller.Module
 			{
 				// Looked up by name on every access and cast with as; if no IUserProxy is
 				// registered under that name, this returns null and CheckCharacterState throws.
-				return this.mvc.Model().RetrieveModelProxy(this.userProxyName) as IUserProxy;
+				return this.mvc.ModelHandler.RetrieveModelProxy(this.userProxyName) as IUserProxy;
 			}
 		}
 
@@ -56,8 +56,8 @@ namespace Life.Controller.Module
 		/// </summary>
 		public void Dispose()
 		{
-			this.mvc.Controller().RemoveCommand(CharacterCreateSingleNotification.ID, CharacterCreateListNotification.ID);
-			this.mvc.Model().RemoveModelProxy<CharacterProxy>();
+			this.mvc.GetController().RemoveCommand(CharacterCreateSingleNotification.ID, CharacterCreateListNotification.ID);
+			this.mvc.ModelHandler.RemoveModelProxy<CharacterProxy>();
 		}
 
 		/// <summary>

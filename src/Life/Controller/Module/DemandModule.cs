@@ -27,32 +27,32 @@ namespace Life.Controller.Module
             this.mvc = mvc;
             this.userProxyName = userProxyName;
             this.DemandProxy = new DemandProxy();
-            this.mvc.a().A(this.DemandProxy);
-            this.mvc.A().A(DemandCancelNotification.ID, new DemandCancelCommand(this));
-            this.mvc.A().A(DemandExpireNotification.ID, new DemandExpireCommand(this));
-            this.mvc.A().A(DemandIncreaseExecutedNotification.ID, new DemandIncreaseExecutedCommand(this));
-            this.mvc.A().A(DemandRenewNotification.ID, new DemandRenewCommand(this));
-            this.mvc.A().A(DemandSetupItemNotification.ID, new DemandSetupItemCommand(this));
-            this.mvc.A().A(DemandSetViewStateNotification.ID, new DemandSetViewStateCommand(this));
-            this.mvc.A().A(DemandStartupNotification.ID, new DemandStartupCommand(this));
+            this.mvc.ModelHandler.RegisterModelProxy(this.DemandProxy);
+            this.mvc.GetController().RegisterCommand(DemandCancelNotification.ID, new DemandCancelCommand(this));
+            this.mvc.GetController().RegisterCommand(DemandExpireNotification.ID, new DemandExpireCommand(this));
+            this.mvc.GetController().RegisterCommand(DemandIncreaseExecutedNotification.ID, new DemandIncreaseExecutedCommand(this));
+            this.mvc.GetController().RegisterCommand(DemandRenewNotification.ID, new DemandRenewCommand(this));
+            this.mvc.GetController().RegisterCommand(DemandSetupItemNotification.ID, new DemandSetupItemCommand(this));
+            this.mvc.GetController().RegisterCommand(DemandSetViewStateNotification.ID, new DemandSetViewStateCommand(this));
+            this.mvc.GetController().RegisterCommand(DemandStartupNotification.ID, new DemandStartupCommand(this));
         }
         
         internal IUserProxy A()
         {
-            return this.mvc.a().A(this.userProxyName) as IUserProxy;
+            return this.mvc.ModelHandler.RetrieveModelProxy(this.userProxyName) as IUserProxy;
         }
         
         public void Dispose()
         {
             // Only four of the seven commands registered in the constructor are listed here.
-            this.mvc.A().A(new string[]
+            this.mvc.GetController().RemoveCommand(new string[]
                         {
                             DemandRenewNotification.ID,
                             DemandSetupItemNotification.ID,
                             DemandSetViewStateNotification.ID,
                             DemandStartupNotification.ID
                         });
-            this.mvc.a().a<Life.Model.DemandProxy>();
+            this.mvc.ModelHandler.RemoveModelProxy<Life.Model.DemandProxy>();
         }
         
         private sealed class MarketPlaceOfferScore
@@ -99,10 +99,10 @@ namespace Life.Controller.Module
 
             foreach (DemandItem item in this.A().A().m().Where(c => Family.DemandCustom != c.c().y))
             {
-                this.mvc.A().A(new BehaviourRegisterDemandNotification {
+                this.mvc.GetController().SendNotification(new BehaviourRegisterDemandNotification {
                                     DemandItem = item, 
                                     Behaviour = new DemandDefaultBehaviour {
-                                                    Controller = this.mvc.A()
+                                                    Controller = this.mvc.GetController()
                                                 }
                                 });
             }
@@ -116,7 +116,7 @@ namespace Life.Controller.Module
                 return;
             }
 
-            this.mvc.A().A(new PlayerBookNotification
+            this.mvc.GetController().SendNotification(new PlayerBookNotification
                                 {
                                     DefinitionId = demandDefinition.X, 
                                     Callback = this.OnDemandBooked
@@ -144,7 +144,7 @@ namespace Life.Controller.Module
             foreach (DemandOfferItem entry in item.h())
             {
                 OfferDefinition definition = this.A().A().Definitions.G().A(entry.D());
-                this.mvc.A().A(new OfferCreateSingleNotification {
+                this.mvc.GetController().SendNotification(new OfferCreateSingleNotification {
                                     Definition = definition, 
                                     Count = entry.E(), 
                                     Share = entry.F(), 
@@ -180,7 +180,7 @@ namespace Life.Controller.Module
             foreach (DemandOfferItem entry in item.h())
             {
                 OfferDefinition definition = this.A().A().Definitions.G().A(entry.D());
-                this.mvc.A().A(new OfferCreateSingleNotification {
+                this.mvc.GetController().SendNotification(new OfferCreateSingleNotification {
                                     Definition = definition, 
                                     Count = entry.E(), 
                                     Share = entry.F(), 
@@ -276,7 +276,7 @@ namespace Life.Controller.Module
             // Only the scores grouped under the rarity definition with id 12 take part in the
             // selection; scores grouped under other keys are built but never read here.
             RandomList<MarketPlaceOfferScore> r = scoreDefinitions[this.A().A().Definitions.B().A(rarityDefinitionId)];
-            r.a();
+            r.Shuffle();
             // Min and Max throw on an empty sequence, so this needs at least one score under that
             // rarity key.
             double totalScoreMin = r.Min(c => c.Score);
@@ -341,7 +341,7 @@ namespace Life.Controller.Module
 
             foreach (MarketPlaceOfferScore entry in selectedOfferScores)
             {
-                this.mvc.A().A(new PlayerBookNotification
+                this.mvc.GetController().SendNotification(new PlayerBookNotification
                                     {
                                         DefinitionId = 9365,
                                         Silent = true,
@@ -370,7 +370,7 @@ namespace Life.Controller.Module
             // selected total and accepted for this item is granted. First throws if none
             // qualifies, and Add above throws if two rewards share a threshold.
             KeyValuePair<double, RewardDefinition> selectedReward = rewards.Reverse().First(c => c.Key < selectedScoresTotalScore && c.Value.A(item.B()));
-            this.mvc.A().A(new PlayerRewardsNotification
+            this.mvc.GetController().SendNotification(new PlayerRewardsNotification
                                     {
                                         ParentItem = item,
                                         RewardDefinitions = new RewardDefinition[] { selectedReward.Value },

@@ -39,17 +39,17 @@ namespace Life.Controller.Module
             this.mvcHandler = mvcHandler;
             this.userProxyName = userProxyName;
 
-            this.mvcHandler.Controller().Register(FortuneWheelStartUpNotification.ID, new CastleLife.Controller.Commands.FortuneWheelCommands(this));
+            this.mvcHandler.GetController().RegisterCommand(FortuneWheelStartUpNotification.ID, new CastleLife.Controller.Commands.FortuneWheelCommands(this));
         }
 
         public void Dispose()
         {
-            this.mvcHandler.Controller().Remove(FortuneWheelStartUpNotification.ID);
+            this.mvcHandler.GetController().RemoveCommand(FortuneWheelStartUpNotification.ID);
         }
 
         public void StartUp(uint entityDefinitionId)
         {
-            var userProxy = this.mvcHandler.Model().Retrieve(this.userProxyName) as IUserProxy;
+            var userProxy = this.mvcHandler.ModelHandler.RetrieveModelProxy(this.userProxyName) as IUserProxy;
             // Looks up an existing demand with this definition before booking a new one.
             var fortuneWheelDemand = userProxy.User().AllDemand().ItemById(entityDefinitionId);
 
@@ -57,11 +57,11 @@ namespace Life.Controller.Module
             {
                 // Relies on the callback running before TriggerNotification returns; otherwise the
                 // registration below receives null.
-                this.mvcHandler.Controller().TriggerNotification(new PlayerBookNotification{ DefinitionId = entityDefinitionId, Callback=(IList<RootItem> items) => { fortuneWheelDemand = items.FirstOrNull() as DemandItem; }});
+                this.mvcHandler.GetController().SendNotification(new PlayerBookNotification{ DefinitionId = entityDefinitionId, Callback=(IList<RootItem> items) => { fortuneWheelDemand = items.FirstOrNull() as DemandItem; }});
             }
 
             // A fresh behaviour is registered on every start-up call.
-            this.mvcHandler.Controller().TriggerNotification(new BehaviourRegisterDemandNotification{ DemandItem=fortuneWheelDemand, Behaviour = new CastleLife.Controller.Behaviour.DemandFortuneWheelBehaviour(mvcHandler.Controller())});
+            this.mvcHandler.GetController().SendNotification(new BehaviourRegisterDemandNotification{ DemandItem=fortuneWheelDemand, Behaviour = new CastleLife.Controller.Behaviour.DemandFortuneWheelBehaviour(mvcHandler.GetController())});
         }
     }
 }

@@ -25,11 +25,11 @@ namespace Life.Controller.Module
             this.userProxyName = userProxyName;
             this.offerProxy = new OfferProxy();
             this.mvc.ModelHandler.RegisterModelProxy(this.offerProxy);
-            this.mvc.Controller.RegisterCommand(CustomNotificationBase<OfferCreateSingleNotification>.ID, new Commands.OfferCreateCommand(this));
-            this.mvc.Controller.RegisterCommand(CustomNotificationBase<OfferCreateListNotification>.ID, new Commands.OfferCreateCommand(this));
-            this.mvc.Controller.RegisterCommand(CustomNotificationBase<OfferUpdateSingleNotification>.ID, new Commands.OfferUpdateCommand(this));
-            this.mvc.Controller.RegisterCommand(CustomNotificationBase<OfferUpdateListNotification>.ID, new Commands.OfferUpdateCommand(this));
-            this.mvc.Controller.RegisterCommand(CustomNotificationBase<OfferExecuteNotification>.ID, new Commands.OfferExecuteCommand(this));
+            this.mvc.GetController().RegisterCommand(CustomNotificationBase<OfferCreateSingleNotification>.ID, new Commands.OfferCreateCommand(this));
+            this.mvc.GetController().RegisterCommand(CustomNotificationBase<OfferCreateListNotification>.ID, new Commands.OfferCreateCommand(this));
+            this.mvc.GetController().RegisterCommand(CustomNotificationBase<OfferUpdateSingleNotification>.ID, new Commands.OfferUpdateCommand(this));
+            this.mvc.GetController().RegisterCommand(CustomNotificationBase<OfferUpdateListNotification>.ID, new Commands.OfferUpdateCommand(this));
+            this.mvc.GetController().RegisterCommand(CustomNotificationBase<OfferExecuteNotification>.ID, new Commands.OfferExecuteCommand(this));
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace Life.Controller.Module
 
         public void Dispose()
         {
-            this.mvc.Controller.RemoveCommand(new string[] { CustomNotificationBase<OfferCreateSingleNotification>.ID, CustomNotificationBase<OfferCreateListNotification>.ID, CustomNotificationBase<OfferUpdateSingleNotification>.ID, CustomNotificationBase<OfferUpdateListNotification>.ID, CustomNotificationBase<OfferExecuteNotification>.ID });
+            this.mvc.GetController().RemoveCommand(new string[] { CustomNotificationBase<OfferCreateSingleNotification>.ID, CustomNotificationBase<OfferCreateListNotification>.ID, CustomNotificationBase<OfferUpdateSingleNotification>.ID, CustomNotificationBase<OfferUpdateListNotification>.ID, CustomNotificationBase<OfferExecuteNotification>.ID });
             this.mvc.ModelHandler.RemoveModelProxy<OfferProxy>();
         }
 
@@ -134,12 +134,12 @@ namespace Life.Controller.Module
             }
             else
             {
-                this.mvc.Controller.SendNotification(new PlayerChargesDebitNotification { ChargeDefinitions = offerItem.Definition.ChargeDefinitions, Count = offerItem.Count, Share = offerItem.Share });
+                this.mvc.GetController().SendNotification(new PlayerChargesDebitNotification { ChargeDefinitions = offerItem.Definition.ChargeDefinitions, Count = offerItem.Count, Share = offerItem.Share });
                 try
                 {
                     if (null != offerItem.Definition.BookingPrototypeDefinition)
                     {
-                        Controller controller = this.mvc.Controller;
+                        Controller controller = this.mvc.GetController();
                         PlayerBookNotification localNotification = new PlayerBookNotification {
                             Amount = offerItem.Definition.BookingPrototypeAmount,
                             DefinitionId = offerItem.Definition.BookingPrototypeDefinition.DefinitionId
@@ -153,7 +153,7 @@ namespace Life.Controller.Module
                                 {
                                     bookedItems2.AddRange(i);
                                     bookedItems2.Where<RootItem>(r => !r.IsResource()).ForEach<RootItem>(delegate (RootItem b) {
-                                        this.mvc.Controller.SendNotification(new PlayerChargesBailmentNotification { ChargeDefinitions = offerItem.Definition.ChargeDefinitions, Share = offerItem.Share, LinkedItem = b });
+                                        this.mvc.GetController().SendNotification(new PlayerChargesBailmentNotification { ChargeDefinitions = offerItem.Definition.ChargeDefinitions, Share = offerItem.Share, LinkedItem = b });
                                     });
                                 }
                             };
@@ -165,18 +165,18 @@ namespace Life.Controller.Module
                     {
                         // Reward factor is Count times Share, e.g. 3 units at share 0.5 gives
                         // factor 1.5.
-                        this.mvc.Controller.SendNotification(new PlayerRewardsNotification { RewardDefinitions = offerItem.Definition.BookingRewards, Factor = offerItem.Count * offerItem.Share, Silent = true, ParentItem = owner as RootItem });
+                        this.mvc.GetController().SendNotification(new PlayerRewardsNotification { RewardDefinitions = offerItem.Definition.BookingRewards, Factor = offerItem.Count * offerItem.Share, Silent = true, ParentItem = owner as RootItem });
                     }
                     if (0 < offerItem.Definition.UpfrontRewards.Count)
                     {
-                        this.mvc.Controller.SendNotification(new PlayerRewardsNotification { RewardDefinitions = offerItem.Definition.UpfrontRewards, Factor = offerItem.Count * offerItem.Share, RewardType = RewardDefinition.RewardType.Upfront, Silent = true, ParentItem = owner as RootItem });
+                        this.mvc.GetController().SendNotification(new PlayerRewardsNotification { RewardDefinitions = offerItem.Definition.UpfrontRewards, Factor = offerItem.Count * offerItem.Share, RewardType = RewardDefinition.RewardType.Upfront, Silent = true, ParentItem = owner as RootItem });
                     }
                     offerItem.State = OfferState.Booked;
                 }
                 catch (PlayerModuleException)
                 {
                     // Refund mirrors the debit with identical definitions, count and share.
-                    this.mvc.Controller.SendNotification(new PlayerChargesRefundNotification { ChargeDefinitions = offerItem.Definition.ChargeDefinitions, Count = offerItem.Count, Share = offerItem.Share });
+                    this.mvc.GetController().SendNotification(new PlayerChargesRefundNotification { ChargeDefinitions = offerItem.Definition.ChargeDefinitions, Count = offerItem.Count, Share = offerItem.Share });
                     throw;
                 }
                 // The proxy is always notified at least once, with index 0 and no item when

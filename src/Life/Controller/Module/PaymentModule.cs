@@ -43,7 +43,7 @@ namespace Life.Controller.Module
       this.userProxyName = userProxyName;
       this.paymentImplementor = paymentImplementor;
 
-      mvc.Controller.RegisterCommand(PaymentStartupNotification.ID, new PaymentStartupCommand(this));
+      mvc.GetController().RegisterCommand(PaymentStartupNotification.ID, new PaymentStartupCommand(this));
     }
 
     /// <summary>Gets the user proxy.</summary>
@@ -52,7 +52,7 @@ namespace Life.Controller.Module
     {
       get
       {
-        return mvc.Model.RetrieveProxy(userProxyName) as Model.IUserProxy;
+        return mvc.ModelHandler.RetrieveModelProxy(userProxyName) as Model.IUserProxy;
       }
     }
 
@@ -82,7 +82,7 @@ namespace Life.Controller.Module
         Shutdown();
       }
 
-      mvc.Controller.RemoveCommand(PaymentStartupNotification.ID);
+      mvc.GetController().RemoveCommand(PaymentStartupNotification.ID);
     }
 
     #region Module methods
@@ -118,13 +118,13 @@ namespace Life.Controller.Module
 
       try
       {
-        if (mvc.Controller.IsRegistered(RemotePurchaseMandateRequestNotification.ID))
+        if (mvc.GetController().IsRegistered(RemotePurchaseMandateRequestNotification.ID))
         {
           var notification = new RemotePurchaseMandateRequestNotification();
           notification.Package = productId;
           notification.Callback = (package, nonceValue) => { nonce = nonceValue; };
 
-          mvc.Controller.Notify(notification);
+          mvc.GetController().SendNotification(notification);
         }
 
         PaymentProxy.Purchase(productId, nonce);
@@ -140,9 +140,9 @@ namespace Life.Controller.Module
     {
       Executed = false;
 
-      mvc.Controller.RemoveCommand(PaymentRetrieveNotification.ID);
-      mvc.Controller.RemoveCommand(PaymentPurchaseNotification.ID);
-      mvc.Controller.RemoveCommand(PaymentShutdownNotification.ID);
+      mvc.GetController().RemoveCommand(PaymentRetrieveNotification.ID);
+      mvc.GetController().RemoveCommand(PaymentPurchaseNotification.ID);
+      mvc.GetController().RemoveCommand(PaymentShutdownNotification.ID);
 
       if (paymentImplementor != null)
       {
@@ -172,7 +172,7 @@ namespace Life.Controller.Module
 
       try
       {
-        if (mvc.Controller.IsRegistered(RemotePurchaseVerifyRequestNotification.ID))
+        if (mvc.GetController().IsRegistered(RemotePurchaseVerifyRequestNotification.ID))
         {
           var notification = new RemotePurchaseVerifyRequestNotification();
           notification.PurchaseData = purchaseData;
@@ -180,7 +180,7 @@ namespace Life.Controller.Module
           notification.Receipt = receipt;
           notification.Callback = (verifyData) => { verifyDataReturn = verifyData; };
 
-          mvc.Controller.Notify(notification);
+          mvc.GetController().SendNotification(notification);
         }
       }
       catch
@@ -208,7 +208,7 @@ namespace Life.Controller.Module
       Executed = startupSuccess;
       PaymentProxy = new Model.PaymentProxy(paymentImplementor);
 
-      mvc.Model.RegisterProxy(PaymentProxy);
+      mvc.ModelHandler.RegisterModelProxy(PaymentProxy);
 
       if (startupSuccess == false)
       {
@@ -221,9 +221,9 @@ namespace Life.Controller.Module
         paymentImplementor.RetrieveMandates(UserProxy.Player.Definitions.Offers.Definitions.Select(HandleOfferId));
       }
 
-      mvc.Controller.RegisterCommand(PaymentRetrieveNotification.ID, new PaymentRetrieveCommand(this));
-      mvc.Controller.RegisterCommand(PaymentPurchaseNotification.ID, new PaymentPurchaseCommand(this));
-      mvc.Controller.RegisterCommand(PaymentShutdownNotification.ID, new PaymentShutdownCommand(this));
+      mvc.GetController().RegisterCommand(PaymentRetrieveNotification.ID, new PaymentRetrieveCommand(this));
+      mvc.GetController().RegisterCommand(PaymentPurchaseNotification.ID, new PaymentPurchaseCommand(this));
+      mvc.GetController().RegisterCommand(PaymentShutdownNotification.ID, new PaymentShutdownCommand(this));
     }
 
     #region Payment import methods
@@ -250,8 +250,8 @@ namespace Life.Controller.Module
         return false;
       }
 
-      if (!mvc.Controller.IsRegistered(OfferCreateSingleNotification.ID) ||
-          !mvc.Controller.IsRegistered(OfferExecuteNotification.ID))
+      if (!mvc.GetController().IsRegistered(OfferCreateSingleNotification.ID) ||
+          !mvc.GetController().IsRegistered(OfferExecuteNotification.ID))
       {
         Log.Error("Payment handling failed", "Could not buy offer, command notifications not available.");
         return false;
@@ -274,16 +274,16 @@ namespace Life.Controller.Module
               var notifyProgress = new ProgressPushScoreNotification();
               notifyProgress.Weight = ProgressScoreWeight.Forced;
 
-              mvc.Controller.Notify(notifyProgress);
+              mvc.GetController().SendNotification(notifyProgress);
 
               purchaseResult = true;
             }
           };
 
-          mvc.Controller.Notify(execute);
+          mvc.GetController().SendNotification(execute);
         };
 
-        mvc.Controller.Notify(notification);
+        mvc.GetController().SendNotification(notification);
       }
       catch (Exception ex)
       {

@@ -62,7 +62,7 @@ namespace Life.Controller.Module
 
             this.PlayerProxy = new PlayerProxy(itemManager, transactionManager, container);
             this.PlayerProxy.SetTime(getTickDelegate());
-            this.mvc.Model.Register(PlayerProxy);
+            this.mvc.ModelHandler.RegisterModelProxy(PlayerProxy);
 
             if (this.updateHandler != null)
             {
@@ -71,36 +71,36 @@ namespace Life.Controller.Module
             }
 
             // Charges.
-            this.mvc.Controller.Register(PlayerChargesDebitNotification.ID, new PlayerChargeCommand(this));
-            this.mvc.Controller.Register(PlayerChargesBailmentNotification.ID, new PlayerChargeCommand(this));
-            this.mvc.Controller.Register(PlayerChargesRefundNotification.ID, new PlayerChargeCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerChargesDebitNotification.ID, new PlayerChargeCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerChargesBailmentNotification.ID, new PlayerChargeCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerChargesRefundNotification.ID, new PlayerChargeCommand(this));
 
             // Rewards.
-            this.mvc.Controller.Register(PlayerRewardUpfrontNotification.ID, new PlayerRewardUpfrontCommand(this));
-            this.mvc.Controller.Register(PlayerRewardsNotification.ID, new PlayerRewardCommand(this));
-            this.mvc.Controller.Register(PlayerBookNotification.ID, new PlayerBookCommand(this));
-            this.mvc.Controller.Register(PlayerDebitSingleNotification.ID, new PlayerDebitCommand(this));
-            this.mvc.Controller.Register(PlayerDebitListNotification.ID, new PlayerDebitCommand(this));
-            this.mvc.Controller.Register(PlayerDismissRewardsNotification.ID, new PlayerRewardCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerRewardUpfrontNotification.ID, new PlayerRewardUpfrontCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerRewardsNotification.ID, new PlayerRewardCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerBookNotification.ID, new PlayerBookCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerDebitSingleNotification.ID, new PlayerDebitCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerDebitListNotification.ID, new PlayerDebitCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerDismissRewardsNotification.ID, new PlayerRewardCommand(this));
 
             // Repositories.
-            this.mvc.Controller.Register(PlayerSwitchRepositoryNotification.ID, new PlayerSwitchRepositoryCommand(this));
-            this.mvc.Controller.Register(PlayerRemoveFromRepositoriesNotification.ID, new PlayerRemoveFromRepositoriesCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerSwitchRepositoryNotification.ID, new PlayerSwitchRepositoryCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerRemoveFromRepositoriesNotification.ID, new PlayerRemoveFromRepositoriesCommand(this));
 
             // Collection.
-            this.mvc.Controller.Register(PlayerHandleTransactionsNotification.ID, new PlayerHandleTransactionsCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerHandleTransactionsNotification.ID, new PlayerHandleTransactionsCommand(this));
 
             // Start up.
-            this.mvc.Controller.Register(PlayerSetupRepositoriesNotification.ID, new PlayerSetupRepositoriesCommand(this));
-            this.mvc.Controller.Register(PlayerSetupTileObjectsNotification.ID, new PlayerSetupTileObjectsCommand(this));
-            this.mvc.Controller.Register(PlayerExpireDurationNotification.ID, new PlayerExpireCommand(this));
-            this.mvc.Controller.Register(PlayerExpireFixedNotification.ID, new PlayerExpireCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerSetupRepositoriesNotification.ID, new PlayerSetupRepositoriesCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerSetupTileObjectsNotification.ID, new PlayerSetupTileObjectsCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerExpireDurationNotification.ID, new PlayerExpireCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerExpireFixedNotification.ID, new PlayerExpireCommand(this));
 
 
             // Bank.
-            this.mvc.Controller.Register(PlayerTrustAccountStoreNotification.ID, new PlayerTrustAccountCommand(this));
-            this.mvc.Controller.Register(PlayerTrustAccountClearNotification.ID, new PlayerTrustAccountCommand(this));
-            this.mvc.Controller.Register(PlayerTrustAccountDebitNotification.ID, new PlayerTrustAccountCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerTrustAccountStoreNotification.ID, new PlayerTrustAccountCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerTrustAccountClearNotification.ID, new PlayerTrustAccountCommand(this));
+            this.mvc.GetController().RegisterCommand(PlayerTrustAccountDebitNotification.ID, new PlayerTrustAccountCommand(this));
         }
 
         #region Dispose
@@ -108,7 +108,7 @@ namespace Life.Controller.Module
         /// <inheritdoc />
         public void Dispose()
         {
-            this.mvc.Controller.Remove(PlayerChargesDebitNotification.ID,
+            this.mvc.GetController().RemoveCommand(PlayerChargesDebitNotification.ID,
                 PlayerChargesBailmentNotification.ID,
                 PlayerChargesRefundNotification.ID,
                 PlayerRewardUpfrontNotification.ID,
@@ -135,7 +135,7 @@ namespace Life.Controller.Module
                 this.updateHandler.Remove(this.UpdateMinute);
             }
 
-            this.mvc.Model.Remove<PlayerProxy>();
+            this.mvc.ModelHandler.RemoveModelProxy<PlayerProxy>();
         }
 
         #endregion
@@ -426,7 +426,7 @@ namespace Life.Controller.Module
 
             if (0 < rewards.Count)
             {
-                this.mvc.Controller.Notify(
+                this.mvc.GetController().SendNotification(
                     new PlayerDebitListNotification
                     {
                         ItemIds = rewards.Select(reward => reward.Id),
@@ -1161,7 +1161,7 @@ namespace Life.Controller.Module
             List<RootItem> expired;
             if (PlayerProxy.CollectExpired(out expired))
             {
-                this.mvc.Controller.Notify(new PlayerDebitListNotification
+                this.mvc.GetController().SendNotification(new PlayerDebitListNotification
                     {
                         ItemIds = expired.Select(c => c.Id)
                     });

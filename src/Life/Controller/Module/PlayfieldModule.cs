@@ -53,26 +53,26 @@ namespace Life.Controller.Module
       this.userProxyName = userProxyName;
 
       PlayfieldProxy = new PlayfieldProxy ();
-      this.mvc.Model.Register (PlayfieldProxy);
+      this.mvc.ModelHandler.Register (PlayfieldProxy);
 
       // The place, replace and cancel offer IDs each get their own PlayfieldTileObjectOfferCommand
       // instance; the widget and harvest-produce pairs are set up the same way.
-      this.mvc.Controller.Register (PlayfieldTileObjectCreateNotification.ID, new PlayfieldTileObjectCreateCommand (this));
-      this.mvc.Controller.Register (PlayfieldTileObjectRemoveNotification.ID, new PlayfieldTileObjectRemoveCommand (this));
-      this.mvc.Controller.Register (PlayfieldTileObjectPlaceOfferNotification.ID, new PlayfieldTileObjectOfferCommand (this));
-      this.mvc.Controller.Register (PlayfieldTileObjectPlaceNotification.ID, new PlayfieldTileObjectPlaceCommand (this));
-      this.mvc.Controller.Register (PlayfieldTileObjectReplaceOfferNotification.ID, new PlayfieldTileObjectOfferCommand (this));
-      this.mvc.Controller.Register (PlayfieldTileObjectCancelOfferNotification.ID, new PlayfieldTileObjectOfferCommand (this));
-      this.mvc.Controller.Register (PlayfieldTileObjectBookWidgetNotification.ID, new PlayfieldTileObjectWidgetOfferCommand (this));
-      this.mvc.Controller.Register (PlayfieldTileObjectRemoveWidgetNotification.ID, new PlayfieldTileObjectWidgetOfferCommand (this));
-      this.mvc.Controller.Register (PlayfieldTileObjectSetViewStateNotification.ID, new PlayfieldSetTileObjectSetViewStateCommand (this));
-      this.mvc.Controller.Register (PlayfieldTileObjectSetActionStateNotification.ID, new PlayfieldSetTileObjectSetActionStateCommand (this));
-      this.mvc.Controller.Register (PlayfieldChangeFocusListNotification.ID, new PlayfieldChangeFocusListCommand (this));
-      this.mvc.Controller.Register (PlayfieldChangeActiveNotification.ID, new PlayfieldChangeActiveCommand (this));
-      this.mvc.Controller.Register (PlayfieldSetupTileObjectsBehaviourNotification.ID, new PlayfieldSetupTileObjectsBehaviourCommand (this));
-      this.mvc.Controller.Register (PlayfieldZoneOfferNotification.ID, new PlayfieldZoneOfferCommand (this));
-      this.mvc.Controller.Register (PlayfieldHarvestBuildingExecuteProduceOfferNotification.ID, new PlayfieldHarvestBuildingProduceOfferCommand (this));
-      this.mvc.Controller.Register (PlayfieldHarvestBuildingCancelProduceOfferNotification.ID, new PlayfieldHarvestBuildingProduceOfferCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldTileObjectCreateNotification.ID, new PlayfieldTileObjectCreateCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldTileObjectRemoveNotification.ID, new PlayfieldTileObjectRemoveCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldTileObjectPlaceOfferNotification.ID, new PlayfieldTileObjectOfferCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldTileObjectPlaceNotification.ID, new PlayfieldTileObjectPlaceCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldTileObjectReplaceOfferNotification.ID, new PlayfieldTileObjectOfferCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldTileObjectCancelOfferNotification.ID, new PlayfieldTileObjectOfferCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldTileObjectBookWidgetNotification.ID, new PlayfieldTileObjectWidgetOfferCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldTileObjectRemoveWidgetNotification.ID, new PlayfieldTileObjectWidgetOfferCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldTileObjectSetViewStateNotification.ID, new PlayfieldSetTileObjectSetViewStateCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldTileObjectSetActionStateNotification.ID, new PlayfieldSetTileObjectSetActionStateCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldChangeFocusListNotification.ID, new PlayfieldChangeFocusListCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldChangeActiveNotification.ID, new PlayfieldChangeActiveCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldSetupTileObjectsBehaviourNotification.ID, new PlayfieldSetupTileObjectsBehaviourCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldZoneOfferNotification.ID, new PlayfieldZoneOfferCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldHarvestBuildingExecuteProduceOfferNotification.ID, new PlayfieldHarvestBuildingProduceOfferCommand (this));
+      this.mvc.GetController().RegisterCommand (PlayfieldHarvestBuildingCancelProduceOfferNotification.ID, new PlayfieldHarvestBuildingProduceOfferCommand (this));
     }
 
     /// <summary>
@@ -83,13 +83,13 @@ namespace Life.Controller.Module
     {
       get
       {
-        return mvc.Model [userProxyName] as IUserProxy;
+        return mvc.ModelHandler [userProxyName] as IUserProxy;
       }
     }
 
     public void Dispose ()
     {
-      this.mvc.Controller.Remove (
+      this.mvc.GetController().RemoveCommand (
         PlayfieldTileObjectCreateNotification.ID,
         PlayfieldTileObjectRemoveNotification.ID,
         PlayfieldTileObjectPlaceOfferNotification.ID,
@@ -107,7 +107,7 @@ namespace Life.Controller.Module
         PlayfieldHarvestBuildingExecuteProduceOfferNotification.ID,
         PlayfieldHarvestBuildingCancelProduceOfferNotification.ID);
 
-      this.mvc.Model.Remove<PlayfieldProxy> ();
+      this.mvc.ModelHandler.Remove<PlayfieldProxy> ();
     }
 
     #region Import/Export
@@ -174,7 +174,7 @@ namespace Life.Controller.Module
           // changed its repository first.
           if (!p_Playfield.Equals (repositoryItem))
           {
-            this.mvc.Controller.SendNotification (new PlayerSwitchRepositoryNotification {
+            this.mvc.GetController().SendNotification (new PlayerSwitchRepositoryNotification {
               Item = tileObjectItem,
               Target = p_Playfield,
               Silent = true
@@ -202,7 +202,7 @@ namespace Life.Controller.Module
     internal IEnumerable<TileObjectItem> TileObjectOffer (OfferItem offerItem, PlayfieldItem playfieldItem, int positionTileX, int positionTileZ, byte rotation)
     {
       var created = new List<TileObjectItem> ();
-      this.mvc.Controller.SendNotification (new OfferExecuteNotification {
+      this.mvc.GetController().SendNotification (new OfferExecuteNotification {
         OfferItem = offerItem,
         Callback = delegate(bool success, IList<RootItem> items) {
           // Non-tile-object results of the offer are skipped. The trust account is stored before
@@ -234,7 +234,7 @@ namespace Life.Controller.Module
       }
 
       TileObjectItem created = null;
-      this.mvc.Controller.SendNotification (new OfferExecuteNotification {
+      this.mvc.GetController().SendNotification (new OfferExecuteNotification {
         OfferItem = offerItem,
         Callback = delegate(bool success, IList<RootItem> items) {
           // An empty result list makes items[0] throw. A first item that is not a tile object
@@ -272,7 +272,7 @@ namespace Life.Controller.Module
     /// </summary>
     internal void TileObjectCannotReplace (TileObjectItem tileObjectItem)
     {
-      this.mvc.Controller.SendNotification (new PlayerTrustAccountClearNotification {
+      this.mvc.GetController().SendNotification (new PlayerTrustAccountClearNotification {
         ParentItem = tileObjectItem
       });
     }
@@ -288,17 +288,17 @@ namespace Life.Controller.Module
         throw new ArgumentNullException (Locale.PLAYFIELD_TILEOBJECTITEM_IS_NULL);
       }
 
-      this.mvc.Controller.SendNotification (new BehaviourUnregisterTileObjectNotification {
+      this.mvc.GetController().SendNotification (new BehaviourUnregisterTileObjectNotification {
         TileObjectItem = tileObjectItem
       });
 
           // Make sure the repositories are aware of it __before__ the PlayerDebit removes its index
-      this.mvc.Controller.SendNotification (new PlayerRemoveFromRepositoriesNotification {
+      this.mvc.GetController().SendNotification (new PlayerRemoveFromRepositoriesNotification {
         Item = tileObjectItem,
         Silent = true
       });
 
-      this.mvc.Controller.SendNotification (new PlayerDebitSingleNotification {
+      this.mvc.GetController().SendNotification (new PlayerDebitSingleNotification {
         ItemId = tileObjectItem.Id,
         Silent = true
       });
@@ -307,7 +307,7 @@ namespace Life.Controller.Module
       // debiting starts, so the debits cannot change the collection while it is being walked.
       foreach (WidgetItem widget in tileObjectItem.Widgets.All.Where (x => x.Owner == tileObjectItem.Id).ToList ())
       {
-        this.mvc.Controller.SendNotification (new PlayerDebitSingleNotification {
+        this.mvc.GetController().SendNotification (new PlayerDebitSingleNotification {
           ItemId = widget.Id,
           Silent = true
         });
@@ -321,7 +321,7 @@ namespace Life.Controller.Module
     {
 
       var created = new List<PlayfieldZoneItem> ();
-      this.mvc.Controller.SendNotification (new OfferExecuteNotification {
+      this.mvc.GetController().SendNotification (new OfferExecuteNotification {
         OfferItem = offerItem,
         Callback = delegate(bool success, IList<RootItem> items) {
           for (int i = 0; i < items.Count; i++)
@@ -385,13 +385,13 @@ namespace Life.Controller.Module
         }
       }
 
-      this.mvc.Controller.SendNotification (new OfferExecuteNotification {
+      this.mvc.GetController().SendNotification (new OfferExecuteNotification {
         OfferItem = offerItem,
         Callback = delegate(bool success, IList<RootItem> items) {
           if (success)
           {
                 // Positively tell its Behaviour to start Producing
-                this.mvc.Controller.SendNotification (new BehaviourFireEventRegisteredNotification {
+                this.mvc.GetController().SendNotification (new BehaviourFireEventRegisteredNotification {
               BehaviourTreeEvent = new PlayfieldStartProductionEvent (producer),
               BehaviourActor = parentHarvestBuildingItem
             });
@@ -416,7 +416,7 @@ namespace Life.Controller.Module
         throw new ArgumentException (string.Format (Locale.PLAYFIELD_WIDGET_OFFER_HAS_WRONG_FAMILY, offerItem.Definition.Family));
       }
 
-      this.mvc.Controller.SendNotification (new OfferExecuteNotification {
+      this.mvc.GetController().SendNotification (new OfferExecuteNotification {
         OfferItem = offerItem,
         Owner = parentTileObjectItem,
         Callback = delegate(bool success, IList<RootItem> items) {
@@ -448,13 +448,13 @@ namespace Life.Controller.Module
         throw new ArgumentException (string.Format (Locale.PLAYFIELD_WIDGET_REMOVE_HAS_WRONG_FAMILY, offerItem.Definition.Family));
       }
 
-      this.mvc.Controller.SendNotification (new OfferExecuteNotification {
+      this.mvc.GetController().SendNotification (new OfferExecuteNotification {
         OfferItem = offerItem,
         Owner = parentTileObjectItem,
         Callback = delegate(bool success, IList<RootItem> items) {
           if (success)
           {
-            this.mvc.Controller.SendNotification (new PlayerDebitSingleNotification {
+            this.mvc.GetController().SendNotification (new PlayerDebitSingleNotification {
               ItemId = widgetItem.Id,
             });
           }
@@ -467,7 +467,7 @@ namespace Life.Controller.Module
     /// </summary>
     private void TileObjectStoreTrustAccount (TileObjectItem tileObjectItem, OfferItem offerItem)
     {
-      this.mvc.Controller.SendNotification (new PlayerTrustAccountStoreNotification {
+      this.mvc.GetController().SendNotification (new PlayerTrustAccountStoreNotification {
         Invoices = offerItem.Invoices,
         ParentItem = tileObjectItem
       });
@@ -563,8 +563,8 @@ namespace Life.Controller.Module
 
       if (behaviour != null)
       {
-        behaviour.Reinitialize (this.mvc.Controller);
-        this.mvc.Controller.SendNotification (new BehaviourRegisterTileObjectNotification {
+        behaviour.Reinitialize (this.mvc.GetController());
+        this.mvc.GetController().SendNotification (new BehaviourRegisterTileObjectNotification {
           TileObjectItem = tileObjectItem,
           Behaviour = behaviour
         });
@@ -577,8 +577,8 @@ namespace Life.Controller.Module
     internal void TileObjectOfferBehaviour (PlayfieldZoneItem playfieldZoneItem)
     {
       PlayfieldZoneBehaviourBase behaviour = new PlayfieldZoneDefaultBehaviour ();
-      behaviour.Reinitialize (this.mvc.Controller);
-      this.mvc.Controller.SendNotification (new BehaviourRegisterPlayfieldZoneNotification {
+      behaviour.Reinitialize (this.mvc.GetController());
+      this.mvc.GetController().SendNotification (new BehaviourRegisterPlayfieldZoneNotification {
         PlayfieldZoneItem = playfieldZoneItem,
         Behaviour = behaviour
       });

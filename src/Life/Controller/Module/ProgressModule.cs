@@ -28,21 +28,21 @@ namespace Life.Controller.Module
       this.ProgressProxy = new ProgressProxy(manager);
       // The proxy must be registered before the commands, because the commands reach it through
       // this module.
-      this.mvc.a().A((IModelProxy) this.ProgressProxy);
-      this.mvc.A().A(CustomNotificationBase<ProgressSaveNotification>.ID, new ProgressSaveCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressSaveCloudNotification>.ID, new ProgressSaveCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressPushScoreNotification>.ID, new ProgressPushScoreCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressFetchNotification>.ID, new ProgressLoadCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressAdoptNotification>.ID, new ProgressLoadCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressBackupLocalNotification>.ID, new ProgressBackupCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressBackupSupportNotification>.ID, new ProgressBackupCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressBackupRemoteNotification>.ID, new ProgressBackupCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressStartupNotification>.ID, new ProgressStartupCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressShutdownNotification>.ID, new ProgressShutdownCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressResetNotification>.ID, new ProgressResetCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressRestoreRemoteNotification>.ID, new ProgressRestoreCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressRecheckCloudNotification>.ID, new ProgressRecheckCommand(this));
-      this.mvc.A().A(CustomNotificationBase<ProgressFetchCompareNotification>.ID, new ProgressLoadCommand(this));
+      this.mvc.ModelHandler.RegisterModelProxy((IModelProxy) this.ProgressProxy);
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressSaveNotification>.ID, new ProgressSaveCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressSaveCloudNotification>.ID, new ProgressSaveCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressPushScoreNotification>.ID, new ProgressPushScoreCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressFetchNotification>.ID, new ProgressLoadCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressAdoptNotification>.ID, new ProgressLoadCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressBackupLocalNotification>.ID, new ProgressBackupCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressBackupSupportNotification>.ID, new ProgressBackupCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressBackupRemoteNotification>.ID, new ProgressBackupCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressStartupNotification>.ID, new ProgressStartupCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressShutdownNotification>.ID, new ProgressShutdownCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressResetNotification>.ID, new ProgressResetCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressRestoreRemoteNotification>.ID, new ProgressRestoreCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressRecheckCloudNotification>.ID, new ProgressRecheckCommand(this));
+      this.mvc.GetController().RegisterCommand(CustomNotificationBase<ProgressFetchCompareNotification>.ID, new ProgressLoadCommand(this));
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ namespace Life.Controller.Module
     {
       get
       {
-        return this.mvc.a().A(this.playerProxyName) as PlayerProxy;
+        return this.mvc.ModelHandler.RetrieveModelProxy(this.playerProxyName) as PlayerProxy;
       }
     }
 
@@ -88,7 +88,7 @@ namespace Life.Controller.Module
     {
       // Unregisters the commands, removes the proxy, and then stops the observer if one was
       // created.
-      this.mvc.A().A(new string[13]
+      this.mvc.GetController().RemoveCommand(new string[13]
       {
         CustomNotificationBase<ProgressSaveNotification>.ID,
         CustomNotificationBase<ProgressPushScoreNotification>.ID,
@@ -104,7 +104,7 @@ namespace Life.Controller.Module
         CustomNotificationBase<ProgressRestoreRemoteNotification>.ID,
         CustomNotificationBase<ProgressRecheckCloudNotification>.ID
       });
-      this.mvc.a().a<ProgressProxy>();
+      this.mvc.ModelHandler.RemoveModelProxy<ProgressProxy>();
       if (this.observerRunner == null)
         return;
       this.observerRunner.Shutdown();
@@ -127,7 +127,7 @@ namespace Life.Controller.Module
       this.ObserverRunner.Shutdown();
       // Removes the save and shutdown routes so that no later save request reaches a stopped
       // observer.
-      this.mvc.A().A(new string[4]
+      this.mvc.GetController().RemoveCommand(new string[4]
       {
         CustomNotificationBase<ProgressSaveNotification>.ID,
         CustomNotificationBase<ProgressPushScoreNotification>.ID,

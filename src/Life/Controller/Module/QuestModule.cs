@@ -42,15 +42,15 @@ namespace Life.Controller.Module
 
 			this.QuestProxy = new QuestProxy();
 
-			mvc.Model.RegisterModelProxy(this.QuestProxy);
+			mvc.ModelHandler.RegisterModelProxy(this.QuestProxy);
 
 			// Controller Commands
-			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestSetupBehavioursNotification>.ID, new QuestSetupBehavioursCommand(this));
-			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestSetViewStateNotification>.ID, new QuestSetViewStateCommand(this));
-			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestFinishTaskNotification>.ID, new QuestFinishTaskCommand(this));
-			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestOfferExecuteNotification>.ID, new QuestOfferExecuteCommand(this));
-			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestTaskOfferExecuteNotification>.ID, new QuestTaskOfferExecuteCommand(this));
-			mvc.Controller.RegisterCommand(CustomNotificationBase<QuestBookNotification>.ID, new QuestBookCommand(this));
+			mvc.GetController().RegisterCommand(CustomNotificationBase<QuestSetupBehavioursNotification>.ID, new QuestSetupBehavioursCommand(this));
+			mvc.GetController().RegisterCommand(CustomNotificationBase<QuestSetViewStateNotification>.ID, new QuestSetViewStateCommand(this));
+			mvc.GetController().RegisterCommand(CustomNotificationBase<QuestFinishTaskNotification>.ID, new QuestFinishTaskCommand(this));
+			mvc.GetController().RegisterCommand(CustomNotificationBase<QuestOfferExecuteNotification>.ID, new QuestOfferExecuteCommand(this));
+			mvc.GetController().RegisterCommand(CustomNotificationBase<QuestTaskOfferExecuteNotification>.ID, new QuestTaskOfferExecuteCommand(this));
+			mvc.GetController().RegisterCommand(CustomNotificationBase<QuestBookNotification>.ID, new QuestBookCommand(this));
 		}
 
 		#endregion
@@ -63,7 +63,7 @@ namespace Life.Controller.Module
 			{
 				// Looked up again on every access, so it follows whatever proxy is registered
 				// under this name at the time.
-				return this.mvc.Model.RetrieveModelProxy(this.userProxyName) as IUserProxy;
+				return this.mvc.ModelHandler.RetrieveModelProxy(this.userProxyName) as IUserProxy;
 			}
 		}
 
@@ -74,7 +74,7 @@ namespace Life.Controller.Module
 		public void Dispose()
 		{
 			// This list must match the commands registered in the constructor.
-			mvc.Controller.RemoveCommandRange(
+			mvc.GetController().RemoveCommand(
 				CustomNotificationBase<QuestSetupBehavioursNotification>.ID,
 				CustomNotificationBase<QuestSetViewStateNotification>.ID,
 				CustomNotificationBase<QuestFinishTaskNotification>.ID,
@@ -82,7 +82,7 @@ namespace Life.Controller.Module
 				CustomNotificationBase<QuestTaskOfferExecuteNotification>.ID,
 				CustomNotificationBase<QuestBookNotification>.ID);
 
-			mvc.Model.RemoveModelProxy<QuestProxy>();
+			mvc.ModelHandler.RemoveModelProxy<QuestProxy>();
 		}
 
 		internal void QuestBook(QuestDefinition questDefinition)
@@ -94,7 +94,7 @@ namespace Life.Controller.Module
 
 			// The booking callback throws if nothing was booked or the first booked item is not a
 			// quest. Only the first booked item gets a behaviour.
-			mvc.Controller.SendNotification(
+			mvc.GetController().SendNotification(
 				new PlayerBookNotification
 				{
 					DefinitionId = questDefinition.Id,
@@ -130,7 +130,7 @@ namespace Life.Controller.Module
 			// The result and the list are read right after sending. This only works if the
 			// callback runs synchronously inside SendNotification; otherwise the caller gets false
 			// and an empty list.
-			mvc.Controller.SendNotification(
+			mvc.GetController().SendNotification(
 				new OfferExecuteNotification
 				{
 					OfferItem = offerItem,
@@ -179,7 +179,7 @@ namespace Life.Controller.Module
 				throw new InvalidOperationException(string.Format(Logs.Quest_TaskDefinitionNotFoundInOffer, offerItem.Definition.Id, taskDefinition.Id));
 			}
 
-			mvc.Controller.SendNotification(
+			mvc.GetController().SendNotification(
 				new OfferExecuteNotification
 				{
 					OfferItem = offerItem,
@@ -189,7 +189,7 @@ namespace Life.Controller.Module
 						// is the actor that receives it.
 						if(result)
 						{
-							mvc.Controller.SendNotification(
+							mvc.GetController().SendNotification(
 								new BehaviourFireEventRegisteredNotification
 								{
 									BehaviourTreeEvent = new QuestTaskFinishEvent(taskDefinition),
@@ -221,10 +221,10 @@ namespace Life.Controller.Module
 
 			if(null != questBehaviour)
 			{
-				questBehaviour.Controller = this.mvc.Controller;
+				questBehaviour.Controller = this.mvc.GetController();
 				questBehaviour.Settings = this.UserProxy.Settings;
 
-				this.mvc.Controller.SendNotification(
+				this.mvc.GetController().SendNotification(
 					new BehaviourRegisterQuestNotification
 					{
 						QuestItem = qi,

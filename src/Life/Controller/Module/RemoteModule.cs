@@ -140,16 +140,16 @@ namespace Life.Controller.Module
             // Registered with the mvc right after creation so commands can find the proxy by type;
             // Dispose removes it again only if C succeeded.
             this.SetRemoteProxy(new RemoteProxy(this.remoteClient));
-            this.mvc.a().A(this.a());
+            this.mvc.ModelHandler.RegisterModelProxy(this.a());
             // Only startup and enqueue commands exist before C runs; the other request commands
             // are registered only after an account id is known.
-            this.mvc.A().A(CustomNotificationBase<RemoteStartupNotification>.ID, new RemoteStartupCommand(this));
-            this.mvc.A().A(CustomNotificationBase<RemoteEnqueueRequestNotification>.ID, new RemoteEnqueueRequestCommand(this));
+            this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemoteStartupNotification>.ID, new RemoteStartupCommand(this));
+            this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemoteEnqueueRequestNotification>.ID, new RemoteEnqueueRequestCommand(this));
         }
 
         internal IUserProxy A()
         {
-            return this.mvc.a().A(this.userProxyName) as IUserProxy;
+            return this.mvc.ModelHandler.RetrieveModelProxy(this.userProxyName) as IUserProxy;
         }
 
         internal RemoteProxy a()
@@ -243,7 +243,7 @@ namespace Life.Controller.Module
                 this.settingManager.a(new SettingManager.UpdateCallback(this.OnSettingUpdated));
             }
 
-            this.mvc.A().A(CustomNotificationBase<RemoteStartupNotification>.ID, CustomNotificationBase<RemoteEnqueueRequestNotification>.ID);
+            this.mvc.GetController().RemoveCommand(CustomNotificationBase<RemoteStartupNotification>.ID, CustomNotificationBase<RemoteEnqueueRequestNotification>.ID);
             if (this.hasStarted)
             {
                 this.CancelRequest(this.promosRequestOperation);
@@ -256,8 +256,8 @@ namespace Life.Controller.Module
                     this.updateHandler.a(new UpdateHandler.UpdateCallback(this.RequestPromos));
                 }
 
-                this.mvc.A().A(CustomNotificationBase<RemoteSessionRequestNotification>.ID, CustomNotificationBase<RemoteSupportCodeRequestNotification>.ID, CustomNotificationBase<RemotePromoRequestNotification>.ID, CustomNotificationBase<RemotePurchaseMandateRequestNotification>.ID, CustomNotificationBase<RemotePurchaseVerifyRequestNotification>.ID, CustomNotificationBase<RemoteAccountConnectRequestNotification>.ID, CustomNotificationBase<RemoteFriendListRequestNotification>.ID, CustomNotificationBase<RemoteAccountCodeRequestNotification>.ID, CustomNotificationBase<RemoteAccountSwitchRequestNotification>.ID);
-                this.mvc.a().a<RemoteProxy>();
+                this.mvc.GetController().RemoveCommand(CustomNotificationBase<RemoteSessionRequestNotification>.ID, CustomNotificationBase<RemoteSupportCodeRequestNotification>.ID, CustomNotificationBase<RemotePromoRequestNotification>.ID, CustomNotificationBase<RemotePurchaseMandateRequestNotification>.ID, CustomNotificationBase<RemotePurchaseVerifyRequestNotification>.ID, CustomNotificationBase<RemoteAccountConnectRequestNotification>.ID, CustomNotificationBase<RemoteFriendListRequestNotification>.ID, CustomNotificationBase<RemoteAccountCodeRequestNotification>.ID, CustomNotificationBase<RemoteAccountSwitchRequestNotification>.ID);
+                this.mvc.ModelHandler.RemoveModelProxy<RemoteProxy>();
             }
         }
 
@@ -318,15 +318,15 @@ namespace Life.Controller.Module
                 }
 
                 this.hasStarted = true;
-                this.mvc.A().A(CustomNotificationBase<RemoteSessionRequestNotification>.ID, new RemoteSessionRequestCommand(this));
-                this.mvc.A().A(CustomNotificationBase<RemoteSupportCodeRequestNotification>.ID, new RemoteSupportRequestCommand(this));
-                this.mvc.A().A(CustomNotificationBase<RemotePromoRequestNotification>.ID, new RemotePromoRequestCommand(this));
-                this.mvc.A().A(CustomNotificationBase<RemotePurchaseMandateRequestNotification>.ID, new RemotePurchaseRequestCommand(this));
-                this.mvc.A().A(CustomNotificationBase<RemotePurchaseVerifyRequestNotification>.ID, new RemotePurchaseRequestCommand(this));
-                this.mvc.A().A(CustomNotificationBase<RemoteAccountConnectRequestNotification>.ID, new RemoteAccountRequestCommand(this));
-                this.mvc.A().A(CustomNotificationBase<RemoteAccountCodeRequestNotification>.ID, new RemoteAccountRequestCommand(this));
-                this.mvc.A().A(CustomNotificationBase<RemoteFriendListRequestNotification>.ID, new RemoteFriendRequestCommand(this));
-                this.mvc.A().A(CustomNotificationBase<RemoteAccountSwitchRequestNotification>.ID, new RemoteAccountRequestCommand(this));
+                this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemoteSessionRequestNotification>.ID, new RemoteSessionRequestCommand(this));
+                this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemoteSupportCodeRequestNotification>.ID, new RemoteSupportRequestCommand(this));
+                this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemotePromoRequestNotification>.ID, new RemotePromoRequestCommand(this));
+                this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemotePurchaseMandateRequestNotification>.ID, new RemotePurchaseRequestCommand(this));
+                this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemotePurchaseVerifyRequestNotification>.ID, new RemotePurchaseRequestCommand(this));
+                this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemoteAccountConnectRequestNotification>.ID, new RemoteAccountRequestCommand(this));
+                this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemoteAccountCodeRequestNotification>.ID, new RemoteAccountRequestCommand(this));
+                this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemoteFriendListRequestNotification>.ID, new RemoteFriendRequestCommand(this));
+                this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemoteAccountSwitchRequestNotification>.ID, new RemoteAccountRequestCommand(this));
             }
 
             return this.hasStarted;
@@ -536,7 +536,7 @@ namespace Life.Controller.Module
                                 if (this.A().a() != null)
                                 {
                                     this.A().a().A(za.bhw.RH(), pendingAsset.ad, pendingAsset.aD);
-                                    this.mvc.A().A(new PlayerHandleTransactionsNotification
+                                    this.mvc.GetController().SendNotification(new PlayerHandleTransactionsNotification
                                     {
                                         TransactionGroup = za.bhw.RH()
                                     });
@@ -615,7 +615,7 @@ namespace Life.Controller.Module
                                 // Unlike the support code path, this does not check for a player
                                 // first.
                                 this.A().a().A(za.bhw.Ri(), pendingAsset.ad, pendingAsset.aD);
-                                this.mvc.A().A(new PlayerHandleTransactionsNotification
+                                this.mvc.GetController().SendNotification(new PlayerHandleTransactionsNotification
                                 {
                                     TransactionGroup = za.bhw.Ri(),
                                     ExpirationTick = pendingAsset.b(),
@@ -770,7 +770,7 @@ namespace Life.Controller.Module
                                 else
                                 {
                                     result = RemoteResult.AccountDisconnected;
-                                    this.mvc.A().A(new SocialLogoutNotification
+                                    this.mvc.GetController().SendNotification(new SocialLogoutNotification
                                     {
                                         Network = network
                                     });
@@ -796,7 +796,7 @@ namespace Life.Controller.Module
                             break;
                         // A conflict logs the user out of that network.
                         case HttpStatusCode.Conflict:
-                            this.mvc.A().A(new SocialLogoutNotification
+                            this.mvc.GetController().SendNotification(new SocialLogoutNotification
                             {
                                 Network = network
                             });

@@ -40,19 +40,19 @@ namespace Life.Controller.Module
 			// queue is locked.
 			handler.Register(new UpdateHandler.UpdateCallback(Update));
 			Proxy = new SocialProxy(socialManager, networkImplementors);
-			mvcHandler.Model.Register(Proxy);
-			mvcHandler.Controller.Register(SocialPublishMessageNotification.ID, new SocialPublishCommand(this));
-			mvcHandler.Controller.Register(SocialRequestProfileSingleNotification.ID, new SocialRequestProfileCommand(this));
-			mvcHandler.Controller.Register(SocialLoginNotification.ID, new SocialLoginCommand(this));
-			mvcHandler.Controller.Register(SocialLogoutNotification.ID, new SocialLogoutCommand(this));
-			mvcHandler.Controller.Register(SocialOpenInviteDialogueNotification.ID, new SocialInviteCommand(this));
+			mvcHandler.ModelHandler.RegisterModelProxy(Proxy);
+			mvcHandler.GetController().RegisterCommand(SocialPublishMessageNotification.ID, new SocialPublishCommand(this));
+			mvcHandler.GetController().RegisterCommand(SocialRequestProfileSingleNotification.ID, new SocialRequestProfileCommand(this));
+			mvcHandler.GetController().RegisterCommand(SocialLoginNotification.ID, new SocialLoginCommand(this));
+			mvcHandler.GetController().RegisterCommand(SocialLogoutNotification.ID, new SocialLogoutCommand(this));
+			mvcHandler.GetController().RegisterCommand(SocialOpenInviteDialogueNotification.ID, new SocialInviteCommand(this));
 		}
         
 		public void Dispose()
 		{
-			mvc.Controller.Unregister(SocialPublishMessageNotification.ID, SocialRequestProfileSingleNotification.ID, SocialLoginNotification.ID, SocialLogoutNotification.ID);
+			mvc.GetController().RemoveCommand(SocialPublishMessageNotification.ID, SocialRequestProfileSingleNotification.ID, SocialLoginNotification.ID, SocialLogoutNotification.ID);
 			updateHandler.Unregister(new UpdateHandler.UpdateCallback(Update));
-			mvc.Model.Unregister<SocialProxy>();
+			mvc.ModelHandler.RemoveModelProxy<SocialProxy>();
 		}
 
 		internal void CreateJob(ISocialJob job)

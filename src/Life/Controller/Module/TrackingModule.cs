@@ -22,12 +22,12 @@ namespace Life.Controller.Module
 			mvc = mvcHandler;
 			// Null trackers are dropped here, so Push never has to check for them.
 			this.purchaseTrackers = purchaseTrackers.Where(tracker => tracker != null).ToList();
-			mvcHandler.Controller.Register(TrackingPurchaseNotification.ID, new TrackingPurchaseCommand(this));
+			mvcHandler.GetController().RegisterCommand(TrackingPurchaseNotification.ID, new TrackingPurchaseCommand(this));
 		}
 
 		public void Dispose()
 		{
-			mvc.Controller.Unregister(TrackingPurchaseNotification.ID);
+			mvc.GetController().RemoveCommand(TrackingPurchaseNotification.ID);
 		}
 
 		/// <summary>
@@ -43,8 +43,8 @@ namespace Life.Controller.Module
 				// Stays empty when no RemoteProxy is registered, and trackers then get an empty
 				// UserId.
 				string text = string.Empty;
-				if (mvc.Model.Exists<RemoteProxy>()) {
-					text = mvc.Model.Find<RemoteProxy>().GetSerialId();
+				if (mvc.ModelHandler.Exists<RemoteProxy>()) {
+					text = mvc.ModelHandler.Find<RemoteProxy>().GetSerialId();
 				}
                 
 				foreach (ITrackingPurchaseImplementor trackingPurchaseImplementor in this.purchaseTrackers) {
@@ -67,8 +67,8 @@ namespace Life.Controller.Module
 
 				// Only purchases that are not real are sent to the server, and only when something
 				// handles RemoteEnqueueRequestNotification.
-				if (mvc.Controller.Exists(RemoteEnqueueRequestNotification.ID) && !verifyData.IsReal()) {
-					Common.Mvc.Controller controller = mvc.Controller;
+				if (mvc.GetController().Exists(RemoteEnqueueRequestNotification.ID) && !verifyData.IsReal()) {
+					Common.Mvc.Controller controller = mvc.GetController();
                     RemoteEnqueueRequestNotification notification = new RemoteEnqueueRequestNotification();
 
                     AnalyticsPurchaseData analyticsPurchaseData = new AnalyticsPurchaseData();
@@ -83,7 +83,7 @@ namespace Life.Controller.Module
 					analyticsPurchaseData.Level = level;
 
                     notification.RequestData = analyticsPurchaseData;
-					controller.Execute(notification);
+					controller.SendNotification(notification);
 				}
 			} catch {
 			}

@@ -500,7 +500,7 @@ namespace Life.Model.Data
                     try
                     {
                         entriesWithoutArchived = new ReadOnlyEnhancedHashSet<T>(newEntries);
-                        entriesWithArchived = new ReadOnlyUnionCollection<T>(new ICollection<T>[] {newArchived, newEntries});
+                        entriesWithArchived = new ReadOnlyUnionEnumerable<T>(new ICollection<T>[] {newArchived, newEntries});
                         first = firstEntry;
                     }
                     finally

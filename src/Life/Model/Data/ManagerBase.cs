@@ -6,7 +6,7 @@ namespace Life.Model.Data
     /// グループを管理するマネージャの基底クラス。
     /// </summary>
     /// <typeparam name="T0">管理するグループの型</typeparam>
-    public abstract class ManagerBase<T0> : IManagerBase where T0 : class, IGroup
+    public abstract partial class ManagerBase<T0> : IManagerBase where T0 : class, IGroup
     {
         /// <summary>
         /// Initial capacity 48 only presizes the table; more groups can still be added.

@@ -155,7 +155,7 @@ namespace Life.Model.Progress
                                 try
                                 {
                                     // 暗号化ファイルだった場合複合化してから保存
-                                    decryptedStream = EncryptHelper.B(memory, encryption.Key, encryption.IV);
+                                    decryptedStream = EncryptHelper.Decrypt(memory, encryption.Key, encryption.IV);
                                     break;
                                 }
                                 catch (Exception err)

@@ -6,15 +6,15 @@ namespace Life.Unity.Application
 	using System.IO;
 	using System.Reflection;
 	using System.Runtime.InteropServices;
-	using Common.Exceptions;
-	using Common.Maintain;
-	using Common.Serialization;
-	using Common.Utility;
+	using global::Common.Exceptions;
+	using global::Common.Maintain;
+	using global::Common.Serialization;
+	using global::Common.Utility;
 	using Life.Model;
 	using UnityEngine;
-	using json = Common.Serialization;
+	using json = global::Common.Serialization;
 	using Debug = UnityEngine.Debug;
-	using Logger = Common.Maintain.Logger;
+	using Logger = global::Common.Maintain.Logger;
 
 	[Obfuscation(Exclude = true)]
 	internal class UnityAndroidContext : UnityApplicationContextBase, IApplicationContext

@@ -4,15 +4,15 @@ namespace Life.Unity.Application
 	using System.Globalization;
 	using System.Runtime.InteropServices;
 	using System.Text;
-	using Common.Exceptions;
-	using Common.Maintain;
-	using Common.Serialization;
-	using Common.Utility;
+	using global::Common.Exceptions;
+	using global::Common.Maintain;
+	using global::Common.Serialization;
+	using global::Common.Utility;
 	using Life.Maintain;
 	using Life.Model;
 	using UnityEngine;
-	using json = Common.Serialization;
-	using Logger = Common.Maintain.Logger;
+	using json = global::Common.Serialization;
+	using Logger = global::Common.Maintain.Logger;
 
 	[System.Reflection.Obfuscation(Exclude = true)]
 	internal abstract class UnityApplicationContextBase

@@ -565,7 +565,7 @@ namespace Life.Unity.Application
 					// frame rate.
 					UnityEngine.Application.targetFrameRate = targetFrameRate;
 					state = State.Prepared;
-					Mvc.GetController().NotifyObservers(new UnityViewStartupFinishNotification());
+					Mvc.GetController().SendNotification(new UnityViewStartupFinishNotification());
 					foreach (var brickBase in bricksBase)
 					{
 						brickBase.OnViewLoaded();

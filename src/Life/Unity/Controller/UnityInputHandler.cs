@@ -134,7 +134,7 @@ namespace Life.Unity.Controller
             // never seen again.
             this.InitializeClickTarget();
 
-            if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
+            if (UnityEngine.Application.platform == RuntimePlatform.IPhonePlayer || UnityEngine.Application.platform == RuntimePlatform.Android)
             {
                 // Two or more fingers fall to the else branch, which cancels both dragging and the
                 // pending click until the touch count is back to one.
@@ -257,7 +257,7 @@ namespace Life.Unity.Controller
 
             if (this.validDelta)
             {
-                if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
+                if (UnityEngine.Application.platform == RuntimePlatform.IPhonePlayer || UnityEngine.Application.platform == RuntimePlatform.Android)
                 {
                     // Began and Ended frames give no movement; only the last position is updated.
                     if (Input.GetTouch(0).phase != TouchPhase.Began && Input.GetTouch(0).phase != TouchPhase.Ended && Input.GetTouch(0).phase != TouchPhase.Canceled)
@@ -287,7 +287,7 @@ namespace Life.Unity.Controller
         {
             if (this.validDelta)
             {
-                if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
+                if (UnityEngine.Application.platform == RuntimePlatform.IPhonePlayer || UnityEngine.Application.platform == RuntimePlatform.Android)
                 {
                     if (Input.GetTouch(0).phase != TouchPhase.Began && Input.GetTouch(0).phase != TouchPhase.Ended && Input.GetTouch(0).phase != TouchPhase.Canceled)
                     {

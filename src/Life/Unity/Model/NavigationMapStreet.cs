@@ -3,8 +3,8 @@ namespace Life.Unity.Model
 	using System;
 	using System.Collections.Generic;
 	using System.Diagnostics;
-	using Common.Math;
-	using Common.Navigation;
+	using global::Common.Math;
+	using global::Common.Navigation;
 	using Life.Model;
 	
 	public class NavigationMapStreet : INavigationMap

@@ -1,6 +1,6 @@
 namespace Life.Unity.Model
 {
-	using Common.Math;
+	using global::Common.Math;
 
 	/// <summary>
 	/// Plain reward data with public fields. Nothing here checks for null Asset or Content.

@@ -43,7 +43,7 @@ namespace Life.Unity.Model
 
             // On any other platform, including the editor, no handlers are attached, so none of
             // this wrapper's events are ever raised there.
-            switch (Application.platform)
+            switch (UnityEngine.Application.platform)
             {
                 case RuntimePlatform.Android:
                 case RuntimePlatform.IPhonePlayer:

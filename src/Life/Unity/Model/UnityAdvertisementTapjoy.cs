@@ -27,7 +27,7 @@ namespace Life.Unity.Model
             this.securityToken = securityToken;
             // On platforms other than Android no handlers are attached, and the static Tapjoy
             // calls below still run without a plugin instance.
-            if (Application.platform == RuntimePlatform.Android)
+            if (UnityEngine.Application.platform == RuntimePlatform.Android)
             {
                 this.pluginInstance = UnityPluginManager.Get().Create<TapjoyPlugin>();
                 this.pluginInstance.connectCallSucceeded += this.ConnectCallSucceeded;

@@ -10,9 +10,9 @@ namespace Life.Unity.Model
 
     using UnityEngine;
 
-    using Common.Linq;
-    using Common.Serialization;
-    using Common.Utility;
+    using global::Common.Linq;
+    using global::Common.Serialization;
+    using global::Common.Utility;
 
     /// <summary>
     /// Unity Amazon買取実装クラス。

@@ -11,9 +11,9 @@ namespace Life.Unity.Model
 
     using UnityEngine;
 
-    using Common.Linq;
-    using Common.Serialization;
-    using Common.Utility;
+    using global::Common.Linq;
+    using global::Common.Serialization;
+    using global::Common.Utility;
 
     /// <summary>
     /// Unity Apple買取実装クラス。

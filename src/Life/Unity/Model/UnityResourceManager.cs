@@ -102,7 +102,7 @@ namespace Life.Unity.Model
 			{
 				resourceLoaderJob = localAssetBundleLoader.Load(bundlePaths);
 			}
-			workerPool.AppendJob(resourceLoaderJob);
+			workerPool.Enqueue(resourceLoaderJob);
 			return resourceLoaderJob;
 		}
 
@@ -133,7 +133,7 @@ namespace Life.Unity.Model
 			{
 				resourceLoaderJob = localAssetBundleLoader.Load(resourceFilePath);
 			}
-			workerPool.AppendJob(resourceLoaderJob);
+			workerPool.Enqueue(resourceLoaderJob);
 			return resourceLoaderJob;
 		}
 

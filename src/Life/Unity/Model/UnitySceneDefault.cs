@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Common.Math;
 using Life.Model;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 namespace Life.Unity.Model
 {

@@ -13,7 +13,7 @@ namespace Life.Unity.Model
 
         public UnityServiceReminder()
         {
-            if (Application.platform != RuntimePlatform.Android)
+            if (UnityEngine.Application.platform != RuntimePlatform.Android)
             {
                 return;
             }

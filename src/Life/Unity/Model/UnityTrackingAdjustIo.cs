@@ -25,7 +25,7 @@ namespace Life.Unity.Model {
                 this.initialized = true;
             }
 
-            if(Application.platform != RuntimePlatform.Android)
+            if(UnityEngine.Application.platform != RuntimePlatform.Android)
             {
                 return;
             }

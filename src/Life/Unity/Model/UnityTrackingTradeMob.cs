@@ -11,7 +11,7 @@ namespace Life.Unity.Model
         /// </summary>
         public UnityTrackingTradeMob()
         {
-            if (Application.platform != RuntimePlatform.Android)
+            if (UnityEngine.Application.platform != RuntimePlatform.Android)
             {
                 return;
             }

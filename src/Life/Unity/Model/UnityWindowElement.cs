@@ -1,6 +1,6 @@
 using System;
 using Common.Utility;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using Life.Unity.Controller;
 using Life.Unity.Utility;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using Common.Collection;
 using Common.Linq;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using System;
 using System.Collections.Generic;
 using System.Text;

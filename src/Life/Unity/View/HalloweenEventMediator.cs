@@ -79,11 +79,11 @@ namespace Life.Unity.View
 			}
 			// This check is an "if", not an "else if", so the tile-state branch below is still
 			// evaluated for the same notification.
-			if (UserUpdateManagerEntryNotification.ID == notification.Id && (notification as UserUpdateManagerEntryNotification).AffectedItemTypes.Contains(typeof(CampaignItem)))
+			if (UserUpdateManagerEntryNotification.ID == notification.GetID() && (notification as UserUpdateManagerEntryNotification).AffectedItemTypes.Contains(typeof(CampaignItem)))
 			{
 				TryToSpawnCharacters();
 			}
-			if (PlayfieldTileObjectViewStateChangedNotification.ID == notification.Id)
+			if (PlayfieldTileObjectViewStateChangedNotification.ID == notification.GetID())
 			{
 				PlayfieldTileObjectViewStateChangedNotification playfieldTileObjectViewStateChangedNotification = notification as PlayfieldTileObjectViewStateChangedNotification;
 				// Only tiles whose definition is one of the event's requirements can change
@@ -97,12 +97,12 @@ namespace Life.Unity.View
 					TryToSpawnCharacters();
 				}
 			}
-			else if (UserUpdateItemValueNotification.ID == notification.Id && (notification as UserUpdateItemValueNotification).AffectedItemTypes.Contains(typeof(PlayfieldItem)))
+			else if (UserUpdateItemValueNotification.ID == notification.GetID() && (notification as UserUpdateItemValueNotification).AffectedItemTypes.Contains(typeof(PlayfieldItem)))
 			{
 				// Playfield changes can invalidate the street graph, so the paths are rebuilt.
 				viewComponent.RequestUpdatePaths();
 			}
-			else if (ViewStartedNotification.ID == notification.Id)
+			else if (ViewStartedNotification.ID == notification.GetID())
 			{
 				TryToSpawnCharacters();
 			}

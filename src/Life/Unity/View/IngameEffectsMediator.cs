@@ -29,12 +29,12 @@ namespace Life.Unity.View
       public override void HandleViewNotification(IViewNotification notification)
       {
           // Dispatch goes by notification ID; the cast assumes the ID matches the concrete type.
-          if (CustomNotificationBase<UnityDisplayObjectChangedNotification>.ID == notification.A())
+          if (CustomNotificationBase<UnityDisplayObjectChangedNotification>.ID == notification.GetID())
           {
               UnityDisplayObjectChangedNotification notification2 = notification as UnityDisplayObjectChangedNotification;
               viewComponent.A(notification2.Item, notification2.DisplayObject);
           }
-          else if (CustomNotificationBase<IngameEffectOneShotItemNotification>.ID == notification.A())
+          else if (CustomNotificationBase<IngameEffectOneShotItemNotification>.ID == notification.GetID())
           {
               IngameEffectOneShotItemNotification notification2 = notification as IngameEffectOneShotItemNotification;
               viewComponent.A(notification2.ParentItem, notification2.Data, notification2.Asset, notification2.Id, notification2.Offset, notification2.Alignment);

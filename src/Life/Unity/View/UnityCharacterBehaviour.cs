@@ -6,7 +6,7 @@ using Common.Math;
 using Life.Model;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Controller;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 using Life.Unity.Model;
 using Life.Unity.Utility;
 using UnityEngine;

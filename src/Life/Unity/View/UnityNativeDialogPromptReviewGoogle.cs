@@ -1,8 +1,8 @@
 namespace Life.Unity.View
 {
 	using System;
-	using Common.Maintain;
-	using Common.Serialization;
+	using global::Common.Maintain;
+	using global::Common.Serialization;
 	using UnityEngine;
 	using UnityEngine.SceneManagement;
 

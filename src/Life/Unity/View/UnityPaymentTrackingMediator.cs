@@ -23,7 +23,7 @@ namespace Life.Unity.View
 
 		public override void HandleNotification(IViewNotification note)
 		{
-			if (note.ID == PaymentPurchasedNotification.ID)
+			if (note.GetID() == PaymentPurchasedNotification.ID)
 			{
 				var notification = note as PaymentPurchasedNotification;
 
@@ -38,7 +38,7 @@ namespace Life.Unity.View
 					n.Level = Context.GetProxy<PlayerProxy>().Level;
 					n.VerifyData = notification.VerifyResult;
 
-					invoker.InvokeControllerNotification(n);
+					invoker.SendNotification(n);
 				}
 			}
 		}

@@ -67,7 +67,7 @@ namespace Life.Unity.View
         /// <inheritdoc cref="IViewMediator"/>
         public override void Notified(IViewNotification notification)
         {
-            if (notification.ID == UnityOpenPopupSettingNotification.ID)
+            if (notification.GetID() == UnityOpenPopupSettingNotification.ID)
             {
                 // Opening the popup again while a view already exists does nothing, so only one
                 // view and one event subscription exist at a time.
@@ -78,7 +78,7 @@ namespace Life.Unity.View
                 }
             }
             else
-            if (notification.ID == RemoteSupportRequestedNotification.ID)
+            if (notification.GetID() == RemoteSupportRequestedNotification.ID)
             {
                 var n = notification as RemoteSupportRequestedNotification;
 
@@ -92,7 +92,7 @@ namespace Life.Unity.View
                 }
             }
             else
-            if (UnityDefaultCustomEventNotification.ID == notification.ID)
+            if (UnityDefaultCustomEventNotification.ID == notification.GetID())
             {
                 var n = notification as UnityDefaultCustomEventNotification;
 
@@ -116,7 +116,7 @@ namespace Life.Unity.View
                 }
             }
             else
-            if (RemoteAccountConnectedNotification.ID == notification.ID)
+            if (RemoteAccountConnectedNotification.ID == notification.GetID())
             {
                 // The view can be closed when the account connects, so the refresh is skipped if
                 // there is no view.
@@ -126,7 +126,7 @@ namespace Life.Unity.View
                 }
             }
             else
-            if (notification.ID == ViewStartedNotification.ID)
+            if (notification.GetID() == ViewStartedNotification.ID)
             {
                 // Shown only when the constructor asked for the cloud prompt at start;
                 // OpenProgressRegisterPrompt may still decline to show it.

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using Common.Linq;
 using Common.Mvc;
 using Life.Model;
-using Life.Model.ChargeDefinition;
+using static Life.Model.ChargeDefinition;
 using Life.Unity.Model;
 
 namespace Life.Unity.View

@@ -115,7 +115,7 @@ namespace Life.Unity.View
 				// only reach the window through this callback.
 				if(0 < list.Count)
 				{
-					this.controller.A(new OfferCreateListNotification
+					this.controller.SendNotification(new OfferCreateListNotification
 					{
 						Definitions = list,
 						Callback = delegate(ICollection<OfferItem> items)

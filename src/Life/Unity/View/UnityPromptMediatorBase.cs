@@ -33,7 +33,7 @@ namespace Life.Unity.View
 
 		public sealed override void HandleNotification(IViewNotification note)
 		{
-			if (note.ID == UnityOpenPromptNotification.ID)
+			if (note.GetID() == UnityOpenPromptNotification.ID)
 			{
 				var notification = note as UnityOpenPromptNotification;
 

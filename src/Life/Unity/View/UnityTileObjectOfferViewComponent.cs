@@ -164,9 +164,9 @@ namespace Life.Unity.View
 			commonCamPivot.z = 0;
 
 			// This value is overwritten on the next line.
-			var isoTile = UnityConversionHelper.CommonToTile(transformation.Reverse(UnityConversionHelper.UnityToCommon(commonCamPivot)));
+			var isoTile = UnityConversionHelper.CommonToTile(transformation.BackwardTransform(UnityConversionHelper.UnityToCommon(commonCamPivot)));
 
-			isoTile = GetValidTile(transformation.Reverse(UnityConversionHelper.UnityToCommon(commonCamPivot)));
+			isoTile = GetValidTile(transformation.BackwardTransform(UnityConversionHelper.UnityToCommon(commonCamPivot)));
 
 			tileObjectItem.X = isoTile.X;
 			// The item's Y holds the tile's Z coordinate.

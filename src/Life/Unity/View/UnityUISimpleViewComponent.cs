@@ -5,7 +5,7 @@ using Common.Linq;
 using Life.Model;
 using Life.Unity.Model;
 using Life.Unity.Utility;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 namespace Life.Unity.View
 {

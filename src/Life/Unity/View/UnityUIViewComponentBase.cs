@@ -5,7 +5,7 @@ using Life.Unity.Common.Mvc;
 using Life.Unity.Common.Resource;
 using Life.Unity.Model;
 using Life.Unity.Utility;
-using LifeViewMonoBehaviour;
+using static LifeViewMonoBehaviour;
 
 namespace Life.Unity.View
 {

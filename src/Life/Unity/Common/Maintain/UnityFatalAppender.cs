@@ -19,7 +19,7 @@ namespace Life.Unity.Common.Maintain
 		public void Append(LogEntry logEntry)
 		{
 			// The entry content is ignored; only its level matters.
-			mvc.GetController().NotifyObservers(new UnityViewShutdownInvokeNotification());
+			mvc.GetController().SendNotification(new UnityViewShutdownInvokeNotification());
 		}
 
 		public string Name

@@ -20,7 +20,7 @@ namespace Life.Unity.Common.Maintain
 		{
 			// Severe and above triggers a progress backup so state is saved before a possible
 			// shutdown.
-			mvc.GetController().NotifyObservers(new ProgressBackupSupportNotification());
+			mvc.GetController().SendNotification(new ProgressBackupSupportNotification());
 		}
 
 		public bool IsAppendable(Level level)

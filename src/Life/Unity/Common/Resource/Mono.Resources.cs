@@ -310,7 +310,7 @@ namespace Life.Unity.Common.Resource
 
         public override void OnTriggered(IResourceLoaderJob job, List<IResourceAsset> asset, bool arg3)
         {
-            if (null != job.OnLoadCompleted)
+            if (null != job.LoadCallback)
             {
                 if (arg3)
                 {
@@ -332,7 +332,7 @@ namespace Life.Unity.Common.Resource
                         }
                     }
 
-                    job.OnLoadCompleted(resArray, job.State);
+                    job.LoadCallback(resArray, job.State);
                 }
             }
 
@@ -353,7 +353,7 @@ namespace Life.Unity.Common.Resource
                 .Append(r.HG_PAK);
             // The extra replacement runs on iOS only, so the same name maps to different file
             // names on different platforms.
-            if (Application.platform == RuntimePlatform.IPhonePlayer)
+            if (UnityEngine.Application.platform == RuntimePlatform.IPhonePlayer)
             {
                 str.Replace(r.COLON_, r._h1);
             }
@@ -365,20 +365,20 @@ namespace Life.Unity.Common.Resource
         {
             string root;
 
-            switch (Application.platform)
+            switch (UnityEngine.Application.platform)
             {
                 case RuntimePlatform.Android:
-                    root = r.ANDROID_ROOT + Application.dataPath + r.ANDROID_SUB;
+                    root = r.ANDROID_ROOT + UnityEngine.Application.dataPath + r.ANDROID_SUB;
                     break;
                 case RuntimePlatform.IPhonePlayer:
-                    root = r.file_PATH + Application.dataPath + r.apk;
+                    root = r.file_PATH + UnityEngine.Application.dataPath + r.apk;
                     break;
                 case RuntimePlatform.OSXWebPlayer:
                 case RuntimePlatform.WindowsWebPlayer:
-                    root = Application.dataPath + r.STREAMING_SUB;
+                    root = UnityEngine.Application.dataPath + r.STREAMING_SUB;
                     break;
                 default:
-                    root = r.file_PATH + Application.dataPath + r.STREAMING_SUB;
+                    root = r.file_PATH + UnityEngine.Application.dataPath + r.STREAMING_SUB;
                     break;
             }
 

@@ -31,7 +31,7 @@ namespace Life.Unity.Common.Tree
 
 		    // Every call passes the context through the same composite tree, and the run happens
 		    // synchronously on the calling thread.
-		    compositeTree.Judge(context);
+		    compositeTree.Tick(context);
 	    }
     }
 }

@@ -19,16 +19,16 @@ namespace Life.Unity.Common.Worker
 		/// <summary>
 		/// Starts one coroutine per worker; repeated starts while it runs do nothing.
 		/// </summary>
-		protected override bool Start ()
+		protected override bool StartCheck ()
 		{
 			if (this.coroutine == null)
 			{
 				UnityCoroutineWorker.InstanceCounter++;
 
 
-				var manager = this.Pool.As<UnityCoroutineWorkerPool> ();
+				var manager = (UnityCoroutineWorkerPool) this.Pool;
 
-				this.coroutine = manager.MonoBehaviour.StartCoroutine (LifeViewMonoBehaviour.CoroutineWorkerRunner.Spawn (this));
+				this.coroutine = manager.MonoBehaviour.StartCoroutine (LifeViewMonoBehaviour.CoroutineWorkerRunner.Run (this));
 			}
 
 
@@ -38,7 +38,7 @@ namespace Life.Unity.Common.Worker
 		/// <summary>
 		/// Drops the handle only; the coroutine is not stopped here.
 		/// </summary>
-		protected override bool Stop ()
+		protected override bool OnStop ()
 		{
 			this.coroutine = null;
 
@@ -49,7 +49,7 @@ namespace Life.Unity.Common.Worker
 		/// <summary>
 		/// Jobs run in the pool's Process, not here.
 		/// </summary>
-		protected override bool Process (IJob job)
+		protected override bool AssignJob (IJob job)
 		{
 			return true;
 		}

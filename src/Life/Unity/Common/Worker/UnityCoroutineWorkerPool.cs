@@ -67,14 +67,14 @@ namespace Life.Unity.Common.Worker
 
 		public void UpdateDeltaTime (float deltaTime)
 		{
-			this.Start ();
+			this.Coordinate ();
 		}
 
 
 		/// <summary>
 		/// Hands queued jobs to idle workers until every worker is busy or the queue is empty.
 		/// </summary>
-		public override void Start ()
+		public override void Coordinate ()
 		{
 			while (0 < this.queueList.Count)
 			{
@@ -87,7 +87,7 @@ namespace Life.Unity.Common.Worker
 
 					if (suspendWorker != null)
 					{
-						this.Run (suspendWorker);
+						this.ReorderQueueProcessing (suspendWorker);
 					}
 				}
 				else
@@ -97,21 +97,21 @@ namespace Life.Unity.Common.Worker
 			}
 		}
 
-		public override void Process (object worker)
+		public override void WorkThread (object worker)
 		{
 			var workerBase = (WorkerBase) worker;
 
 			if (workerBase.Job != null)
 			{
-				workerBase.Job.Execute ();
+				workerBase.Job.Run ();
 
 
 
 				// Infinity jobs stay on their worker and run again; finished or invalid ones free
 				// it.
-				if (workerBase.Job.IsValid == false || workerBase.Job.Type != JobType.Infinity)
+				if (workerBase.Job.CanRun == false || workerBase.Job.JobType != JobType.Infinity)
 				{
-					this.Ready (workerBase);
+					this.CompletedJob (workerBase);
 				}
 			}
 		}

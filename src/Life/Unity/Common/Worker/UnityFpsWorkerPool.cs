@@ -37,13 +37,13 @@ namespace Life.Unity.Common.Worker
             delta = deltaTime;
         }
 
-        protected override void UpdateRunningCounter (WorkerBase worker)
+        protected override void InternalWorkStart (WorkerBase worker)
         {
             // Records a start time only when none is set, so it marks the first run since the last
             // batch.
             Interlocked.CompareExchange (ref this.lastStart, DateTime.UtcNow.Ticks, 0);
 
-            base.UpdateRunningCounter (worker);
+            base.InternalWorkStart (worker);
         }
 
         public override bool Enqueue (IJob job)

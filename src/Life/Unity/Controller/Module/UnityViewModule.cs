@@ -62,16 +62,16 @@ namespace Life.Unity.Controller.Module
 			ViewProxy.AddRequest (context);
 
 
-			this.mvc.Model.RegisterProxy<UnityViewProxy> (this.ViewProxy);
+			this.mvc.ModelHandler.RegisterProxy<UnityViewProxy> (this.ViewProxy);
 
 
 			this.updateHandler.Registry (UpdateAction);
 
 
 			// Notification IDs come from each notification type, so each type maps to one command.
-			this.mvc.Controller.RegisterCommand (CustomNotificationBase<UnityViewStartupFinishNotification>.ID, new UnityViewStartupFinishCommand (this));
+			this.mvc.GetController().RegisterCommand (CustomNotificationBase<UnityViewStartupFinishNotification>.ID, new UnityViewStartupFinishCommand (this));
 
-			this.mvc.Controller.RegisterCommand (CustomNotificationBase<UnityViewShutdownInvokeNotification>.ID, new UnityViewShutdownInvokeCommand (this));
+			this.mvc.GetController().RegisterCommand (CustomNotificationBase<UnityViewShutdownInvokeNotification>.ID, new UnityViewShutdownInvokeCommand (this));
 		}
 
 
@@ -101,7 +101,7 @@ namespace Life.Unity.Controller.Module
 
 		public void Dispose ()
 		{
-			this.mvc.Controller.RemoveCommand (CustomNotificationBase<UnityViewStartupFinishNotification>.ID, 
+			this.mvc.GetController().RemoveCommand (CustomNotificationBase<UnityViewStartupFinishNotification>.ID, 
 											   CustomNotificationBase<UnityViewShutdownInvokeNotification>.ID);
 
 
@@ -110,7 +110,7 @@ namespace Life.Unity.Controller.Module
 
 			// The update is removed before the proxy, so no frame update reaches a proxy that is
 			// gone.
-			this.mvc.Model.RemoveProxy<UnityViewProxy> ();
+			this.mvc.ModelHandler.RemoveProxy<UnityViewProxy> ();
 			
 			this.Shutdown = null;
 		}

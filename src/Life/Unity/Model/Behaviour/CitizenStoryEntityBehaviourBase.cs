@@ -186,7 +186,7 @@ namespace Life.Unity.Model.Behaviour
                     var notification = new UnityIngameIconSetNotification();
                     notification.Item = behaviour.CharacterItem;
                     notification.Asset = asset;
-                    view.Notify(notification);
+                    view.NotifyObservers(notification);
                 })
             {
             }
@@ -203,7 +203,7 @@ namespace Life.Unity.Model.Behaviour
                     IView view = behaviour.Mediator.View;
                     var notification = new UnityIngameIconRemoveNotification();
                     notification.Item = behaviour.CharacterItem;
-                    view.Notify(notification);
+                    view.NotifyObservers(notification);
                 })
             {
             }
@@ -228,7 +228,7 @@ namespace Life.Unity.Model.Behaviour
                         var notification = new UnityIngameIconOneShotNotification();
                         notification.Position = displayObject.Position;
                         notification.Asset = asset;
-                        view.Notify(notification);
+                        view.NotifyObservers(notification);
                     }
                 })
             {
@@ -247,7 +247,7 @@ namespace Life.Unity.Model.Behaviour
                     var notification = new UnityOpenQuestItemNotification();
                     notification.QuestItem = behaviour.QuestItem;
                     notification.Asset = asset;
-                    view.Notify(notification);
+                    view.NotifyObservers(notification);
                 })
             {
             }
@@ -276,7 +276,7 @@ namespace Life.Unity.Model.Behaviour
                     notification.Position = displayObject.Position;
                     notification.Asset = asset;
                     notification.Data = data;
-                    view.Notify(notification);
+                    view.NotifyObservers(notification);
                 })
             {
             }

@@ -808,6 +808,11 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class EmptyAction : TreeAction
 		{
+			public EmptyAction()
+				: base(OnAction)
+			{
+			}
+
 			private static void OnAction(object o)
 			{
 				//No Action

@@ -259,7 +259,7 @@ namespace Life.Unity.Model.Behaviour
 					notification.TileObjectItem	= behaviour.ActorItem;
 					notification.Asset			= behaviour.ActorItem.RootDefinition.Asset;
 					notification.Level			= behaviour.ActorItem.RootDefinition.Level;
-					behaviour.View.FireNotification(notification);
+					behaviour.View.NotifyObservers(notification);
 				}
 			)
 			{ /* empty */ }
@@ -284,7 +284,7 @@ namespace Life.Unity.Model.Behaviour
 					// appended.
 					notification.Asset			= behaviour.ActorItem.RootDefinition.Asset + TileObjectTagSettings.HARVEST_READY_TAG;
 					notification.Level			= behaviour.ActorItem.RootDefinition.Level;
-					behaviour.View.FireNotification(notification);
+					behaviour.View.NotifyObservers(notification);
 				}
 			)
 			{ /* empty */ }
@@ -310,7 +310,7 @@ namespace Life.Unity.Model.Behaviour
 						notification.TileObjectItem	= behaviour.ActorItem;
 						notification.Asset			= behaviour.ActorItem.ConstructAsset;
 						notification.Level			= behaviour.ActorItem.RootDefinition.Level;
-						behaviour.View.FireNotification(notification);
+						behaviour.View.NotifyObservers(notification);
 					}
 					else if ( null != behaviour.ActorItem.Definition )
 					{
@@ -319,7 +319,7 @@ namespace Life.Unity.Model.Behaviour
 						notification.TileObjectItem 	= behaviour.ActorItem;
 						notification.Asset			= definition.Asset;
 						notification.Level			= definition.Level;
-						behaviour.View.FireNotification(notification);
+						behaviour.View.NotifyObservers(notification);
 					}
 					else
 					{
@@ -327,7 +327,7 @@ namespace Life.Unity.Model.Behaviour
 						notification.TileObjectItem	= behaviour.ActorItem;
 						notification.Asset			= behaviour.ActorItem.RootDefinition.Asset;
 						notification.Level			= behaviour.ActorItem.RootDefinition.Level;
-						behaviour.View.FireNotification(notification);
+						behaviour.View.NotifyObservers(notification);
 					}
 				}
 			)
@@ -592,7 +592,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					var notification		= new PlayfieldTileObjectRemoveNotification();
 					notification.TileObjectItem	= behaviour.ActorItem;
-					behaviour.Controller.FireNotification( notification );
+					behaviour.Controller.SendNotification( notification );
 				}
 			)
 			{ /* empty */ }			
@@ -740,7 +740,7 @@ namespace Life.Unity.Model.Behaviour
 					var notification		= new UnityTileObjectEditSetItemNotification();
 					notification.Item		= behaviour.ActorItem;
 					notification.Options	= options;
-					behaviour.View.FireNotification( notification );
+					behaviour.View.NotifyObservers( notification );
 				}
 			)
 			{ /* empty */ }
@@ -760,7 +760,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					var notification	= new UnityTileObjectEditItemFinishedNotification();
 					notification.Item	= behaviour.ActorItem;
-					behaviour.View.FireNotification( notification );
+					behaviour.View.NotifyObservers( notification );
 				}
 			)
 			{ /* empty */ }
@@ -787,7 +787,7 @@ namespace Life.Unity.Model.Behaviour
 					notification.PositionTileX	= tileObjectEvent.PositionTileX;
 					notification.PositionTileZ	= tileObjectEvent.PositionTileZ;
 					notification.Rotation		= tileObjectEvent.Rotation;
-					behaviour.Controller.FireNotification( notification );
+					behaviour.Controller.SendNotification( notification );
 				}
 			)
 			{ /* empty */ }
@@ -813,7 +813,7 @@ namespace Life.Unity.Model.Behaviour
 					notification.PositionTileX	= behaviour.ActorItem.PositionTileX;
 					notification.PositionTileZ	= behaviour.ActorItem.PositionTileZ;
 					notification.Rotation		= behaviour.ActorItem.Rotation;
-					behaviour.Controller.FireNotification( notification );
+					behaviour.Controller.SendNotification( notification );
 				}
 			)
 			{
@@ -844,9 +844,9 @@ namespace Life.Unity.Model.Behaviour
 						var fireNotification 	= new BehaviourFireEventRegisteredNotification();
 						fireNotification.BehaviourActor		= behaviour.ActorItem;
 						fireNotification.BehaviourTreeEvent = new RemoveEvent();
-						behaviour.Controller.FireNotification( fireNotification );
+						behaviour.Controller.SendNotification( fireNotification );
 					};
-					behaviour.Controller.FireNotification( notification );
+					behaviour.Controller.SendNotification( notification );
 				}
 			)
 			{
@@ -877,7 +877,7 @@ namespace Life.Unity.Model.Behaviour
 						var states = new EnhancedHashSet<OfferState>( includeOfferStates );
 						result = offerItems.Any( offer => states.Contains( offer.OfferState ) );
 					};
-					behaviour.Controller.FireNotification( notification );
+					behaviour.Controller.SendNotification( notification );
 					// result is only true if the controller runs the callback before
 					// FireNotification returns. If the callback runs later, this condition returns
 					// false.
@@ -1132,7 +1132,7 @@ namespace Life.Unity.Model.Behaviour
 					var 	notification			= new OfferCreateSingleNotification();
 					notification.Definition 		= definition;					
 					notification.Callback			= o=> offerItem = o;
-					behaviour.Controller.FireNotification( notification );
+					behaviour.Controller.SendNotification( notification );
 					// offerItem stays null unless the controller answers synchronously through the
 					// callback. An unanswered or null result counts as "not in the state".
 					if ( null == offerItem )
@@ -1505,7 +1505,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					var notification	= new UnityTileObjectSelectedNotification();
 					notification.Item		= behaviour.ActorItem;
-					behaviour.View.FireNotification( notification );
+					behaviour.View.NotifyObservers( notification );
 				}
 			)
 			{ /* empty */ }
@@ -1549,7 +1549,7 @@ namespace Life.Unity.Model.Behaviour
 					notification.Item				= behaviour.ActorItem;
 					notification.Asset				= asset;
 
-					behaviour.View.FireNotification( notification );
+					behaviour.View.NotifyObservers( notification );
 				}
 			)
 			{ /* empty */ }
@@ -1614,7 +1614,7 @@ namespace Life.Unity.Model.Behaviour
 					notification.Asset				= asset;
 					notification.I18nPlaceholders	= i18nPlaceholders;				
 
-					behaviour.View.FireNotification( notification );
+					behaviour.View.NotifyObservers( notification );
 				}
 			)
 			{ /* empty */ }
@@ -1665,7 +1665,7 @@ namespace Life.Unity.Model.Behaviour
 					data.Add( CustomData.MC_KEY_MATERIAL_TARGET_ITEM, behaviour.ActorItem );
 					data.Add( CustomData.MC_KEY_MATERIAL_TARGET_VIEW, behaviour.ViewProxy );
 					notification.Data				= data;
-					behaviour.View.FireNotification( notification );
+					behaviour.View.NotifyObservers( notification );
 				}
 			)
 			{
@@ -1697,7 +1697,7 @@ namespace Life.Unity.Model.Behaviour
 						notification.Item				= behaviour.ActorItem;
 						notification.Asset				= string.Format( TileObjectIngameIconSettings.REWARD_FORMAT, harvest.Definition.Asset );
 						notification.Offset				= offset;
-						behaviour.View.FireNotification( notification );
+						behaviour.View.NotifyObservers( notification );
 					}				
 				}
 			)
@@ -1717,7 +1717,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					var notification				= new UnityIngameIconRemoveNotification();
 					notification.Item				= behaviour.ActorItem;
-					behaviour.View.FireNotification( notification );					
+					behaviour.View.NotifyObservers( notification );					
 				}
 			)
 			{ /* empty */ }
@@ -1738,7 +1738,7 @@ namespace Life.Unity.Model.Behaviour
 					notification.Asset				= asset;
 					notification.Offset				= offset;
 					notification.Alignment			= alignment;
-					behaviour.View.FireNotification( notification );					
+					behaviour.View.NotifyObservers( notification );					
 				}
 			)
 			{ /* empty */ }
@@ -1762,7 +1762,7 @@ namespace Life.Unity.Model.Behaviour
 					notification.Asset				= asset;
 					notification.Offset				= position;
 					notification.Alignment			= IngameIconAlignment.CenteredBottomFront;
-					behaviour.View.FireNotification( notification );					
+					behaviour.View.NotifyObservers( notification );					
 				}
 			)
 			{ /* empty */ }
@@ -1780,7 +1780,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					var notification				= new UnityIngameIconRemoveAllFromItemNotification();
 					notification.Item				= behaviour.ActorItem;
-					behaviour.View.FireNotification( notification );					
+					behaviour.View.NotifyObservers( notification );					
 				}
 			)
 			{ /* empty */ }
@@ -1879,7 +1879,7 @@ namespace Life.Unity.Model.Behaviour
 					notification.Definitions = definitions;					
 					notification.Owner 	= behaviour.ActorItem;					
 					notification.TradeIns	= new[]{ behaviour.ActorItem };					
-					behaviour.Controller.FireNotification( notification );
+					behaviour.Controller.SendNotification( notification );
 				}
 			)
 			{
@@ -1914,7 +1914,7 @@ namespace Life.Unity.Model.Behaviour
 						replaceNotification.OfferItem 				= definition;							
 						replaceNotification.PlayfieldItem			= behaviour.Model.GetProxy<PlayfieldProxy>().Playfield;
 						replaceNotification.ReplaceTileObjectItem 	= behaviour.ActorItem;
-						behaviour.Controller.FireNotification( replaceNotification );
+						behaviour.Controller.SendNotification( replaceNotification );
 					}
 				}
 			)
@@ -1940,7 +1940,7 @@ namespace Life.Unity.Model.Behaviour
 					// The event must wrap an OfferCreatedNotification. The offer items are copied
 					// to arrays both for the view component and as prompt arguments.
 					var	notification		= ( e as NotificationEvent ).Notification as OfferCreatedNotification;
-					behaviour.View.FireNotification
+					behaviour.View.NotifyObservers
 					( new UnityOpenPromptNotification
 						(
 							new UnityPromptChargeDeficienciesViewComponent
@@ -2321,7 +2321,7 @@ namespace Life.Unity.Model.Behaviour
 					// Harvest is requested as an ApplyEvent through the controller, the same event
 					// RepairAction sends. The receiving behaviour decides by its state.
 					notification.BehaviourTreeEvent	= new ApplyEvent();
-					controller.FireNotification( notification );
+					controller.SendNotification( notification );
 				}
 			)
 			{ /* empty */ }
@@ -2558,7 +2558,7 @@ namespace Life.Unity.Model.Behaviour
 					// Repair uses the same ApplyEvent as harvesting. Its meaning depends on the
 					// actor's state when it is handled.
 					notification.BehaviourTreeEvent = new ApplyEvent();
-					controller.FireNotification( notification );
+					controller.SendNotification( notification );
 				}
 			)
 			{/*empty*/}

@@ -148,7 +148,7 @@ namespace Life.Unity.Model.Behaviour
                     // Owner is what the owner decorator later matches against, so it must be this
                     // behaviour's mediator.
                     updateNotification.Owner = this.behaviour.Mediator;
-                    controller.A((IControllerNotification)updateNotification);
+                    controller.SendNotification((IControllerNotification)updateNotification);
                 }
             }
         }
@@ -183,7 +183,7 @@ namespace Life.Unity.Model.Behaviour
                     createNotification.Definition = updatedNotification.OfferItem.e().B() as TileObjectDefinition;
                     // Owner lets the resulting created notification be routed back to this offer.
                     createNotification.Owner = this.behaviour.Mediator;
-                    controller.A((IControllerNotification)createNotification);
+                    controller.SendNotification((IControllerNotification)createNotification);
                 }
             }
         }
@@ -200,7 +200,7 @@ namespace Life.Unity.Model.Behaviour
                 /// </summary>
                 internal void Execute(object treeEvent)
                 {
-                    ((INotifier)this.behaviour.A()).A((IViewNotification)new UnityTileObjectPlaceOfferDisableNotification());
+                    ((INotifier)this.behaviour.A()).NotifyObservers((IViewNotification)new UnityTileObjectPlaceOfferDisableNotification());
                 }
             }
         }
@@ -257,14 +257,14 @@ namespace Life.Unity.Model.Behaviour
                     focusNotification.TileObjectItem = representationLoadedEvent.Item as TileObjectItem;
                     // Camera focus duration, 0.3 units as passed to the focus notification.
                     focusNotification.Duration = 0.3f;
-                    ((INotifier)focusView).A((IViewNotification)focusNotification);
+                    ((INotifier)focusView).NotifyObservers((IViewNotification)focusNotification);
                     IView editView = this.behaviour.A();
                     UnityTileObjectEditSetItemNotification editNotification = new UnityTileObjectEditSetItemNotification();
                     editNotification.Item = representationLoadedEvent.Item as TileObjectItem;
                     // The options array is passed through as is, so the edit view shows the
                     // buttons the step was built with.
                     editNotification.Options = this.options;
-                    ((INotifier)editView).A((IViewNotification)editNotification);
+                    ((INotifier)editView).NotifyObservers((IViewNotification)editNotification);
                 }
             }
         }

@@ -3,7 +3,7 @@ using Common.Mvc;
 using Common.Tree;
 using Life.Controller;
 using Life.Model;
-using Life.Model.ChargeDefinition;
+using static Life.Model.ChargeDefinition;
 using Life.Model.Data;
 using Life.Unity.View;
 
@@ -55,7 +55,7 @@ namespace Life.Unity.Model.Behaviour
                     IController controller = this.behaviour.Controller;
                     OfferUpdateSingleNotification updateNotification = new OfferUpdateSingleNotification();
                     updateNotification.OfferItem = this.behaviour.OfferItem;
-                    controller.A((IControllerNotification)updateNotification);
+                    controller.SendNotification((IControllerNotification)updateNotification);
                     return this.state == this.behaviour.OfferItem.B();
                 }
             }
@@ -118,7 +118,7 @@ namespace Life.Unity.Model.Behaviour
                     placeNotification.PositionTileX = placeEvent.PositionTileX;
                     placeNotification.PositionTileZ = placeEvent.PositionTileZ;
                     placeNotification.Rotation = placeEvent.Rotation;
-                    controller.A((IControllerNotification)placeNotification);
+                    controller.SendNotification((IControllerNotification)placeNotification);
                 }
             }
         }
@@ -133,7 +133,7 @@ namespace Life.Unity.Model.Behaviour
 
                 internal void Execute(object treeEvent)
                 {
-                    ((INotifier)this.behaviour.A()).A((IViewNotification)new UnityOpenPromptNotification(
+                    ((INotifier)this.behaviour.A()).NotifyObservers((IViewNotification)new UnityOpenPromptNotification(
                         new UnityPromptChargeDeficienciesViewComponent(this.behaviour.OfferItem, this.behaviour.ViewProxy, this.asset, this.icon, this.behaviour.OfferItem, null),
                         this.behaviour.OfferItem,
                         null));
@@ -153,7 +153,7 @@ namespace Life.Unity.Model.Behaviour
                     UnityTileObjectPlaceOfferSetItemNotification setItemNotification = new UnityTileObjectPlaceOfferSetItemNotification();
                     // Re-sends the same offer item so a new placement of it starts after this one.
                     setItemNotification.OfferItem = this.behaviour.OfferItem;
-                    ((INotifier)currentView).A((IViewNotification)setItemNotification);
+                    ((INotifier)currentView).NotifyObservers((IViewNotification)setItemNotification);
                 }
             }
         }
@@ -170,7 +170,7 @@ namespace Life.Unity.Model.Behaviour
                     UnityTileObjectEditItemFinishedNotification finishedNotification = new UnityTileObjectEditItemFinishedNotification();
                     // Reports the edited tile object, not the offer item, as finished.
                     finishedNotification.Item = this.behaviour.TileObjectItem;
-                    ((INotifier)currentView).A((IViewNotification)finishedNotification);
+                    ((INotifier)currentView).NotifyObservers((IViewNotification)finishedNotification);
                 }
             }
         }

@@ -1,8 +1,8 @@
 namespace Life.Unity.Model.Graphic
 {
 	using System.Diagnostics;
-	using Common.Math;
-	using Common.Serialization;
+	using global::Common.Math;
+	using global::Common.Serialization;
 	
 	public class Asset2DSprite : Asset2DTexture
 	{		

@@ -1,6 +1,6 @@
 namespace Life.Unity.Model.Graphic
 {
-	using Common.Serialization;
+	using global::Common.Serialization;
 
 	/// <summary>
 	/// A sprite with optional frames. A null frame array is accepted, so callers must handle null.

@@ -2,7 +2,7 @@ namespace Life.Unity.Model.Graphic
 {
 	using System.Collections.Generic;
 	using System.Diagnostics;
-	using Common.Serialization;
+	using global::Common.Serialization;
 	
 	/// <summary>
 	/// Keyed by integer level. Content must supply "levels", and duplicate keys follow Dictionary

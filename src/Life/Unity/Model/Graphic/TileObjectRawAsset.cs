@@ -2,7 +2,7 @@ namespace Life.Unity.Model.Graphic
 {
 	using System.Collections.Generic;
 	using System.Diagnostics;
-	using Common.Serialization;
+	using global::Common.Serialization;
 	
 	/// <summary>
 	/// Unprocessed counterpart of TileObjectAsset. Each level lists sprite and animation names

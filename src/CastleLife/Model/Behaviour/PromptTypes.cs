@@ -1,0 +1,7 @@
+// constant holder
+namespace CastleLife.Model.Behaviour;
+
+public static class PromptTypes
+{
+    public const string ComingSoon = "ComingSoon";
+}

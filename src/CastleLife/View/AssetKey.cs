@@ -1,0 +1,7 @@
+// constant holder
+namespace CastleLife.View;
+
+public static class AssetKey
+{
+    public const string PromptSimple = "PromptSimple";
+}

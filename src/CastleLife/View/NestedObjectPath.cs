@@ -1,0 +1,7 @@
+// constant holder
+namespace CastleLife.View;
+
+public static class NestedObjectPath
+{
+    public const string ParentOffer = "ParentOffer";
+}

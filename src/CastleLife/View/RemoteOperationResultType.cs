@@ -1,0 +1,7 @@
+// constant holder
+namespace CastleLife.View;
+
+public enum RemoteOperationResultType
+{
+    Success = Life.Model.RemoteResult.OK,
+}

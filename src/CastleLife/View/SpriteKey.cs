@@ -1,0 +1,7 @@
+// constant holder
+namespace CastleLife.View;
+
+public static class SpriteKey
+{
+    public const string Close = "Close";
+}

@@ -1,0 +1,7 @@
+// constant holder
+namespace CastleLife.View;
+
+public static class UnityViewParameterKey
+{
+    public const string ItemTileFilter = "ItemTileFilter";
+}

@@ -1,0 +1,20 @@
+namespace Common.Collection
+{
+	public class Pair<TFirst, TSecond>
+	{
+		private readonly TFirst first;
+		private readonly TSecond second;
+
+		public Pair(TFirst first, TSecond second)
+		{
+			this.first = first;
+			this.second = second;
+		}
+
+		public TFirst GetFirst()
+			{ return this.first; }
+
+		public TSecond GetSecond()
+			{ return this.second; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace Common.Linq
+{
+	internal enum SortDirection
+	{
+		Ascending,
+		Descending
+	}
+}

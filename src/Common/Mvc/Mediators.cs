@@ -1,0 +1,109 @@
+namespace Common.Mvc
+{
+	using System;
+
+	/// <summary>
+	/// A named mediator; the view sets its group and handler when it registers it.
+	/// </summary>
+	public abstract class BaseMediator : IViewMediator, IViewObserver
+	{
+		private readonly string name;
+
+		private string groupName;
+
+		private IMvcHandler mvc;
+
+		protected BaseMediator(string name)
+		{
+			this.name = name;
+		}
+
+		public string GetName()
+		{
+			return name;
+		}
+
+		public string GetGroupName()
+		{
+			return groupName;
+		}
+
+		public IMvcHandler Mvc
+		{
+			get { return mvc; }
+		}
+
+		public void Register(IMvcHandler mvc, string groupName)
+		{
+			this.mvc = mvc;
+			this.groupName = groupName;
+			Initialize();
+		}
+
+		public void Remove()
+		{
+			Destroyed();
+		}
+
+		public virtual void Initialize()
+		{
+		}
+
+		public virtual void Destroyed()
+		{
+		}
+
+		public virtual void HandleNotification(IViewNotification notification)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Base of the game's mediators, one per type T: on registration it subscribes its
+	/// notifications, then sets itself up; it tears down when removed.
+	/// </summary>
+	public abstract class CustomMediator<T> : BaseMediator
+	{
+		protected CustomMediator() : base(typeof(T).FullName)
+		{
+		}
+
+		public override void Initialize()
+		{
+			RegisterNotificationInterests();
+			OnRegister();
+		}
+
+		public override void Destroyed()
+		{
+			OnRemove();
+		}
+
+		public virtual void RegisterNotificationInterests()
+		{
+		}
+
+		public virtual void OnRegister()
+		{
+		}
+
+		public virtual void OnRemove()
+		{
+		}
+
+		public IController GetController()
+		{
+			return Mvc.GetController();
+		}
+
+		public IView GetView()
+		{
+			return Mvc.GetView();
+		}
+
+		public TProxy Proxy<TProxy>() where TProxy : class
+		{
+			return Mvc.Proxy<TProxy>();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Common.Serialization
+{
+	public enum Required
+	{
+		Default,
+		AllowNull,
+		Always
+	}
+}

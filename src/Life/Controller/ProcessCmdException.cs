@@ -1,0 +1,7 @@
+// constant holder
+namespace Life.Controller;
+
+public static class ProcessCmdException
+{
+    public const string MESSAGE = "MESSAGE";
+}

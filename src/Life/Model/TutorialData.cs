@@ -1,0 +1,7 @@
+// constant holder
+namespace Life.Model;
+
+public static class TutorialData
+{
+    public const string TutorialMarkerIconSet = "TutorialMarkerIconSet";
+}

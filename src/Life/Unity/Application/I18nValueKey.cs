@@ -1,0 +1,9 @@
+// constant holder
+namespace Life.Unity.Application;
+
+public static class I18nValueKey
+{
+    public const string ApplicationLabel = "ApplicationLabel";
+    public const string VersionCode = "VersionCode";
+    public const string VersionName = "VersionName";
+}

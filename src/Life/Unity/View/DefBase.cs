@@ -1,0 +1,7 @@
+// constant holder
+namespace Life.Unity.View;
+
+public static class DefBase
+{
+    public const string SimulationContextIdentifier = "SimulationContextIdentifier";
+}

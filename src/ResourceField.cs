@@ -1,0 +1,5 @@
+// constant holder
+public static class ResourceField
+{
+    public const string NAME = "NAME";
+}
