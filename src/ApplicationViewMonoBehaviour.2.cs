@@ -344,7 +344,7 @@ public partial class ApplicationViewMonoBehaviour
             }
             // Only this dialogue's own labels are refreshed. Labels in nested dialogues are left
             // to their owners.
-            global::LifeViewMonoBehaviour.WidgetLabelBase[] array5 = global::Common.Linq.Enumerable.H<global::LifeViewMonoBehaviour.WidgetLabelBase>((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.WidgetLabelBase>)global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetLabelBase>(this, true), new global::System.Func<global::LifeViewMonoBehaviour.WidgetLabelBase, bool>(IsOwnLabel));
+            global::LifeViewMonoBehaviour.WidgetLabelBase[] array5 = global::Common.Linq.Enumerable.Where<global::LifeViewMonoBehaviour.WidgetLabelBase>((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.WidgetLabelBase>)global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetLabelBase>(this, true), new global::System.Func<global::LifeViewMonoBehaviour.WidgetLabelBase, bool>(IsOwnLabel));
             global::LifeViewMonoBehaviour.WidgetLabelBase[] array6 = array5;
             foreach (global::LifeViewMonoBehaviour.WidgetLabelBase widgetLabelBase in array6)
             {
@@ -603,7 +603,7 @@ public partial class ApplicationViewMonoBehaviour
             instances.Add(dialogue);
             D().Add(dialogue);
             global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(dialogue, true);
-            global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase> enumerable = global::Common.Linq.Enumerable.H<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>)array, iconContainer => null == iconContainer.c());
+            global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase> enumerable = global::Common.Linq.Enumerable.Where<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>)array, iconContainer => null == iconContainer.c());
             foreach (global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase item in enumerable)
             {
                 item.A(definition);
@@ -674,7 +674,7 @@ public partial class ApplicationViewMonoBehaviour
             int num = 0;
             GameObject gameObject = null;
             global::System.Collections.Generic.List<global::Life.Model.QuestItem> list = questItems;
-            global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem> enumerable = global::Common.Linq.Enumerable.b<global::Life.Model.QuestItem, string>((global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem>)list, quest => quest.c().ao);
+            global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem> enumerable = global::Common.Linq.Enumerable.OrderBy<global::Life.Model.QuestItem, string>((global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem>)list, quest => quest.c().ao);
             foreach (global::Life.Model.QuestItem item in enumerable)
             {
                 // Quests with Bc set and BD not set are skipped, and they do not consume a row
@@ -814,7 +814,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             if (loadJob != null)
             {
-                loadJob.A(true);
+                loadJob.Cancel(true);
                 loadJob = null;
             }
             base.B();
@@ -834,7 +834,7 @@ public partial class ApplicationViewMonoBehaviour
             loadJob = null;
             if (0 < textures.Count)
             {
-                global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.Texture2D> keyValuePair = global::Common.Linq.Enumerable.c<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.Texture2D>>((global::System.Collections.Generic.IEnumerable<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.Texture2D>>)textures);
+                global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.Texture2D> keyValuePair = global::Common.Linq.Enumerable.First<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.Texture2D>>((global::System.Collections.Generic.IEnumerable<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.Texture2D>>)textures);
                 GetComponent<UIAdvancedTexture>().mainTexture = keyValuePair.Value;
                 global::Life.Unity.Utility.UnityUIHelper.MakePixelPerfect(base.transform);
             }

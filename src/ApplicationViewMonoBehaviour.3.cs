@@ -10,7 +10,6 @@ using Common.Linq;
 using Common.Utility;
 using Life.Model;
 using Life.Model.Data;
-using Life.Model.Linq;
 using Life.Unity.Model;
 using Life.Unity.Utility;
 

@@ -112,7 +112,7 @@ public partial class ApplicationViewMonoBehaviour
 
         bool ToCustomizeTag(KeyValuePair<OfferItem, string> pair)
         {
-            return this.PaymentIdentifier.A(pair.Key.e().bC);
+            return this.PaymentIdentifier.Contains(pair.Key.e().bC);
         }
     }
 
@@ -129,7 +129,7 @@ public partial class ApplicationViewMonoBehaviour
 
         public override void Customize(Dictionary<OfferItem, string> tagByOfferItem, UnityViewProxy facade)
         {
-            foreach (var offerItem in tagByOfferItem.Keys.I())
+            foreach (var offerItem in tagByOfferItem.Keys.ToArray())
             {
                 tagByOfferItem[offerItem] = this.CustomizeTag(offerItem, tagByOfferItem[offerItem], facade);
             }
@@ -146,7 +146,7 @@ public partial class ApplicationViewMonoBehaviour
             ICollection<ChargeDefinition> offerCharges = offerItem.e().d();
             // Only a market licence charge with a positive amount counts. A licence charge that
             // works out to zero leaves the proposed tag unchanged.
-            ChargeDefinition offerMarketLicence = offerCharges.C(item => item.B().X == DialogueShopOfferCustomizerTileObjectBase.MarketLicenseDefinitionId && 0L < item.A((ushort)1, 1f));
+            ChargeDefinition offerMarketLicence = offerCharges.FirstOrDefault(item => item.B().X == DialogueShopOfferCustomizerTileObjectBase.MarketLicenseDefinitionId && 0L < item.A((ushort)1, 1f));
 
             if (null != offerMarketLicence)
             {
@@ -213,7 +213,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             ICollection<RequirementDefinition> offerRequirementDefinitions = offerItem.e().B().C();
 
-            return offerRequirementDefinitions.a(ContainsNpcQuestRequirement);
+            return offerRequirementDefinitions.Any(ContainsNpcQuestRequirement);
         }
 
         private bool ToCustomize(KeyValuePair<OfferItem, string> pair)
@@ -263,7 +263,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // The match is an exact, case-sensitive ordinal comparison against the category's
             // field.
-            return this.SupportedCategories.a(o => 0 == string.Compare(o, category.ao));
+            return this.SupportedCategories.Any(o => 0 == string.Compare(o, category.ao));
         }
 
         public void SetFacade(UnityViewProxy facade)
@@ -316,7 +316,7 @@ public partial class ApplicationViewMonoBehaviour
                 // including that marked one.
                 if (!contains && offerItem.B() == OfferState.NoRequirements)
                 {
-                    OfferItem sameExcludedOffer = offerItems.C(otherOfferItem => otherOfferItem.e().B() == offerItem.e().B() && otherOfferItem.e().ao.IndexOf(za.bhw.xX(), StringComparison.OrdinalIgnoreCase) > -1);
+                    OfferItem sameExcludedOffer = offerItems.FirstOrDefault(otherOfferItem => otherOfferItem.e().B() == offerItem.e().B() && otherOfferItem.e().ao.IndexOf(za.bhw.xX(), StringComparison.OrdinalIgnoreCase) > -1);
                     if (null != sameExcludedOffer && sameExcludedOffer.B() == OfferState.LimitExceeded)
                     {
                         continue;
@@ -405,11 +405,11 @@ public partial class ApplicationViewMonoBehaviour
         {
             LifeViewMonoBehaviour.ButtonCustomEventBase[] applyOfferEvents = UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.ButtonCustomEventBase>(base.gameObject, true);
 
-            IEnumerator<LifeViewMonoBehaviour.ButtonCustomEventBase> applyOfferEventsEnumerator = applyOfferEvents.H((input) => input.OnClickEvent == ViewEventAction.Apply).GetEnumerator();
+            IEnumerator<LifeViewMonoBehaviour.ButtonCustomEventBase> applyOfferEventsEnumerator = applyOfferEvents.Where((input) => input.OnClickEvent == ViewEventAction.Apply).GetEnumerator();
             int offerIndex = 0;
             // Only construct offers are walked. Each one produces an action name and, when
             // accepted, a call to A(...).
-            foreach (OfferItem offerItem in this.offerItems.H((item) => item.e().y == Family.OfferConstruct))
+            foreach (OfferItem offerItem in this.offerItems.Where((item) => item.e().y == Family.OfferConstruct))
             {
                 // The index is incremented before the state check, so skipped offers still use up
                 // a number. If the second of three construct offers is skipped, the third still
@@ -444,11 +444,11 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     // With a filter, the button takes an offer whose family wrapper is in
                     // OfferFamiliesFilter.
-                    offerButton.A().ObjectParameter = (this.offerItems.C((item) => offerButton.OfferFamiliesFilter.A(ViewFamilyWrapper.A(item.e().y))));
+                    offerButton.A().ObjectParameter = (this.offerItems.FirstOrDefault((item) => offerButton.OfferFamiliesFilter.A(ViewFamilyWrapper.A(item.e().y))));
                 }
                 else
                 {
-                    offerButton.A().ObjectParameter = (this.offerItems.D());
+                    offerButton.A().ObjectParameter = (this.offerItems.FirstOrDefault());
                 }
             }
         }
@@ -457,7 +457,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // The offer count is computed once and applies to every container. Without offers,
             // every container is hidden.
-            bool haveOffers = 0 < this.offerItems.B();
+            bool haveOffers = 0 < this.offerItems.Count();
 
             foreach (LifeViewMonoBehaviour.DialogueBase offerContainer in this.OfferItemsContainers)
             {
@@ -532,7 +532,7 @@ public partial class ApplicationViewMonoBehaviour
             if (null != this.resourceLoadJob)
             {
                 // Any pending resource load is passed true and dropped before teardown.
-                this.resourceLoadJob.A(true);
+                this.resourceLoadJob.Cancel(true);
                 this.resourceLoadJob = null;
             }
 
@@ -555,7 +555,7 @@ public partial class ApplicationViewMonoBehaviour
         public void A(IEnumerable<HarvestBuildingDefinition> harvestBuildingDefinitions)
         {
             // Only one definition from the sequence is kept for this tab.
-            this.harvestBuildingDefinition = harvestBuildingDefinitions.c();
+            this.harvestBuildingDefinition = harvestBuildingDefinitions.First();
         }
 
         public void A(State state)
@@ -617,7 +617,7 @@ public partial class ApplicationViewMonoBehaviour
                };
 
             this.A().a(za.bhw.fL(), this.harvestBuildingDefinition.BV);
-            this.A().a(za.bhw.Mn(), this.harvestBuildingDefinition.B().c().BO);
+            this.A().a(za.bhw.Mn(), this.harvestBuildingDefinition.B().First().BO);
             setBuildings(this.LockedItem);
             setBuildings(this.UnselectedItem);
             setBuildings(this.SelectedItem);
@@ -627,7 +627,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Every sprite widget under this dialogue, in any state object, gets the same
                 // single-name array.
-                sprite.A(new string[] { this.harvestBuildingDefinition.B().c().b().ao });
+                sprite.A(new string[] { this.harvestBuildingDefinition.B().First().b().ao });
             }
 
             this.ProcessOffers();
@@ -671,7 +671,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             if (null != this.resourceLoadJob)
             {
-                this.resourceLoadJob.A(true);
+                this.resourceLoadJob.Cancel(true);
                 this.resourceLoadJob = null;
             }
 
@@ -715,14 +715,14 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Only a HarvestBuildingItem is kept from the given items; if none is found, the field
             // is set to null.
-            this.harvestBuildingItem = tileObjectItems.b(ObjectHelper.B<HarvestBuildingItem>) as HarvestBuildingItem;
+            this.harvestBuildingItem = tileObjectItems.FirstOrDefault(ObjectHelper.IsOf<HarvestBuildingItem>) as HarvestBuildingItem;
         }
 
         public void A(IEnumerable<object> objects)
         {
             // The selected definition is taken from the selected objects only when one is a
             // HarvestBuildingDefinition; otherwise the field is set to null.
-            this.selectedharvestBuildingDefinition = objects.b(ObjectHelper.B<HarvestBuildingDefinition>) as HarvestBuildingDefinition;
+            this.selectedharvestBuildingDefinition = objects.FirstOrDefault(ObjectHelper.IsOf<HarvestBuildingDefinition>) as HarvestBuildingDefinition;
         }
 
         protected override void C()

@@ -166,7 +166,7 @@ public partial class ApplicationViewMonoBehaviour
             // destroyed.
             foreach (var job in ResourceLoadJobs)
             {
-                job.OnReceiveUnloadedView(true);
+                job.Cancel(true);
             }
 
             ResourceLoadJobs.Clear();

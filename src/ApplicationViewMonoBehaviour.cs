@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CastleLife.View;
-using Common.Linq;
 using Life.Model;
 using Life.Model.Data;
 using Life.Unity.Model;
@@ -31,11 +30,11 @@ public partial class ApplicationViewMonoBehaviour
 
 			// A null h is dereferenced here, so callers that rely on the null default reach this
 			// line with nothing to count.
-			if ( 0 < h.B() )
+			if ( 0 < h.Count() )
 			{
 				// Only the first reward whose definition is a resource feeds the amount and icon
 				// placeholders; with none, they become 0 and an empty string.
-				Life.Model.RewardDefinition l = h.C(( Life.Model.RewardDefinition reward ) => reward.b() is Life.Model.ResourceDefinition);
+				Life.Model.RewardDefinition l = h.FirstOrDefault(( Life.Model.RewardDefinition reward ) => reward.b() is Life.Model.ResourceDefinition);
 				i18nPlaceholders.a(za.bhw.xP(), ( null != l ? l.BO : 0 ));
 				i18nPlaceholders.a(za.bhw.xp(), ( null != l ? Life.Unity.Utility.UnityUIHelper.GetIconString(l.b().ao) : string.Empty ));
 			}
@@ -190,7 +189,7 @@ public partial class ApplicationViewMonoBehaviour
 
 			// Only invoices that pass charge.A() get a row; each row sees a one-item list holding
 			// this offer.
-			foreach (Life.Model.ChargeDefinition.ChargeInvoice m in offerItem.Invoices.H((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A()))
+			foreach (Life.Model.ChargeDefinition.ChargeInvoice m in offerItem.Invoices.Where((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A()))
 			{
 				LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase n = (UnityUIHelper.CreateChild(chargePrefabParentTransform.gameObject, ChargeInvoicePrefab.gameObject, false)).FindComponent<LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase>(true);
 				n.A(m);
@@ -290,7 +289,7 @@ public partial class ApplicationViewMonoBehaviour
 			// The first invoice that passes charge.A() writes its total fee into the price key,
 			// and then a payment product's locale price overwrites it, so the product price wins
 			// over the fee and the fee over the dash mask.
-			Life.Model.ChargeDefinition.ChargeInvoice h = c().Invoices.C((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
+			Life.Model.ChargeDefinition.ChargeInvoice h = c().Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
 			if (null != h)
 			{
 				A().a(za.bhw.Mn(), h.TotalFeeAmount.ToString());
@@ -345,7 +344,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		private void UpdateChargeInvoices(Life.Model.OfferItem f)
 		{
-			Life.Model.ChargeDefinition.ChargeInvoice h = f.Invoices.C((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
+			Life.Model.ChargeDefinition.ChargeInvoice h = f.Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
 			if (h != null)
 			{
 				LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase[] g = Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase>(this, true);

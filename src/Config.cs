@@ -7,6 +7,7 @@ using Common.Serialization;
 using Common.Utility;
 using Life.Model;
 using UnityEngine;
+using PropertyAttribute = Common.Serialization.PropertyAttribute;
 using za;
 
 internal class Config {
@@ -112,7 +113,7 @@ internal class Config {
 
             // A new client is built on every call; nothing is cached, so each call makes a fresh
             // network request.
-            string levelsUrl = restClient.A<string>(bhw.fh()).c();
+            string levelsUrl = restClient.Get<string>(bhw.fh()).ReadAsText();
 
             return levelsUrl;
         } catch(Exception) {

@@ -2,5 +2,5 @@
 public static class CustomDataTags
 {
     public const string PARENT = "PARENT";
-    public const string UNITY_FACADE = "UNITY_FACADE";
+    public const string UNITY_FACADE = Life.Unity.View.DefBase.SimulationContextIdentifier;
 }

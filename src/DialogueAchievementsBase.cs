@@ -5,7 +5,6 @@ using Life.Unity.Utility;
 using UnityEngine;
 using System.Linq;
 using System;
-using Common.Linq;
 
 public partial class ApplicationViewMonoBehaviour {
     public abstract partial class DialogueAchievementsBase : LifeViewMonoBehaviour.DialogueBase {

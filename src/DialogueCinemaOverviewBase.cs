@@ -2,7 +2,6 @@ using Life.Model;
 using Life.Unity.Utility;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Linq;
 using UnityEngine;
 using Life.Unity.Model;
 

@@ -145,14 +145,14 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         private UnityEngine.GameObject GetGridItemContainerTemplateInstance(RootItem item)
         {
-            if (ObjectHelper.Is<ResourceDefinition>(item.Definition) &&
+            if (ObjectHelper.IsOf<ResourceDefinition>(item.Definition) &&
                 (item.Definition as Life.Model.ResourceDefinition).IsQuestItem())
             {
                 return LimitedItemPrefab;
             }
 
             // Used by containers of TileObjectItem
-            if (ObjectHelper.Is<TileObjectItem>(item))
+            if (ObjectHelper.IsOf<TileObjectItem>(item))
             {
                 return TileObjectPrefab;
             }
@@ -178,7 +178,7 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         private long GetAmountToShowInContainer(Life.Model.RootItem item)
         {
-            if (ObjectHelper.Is<Life.Model.ResourceDefinition>(item.Definition))
+            if (ObjectHelper.IsOf<Life.Model.ResourceDefinition>(item.Definition))
             {
                 return this.ViewProxy.Player.GetItemCountByType().Get(item.Definition as Life.Model.ResourceDefinition);
             }

@@ -1,6 +1,5 @@
 using CastleLife.View;
 using Common;
-using Common.Linq;
 using Life.Model;
 using Life.Unity.Model;
 using Life.Unity.Utility;
@@ -82,7 +81,7 @@ public partial class ApplicationViewMonoBehaviour {
         public virtual void A(ICollection<CategoryDefinition> categories, ICollection<OfferItem> offers) {
             // Categories must be set before the dialogue attaches, because Prompt iterates them
             // there.
-            this.dhs = categories.i();
+            this.dhs = categories.ToList();
             this.unfilteredOfferItems = offers;
         }
 
@@ -171,7 +170,7 @@ public partial class ApplicationViewMonoBehaviour {
 
             // Offers outside the active category are hidden but kept, so switching categories
             // needs no rebuild.
-            foreach (OfferItem item in this.unfilteredOfferItems.H(item => !OfferItemsTagsByOfferItems.ContainsKey(item))) {
+            foreach (OfferItem item in this.unfilteredOfferItems.Where(item => !OfferItemsTagsByOfferItems.ContainsKey(item))) {
                 if (this.categoryGridItemByOffer.ContainsKey(item)) {
                     var gridItem = this.categoryGridItemByOffer[item];
                     gridItem.View.SetActiveSilent(false);
@@ -180,7 +179,7 @@ public partial class ApplicationViewMonoBehaviour {
 
             // One state change notification on any tile is enough to trigger a layout update.
             if (0 < this.categoryGridItemByOffer.Count) {
-                this.categoryGridItemByOffer.Values.c().View.NotifyStateChanged();
+                this.categoryGridItemByOffer.Values.First().View.NotifyStateChanged();
             }
 
             if (null == scrollTo) {
@@ -229,7 +228,7 @@ public partial class ApplicationViewMonoBehaviour {
             // An offer found in several categories keeps the tag from the first category that
             // yields it.
             foreach (CategoryDefinition category in this.dhs) {
-                var OfferItemsTagsByOfferItems = B(category).H(pair => tagsByOfferItems.ContainsKey(pair.Key) == false);
+                var OfferItemsTagsByOfferItems = B(category).Where(pair => tagsByOfferItems.ContainsKey(pair.Key) == false);
 
                 foreach (KeyValuePair<OfferItem, string> pair in OfferItemsTagsByOfferItems) {
                     tagsByOfferItems.Add(pair.Key, pair.Value);
@@ -329,7 +328,7 @@ public partial class ApplicationViewMonoBehaviour {
             var decorativeTagContainer =
                 gridItem.View
                     .FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(true)
-                        .H(c => null == c.c());
+                        .Where(c => null == c.c());
 
             // prepare directly
             if (prepare) {
@@ -353,7 +352,7 @@ public partial class ApplicationViewMonoBehaviour {
             var filter = this.FindComponents<ApplicationViewMonoBehaviour.DialogueShopFilterDefaultBase>(true).SingleOrDefault(dialog => dialog.A(category));
 
             if (null != filter) {
-                var offerItems = this.unfilteredOfferItems.H(item => item.e().e().Contains(category));
+                var offerItems = this.unfilteredOfferItems.Where(item => item.e().e().Contains(category));
 
                 filter.A(this.a());
                 Dictionary<OfferItem, string> displayItemsTags = filter.A(offerItems, this.a().D());

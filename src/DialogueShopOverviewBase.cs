@@ -52,7 +52,7 @@ public partial class ApplicationViewMonoBehaviour
       {
         // A pending thumbnail load is stopped so SetTextures does not run against destroyed grid
         // items.
-        this.thumbnailsResourceLoaderJob.Abort(true);
+        this.thumbnailsResourceLoaderJob.Cancel(true);
         this.thumbnailsResourceLoaderJob = null;
       }
 

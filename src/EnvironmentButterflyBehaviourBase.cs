@@ -31,7 +31,7 @@ public partial class ApplicationViewMonoBehaviour
         // Searches from the parent, so any other display object under it, such as a sibling, can
         // become the shadow. The first component that is not this butterfly's own is used.
         IEnumerable<Component> candidates = transform.parent.GetComponentsInChildren(typeof(IDisplayObject), true);
-        displayObjectShadow = Enumerable.b<Component>(candidates, candidate => candidate != displayObjectComponent) as IDisplayObject;
+        displayObjectShadow = Enumerable.FirstOrDefault<Component>(candidates, candidate => candidate != displayObjectComponent) as IDisplayObject;
         displayObjectShadow.C().localScale = Vector3.one * size;
       }
       // A per-instance offset in the noise field, so butterflies sharing the same settings don't
@@ -63,7 +63,7 @@ public partial class ApplicationViewMonoBehaviour
       float overallNoiseZ = (Mathf.PerlinNoise(Time.time * overallPositionNoiseSpeed + 128f, randomStart) * 2.15f - 1f) * overallPositionNoiseSize;
       float noiseX = (Mathf.PerlinNoise(Time.time * positionNoiseSpeed, randomStart) * 2.15f - 1f) * positionNoiseSize;
       float noiseZ = (Mathf.PerlinNoise(Time.time * positionNoiseSpeed + 128f, randomStart) * 2.15f - 1f) * positionNoiseSize;
-      displayObject.A(new Vector3F(position.A() + overallNoiseX + noiseX, position.a(), position.B() + overallNoiseZ + noiseZ));
+      displayObject.A(new Vector3F(position.X + overallNoiseX + noiseX, position.Y, position.Z + overallNoiseZ + noiseZ));
       // The shadow follows the butterfly's horizontal position but stays pinned at height 0.
       displayObjectShadow.A(new Vector3F(displayObject.A().A(), 0f, displayObject.A().B()));
 

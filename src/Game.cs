@@ -35,7 +35,7 @@ public sealed class Game : UnityLoader
 		{
 			this.SetState(State.Hold);
 
-            Mvc.Instance.Notification(new ProgressShutdownNotification());
+            Mvc.GetController().SendNotification(new ProgressShutdownNotification());
 
             // Errors during Awake close at once without a dialog.
             if (ErrorSource.Awake == source)
@@ -45,7 +45,7 @@ public sealed class Game : UnityLoader
                 return;
             }
             // A version error offers an update from the store instead of a restart.
-            if (Common.Utility.ExceptionHelper.Is<InvalidVersionException>(error))
+            if (Common.Utility.ExceptionHelper.InnerException<InvalidVersionException>(error))
 			{
 				String title = I18nManager.Term("i2_communicateHostError");
 				String description = I18nManager.Term("i2_invalidVersion");
@@ -67,7 +67,7 @@ public sealed class Game : UnityLoader
 				String title = I18nManager.Term("i2_errorInitProgram");
 				String description = I18nManager.Term("i2_restartGame_errorInitProgram");
 				// Progress module failures get their own restart message.
-				if (Common.Utility.ExceptionHelper.Is<ProgressModuleException>(error))
+				if (Common.Utility.ExceptionHelper.InnerException<ProgressModuleException>(error))
 				{
 					description = I18nManager.Term("i2_restartGame_revert");
 				}

@@ -13,9 +13,9 @@ public class LifeHostBase
         public readonly string ItemIconPrefix = "ItemIconPrefix";
         public readonly string Level = "Level";
         public readonly string QuestDescription = "QuestDescription";
-        public readonly string QuestItem = "QuestItem";
+        public readonly string QuestItem = CastleLife.View.UnityConstants.QuestItem;
         public readonly string QuestTitle = "QuestTitle";
-        public readonly string TaskDefinition = "TaskDefinition";
+        public readonly string TaskDefinition = CastleLife.View.UnityConstants.Task;
         public readonly string TimeLimit = "TimeLimit";
         public readonly string Title = "Title";
     }

@@ -332,7 +332,7 @@ public partial class LifeViewMonoBehaviour
             this.position = position;
             var iso = UnityConfig.IsometricTransform;
             var themapPos = iso.Transform(position);
-            var unityPos = themapPos.CommonToUnity();
+            var unityPos = UnityConversionHelper.CommonToUnity(themapPos);
             var p = this.transform.position;
             p.x = unityPos.x;
             p.y = unityPos.y;

@@ -411,7 +411,7 @@ public partial class LifeViewMonoBehaviour
 			GetModel().Set(Life.Model.UnityTypes.Keys.Quantity, amount);
 
 			// Set a special case for resources
-			if (ObjectHelper.Is<ResourceDefinition>(rootItem.GetDefinition()))
+			if (ObjectHelper.IsOf<ResourceDefinition>(rootItem.GetDefinition()))
 			{
 				// Resources show their resource type as the capacity image; everything else shows
 				// its family.

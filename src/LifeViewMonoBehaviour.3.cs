@@ -214,8 +214,8 @@ public partial class LifeViewMonoBehaviour
 
         public void Bind(IEnumerable<RootDefinition> definitions)
         {
-            // AsSingle turns the sequence into the one definition this prompt shows.
-            this.definition = definitions.AsSingle();
+            // Single turns the sequence into the one definition this prompt shows.
+            this.definition = definitions.Single();
         }
 
         #endregion Interface: IUnityPromptDefinitionsProcessor

@@ -466,7 +466,7 @@ public partial class LifeViewMonoBehaviour
                         Textures.Add(UnityTileObjectRepresentationFactory.CreateMockup(new[] { offerDefinition.RootDefinition as TileObjectDefinition }, OnLoadIcon, null, Model.ResourceLoader));
                     }
                 }
-                else if (ObjectHelper.FastIsInstanceOfType(typeof(TileObjectDefinition), rootDefinition))
+                else if (typeof(TileObjectDefinition).IsInstanceOfType(rootDefinition))
                 {
                     Textures.Add(UnityTileObjectRepresentationFactory.CreateMockup(new[] { rootDefinition as TileObjectDefinition }, OnLoadIcon, null, Model.ResourceLoader));
                 }

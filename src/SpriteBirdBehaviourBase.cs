@@ -146,18 +146,18 @@ public partial class ApplicationViewMonoBehaviour
       {
         Vector3F targetPosition = GetSpotPosition(targetSpot);
         Vector3F delta = targetPosition - DisplayObject.A();
-        float distance = delta.E();
+        float distance = delta.Magnitude;
         // The step is clamped to the remaining distance, so the bird never overshoots. Below
         // 0.001, it counts as arrived.
         bool arrived = 0.001f > distance;
         if (!arrived)
         {
-          Vector3F direction = delta.D();
+          Vector3F direction = delta.Normalized;
           Vector3F position = direction * Mathf.Min(distance, MoveSpeed * Time.deltaTime) + DisplayObject.A();
           DisplayObject.A(position);
           // The sprite is flipped horizontally based on the X + Z sign of the travel direction, so
           // it faces the way it moves.
-          if (direction.A() + direction.B() < 0f)
+          if (direction.A() + direction.Z < 0f)
           {
             transform.localScale = new Vector3(1f, 1f, 1f);
           }
@@ -215,9 +215,9 @@ public partial class ApplicationViewMonoBehaviour
       }
       else
       {
-        position.B(position.B() + spot.localPosition.x * 0.5f);
+        position.Z = position.Z + spot.localPosition.x * 0.5f;
       }
-      position.a(position.a() + spot.localPosition.y);
+      position.Y = position.Y + spot.localPosition.y;
       return position;
     }
 

@@ -191,15 +191,15 @@ public partial class LifeViewMonoBehaviour
 		
 			// iterator advances by WalkSpeed units per second against Max(), so a larger Max()
 			// makes the walk take longer.
-			while(vectorsList.Max() > iterator)
+			while(vectorsList.Length > iterator)
 			{
-				Vector3 newLocalPosition = UnityConversionHelper.CommonToUnity(vectorsList.Interpolate(iterator / vectorsList.Max()));
+				Vector3 newLocalPosition = UnityConversionHelper.CommonToUnity(vectorsList.CalcLinerPos(iterator / vectorsList.Length));
 				// The sign flips when the local y rotation is non-zero, so the facing is mirrored
 				// for rotated creatures.
 				Vector3F moveDirection = UnityConversionHelper.UnityToCommon(transform.localPosition - newLocalPosition) * (0 < Mathf.Abs(transform.localEulerAngles.y) ? 1 : -1);
 
 				//Going to left
-				transform.localScale = new Vector3(0 < moveDirection.A() ? -1f : 1f, 1f, 1f);
+				transform.localScale = new Vector3(0 < moveDirection.X ? -1f : 1f, 1f, 1f);
 
 				// Keeps the current depth so the walk never changes draw order.
 				newLocalPosition.z = transform.localPosition.z;

@@ -267,7 +267,7 @@ public sealed class Tracker : UnityLoaderBrickBase
         // off, so at most one is stored.
         if (this.config.Google.PromptReview)
         {
-            this.unityLoader.Mvc.GetView().Store(
+            this.unityLoader.Mvc.GetView().RegisterMediator(
                 new PromptReviewMediator(
                     new UnityNativeDialogPromptReviewGoogle(12),
                     za.bhw.Td(),
@@ -277,7 +277,7 @@ public sealed class Tracker : UnityLoaderBrickBase
         }
         else if (this.config.Apple.PromptReview)
         {
-            this.unityLoader.Mvc.GetView().Store(
+            this.unityLoader.Mvc.GetView().RegisterMediator(
                 new PromptReviewMediator(
                     new UnityNativeDialogPromptReviewApple(this.config.Apple.ITunesAppId, 168),
                     za.bhw.Te(),
@@ -290,7 +290,7 @@ public sealed class Tracker : UnityLoaderBrickBase
         // config, so every platform other than Android gets the Apple dialog.
         if (Application.platform == RuntimePlatform.Android)
         {
-            this.unityLoader.Mvc.GetView().Store(
+            this.unityLoader.Mvc.GetView().RegisterMediator(
                 new PromptReviewTriggerableMediator(
                     new UnityNativeDialogPromptReviewGoogle(12),
                     za.bhw.Td(),
@@ -300,7 +300,7 @@ public sealed class Tracker : UnityLoaderBrickBase
         }
         else
         {
-            this.unityLoader.Mvc.GetView().Store(
+            this.unityLoader.Mvc.GetView().RegisterMediator(
                 new PromptReviewTriggerableMediator(
                     new UnityNativeDialogPromptReviewApple(this.config.Apple.ITunesAppId, 168),
                     za.bhw.Te(),
@@ -311,12 +311,12 @@ public sealed class Tracker : UnityLoaderBrickBase
 
         if (this.config.Online.Analytics.TrackPolls)
         {
-            this.unityLoader.Mvc.GetView().Store(new PollMediator());
+            this.unityLoader.Mvc.GetView().RegisterMediator(new PollMediator());
         }
 
         if (this.config.Online.Analytics.TrackRatingPolls)
         {
-            this.unityLoader.Mvc.GetView().Store(
+            this.unityLoader.Mvc.GetView().RegisterMediator(
                 new RatingPollMediator(168, this.config.Apple.ITunesAppId ?? string.Empty)
             );
         }

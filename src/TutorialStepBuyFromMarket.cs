@@ -107,7 +107,7 @@ namespace CastleLife . View . Tutorial
                     // actually builds can be highlighted.
                     var categoryDefinition = B ( ).Definitions.c ( ).A ( ( uint ) categoryDefinitioId ) ;
                     
-                    var offers = categoryDefinition.A ( ( RootDefinition ) ParentMediator.C ( ) ) ;
+                    var offers = categoryDefinition.A ( ( RootDefinition ) ParentMediator.Facade ) ;
 
                     var offerDefinitions = new List < OfferDefinition >() ;
                     foreach ( var offerDefinition in offers )
@@ -116,7 +116,7 @@ namespace CastleLife . View . Tutorial
                         offerDefinitions.AddRange ( offerDefinition.Value ) ;
                     }
 
-                    ( ( CustomMediator < TutorialMediator > ) ParentMediator ).b ( ).A ( new OfferCreateListNotification
+                    ( ( CustomMediator < TutorialMediator > ) ParentMediator ).GetController().SendNotification ( new OfferCreateListNotification
                                                                     {
                                                                             Definitions = offerDefinitions ,
                                                                             Callback = HighlightAvailableOffers

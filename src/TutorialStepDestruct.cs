@@ -31,14 +31,14 @@ namespace CastleLife . View . Tutorial
         {
             // Unhighlights every matching building, not only the ones highlighted at start, so
             // buildings whose state changed since are covered too.
-            A ( false , Enumerable.I < TileObjectItem > ( GetTargetBuildings ( ) ) ) ;
+            A ( false , Enumerable.ToArray < TileObjectItem > ( GetTargetBuildings ( ) ) ) ;
             ApplicationViewMonoBehaviour.TutorialConditionBase.a ( ) ;
         }
 
         internal void A ( PlayfieldTileObjectViewStateChangedNotification notification )
         {
             // Reacts only when a building of one of the target definitions begins Destructing.
-            if ( Enumerable.a < TargetDefinitionId > ( CurrentTileObjectDefinitionIds ,
+            if ( Enumerable.Any < TargetDefinitionId > ( CurrentTileObjectDefinitionIds ,
                                                        definitionId => ( uint ) definitionId
                                                                        == ( ( EntityDefinitionBase ) notification
                                                                                    .TileObjectItem.F ( ) ).X )
@@ -46,7 +46,7 @@ namespace CastleLife . View . Tutorial
             {
                 var targetBuildings = GetTargetBuildings ( ) ;
                 // Once one target is destructing, all targets lose their highlight together.
-                A ( false , Enumerable.I < TileObjectItem > ( targetBuildings ) ) ;
+                A ( false , Enumerable.ToArray < TileObjectItem > ( targetBuildings ) ) ;
             }
         }
 
@@ -68,12 +68,12 @@ namespace CastleLife . View . Tutorial
         {
             // Only buildings in Idle, Repairing or Producing can be destroyed from here, so only
             // they are highlighted.
-            var targetBuildings = Enumerable.H < TileObjectItem > ( GetTargetBuildings ( ) ,
+            var targetBuildings = Enumerable.Where < TileObjectItem > ( GetTargetBuildings ( ) ,
                                                                    c => c.C ( ) == TileObjectViewState.Idle
                                                                         || c.C ( ) == TileObjectViewState.Repairing
                                                                         || c.C ( ) == TileObjectViewState.Producing ) ;
 
-            A ( true , Enumerable.I < TileObjectItem > ( targetBuildings ) ) ;
+            A ( true , Enumerable.ToArray < TileObjectItem > ( targetBuildings ) ) ;
 
             foreach ( var definitionId in CurrentTileObjectDefinitionIds )
             {

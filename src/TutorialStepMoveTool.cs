@@ -91,9 +91,9 @@ namespace CastleLife . View . Tutorial
 
             // Candidates are the harvest buildings in the view that are highlightable and not
             // already held.
-            var budlings = Enumerable.G < HarvestBuildingItem > (
-                    Enumerable.H < HarvestBuildingItem > (
-                            ( ( ViewProxy ) ( ( UnityMediator < TutorialMediator > ) ParentMediator ).C ( ) ).D ( ).k ( ).E ( ) ,
+            var budlings = Enumerable.ToList < HarvestBuildingItem > (
+                    Enumerable.Where < HarvestBuildingItem > (
+                            ( ( ViewProxy ) ( ( UnityMediator < TutorialMediator > ) ParentMediator ).Facade ).D ( ).k ( ).E ( ) ,
                             IsHighlightCandidate ) ) ;
 
             foreach ( var unseenBudlingItem in budlings )

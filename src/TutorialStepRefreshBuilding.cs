@@ -23,14 +23,13 @@ namespace CastleLife . View . Tutorial
 
         internal override void A ( )
         {
-            var targetBuildings = Enumerable.I < TileObjectItem > (
-                    Enumerable.H < TileObjectItem > ( B ( ).G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ,
+            var targetBuildings = Enumerable.ToArray < TileObjectItem > (
+                    Enumerable.Where < TileObjectItem > ( B ( ).G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ,
                                                       b => b.C ( ) == TileObjectViewState.Producing
                                                            || b.C ( ) == TileObjectViewState.Idle ) ) ;
             foreach ( var targetbuilding in targetBuildings )
             {
-                ( ( CustomMediator < TutorialMediator > ) ParentMediator ).b ( )
-                               .A (
+                ( ( CustomMediator < TutorialMediator > ) ParentMediator ).GetController().SendNotification (
                                        new PlayfieldTileObjectSetViewStateNotification
                                            {
                                                    TileObjectItem = targetbuilding , ViewState = targetbuilding.C ( )

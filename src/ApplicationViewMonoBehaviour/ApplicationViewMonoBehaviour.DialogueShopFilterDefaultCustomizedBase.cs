@@ -28,7 +28,7 @@ public partial class ApplicationViewMonoBehaviour {
 			// Sponsor-pay and tapjoy free offers exclude each other: tapjoy counts as ready only
 			// when sponsor-pay is disabled.
 			var tapjoyFreeOfferReady = false == sponsorPayEnabled && za.bhw.Sl().Equals( freeOfferRequirementSignString );
-			foreach( var content in dictionary.Keys.I() ) {
+			foreach( var content in dictionary.Keys.ToArray() ) {
 				if( SponsorPayFreeOfferId == content.e().X ) {
 					if( true == sponsorPayEnabled && false == tapjoyFreeOfferReady ) {
 						dictionary[ content ] = PaymentOfferFreeTag;

@@ -5,7 +5,6 @@ using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 
-using Common.Linq;
 using ServerCommon.Events;
 using Life.Model;
 using Life.Model.Data;
@@ -180,7 +179,7 @@ public partial class ApplicationViewMonoBehaviour {
 				SetItemStateStartedOrDone();
 				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.F() - ( (Life.Model.Data.EntityItemBase)item ).B().a() ).TotalSeconds ) ) ) );
 				this.RewardUnhideEffect.gameObject.SetActive(true);
-				this.RewardUnhideEffect.a( Common.Linq.Enumerable.c( bridge.c() ) );
+				this.RewardUnhideEffect.a( Common.Linq.Enumerable.First( bridge.c() ) );
 				break;
 			}
 
@@ -347,7 +346,7 @@ public partial class ApplicationViewMonoBehaviour {
 		void ShowRewardEffect( DemandOfferItem offerItem, IEnumerable<CastleLife.View.TradingPostBridge.Reward> rewards ) {
 			// Spreads the layer weights evenly from 0 to 1: with 3 rewards the step is 0.5, giving
 			// 0, 0.5, 1. A single reward gets weight 0.
-			var step = 1 < rewards.B() ? 1.0f / ( rewards.B() - 1 ) : 1.0f;
+			var step = 1 < rewards.Count() ? 1.0f / ( rewards.Count() - 1 ) : 1.0f;
 			var animatorNextDelay = 0f;
 			var itemContainer = offerContainerByItem[ offerItem ];
 			foreach( var reward in rewards ) {
@@ -374,7 +373,7 @@ public partial class ApplicationViewMonoBehaviour {
 
 		void HandleItemStateChosen() {
 			this.RewardUnhideEffect.gameObject.SetActive(true);
-			this.RewardUnhideEffect.UpdateRewards( Common.Linq.Enumerable.c( bridge.c() ) );
+			this.RewardUnhideEffect.UpdateRewards( Common.Linq.Enumerable.First( bridge.c() ) );
 		}
 
 		bool RefreshableIsResponsibleForThis( WidgetLabelBase f ) {

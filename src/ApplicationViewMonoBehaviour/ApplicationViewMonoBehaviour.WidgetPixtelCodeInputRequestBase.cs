@@ -12,7 +12,7 @@ public partial class ApplicationViewMonoBehaviour {
 		/// Delegates entirely to the SMS payment mediator; the button carries no state.
 		/// </summary>
 		public override void TriggerExecution() {
-			CastleLife.View.PixtelSmsPaymentMediator.b();
+			CastleLife.View.PixtelSmsPaymentMediator.GetController();
 		}
 	}
 }

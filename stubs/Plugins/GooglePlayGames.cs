@@ -21,7 +21,7 @@ namespace GooglePlayGames
         public void LoadState(int slot, OnStateLoadedListener listener) { listener.OnStateLoaded(false, slot, null); }
         public void ReportProgress(string achievementId, double progress, Action<bool> callback) { callback?.Invoke(false); }
         public void IncrementAchievement(string achievementId, int steps, Action<bool> callback) { callback?.Invoke(false); }
-        public void ShowAchievementsUI(Action<UIStatus> callback) { }
+        public void ShowAchievementsUI(Action<bool> callback) { }
 
         private sealed class SignedOutSavedGameClient : ISavedGameClient
         {
@@ -37,8 +37,6 @@ namespace GooglePlayGames
 namespace GooglePlayGames.BasicApi
 {
     public enum DataSource { ReadCacheOrNetwork, ReadNetworkOnly }
-
-    public enum UIStatus { Valid, NotAuthorized }
 
     public interface OnStateLoadedListener
     {

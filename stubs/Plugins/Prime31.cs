@@ -174,8 +174,7 @@ namespace Prime31
         public static void setContinueSessionMillis(long milliseconds) { }
         public static void startSession(string apiKey, bool enableCrashReporting) { }
         public static void onEndSession() { }
-        public static void logEvent(string eventName) { }
-        public static void logEvent(string eventName, Dictionary<string, string> parameters) { }
+        public static void logEvent(string eventName, Dictionary<string, string> parameters = null) { }
         public static void onError(string errorId, string message, string errorClass) { }
     }
 }

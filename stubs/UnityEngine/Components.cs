@@ -1,7 +1,5 @@
 // Stands in for the Unity engine: built-in components (camera, renderers, colliders, animation, particles, audio, GUI) with plain values, no rendering/physics/audio.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -18,7 +16,6 @@ namespace UnityEngine
             }
         }
 
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
@@ -72,7 +69,6 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform { get { return collider?.transform; } }
@@ -100,6 +96,8 @@ namespace UnityEngine
         public static int NameToLayer(string layerName) { return Array.IndexOf(builtin, layerName); }
     }
 
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
     public class AnimationState
     {
         public string name { get; set; }
@@ -108,21 +106,10 @@ namespace UnityEngine
     }
 
     // Clips have no length here: every animation ends as soon as it is played.
-    public class Animation : Behaviour, IEnumerable
+    public class Animation : Behaviour
     {
-        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-
         public AnimationClip clip { get; set; }
         public bool isPlaying { get { return false; } }
-        public AnimationState this[string name]
-        {
-            get
-            {
-                if (!states.TryGetValue(name, out var s)) states[name] = s = new AnimationState { name = name };
-                return s;
-            }
-        }
-        public IEnumerator GetEnumerator() { return states.Values.GetEnumerator(); }
 
         public bool Play() { return clip != null; }
         public bool Play(string animation) { return false; }

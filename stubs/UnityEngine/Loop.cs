@@ -190,7 +190,7 @@ namespace UnityEngine
         {
             if (waitFor is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame) return false;
-            if (waitFor is WaitForSeconds) return Time.time >= waitUntil;
+            if (waitFor is WaitForSeconds) return Time.frameCount > waitFrame && Time.time >= waitUntil;
             if (waitFor is Coroutine c) return c.done;
             if (waitFor is IEnumerator e) return !e.MoveNext();
             return Time.frameCount > waitFrame;

@@ -27,11 +27,8 @@ namespace UnityEngine
         static readonly object gate = new object();
 
         public static void Log(object message) { Write(LogType.Log, message, null); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message, null); }
         public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, null); }
         public static void LogError(object message) { Write(LogType.Error, message, null); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message, null); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception, exception.StackTrace); }
 
         static void Write(LogType type, object message, string stackTrace)

@@ -430,7 +430,7 @@ namespace CastleLife.Controller
 		private int GetAchievementLevel(long i)
 		{
 			var j = unityLoader.Mvc.ModelHandler.GetProxy<UnityViewProxy>().c();
-			var k = Common.Linq.Enumerable.C(j.J().A(Family.QuestAchievement), delegate (QuestDefinition l)
+			var k = Common.Linq.Enumerable.FirstOrDefault(j.J().A(Family.QuestAchievement), delegate (QuestDefinition l)
 			{
 				return l.ao.Equals(za.bhw.fX());
 			});
@@ -468,14 +468,14 @@ namespace CastleLife.Controller
 			long n = i;
 
 			var l = unityLoader.Mvc.ModelHandler.GetProxy<UnityViewProxy>().c();
-			var m = Common.Linq.Enumerable.C(l.J().A(Family.QuestAchievement), delegate (QuestDefinition o)
+			var m = Common.Linq.Enumerable.FirstOrDefault(l.J().A(Family.QuestAchievement), delegate (QuestDefinition o)
 			{
 				return o.ao.Equals(za.bhw.fX());
 			});
 
 			if (null != m && 0 < m.f().Count)
 			{
-				var p = Common.Linq.Enumerable.D(m.f(), delegate (TaskDefinition q)
+				var p = Common.Linq.Enumerable.LastOrDefault(m.f(), delegate (TaskDefinition q)
 				{
 					return q.Bg < n;
 				});

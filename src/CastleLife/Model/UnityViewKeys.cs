@@ -3,6 +3,6 @@ namespace CastleLife.Model;
 
 public static class UnityViewKeys
 {
-    public const string Item = "Item";
-    public const string Task = "Task";
+    public const string Item = global::CastleLife.View.UnityConstants.QuestItem;
+    public const string Task = global::CastleLife.View.UnityConstants.Task;
 }

@@ -29,10 +29,10 @@ namespace CastleLife.View
 
         public override void OnRegister()
         {
-            Widget.OnRegister(this, UnityDefaultCustomEventNotification.ID);
+            GetView().RegisterMediator(this, new[] { UnityDefaultCustomEventNotification.ID });
         }
 
-        public override void OnNotification(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if (UnityDefaultCustomEventNotification.ID == notification.GetID())
             {
@@ -44,7 +44,7 @@ namespace CastleLife.View
             }
         }
 
-        public override void OnDeactivate()
+        public override void OnRemove()
         {
             if (viewComponent != null)
             {

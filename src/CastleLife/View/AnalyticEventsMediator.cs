@@ -1,7 +1,6 @@
 #region Using statements
 
 using Common.Collection;
-using Common.Linq;
 using Common.Mvc;
 using Common.Utility;
 using Life.Controller;
@@ -228,7 +227,7 @@ namespace CastleLife.View
         {
             // Registers for exactly the notifications handled in RespondToNotification. A handler
             // for a new notification only runs once its ID is also added here.
-            GetNotificationCenter().RegisterForEvents(this, CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID, CustomNotificationBase<UserUpdateItemValueNotification>.ID,
+            GetView().RegisterMediator(this, CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID, CustomNotificationBase<UserUpdateItemValueNotification>.ID,
                                                       CustomNotificationBase<UserUpdateManagerEntryNotification>.ID, CustomNotificationBase<UserRewardedNotification>.ID, CustomNotificationBase<UserLeveledUpNotification>.ID,
                                                       CustomNotificationBase<DemandExecutedIncreasedNotification>.ID, CustomNotificationBase<DemandCanceledNotification>.ID,
                                                       CustomNotificationBase<DemandExpiredNotification>.ID, CustomNotificationBase<QuestViewStateChangedNotification>.ID, CustomNotificationBase<PlayfieldTileObjectPlacedNotification>.ID,
@@ -245,7 +244,7 @@ namespace CastleLife.View
         }
 
         // ------------------------------------------------------------------------------------------------------------
-        public override void RespondToNotification(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if (notification.GetID() == CustomNotificationBase<UserUpdateManagerEntryNotification>.ID) {
                 var ntf = notification as UserUpdateManagerEntryNotification;
@@ -586,7 +585,7 @@ namespace CastleLife.View
         private void Track(long userLevel, Dictionary<string, string> customData, params string[] categories)
         {
             // customData is written to below, so null is rejected here.
-            Assertion.NotNull(customData, "Custom data must not be null!");
+            Assertion.AssertNotNull(customData, "Custom data must not be null!");
             // Adds the level to the caller's dictionary, so every customData reaching here is
             // changed. Dictionary.Add throws on a duplicate key, so no caller may already put
             // "lvl" in it, and a dictionary must not be passed through this method twice.
@@ -673,7 +672,7 @@ namespace CastleLife.View
                 result.AppendFormat("/{0}", category[i]);
             }
             foreach (var eventData in customData) {
-                if (ObjectHelper.HasValue(eventData.Value)) {
+                if (null != eventData.Value) {
                     result.AppendFormat("/{0}-{1}", eventData.Key, eventData.Value);
                 } else {
                     result.AppendFormat("/{0}", eventData.Value);

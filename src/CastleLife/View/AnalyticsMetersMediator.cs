@@ -47,9 +47,9 @@ namespace CastleLife.View
 		{
 		}
 
-		public override void ListNotificationInterests()
+		public override void RegisterNotificationInterests()
 		{
-			((CustomMediator<AnalyticsMetersMediator>)this).MediatorT.RegisterViewMediator((IViewMediator)this, new String[]
+			((CustomMediator<AnalyticsMetersMediator>)this).GetView().RegisterMediator((IViewMediator)this, new String[]
 			{
 				CustomNotificationBase<BehaviourFiredEventNotification>.ID,
 				CustomNotificationBase<OfferExecutedNotification>.ID,
@@ -62,7 +62,7 @@ namespace CastleLife.View
 			// Without a registered remote-enqueue function nothing could be sent, so events are
 			// ignored rather than counted. Events that arrive while it is absent are never
 			// counted.
-			if (!((CustomMediator<AnalyticsMetersMediator>)this).ControllerT.HasFunction(CustomNotificationBase<RemoteEnqueueRequestNotification>.ID))
+			if (!((CustomMediator<AnalyticsMetersMediator>)this).GetController().IsRegistered(CustomNotificationBase<RemoteEnqueueRequestNotification>.ID))
 			{
 				return;
 			}
@@ -202,7 +202,7 @@ namespace CastleLife.View
 				{
 					foreach (var pair in dataQueue)
 					{
-						((CustomMediator<AnalyticsMetersMediator>)this).ControllerT.ExecuteFunction(new RemoteEnqueueRequestNotification()
+						((CustomMediator<AnalyticsMetersMediator>)this).GetController().SendNotification(new RemoteEnqueueRequestNotification()
 						{
 							RequestData = pair.Value
 						});

@@ -21,9 +21,9 @@ namespace CastleLife.View
 		{
 		}
 
-		public override void ListNotificationInterests()
+		public override void RegisterNotificationInterests()
 		{
-			((CustomMediator<AutobotMediator>)this).MediatorT.RegisterViewMediator((IViewMediator)this, new String[]
+			((CustomMediator<AutobotMediator>)this).GetView().RegisterMediator((IViewMediator)this, new String[]
 			{
 				CustomNotificationBase<AutobotEnableNotification>.ID,
 				CustomNotificationBase<AutobotDisableNotification>.ID
@@ -37,7 +37,7 @@ namespace CastleLife.View
 			// arrive for them.
 			if (CustomNotificationBase<AutobotEnableNotification>.ID == ((INotification)notification).GetID())
 			{
-				((CustomMediator<AutobotMediator>)this).MediatorT.RegisterViewMediator((IViewMediator)this, new String[]
+				((CustomMediator<AutobotMediator>)this).GetView().RegisterMediator((IViewMediator)this, new String[]
 				{
 					CustomNotificationBase<QuestViewStateChangedNotification>.ID,
 					CustomNotificationBase<UserUpdateItemValueNotification>.ID,
@@ -52,10 +52,10 @@ namespace CastleLife.View
 			}
 			else if (CustomNotificationBase<AutobotDisableNotification>.ID == ((INotification)notification).GetID())
 			{
-				((CustomMediator<AutobotMediator>)this).MediatorT.RemoveViewMediator(CustomNotificationBase<QuestViewStateChangedNotification>.ID, (IViewMediator)this);
-				((CustomMediator<AutobotMediator>)this).MediatorT.RemoveViewMediator(CustomNotificationBase<UserUpdateItemValueNotification>.ID, (IViewMediator)this);
-				((CustomMediator<AutobotMediator>)this).MediatorT.RemoveViewMediator(CustomNotificationBase<UserUpdateManagerEntryNotification>.ID, (IViewMediator)this);
-				((CustomMediator<AutobotMediator>)this).MediatorT.RemoveViewMediator(CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID, (IViewMediator)this);
+				((CustomMediator<AutobotMediator>)this).GetView().RemoveNotification(CustomNotificationBase<QuestViewStateChangedNotification>.ID, (IViewMediator)this);
+				((CustomMediator<AutobotMediator>)this).GetView().RemoveNotification(CustomNotificationBase<UserUpdateItemValueNotification>.ID, (IViewMediator)this);
+				((CustomMediator<AutobotMediator>)this).GetView().RemoveNotification(CustomNotificationBase<UserUpdateManagerEntryNotification>.ID, (IViewMediator)this);
+				((CustomMediator<AutobotMediator>)this).GetView().RemoveNotification(CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID, (IViewMediator)this);
 			}
 			else if (CustomNotificationBase<QuestViewStateChangedNotification>.ID == ((INotification)notification).GetID())
 			{
@@ -83,7 +83,7 @@ namespace CastleLife.View
 			// Fires the apply event, then drops the jobs for tasks listed in TaskIds.
 			case QuestViewState.Yield:
 			{
-				((CustomMediator<AutobotMediator>)this).ControllerT.ExecuteFunction(new BehaviourFireEventRegisteredNotification()
+				((CustomMediator<AutobotMediator>)this).GetController().SendNotification(new BehaviourFireEventRegisteredNotification()
 				{
 					BehaviourTreeEvent = new ApplyEvent(),
 					BehaviourActor = questItem
@@ -104,7 +104,7 @@ namespace CastleLife.View
 
 		private void AcceptQuest(QuestItem questItem)
 		{
-			((CustomMediator<AutobotMediator>)this).ControllerT.ExecuteFunction(new BehaviourFireEventRegisteredNotification()
+			((CustomMediator<AutobotMediator>)this).GetController().SendNotification(new BehaviourFireEventRegisteredNotification()
 			{
 				BehaviourTreeEvent = new ApplyEvent(),
 				BehaviourActor = questItem

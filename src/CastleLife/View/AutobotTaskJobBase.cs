@@ -54,7 +54,7 @@ namespace CastleLife.View
 		/// <returns>The view model.</returns>
 		protected UnityViewProxy ViewModel ()
 		{
-			return this.parentMediator.ViewModel;
+			return this.parentMediator.Facade;
 		}
 		
 		/// <summary>
@@ -72,7 +72,7 @@ namespace CastleLife.View
 		/// <returns>The view.</returns>
 		protected IView View ()
 		{
-			return this.parentMediator.View ();
+			return this.parentMediator.GetView ();
 		}
 
 		/// <summary>
@@ -81,7 +81,7 @@ namespace CastleLife.View
 		/// <returns>The controller.</returns>
 		protected IController Controller ()
 		{
-			return this.parentMediator.Controller ();
+			return this.parentMediator.GetController ();
 		}
 		
 		/// <summary>
@@ -159,7 +159,7 @@ namespace CastleLife.View
 			// Zones are scanned in the order the stage returns them, and X then Z ascending inside
 			// each zone; the first tile the definition accepts wins, so placement is deterministic
 			// for a given playfield.
-			IEnumerable<PlayfieldZoneDefinition> allDefinitions = PlayfieldZoneDefinition.GetZoneDefinitions (this.parentMediator.ViewModel.Stage ());
+			IEnumerable<PlayfieldZoneDefinition> allDefinitions = PlayfieldZoneDefinition.GetZoneDefinitions (this.parentMediator.Facade.Stage ());
 
 			viewTile = new ViewPlayfieldTile ();
 			// This value is never read; viewTile keeps the default tile when no zone has a free

@@ -20,13 +20,13 @@ namespace CastleLife.View
 		
 		#region protected
 		
-		public override void RegisterMediator()
+		public override void RegisterNotificationInterests()
 		{ 
 			// Observes both the generic custom event and remote account connections.
-			this.Model().AddObserver(this, new[]{UnityDefaultCustomEventNotification.ID, RemoteAccountConnectedNotification.ID});
+			this.GetView().RegisterMediator(this, new[]{UnityDefaultCustomEventNotification.ID, RemoteAccountConnectedNotification.ID});
 		}
 				
-		public override void Handle(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (UnityDefaultCustomEventNotification.ID == notification.GetID()) 
 			{
@@ -48,7 +48,7 @@ namespace CastleLife.View
 
 		void IxdeRixLogin()
 		{
-			this.Controller ().HandleNotification (new SocialLoginNotification () {
+			this.GetController().SendNotification (new SocialLoginNotification () {
 				Network = SocialNetwork.IxdeRix
 			});
 		}

@@ -41,14 +41,14 @@ namespace CastleLife.View
             this.asset = asset;
         }
 
-        public override void AddListeners()
+        public override void RegisterNotificationInterests()
         {
             this.AddViewListeners(UnityDefaultCustomEventNotification.ID
                 , ProgressSaveStatusChangedNotification.ID
                 , ViewStartedNotification.ID);
         }
 
-        public override void HandleViewNotification(IViewNotification note)
+        public override void HandleNotification(IViewNotification note)
         {
             if (UnityDefaultCustomEventNotification.ID == note.GetID())
             {
@@ -88,12 +88,12 @@ namespace CastleLife.View
                 // same tick scale; with the two-day interval, a save at tick T triggers again once
                 // Now reaches T + 2 * TicksPerDay.
                 var lastTime = (long)this.ViewProxy.GameSetting.Get(Setting.LastProgressSavedRemote);
-                var playerLevel = Facade.GetProxy<PlayerProxy>().Level;
+                var playerLevel = GetProxy<PlayerProxy>().Level;
                 // Level 10 is included, and an interval of exactly two days already triggers.
                 if (playerLevel >= AutoBackupLevelCap && lastTime + BackupInterval <= this.ViewProxy.Timer.Now)
                 {
                     // start backup automaticly
-                    this.Controller.SendNotification(new ProgressBackupRemoteNotification
+                    this.GetController().SendNotification(new ProgressBackupRemoteNotification
                     {
                         Silent = true,
                     });
@@ -105,7 +105,7 @@ namespace CastleLife.View
         {
             if (string.Compare(Constants.ButtonBackup, args.Name) == 0)
             {
-                this.Controller.SendNotification(new ProgressBackupRemoteNotification());
+                this.GetController().SendNotification(new ProgressBackupRemoteNotification());
             }
             else if (string.Compare(Constants.ButtonShare, args.Name) == 0)
             {
@@ -167,7 +167,7 @@ namespace CastleLife.View
             // Cleared first so sharing before the server answers sends no stale code from an
             // earlier request.
             code = null;
-            this.Controller.SendNotification(new RemoteAccountCodeRequestNotification
+            this.GetController().SendNotification(new RemoteAccountCodeRequestNotification
             {
                 Callback = HandleRequestCodeResult,
             });

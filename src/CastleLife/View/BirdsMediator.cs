@@ -56,14 +56,14 @@ namespace CastleLife.View
             managerEntryType = typeof(WidgetItem);
         }
 
-        public override void AddListeners()
+        public override void RegisterNotificationInterests()
         {
             this.AddViewListeners(UserUpdateManagerEntryNotification.ID,
                 PlayfieldFocusListChangedNotification.ID,
                 ViewStartedNotification.ID);
         }
 
-        public override void HandleViewNotification(Common.Mvc.IViewNotification note)
+        public override void HandleNotification(Common.Mvc.IViewNotification note)
         {
             if (UserUpdateManagerEntryNotification.ID == note.GetID())
             {
@@ -75,7 +75,7 @@ namespace CastleLife.View
             }
             else if (note.GetID() == PlayfieldFocusListChangedNotification.ID)
             {
-                focusList = this.Facade.GetProxy<PlayfieldProxy>().GetFocusList<TileObjectItem>();
+                focusList = this.GetProxy<PlayfieldProxy>().GetFocusList<TileObjectItem>();
 
                 foreach (var tof in focusList.Where(ContainsBirdSpots))
                 {
@@ -242,7 +242,7 @@ namespace CastleLife.View
 
             if (loadJobs.ContainsKey(item))
             {
-                loadJobs[item].Stop(true);
+                loadJobs[item].Cancel(true);
                 loadJobs.Remove(item);
             }
 

@@ -60,14 +60,14 @@ namespace CastleLife.View
 		}
 		#endregion
 		#region Life time management
-		public override void OnRegister()
+		public override void RegisterNotificationInterests()
 		{
-			ViewComponent.RegisterNotifications(this, new[] {
+			GetView().RegisterMediator(this, new[] {
 				CampaignBecameActiveNotification.ID,
 				CampaignBecameInactiveNotification.ID
 			});
 		}
-		public override void OnNotification(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (CampaignBecameActiveNotification.ID == notification.GetID())
 			{
@@ -80,9 +80,9 @@ namespace CastleLife.View
 				OnCampaignBecomeInactive(notif.Campaign);
 			}
 		}
-		public override void OnPause()
+		public override void OnRegister()
 		{
-			base.OnPause();
+			base.OnRegister();
 		}
 		public override void OnRemove()
 		{

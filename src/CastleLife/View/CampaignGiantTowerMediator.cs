@@ -59,11 +59,11 @@ namespace CastleLife.View
 		}
 		#endregion
 		#region Life time management
-		public override void OnRegister()
+		public override void RegisterNotificationInterests()
 		{
-			ViewComponent.RegisterNotifications(this, notifications);
+			GetView().RegisterMediator(this, notifications);
 		}
-		public override void OnNotification(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (QuestViewStateChangedNotification.ID == notification.GetID())
 			{
@@ -74,7 +74,7 @@ namespace CastleLife.View
 				OnState();
 			}
 		}
-		public override void OnPause()
+		public override void OnRegister()
 		{
 			// The requirements are looked up here, so OnState relies on OnPause having run before
 			// any notification arrives.
@@ -85,7 +85,7 @@ namespace CastleLife.View
 			requirementHasCampaign = Proxy.TownHall.Requirements.TryGetDefinition(9818);
 			requirementHasSandPeak = Proxy.TownHall.Requirements.TryGetDefinition(9819);
 			
-			base.OnPause();
+			base.OnRegister();
 		}
 		public override void OnRemove()
 		{
@@ -132,7 +132,7 @@ namespace CastleLife.View
 		{
 			foreach (string notification in notifications)
 			{
-				ViewComponent.UnregisterNotification(notification, this);
+				GetView().RemoveNotification(notification, this);
 			}
 			Remove();
 		}

@@ -39,7 +39,7 @@ namespace CastleLife.View
     {
       // The mediator reacts to view start, user updates, tile object state changes, payment
       // results and open requests.
-      Facade.RegisterMediator(this, 
+      GetView().RegisterMediator(this, 
         ViewStartedNotification.ID,
         UserUpdateManagerEntryNotification.ID,
         PlayfieldTileObjectViewStateChangedNotification.ID,
@@ -103,7 +103,7 @@ namespace CastleLife.View
     }
 
     ////////////////////////////////////////////////////////////////////////////////
-    public override void Deregister(
+    public override void OnRemove(
       )
     {
       // Stops polling before the dialog is disposed so no refresh runs against a torn down
@@ -113,7 +113,7 @@ namespace CastleLife.View
       this.ResetViewComponent();
 
       
-      base.Deregister();
+      base.OnRemove();
     }
 
 
@@ -177,7 +177,7 @@ namespace CastleLife.View
         Campaign = campaignItem
       };
       
-      Facade.SendNotification(becameActiveNotification);
+      GetView().NotifyObservers(becameActiveNotification);
     }
 
     ////////////////////////////////////////////////////////////////////////////////
@@ -217,7 +217,7 @@ namespace CastleLife.View
         Campaign = campaignItem
       };
       
-      Facade.SendNotification(becameInActiveNotification);
+      GetView().NotifyObservers(becameInActiveNotification);
     }
     
     ////////////////////////////////////////////////////////////////////////////////
@@ -259,7 +259,7 @@ namespace CastleLife.View
             }
           };
           
-          this.Controller.SendNotification(offerCreateNotication);
+          this.GetController().SendNotification(offerCreateNotication);
         }
         
         
@@ -290,7 +290,7 @@ namespace CastleLife.View
             Owner = data
           };
           
-          this.Controller.SendNotification(paymentNotification);
+          this.GetController().SendNotification(paymentNotification);
         }
         
         // Subscribe last so no event reaches the handler before the component is assigned.
@@ -358,7 +358,7 @@ namespace CastleLife.View
         ObjectParameters = new object[] { Enumerable.First(selectOfferItem.Definition.OfferCategoryDefinitions) }
       };
       
-      Facade.SendNotification(shopNotification);
+      GetView().NotifyObservers(shopNotification);
     }
     
     ////////////////////////////////////////////////////////////////////////////////
@@ -390,7 +390,7 @@ namespace CastleLife.View
         Owner = this
       };
       
-      Facade.SendNotification(shopNotification);
+      GetView().NotifyObservers(shopNotification);
     }
     
     
@@ -470,7 +470,7 @@ namespace CastleLife.View
             ObjectParameters = new object[] { e.ObjectParameter }
           };
     
-          Facade.SendNotification(customEventNotification);
+          GetView().NotifyObservers(customEventNotification);
           break;
       }
     }

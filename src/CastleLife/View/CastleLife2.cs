@@ -63,12 +63,12 @@ namespace CastleLife.View
         {
         }
 
-        public override void startListening()
+        public override void RegisterNotificationInterests()
         {
-            this.messenger().addListener(this, UserUpdateManagerEntryNotification.ID);
+            this.GetView().RegisterMediator(this, new[] { UserUpdateManagerEntryNotification.ID });
         }
 
-        public override void onNotification(IViewNotification e)
+        public override void HandleNotification(IViewNotification e)
         {
             if (e.GetID() == UserUpdateManagerEntryNotification.ID)
             {
@@ -179,25 +179,25 @@ namespace CastleLife.View
             plugin = advertisementPlugin;
         }
 
-        public override void startListening()
+        public override void RegisterNotificationInterests()
         {
-            this.messenger().addListener(this,
+            this.GetView().RegisterMediator(this,
                 UnityShopOfferItemSelectedNotification.ID,
                 UnityFocusRegainedNotification.ID,
                 ViewStartedNotification.ID);
         }
 
-        public override void onRegister()
+        public override void OnRegister()
         {
             // Reward reports spend requests; the currency callback confirms the spend, which then
             // credits the player.
             plugin.tapjoyReward += onTapjoyReward;
             plugin.tapjoyCurrencyCb += onTapjoyCurrencyCB;
 
-            base.onRegister();
+            base.OnRegister();
         }
 
-        public override void onRemove()
+        public override void OnRemove()
         {
             plugin.tapjoyReward -= onTapjoyReward;
             plugin.tapjoyCurrencyCb -= onTapjoyCurrencyCB;
@@ -206,7 +206,7 @@ namespace CastleLife.View
             plugin.Dispose();
         }
 
-        public override void onNotification(IViewNotification e)
+        public override void HandleNotification(IViewNotification e)
         {
             if (UnityFocusRegainedNotification.ID == e.GetID())
             {
@@ -268,12 +268,12 @@ namespace CastleLife.View
             // the next job is pushed.
             Job job = jobs.Dequeue();
 
-            this.controller().sendNotification(new PlayerBookNotification()
+            this.GetController().SendNotification(new PlayerBookNotification()
             {
                 Amount = job.SpendAmount,
                 DefinitionId = CurrencyHardId
             });
-            this.controller().sendNotification(new ProgressPushScoreNotification()
+            this.GetController().SendNotification(new ProgressPushScoreNotification()
             {
                 Weight = ProgressScoreWeight.Immediate
             });

@@ -27,9 +27,7 @@ namespace CastleLife.View
     public override void OnRegister(
       )
     {
-      Facade.RegisterMediator(
-      this,
-      UnityDefaultCustomEventNotification.ID);
+      GetView().RegisterMediator(this, new[] { UnityDefaultCustomEventNotification.ID });
 
       // Both callbacks clear the busy flag, so another more games request is accepted once the
       // page has started or stopped.
@@ -37,7 +35,7 @@ namespace CastleLife.View
       this.chartBoost.AddStoppedCallback(this.HandleChartBoostStopped);
     }
 
-      public override void Deregister()
+      public override void OnRemove()
       {
         this.chartBoost.RemoveStartedCallback(this.HandleChartBoostStarted);
         this.chartBoost.RemoveStoppedCallback(this.HandleChartBoostStopped);

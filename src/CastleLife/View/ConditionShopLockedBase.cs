@@ -72,7 +72,7 @@ namespace CastleLife.View
             {
                 // Only offers that charge a positive amount of market license need the
                 // merchant-house check.
-                ChargeDefinition chargeDefinition = offerItem.e().d().C(d => MarketLicenseDefinitionId == d.B().X && 0L < d.A(1, 1f));
+                ChargeDefinition chargeDefinition = offerItem.e().d().FirstOrDefault(d => MarketLicenseDefinitionId == d.B().X && 0L < d.A(1, 1f));
                 if (null != chargeDefinition)
                 {
                     // Owning at least one license skips the check; a missing item counts the same

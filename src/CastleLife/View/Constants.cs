@@ -30,6 +30,6 @@ public static class Constants
     }
     public static class ViewCustomData
     {
-        public const string ViewProxyLabel = "ViewProxyLabel";
+        public static readonly string ViewProxyLabel = global::za.bhw.Hp();
     }
 }

@@ -4,7 +4,6 @@ using Life.Model.Data;
 using Life.Unity.Model;
 using Life.Unity.Utility;
 using System.Collections.Generic;
-using CastleLife.View;
 using static LifeViewMonoBehaviour;
 
 public partial class ApplicationViewMonoBehaviour
@@ -105,7 +104,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Fallback when the loop never chose a task, which happens when the collection is
                 // empty.
-                currentTaskDefinition = taskDefinitions.d();
+                currentTaskDefinition = taskDefinitions.Last();
             }
 
             long objectCount = currentTaskDefinition.A(itemManager, questItem.I());

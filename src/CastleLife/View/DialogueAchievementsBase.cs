@@ -1,4 +1,3 @@
-using CastleLife.View;
 using Common.Linq;
 using Life.Model;
 using Life.Unity.Model;

@@ -28,9 +28,9 @@ namespace CastleLife.View
 
 		private global::Common.Math.Vector3F representationPosition;
 		private global::Life.Model.I18nPlaceholders i18nPlaceholders = new global::Life.Model.I18nPlaceholders();
-		public override void A()
+		public override void RegisterNotificationInterests()
 		{
-			this.B().A(this, new string[]
+			this.GetView().RegisterMediator(this, new string[]
 			{
 				global::Life.Model.UserRewardedNotification.ID,
 				global::Life.Model.OfferExecutedNotification.ID,
@@ -38,7 +38,7 @@ namespace CastleLife.View
 			});
 		}
 
-		public override void A(global::Common.Mvc.IViewNotification viewNotification)
+		public override void HandleNotification(global::Common.Mvc.IViewNotification viewNotification)
 		{
 			if (viewNotification.GetID().Equals(global::Life.Model.UserRewardedNotification.ID))
 			{
@@ -81,14 +81,14 @@ namespace CastleLife.View
 					// Once the view has started, environment tiles at the three grid cells in the
 					// list are hidden. The cells are compared as float Vector2 values built from
 					// the tile's integer coordinates, so only an exact cell match counts.
-					using (global::System.Collections.Generic.IEnumerator<global::Life.Model.IdleBuildingItem> enumerator = global::Common.Linq.Enumerable.H(((global::Life.Model.ViewProxy)this.C()).D().c(), new global::System.Func<global::Life.Model.IdleBuildingItem, bool>(global::CastleLife.View.FortuneWheelMediator.IsHiddenEnvironmentTile)).GetEnumerator())
+					using (global::System.Collections.Generic.IEnumerator<global::Life.Model.IdleBuildingItem> enumerator = global::Common.Linq.Enumerable.Where(((global::Life.Model.ViewProxy)this.Facade).D().c(), new global::System.Func<global::Life.Model.IdleBuildingItem, bool>(global::CastleLife.View.FortuneWheelMediator.IsHiddenEnvironmentTile)).GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{
 							global::Life.Model.IdleBuildingItem current = enumerator.Current;
 							if (list.Contains(new global::UnityEngine.Vector2((float)current.h(), (float)current.i())))
 							{
-								this.C().D().B(current).C().gameObject.SetActive(false);
+								this.Facade.D().B(current).C().gameObject.SetActive(false);
 							}
 						}
 					}
@@ -96,15 +96,15 @@ namespace CastleLife.View
 			}
 		}
 
-		public override void a()
+		public override void OnRegister()
 		{
-			this.C().c().A(this.representationAssetName, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.GameObject>(this.OnRepresentationLoaded), true);
-			this.C().c().A(this.representationZoomedAssetName, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.GameObject>(this.OnRepresentationZoomedLoaded), true);
+			this.Facade.c().A(this.representationAssetName, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.GameObject>(this.OnRepresentationLoaded), true);
+			this.Facade.c().A(this.representationZoomedAssetName, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.GameObject>(this.OnRepresentationZoomedLoaded), true);
 		}
 
 		private void OnRepresentationLoaded(global::System.Collections.Generic.Dictionary<string, global::UnityEngine.GameObject> objectDictionary, object[] varArgs)
 		{
-			this.representation = global::Common.Linq.Enumerable.c<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.GameObject>>(objectDictionary).Value.GetComponent<global::CastleLife.View.TileObjectFortuneWheelBase>();
+			this.representation = global::Common.Linq.Enumerable.First<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.GameObject>>(objectDictionary).Value.GetComponent<global::CastleLife.View.TileObjectFortuneWheelBase>();
 			this.representation.A(false);
 			this.representation.A(this.representationPosition);
 			this.representation.A(this.scene);
@@ -112,12 +112,12 @@ namespace CastleLife.View
 			{
 				this.representation.A(this.bridge);
 			}
-			this.d();
+			this.Loaded();
 		}
 
 		private void OnRepresentationZoomedLoaded(global::System.Collections.Generic.Dictionary<string, global::UnityEngine.GameObject> objectDictionary, object[] varArgs)
 		{
-			this.representationZoomed = global::Common.Linq.Enumerable.c<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.GameObject>>(objectDictionary).Value.GetComponent<global::Life.Unity.Model.IDisplayObject>();
+			this.representationZoomed = global::Common.Linq.Enumerable.First<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.GameObject>>(objectDictionary).Value.GetComponent<global::Life.Unity.Model.IDisplayObject>();
 			this.representationZoomed.A(this.representationPosition);
 			this.representationZoomed.A(this.scene);
 			this.representationZoomed.C().gameObject.SetActive(false);
@@ -139,7 +139,7 @@ namespace CastleLife.View
 
 		private global::CastleLife.View.FortuneWheelBridge CreateBridge()
 		{
-			global::Life.Model.DemandItem demandItem = global::Common.Linq.Enumerable.C(((global::Life.Model.ViewProxy)this.C()).D().m(), new global::System.Func<global::Life.Model.DemandItem, bool>(global::CastleLife.View.FortuneWheelMediator.IsBridgeDemand));
+			global::Life.Model.DemandItem demandItem = global::Common.Linq.Enumerable.FirstOrDefault(((global::Life.Model.ViewProxy)this.Facade).D().m(), new global::System.Func<global::Life.Model.DemandItem, bool>(global::CastleLife.View.FortuneWheelMediator.IsBridgeDemand));
 			if (demandItem == null)
 			{
 				return null;
@@ -159,16 +159,16 @@ namespace CastleLife.View
 		private global::Life.Model.OfferItem CreateOffer(global::Life.Model.Family family, global::Life.Model.DemandItem item, bool haveToFulFillRequirements = true)
 		{
 			global::Life.Model.OfferItem offer = null;
-			global::Life.Model.OfferDefinition offerDefinition = global::Common.Linq.Enumerable.C(((global::Life.Model.ViewProxy)this.C()).D().Definitions.G().C(), new global::System.Func<global::Life.Model.OfferDefinition, bool>(delegate(global::Life.Model.OfferDefinition d)
+			global::Life.Model.OfferDefinition offerDefinition = global::Common.Linq.Enumerable.FirstOrDefault(((global::Life.Model.ViewProxy)this.Facade).D().Definitions.G().C(), new global::System.Func<global::Life.Model.OfferDefinition, bool>(delegate(global::Life.Model.OfferDefinition d)
 			{
 				// A definition qualifies when its family matches, one of its requirements is the
 				// demand's definition, and its requirements are met. With
 				// haveToFulFillRequirements set to false, the last condition is skipped.
-				return d.y == family && global::Common.Linq.Enumerable.a(d.c(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition requirementItem) => requirementItem == item.c())) && (d.A(((global::Life.Model.ViewProxy)this.C()).D(), new global::Life.Model.Family[0]) || !haveToFulFillRequirements);
+				return d.y == family && global::Common.Linq.Enumerable.Any(d.c(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition requirementItem) => requirementItem == item.c())) && (d.A(((global::Life.Model.ViewProxy)this.Facade).D(), new global::Life.Model.Family[0]) || !haveToFulFillRequirements);
 			}));
 			if (offerDefinition != null)
 			{
-				this.b().A(new global::Life.Controller.OfferCreateSingleNotification
+				this.GetController().SendNotification(new global::Life.Controller.OfferCreateSingleNotification
 				{
 					Definition = offerDefinition,
 					Owner = null,
@@ -185,10 +185,10 @@ namespace CastleLife.View
 		{
 			if (inputHandler.a() == global::Life.Unity.Controller.UnityInputHandler.EventTarget.World)
 			{
-				UnityEngine.Ray ray = this.C().d().A().a(inputHandler.B());
+				UnityEngine.Ray ray = this.Facade.d().A().a(inputHandler.B());
 				global::Life.Unity.Common.Collision.UnityRaycastHit unityRaycastHit;
 				// Only a world tap whose ray hits the unzoomed wheel's transform counts.
-				if (global::Life.Unity.Common.Collision.UnityCollision.A(ray, out unityRaycastHit, this.C().d().A().E()) && unityRaycastHit.Transform == this.representation.C())
+				if (global::Life.Unity.Common.Collision.UnityCollision.A(ray, out unityRaycastHit, this.Facade.d().A().E()) && unityRaycastHit.Transform == this.representation.C())
 				{
 					if (this.HasBridge())
 					{
@@ -197,11 +197,11 @@ namespace CastleLife.View
 						this.bridge.A(this.CreateOffer(this.executeOfferFamily, this.bridge.B(), true), this.CreateOffer(this.boostOfferFamily, this.bridge.B(), true));
 						// The camera position and size are stored before zooming so that closing
 						// the view can restore them.
-						if (this.bridge.A() != null && this.bridge.A().a(((global::Life.Model.ViewProxy)this.C()).D()))
+						if (this.bridge.A() != null && this.bridge.A().a(((global::Life.Model.ViewProxy)this.Facade).D()))
 						{
-							this.storedCameraPosition = this.C().d().A().A();
-							this.storedCameraOrthographicsize = this.C().d().A().a();
-							this.MoveCamera(new global::UnityEngine.Vector3(this.representation.C().position.x, this.representation.C().position.y, this.C().d().A().A().z), 3f, true);
+							this.storedCameraPosition = this.Facade.d().A().A();
+							this.storedCameraOrthographicsize = this.Facade.d().A().a();
+							this.MoveCamera(new global::UnityEngine.Vector3(this.representation.C().position.x, this.representation.C().position.y, this.Facade.d().A().A().z), 3f, true);
 							return;
 						}
 						// The execute offer exists but cannot be afforded, so the missing-resource
@@ -214,7 +214,7 @@ namespace CastleLife.View
 					}
 					// This runs when there is no bridge or no execute offer. A requirement-free
 					// offer is built only to fill the prompt.
-					global::Life.Model.DemandItem demandItem = global::Common.Linq.Enumerable.C(((global::Life.Model.ViewProxy)this.C()).D().m(), new global::System.Func<global::Life.Model.DemandItem, bool>(global::CastleLife.View.FortuneWheelMediator.IsFallbackDemand));
+					global::Life.Model.DemandItem demandItem = global::Common.Linq.Enumerable.FirstOrDefault(((global::Life.Model.ViewProxy)this.Facade).D().m(), new global::System.Func<global::Life.Model.DemandItem, bool>(global::CastleLife.View.FortuneWheelMediator.IsFallbackDemand));
 					if (demandItem != null)
 					{
 						this.ShowMissingResourceAlert(this.CreateOffer(this.executeOfferFamily, demandItem, false));
@@ -233,7 +233,7 @@ namespace CastleLife.View
 				// nothing left to animate.
 				this.representation.C().gameObject.SetActive(false);
 				this.representationZoomed.C().gameObject.SetActive(true);
-				this.C().d().A().c(orthographicsize);
+				this.Facade.d().A().c(orthographicsize);
 			}
 			else
 			{
@@ -242,16 +242,16 @@ namespace CastleLife.View
 			}
 			// The position and size tweens each last 0.5 seconds. Only the position tween reports
 			// completion.
-			global::DG.Tweening.TweenSettingsExtensions.OnComplete(global::DG.Tweening.DOTween.To(() => this.C().d().A().A(), delegate(global::UnityEngine.Vector3 x)
+			global::DG.Tweening.TweenSettingsExtensions.OnComplete(global::DG.Tweening.DOTween.To(() => this.Facade.d().A().A(), delegate(global::UnityEngine.Vector3 x)
 			{
-				this.C().d().A().A(x);
+				this.Facade.d().A().A(x);
 			}, targetPostion, num), delegate
 			{
 				this.OnCameraMoved(openView);
 			});
-			global::DG.Tweening.DOTween.To(() => this.C().d().A().a(), delegate(float x)
+			global::DG.Tweening.DOTween.To(() => this.Facade.d().A().a(), delegate(float x)
 			{
-				this.C().d().A().A(x);
+				this.Facade.d().A().A(x);
 			}, orthographicsize, num);
 		}
 
@@ -264,18 +264,18 @@ namespace CastleLife.View
 			}
 			this.representation.C().gameObject.SetActive(true);
 			this.representationZoomed.C().gameObject.SetActive(false);
-			this.C().d().A().e();
+			this.Facade.d().A().e();
 		}
 
 		private void ShowMissingResourceAlert(global::Life.Model.OfferItem offer)
 		{
 			// Definition id 100 is the same resource that RequiresPrimaryResource matches.
-			global::Life.Model.ResourceItem resourceItem = ((global::Life.Model.RootDefinition)((global::Life.Model.ViewProxy)this.C()).c().B().A(100u)).aq;
-			this.i18nPlaceholders.A(global::za.bhw.Hm(), ((global::Life.Model.ViewProxy)this.C()).d().B(resourceItem));
+			global::Life.Model.ResourceItem resourceItem = ((global::Life.Model.RootDefinition)((global::Life.Model.ViewProxy)this.Facade).c().B().A(100u)).aq;
+			this.i18nPlaceholders.A(global::za.bhw.Hm(), ((global::Life.Model.ViewProxy)this.Facade).d().B(resourceItem));
 			// This takes the first requirement that involves definition id 100. An offer without
 			// such a requirement does not fit this lookup.
-			this.i18nPlaceholders.A(global::za.bhw.HN(), global::Common.Linq.Enumerable.b(offer.e().C(), new global::System.Func<global::Life.Model.RequirementDefinition, bool>(global::CastleLife.View.FortuneWheelMediator.RequiresPrimaryResource)).Bg);
-			this.B().A(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptGenericAlertViewComponent(this, this.C(), global::za.bhw.Hn(), ((global::Life.Model.ViewProxy)this.C()).d().A(global::za.bhw.HO(), this.i18nPlaceholders), global::za.bhw.Ho(), global::za.bhw.HP(), global::za.bhw.Ga()), this, null));
+			this.i18nPlaceholders.A(global::za.bhw.HN(), global::Common.Linq.Enumerable.FirstOrDefault(offer.e().C(), new global::System.Func<global::Life.Model.RequirementDefinition, bool>(global::CastleLife.View.FortuneWheelMediator.RequiresPrimaryResource)).Bg);
+			this.GetView().NotifyObservers(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptGenericAlertViewComponent(this, this.Facade, global::za.bhw.Hn(), ((global::Life.Model.ViewProxy)this.Facade).d().A(global::za.bhw.HO(), this.i18nPlaceholders), global::za.bhw.Ho(), global::za.bhw.HP(), global::za.bhw.Ga()), this, null));
 		}
 
 		private void ShowView()
@@ -284,7 +284,7 @@ namespace CastleLife.View
 			// refresh the execute offer and re-show the existing component.
 			if (this.uiComponent == null)
 			{
-				this.uiComponent = new global::Life.Unity.View.UnityUISimpleViewComponent(this.C(), this.uiAssetName, new global::Life.Unity.View.UnityUISimpleViewComponent.Settings
+				this.uiComponent = new global::Life.Unity.View.UnityUISimpleViewComponent(this.Facade, this.uiAssetName, new global::Life.Unity.View.UnityUISimpleViewComponent.Settings
 				{
 					Callback = new global::System.Action<object, global::Life.Unity.Model.ViewEventArguments>(this.OnViewEvent)
 				});
@@ -298,7 +298,7 @@ namespace CastleLife.View
 				this.uiComponent.b();
 				return;
 			}
-			this.b().A(new global::Life.Controller.OfferUpdateSingleNotification
+			this.GetController().SendNotification(new global::Life.Controller.OfferUpdateSingleNotification
 			{
 				OfferItem = this.bridge.A()
 			});
@@ -339,7 +339,7 @@ namespace CastleLife.View
 					}
 					else
 					{
-						this.B().A(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptChargeDeficienciesViewComponent(this, this.C(), global::za.bhw.HQ(), global::za.bhw.Hq(), this.bridge.a(), null), null, new object[]
+						this.GetView().NotifyObservers(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptChargeDeficienciesViewComponent(this, this.Facade, global::za.bhw.HQ(), global::za.bhw.Hq(), this.bridge.a(), null), null, new object[]
 						{
 							this.bridge.a()
 						}));
@@ -354,7 +354,7 @@ namespace CastleLife.View
 		private void GrantRandomReward(global::Life.Model.DemandItem demandItem)
 		{
 			// The reward candidates are the entries whose d() equals the demand's an value.
-			global::System.Collections.Generic.List<global::Life.Model.RewardItem> list = global::Common.Linq.Enumerable.i<global::Life.Model.RewardItem>(global::Common.Linq.Enumerable.H(demandItem.B().d(), new global::System.Func<global::Life.Model.RewardItem, bool>(delegate(global::Life.Model.RewardItem r)
+			global::System.Collections.Generic.List<global::Life.Model.RewardItem> list = global::Common.Linq.Enumerable.ToList<global::Life.Model.RewardItem>(global::Common.Linq.Enumerable.Where(demandItem.B().d(), new global::System.Func<global::Life.Model.RewardItem, bool>(delegate(global::Life.Model.RewardItem r)
 			{
 				return r.d() == demandItem.an;
 			})));
@@ -362,8 +362,8 @@ namespace CastleLife.View
 			{
 				// If RandomHelper.A has an inclusive upper bound, every index from 0 to Count-1
 				// can be picked. With one reward, the index is always 0.
-				int num = global::Common.Utility.RandomHelper.A(0, list.Count - 1);
-				this.b().A(new global::Life.Controller.PlayerBookNotification
+				int num = global::Common.Utility.RandomHelper.Between(0, list.Count - 1);
+				this.GetController().SendNotification(new global::Life.Controller.PlayerBookNotification
 				{
 					Amount = list[num].c(),
 					DefinitionId = list[num].B().b().X
@@ -381,7 +381,7 @@ namespace CastleLife.View
 
 		private void ExecuteOffer(global::Life.Model.OfferItem offer)
 		{
-			this.b().A(new global::Life.Controller.BehaviourFireEventRegisteredNotification
+			this.GetController().SendNotification(new global::Life.Controller.BehaviourFireEventRegisteredNotification
 			{
 				BehaviourActor = this.bridge.B(),
 				BehaviourTreeEvent = new global::Life.Model.ExecuteEvent
@@ -410,7 +410,7 @@ namespace CastleLife.View
 
 		private static bool RequiresPrimaryResource(global::Life.Model.RequirementDefinition req)
 		{
-			return global::Common.Linq.Enumerable.a(req.D(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition item) => item.X == 100u));
+			return global::Common.Linq.Enumerable.Any(req.D(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition item) => item.X == 100u));
 		}
 	}
 }

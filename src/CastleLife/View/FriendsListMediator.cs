@@ -47,10 +47,10 @@ namespace CastleLife.View
 
         public override void OnRegister()
         {
-            Widget.OnRegister(this, UnityDefaultCustomEventNotification.ID, RemoteAccountConnectedNotification.ID, RemoteFriendListRequestedNotification.ID);
+            GetView().RegisterMediator(this, UnityDefaultCustomEventNotification.ID, RemoteAccountConnectedNotification.ID, RemoteFriendListRequestedNotification.ID);
         }
 
-        public override void OnNotification(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if (UnityDefaultCustomEventNotification.ID == notification.GetID())
             {
@@ -79,7 +79,7 @@ namespace CastleLife.View
             }
         }
 
-        public override void OnDeactivate()
+        public override void OnRemove()
         {
             CloseFriendsListComponent();
         }
@@ -152,7 +152,7 @@ namespace CastleLife.View
             if (currentJob == Job.NONE && !MustRequestFacebook())
             {
                 UpdateViewState(Job.CONNECTING);
-                this.Controller.SendNotification(new SocialLoginNotification { Network = SocialNetwork.Facebook });
+                this.GetController().SendNotification(new SocialLoginNotification { Network = SocialNetwork.Facebook });
             }
         }
 
@@ -161,7 +161,7 @@ namespace CastleLife.View
         /// </summary>
         private void RequestInvite()
         {
-            this.Controller.SendNotification(new SocialOpenInviteDialogueNotification
+            this.GetController().SendNotification(new SocialOpenInviteDialogueNotification
             {
                 Network = SocialNetwork.Facebook,
                 InviteEntity = new SocialInviteEntity
@@ -195,7 +195,7 @@ namespace CastleLife.View
             if (currentJob == Job.NONE && MustRequestFacebook())
             {
                 UpdateViewState(Job.REQUESTING_FRIENDS);
-                this.Controller.SendNotification(new RemoteFriendListRequestNotification { Limit = FriendsLimit });
+                this.GetController().SendNotification(new RemoteFriendListRequestNotification { Limit = FriendsLimit });
             }
         }
 

@@ -26,7 +26,7 @@ namespace CastleLife.View
 
         public FriendsListViewComponent(IUnityModuleMediator mediator, string asset, UnitySocialProfile user, ICollection<FriendAsset> friends) : base(mediator.Facade)
         {
-            this.controller = mediator.Controller;
+            this.controller = mediator.GetController();
             this.user = user;
             this.friends = friends;
 

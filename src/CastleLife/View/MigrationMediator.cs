@@ -48,7 +48,7 @@ namespace CastleLife.View
         // Register for notifications with facade
         public override void OnRegister()
         {
-            this.Facade.RegisterMediator
+            this.GetView().RegisterMediator
                 (
                     this,
                     Life.Model.RemoteSessionRequestedNotification.ID,
@@ -134,7 +134,7 @@ namespace CastleLife.View
                 this.viewComponent =
                     new UnityUISimpleViewComponent
                         (
-                            this.GetViewProxy(),
+                            this.Facade,
                             PackageProvider.OverlayName,
                             new UnityUISimpleViewComponent.Settings {Callback = this.OnGeneralClick}
                         );
@@ -199,7 +199,7 @@ namespace CastleLife.View
 
         private void OnVisitStore()
         {
-            this.GetViewProxy().GetSpecificTool().OpenMarket(this.referrer);
+            this.Facade.GetSpecificTool().OpenMarket(this.referrer);
         }
 
         private void OnCancel()
@@ -222,8 +222,8 @@ namespace CastleLife.View
             new UnityNativeMailComposer().Compose
                 (
                     string.Empty,
-                    this.GetViewProxy().GetLocalization().Translate(PackageProvider.HelpMailTitle, frameData),
-                    this.GetViewProxy().GetLocalization().Translate(PackageProvider.HelpMailMessage, frameData),
+                    this.Facade.GetLocalization().Translate(PackageProvider.HelpMailTitle, frameData),
+                    this.Facade.GetLocalization().Translate(PackageProvider.HelpMailMessage, frameData),
                     false
                 );
         }

@@ -31,16 +31,16 @@ namespace CastleLife.View
 			this.trackLevels = trackLevels;
 		}
 
-		public override void CreateSubscriptions()
+		public override void RegisterNotificationInterests()
 		{
-			base.ViewSubscriptions.SubscribeTo(this, new string[] { QuestViewStateChangedNotification.ID });
+			base.GetView().RegisterMediator(this, new string[] { QuestViewStateChangedNotification.ID });
 			if (trackLevels)
 			{
-				base.ViewSubscriptions.SubscribeTo(this, new string[] { UserLeveledUpNotification.ID });
+				base.GetView().RegisterMediator(this, new string[] { UserLeveledUpNotification.ID });
 			}
 		}
 
-		public override void ReceiveNotification(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (notification.GetID() == QuestViewStateChangedNotification.ID)
 			{

@@ -86,19 +86,19 @@ namespace CastleLife.View
       /// Is called on initialize.
       /// Is used to register notifications to be received by specific subclasses.
       /// </summary>
-      public override void OnInitialize()
+      public override void RegisterNotificationInterests()
       {
          // Retrieval sets the currency before a purchase is tracked, so a purchase seen before any
          // successful retrieval uses the default currency.
-         NotificationCenter.RegisterNotification(this, PaymentRetrievedNotification.ID);
-         NotificationCenter.RegisterNotification(this, PaymentPurchasedNotification.ID);
+         GetView().RegisterMediator(this, new[] { PaymentRetrievedNotification.ID });
+         GetView().RegisterMediator(this, new[] { PaymentPurchasedNotification.ID });
       }
 
       /// <summary>
       /// Is called when a followed notifications is dispatched.
       /// </summary>
       /// <param name = "viewNotification">The specific ViewNotification instance</param>
-      public override void OnMediate(IViewNotification viewNotification)
+      public override void HandleNotification(IViewNotification viewNotification)
       {
          // A failed retrieval leaves the previous currency choice unchanged.
          if (viewNotification.GetID() == PaymentRetrievedNotification.ID)
@@ -164,7 +164,7 @@ namespace CastleLife.View
 
                // The remote request is only built when something listens for it, which avoids
                // reading player progress needlessly.
-               if (NotificationCenter.HasRegistration(RemoteEnqueueRequestNotification.ID))
+               if (GetController().IsRegistered(RemoteEnqueueRequestNotification.ID))
                {
                   AnalyticsPurchaseData requestData = new AnalyticsPurchaseData
                                                       {
@@ -175,7 +175,7 @@ namespace CastleLife.View
                                                          Level = ViewProxy.Player.Progress.GetLevel(100u)
                                                       };
 
-                  NotificationCenter.Notify(this, new RemoteEnqueueRequestNotification { RequestData = requestData });
+                  GetController().SendNotification(new RemoteEnqueueRequestNotification { RequestData = requestData });
                }
             }
             else

@@ -121,18 +121,18 @@ namespace CastleLife.View
       /// Is called on initialize.
       /// Is used to register notifications to be received by specific subclasses.
       /// </summary>
-      public override void OnInitialize()
+      public override void RegisterNotificationInterests()
       {
          // Only purchases are followed; this mediator has no currency switch and always reports
          // the default currency.
-         NotificationCenter.RegisterNotification(this, PaymentPurchasedNotification.ID);
+         GetView().RegisterMediator(this, new[] { PaymentPurchasedNotification.ID });
       }
 
       /// <summary>
       /// Is called when a followed notifications is dispatched.
       /// </summary>
       /// <param name = "viewNotification">The specific ViewNotification instance</param>
-      public override void OnMediate(IViewNotification viewNotification)
+      public override void HandleNotification(IViewNotification viewNotification)
       {
          if (viewNotification.GetID() == PaymentPurchasedNotification.ID)
          {

@@ -16,16 +16,16 @@ namespace CastleLife.View
 		/// <summary>
 		/// Called when the mediator is registered.
 		/// </summary>
-		public override void A()
+		public override void RegisterNotificationInterests()
 		{
-			this.B().A(this, CustomNotificationBase<UnityDefaultCustomEventNotification>.ID);
+			this.GetView().RegisterMediator(this, new[] { CustomNotificationBase<UnityDefaultCustomEventNotification>.ID });
 		}
 
 		/// <summary>
 		/// Called when the mediator handles a notification.
 		/// </summary>
 		/// <param name="notification">Notification triggered</param>
-		public override void A(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (CustomNotificationBase<UnityDefaultCustomEventNotification>.ID == notification.GetID())
 			{
@@ -53,7 +53,7 @@ namespace CastleLife.View
 					// opens.
 					if (!string.IsNullOrEmpty(this.moreGamesUrl))
 					{
-						this.B().A(new UnityWebViewOpenAddressNotification { Url = this.moreGamesUrl, ClosedEvent = () => { } });
+						this.GetView().NotifyObservers(new UnityWebViewOpenAddressNotification { Url = this.moreGamesUrl, ClosedEvent = () => { } });
 					}
 				}
 			}

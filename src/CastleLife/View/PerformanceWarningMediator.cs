@@ -17,16 +17,16 @@ namespace CastleLife.View
       /// Is called on initialize.
       /// Is used to register notifications to be received by specific subclasses.
       /// </summary>
-      public override void OnInitialize()
+      public override void RegisterNotificationInterests()
       {
-         NotificationCenter.RegisterNotification(this, ViewStartedNotification.ID);
+         GetView().RegisterMediator(this, new[] { ViewStartedNotification.ID });
       }
 
       /// <summary>
       /// Is called when a followed notifications is dispatched.
       /// </summary>
       /// <param name = "viewNotification">The specific ViewNotification instance</param>
-      public override void OnMediate(IViewNotification viewNotification)
+      public override void HandleNotification(IViewNotification viewNotification)
       {
          if (ViewStartedNotification.ID == viewNotification.GetID())
          {

@@ -63,9 +63,9 @@ namespace CastleLife.View
       /// <summary>
       /// Is called when the extended MediatorBase instance is initialized (Not). M.e. OnRegister is (not) called before OnInitialize.
       /// </summary>
-      public override void OnInitialize()
+      public override void RegisterNotificationInterests()
       {
-         NotificationCenter.RegisterNotification(this, UnityFocusRegainedNotification.ID);
+         GetView().RegisterMediator(this, new[] { UnityFocusRegainedNotification.ID });
       }
 
       /// <summary>
@@ -73,16 +73,16 @@ namespace CastleLife.View
       /// example UI. In this manner the required Dependencies for the Rootview are instantiated first and the
       /// rootview can be accessed fully directly after instantiation.
       /// </summary>
-      public override void OnHookingComplete()
+      public override void OnRegister()
       {
-         base.OnHookingComplete();
+         base.OnRegister();
       }
 
       /// <summary>
       /// Is called when a followed notifications is dispatched.
       /// </summary>
       /// <param name = "viewNotification">The specific ViewNotification instance</param>
-      public override void OnMediate(IViewNotification viewNotification)
+      public override void HandleNotification(IViewNotification viewNotification)
       {
          if (viewNotification.GetID() == UnityFocusRegainedNotification.ID)
          {
@@ -90,7 +90,7 @@ namespace CastleLife.View
          }
       }
 
-      public override void OnDestroy()
+      public override void OnRemove()
       {
          if (viewComponent != null)
          {
@@ -99,7 +99,7 @@ namespace CastleLife.View
          viewComponent = null;
          payment.OnProductCanceled -= PaymentOnProductCanceled;
          instance = null;
-         base.OnDestroy();
+         base.OnRemove();
       }
 
       private void OpenPendingServerDialogueInternal(PaymentProduct product)
@@ -143,8 +143,7 @@ namespace CastleLife.View
                Life.Model.OfferDefinition offerDefinition = ViewProxy.Meta.OfferDefinition.GetOfferDefinition(product.PaymentIdentifier);
                if (null != offerDefinition)
                {
-                  NotificationCenter.Notify(this,
-                                            new OfferCreateSingleNotification
+                  GetController().SendNotification(new OfferCreateSingleNotification
                                             {
                                                Definition = offerDefinition,
                                                Callback = offerItem => viewComponent.OpenDialogue(nextState, product, offerItem)

@@ -36,20 +36,16 @@ namespace CastleLife.View
 		{ 
 		}
 		
-		public override void RegisterNotifications ()
+		public override void RegisterNotificationInterests ()
 		{
 			// The queued flag lives in PlayerPrefs, so once it is set the poll is never registered
 			// for again in later sessions, even if it was never answered.
 			if (!PollQueued) {
-				this.View.RegisterMediator(
-					this,
-					
-					UserUpdateItemValueNotification.ID
-				); 
+				this.GetView().RegisterMediator(this, new[] { UserUpdateItemValueNotification.ID }); 
 			} 
 		}
 		
-		public override void OnNotification (IViewNotification forThe)
+		public override void HandleNotification (IViewNotification forThe)
 		{
 			if (!PollQueued) {
 				var changedItems = forThe as UserUpdateItemValueNotification;
@@ -64,7 +60,7 @@ namespace CastleLife.View
 						PollQueued = true;
 						Prepare();
 						
-						this.View.UnregisterMediator(
+						this.GetView().RemoveNotification(
 							UserUpdateItemValueNotification.ID,
 							
 							this
@@ -101,7 +97,7 @@ namespace CastleLife.View
 		
 		private void SendRequest()
 		{
-			this.Controller.SendNotification(
+			this.GetController().SendNotification(
 				new RemoteEnqueueRequestNotification { RequestData = new AnalyticsPollAnswerData 
 					{   Message = this.pollData.Message, 
 						PollName = this.pollData.PollName, 

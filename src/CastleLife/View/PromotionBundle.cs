@@ -249,7 +249,7 @@ namespace CastleLife.View
             if (ViewEventAction.Close != eventArguments.Action)
             {
                 Dispatcher.SendEvent(
-                    this.parentMediator.View,
+                    this.parentMediator.GetView(),
                     new UnityShopEventNotification 
                     { 
                         Event = ViewEventAction.SelectCategory, 
@@ -327,7 +327,7 @@ namespace CastleLife.View
             Dispatcher.SendRootNotification(new OfferCreateSingleNotification() { Definition = offerDefinition, Count = 1, Callback = RestoreNewStateInactive });
         }
 
-        private object _WaitTimer(Object dummyUsedWhoCaresWhatThisIs)
+        private object _WaitTimer(System.Object dummyUsedWhoCaresWhatThisIs)
         {
             long now = this.parentMediator.Facade.Timebase.Ticks;
             // Remaining seconds to the state change, never below zero.

@@ -53,10 +53,10 @@ namespace CastleLife.View
 		{
 			this.parentMediator = parentMediator;
 			this.viewComponentDelegate = viewComponentDelegate;
-			this.offerPackageBundle01Definition = this.parentMediator.C().c().G().A(this.offerPackageBundle01Id);
-			this.artifactStartPackDefinition = this.parentMediator.C().c().K().A(this.artifactStarterPackId);
-			this.categoryResourcesDefinition = this.parentMediator.C().c().c().A(this.categoryResourcesId);
-			this.taskAchievementLevelDefinition = this.parentMediator.C().c().j().A(this.taskAchievementLevel03Id);
+			this.offerPackageBundle01Definition = this.parentMediator.Facade.c().G().A(this.offerPackageBundle01Id);
+			this.artifactStartPackDefinition = this.parentMediator.Facade.c().K().A(this.artifactStarterPackId);
+			this.categoryResourcesDefinition = this.parentMediator.Facade.c().c().A(this.categoryResourcesId);
+			this.taskAchievementLevelDefinition = this.parentMediator.Facade.c().j().A(this.taskAchievementLevel03Id);
 		}
 
 		#endregion
@@ -181,14 +181,14 @@ namespace CastleLife.View
 			this.clickCount++;
 
 			// update the page of the shop
-			var notifierView = this.parentMediator.B();
+			var notifierView = this.parentMediator.GetView();
 			var notification = new UnityShopEventNotification();
 			notification.Event = ViewEventAction.SelectCategory;
 			// The shop page comes from the first entry of the offer's list; if that entry is not
 			// an InherenceDefinition, ShopDefinition is null.
 			notification.ShopDefinition = this.offerPackageBundle01Definition.c().FirstOrDefault() as InherenceDefinition;
 			notification.ObjectParameters = new object[] { this.offerPackageBundle01Definition.e().FirstOrDefault(), new OfferDefinition[] { this.offerPackageBundle01Definition } };
-			notifierView.A(notification);
+			notifierView.NotifyObservers(notification);
 
 			if (this.IsQueuedOrUsed())
 			{
@@ -203,7 +203,7 @@ namespace CastleLife.View
 		private bool IsQueuedOrUsed()
 		{
 			// check if resource crate artifact is queued or already used
-			var artifactGroupUsed = this.parentMediator.C().D().j().A(this.artifactStartPackDefinition, false);
+			var artifactGroupUsed = this.parentMediator.Facade.D().j().A(this.artifactStartPackDefinition, false);
 			var queuedCount = artifactGroupUsed.Count;
 
 			// Used means either a click in this session or a queued count that reaches the
@@ -218,7 +218,7 @@ namespace CastleLife.View
 		private bool CanBuyStarterPack()
 		{
 			// Buyable only when unused and the resources category accepts the current user data.
-			return !this.IsQueuedOrUsed() && this.categoryResourcesDefinition.A(this.parentMediator.C().D());
+			return !this.IsQueuedOrUsed() && this.categoryResourcesDefinition.A(this.parentMediator.Facade.D());
 		}
 
 		private void DisposePromotion()
@@ -257,9 +257,9 @@ namespace CastleLife.View
 		/// <summary>
 		/// Called when the mediator is registered.
 		/// </summary>
-		public override void A()
+		public override void RegisterNotificationInterests()
 		{
-			this.B().A(this, CustomNotificationBase<ViewStartedNotification>.ID, CustomNotificationBase<OfferExecutedNotification>.ID,
+			this.GetView().RegisterMediator(this, CustomNotificationBase<ViewStartedNotification>.ID, CustomNotificationBase<OfferExecutedNotification>.ID,
 				CustomNotificationBase<QuestTaskFinishedNotification>.ID, CustomNotificationBase<UserUpdateItemValueNotification>.ID);
 		}
 
@@ -267,7 +267,7 @@ namespace CastleLife.View
 		/// Called ones a notification is handled.
 		/// </summary>
 		/// <param name="notification">Notification to handle.</param>
-		public override void A(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (ViewStartedNotification.ID == notification.GetID())
 			{
@@ -290,7 +290,7 @@ namespace CastleLife.View
 		/// <summary>
 		/// Call to start the instance.
 		/// </summary>
-		public override void a()
+		public override void OnRegister()
 		{
 			// The list is built in a() and not in the constructor, so A(notification) and B()
 			// assume a() has already run.
@@ -315,7 +315,7 @@ namespace CastleLife.View
 		/// <summary>
 		/// Previous to doing a reset of this instance.
 		/// </summary>
-		public override void B()
+		public override void OnRemove()
 		{
 			// call the Dispose method of every promotion
 			foreach (var promotion in this.promotions)
@@ -325,7 +325,7 @@ namespace CastleLife.View
 				promotion.Dispose();
 			}
 
-			base.B();
+			base.OnRemove();
 		}
 
 		#endregion

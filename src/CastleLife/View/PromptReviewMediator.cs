@@ -32,16 +32,16 @@ namespace CastleLife.View
 		/// <summary>
 		/// Called when the mediator is registered.
 		/// </summary>
-		public override void A()
+		public override void RegisterNotificationInterests()
 		{
-			this.B().A(this, CustomNotificationBase<UserUpdateItemValueNotification>.ID);
+			this.GetView().RegisterMediator(this, new[] { CustomNotificationBase<UserUpdateItemValueNotification>.ID });
 		}
 
 		/// <summary>
 		/// Called when the mediator handles a notification.
 		/// </summary>
 		/// <param name="notification">The notification received.</param>
-		public override void A(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			// Once shown, the prompt never appears again in this instance, even if unsubscribing
 			// fails.
@@ -55,17 +55,17 @@ namespace CastleLife.View
 			{
 				// Reads the amount of resource definition 14 from user data and compares it to the
 				// XP limit; for example, 2499 does nothing and 2500 opens the prompt.
-				var availableXp = this.C().D().C().A(this.C().c().B().A(14u));
+				var availableXp = this.Facade.D().C().A(this.Facade.c().B().A(14u));
 
 				if (availableXp >= this.triggerLimitXp)
 				{
 					// The flag is set before the prompt is opened, so a reentrant update cannot
 					// open it twice.
 					this.shown = true;
-					var i18n = this.C().d();
+					var i18n = this.Facade.d();
 					this.prompt.A(i18n.B(this.titleTag), i18n.B(this.messageTag));
 					// Unsubscribing stops any further checks after the single display.
-					this.B().A(CustomNotificationBase<UserUpdateItemValueNotification>.ID, this);
+					this.GetView().RemoveNotification(CustomNotificationBase<UserUpdateItemValueNotification>.ID, this);
 				}
 			}
 		}

@@ -29,21 +29,21 @@ namespace CastleLife.View
 		/// <summary>
 		/// Called when the mediator is registered.
 		/// </summary>
-		public override void A()
+		public override void RegisterNotificationInterests()
 		{
 			// Subscribes only to the explicit show request; there is no XP or once-only condition.
-			this.B().A(this, CustomNotificationBase<UnityShowReviewNotification>.ID);
+			this.GetView().RegisterMediator(this, new[] { CustomNotificationBase<UnityShowReviewNotification>.ID });
 		}
 
 		/// <summary>
 		/// Called when the mediator handles a notification.
 		/// </summary>
 		/// <param name="notification">The notification received.</param>
-		public override void A(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			// Every UnityShowReviewNotification opens the prompt again, each time with freshly
 			// translated title and message.
-			var i18n = this.C().d();
+			var i18n = this.Facade.d();
 			this.prompt.A(i18n.B(this.titleTag), i18n.B(this.messageTag));
 		}
 	}

@@ -84,7 +84,7 @@ namespace CastleLife.View
 		/// <summary>
 		/// Method called when the mediator is registered.
 		/// </summary>
-		public override void A()
+		public override void RegisterNotificationInterests()
 		{
 			// This must run before the subscription so that a poll flagged in preferences already
 			// blocks display in this session.
@@ -93,7 +93,7 @@ namespace CastleLife.View
 			// open.
 			if (!this.CheckRatedApp())
 			{
-				this.B().A(this, CustomNotificationBase<UserUpdateItemValueNotification>.ID);
+				this.GetView().RegisterMediator(this, new[] { CustomNotificationBase<UserUpdateItemValueNotification>.ID });
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace CastleLife.View
 		/// The mediator handle a notification
 		/// </summary>
 		/// <param name="notification">The notification received.</param>
-		public override void A(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (this.isShownThisSession)
 			{
@@ -113,22 +113,22 @@ namespace CastleLife.View
 				var userUpdatedItem = notification as UserUpdateItemValueNotification;
 				if (userUpdatedItem != null && userUpdatedItem.AffectedItemTypes.Contains(typeof(ResourceItem)))
 				{
-					var avaliableXp = this.C().D().C().A(this.C().c().B().A(14u));
+					var avaliableXp = this.Facade.D().C().A(this.Facade.c().B().A(14u));
 
 					if (avaliableXp >= this.triggerLimitXp)
 					{
 						// Both subscriptions are removed as soon as the XP limit is reached, even
 						// when the interval blocks display, so the poll is checked at most once
 						// per registration.
-						this.B().A(CustomNotificationBase<RemoteSessionRequestedNotification>.ID, this);
-						this.B().A(CustomNotificationBase<UserUpdateItemValueNotification>.ID, this);
+						this.GetView().RemoveNotification(CustomNotificationBase<RemoteSessionRequestedNotification>.ID, this);
+						this.GetView().RemoveNotification(CustomNotificationBase<UserUpdateItemValueNotification>.ID, this);
 
 						if (this.CheckForDisplay())
 						{
 							this.isShownThisSession = true;
 							// The time is stored before the dialog opens, which starts the
 							// interval even if the player closes without answering.
-							this.SetDisplayTime(this.C().D().a());
+							this.SetDisplayTime(this.Facade.D().a());
 							this.OpenPollDialog();
 						}
 					}
@@ -197,7 +197,7 @@ namespace CastleLife.View
 		/// <summary>
 		/// Called when the mediator is unregistered.
 		/// </summary>
-		public override void B()
+		public override void OnRemove()
 		{
 			this.CloseView();
 		}
@@ -207,7 +207,7 @@ namespace CastleLife.View
 		/// </summary>
 		private void OpenMarketReviewPage()
 		{
-			this.C().E().OpenMarket(this.referrer);
+			this.Facade.E().OpenMarket(this.referrer);
 		}
 
 		/// <summary>
@@ -226,7 +226,7 @@ namespace CastleLife.View
 			{
 				message.Append(string.Empty);
 			}
-			this.b().A(new RemoteEnqueueRequestNotification()
+			this.GetController().SendNotification(new RemoteEnqueueRequestNotification()
 			{
 				RequestData = new AnalyticsPollAnswerData()
 				{
@@ -244,7 +244,7 @@ namespace CastleLife.View
 		{
 			if (this.viewComponent == null)
 			{
-				this.viewComponent = new RatingPollViewComponent(this.C(), Lbl.UnityRatePoll_Name);
+				this.viewComponent = new RatingPollViewComponent(this.Facade, Lbl.UnityRatePoll_Name);
 				this.viewComponent.ActionBarEventHandler += this.HandleActionBarEvent;
 				// Reset sets selectedOption back to -1 and re-enables the confirm prompt for the
 				// newly opened view.
@@ -271,7 +271,7 @@ namespace CastleLife.View
 		private void DoNotRate()
 		{
 			/// Sets the rate status to disable any incoming further rater request
-			this.C().E().a(Setting.ApplicationRated, true);
+			this.Facade.E().a(Setting.ApplicationRated, true);
 		}
 
 		/// <summary>
@@ -279,7 +279,7 @@ namespace CastleLife.View
 		/// </summary>
 		private bool CheckRatedApp()
 		{
-			return (bool)this.C().E().A(Setting.ApplicationRated);
+			return (bool)this.Facade.E().A(Setting.ApplicationRated);
 		}
 
 		/// <summary>
@@ -301,7 +301,7 @@ namespace CastleLife.View
 				return true;
 			}
 
-			return this.C().D().a() >= originalTime + this.displayTimeInterval;
+			return this.Facade.D().a() >= originalTime + this.displayTimeInterval;
 		}
 
 		/// <summary>
@@ -404,7 +404,7 @@ namespace CastleLife.View
 					// Backdates the stored time so the next display falls 28 days from now,
 					// whatever the hour interval is: now plus 28 days minus the interval, plus the
 					// interval.
-					this.SetDisplayTime(this.C().D().a() + TimeSpan.FromDays(28).Ticks - displayTimeInterval);
+					this.SetDisplayTime(this.Facade.D().a() + TimeSpan.FromDays(28).Ticks - displayTimeInterval);
 				}
 			}
 		}
@@ -419,15 +419,15 @@ namespace CastleLife.View
 			this.showConfirmPrompt = false;
 
 			var placeholders = new I18nPlaceholders();
-			placeholders.A(Lbl.UnityPromptConfirm_Text, this.C().d().B(Lbl.UnityPromptConfirm_Text_1));
-			placeholders.A(Lbl.UnityPromptConfirm_Title, this.C().d().B(Lbl.UnityPromptConfirm_Title_1));
-			placeholders.A(Lbl.UnityPromptConfirm_Yes, this.C().d().B(Lbl.UnityPromptConfirm_Yes_1));
-			placeholders.A(Lbl.UnityPromptConfirm_No, this.C().d().B(Lbl.UnityPromptConfirm_No_1));
+			placeholders.A(Lbl.UnityPromptConfirm_Text, this.Facade.d().B(Lbl.UnityPromptConfirm_Text_1));
+			placeholders.A(Lbl.UnityPromptConfirm_Title, this.Facade.d().B(Lbl.UnityPromptConfirm_Title_1));
+			placeholders.A(Lbl.UnityPromptConfirm_Yes, this.Facade.d().B(Lbl.UnityPromptConfirm_Yes_1));
+			placeholders.A(Lbl.UnityPromptConfirm_No, this.Facade.d().B(Lbl.UnityPromptConfirm_No_1));
 
-			this.C().A().A(new UnityOpenPromptNotification(
+			this.Facade.A().A(new UnityOpenPromptNotification(
 				new UnityPromptSimpleViewComponent(
 				this,
-				this.C(),
+				this.Facade,
 				Lbl.UnityPromptConfirm_Name,
 				string.Empty,
 				placeholders, this.ButtonPromptEventHandler), this, null));

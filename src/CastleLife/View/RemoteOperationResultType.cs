@@ -3,5 +3,5 @@ namespace CastleLife.View;
 
 public enum RemoteOperationResultType
 {
-    Success = Life.Model.RemoteResult.OK,
+    Success,
 }

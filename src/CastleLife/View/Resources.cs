@@ -9,7 +9,7 @@ public static class Resources
     public const string UnityMarketPlaceMediatorInsufficientResourcesTextId = "UnityMarketPlaceMediatorInsufficientResourcesTextId";
     public const string UnityMarketPlaceMediatorOfferHoldersLoad = "UnityMarketPlaceMediatorOfferHoldersLoad";
     public const string UnityMarketPlaceMediatorOfferHoldersSave = "UnityMarketPlaceMediatorOfferHoldersSave";
-    public const string UnityMarketPlaceMediatorRewardsKey = "UnityMarketPlaceMediatorRewardsKey";
+    public static readonly string UnityMarketPlaceMediatorRewardsKey = global::Key.AssociatedRewards;
     public const string UnityMarketPlaceMediatorView = "UnityMarketPlaceMediatorView";
     public const string UnityMarketPlaceRefresh = "[]";
 }

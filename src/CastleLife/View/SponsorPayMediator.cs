@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using com.sponsorpay.sdk.android.publisher;
 using Common.Collection;
 using Common.ExceptionHandling;
 using Common.GoogleAnalytics;
@@ -37,15 +36,7 @@ using Life.Unity.Systems.UM.View;
 using Life.Unity.Systems.UM.View.Specialized;
 using Life.Unity.View;
 using Life.Unity.View.Specialized;
-using NGUI;
-using NGUI.Game;
-using NGUI.Login;
-using NGUI.Mvc;
-using Org.BouncyCastle.Pkcs;
-using Org.BouncyCastle.X509;
-using P31Unity.Extras;
 using ProtoBuf;
-using RestKit;
 using UnityEngine;
 
 namespace CastleLife.View
@@ -93,16 +84,16 @@ namespace CastleLife.View
             updateHandler = handler;
         }
 
-        public override void startListening()
+        public override void RegisterNotificationInterests()
         {
-            this.messenger().addListener(this,
+            this.GetView().RegisterMediator(this,
                 ViewStartedNotification.ID,
                 UserUpdateManagerEntryNotification.ID,
                 UnityShopOfferItemSelectedNotification.ID,
                 UnityFocusRegainedNotification.ID);
         }
 
-        public override void onNotification(IViewNotification e)
+        public override void HandleNotification(IViewNotification e)
         {
             if (UserUpdateManagerEntryNotification.ID == e.GetID())
             {
@@ -130,7 +121,7 @@ namespace CastleLife.View
                 // opening the offer wall.
                 if (notification.OfferItem.Definition.ID == 5310)
                 {
-                    this.controller().sendNotification(new PlayerBookNotification()
+                    this.GetController().SendNotification(new PlayerBookNotification()
                     {
                         Amount = 1,
                         DefinitionId = 9129,
@@ -153,7 +144,7 @@ namespace CastleLife.View
         }
 
         // Called when the mediator is registered.
-        public override void onRegister()
+        public override void OnRegister()
         {
             // Handlers are attached before initialize so callbacks raised during initialization
             // are not lost.
@@ -170,11 +161,11 @@ namespace CastleLife.View
             plugin.UserDidCompleteOfferCB += onVideoCompletedCB;
             // Initialization runs last, after caching flags and all handlers are in place.
             plugin.initialize();
-            base.onRegister();
+            base.OnRegister();
         }
 
         // Called when the mediator is removed.
-        public override void onRemove()
+        public override void OnRemove()
         {
             plugin.videoAdStartedCB -= onVideoStartedCB;
             plugin.coinDeltaCB -= onDeltaCB;
@@ -188,7 +179,7 @@ namespace CastleLife.View
             // Handlers are detached before Dispose so no callback reaches this mediator during
             // teardown.
             plugin.Dispose();
-            base.onRemove();
+            base.OnRemove();
         }
 
         private void tryResolveCampaign()
@@ -301,8 +292,8 @@ namespace CastleLife.View
             if (0 < amountEarned)
             {
                 // Books the rounded amount and asks for an immediate progress score push.
-                this.controller().sendNotification(new PlayerBookNotification() {Amount = amountEarned, DefinitionId = CurrencyHardId});
-                this.controller().sendNotification(new ProgressPushScoreNotification()
+                this.GetController().SendNotification(new PlayerBookNotification() {Amount = amountEarned, DefinitionId = CurrencyHardId});
+                this.GetController().SendNotification(new ProgressPushScoreNotification()
                 {
                     Weight = ProgressScoreWeight.Immediate
                 });
@@ -344,7 +335,7 @@ namespace CastleLife.View
 
                 // The prompt is opened through the messenger; this mediator keeps no reference to
                 // it.
-                messenger().notify(new UnityOpenPromptNotification(
+                GetView().NotifyObservers(new UnityOpenPromptNotification(
                     new UnityUISimpleViewComponent(view(), "Prompt", offerWallPrompt)));
             }
         }

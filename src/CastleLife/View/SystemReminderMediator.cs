@@ -33,24 +33,24 @@ namespace CastleLife.View
 		/// <summary>
 		/// Called to start the instance.
 		/// </summary>
-		public override void a()
+		public override void OnRegister()
 		{
 			if (this.reminder != null)
 			{
 				this.Cancel();
-				this.B().A(this,
+				this.GetView().RegisterMediator(this,
 					CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID,
 					CustomNotificationBase<UnityFocusLostOrShuttingDownNotification>.ID);
 			}
 
-			this.d();
+			this.Loaded();
 		}
 
 		/// <summary>
 		/// Called when the mediator handles a notification.
 		/// </summary>
 		/// <param name="notification"></param>
-		public override void A(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID == notification.GetID())
 			{
@@ -72,7 +72,7 @@ namespace CastleLife.View
 
 				// Only buildings whose production time is over 14 minutes are counted, so short
 				// cycles do not schedule reminders.
-				var harvestBuildingItems = this.C().D().k().Where(h => (h.C() == TileObjectViewState.Producing || h.C() == TileObjectViewState.WaitForHarvestHalf) && h.B().CN > 14 * 60f);
+				var harvestBuildingItems = this.Facade.D().k().Where(h => (h.C() == TileObjectViewState.Producing || h.C() == TileObjectViewState.WaitForHarvestHalf) && h.B().CN > 14 * 60f);
 				long bestHarvestTime = 0;
 
 				var currentTime = DateTime.UtcNow.Ticks;
@@ -96,9 +96,9 @@ namespace CastleLife.View
 					if (durationLeft.TotalSeconds > 15 * 60)
 					{
 						this.eventProduceTimeFull = bestHarvestTime;
-						this.reminder.A(this.C().d().B(Lbl.UnityAppReminder_NextHarvest_Title),
-							this.C().d().b(Lbl.UnityAppReminder_NextHarvest_Body),
-							this.C().d().b(Lbl.UnityAppReminder_NextHarvest_Body), (int)new TimeSpan(eventProduceTimeFull - currentTime).TotalSeconds, HarvestReminderId);
+						this.reminder.A(this.Facade.d().B(Lbl.UnityAppReminder_NextHarvest_Title),
+							this.Facade.d().b(Lbl.UnityAppReminder_NextHarvest_Body),
+							this.Facade.d().b(Lbl.UnityAppReminder_NextHarvest_Body), (int)new TimeSpan(eventProduceTimeFull - currentTime).TotalSeconds, HarvestReminderId);
 					}
 					else
 					{
@@ -117,9 +117,9 @@ namespace CastleLife.View
 			// repeating every 86,400 seconds.
 			this.reminder.A(new[] { HarvestReminderId }, new[] { DailyReminderId });
 			this.reminder.A(
-				this.C().d().B(Lbl.UnityAppReminder_PlopPlop_Title),
-				this.C().d().b(Lbl.UnityAppReminder_PlopPlop_Body),
-				this.C().d().b(Lbl.UnityAppReminder_PlopPlop_Body),
+				this.Facade.d().B(Lbl.UnityAppReminder_PlopPlop_Title),
+				this.Facade.d().b(Lbl.UnityAppReminder_PlopPlop_Body),
+				this.Facade.d().b(Lbl.UnityAppReminder_PlopPlop_Body),
 				60 * 60 * 24,
 				60 * 60 * 24,
 				DailyReminderId,

@@ -67,10 +67,10 @@ namespace CastleLife.View
                 {
                     publicRewards = new List<RewardDefinition.RewardStruct>();
                 }
-                // Returns through Easy() rather than the list itself, so callers never receive the
+                // Returns through AsReadOnly() rather than the list itself, so callers never receive the
                 // backing list; it is also created on first read, so an unset value reads as empty
                 // instead of null.
-                return publicRewards.Easy();
+                return publicRewards.AsReadOnly();
             }
             private set
             {
@@ -104,7 +104,7 @@ namespace CastleLife.View
                 }
                 // Same pattern as PublicRewards: the list is created lazily, so reading before
                 // SetHiddenRewards yields an empty sequence.
-                return hiddenRewards.Easy();
+                return hiddenRewards.AsReadOnly();
             }
             private set
             {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Common.Linq;
 using Common.Math;
 using Common.Mvc;
-using Life.Constants;
 using Life.Controller;
 using Life.Model;
 using Life.Model.Data;
@@ -62,9 +61,9 @@ namespace CastleLife.View
             h.Add(OnUpdate);
         }
 
-        public override void Setup()
+        public override void RegisterNotificationInterests()
         {
-            Notifier.RegisterObserver(this,
+            GetView().RegisterMediator(this,
                 ViewStartedNotification.ID,
                 OfferExecutedNotification.ID,
                 DemandViewStateChangedNotification.ID,
@@ -75,7 +74,7 @@ namespace CastleLife.View
                 UnityTileObjectEditEnableNotification.ID);
         }
 
-        public override void OnNotification(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if (OfferExecutedNotification.ID == notification.GetID())
             {
@@ -185,7 +184,7 @@ namespace CastleLife.View
             {
                 viewStarted = true;
                 // Assumes the view is a ViewProxy; the cast throws otherwise.
-                var item = ((ViewProxy)this.View).DataProxy.PlayerItem.DemandItem;
+                var item = ((ViewProxy)this.GetView()).DataProxy.PlayerItem.DemandItem;
                 PrepareSubscriptions(item);
                 UpdateAmbassadorDisplayObject(item);
                 StartAmbassadorBehaviour(item);
@@ -198,7 +197,7 @@ namespace CastleLife.View
             base.Dispose();
         }
 
-        public override void OnUnregister()
+        public override void OnRemove()
         {
             // Hands the rewards collected during this session to the bridge before the dictionary
             // is cleared. Entries are only added while a bridge exists, so a non-empty dictionary
@@ -209,7 +208,7 @@ namespace CastleLife.View
             }
 
             CleanReward();
-            base.OnUnregister();
+            base.OnRemove();
         }
 
         private void ShowViewComponent(DemandItem item)
@@ -225,7 +224,7 @@ namespace CastleLife.View
 
             PrepareSubscriptions(item);
             viewComponent = new UnityUISimpleViewComponent(
-                this.View,
+                this.GetView(),
                 NativeConstants.P31.GAMEOBJECT_NAME_VIEW_TRADING_POST,
                 new UnityUISimpleViewComponent.Settings { Callback = OnUIHandler });
             viewComponent.SetCustomData(new ViewCustomDataSet
@@ -258,7 +257,7 @@ namespace CastleLife.View
             // re-reads them.
             foreach (var item in offerItems.Where(i => false == i.Execute))
             {
-                this.Controller.NotifySync(new OfferUpdateSingleNotification
+                this.GetController().SendNotification(new OfferUpdateSingleNotification
                 {
                     OfferItem = item.OfferItem,
                     Count = item.Count,
@@ -289,7 +288,7 @@ namespace CastleLife.View
                 }
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_HELP:
                 {
-                    this.Controller.NotifySync(new BehaviourFireEventRegisteredNotification
+                    this.GetController().SendNotification(new BehaviourFireEventRegisteredNotification
                     {
                         BehaviourActor = bridge.GetDemandItem(),
                         BehaviourTreeEvent = new ExecuteEvent
@@ -301,7 +300,7 @@ namespace CastleLife.View
                 }
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_ACCEPT:
                 {
-                    this.Controller.NotifySync(new BehaviourFireEventRegisteredNotification
+                    this.GetController().SendNotification(new BehaviourFireEventRegisteredNotification
                     {
                         BehaviourActor = bridge.GetDemandItem(),
                         BehaviourTreeEvent = new ApplyEvent(),
@@ -323,7 +322,7 @@ namespace CastleLife.View
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_PROMPT_HOLD:
                 {
                     this.NotifySync(new UnityOpenPromptNotification(
-                        new UnityPromptCurrencyInfoViewComponent(this, this.View, this.Controller,
+                        new UnityPromptCurrencyInfoViewComponent(this, this.GetView(), this.GetController(),
                             NativeConstants.Global.PROMPT_OPEN_HANDLER_CURRENCY_INFO, string.Empty,
                             e.GetData() as RootDefinition),
                         this, null));
@@ -396,7 +395,7 @@ namespace CastleLife.View
                     .Where(i => i.ConstrainedDefinitions.Contains(item.Definition)).FirstOrDefault();
                 if (null != offer)
                 {
-                    this.Controller.NotifySync(new OfferCreateSingleNotification
+                    this.GetController().SendNotification(new OfferCreateSingleNotification
                     {
                         Definition = offer,
                         Callback = i => cancelOfferItem = i,
@@ -408,7 +407,7 @@ namespace CastleLife.View
                     .Where(i => i.ConstrainedDefinitions.Contains(item.Definition)).FirstOrDefault();
                 if (null != boostOffer)
                 {
-                    this.Controller.NotifySync(new OfferCreateSingleNotification
+                    this.GetController().SendNotification(new OfferCreateSingleNotification
                     {
                         Definition = boostOffer,
                         Owner = item,
@@ -454,7 +453,7 @@ namespace CastleLife.View
         {
             if (CanExecuteOffer(offerItem))
             {
-                this.Controller.NotifySync(new BehaviourFireEventRegisteredNotification
+                this.GetController().SendNotification(new BehaviourFireEventRegisteredNotification
                 {
                     BehaviourActor = item,
                     BehaviourTreeEvent = new CancelEvent(),
@@ -470,7 +469,7 @@ namespace CastleLife.View
         {
             if (CanExecuteOffer(offerItem))
             {
-                this.Controller.NotifySync(new BehaviourFireEventRegisteredNotification
+                this.GetController().SendNotification(new BehaviourFireEventRegisteredNotification
                 {
                     BehaviourActor = item,
                     BehaviourTreeEvent = new BoostEvent
@@ -574,14 +573,14 @@ namespace CastleLife.View
         private bool CanExecuteOffer(OfferItem offerItem)
         {
             var result = false;
-            this.Controller.NotifySync(new OfferUpdateSingleNotification
+            this.GetController().SendNotification(new OfferUpdateSingleNotification
             {
                 OfferItem = offerItem,
                 Callback = i =>
                 {
                     if (OfferState.OK == i.State)
                     {
-                        this.Controller.NotifySync(new OfferExecuteNotification
+                        this.GetController().SendNotification(new OfferExecuteNotification
                         {
                             OfferItem = i,
                             Owner = bridge.GetDemandItem(),
@@ -598,7 +597,7 @@ namespace CastleLife.View
             this.NotifySync(new UnityOpenPromptNotification(
                 new UnityPromptChargeDeficienciesViewComponent(
                     this,
-                    this.View,
+                    this.GetView(),
                     NativeConstants.Global.PROMPT_CHARGE_DEFICIENCIES_VIEW_TITLE_MESSAGE,
                     NativeConstants.Global.PROMPT_CHARGE_DEFICIENCIES_VIEW_MESSAGE,
                     offerItem,
@@ -626,7 +625,7 @@ namespace CastleLife.View
         {
             // Requests the ambassador asset; OnAmbassadorLoadComplete sets up the display object
             // and behaviour when it arrives.
-            this.View.Asset.Get<GameObject>(ambassadorAsset, OnAmbassadorLoadComplete, true);
+            this.GetView().Asset.Get<GameObject>(ambassadorAsset, OnAmbassadorLoadComplete, true);
         }
 
         private void OnUpdate(UnityInputHandler inputHandler, Single timeBetweenFixedUpdate)
@@ -637,12 +636,12 @@ namespace CastleLife.View
                 return;
             }
 
-            var ray = this.View.Scene.Camera.ToWorldRay(inputHandler.Position);
+            var ray = this.GetView().Scene.Camera.ToWorldRay(inputHandler.Position);
             UnityRaycastHit hitInfo;
             if (!UnityCollision.Raycast(
                 ray,
                 out hitInfo,
-                this.View.Scene.Camera.CullingMask))
+                this.GetView().Scene.Camera.CullingMask))
             {
                 return;
             }

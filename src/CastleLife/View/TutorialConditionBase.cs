@@ -1,5 +1,4 @@
 using Common.Collection;
-using Common.Linq;
 using Common.Utility;
 using global::Life.Model;
 using global::Life.Model.Data;
@@ -9,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using CastleLife.View;
 using static LifeViewMonoBehaviour;
 
 public partial class ApplicationViewMonoBehaviour
@@ -115,7 +113,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // HUD sections are excluded above and never shown or hidden here; every other
                 // section hides unless its bit is active and its target matches.
-                if (IntegerHelper.A(activeBitMask, (int)this.Section))
+                if (IntegerHelper.IsSet(activeBitMask, (int)this.Section))
                 {
                     switch (this.Section)
                     {
@@ -265,7 +263,7 @@ public partial class ApplicationViewMonoBehaviour
                             }
 
                             // contains resource
-                            if (targetDefinitionIds.a(d => parentContent.c().e().c().a(d1 => d1.X == d)))
+                            if (targetDefinitionIds.Any(d => parentContent.c().e().c().a(d1 => d1.X == d)))
                             {
                                 this.B();
                                 return;
@@ -333,7 +331,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Several calls combine their bits; NewsHudButton and the values after it are not
                 // single bits, so their bits overlap those of other sections.
-                IntegerHelper.A(ref activeBitMask, (int)uiSection);
+                IntegerHelper.Set(ref activeBitMask, (int)uiSection);
             }
         }
 
@@ -343,7 +341,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             foreach (UISection uiSection in sections)
             {
-                IntegerHelper.a(ref activeBitMask, (int)uiSection);
+                IntegerHelper.Unset(ref activeBitMask, (int)uiSection);
             }
         }
 

@@ -69,11 +69,11 @@ namespace CastleLife.View
 		/// Subscribes to the five notification types dispatched below; a type missing here never
 		/// reaches the handler.
 		/// </summary>
-		public override void A()
+		public override void RegisterNotificationInterests()
 		{
-			base.B().A(this, CustomNotificationBase<QuestViewStateChangedNotification>.ID, CustomNotificationBase<QuestTaskFinishedNotification>.ID, CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID, CustomNotificationBase<PlayfieldTileObjectPlacedNotification>.ID, CustomNotificationBase<UnityDefaultCustomEventNotification>.ID);
+			base.GetView().RegisterMediator(this, CustomNotificationBase<QuestViewStateChangedNotification>.ID, CustomNotificationBase<QuestTaskFinishedNotification>.ID, CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID, CustomNotificationBase<PlayfieldTileObjectPlacedNotification>.ID, CustomNotificationBase<UnityDefaultCustomEventNotification>.ID);
 		}
-		public override void A(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (CustomNotificationBase<UnityDefaultCustomEventNotification>.ID == notification.GetID())
 			{
@@ -182,9 +182,9 @@ namespace CastleLife.View
 								// placed item is the one just taken from the repository, the move
 								// tool is active, and the player has none in stock. Otherwise the
 								// tool would be used up during the tutorial.
-								if (playfieldTileObjectPlacedNotification.PlayfieldItem != null && playfieldTileObjectPlacedNotification.PlayfieldItem.Equals(playfieldTileObjectPlacedNotification.PreviousRepositoryItem) && this.MoveToolActive && null == ((ViewProxy)base.C()).D().j().C(MoveToolArtifactDefinitionId))
+								if (playfieldTileObjectPlacedNotification.PlayfieldItem != null && playfieldTileObjectPlacedNotification.PlayfieldItem.Equals(playfieldTileObjectPlacedNotification.PreviousRepositoryItem) && this.MoveToolActive && null == ((ViewProxy)base.Facade).D().j().C(MoveToolArtifactDefinitionId))
 								{
-									base.b().A(new PlayerBookNotification
+									base.GetController().SendNotification(new PlayerBookNotification
 									{
 										DefinitionId = MoveToolArtifactDefinitionId,
 										Amount = 1L
@@ -201,13 +201,13 @@ namespace CastleLife.View
 		/// behaviours. Dictionary.Add throws on a duplicate key, so each quest id may appear only
 		/// once below.
 		/// </summary>
-		public override void a()
+		public override void OnRegister()
 		{
 			// Takes the shop definition whose family is InherenceShop; steps can reach it through
 			// this mediator.
-			this.InherenceShopDefinition = Common.Linq.Enumerable.b(((ViewProxy)base.C()).D().Definitions.f().C(), _ => _.y == Family.InherenceShop);
+			this.InherenceShopDefinition = Common.Linq.Enumerable.FirstOrDefault(((ViewProxy)base.Facade).D().Definitions.f().C(), _ => _.y == Family.InherenceShop);
 			// Must be set before the steps are created, in case their constructors read it.
-			this.Playfield = base.a().A<PlayfieldProxy>().c();
+			this.Playfield = base.OnRegister().A<PlayfieldProxy>().c();
 			TutorialStepUpgradeCastle tutorialStepUpgradeCastle = new TutorialStepUpgradeCastle(this);
 			TutorialStepQuestBook tutorialStepQuestBook = new TutorialStepQuestBook(this, new TutorialStepBase.TargetDefinitionId[]
 			{
@@ -451,17 +451,17 @@ namespace CastleLife.View
 		/// </summary>
 		private void RegisterMainBuildingBehaviour()
 		{
-			IdleBuildingItem idleBuildingItem = ((ViewProxy)base.C()).D().c().C(4121u);
+			IdleBuildingItem idleBuildingItem = ((ViewProxy)base.Facade).D().c().C(4121u);
 			if (null != idleBuildingItem)
 			{
-				base.B().A(new UnityTileObjectUnregisterBehaviourNotification
+				base.GetView().NotifyObservers(new UnityTileObjectUnregisterBehaviourNotification
 				{
 					TileObjectItem = idleBuildingItem
 				});
 				TutorialMainBuildingComposite tutorialMainBuildingComposite = new TutorialMainBuildingComposite();
 				tutorialMainBuildingComposite.A(this);
 				tutorialMainBuildingComposite.A(idleBuildingItem);
-				base.B().A(new UnityTileObjectRegisterBehaviourNotification
+				base.GetView().NotifyObservers(new UnityTileObjectRegisterBehaviourNotification
 				{
 					TileObjectItem = idleBuildingItem,
 					Composite = tutorialMainBuildingComposite.a()
@@ -476,19 +476,19 @@ namespace CastleLife.View
 		/// </summary>
 		private void UpdateMarketPlaceBehaviour(bool initializing)
 		{
-			QuestItem questItem = ((ViewProxy)base.C()).D().J().C(6653u);
-			IdleBuildingItem idleBuildingItem = ((ViewProxy)base.C()).D().c().C(5185u);
+			QuestItem questItem = ((ViewProxy)base.Facade).D().J().C(6653u);
+			IdleBuildingItem idleBuildingItem = ((ViewProxy)base.Facade).D().c().C(5185u);
 			// Unlike the main building, the building item is not null-checked here.
 			if (null == questItem || !questItem.C())
 			{
-				base.B().A(new UnityTileObjectUnregisterBehaviourNotification
+				base.GetView().NotifyObservers(new UnityTileObjectUnregisterBehaviourNotification
 				{
 					TileObjectItem = idleBuildingItem
 				});
 				TutorialMarketPlaceBehaviour tutorialMarketPlaceBehaviour = new TutorialMarketPlaceBehaviour();
 				tutorialMarketPlaceBehaviour.A(this);
 				tutorialMarketPlaceBehaviour.A(idleBuildingItem);
-				base.B().A(new UnityTileObjectRegisterBehaviourNotification
+				base.GetView().NotifyObservers(new UnityTileObjectRegisterBehaviourNotification
 				{
 					TileObjectItem = idleBuildingItem,
 					Composite = tutorialMarketPlaceBehaviour.a()
@@ -501,14 +501,14 @@ namespace CastleLife.View
 			// otherwise. What matters is the initializing flag.
 			if (!initializing && questItem.C())
 			{
-				base.B().A(new UnityTileObjectUnregisterBehaviourNotification
+				base.GetView().NotifyObservers(new UnityTileObjectUnregisterBehaviourNotification
 				{
 					TileObjectItem = idleBuildingItem
 				});
 				CastleLife.Model.Behaviour.UnityMarketPlaceBuildingBehaviour unityMarketPlaceBuildingBehaviour = new CastleLife.Model.Behaviour.UnityMarketPlaceBuildingBehaviour();
 				unityMarketPlaceBuildingBehaviour.A(this);
 				unityMarketPlaceBuildingBehaviour.A(idleBuildingItem);
-				base.B().A(new UnityTileObjectRegisterBehaviourNotification
+				base.GetView().NotifyObservers(new UnityTileObjectRegisterBehaviourNotification
 				{
 					TileObjectItem = idleBuildingItem,
 					Composite = unityMarketPlaceBuildingBehaviour.a()

@@ -21,7 +21,7 @@ namespace CastleLife.View {
 
         protected Life.Model.ItemManager gameItemCollectionProxy {
             get {
-                return ParentMediator.Context.RetrieveProxy<Life.Model.PlayerProxy>().GameItemCollectionProxy;
+                return ParentMediator.GetProxy<Life.Model.PlayerProxy>().GameItemCollectionProxy;
             }
         }
 
@@ -54,7 +54,7 @@ namespace CastleLife.View {
 
         protected void AddMarkerIcon(bool state, Life.Model.RootItem TileObjectComponent, string IconId, Vector3F Offset) {
             if (state) {
-                ParentMediator.View.SendNotification(new Life.Unity.View.UnityIngameIconSetNotification() {
+                ParentMediator.GetView().NotifyObservers(new Life.Unity.View.UnityIngameIconSetNotification() {
                     Item = TileObjectComponent,
                     Asset = UnityPath.TutorialIngameIcon,
                     IconId = IconId,
@@ -62,7 +62,7 @@ namespace CastleLife.View {
                 });
             }
             else {
-                ParentMediator.View.SendNotification(new Life.Unity.View.UnityIngameIconRemoveNotification() {
+                ParentMediator.GetView().NotifyObservers(new Life.Unity.View.UnityIngameIconRemoveNotification() {
                     Item = TileObjectComponent,
                     IconId = IconId
                 });
@@ -70,7 +70,7 @@ namespace CastleLife.View {
         }
 
         protected void SetTutorialConditionUIState(bool state, ApplicationViewMonoBehaviour.TutorialConditionBase.UISection section) {
-            Life.Unity.Model.UnityWindowManager WindowRepositoryItemGroup = ParentMediator.Context.RetrieveProxy<Life.Unity.Model.UnityViewProxy>().WindowManager;
+            Life.Unity.Model.UnityWindowManager WindowRepositoryItemGroup = ParentMediator.GetProxy<Life.Unity.Model.UnityViewProxy>().WindowManager;
             // Reaches every TutorialConditionBase under the content root, but changes only those
             // of the given section.
             Life.Unity.Utility.UnityGameObjectHelper.Call<ApplicationViewMonoBehaviour.TutorialConditionBase>(WindowRepositoryItemGroup.ApplicationViewContainer.ContentRoot.gameObject, tutorialConditionBase => {
@@ -89,7 +89,7 @@ namespace CastleLife.View {
                 // Calculate the object's position on the screen.
                 Common.Math.IsometricTransformation Transform = Life.Unity.Application.UnityConfig.IsometricTransform;
                 // Aims at 85% of the object's height rather than at its base.
-                Vector3F Offset = displayObject.Transform + new Vector3F(0, displayObject.Size.Y * 0.85f, 0);
+                Vector3F Offset = displayObject.Position + new Vector3F(0, displayObject.Size.Y * 0.85f, 0);
                 Vector3 positionOnScreen = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(Transform.Transform(Offset));
                 positionOnScreen.z = cameraPosition.z;
 
@@ -115,7 +115,7 @@ namespace CastleLife.View {
                 // near the centre, offset toward where it came from, and not exactly centred.
                 Vector3 ScreenChange = changedUIPositionFactored - cameraPosition;
 
-                ParentMediator.View.SendNotification(new Life.Unity.View.UnityCameraFocusTileObjectNotification() {
+                ParentMediator.GetView().NotifyObservers(new Life.Unity.View.UnityCameraFocusTileObjectNotification() {
                     TileObjectItem = rootItem as Life.Model.TileObjectItem,
                     Offset = Life.Unity.Utility.UnityConversionHelper.UnityToCommon(ScreenChange) + Transform.Transform(new Vector3F(0f, displayObject.Size.Y * 0.85f, 0f)),
                     Duration = 0.75f
@@ -127,7 +127,7 @@ namespace CastleLife.View {
             if(ParentMediator.Facade.RootDisplayObjectGroup.Contains(rootItem)) {
                 Life.Unity.Model.IDisplayObject displayObject = ParentMediator.Facade.RootDisplayObjectGroup.Find(rootItem);
                 Common.Math.IsometricTransformation Transform = Life.Unity.Application.UnityConfig.IsometricTransform;
-                Vector3F Offset = displayObject.Transform + new Vector3F(0, displayObject.Size.Y * 0.85f, 0);
+                Vector3F Offset = displayObject.Position + new Vector3F(0, displayObject.Size.Y * 0.85f, 0);
                 Vector3 positionOnScreen = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(Transform.Transform(Offset));
                 Vector3 screenCoordinateFromCenter = ParentMediator.Facade.Camera.UnityCamera.ScreenToViewport(positionOnScreen);
                 // Visible means inside the middle 60% of the viewport on both axes, 0.2 to 0.8

@@ -1,5 +1,4 @@
 using System;
-using Common.Attribute;
 using Common.Mvc;
 using Life.Controller;
 using Life.Unity.Application;
@@ -28,12 +27,12 @@ namespace CastleLife.View
         private readonly string configShutdownPromptScene = za.bhw.GA();
         private readonly string configShutdownPromptIcon = za.bhw.Ga();
 
-        public override void AddMediator()
+        public override void RegisterNotificationInterests()
         {
             this.Mediatrix.AddMediator(this, new String[] { UnityAlertAndShutdownNotification.ID, UnityDefaultCustomEventNotification.ID });
         }
 
-        public override void CheckNotification(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if (notification.GetID() == UnityAlertAndShutdownNotification.ID)
             {

@@ -19,7 +19,7 @@ namespace CastleLife.View
 		
 		#region overriding
 
-		public override void RegisterMediator ()
+		public override void OnRegister ()
 		{
 			// The delegate builds the background component with this mediator as its parent; the
 			// component loads its assets in its own constructor.
@@ -29,7 +29,7 @@ namespace CastleLife.View
 		/// <summary>
 		/// Nothing to release; the loaded background objects are not tracked here.
 		/// </summary>
-		public override void UnregisterMediator ()
+		public override void OnRemove ()
 		{
 		}
 

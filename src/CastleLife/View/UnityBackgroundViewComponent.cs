@@ -21,7 +21,7 @@ namespace CastleLife.View
 						
 			// Both background layers are requested in one call, and OnComplete runs once with all
 			// results.
-			this.parentMediator.ViewModel.Resources.Request<GameObject> (new[]{ "Background/BG_BACK", "Background/BG_FRONT" },
+			this.parentMediator.Facade.Resources.Request<GameObject> (new[]{ "Background/BG_BACK", "Background/BG_FRONT" },
 			                                                  this.OnComplete, null, true);
 		}
 		
@@ -48,7 +48,7 @@ namespace CastleLife.View
 			}
 
 			// Runs even when the result is empty, so the parent is never left waiting.
-			this.parentMediator.NotifyComponentComplete (this);
+			this.parentMediator.OnComponentLoaded (this);
 		}
 	}
 }

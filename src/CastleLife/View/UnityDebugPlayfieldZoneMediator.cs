@@ -32,9 +32,9 @@ namespace CastleLife.View
     {
         // The playfield is read at registration so edit mode has a playfield before any change
         // notification arrives.
-        this.Playfield = this.Model.RetrieveProxy<PlayfieldProxy>().ActivePlayfield;
+        this.Playfield = this.GetProxy<PlayfieldProxy>().ActivePlayfield;
 
-        Facade.RegisterMediator(
+        GetView().RegisterMediator(
         this,
         PlayfieldActiveChangedNotification.ID,
         UnityTileObjectEditEnableNotification.ID,
@@ -50,7 +50,7 @@ namespace CastleLife.View
         // Type checks are used here instead of comparing notification IDs.
         if (notification is PlayfieldActiveChangedNotification)
         {
-            this.Playfield = this.Model.RetrieveProxy<PlayfieldProxy>().ActivePlayfield;
+            this.Playfield = this.GetProxy<PlayfieldProxy>().ActivePlayfield;
             // A change of the active playfield is passed straight to the editor component.
             this.playfieldViewComponent.SetPlayfield(Playfield);
         }

@@ -20,9 +20,9 @@ namespace CastleLife.View
       this.viewComponentDelegate = createViewComponent;
     }
 
-    public override void A()
+    public override void RegisterNotificationInterests()
     {
-      ((CustomMediator<UnityEnvironmentMediator>) this).B().A((IViewMediator) this, new string[1]
+      ((CustomMediator<UnityEnvironmentMediator>) this).GetView().RegisterMediator((IViewMediator) this, new string[1]
       {
         CustomNotificationBase<ViewStartedNotification>.ID
       });
@@ -31,7 +31,7 @@ namespace CastleLife.View
     /// <summary>
     /// Every notification other than ViewStartedNotification is ignored.
     /// </summary>
-    public override void A(IViewNotification notification)
+    public override void HandleNotification(IViewNotification notification)
     {
       if (((INotification) notification).GetID() != CustomNotificationBase<ViewStartedNotification>.ID)
         return;
@@ -39,12 +39,12 @@ namespace CastleLife.View
       this.viewComponent = this.viewComponentDelegate((IUnityModuleMediator) this);
     }
 
-    public override void a()
+    public override void OnRegister()
     {
-      this.d();
+      this.Loaded();
     }
 
-    public override void B()
+    public override void OnRemove()
     {
     }
   }

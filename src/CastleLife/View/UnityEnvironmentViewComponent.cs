@@ -18,7 +18,7 @@ namespace CastleLife.View
 
     public UnityEnvironmentViewComponent(IUnityModuleMediator mediator, IUnityScene scene, string[] assetNames)
     {
-      this.facade = mediator.C();
+      this.facade = mediator.Facade;
       this.scene = scene;
       // Everything happens in OnAssetsLoaded, so the component places nothing until loading
       // completes.

@@ -40,14 +40,14 @@ namespace CastleLife.View {
             this.viewComponentDelegate = viewComponentDelegate;
         }
 
-        public override void HandleNotifications() {
+        public override void RegisterNotificationInterests() {
             // QuestTaskFinishedNotification is not registered here, so its branch in
             // DoHandleNotification only runs if that notification reaches this mediator some other
             // way.
-            AddInterests(QuestViewStateChangedNotification.ID, ViewStartedNotification.ID);
+            GetView().RegisterMediator(this, QuestViewStateChangedNotification.ID, ViewStartedNotification.ID);
         }
 
-        public override void DoHandleNotification(IViewNotification viewNotification) {
+        public override void HandleNotification(IViewNotification viewNotification) {
             if(QuestViewStateChangedNotification.ID == viewNotification.GetID()) {
                 QuestViewStateChangedNotification questViewStateChangedNotification = viewNotification as QuestViewStateChangedNotification;
                 foreach(UnityHudMainViewComponent viewComponent in viewComponents) {
@@ -75,7 +75,7 @@ namespace CastleLife.View {
             }
         }
 
-        public override void OnMediatorReady() {
+        public override void OnRegister() {
             RepositoryItemGroup repositoryItemGroup = Facade.PlayerItem.RepositoryItemGroup;
             List<RepositoryItem> items = repositoryItemGroup.Where(IsHud).ToList();
             // The counter is set before any component is created, so a component that finishes
@@ -91,7 +91,7 @@ namespace CastleLife.View {
             }
         }
 
-        public override void OnMediatorRemoved() {
+        public override void OnRemove() {
             foreach(UnityHudMainViewComponent viewComponent in viewComponents) {
                 viewComponent.Dispose();
             }
@@ -101,7 +101,7 @@ namespace CastleLife.View {
             viewComponents.Clear();
         }
 
-        public override void UnityViewComponentLoaded(IUnityViewComponent viewComponent) {
+        public override void OnComponentLoaded(IUnityViewComponent viewComponent) {
             // Each component reports once from Register; an extra report would push the counter
             // below zero and the zero check would not fire again.
             viewComponentsLoading--;
@@ -114,7 +114,7 @@ namespace CastleLife.View {
         /// Opens the settings popup for the given asset name.
         /// </summary>
         internal void OnOpenPopupSetting(string assetname) {
-            SendNotification(new UnityOpenPopupSettingNotification {
+            GetView().NotifyObservers(new UnityOpenPopupSettingNotification {
                 Asset = UnityPath.Hud + assetname
             });
         }
@@ -141,7 +141,7 @@ namespace CastleLife.View {
                 }
             }
 
-            SendNotification(new UnityInventoryEventNotification {
+            GetView().NotifyObservers(new UnityInventoryEventNotification {
                 Event = ViewEventAction.Open,
                 Data = dataSet
             });
@@ -154,7 +154,7 @@ namespace CastleLife.View {
             // The lock is keyed to this mediator and released only in OnWebClosed, so input stays
             // locked until the web view reports closing.
             Facade.InputLock.Lock(this);
-            SendNotification(new UnityWebViewOpenAddressNotification {
+            GetView().NotifyObservers(new UnityWebViewOpenAddressNotification {
                 Url = url,
                 Sender = this,
                 ClosedEvent = OnWebClosed
@@ -168,13 +168,13 @@ namespace CastleLife.View {
             // With no category name the shop opens on its overview; otherwise it opens on the
             // first category whose asset name matches, which may be null.
             if(null == categoryAssetname) {
-                SendNotification(new UnityShopEventNotification {
+                GetView().NotifyObservers(new UnityShopEventNotification {
                     Event = ViewEventAction.SelectOverview,
                     ShopDefinition = inherenceShopDefinition
                 });
             } else {
                 CategoryDefinition categoryDefinition = Facade.ApplicationProxy.CategoryRepository.All.FirstOrDefault(definition => definition.Assetname.Equals(categoryAssetname));
-                SendNotification(new UnityShopEventNotification {
+                GetView().NotifyObservers(new UnityShopEventNotification {
                     Event = ViewEventAction.SelectCategory,
                     ShopDefinition = inherenceShopDefinition,
                     ObjectParameters = new object[] { categoryDefinition }
@@ -186,7 +186,7 @@ namespace CastleLife.View {
             // Same locking rule as OnOpenPopupWeb, released in OnHelpClosed. No Url is set, so the
             // web view decides what to show.
             Facade.InputLock.Lock(this);
-            SendNotification(new UnityWebViewOpenAddressNotification {
+            GetView().NotifyObservers(new UnityWebViewOpenAddressNotification {
                 Sender = this,
                 ClosedEvent = OnHelpClosed
             });
@@ -197,7 +197,7 @@ namespace CastleLife.View {
         /// </summary>
         /// <param name="assetName">The Inherence shop asset name which the questbook will activate as starting tab.</param>
         internal void OnOpenPopupQuestbook(string assetName) {
-            SendNotification(new UnityOpenQuestBookNotification {
+            GetView().NotifyObservers(new UnityOpenQuestBookNotification {
                 AssetName = assetName
             });
         }
@@ -219,22 +219,22 @@ namespace CastleLife.View {
                 };
                 viewComponentSettings.Callback = OnGoogleCloudSaveHintOkButtonPressed;
 
-                SendNotification(new UnityOpenPromptNotification(new UnityUISimpleViewComponent(Facade, UnityPath.TutorialPrompt, viewComponentSettings), null, null));
+                GetView().NotifyObservers(new UnityOpenPromptNotification(new UnityUISimpleViewComponent(Facade, UnityPath.TutorialPrompt, viewComponentSettings), null, null));
             } else {
                 // showToast is an Android-only Etcetera call.
                 EtceteraAndroid.showToast(Facade.ItemCollectionProxy.LocalizeText(I18N.CloudSaveStartedHint), false);
-                SendNotification(new ProgressSaveCloudNotification());
+                GetController().SendNotification(new ProgressSaveCloudNotification());
             }
         }
 
         internal void OnRewind() {
             // Fires an ApplyEvent on every tile object on the playfield; other root items are
             // skipped.
-            ICollection<RootItem> items = Context.RetrieveProxy<PlayfieldProxy>().Playfield.PlayfieldItemGroup;
+            ICollection<RootItem> items = GetProxy<PlayfieldProxy>().Playfield.PlayfieldItemGroup;
             foreach(RootItem item in items) {
                 TileObjectItem tileObjectItem = item as TileObjectItem;
                 if(null != tileObjectItem) {
-                    SendNotification(new BehaviourFireEventRegisteredNotification {
+                    GetController().SendNotification(new BehaviourFireEventRegisteredNotification {
                         BehaviourActor = tileObjectItem,
                         BehaviourTreeEvent = new ApplyEvent()
                     });
@@ -243,7 +243,7 @@ namespace CastleLife.View {
         }
 
         internal void OnOpenReset() {
-            SendNotification(new UnityOpenPromptNotification(
+            GetView().NotifyObservers(new UnityOpenPromptNotification(
                 new UnityPromptSimpleViewComponent(this, Facade, UnityPath.ResetPrompt, UnityI18N.SettingsReset, null, OnResetPromptCallback),
                 this, ViewEventAction.Close
             ));
@@ -259,7 +259,7 @@ namespace CastleLife.View {
                 OnRewind();
             }
             else {
-                SendNotification(new UnityDefaultCustomEventNotification {
+                GetView().NotifyObservers(new UnityDefaultCustomEventNotification {
                     Event = viewEventArguments.CustomEvent,
                     Parameter = viewEventArguments.Parameter,
                     Owner = null
@@ -325,7 +325,7 @@ namespace CastleLife.View {
         private void OnGoogleCloudSaveHintOkButtonPressed(object source, ViewEventArguments viewEventArguments) {
             Facade.CoreValueRepository.Set(Setting.GoogleCloudSaveHintDisplayed, true);
             EtceteraAndroid.showToast(Facade.ItemCollectionProxy.LocalizeText(I18N.CloudSaveStartedHint), false);
-            SendNotification(new ProgressSaveCloudNotification());
+            GetController().SendNotification(new ProgressSaveCloudNotification());
         }
 
         private void OnResetPromptCallback(object source, ViewEventArguments viewEventArguments) {
@@ -333,7 +333,7 @@ namespace CastleLife.View {
                 // Views are disposed before shutdown is requested, so they get no notifications
                 // during teardown.
                 OnMediatorRemoved();
-                SendNotification(new UnityViewShutdownInvokeNotification());
+                GetController().SendNotification(new UnityViewShutdownInvokeNotification());
             }
         }
     }

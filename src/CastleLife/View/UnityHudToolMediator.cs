@@ -36,9 +36,9 @@ namespace CastleLife.View
             this.behaviour = behaviour;
         }
 
-        public override void OnRegister()
+        public override void RegisterNotificationInterests()
         {
-            Widget.OnRegister(this, UnityDefaultCustomEventNotification.ID, UnityTileObjectEditItemFinishedNotification.ID, PlayfieldTileObjectViewStateChangedNotification.ID,
+            GetView().RegisterMediator(this, UnityDefaultCustomEventNotification.ID, UnityTileObjectEditItemFinishedNotification.ID, PlayfieldTileObjectViewStateChangedNotification.ID,
                 PlayfieldTileObjectActionStateChangedNotification.ID, PlayfieldFocusListChangedNotification.ID);
         }
 
@@ -46,13 +46,13 @@ namespace CastleLife.View
         /// Notifications that arrive before OnActivate are dropped, because the executer only
         /// exists after activation.
         /// </summary>
-        public override void OnNotification(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if (null != treeExecuter)
                 treeExecuter.OnUpdate(new NotificationEvent { Notification = notification });
         }
 
-        public override void OnActivate()
+        public override void OnRegister()
         {
             viewComponent = viewComponentDelegate(this);
             viewComponent.OnCustomEvent += OnCustomEvent;
@@ -63,7 +63,7 @@ namespace CastleLife.View
             treeExecuter = new QueuedTreeExecuter(new TreeExecuter(behaviour.Root), OnTickFinished);
         }
 
-        public override void OnDeactivate()
+        public override void OnRemove()
         {
             viewComponent.OnCustomEvent -= OnCustomEvent;
             viewComponent.Dispose();
@@ -93,7 +93,7 @@ namespace CastleLife.View
         {
             // Only the event and its parameter are forwarded, and Owner is left null.
             var notification = new UnityDefaultCustomEventNotification {Event = e.Event, Parameter = e.Parameter, Owner = null};
-            Widget.SendNotification(notification);
+            GetView().NotifyObservers(notification);
         }
 
         /// <summary>

@@ -81,7 +81,7 @@ namespace CastleLife.View
             this.Controller.SetActive(IsActive());
 
             // The mediator is told last, once the buttons and the HUD are connected.
-            parentMediator.OnViewComponentInitialized(this);
+            parentMediator.OnComponentLoaded(this);
         }
 
         private void HANDLE_EVENT(object sender, ViewEventArguments args)

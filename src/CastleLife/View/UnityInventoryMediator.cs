@@ -36,12 +36,12 @@ namespace CastleLife.View
             this.viewComponentDelegate = viewComponentDelegate;
         }
 
-        public override void OnRegister()
+        public override void RegisterNotificationInterests()
         {
-            Widget.OnRegister(this, UnityInventoryEventNotification.ID);
+            GetView().RegisterMediator(this, new[] { UnityInventoryEventNotification.ID });
         }
 
-        public override void OnNotification(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             // Evento llegado por Unity
             if (notification is UnityInventoryEventNotification)
@@ -90,19 +90,19 @@ namespace CastleLife.View
             }
         }
 
-        public override void OnActivate()
+        public override void OnRegister()
         {
             // Before activation, every non-static tile object that is in neither the playfield nor
             // this repository is moved silently into the repository. The repository is expected to
             // be in the player inventory.
             var tileObjectsRepository = Facade.Player.Inventory.FirstOrDefault(x => x.Definition.id == TileObjectsRepositoryId);
             var pendingTileObjects = Facade.Player.TileObjects.All().Where(item => !item.IsStatic
-                && !this.Model.Retrieve<PlayfieldProxy>().Playfield.Items.Contains(item)
+                && !this.GetProxy<PlayfieldProxy>().Playfield.Items.Contains(item)
                 && !tileObjectsRepository.Items.Contains(item));
 
             foreach (var tileObject in pendingTileObjects)
             {
-                this.Controller.SendNotification(new PlayerSwitchRepositoryNotification
+                this.GetController().SendNotification(new PlayerSwitchRepositoryNotification
                 {
                     Item = tileObject,
                     Target = tileObjectsRepository,
@@ -111,7 +111,7 @@ namespace CastleLife.View
             }
 
             // The base activation runs only after all the moves have been sent.
-            base.OnActivate();
+            base.OnRegister();
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace CastleLife.View
             }
         }
 
-        public override void OnDeactivate()
+        public override void OnRemove()
         {
             CloseInventory();
         }
@@ -156,10 +156,10 @@ namespace CastleLife.View
         /// </summary>
         private void InventoryPlayTileObject(TileObjectItem tileObjectItem)
         {
-            Widget.SendNotification(new UnityTileObjectPlaceOnPlayfieldNotification
+            GetView().NotifyObservers(new UnityTileObjectPlaceOnPlayfieldNotification
             {
                 TileObjectItem = tileObjectItem,
-                TargetPlayfieldItem = this.Model.Retrieve<PlayfieldProxy>().Playfield
+                TargetPlayfieldItem = this.GetProxy<PlayfieldProxy>().Playfield
             });
 
             // El inventario se cierra al poner un objeto en el mundo.

@@ -82,9 +82,9 @@ namespace CastleLife.View
         }
 
         //--- Methods ---
-        public override void RegisterNotifications()
+        public override void RegisterNotificationInterests()
         {
-            this.View.RegisterMediator(this, new[] {
+            this.GetView().RegisterMediator(this, new[] {
                 CustomNotificationBase<ViewStartedNotification>.ID,
                 CustomNotificationBase<UnityOpenMarketPlaceNotification>.ID,
                 CustomNotificationBase<UserUpdateItemValueNotification>.ID,
@@ -92,7 +92,7 @@ namespace CastleLife.View
             });
         }
 
-        public override void HandleViewNotification(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if(notification.GetID() == CustomNotificationBase<UserUpdateItemValueNotification>.ID) {
                 if(isViewStarted) {
@@ -249,21 +249,21 @@ namespace CastleLife.View
 
         private void UpdateMarketPlaceOffer(ViewMarketPlaceOfferHolder marketOfferHolder)
         {
-            this.Controller.TryExecuteCommand(new OfferCreateSingleNotification {
+            this.GetController().SendNotification(new OfferCreateSingleNotification {
                 Definition = ViewProxy.DefinitionProxy.OfferDefinitions[BoostDefinitionId],
                 Callback = offerItem => marketOfferHolder.Offer = offerItem
             });
             foreach(var offerEntity in marketOfferHolder.OfferEntities) {
                 var entity = offerEntity;
                 if(entity.OfferItem == null) {
-                    this.Controller.TryExecuteCommand(new OfferCreateSingleNotification {
+                    this.GetController().SendNotification(new OfferCreateSingleNotification {
                         Definition = ViewProxy.DefinitionProxy.OfferDefinitions[entity.DefinitionId],
                         Callback = offerItem => entity.OfferItem = offerItem,
                         Count = entity.Count,
                         Share = entity.Share
                     });
                 }else {
-                    this.Controller.TryExecuteCommand(new OfferUpdateSingleNotification {
+                    this.GetController().SendNotification(new OfferUpdateSingleNotification {
                         OfferItem = entity.OfferItem
                     });
                 }
@@ -288,7 +288,7 @@ namespace CastleLife.View
             var createZeroPearlOffers = offerHolders.Any(HolderHasOfferWithPearl);
             // The scores of one randomly chosen offered resource are used, so all entries in a
             // holder give the same kind of reward.
-            var offeredScoresList = createZeroPearlOffers || !availableOfferScoresByOffered.ContainsKey(pearlsDefinition) ? RandomHelper.Random(availableOfferScoresByOffered).Value : availableOfferScoresByOffered[pearlsDefinition];
+            var offeredScoresList = createZeroPearlOffers || !availableOfferScoresByOffered.ContainsKey(pearlsDefinition) ? RandomHelper.Between(availableOfferScoresByOffered).Value : availableOfferScoresByOffered[pearlsDefinition];
             offeredScoresList.SortByPropability();
             var maxScore = offeredScoresList.Max(def => def.Score);
             var minScore = offeredScoresList.Min(def => def.Score);
@@ -317,7 +317,7 @@ namespace CastleLife.View
                     // This raises the lower bound when the remaining total could not be reached by
                     // the i - 1 picks still to come, each at most maxScore.
                     var minScoreForFollowing = minScore + Math.Max(0.0, relativeTotalScore - i) * deltaScore;
-                    desiredScore = RandomHelper.Random(minScoreForFollowing, Math.Min(totalScore, maxScore));
+                    desiredScore = RandomHelper.Between(minScoreForFollowing, Math.Min(totalScore, maxScore));
                     totalScore = Math.Max(0.0, totalScore - desiredScore);
                 }
 
@@ -431,7 +431,7 @@ namespace CastleLife.View
             }
             var dataSet = new ViewCustomDataSet();
             dataSet.Add(Resources.UnityMarketPlaceMediatorRewardsKey, rewardCollectionStructs.Values);
-            this.View.Notify(new UnityIngameIconOneShotItemNotification {
+            this.GetView().NotifyObservers(new UnityIngameIconOneShotItemNotification {
                 Item = marketPlaceTileObjectItem,
                 Data = dataSet,
                 Asset = Resources.UnityMarketPlaceMediatorView
@@ -458,9 +458,9 @@ namespace CastleLife.View
                     return 1;
                 case 4:
                 case 5:
-                    return RandomHelper.Random(1, 3);
+                    return RandomHelper.Between(1, 3);
                 case 6:
-                    return RandomHelper.Random(1, 4);
+                    return RandomHelper.Between(1, 4);
                 default:
                     var chanceTable = new Dictionary<int, int> {
                             {4, levelLength},
@@ -468,7 +468,7 @@ namespace CastleLife.View
                             {2, 1 + levelLength / 3},
                             {1, 1 + levelLength / 4}
                         };
-                    return RandomHelper.Random<int>(chanceTable, null);
+                    return RandomHelper.Between<int>(chanceTable, null);
             }
         }
 
@@ -510,7 +510,7 @@ namespace CastleLife.View
             }
             var offerHolder = e.Data as ViewMarketPlaceOfferHolder;
             if(e.Action == ViewEventAction.Open) {
-                this.View.Notify(new UnityOpenPromptNotification(new UnityPromptCurrencyInfoViewComponent(this, ViewProxy, this.Controller, Resources.UnityMarketPlaceMediatorAssetPath, String.Empty, e.Data as RootDefinition), this, null));
+                this.GetView().NotifyObservers(new UnityOpenPromptNotification(new UnityPromptCurrencyInfoViewComponent(this, ViewProxy, this.GetController(), Resources.UnityMarketPlaceMediatorAssetPath, String.Empty, e.Data as RootDefinition), this, null));
                 return;
             }
             if(offerHolder == null) {
@@ -526,7 +526,7 @@ namespace CastleLife.View
                     var offerItems = offerHolder.OfferItems.ToList();
                     var offerItemsCount = offerItems.Count;
                     foreach(var entry in offerHolder.OfferItems) {
-                        this.Controller.TryExecuteCommand(new OfferExecuteNotification {
+                        this.GetController().SendNotification(new OfferExecuteNotification {
                             OfferItem = entry,
                             Callback = (isSuccess, removedItems) => {
                                 // The reward message is shown only after every execution has
@@ -537,7 +537,7 @@ namespace CastleLife.View
                             }
                         });
                     }
-                    this.Controller.TryExecuteCommand(new PlayerBookNotification {
+                    this.GetController().SendNotification(new PlayerBookNotification {
                         DefinitionId = 7882
                     });
                     // The scores are rebuilt before the holder is refilled, since the purchase may
@@ -568,7 +568,7 @@ namespace CastleLife.View
         {
             var offerItem = marketPlaceOfferHolder.Offer;
             if(offerItem.State == OfferState.OK) {
-                this.Controller.TryExecuteCommand(new OfferExecuteNotification {
+                this.GetController().SendNotification(new OfferExecuteNotification {
                     OfferItem = offerItem,
                     Callback = (isSuccess, removedItems) => {
                         if(isSuccess) {
@@ -580,7 +580,7 @@ namespace CastleLife.View
                     }
                 });
             }else {
-                this.View.Notify(new UnityOpenPromptNotification(new UnityPromptChargeDeficienciesViewComponent(this, ViewProxy, Resources.UnityMarketPlaceMediatorInsufficientResourcesTextId, Resources.UnityMarketPlaceMediatorInsufficientResources, offerItem, null), null, new object[] { offerItem }));
+                this.GetView().NotifyObservers(new UnityOpenPromptNotification(new UnityPromptChargeDeficienciesViewComponent(this, ViewProxy, Resources.UnityMarketPlaceMediatorInsufficientResourcesTextId, Resources.UnityMarketPlaceMediatorInsufficientResources, offerItem, null), null, new object[] { offerItem }));
             }
         }
 
@@ -613,7 +613,7 @@ namespace CastleLife.View
             var availableTradeboostOffers = ViewProxy.DefinitionProxy.OfferDefinitions.Values.Where(IsMarketPlaceRefreshOffer);
             // A text that no holder uses yet is preferred, so two holders do not show the same
             // refresh text.
-            return RandomHelper.Random(availableTradeboostOffers.Where(definition => !offerHolders.Any(offerHolderDefinition => offerHolderDefinition.LocalizationTag == definition.LocalizationTag))).LocalizationTag;
+            return RandomHelper.Between(availableTradeboostOffers.Where(definition => !offerHolders.Any(offerHolderDefinition => offerHolderDefinition.LocalizationTag == definition.LocalizationTag))).LocalizationTag;
         }
 
         private bool IsMarketPlaceOffer(OfferDefinition def)

@@ -30,7 +30,7 @@ namespace CastleLife.View
         /// <summary>
         /// The name is remembered as the asset key this component loads.
         /// </summary>
-        public UnityMarketPlaceViewComponent(IUnityModuleMediator mediator, string name) : base(mediator.GetViewProxy())
+        public UnityMarketPlaceViewComponent(IUnityModuleMediator mediator, string name) : base(mediator.Facade)
         {
             this.Remember(name);
         }

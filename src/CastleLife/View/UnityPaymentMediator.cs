@@ -30,12 +30,12 @@ namespace CastleLife.View
 			displayError = displayType;
 		}
 
-		public override void CreateSubscriptions()
+		public override void RegisterNotificationInterests()
 		{
-			base.ViewSubscriptions.SubscribeTo(this, new string[] { PaymentRetrievedNotification.ID, PaymentPurchasedNotification.ID });
+			base.GetView().RegisterMediator(this, new string[] { PaymentRetrievedNotification.ID, PaymentPurchasedNotification.ID });
 		}
 
-		public override void ReceiveNotification(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (notification.GetID() == PaymentRetrievedNotification.ID)
 			{
@@ -70,18 +70,18 @@ namespace CastleLife.View
 
 		private void ShowRewardPopup()
 		{
-			base.Controller.ExecuteCommand(new PlayerRewardsNotification
+			base.GetController().SendNotification(new PlayerRewardsNotification
 			{
 				RewardDefinitions = new List<RewardDefinition>
 				{
-					base.Proxy.GetCacheList().GetRewards().Get(8322u)
+					base.Facade.GetCacheList().GetRewards().Get(8322u)
 				}
 			});
 		}
 
 		private void ShowRentIslandPopup()
 		{
-			base.ViewSubscriptions.SendNotification(new UnityOpenPromptNotification(new UnityPromptGenericAlertViewComponent(this, base.Proxy, "rent_success.generic_title", "rent_success.generic_content", "generic.ok", "generic.yes", "generic.no"), this, null));
+			base.GetView().NotifyObservers(new UnityOpenPromptNotification(new UnityPromptGenericAlertViewComponent(this, base.Facade, "rent_success.generic_title", "rent_success.generic_content", "generic.ok", "generic.yes", "generic.no"), this, null));
 		}
 
 		private void PromptToEnableBilling(string message)
@@ -96,7 +96,7 @@ namespace CastleLife.View
 				// back to the in-game prompt.
 				if (!string.IsNullOrEmpty(message))
 				{
-					new UnityNativeDialogAlert(base.Proxy.GetLocalization().GetTranslation("generic.error"), message, base.Proxy.GetLocalization().GetTranslation("generic.ok"), null).Show();
+					new UnityNativeDialogAlert(base.Facade.GetLocalization().GetTranslation("generic.error"), message, base.Facade.GetLocalization().GetTranslation("generic.ok"), null).Show();
 				}
 				else
 				{
@@ -108,7 +108,7 @@ namespace CastleLife.View
 
 		private void PromptToEnableBillingUI()
 		{
-			base.ViewSubscriptions.SendNotification(new UnityOpenPromptNotification(new UnityPromptGenericAlertViewComponent(this, base.Proxy, "generic.error", "payment.prompt.content", "generic.ok", "generic.yes", "local.notification.button.cancel"), this, null));
+			base.GetView().NotifyObservers(new UnityOpenPromptNotification(new UnityPromptGenericAlertViewComponent(this, base.Facade, "generic.error", "payment.prompt.content", "generic.ok", "generic.yes", "local.notification.button.cancel"), this, null));
 		}
 	}
 }

@@ -41,7 +41,7 @@ namespace CastleLife.View
       /// Is called when a followed notifications is dispatched.
       /// </summary>
       /// <param name = "viewNotification">The specific ViewNotification instance</param>
-      public override void OnMediate(IViewNotification viewNotification)
+      public override void HandleNotification(IViewNotification viewNotification)
       {
          // Notifications that arrive before hooking completes have no executer and are dropped.
          if (null != this.treeExecuter)
@@ -58,12 +58,12 @@ namespace CastleLife.View
       /// Is called when the extended MediatorBase instance is initialized (Not). M.e. OnRegister is
       /// (not) called before OnInitialize.
       /// </summary>
-      public override void OnInitialize()
+      public override void RegisterNotificationInterests()
       {
-         NotificationCenter.RegisterNotification(this, PlayfieldActiveChangedNotification.ID);
-         NotificationCenter.RegisterNotification(this, UnityDefaultCustomEventNotification.ID);
-         NotificationCenter.RegisterNotification(this, OfferCreatedNotification.ID);
-         NotificationCenter.RegisterNotification(this, UserUpdateManagerEntryNotification.ID);
+         GetView().RegisterMediator(this, new[] { PlayfieldActiveChangedNotification.ID });
+         GetView().RegisterMediator(this, new[] { UnityDefaultCustomEventNotification.ID });
+         GetView().RegisterMediator(this, new[] { OfferCreatedNotification.ID });
+         GetView().RegisterMediator(this, new[] { UserUpdateManagerEntryNotification.ID });
       }
 
       /// <summary>
@@ -71,7 +71,7 @@ namespace CastleLife.View
       /// There are no elements in here that need to be async, like for example UI. In this manner the required
       /// Dependencies for the Rootview are instantiated first and the rootview can be accessed fully directly after instantiation.
       /// </summary>
-      public override void OnHookingComplete()
+      public override void OnRegister()
       {
          // The view component must exist before the behaviour initializes, because the behaviour
          // calls back into this mediator.
@@ -80,7 +80,7 @@ namespace CastleLife.View
          this.behaviour.Initialize(this);
          this.treeExecuter = new QueuedTreeExecuter(new TreeExecuter(this.behaviour.Root), this.OnTickFinished);
 
-         this.Playfield = this.Facade.RetrieveProxy<PlayfieldProxy>().Current;
+         this.Playfield = this.GetProxy<PlayfieldProxy>().Current;
          if (null != this.Playfield)
          {
             this.playfieldViewComponent.ShowPlayfield(this.Playfield);
@@ -92,7 +92,7 @@ namespace CastleLife.View
          }
       }
 
-      public override void OnDestroy()
+      public override void OnRemove()
       {
          this.playfieldViewComponent.ZoneSelected -= this.OnZoneSelected;
       }

@@ -299,7 +299,7 @@ namespace CastleLife.View
 			}
 			
 			// The mediator is notified even when no material arrived.
-			parentMediator.NotifyComponentFinished(this);
+			parentMediator.OnComponentLoaded(this);
 		}
 		
 		

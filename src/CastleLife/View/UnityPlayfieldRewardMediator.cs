@@ -23,15 +23,12 @@ namespace CastleLife.View
 		}
 		
 		
-		public override void RegisterNotifications()
+		public override void RegisterNotificationInterests()
 		{
-			this.View.RegisterMediator(
-				this,
-				UserRewardedNotification.ID
-			);
+			this.GetView().RegisterMediator(this, new[] { UserRewardedNotification.ID });
 		}
 
-		public override void OnNotification(IViewNotification forThe)
+		public override void HandleNotification(IViewNotification forThe)
 		{
 			if (forThe is UserRewardedNotification) {
 				var userRewarded = forThe as UserRewardedNotification;
@@ -40,7 +37,7 @@ namespace CastleLife.View
 						userRewarded.ParentItem as PlayfieldZoneItem, userRewarded.Rewarded);
 					foreach (var reward in playfieldReward)
 					{
-						((INotifier)this.View).NotifyObservers( new UnityIngameIconOneShotNotification
+						((INotifier)this.GetView()).NotifyObservers( new UnityIngameIconOneShotNotification
 								   {
 							   Position = reward.Position, 
 							   Asset =  string.Format( UnityIngameIconOneShotNotification.ConfigurationAssetName,  reward.Asset ),

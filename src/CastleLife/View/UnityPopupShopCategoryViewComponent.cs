@@ -2,7 +2,6 @@ namespace CastleLife.View
 {
     using System.Collections.Generic;
     using System.Linq;
-    using Common.Linq;
     using Life.Model;
     using Life.Unity.Common.Mvc;
     using Life.Unity.Model;

@@ -48,7 +48,7 @@ namespace CastleLife.View
 
     // MARK: -
 
-    public UnityPopupTileObjectComponentBase(UnityPopupTileObjectMediator parentMediator, string asset, TileObjectItem toItem) : base(parentMediator.C())
+    public UnityPopupTileObjectComponentBase(UnityPopupTileObjectMediator parentMediator, string asset, TileObjectItem toItem) : base(parentMediator.Facade)
     {
       this.ParentMediator = parentMediator;
       this.tileObjectItemComputed = toItem;

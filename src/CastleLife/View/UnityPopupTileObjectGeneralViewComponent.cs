@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Common.Linq;
 using Common.Utility;
 using static ApplicationViewMonoBehaviour;
 using Life.Controller;
@@ -96,7 +95,7 @@ namespace CastleLife.View
       {
         foreach(var notification in notifications)
         {
-          this.ParentMediator.b().A(notification);
+          this.ParentMediator.GetController().SendNotification(notification);
         }
       }
       else
@@ -142,7 +141,7 @@ namespace CastleLife.View
 
     private void UpdateOfferItems()
     {
-      this.ParentMediator.b().A(new OfferUpdateListNotification
+      this.ParentMediator.GetController().SendNotification(new OfferUpdateListNotification
       {
         OfferItems = this.offerItems,
         Callback = this.OnOfferItemsUpdated,

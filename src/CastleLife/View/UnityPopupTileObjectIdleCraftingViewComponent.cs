@@ -137,7 +137,7 @@ namespace CastleLife.View
 				if(notifications.Count!=0)
 				{
 					foreach(OfferCreateSingleNotification notification in notifications)
-						this.ParentMediator.Controller.Notify (notification);
+						this.ParentMediator.GetController().SendNotification (notification);
 				}
 				else
 				{
@@ -220,7 +220,7 @@ namespace CastleLife.View
 
 			if (0 < bookedItems.Count)
 			{
-				var controller = this.ParentMediator.Controller;
+				var controller = this.ParentMediator.GetController();
 
 				var creationCmd = new OfferCreateListNotification();
 				creationCmd.Definitions = bookedItems.Select(i => i.Definition).ToList();
@@ -235,10 +235,10 @@ namespace CastleLife.View
 					this.invoiceOfferItems.AddRange(b);
 				};
 
-				controller.Notify(creationCmd);
+				controller.SendNotification(creationCmd);
 			}
 
-			var controller2 = this.ParentMediator.Controller;
+			var controller2 = this.ParentMediator.GetController();
 
 			var updateCommand		= new OfferUpdateListNotification();
 			// The update covers every list, including material offers that may still be booked or
@@ -254,7 +254,7 @@ namespace CastleLife.View
 				}
 			};
 				
-			controller2.Notify(updateCommand);
+			controller2.SendNotification(updateCommand);
 		}
 
 		private void OnEditRecallTimer(object sender, EventArgs args)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Linq;
 using Common.Mvc;
 using Life.Controller;
 using Life.Model;
@@ -51,10 +50,10 @@ namespace CastleLife.View
 
     // MARK: -
 
-    public override void A()
+    public override void RegisterNotificationInterests()
     {
       // Subscribes to these notification ids only. Any other notification never reaches the tree.
-      this.B().A(this, new string[]
+      this.GetView().RegisterMediator(this, new string[]
       {
         CustomNotificationBase<UnityOpenPopupTileObjectNotification>.ID,
         CustomNotificationBase<OfferCreatedNotification>.ID,
@@ -64,7 +63,7 @@ namespace CastleLife.View
       });
     }
 
-    public override void A(IViewNotification notification)
+    public override void HandleNotification(IViewNotification notification)
     {
       // A notification that arrives before a() has built the tree is dropped. It is not queued.
       if (null != this.tree)
@@ -75,13 +74,13 @@ namespace CastleLife.View
     
     // MARK: -
 
-    public override void a()
+    public override void OnRegister()
     {
       // The behaviour is given this mediator before its tree is built, so the tree is created
       // already bound to it.
       this.behaviour.A(this);
       this.tree = new QueuedTreeExecuter(new TreeExecuter(this.behaviour.A()), this.OnTick); 
-      base.d();
+      base.Loaded();
     }
 
     // MARK: -
@@ -206,12 +205,12 @@ namespace CastleLife.View
     {
       // The registered tree event fires only after the offer has executed. It fires whether the
       // execution succeeded or failed.
-      this.b().A(new OfferExecuteNotification
+      this.GetController().SendNotification(new OfferExecuteNotification
                     {
                       OfferItem = offerItem,
                       Callback = (success, items) =>
                         {
-                          this.b().A(new BehaviourFireEventRegisteredNotification
+                          this.GetController().SendNotification(new BehaviourFireEventRegisteredNotification
                                         {
                                           BehaviourActor = this.viewComputed,
                                           BehaviourTreeEvent = eventToFire,
@@ -235,11 +234,10 @@ namespace CastleLife.View
       // Offers of the wrong family are rejected before any notification is sent.
       if (((EntityDefinitionBase)offerItem.e()).y != Family.OfferConstruct) throw new ArgumentException(za.bhw.Jk());
 
-      this.b()
-        .A(new PlayfieldTileObjectReplaceOfferNotification
+      this.GetController().SendNotification(new PlayfieldTileObjectReplaceOfferNotification
                     {
                       OfferItem = offerItem,
-                      PlayfieldItem = ((CustomMediator<UnityPopupTileObjectMediator>)this).a().A<PlayfieldProxy>().c(),
+                      PlayfieldItem = ((CustomMediator<UnityPopupTileObjectMediator>)this).GetProxy<PlayfieldProxy>().c(),
                       ReplaceTileObjectItem = this.viewComputed as TileObjectItem,
                     });
     }
@@ -253,8 +251,7 @@ namespace CastleLife.View
       var harvestBuilding = this.viewComputed as HarvestBuildingItem;
       var offerHarvestBuilding = harvestBuilding.A(offerItem.e());
       
-      this.b()
-        .A(new PlayfieldHarvestBuildingExecuteProduceOfferNotification
+      this.GetController().SendNotification(new PlayfieldHarvestBuildingExecuteProduceOfferNotification
                     {
                       OfferItem = offerItem,
                       OfferHarvestBuildingItem = offerHarvestBuilding,
@@ -270,7 +267,7 @@ namespace CastleLife.View
           // every popup component is closed.
           if (args.A() == ViewEventAction.Apply)
           {
-            this.b().A(new PlayfieldTileObjectBookWidgetNotification { OfferItem = offerItem, Owner = this.viewComputed as TileObjectItem });
+            this.GetController().SendNotification(new PlayfieldTileObjectBookWidgetNotification { OfferItem = offerItem, Owner = this.viewComputed as TileObjectItem });
             this.OnRequestDestroyView();
           }
         };
@@ -304,7 +301,7 @@ namespace CastleLife.View
         {
           if (offer.B() == OfferState.OK)
           {
-            this.b().A(new PlayfieldTileObjectRemoveWidgetNotification {OfferItem = offer, Owner = this.viewComputed as TileObjectItem, WidgetItem = item} );
+            this.GetController().SendNotification(new PlayfieldTileObjectRemoveWidgetNotification {OfferItem = offer, Owner = this.viewComputed as TileObjectItem, WidgetItem = item} );
           }
         };
         
@@ -312,7 +309,7 @@ namespace CastleLife.View
         {
           if (args.A() != ViewEventAction.Apply) return;
 
-          this.b().A(new OfferCreateSingleNotification
+          this.GetController().SendNotification(new OfferCreateSingleNotification
                               {
                                 Definition = destructOffer,
                                 Owner = this.viewComputed,
@@ -321,7 +318,7 @@ namespace CastleLife.View
           
           // The debit is sent right after the create request. It does not wait for the offer
           // callback.
-          this.b().A(new PlayerDebitSingleNotification 
+          this.GetController().SendNotification(new PlayerDebitSingleNotification 
                               { 
                                 ItemId = ((EntityItemBase)item).an,
                               });
@@ -329,10 +326,10 @@ namespace CastleLife.View
 
       // The prompt text is filled from four localized strings.
       var placeholders = new I18nPlaceholders(new I18nPlaceholders[0]);
-      placeholders.A(za.bhw.IN(), ((Life.Model.ViewProxy)this.C()).d().B(za.bhw.Jl()));
-      placeholders.A(za.bhw.IO(), ((Life.Model.ViewProxy)this.C()).d().B(za.bhw.JM()));
-      placeholders.A(za.bhw.IW(), ((Life.Model.ViewProxy)this.C()).d().B(za.bhw.fm()));
-      placeholders.A(za.bhw.IP(), ((Life.Model.ViewProxy)this.C()).d().B(za.bhw.fN()));
+      placeholders.A(za.bhw.IN(), ((Life.Model.ViewProxy)this.Facade).d().B(za.bhw.Jl()));
+      placeholders.A(za.bhw.IO(), ((Life.Model.ViewProxy)this.Facade).d().B(za.bhw.JM()));
+      placeholders.A(za.bhw.IW(), ((Life.Model.ViewProxy)this.Facade).d().B(za.bhw.fm()));
+      placeholders.A(za.bhw.IP(), ((Life.Model.ViewProxy)this.Facade).d().B(za.bhw.fN()));
 
       ((INotifier)behaviour.a().B())
         .NotifyObservers(
@@ -350,7 +347,7 @@ namespace CastleLife.View
 
     internal void OnRequestOfferShareUpdate(OfferItem item, float share)
     {
-      this.b().A(new OfferUpdateSingleNotification
+      this.GetController().SendNotification(new OfferUpdateSingleNotification
       {
         OfferItem = item,
         Share = share,
@@ -359,7 +356,7 @@ namespace CastleLife.View
 
     internal void OnRequestOfferUpdate(OfferItem offerItem)
     {
-      this.b().A(new OfferUpdateSingleNotification
+      this.GetController().SendNotification(new OfferUpdateSingleNotification
       {
         OfferItem = offerItem,
         Callback = this.OnOfferUpdated,

@@ -132,7 +132,7 @@ namespace CastleLife.View
 				if(notifications.Count!=0)
 				{
 					foreach(OfferCreateSingleNotification notification in notifications)
-						this.ParentMediator.Controller.Notify (notification);
+						this.ParentMediator.GetController().SendNotification (notification);
 				}
 				else
 				{

@@ -37,9 +37,9 @@ namespace CastleLife.View
             this.progressChangedRequestDelegate = progressChangedRequestDelegate;
         }
 
-        public override void RegisterInterests()
+        public override void RegisterNotificationInterests()
         {
-            Notifier.RegisterInterests(this,
+            GetView().RegisterMediator(this,
                                        ProgressRestoreStatusChangedNotification.ID,
                                        ProgressRestoredNotification.ID,
                                        ProgressSavedNotification.ID,
@@ -48,7 +48,7 @@ namespace CastleLife.View
                                        ViewStartedNotification.ID);
         }
 
-        public override void HandleViewNotification(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             // Set once the restart prompt is closed; after that every notification is ignored.
             if (invokedShutdown)
@@ -109,7 +109,7 @@ namespace CastleLife.View
             }
         }
 
-        public override void BindView()
+        public override void OnRegister()
         {
             UnityUISimpleViewComponent.Settings settings = new UnityUISimpleViewComponent.Settings();
             viewComponent = new UnityUISimpleViewComponent(Facade, asset, settings);
@@ -117,9 +117,9 @@ namespace CastleLife.View
             viewComponent.Initialize();
         }
 
-        public override void UnbindView()
+        public override void OnRemove()
         {
-            base.UnbindView();
+            base.OnRemove();
         }
 
         private void HandleStatusChange(ProgressStatus newStatus)
@@ -155,7 +155,7 @@ namespace CastleLife.View
             // This local view component is separate from the status view held in the field.
             UnityUISimpleViewComponent viewComponent = new UnityUISimpleViewComponent(Facade, AssetKey.PromptSimple, settings);
 
-            Dispatcher.SendEvent(new UnityOpenPromptNotification(viewComponent, null, null));
+            GetView().NotifyObservers(new UnityOpenPromptNotification(viewComponent, null, null));
         }
 
         private void _SetActiveState(bool state)
@@ -203,7 +203,7 @@ namespace CastleLife.View
             this.cloudRecheckIntervalInSeconds *= 2.0;
             this.nextCloudCheckTick = Facade.Timebase.Ticks + TimeSpan.FromSeconds(this.cloudRecheckIntervalInSeconds).Ticks;
 
-            Dispatcher.SendEvent(new ProgressRecheckCloudNotification());
+            GetController().SendNotification(new ProgressRecheckCloudNotification());
         }
 
         private void OnOpened(UnityUIViewComponentBase component)
@@ -220,7 +220,7 @@ namespace CastleLife.View
             invokedShutdown = true;
             _SetActiveState(true);
             
-            Dispatcher.SendEvent(new UnityViewShutdownInvokeNotification());
+            GetController().SendNotification(new UnityViewShutdownInvokeNotification());
         }
     }
 }

@@ -43,7 +43,7 @@ namespace CastleLife.View
                 // Looks up the shop whose key equals the action parameter; if none matches, the
                 // shop is null and is passed on as is.
                 InherenceDefinition shop =
-                    this.GetViewProxy()
+                    this.Facade
                         .GetGameDefinitionStorage()
                         .GetShops()
                         .Where(e => e.family == Family.InherenceShop && e.key.Equals(args.GetActionParameter()))
@@ -78,7 +78,7 @@ namespace CastleLife.View
                             );
 
                             CategoryDefinition categoryDefinition =
-                                this.GetViewProxy()
+                                this.Facade
                                     .GetGameDefinitionStorage()
                                     .GetCategories()
                                     .Where(e => e.id == PackageProvider.ShopResourceCategory)
@@ -102,7 +102,7 @@ namespace CastleLife.View
                                     {
                                         Change = PlayfieldChangeFocusListNotification.ChangeMode.Set,
                                         Items = new[] {
-                                            this.GetViewProxy().GetIdle()
+                                            this.Facade.GetIdle()
                                                 .GetAll()
                                                 .Where(e => e.GetEntityDefinition().key == PackageProvider.ShopOfferId)
                                                 .FirstOrDefault()
@@ -124,7 +124,7 @@ namespace CastleLife.View
                         }
                         case PackageProvider.TARGET_MARKET:
                         {
-                            IdleBuildingItem idleBuildingItem = this.GetViewProxy()
+                            IdleBuildingItem idleBuildingItem = this.Facade
                                 .GetIdle()
                                 .GetAll()
                                 .Where(e => e.GetEntityDefinition().key == PackageProvider.ShopMarketId)
@@ -201,7 +201,7 @@ namespace CastleLife.View
                         // may be null.
                         default:
                         {
-                            IdleBuildingItem idleBuildingItem = this.GetViewProxy()
+                            IdleBuildingItem idleBuildingItem = this.Facade
                                 .GetIdle()
                                 .GetAll()
                                 .Where(e => e.GetEntityDefinition().key == PackageProvider.ShopWatchId)

@@ -31,7 +31,7 @@ namespace CastleLife.View
         /// The parent mediator provides the controller used to create task offers.
         /// </summary>
         public UnityQuestItemViewComponent(IUnityModuleMediator mediatoerParent, QuestItem item,
-            String asset) : base(mediatoerParent.GetViewProxy())
+            String asset) : base(mediatoerParent.Facade)
         {
             this.parentMediator = mediatoerParent;
             this.Asset = PackageProvider.DialogueAssetRoot + asset;
@@ -72,7 +72,7 @@ namespace CastleLife.View
                     if (null != offerDefinition)
                     {
                         this.parentMediator.GetController()
-                            .HandleNotification(
+                            .SendNotification(
                                 new OfferCreateSingleNotification
                                 {
                                     Definition = offerDefinition,

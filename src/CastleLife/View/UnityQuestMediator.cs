@@ -45,9 +45,9 @@ namespace CastleLife.View
 			this.questBookBehaviour = questBookBehaviour;
 		}
 
-		public override void ListNotificationInterests()
+		public override void RegisterNotificationInterests()
 		{
-			this.View.RegisterViewMediator(
+			this.GetView().RegisterMediator(
 				this,
 				new[] {
 					QuestViewStateChangedNotification.ID,
@@ -177,7 +177,7 @@ namespace CastleLife.View
 			var caption = ViewProxy.I18n.WorldParameters[
 				Model.UnityI18nKeys.SocialGroupmateCaption] as string;
 
-			this.Controller.SendNotification(
+			this.GetController().SendNotification(
 				new SocialPublishMessageNotification
 				{
 					Parent = this,
@@ -204,13 +204,13 @@ namespace CastleLife.View
 								in questItem.Definition.Rewards.Join(
 									ViewProxy.Definition.RewardTypes)
 								where
-									ObjectHelper.IsNotNull(reward.Asset as ResourceDefinition) &&
+									null != (reward.Asset as ResourceDefinition) &&
 									rewardedCategoryDefinitions.Any(definition =>
 										(reward.Asset as ResourceDefinition).AssetCategoryDefinitions.Contains(
 											ViewProxy.Mapping.AssetCategoryMapping.Get(definition)))
 								select reward);
 
-							this.Controller.SendNotification(
+							this.GetController().SendNotification(
 								new PlayerRewardsNotification
 								{
 									RewardDefinitions = rewardDefinitions,
@@ -287,10 +287,10 @@ namespace CastleLife.View
 				rewardViewComponent = null;
 			}
 
-			// Iterates over AsList() so removing story pages inside the loop does not change the
+			// Iterates over ToList() so removing story pages inside the loop does not change the
 			// sequence being enumerated.
 			foreach (var itemViewComponent in
-				itemViewComponents.AsList())
+				itemViewComponents.ToList())
 			{
 				if (itemViewComponent.Asset.Contains(
 					Model.UnityAssetKeys.Story))

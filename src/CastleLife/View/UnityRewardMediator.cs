@@ -62,9 +62,9 @@ namespace CastleLife.View
 			this.googlePlayGamesAchievementsMapping = googlePlayGamesAchievementsMapping;
 		}
 
-		public override void ListNotificationInterests()
+		public override void RegisterNotificationInterests()
 		{
-			this.View.RegisterViewMediator(
+			this.GetView().RegisterMediator(
 				this,
 				new[] {
 					QuestTaskFinishedNotification.ID,
@@ -171,7 +171,7 @@ namespace CastleLife.View
 			{
 				// Closes the newest popup, then initializes the one now on top so the next waiting
 				// popup appears.
-				var viewComponent = viewComponents.LastItem();
+				var viewComponent = viewComponents.Last();
 
 				viewComponent.RemoveCallback(OnViewEvent);
 
@@ -181,7 +181,7 @@ namespace CastleLife.View
 
 				if (0 < viewComponents.Count)
 				{
-					viewComponents.LastItem().Initialize();
+					viewComponents.Last().Initialize();
 				}
 			}
 		}
@@ -191,7 +191,7 @@ namespace CastleLife.View
 			// With an empty queue nothing is posted.
 			if (0 < rewardVOs.Count)
 			{
-				this.Controller.SendNotification(
+				this.GetController().SendNotification(
 					new SocialPublishMessageNotification
 					{
 						Parent = this,
@@ -229,7 +229,7 @@ namespace CastleLife.View
 		{
 			var viewComponent = new UnityUISimpleViewComponent(
 				ViewProxy,
-				UnityAssetKeys.TemplatePrefix + asset,
+				Model.UnityAssetKeys.TemplatePrefix + asset,
 				new UnityUISimpleViewComponent.Settings
 				{
 					Callback = OnViewEvent
@@ -239,11 +239,11 @@ namespace CastleLife.View
 				new ViewCustomDataSet
 				{
 					{
-						UnityViewKeys.Item,
+						Model.UnityViewKeys.Item,
 						questItem
 					},
 					{
-						UnityViewKeys.Task,
+						Model.UnityViewKeys.Task,
 						taskDefinition
 					}
 				});
@@ -283,13 +283,13 @@ namespace CastleLife.View
 				var rewardDefinitions = new List<RewardDefinition>(
 					from reward in rewardVO.TaskDefinition.Rewards
 					where
-						ObjectHelper.IsNotNull(reward.Asset as ResourceDefinition) &&
+						null != (reward.Asset as ResourceDefinition) &&
 						rewardedCategoryDefinitions.Any(definition =>
 							(reward.Asset as ResourceDefinition).AssetCategoryDefinitions.Contains(
 								ViewProxy.Mapping.AssetCategoryMapping.Get(definition)))
 					select reward);
 
-				this.Controller.SendNotification(
+				this.GetController().SendNotification(
 					new PlayerRewardsNotification
 					{
 						RewardDefinitions = rewardDefinitions,

@@ -4,7 +4,6 @@ namespace CastleLife.View
     using System.Collections.Generic;
     using System.Linq;
     using CastleLife.Model.Behaviour;
-    using global::Common.Linq;
     using global::Common.Mvc;
     using global::Common.Utility;
     using Life;
@@ -111,11 +110,11 @@ namespace CastleLife.View
 
         #region Public Methods
 
-        public override void Register()
+        public override void RegisterNotificationInterests()
         {
             // The mediator only hears these five notifications. Shop events go to a single tree
             // and the rest are broadcast to every shop's tree.
-            base.View.Register(
+            base.GetView().RegisterMediator(
                 this,
                 new string[]
                 {
@@ -136,7 +135,7 @@ namespace CastleLife.View
         /// </param>
         ///
         /// <seealso cref="IViewNotifier.Notify(IViewNotification)"/>
-        public override void Notify(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if (notification.GetID() == UnityShopEventNotification.ID)
             {
@@ -167,7 +166,7 @@ namespace CastleLife.View
         /// <summary>
         /// Initializes this Mediator.
         /// </summary>
-        public override void OnInitialize()
+        public override void OnRegister()
         {
             // Every shop definition gets an entry with a null category list. Readers must
             // therefore handle both a present key and a null value.
@@ -200,7 +199,7 @@ namespace CastleLife.View
         /// <summary>
         /// Finalizes this Mediator.
         /// </summary>
-        public override void Unintialize()
+        public override void OnRemove()
         {
             // The stacks are not cleared here, so pushed views stay alive. Any call that reaches
             // SelectedCategoryIndexs after this gets null.
@@ -420,7 +419,7 @@ namespace CastleLife.View
                     null,
                     null);
 
-                this.View.Notify(args);
+                this.GetView().NotifyObservers(args);
             }
             else
             {
@@ -495,7 +494,7 @@ namespace CastleLife.View
             {
                 // This returns true if the instance is on top of any shop's stack, not only its
                 // own shop's.
-                if (true == CollectionHelper.CheckTopOfStack(pair.Value, instance))
+                if (false == CollectionHelper.Previous(pair.Value, instance))
                 {
                     return true;
                 }

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using com.sponsorpay.sdk.android.publisher;
 using Common.Collection;
 using Common.ExceptionHandling;
 using Common.GoogleAnalytics;
@@ -37,15 +36,7 @@ using Life.Unity.Systems.UM.View;
 using Life.Unity.Systems.UM.View.Specialized;
 using Life.Unity.View;
 using Life.Unity.View.Specialized;
-using NGUI;
-using NGUI.Game;
-using NGUI.Login;
-using NGUI.Mvc;
-using Org.BouncyCastle.Pkcs;
-using Org.BouncyCastle.X509;
-using P31Unity.Extras;
 using ProtoBuf;
-using RestKit;
 using UnityEngine;
 
 namespace CastleLife.View
@@ -65,15 +56,15 @@ namespace CastleLife.View
             tileObjectsEditComponentDelegate = componentFactory;
         }
 
-        public override void startListening()
+        public override void RegisterNotificationInterests()
         {
-            this.messenger().addListener(this,
+            this.GetView().RegisterMediator(this,
                 UnityTileObjectEditEnableNotification.ID,
                 UnityTileObjectEditDisableNotification.ID,
                 UnityTileObjectEditSetItemNotification.ID, UnityTileObjectEditItemFinishedNotification.ID);
         }
 
-        public override void onNotification(IViewNotification e)
+        public override void HandleNotification(IViewNotification e)
         {
             if (e.GetID() == UnityTileObjectEditEnableNotification.ID)
             {
@@ -116,13 +107,13 @@ namespace CastleLife.View
         }
 
         // Called when the mediator is registered.
-        public override void onRegister()
+        public override void OnRegister()
         {
             tileObjectsEditComponent = tileObjectsEditComponentDelegate(this);
         }
 
         // Called when the mediator is removed.
-        public override void onRemove()
+        public override void OnRemove()
         {
         }
 
@@ -132,7 +123,7 @@ namespace CastleLife.View
         /// </summary>
         internal void place(ViewPlayfieldTile tile, byte rotation)
         {
-            this.messenger().notify(new UnityTileObjectFireEventNotification()
+            this.GetView().NotifyObservers(new UnityTileObjectFireEventNotification()
             {
                 Item = tileObjectsEditComponent.WatchedTileObject,
                 BehaviourTreeEvent = new TileObjectPlaceEvent()
@@ -150,7 +141,7 @@ namespace CastleLife.View
         /// </summary>
         internal void destruct()
         {
-            this.messenger().notify(new UnityTileObjectOptionOpenNotification()
+            this.GetView().NotifyObservers(new UnityTileObjectOptionOpenNotification()
             {
                 Item = tileObjectsEditComponent.WatchedTileObject,
                 Action = ViewEventAction.Destruct
@@ -162,7 +153,7 @@ namespace CastleLife.View
         /// </summary>
         internal void inventory()
         {
-            this.messenger().notify(new UnityTileObjectOptionOpenNotification()
+            this.GetView().NotifyObservers(new UnityTileObjectOptionOpenNotification()
             {
                 Item = tileObjectsEditComponent.WatchedTileObject,
                 Action = ViewEventAction.Inventory
@@ -174,7 +165,7 @@ namespace CastleLife.View
         /// </summary>
         internal void cancel()
         {
-            this.messenger().notify(new UnityTileObjectFireEventNotification()
+            this.GetView().NotifyObservers(new UnityTileObjectFireEventNotification()
             {
                 Item = tileObjectsEditComponent.WatchedTileObject,
                 BehaviourTreeEvent = new CancelEvent()

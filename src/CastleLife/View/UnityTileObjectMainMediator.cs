@@ -43,9 +43,9 @@ namespace CastleLife.View
       this.behaviourTreesViewComponentDelegate = behaviourTreesViewComponentDelegate;
     }
 
-    public override void RegisterViewNotifications()
+    public override void RegisterNotificationInterests()
     {
-      this.View.Register(this, new[]
+      this.GetView().RegisterMediator(this, new[]
       {
           OfferCreatedNotification.ID,
           PlayfieldFocusListChangedNotification.ID,
@@ -85,11 +85,11 @@ namespace CastleLife.View
           if (this.autoRepairOfferId == castedNotif.OfferItem.Definition.Id)
           {
             // If ParentOwner is not a RootItem, ParentItem becomes null.
-            this.View.Notify(new IngameEffectOneShotItemNotification() { Asset = this.assetEffectAutoRepair, ParentItem = castedNotif.ParentOwner as RootItem, Alignment = IngameIconAlignment.CenteredBottom });
+            this.GetView().NotifyObservers(new IngameEffectOneShotItemNotification() { Asset = this.assetEffectAutoRepair, ParentItem = castedNotif.ParentOwner as RootItem, Alignment = IngameIconAlignment.CenteredBottom });
           }
           else if (castedNotif.OfferItem.Definition.RootItem is WidgetDefinition && castedNotif.OfferItem.Definition.RootItem.IdentificationName.StartsWith(za.bhw.iI())) // "bird_"
           {
-            this.View.Notify(new IngameEffectOneShotItemNotification() { Asset = this.assetEffectBoughtBird, ParentItem = castedNotif.ParentOwner as RootItem, Alignment = IngameIconAlignment.CenteredBottom });
+            this.GetView().NotifyObservers(new IngameEffectOneShotItemNotification() { Asset = this.assetEffectBoughtBird, ParentItem = castedNotif.ParentOwner as RootItem, Alignment = IngameIconAlignment.CenteredBottom });
           }
         }
         else if (notification.GetID() == PlayfieldFocusListChangedNotification.ID)
@@ -98,7 +98,7 @@ namespace CastleLife.View
           // content. The first change after access comes back is compared against that stale list.
           if (this.useAccessTileObject)
           {
-            var focusList = Facade.RetrieveProxy<PlayfieldProxy>().GetFocusList<TileObjectItem>();
+            var focusList = GetProxy<PlayfieldProxy>().GetFocusList<TileObjectItem>();
 
             // unfocus old ones
             foreach (TileObjectItem item in currentFocusList.Where(x => !focusList.Contains(x)))
@@ -256,7 +256,7 @@ namespace CastleLife.View
       }
     }
 
-    public override void RegisterMediator()
+    public override void OnRegister()
     {
       // get the actual view
       tileObjectsViewComponent = this.tileObjectsComponentDelegate(this);
@@ -265,7 +265,7 @@ namespace CastleLife.View
       tileObjectsViewComponent.Loaded += OnRepresentationLoaded;
 
       // get the current playfield
-      activePlayfieldItem = Facade.RetrieveProxy<PlayfieldProxy>().Playfield;
+      activePlayfieldItem = GetProxy<PlayfieldProxy>().Playfield;
 
       // set up components
       behaviourTreesViewComponent = this.behaviourTreesViewComponentDelegate(this);
@@ -282,11 +282,11 @@ namespace CastleLife.View
       }
 
       // set visibility to default state
-      this.Controller.Notify(new PlayfieldSetupTileObjectsBehaviourNotification());
+      this.GetController().SendNotification(new PlayfieldSetupTileObjectsBehaviourNotification());
       UpdateNotifyLevel();
     }
 
-    public override void UnregisterMediator()
+    public override void OnRemove()
     {
       // unbind event
       tileObjectsViewComponent.Loaded -= OnRepresentationLoaded;
@@ -301,7 +301,7 @@ namespace CastleLife.View
       behaviourTreesViewComponent.FireEvent(tileObjectItem, new TileObjectBehaviourTreeEvent(TileObjectBehaviourTreeEventType.Selected, worldPosition));
 
       // update focus list
-      this.Controller.Notify(new PlayfieldChangeFocusListNotification()
+      this.GetController().SendNotification(new PlayfieldChangeFocusListNotification()
       {
         Change = PlayfieldChangeFocusListNotification.ChangeMode.Set,
         Items = new RootItem[] { tileObjectItem }
@@ -466,8 +466,8 @@ namespace CastleLife.View
     {
       // The display-object change is sent before the RepresentationLoaded event, so listeners
       // already know the new display object when the tree reacts.
-      this.View.Notify(new UnityDisplayObjectChangedNotification() { Item = e.TileObjectItem, DisplayObject = e.DisplayObject });
-      this.View.Notify(new UnityTileObjectFireEventNotification()
+      this.GetView().NotifyObservers(new UnityDisplayObjectChangedNotification() { Item = e.TileObjectItem, DisplayObject = e.DisplayObject });
+      this.GetView().NotifyObservers(new UnityTileObjectFireEventNotification()
       {
         BehaviourTreeEvent = new RepresentationLoadedEvent() { Item = e.TileObjectItem },
         Item = e.TileObjectItem

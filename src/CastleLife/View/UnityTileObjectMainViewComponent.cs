@@ -44,7 +44,7 @@ namespace CastleLife.View
 		public UnityTileObjectMainViewComponent(CastleLife.View.UnityTileObjectMainMediator mediator, Life.Unity.Model.IUnityScene scene, System.Collections.Generic.IEnumerable<Life.Unity.Model.UnityWindowElement> windowElements)
 		{
 			this.mediator = mediator;
-			this.facade = mediator.ViewFacade();
+			this.facade = mediator.Facade;
 			this.scene = scene;
 			this.windowElements = windowElements;
 			// Each window element forwards its input here, so world clicks on any of them can

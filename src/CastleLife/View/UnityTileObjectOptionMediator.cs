@@ -12,9 +12,9 @@ namespace CastleLife.View
 		{
 		}
 		
-		public override void ListNotificationInterests()
+		public override void RegisterNotificationInterests()
 		{
-			this.View().ListenTo(this, new string[] {
+			this.GetView().RegisterMediator(this, new string[] {
         Common.Mvc.CustomNotificationBase<Life.Unity.View.UnityTileObjectOptionOpenNotification>.ID
       });
 		}
@@ -39,12 +39,12 @@ namespace CastleLife.View
 			}
 		}
 		
-		public override void Activate()
+		public override void OnRegister()
 		{
 			this.ListNotificationInterests();
 		}
 		
-		public override void Deactivate()
+		public override void OnRemove()
 		{
 		}
 		
@@ -58,35 +58,35 @@ namespace CastleLife.View
     ));
 			if ((null != offer))
 			{
-				this.Controller().HandleNotification(new Life.Controller.OfferCreateSingleNotification() {
+				this.GetController().SendNotification(new Life.Controller.OfferCreateSingleNotification() {
           Definition = offer, 
           Callback = delegate(Life.Model.OfferItem offerItem) {
             // With the offer in OK state a destruct confirmation is shown. Any other state opens
             // the charge-deficiencies prompt for the same offer.
             if ((offerItem.State() == Life.Model.OfferState.OK))
             {
-              Life.Unity.View.UnityPromptDestructingViewComponent prompt = new Life.Unity.View.UnityPromptDestructingViewComponent(this, this.ViewFacade(), za.bhw.Tp(), za.bhw.TQ(), item, offerItem, delegate (object sender, Life.Unity.Model.ViewEventArguments eventArguments) {
+              Life.Unity.View.UnityPromptDestructingViewComponent prompt = new Life.Unity.View.UnityPromptDestructingViewComponent(this, this.Facade, za.bhw.Tp(), za.bhw.TQ(), item, offerItem, delegate (object sender, Life.Unity.Model.ViewEventArguments eventArguments) {
                 // The destruct event fires only when the player confirms with Apply. Other actions
                 // close the prompt without destroying anything.
                 if ((eventArguments.Action() == Life.Unity.Model.ViewEventAction.Apply))
                 {
-                  this.View().Notification(new Life.Unity.View.UnityTileObjectFireEventNotification() {
+                  this.GetView().NotifyObservers(new Life.Unity.View.UnityTileObjectFireEventNotification() {
                     Item = item, BehaviourTreeEvent = new Life.Unity.Model.ViewDestructEvent(offerItem)
                   });
                 }
               });
               Life.Model.I18nPlaceholders description = new Life.Model.I18nPlaceholders(new Life.Model.I18nPlaceholders[0]);
               // Fills the description placeholder with the building's localized name.
-              description.PutPlaceholder(za.bhw.gF(), this.ViewFacade().DefinitionFacade().LocaStringId2String(((Life.Model.RootDefinition)item.Definition).stringId));
+              description.PutPlaceholder(za.bhw.gF(), this.Facade.DefinitionFacade().LocaStringId2String(((Life.Model.RootDefinition)item.Definition).stringId));
               prompt.Description = description;
-              this.View().Notification(new Life.Unity.View.UnityOpenPromptNotification(prompt, this, new object[] {
+              this.GetView().NotifyObservers(new Life.Unity.View.UnityOpenPromptNotification(prompt, this, new object[] {
               offer}
               )
               );
             }
             else
             {
-              this.View().Notification(new Life.Unity.View.UnityOpenPromptNotification(new Life.Unity.View.UnityPromptChargeDeficienciesViewComponent(this, this.ViewFacade(), za.bhw.HQ(), za.bhw.Hq(), offerItem, null)
+              this.GetView().NotifyObservers(new Life.Unity.View.UnityOpenPromptNotification(new Life.Unity.View.UnityPromptChargeDeficienciesViewComponent(this, this.Facade, za.bhw.HQ(), za.bhw.Hq(), offerItem, null)
               , this, new object[] {
               offer}
               )
@@ -100,7 +100,7 @@ namespace CastleLife.View
 		
 		void OpenInventory(Life.Model.TileObjectItem item)
 		{
-			this.View().Notification(new Life.Unity.View.UnityOpenPromptNotification(new Life.Unity.View.UnityPromptSimpleViewComponent(this, this.ViewFacade(), za.bhw.il(), za.bhw.iM(), null, null), this, null));
+			this.GetView().NotifyObservers(new Life.Unity.View.UnityOpenPromptNotification(new Life.Unity.View.UnityPromptSimpleViewComponent(this, this.Facade, za.bhw.il(), za.bhw.iM(), null, null), this, null));
 		}
 	}
 }

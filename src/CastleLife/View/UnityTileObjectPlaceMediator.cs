@@ -21,9 +21,9 @@ namespace CastleLife.View
 			this.parentWindowElement = parentWindowElement;
 		}
 		
-		public override void ListNotificationInterests()
+		public override void RegisterNotificationInterests()
 		{
-			this.View().ListenTo(this, new string[] {
+			this.GetView().RegisterMediator(this, new string[] {
         Common.Mvc.CustomNotificationBase<Life.Unity.View.UnityTileObjectPlaceOnPlayfieldNotification>.ID, 
         Common.Mvc.CustomNotificationBase<Life.Unity.View.UnityTileObjectFireEventNotification>.ID, 
         Common.Mvc.CustomNotificationBase<Life.Model.PlayfieldTileObjectCreatedNotification>.ID
@@ -44,12 +44,12 @@ namespace CastleLife.View
 				// place flows cannot interfere.
 				if ((n.Item == this.item))
 				{
-					if (Common.Utility.ObjectHelper.Is<Life.Unity.Model.TileObjectPlaceEvent>(n.BehaviourTreeEvent))
+					if (Common.Utility.ObjectHelper.IsOf<Life.Unity.Model.TileObjectPlaceEvent>(n.BehaviourTreeEvent))
 					{
 						Life.Unity.Model.TileObjectPlaceEvent e = (n.BehaviourTreeEvent as Life.Unity.Model.TileObjectPlaceEvent);
 						this.Apply((n.Item as Life.Model.TileObjectItem), e);
 					}
-					else if (Common.Utility.ObjectHelper.Is<Life.Model.CancelEvent>(n.BehaviourTreeEvent))
+					else if (Common.Utility.ObjectHelper.IsOf<Life.Model.CancelEvent>(n.BehaviourTreeEvent))
 					{
 						this.Cancel((n.Item as Life.Model.TileObjectItem));
 					}
@@ -57,7 +57,7 @@ namespace CastleLife.View
 			}
 		}
 		
-		public override void Activate()
+		public override void OnRegister()
 		{
 			// The view component is created on each activation. Deactivate only unsubscribes, so a
 			// repeated Activate without Deactivate leaves the old handler attached.
@@ -66,7 +66,7 @@ namespace CastleLife.View
 			this.ListNotificationInterests();
 		}
 		
-		public override void Deactivate()
+		public override void OnRemove()
 		{
 			this.viewComponent.RepresentationLoaded -= this.PlaceRepresentationLoaded;
 		}
@@ -76,7 +76,7 @@ namespace CastleLife.View
 			// The item must be stored before the representation loads, because later fire events
 			// are matched against it.
 			this.item = item;
-			this.ViewFacade().WindowFacade().ToggleWindowElement(this.windowElement, this.parentWindowElement);
+			this.Facade.WindowFacade().ToggleWindowElement(this.windowElement, this.parentWindowElement);
 			this.viewComponent.SetBuildMode(true);
 			this.viewComponent.ChangeRepresentation(item, true);
 		}
@@ -85,12 +85,12 @@ namespace CastleLife.View
 		{
 			// Editing is finished and disabled before the place request is sent to the controller,
 			// so the editor no longer holds the item while the model updates.
-			this.View().Notification(new Life.Unity.View.UnityTileObjectEditItemFinishedNotification() {
+			this.GetView().NotifyObservers(new Life.Unity.View.UnityTileObjectEditItemFinishedNotification() {
         Item = item
       }
       );
-			this.View().Notification(new Life.Unity.View.UnityTileObjectEditDisableNotification());
-			this.Controller().HandleNotification(new Life.Controller.PlayfieldTileObjectPlaceNotification() {
+			this.GetView().NotifyObservers(new Life.Unity.View.UnityTileObjectEditDisableNotification());
+			this.GetController().SendNotification(new Life.Controller.PlayfieldTileObjectPlaceNotification() {
         TileObjectItem = item, 
         PlayfieldItem = eventData.PlayfieldItem, 
         PositionTileX = eventData.PositionTileX, 
@@ -103,37 +103,37 @@ namespace CastleLife.View
 			// after the item has been placed.
 			this.viewComponent.ChangeRepresentation(null, false);
 			this.viewComponent.SetBuildMode(false);
-			this.ViewFacade().WindowFacade().CloseWindowElement(this.windowElement);
+			this.Facade.WindowFacade().CloseWindowElement(this.windowElement);
 		}
 		
 		void Cancel(Life.Model.TileObjectItem item)
 		{
-			this.View().Notification(new Life.Unity.View.UnityTileObjectEditItemFinishedNotification() {
+			this.GetView().NotifyObservers(new Life.Unity.View.UnityTileObjectEditItemFinishedNotification() {
         Item = item
       }
       );
-			this.View().Notification(new Life.Unity.View.UnityTileObjectEditDisableNotification());
-			if (this.ViewFacade().WorldFacade().OwnsDisplay(item))
+			this.GetView().NotifyObservers(new Life.Unity.View.UnityTileObjectEditDisableNotification());
+			if (this.Facade.WorldFacade().OwnsDisplay(item))
 			{
 				// The preview display is taken from the world only if it is registered, so a
 				// cancel before loading completes does nothing here.
-				this.ViewFacade().WorldFacade().RemoveDisplay(item);
+				this.Facade.WorldFacade().RemoveDisplay(item);
 			}
 			this.viewComponent.ChangeRepresentation(null, true);
 			this.viewComponent.SetBuildMode(false);
-			this.ViewFacade().WindowFacade().CloseWindowElement(this.windowElement);
+			this.Facade.WindowFacade().CloseWindowElement(this.windowElement);
 		}
 		
 		void PlaceRepresentationLoaded(object sender, Life.Unity.View.UnityTileObjectOfferViewComponent.LoadedEventArgs eventArguments)
 		{
 			// Once the preview exists the camera moves to it over 0.3 seconds, then editing opens
 			// with Apply, Rotate and Cancel.
-			this.View().Notification(new Life.Unity.View.UnityCameraFocusTileObjectNotification() {
+			this.GetView().NotifyObservers(new Life.Unity.View.UnityCameraFocusTileObjectNotification() {
         TileObjectItem = (eventArguments.Item as Life.Model.TileObjectItem), Duration = 0.3f
       }
       );
-			this.View().Notification(new Life.Unity.View.UnityTileObjectEditEnableNotification());
-			this.View().Notification(new Life.Unity.View.UnityTileObjectEditSetItemNotification() {
+			this.GetView().NotifyObservers(new Life.Unity.View.UnityTileObjectEditEnableNotification());
+			this.GetView().NotifyObservers(new Life.Unity.View.UnityTileObjectEditSetItemNotification() {
         Item = (eventArguments.Item as Life.Model.TileObjectItem), 
         Options = new Life.Unity.Model.ViewEventAction[] {
           Life.Unity.Model.ViewEventAction.Apply, 

@@ -22,12 +22,12 @@ namespace CastleLife.View
 			this.currentVersionCode = currentVersionCode;
 		}
 
-		public override void A()
+		public override void RegisterNotificationInterests()
 		{
-			this.B().A(this, CustomNotificationBase<UnityDefaultCustomEventNotification>.ID, CustomNotificationBase<RemoteSessionRequestedNotification>.ID);
+			this.GetView().RegisterMediator(this, CustomNotificationBase<UnityDefaultCustomEventNotification>.ID, CustomNotificationBase<RemoteSessionRequestedNotification>.ID);
 		}
 
-		public override void A(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (notification.GetID() == CustomNotificationBase<RemoteSessionRequestedNotification>.ID)
 			{
@@ -37,8 +37,8 @@ namespace CastleLife.View
 				// running version; 0 means no version was sent.
 				if ((int)sessionReceivedNotification.Result == (int)RemoteOperationResultType.Success && 0 < sessionReceivedNotification.Session.aI && this.currentVersionCode < sessionReceivedNotification.Session.aI)
 				{
-					this.B().A(new UnityOpenPromptNotification(
-							new UnityPromptSimpleViewComponent(this, this.C(), Lbl.UnityPromptUpdate_Name, null, null, null), this));
+					this.GetView().NotifyObservers(new UnityOpenPromptNotification(
+							new UnityPromptSimpleViewComponent(this, this.Facade, Lbl.UnityPromptUpdate_Name, null, null, null), this));
 				}
 			}
 			else if (notification.GetID() == CustomNotificationBase<UnityDefaultCustomEventNotification>.ID)
@@ -51,10 +51,10 @@ namespace CastleLife.View
 				{
 					if (eventNotification.Event == ViewEventAction.Open)
 					{
-						this.C().E().OpenMarket(string.Empty);
+						this.Facade.E().OpenMarket(string.Empty);
 					}
 
-					this.b().A(new UnityViewShutdownInvokeNotification());
+					this.GetController().SendNotification(new UnityViewShutdownInvokeNotification());
 				}
 			}
 		}

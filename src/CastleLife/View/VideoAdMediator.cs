@@ -91,13 +91,13 @@ namespace CastleLife.View
         #region Inherited methods.
 
         /// <inheritdoc />
-        public override void Register()
+        public override void RegisterNotificationInterests()
         {
-            this.ViewMediator.RegisterInterests(this, ViewStartedNotification.ID);
+            this.GetView().RegisterMediator(this, new[] { ViewStartedNotification.ID });
         }
 
         /// <inheritdoc />
-        public override void Notified(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if (ViewStartedNotification.ID == notification.GetID())
             {
@@ -117,7 +117,7 @@ namespace CastleLife.View
         }
 
         /// <inheritdoc />
-        public override void Cleanup()
+        public override void OnRemove()
         {
             this.updateHandlerCallbackHelper.Dispose();
 
@@ -145,7 +145,7 @@ namespace CastleLife.View
                 plugin = null;
             }
 
-            base.Cleanup();
+            base.OnRemove();
         }
 
         #endregion
@@ -224,7 +224,7 @@ namespace CastleLife.View
         {
             this.LogState(Res.id);
 
-            this.ViewMediator.RaiseNotification(new UnityOpenPromptNotification(
+            this.GetView().NotifyObservers(new UnityOpenPromptNotification(
                     new UnityPromptGenericAlertViewComponent(
                             this,
                             this.Facade,
@@ -297,7 +297,7 @@ namespace CastleLife.View
 
             this.UpdateState();
 
-            this.ViewMediator.RaiseNotification(new UnityOpenPromptNotification(
+            this.GetView().NotifyObservers(new UnityOpenPromptNotification(
                     new UnityPromptGenericAlertViewComponent(
                             this,
                             this.Facade,
@@ -324,7 +324,7 @@ namespace CastleLife.View
 
             this.UpdateState();
 
-            this.ViewMediator.RaiseNotification(new UnityOpenPromptNotification(
+            this.GetView().NotifyObservers(new UnityOpenPromptNotification(
                     new UnityPromptGenericAlertViewComponent(
                             this,
                             this.Facade,
@@ -476,7 +476,7 @@ namespace CastleLife.View
 
             this.ResetState(this.state);
 
-            this.Controller.RaiseNotification(new PlayerRewardsNotification
+            this.GetController().SendNotification(new PlayerRewardsNotification
                 {
                     RewardDefinitions = new [] {this.Facade.GetFacade().GetDefinitionData().GetValue(this.settings.RewardDefinitionId) }
                 });

@@ -45,7 +45,7 @@ namespace CastleLife.View
             this.WithMediatorRoot().RegisterAsViewObserver(this, new string[] { UnityFocusRegainedNotification.ID, UnityWebViewOpenAddressNotification.ID });
         }
 
-        public override void OnViewNotification(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if (UnityFocusRegainedNotification.ID == notification.GetID())
             {
@@ -70,8 +70,8 @@ namespace CastleLife.View
                     {
                         // The reward is granted only while the entry is missing, so opening the
                         // page again from the main HUD gives no second reward.
-                        if (null == this.Proxy.DataStorage.HardCurrencyStorage.Get(WebViewMediator.NewsRewardDefinitionId))
-                            this.Controller.Execute(new PlayerBookNotification() { DefinitionId = WebViewMediator.NewsRewardDefinitionId, Amount = +1 });
+                        if (null == this.Facade.DataStorage.HardCurrencyStorage.Get(WebViewMediator.NewsRewardDefinitionId))
+                            this.GetController().SendNotification(new PlayerBookNotification() { DefinitionId = WebViewMediator.NewsRewardDefinitionId, Amount = +1 });
                     }
 
                     if (null != json.ClosedEvent)
@@ -84,8 +84,8 @@ namespace CastleLife.View
                     // reward if user opened the fb page in apps main view area
                     if (json.Sender is UnityHudMainMediator)
                     {
-                        if (null == this.Proxy.DataStorage.HardCurrencyStorage.Get(WebViewMediator.NewsRewardDefinitionId))
-                            this.Controller.Execute(new PlayerBookNotification() { DefinitionId = WebViewMediator.NewsRewardDefinitionId, Amount = +1 });
+                        if (null == this.Facade.DataStorage.HardCurrencyStorage.Get(WebViewMediator.NewsRewardDefinitionId))
+                            this.GetController().SendNotification(new PlayerBookNotification() { DefinitionId = WebViewMediator.NewsRewardDefinitionId, Amount = +1 });
                     }
 
                     lock (this.syncRoot)
@@ -104,7 +104,7 @@ namespace CastleLife.View
             }
         }
 
-        public override void Destroying()
+        public override void OnRemove()
         {
             // Cleared after disposal so a repeated Destroying does not dispose the view twice.
             if (null != this.webView)
@@ -113,7 +113,7 @@ namespace CastleLife.View
                 this.webView = null;
             }
 
-            base.Destroying();
+            base.OnRemove();
         }
 
 		#endregion
@@ -158,7 +158,7 @@ namespace CastleLife.View
                         job.ClosedEvent();
 
                     // die dialog war test stage bsw scoreboard konnten erst weitermachen wan das WebVIew geschossen wurde
-                    this.Proxy.View.NotifyObservers(new UnityWebViewClosedNotification() { Sender = job.Sender });
+                    this.Facade.View.NotifyObservers(new UnityWebViewClosedNotification() { Sender = job.Sender });
 
                     if (0 < this.pendingWebViewJobs.Count)
                     {

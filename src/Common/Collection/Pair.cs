@@ -11,9 +11,6 @@ namespace Common.Collection
 			this.second = second;
 		}
 
-		public TFirst GetFirst()
-			{ return this.first; }
-
 		public TSecond GetSecond()
 			{ return this.second; }
 	}

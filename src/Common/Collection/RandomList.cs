@@ -8,7 +8,7 @@ namespace Common.Collection
 		/// <summary>
 		/// Puts the items in a random order (Fisher-Yates).
 		/// </summary>
-		public void Shuffle()
+		public void SortByPropability()
 		{
 			for (int i = this.Count - 1; i > 0; i--)
 			{

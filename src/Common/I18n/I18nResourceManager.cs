@@ -35,19 +35,19 @@ namespace Common.I18n
         /// <summary>
         /// 添加国际化资源加载器
         /// </summary>
-        public virtual void A(II18nResourceSetLoader loader, string path)
+        public virtual void AddLoader(II18nResourceSetLoader loader, string path)
 		{
-			// loader.A(path) runs before the loader is listed, so if it throws, Loaders stays
+			// loader.Load(path) runs before the loader is listed, so if it throws, Loaders stays
 			// unchanged.
-			loader.A(path);
+			loader.Load(path);
 			Loaders.Add(loader);
 			// The cached sets and tags were built from the old loader list, so they are dropped.
-			A();
+			ResetCache();
 		}
         /// <summary>
         /// 删除国际化资源加载器
         /// </summary>
-        public virtual void A(string path)
+        public virtual void RemoveLoader(string path)
         {
             // The loop walks from the end so RemoveAt does not shift entries still to be visited.
             // Every matching loader is removed, and the caches are reset after each removal.
@@ -55,10 +55,10 @@ namespace Common.I18n
             while (i >= 0)
             {
                 II18nResourceSetLoader loader = Loaders[i];
-                if (loader.A().Equals(path))
+                if (loader.Path.Equals(path))
                 {
                     Loaders.RemoveAt(i);
-                    A();
+                    ResetCache();
                 }
                 i--;
             }
@@ -66,7 +66,7 @@ namespace Common.I18n
         /// <summary>
         /// 重置缓存
         /// </summary>
-        public virtual void A()
+        public virtual void ResetCache()
         {
             {
                 // The two caches are cleared one after the other, each under its own lock.
@@ -96,7 +96,7 @@ namespace Common.I18n
         /// <summary>
         /// 获取国际化资源数据
         /// </summary>
-        public virtual string A(CultureInfo culture, string name)
+        public virtual string GetString(CultureInfo culture, string name)
         {
             // Sets come with the most specific culture first, and the first non-null hit wins. If
             // nothing matches, name itself is returned.
@@ -110,7 +110,7 @@ namespace Common.I18n
         /// <summary>
         /// 获取国际化资源数据
         /// </summary>
-        public virtual string A(CultureInfo culture, string name, long n)
+        public virtual string GetString(CultureInfo culture, string name, long n)
         {
             foreach (II18nResourceSet set in A(culture))
             {
@@ -122,11 +122,11 @@ namespace Common.I18n
         /// <summary>
         /// 获取国际化资源数据
         /// </summary>
-        public virtual string A(CultureInfo culture, string name, params object[] args)
+        public virtual string GetString(CultureInfo culture, string name, params object[] args)
         {
             // If name is not found, name itself becomes the format string, so any braces in it are
             // still read as placeholders.
-            return string.Format(culture, A(culture, name), args);
+            return string.Format(culture, GetString(culture, name), args);
         }
 
         /// <summary>
@@ -135,13 +135,13 @@ namespace Common.I18n
         public virtual string a(CultureInfo culture, string name, long n)
         {
             // The plural text is formatted with n as argument {0}.
-            return string.Format(culture, this.A(culture, name, n), n);
+            return string.Format(culture, this.GetString(culture, name, n), n);
         }
 
         /// <summary>
         /// 判断是否存在国际化资源
         /// </summary>
-        public virtual bool a(CultureInfo culture, string name)
+        public virtual bool ContainsKey(CultureInfo culture, string name)
         {
             // Monitor is reentrant, so holding this lock does not block the same lock taken inside
             // A(culture).
@@ -186,7 +186,7 @@ namespace Common.I18n
                         }
                         foreach (II18nResourceSetLoader loader in Loaders)
                         {
-                            II18nResourceSet item = loader.A(culture);
+                            II18nResourceSet item = loader.GetStrings(culture);
                             list.Add(item);
                         }
                         if (!skipCache)
@@ -211,7 +211,7 @@ namespace Common.I18n
         /// <summary>
         /// 获取国际化资源集合
         /// </summary>
-		public IDictionary<string, string> a()
+		public IDictionary<string, string> GetResourceSet()
 		{
 			object cacheFollowTagsSyncRoot = CacheFollowTagsSyncRoot;
 			Monitor.Enter(cacheFollowTagsSyncRoot);
@@ -223,7 +223,7 @@ namespace Common.I18n
 				cacheFollowTags = new Dictionary<string, string>(256);
                 foreach (II18nResourceSetLoader loader in Loaders)
 				{
-                    foreach (KeyValuePair<string, string> pair in loader.a())
+                    foreach (KeyValuePair<string, string> pair in loader.GetFollowTags())
                     { 
                         cacheFollowTags.Add(pair.Key, pair.Value);
                     }

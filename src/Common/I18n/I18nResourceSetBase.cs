@@ -16,11 +16,11 @@ namespace Common.I18n
         /// <summary>
         /// 获取国际化资源的各个形式
         /// </summary>
-        protected abstract IList<string> a(string name, bool skipParents);
+        protected abstract IList<string> OnGetStrings(string name, bool skipParents);
         /// <summary>
         /// 获取国际化资源
         /// </summary>
-        protected abstract string B(string name, bool skipParents);
+        protected abstract string OnGetString(string name, bool skipParents);
         /// <summary>
         /// 国际化资源集
         /// </summary>
@@ -43,7 +43,7 @@ namespace Common.I18n
         /// </summary>
         public virtual string A(string name, bool skipParents)
         {
-            IList<string> str1 = this.a(name, skipParents);
+            IList<string> str1 = this.OnGetStrings(name, skipParents);
             // A null list and an empty list both give null.
             if (str1 != null && 0 < str1.Count) { return str1[0]; }
             return null;
@@ -54,7 +54,7 @@ namespace Common.I18n
         /// </summary>
         public virtual string A(string name, bool skipParents, long n)
         {
-            IList<string> list = a(name, skipParents);
+            IList<string> list = OnGetStrings(name, skipParents);
             if(list != null)
             {
                 int num = A(n);

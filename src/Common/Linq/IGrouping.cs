@@ -10,9 +10,6 @@ namespace Common.Linq
 
 	public interface ILookup<TKey, TElement> : IEnumerable<IGrouping<TKey, TElement>>
 	{
-		int Count { get; }
-		IEnumerable<TElement> this[TKey key] { get; }
-		bool Contains(TKey key);
 	}
 
 	public interface IOrderedEnumerable<TElement> : IEnumerable<TElement>

@@ -28,7 +28,7 @@ namespace Common.Linq
     {
         internal QuickSort(IEnumerable<T> source, SortContext<T> context)
         {
-            elements = Enumerable.I(source);
+            elements = Enumerable.ToArray(source);
             indexes = CreateIndexArray(elements.Length);
             this.context = context;
         }

@@ -1,7 +1,7 @@
 namespace Common.Math {
 	public static class DistanceMethods3D {
 		public static float Distance(Vector3F a, Vector3F b) {
-			return (b - a).Length();
+			return (b - a).Magnitude;
 		}
 	}
 }

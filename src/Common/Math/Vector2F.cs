@@ -7,11 +7,9 @@ namespace Common.Math {
 		}
 		public float X {
 			get { return _x; }
-			set { _x = value; }
 		}
 		public float Y {
 			get { return _y; }
-			set { _y = value; }
 		}
 		public static explicit operator float[](Vector2F vector) {
 			return new float[] { vector._x, vector._y };

@@ -18,11 +18,14 @@ namespace Common.Math {
 			get { return _z; }
 			set { _z = value; }
 		}
-		public float Length() {
-			return (float)System.Math.Sqrt(LengthSquared());
+		public float Magnitude {
+			get { return (float)System.Math.Sqrt(_x * _x + _y * _y + _z * _z); }
 		}
-		public float LengthSquared() {
-			return _x * _x + _y * _y + _z * _z;
+		/// <summary>
+		/// The same direction at length 1; the zero vector has no direction and gives NaN components.
+		/// </summary>
+		public Vector3F Normalized {
+			get { return Divide(this, Magnitude); }
 		}
 		public static Vector3F Add(Vector3F left, Vector3F right) {
 			return new Vector3F(left._x + right._x, left._y + right._y, left._z + right._z);
@@ -36,9 +39,6 @@ namespace Common.Math {
 		public static Vector3F Divide(Vector3F vector, float scalar) {
 			return new Vector3F(vector._x / scalar, vector._y / scalar, vector._z / scalar);
 		}
-		public static Vector3F Negate(Vector3F vector) {
-			return new Vector3F(-vector._x, -vector._y, -vector._z);
-		}
 		public override int GetHashCode() {
 			return _x.GetHashCode() ^ _y.GetHashCode() ^ _z.GetHashCode();
 		}
@@ -49,15 +49,6 @@ namespace Common.Math {
 			}
 			return false;
 		}
-		public static bool operator ==(Vector3F left, Vector3F right) {
-			return left.Equals(right);
-		}
-		public static bool operator !=(Vector3F left, Vector3F right) {
-			return !left.Equals(right);
-		}
-		public static Vector3F operator -(Vector3F vector) {
-			return Negate(vector);
-		}
 		public static Vector3F operator +(Vector3F left, Vector3F right) {
 			return Add(left, right);
 		}
@@ -66,12 +57,6 @@ namespace Common.Math {
 		}
 		public static Vector3F operator *(Vector3F vector, float scalar) {
 			return Multiply(vector, scalar);
-		}
-		public static Vector3F operator *(float scalar, Vector3F vector) {
-			return Multiply(vector, scalar);
-		}
-		public static Vector3F operator /(Vector3F vector, float scalar) {
-			return Divide(vector, scalar);
 		}
 		private float _x;
 		private float _y;

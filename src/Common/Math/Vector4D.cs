@@ -7,18 +7,6 @@ namespace Common.Math {
 			_z = z;
 			_w = w;
 		}
-		public double X {
-			get { return _x; }
-		}
-		public double Y {
-			get { return _y; }
-		}
-		public double Z {
-			get { return _z; }
-		}
-		public double W {
-			get { return _w; }
-		}
 		/// <summary>
 		/// Reads what ToString writes: four numbers in brackets, separated by commas.
 		/// </summary>

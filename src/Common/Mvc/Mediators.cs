@@ -62,7 +62,7 @@ namespace Common.Mvc
 	/// Base of the game's mediators, one per type T: on registration it subscribes its
 	/// notifications, then sets itself up; it tears down when removed.
 	/// </summary>
-	public abstract class CustomMediator<T> : BaseMediator
+	public abstract class CustomMediator<T> : BaseMediator, IDisposable
 	{
 		protected CustomMediator() : base(typeof(T).FullName)
 		{
@@ -101,9 +101,17 @@ namespace Common.Mvc
 			return Mvc.GetView();
 		}
 
-		public TProxy Proxy<TProxy>() where TProxy : class
+		public TProxy GetProxy<TProxy>() where TProxy : class
 		{
 			return Mvc.Proxy<TProxy>();
+		}
+
+		/// <summary>
+		/// Takes the mediator out of the view it is registered in, which tears it down.
+		/// </summary>
+		public virtual void Dispose()
+		{
+			if (Mvc != null) Mvc.GetView().RemoveView(GetName());
 		}
 	}
 }

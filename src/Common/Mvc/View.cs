@@ -27,11 +27,13 @@ namespace Common.Mvc
 
 	public interface IView : INotifier
 	{
-		IViewMediator RegisterMediator(IViewMediator mediator, string groupName);
+		IViewMediator RegisterMediator(IViewMediator mediator, string groupName = "");
 
 		void RegisterMediator(IViewMediator mediator, params string[] notifications);
 
 		void AddNotification(string notificationName, IViewMediator mediator);
+
+		void RemoveNotification(string notificationName, IViewMediator mediator);
 
 		IViewMediator RemoveView(string mediatorName);
 
@@ -55,7 +57,7 @@ namespace Common.Mvc
 		/// <summary>
 		/// A mediator already registered under the same name stays; the new one is not registered.
 		/// </summary>
-		public virtual IViewMediator RegisterMediator(IViewMediator mediator, string groupName)
+		public virtual IViewMediator RegisterMediator(IViewMediator mediator, string groupName = "")
 		{
 			if (mediator == null) throw new ArgumentNullException("mediator");
 
@@ -88,6 +90,17 @@ namespace Common.Mvc
 					ObserverMap.Add(notificationName, observers);
 				}
 				if (!observers.Contains(mediator)) observers.Add(mediator);
+			}
+		}
+
+		public virtual void RemoveNotification(string notificationName, IViewMediator mediator)
+		{
+			lock (syncRoot)
+			{
+				List<IViewMediator> observers;
+				if (!ObserverMap.TryGetValue(notificationName, out observers)) return;
+				observers.Remove(mediator);
+				if (observers.Count == 0) ObserverMap.Remove(notificationName);
 			}
 		}
 

@@ -193,7 +193,7 @@ namespace Common.Navigation {
             if(openList.Count == 0) throw new Exception("No more connected nodes to travel to!");
 
             // The lowest-Score open node is expanded next, through CompareTo.
-            var nextToProcess = openList.Min();
+            var nextToProcess = System.Linq.Enumerable.Min(openList);
             // Recursion depth grows by one per expanded node.
             Process(nextToProcess, destination);
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Common.Resource {
   public delegate void ResourceLoadCallback(Dictionary<string, object> files, object[] args);
 
-  public interface IResourceLoaderJob : System.IDisposable {
+  public interface IResourceLoaderJob : Common.Worker.IJob, System.IDisposable {
     long Id { get; }
     bool IsLoaderStacked { get; }
     ResourceLoadCallback LoadCallback { get; set; }

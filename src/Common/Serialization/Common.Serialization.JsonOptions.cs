@@ -70,9 +70,10 @@ namespace Common.Serialization
 			return ignoreCaseOnDeserialize;
 		}
 
-		public void IgnoreCase(bool val)
+		public JsonOptions IgnoreCase(bool val)
 		{
 			ignoreCaseOnDeserialize = val;
+			return this;
 		}
 
 		public bool DoNotUseEscapedUnicode()

@@ -39,5 +39,9 @@ namespace Common.Tree
 			: base(action)
 		{
 		}
+
+		protected TreeAction()
+		{
+		}
 	}
 }

@@ -12,7 +12,7 @@ namespace Common.Utility
     public sealed class Interlocker
     {
         /// <summary>
-        /// Holds 0 when free and 1 when held; Lock only succeeds on the transition from 0 to 1.
+        /// Holds 0 when free and 1 when held; TryEnter only succeeds on the transition from 0 to 1.
         /// </summary>
         private int counter;
 
@@ -20,7 +20,7 @@ namespace Common.Utility
         ///     Make sure only single thread is able to execute the code.
         /// </summary>
         /// <returns>State of the operation (if true means success).</returns>
-        public bool Lock()
+        public bool TryEnter()
         {
             // If counter is equal to 0, assign 1.
             return 0 == Interlocked.CompareExchange( ref this.counter, 1, 0 );
@@ -29,9 +29,9 @@ namespace Common.Utility
         /// <summary>
         ///     Releases this lock.
         /// </summary>
-        public void Release()
+        public void Exit()
         {
-            // Release does not check ownership, so any caller clears the flag, even one whose Lock
+            // Exit does not check ownership, so any caller clears the flag, even one whose TryEnter
             // call failed.
             Interlocked.Exchange( ref this.counter, 0 );
         }

@@ -162,7 +162,7 @@ namespace Common.Utility
             var random        = randomizer ?? RandomHelper.randomizer;
             // The total weight is the sum of all values, and the picked point lies in the range 0
             // up to that total.
-            var totalWeight   = itemsWithWeightedProbability.Values.CumulativeSum();
+            var totalWeight   = itemsWithWeightedProbability.Values.Sum( weight => weight );
             var nextWeight    = random.NextDouble() * totalWeight;
             var currentWeight = 0;
 
@@ -201,7 +201,7 @@ namespace Common.Utility
             }
 
             var random        = randomizer ?? RandomHelper.randomizer;
-            var totalWeight   = itemsWithWeightedProbability.Values.CumulativeSum();
+            var totalWeight   = itemsWithWeightedProbability.Values.Sum();
             var nextWeight    = random.NextDouble() * totalWeight;
             var currentWeight = 0.0;
 

@@ -10,7 +10,7 @@ namespace Common.Worker
 		/// <summary>
 		/// The event handler.
 		/// </summary>
-		protected static EventWaitHandle eventHandler = new AutoResetEvent( true );
+		protected static EventWaitHandle eventHandler = new ManualResetEvent( true );
 
 		/// <summary>
 		/// The worker priority.

@@ -3,6 +3,6 @@ namespace Life.Controller{
 	/// Implementors are ticked once per update with the elapsed deltaTime.
 	/// </summary>
 	public interface IUpdateable{
-		void OnUpdate(float deltaTime);
+		void Update(float deltaTime);
 	}
 }

@@ -64,14 +64,14 @@ namespace Life.Controller.Commands
     {
       try
       {
-        module.PlayerProxy.Start();
+        module.PlayerProxy.B();
 
         var castedNotification = notification as PlayerBookNotification;
         var items = module.Book(castedNotification.DefinitionId, castedNotification.Amount, castedNotification.ExpirationTick);
 
         if (!castedNotification.Silent)
         {
-          module.PlayerProxy.Commit();
+          module.PlayerProxy.D();
         }
 
         if (null != castedNotification.Callback)
@@ -90,7 +90,7 @@ namespace Life.Controller.Commands
       }
       finally
       {
-        module.PlayerProxy.Dispose();
+        module.PlayerProxy.c();
       }
     }
 

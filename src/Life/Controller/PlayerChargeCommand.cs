@@ -99,7 +99,7 @@ namespace Life.Controller.Commands
     {
       try
       {
-        module.PlayerProxy.Start();
+        module.PlayerProxy.B();
         var silent = true;
 
         if (notification.GetID() == PlayerChargesDebitNotification.ID)
@@ -129,7 +129,7 @@ namespace Life.Controller.Commands
 
         if (!silent)
         {
-          module.PlayerProxy.Commit();
+          module.PlayerProxy.D();
         }
 
         var notifyProgress = new ProgressPushScoreNotification();
@@ -143,7 +143,7 @@ namespace Life.Controller.Commands
       }
       finally
       {
-        module.PlayerProxy.Dispose();
+        module.PlayerProxy.c();
       }
     }
 

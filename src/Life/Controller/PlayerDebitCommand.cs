@@ -75,7 +75,7 @@ namespace Life.Controller.Commands
     {
       try
       {
-        module.PlayerProxy.Start();
+        module.PlayerProxy.B();
 
         if (notification.GetID() == PlayerDebitSingleNotification.ID)
         {
@@ -84,7 +84,7 @@ namespace Life.Controller.Commands
 
           if (!castedNotification.Silent)
           {
-            module.PlayerProxy.Commit();
+            module.PlayerProxy.D();
           }
 
           if (null != castedNotification.Callback)
@@ -103,7 +103,7 @@ namespace Life.Controller.Commands
 
           if (!castedNotification.Silent)
           {
-            module.PlayerProxy.Commit();
+            module.PlayerProxy.D();
           }
         }
 
@@ -118,7 +118,7 @@ namespace Life.Controller.Commands
       }
       finally
       {
-        module.PlayerProxy.Dispose();
+        module.PlayerProxy.c();
       }
     }
 

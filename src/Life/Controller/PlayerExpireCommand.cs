@@ -87,7 +87,7 @@ namespace Life.Controller.Commands
         else if (notification.GetID() == PlayerExpireDurationNotification.ID)
         {
           var castedNotification = notification as PlayerExpireDurationNotification;
-          var startingTime = new DateTime(module.PlayerProxy.Account.Time);
+          var startingTime = new DateTime(module.PlayerProxy.A().a());
 
           expirationTick = startingTime.AddSeconds(castedNotification.Duration).Ticks;
           item = castedNotification.Item;
@@ -96,14 +96,14 @@ namespace Life.Controller.Commands
 
         if (expirationTick.HasValue)
         {
-          module.PlayerProxy.Start();
+          module.PlayerProxy.B();
           started = true;
 
-          module.PlayerProxy.Expire(item, expirationTick.Value);
+          module.PlayerProxy.A(item, expirationTick.Value);
 
           if (!silent)
           {
-            module.PlayerProxy.Commit();
+            module.PlayerProxy.D();
           }
 
           var notifyProgress = new ProgressPushScoreNotification();
@@ -120,7 +120,7 @@ namespace Life.Controller.Commands
       {
         if (started)
         {
-          module.PlayerProxy.Dispose();
+          module.PlayerProxy.c();
         }
       }
     }

@@ -56,11 +56,11 @@ namespace Life.Controller.Commands
       {
         var castedNotification = notification as PlayerHandleTransactionsNotification;
 
-        module.PlayerProxy.Start();
+        module.PlayerProxy.B();
 
         var success = module.HandleTransactions(castedNotification.TransactionGroup, castedNotification.ExpirationTick);
 
-        module.PlayerProxy.Commit();
+        module.PlayerProxy.D();
 
         if (!castedNotification.SkipProgressScore)
         {
@@ -79,7 +79,7 @@ namespace Life.Controller.Commands
       }
       finally
       {
-        module.PlayerProxy.Dispose();
+        module.PlayerProxy.c();
       }
     }
 

@@ -52,13 +52,13 @@ namespace Life.Controller.Commands
       try
       {
         var castedNotification = notification as PlayerRemoveFromRepositoriesNotification;
-        module.PlayerProxy.Start();
+        module.PlayerProxy.B();
 
         module.Remove(castedNotification.Item);
 
         if (!castedNotification.Silent)
         {
-          module.PlayerProxy.Commit();
+          module.PlayerProxy.D();
         }
 
         var notifyProgress = new ProgressPushScoreNotification();
@@ -72,7 +72,7 @@ namespace Life.Controller.Commands
       }
       finally
       {
-        module.PlayerProxy.Dispose();
+        module.PlayerProxy.c();
       }
     }
 

@@ -86,7 +86,7 @@ namespace Life.Controller.Commands
         if (notification.GetID() == PlayerRewardsNotification.ID)
         {
           var castedNotification = notification as PlayerRewardsNotification;
-          module.PlayerProxy.Start();
+          module.PlayerProxy.B();
 
           switch (castedNotification.RewardType)
           {
@@ -106,19 +106,19 @@ namespace Life.Controller.Commands
 
           if (!castedNotification.Silent)
           {
-            module.PlayerProxy.Commit();
+            module.PlayerProxy.D();
           }
         }
         else
         {
           var castedNotification = notification as PlayerDismissRewardsNotification;
-          module.PlayerProxy.Start();
+          module.PlayerProxy.B();
 
           module.Dismiss(castedNotification.ParentItem, !castedNotification.DoNotNotify);
 
           if (!castedNotification.Silent)
           {
-            module.PlayerProxy.Commit();
+            module.PlayerProxy.D();
           }
         }
 
@@ -133,7 +133,7 @@ namespace Life.Controller.Commands
       }
       finally
       {
-        module.PlayerProxy.Dispose();
+        module.PlayerProxy.c();
       }
     }
 

@@ -52,7 +52,7 @@ namespace Life.Controller.Commands
       try
       {
         var n = notification as PlayerRewardUpfrontNotification;
-        module.PlayerProxy.Start();
+        module.PlayerProxy.B();
 
         var rewards = n.ParentItem.Rewards.UpfrontRewards.Where(r => r.ParentId == n.ParentItem.Id).ToList();
 
@@ -74,7 +74,7 @@ namespace Life.Controller.Commands
       }
       finally
       {
-        module.PlayerProxy.Dispose();
+        module.PlayerProxy.c();
       }
     }
 

@@ -55,13 +55,13 @@ namespace Life.Controller.Commands
       try
       {
         var castedNotification = notification as PlayerSwitchRepositoryNotification;
-        module.PlayerProxy.Start();
+        module.PlayerProxy.B();
 
         module.Switch(castedNotification.Item, castedNotification.Target);
 
         if (!castedNotification.Silent)
         {
-          module.PlayerProxy.Commit();
+          module.PlayerProxy.D();
         }
 
         var notifyProgress = new ProgressPushScoreNotification();
@@ -75,7 +75,7 @@ namespace Life.Controller.Commands
       }
       finally
       {
-        module.PlayerProxy.Dispose();
+        module.PlayerProxy.c();
       }
     }
 

@@ -51,7 +51,7 @@ namespace Life.Controller.Commands
         /// Handles only the invite dialogue notification; anything else is ignored. Errors are
         /// wrapped with their message prefixed.
         /// </summary>
-        public override void A(IControllerNotification notification)
+        public override void Execute(IControllerNotification notification)
         {
             try
             {
@@ -62,7 +62,7 @@ namespace Life.Controller.Commands
                     OpenInviteDialogueJob inviteJob = new OpenInviteDialogueJob();
                     inviteJob.A(inviteDialogueNotification.Network);
                     inviteJob.Notification = inviteDialogueNotification;
-                    module.A(inviteJob);
+                    module.CreateJob(inviteJob);
                 }
             }
             catch (Exception exception)
@@ -81,6 +81,8 @@ namespace Life.Controller.Commands
 
             public SocialOpenInviteDialogueNotification Notification;
 
+            public string Network { get { return A(); } set { A(value); } }
+
             public string A()
             {
                 return network;
@@ -91,23 +93,23 @@ namespace Life.Controller.Commands
                 this.network = network;
             }
 
-            public void A(SocialModule module, ISocialNetworkImplementor implementor)
+            public void OnBegin(SocialModule module, ISocialNetworkImplementor implementor)
             {
-                implementor.A(new Action<SocialResult>(module.A), Notification.InviteEntity);
+                implementor.Invite(new Action<SocialResult>(module.FinishProgress), Notification.InviteEntity);
             }
 
             /// <summary>
             /// Used when the job cannot run; reports Cancel to the module.
             /// </summary>
-            public void A(SocialModule module)
+            public void OnCancel(SocialModule module)
             {
-                module.A(SocialResult.Cancel);
+                module.FinishProgress(SocialResult.Cancel);
             }
 
             /// <summary>
             /// This job never blocks on the implementor's state.
             /// </summary>
-            public bool A(ISocialNetworkImplementor implementor)
+            public bool ShouldProgressEnqueue(ISocialNetworkImplementor implementor)
             {
                 return true;
             }

@@ -30,7 +30,7 @@ namespace Life.Model
 			}
 		}
 
-		public override Type CollectionType
+		public override Type GroupType
 		{
 			get
 			{

@@ -36,7 +36,7 @@ namespace Life.Model
 			hasher = HashHelper.CreateHmacSHA1Hasher(applicationSecret);
 			// Every request made through this factory gets the default headers.
 			SocketHttpRequestFactory socketHttpRequestFactory = new SocketHttpRequestFactory(0);
-			socketHttpRequestFactory.GetDefaultRequestHeaders().Add("x-app-id", applicationId);
+			socketHttpRequestFactory.Headers.Add("x-app-id", applicationId);
 			restClient = new RestClient(socketHttpRequestFactory, baseUri);
 		}
 
@@ -81,7 +81,7 @@ namespace Life.Model
 				uc.Data[Strings.USERKEY] = userMeta.Username;
 			}
 			if (userMeta.LastLogin.HasValue) {
-				uc.Data[Strings.LASTLOGIN] = DateTimeHelper.ToEpochTime(userMeta.LastLogin.Value);
+				uc.Data[Strings.LASTLOGIN] = DateTimeHelper.ToUnixTimeSecs(userMeta.LastLogin.Value);
 			}
 
 			// This overload sends the content body rather than the message itself.

@@ -32,9 +32,9 @@ namespace Life.Model
       return !IsCompleted(itemManager);
     }
 
-    public override System.Type ItemType
+    public override System.Type A()
     {
-      get { return typeof (CampaignItem); }
+      return typeof (CampaignItem);
     }
 
     public CampaignDefinitionGroup CampaignDefinitionGroup
@@ -46,11 +46,11 @@ namespace Life.Model
     /// Adds the definition to its own group and to Roots; a null manager leaves it unowned and
     /// unregistered.
     /// </summary>
-    internal override void owner(DefinitionManager reference)
+    internal override void A(DefinitionManager reference)
     {
       if (reference != null)
       {
-        base.SetOwner(reference);
+        base.a(reference);
         CampaignDefinitionGroup.Add(this);
         reference.Roots.Add(this);
       }

@@ -29,7 +29,7 @@ namespace Life.Model
 			}
 		}
 
-		public override Type CollectionType
+		public override Type GroupType
 		{
 			get
 			{

@@ -74,9 +74,9 @@ namespace Life.Model
       return offerList;
     }
 
-    public override System.Type ItemType
+    public override System.Type A()
     {
-      get { return null; }
+      return null;
     }
 
     public CategoryDefinitionGroup CategoryDefinitionGroup
@@ -84,11 +84,11 @@ namespace Life.Model
       get { return Group == null ? null : Group.Categories; }
     }
 
-    internal override void owner(DefinitionManager reference)
+    internal override void A(DefinitionManager reference)
     {
       if (reference != null)
       {
-        base.SetOwner(reference);
+        base.a(reference);
         CategoryDefinitionGroup.Add(this);
         reference.Roots.Add(this);
       }

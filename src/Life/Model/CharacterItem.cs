@@ -38,12 +38,12 @@ namespace Life.Model
       get { return Group == null ? null : Group.Characters; }
     }
 
-    internal override System.Type[] Includes
+    internal override System.Type[] A()
     {
-      get { return types; }
+      return types;
     }
 
-    internal override ItemManager.PersistenceType persistenceType()
+    internal override ItemManager.PersistenceType a()
     {
       return ItemManager.PersistenceType.NotPersistent;
     }
@@ -52,7 +52,7 @@ namespace Life.Model
     /// When the definition ID is set but the character definition cannot be found, the item is
     /// neither owned nor registered. An ID of zero registers the item without a definition.
     /// </summary>
-    internal override void owner(ItemManager itemManager)
+    internal override void A(ItemManager itemManager)
     {
       if (itemManager != null)
       {
@@ -70,7 +70,7 @@ namespace Life.Model
           }
         }
 
-        base.SetOwner(itemManager);
+        base.a(itemManager);
 
         if (0 < definitionID && itemManager != null)
         {

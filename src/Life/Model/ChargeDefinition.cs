@@ -115,9 +115,9 @@ namespace Life.Model
       return false;
     }
 
-    public override System.Type ItemType
+    public override System.Type A()
     {
-      get { return typeof (ChargeItem); }
+      return typeof (ChargeItem);
     }
 
     public ChargeDefinitionGroup ChargeDefinitionGroup
@@ -125,11 +125,11 @@ namespace Life.Model
       get { return Group == null ? null : Group.Charges; }
     }
 
-    internal override void owner(DefinitionManager itemManager)
+    internal override void A(DefinitionManager itemManager)
     {
       if (itemManager != null)
       {
-        base.SetOwner(itemManager);
+        base.a(itemManager);
         ChargeDefinitionGroup.Add(this);
         itemManager.Roots.Add(this);
       }

@@ -58,7 +58,7 @@ namespace Life.Model
 		}
 
 		/// <inheritdoc/>
-		public override Type CollectionType
+		public override Type GroupType
 		{
 			get { return typeof(List<ChargeItem>); }
 		}

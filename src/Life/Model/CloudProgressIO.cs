@@ -23,7 +23,7 @@ namespace Life.Model
 
 		public CloudProgressIO(params ICloudStorageImplementor[] cloudStorageImplementors)
 		{
-			foreach (var implementor in cloudStorageImplementors.Filter(x => null != x))
+			foreach (var implementor in cloudStorageImplementors.Where(x => null != x))
 			{
 				Add(implementor);
 			}

@@ -140,7 +140,7 @@ namespace Life.Model
 		public DemandItemGroup Group
 		{
 			// This is null until an item manager is attached.
-			get { return this.ItemManager == null ? null : (this.ItemManager).Demands; }
+			get { return this.B() == null ? null : this.B().m(); }
 		}
 		
 		#endregion
@@ -152,7 +152,8 @@ namespace Life.Model
 		/// Gets the type hierarchy of this item.
 		/// </para>
 		/// </summary>
-		internal override global::System.Type[] TypeStack
+		internal override global::System.Type[] A() => TypeStack;
+		internal global::System.Type[] TypeStack
 		{
 			// One static array is shared by every instance, so callers must not modify it.
 			get { return types; }
@@ -167,7 +168,8 @@ namespace Life.Model
 		/// Gets the persistence type which describes how an object shall be persisted.
 		/// </para>
 		/// </summary>
-		internal override ItemManager.PersistenceType PersistenceType
+		internal override ItemManager.PersistenceType a() => PersistenceType;
+		internal ItemManager.PersistenceType PersistenceType
 		{
 			get { return ItemManager.PersistenceType.Archivable; }
 		}
@@ -184,13 +186,13 @@ namespace Life.Model
 		/// <param name="itemManager">
 		/// The <see cref="Life.Model.ItemManager"/> instance this item belongs to.
 		/// </param>
-		internal override void Deserialize(ItemManager itemManager)
+		internal override void A(ItemManager itemManager)
 		{
 			// A null manager leaves the item unattached and unregistered.
 			if (null != (itemManager)) {
 				DemandDefinition definition = null;
-				if (0u < this.DefinitionId) {
-					definition = (itemManager).Definitions.Demands.GetDefinition(this.DefinitionId);
+				if (0u < this.aO) {
+					definition = (itemManager).Definitions.N().A(this.aO);
 					// An id with no matching definition returns before anything is attached, so
 					// the item is neither grouped nor registered. An id of zero skips the lookup
 					// and attaches no definition.
@@ -200,12 +202,12 @@ namespace Life.Model
 				}
 				// The manager must be attached first, because Group reads ItemManager and would be
 				// null before this call.
-				base.AttachItemManager(itemManager);
-				if (0u < this.DefinitionId && null != (itemManager)) {
-					base.AttachDefinition(definition);
+				base.a(itemManager);
+				if (0u < this.aO && null != (itemManager)) {
+					base.A(definition);
 				}
-				(this).Group.AddItem(this);
-				(itemManager).Entities.AddRootItem(this);
+				(this).Group.a(this);
+				itemManager.b().a(this);
 			}
 		}
 		
@@ -237,8 +239,8 @@ namespace Life.Model
 				// The value is stored before listeners are notified, so they read the new value.
 				// An item without a manager raises nothing.
 				AbsenceTimeStartedValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandAbsenceTimeStarted, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandAbsenceTimeStarted, value);
 				}
 			}
 		}
@@ -269,8 +271,8 @@ namespace Life.Model
 			get { return DemandTimeFinishValue; }
 			set {
 				DemandTimeFinishValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeFinish, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeFinish, value);
 				}
 			}
 		}
@@ -298,8 +300,8 @@ namespace Life.Model
 			get { return DemandTimeFinishedValue; }
 			set {
 				DemandTimeFinishedValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeFinished, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeFinished, value);
 				}
 			}
 		}
@@ -315,14 +317,14 @@ namespace Life.Model
 			get {
 				// A QuestId of zero means no quest and never touches the manager. A nonzero id
 				// needs an attached ItemManager, and an id the manager does not know yields null.
-				return 0u < this.QuestId && this.ItemManager.QuestEntities.HasQuestItemId(this.QuestId) ? this.ItemManager.QuestEntities.GetQuestItem(this.QuestId) : null;
+				return 0u < this.QuestId && this.B().QuestEntities.HasQuestItemId(this.QuestId) ? this.B().QuestEntities.GetQuestItem(this.QuestId) : null;
 			}
 			set {
 				// Only the id is stored, so every read looks the quest up again. The event carries
 				// Property.None and no value, unlike the other setters.
 				QuestId = (null != (value)) ? (value).Id : 0u;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.None, null);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.None, null);
 				}
 			}
 		}
@@ -411,8 +413,8 @@ namespace Life.Model
 			get { return DemandTimeStartValue; }
 			set {
 				DemandTimeStartValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeStart, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeStart, value);
 				}
 			}
 		}
@@ -440,8 +442,8 @@ namespace Life.Model
 			get { return ExecutedCountValue; }
 			set {
 				ExecutedCountValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandExecutedCount, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandExecutedCount, value);
 				}
 			}
 		}
@@ -469,8 +471,8 @@ namespace Life.Model
 			get { return AbsenceDurationValue; }
 			set {
 				AbsenceDurationValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandAbsenceDuration, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandAbsenceDuration, value);
 				}
 			}
 		}
@@ -498,8 +500,8 @@ namespace Life.Model
 			get { return RunningDurationValue; }
 			set {
 				RunningDurationValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandRunningDuration, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandRunningDuration, value);
 				}
 			}
 		}

@@ -84,7 +84,7 @@ namespace Life.Model
 		public DemandOfferItemGroup Group
 		{
 			// This is null until an item manager is attached.
-			get { return this.ItemManager == null ? null : (this.ItemManager).DemandOffers; }
+			get { return this.B() == null ? null : this.B().N(); }
 		}
 		
 		#endregion
@@ -96,7 +96,8 @@ namespace Life.Model
 		/// Gets the type hierarchy of this item.
 		/// </para>
 		/// </summary>
-		internal override global::System.Type[] TypeStack
+		internal override global::System.Type[] A() => TypeStack;
+		internal global::System.Type[] TypeStack
 		{
 			// One static array is shared by every instance, so callers must not modify it.
 			get { return types; }
@@ -111,7 +112,8 @@ namespace Life.Model
 		/// Gets the persistence type which describes how an object shall be persisted.
 		/// </para>
 		/// </summary>
-		internal override ItemManager.PersistenceType PersistenceType
+		internal override ItemManager.PersistenceType a() => PersistenceType;
+		internal ItemManager.PersistenceType PersistenceType
 		{
 			get { return ItemManager.PersistenceType.Removable; }
 		}
@@ -128,12 +130,12 @@ namespace Life.Model
 		/// <param name="itemManager">
 		/// The <see cref="Life.Model.ItemManager"/> instance this item belongs to.
 		/// </param>
-		internal override void Deserialize(ItemManager itemManager)
+		internal override void A(ItemManager itemManager)
 		{
 			if (null != (itemManager)) {
 				DemandOfferDefinition definition = null;
-				if (0u < this.DefinitionId) {
-					definition = (itemManager).Definitions.DemandOffers.GetDefinition(this.DefinitionId);
+				if (0u < this.aO) {
+					definition = (itemManager).Definitions.n().A(this.aO);
 					// An id with no matching definition returns before anything is attached, so
 					// the offer is neither grouped nor registered.
 					if (null == definition) {
@@ -142,12 +144,12 @@ namespace Life.Model
 				}
 				// The manager must be attached first, because Group reads ItemManager and would be
 				// null before this call.
-				base.AttachItemManager(itemManager);
-				if (0u < this.DefinitionId && null != (itemManager)) {
-					base.AttachDefinition(definition);
+				base.a(itemManager);
+				if (0u < this.aO && null != (itemManager)) {
+					base.A(definition);
 				}
-				(this).Group.AddItem(this);
-				(itemManager).Entities.AddRootItem(this);
+				(this).Group.a(this);
+				itemManager.b().a(this);
 			}
 		}
 		
@@ -176,8 +178,8 @@ namespace Life.Model
 			get { return DemandOfferDefinitionIdValue; }
 			set {
 				DemandOfferDefinitionIdValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferDefinitionId, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferDefinitionId, value);
 				}
 			}
 		}
@@ -207,8 +209,8 @@ namespace Life.Model
 			get { return CountValue; }
 			set {
 				CountValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferCount, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferCount, value);
 				}
 			}
 		}
@@ -238,8 +240,8 @@ namespace Life.Model
 			get { return ShareValue; }
 			set {
 				ShareValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferShare, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferShare, value);
 				}
 			}
 		}
@@ -270,8 +272,8 @@ namespace Life.Model
 			set {
 				// The value is stored before listeners are notified, so they read the new value.
 				ExecutedValue = value;
-				if ((this).ItemManager != null) {
-					(this).ItemManager.RaiseItemChanged(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferExecuted, value);
+				if (this.B() != null) {
+					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferExecuted, value);
 				}
 			}
 		}

@@ -11,6 +11,6 @@ namespace Life.Model
         /// family filter.
         /// </summary>
         public static IEnumerable<RewardDefinition> A(this IEnumerable<RewardDefinition> items, ItemManager itemManager) => 
-            items.H<RewardDefinition>(reward => (reward.Bp == false) && reward.A(itemManager, new Family[0]));
+            items.Where<RewardDefinition>(reward => (reward.Bp == false) && reward.A(itemManager, new Family[0]));
     }
 }

@@ -43,7 +43,7 @@ namespace Life.Model
 			totalFiles = maxRotations * maxBackups;
 
 			var builder = new StringBuilder();
-            foreach (string subfolder in subfolders.Filter(x => !string.IsNullOrEmpty(x)))
+            foreach (string subfolder in subfolders.Where(x => !string.IsNullOrEmpty(x)))
 			{
 				builder.Append(subfolder).Append(Path.DirectorySeparatorChar);
 			}
@@ -63,7 +63,7 @@ namespace Life.Model
 		public void Load(Action<IEnumerable<IProgressSlot>> callback)
 		{
 			UpdateSlots();
-			callback(slotList.AsEnumerable<IProgressSlot>().Filter(x => x.IsValid));
+			callback(slotList.AsEnumerable<IProgressSlot>().Where(x => x.IsValid));
 		}
 
 		public void Save(Stream dataStream, ProgressMeta metaInfo, IList<ProgressPreferenceItem> preferences, Action<bool, IProgressIO, IProgressSlot> callback)
@@ -110,7 +110,7 @@ namespace Life.Model
 		public void Backup(IEnumerable<ProgressEntity> entities, params string[] subfolders)
 		{
 			var basePath = GetPathWithSubfolders();
-            var subpath = GetPathWithSubfolders(CollectionHelper.Add(subfolders, backupFolder));
+            var subpath = GetPathWithSubfolders(CollectionHelper.Prepend(new[] { backupFolder }, subfolders));
 			IOHelper.CopyDirectory(basePath, subpath, false, FileCheckerHack, true, false);
 		}
 

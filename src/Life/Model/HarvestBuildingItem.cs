@@ -89,7 +89,7 @@ public sealed class HarvestBuildingItem : TileObjectItem
 	/// children.
 	/// </summary>
 	private void A(HarvestBuildingItem item, IDictionary<HarvestBuildingItem, IList<OfferDefinition>> offers, Family family) {
-		foreach (HarvestBuildingItem child in Common.Linq.Enumerable.B<HarvestBuildingItem>((System.Collections.IEnumerable)item.T())) {
+		foreach (HarvestBuildingItem child in Common.Linq.Enumerable.OfType<HarvestBuildingItem>((System.Collections.IEnumerable)item.T())) {
 			offers.Add(child, ((RootDefinition)child.b()).A(family));
 			this.A(child, offers, family);
 		}
@@ -101,7 +101,7 @@ public sealed class HarvestBuildingItem : TileObjectItem
 	/// </summary>
 	public HarvestBuildingItem A(OfferDefinition offerDefinition) {
 		IDictionary<HarvestBuildingItem, IList<OfferDefinition>> offers = this.A(((Data.EntityDefinitionBase)offerDefinition).y);
-		return Common.Linq.Enumerable.b<KeyValuePair<HarvestBuildingItem, IList<OfferDefinition>>>(offers, entry => entry.Value.Contains(offerDefinition)).Key;
+		return Common.Linq.Enumerable.FirstOrDefault<KeyValuePair<HarvestBuildingItem, IList<OfferDefinition>>>(offers, entry => entry.Value.Contains(offerDefinition)).Key;
 	}
 
 	/// <summary>

@@ -77,6 +77,16 @@ namespace Life.Model
             }
         }
 
+        /// <summary>
+        /// Data comes through Add; the path only names the loader, for RemoveLoader.
+        /// </summary>
+        public string Path { get; private set; }
+
+        public void Load(string path)
+        {
+            Path = path;
+        }
+
         public void Add(string locale, byte[] bytes)
         {
             // The default locale is stored under the invariant culture, which is also where the

@@ -2,6 +2,7 @@ using System;
 namespace Life.Model
 {
 	using Common.Maintain;
+	using Logger = global::Common.Maintain.Logger;
 	using System.Reflection;
 
 	/// <summary>

@@ -10,22 +10,22 @@ namespace Life.Model
 	/// </summary>
 	public interface IPaymentImplementor : IDisposable
 	{
-		void Acknowledge (Action<Boolean> process, Func<String, PaymentPurchaseState, Boolean> filter);
+		void Startup (Action<Boolean> process, Func<String, PaymentPurchaseState, Boolean> filter);
 		
-		void Clearance (IEnumerable<String> filter);
+		void PurchaseHistoryRestore (IEnumerable<String> filter);
 
-		void Query (IEnumerable<String> items, Action<PaymentResult, IEnumerable<PaymentProduct>> process);
+		void RequestMerchandiseList (IEnumerable<String> items, Action<PaymentResult, IEnumerable<PaymentProduct>> process);
 
-		void Issue (String identifier, Int32 quantity, String trackingIdentifier);
+		void RequestPurchase (String identifier, Int32 quantity, String trackingIdentifier);
 
-		event Action<PaymentResult, PaymentVerifyData> ReceivedPurchase;
+		event Action<PaymentResult, PaymentVerifyData> PurchaseResult;
 
 		/// <summary>
 		/// This is a Func event, so with several handlers only the last handler's result is
 		/// returned.
 		/// </summary>
-		event Func<String, String, String, PaymentVerifyData> VerifyPurchase;
+		event Func<String, String, String, PaymentVerifyData> PurchaseVerification;
 
-		void PreloadSortiment ();
+		void Cleanup ();
 	}
 }

@@ -9,27 +9,27 @@ namespace Life.Model
 
 	public interface IProgressIO
 	{
-		int MaxRetentionByteSize { get; }
+		int Count { get; }
 
-		void SetupByConfig (ProgressConfig config);
+		void Initialize (ProgressConfig config);
 
 		/// <summary>
 		/// Reports through process with a bool, this IO instance and a slot.
 		/// </summary>
-		void Deserialize (Stream input, ProgressMeta header, IList<ProgressPreferenceItem> options, Action<bool,IProgressIO,IProgressSlot> process);
+		void Save (Stream input, ProgressMeta header, IList<ProgressPreferenceItem> options, Action<bool,IProgressIO,IProgressSlot> process);
 
-		void EnumerateSourceNames (Action<IEnumerable<IProgressSlot>> invokation);
+		void Load (Action<IEnumerable<IProgressSlot>> invokation);
 
 		/// <summary>
 		/// subfolders is a params array and may be empty.
 		/// </summary>
-		void Serialize (IEnumerable<ProgressEntity> items, params string[] subfolders);
+		void Backup (IEnumerable<ProgressEntity> items, params string[] subfolders);
 
 		/// <summary>
 		/// Both out parameters must be assigned even when this returns false.
 		/// </summary>
-		bool IsAvailable (out Stream source, out ProgressSerializationType contentEncoding, params string[] subfolders);
+		bool TryReveal (out Stream source, out ProgressSerializationType contentEncoding, params string[] subfolders);
 
-		void Restart ();
+		void Cleanup ();
 	}
 }

@@ -2,20 +2,20 @@ namespace Life.Model
 {
 	public interface ITrackingImplementor
 	{
-		void IncrementStart(string viewId);
+		void TrackContactId(string viewId);
 		/// <summary>
-		/// IncrementStart takes a view id string, while IncrementCancel takes a long session id.
+		/// TrackContactId takes an id string, while TrackLevel takes a long.
 		/// </summary>
-		void IncrementCancel(long sessionIdenfier);
+		void TrackLevel(long sessionIdenfier);
 	}
 
 	public interface ITrackingPurchaseImplementor : ITrackingImplementor
 	{
-		bool IsPreparedSend { get; }
-		bool Priority(string sessionIdentifier);
+		bool PurchasesTrackingEnabled { get; }
+		bool HasEventTracking(string sessionIdentifier);
 		/// <summary>
 		/// amount is a long, and the currency code is passed separately.
 		/// </summary>
-		void SendPurchase (string sessionIdentifier, string productId, long amount, string currencyCode, string paymentId);
+		void TrackBalanceChangedEvent (string sessionIdentifier, string productId, long amount, string currencyCode, string paymentId);
 	}
 }

@@ -3,7 +3,7 @@ using System;
 namespace Life.Model
 {
 	/// <summary>
-	/// Exposes ItemManager and TransactionManager plus training, restore and reset controls.
+	/// Exposes ItemManager and TransactionManager plus the lock (B), flush (D) and unlock (c) of changes.
 	/// </summary>
 	public interface IUserProxy
 	{
@@ -11,11 +11,11 @@ namespace Life.Model
 
 		TransactionManager TransactionManager { get; }
 
-		Boolean IsTraining ();
+		Boolean B ();
 
-		Boolean IsRestore ();
+		Boolean c ();
 
-		void Reset ();
+		void D ();
 
 		Int64 GetSpan ();
 	}

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using Common;
 using Common.Collection;
-using Common.Linq;
 
 namespace Life.Model
 {

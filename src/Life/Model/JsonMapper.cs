@@ -28,7 +28,7 @@ namespace Life.Model
                     var json = contents[name];
                     // The JSON text is parsed into the list type the group supplies, and each
                     // parsed entry then registers itself with the manager.
-                    var list = JsonMapper.json.A(json, group.b(), null) as IList;
+                    var list = JsonMapper.json.Deserialize(json, group.b(), null) as IList;
                     foreach (var entry in list)
                     {
                         var definition = entry as Data.EntityDefinitionBase;
@@ -48,7 +48,7 @@ namespace Life.Model
         {
             try
             {
-                JsonMapper.json.A(target, content, null);
+                JsonMapper.json.Deserialize(target, content, null);
             }
             catch (Exception)
             {

@@ -350,18 +350,18 @@ namespace Life.Model.Data
         GroupId GroupId { get; }
         int Count { get; }
         System.Type ItemType { get; }
-        System.Type DefinitionType { get; }
+        System.Type GroupType { get; }
     }
 
     public interface IItemGroupCollection : IGroup
     {
-        ItemManager.PersistenceType Persistence { get; }
-        IList GetList();
-        System.Type GetItemType(uint definitionId);
-        System.Type GetDefinitionType(uint definitionId);
-        IEnumerable<RootItem> GetItems(bool includeArchived);
-        void Clear();
-        void Reset();
+        ItemManager.PersistenceType PersistenceType { get; }
+        IList C();
+        IEnumerable<RootItem> A(bool onlyInCategory);
+        void D();
+        void c();
+        System.Type A(uint id);
+        System.Type a(uint id);
     }
 }
 
@@ -374,8 +374,8 @@ namespace Life.Model.Progress
     /// </summary>
     public interface IProgressDeserializer : System.IDisposable
     {
-        bool Deserialize(ItemManager manager, IEnumerable<System.Collections.Generic.KeyValuePair<string, System.IO.Stream>> streams);
-        EntityItemBase GetResult();
+        bool A(ItemManager manager, IEnumerable<System.Collections.Generic.KeyValuePair<string, System.IO.Stream>> streams);
+        EntityItemBase A();
     }
 
     /// <summary>
@@ -384,16 +384,16 @@ namespace Life.Model.Progress
     /// </summary>
     public interface IProgressSerializer : System.IDisposable
     {
-        System.IO.Stream Serialize(System.Collections.IList items);
+        System.IO.Stream A(System.Collections.IList items);
     }
 
     public interface IProgressSlot
     {
         ProgressMeta Meta { get; }
-        string Name { get; }
-        System.IO.Stream Stream { get; }
-        int Index { get; }
-        bool IsEmpty { get; }
+        string DataHash { get; }
+        System.IO.Stream DataStream { get; }
+        int Order { get; }
+        bool IsValid { get; }
         IList<ProgressPreferenceItem> Preferences { get; }
     }
 
@@ -411,7 +411,7 @@ namespace Life.Model.Remote
 {
     public interface IRequestData
     {
-        string Content { get; }
+        string URI { get; }
     }
 }
 
@@ -444,13 +444,16 @@ namespace Life.Unity.Common.Mvc
 {
     public interface IUnityModuleMediator : global::Common.Mvc.IViewMediator, global::Common.Mvc.IViewObserver
     {
-        long Id { get; set; }
-        void Show();
-        void Hide();
-        event System.Action<IUnityModuleMediator> Closed;
+        long LoadingIndex { get; set; }
+        event System.Action<IUnityModuleMediator> LoadFinished;
         UnityViewProxy Facade { get; }
-        void AddComponent(IUnityViewComponent component);
-        void Close();
+        void PublishParameters();
+        void RemoveAllLoadFinishedCallbacks();
+        void OnComponentLoaded(IUnityViewComponent component);
+        void BecomeDeaf();
+        global::Common.Mvc.IController GetController();
+        global::Common.Mvc.IView GetView();
+        T GetProxy<T>() where T : class;
     }
 }
 
@@ -862,17 +865,6 @@ namespace Prime31
 
 namespace SponsorPay
 {
-    public delegate void BrandEngageRequestErrorReceivedHandler(string message);
-    public delegate void BrandEngageRequestResponseReceivedHandler(bool offersAvailable);
-    public delegate void BrandEngageResultHandler(string message);
-    public delegate void DeltaOfCoinsResponseReceivedHandler(double deltaOfCoins, string transactionId);
-    public delegate void ErrorHandler(RequestError error);
-    public delegate void InterstitialRequestErrorReceivedHandler(string message);
-    public delegate void InterstitialRequestResponseReceivedHandler(bool offersAvailable);
-    public delegate void InterstitialStatusCloseHandler(string closeReason);
-    public delegate void InterstitialStatusErrorHandler(string message);
-    public delegate void NativeExceptionHandler(string message);
-    public delegate void OfferWallResultHandler(string message);
 
     public enum SPLogLevel
     {

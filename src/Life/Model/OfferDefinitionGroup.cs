@@ -84,15 +84,15 @@ namespace Life.Model
 
 		#region ItemGroupCollection implementation
 		/// <inheritdoc/>
-		public override Type ItemType
+		public override Type B()
 		{
-			get { return typeof(OfferDefinition); }
+			return typeof(OfferDefinition);
 		}
 
 		/// <inheritdoc/>
-		public override Type CollectionType
+		public override Type b()
 		{
-			get { return typeof(List<OfferDefinition>); }
+			return typeof(List<OfferDefinition>);
 		}
 		#endregion
 	}

@@ -17,7 +17,7 @@ namespace Life.Model
       paymentImplementor = implementor;
       // Purchase results can arrive at any time, so the handler is registered once when the proxy
       // is built.
-      paymentImplementor.A(new Action<PaymentResult, PaymentVerifyData>(this.OnPurchased));
+      paymentImplementor.PurchaseResult += new Action<PaymentResult, PaymentVerifyData>(this.OnPurchased);
     }
 
     /// <summary>
@@ -28,8 +28,8 @@ namespace Life.Model
       IEnumerable<OfferItem> source;
       IEnumerable<string> productIds;
       source = offers;
-      productIds = source.c<OfferItem, string>(new Func<OfferItem, string>(PaymentProxy.GetProductId));
-      paymentImplementor.A(productIds, new Action<PaymentResult, IEnumerable<PaymentProduct>>((result, products) =>
+      productIds = source.Select<OfferItem, string>(new Func<OfferItem, string>(PaymentProxy.GetProductId));
+      paymentImplementor.RequestMerchandiseList(productIds, new Action<PaymentResult, IEnumerable<PaymentProduct>>((result, products) =>
       {
         IView view;
         PaymentRetrievedNotification notification;
@@ -50,7 +50,7 @@ namespace Life.Model
     {
       if (!string.IsNullOrEmpty(payload))
       {
-        paymentImplementor.A(productId, 1, payload);
+        paymentImplementor.RequestPurchase(productId, 1, payload);
       }
       else
       {

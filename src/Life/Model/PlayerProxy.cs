@@ -82,14 +82,14 @@ namespace Life.Model
 		/// Subscribes three handlers to item manager events; the teardown method must remove
 		/// exactly the same three.
 		/// </summary>
-		public override void b()
+		public override void OnRegister()
 		{
 			this.A().B(new Action<ItemManager.Event, ItemManager.NotifyEventArgs>(this.CollectAffectedType));
 			this.A().B(new Action<ItemManager.Event, ItemManager.NotifyEventArgs>(this.TrackExpirationCandidate));
 			this.A().B(new Action<ItemManager.Event, ItemManager.NotifyEventArgs>(this.CheckLevelUp));
 		}
 
-		public override void C()
+		public override void OnRemove()
 		{
 			this.A().b(new Action<ItemManager.Event, ItemManager.NotifyEventArgs>(this.CollectAffectedType));
 			this.A().b(new Action<ItemManager.Event, ItemManager.NotifyEventArgs>(this.TrackExpirationCandidate));
@@ -229,7 +229,7 @@ namespace Life.Model
 			{
 				// Nothing is sent when no change was collected. The set is replaced, not cleared,
 				// because the notification wraps the old set.
-				if (0 < this.changeValueNotificationTypeList.get_Count())
+				if (0 < this.changeValueNotificationTypeList.Count)
 				{
 					base.A().NotifyObservers(new UserUpdateItemValueNotification
 					{
@@ -237,7 +237,7 @@ namespace Life.Model
 					});
 					this.changeValueNotificationTypeList = new EnhancedHashSet<Type>();
 				}
-				if (0 < this.managerEntryNotificationTypeList.get_Count())
+				if (0 < this.managerEntryNotificationTypeList.Count)
 				{
 					base.A().NotifyObservers(new UserUpdateManagerEntryNotification
 					{
@@ -325,9 +325,9 @@ namespace Life.Model
 			System.Threading.Monitor.Enter(obj);
 			try
 			{
-				if (0 < this.expirationCandidates.get_Count())
+				if (0 < this.expirationCandidates.Count)
 				{
-					expiredItems.AddRange(Common.Linq.Enumerable.H<RootItem>(this.expirationCandidates, new Func<RootItem, bool>(this.IsExpired)));
+					expiredItems.AddRange(Common.Linq.Enumerable.Where<RootItem>(this.expirationCandidates, new Func<RootItem, bool>(this.IsExpired)));
 					return 0 < expiredItems.Count;
 				}
 			}
@@ -346,7 +346,7 @@ namespace Life.Model
 			{
 				// Only items with a positive expiry tick that are not resource items become
 				// candidates; adding the same item twice has no effect.
-				foreach (RootItem item in Common.Linq.Enumerable.H<RootItem>(this.A().b(), delegate(RootItem candidate)
+				foreach (RootItem item in Common.Linq.Enumerable.Where<RootItem>(this.A().b(), delegate(RootItem candidate)
 				{
 					if (0L < candidate.e())
 					{

@@ -45,7 +45,7 @@ namespace Life.Model
       System.Threading.Monitor.Enter(syncRoot);
       try
       {
-        return ((IEnumerable)focusList).B<T>().i<T>();
+        return ((IEnumerable)focusList).OfType<T>().ToList<T>();
       }
       finally
       {

@@ -164,7 +164,7 @@ namespace Life.Model
         /// Gets the run-time type of the abstracted <see cref="RootItem"/> for this <see cref="RootDefinition"/>.
         /// </summary>
         /// <returns>The run-time type of the associated <see cref="RootItem"/> instances.</returns>
-        public override Type GetItemType() { return typeof(PlayfieldZoneItem); }
+        public override Type A() { return typeof(PlayfieldZoneItem); }
 
         /// <summary>
         /// Gets the group that contains all playfield zones.
@@ -181,13 +181,13 @@ namespace Life.Model
         /// implementing its abstracted methods.
         /// </summary>
         /// <param name="definitionManager">The <see cref="DefinitionManager"/> this entity definition belongs to.</param>
-        internal override void Associate(DefinitionManager definitionManager)
+        internal override void A(DefinitionManager definitionManager)
         {
             // A null manager leaves the definition unregistered and does nothing.
             if (null != definitionManager)
             {
                 // implement abstract EntityDefinition (gets called when adding EntityDefinition to DefinitionManager)
-                ((EntityDefinitionBase)this).Associate(definitionManager);
+                base.a(definitionManager);
 
                 // call implementations of RootDefinition
                 this.GetPlayfieldZoneDefinitionGroup().Add(this);

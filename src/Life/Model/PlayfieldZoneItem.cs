@@ -64,7 +64,7 @@ namespace Life.Model
         /// bound to any <see cref="ItemManager"/> yet.</returns>
         public PlayfieldZoneItemGroup GetPlayfieldZoneItemGroup()
         {
-            return (null == this.ItemManager) ? null : this.ItemManager.PlayfieldZoneItemGroup;
+            return (null == this.B()) ? null : this.B().h();
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Life.Model
         /// of a specific type along with their respective inheritance parents.
         /// </summary>
         /// <returns>A descending array of <see cref="Type"/> from <see cref="RootItem"/> to this <see cref="RootItem"/>s run-time type.</returns>
-        internal override Type[] GetItemTypes() { return PlayfieldZoneItem.types; }
+        internal override Type[] A() { return PlayfieldZoneItem.types; }
 
         /// <summary>
         /// When overridden, gets the persistence type for this particular <see cref="RootItem"/> derivate which will  affect how
@@ -81,7 +81,7 @@ namespace Life.Model
         /// is called.
         /// </summary>
         /// <returns>The persistence type that defines how instances of this run-time type are persisted in items container files.</returns>
-        internal override ItemManager.PersistenceType GetPersistenceType()
+        internal override ItemManager.PersistenceType a()
         {
             return ItemManager.PersistenceType.Archivable;
         }
@@ -91,7 +91,7 @@ namespace Life.Model
         /// implementing its abstracted methods.
         /// </summary>
         /// <param name="itemManager">The <see cref="ItemManager"/> this entity item belongs to.</param>
-        internal override void Associate(ItemManager itemManager)
+        internal override void A(ItemManager itemManager)
         {
             // A null manager leaves the item unassociated.
             if (null != itemManager)
@@ -100,27 +100,27 @@ namespace Life.Model
                 // A DefinitionId of 0 means the item has no definition, which is allowed. A
                 // non-zero id that does not resolve aborts the whole association before anything
                 // is registered.
-                if (0 < this.DefinitionId)
+                if (0 < this.aO)
                 {
-                    definition = itemManager.Definitions.PlayfieldZones.Get(this.DefinitionId);
+                    definition = itemManager.Definitions.I().A(this.aO);
                     if (null == definition)
                     {
                         return;
                     }
                 }
 
-                ((EntityItemBase)this).Associate(itemManager);
+                base.a(itemManager);
 
                 // The base association runs before the definition is attached, and the item joins
                 // its groups only after both steps.
-                if (0 < this.DefinitionId && null != itemManager)
+                if (0 < this.aO && null != itemManager)
                 {
-                    this.Associate(definition);
+                    this.A(definition);
                 }
 
                 // The item is registered in both the zone item group and the shared Roots group.
-                this.GetPlayfieldZoneItemGroup().Add(this);
-                itemManager.Roots.Add(this);
+                this.GetPlayfieldZoneItemGroup().a(this);
+                itemManager.b().a(this);
             }
         }
         #endregion
@@ -152,9 +152,9 @@ namespace Life.Model
             // new value.
             this.UnlockRewarded = unlockRewarded;
             // With no manager the value is set without any notification.
-            if (null != this.ItemManager)
+            if (null != this.B())
             {
-                this.ItemManager.DispatchNotification(ItemManager.Event.UpdatedValue, this.GetItemTypes(), this, Property.PlayfieldZoneUnlockRewarded, unlockRewarded);
+                this.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.PlayfieldZoneUnlockRewarded, unlockRewarded);
             }
         }
         #endregion

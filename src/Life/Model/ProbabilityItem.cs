@@ -34,11 +34,12 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.Owner == null) ? null : base.Owner.ProbabilityItems;
+				return (base.B() == null) ? null : base.B().M();
 			}
 		}
 
-		internal override Type[] InternalTypes
+		internal override Type[] A() => InternalTypes;
+		internal Type[] InternalTypes
 		{
 			get
 			{
@@ -46,7 +47,8 @@ namespace Life.Model
 			}
 		}
 
-		internal override ItemManager.PersistenceType InternalPersistenceType
+		internal override ItemManager.PersistenceType a() => InternalPersistenceType;
+		internal ItemManager.PersistenceType InternalPersistenceType
 		{
 			get
 			{
@@ -58,28 +60,28 @@ namespace Life.Model
 		/// A nonzero DefinitionId that is not found in the owner's definitions aborts registration
 		/// silently, leaving the item in no group.
 		/// </summary>
-		internal override void InternalRegister(ItemManager owner)
+		internal override void A(ItemManager owner)
 		{
 			if (owner != null)
 			{
 				ProbabilityDefinition probabilityDefinition = null;
-				if (0u < base.DefinitionId)
+				if (0u < base.aO)
 				{
-					probabilityDefinition = owner.Definitions.ProbabilityDefinitions.Find(base.DefinitionId);
+					probabilityDefinition = owner.Definitions.m().A(base.aO);
 					if (null == probabilityDefinition)
 					{
 						return;
 					}
 				}
-				base.InternalRegister(owner);
-				if (0u < base.DefinitionId && owner != null)
+				base.a(owner);
+				if (0u < base.aO && owner != null)
 				{
-					base.InternalSetDefinition(probabilityDefinition);
+					base.A(probabilityDefinition);
 				}
 				// Insertion into the type group comes before the root list, after the base
 				// registration has set Owner.
-				this.ProbabilityItemGroup.InternalInsert(this);
-				owner.RootItems.InternalInsert(this);
+				this.ProbabilityItemGroup.a(this);
+				owner.b().a(this);
 			}
 		}
 

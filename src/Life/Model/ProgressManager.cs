@@ -36,9 +36,9 @@ namespace Life.Model {
         public ProgressManager(ProgressConfig config, SettingManager settings,
                                IProgressIO localHandler, IProgressIO remoteHandler, IProgressIO cloudHandler) {
             // Each handler receives the config before any of them is stored or used.
-            localHandler.A(config);
-            cloudHandler.A(config);
-            remoteHandler.A(config);
+            localHandler.Initialize(config);
+            cloudHandler.Initialize(config);
+            remoteHandler.Initialize(config);
             this.config = config; this.settingManager = settings;
             this.localHandler = localHandler;
             this.cloudHandler = cloudHandler;
@@ -97,7 +97,7 @@ namespace Life.Model {
                 var handler = this.GetHandler(source);
 
                 lock (this.syncRoot) {
-                    var entity = Enumerable.C<ProgressEntity>(this.progressList, item => item.Handler == handler);
+                    var entity = Enumerable.FirstOrDefault<ProgressEntity>(this.progressList, item => item.Handler == handler);
 
                     if (null != entity)
                         return entity.Meta;
@@ -135,7 +135,7 @@ namespace Life.Model {
             lock (this.syncRoot) {
                 // Removes every entity owned by this source's handler, so later loads cannot pick
                 // up its copies.
-                CollectionHelper.A<ProgressEntity>(this.progressList, entity => entity.Handler == handler);
+                CollectionHelper.RemoveAll<ProgressEntity>(this.progressList, entity => entity.Handler == handler);
             }
         }
 
@@ -145,7 +145,7 @@ namespace Life.Model {
         /// </summary>
         public void Initialize(ItemManager manager, Action callback) {
             var state = new FetchState {
-                Counter = new InterlockerCounter(this.localHandler.A() + this.cloudHandler.A() + this.remoteHandler.A()),
+                Counter = new InterlockerCounter(this.localHandler.Count + this.cloudHandler.Count + this.remoteHandler.Count),
                 Callback = callback
             };
 
@@ -253,7 +253,7 @@ namespace Life.Model {
         public void Compare(Action<Boolean, ProgressMeta, ProgressSource> callback, ProgressSource source) {
             lock (this.syncRoot) {
                 var state = new FetchCompareState {
-                    Counter = new InterlockerCounter(this.cloudHandler.A()),
+                    Counter = new InterlockerCounter(this.cloudHandler.Count),
                     Callback = callback,
                     ProgressEntities = new List<ProgressEntity>(),
                     Source = source
@@ -432,8 +432,8 @@ namespace Life.Model {
                 if (null == this.cachedPersistentGroups) {
                     this.cachedPersistentGroups =
                             manager.A().H(
-                                    collection => (ItemManager.PersistenceType.None != collection.Persistence) &&
-                                                  (ItemManager.PersistenceType.Root != collection.Persistence)
+                                    collection => (ItemManager.PersistenceType.None != collection.PersistenceType) &&
+                                                  (ItemManager.PersistenceType.Root != collection.PersistenceType)
                             ).i().AsReadOnly();
                 }
 
@@ -441,7 +441,7 @@ namespace Life.Model {
 
                 for (var i = 0; i < this.cachedPersistentGroups.Count; ++i) {
                     var group = this.cachedPersistentGroups[i];
-                    var items = (System.Collections.IList) group.EntityList;
+                    var items = (System.Collections.IList) group.C();
 
                     table.Add(group, items);
                 }
@@ -452,7 +452,7 @@ namespace Life.Model {
 
         public void CleanJunk(ProgressSource source) {
             var time = DateTime.UtcNow;
-            var weekday = DateTimeHelper.B(time);
+            var weekday = DateTimeHelper.GetWeekOfYear(time);
 
             // Produces a slot from 0 to 13, for example DayOfWeek 3 with an odd helper value gives
             // 3 + 7 = 10, so the key rotates over a two-week cycle.
@@ -461,7 +461,7 @@ namespace Life.Model {
             var key = String.Format(Strings.C4750, target);
 
             lock (this.syncRoot) {
-                this.GetHandler(source).A(this.progressList, key);
+                this.GetHandler(source).Backup(this.progressList, key);
             }
         }
 
@@ -489,8 +489,8 @@ namespace Life.Model {
 
                     var writeHandler = this.GetHandler(targetDestination);
 
-                    if (this.GetHandler(targetOrigin).A(out jsonOrProtobufStream, out serializationType, subfolders)) {
-                        writeHandler.a();
+                    if (this.GetHandler(targetOrigin).TryReveal(out jsonOrProtobufStream, out serializationType, subfolders)) {
+                        writeHandler.Cleanup();
 
                         this.progressList.A(jsonOrProtobufStream, serializationType, 0L, null, this.GetPreferenceItems(), new IProgressIO[] { writeHandler });
                         this.settingManager.A();
@@ -527,7 +527,7 @@ namespace Life.Model {
             lock (this.syncRoot) {
                 var writeHandler = this.GetHandler(destination);
 
-                writeHandler.a();
+                writeHandler.Cleanup();
             }
 
             this.settingManager.C();

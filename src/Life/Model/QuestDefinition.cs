@@ -80,7 +80,7 @@ namespace Life.Model
         /// Gets the run-time type of the abstracted <see cref="RootItem"/> for this <see cref="RootDefinition"/>.
         /// </summary>
         /// <returns>The run-time type of the associated <see cref="RootItem"/> instances.</returns>
-        public override Type GetItemType() { return typeof(QuestItem); }
+        public override Type A() { return typeof(QuestItem); }
 
         /// <summary>
         /// Gets the group that contains all quest definitions.
@@ -97,13 +97,13 @@ namespace Life.Model
         /// implementing its abstracted methods.
         /// </summary>
         /// <param name="definitionManager">The <see cref="DefinitionManager"/> this entity definition belongs to.</param>
-        internal override void Associate(DefinitionManager definitionManager)
+        internal override void A(DefinitionManager definitionManager)
         {
             // A null manager leaves the quest unregistered.
             if (null != definitionManager)
             {
                 // Implement abstract EntityDefinition (gets called when adding EntityDefinition to DefinitionManager)
-                ((EntityDefinitionBase)this).Associate(definitionManager);
+                base.a(definitionManager);
 
                 // Call implementations of RootDefinition
                 this.GetQuestDefinitionGroup().Add(this);

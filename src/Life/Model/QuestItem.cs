@@ -112,32 +112,30 @@ namespace Life.Model
         /// The cast is done once and cached. A definition that is not a QuestDefinition throws
         /// InvalidCastException on first access.
         /// </summary>
-        public QuestDefinition CastedDefinition
+        public QuestDefinition c()
         {
-            get
-            {
                 if (null == this.castedDefinition)
                 {
                     this.castedDefinition = (QuestDefinition)this.definition;
                 }
                 return this.castedDefinition;
-            }
         }
 
         public QuestItemGroup QuestItemGroup
         {
             get
             {
-                return (base.ManagerItemGroup != null) ? base.ManagerItemGroup.QuestItemGroup : null;
+                return (base.B() != null) ? base.B().J() : null;
             }
         }
 
-        internal override Type[] GetTypes()
+        internal override Type[] A() => GetTypes();
+        internal Type[] GetTypes()
         {
             return QuestItem.types;
         }
 
-        internal override ItemManager.PersistenceType GetPersistenceType()
+        internal override ItemManager.PersistenceType a()
         {
             return ItemManager.PersistenceType.Archivable;
         }
@@ -147,28 +145,28 @@ namespace Life.Model
         /// base call. The quest is then never added to its group or to the roots. An id of 0 skips
         /// the lookup, and the item is still registered.
         /// </summary>
-        internal override void ApplyLivingEntity(ItemManager itemManager)
+        internal override void A(ItemManager itemManager)
         {
             if (itemManager != null)
             {
                 QuestDefinition questDefinition = null;
-                if (0u < base.DefinitionCasted)
+                if (0u < base.aO)
                 {
-                    questDefinition = itemManager.Definitions.QuestDefinitionManager.GetByID(base.DefinitionCasted);
+                    questDefinition = itemManager.Definitions.J().A(base.aO);
                     if (null == questDefinition)
                     {
                         return;
                     }
                 }
-                base.ApplyLivingEntity(itemManager);
-                if (0u < base.DefinitionCasted && itemManager != null)
+                base.a(itemManager);
+                if (0u < base.aO && itemManager != null)
                 {
-                    base.ApplyDefinition(questDefinition);
+                    base.A(questDefinition);
                 }
                 // This relies on the base call having attached a ManagerItemGroup. QuestItemGroup
                 // gives null when there is none.
-                this.QuestItemGroup.AddItem(this);
-                itemManager.Roots.AddRootItem(this);
+                this.QuestItemGroup.a(this);
+                itemManager.b().a(this);
             }
         }
 
@@ -205,9 +203,9 @@ namespace Life.Model
         public void SetQuestTimeFinish(long value)
         {
             this.QuestTimeFinishInternal = value;
-            if (base.ManagerItemGroup != null)
+            if (base.B() != null)
             {
-                base.ManagerItemGroup.SendEvent(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeFinish, value);
+                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeFinish, value);
             }
         }
 
@@ -235,9 +233,9 @@ namespace Life.Model
         public void SetQuestTimeFinished(long value)
         {
             this.QuestTimeFinishedInternal = value;
-            if (base.ManagerItemGroup != null)
+            if (base.B() != null)
             {
-                base.ManagerItemGroup.SendEvent(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeFinished, value);
+                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeFinished, value);
             }
         }
 
@@ -269,9 +267,9 @@ namespace Life.Model
         public void SetQuestResult(bool? value)
         {
             this.QuestResultInternal = value;
-            if (base.ManagerItemGroup != null)
+            if (base.B() != null)
             {
-                base.ManagerItemGroup.SendEvent(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestResult, value);
+                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestResult, value);
             }
         }
 
@@ -303,9 +301,9 @@ namespace Life.Model
         public void SetQuestFinishedCount(uint value)
         {
             this.QuestFinishedCountInternal = value;
-            if (base.ManagerItemGroup != null)
+            if (base.B() != null)
             {
-                base.ManagerItemGroup.SendEvent(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestFinishedCount, value);
+                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestFinishedCount, value);
             }
         }
 
@@ -333,9 +331,9 @@ namespace Life.Model
         public void SetQuestTimeStart(long value)
         {
             this.QuestTimeStartInternal = value;
-            if (base.ManagerItemGroup != null)
+            if (base.B() != null)
             {
-                base.ManagerItemGroup.SendEvent(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeStart, value);
+                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeStart, value);
             }
         }
 
@@ -423,9 +421,9 @@ namespace Life.Model
         public void SetQuestTimeDeclined(long value)
         {
             this.QuestTimeDeclinedInternal = value;
-            if (base.ManagerItemGroup != null)
+            if (base.B() != null)
             {
-                base.ManagerItemGroup.SendEvent(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeDeclined, value);
+                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeDeclined, value);
             }
         }
 
@@ -507,9 +505,9 @@ namespace Life.Model
         public void SetQuestFirstStartRewarded(long value)
         {
             this.QuestFirstStartRewardedInternal = value;
-            if (base.ManagerItemGroup != null)
+            if (base.B() != null)
             {
-                base.ManagerItemGroup.SendEvent(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestFirstStartRewarded, value);
+                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestFirstStartRewarded, value);
             }
         }
     }

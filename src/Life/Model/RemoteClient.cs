@@ -203,7 +203,7 @@ namespace Life.Model {
                 SessionId = metaData.SessionId,
 
                 Index = (int)System.Threading.Interlocked.Increment(ref requestCounter),
-                TimeStamp = Common.Utility.DateTimeHelper.GetUtcNowUnixTimeStamp(),
+                TimeStamp = Common.Utility.DateTimeHelper.NowInSeconds(),
                 Data = requestData
             };
 

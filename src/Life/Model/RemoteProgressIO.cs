@@ -91,8 +91,8 @@ namespace Life.Model
 				// Only the last MaxBackups local saves are zipped, renumbered from 0, with
 				// compression turned off.
 				foreach (var entity in entities
-				         .Filter(x => x.GetProvider() is FileSystemProgressIO)
-				         .Last<ProgressEntity>(MaxBackups))
+				         .Where(x => x.GetProvider() is FileSystemProgressIO)
+				         .TakeLast<ProgressEntity>(MaxBackups))
 				{
 					var packedStream = SignaturePacker.Pack(config, entity.GetMeta(), null, true, entity.GetConvertedStream());
 					zipFile.AddEntry(string.Format(config.DefaultFileFormat, order, config.DefaultContainerSuffix), packedStream);

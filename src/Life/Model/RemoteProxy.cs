@@ -33,12 +33,12 @@ namespace Life.Model
 			this.remoteValue = value;
 		}
 
-		public override void b()
+		public override void OnRegister()
 		{
 			this.remoteQueueRunner.A();
 		}
 
-		public override void C()
+		public override void OnRemove()
 		{
 			// The null check lets teardown run even when construction failed before the runner was
 			// assigned.
@@ -85,7 +85,7 @@ namespace Life.Model
 			remoteClient.A(response);
 			// Only status 200 counts as OK; any other code, including other 2xx codes, is reported
 			// as Error.
-			RemoteResult result = ((int)response.B() != 200) ? RemoteResult.Error : RemoteResult.OK;
+			RemoteResult result = ((int)response.StatusCode != 200) ? RemoteResult.Error : RemoteResult.OK;
 			this.A().NotifyObservers(new RemoteDataFiredNotification
 			{
 				RawBody = rawBody,
@@ -124,11 +124,11 @@ namespace Life.Model
 				// into Error.
 				byte[] array = ((MemoryStream)stream).ToArray();
 				RestResponseMessage restResponseMessage = remoteClient.A(binaryData.A(), binaryData, array);
-				if (!restResponseMessage.A())
+				if (!restResponseMessage.HasContent)
 				{
 					result = RemoteResult.NoConnection;
 				}
-				else if (!restResponseMessage.E())
+				else if (!restResponseMessage.IsError)
 				{
 					result = RemoteResult.OK;
 				}
@@ -156,15 +156,15 @@ namespace Life.Model
 					Value = value
 				};
 				RestResponseMessage restResponseMessage = remoteClient.a(binaryData.A(), binaryData);
-				if (!restResponseMessage.A())
+				if (!restResponseMessage.HasContent)
 				{
 					result = RemoteResult.NoConnection;
 				}
-				else if (!restResponseMessage.E())
+				else if (!restResponseMessage.IsError)
 				{
 					// The stream wraps the response bytes and starts at position 0.
-					stream = new MemoryStream(restResponseMessage.D<byte[]>());
-					metaInfo = restResponseMessage.a().Get(za.bhw.FV());
+					stream = new MemoryStream(restResponseMessage.ReadAs<byte[]>());
+					metaInfo = restResponseMessage.Headers.Get(za.bhw.FV());
 					result = RemoteResult.OK;
 				}
 			}

@@ -1,5 +1,6 @@
 using Common;
 using Common.Collection;
+using Common.Linq;
 using Common.Serialization;
 using Common.Utility;
 using Life.Model.Data;
@@ -93,16 +94,17 @@ namespace Life.Model
         {
             get
             {
-                return (base.ManagerItemGroup != null) ? base.ManagerItemGroup.RepositoryItemGroup : null;
+                return (base.B() != null) ? base.B().D() : null;
             }
         }
 
-        internal override Type[] GetTypes()
+        internal override Type[] A() => GetTypes();
+        internal Type[] GetTypes()
         {
             return RepositoryItem.types;
         }
 
-        internal override ItemManager.PersistenceType GetPersistenceType()
+        internal override ItemManager.PersistenceType a()
         {
             return ItemManager.PersistenceType.Archivable;
         }
@@ -111,26 +113,26 @@ namespace Life.Model
         /// An unknown non-zero definition id stops this before registration, the same way it does
         /// in QuestItem.
         /// </summary>
-        internal override void ApplyLivingEntity(ItemManager itemManager)
+        internal override void A(ItemManager itemManager)
         {
             if (itemManager != null)
             {
                 RepositoryDefinition definition = null;
-                if (0u < base.DefinitionCasted)
+                if (0u < base.aO)
                 {
-                    definition = itemManager.Definitions.RepositoryDefinitionManager.GetByID(base.DefinitionCasted);
+                    definition = itemManager.Definitions.C().A(base.aO);
                     if (null == definition)
                     {
                         return;
                     }
                 }
-                base.ApplyLivingEntity(itemManager);
-                if (0u < base.DefinitionCasted && itemManager != null)
+                base.a(itemManager);
+                if (0u < base.aO && itemManager != null)
                 {
-                    base.ApplyDefinition(definition);
+                    base.A(definition);
                 }
-                this.RepositoryItemGroup.AddItem(this);
-                itemManager.Roots.AddRootItem(this);
+                this.RepositoryItemGroup.a(this);
+                itemManager.b().a(this);
             }
         }
 

@@ -244,7 +244,7 @@ namespace Life.Model{
         /// <param name="itemManager"></param>
         /// <param name="calculator"></param>
         /// <returns></returns>
-        public bool IsMet(ItemManager itemManager, Func<RequirementDefinition, long> calculator = null){
+        public bool A(ItemManager itemManager, Func<RequirementDefinition, long> calculator = null){
             if(null == itemManager)
                 throw new ArgumentNullException("itemManager");
 
@@ -265,7 +265,7 @@ namespace Life.Model{
             // parent is never rescued by its sub-requirements.
             if (result && 0 < SubRequirements.Count) {
                 foreach (var requirementDefinition in SubRequirements) {
-                    var subResult = requirementDefinition.IsMet(itemManager, calculator);
+                    var subResult = requirementDefinition.A(itemManager, calculator);
 
                     // In OR mode the first satisfied sub-requirement decides true, and the
                     // remaining ones are not evaluated.
@@ -302,7 +302,7 @@ namespace Life.Model{
         /// Returns always null, requirements can deal with any type of items.
         /// </summary>
         /// <returns></returns>
-        public override Type GetObservableRootItemType() {
+        public override Type A() {
             return null;
         }
 
@@ -315,11 +315,11 @@ namespace Life.Model{
             return null == Manager?null:Manager.RequirementDefinitionsGroup;
         }
 
-        internal override void SetManager(DefinitionManager definitionManager) {
+        internal override void A(DefinitionManager definitionManager) {
             // The master must be set first, because the group lookup and Manager both read it. A
             // null manager leaves the definition unregistered.
             if (null != definitionManager) {
-                this.SetMaster(definitionManager);
+                base.a(definitionManager);
                 GetDefinitionRequirementGroup().AddDefinition(this);
                 Manager.RootDefinitionsCollection.Add(this);
             }

@@ -104,7 +104,7 @@ namespace Life.Model {
         /// Returns always typeof(ResourceItem).
         /// </summary>
         /// <returns></returns>
-        public override Type GetObservableRootItemType() {
+        public override Type A() {
             return typeof(ResourceItem);
         }
 
@@ -118,10 +118,10 @@ namespace Life.Model {
             return this.GetMaster() == null ? null : ((DefinitionManager)this.GetMaster()).ResourceDefinitionsGroup;
         }
 
-        internal override void SetManager(DefinitionManager definitionManager) {
+        internal override void A(DefinitionManager definitionManager) {
             // SetMaster must precede the group lookup, which returns null without a master.
             if (null != definitionManager) {
-                SetMaster(definitionManager);
+                base.a(definitionManager);
                 this.GetDefinitionResourceGroup().AddDefinition(this);
                 this.Manager.RootDefinitionsCollection.Add(this);
             }

@@ -78,7 +78,8 @@ namespace Life.Model {
         /// Returns the type this item has.
         /// </summary>
         /// <returns></returns>
-        internal override Type[] GetItemType() {
+        internal override Type[] A() => GetItemType();
+        internal Type[] GetItemType() {
             return types;
         }
 
@@ -86,11 +87,11 @@ namespace Life.Model {
         /// Returns the supported persistence type.
         /// </summary>
         /// <returns></returns>
-        internal override ItemManager.PersistenceType GetPersistenceType() {
+        internal override ItemManager.PersistenceType a() {
             return ItemManager.PersistenceType.UniqueRemovable;
         }
 
-        internal override void SetManager(ItemManager itemManager) {
+        internal override void A(ItemManager itemManager) {
             // A null manager leaves the item detached, and so does a non-zero definition id that
             // cannot be resolved; the item is then not added to any collection.
             if (itemManager == null) return;
@@ -103,13 +104,13 @@ namespace Life.Model {
             }
             // The master is set before SetDefinition and GetItemGroup, which depends on it. An
             // item with id 0 keeps its current definition.
-            this.SetMaster(itemManager);
+            base.a(itemManager);
             if (this.ItemDefinitionId > 0 && null != itemManager) {
                 SetDefinition(itemDefinition);
             }
             // The item is registered in both the resource collection and the general item
             // collection.
-            this.GetItemGroup().AddItem(this);
+            this.GetItemGroup().a(this);
             this.Manager.RootItemsCollection.Add(this);
         }
 

@@ -23,13 +23,13 @@ namespace Life.Model
 		}
 
 		/// <inheritdoc/>
-		protected internal override ResourceItem AddItem(ResourceItem item)
+		protected internal override ResourceItem GetUniqueRemovableItemRef(ResourceItem item)
 		{
 			lock (SyncRoot)
 			{
-				var addedItem = base.AddItem(item);
+				var addedItem = base.GetUniqueRemovableItemRef(item);
 
-				// A different identifier means base.AddItem returned an existing item, so the
+				// A different identifier means the base returned an existing item, so the
 				// incoming amount is moved onto it, capped like any other addition.
 				if (item.Identifier != addedItem.Identifier)
 				{
@@ -267,7 +267,7 @@ namespace Life.Model
 		}
 
 		/// <inheritdoc/>
-		public override Type CollectionType
+		public override Type GroupType
 		{
 			get { return typeof(List<ResourceItem>); }
 		}

@@ -159,7 +159,7 @@ namespace Life.Model {
 
 			// Only the first reward item whose linked id matches is removed; any further
 			// duplicates stay until the next call.
-			var item = Enumerable.C<RewardItem>(itemManager.d(), (i) => i.d() == itemId);
+			var item = Enumerable.FirstOrDefault<RewardItem>(itemManager.d(), (i) => i.RewardSourceItemId == itemId);
 			if (null != item) {
 				Log.Severe(za.bhw.vw(), za.bhw.WY(), itemId, item);
 				// Removed by the item's own id, not by the linked item id that was searched for.

@@ -46,11 +46,12 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.Owner == null) ? null : base.Owner.RewardItems;
+				return (base.B() == null) ? null : base.B().d();
 			}
 		}
 
-		internal override Type[] InternalTypes
+		internal override Type[] A() => InternalTypes;
+		internal Type[] InternalTypes
 		{
 			get
 			{
@@ -58,7 +59,8 @@ namespace Life.Model
 			}
 		}
 
-		internal override ItemManager.PersistenceType InternalPersistenceType
+		internal override ItemManager.PersistenceType a() => InternalPersistenceType;
+		internal ItemManager.PersistenceType InternalPersistenceType
 		{
 			get
 			{
@@ -70,26 +72,26 @@ namespace Life.Model
 		/// Looks up the definition before base registration, so an unknown nonzero id leaves the
 		/// item wholly unregistered.
 		/// </summary>
-		internal override void InternalRegister(ItemManager owner)
+		internal override void A(ItemManager owner)
 		{
 			if (owner != null)
 			{
 				RewardDefinition rewardDefinition = null;
-				if (0u < base.DefinitionId)
+				if (0u < base.aO)
 				{
-					rewardDefinition = owner.Definitions.RewardDefinitions.Find(base.DefinitionId);
+					rewardDefinition = owner.Definitions.D().A(base.aO);
 					if (null == rewardDefinition)
 					{
 						return;
 					}
 				}
-				base.InternalRegister(owner);
-				if (0u < base.DefinitionId && owner != null)
+				base.a(owner);
+				if (0u < base.aO && owner != null)
 				{
-					base.InternalSetDefinition(rewardDefinition);
+					base.A(rewardDefinition);
 				}
-				this.RewardItemGroup.InternalInsert(this);
-				owner.RootItems.InternalInsert(this);
+				this.RewardItemGroup.a(this);
+				owner.b().a(this);
 			}
 		}
 
@@ -175,9 +177,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalGainedAmount = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainedAmount, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainedAmount, value);
 				}
 			}
 		}
@@ -191,9 +193,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalRewardSourceItemId = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardRewardSourceItemId, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardRewardSourceItemId, value);
 				}
 			}
 		}
@@ -207,9 +209,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalGainedItemId = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainedItemId, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainedItemId, value);
 				}
 			}
 		}
@@ -223,9 +225,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalRewardType = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardRewardType, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardRewardType, value);
 				}
 			}
 		}
@@ -239,9 +241,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalGainUpfrontDefinitionId = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainUpfrontDefinitionId, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainUpfrontDefinitionId, value);
 				}
 			}
 		}

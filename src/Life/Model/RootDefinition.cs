@@ -238,7 +238,7 @@ namespace Life.Model {
 		/// <param name="itemManager">The item manager performing the test.</param>
 		/// <param name="requirementFamilies">Is ignored if empty, can be both RequirementProgression and RequirementState.</param>
 		/// <returns>true, means capable.</returns>
-		public bool AreRequirementsMet(ItemManager itemManager, params Family[] requirementFamilies) {
+		public bool A(ItemManager itemManager, params Family[] requirementFamilies) {
 			#region Contracts
 			
 			if (null == itemManager) {
@@ -251,7 +251,7 @@ namespace Life.Model {
 				foreach (var requirement in RequirementsList) {
 					// An empty family list checks every requirement; otherwise only requirements
 					// of a listed family are checked.
-					if (requirementFamilies.Length == 0 || Enumerable.A<Family>(requirementFamilies, ((Life.Model.Data.EntityDefinitionBase)requirement).y)) {
+					if (requirementFamilies.Length == 0 || Enumerable.Contains<Family>(requirementFamilies, ((Life.Model.Data.EntityDefinitionBase)requirement).y)) {
 						// Stops at the first unmet requirement; a definition with no requirements
 						// always passes.
 						if (!requirement.A(itemManager, (Func<RequirementDefinition, long>)null)) {
@@ -269,7 +269,7 @@ namespace Life.Model {
 		/// </summary>
 		/// <param name="family">Family</param>
 		/// <returns>A read-only list of <see cref="OfferDefinition"/>.</returns>
-		public IList<OfferDefinition> GetOwningOfferDefinitions(Family family) {
+		public IList<OfferDefinition> A(Family family) {
 			IList<OfferDefinition> cachedResult;
 			var id = new FamilyId(family);
 
@@ -279,7 +279,7 @@ namespace Life.Model {
 				if (!cacheOfferListByFamily.TryGetValue(id, out cachedResult)) {
 					var cacheOwners = OwningOfferDefinitions;
 					// Filtered by the family of each owning offer, not of this definition.
-					cachedResult = Enumerable.i<OfferDefinition>(Enumerable.H<OfferDefinition>(cacheOwners, o => ((Life.Model.Data.EntityDefinitionBase)o).y == family)).AsReadOnly();
+					cachedResult = Enumerable.ToList<OfferDefinition>(Enumerable.Where<OfferDefinition>(cacheOwners, o => ((Life.Model.Data.EntityDefinitionBase)o).y == family)).AsReadOnly();
 					// Each result is stored on first request and never refreshed, so offers added
 					// later are not reflected.
 					cacheOfferListByFamily.Add(id, cachedResult);
@@ -298,7 +298,7 @@ namespace Life.Model {
 				if (null == cacheOwningOfferDefinitons) {
 					// Scans every offer definition once; the result is kept for the lifetime of
 					// this definition.
-					cacheOwningOfferDefinitons = Enumerable.i<OfferDefinition>(Enumerable.H<OfferDefinition>(((Life.Model.Data.DefinitionGroupCollection<OfferDefinition>)base.B().G()).C(), IsIncludedIn)).AsReadOnly();
+					cacheOwningOfferDefinitons = Enumerable.ToList<OfferDefinition>(Enumerable.Where<OfferDefinition>(((Life.Model.Data.DefinitionGroupCollection<OfferDefinition>)base.B().G()).C(), IsIncludedIn)).AsReadOnly();
 				}
 				return cacheOwningOfferDefinitons;
 			}

@@ -153,11 +153,11 @@ namespace Life.Model {
 		public IEnumerable<RewardItem> GetRewards() {
 			// Enumerated lazily, so the rewards are read from the manager each time the result is
 			// iterated.
-			return Enumerable.H<RewardItem>(base.B().d(), IsRewardOf);
+			return Enumerable.Where<RewardItem>(base.B().d(), IsRewardOf);
 		}
 
 		private bool IsRewardOf(RewardItem reward) {
-			return base.an == reward.d();
+			return base.an == reward.RewardSourceItemId;
 		}
 
 		/// <summary>
@@ -168,7 +168,7 @@ namespace Life.Model {
 		public bool AreRequirementsMet(ItemManager itemManager) {
 			// Only state and progression requirements count; other families are ignored, unlike
 			// the definition's check, which can run all of them.
-			return !Enumerable.a<RequirementDefinition>(Definition.RequirementsList,
+			return !Enumerable.Any<RequirementDefinition>(Definition.RequirementsList,
 				x => (((Life.Model.Data.EntityDefinitionBase)x).y == Family.RequirementState || ((Life.Model.Data.EntityDefinitionBase)x).y == Family.RequirementProgression)
 					&& !x.A(itemManager, (Func<RequirementDefinition, long>)null));
 		}
@@ -176,7 +176,7 @@ namespace Life.Model {
 		/// <summary>
 		/// Returns the check if this item is Archived
 		/// </summary>		
-		public bool IsArchived() {
+		public bool b() {
 			// Any positive time means archived; zero or negative means not archived.
 			return 0 < ArchivedTime;
 		}

@@ -36,11 +36,12 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.Owner == null) ? null : base.Owner.StreetItems;
+				return (((Data.EntityItemBase)this).B() == null) ? null : ((Data.EntityItemBase)this).B().F();
 			}
 		}
 
-		internal override Type[] InternalTypes
+		internal override Type[] A() => InternalTypes;
+		internal Type[] InternalTypes
 		{
 			get
 			{
@@ -48,7 +49,8 @@ namespace Life.Model
 			}
 		}
 
-		internal override ItemManager.PersistenceType InternalPersistenceType
+		internal override ItemManager.PersistenceType a() => InternalPersistenceType;
+		internal ItemManager.PersistenceType InternalPersistenceType
 		{
 			get
 			{
@@ -56,29 +58,29 @@ namespace Life.Model
 			}
 		}
 
-		internal override void InternalRegister(ItemManager owner)
+		internal override void A(ItemManager owner)
 		{
 			if (owner != null)
 			{
 				StreetDefinition streetDefinition = null;
-				if (0u < base.DefinitionId)
+				if (0u < base.aO)
 				{
-					streetDefinition = owner.Definitions.StreetDefinitions.Find(base.DefinitionId);
+					streetDefinition = owner.Definitions.F().A(base.aO);
 					if (null == streetDefinition)
 					{
 						return;
 					}
 				}
-				base.InternalRegister(owner);
-				if (0u < base.DefinitionId && owner != null)
+				base.a(owner);
+				if (0u < base.aO && owner != null)
 				{
-					base.InternalSetDefinition(streetDefinition);
+					base.A(streetDefinition);
 				}
 				// The group order runs from most to least specific, matching the types array only
 				// in that all three appear.
-				this.StreetItemGroup.InternalInsert(this);
-				owner.TileObjectItems.InternalInsert(this);
-				owner.RootItems.InternalInsert(this);
+				this.StreetItemGroup.a(this);
+				owner.G().a(this);
+				owner.b().a(this);
 			}
 		}
 

@@ -99,9 +99,9 @@ namespace Life.Model
 			return base.IsCompleted(itemManager, getRequirmentCompleteTime(this));
 		}
 
-		public override Type EntityType
+		public override Type A()
 		{
-			get { return null; }
+			return null;
 		}
 
 		/// <summary>
@@ -118,13 +118,13 @@ namespace Life.Model
 		/// <remarks>
 		/// Adds the definition to the manager.
 		/// </remarks>
-		internal override void AddSelfToManager(DefinitionManager manager)
+		internal override void A(DefinitionManager manager)
 		{
 			if (manager != null)
 			{
 				// The root must be set before Group is read below, because Group resolves through
 				// DefinitionRoot and would be null otherwise.
-				AddToDefinitionRoot(manager);
+				base.a(manager);
 				//Set the group to which the entity definition belongs.
 				Group.Add(this);
 				//add created definition to the requirement manager

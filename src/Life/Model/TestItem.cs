@@ -52,11 +52,12 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.Owner == null) ? null : base.Owner.TestItems;
+				return (base.B() == null) ? null : base.B().I();
 			}
 		}
 
-		internal override Type[] InternalTypes
+		internal override Type[] A() => InternalTypes;
+		internal Type[] InternalTypes
 		{
 			get
 			{
@@ -64,7 +65,8 @@ namespace Life.Model
 			}
 		}
 
-		internal override ItemManager.PersistenceType InternalPersistenceType
+		internal override ItemManager.PersistenceType a() => InternalPersistenceType;
+		internal ItemManager.PersistenceType InternalPersistenceType
 		{
 			get
 			{
@@ -72,26 +74,26 @@ namespace Life.Model
 			}
 		}
 
-		internal override void InternalRegister(ItemManager owner)
+		internal override void A(ItemManager owner)
 		{
 			if (owner != null)
 			{
 				TestDefinition testDefinition = null;
-				if (0u < base.DefinitionId)
+				if (0u < base.aO)
 				{
-					testDefinition = owner.Definitions.TestDefinitions.Find(base.DefinitionId);
+					testDefinition = owner.Definitions.i().A(base.aO);
 					if (null == testDefinition)
 					{
 						return;
 					}
 				}
-				base.InternalRegister(owner);
-				if (0u < base.DefinitionId && owner != null)
+				base.a(owner);
+				if (0u < base.aO && owner != null)
 				{
-					base.InternalSetDefinition(testDefinition);
+					base.A(testDefinition);
 				}
-				this.TestItemGroup.InternalInsert(this);
-				owner.RootItems.InternalInsert(this);
+				this.TestItemGroup.a(this);
+				owner.b().a(this);
 			}
 		}
 
@@ -138,9 +140,9 @@ namespace Life.Model
 		{
 			get
 			{
-				if (0u < this.InternalTestResourceId && base.Owner.ResourceItems.IsValidId(this.InternalTestResourceId))
+				if (0u < this.InternalTestResourceId && base.B().C().IsValidId(this.InternalTestResourceId))
 				{
-					return base.Owner.ResourceItems[this.InternalTestResourceId];
+					return base.B().C()[this.InternalTestResourceId];
 				}
 				return null;
 			}
@@ -149,9 +151,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalTestResourceId = ((null != value) ? value.InternalId : 0u);
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.None, null);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.None, null);
 				}
 			}
 		}
@@ -191,9 +193,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalTestDescriptorValue = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TestTestDescriptorValue, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TestTestDescriptorValue, value);
 				}
 			}
 		}

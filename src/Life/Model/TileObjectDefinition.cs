@@ -56,7 +56,7 @@ namespace Life.Model
         /// If ap is zero or less there is no limit, so this never reports a breach. Throws if
         /// quantity is zero, but a negative quantity is allowed.
         /// </summary>
-        public override bool A( ItemManager itemManager, int quantity )
+        public override bool ExceedsLimit( ItemManager itemManager, int quantity )
         {
             if( null == itemManager )
             {
@@ -71,7 +71,7 @@ namespace Life.Model
                 return false;
             }
             var current = itemManager.G().A( this, true );
-            var num = Enumerable.B<TileObjectItem>( current, c => c.E() );
+            var num = Enumerable.Sum<TileObjectItem>( current, c => c.E() );
             return ap < num + quantity;
         }
 
@@ -135,9 +135,9 @@ namespace Life.Model
             var objects = ((RepositoryItem)playfield).b();
             if( !includeChildren )
             {
-                return Enumerable.A<TileObjectItem>( ( Enumerable.H<RootItem>( objects, IsOfThisDefinition ) ) );
+                return Enumerable.Cast<TileObjectItem>( ( Enumerable.Where<RootItem>( objects, IsOfThisDefinition ) ) );
             }
-            var result = Enumerable.A<TileObjectItem>( ( Enumerable.H<RootItem>( objects, IsOfThisDefinitionOrHoldsIt ) ) );
+            var result = Enumerable.Cast<TileObjectItem>( ( Enumerable.Where<RootItem>( objects, IsOfThisDefinitionOrHoldsIt ) ) );
             return result;
         }
 
@@ -154,9 +154,9 @@ namespace Life.Model
             var objects = ((RepositoryItem)playfield).b();
             if( !includeChildren )
             {
-                return ( Enumerable.C<RootItem>( objects, MatchesThisDefinition ) ) as TileObjectItem;
+                return ( Enumerable.FirstOrDefault<RootItem>( objects, MatchesThisDefinition ) ) as TileObjectItem;
             }
-            var tileObjectItem = ( Enumerable.C<RootItem>( objects, MatchesThisDefinitionOrHoldsIt ) ) as TileObjectItem;
+            var tileObjectItem = ( Enumerable.FirstOrDefault<RootItem>( objects, MatchesThisDefinitionOrHoldsIt ) ) as TileObjectItem;
             if( null != tileObjectItem )
             {
                 return tileObjectItem;
@@ -171,14 +171,14 @@ namespace Life.Model
         /// </summary>
         private TileObjectItem FindUpgradedItem( TileObjectDefinition def, ICollection<RootItem> items )
         {
-            var offers = Enumerable.H<OfferDefinition>( B().G().A( Family.OfferConstruct ), offer => offer.B() == def );
+            var offers = Enumerable.Where<OfferDefinition>( B().G().A( Family.OfferConstruct ), offer => offer.B() == def );
             foreach( var item in offers )
             {
-                var targets = Enumerable.H<RootDefinition>( item.c(), ObjectHelper.B<TileObjectDefinition> );
+                var targets = Enumerable.Where<RootDefinition>( item.c(), ObjectHelper.IsOf<TileObjectDefinition> );
                 foreach( var item2 in targets )
                 {
                     var target = item2;
-                    var tileObjectItem = ( Enumerable.C<RootItem>( items, c => c.C() == target || ( ObjectHelper.B<TileObjectItem>( c ) && Enumerable.a<TileObjectItem>( ( c as TileObjectItem ).T(), child => null != child && child.F() == target ) ) ) as TileObjectItem );
+                    var tileObjectItem = ( Enumerable.FirstOrDefault<RootItem>( items, c => c.C() == target || ( ObjectHelper.IsOf<TileObjectItem>( c ) && Enumerable.Any<TileObjectItem>( ( c as TileObjectItem ).T(), child => null != child && child.F() == target ) ) ) as TileObjectItem );
                     if( null != tileObjectItem )
                     {
                         return tileObjectItem;
@@ -227,7 +227,7 @@ namespace Life.Model
         /// </summary>
         public bool A( PlayfieldItem playfield, int posX, int posZ )
         {
-            var items = Enumerable.B<TileObjectItem>( playfield.D() );
+            var items = Enumerable.OfType<TileObjectItem>( playfield.D() );
             if( !A( items, posX, posZ ) )
             {
                 return false;
@@ -241,7 +241,7 @@ namespace Life.Model
         /// </summary>
         public bool a( PlayfieldItem playfield, int posX, int posZ )
         {
-            var items = Enumerable.B<TileObjectItem>( playfield.D() );
+            var items = Enumerable.OfType<TileObjectItem>( playfield.D() );
             if( !A( items, posX, posZ ) )
             {
                 return false;
@@ -254,7 +254,7 @@ namespace Life.Model
         /// </summary>
         public bool A( IEnumerable<TileObjectItem> items, int posX, int posZ )
         {
-            return !Enumerable.a<TileObjectItem>( items, c => !c.Equals( this ) && 0 == CompareFootprints( this, c, posX, posZ ) );
+            return !Enumerable.Any<TileObjectItem>( items, c => !c.Equals( this ) && 0 == CompareFootprints( this, c, posX, posZ ) );
         }
 
         /// <summary>
@@ -263,8 +263,8 @@ namespace Life.Model
         /// </summary>
         public IEnumerable<TileObjectItem> a( IEnumerable<TileObjectItem> items, int posX, int posZ )
         {
-            var source = Enumerable.H<TileObjectItem>( items, c => CompareFootprints( this, c, posX, posZ ) == 0 && !c.Equals( this ) );
-            return Enumerable.I<TileObjectItem>( source );
+            var source = Enumerable.Where<TileObjectItem>( items, c => CompareFootprints( this, c, posX, posZ ) == 0 && !c.Equals( this ) );
+            return Enumerable.ToArray<TileObjectItem>( source );
         }
 
         public bool B( PlayfieldItem playfield, int posX, int posZ )
@@ -342,7 +342,7 @@ namespace Life.Model
             // the four ways of being fully apart. With BS or BT at 0, BS - 1u wraps to
             // uint.MaxValue and the int cast gives -1, so the footprint is empty but the test
             // shifts by one tile.
-            return Enumerable.a<PlayfieldZoneDefinition>( zones, c => 0 == ( ( ( int )( c.a().B() ) < posX - ( int )( BS - 1u ) || ( int )( c.a().A() ) > posX || ( int )( c.a().a() ) > posZ + ( int )( BT - 1u ) || ( int )( c.a().b() ) < posZ ) ? 1 : 0 ) );
+            return Enumerable.Any<PlayfieldZoneDefinition>( zones, c => 0 == ( ( ( int )( c.a().B() ) < posX - ( int )( BS - 1u ) || ( int )( c.a().A() ) > posX || ( int )( c.a().a() ) > posZ + ( int )( BT - 1u ) || ( int )( c.a().b() ) < posZ ) ? 1 : 0 ) );
         }
 
         public override Type A()
@@ -749,7 +749,7 @@ namespace Life.Model
 
         private bool IsOfThisDefinitionOrHoldsIt( RootItem item )
         {
-            return item.C() == this || ( ObjectHelper.B<TileObjectItem>( item ) && Enumerable.a<TileObjectItem>( ( item as TileObjectItem ).T(), IsChildOfThisDefinition ) );
+            return item.C() == this || ( ObjectHelper.IsOf<TileObjectItem>( item ) && Enumerable.Any<TileObjectItem>( ( item as TileObjectItem ).T(), IsChildOfThisDefinition ) );
         }
 
         private bool MatchesThisDefinition( RootItem item )
@@ -759,7 +759,7 @@ namespace Life.Model
 
         private bool MatchesThisDefinitionOrHoldsIt( RootItem item )
         {
-            return item.C() == this || ( ObjectHelper.B<TileObjectItem>( item ) && Enumerable.a<TileObjectItem>( ( item as TileObjectItem ).T(), ChildMatchesThisDefinition ) );
+            return item.C() == this || ( ObjectHelper.IsOf<TileObjectItem>( item ) && Enumerable.Any<TileObjectItem>( ( item as TileObjectItem ).T(), ChildMatchesThisDefinition ) );
         }
 
         private bool IsChildOfThisDefinition( TileObjectItem item )

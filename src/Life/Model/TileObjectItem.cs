@@ -190,7 +190,7 @@ namespace Life.Model
         public bool A(IEnumerable<TileObjectItem> currentTileObjects, int overridePosX, int overridePosZ)
         {
             TileObjectCompare comparer = new TileObjectCompare();
-            return !currentTileObjects.a<TileObjectItem>(t => !t.Equals(this) && (0 == comparer.A(this, t, overridePosX, overridePosZ)));
+            return !currentTileObjects.Any<TileObjectItem>(t => !t.Equals(this) && (0 == comparer.A(this, t, overridePosX, overridePosZ)));
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace Life.Model
         /// footprint on X or Z. An empty set gives false.
         /// </summary>
         private bool IntersectsAnyZone(IEnumerable<PlayfieldZoneDefinition> zones, int overridePosX, int overridePosZ) => 
-            zones.a<PlayfieldZoneDefinition>(zone => !(((int) zone.a().B() < (overridePosX - (int) (this.F().BS - 1u))) || ((int) zone.a().A() > overridePosX) || ((int) zone.a().a() > (overridePosZ + (int) (this.F().BT - 1u))) || ((int) zone.a().b() < overridePosZ)));
+            zones.Any<PlayfieldZoneDefinition>(zone => !(((int) zone.a().B() < (overridePosX - (int) (this.F().BS - 1u))) || ((int) zone.a().A() > overridePosX) || ((int) zone.a().a() > (overridePosZ + (int) (this.F().BT - 1u))) || ((int) zone.a().b() < overridePosZ)));
 
         public bool A(PlayfieldZoneItem zoneItem) => 
             this.IntersectsAnyZone(new PlayfieldZoneDefinition[] { zoneItem.C() }, this.h(), this.i());
@@ -343,8 +343,8 @@ namespace Life.Model
         {
             TileObjectCompare comparer = new TileObjectCompare();
             // The result is passed through I() before it is returned.
-            IEnumerable<TileObjectItem> enumerable = currentTileObjects.H<TileObjectItem>((System.Func<TileObjectItem, bool>) (t => (0 == comparer.A(this, t, overridePosX, overridePosZ)) && !t.Equals(this)));
-            return enumerable.I<TileObjectItem>();
+            IEnumerable<TileObjectItem> enumerable = currentTileObjects.Where<TileObjectItem>((System.Func<TileObjectItem, bool>) (t => (0 == comparer.A(this, t, overridePosX, overridePosZ)) && !t.Equals(this)));
+            return enumerable.ToArray<TileObjectItem>();
         }
 
         public override string ToString() => 

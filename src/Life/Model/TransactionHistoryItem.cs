@@ -35,11 +35,12 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.Owner == null) ? null : base.Owner.TransactionHistories;
+				return (base.B() == null) ? null : base.B().i();
 			}
 		}
 
-		internal override Type[] InternalTypes
+		internal override Type[] A() => InternalTypes;
+		internal Type[] InternalTypes
 		{
 			get
 			{
@@ -47,7 +48,8 @@ namespace Life.Model
 			}
 		}
 
-		internal override ItemManager.PersistenceType InternalPersistenceType
+		internal override ItemManager.PersistenceType a() => InternalPersistenceType;
+		internal ItemManager.PersistenceType InternalPersistenceType
 		{
 			get
 			{
@@ -58,13 +60,13 @@ namespace Life.Model
 		/// <summary>
 		/// Registers without any definition lookup, so it never aborts once an owner is given.
 		/// </summary>
-		internal override void InternalRegister(ItemManager owner)
+		internal override void A(ItemManager owner)
 		{
 			if (owner != null)
 			{
-				base.InternalRegister(owner);
-				this.TransactionHistoryItemGroup.InternalInsert(this);
-				owner.RootItems.InternalInsert(this);
+				base.a(owner);
+				this.TransactionHistoryItemGroup.a(this);
+				owner.b().a(this);
 			}
 		}
 
@@ -94,9 +96,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalTransactionId = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionId, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionId, value);
 				}
 			}
 		}
@@ -127,9 +129,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalTransactionBooked = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionBooked, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionBooked, value);
 				}
 			}
 		}
@@ -160,9 +162,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalTransactionItemCount = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionItemCount, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionItemCount, value);
 				}
 			}
 		}

@@ -38,11 +38,12 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.Owner == null) ? null : base.Owner.UserItems;
+				return (base.B() == null) ? null : base.B().H();
 			}
 		}
 
-		internal override Type[] InternalTypes
+		internal override Type[] A() => InternalTypes;
+		internal Type[] InternalTypes
 		{
 			get
 			{
@@ -50,7 +51,8 @@ namespace Life.Model
 			}
 		}
 
-		internal override ItemManager.PersistenceType InternalPersistenceType
+		internal override ItemManager.PersistenceType a() => InternalPersistenceType;
+		internal ItemManager.PersistenceType InternalPersistenceType
 		{
 			get
 			{
@@ -62,26 +64,26 @@ namespace Life.Model
 		/// An unknown nonzero definition id returns early, so the user is not placed in UserItems
 		/// or RootItems.
 		/// </summary>
-		internal override void InternalRegister(ItemManager owner)
+		internal override void A(ItemManager owner)
 		{
 			if (owner != null)
 			{
 				UserDefinition userDefinition = null;
-				if (0u < base.DefinitionId)
+				if (0u < base.aO)
 				{
-					userDefinition = owner.Definitions.UserDefinitions.Find(base.DefinitionId);
+					userDefinition = owner.Definitions.h().A(base.aO);
 					if (null == userDefinition)
 					{
 						return;
 					}
 				}
-				base.InternalRegister(owner);
-				if (0u < base.DefinitionId && owner != null)
+				base.a(owner);
+				if (0u < base.aO && owner != null)
 				{
-					base.InternalSetDefinition(userDefinition);
+					base.A(userDefinition);
 				}
-				this.UserItemGroup.InternalInsert(this);
-				owner.RootItems.InternalInsert(this);
+				this.UserItemGroup.a(this);
+				owner.b().a(this);
 			}
 		}
 
@@ -107,9 +109,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalUsername = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.UserUsername, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.UserUsername, value);
 				}
 			}
 		}
@@ -140,9 +142,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalCurrentTick = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.UserCurrentTick, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.UserCurrentTick, value);
 				}
 			}
 		}

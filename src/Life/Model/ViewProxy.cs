@@ -58,7 +58,7 @@ namespace Life.Model
 			base.A().NotifyObservers(new ViewStartedNotification());
 		}
 
-		public override void b()
+		public override void OnRegister()
 		{
 			// Without an item manager set before this call, no subscription is made and the
 			// handlers never run.
@@ -68,7 +68,7 @@ namespace Life.Model
 			}
 		}
 
-		public override void C()
+		public override void OnRemove()
 		{
 			if (this.D() != null)
 			{

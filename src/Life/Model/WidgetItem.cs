@@ -33,11 +33,12 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.Owner == null) ? null : base.Owner.WidgetItems;
+				return (base.B() == null) ? null : base.B().n();
 			}
 		}
 
-		internal override Type[] InternalTypes
+		internal override Type[] A() => InternalTypes;
+		internal Type[] InternalTypes
 		{
 			get
 			{
@@ -45,7 +46,8 @@ namespace Life.Model
 			}
 		}
 
-		internal override ItemManager.PersistenceType InternalPersistenceType
+		internal override ItemManager.PersistenceType a() => InternalPersistenceType;
+		internal ItemManager.PersistenceType InternalPersistenceType
 		{
 			get
 			{
@@ -56,26 +58,26 @@ namespace Life.Model
 		/// <summary>
 		/// Definition lookup happens first; registration proceeds only if the id is zero or found.
 		/// </summary>
-		internal override void InternalRegister(ItemManager owner)
+		internal override void A(ItemManager owner)
 		{
 			if (owner != null)
 			{
 				WidgetDefinition widgetDefinition = null;
-				if (0u < base.DefinitionId)
+				if (0u < base.aO)
 				{
-					widgetDefinition = owner.Definitions.WidgetDefinitions.Find(base.DefinitionId);
+					widgetDefinition = owner.Definitions.O().A(base.aO);
 					if (null == widgetDefinition)
 					{
 						return;
 					}
 				}
-				base.InternalRegister(owner);
-				if (0u < base.DefinitionId && owner != null)
+				base.a(owner);
+				if (0u < base.aO && owner != null)
 				{
-					base.InternalSetDefinition(widgetDefinition);
+					base.A(widgetDefinition);
 				}
-				this.WidgetItemGroup.InternalInsert(this);
-				owner.RootItems.InternalInsert(this);
+				this.WidgetItemGroup.a(this);
+				owner.b().a(this);
 			}
 		}
 
@@ -104,9 +106,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalWidgetOwnerItemId = value;
-				if (base.Owner != null)
+				if (base.B() != null)
 				{
-					base.Owner.InternalRaise(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.WidgetWidgetOwnerItemId, value);
+					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.WidgetWidgetOwnerItemId, value);
 				}
 			}
 		}

@@ -152,11 +152,11 @@ namespace CastleLife.Controller.Behaviour
                 int selectedIndex = 0;
                 if(firstPick)
                 {
-                    selectedIndex = RandomHelper.RandomInt(0, possibleList.Count);
+                    selectedIndex = RandomHelper.Between(0, possibleList.Count);
                 }
                 else
                 {
-                    selectedIndex = RandomHelper.RandomInt(MathFunctions.Max(0, possibleList.Count-mostExpensiveRewardCappedLevel), possibleList.Count);
+                    selectedIndex = RandomHelper.Between(MathFunctions.Max(0, possibleList.Count-mostExpensiveRewardCappedLevel), possibleList.Count);
                 }
 
                 if(possibleList.Count==0)

@@ -117,7 +117,7 @@ namespace CastleLife.Model.Behaviour
 						)
 					),
 
-					new IsViewStateChangedNotificationDecorator
+					new Life.Unity.Model.Behaviour.GeneralComposites.IsViewStateChangedNotificationDecorator
 					(
 						new CloseDependingViewStateAction( this )
 					),

@@ -28,6 +28,11 @@ namespace CastleLife.Model.Behaviour
 		/// </summary>
 		internal sealed class IsOpenQuestBookNotificationDecorator : Decorator
 		{
+			public IsOpenQuestBookNotificationDecorator(Composite<object> child)
+				: base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(object arguments)
 			{
 				return arguments != null &&
@@ -46,7 +51,13 @@ namespace CastleLife.Model.Behaviour
 		{
 			private Life.Model.QuestViewState state;
 
-			private bool Evaluate(object arguments)
+			public IsEventQuestItemViewStateDecorator(Life.Model.QuestViewState state, Composite<object> child)
+				: base(child)
+			{
+				this.state = state;
+			}
+
+			protected override bool Check(object arguments)
 			{
 				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
 				if (null == questItem)
@@ -65,6 +76,11 @@ namespace CastleLife.Model.Behaviour
 		/// </summary>
 		internal sealed class HasEventQuestItemOutroDecorator : Decorator
 		{
+			public HasEventQuestItemOutroDecorator(Composite<object> child)
+				: base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(object arguments)
 			{
 				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
@@ -78,6 +94,11 @@ namespace CastleLife.Model.Behaviour
 
 		internal sealed class IsEventObjectParameterTypeTaskDecorator : Decorator
 		{
+			public IsEventObjectParameterTypeTaskDecorator(Composite<object> child)
+				: base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(object arguments)
 			{
 				return (arguments as ViewEventArguments).B() is ViewQuestTaskEntity;
@@ -86,6 +107,11 @@ namespace CastleLife.Model.Behaviour
 
 		internal sealed class IsEventObjectParameterTypeQuestItemDecorator : Decorator
 		{
+			public IsEventObjectParameterTypeQuestItemDecorator(Composite<object> child)
+				: base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(object arguments)
 			{
 				return (arguments as ViewEventArguments).B() is QuestItem;
@@ -100,7 +126,13 @@ namespace CastleLife.Model.Behaviour
 		{
 			private string category;
 
-			private bool Evaluate(object arguments)
+			public IsChangedQuestItemCategoryDecorator(string category, Composite<object> child)
+				: base(child)
+			{
+				this.category = category;
+			}
+
+			protected override bool Check(object arguments)
 			{
 				QuestViewStateChangedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
@@ -118,7 +150,14 @@ namespace CastleLife.Model.Behaviour
 
 			private QuestBookBehaviourBase behaviour;
 
-			private bool Evaluate(object arguments)
+			public IsQuestItemOpenDecorator(bool state, QuestBookBehaviourBase behaviour, Composite<object> child)
+				: base(child)
+			{
+				this.state = state;
+				this.behaviour = behaviour;
+			}
+
+			protected override bool Check(object arguments)
 			{
 				return this.state == this.behaviour.Mediator.D();
 			}
@@ -136,11 +175,30 @@ namespace CastleLife.Model.Behaviour
 
 			private string[] names;
 
+			public IsUIContainerEmptyDecorator(QuestBookBehaviourBase behaviour, string name, Composite<object> child)
+				: base(child)
+			{
+				this.behaviour = behaviour;
+				this.name = name;
+			}
+
+			public IsUIContainerEmptyDecorator(QuestBookBehaviourBase behaviour, string[] names, Composite<object> child)
+				: base(child)
+			{
+				this.behaviour = behaviour;
+				this.names = names;
+			}
+
+			protected override bool Check(object arguments)
+			{
+				return null == this.names ? this.IsEmpty(arguments) : this.AreAllEmpty(arguments);
+			}
+
 			private bool IsEmpty(object arguments)
 			{
 				return 0 ==
 				       ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)
-					       ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).C().F().b(this.name)).a().Count;
+					       ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.F().b(this.name)).a().Count;
 			}
 
 			/// <summary>
@@ -154,7 +212,7 @@ namespace CastleLife.Model.Behaviour
 				{
 					string containerName = array[i];
 					if (0 != ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)
-						         ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).C().F().b(containerName))
+						         ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.F().b(containerName))
 					         .a().Count)
 					{
 						return false;
@@ -172,7 +230,13 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private bool Evaluate(object arguments)
+			public IsRewardPublishedParentDecorator(QuestBookBehaviourBase behaviour, Composite<object> child)
+				: base(child)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override bool Check(object arguments)
 			{
 				SocialPublishedNotification notification =
 					(arguments as NotificationEvent).Notification as SocialPublishedNotification;
@@ -182,6 +246,11 @@ namespace CastleLife.Model.Behaviour
 
 		internal sealed class IsOpenQuestItemNotificationDecorator : Decorator
 		{
+			public IsOpenQuestItemNotificationDecorator(Composite<object> child)
+				: base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(object arguments)
 			{
 				return arguments != null &&
@@ -198,7 +267,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public OpenQuestBookAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				UnityOpenQuestBookNotification notification =
 					(arguments as NotificationEvent).Notification as UnityOpenQuestBookNotification;
@@ -210,7 +284,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public CloseQuestBookAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				this.behaviour.Mediator.e();
 			}
@@ -220,7 +299,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public CloseRewardAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				this.behaviour.Mediator.F();
 			}
@@ -230,7 +314,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public CloseAllAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				this.behaviour.Mediator.E();
 			}
@@ -244,7 +333,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public SetSelectedQuestItemAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
 				this.behaviour.selectedQuestItem = questItem;
@@ -255,7 +349,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public SetChangedSelectedQuestItemAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				QuestViewStateChangedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
@@ -272,9 +371,14 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public StartSelectedQuestItemAction(QuestBookBehaviourBase behaviour)
 			{
-				Common.Mvc.IController controller = this.behaviour.Mediator.b();
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
+			{
+				Common.Mvc.IController controller = this.behaviour.Mediator.GetController();
 				BehaviourFireEventRegisteredNotification notification = new BehaviourFireEventRegisteredNotification();
 				notification.BehaviourTreeEvent = new ApplyEvent();
 				notification.BehaviourActor = this.behaviour.selectedQuestItem;
@@ -286,10 +390,15 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public ApplyStoryRewardAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
-				Common.Mvc.IController controller = this.behaviour.Mediator.b();
+				Common.Mvc.IController controller = this.behaviour.Mediator.GetController();
 				BehaviourFireEventRegisteredNotification notification = new BehaviourFireEventRegisteredNotification();
 				notification.BehaviourTreeEvent = new ApplyEvent();
 				notification.BehaviourActor = questItem;
@@ -303,7 +412,13 @@ namespace CastleLife.Model.Behaviour
 
 			private string asset;
 
-			private void Execute(object arguments)
+			public OpenQuestItemViewAction(QuestBookBehaviourBase behaviour, string asset)
+			{
+				this.behaviour = behaviour;
+				this.asset = asset;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
 				this.behaviour.Mediator.A(questItem, this.asset);
@@ -314,7 +429,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public OpenNotifcationQuestItemViewAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				UnityOpenQuestItemNotification notification =
 					(arguments as NotificationEvent).Notification as UnityOpenQuestItemNotification;
@@ -331,7 +451,13 @@ namespace CastleLife.Model.Behaviour
 
 			private string asset;
 
-			private void Execute(object arguments)
+			public OpenChangedQuestItemViewAction(QuestBookBehaviourBase behaviour, string asset)
+			{
+				this.behaviour = behaviour;
+				this.asset = asset;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				QuestViewStateChangedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
@@ -345,7 +471,13 @@ namespace CastleLife.Model.Behaviour
 
 			private string asset;
 
-			private void Execute(object arguments)
+			public OpenQuestRewardViewAction(QuestBookBehaviourBase behaviour, string asset)
+			{
+				this.behaviour = behaviour;
+				this.asset = asset;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
 				this.behaviour.Mediator.a(questItem, this.asset);
@@ -358,7 +490,13 @@ namespace CastleLife.Model.Behaviour
 
 			private string asset;
 
-			private void Execute(object arguments)
+			public AutoOpenQuestRewardViewAction(QuestBookBehaviourBase behaviour, string asset)
+			{
+				this.behaviour = behaviour;
+				this.asset = asset;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				QuestViewStateChangedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
@@ -370,14 +508,19 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public TaskOfferExecuteAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				ViewQuestTaskEntity taskEntity = (arguments as ViewEventArguments).B() as ViewQuestTaskEntity;
 				// Offers are sent only when the entity's b() is true. Otherwise the click does
 				// nothing.
 				if (taskEntity != null && taskEntity.b())
 				{
-					Common.Mvc.IController controller = this.behaviour.Mediator.b();
+					Common.Mvc.IController controller = this.behaviour.Mediator.GetController();
 					QuestTaskOfferExecuteNotification notification = new QuestTaskOfferExecuteNotification();
 					notification.OfferItem = taskEntity.B();
 					notification.TaskDefinition = taskEntity.a();
@@ -395,7 +538,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public TakeMeThereTaskAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				ViewQuestTaskEntity taskEntity = (arguments as ViewEventArguments).B() as ViewQuestTaskEntity;
 				if (taskEntity != null)
@@ -410,11 +558,11 @@ namespace CastleLife.Model.Behaviour
 						// goes straight to the shop.
 						if (taskEntity.A().c().y == Life.Model.Family.QuestNpc)
 						{
-							PlayfieldItem playfield = this.behaviour.Mediator.a().A<Life.Model.PlayfieldProxy>().c();
+							PlayfieldItem playfield = this.behaviour.Mediator.GetProxy<Life.Model.PlayfieldProxy>().c();
 							// Only tile object definitions among the requirements are tried. The
 							// first one that resolves to an item on the playfield wins.
-							foreach (RootDefinition current in Common.Linq.Enumerable.H<RootDefinition>(
-								((RequirementDefinition)task).D(), ObjectHelper.B<TileObjectDefinition>))
+							foreach (RootDefinition current in Common.Linq.Enumerable.Where<RootDefinition>(
+								((RequirementDefinition)task).D(), ObjectHelper.IsOf<TileObjectDefinition>))
 							{
 								tileObjectItem = (current as TileObjectDefinition).a(playfield, true);
 								if (null != tileObjectItem)
@@ -427,12 +575,12 @@ namespace CastleLife.Model.Behaviour
 						{
 							// The camera focus is sent before the one-shot icon, and both target
 							// the same tile object. The icon is offset by -2 on the y axis.
-							Common.Mvc.IView focusView = this.behaviour.Mediator.B();
+							Common.Mvc.IView focusView = this.behaviour.Mediator.GetView();
 							UnityCameraFocusTileObjectNotification focusNotification = new UnityCameraFocusTileObjectNotification();
 							focusNotification.TileObjectItem = tileObjectItem;
 							focusNotification.Duration = 0.75f;
-							focusView.A(focusNotification);
-							Common.Mvc.IView iconView = this.behaviour.Mediator.B();
+							focusView.NotifyObservers(focusNotification);
+							Common.Mvc.IView iconView = this.behaviour.Mediator.GetView();
 							UnityIngameIconOneShotItemNotification iconNotification = new UnityIngameIconOneShotItemNotification();
 							iconNotification.Item = tileObjectItem;
 							iconNotification.Asset = "prop.object.request";
@@ -441,16 +589,16 @@ namespace CastleLife.Model.Behaviour
 						}
 						else
 						{
-							Common.Mvc.IView shopView = this.behaviour.Mediator.B();
+							Common.Mvc.IView shopView = this.behaviour.Mediator.GetView();
 							UnityShopEventNotification shopNotification = new UnityShopEventNotification();
 							shopNotification.Event = ViewEventAction.SelectCategory;
 							shopNotification.ShopDefinition = task.e();
 							// The shop receives the category first, then the result of
-							// Enumerable.I applied to the task's offers.
+							// Enumerable.ToArray applied to the task's offers.
 							shopNotification.ObjectParameters = new object[]
 							{
 								task.d(),
-								Common.Linq.Enumerable.I<OfferDefinition>(task.B())
+								Common.Linq.Enumerable.ToArray<OfferDefinition>(task.B())
 							};
 							shopView.NotifyObservers(shopNotification);
 						}
@@ -463,7 +611,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public PublishStoryRewardAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
 				this.behaviour.Mediator.A(questItem);
@@ -474,9 +627,14 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public RewardPublishedAction(QuestBookBehaviourBase behaviour)
 			{
-				this.behaviour.Mediator.C();
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
+			{
+				this.behaviour.Mediator.Facade;
 			}
 		}
 
@@ -484,7 +642,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public RewardPublishFailedAction(QuestBookBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				this.behaviour.Mediator.c();
 			}
@@ -498,14 +661,19 @@ namespace CastleLife.Model.Behaviour
 		{
 			private QuestBookBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public TileObjectToolDisableAction(QuestBookBehaviourBase behaviour)
 			{
-				Common.Mvc.IView view = this.behaviour.Mediator.B();
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
+			{
+				Common.Mvc.IView view = this.behaviour.Mediator.GetView();
 				UnityDefaultCustomEventNotification unityDefaultCustomEventNotification =
 					new UnityDefaultCustomEventNotification();
 				unityDefaultCustomEventNotification.Parameter = za.bhw.iJ();
 				view.NotifyObservers(unityDefaultCustomEventNotification);
-				this.behaviour.Mediator.B().A(new UnityTileObjectPlaceOfferDisableNotification());
+				this.behaviour.Mediator.GetView().NotifyObservers(new UnityTileObjectPlaceOfferDisableNotification());
 			}
 		}
 

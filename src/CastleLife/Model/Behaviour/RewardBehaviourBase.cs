@@ -29,7 +29,7 @@ namespace CastleLife.Model.Behaviour
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
 				return notification.TaskDefinition.C() != null &&
-				       Common.Linq.Enumerable.A<RewardDefinition>(Life.Model.Extensions.A(notification.TaskDefinition.C(),
+				       Common.Linq.Enumerable.Any<RewardDefinition>(Life.Model.Extensions.A(notification.TaskDefinition.C(),
 					       ((EntityItemBase)notification.ParentQuestItem).B()));
 			}
 		}
@@ -131,7 +131,7 @@ namespace CastleLife.Model.Behaviour
 
 			private void Execute(object arguments)
 			{
-				this.behaviour.Mediator.C();
+				this.behaviour.Mediator.Facade;
 			}
 		}
 

@@ -32,7 +32,7 @@ namespace CastleLife.Model.Behaviour
 
         public IView BehaviourView
         {
-            get { return View.View; }
+            get { return View.GetView(); }
         }
 
         //---------------------------------------------------------------
@@ -73,7 +73,7 @@ namespace CastleLife.Model.Behaviour
                     // Only the first focused item is checked, so with several focused items the
                     // result depends on list order; an empty list yields false and blocks the
                     // child.
-                    var zones = behaviour.View.Model.GetProxy<PlayfieldProxy>().GetFocused<TileObjectItem>();
+                    var zones = behaviour.View.GetProxy<PlayfieldProxy>().GetFocused<TileObjectItem>();
 
                     var result = false;
                     
@@ -81,7 +81,7 @@ namespace CastleLife.Model.Behaviour
                     if (zones.Count > 0)
                     {
                         var tileObjectItem = zones[0];
-                        var zoneSelected = behaviour.View.Model.GetProxy<PlayfieldProxy>().Playfield;
+                        var zoneSelected = behaviour.View.GetProxy<PlayfieldProxy>().Playfield;
                         result = tileObjectItem.IsInside(zoneSelected);
                     }
 
@@ -135,11 +135,11 @@ namespace CastleLife.Model.Behaviour
             public RequestEditFocusedItemAction(TileObjectsToolBehaviourBase behaviour)
                 : base(behaviourTreeEventArgs =>
                 {
-                    var selection = behaviour.View.Model.GetProxy<PlayfieldProxy>().GetFocused<RootItem>();
+                    var selection = behaviour.View.GetProxy<PlayfieldProxy>().GetFocused<RootItem>();
 
                     if (0 < selection.Count)
                     {
-                        behaviour.View.Controller.Notify(new BehaviourFireEventRegisteredNotification()
+                        behaviour.View.GetController().SendNotification(new BehaviourFireEventRegisteredNotification()
                         {
                             BehaviourActor = selection[0],
                             BehaviourTreeEvent = new EditEnterEvent()
@@ -186,7 +186,7 @@ namespace CastleLife.Model.Behaviour
                         // event see the tool as having no edit item.
                         behaviour.View.SetSelectedItem(null);
 
-                        behaviour.View.Controller.Notify(new BehaviourFireEventRegisteredNotification()
+                        behaviour.View.GetController().SendNotification(new BehaviourFireEventRegisteredNotification()
                         {
                             BehaviourActor = item,
                             BehaviourTreeEvent = new EditExitEvent()

@@ -29,6 +29,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal partial class IsOpenPopupItemInfoNotificationDecorator : Decorator
 		{
+			public IsOpenPopupItemInfoNotificationDecorator( Composite<object> child )
+				: base( condition, child )
+			{
+			}
+
 			private static Func< object, Boolean > condition = delegate( object obj )
 			{
 				// The null check and the type test guard the cast, so any other event simply fails
@@ -39,6 +44,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal partial class HasNoOpenPopupsDecorator : Decorator
 		{
+			public HasNoOpenPopupsDecorator( UIPopupItemInfoBehaviourBase behaviour, Composite<object> child )
+				: base( new Condition { behaviour = behaviour }.evaluate, child )
+			{
+			}
+
 			internal sealed class Condition
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -54,6 +64,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class IsOfferCreatedOwnerDecorator : Decorator
 		{
+			public IsOfferCreatedOwnerDecorator( UIPopupItemInfoBehaviourBase behaviour, Composite<object> child )
+				: base( new Condition { behaviour = behaviour }.evaluate, child )
+			{
+			}
+
 			internal sealed class Condition
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -76,6 +91,11 @@ namespace CastleLife.Model.Behaviour
 		 
 		internal sealed partial class IsExecuteOfferEventUpgradeOfferDecorator : Decorator
 		{
+			public IsExecuteOfferEventUpgradeOfferDecorator( Composite<object> child )
+				: base( condition, child )
+			{
+			}
+
             /// <summary>
             /// Relies on an ExecuteOfferEvent; a null offer item fails the test rather than
             /// throwing.
@@ -89,6 +109,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class IsExecuteOfferEventProduceOfferDecorator : Decorator
 		{
+			public IsExecuteOfferEventProduceOfferDecorator( Composite<object> child )
+				: base( condition, child )
+			{
+			}
+
             private static Func<object, bool> condition = delegate( object evt )
 			{
 				OfferItem offerItem = ( evt as ExecuteOfferEvent ).getOfferItem();
@@ -98,6 +123,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class IsExecuteOfferEventWidgetOfferChoice : Choice
 		{
+			public IsExecuteOfferEventWidgetOfferChoice( Composite<object> first, Composite<object> second )
+				: base( condition, first, second )
+			{
+			}
+
             private static Func<object, bool> condition = delegate( object evt )
             {
                 var offerItem = (evt as ExecuteOfferEvent).getOfferItem();
@@ -109,6 +139,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class IsWidgetOfferValidDecorator : Decorator
 		{
+			public IsWidgetOfferValidDecorator( UIPopupItemInfoBehaviourBase behaviour, int maxWidgets, Composite<object> child )
+				: base( new Condition { maxWidgets = maxWidgets, behaviour = behaviour }.evaluate, child )
+			{
+			}
+
 			internal sealed class Condition
 			{
 				/// <summary>
@@ -129,6 +164,11 @@ namespace CastleLife.Model.Behaviour
 
 		internal sealed partial class IsCustomEventOwnerDecorator : Decorator
 		{
+			public IsCustomEventOwnerDecorator( UIPopupItemInfoBehaviourBase behaviour, Composite<object> child )
+				: base( new Condition { behaviour = behaviour }.evaluate, child )
+			{
+			}
+
 			internal sealed class Condition
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -142,6 +182,11 @@ namespace CastleLife.Model.Behaviour
 
 		internal sealed partial class IsCurrentItemFamilyDecorator : Decorator
 		{
+			public IsCurrentItemFamilyDecorator( UIPopupItemInfoBehaviourBase behaviour, Family family, Composite<object> child )
+				: base( new Condition { behaviour = behaviour, family = family }.evaluate, child )
+			{
+			}
+
 			internal sealed class Condition
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -158,6 +203,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class OpenAction : TreeAction
 		{
+			public OpenAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -174,6 +224,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class OpenResourceInfoAction : TreeAction
 		{
+			public OpenResourceInfoAction( UIPopupItemInfoBehaviourBase behaviour, String asset )
+				: base( new Handler { behaviour = behaviour, asset = asset }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -192,6 +247,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class CloseActionLast : TreeAction
 		{
+			public CloseActionLast( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -207,6 +267,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class CloseAllAction : TreeAction
 		{
+			public CloseAllAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -220,6 +285,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class CreateZeroOfferItemsAction : TreeAction
 		{
+			public CreateZeroOfferItemsAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -235,6 +305,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class HandleOfferCreatedAction : TreeAction
 		{
+			public HandleOfferCreatedAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -251,6 +326,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class HandleOfferExecutedAction : TreeAction
 		{
+			public HandleOfferExecutedAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -266,6 +346,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class CloseDependingViewStateAction : TreeAction
 		{
+			public CloseDependingViewStateAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -281,6 +366,11 @@ namespace CastleLife.Model.Behaviour
 		 
 		internal sealed partial class SendCreateEventOfferItems : TreeAction
 		{
+			public SendCreateEventOfferItems( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -312,6 +402,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class ExecuteOfferAction : TreeAction
 		{
+			public ExecuteOfferAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -327,6 +422,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class ExecuteUpgradeOfferAction : TreeAction
 		{
+			public ExecuteUpgradeOfferAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -340,6 +440,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class ExecuteProduceOfferAction : TreeAction
 		{
+			public ExecuteProduceOfferAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -353,6 +458,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class ExecuteWidgetOfferAction : TreeAction
 		{
+			public ExecuteWidgetOfferAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -366,6 +476,11 @@ namespace CastleLife.Model.Behaviour
 
 		internal sealed partial class RemoveWidgetAction : TreeAction
 		{
+			public RemoveWidgetAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -379,6 +494,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class ApplyEventAction : TreeAction
 		{
+			public ApplyEventAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -392,6 +512,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class BoostEventAction : TreeAction
 		{
+			public BoostEventAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -405,6 +530,11 @@ namespace CastleLife.Model.Behaviour
 
 		internal sealed partial class UpdateBoostEventOfferAction : TreeAction
 		{
+			public UpdateBoostEventOfferAction( UIPopupItemInfoBehaviourBase behaviour )
+				: base( new Handler { behaviour = behaviour }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;
@@ -421,6 +551,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed partial class OpenDeficienciesPromptAction : TreeAction
 		{
+			public OpenDeficienciesPromptAction( UIPopupItemInfoBehaviourBase behaviour, String asset, String icon )
+				: base( new Handler { behaviour = behaviour, asset = asset, icon = icon }.execute )
+			{
+			}
+
 			internal sealed class Handler
 			{
 				internal UIPopupItemInfoBehaviourBase behaviour;

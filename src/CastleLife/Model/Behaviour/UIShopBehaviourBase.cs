@@ -38,7 +38,7 @@ namespace CastleLife.Model.Behaviour
 		{
 			// The mediator must also be a CustomMediator<UnityShopMediator>. Otherwise this cast
 			// throws.
-			return ((CustomMediator<UnityShopMediator>) B()).B();
+			return ((CustomMediator<UnityShopMediator>) B()).GetView();
 		}
 		
 		public UnityShopMediator B() {
@@ -71,6 +71,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class IsOfferCreatedOwnerDecorator : Decorator
 		{
+			public IsOfferCreatedOwnerDecorator(UIShopBehaviourBase behaviour, Composite<object> child)
+				: base(new Predicate { behaviour = behaviour }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -86,6 +91,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class IsOfferUpdatedOwnerDecorator : Decorator
 		{
+			public IsOfferUpdatedOwnerDecorator(UIShopBehaviourBase behaviour, Composite<object> child)
+				: base(new Predicate { behaviour = behaviour }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -98,6 +108,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class IsCustomEventOwnerDecorator : Decorator
 		{
+			public IsCustomEventOwnerDecorator(UIShopBehaviourBase behaviour, Composite<object> child)
+				: base(new Predicate { behaviour = behaviour }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -110,6 +125,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class IsPaymentRetrievedOwnerDecorator : Decorator
 		{
+			public IsPaymentRetrievedOwnerDecorator(UIShopBehaviourBase behaviour, Composite<object> child)
+				: base(new Predicate { behaviour = behaviour }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -122,6 +142,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class IsShopEventDecorator : Decorator
 		{
+			public IsShopEventDecorator(ViewEventAction evt, Composite<object> child)
+				: base(new Predicate { evt = evt }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal ViewEventAction evt;
@@ -136,6 +161,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class IsShopEventParameterNameDecorator : Decorator
 		{
+			public IsShopEventParameterNameDecorator(string name, Composite<object> child)
+				: base(new Predicate { name = name }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal string name;
@@ -155,6 +185,11 @@ namespace CastleLife.Model.Behaviour
 			
 			
 			static System.Func<OfferItem, bool> requiresPaymentCache;
+
+			public HasPaymentOffersDecorator(Composite<object> child)
+				: base(evaluateCache ?? (evaluateCache = Evaluate), child)
+			{
+			}
 			
 			
 			static bool Evaluate(object context) {
@@ -162,7 +197,7 @@ namespace CastleLife.Model.Behaviour
 				var offers = notif.OfferItems;
 				// The predicate delegate is created once and cached statically, so it is shared by
 				// every instance and never reallocated.
-				return offers.a(requiresPaymentCache ?? (requiresPaymentCache = RequiresPayment));
+				return offers.Any(requiresPaymentCache ?? (requiresPaymentCache = RequiresPayment));
 			}
 			
 			static bool RequiresPayment(OfferItem item) {
@@ -174,6 +209,11 @@ namespace CastleLife.Model.Behaviour
 		{
 			
 			static System.Func<object, bool> evaluateCache;
+
+			public IsSelectedOfferedItemTileObjectDecorator(Composite<object> child)
+				: base(evaluateCache ?? (evaluateCache = Evaluate), child)
+			{
+			}
 			
 			static bool Evaluate(object context) {
 				var data = context as ViewEventArguments;
@@ -185,6 +225,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class IsSelectedOfferedItemFamilyDecorator : Decorator
 		{
+			public IsSelectedOfferedItemFamilyDecorator(Family family, Composite<object> child)
+				: base(new Predicate { family = family }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal Family family;
@@ -207,6 +252,11 @@ namespace CastleLife.Model.Behaviour
 		{
 			
 			static System.Func<object, bool> evaluateCache;
+
+			public IsSelectedOfferedItemResourceDecorator(Composite<object> child)
+				: base(evaluateCache ?? (evaluateCache = Evaluate), child)
+			{
+			}
 			
 			static bool Evaluate(object context) {
 				var data = context as ViewEventArguments;
@@ -218,6 +268,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class IsSelectedOfferedIdDecorator : Decorator
 		{
+			public IsSelectedOfferedIdDecorator(uint id, Composite<object> child)
+				: base(new Predicate { id = id }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal uint id;
@@ -246,6 +301,11 @@ namespace CastleLife.Model.Behaviour
 			
 			
 			static System.Func<RootDefinition, bool> isNpcCache;
+
+			public IsSelectedOfferNpcRequirementDecorator(Composite<object> child)
+				: base(evaluateCache ?? (evaluateCache = Evaluate), child)
+			{
+			}
 			
 			static bool Evaluate(object context) {
 				var data = context as ViewEventArguments;
@@ -269,6 +329,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class IsSelectedOfferAssetNameDecorator : Decorator
 		{
+			public IsSelectedOfferAssetNameDecorator(string asset, Composite<object> child)
+				: base(new Predicate { asset = asset }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal string asset;
@@ -289,6 +354,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class IsSelectedItemDefinitionIdDecorator : Decorator
 		{
+			public IsSelectedItemDefinitionIdDecorator(uint definitionId, Composite<object> child)
+				: base(new Predicate { definitionId = definitionId }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal uint definitionId;
@@ -304,6 +374,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class IsSelectedOfferItemStateDecorator : Decorator
 		{
+			public IsSelectedOfferItemStateDecorator(OfferState state, Composite<object> child)
+				: base(new Predicate { state = state }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal OfferState state;
@@ -319,6 +394,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class HasSelectedItemOwnerDefinitionIdDecorator : Decorator
 		{
+			public HasSelectedItemOwnerDefinitionIdDecorator(uint definitionId, Composite<object> child)
+				: base(new Predicate { definitionId = definitionId }.Evaluate, child)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal uint definitionId;
@@ -328,7 +408,7 @@ namespace CastleLife.Model.Behaviour
 					var args = data.B() as object[];
 					var offer = args[0] as OfferItem;
 					// True when any root returned by c() has the configured definition id.
-					return offer.e().c().a(new System.Func<RootDefinition, bool>(HasDefinitionId));
+					return offer.e().c().Any(new System.Func<RootDefinition, bool>(HasDefinitionId));
 				}
 				
 				internal bool HasDefinitionId(RootDefinition root) {
@@ -339,6 +419,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class HasMultipleCategoriesChoice : Choice
 		{
+			public HasMultipleCategoriesChoice(UIShopBehaviourBase behaviour, Composite<object> first, Composite<object> second)
+				: base(new Predicate { behaviour = behaviour }.Evaluate, first, second)
+			{
+			}
+
 			internal sealed class Predicate {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -355,6 +440,11 @@ namespace CastleLife.Model.Behaviour
 		{
 			
 			static System.Func<object, bool> evaluateCache;
+
+			public HasSubCategoryCondition(UIShopBehaviourBase behaviour, Composite<object> child)
+				: base(evaluateCache ?? (evaluateCache = Evaluate), child)
+			{
+			}
 			
 			static bool Evaluate(object context) {
 				// A null context or one of another type counts as having no sub-category.
@@ -372,6 +462,11 @@ namespace CastleLife.Model.Behaviour
 		{
 			
 			static System.Func<object, bool> evaluateCache;
+
+			public IsSubCategoryCondition(UIShopBehaviourBase behaviour, Composite<object> child)
+				: base(evaluateCache ?? (evaluateCache = Evaluate), child)
+			{
+			}
 			
 			static bool Evaluate(object context) {
 				// A null context or one of another type counts as not being a sub-category.
@@ -390,6 +485,11 @@ namespace CastleLife.Model.Behaviour
 			
 			
 			static System.Func<object, bool> evaluateCache;
+
+			public IsSelectedItemPaymentProductChoice(Composite<object> first, Composite<object> second)
+				: base(evaluateCache ?? (evaluateCache = Evaluate), first, second)
+			{
+			}
 			
 			static bool Evaluate(object context) {
 				var data = context as ViewEventArguments;
@@ -403,6 +503,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class SetActiveCategoryAction : TreeAction
 		{
+			public SetActiveCategoryAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -432,6 +537,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class OpenOverviewAction : TreeAction
 		{
+			public OpenOverviewAction(UIShopBehaviourBase behaviour, string asset)
+				: base(new Handler { behaviour = behaviour, asset = asset }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -456,6 +566,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class OpenCategoryAction : TreeAction
 		{
+			public OpenCategoryAction(UIShopBehaviourBase behaviour, string asset)
+				: base(new Handler { behaviour = behaviour, asset = asset }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -464,13 +579,18 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void Execute(object context) {
 					var notif = (context as NotificationEvent).Notification as OfferCreatedNotification;
-					behaviour.B().A(behaviour.C(), behaviour.B().C()[behaviour.b()], notif.OfferItems, behaviour.b(), asset, behaviour.c());
+					behaviour.B().A(behaviour.C(), behaviour.B().Facade[behaviour.b()], notif.OfferItems, behaviour.b(), asset, behaviour.c());
 				}
 			}
 		}
 		
 		internal sealed class OpenItemAction : TreeAction
 		{
+			public OpenItemAction(UIShopBehaviourBase behaviour, string asset)
+				: base(new Handler { behaviour = behaviour, asset = asset }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -488,6 +608,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class CreateParentOfferListAction : TreeAction
 		{
+			public CreateParentOfferListAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -507,6 +632,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal class CreateOfferListAction : TreeAction
 		{
+			public CreateOfferListAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal static void Execute(UIShopBehaviourBase behaviour, object context) {
 				var data = context as ViewEventArguments;
 				var args = data.B() as object[];
@@ -521,7 +651,7 @@ namespace CastleLife.Model.Behaviour
 					
 					// A category that fails this check is skipped entirely. Its offers are neither
 					// counted nor requested, and it never appears in the stored category list.
-					if (!pair.Key.A(((ViewProxy) ((UnityMediator<UnityShopMediator>) behaviour.B()).C()).D(), new Family[0])) {
+					if (!pair.Key.A(((ViewProxy) ((UnityMediator<UnityShopMediator>) behaviour.B()).Facade).D(), new Family[0])) {
 						continue;
 					}
 					
@@ -548,14 +678,14 @@ namespace CastleLife.Model.Behaviour
 					// request. OpenCategoryAction reads this entry back when the matching
 					// OfferCreatedNotification arrives, so reordering these steps would show an
 					// older list.
-					behaviour.B().C()[behaviour.b()] = visibleCategories;
-					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).b();
+					behaviour.B().Facade[behaviour.b()] = visibleCategories;
+					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetController();
 					var notif = new OfferCreateListNotification();
 					// The request holds every visible offer from all accepted categories, in the
 					// order their categories were enumerated.
-					notif.Definitions = visibleItems.C().i();
+					notif.Definitions = visibleItems.FirstOrDefault().i();
 					notif.Owner = behaviour.b();
-					controller.A(notif);
+					controller.SendNotification(notif);
 				}
 			}
 			
@@ -571,6 +701,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class UpdateOfferItemAction : TreeAction
 		{
+			public UpdateOfferItemAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -579,17 +714,22 @@ namespace CastleLife.Model.Behaviour
 					var data = context as ViewEventArguments;
 					var args = data.B() as object[];
 					var item = args[0] as OfferItem;
-					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).b();
+					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetController();
 					var notif = new OfferUpdateSingleNotification();
 					notif.OfferItem = item;
 					notif.Owner = behaviour.b();
-					controller.A(notif);
+					controller.SendNotification(notif);
 				}
 			}
 		}
 		
 		internal sealed class CheckUpdatedOfferAction : TreeAction
 		{
+			public CheckUpdatedOfferAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -603,6 +743,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class ExecuteViewEventOfferAction : TreeAction
 		{
+			public ExecuteViewEventOfferAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -611,17 +756,22 @@ namespace CastleLife.Model.Behaviour
 					// The payload here is the OfferItem itself, not an object[] with the item at
 					// index 0 as in the other handlers.
 					var evt = (context as ViewEventArguments).B() as OfferItem;
-					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).b();
+					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetController();
 					var notif = new OfferExecuteNotification();
 					notif.OfferItem = evt;
 					notif.Owner = behaviour.B();
-					controller.A(notif);
+					controller.SendNotification(notif);
 				}
 			}
 		}
 		
 		internal sealed class PurchaseSelectedItemAction : TreeAction
 		{
+			public PurchaseSelectedItemAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -630,16 +780,21 @@ namespace CastleLife.Model.Behaviour
 					var data = context as ViewEventArguments;
 					var args = data.B() as object[];
 					var item = args[0] as PaymentProduct;
-					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).b();
+					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetController();
 					var notif = new PaymentPurchaseNotification();
 					notif.PaymentProduct = item;
-					controller.A(notif);
+					controller.SendNotification(notif);
 				}
 			}
 		}
 		
 		internal sealed class SendSelectedPaymentProductAction : TreeAction
 		{
+			public SendSelectedPaymentProductAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -648,16 +803,21 @@ namespace CastleLife.Model.Behaviour
 					var data = context as ViewEventArguments;
 					var args = data.B() as object[];
 					var item = args[0] as OfferItem;
-					var presenter = ((CustomMediator<UnityShopMediator>) behaviour.B()).B();
+					var presenter = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetView();
 					var notif = new UnityShopOfferItemSelectedNotification();
 					notif.OfferItem = item;
-					presenter.A(notif);
+					presenter.NotifyObservers(notif);
 				}
 			}
 		}
 		
 		internal sealed class OpenPurchasePromptAction : TreeAction
 		{
+			public OpenPurchasePromptAction(UIShopBehaviourBase behaviour, string asset, string icon)
+				: base(new Handler { behaviour = behaviour, asset = asset, icon = icon }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -671,7 +831,7 @@ namespace CastleLife.Model.Behaviour
 					// The offer item goes both into the prompt component and into the argument
 					// array, so the prompt and its handlers see the same item.
 					behaviour.A().NotifyObservers(new UnityOpenPromptNotification(
-						new UnityPromptPurchaseViewComponent(behaviour.b(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), asset, icon, notif.OfferItem), 
+						new UnityPromptPurchaseViewComponent(behaviour.b(), ((UnityMediator<UnityShopMediator>) behaviour.B()).Facade, asset, icon, notif.OfferItem), 
 						behaviour.b(), new object[] { notif.OfferItem }));
 				}
 			}
@@ -679,13 +839,18 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class OpenResourceBoughtSuccessAction : TreeAction
 		{
+			public OpenResourceBoughtSuccessAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
 				
 				internal void Execute(object context) {
 					behaviour.A().NotifyObservers(new UnityOpenPromptNotification(
-						new UnityPromptGenericAlertViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), za.bhw.HT(), za.bhw.Ht(), za.bhw.Ho(), za.bhw.HP(), za.bhw.HU()), 
+						new UnityPromptGenericAlertViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).Facade, za.bhw.HT(), za.bhw.Ht(), za.bhw.Ho(), za.bhw.HP(), za.bhw.HU()), 
 						behaviour.B(), null));
 				}
 			}
@@ -693,6 +858,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class OpenUpdatedOfferDeficienciesPromptAction : TreeAction
 		{
+			public OpenUpdatedOfferDeficienciesPromptAction(UIShopBehaviourBase behaviour, string asset, string icon)
+				: base(new Handler { behaviour = behaviour, asset = asset, icon = icon }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -706,7 +876,7 @@ namespace CastleLife.Model.Behaviour
 					// This prompt is built with the mediator but addressed to the inherence, and
 					// the offer item is passed again as an argument.
 					behaviour.A().NotifyObservers(new UnityOpenPromptNotification(
-						new UnityPromptChargeDeficienciesViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), asset, icon, notif.OfferItem, null),
+						new UnityPromptChargeDeficienciesViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).Facade, asset, icon, notif.OfferItem, null),
 						behaviour.b(), new object[] { notif.OfferItem }));
 				}
 			}
@@ -714,6 +884,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class OpenViewEventOfferDeficienciesPromptAction : TreeAction
 		{
+			public OpenViewEventOfferDeficienciesPromptAction(UIShopBehaviourBase behaviour, string asset, string icon)
+				: base(new Handler { behaviour = behaviour, asset = asset, icon = icon }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -727,7 +902,7 @@ namespace CastleLife.Model.Behaviour
 					// ExecuteViewEventOfferAction.
 					var evt = (context as ViewEventArguments).B() as OfferItem;
 					behaviour.A().NotifyObservers(new UnityOpenPromptNotification(
-						new UnityPromptChargeDeficienciesViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).C(), asset, icon, evt, null),
+						new UnityPromptChargeDeficienciesViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).Facade, asset, icon, evt, null),
 						behaviour.b(), new object[] { evt }));
 				}
 			}
@@ -735,6 +910,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class RetrievePaymentAction : TreeAction
 		{
+			public RetrievePaymentAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -744,15 +924,15 @@ namespace CastleLife.Model.Behaviour
 				internal void Execute(object context) {
 					var notif = (context as NotificationEvent).Notification as OfferCreatedNotification;
 					// Only offers in the RequiresPayment state are sent to the payment request.
-					var items = notif.OfferItems.H(requiresPaymentCache ?? (requiresPaymentCache = RequiresPayment)).i();
+					var items = notif.OfferItems.Where(requiresPaymentCache ?? (requiresPaymentCache = RequiresPayment)).i();
 					// When no offer needs payment, no request is sent, so no
 					// PaymentRetrievedNotification should follow for this batch.
 					if (0 < items.Count) {
-						var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).b();
+						var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetController();
 						var req = new PaymentRetrieveNotification();
 						req.OfferItems = items;
 						req.Owner = behaviour.b();
-						controller.A(req);
+						controller.SendNotification(req);
 					}
 				}
 				
@@ -764,6 +944,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class UpdateRetrievedPaymentOffersAction : TreeAction
 		{
+			public UpdateRetrievedPaymentOffersAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -777,6 +962,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class PlaceOfferStartAction : TreeAction
 		{
+			public PlaceOfferStartAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -789,6 +979,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class PlaceOfferSetItemAction : TreeAction
 		{
+			public PlaceOfferSetItemAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -805,6 +1000,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class BackAction : TreeAction
 		{
+			public BackAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;
@@ -817,6 +1017,11 @@ namespace CastleLife.Model.Behaviour
 		
 		internal sealed class CloseAction : TreeAction
 		{
+			public CloseAction(UIShopBehaviourBase behaviour)
+				: base(new Handler { behaviour = behaviour }.Execute)
+			{
+			}
+
 			internal sealed class Handler {
 				
 				internal UIShopBehaviourBase behaviour;

@@ -4,7 +4,6 @@ using Life.Model;
 using Life.Unity.Model;
 using Life.Unity.Model.Behaviour;
 using static Life.Unity.Model.Behaviour.GeneralComposites;
-using Life.Unity.SmoothMoves.Behaviour;
 using Life.Unity.View;
 using UnityEngine;
 

@@ -76,13 +76,12 @@ namespace CastleLife.View.Tutorial
                     var targets = B ( ).k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ;
                     // A producing cabin gets a boost event so it becomes harvestable without
                     // waiting.
-                    var harvestCabin = Enumerable.C < HarvestBuildingItem > ( targets , IsProducing ) ;
+                    var harvestCabin = Enumerable.FirstOrDefault < HarvestBuildingItem > ( targets , IsProducing ) ;
 
                     // The boost is skipped when no cabin is producing.
                     if ( null != harvestCabin )
                     {
-                        ( ( CustomMediator < TutorialMediator > ) ParentMediator ).b ( )
-                                       .A (
+                        ( ( CustomMediator < TutorialMediator > ) ParentMediator ).GetController().SendNotification (
                                                new BehaviourFireEventRegisteredNotification
                                                    {
                                                            BehaviourTreeEvent = new BoostEvent ( ) ,
@@ -119,8 +118,8 @@ namespace CastleLife.View.Tutorial
         private void HighlightHarvestTargets ( )
         {
             var targets = B ( ).k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ;
-            var harvestTargets = Enumerable.I < HarvestBuildingItem > (
-                    Enumerable.H < HarvestBuildingItem > ( targets , IsWaitingForHarvest ) ) ;
+            var harvestTargets = Enumerable.ToArray < HarvestBuildingItem > (
+                    Enumerable.Where < HarvestBuildingItem > ( targets , IsWaitingForHarvest ) ) ;
             // The array cast assumes the cabins are tile object items; HarvestBuildingItem is used
             // as one elsewhere in these files.
             A ( true , ( TileObjectItem [ ] ) harvestTargets ) ;
@@ -129,7 +128,7 @@ namespace CastleLife.View.Tutorial
         private void ClearHarvestTargets ( )
         {
             // Unhighlights all cabins, whatever state they are in.
-            var targets = Enumerable.I < HarvestBuildingItem > ( B ( ).k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ) ;
+            var targets = Enumerable.ToArray < HarvestBuildingItem > ( B ( ).k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ) ;
             A ( false , ( TileObjectItem [ ] ) targets ) ;
         }
 

@@ -95,18 +95,18 @@ namespace CastleLife.View.Tutorial
         {
             // Idle is included here, unlike the notification handler, so idle buildings are
             // highlighted at start.
-            var targetBuildings = Enumerable.H < TileObjectItem > ( B ( ).G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ,
+            var targetBuildings = Enumerable.Where < TileObjectItem > ( B ( ).G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ,
                                                                    c => c.C ( ) == TileObjectViewState.Producing
                                                                         || c.C ( ) == TileObjectViewState.Idle
                                                                         || c.C ( ) == TileObjectViewState.WaitForHarvestHalf
                                                                         || c.C ( ) == TileObjectViewState.WaitForHarvestFull ) ;
 
-            A ( true , Enumerable.I < TileObjectItem > ( targetBuildings ) ) ;
+            A ( true , Enumerable.ToArray < TileObjectItem > ( targetBuildings ) ) ;
         }
 
         private void ClearCurrentBuildings ( )
         {
-            var targetBuildings = Enumerable.I < TileObjectItem > ( B ( ).G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ) ;
+            var targetBuildings = Enumerable.ToArray < TileObjectItem > ( B ( ).G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ) ;
             A ( false , targetBuildings ) ;
         }
     }

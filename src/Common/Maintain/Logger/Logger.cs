@@ -90,7 +90,7 @@ namespace Common.Maintain.Logger
                     {
                         lock (appender)
                         {
-                            appender.AppendLog(entry);
+                            appender.Append(entry);
                         }
                     }
                 }

@@ -1,6 +1,4 @@
 using Common.Tree;
-using Data;
-using Life.Enum;
 using Life.Model;
 
 namespace Life.Controller.Behaviour

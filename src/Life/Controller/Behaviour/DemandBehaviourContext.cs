@@ -27,7 +27,7 @@ namespace Life.Controller.Behaviour
 		{
 			// A tick without an event never matches any event check.
 			return null != Event &&
-				       ObjectHelper.IsOfType<T>( Event );
+				       ObjectHelper.IsOf<T>( Event );
 		}
 
 		internal T GetEvent<T>()

@@ -411,8 +411,8 @@ namespace Life.Controller.Behaviour
                 }
 
                 var minimumSuccessChance = (maximumSuccessCount - minimumSuccessCount) * chanceToSurvive;
-                var minimumSuccess = RandomHelper.GetDouble(minimumSuccessCount, minimumSuccessCount + minimumSuccessChance);
-                var chanceChangedToDecay = RandomHelper.GetDouble(minimumSuccess, maximumSuccessCount);
+                var minimumSuccess = RandomHelper.Between(minimumSuccessCount, minimumSuccessCount + minimumSuccessChance);
+                var chanceChangedToDecay = RandomHelper.Between(minimumSuccess, maximumSuccessCount);
                 return a.GetItem<HarvestBuildingItem>().GetProductionCount() > chanceChangedToDecay;
             }
         }

@@ -700,7 +700,7 @@ namespace Life.Controller.Behaviour
                 return false;
             }
 
-            return ObjectHelper.A<TEvent>(BehaviourTreeEvent);
+            return ObjectHelper.IsOf<TEvent>(BehaviourTreeEvent);
         }
     }
 }

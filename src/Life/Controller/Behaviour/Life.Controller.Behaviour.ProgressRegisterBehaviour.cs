@@ -1,7 +1,6 @@
 using System.Linq;
 using Life.Model;
 using Common.Tree;
-using Common.Linq;
 using Common.Mvc;
 
 namespace Life.Controller.Behaviour

@@ -44,7 +44,7 @@ namespace Life.Controller.Behaviour
 		internal bool IsEvent<T>() where T : IBehaviourTreeEvent
 		{
 			// A null event never matches any type.
-			return null != Event && ObjectHelper.A<T>(Event);
+			return null != Event && ObjectHelper.IsOf<T>(Event);
 		}
 
 		/// <summary>

@@ -92,6 +92,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsUnconstructedCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsUnconstructedCondition(TileObjectBehaviourBase behaviour, Composite<TileObjectBehaviourContext> child)
+        : base(IsUnconstructed, child)
+      {
+      }
+
       private static bool IsUnconstructed(TileObjectBehaviourContext context)
       {
         // Zero in o() means construction was never completed; any other value means it was.
@@ -101,6 +106,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsConstructFinishCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsConstructFinishCondition(TileObjectBehaviourBase behaviour, Composite<TileObjectBehaviourContext> child)
+        : base(IsConstructFinished, child)
+      {
+      }
+
       private static bool IsConstructFinished(TileObjectBehaviourContext context)
       {
         // Construction counts as finished once the current time ticks reach the stored finish
@@ -112,6 +122,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsConstructingChoice : Choice<TileObjectBehaviourContext>
     {
+      public IsConstructingChoice(TileObjectBehaviourBase behaviour, Composite<TileObjectBehaviourContext> first, Composite<TileObjectBehaviourContext> second)
+        : base(IsConstructing, first, second)
+      {
+      }
+
       private static bool IsConstructing(TileObjectBehaviourContext context)
       {
         // A non-zero finish time means construction has started, so the choice takes the
@@ -122,6 +137,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class ConstructStartAction : TreeAction<TileObjectBehaviourContext>
     {
+      public ConstructStartAction(TileObjectBehaviourBase behaviour)
+        : base(Execute)
+      {
+      }
+
       private static void Execute(TileObjectBehaviourContext context)
       {
         // Context.A() gives the current time in DateTime ticks. The finish time is now plus Bt
@@ -136,8 +156,8 @@ namespace Life.Controller.Behaviour
           return;
         // Only when at least one member of T() is not a building site does it store the largest
         // x() ticks among those members; building sites never count toward that maximum.
-        if (Enumerable.a<TileObjectItem>(context.a().T(), IsNotBuildingSite))
-          context.a().k(Enumerable.a<TileObjectItem>(Enumerable.H<TileObjectItem>(context.a().T(), IsNotBuildingSiteForMax), SelectTicks));
+        if (Enumerable.Any<TileObjectItem>(context.a().T(), IsNotBuildingSite))
+          context.a().k(Enumerable.Max<TileObjectItem>(Enumerable.Where<TileObjectItem>(context.a().T(), IsNotBuildingSiteForMax), SelectTicks));
       }
 
       private static bool IsNotBuildingSite(TileObjectItem item)
@@ -158,6 +178,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class ConstructBoostDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
     {
+      public ConstructBoostDecoratorContinue(TileObjectBehaviourBase behaviour)
+        : base(IsBoostEvent, Execute)
+      {
+      }
+
       private static bool IsBoostEvent(TileObjectBehaviourContext context)
       {
         return context.C<BoostEvent>();
@@ -183,6 +208,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class ConstructStopAction : TreeAction<TileObjectBehaviourContext>
     {
+      public ConstructStopAction(TileObjectBehaviourBase behaviour)
+        : base(new StopHandler { behaviour = behaviour }.Execute)
+      {
+      }
+
       internal sealed class StopHandler
       {
         internal TileObjectBehaviourBase behaviour;
@@ -200,7 +230,7 @@ namespace Life.Controller.Behaviour
           // The j/k stamping below only runs when T() is empty or all of its members are building
           // sites. When any other member is present, the value that ConstructStartAction stored in
           // k stays.
-          if (0 != context.a().T().Count && !Enumerable.A<TileObjectItem>(context.a().T(), IsBuildingSite))
+          if (0 != context.a().T().Count && !Enumerable.All<TileObjectItem>(context.a().T(), IsBuildingSite))
             return;
           context.a().j(context.a().j());
           context.a().k(context.a().j());
@@ -217,6 +247,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class ConstructStartRewardDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
     {
+      public ConstructStartRewardDecoratorContinue(TileObjectBehaviourBase behaviour)
+        : base(IsStartRewardPending, new RewardHandler { behaviour = behaviour }.Execute)
+      {
+      }
+
       private static bool IsStartRewardPending(TileObjectBehaviourContext context)
       {
         // Zero in l() means start rewards were not yet paid. The handler stamps the current time
@@ -249,6 +284,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class ConstructFinishRewardDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
     {
+      public ConstructFinishRewardDecoratorContinue(TileObjectBehaviourBase behaviour, bool notify)
+        : base(IsFinishRewardPending, new RewardHandler { behaviour = behaviour, notify = notify }.Execute)
+      {
+      }
+
       private static bool IsFinishRewardPending(TileObjectBehaviourContext context)
       {
         // Zero in k() guards the finish rewards the same way; c() stamps them below.
@@ -342,6 +382,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsUndestructedCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsUndestructedCondition(Composite<TileObjectBehaviourContext> child)
+        : base(IsUndestructed, child)
+      {
+      }
+
       private static bool IsUndestructed(TileObjectBehaviourContext context)
       {
         return 0L == context.a().s();
@@ -350,6 +395,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsDestructFinishCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsDestructFinishCondition(TileObjectBehaviourBase behaviour, Composite<TileObjectBehaviourContext> child)
+        : base(IsDestructFinished, child)
+      {
+      }
+
       private static bool IsDestructFinished(TileObjectBehaviourContext context)
       {
         // Equality counts as finished, as with construction.
@@ -359,6 +409,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsDestructingCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsDestructingCondition(TileObjectBehaviourBase behaviour, Composite<TileObjectBehaviourContext> child)
+        : base(IsDestructing, child)
+      {
+      }
+
       private static bool IsDestructing(TileObjectBehaviourContext context)
       {
         // A non-zero demolition finish time means demolition is in progress; DestructResetAction
@@ -369,6 +424,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class DestructStartAction : TreeAction<TileObjectBehaviourContext>
     {
+      public DestructStartAction(TileObjectBehaviourBase behaviour)
+        : base(Execute)
+      {
+      }
+
       private static void Execute(TileObjectBehaviourContext context)
       {
         DateTime dateTime = new DateTime(context.A());
@@ -379,6 +439,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class DestructBoostDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
     {
+      public DestructBoostDecoratorContinue(TileObjectBehaviourBase behaviour)
+        : base(IsBoostEvent, Execute)
+      {
+      }
+
       private static bool IsBoostEvent(TileObjectBehaviourContext context)
       {
         return context.C<BoostEvent>();
@@ -399,6 +464,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class DestructResetAction : TreeAction<TileObjectBehaviourContext>
     {
+      public DestructResetAction(TileObjectBehaviourBase behaviour)
+        : base(Execute)
+      {
+      }
+
       private static void Execute(TileObjectBehaviourContext context)
       {
         // Zero clears the in-progress mark, so IsDestructingCondition fails on the next tick.
@@ -408,6 +478,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class DestructStopAction : TreeAction<TileObjectBehaviourContext>
     {
+      public DestructStopAction(TileObjectBehaviourBase behaviour)
+        : base(Execute)
+      {
+      }
+
       private static void Execute(TileObjectBehaviourContext context)
       {
         context.a().i(context.a().p());
@@ -416,6 +491,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class DestructStartRewardDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
     {
+      public DestructStartRewardDecoratorContinue(TileObjectBehaviourBase behaviour)
+        : base(IsStartRewardPending, new RewardHandler { behaviour = behaviour }.Execute)
+      {
+      }
+
       private static bool IsStartRewardPending(TileObjectBehaviourContext context)
       {
         // Zero in n() means demolition start rewards are still pending; f() stamps them once they
@@ -446,6 +526,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class DestructFinishRewardDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
     {
+      public DestructFinishRewardDecoratorContinue(TileObjectBehaviourBase behaviour)
+        : base(IsFinishRewardPending, new RewardHandler { behaviour = behaviour }.Execute)
+      {
+      }
+
       private static bool IsFinishRewardPending(TileObjectBehaviourContext context)
       {
         // Zero in m() means demolition finish rewards are still pending; e() stamps them.
@@ -495,6 +580,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsArchived : Condition<TileObjectBehaviourContext>
     {
+      public IsArchived(Composite<TileObjectBehaviourContext> child)
+        : base(IsItemArchived, child)
+      {
+      }
+
       private static bool IsItemArchived(TileObjectBehaviourContext context)
       {
         return context.a().b();
@@ -503,6 +593,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsApplyEventCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsApplyEventCondition(Composite<TileObjectBehaviourContext> child)
+        : base(IsApplyEvent, child)
+      {
+      }
+
       private static bool IsApplyEvent(TileObjectBehaviourContext context)
       {
         return context.C<ApplyEvent>();
@@ -511,6 +606,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsCancelEventCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsCancelEventCondition(Composite<TileObjectBehaviourContext> child)
+        : base(IsCancelEvent, child)
+      {
+      }
+
       private static bool IsCancelEvent(TileObjectBehaviourContext context)
       {
         return context.C<CancelEvent>();
@@ -519,6 +619,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsRemoveEventCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsRemoveEventCondition(Composite<TileObjectBehaviourContext> child)
+        : base(IsRemoveEvent, child)
+      {
+      }
+
       private static bool IsRemoveEvent(TileObjectBehaviourContext context)
       {
         return context.C<RemoveEvent>();
@@ -527,6 +632,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsEditEnterEventCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsEditEnterEventCondition(Composite<TileObjectBehaviourContext> child)
+        : base(IsEditEnterEvent, child)
+      {
+      }
+
       private static bool IsEditEnterEvent(TileObjectBehaviourContext context)
       {
         return context.C<EditEnterEvent>();
@@ -535,6 +645,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsEditExitEventCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsEditExitEventCondition(Composite<TileObjectBehaviourContext> child)
+        : base(IsEditExitEvent, child)
+      {
+      }
+
       private static bool IsEditExitEvent(TileObjectBehaviourContext context)
       {
         return context.C<EditExitEvent>();
@@ -543,6 +658,16 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class SetViewStateDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
     {
+      public SetViewStateDecoratorContinue(TileObjectBehaviourBase behaviour, TileObjectViewState viewState)
+        : this(new ViewStateHandler { viewState = viewState, behaviour = behaviour })
+      {
+      }
+
+      private SetViewStateDecoratorContinue(ViewStateHandler handler)
+        : base(handler.IsChanged, handler.Execute)
+      {
+      }
+
       internal sealed class ViewStateHandler
       {
         internal TileObjectViewState viewState;
@@ -569,6 +694,16 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class SetActionStateDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
     {
+      public SetActionStateDecoratorContinue(TileObjectBehaviourBase behaviour, TileObjectActionState actionState)
+        : this(new ActionStateHandler { actionState = actionState, behaviour = behaviour })
+      {
+      }
+
+      private SetActionStateDecoratorContinue(ActionStateHandler handler)
+        : base(handler.IsChanged, handler.Execute)
+      {
+      }
+
       internal sealed class ActionStateHandler
       {
         internal TileObjectActionState actionState;
@@ -595,6 +730,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsActionStateCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsActionStateCondition(TileObjectBehaviourBase behaviour, TileObjectActionState actionState, Composite<TileObjectBehaviourContext> child)
+        : base(new ActionStateMatcher { actionState = actionState }.IsMatch, child)
+      {
+      }
+
       internal sealed class ActionStateMatcher
       {
         internal TileObjectActionState actionState;
@@ -608,6 +748,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsInsideAnyPlayfieldZoneCondition : Condition<TileObjectBehaviourContext>
     {
+      public IsInsideAnyPlayfieldZoneCondition(Composite<TileObjectBehaviourContext> child)
+        : base(IsInsideAnyZone, child)
+      {
+      }
+
       private static bool IsInsideAnyZone(TileObjectBehaviourContext context)
       {
         return context.a().e();
@@ -616,6 +761,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class IsOfferStateChoice : Choice<TileObjectBehaviourContext>
     {
+      public IsOfferStateChoice(HarvestBuildingBehaviourBase behaviour, uint offerId, OfferState offerState, Composite<TileObjectBehaviourContext> first, Composite<TileObjectBehaviourContext> second)
+        : base(new OfferStateMatcher { offerId = offerId, behaviour = behaviour, offerState = offerState }.IsMatch, first, second)
+      {
+      }
+
       internal sealed class OfferStateMatcher
       {
         internal uint offerId;
@@ -657,6 +807,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class BookOfferAction : TreeAction<TileObjectBehaviourContext>
     {
+      public BookOfferAction(TileObjectBehaviourBase behaviour, uint offerId)
+        : base(new BookHandler { offerId = offerId, behaviour = behaviour }.Execute)
+      {
+      }
+
       internal sealed class BookHandler
       {
         internal uint offerId;
@@ -698,6 +853,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class RemoveBehaviourAction : TreeAction<TileObjectBehaviourContext>
     {
+      public RemoveBehaviourAction(TileObjectBehaviourBase behaviour)
+        : base(new UnregisterHandler { behaviour = behaviour }.Execute)
+      {
+      }
+
       internal sealed class UnregisterHandler
       {
         internal TileObjectBehaviourBase behaviour;
@@ -715,6 +875,11 @@ namespace Life.Controller.Behaviour
 
     protected sealed partial class DowngradeBehaviourAction : TreeAction<TileObjectBehaviourContext>
     {
+      public DowngradeBehaviourAction(TileObjectBehaviourBase behaviour)
+        : base(new DowngradeHandler { behaviour = behaviour }.Execute)
+      {
+      }
+
       internal sealed class DowngradeHandler
       {
         internal TileObjectBehaviourBase behaviour;
@@ -728,13 +893,13 @@ namespace Life.Controller.Behaviour
           // it stops if either is missing.
           if (0 >= filter.context.a().T().Count)
             return;
-          OfferDefinition offerDefinition1 = Enumerable.C<OfferDefinition>((IEnumerable<OfferDefinition>) ((DefinitionGroupCollection<OfferDefinition>) filter.context.a().F().B().G()).A(Life.Model.Family.OfferConstruct), new Func<OfferDefinition, bool>(filter.ContainsDefinition));
+          OfferDefinition offerDefinition1 = Enumerable.FirstOrDefault<OfferDefinition>((IEnumerable<OfferDefinition>) ((DefinitionGroupCollection<OfferDefinition>) filter.context.a().F().B().G()).A(Life.Model.Family.OfferConstruct), new Func<OfferDefinition, bool>(filter.ContainsDefinition));
           if ((EntityDefinitionBase) null == (EntityDefinitionBase) offerDefinition1)
             return;
           TileObjectBehaviourBase.DowngradeBehaviourAction.DowngradeHandler.ReplaceHandler replace = new TileObjectBehaviourBase.DowngradeBehaviourAction.DowngradeHandler.ReplaceHandler();
           replace.owner = this;
           replace.filter = filter;
-          replace.playfieldItem = Enumerable.C<PlayfieldItem>((IEnumerable<PlayfieldItem>) ((EntityItemBase) filter.context.a()).B().g(), new Func<PlayfieldItem, bool>(replace.ContainsItem));
+          replace.playfieldItem = Enumerable.FirstOrDefault<PlayfieldItem>((IEnumerable<PlayfieldItem>) ((EntityItemBase) filter.context.a()).B().g(), new Func<PlayfieldItem, bool>(replace.ContainsItem));
           if ((EntityItemBase) null == (EntityItemBase) replace.playfieldItem)
             return;
           IController controller1 = this.behaviour.a();

@@ -61,7 +61,7 @@ namespace Life.Controller.Commands
 								// actually changed, so unchanged buildings are not redrawn.
 								if (tileObject.DetectViewStateChanged(item.PlayfieldZoneItem))
 								{
-									IController c = this.Controller();
+									IController c = this.Controller;
 									PlayfieldTileObjectSetViewStateNotification n = new PlayfieldTileObjectSetViewStateNotification();
 									n.TileObjectItem = tileObject;
 									n.ViewState = tileObject.ViewState();

@@ -46,7 +46,7 @@ namespace Life.Controller.Commands
 					// The score push follows unregistering, so progress is recomputed once the
 					// quest no longer ticks.
 					this.module.UnregisterBehaviourComponent(item1.QuestItem);
-					IController c = this.Controller();
+					IController c = this.Controller;
 					ProgressPushScoreNotification n = new ProgressPushScoreNotification();
 					n.Weight = ProgressScoreWeight.Normal;
 					// The push is sent even if the quest was never registered.

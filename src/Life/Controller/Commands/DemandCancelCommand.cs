@@ -37,7 +37,7 @@ namespace Life.Controller.Commands
 				try
 				{
 					// Only this call is wrapped, so failures surface as DemandModuleException.
-					this.module.DemandProxy.CancelDemand(item.DemandItem);
+					this.module.DemandProxy.B(item.DemandItem);
 				}
 				catch (Exception ex)
 				{

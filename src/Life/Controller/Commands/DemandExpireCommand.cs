@@ -22,7 +22,7 @@ namespace Life.Controller.Commands
 				try
 				{
 					// Expiry is handled as a decrease through the module's demand proxy.
-					module.DemandProxy.Decrease(nPars.DemandItem);
+					module.DemandProxy.b(nPars.DemandItem);
 				}
 				catch (Exception ex)
 				{

@@ -22,7 +22,7 @@ namespace Life.Controller.Commands
 				try
 				{
 					// Goes through the module's demand proxy rather than the module itself.
-					module.DemandProxy.Rize(nPars.DemandItem);
+					module.DemandProxy.a(nPars.DemandItem);
 				}
 				catch (Exception ex)
 				{

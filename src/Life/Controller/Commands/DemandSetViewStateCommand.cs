@@ -22,7 +22,7 @@ namespace Life.Controller.Commands
 				try
 				{
 					// Forwards the item and the requested view state to the module's demand proxy.
-					module.DemandProxy.SetViewState(nPars.DemandItem, nPars.ViewState);
+					module.DemandProxy.A(nPars.DemandItem, nPars.ViewState);
 				}
 				catch (Exception ex)
 				{

@@ -19,7 +19,7 @@ namespace Life.Controller.Commands
         /// Handles both create notifications; any failure is rethrown as OfferModuleException with
         /// the cause kept as inner, and the callback is then never invoked.
         /// </summary>
-        public override void DoCommand(IControllerNotification notification)
+        public override void Execute(IControllerNotification notification)
         {
             try
             {

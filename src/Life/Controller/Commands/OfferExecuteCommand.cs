@@ -18,7 +18,7 @@ namespace Life.Controller.Commands
         /// <summary>
         /// Notifications of any other type are ignored silently.
         /// </summary>
-        public override void DoCommand(IControllerNotification notification)
+        public override void Execute(IControllerNotification notification)
         {
             OfferExecuteNotification notification2 = notification as OfferExecuteNotification;
             if (notification2 != null)

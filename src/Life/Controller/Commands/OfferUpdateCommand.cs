@@ -17,7 +17,7 @@ namespace Life.Controller.Commands
         /// <summary>
         /// The callback receives the same item or sequence it was given, now updated in place.
         /// </summary>
-        public override void DoCommand(IControllerNotification notification)
+        public override void Execute(IControllerNotification notification)
         {
             if (notification.GetID() == CustomNotificationBase<OfferUpdateSingleNotification>.ID)
             {

@@ -16,7 +16,7 @@ namespace Life.Controller.Commands
         /// <summary>
         /// Any failure, including a wrong notification type, surfaces as PaymentModuleException.
         /// </summary>
-        public override void DoCommand(IControllerNotification notification)
+        public override void Execute(IControllerNotification notification)
         {
             try
             {

@@ -17,12 +17,12 @@ namespace Life.Controller.Commands
         /// Product retrieval is only started here; results are delivered elsewhere by the payment
         /// service.
         /// </summary>
-        public override void DoCommand(IControllerNotification notification)
+        public override void Execute(IControllerNotification notification)
         {
             try
             {
                 PaymentRetrieveNotification notification2 = notification as PaymentRetrieveNotification;
-                this.module.PaymentService.StartProductRetrieval(notification2.OfferItems, notification2.Owner);
+                this.module.PaymentProxy.A(notification2.OfferItems, notification2.Owner);
             }
             catch (Exception exception)
             {

@@ -16,11 +16,11 @@ namespace Life.Controller.Commands
         /// <summary>
         /// Failures while stopping are wrapped in PaymentModuleException with the cause kept.
         /// </summary>
-        public override void DoCommand(IControllerNotification notification)
+        public override void Execute(IControllerNotification notification)
         {
             try
             {
-                this.module.Stop();
+                this.module.Shutdown();
             }
             catch (Exception exception)
             {

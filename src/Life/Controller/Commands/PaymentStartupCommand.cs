@@ -17,12 +17,12 @@ namespace Life.Controller.Commands
         /// Failures while starting, including a wrong notification type, are wrapped in
         /// PaymentModuleException.
         /// </summary>
-        public override void DoCommand(IControllerNotification notification)
+        public override void Execute(IControllerNotification notification)
         {
             try
             {
                 PaymentStartupNotification notification2 = notification as PaymentStartupNotification;
-                this.module.Start(notification2.HandleHistory);
+                this.module.Setup(notification2.HandleHistory);
             }
             catch (Exception exception)
             {

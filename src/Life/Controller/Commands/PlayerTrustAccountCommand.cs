@@ -13,7 +13,7 @@ namespace Life.Controller.Commands
             this.module = module;
         }
 
-        public override void A(IControllerNotification notification)
+        public override void Execute(IControllerNotification notification)
         {
             try
             {
@@ -24,23 +24,23 @@ namespace Life.Controller.Commands
                 if (notification.GetID() == PlayerTrustAccountStoreNotification.ID)
                 {
                     var storeNotification = notification as PlayerTrustAccountStoreNotification;
-                    module.A(storeNotification.Invoices, storeNotification.ParentItem);
+                    module.BookLoans(storeNotification.Invoices, storeNotification.ParentItem);
                 }
                 else if (notification.GetID() == PlayerTrustAccountClearNotification.ID)
                 {
                     var clearNotification = notification as PlayerTrustAccountClearNotification;
-                    module.B(clearNotification.ParentItem);
+                    module.CollectLoans(clearNotification.ParentItem);
                 }
                 else if (notification.GetID() == PlayerTrustAccountDebitNotification.ID)
                 {
                     var debitNotification = notification as PlayerTrustAccountDebitNotification;
-                    module.b(debitNotification.ParentItem);
+                    module.BookPrematureLoans(debitNotification.ParentItem);
                 }
                 // D runs only when the handler returned without throwing; on an exception it is
                 // skipped and control goes straight to the catch.
                 module.PlayerProxy.D();
-                var controller = A();
-                controller.A(new ProgressPushScoreNotification
+                var controller = Controller;
+                controller.SendNotification(new ProgressPushScoreNotification
                 {
                     Weight = ProgressScoreWeight.Normal
                 });

@@ -57,7 +57,7 @@ namespace Life.Controller.Commands
             }
 
             // The playfield item is handed on to the proxy as it came, with no other checks here.
-            module.PlayfieldProxy.ChangeActive( n.Item );
+            module.PlayfieldProxy.a( n.Item );
         }
 
         #endregion

@@ -58,20 +58,20 @@ namespace Life.Controller.Commands
                         case PlayfieldChangeFocusListNotification.ChangeMode.Set:
                             // Set and Add pass on the Items array as it came; no null or empty
                             // check is done here.
-                            module.PlayfieldProxy.SetFocusList( n.Items );
+                            module.PlayfieldProxy.A( (System.Collections.Generic.IEnumerable<Life.Model.RootItem>) n.Items );
                             break;
 
                         case PlayfieldChangeFocusListNotification.ChangeMode.Add:
-                            module.PlayfieldProxy.AddToFocusList( n.Items );
+                            module.PlayfieldProxy.A( n.Items );
                             break;
 
                         case PlayfieldChangeFocusListNotification.ChangeMode.Remove:
-                            module.PlayfieldProxy.RemoveFromFocusList( n.Items );
+                            module.PlayfieldProxy.a( n.Items );
                             break;
 
                         case PlayfieldChangeFocusListNotification.ChangeMode.Clear:
                             // Clear does not use Items, so Items may be null for this mode.
-                            module.PlayfieldProxy.ClearFocusList();
+                            module.PlayfieldProxy.d();
                             break;
                     }
                 }

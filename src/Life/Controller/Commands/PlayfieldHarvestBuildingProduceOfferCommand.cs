@@ -50,7 +50,7 @@ namespace Life.Controller.Commands
             try
             {
                 //Input des Spielers sperren
-                module.PlayerModule.LockInput();
+                System.Threading.Monitor.Enter(module.syncRoot);
 
                 //Unterscheidung der Notifications ueber die ID im Trigger-Attribut
                 if ( notification.GetID() == CustomNotificationBase<PlayfieldHarvestBuildingExecuteProduceOfferNotification>.ID )
@@ -59,7 +59,7 @@ namespace Life.Controller.Commands
                     PlayfieldHarvestBuildingExecuteProduceOfferNotification n = notification as PlayfieldHarvestBuildingExecuteProduceOfferNotification;
                     // The parent building and the building on offer are passed as two separate
                     // items, and the offer item travels with them.
-                    module.StartHarvestBuildingProduceOffer( n.OfferItem, n.ParentHarvestBuildingItem, n.OfferHarvestBuildingItem );
+                    module.PlayfieldHarvestBuildingProduceOffer( n.OfferItem, n.ParentHarvestBuildingItem, n.OfferHarvestBuildingItem );
                 }
                 else if ( notification.GetID() == CustomNotificationBase<PlayfieldHarvestBuildingCancelProduceOfferNotification>.ID )
                 {
@@ -70,7 +70,7 @@ namespace Life.Controller.Commands
                 }
 
                 //Input wieder freigeben
-                module.PlayerModule.UnlockInput();
+                System.Threading.Monitor.Exit(module.syncRoot);
             }
             catch ( Exception e )
             {
@@ -82,7 +82,7 @@ namespace Life.Controller.Commands
             {
                 // This runs on success and on failure, after the error is wrapped, so the lock is
                 // always released even when UnlockInput was skipped by an exception.
-                module.PlayerModule.ReleaseLock();
+                Common.Utility.ThreadingHelper.TryReleaseLock(module.syncRoot);
             }
         }
 

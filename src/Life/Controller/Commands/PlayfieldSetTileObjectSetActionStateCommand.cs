@@ -52,7 +52,7 @@ namespace Life.Controller.Commands
                 {
                     // The new action state is passed to the proxy as it came; input is not locked
                     // for this change.
-                    module.PlayfieldProxy.ChangeTileObjectActionState( n.TileObjectItem, n.ActionState );
+                    module.PlayfieldProxy.A( n.TileObjectItem, n.ActionState );
                 }
                 catch ( Exception ex )
                 {

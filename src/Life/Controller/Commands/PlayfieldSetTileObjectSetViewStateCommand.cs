@@ -50,7 +50,7 @@ namespace Life.Controller.Commands
                 try
                 {
                     // Only the view state changes here; input is not locked for this change.
-                    module.PlayfieldProxy.ChangeTileObjectViewState( n.TileObjectItem, n.ViewState );
+                    module.PlayfieldProxy.A( n.TileObjectItem, n.ViewState );
                 }
                 catch ( Exception ex )
                 {

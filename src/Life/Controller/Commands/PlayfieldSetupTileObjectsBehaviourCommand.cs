@@ -49,7 +49,7 @@ namespace Life.Controller.Commands
             try
             {
                 //Setze die Action States aller Tile Objects (in Form von Verhaltensbaeumen) auf das entsprechende Spielfeld
-                module.SetupTileObjectBehaviours();
+                module.RegenerateHarvestBuilding();
             }
             catch ( Exception e )
             {

@@ -60,7 +60,7 @@ namespace Life.Controller.Commands
                     }
 
                     // Owner may be any object and is passed on without a check.
-                    module.PlayfieldProxy.CreateTileObject( n.Definition, n.Owner );
+                    module.PlayfieldProxy.A( n.Definition, n.Owner );
                 }
                 catch ( Exception ex )
                 {

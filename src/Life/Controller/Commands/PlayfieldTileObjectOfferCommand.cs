@@ -50,7 +50,7 @@ namespace Life.Controller.Commands
             try
             {
                 //Input des Spielers sperren
-                module.PlayerModule.LockInput();
+                System.Threading.Monitor.Enter(module.syncRoot);
                 
                 //Unterscheidung der Notifications ueber die ID im Trigger-Attribut
                 if ( notification.GetID() == CustomNotificationBase<PlayfieldTileObjectReplaceOfferNotification>.ID )
@@ -59,11 +59,11 @@ namespace Life.Controller.Commands
                     PlayfieldTileObjectReplaceOfferNotification n = notification as PlayfieldTileObjectReplaceOfferNotification;
                     // The replace offer returns the new object, and its behaviour is set only
                     // after input has been unlocked.
-                    TileObjectItem item = module.StartReplaceOffer( n.OfferItem, n.PlayfieldItem, n.ReplaceTileObjectItem, n.IsDowngrade );
+                    TileObjectItem item = module.TileObjectOffer( n.OfferItem, n.PlayfieldItem, n.ReplaceTileObjectItem, n.IsDowngrade );
                     //Input wieder freigeben
-                    module.PlayerModule.UnlockInput();
+                    System.Threading.Monitor.Exit(module.syncRoot);
                     //Objekt auf Verhalten setzen
-                    module.SetTileObjectBehaviour( item );
+                    module.TileObjectOfferBehaviour( item );
                 }
                 else if ( notification.GetID() == CustomNotificationBase<PlayfieldTileObjectPlaceOfferNotification>.ID )
                 {
@@ -71,15 +71,15 @@ namespace Life.Controller.Commands
                     PlayfieldTileObjectPlaceOfferNotification n = notification as PlayfieldTileObjectPlaceOfferNotification;
                     // A placement offer may return several objects; each one gets its behaviour
                     // after the unlock.
-                    System.Collections.Generic.IEnumerable<TileObjectItem> items = module.StartPlaceOffer( n.OfferItem, n.PlayfieldItem, n.PositionTileX, n.PositionTileZ, n.Rotation );
+                    System.Collections.Generic.IEnumerable<TileObjectItem> items = module.TileObjectOffer( n.OfferItem, n.PlayfieldItem, n.PositionTileX, n.PositionTileZ, n.Rotation );
                     //Input wieder freigeben
-                    module.PlayerModule.UnlockInput();
+                    System.Threading.Monitor.Exit(module.syncRoot);
                     //Objekte auf Verhalten setzen
                     foreach ( TileObjectItem item in items )
                     {
                         // If setting a behaviour fails here, the objects are already placed, and
                         // the error is still wrapped as a failed offer.
-                        module.SetTileObjectBehaviour( item );
+                        module.TileObjectOfferBehaviour( item );
                     }
                 }
                 else if ( notification.GetID() == CustomNotificationBase<PlayfieldTileObjectCancelOfferNotification>.ID )
@@ -89,7 +89,7 @@ namespace Life.Controller.Commands
                     // Cancelling sets no behaviour, because no new object comes out of it.
                     module.StopOffer( n.TileObjectItem );
                     //Input wieder freigeben
-                    module.PlayerModule.UnlockInput();
+                    System.Threading.Monitor.Exit(module.syncRoot);
                 }
             }
             catch ( Exception e )
@@ -100,7 +100,7 @@ namespace Life.Controller.Commands
             {
                 // ReleaseLock always runs, also after an exception, so a failed step does not
                 // leave input locked.
-                module.PlayerModule.ReleaseLock();
+                Common.Utility.ThreadingHelper.TryReleaseLock(module.syncRoot);
             }
         }
 

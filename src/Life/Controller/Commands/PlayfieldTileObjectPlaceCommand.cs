@@ -52,20 +52,20 @@ namespace Life.Controller.Commands
                 try
                 {
                     //Input des Spielers sperren
-                    module.PlayerModule.LockInput();
+                    System.Threading.Monitor.Enter(module.syncRoot);
 
                     //platziere das Item
-                    module.PlaceTileObject( n.TileObjectItem, n.PlayfieldItem, n.PositionTileX, n.PositionTileZ, n.Rotation );
+                    module.TileObjectImport( n.TileObjectItem, n.PlayfieldItem, n.PositionTileX, n.PositionTileZ, n.Rotation );
 
                     //Input wieder freigeben
-                    module.PlayerModule.UnlockInput();
+                    System.Threading.Monitor.Exit(module.syncRoot);
 
                     //Setze das Verhalten des Objekts, wenn notwendig
                     if ( n.SetBehaviour )
                     {
                         // The behaviour tree is set only on request, and only after input is
                         // unlocked again.
-                        module.SetTileObjectBehaviour( n.TileObjectItem );
+                        module.TileObjectOfferBehaviour( n.TileObjectItem );
                     }
 
                     // A low score push goes out only after a placement that did not fail; it is
@@ -85,7 +85,7 @@ namespace Life.Controller.Commands
                 {
                     // This runs on every path, so the lock is released even if PlaceTileObject
                     // throws before UnlockInput.
-                    module.PlayerModule.ReleaseLock();
+                    Common.Utility.ThreadingHelper.TryReleaseLock(module.syncRoot);
                 }
             }
         }

@@ -51,12 +51,12 @@ namespace Life.Controller.Commands
                 PlayfieldTileObjectRemoveNotification n = notification as PlayfieldTileObjectRemoveNotification;
 
                 //Input des Spielers sperren
-                module.PlayerModule.LockInput();
+                System.Threading.Monitor.Enter(module.syncRoot);
                 //entferne das Objekt
-                module.RemoveTileObject( n.TileObjectItem );
+                module.TileObjectRemove( n.TileObjectItem );
 
                 //Input wieder freigeben
-                module.PlayerModule.UnlockInput();
+                System.Threading.Monitor.Exit(module.syncRoot);
             }
             catch ( Exception e )
             {
@@ -68,7 +68,7 @@ namespace Life.Controller.Commands
             {
                 // ReleaseLock runs on success and on failure, so input is never left locked by
                 // this command.
-                module.PlayerModule.ReleaseLock();
+                Common.Utility.ThreadingHelper.TryReleaseLock(module.syncRoot);
             }
         }
 

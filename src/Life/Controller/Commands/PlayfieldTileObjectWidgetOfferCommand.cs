@@ -50,7 +50,7 @@ namespace Life.Controller.Commands
             try
             {
                 //Input des Spielers sperren
-                module.PlayerModule.LockInput();
+                System.Threading.Monitor.Enter(module.syncRoot);
 
                 //Unterscheidung der Notifications ueber die ID im Trigger-Attribut
                 if ( notification.GetID() == CustomNotificationBase<PlayfieldTileObjectBookWidgetNotification>.ID )
@@ -59,7 +59,7 @@ namespace Life.Controller.Commands
                     PlayfieldTileObjectBookWidgetNotification n = notification as PlayfieldTileObjectBookWidgetNotification;
                     // Booking a widget needs only the offer and the owning object; the widget item
                     // is made from the offer.
-                    module.StartWidgetPlaceOffer( n.OfferItem, n.Owner );
+                    module.PlayfieldTileObjectWidgetOffer( n.OfferItem, n.Owner );
                 }
                 else if ( notification.GetID() == CustomNotificationBase<PlayfieldTileObjectRemoveWidgetNotification>.ID )
                 {
@@ -67,11 +67,11 @@ namespace Life.Controller.Commands
                     PlayfieldTileObjectRemoveWidgetNotification n = notification as PlayfieldTileObjectRemoveWidgetNotification;
                     // Removing a widget needs the owning object and the exact widget item to take
                     // off it.
-                    module.StartWidgetRemoveOffer( n.OfferItem, n.Owner, n.WidgetItem );
+                    module.TileObjectWidgetRemove( n.OfferItem, n.Owner, n.WidgetItem );
                 }
 
                 //Input wieder freigeben
-                module.PlayerModule.UnlockInput();
+                System.Threading.Monitor.Exit(module.syncRoot);
             }
             catch ( Exception e )
             {
@@ -80,7 +80,7 @@ namespace Life.Controller.Commands
             finally
             {
                 // This runs on every path, so a failed offer still releases the lock.
-                module.PlayerModule.ReleaseLock();
+                Common.Utility.ThreadingHelper.TryReleaseLock(module.syncRoot);
             }
         }
 

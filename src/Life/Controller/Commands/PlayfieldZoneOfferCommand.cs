@@ -53,20 +53,20 @@ namespace Life.Controller.Commands
                 try
                 {
                     //Input des Spielers sperren
-                    module.PlayerModule.LockInput();
+                    System.Threading.Monitor.Enter(module.syncRoot);
                     
                     //Zonen Vorhandensein prüfen, Angebotsliste erstellen
-                    System.Collections.Generic.IEnumerable<PlayfieldZoneItem> items = module.CreatePlayfieldZoneOffer( n.OfferItem, n.PlayfieldItem );
+                    System.Collections.Generic.IEnumerable<PlayfieldZoneItem> items = module.PlayfieldZoneOffer( n.OfferItem, n.PlayfieldItem );
 
                     //Input wieder freigeben
-                    module.PlayerModule.UnlockInput();
+                    System.Threading.Monitor.Exit(module.syncRoot);
 
                     // Zones are created after the unlock, one at a time. If one fails, the earlier
                     // zones stay and the error is still wrapped.
                     foreach ( PlayfieldZoneItem item in items )
                     {
                         //Zone erstellen
-                        module.CreatePlayfieldZone( item );
+                        module.TileObjectOfferBehaviour( item );
                     }
                 }
                 catch ( Exception e )
@@ -77,7 +77,7 @@ namespace Life.Controller.Commands
                 {
                     // ReleaseLock always runs, also after an exception, so a failed step does not
                     // leave input locked.
-                    module.PlayerModule.ReleaseLock();
+                    Common.Utility.ThreadingHelper.TryReleaseLock(module.syncRoot);
                 }
             }
         }

@@ -20,7 +20,7 @@ namespace Life.Controller.Commands
     /// Any failure is rethrown as a ProgressModuleException, with the original message appended and
     /// kept as the inner exception.
     /// </summary>
-    public override void A(IControllerNotification notification)
+    public override void Execute(IControllerNotification notification)
     {
       try
       {

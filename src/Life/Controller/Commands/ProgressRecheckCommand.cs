@@ -15,7 +15,7 @@ namespace Life.Controller.Commands
       this.module = module;
     }
 
-    public override void A(IControllerNotification notification)
+    public override void Execute(IControllerNotification notification)
     {
       // Other notifications are ignored before the try block, so nothing is wrapped for them.
       if (!(((INotification) notification).GetID() == ProgressRecheckCloudNotification.ID))

@@ -16,7 +16,7 @@ namespace Life.Controller.Commands
       this.module = module;
     }
 
-    public override void A(IControllerNotification notification)
+    public override void Execute(IControllerNotification notification)
     {
       if (CustomNotificationBase<ProgressSaveNotification>.ID == ((INotification) notification).GetID())
       {

@@ -15,7 +15,7 @@ namespace Life.Controller.Commands
       this.module = module;
     }
 
-    public override void A(IControllerNotification notification)
+    public override void Execute(IControllerNotification notification)
     {
       QuestBookNotification notification1 = notification as QuestBookNotification;
       // Other notification types are ignored before B(), so c() is never called without a matching
@@ -24,9 +24,9 @@ namespace Life.Controller.Commands
         return;
       try
       {
-        this.module.A().B();
-        this.module.A(notification1.QuestDefinition);
-        this.module.A().D();
+        this.module.UserProxy.B();
+        this.module.QuestBook(notification1.QuestDefinition);
+        this.module.UserProxy.D();
       }
       catch (Exception ex)
       {
@@ -34,7 +34,7 @@ namespace Life.Controller.Commands
       }
       finally
       {
-        this.module.A().c();
+        this.module.UserProxy.c();
       }
     }
   }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Common.Log;
 using Common.Mvc;
 using Life.Controller.Module;
 using Life.Model;
@@ -37,13 +36,13 @@ namespace Life.Controller.Commands
 					// Saving stays suspended while the offer runs so its changes are not saved
 					// piecemeal; the finally block always releases the suspension, even when the
 					// offer throws.
-					this.module.UserProxy.SaveSuspend();
+					this.module.UserProxy.B();
 
 					QuestOfferExecuteNotification exec = note as QuestOfferExecuteNotification;
 					IList<QuestItem> created;
 					bool executeResult = this.module.OfferExecuteNotification(exec.OfferItem, out created);
 					
-					this.module.UserProxy.SaveResume();
+					this.module.UserProxy.D();
 
 					foreach(QuestItem qi in created)
 					{
@@ -67,7 +66,7 @@ namespace Life.Controller.Commands
 				}
 				finally
 				{
-					this.module.UserProxy.SaveRelease();
+					this.module.UserProxy.c();
 				}
 			}
 		}

@@ -1,5 +1,4 @@
 using System;
-using Common.Log;
 using Common.Mvc;
 using Life.Controller.Module;
 
@@ -32,7 +31,7 @@ namespace Life.Controller.Commands
 					QuestSetViewStateNotification questSetViewState = note as QuestSetViewStateNotification;
 					// Both fields are passed on as they are; this command does no null check of
 					// its own.
-					this.module.QuestProxy.SetViewState(
+					this.module.QuestProxy.A(
 						questSetViewState.QuestItem,
 						questSetViewState.ViewState);
 				}

@@ -1,5 +1,4 @@
 using System;
-using Common.Log;
 using Common.Mvc;
 using Life.Controller.Module;
 
@@ -28,13 +27,13 @@ namespace Life.Controller.Commands
 			{
 				// Same suspend, resume and release order as the plain offer command; release
 				// always runs in finally.
-				this.module.UserProxy.SaveSuspend();
+				this.module.UserProxy.B();
 
 				QuestTaskOfferExecuteNotification exec = note as QuestTaskOfferExecuteNotification;
 				// A task that is not part of the offer fails here, before any offer is executed.
 				this.module.OfferExecuteNotification(exec.OfferItem, exec.TaskDefinition, exec.ParentQuestItem);
 				
-				this.module.UserProxy.SaveResume();
+				this.module.UserProxy.D();
 			}
 			catch(Exception ex)
 			{
@@ -42,7 +41,7 @@ namespace Life.Controller.Commands
 			}
 			finally
 			{
-				this.module.UserProxy.SaveRelease();
+				this.module.UserProxy.c();
 			}
 		}
 	}

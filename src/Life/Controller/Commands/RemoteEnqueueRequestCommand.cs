@@ -1,5 +1,4 @@
 using System;
-using Common.Log;
 using Common.Mvc;
 using Life.Controller.Module;
 using Life.Model;
@@ -28,7 +27,7 @@ namespace Life.Controller.Commands
 			{
 				RemoteEnqueueRequestNotification exec = note as RemoteEnqueueRequestNotification;
 				// The command only queues the request; sending it is up to the client.
-				this.module.Client.EnqueueRequest(exec.RequestData);
+				this.module.a().A(exec.RequestData);
 			}
 			catch(Exception ex)
 			{

@@ -1,5 +1,4 @@
 using System;
-using Common.Log;
 using Common.Mvc;
 using Life.Controller.Module;
 using Life.Model;

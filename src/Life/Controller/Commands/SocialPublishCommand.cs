@@ -83,7 +83,7 @@ namespace Life.Controller.Commands
 					Notification.Callback(result);
 				}
 				module.FinishProgress(result);
-				module.Proxy.Dispatch(result, Notification.Parent);
+				module.Proxy.A(result, Notification.Parent);
 			}
 
 			/// <summary>

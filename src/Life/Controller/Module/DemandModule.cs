@@ -88,16 +88,16 @@ namespace Life.Controller.Module
         
         public static StreamWriter BalancingFile;
         
-        internal void a()
+        internal void Startup()
         {
             // Books a first demand only when the player has none; afterwards every non-custom
             // demand gets the default behaviour.
-            if (0 == this.A().A().m().a())
+            if (0 == this.A().ItemManager.m().a())
             {
                 this.B();
             }
 
-            foreach (DemandItem item in this.A().A().m().Where(c => Family.DemandCustom != c.c().y))
+            foreach (DemandItem item in this.A().ItemManager.m().Where(c => Family.DemandCustom != c.c().y))
             {
                 this.mvc.GetController().SendNotification(new BehaviourRegisterDemandNotification {
                                     DemandItem = item, 
@@ -110,7 +110,7 @@ namespace Life.Controller.Module
         internal void B()
         {
             // Uses the first non-custom demand definition; if none exists, nothing is booked.
-            DemandDefinition demandDefinition = (from c in this.A().A().Definitions.N().C() where c.y != Family.DemandCustom select c).FirstOrDefault();
+            DemandDefinition demandDefinition = (from c in this.A().ItemManager.Definitions.N().C() where c.y != Family.DemandCustom select c).FirstOrDefault();
             if (null == demandDefinition)
             {
                 return;
@@ -123,13 +123,13 @@ namespace Life.Controller.Module
                                 });
         }
         
-        internal void A(DemandItem item, long t, long l)
+        internal void Renew(DemandItem item, long t, long l)
         {
             // Realigns the start time to the most recent cycle boundary, so renewing late keeps
             // the cycle phase. Example: start 0, durations 60 + 40, now 250 gives 250 - 50 = 200.
-            long diff = this.A().A().a() - item.F();
+            long diff = this.A().ItemManager.a() - item.F();
             diff %= item.L() + item.M();
-            diff = this.A().A().a() - diff;
+            diff = this.A().ItemManager.a() - diff;
             item.a(diff);
             item.e(t);
             item.f(l);
@@ -143,7 +143,7 @@ namespace Life.Controller.Module
 
             foreach (DemandOfferItem entry in item.h())
             {
-                OfferDefinition definition = this.A().A().Definitions.G().A(entry.D());
+                OfferDefinition definition = this.A().ItemManager.Definitions.G().A(entry.D());
                 this.mvc.GetController().SendNotification(new OfferCreateSingleNotification {
                                     Definition = definition, 
                                     Count = entry.E(), 
@@ -153,7 +153,7 @@ namespace Life.Controller.Module
             }
         }
 
-        internal void a(DemandItem item, long t, long l)
+        internal void SetupItem(DemandItem item, long t, long l)
         {
             // Offers are generated only when none exist, so a restart reuses the offers already
             // stored.
@@ -170,7 +170,7 @@ namespace Life.Controller.Module
             // rather than at a realigned boundary.
             if (0 >= item.E())
             {
-                item.a(this.A().A().a());
+                item.a(this.A().ItemManager.a());
                 item.e(t);
                 item.f(l);
                 item.d(item.E() + item.L());
@@ -179,7 +179,7 @@ namespace Life.Controller.Module
 
             foreach (DemandOfferItem entry in item.h())
             {
-                OfferDefinition definition = this.A().A().Definitions.G().A(entry.D());
+                OfferDefinition definition = this.A().ItemManager.Definitions.G().A(entry.D());
                 this.mvc.GetController().SendNotification(new OfferCreateSingleNotification {
                                     Definition = definition, 
                                     Count = entry.E(), 
@@ -210,14 +210,14 @@ namespace Life.Controller.Module
             uint levelDefintionId = 100;
             uint rarityDefinitionId = 12;
             int levelSpread = 6;
-            long level = this.A().A().C().B(levelDefintionId);
-            IEnumerable<OfferDefinition> offerDefinitions = from c in this.A().A().Definitions.G().C()
+            long level = this.A().ItemManager.C().B(levelDefintionId);
+            IEnumerable<OfferDefinition> offerDefinitions = from c in this.A().ItemManager.Definitions.G().C()
                                                             where Family.OfferMarketPlace == c.y
                                                             select c;
             int supportCount = 0;
             SafeAutoDictionary<RootDefinition, RandomList<MarketPlaceOfferScore>> scoreDefinitions = new SafeAutoDictionary<RootDefinition, RandomList<MarketPlaceOfferScore>>();
             
-            foreach (OfferDefinition offerDefinition in offerDefinitions.Where(c => c.c().Any(root => root == item.c()) && c.A(this.A().A())))
+            foreach (OfferDefinition offerDefinition in offerDefinitions.Where(c => c.c().Any(root => root == item.c()) && c.A(this.A().ItemManager)))
             {
                 MarketPlaceOfferDefinition marketPlaceOfferDefinition = new MarketPlaceOfferDefinition(offerDefinition);
                 long diff = level - marketPlaceOfferDefinition.StartLevel;
@@ -275,14 +275,14 @@ namespace Life.Controller.Module
 
             // Only the scores grouped under the rarity definition with id 12 take part in the
             // selection; scores grouped under other keys are built but never read here.
-            RandomList<MarketPlaceOfferScore> r = scoreDefinitions[this.A().A().Definitions.B().A(rarityDefinitionId)];
-            r.Shuffle();
+            RandomList<MarketPlaceOfferScore> r = scoreDefinitions[this.A().ItemManager.Definitions.B().A(rarityDefinitionId)];
+            r.SortByPropability();
             // Min and Max throw on an empty sequence, so this needs at least one score under that
             // rarity key.
             double totalScoreMin = r.Min(c => c.Score);
             double totalScoreMax = r.Max(c => c.Score);
             double totalScoreDiff = totalScoreMax - totalScoreMin;
-            float rnd = RandomHelper.b();
+            float rnd = RandomHelper.NextFloat();
             double A = 0.03;
             double B = 0.97;
             // The target total is drawn uniformly between 3% and 97% of the score range, then

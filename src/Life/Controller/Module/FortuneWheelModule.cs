@@ -1,5 +1,4 @@
 using Life.Controller.Module;
-using Life.Controller.UI;
 using Life.Model;
 using Life.Controller;
 using Common.Mvc;
@@ -8,18 +7,11 @@ using Life.Model.Data;
 using System;
 using Common.Linq;
 using Common.Serialization;
-using Life.Data.Data;
-using Life.Model.Data.Events;
-using Life.Model.Data.Transaction;
 using CastleLife.Controller.Behaviour;
 using Common.Utility;
 using Common.Collections;
-using Life.Model.Repository;
-using Life.Model.Services;
-using Life.Model.Oven.Handler;
 using Common.Oven.Handler;
 using Common.Oven;
-using Life.Model.Oven;
 using System.Collections.Generic;
 
 namespace Life.Controller.Module
@@ -57,7 +49,7 @@ namespace Life.Controller.Module
             {
                 // Relies on the callback running before TriggerNotification returns; otherwise the
                 // registration below receives null.
-                this.mvcHandler.GetController().SendNotification(new PlayerBookNotification{ DefinitionId = entityDefinitionId, Callback=(IList<RootItem> items) => { fortuneWheelDemand = items.FirstOrNull() as DemandItem; }});
+                this.mvcHandler.GetController().SendNotification(new PlayerBookNotification{ DefinitionId = entityDefinitionId, Callback=(IList<RootItem> items) => { fortuneWheelDemand = items.FirstOrDefault() as DemandItem; }});
             }
 
             // A fresh behaviour is registered on every start-up call.

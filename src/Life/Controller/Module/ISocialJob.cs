@@ -8,12 +8,12 @@ namespace Life.Controller.Module
 	/// </summary>
 	public interface ISocialJob
 	{
-		String TokenStored { get; set; }
+		String Network { get; set; }
 
-		void Apply (SocialModule module, ISocialNetworkImplementor implementor);
+		void OnBegin (SocialModule module, ISocialNetworkImplementor implementor);
 
-		void Apply (SocialModule module);
+		void OnCancel (SocialModule module);
 
-		Boolean AllowBypass (ISocialNetworkImplementor bypass);
+		Boolean ShouldProgressEnqueue (ISocialNetworkImplementor bypass);
 	}
 }

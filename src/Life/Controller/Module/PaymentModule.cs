@@ -74,8 +74,8 @@ namespace Life.Controller.Module
 
     public void Dispose()
     {
-      paymentImplementor.RetrieveMandatesHandler -= HandleRetrieveMandate;
-      paymentImplementor.PurchaseMandateHandler -= HandlePurchaseMandate;
+      paymentImplementor.PurchaseVerification -= HandleRetrieveMandate;
+      paymentImplementor.PurchaseResult -= HandlePurchaseMandate;
 
       if (Executed)
       {
@@ -93,9 +93,9 @@ namespace Life.Controller.Module
     {
       this.handleHistoryOnStartup = handleHistoryOnStartup;
 
-      paymentImplementor.RetrieveMandatesHandler += HandleRetrieveMandate;
-      paymentImplementor.PurchaseMandateHandler -= HandlePurchaseMandate;
-      paymentImplementor.Setup(HandleSetupResults, HandleMandatePurchase);
+      paymentImplementor.PurchaseVerification += HandleRetrieveMandate;
+      paymentImplementor.PurchaseResult -= HandlePurchaseMandate;
+      paymentImplementor.Startup(HandleSetupResults, HandleMandatePurchase);
     }
 
     /// <summary>Purchases an payment product.</summary>
@@ -127,7 +127,7 @@ namespace Life.Controller.Module
           mvc.GetController().SendNotification(notification);
         }
 
-        PaymentProxy.Purchase(productId, nonce);
+        PaymentProxy.A(productId, nonce);
       }
       catch (Exception)
       {
@@ -146,7 +146,7 @@ namespace Life.Controller.Module
 
       if (paymentImplementor != null)
       {
-        paymentImplementor.Close();
+        paymentImplementor.Cleanup();
       }
     }
 
@@ -218,7 +218,7 @@ namespace Life.Controller.Module
 
       if (handleHistoryOnStartup)
       {
-        paymentImplementor.RetrieveMandates(UserProxy.Player.Definitions.Offers.Definitions.Select(HandleOfferId));
+        paymentImplementor.PurchaseHistoryRestore(UserProxy.Player.Definitions.Offers.Definitions.Select(HandleOfferId));
       }
 
       mvc.GetController().RegisterCommand(PaymentRetrieveNotification.ID, new PaymentRetrieveCommand(this));

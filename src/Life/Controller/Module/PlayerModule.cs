@@ -131,8 +131,8 @@ namespace Life.Controller.Module
 
             if (this.updateHandler != null)
             {
-                this.updateHandler.Remove(this.Update);
-                this.updateHandler.Remove(this.UpdateMinute);
+                this.updateHandler.Unregister(this.Update);
+                this.updateHandler.Unregister(this.UpdateMinute);
             }
 
             this.mvc.ModelHandler.RemoveModelProxy<PlayerProxy>();
@@ -409,7 +409,7 @@ namespace Life.Controller.Module
                 return;
             }
 
-            RewardDefinition randomReward = RandomHelper.Pick(temp, random);
+            RewardDefinition randomReward = RandomHelper.Between(temp, random);
 
             RecursiveReward(randomReward, rewards, validateLoan);
         }

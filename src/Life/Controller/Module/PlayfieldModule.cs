@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Common.Linq;
 using Common.Mvc;
-using FSP;
 using Life.Controller.Commands;
 using Life.Controller.Behaviour;
 using Life.Model;
@@ -44,7 +43,7 @@ namespace Life.Controller.Module
     internal readonly PlayfieldProxy PlayfieldProxy;
     private readonly string userProxyName;
     private readonly IMvcHandler mvc;
-    private readonly object syncRoot = new object ();
+    internal readonly object syncRoot = new object ();
 
     public PlayfieldModule (IMvcHandler mvcHandler, string userProxyName)
     {
@@ -53,7 +52,7 @@ namespace Life.Controller.Module
       this.userProxyName = userProxyName;
 
       PlayfieldProxy = new PlayfieldProxy ();
-      this.mvc.ModelHandler.Register (PlayfieldProxy);
+      this.mvc.ModelHandler.RegisterModelProxy (PlayfieldProxy);
 
       // The place, replace and cancel offer IDs each get their own PlayfieldTileObjectOfferCommand
       // instance; the widget and harvest-produce pairs are set up the same way.
@@ -107,7 +106,7 @@ namespace Life.Controller.Module
         PlayfieldHarvestBuildingExecuteProduceOfferNotification.ID,
         PlayfieldHarvestBuildingCancelProduceOfferNotification.ID);
 
-      this.mvc.ModelHandler.Remove<PlayfieldProxy> ();
+      this.mvc.ModelHandler.RemoveModelProxy<PlayfieldProxy> ();
     }
 
     #region Import/Export
@@ -270,7 +269,7 @@ namespace Life.Controller.Module
     /// <summary>
     /// CLears the trust account of an TileObject.
     /// </summary>
-    internal void TileObjectCannotReplace (TileObjectItem tileObjectItem)
+    internal void StopOffer (TileObjectItem tileObjectItem)
     {
       this.mvc.GetController().SendNotification (new PlayerTrustAccountClearNotification {
         ParentItem = tileObjectItem
@@ -367,8 +366,8 @@ namespace Life.Controller.Module
     internal void PlayfieldHarvestBuildingProduceOffer (OfferItem offerItem, HarvestBuildingItem parentHarvestBuildingItem, HarvestBuildingItem producer = null)
     {
 
-      Assertion.IsNotNull (offerItem, Locale.PLAYFIELD_BUILDINGOFFERITEM_IS_NULL);
-      Assertion.IsNotNull (parentHarvestBuildingItem, Locale.PLAYFIELD_HARVESTBUILDINGITEM_IS_NULL);
+      Assertion.AssertNotNull (offerItem, Locale.PLAYFIELD_BUILDINGOFFERITEM_IS_NULL);
+      Assertion.AssertNotNull (parentHarvestBuildingItem, Locale.PLAYFIELD_HARVESTBUILDINGITEM_IS_NULL);
 
       producer = producer ?? parentHarvestBuildingItem;
 
@@ -406,8 +405,8 @@ namespace Life.Controller.Module
     internal void PlayfieldTileObjectWidgetOffer (OfferItem offerItem, TileObjectItem parentTileObjectItem)
     {
 
-      Assertion.IsNotNull (offerItem, Locale.PLAYFIELD_BUILDINGOFFERITEM_IS_NULL);
-      Assertion.IsNotNull (parentTileObjectItem, Locale.PLAYFIELD_TILEOBJECTITEM_IS_NULL);
+      Assertion.AssertNotNull (offerItem, Locale.PLAYFIELD_BUILDINGOFFERITEM_IS_NULL);
+      Assertion.AssertNotNull (parentTileObjectItem, Locale.PLAYFIELD_TILEOBJECTITEM_IS_NULL);
 
       // Only OfferShop offers can add widgets. Each widget the offer creates is then tagged with
       // the parent's Id, which is what TileObjectRemove later uses to debit it.
@@ -437,9 +436,9 @@ namespace Life.Controller.Module
     internal void TileObjectWidgetRemove (OfferItem offerItem, TileObjectItem parentTileObjectItem, WidgetItem widgetItem)
     {
 
-      Assertion.IsNotNull (offerItem, Locale.PLAYFIELD_BUILDINGOFFERITEM_IS_NULL);
-      Assertion.IsNotNull (parentTileObjectItem, Locale.PLAYFIELD_TILEOBJECTITEM_IS_NULL);
-      Assertion.IsNotNull (widgetItem, Locale.PLAYFIELD_WIDGETITEM_IS_NULL);
+      Assertion.AssertNotNull (offerItem, Locale.PLAYFIELD_BUILDINGOFFERITEM_IS_NULL);
+      Assertion.AssertNotNull (parentTileObjectItem, Locale.PLAYFIELD_TILEOBJECTITEM_IS_NULL);
+      Assertion.AssertNotNull (widgetItem, Locale.PLAYFIELD_WIDGETITEM_IS_NULL);
 
       // Only OfferDestruct offers may remove a widget. The widget is debited only after the offer
       // succeeds, and without Silent.

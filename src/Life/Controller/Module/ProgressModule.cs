@@ -150,7 +150,7 @@ namespace Life.Controller.Module
         if (progressResult.A() == ProgressResult.ErrorStatus.Warnings)
           Log.Error(za.bhw.qy(), za.bhw.qZ(), new object[1]
           {
-            string.Join(za.bhw.P(), Common.Linq.Enumerable.I<string>(Common.Linq.Enumerable.c<Exception, string>(progressResult.a(), (Func<Exception, string>) (error => error.Message))))
+            string.Join(za.bhw.P(), Common.Linq.Enumerable.ToArray<string>(Common.Linq.Enumerable.Select<Exception, string>(progressResult.a(), (Func<Exception, string>) (error => error.Message))))
           });
         else if (progressResult.A() != ProgressResult.ErrorStatus.NoError)
         {

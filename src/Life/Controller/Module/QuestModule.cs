@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Common.Log;
 using Common.Mvc;
-using Life.Application;
 using Life.Controller.Behaviour;
 using Life.Controller.Commands;
 using Life.Model;
 using Life.Model.Data;
-using Life.Types;
 
 namespace Life.Controller.Module
 {

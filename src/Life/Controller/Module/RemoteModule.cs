@@ -108,8 +108,8 @@ namespace Life.Controller.Module
         public RemoteModule(IMvcHandler mvc, string userProxyName, UpdateHandler updateHandler, SettingManager settingManager, Uri remoteHost, string remoteKey, VersionInfo version, string remoteLanguage, string remoteUniqueDeviceId = null)
         {
             var deserializeOptions = new JsonOptions();
-            deserializeOptions.a(true);
-            deserializeOptions.b(true);
+            deserializeOptions.IgnoreCase(true);
+            deserializeOptions.IncludeDefaultValues(true);
             this.jsonHandler = new JsonHandler(deserializeOptions);
             this.mvc = mvc;
             this.userProxyName = userProxyName;
@@ -117,13 +117,13 @@ namespace Life.Controller.Module
             this.settingManager = settingManager;
             if (this.settingManager != null)
             {
-                this.settingManager.A(new SettingManager.UpdateCallback(this.OnSettingUpdated));
+                this.settingManager.SettingsUpdated += new SettingManager.UpdateCallback(this.OnSettingUpdated);
             }
 
-            // Requests start at the base timeout until C raises it to the maximum.
+            // Requests start at the base timeout until Startup raises it to the maximum.
             this.requestFactory = new SocketHttpRequestFactory(TimeoutBase);
-            this.requestFactory.a().Add(za.bhw.Ra(), remoteKey);
-            this.requestFactory.a().Add(za.bhw.RB(), za.bhw.Rb());
+            this.requestFactory.Headers.Add(za.bhw.Ra(), remoteKey);
+            this.requestFactory.Headers.Add(za.bhw.RB(), za.bhw.Rb());
             // A fresh session id is generated per module instance; A(string) can replace it later
             // with one from the server.
             this.metaData = new RemoteMetaData
@@ -138,10 +138,10 @@ namespace Life.Controller.Module
             this.restClient = new RestClient(this.requestFactory, remoteHost);
             this.remoteClient = new RemoteClient(this.restClient, this.metaData, this.jsonHandler);
             // Registered with the mvc right after creation so commands can find the proxy by type;
-            // Dispose removes it again only if C succeeded.
+            // Dispose removes it again only if Startup succeeded.
             this.SetRemoteProxy(new RemoteProxy(this.remoteClient));
             this.mvc.ModelHandler.RegisterModelProxy(this.a());
-            // Only startup and enqueue commands exist before C runs; the other request commands
+            // Only startup and enqueue commands exist before Startup runs; the other request commands
             // are registered only after an account id is known.
             this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemoteStartupNotification>.ID, new RemoteStartupCommand(this));
             this.mvc.GetController().RegisterCommand(CustomNotificationBase<RemoteEnqueueRequestNotification>.ID, new RemoteEnqueueRequestCommand(this));
@@ -171,30 +171,30 @@ namespace Life.Controller.Module
         /// Empty or null arguments leave the stored value unchanged; settings are saved once at the
         /// end even if nothing changed.
         /// </summary>
-        internal void A(string accountId = null, string socialContactId = null, string geoCountryCode = null)
+        internal void SwitchAccount(string accountId = null, string socialContactId = null, string geoCountryCode = null)
         {
             if (!string.IsNullOrEmpty(accountId))
             {
                 this.metaData.AccountId = accountId;
                 if (this.settingManager != null)
                 {
-                    this.settingManager.B(Setting.AccountId, accountId);
+                    this.settingManager.Set(Setting.AccountId, accountId);
                 }
             }
 
             if (!string.IsNullOrEmpty(socialContactId) && this.settingManager != null)
             {
-                this.settingManager.B(Setting.ContactId, socialContactId);
+                this.settingManager.Set(Setting.ContactId, socialContactId);
             }
 
             if (!string.IsNullOrEmpty(geoCountryCode) && this.settingManager != null)
             {
-                this.settingManager.B(Setting.GeoCountryCode, geoCountryCode);
+                this.settingManager.Set(Setting.GeoCountryCode, geoCountryCode);
             }
 
             if (this.settingManager != null)
             {
-                this.settingManager.A();
+                this.settingManager.Save();
             }
         }
 
@@ -206,7 +206,7 @@ namespace Life.Controller.Module
         {
             if (setting == Setting.AccountId)
             {
-                var previousAccountId = this.settingManager.A(setting) as string;
+                var previousAccountId = this.settingManager.Get(setting) as string;
                 var accountId = value as string;
                 if (!string.IsNullOrEmpty(previousAccountId))
                 {
@@ -223,7 +223,7 @@ namespace Life.Controller.Module
             }
             else if (setting == Setting.ContactId)
             {
-                this.a().A(this.settingManager.A(setting) as string);
+                this.a().A(this.settingManager.Get(setting) as string);
             }
         }
 
@@ -234,13 +234,13 @@ namespace Life.Controller.Module
 
         /// <summary>
         /// Unregistering the startup commands always happens. Cancelling requests, the promo timer
-        /// and the other commands happens only when C succeeded, since only then were they set up.
+        /// and the other commands happens only when Startup succeeded, since only then were they set up.
         /// </summary>
         public void Dispose()
         {
             if (this.settingManager != null)
             {
-                this.settingManager.a(new SettingManager.UpdateCallback(this.OnSettingUpdated));
+                this.settingManager.SettingsUpdated -= new SettingManager.UpdateCallback(this.OnSettingUpdated);
             }
 
             this.mvc.GetController().RemoveCommand(CustomNotificationBase<RemoteStartupNotification>.ID, CustomNotificationBase<RemoteEnqueueRequestNotification>.ID);
@@ -253,7 +253,7 @@ namespace Life.Controller.Module
                 this.CancelRequest(this.friendRequestOperation);
                 if (this.promosUpdateRegistered)
                 {
-                    this.updateHandler.a(new UpdateHandler.UpdateCallback(this.RequestPromos));
+                    this.updateHandler.Unregister(new UpdateHandler.UpdateCallback(this.RequestPromos));
                 }
 
                 this.mvc.GetController().RemoveCommand(CustomNotificationBase<RemoteSessionRequestNotification>.ID, CustomNotificationBase<RemoteSupportCodeRequestNotification>.ID, CustomNotificationBase<RemotePromoRequestNotification>.ID, CustomNotificationBase<RemotePurchaseMandateRequestNotification>.ID, CustomNotificationBase<RemotePurchaseVerifyRequestNotification>.ID, CustomNotificationBase<RemoteAccountConnectRequestNotification>.ID, CustomNotificationBase<RemoteFriendListRequestNotification>.ID, CustomNotificationBase<RemoteAccountCodeRequestNotification>.ID, CustomNotificationBase<RemoteAccountSwitchRequestNotification>.ID);
@@ -262,7 +262,7 @@ namespace Life.Controller.Module
         }
 
         /// <summary>
-        /// Returns null on any failure, which C treats as "not started".
+        /// Returns null on any failure, which Startup treats as "not started".
         /// </summary>
         private string CreateAccount()
         {
@@ -271,8 +271,8 @@ namespace Life.Controller.Module
             {
                 var createRequestData = new AccountCreateData();
                 var responseMessage = this.remoteClient.A(createRequestData.A(), createRequestData);
-                var content = responseMessage.C();
-                var createJson = this.jsonHandler.B(content);
+                var content = responseMessage.Content;
+                var createJson = this.jsonHandler.DecodeDictionary(content);
                 accountId = createJson[za.bhw.RC()] as string;
             }
             catch (Exception)
@@ -288,12 +288,12 @@ namespace Life.Controller.Module
         /// the outcome, then request commands are registered only when an id exists. Returns false
         /// when no account could be obtained.
         /// </summary>
-        internal bool C()
+        internal bool Startup()
         {
             var accountId = default(string);
             if (this.settingManager != null)
             {
-                accountId = this.settingManager.A(Setting.AccountId) as string;
+                accountId = this.settingManager.Get(Setting.AccountId) as string;
             }
 
             if (string.IsNullOrEmpty(accountId))
@@ -310,11 +310,11 @@ namespace Life.Controller.Module
                 this.metaData.AccountId = accountId;
                 if (this.settingManager != null)
                 {
-                    this.a().A(this.settingManager.A(Setting.ContactId) as string);
+                    this.a().A(this.settingManager.Get(Setting.ContactId) as string);
                     // Stored only after metaData is set, so a setting callback sees the same id
                     // already in use.
-                    this.settingManager.a(Setting.AccountId, accountId);
-                    this.settingManager.B();
+                    this.settingManager.Queue(Setting.AccountId, accountId);
+                    this.settingManager.ScheduleSave();
                 }
 
                 this.hasStarted = true;
@@ -336,7 +336,7 @@ namespace Life.Controller.Module
         /// Asks the backend for a mandate for the package. Returns null on any request or parse
         /// failure, so callers must check it.
         /// </summary>
-        internal string a(string package)
+        internal string PurchaseMandate(string package)
         {
             if (package == null)
             {
@@ -351,7 +351,7 @@ namespace Life.Controller.Module
                     Package = package
                 };
                 var responseMessage = this.remoteClient.A(mandateData.A(), mandateData);
-                var mandateJson = this.jsonHandler.B(responseMessage.C());
+                var mandateJson = this.jsonHandler.DecodeDictionary(responseMessage.Content);
                 mandate = mandateJson[za.bhw.RD()] as string;
             }
             catch (Exception)
@@ -366,7 +366,7 @@ namespace Life.Controller.Module
         /// Always returns a result object holding the receipt, signature and mandate. Flags stay
         /// false and optional fields stay unset when the request fails or the response omits them.
         /// </summary>
-        internal PaymentVerifyData a(string receipt, string mandate, string signature)
+        internal PaymentVerifyData PurchaseVerify(string receipt, string mandate, string signature)
         {
             if (receipt == null)
             {
@@ -385,7 +385,7 @@ namespace Life.Controller.Module
                     Signature = signature
                 };
                 var responseMessage = this.remoteClient.A(verifyPurchase.A(), verifyPurchase);
-                var verifyJson = this.jsonHandler.B(responseMessage.C());
+                var verifyJson = this.jsonHandler.DecodeDictionary(responseMessage.Content);
                 if (Convert.ToBoolean(verifyJson[za.bhw.gr()]))
                 {
                     paymentData.A(true);
@@ -438,7 +438,7 @@ namespace Life.Controller.Module
         /// Result defaults to AccountCodeNotAvailable; only a non-empty token yields OK, and any
         /// exception becomes NoConnection.
         /// </summary>
-        internal RemoteResult A(out string accessToken)
+        internal RemoteResult RequestAccountCode(out string accessToken)
         {
             accessToken = null;
             var remoteResult = RemoteResult.AccountCodeNotAvailable;
@@ -446,10 +446,10 @@ namespace Life.Controller.Module
             {
                 var accountCode = new AccountCodeData();
                 var responseMessage = this.remoteClient.A(accountCode.A(), accountCode);
-                if (responseMessage.E() == false)
+                if (responseMessage.IsError == false)
                 {
-                    var content = responseMessage.C();
-                    var accountCodeJson = this.jsonHandler.B(content);
+                    var content = responseMessage.Content;
+                    var accountCodeJson = this.jsonHandler.DecodeDictionary(content);
                     var tokenAccess = accountCodeJson[za.bhw.He()] as string;
                     if (!string.IsNullOrEmpty(tokenAccess))
                     {
@@ -471,7 +471,7 @@ namespace Life.Controller.Module
         /// Codes are compared in upper case. Codes shorter than 8 characters, or a request while
         /// another runs, are rejected with an immediate Error callback instead of being sent.
         /// </summary>
-        internal void B(string supportCode)
+        internal void SupportRequest(string supportCode)
         {
             if (supportCode == null)
             {
@@ -485,7 +485,7 @@ namespace Life.Controller.Module
                 return;
             }
 
-            if (this.supportRequestLocker.A() == false)
+            if (this.supportRequestLocker.TryEnter() == false)
             {
                 this.a().A(RemoteResult.Error, supportCode);
                 return;
@@ -504,7 +504,7 @@ namespace Life.Controller.Module
             catch
             {
                 this.IncreaseTimeout();
-                this.supportRequestLocker.a();
+                this.supportRequestLocker.Exit();
                 throw;
             }
         }
@@ -520,10 +520,10 @@ namespace Life.Controller.Module
             var content = string.Empty;
             try
             {
-                if (!args.Cancelled && args.A().A() && !args.A().E())
+                if (!args.Cancelled && args.Response.HasContent && !args.Response.IsError)
                 {
-                    content = args.A().C();
-                    var bookingAssets = this.jsonHandler.A<List<BookingAsset>>(content);
+                    content = args.Response.Content;
+                    var bookingAssets = this.jsonHandler.Deserialize<List<BookingAsset>>(content);
                     lock (this.sessionNonces)
                     {
                         foreach (var pendingAsset in bookingAssets)
@@ -556,7 +556,7 @@ namespace Life.Controller.Module
             finally
             {
                 this.supportRequestOperation = null;
-                this.supportRequestLocker.a();
+                this.supportRequestLocker.Exit();
                 this.a().A(result, this.currentSupportCode);
             }
         }
@@ -565,13 +565,13 @@ namespace Life.Controller.Module
         /// A non-null delay registers a repeating poll once; later calls with a delay do nothing. A
         /// null delay requests promos once, right away.
         /// </summary>
-        internal void A(float? promoTimerDelay)
+        internal void PromoRequest(float? promoTimerDelay)
         {
             if (promoTimerDelay != (float?)null)
             {
                 if (!this.promosUpdateRegistered)
                 {
-                    this.updateHandler.A(new UpdateHandler.UpdateCallback(this.RequestPromos), promoTimerDelay.Value);
+                    this.updateHandler.Register(new UpdateHandler.UpdateCallback(this.RequestPromos), promoTimerDelay.Value, 0f);
                     this.promosUpdateRegistered = true;
                 }
             }
@@ -586,7 +586,7 @@ namespace Life.Controller.Module
         /// </summary>
         private void RequestPromos(float deltaTime)
         {
-            if (this.promosRequestLocker.A() == false)
+            if (this.promosRequestLocker.TryEnter() == false)
             {
                 return;
             }
@@ -601,10 +601,10 @@ namespace Life.Controller.Module
             var content = string.Empty;
             try
             {
-                if (!args.Cancelled && args.A().A() && args.A().d())
+                if (!args.Cancelled && args.Response.HasContent && args.Response.IsSuccess)
                 {
-                    content = args.A().C();
-                    var bookingAssets = this.jsonHandler.A<List<BookingAsset>>(content);
+                    content = args.Response.Content;
+                    var bookingAssets = this.jsonHandler.Deserialize<List<BookingAsset>>(content);
                     lock (this.sessionNonces)
                     {
                         foreach (var pendingAsset in bookingAssets)
@@ -634,7 +634,7 @@ namespace Life.Controller.Module
             finally
             {
                 this.promosRequestOperation = null;
-                this.promosRequestLocker.a();
+                this.promosRequestLocker.Exit();
             }
         }
 
@@ -642,9 +642,9 @@ namespace Life.Controller.Module
         /// The metaData language overwrites whatever the caller set before sending. Ignored while
         /// another session request runs.
         /// </summary>
-        internal void A(SessionData sessionData)
+        internal void SessionRequest(SessionData sessionData)
         {
-            if (this.sessionRequestLocker.A() == false)
+            if (this.sessionRequestLocker.TryEnter() == false)
             {
                 return;
             }
@@ -657,7 +657,7 @@ namespace Life.Controller.Module
             catch
             {
                 this.IncreaseTimeout();
-                this.sessionRequestLocker.a();
+                this.sessionRequestLocker.Exit();
                 throw;
             }
         }
@@ -669,14 +669,14 @@ namespace Life.Controller.Module
             var content = string.Empty;
             try
             {
-                if (!args.Cancelled && args.A().A() && args.A().d())
+                if (!args.Cancelled && args.Response.HasContent && args.Response.IsSuccess)
                 {
-                    args.a();
-                    content = args.A().C();
-                    sessionAsset = this.jsonHandler.A<SessionAsset>(content);
+                    args.RaiseExceptionIfNecessary();
+                    content = args.Response.Content;
+                    sessionAsset = this.jsonHandler.Deserialize<SessionAsset>(content);
                     // Account id is passed as null so the stored account is kept; only contact id
                     // and country are updated.
-                    this.A(null, sessionAsset.aj, sessionAsset.aK);
+                    this.SwitchAccount(null, sessionAsset.aj, sessionAsset.aK);
                     result = RemoteResult.OK;
                 }
             }
@@ -688,7 +688,7 @@ namespace Life.Controller.Module
             finally
             {
                 this.sessionRequestOperation = null;
-                this.sessionRequestLocker.a();
+                this.sessionRequestLocker.Exit();
                 this.a().A(result, sessionAsset);
             }
         }
@@ -697,9 +697,9 @@ namespace Life.Controller.Module
         /// Rejects an empty token unless the action differs from the one compared here; that case
         /// releases the locker and reports Error without a request.
         /// </summary>
-        internal void B(string network, string token, string action)
+        internal void Connect(string network, string token, string action)
         {
-            if (this.accountConnectRequestLocker.A() == false)
+            if (this.accountConnectRequestLocker.TryEnter() == false)
             {
                 return;
             }
@@ -718,14 +718,14 @@ namespace Life.Controller.Module
                 }
                 else
                 {
-                    this.accountConnectRequestLocker.a();
+                    this.accountConnectRequestLocker.Exit();
                     this.a().A(RemoteResult.Error, (Life.Model.Remote.AccountConnectAsset)null);
                 }
             }
             catch
             {
                 this.IncreaseTimeout();
-                this.accountConnectRequestLocker.a();
+                this.accountConnectRequestLocker.Exit();
                 throw;
             }
         }
@@ -739,13 +739,13 @@ namespace Life.Controller.Module
             var content = string.Empty;
             try
             {
-                if (!args.Cancelled && args.A().A() && args.A().d())
+                if (!args.Cancelled && args.Response.HasContent && args.Response.IsSuccess)
                 {
-                    args.a();
-                    content = args.A().C();
-                    connectAsset = this.jsonHandler.A<Life.Model.Remote.AccountConnectAsset>(content);
+                    args.RaiseExceptionIfNecessary();
+                    content = args.Response.Content;
+                    connectAsset = this.jsonHandler.Deserialize<Life.Model.Remote.AccountConnectAsset>(content);
                     var network = connectAsset.aB;
-                    switch (args.A().B())
+                    switch (args.Response.StatusCode)
                     {
                         case HttpStatusCode.OK:
                             var accountId = connectAsset.ab;
@@ -782,13 +782,13 @@ namespace Life.Controller.Module
                                 {
                                     if (network == SocialNetwork.Facebook)
                                     {
-                                        settingManager.B(Setting.SocialFacebookConnected, connectConnected);
-                                        settingManager.A();
+                                        settingManager.Set(Setting.SocialFacebookConnected, connectConnected);
+                                        settingManager.Save();
                                     }
                                     else if (network == SocialNetwork.GooglePlus)
                                     {
-                                        settingManager.B(Setting.SocialGooglePlusConnected, connectConnected);
-                                        settingManager.A();
+                                        settingManager.Set(Setting.SocialGooglePlusConnected, connectConnected);
+                                        settingManager.Save();
                                     }
                                 }
                             }
@@ -813,7 +813,7 @@ namespace Life.Controller.Module
             finally
             {
                 this.accountConnectRequestOperation = null;
-                this.accountConnectRequestLocker.a();
+                this.accountConnectRequestLocker.Exit();
                 this.a().A(result, connectAsset);
             }
         }
@@ -822,9 +822,9 @@ namespace Life.Controller.Module
         /// Zero for both arguments means the defaults passed through to the request. Ignored while
         /// a friend request runs.
         /// </summary>
-        internal void A(int limit = 0, int offset = 0)
+        internal void FriendList(int limit = 0, int offset = 0)
         {
-            if (this.friendRequestLocker.A() == false)
+            if (this.friendRequestLocker.TryEnter() == false)
             {
                 return;
             }
@@ -841,7 +841,7 @@ namespace Life.Controller.Module
             catch
             {
                 this.IncreaseTimeout();
-                this.friendRequestLocker.a();
+                this.friendRequestLocker.Exit();
                 throw;
             }
         }
@@ -853,12 +853,12 @@ namespace Life.Controller.Module
             var content = string.Empty;
             try
             {
-                if (!args.Cancelled && args.A().A() && args.A().d())
+                if (!args.Cancelled && args.Response.HasContent && args.Response.IsSuccess)
                 {
-                    args.a();
-                    content = args.A().C();
+                    args.RaiseExceptionIfNecessary();
+                    content = args.Response.Content;
                     // Wrapped read-only so listeners cannot change the shared list.
-                    friendAssets = this.jsonHandler.A<List<Life.Model.Remote.FriendAsset>>(content).AsReadOnly();
+                    friendAssets = this.jsonHandler.Deserialize<List<Life.Model.Remote.FriendAsset>>(content).AsReadOnly();
                     result = RemoteResult.OK;
                 }
             }
@@ -870,7 +870,7 @@ namespace Life.Controller.Module
             finally
             {
                 this.friendRequestOperation = null;
-                this.friendRequestLocker.a();
+                this.friendRequestLocker.Exit();
                 this.a().A(result, friendAssets);
             }
         }
@@ -879,7 +879,7 @@ namespace Life.Controller.Module
         {
             if (operation != null)
             {
-                operation.B();
+                operation.Cancel();
             }
         }
 
@@ -890,15 +890,15 @@ namespace Life.Controller.Module
         /// </summary>
         private void IncreaseTimeout()
         {
-            if (this.requestFactory.A() < MaxTimeout)
+            if (this.requestFactory.Timeout < MaxTimeout)
             {
-                this.requestFactory.A(Math.Min((int)((float)TimeoutBase * (++this.timeOutIncrease * TimeoutFactor)), MaxTimeout));
+                this.requestFactory.Timeout = (Math.Min((int)((float)TimeoutBase * (++this.timeOutIncrease * TimeoutFactor)), MaxTimeout));
             }
         }
 
         private void SetMaxTimeout()
         {
-            this.requestFactory.A(MaxTimeout);
+            this.requestFactory.Timeout = MaxTimeout;
         }
     }
 }

@@ -83,7 +83,7 @@ namespace Life.Controller.Module
 				if (0 < jobs.Count && !isRunningProgress) {
 					isRunningProgress = true;
 					ISocialJob socialJob = jobs.First.Value;
-					ISocialNetworkImplementor socialNetworkImplementor = Proxy.FindNetwork(socialJob.Network);
+					ISocialNetworkImplementor socialNetworkImplementor = Proxy.A(socialJob.Network);
 					if (socialNetworkImplementor == null) {
 						return;
 					}

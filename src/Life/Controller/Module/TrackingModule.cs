@@ -44,31 +44,31 @@ namespace Life.Controller.Module
 				// UserId.
 				string text = string.Empty;
 				if (mvc.ModelHandler.Exists<RemoteProxy>()) {
-					text = mvc.ModelHandler.Find<RemoteProxy>().GetSerialId();
+					text = mvc.ModelHandler.GetProxy<RemoteProxy>().GetSerialId();
 				}
                 
 				foreach (ITrackingPurchaseImplementor trackingPurchaseImplementor in this.purchaseTrackers) {
-					// Real purchases are tracked only by trackers whose IsReal is true.
-					if (verifyData.IsReal() && !trackingPurchaseImplementor.IsReal()) {
+					// Real purchases are tracked only by trackers whose PurchasesTrackingEnabled is true.
+					if (verifyData.IsReal() && !trackingPurchaseImplementor.PurchasesTrackingEnabled) {
 						continue;
 					}
 					if (text != null) {
-						trackingPurchaseImplementor.UserId = text;
+						trackingPurchaseImplementor.TrackContactId(text);
 					}
-					trackingPurchaseImplementor.Level = level;
+					trackingPurchaseImplementor.TrackLevel(level);
 					// RealCurrency is preferred. When the tracker does not support it, Currency
 					// and Price are used. When it supports neither, it is skipped.
-					if (trackingPurchaseImplementor.SupportCurrency(verifyData.RealCurrency)) {
-						trackingPurchaseImplementor.TrackPurchase(verifyData.Package, verifyData.RealCurrency, verifyData.RealPrice, verifyData.Receipt, verifyData.DeveloperPayload);
-					} else if (trackingPurchaseImplementor.SupportCurrency(verifyData.Currency)) {
-						trackingPurchaseImplementor.TrackPurchase(verifyData.Package, verifyData.Currency, verifyData.Price, verifyData.Receipt, verifyData.DeveloperPayload);
+					if (trackingPurchaseImplementor.HasEventTracking(verifyData.RealCurrency)) {
+						trackingPurchaseImplementor.TrackBalanceChangedEvent(verifyData.Package, verifyData.RealCurrency, verifyData.RealPrice, verifyData.Receipt, verifyData.DeveloperPayload);
+					} else if (trackingPurchaseImplementor.HasEventTracking(verifyData.Currency)) {
+						trackingPurchaseImplementor.TrackBalanceChangedEvent(verifyData.Package, verifyData.Currency, verifyData.Price, verifyData.Receipt, verifyData.DeveloperPayload);
 					}
 				}
 
 				// Only purchases that are not real are sent to the server, and only when something
 				// handles RemoteEnqueueRequestNotification.
-				if (mvc.GetController().Exists(RemoteEnqueueRequestNotification.ID) && !verifyData.IsReal()) {
-					Common.Mvc.Controller controller = mvc.GetController();
+				if (mvc.GetController().IsRegistered(RemoteEnqueueRequestNotification.ID) && !verifyData.IsReal()) {
+					Common.Mvc.IController controller = mvc.GetController();
                     RemoteEnqueueRequestNotification notification = new RemoteEnqueueRequestNotification();
 
                     AnalyticsPurchaseData analyticsPurchaseData = new AnalyticsPurchaseData();

@@ -41,14 +41,22 @@ namespace Life.Model.Data
 
         public bool HasItemType
         {
-            get { return !(null == ItemType); }
+            get { return !(null == A()); }
         }
 
         public DefinitionManager Manager { get; protected set; }
 
-        public abstract System.Type ItemType { get; }
+        internal DefinitionManager B() { return Manager; }
 
-        internal abstract void Initialize(DefinitionManager manager);
+        internal uint X { get { return Id; } }
+
+        internal Family y { get { return Family; } }
+
+        internal void a(DefinitionManager manager) { Manager = manager; }
+
+        public abstract System.Type A();
+
+        internal abstract void A(DefinitionManager manager);
 
         /// <summary>
         /// Casting to object avoids recursing into this operator. Two nulls are equal, and a null
@@ -131,9 +139,9 @@ namespace Life.Model.Data
         /// </summary>
         public IList<T> ToSortedList()
         {
-            T[] array = Enumerable.I(Values);
+            T[] array = Enumerable.ToArray(Values);
             Array.Sort(array);
-            return new ReadOnlyList<T>(Enumerable.i(array));
+            return new ReadOnlyList<T>(Enumerable.ToList(array));
         }
     }
 }

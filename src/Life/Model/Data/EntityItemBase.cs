@@ -27,24 +27,35 @@ namespace Life.Model.Data
 
         [ProtoMember(181)]
         [Common.Serialization.Property("d", Required = Common.Serialization.Required.Always)]
-        public uint DefinitionKey { get; internal set; }
+        public uint aO { get; internal set; }
 
         #endregion
 
         public ItemManager Manager { get; protected set; }
 
+        internal uint an { get { return Id; } set { Id = value; } }
+
+        internal ItemManager B() { return Manager; }
+
+        internal void A(ItemManager.Scope scope) { Scope = scope; }
+
+        /// <summary>
+        /// The registration every item runs first: it joins the manager.
+        /// </summary>
+        internal void a(ItemManager manager) { Manager = manager; }
+
         public ItemManager.Scope Scope { get; set; }
 
-        internal abstract void Initialize(ItemManager manager);
+        internal abstract void A(ItemManager manager);
 
-        internal abstract System.Type[] SupportedTypes { get; }
+        internal abstract System.Type[] A();
 
-        internal abstract ItemManager.PersistenceType Persistence { get; }
+        internal abstract ItemManager.PersistenceType a();
 
         /// <summary>
         /// Only stores the reference; no check is made against DefinitionKey.
         /// </summary>
-        internal void SetDefinition(EntityDefinitionBase value)
+        internal void A(EntityDefinitionBase value)
         {
             definition = value;
         }
@@ -103,7 +114,7 @@ namespace Life.Model.Data
 
         public override string ToString()
         {
-            return String.Format(za.bhw.RO(), Id, GetType().Name, DefinitionKey);
+            return String.Format(za.bhw.RO(), Id, GetType().Name, aO);
         }
 
         /// <summary>
@@ -114,7 +125,7 @@ namespace Life.Model.Data
         {
             StringBuilder builder = new StringBuilder(ToString());
 
-            IDictionary<string, object> values = ReflectionHelper.A(this);
+            IDictionary<string, object> values = ReflectionHelper.ObjectToDictionary(this);
             foreach (KeyValuePair<string, object> value in values)
             {
                 builder.AppendFormat(za.bhw.Ro(), value.Key, value.Value);

@@ -58,12 +58,12 @@ namespace Life.Model.Data
         }
 
         /// <summary>
-        /// A definition with a non-empty ar list is accepted only if that list contains
+        /// A definition with a non-empty Packages list is accepted only if that list contains
         /// Manager.A(). With an empty list it is always accepted.
         /// </summary>
-        internal void Add(T definition)
+        internal void A(T definition)
         {
-            if (0 < definition.ar.Count && !definition.ar.Contains(Manager.A()))
+            if (0 < definition.Packages.Count && !definition.Packages.Contains(Manager.A()))
             {
                 return;
             }
@@ -101,7 +101,7 @@ namespace Life.Model.Data
                 {
                     // Entries takes the same lock again, which is allowed because Monitor is
                     // reentrant.
-                    return Enumerable.D(Entries);
+                    return Enumerable.FirstOrDefault(Entries);
                 }
                 finally
                 {
@@ -109,6 +109,10 @@ namespace Life.Model.Data
                 }
             }
         }
+
+        public ICollection<T> C() { return Entries; }
+
+        public T A(uint id) { return this[id]; }
 
         public T this[uint id]
         {
@@ -129,6 +133,12 @@ namespace Life.Model.Data
             }
         }
 
+        public abstract Type B();
+        public abstract Type b();
+        public GroupNameAttribute A() { return new GroupNameAttribute(GroupNameAttribute.A(GetType())); }
+        public override Type ItemType { get { return B(); } }
+        public override Type GroupType { get { return b(); } }
+
         public override int Count
         {
             // Read without the lock, so it can be momentarily out of step with a concurrent Add.
@@ -148,7 +158,7 @@ namespace Life.Model.Data
                 if (!cachedByFamily.TryGetValue(familyId, out value))
                 {
                     value =
-                        Enumerable.i(Enumerable.H(Entries, delegate(T item) { return item.Family == familyId; }));
+                        Enumerable.ToList(Enumerable.Where(Entries, delegate(T item) { return item.Family == familyId; }));
                     cachedByFamily.Add(familyId, value);
                 }
             }
@@ -184,9 +194,9 @@ namespace Life.Model.Data
 
     public abstract class GroupCollectionBase<T> : IGroup where T: IManagerBase
     {
-        public abstract System.Type EntryType { get; }
+        public abstract System.Type ItemType { get; }
 
-        public abstract System.Type RootType { get; }
+        public abstract System.Type GroupType { get; }
 
         public abstract int Count { get; }
 

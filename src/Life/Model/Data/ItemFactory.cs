@@ -11,7 +11,7 @@ namespace Life.Model.Data
 		/// Compares exact types, so a subclass of a listed type gets null; the order of checks does
 		/// not matter.
 		/// </summary>
-		public static object Create(Type type)
+		public static object A(Type type)
 		{
 			if (type == typeof(ResourceItem))
 			{

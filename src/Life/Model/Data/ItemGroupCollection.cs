@@ -11,7 +11,6 @@ namespace Life.Model.Data
     /// 単一タイプのItem集合を扱うクラス。
     /// </summary>
     /// <typeparam name="T0">RootItemのサブクラスを指定すること。</typeparam>
-    [System.Reflection.DefaultMemberAttribute("Item")]
     public abstract class ItemGroupCollection<T0> : GroupCollectionBase<ItemManager>, IItemGroupCollection, IEnumerable<T0> where T0 : RootItem
     {
         /// <summary>
@@ -61,7 +60,7 @@ namespace Life.Model.Data
         /// </summary>
         protected bool IsArchivable(RootItem item)
         {
-            return item.InstantiationStyle == ItemManager.PersistenceType.Archivable;
+            return item.a() == ItemManager.PersistenceType.Archivable;
         }
 
         /// <summary>
@@ -71,11 +70,11 @@ namespace Life.Model.Data
         {
             // Items are always keyed by InstanceId, so registering the same instance twice
             // overwrites instead of throwing.
-            ItemId itemId = new ItemId(item.InstanceId);
+            ItemId itemId = new ItemId(item.an);
 
             // An item already flagged for removal goes to the archive if it can be archived, and
             // otherwise is dropped by returning default.
-            if (item.RemovalStatus)
+            if (item.b())
             {
                 if (!this.IsArchivable(item))
                 {
@@ -119,7 +118,7 @@ namespace Life.Model.Data
         /// <returns>T0</returns>
         protected internal virtual T0 GetUniqueRemovableItemRef(T0 item)
         {
-            ItemId itemId = new ItemId(item.InstanceId);
+            ItemId itemId = new ItemId(item.an);
 
             lock (this.SyncRoot)
             {
@@ -128,7 +127,7 @@ namespace Life.Model.Data
                 // stored.
                 foreach (var entryItem in this.EntryList)
                 {
-                    if (entryItem.Value.DefinitionId == item.DefinitionId)
+                    if (entryItem.Value.aO == item.aO)
                     {
                         return entryItem.Value;
                     }
@@ -148,7 +147,7 @@ namespace Life.Model.Data
         {
             get
             {
-                return this.cachedCombined.A();
+                return this.cachedCombined.First;
             }
         }
 
@@ -158,9 +157,8 @@ namespace Life.Model.Data
 
         System.Collections.IList IItemGroupCollection.C()
         {
-            // The cast result 0 and the exact type check both must hold for an item to be listed;
-            // the list is a snapshot copy.
-            var entries = from i in this.cachedCombined.b() where (int)i.b() == 0 && IdCheck(i) select i;
+            // Only active items of the exact type are listed; the list is a snapshot copy.
+            var entries = from i in this.cachedCombined.RebuiltAllEntries where !i.b() && IdCheck(i) select i;
 
             return entries.ToList();
         }
@@ -170,11 +168,11 @@ namespace Life.Model.Data
             // With onlyInCategory false, items of T0 subtypes are included as well.
             if (onlyInCategory)
             {
-                return from i in this.cachedCombined.B().Cast<RootItem>() where IdCheck(i) select i;
+                return from i in this.cachedCombined.AllEntries.Cast<RootItem>() where IdCheck(i) select i;
             }
             else
             {
-                return this.cachedCombined.B().Cast<RootItem>();
+                return this.cachedCombined.AllEntries.Cast<RootItem>();
             }
         }
 
@@ -184,10 +182,10 @@ namespace Life.Model.Data
             {
                 foreach (var def in this.cachedByDefinition)
                 {
-                    def.Value.C();
+                    def.Value.MarkForUpdate();
                 }
 
-                this.cachedCombined.C();
+                this.cachedCombined.MarkForUpdate();
             }
         }
 
@@ -211,7 +209,7 @@ namespace Life.Model.Data
         /// <summary>
         /// インスタンスのコレクションを登録します。
         /// </summary>
-        internal void Register(T0 item)
+        internal void a(T0 item)
         {
             if (null == item)
             {
@@ -220,17 +218,17 @@ namespace Life.Model.Data
 
             // Called before anything is stored, so whatever this check does happens even when the
             // item is later rejected.
-            base.C().IsBusy(item.InstanceId);
+            base.Manager.A(item.an);
 
             T0 cachedItem = default(T0);
 
             // 内包しているものが決まっている場合は先に需要可能ストレージを参照する。
-            if (item.InstantiationStyle == ItemManager.PersistenceType.UniqueRemovable)
+            if (item.a() == ItemManager.PersistenceType.UniqueRemovable)
             {
                 T0 itm = this.GetUniqueRemovableItemRef(item);
                 // When another instance with the same definition is already active, that instance
                 // is kept and this one is neither cached nor stored.
-                if (itm.InstanceId == item.InstanceId)
+                if (itm.an == item.an)
                 {
                     cachedItem = itm;
                 }
@@ -245,14 +243,14 @@ namespace Life.Model.Data
             {
                 // Definition id 0 is never indexed per definition; such items only appear in the
                 // combined cache.
-                if (0 < cachedItem.DefinitionId)
+                if (0 < cachedItem.aO)
                 {
-                    DefinitionId definitionId = new DefinitionId(cachedItem.DefinitionId);
+                    DefinitionId definitionId = new DefinitionId(cachedItem.aO);
 
-                    this.cachedByDefinition[definitionId].A(cachedItem);
+                    this.cachedByDefinition[definitionId].Add(cachedItem);
                 }
 
-                this.cachedCombined.A(cachedItem);
+                this.cachedCombined.Add(cachedItem);
             }
         }
 
@@ -304,17 +302,17 @@ namespace Life.Model.Data
         /// 登録されているアイテムの数を返す.
         /// </summary>
         /// <returns>登録されているアイテムの数</returns>
-        public override int a()
+        public override int Count
         {
             // Counts active entries only; archived items are not included.
-            return this.EntryList.Count;
+            get { return this.EntryList.Count; }
         }
 
         /// <summary>
         /// アーカイブ状態にする。
         /// </summary>
         /// <returns>実行に成功した場合はタイプ</returns>
-        public Type Archive(uint instanceId)
+        public Type A(uint instanceId)
         {
             T0 removed = default(T0);
             ItemId itemId = new ItemId(instanceId);
@@ -353,15 +351,15 @@ namespace Life.Model.Data
             // The cast to RootItem makes this a reference null check on the generic value.
             if (null != (RootItem)removed)
             {
-                if (0 < removed.DefinitionId)
+                if (0 < removed.aO)
                 {
-                    DefinitionId defId = new DefinitionId(removed.DefinitionId);
-                    this.cachedByDefinition[defId].c();
+                    DefinitionId defId = new DefinitionId(removed.aO);
+                    this.cachedByDefinition[defId].Touch();
                 }
 
                 // Caches are refreshed after the lock is released, so a reader can briefly see the
                 // map change before the cache change.
-                this.cachedCombined.c();
+                this.cachedCombined.Touch();
 
                 return typeof(T0);
             }
@@ -372,7 +370,7 @@ namespace Life.Model.Data
         /// <summary>
         /// アイテムを削除します。
         /// </summary>
-        public Type Remove(uint instanceId)
+        public Type a(uint instanceId)
         {
             T0 removed = default(T0);
             ItemId itemId = new ItemId(instanceId);
@@ -400,15 +398,15 @@ namespace Life.Model.Data
 
             if (null != (RootItem)removed)
             {
-                if (0 < removed.DefinitionId)
+                if (0 < removed.aO)
                 {
-                    DefinitionId defId = new DefinitionId(removed.DefinitionId);
+                    DefinitionId defId = new DefinitionId(removed.aO);
                     // Per-definition and combined caches drop the removed item only when a map
                     // held it; null means the id was unknown.
-                    this.cachedByDefinition[defId].a(removed);
+                    this.cachedByDefinition[defId].Remove(removed);
                 }
 
-                this.cachedCombined.a(removed);
+                this.cachedCombined.Remove(removed);
 
                 return typeof(T0);
             }
@@ -426,7 +424,7 @@ namespace Life.Model.Data
         public ICollection<T0> GetIndexedValidItems()
         {
             // Returns the cache's collection directly, not a copy.
-            return this.cachedCombined.a();
+            return this.cachedCombined.Entries;
         }
 
         /// <summary>
@@ -434,28 +432,28 @@ namespace Life.Model.Data
         /// </summary>
         public ICollection<T0> GetIndexedArchiveItems()
         {
-            return this.cachedCombined.B();
+            return this.cachedCombined.AllEntries;
         }
 
         #endregion
 
         #region "工程中 メソッド"
 
-        public T0 GetItemFromDefinition(RootDefinition definition)
+        public T0 C(RootDefinition definition)
         {
-            return this.GetItemFromDefinition(definition.InstanceId);
+            return this.C(definition.X);
         }
 
-        public ICollection<T0> GetItemsFromDefinition(RootDefinition definition, bool archived = false)
+        public ICollection<T0> A(RootDefinition definition, bool archived = false)
         {
-            return this.GetItemsFromDefinition(definition.InstanceId, archived);
+            return this.GetItemsFromDefinition(definition.X, archived);
         }
 
 
         /// <summary>
         /// 定義IDに対応するアイテムを取得します。
         /// </summary>
-        public T0 GetItemFromDefinition(uint definitionId)
+        public T0 C(uint definitionId)
         {
             return this.GetCachedFromDefinition(definitionId);
         }
@@ -479,7 +477,7 @@ namespace Life.Model.Data
         ICollection<T0> GetIndexedValidItemsFromDef(uint definitionId)
         {
             DefinitionId def = new DefinitionId(definitionId);
-            return this.cachedByDefinition[def].a();
+            return this.cachedByDefinition[def].Entries;
         }
 
         /// <summary>
@@ -488,7 +486,7 @@ namespace Life.Model.Data
         ICollection<T0> GetIndexedArchivedItemsFromDef(uint definitionId)
         {
             DefinitionId def = new DefinitionId(definitionId);
-            return this.cachedByDefinition[def].B();
+            return this.cachedByDefinition[def].AllEntries;
         }
 
         /// <summary>
@@ -499,7 +497,7 @@ namespace Life.Model.Data
             DefinitionId def = new DefinitionId(definitionId);
             // A definition with no items is looked up through the auto-creating dictionary rather
             // than through a check that returns null.
-            return this.cachedByDefinition[def].A();
+            return this.cachedByDefinition[def].First;
         }
 
         #endregion
@@ -521,7 +519,7 @@ namespace Life.Model.Data
 
                 foreach (var entryItem in this.EntryList)
                 {
-                    valueStringBuilder.AppendFormat("{0}\r\n", entryItem.Value.InstanceId);
+                    valueStringBuilder.AppendFormat("{0}\r\n", entryItem.Value.an);
                 }
             }
 
@@ -536,7 +534,7 @@ namespace Life.Model.Data
         {
             // Enumerates the combined cache of valid items, not EntryList, so archived items and
             // the locks are bypassed.
-            return this.cachedCombined.a().GetEnumerator();
+            return this.cachedCombined.Entries.GetEnumerator();
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

@@ -126,7 +126,7 @@ namespace Life.Model.Progress
 
         public void Load(IProgressIO ioHander, Action<ICollection<ProgressEntity>> onLoaded)
         {
-            ioHander.ReadSlots(slotsGroup =>
+            ioHander.Load(slotsGroup =>
             {
                 var progresses = new List<ProgressEntity>();
 
@@ -188,7 +188,7 @@ namespace Life.Model.Progress
             {
                 // Each handler reports back through PostInsert, so one Generate call can add one
                 // entity per handler that succeeded.
-                handler.Write(stream, meta, preferences, this.PostInsert);
+                handler.Save(stream, meta, preferences, this.PostInsert);
             }
         }
         /// <summary>

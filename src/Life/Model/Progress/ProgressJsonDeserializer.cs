@@ -32,13 +32,13 @@ namespace Life.Model.Progress {
                     var serialized = reader.ReadToEnd();
 
                     var itemManager = manager as ItemManager;
-                    var dictionaries = this.jsonHandler.a(serialized, null);
+                    var dictionaries = this.jsonHandler.DecodeList(serialized, null);
 
                     foreach (var dictionary in dictionaries) {
                         var items = dictionary.A();
 
-                        var rootObject = this.jsonHandler.A(items);
-                        var root = this.jsonHandler.A(rootObject, typeof(RootItem)) as RootItem;
+                        var rootObject = this.jsonHandler.Deserialize(items);
+                        var root = this.jsonHandler.Deserialize(rootObject, typeof(RootItem)) as RootItem;
 
                         if (null != root) {
                             Type type;
@@ -61,7 +61,7 @@ namespace Life.Model.Progress {
                                 }
                             }
 
-                            var entityItem = this.jsonHandler.A(rootObject, type) as EntityItemBase;
+                            var entityItem = this.jsonHandler.Deserialize(rootObject, type) as EntityItemBase;
 
                             if (null != entityItem)
                                 entityItem.A(itemManager);

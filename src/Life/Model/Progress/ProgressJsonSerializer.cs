@@ -17,7 +17,7 @@ namespace Life.Model.Progress {
 
         public Stream A(IList items) {
             // A null result from the handler is written as an empty stream.
-            return new MemoryStream(Encoding.UTF8.GetBytes(this.jsonHandler.A(items) ?? String.Empty));
+            return new MemoryStream(Encoding.UTF8.GetBytes(this.jsonHandler.Serialize(items) ?? String.Empty));
         }
 
         public void Dispose() { }

@@ -1,6 +1,7 @@
 using System;
 using Common.Collection;
 using UnityEngine;
+using PropertyAttribute = Common.Serialization.PropertyAttribute;
 using Common.Serialization;
 
 namespace Life.Model.Progress

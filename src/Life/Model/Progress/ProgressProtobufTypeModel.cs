@@ -44,7 +44,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
       return;
     // Every type in every loaded assembly that has ProtoContract, including inherited ones, gets a
     // key.
-    List<Type> list = ((IEnumerable<Assembly>) AppDomain.CurrentDomain.GetAssemblies()).Convert<Assembly, Type, Pair<Assembly, Type>>(new Func<Assembly, IEnumerable<Type>>(ProgressProtobufTypeModel.GetAssemblyTypes), new Func<Assembly, Type, Pair<Assembly, Type>>(ProgressProtobufTypeModel.CreatePair)).Where<Pair<Assembly, Type>>(new Func<Pair<Assembly, Type>, bool>(ProgressProtobufTypeModel.IsProtoContract)).Select<Pair<Assembly, Type>, Type>(new Func<Pair<Assembly, Type>, Type>(ProgressProtobufTypeModel.GetPairType)).ToList<Type>();
+    List<Type> list = ((IEnumerable<Assembly>) AppDomain.CurrentDomain.GetAssemblies()).SelectMany<Assembly, Type, Pair<Assembly, Type>>(new Func<Assembly, IEnumerable<Type>>(ProgressProtobufTypeModel.GetAssemblyTypes), new Func<Assembly, Type, Pair<Assembly, Type>>(ProgressProtobufTypeModel.CreatePair)).Where<Pair<Assembly, Type>>(new Func<Pair<Assembly, Type>, bool>(ProgressProtobufTypeModel.IsProtoContract)).Select<Pair<Assembly, Type>, Type>(new Func<Pair<Assembly, Type>, Type>(ProgressProtobufTypeModel.GetPairType)).ToList<Type>();
     ProgressProtobufTypeModel.knownTypes = new Dictionary<Type, int>(list.Count);
     foreach (Type key in list)
     {
@@ -111,8 +111,8 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
       if ((EntityDefinitionBase) null != (EntityDefinitionBase) definition)
       {
         // The true argument lets item types with non-public parameterless constructors be created.
-        j = Activator.CreateInstance(definition.GetItemType(), true);
-        type1 = definition.GetItemType();
+        j = Activator.CreateInstance(definition.A(), true);
+        type1 = definition.A();
       }
       else
         return (object) null;
@@ -123,8 +123,8 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
       // If there is no group for groupId, the item is dropped and null is returned.
       if (itemGroupCollection != null)
       {
-        j = Activator.CreateInstance(itemGroupCollection.GetItemType(), true);
-        type1 = itemGroupCollection.GetItemType();
+        j = Activator.CreateInstance(itemGroupCollection.ItemType, true);
+        type1 = itemGroupCollection.ItemType;
       }
       else
         return (object) null;

@@ -38,14 +38,14 @@ namespace Life.Model.Progress
                     container.CompressionLevel = compress ? Compression : CompressionLevel.None;
 
                     // metaデータをjson化
-                    var metaJson = json.A(meta);
+                    var metaJson = json.Serialize(meta);
                     container.AddEntry(metaFileName, metaJson);
 
                     // シグネチャを計算
                     container.AddEntry(signatureFileName, ComputeSignature(config, metaJson));
 
                     // prefをjson化
-                    var prefJson = json.A(preferences);
+                    var prefJson = json.Serialize(preferences);
                     container.AddEntry(prefFileName, prefJson);
 
                     input.Position = 0;
@@ -72,8 +72,8 @@ namespace Life.Model.Progress
                     var prefFileName = metaEntry.FileName.Substring(0, metaEntry.FileName.LastIndexOf('.')) + config.DefaultPreferenceSuffix;
                     var dataFileName = metaEntry.FileName.Substring(0, metaEntry.FileName.LastIndexOf('.')) + config.DefaultDataSuffix;
                     
-                    var signatureEntry = zip.Entries.C(a => a.FileName == signatureFileName);
-                    var prefEntry = zip.Entries.C(a => a.FileName == prefFileName);
+                    var signatureEntry = zip.Entries.FirstOrDefault(a => a.FileName == signatureFileName);
+                    var prefEntry = zip.Entries.FirstOrDefault(a => a.FileName == prefFileName);
                     
                     using (var metaReader = new StreamReader(metaEntry.OpenReader()))
                     {
@@ -81,9 +81,9 @@ namespace Life.Model.Progress
                         metaJson = metaJson.Replace(VIPプルコード.VIPPURO.BB(), VIPプルコード.VIPPURO.Ba());
 
                         // jsonをprogressMetaに変換
-                        var meta = json.A<ProgressMeta>(metaJson, null);
+                        var meta = json.Deserialize<ProgressMeta>(metaJson, null);
 
-                        var dataEntry = zip.Entries.b(a => a.FileName == dataFileName);
+                        var dataEntry = zip.Entries.FirstOrDefault(a => a.FileName == dataFileName);
 
                         // データチェックシーケンス
                         var memory = new MemoryStream();
@@ -106,11 +106,11 @@ namespace Life.Model.Progress
                                 {
                                     // jsonをProgressPreferenceItemのリストに変換
                                     var prefJson = prefReader.ReadToEnd();
-                                    prefeList = json.A<List<ProgressPreferenceItem>>(prefJson, null);
+                                    prefeList = json.Deserialize<List<ProgressPreferenceItem>>(prefJson, null);
                                 }
 
-                                var publicInfo = prefeList.C(a => a.Z == (int) config.PublicOwnerSetting);
-                                var privateInfo = prefeList.C(a => a.Z == (int) config.PrivateOwnerSetting);
+                                var publicInfo = prefeList.FirstOrDefault(a => a.Z == (int) config.PublicOwnerSetting);
+                                var privateInfo = prefeList.FirstOrDefault(a => a.Z == (int) config.PrivateOwnerSetting);
 
                                 if (publicInfo != null)
                                     meta.PublicOwner = publicInfo.z as string;
@@ -185,10 +185,10 @@ namespace Life.Model.Progress
 
         private static string ComputeSignature(ProgressConfig config, string metaJson)
         {
-            var encryptionPair = config.EncryptionPairs.D();
+            var encryptionPair = config.EncryptionPairs.FirstOrDefault();
             if (encryptionPair != null)
             {
-                return Convert.ToBase64String(EncryptHelper.A(Encoding.UTF8.GetBytes(HashHelper.a(metaJson)),
+                return Convert.ToBase64String(EncryptHelper.Encrypt(Encoding.UTF8.GetBytes(HashHelper.a(metaJson)),
                     encryptionPair.Key, encryptionPair.IV));
             }
 
@@ -214,7 +214,7 @@ namespace Life.Model.Progress
         static SignaturePacker()
         {
             var options = new JsonOptions();
-            options.a(true);
+            options.IgnoreCase(true);
             json = new JsonHandler(options);
             Compression = CompressionLevel.Level7;
         }

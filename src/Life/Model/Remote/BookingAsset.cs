@@ -28,7 +28,7 @@ namespace Life.Model.Remote {
                 // A timestamp of zero or below leaves Expire at 0, so 0 means no expiry was given;
                 // the result is computed on the first read and then kept.
                 if(expireTick == 0L && 0 < expireUnixTimeStamp) {
-                    expireTick = DateTimeHelper.FromUnixTime(expireUnixTimeStamp).Ticks;
+                    expireTick = DateTimeHelper.UnixTimeToDateTime(expireUnixTimeStamp).Ticks;
                 }
                 return expireTick;
             }

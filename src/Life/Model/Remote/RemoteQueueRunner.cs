@@ -104,7 +104,7 @@ namespace Life.Model.Remote {
                 System.Threading.Thread.ResetAbort();
             }
             catch (System.Exception ex) {
-                Life.Log.Warning(ex.ToString(), "Remote");
+                global::Log.Warn(ex.ToString(), "Remote");
                 // Any other exception stops the worker for good, and every request still queued is
                 // left unsent.
                 System.Threading.Interlocked.Increment(ref aborted);

@@ -8,7 +8,6 @@ namespace Life.Unity.Application
 	using global::Common.Maintain;
 	using global::Common.Serialization;
 	using global::Common.Utility;
-	using Life.Maintain;
 	using Life.Model;
 	using UnityEngine;
 	using json = global::Common.Serialization;
@@ -71,7 +70,7 @@ namespace Life.Unity.Application
 					var cacheString = UnityEngine.PlayerPrefs.GetString("_applicationPersistentDataPath");
 					// An unreadable or missing cache entry is treated as empty, which starts a
 					// fresh lookup.
-					cache = json.A<PersistentDataPathCache>(cacheString);
+					cache = json.Deserialize<PersistentDataPathCache>(cacheString);
 				} catch {
 					cache = new PersistentDataPathCache();
 				}
@@ -107,7 +106,7 @@ namespace Life.Unity.Application
 				persistentDataPath = cache.PathString;
 
 				try {
-					string handle = json.A(cache);
+					string handle = json.Serialize(cache);
 					UnityEngine.PlayerPrefs.SetString("_applicationPersistentDataPath", handle);
 					UnityEngine.PlayerPrefs.Save();
 				} catch {}

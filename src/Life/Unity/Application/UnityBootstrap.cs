@@ -55,7 +55,7 @@ namespace Life.Unity.Application
 			I18nBinaryLoader i18nBinaryLoader = new I18nBinaryLoader();
 			foreach (TextAsset asset in resources)
 			{
-				i18nBinaryLoader.AddData(asset.name, asset.bytes);
+				i18nBinaryLoader.Add(asset.name, asset.bytes);
 			}
 			I18nManager manager = new I18nManager(new II18nResourceSetLoader[]
 			{

@@ -54,7 +54,7 @@ namespace Life.Unity.Application
 
 		public void OpenMarket(string referrer)
 		{
-			Life.Maintain.Log.Info("UnityDefaultContext_Stub OpenMarket Called from !!!", referrer);
+			global::Log.Info("UnityDefaultContext_Stub OpenMarket Called from !!!", referrer);
 		}
 	}
 }

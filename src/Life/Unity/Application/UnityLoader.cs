@@ -19,7 +19,7 @@ using Life.Unity.Controller.Module;
 using Life.Unity.Model;
 using Life.Unity.View;
 using UnityEngine;
-using MaintainLogger = Common.Maintain.Logger.Log;
+using MaintainLogger = global::Log;
 using Object = UnityEngine.Object;
 using ThreadPriority = UnityEngine.ThreadPriority;
 using Time = UnityEngine.Time;

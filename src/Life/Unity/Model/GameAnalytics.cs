@@ -82,11 +82,11 @@ namespace Life.Unity.Model
             TrackPurchaseEvent(string.Format("PAYMENT:{0}", accountType), eventId, val);
         }
 
-        public void TrackAuthorizationStart(string startPoint)
+        public void TrackContactId(string startPoint)
         {
         }
 
-        public void TrackRegistrationCompleted(long duration)
+        public void TrackLevel(long duration)
         {
         }
 
@@ -181,11 +181,11 @@ namespace Life.Unity.Model
         {
         }
 
-        public void TrackAuthorizationStart(string startPoint)
+        public void TrackContactId(string startPoint)
         {
         }
 
-        public void TrackRegistrationCompleted(long duration)
+        public void TrackLevel(long duration)
         {
         }
     }

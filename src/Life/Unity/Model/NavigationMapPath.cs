@@ -107,7 +107,7 @@ namespace Life.Unity.Model
 					return area.GetX() == _node.GetX() && area.GetZ() == _node.GetZ();
 				};
 				
-				if (!global::Common.Linq.Enumerable.a<NavigationMapStreet.Node>(areas, _predicate))
+				if (!global::Common.Linq.Enumerable.Any<NavigationMapStreet.Node>(areas, _predicate))
 				{
 					return false;
 				}

@@ -63,31 +63,31 @@ namespace Life.Unity.Model
 				_z = value;
 			}
 			
-			public override void A(AStarNode parent)
+			public override void Initialize(AStarNode parent)
 			{
 				NavigationMapStreet.Node _node = parent as NavigationMapStreet.Node;
 				
 				// Parent must be a street Node; the cast gives null for any other type and the
 				// next access throws.
-				B(Math.Abs(GetX() - _node.GetX()) + Math.Abs(GetZ() - _node.GetZ()));
+				Estimation = Math.Abs(GetX() - _node.GetX()) + Math.Abs(GetZ() - _node.GetZ());
 			}
 			
-			public override int a(AStarNode parent)
+			public override int EstimateCostToDestination(AStarNode parent)
 			{
 				NavigationMapStreet.Node node = parent as NavigationMapStreet.Node;
 				
 				// Parent's cost plus the Manhattan step. For example, a parent cost of 4 and a
 				// step from (1,1) to (1,5) gives 8.
-				return parent.b() + Math.Abs(GetX() - node.GetX()) + Math.Abs(GetZ() - node.GetZ());
+				return parent.Cost + Math.Abs(GetX() - node.GetX()) + Math.Abs(GetZ() - node.GetZ());
 			}
 			
-			public override void B(AStarNode parent)
+			public override void ProcessNode(AStarNode parent)
 			{
 				NavigationMapStreet.Node node = parent as NavigationMapStreet.Node;
 				
-				b(parent);
+				Parent = parent;
 				
-				base.a(parent.b() + Math.Abs(GetX() - node.GetX()) + Math.Abs(GetZ() - node.GetZ()));
+				Cost = parent.Cost + Math.Abs(GetX() - node.GetX()) + Math.Abs(GetZ() - node.GetZ());
 			}
 		}
 		
@@ -119,7 +119,7 @@ namespace Life.Unity.Model
 			
 			foreach (NavigationMapStreet.Node node in Nodes)
 			{
-				float _measurement = (position - new Vector3F(node.GetX(), 0.0f, node.GetZ())).e();
+				float _measurement = (position - new Vector3F(node.GetX(), 0.0f, node.GetZ())).Magnitude;
 				
 				if (_measurement < _distance)
 				{
@@ -339,7 +339,7 @@ namespace Life.Unity.Model
 			{
 				Dictionary<int, NavigationMapStreet.Node> _island = new Dictionary<int, NavigationMapStreet.Node>();
 				
-				_collectNeighbors.Invoke(_island, global::Common.Linq.Enumerable.c<KeyValuePair<int, NavigationMapStreet.Node>>(_nodes).Value);
+				_collectNeighbors.Invoke(_island, global::Common.Linq.Enumerable.First<KeyValuePair<int, NavigationMapStreet.Node>>(_nodes).Value);
 				
 				foreach (KeyValuePair<int, NavigationMapStreet.Node> _node in _island)
 				{
@@ -353,9 +353,9 @@ namespace Life.Unity.Model
 			// List.Sort is not stable.
 			_nodeCollection.Sort(CompareByCount);
 			
-			nodes = global::Common.Linq.Enumerable.d<Dictionary<int, NavigationMapStreet.Node>>(_nodeCollection);
+			nodes = global::Common.Linq.Enumerable.Last<Dictionary<int, NavigationMapStreet.Node>>(_nodeCollection);
 			
-			Nodes = global::Common.Linq.Enumerable.I<NavigationMapStreet.Node>(nodes.Values);
+			Nodes = global::Common.Linq.Enumerable.ToArray<NavigationMapStreet.Node>(nodes.Values);
 		}
 		
 		/// <summary>

@@ -10,7 +10,6 @@ namespace Life.Unity.Model
 
     using UnityEngine;
 
-    using global::Common.Linq;
     using global::Common.Serialization;
     using global::Common.Utility;
 
@@ -199,7 +198,7 @@ namespace Life.Unity.Model
         {
             // Receipts whose sku appears in the revoked list are skipped. For example, with
             // restore {A, B} and revoked {B}, only A remains.
-            var entries = restore.Compact(x => (false == revoked.Contains(x.sku))).Items();
+            var entries = restore.Where(x => (false == revoked.Contains(x.sku))).ToList();
             // Only the first surviving receipt is verified, because of the break below. The lock
             // is held until AndroidReceiptsReceived releases it. If the lock is busy or nothing
             // remains, the restore does nothing.
@@ -212,7 +211,7 @@ namespace Life.Unity.Model
                 } catch (Exception x) {
                     // The lock is released only if starting verification throws. Otherwise the
                     // receipt callback owns the release.
-                    this.locker.Leave();
+                    this.locker.Exit();
                     throw;
                 }
             }
@@ -251,7 +250,7 @@ namespace Life.Unity.Model
                         this.RequestListCallback = list;
                         AmazonIAP.RequestItems(this.paymentIdentifiersRequested.ToArray());
                     } catch (Exception x) {
-                        this.locker.Leave();
+                        this.locker.Exit();
                         throw;
                     }
                 }
@@ -293,7 +292,7 @@ namespace Life.Unity.Model
                     // as well.
                     this.paymentIdentifiersRequested.Clear();
                     this.RequestListCallback = null;
-                    this.locker.Leave();
+                    this.locker.Exit();
                 }
             }
         }
@@ -310,7 +309,7 @@ namespace Life.Unity.Model
                 } finally {
                     this.paymentIdentifiersRequested.Clear();
                     this.RequestListCallback = null;
-                    this.locker.Leave();
+                    this.locker.Exit();
                 }
             }
         }
@@ -337,7 +336,7 @@ namespace Life.Unity.Model
                 try {
                     AmazonIAP.PurchaseItems(paymentIdentifier);
                 } catch (Exception x) {
-                    this.locker.Leave();
+                    this.locker.Exit();
                     throw;
                 }
             }
@@ -365,7 +364,7 @@ namespace Life.Unity.Model
             try {
                 this.purchaseFailed(PaymentResult.Failure);
             } finally {
-                this.locker.Leave();
+                this.locker.Exit();
                 if (null != reason) {
                     Log.Error("Error", reason);
                 }
@@ -464,7 +463,7 @@ namespace Life.Unity.Model
                 // on every path, including when the verification callback throws.
                 this.androidPluginBehaviour.OnReceiptsReceivedEvent -= this.AndroidReceiptsReceived;
                 this.currentPurchase = null;
-                this.locker.Leave();
+                this.locker.Exit();
             }
         }
 

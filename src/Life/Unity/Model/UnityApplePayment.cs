@@ -11,7 +11,6 @@ namespace Life.Unity.Model
 
     using UnityEngine;
 
-    using global::Common.Linq;
     using global::Common.Serialization;
     using global::Common.Utility;
 
@@ -167,7 +166,7 @@ namespace Life.Unity.Model
                         // from the plugin arrives.
                         list(PaymentResult.Cancel, null);
                     } catch (Exception x) {
-                        this.locker.Leave();
+                        this.locker.Exit();
                         throw;
                     }
                 }
@@ -202,7 +201,7 @@ namespace Life.Unity.Model
                     // Cleanup and lock release happen even if the game's callback throws.
                     this.paymentIdentifiersRequested.Clear();
                     this.RequestListCallback = null;
-                    this.locker.Leave();
+                    this.locker.Exit();
                 }
             }
         }
@@ -215,7 +214,7 @@ namespace Life.Unity.Model
                 } finally {
                     this.paymentIdentifiersRequested.Clear();
                     this.RequestListCallback = null;
-                    this.locker.Leave();
+                    this.locker.Exit();
                 }
             }
         }
@@ -240,7 +239,7 @@ namespace Life.Unity.Model
 
                     this.purchaseFailed(PaymentResult.NotAvailable);
                 } catch {
-                    this.locker.Leave();
+                    this.locker.Exit();
                     throw;
                 }
             }
@@ -260,7 +259,7 @@ namespace Life.Unity.Model
             try {
                 this.purchaseComplete(transaction, PaymentPurchaseState.Purchased);
             } finally {
-                this.locker.Leave();
+                this.locker.Exit();
             }
         }
 
@@ -275,7 +274,7 @@ namespace Life.Unity.Model
             try {
                 this.purchaseFailed(PaymentResult.Failure);
             } finally {
-                this.locker.Leave();
+                this.locker.Exit();
                 if (null != transaction) {
                     Log.Error("Error", transaction);
                 }

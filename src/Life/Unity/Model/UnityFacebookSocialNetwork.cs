@@ -22,7 +22,7 @@ namespace Life.Unity.Model
 
             public ProfileCompareWrapper(string networkId, Vector2I pictureDimension)
             {
-                this.hash = ObjectHelper.CombineHash(new object[]
+                this.hash = ObjectHelper.CombineHashCodes(new object[]
                 {
                     networkId,
                     pictureDimension.X,
@@ -84,7 +84,7 @@ namespace Life.Unity.Model
             private void OnProfileRequestComplete(string error, object result)
             {
                 // The JSON is parsed, and its fields are read, before the error is checked.
-                JsonDictionary resultString = this.jsonHandler.FromJson(result.ToString(), null);
+                JsonDictionary resultString = this.jsonHandler.DecodeDictionary(result.ToString(), null);
                 SocialResult success = (!string.IsNullOrEmpty(error)) ? SocialResult.Failure : SocialResult.Success;
                 this.profile = new UnitySocialProfile
                 {

@@ -5,6 +5,7 @@ using Common.Serialization;
 using Common.Utility;
 using Life.Unity.Model;
 using UnityEngine;
+using PropertyAttribute = Common.Serialization.PropertyAttribute;
 using Life.Model;
 
 namespace Life.Unity.Model {
@@ -132,7 +133,7 @@ namespace Life.Unity.Model {
             }
         }
 
-        public void RequestList(IEnumerable<String> paymentIdentifiers) {
+        public void PurchaseHistoryRestore(IEnumerable<String> paymentIdentifiers) {
 
             if(null == paymentIdentifiers) {
                 throw new ArgumentNullException(SR.STR_00008);
@@ -198,7 +199,7 @@ namespace Life.Unity.Model {
         /// <summary>
         /// 結果通知メソッド(呼び出し側指定)
         /// </summary>
-        public void RequestList(IEnumerable<String> paymentIdentifiers, Action<PaymentResult, IEnumerable<PaymentProduct>> callback) {
+        public void RequestMerchandiseList(IEnumerable<String> paymentIdentifiers, Action<PaymentResult, IEnumerable<PaymentProduct>> callback) {
 
             if(null == callback) {
                 throw new ArgumentNullException(SR.STR_00014);
@@ -267,7 +268,7 @@ namespace Life.Unity.Model {
                                 PaymentIdentifier = paymentIdentifier,
                                 ProductId = paymentIdentifier,
                                 Price = 1.23F,
-                                LocalePrice = CultureHelper.Format(SR.STR_00016, 1.23F),
+                                LocalePrice = CultureHelper.GetCurrencyFormatString(SR.STR_00016, 1.23F),
                             };
                             productList.Add(product);
                         }
@@ -295,11 +296,11 @@ namespace Life.Unity.Model {
                     // The pending list is copied and then cleared because RequestList only starts
                     // a query when that list is empty. The lock is also released so RequestList
                     // can take it again.
-                    List<String> copyPaymentIdentifiers = this.paymentIdentifiersRequested.CopyList();
+                    List<String> copyPaymentIdentifiers = this.paymentIdentifiersRequested.ToList();
                     this.paymentIdentifiersRequested.Clear();
                     this.inventoryQueryRetry++;
                     this.locker.Exit();
-                    this.RequestList(copyPaymentIdentifiers, this.RequestListCallback);
+                    this.RequestMerchandiseList(copyPaymentIdentifiers, this.RequestListCallback);
                 }
                 else {
                     this.paymentIdentifiersRequested.Clear();
@@ -322,7 +323,7 @@ namespace Life.Unity.Model {
 
         public event Action<PaymentResult, PaymentVerifyData> PurchaseResult;
 
-        public void Buy(String paymentIdentifier, Int32 quantity, String developerPayload) {
+        public void RequestPurchase(String paymentIdentifier, Int32 quantity, String developerPayload) {
 
             // Both null (never started, or shut down) and false (billing not supported) are
             // treated as not initialized.
@@ -443,7 +444,7 @@ namespace Life.Unity.Model {
             }
         }
 
-        public void Shutdown() {
+        public void Cleanup() {
 
             // Resetting to null makes Buy report NotAvailable until Startup runs again.
             this.isInitialized = null;
@@ -467,7 +468,7 @@ namespace Life.Unity.Model {
 
         public void Dispose() {
 
-            this.Shutdown();
+            this.Cleanup();
         }
 
         /// <summary>
@@ -498,7 +499,7 @@ namespace Life.Unity.Model {
                         // passes verification, so at most one token is consumed per call, and the
                         // others wait for a later inventory query.
                         foreach(var purchase in purchases.Where(p => null != p)) { // 最初の有効な購入の消化要求を作成
-                            var extendPayload = new Dictionary<String, Object> {
+                            var extendPayload = new Dictionary<String, System.Object> {
                                 { SR.STR_00027, purchase.GetNotificationId() },
                                 { SR.STR_00028, purchase.GetOrderId() },
                                 { SR.STR_00029, purchase.GetToken() },

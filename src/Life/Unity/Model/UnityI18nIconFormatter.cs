@@ -12,7 +12,7 @@ namespace Life.Unity.Model
 		{
 		}
 		
-		public override string A(object value)
+		public override string Format(object value)
 		{
 			// String concatenation turns a null value into nothing, so null yields just the two
 			// wrapping strings.

@@ -93,7 +93,7 @@ namespace Life.Unity.Model
                         if (!request.Cancelled && request.Response.IsSuccess && request.Response.HasContent)
                         {
                             JsonHandler handler = new JsonHandler(null);
-                            JsonDictionary dictionary = handler.FromJson(request.Response.Content, null);
+                            JsonDictionary dictionary = handler.DecodeDictionary(request.Response.Content, null);
                             networkId = dictionary[za.bhw.ye()] as string;
                             result = SocialResult.Success;
                         }

@@ -67,7 +67,7 @@ namespace Life.Unity.Model
             this.products = products;
         }
 
-        public void Initialize(Action<bool> callback, Func<string, PaymentPurchaseState, bool> purchaseExecuteCallback)
+        public void Startup(Action<bool> callback, Func<string, PaymentPurchaseState, bool> purchaseExecuteCallback)
         {
             this.PurchaseExecuteCallback = purchaseExecuteCallback;
 
@@ -79,7 +79,7 @@ namespace Life.Unity.Model
             callback(true);
         }
 
-        public void RestorePurchase(IEnumerable<string> purchaseIdentifiers)
+        public void PurchaseHistoryRestore(IEnumerable<string> purchaseIdentifiers)
         {
             int result = 0;
             string productId = string.Empty;
@@ -136,7 +136,7 @@ namespace Life.Unity.Model
             }
         }
 
-        public void GetPrice(IEnumerable<string> paymentIdentifiers, Action<PaymentResult, IEnumerable<PaymentProduct>> callback)
+        public void RequestMerchandiseList(IEnumerable<string> paymentIdentifiers, Action<PaymentResult, IEnumerable<PaymentProduct>> callback)
         {
             List<PaymentProduct> response = new List<PaymentProduct>();
             foreach (var paymentIdentifier in paymentIdentifiers)
@@ -198,7 +198,7 @@ namespace Life.Unity.Model
                 this.PurchaseResult(result, data);
             }
         }
-        public void Finalize()
+        public void Cleanup()
         {
             Dispose(CheckState.Undefined);
         }

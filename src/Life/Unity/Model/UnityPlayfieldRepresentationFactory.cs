@@ -47,10 +47,10 @@ namespace Life.Unity.Model
 
             foreach (Vector3F vertex in vertices)
             {
-                if (vertex.X() > maxX) maxX = vertex.X();
-                if (vertex.X() < minX) minX = vertex.X();
-                if (vertex.Z() > maxZ) maxZ = vertex.Z();
-                if (vertex.Z() < minZ) minZ = vertex.Z();
+                if (vertex.X > maxX) maxX = vertex.X;
+                if (vertex.X < minX) minX = vertex.X;
+                if (vertex.Z > maxZ) maxZ = vertex.Z;
+                if (vertex.Z < minZ) minZ = vertex.Z;
             }
 
             // Introduce a minimal offset
@@ -78,31 +78,31 @@ namespace Life.Unity.Model
             List<Color> colors = new List<Color>();
 			
 			//top to bottom
-            for (float y = min.Z(); y <= max.Z(); )
+            for (float y = min.Z; y <= max.Z; )
             {
                 //stepSizeV = the width of this section
-                float stepSizeV = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.Z() - y) / UVElement.Z()));
+                float stepSizeV = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.Z - y) / UVElement.Z));
                 // A row that starts exactly on an element boundary has a fractional part of 0.
                 // Using a full element here keeps deltaVertical above zero, so y always advances.
                 if (MathFunctions.AreEqual(0f, stepSizeV))
                 {
                     stepSizeV = 1;
                 }
-                float deltaVertical = (float)(UVElement.Z() * stepSizeV);
+                float deltaVertical = (float)(UVElement.Z * stepSizeV);
                 // Fraction of this row that fits before max.Z, capped at 1. Example: max.Z - y =
                 // 0.5 with deltaVertical = 2 gives 0.25, so the last row is cut to a quarter.
-                float nextWidth = Math.Min(1, (max.Z()-y) / deltaVertical);
+                float nextWidth = Math.Min(1, (max.Z-y) / deltaVertical);
 				
 				//left to right
-                for (float x = min.X(); x <= max.X();)
+                for (float x = min.X; x <= max.X;)
                 {
                     //stepSizeU = the width of this section
                     int currentVert = verts.Count;
                     // The fractional offset here is taken from UVOrigin.X + x, while the ground
                     // and cap builders use UVOrigin.X - x.
-                    float stepSizeU = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.X() + x) / UVElement.X()));
-                    float deltaHorizontal = UVElement.X() * (1 - stepSizeU);
-                    float nextHeight = Math.Min(1, (max.X() - x) / deltaHorizontal);
+                    float stepSizeU = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.X + x) / UVElement.X));
+                    float deltaHorizontal = UVElement.X * (1 - stepSizeU);
+                    float nextHeight = Math.Min(1, (max.X - x) / deltaHorizontal);
                     // When nothing is left in either direction, the row stops. This also ends the
                     // column loop at the right edge.
                     if(MathFunctions.AreEqual(0f, Math.Min(nextHeight,nextWidth)))
@@ -112,7 +112,7 @@ namespace Life.Unity.Model
                     // UV end of this quad along U, capped at 1, so a quad never crosses the
                     // element's far edge.
                     float quadHeight = Mathf.Min(1, stepSizeU + nextHeight);
-                    float quadWidth = UVElement.X() * Mathf.Abs(stepSizeU - quadHeight);
+                    float quadWidth = UVElement.X * Mathf.Abs(stepSizeU - quadHeight);
 
 
 					// Create new vertices
@@ -130,14 +130,14 @@ namespace Life.Unity.Model
                     Vector3F uv3 = scaler.Transform(new Vector3F(stepSizeU + Mathf.Abs(stepSizeU - quadHeight), 0, 1 - stepSizeV));
                     // Each UV is scaled by 0.5 in X and 0.25 in Y, then shifted up by 0.25, so the
                     // water maps into one band of the texture.
-                    uv = new Vector3F(uv.X() * scale.X(), uv.Y() * scale.Y(), uv.Z() * scale.Z()) + translate;
-					uv1 = new Vector3F(uv1.X() * scale.X(), uv1.Y() * scale.Y(), uv1.Z() * scale.Z()) + translate;
-                    uv2 = new Vector3F(uv2.X() * scale.X(), uv2.Y() * scale.Y(), uv2.Z() * scale.Z()) + translate;
-                    uv3 = new Vector3F(uv3.X() * scale.X(), uv3.Y() * scale.Y(), uv3.Z() * scale.Z()) + translate;
-                    uvs.Add(new UnityEngine.Vector2(uv.X(), uv.Y()));
-                    uvs.Add(new UnityEngine.Vector2(uv1.X(), uv1.Y()));
-                    uvs.Add(new UnityEngine.Vector2(uv2.X(), uv2.Y()));
-                    uvs.Add(new UnityEngine.Vector2(uv3.X(), uv3.Y()));
+                    uv = new Vector3F(uv.X * scale.X, uv.Y * scale.Y, uv.Z * scale.Z) + translate;
+					uv1 = new Vector3F(uv1.X * scale.X, uv1.Y * scale.Y, uv1.Z * scale.Z) + translate;
+                    uv2 = new Vector3F(uv2.X * scale.X, uv2.Y * scale.Y, uv2.Z * scale.Z) + translate;
+                    uv3 = new Vector3F(uv3.X * scale.X, uv3.Y * scale.Y, uv3.Z * scale.Z) + translate;
+                    uvs.Add(new UnityEngine.Vector2(uv.X, uv.Y));
+                    uvs.Add(new UnityEngine.Vector2(uv1.X, uv1.Y));
+                    uvs.Add(new UnityEngine.Vector2(uv2.X, uv2.Y));
+                    uvs.Add(new UnityEngine.Vector2(uv3.X, uv3.Y));
 
                     // Create new triangles
                     triangles.Add(currentVert + 0);
@@ -229,10 +229,10 @@ namespace Life.Unity.Model
             // Compute the bounds
             foreach (Vector3F vertex in vertices)
             {
-                if (vertex.X() > maxX) maxX = vertex.X();
-                if (vertex.X() < minX) minX = vertex.X();
-                if (vertex.Z() > maxZ) maxZ = vertex.Z();
-                if (vertex.Z() < minZ) minZ = vertex.Z();
+                if (vertex.X > maxX) maxX = vertex.X;
+                if (vertex.X < minX) minX = vertex.X;
+                if (vertex.Z > maxZ) maxZ = vertex.Z;
+                if (vertex.Z < minZ) minZ = vertex.Z;
             }
             // Introduce a minimal offset
             Vector3F min = new Vector3F(minX - 1, 0, minZ);
@@ -257,49 +257,49 @@ namespace Life.Unity.Model
             List<int> triangles = new List<int>();
             List<Color> colors = new List<Color>();
             //top to bottom
-            for (float y = min.Z(); y <= max.Z(); )
+            for (float y = min.Z; y <= max.Z; )
             {
                 //stepSizeV = the width of this section
-                float stepSizeV = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.Z() - y) / UVElement.Z()));
+                float stepSizeV = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.Z - y) / UVElement.Z));
                 if (MathFunctions.AreEqual(0f, stepSizeV))
                 {
                     stepSizeV = 1;
                 }
-                float deltaVertical = (float)(UVElement.Z() * stepSizeV);
-                float nextWidth = Math.Min(1, (max.Z() - y) / deltaVertical);
+                float deltaVertical = (float)(UVElement.Z * stepSizeV);
+                float nextWidth = Math.Min(1, (max.Z - y) / deltaVertical);
 
                 //left to right
-                for (float x = min.X(); x <= max.X();)
+                for (float x = min.X; x <= max.X;)
                 {
                     ushort quadrant = 0;
                     // Bit 0 is set when this quad is not in the first column. The comparison is
                     // exact, so it only detects the edge when x lands exactly on min.X.
-                    if (x != min.X())
+                    if (x != min.X)
                         quadrant |= 1 << 0;
                     // Bit 1 is set when this quad is not in the column that starts at max.X - 1.
-                    if (x != max.X() - 1)
+                    if (x != max.X - 1)
                         quadrant |= 1 << 1;
                     // Bits 2 and 3 mark rows that are not the row starting at max.Z - 1 and not
                     // the first row. Example: an interior quad gets 1|2|4|8 = 15.
-                    if (y != max.Z() - 1)
+                    if (y != max.Z - 1)
                         quadrant |= 1 << 2;
-                    if (y != min.Z())
+                    if (y != min.Z)
                         quadrant |= 1 << 3;
 
 
                     //stepSizeU = the width of this section
                     int currentVert = verts.Count;
-                    float stepSizeU = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.X() - x) / UVElement.X()));
+                    float stepSizeU = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.X - x) / UVElement.X));
                     // Same guard as the rows: a boundary-aligned column takes a full element, so x
                     // always advances.
                     if (MathFunctions.AreEqual(0f, stepSizeU))
                     {
                         stepSizeU = 1;
                     }
-					float deltaHorizontal = (float)(UVElement.X() * stepSizeU);
+					float deltaHorizontal = (float)(UVElement.X * stepSizeU);
 					// Fraction of the column that fits before max.X, capped at 1. The quad's width
 					// is this fraction times deltaHorizontal.
-					float nextHeight = Math.Min(1f, (max.X() - x) / deltaHorizontal);
+					float nextHeight = Math.Min(1f, (max.X - x) / deltaHorizontal);
                     if (MathFunctions.AreEqual(0f, Math.Min(nextHeight, nextWidth)))
                     {
                         break;
@@ -315,17 +315,17 @@ namespace Life.Unity.Model
 					Vector3F uv1 = scaler.Transform(new Vector3F(nextHeight, 0f, nextWidth));
 					Vector3F uv2 = scaler.Transform(new Vector3F(1f-stepSizeU, 0, 1 - stepSizeV));
 					Vector3F uv3 = scaler.Transform(new Vector3F(nextHeight, 0, 1 - stepSizeV));
-                    uv = new Vector3F(uv.X() * scale.X(), uv.Y() * scale.Y(), uv.Z() * scale.Z()) + translate;
-					uv1 = new Vector3F(uv1.X() * scale.X(), uv1.Y() * scale.Y(), uv1.Z() * scale.Z()) + translate;
-                    uv2 = new Vector3F(uv2.X() * scale.X(), uv2.Y() * scale.Y(), uv2.Z() * scale.Z()) + translate;
-                    uv3 = new Vector3F(uv3.X() * scale.X(), uv3.Y() * scale.Y(), uv3.Z() * scale.Z()) + translate;
+                    uv = new Vector3F(uv.X * scale.X, uv.Y * scale.Y, uv.Z * scale.Z) + translate;
+					uv1 = new Vector3F(uv1.X * scale.X, uv1.Y * scale.Y, uv1.Z * scale.Z) + translate;
+                    uv2 = new Vector3F(uv2.X * scale.X, uv2.Y * scale.Y, uv2.Z * scale.Z) + translate;
+                    uv3 = new Vector3F(uv3.X * scale.X, uv3.Y * scale.Y, uv3.Z * scale.Z) + translate;
                     // The local UV is shrunk to a quarter and offset to the atlas piece for this
                     // mask. Example: a local (0.5, 0.5) with mask 15 gives (0.125, 0.125) + (0.25,
                     // 0.125) = (0.375, 0.25).
-                    uvs.Add(new UnityEngine.Vector2(uv.X(), uv.Y()) * 0.25f + groundUVs[quadrant]);
-                    uvs.Add(new UnityEngine.Vector2(uv1.X(), uv1.Y()) * 0.25f + groundUVs[quadrant]);
-                    uvs.Add(new UnityEngine.Vector2(uv2.X(), uv2.Y()) * 0.25f + groundUVs[quadrant]);
-                    uvs.Add(new UnityEngine.Vector2(uv3.X(), uv3.Y()) * 0.25f + groundUVs[quadrant]);
+                    uvs.Add(new UnityEngine.Vector2(uv.X, uv.Y) * 0.25f + groundUVs[quadrant]);
+                    uvs.Add(new UnityEngine.Vector2(uv1.X, uv1.Y) * 0.25f + groundUVs[quadrant]);
+                    uvs.Add(new UnityEngine.Vector2(uv2.X, uv2.Y) * 0.25f + groundUVs[quadrant]);
+                    uvs.Add(new UnityEngine.Vector2(uv3.X, uv3.Y) * 0.25f + groundUVs[quadrant]);
 
                     // Create new triangles
                     triangles.Add(currentVert + 0);
@@ -374,10 +374,10 @@ namespace Life.Unity.Model
             // Compute the bounds
             foreach (Vector3F vertex in vertices)
             {
-                if (vertex.X() > maxX) maxX = vertex.X();
-                if (vertex.X() < minX) minX = vertex.X();
-                if (vertex.Z() > maxZ) maxZ = vertex.Z();
-                if (vertex.Z() < minZ) minZ = vertex.Z();
+                if (vertex.X > maxX) maxX = vertex.X;
+                if (vertex.X < minX) minX = vertex.X;
+                if (vertex.Z > maxZ) maxZ = vertex.Z;
+                if (vertex.Z < minZ) minZ = vertex.Z;
             }
 
 			// Inner frame lines sit at 20% and 80% across the expanded box. The same fractions are
@@ -392,20 +392,20 @@ namespace Life.Unity.Model
             // after the one-unit offset and this depth.
             float depth = .5f;
 
-            min.X(min.X() - depth);
-            min.Z(min.Z() - depth);
-            max.X(max.X() + depth);
-            max.Z(max.Z() + depth);
+            min.X = min.X - depth;
+            min.Z = min.Z - depth;
+            max.X = max.X + depth;
+            max.Z = max.Z + depth;
 
             // Example: for X from 0.5 to 5.5 the inner lines fall at 1.5 and 4.5.
-            Vector2 topright = new Vector2(min.X() + (max.X() - min.X()) * inset, min.Z() + (max.Z() - min.Z()) * inset);
-            Vector2 bottomleft = new Vector2(min.X() + (max.X() - min.X()) * outset, min.Z() + (max.Z() - min.Z()) * outset);
+            Vector2 topright = new Vector2(min.X + (max.X - min.X) * inset, min.Z + (max.Z - min.Z) * inset);
+            Vector2 bottomleft = new Vector2(min.X + (max.X - min.X) * outset, min.Z + (max.Z - min.Z) * outset);
 
             Rect outer = new Rect();
-            outer.xMin = min.X();
-            outer.xMax = max.X();
-            outer.yMin = min.Z();
-            outer.yMax = max.Z();
+            outer.xMin = min.X;
+            outer.xMax = max.X;
+            outer.yMin = min.Z;
+            outer.yMax = max.Z;
 
             Rect inner = new Rect();
             inner.xMin = topright.x;
@@ -447,18 +447,18 @@ namespace Life.Unity.Model
                     Vector3F uv1 = transformation.Transform(new Vector3F(uvsamples[j].x, 0, uvsamples[ic].y));
                     Vector3F uv2 = transformation.Transform(new Vector3F(uvsamples[jc].x, 0, uvsamples[i].y));
                     Vector3F uv3 = transformation.Transform(new Vector3F(uvsamples[jc].x, 0, uvsamples[ic].y));
-                    uv.X(uv.X() * 0.5f);
-                    uv1.X(uv1.X() * 0.5f);
-                    uv2.X(uv2.X() * 0.5f);
-                    uv3.X(uv3.X() * 0.5f);
-                    uv.Y(uv.Y() * 0.5f + 0.25f);
-                    uv1.Y(uv1.Y() * 0.5f + 0.25f);
-                    uv2.Y(uv2.Y() * 0.5f + 0.25f);
-                    uv3.Y(uv3.Y() * 0.5f + 0.25f);
-                    uvs.Add(new UnityEngine.Vector2(uv.X(), uv.Y()));
-                    uvs.Add(new UnityEngine.Vector2(uv1.X(), uv1.Y()));
-                    uvs.Add(new UnityEngine.Vector2(uv2.X(), uv2.Y()));
-                    uvs.Add(new UnityEngine.Vector2(uv3.X(), uv3.Y()));
+                    uv.X = uv.X * 0.5f;
+                    uv1.X = uv1.X * 0.5f;
+                    uv2.X = uv2.X * 0.5f;
+                    uv3.X = uv3.X * 0.5f;
+                    uv.Y = uv.Y * 0.5f + 0.25f;
+                    uv1.Y = uv1.Y * 0.5f + 0.25f;
+                    uv2.Y = uv2.Y * 0.5f + 0.25f;
+                    uv3.Y = uv3.Y * 0.5f + 0.25f;
+                    uvs.Add(new UnityEngine.Vector2(uv.X, uv.Y));
+                    uvs.Add(new UnityEngine.Vector2(uv1.X, uv1.Y));
+                    uvs.Add(new UnityEngine.Vector2(uv2.X, uv2.Y));
+                    uvs.Add(new UnityEngine.Vector2(uv3.X, uv3.Y));
 
                     colors.Add(new UnityEngine.Color(1f, 1f, 1f, 0.5f));
                     colors.Add(new UnityEngine.Color(1f, 1f, 1f, 0.5f));
@@ -524,33 +524,33 @@ namespace Life.Unity.Model
 			List<Color> colors = new List<Color> ();
 
 			//top to bottom
-			for (float y = min.Z(); y <= max.Z(); )
+			for (float y = min.Z; y <= max.Z; )
 			{
 				//stepSizeV = the width of this section
-				float stepSizeV = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.Z() - y) / UVElement.Z()));
+				float stepSizeV = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.Z - y) / UVElement.Z));
 				// A zero fraction becomes a full element, so each loop step advances.
 				if (MathFunctions.AreEqual(0f, stepSizeV))
 				{
 					stepSizeV = 1;
 				}
-				float deltaVertical = UVElement.Z() * stepSizeV;
+				float deltaVertical = UVElement.Z * stepSizeV;
 
 				//left to right
-				for (float x = min.X(); x <= max.X(); )
+				for (float x = min.X; x <= max.X; )
 				{
 					//stepSizeU = the width of this section
 					int currentVert = verts.Count;
-					float stepSizeU = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.X() - x) / UVElement.X()));
+					float stepSizeU = MathFunctions.Abs(MathFunctions.Fractional((UVOrigin.X - x) / UVElement.X));
 					if (MathFunctions.AreEqual(0f, stepSizeU)) 
 					{
 						stepSizeU = 1;
 					}
 					
-					float deltaHorizontal = UVElement.X() * stepSizeU;
-					float nextHeight = Math.Min(1, (max.X() - x) / deltaHorizontal);
+					float deltaHorizontal = UVElement.X * stepSizeU;
+					float nextHeight = Math.Min(1, (max.X - x) / deltaHorizontal);
 					// nextWidth is computed inside the column loop here. Its value is the same for
 					// the whole row.
-					float nextWidth = Math.Min(1, (max.Z() - y) / deltaVertical);
+					float nextWidth = Math.Min(1, (max.Z - y) / deltaVertical);
 					if(MathFunctions.AreEqual(0f, Math.Min(nextHeight,nextWidth)))
 					{
 						break;
@@ -567,14 +567,14 @@ namespace Life.Unity.Model
 					Vector3F uv1 = scaler.Transform(new Vector3F(nextHeight, 0, nextWidth));
 					Vector3F uv2 = scaler.Transform(new Vector3F(1f - stepSizeU, 0, 1 - stepSizeV));
 					Vector3F uv3 = scaler.Transform(new Vector3F(nextHeight, 0, 1 - stepSizeV));
-					uv = new Vector3F(uv.X() * scale.X(), uv.Y() * scale.Y(), uv.Z() * scale.Z()) + translate;
-					uv1 = new Vector3F(uv1.X() * scale.X(), uv1.Y() * scale.Y(), uv1.Z() * scale.Z()) + translate;
-					uv2 = new Vector3F(uv2.X() * scale.X(), uv2.Y() * scale.Y(), uv2.Z() * scale.Z()) + translate;
-					uv3 = new Vector3F(uv3.X() * scale.X(), uv3.Y() * scale.Y(), uv3.Z() * scale.Z()) + translate;
-					uvs.Add(new UnityEngine.Vector2(uv.X(), uv.Y()));
-					uvs.Add(new UnityEngine.Vector2(uv1.X(), uv1.Y()));
-					uvs.Add(new UnityEngine.Vector2(uv2.X(), uv2.Y()));
-					uvs.Add(new UnityEngine.Vector2(uv3.X(), uv3.Y()));
+					uv = new Vector3F(uv.X * scale.X, uv.Y * scale.Y, uv.Z * scale.Z) + translate;
+					uv1 = new Vector3F(uv1.X * scale.X, uv1.Y * scale.Y, uv1.Z * scale.Z) + translate;
+					uv2 = new Vector3F(uv2.X * scale.X, uv2.Y * scale.Y, uv2.Z * scale.Z) + translate;
+					uv3 = new Vector3F(uv3.X * scale.X, uv3.Y * scale.Y, uv3.Z * scale.Z) + translate;
+					uvs.Add(new UnityEngine.Vector2(uv.X, uv.Y));
+					uvs.Add(new UnityEngine.Vector2(uv1.X, uv1.Y));
+					uvs.Add(new UnityEngine.Vector2(uv2.X, uv2.Y));
+					uvs.Add(new UnityEngine.Vector2(uv3.X, uv3.Y));
 
 					// Create new triangles
 					triangles.Add(currentVert + 0);

@@ -367,7 +367,7 @@ namespace Life.Unity.Model
 					spriteInstance.SetActive(true);
 					spriteInstance.transform.parent = graphic.transform;
 
-                    spriteInstance.transform.localPosition = new Vector3(sprite.Position.X, sprite.Position.Y, 
+                    spriteInstance.transform.localPosition = new Vector3(sprite.GetPosition().X, sprite.GetPosition().Y, 
                                                                             ((0 - index) / (description.Sprites.Length + 1)));
                     index++;
 				}

@@ -67,9 +67,9 @@ namespace Life.Unity.Model
             set { windowManager = value; }
         }
 
-        public override void LoadData()
+        public override void OnRegister()
         {
-            base.LoadData();
+            base.OnRegister();
 
             // Load resources
             foreach (var resourceDefinition in base.RepresentationManager.Definitions.ResourceDatabase.GetAll())
@@ -83,10 +83,10 @@ namespace Life.Unity.Model
             this.HandleSettingsUpdateCallback(Setting.ContactId, null);
         }
 
-        public override void RegisterCallbacks()
+        public override void OnRemove()
         {
             SettingManager.RemoveUpdateCallback(this.HandleSettingsUpdateCallback);
-            base.RegisterCallbacks();
+            base.OnRemove();
         }
 
         public override void UpdateData()

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Common.Exceptions;
-using Life.Unity.Assets;
 using Life.Unity.Common.Resource;
 using Life.Unity.Controller;
 using Life.Unity.Utility;
@@ -302,7 +301,7 @@ namespace Life.Unity.Model
                 loadJobs.Add(key, new List<LoadJob>());
             }
             // Jobs for the same asset with the same callback are not queued twice.
-            if (!loadJobs[key].a(onLoad => onLoad.Callback == item.Callback))
+            if (!loadJobs[key].Any(onLoad => onLoad.Callback == item.Callback))
             {
                 loadJobs[key].Add(item);
                 A(true);

@@ -8,7 +8,7 @@ namespace Life.Unity.Utility
     {
         public static Vector3 CommonToUnity(Vector3F common)
         {
-            return new Vector3(common.A(), common.a(), common.B());
+            return new Vector3(common.X, common.Y, common.Z);
         }
 
         public static Vector3F UnityToCommon(Vector3 unity)
@@ -18,7 +18,7 @@ namespace Life.Unity.Utility
 
         public static ViewPlayfieldTile CommonToTile(Vector3F common)
         {
-            return FloatToTile(common.A(), common.a(), common.B());
+            return FloatToTile(common.X, common.Y, common.Z);
         }
 
         /// <summary>

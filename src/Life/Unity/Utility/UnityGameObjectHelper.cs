@@ -108,7 +108,7 @@ namespace Life.Unity.Utility
         {
             // Keeps only components on this object's own transform, so components on descendants
             // are excluded.
-            return gameObject.GetComponentsInChildren<T>(includeInactive).H(e => e.transform == gameObject.transform).I();
+            return gameObject.GetComponentsInChildren<T>(includeInactive).Where(e => e.transform == gameObject.transform).ToArray();
         }
 
         public static T FindComponentRecursively<T>(this GameObject gameObject, bool includeInactive) where T : Component

@@ -34,7 +34,7 @@ namespace Life.Unity.View
 				// Delta is a 0-to-1 progress value along the path. Dividing by Points.a() turns
 				// the speed into a rate, so for a path length of 2 at speed 0.8, Delta rises 0.4
 				// per second.
-				this.characterData.Delta += deltaTime * (this.moveSpeed / this.characterData.Points.a());
+				this.characterData.Delta += deltaTime * (this.moveSpeed / this.characterData.Points.Length);
 				if (this.characterData.Delta > 1f)
 				{
 					// When the end is passed, a new random path is generated from the last node,
@@ -54,20 +54,20 @@ namespace Life.Unity.View
 					this.characterData.Delta = 0f;
 				}
 				// The (-0.5, 0, 0.5) offset is added to every sampled point before it is placed.
-				this.characterData.DisplayObject.A(global::Common.Math.Vector3F.A(this.characterData.Points.a(this.characterData.Delta), new global::Common.Math.Vector3F(-0.5f, 0f, 0.5f)));
-				global::Common.Math.Vector3F vector3F = this.characterData.Points.B(this.characterData.Delta);
+				this.characterData.DisplayObject.A(global::Common.Math.Vector3F.Add(this.characterData.Points.CalcLinerPos(this.characterData.Delta), new global::Common.Math.Vector3F(-0.5f, 0f, 0.5f)));
+				global::Common.Math.Vector3F vector3F = this.characterData.Points.CalcLinerDirection(this.characterData.Delta);
 				// Facing snaps to 0 or π/4 radians (0.7853982), based on the sign of the
 				// direction's A() component and then B(). Any direction that is not negative ends
 				// up at π/4.
-				if (vector3F.A() < 0f)
+				if (vector3F.X < 0f)
 				{
 					this.characterData.DisplayObject.A(0f);
 				}
-				else if (vector3F.A() > 0f)
+				else if (vector3F.X > 0f)
 				{
 					this.characterData.DisplayObject.A(0.7853982f);
 				}
-				else if (vector3F.B() < 0f)
+				else if (vector3F.Z < 0f)
 				{
 					this.characterData.DisplayObject.A(0f);
 				}

@@ -56,9 +56,9 @@ namespace Life.Unity.View
 			this.updateHandler = updateHandler;
 		}
 
-		public override void CreateSubscriptions()
+		public override void RegisterNotificationInterests()
 		{
-			base.ViewSubscriptions.SubscribeTo(this, new string[]
+			base.GetView().RegisterMediator(this, new string[]
 			{
 				PlayfieldTileObjectViewStateChangedNotification.ID,
 				UserUpdateManagerEntryNotification.ID,
@@ -71,7 +71,7 @@ namespace Life.Unity.View
 		/// Nothing is handled before Mediate creates the view component, or after the event has
 		/// finished and the component was set to null.
 		/// </summary>
-		public override void ReceiveNotification(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if (viewComponent == null)
 			{
@@ -112,16 +112,16 @@ namespace Life.Unity.View
 		/// Requests as many characters as the definition's Amount. The event logic waits for
 		/// OnCharacterItemsCreated to fill characterItems.
 		/// </summary>
-		public override void Mediate()
+		public override void OnRegister()
 		{
-			int characterAmount = base.Proxy.GetCacheList().GetCharacters().Get(8271u).Amount;
-			CharacterDefinition characterDefinition = base.Proxy.GetCacheList().GetCharacters().Get(8271u);
+			int characterAmount = base.Facade.GetCacheList().GetCharacters().Get(8271u).Amount;
+			CharacterDefinition characterDefinition = base.Facade.GetCacheList().GetCharacters().Get(8271u);
 			List<CharacterDefinition> definitions = new List<CharacterDefinition>(characterAmount);
 			for (int i = 0; i < characterAmount; i++)
 			{
 				definitions.Add(characterDefinition);
 			}
-			base.Controller.ExecuteCommand(new CharacterCreateListNotification
+			base.GetController().SendNotification(new CharacterCreateListNotification
 			{
 				Definitions = definitions,
 				Callback = OnCharacterItemsCreated
@@ -179,7 +179,7 @@ namespace Life.Unity.View
 		/// </summary>
 		private void OnUpdate(float deltaTime)
 		{
-			if (spawnGhostEffectLoopEnabled && spawnGhostEffectTime < base.Proxy.GetModel().GetCurrentAbsoluteUnixTimestamp())
+			if (spawnGhostEffectLoopEnabled && spawnGhostEffectTime < base.Facade.GetModel().GetCurrentAbsoluteUnixTimestamp())
 			{
 				SpawnGhostIconEffects();
 			}
@@ -192,7 +192,7 @@ namespace Life.Unity.View
 		private bool CanSpawnCharacters()
 		{
 			CharacterItem characterItem = characterItems.First();
-			return characterItem.GetBlacklistCheck().CanBeActiveFor(base.Proxy.GetModel(), new Family[0]);
+			return characterItem.GetBlacklistCheck().CanBeActiveFor(base.Facade.GetModel(), new Family[0]);
 		}
 
 		private bool CanHaveSpawnEvents()
@@ -207,18 +207,18 @@ namespace Life.Unity.View
 		private void SpawnGhostIconEffects()
 		{
 			spawnGhostEffectLoopEnabled = true;
-			PlayfieldItem playfield = base.Facade.Retrieve<PlayfieldProxy>().GetPlayfield();
+			PlayfieldItem playfield = base.GetProxy<PlayfieldProxy>().GetPlayfield();
 			IEnumerable<TileObjectItem> tileObjects = playfield.GetItems().Cast<TileObjectItem>();
 			foreach (TileObjectItem item in tileObjects.Where(t => ((EntityDefinitionBase)t.GetDefinition()).Id == 8131u || ((EntityDefinitionBase)t.GetDefinition()).Id == 8124u))
 			{
-				base.ViewSubscriptions.SendNotification(new UnityIngameIconOneShotItemNotification
+				base.GetView().NotifyObservers(new UnityIngameIconOneShotItemNotification
 				{
 					Item = item,
 					Asset = "halloween_ghost_1",
 					Offset = Vector3F.Zero
 				});
 			}
-			spawnGhostEffectTime = base.Proxy.GetModel().GetCurrentAbsoluteUnixTimestamp() + spawnGhostDelay;
+			spawnGhostEffectTime = base.Facade.GetModel().GetCurrentAbsoluteUnixTimestamp() + spawnGhostDelay;
 		}
 
 		/// <summary>

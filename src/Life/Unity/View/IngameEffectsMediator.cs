@@ -20,13 +20,13 @@ namespace Life.Unity.View
           this.updateHandler = updateHandler;
       }
 
-      public override void OnRegister()
+      public override void RegisterNotificationInterests()
       {
          // Only these two notification kinds reach HandleViewNotification.
-         Context.RegisterNotificationInterests(this, CustomNotificationBase<IngameEffectOneShotItemNotification>.ID, CustomNotificationBase<UnityDisplayObjectChangedNotification>.ID);
+         GetView().RegisterMediator(this, CustomNotificationBase<IngameEffectOneShotItemNotification>.ID, CustomNotificationBase<UnityDisplayObjectChangedNotification>.ID);
       }
 
-      public override void HandleViewNotification(IViewNotification notification)
+      public override void HandleNotification(IViewNotification notification)
       {
           // Dispatch goes by notification ID; the cast assumes the ID matches the concrete type.
           if (CustomNotificationBase<UnityDisplayObjectChangedNotification>.ID == notification.GetID())
@@ -41,7 +41,7 @@ namespace Life.Unity.View
           }
       }
 
-      public override void PreRegister()
+      public override void OnRegister()
       {
           // Ties the view component's per-frame update to the handler; B removes the same
           // callback, so the two must stay paired.
@@ -49,7 +49,7 @@ namespace Life.Unity.View
           this.OnRender();
       }
 
-      public override void B()
+      public override void OnRemove()
       {
           // Undoes the subscription made in PreRegister.
           updateHandler.a(new UpdateHandler.UpdateCallback(viewComponent.A));

@@ -118,7 +118,7 @@ namespace Life.Unity.View {
 					// With no display object yet, a tile object item falls back to its tile
 					// coordinates, with X and Y mapping to world X and Z, plus the scene object's
 					// height. Any other parent gives the zero vector.
-					if (ObjectHelper.Check<TileObjectItem>(Parent)) {
+					if (ObjectHelper.IsOf<TileObjectItem>(Parent)) {
 						TileObjectItem tileObjectItem = Parent as TileObjectItem;
 						Vector3F tileObjectItemPosition = new Vector3F((float)tileObjectItem.X, 0.0f, (float)tileObjectItem.Y);
 						tileObjectItemPosition.Y += (float)tileObjectItem.AddressedSceneObject.Y;

@@ -53,7 +53,7 @@ namespace Life.Unity.View
 		
 		public UnityCameraFocusViewComponent(IUnityModuleMediator mediator, UnityWindowElement[] windowElements)
 		{
-			this.facade = mediator.GetFacade();
+			this.facade = mediator.Facade;
 			this.windowElements = windowElements;
 
 			foreach (var element in this.windowElements)

@@ -25,19 +25,19 @@ namespace Life.Unity.View
 
 
 
-		public override void OnRegistered()
+		public override void OnRegister()
 		{
 			// The view component is built here, not in the constructor, because the delegate needs
 			// this mediator as its module mediator.
 			this.cameraViewComponent = this.viewComponentDelegate(this);
 			this.cameraViewComponent.SetControlEnabled(true);
 			
-			base.OnRegistered();
+			base.OnRegister();
 		}
 
 
 
-		public override void OnRemoved()
+		public override void OnRemove()
 		{
 			// Only disables control; the component is not released, so re-registering builds a
 			// fresh one.

@@ -47,7 +47,7 @@ namespace Life.Unity.View
 		
 		public UnityCameraViewComponent(IUnityModuleMediator mediator, UnityWindowElement[] windowElements)
 		{
-			this.facade = mediator.GetFacade();
+			this.facade = mediator.Facade;
 			
 			this.windowElements = windowElements;
 		}

@@ -7,7 +7,6 @@ using Common.Mvc;
 using Life.Unity.Common.Tree;
 using Life.Unity.Model;
 using Life.Unity.Model.Behaviour;
-using Life.Unity.Messages;
 
 namespace Life.Unity.View
 {
@@ -67,13 +66,13 @@ namespace Life.Unity.View
 			this.behaviour = behaviour;
 		}
 
-		public override void OnPrepared()
+		public override void RegisterNotificationInterests()
 		{
 			// Every listed notification except ViewStarted is forwarded to the behaviour tree.
-			base.NotificationListenerList.Add(this, new [] {UserUpdateItemValueNotification.ID, ViewStartedNotification.ID, UnityCitizenAddNotification.ID, UnityCitizenRemoveNotification.ID, UnityCitizenChangeBehaviourNotification.ID, UnityCitizenOneShotBehaviourNotification.ID});
+			base.GetView().RegisterMediator(this, new [] {UserUpdateItemValueNotification.ID, ViewStartedNotification.ID, UnityCitizenAddNotification.ID, UnityCitizenRemoveNotification.ID, UnityCitizenChangeBehaviourNotification.ID, UnityCitizenOneShotBehaviourNotification.ID});
 		}
 
-		public override void OnNotification(IViewNotification notification)
+		public override void HandleNotification(IViewNotification notification)
 		{
 			if(notification.GetID() == ViewStartedNotification.ID)
 			{
@@ -93,7 +92,7 @@ namespace Life.Unity.View
 			}
 		}
 
-		public override void OnRegistered()
+		public override void OnRegister()
 		{
 			this.citizenComponent = this.citizenComponentDelegate(this);
 			// The component gets frame updates from registration until OnRemoved takes the same
@@ -105,10 +104,10 @@ namespace Life.Unity.View
 			// back into this mediator.
 			this.treeExecuter = new QueuedTreeExecuter(new TreeExecuter(this.behaviour.GetRootNode()), this.OnTickFinished);
 			
-			base.OnRegistered();
+			base.OnRegister();
 		}
 
-		public override void OnRemoved()
+		public override void OnRemove()
 		{
 			this.updateHandler.RemoveUpdateCallback(this.citizenComponent.OnUpdate);
 		}

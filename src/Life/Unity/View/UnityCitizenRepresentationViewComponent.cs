@@ -61,7 +61,7 @@ namespace Life.Unity.View
             this.randomPathCallback += this.CreateRandomPath;
             this.behaviourFinishedCallback += this.BehaviourFinishedIntern;
 
-            this.facade = mediator.GetFacade();
+            this.facade = mediator.Facade;
             this.scene = scene;
             // Builds the navigation map right away so random paths can be created for the first
             // loaded citizens.
@@ -104,7 +104,7 @@ namespace Life.Unity.View
             if (this.jobByParentItem.ContainsKey(item))
             {
                 IResourceLoaderJob job = this.jobByParentItem[item];
-                job.Discontinue(true);
+                job.Cancel(true);
                 this.jobByParentItem.Remove(item);
             }
         }
@@ -292,7 +292,7 @@ namespace Life.Unity.View
                     }
 
                     int index =
-                        RandomHelper.Get(
+                        RandomHelper.Between(
                             nodeLast.Nodes.Where(x => (x != nodeSecondLastType.Type)));
 
                     return this.navigationMap.Node(index);

@@ -42,7 +42,7 @@ namespace Life.Unity.View
             this.behaviour = behaviour;
         }
 
-        public override void RegisterObservers()
+        public override void RegisterNotificationInterests()
         {
             this.GetFacadeInternal().RegisterObserver(
                 this,

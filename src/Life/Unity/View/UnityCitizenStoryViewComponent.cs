@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Life.Model;
 using Life.Unity.Model;
-using Life.Unity.Model.Data;
-using Life.Unity.Model.Definition;
 using Life.Unity.Common.Mvc;
 
 

@@ -47,7 +47,7 @@ namespace Life.Unity.View
             this.behaviour = behaviour;
         }
 
-        public override void RegisterObservers()
+        public override void RegisterNotificationInterests()
         {
             this.GetFacadeInternal().RegisterObserver(
                 this,

@@ -28,13 +28,13 @@ namespace Life.Unity.View
 			}
 		}
 
-		public event EventHandler<EventArgs> OnCreateTaskTimerExpired;
+		public event EventHandler<EventArgs> CreateTaskTimerExpired;
 
-		public event EventHandler<TaskEventArgs> OnAddTask;
+		public event EventHandler<TaskEventArgs> AddTask;
 
-		public event EventHandler<TaskEventArgs> OnRemoveTask;
+		public event EventHandler<TaskEventArgs> RemoveTask;
 
-		public event EventHandler<TaskExpiredEventArgs> OnTaskExpired;
+		public event EventHandler<TaskExpiredEventArgs> TaskExpired;
 
 		private readonly Dictionary<CharacterItem, ViewCitizenTaskEntity> tasksByCitizen = new Dictionary<CharacterItem, ViewCitizenTaskEntity>();
 
@@ -44,47 +44,47 @@ namespace Life.Unity.View
 		{
 		}
 
-		internal void AddCitizen(CharacterItem citizen)
+		internal void RegisterTask(CharacterItem citizen)
 		{
 			// Every citizen starts with a null task; adding the same citizen twice throws.
 			tasksByCitizen.Add(citizen, null);
 		}
 
-		internal void RemoveCitizen(CharacterItem citizen)
+		internal void UnregisterTask(CharacterItem citizen)
 		{
 			tasksByCitizen.Remove(citizen);
 		}
 
-		internal IEnumerable<CharacterItem> GetCitizens()
+		internal IEnumerable<CharacterItem> GetWaitingCitizenItems()
 		{
 			return tasksByCitizen.Keys;
 		}
 
-		internal void SetCreateTaskTimer(float time)
+		internal void StartTaskCreateTimer(float time)
 		{
 			createTaskTimer = time;
 		}
 
-		internal void AddTask(CharacterItem citizen)
+		internal void AddTaskIntern(CharacterItem citizen)
 		{
 			ViewCitizenTaskEntity viewCitizenTaskEntity = new ViewCitizenTaskEntity(citizen);
 			tasksByCitizen[citizen] = viewCitizenTaskEntity;
 			// Raised with no null check, so a subscriber must exist before any task is added.
-			OnAddTask(this, new TaskEventArgs(viewCitizenTaskEntity));
+			AddTask(this, new TaskEventArgs(viewCitizenTaskEntity));
 		}
 
-		internal void RemoveTask(CharacterItem citizen)
+		internal void OnRemoveTaskDone(CharacterItem citizen)
 		{
 			// Throws for a citizen never added; a null task is still passed to OnRemoveTask.
 			ViewCitizenTaskEntity task = tasksByCitizen[citizen];
 			tasksByCitizen[citizen] = null;
-			OnRemoveTask(this, new TaskEventArgs(task));
+			RemoveTask(this, new TaskEventArgs(task));
 		}
 
-		internal void SetTaskOffer(CharacterItem citizen, OfferItem offer, float time)
+		internal void AssembleTask(CharacterItem citizen, OfferItem offer, float time)
 		{
 			ViewCitizenTaskEntity viewCitizenTaskEntity = tasksByCitizen[citizen];
-			viewCitizenTaskEntity.A(offer, time);
+			viewCitizenTaskEntity.AssembleTask(offer, time);
 		}
 
 		/// <summary>
@@ -102,7 +102,7 @@ namespace Life.Unity.View
 			// zero and stay silent.
 			if (createTaskTimer > 0f && createTaskTimer - deltaTime < 0f)
 			{
-				OnCreateTaskTimerExpired(this, null);
+				CreateTaskTimerExpired(this, null);
 			}
 			// Keeps counting down after expiry, so a negative timer stays inert until
 			// SetCreateTaskTimer sets a new positive value.
@@ -113,11 +113,11 @@ namespace Life.Unity.View
 			foreach (ViewCitizenTaskEntity value in tasksByCitizen.Values)
 			{
 				// Null means the citizen currently has no task.
-				if (value != null && value.b() && !value.c())
+				if (value != null && value.IsAssembled() && !value.Completed())
 				{
 					// Checked before the remaining time is lowered, so each task is listed on the
 					// tick it passes zero.
-					if (value.B() - deltaTime < 0f)
+					if (value.RemainingLifeTime() - deltaTime < 0f)
 					{
 						if (list == null)
 						{
@@ -125,14 +125,14 @@ namespace Life.Unity.View
 						}
 						list.Add(value);
 					}
-					value.A(value.B() - deltaTime);
+					value.RemainingLifeTime(value.RemainingLifeTime() - deltaTime);
 				}
 			}
 			if (list != null)
 			{
 				foreach (ViewCitizenTaskEntity item in list)
 				{
-					OnTaskExpired(this, new TaskExpiredEventArgs(item));
+					TaskExpired(this, new TaskExpiredEventArgs(item));
 				}
 			}
 		}

@@ -37,7 +37,7 @@ namespace Life.Unity.View
 			/// </summary>
 			public bool IsValid()
 			{
-				return Points != null && 0f < Points.GetLength() && NavigationPath != null;
+				return Points != null && 0f < Points.Length && NavigationPath != null;
 			}
 		}
 
@@ -53,7 +53,7 @@ namespace Life.Unity.View
 
 		public UnityHalloweenEventViewComponent(IUnityModuleMediator mediator, IUnityScene scene)
 		{
-			facade = mediator.Proxy;
+			facade = mediator.Facade;
 			this.mediator = mediator;
 			this.scene = scene;
 			CreateNavigationMap();

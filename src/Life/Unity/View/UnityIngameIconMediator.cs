@@ -19,11 +19,11 @@ namespace Life.Unity.View
 			this.behaviour = behaviour;
 		}
 		
-		public override void ListNotificationInterests()
+		public override void RegisterNotificationInterests()
 		{
 			// Every ID listed here is forwarded unchanged to the behaviour tree by
 			// HandleNotification.
-			Facade.RegisterViewMediator(this, new[]
+			GetView().RegisterMediator(this, new[]
 			{
 				UnityIngameIconSetNotification.ID,
 				UnityIngameIconRemoveNotification.ID,
@@ -103,7 +103,7 @@ namespace Life.Unity.View
 		/// </summary>
 		private void HandleOnIconSelected(object source, UnityIngameIconViewComponent.IconSelectedEventArgs eventArgs)
 		{
-			Facade.SendNotification(new UnityIngameIconSelectedNotification(eventArgs.GetLocation(), eventArgs.GetRotation(), eventArgs.GetIconName()));
+			GetView().NotifyObservers(new UnityIngameIconSelectedNotification(eventArgs.GetLocation(), eventArgs.GetRotation(), eventArgs.GetIconName()));
 		}
 	}
 }

@@ -87,7 +87,7 @@ namespace Life.Unity.View
         /// </summary>
         public UnityIngameIconViewComponent(IUnityModuleMediator mediator, IUnityScene scene, IUnityScene oneShotScene, UnityWindowElement[] windowElements)
         {
-            facade = mediator.GetFacade();
+            facade = mediator.Facade;
             defaultScene = scene;
             this.oneShotScene = oneShotScene;
             this.windowElements = windowElements;
@@ -712,7 +712,7 @@ namespace Life.Unity.View
                 // falls back to zero.
                 if (Parent == null)
                 {
-                    if (ObjectHelper.IsTypeOrDerivedFromGeneric<TileObjectItem>(ParentItem))
+                    if (ObjectHelper.IsOf<TileObjectItem>(ParentItem))
                     {
                         // If TileObject has no displayObject create a position based on the ParcelTransferGround
                         var tileObject = ParentItem as TileObjectItem;

@@ -1,7 +1,6 @@
 namespace Life.Unity.View
 {
 	using UnityEngine;
-	using UnityEngine.SceneManagement;
 
 	/// <summary>
 	/// Every member is empty: creating it, showing it or disposing it has no effect.

@@ -4,7 +4,6 @@ namespace Life.Unity.View
 	using global::Common.Maintain;
 	using global::Common.Serialization;
 	using UnityEngine;
-	using UnityEngine.SceneManagement;
 
 	public sealed class UnityNativeDialogPromptReviewGoogle : IUnityNativeDialogPromptReview
 	{

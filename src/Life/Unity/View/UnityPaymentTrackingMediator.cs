@@ -18,7 +18,7 @@ namespace Life.Unity.View
 
 		public override void OnRegister()
 		{
-			Views.AddView(this, PaymentPurchasedNotification.ID);
+			GetView().RegisterMediator(this, new[] { PaymentPurchasedNotification.ID });
 		}
 
 		public override void HandleNotification(IViewNotification note)
@@ -35,7 +35,7 @@ namespace Life.Unity.View
 					var n = new TrackingPurchaseNotification();
 
 					// The player's level is read at the moment the notification is handled.
-					n.Level = Context.GetProxy<PlayerProxy>().Level;
+					n.Level = GetProxy<PlayerProxy>().Level;
 					n.VerifyData = notification.VerifyResult;
 
 					invoker.SendNotification(n);

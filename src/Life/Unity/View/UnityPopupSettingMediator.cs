@@ -56,16 +56,16 @@ namespace Life.Unity.View
 
         #region Public Methods
         /// <inheritdoc cref="IViewMediator"/>
-        public override void Register()
+        public override void RegisterNotificationInterests()
         {
             // Each of these notification IDs must be handled in Notified; an ID registered here
             // but not handled there is silently ignored.
-            this.ViewMediator.RegisterInterests(this, UnityOpenPopupSettingNotification.ID, RemoteSupportRequestedNotification.ID
+            this.GetView().RegisterMediator(this, UnityOpenPopupSettingNotification.ID, RemoteSupportRequestedNotification.ID
                     , RemoteAccountConnectedNotification.ID, UnityDefaultCustomEventNotification.ID, ViewStartedNotification.ID);
         }
 
         /// <inheritdoc cref="IViewMediator"/>
-        public override void Notified(IViewNotification notification)
+        public override void HandleNotification(IViewNotification notification)
         {
             if (notification.GetID() == UnityOpenPopupSettingNotification.ID)
             {
@@ -109,7 +109,7 @@ namespace Life.Unity.View
                             this.Cleanup();
 
                             // Shutdown the view
-                            this.Controller.RaiseNotification(new UnityViewShutdownInvokeNotification());
+                            this.GetController().SendNotification(new UnityViewShutdownInvokeNotification());
                             break;
                         }
                     }
@@ -149,7 +149,7 @@ namespace Life.Unity.View
         }
 
         /// <inheritdoc cref="IMediator"/>
-        public override void Cleanup()
+        public override void OnRemove()
         {
             this.Facade.GetSettingManager()
                        .SettingUpdated -= this.HandleSettingUpdated;
@@ -260,7 +260,7 @@ namespace Life.Unity.View
                         // The procedure opened here is closed only by CloseUnityWebView, when the
                         // web view reports that it closed.
                         this.Facade.GetProcedureManager().AddProcedure(this);
-                        this.ViewMediator.RaiseNotification(new UnityWebViewOpenAddressNotification
+                        this.GetView().NotifyObservers(new UnityWebViewOpenAddressNotification
                             {
                                     Sender = this, 
                                     ClosedEvent = this.CloseUnityWebView
@@ -274,7 +274,7 @@ namespace Life.Unity.View
                     else
                     if (e.Parameter == Res.CjV)
                     {
-                        this.ViewMediator.RaiseNotification(new UnityOpenPromptNotification(
+                        this.GetView().NotifyObservers(new UnityOpenPromptNotification(
                                 new UnityPromptSimpleViewComponent(this,this.Facade, Res.AiT, Res.Aiq), 
                                 this, 
                                 ViewEventAction.Close));
@@ -282,7 +282,7 @@ namespace Life.Unity.View
                     else
                     if (e.Parameter == Res.Aiz)
                     {
-                        this.Controller.RaiseNotification(new RemoteAccountConnectRequestNotification
+                        this.GetController().SendNotification(new RemoteAccountConnectRequestNotification
                                 {
                                         Action = Res.Ajz,
                                         Network = SocialNetwork.Facebook
@@ -293,7 +293,7 @@ namespace Life.Unity.View
                         // Unknown parameters are re-raised as a custom event owned by this
                         // mediator. An Apply coming back this way reaches the Owner check in
                         // Notified.
-                        this.ViewMediator.RaiseNotification(new UnityDefaultCustomEventNotification
+                        this.GetView().NotifyObservers(new UnityDefaultCustomEventNotification
                             {
                                     Event = e.Action,
                                     Owner = this, 
@@ -327,7 +327,7 @@ namespace Life.Unity.View
 
             this.viewComponent.OpenCodeRequested();
 
-            this.Controller.RaiseNotification(new RemoteSupportCodeRequestNotification
+            this.GetController().SendNotification(new RemoteSupportCodeRequestNotification
                     {
                             Code = parameter
                     });
@@ -339,7 +339,7 @@ namespace Life.Unity.View
             // opened; each path must do both.
             this.codeRequestRunning = false; 
             this.Facade.GetProcedureManager().CloseProcedure(this);
-            this.ViewMediator.RaiseNotification(new UnityOpenPromptNotification(
+            this.GetView().NotifyObservers(new UnityOpenPromptNotification(
                     new UnityPromptGenericAlertViewComponent(
                             this,
                             this.Facade,
@@ -357,7 +357,7 @@ namespace Life.Unity.View
             }
 
             // A backup is requested only after the support code has succeeded.
-            this.Controller.RaiseNotification(
+            this.GetController().SendNotification(
                     new ProgressBackupSupportNotification());
         }
 

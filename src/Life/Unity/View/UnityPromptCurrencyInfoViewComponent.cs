@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Linq;
 using Common.Mvc;
 using Life.Controller;
 using Life.Model;

@@ -28,7 +28,7 @@ namespace Life.Unity.View
 
 		public sealed override void OnRegister()
 		{
-			Views.AddView(this, UnityOpenPromptNotification.ID);
+			GetView().RegisterMediator(this, new[] { UnityOpenPromptNotification.ID });
 		}
 
 		public sealed override void HandleNotification(IViewNotification note)

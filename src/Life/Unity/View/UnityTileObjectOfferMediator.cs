@@ -36,9 +36,9 @@ namespace Life.Unity.View
 			this.parentWindowElement = parentWindowElement;
 		}
 
-		public override void OnRegister()
+		public override void RegisterNotificationInterests()
 		{
-			Views.AddView(this, UnityTileObjectPlaceOfferEnableNotification.ID, UnityTileObjectPlaceOfferSetItemNotification.ID, UnityTileObjectPlaceOfferDisableNotification.ID, OfferUpdatedNotification.ID, PlayfieldTileObjectCreatedNotification.ID);
+			GetView().RegisterMediator(this, UnityTileObjectPlaceOfferEnableNotification.ID, UnityTileObjectPlaceOfferSetItemNotification.ID, UnityTileObjectPlaceOfferDisableNotification.ID, OfferUpdatedNotification.ID, PlayfieldTileObjectCreatedNotification.ID);
 		}
 
 		public override void HandleNotification(IViewNotification note)
@@ -54,7 +54,7 @@ namespace Life.Unity.View
 		/// Order matters: the view component must exist and the behaviour must be registered before
 		/// the tree is created, and the executer must exist before notifications arrive.
 		/// </summary>
-		public override void PreRegister()
+		public override void OnRegister()
 		{
 			viewComponent = viewComponentDelegate(this);
 			viewComponent.OnRepresentationLoaded += OnRepresentationLoaded;
@@ -66,7 +66,7 @@ namespace Life.Unity.View
 			OnViewRegistered();
 		}
 
-		public override void PreUnregister()
+		public override void OnRemove()
 		{
 			viewComponent.OnRepresentationLoaded -= OnRepresentationLoaded;
 		}

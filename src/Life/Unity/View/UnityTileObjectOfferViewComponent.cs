@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Common.Linq;
 using Common.Math;
 using Common.Mvc;
-using Life.Application;
 using Life.Model;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
@@ -59,7 +58,7 @@ namespace Life.Unity.View
 		{
 			this.parentMediator = parentMediator;
 			facade = parentMediator.Facade;
-			playfieldProxy = parentMediator.Context.GetProxy<PlayfieldProxy>();
+			playfieldProxy = parentMediator.GetProxy<PlayfieldProxy>();
 		}
 
 		public void SetActiveInternal(bool value)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Linq;
 using Life.Model;
 using Life.Unity.Model;
 using Life.Unity.Utility;
@@ -89,11 +88,11 @@ namespace Life.Unity.View
 			}
 			// Only the first button setting is applied, and only to the first UIButton found. Any
 			// sprite starting with "spr_btn" has its name replaced.
-			if (null != this.settings.Buttons && 0 < this.settings.Buttons.B()) {
+			if (null != this.settings.Buttons && 0 < this.settings.Buttons.Count()) {
 				var button = UnityComponentHelper.FindComponentRecursively<UIButton>(this.DisplayElement.B(), true);
 				if (null != button) {
-					var buttonSetting = this.settings.Buttons.c();
-					var sprite = UnityComponentHelper.FindComponentsRecursively<UISprite>(button, true).C(c => c.spriteName.StartsWith("spr_btn"));
+					var buttonSetting = this.settings.Buttons.First();
+					var sprite = UnityComponentHelper.FindComponentsRecursively<UISprite>(button, true).FirstOrDefault(c => c.spriteName.StartsWith("spr_btn"));
 					if (null != sprite) {
 						sprite.spriteName = buttonSetting.Sprite;
 						// MakePixelPerfect resizes the sprite to the new image's native size.

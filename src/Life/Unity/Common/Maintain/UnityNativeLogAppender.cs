@@ -19,13 +19,13 @@ namespace Life.Unity.Common.Maintain
 
 		public void Append(LogEntry logEntry)
 		{
-			var tag = CollectionHelper.Join(logEntry.TagList(), ".");
+			var tag = CollectionHelper.Join(logEntry.Contexts, ".");
 			// Tags are joined with dots and prefixed only when there is at least one, e.g.
 			// "net.http, message".
 			var content = tag == "" ?
 				logEntry.ToString() : (tag + ", " + logEntry);
 			// Passes every level through, since IsAppendable always returns true.
-			applicationContext.DoNativeLog(content, logEntry.Type(), logEntry.DateTime());
+			applicationContext.DoNativeLog(content, logEntry.Level, logEntry.DateTime);
 
 		}
 

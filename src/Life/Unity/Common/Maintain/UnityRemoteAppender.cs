@@ -24,9 +24,9 @@ namespace Life.Unity.Common.Maintain
 			// Only error-level and above entries reach here; the tag may be an empty string.
 			if (Callback != null)
 			{
-				var tag = string.Join(".", logEntry.TagList().ToArray());
+				var tag = string.Join(".", logEntry.Contexts.ToArray());
 				var content = logEntry.ToString();
-				Callback(tag, content, logEntry.DateTime());
+				Callback(tag, content, logEntry.DateTime);
 			}
 		}
 

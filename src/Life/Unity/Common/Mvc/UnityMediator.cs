@@ -20,18 +20,18 @@ namespace Life.Unity.Common.Mvc
 
 		public virtual event Action<IUnityModuleMediator> LoadFinished;
 
-		public UnityViewProxy ViewProxy
+		public UnityViewProxy Facade
 		{
 			get
 			{
 				// A missing proxy is not cached, so later calls retry until one exists.
 				if (viewProxyCached == null)
 				{
-					if (!HasV<UnityViewProxy>())
+					if (GetProxy<UnityViewProxy>() == null)
 					{
 						return null;
 					}
-					viewProxyCached = V<UnityViewProxy>();
+					viewProxyCached = GetProxy<UnityViewProxy>();
 				}
 
 				return viewProxyCached;

@@ -51,6 +51,15 @@ namespace Life.Unity.Common.Mvc
 			}
 		}
 
+		public override void RemoveNotification(string notificationName, IViewMediator mediator)
+		{
+			NotificationAgentMediator agentMediator;
+			if (agentList.TryGetValue(mediator.GetName(), out agentMediator))
+			{
+				base.RemoveNotification(notificationName, agentMediator);
+			}
+		}
+
 		public override IViewMediator RegisterMediator(IViewMediator mediator, string groupName)
 		{
 			// Only mediators implementing IUnityModuleMediator can be registered, which the agent
@@ -67,13 +76,13 @@ namespace Life.Unity.Common.Mvc
 			NotificationAgentMediator agentMediator;
 			if (agentList.TryGetValue(mediatorName, out agentMediator))
 			{
-				// Keys are copied first because AddNotification may modify the observer map while
+				// Keys are copied first because RemoveNotification may modify the observer map while
 				// iterating.
 				var notificationNames = new string[ObserverMap.Keys.Count];
 				ObserverMap.Keys.CopyTo(notificationNames, 0);
 				foreach (var name in notificationNames)
 				{
-					AddNotification(name, agentMediator);
+					base.RemoveNotification(name, agentMediator);
 				}
 				base.RemoveView(agentMediator.GetName());
 				agentList.Remove(mediatorName);

@@ -19,7 +19,7 @@ namespace Life.Unity.Controller.Commands
 		/// <summary>
 		/// Logs, then runs the shutdown listeners of the view module.
 		/// </summary>
-		public override void Invoked (IControllerNotification notification)
+		public override void Execute (IControllerNotification notification)
 		{
 			Log.Notice (za.bhw.Yr ());
 

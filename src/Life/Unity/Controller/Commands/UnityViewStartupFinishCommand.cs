@@ -19,7 +19,7 @@ namespace Life.Unity.Controller.Commands
 		/// <summary>
 		/// Tells the view proxy that startup is done.
 		/// </summary>
-		public override void Invoked (IControllerNotification notification)
+		public override void Execute (IControllerNotification notification)
 		{
 			this.viewModule.ViewProxy.StartupFinish ();
 		}

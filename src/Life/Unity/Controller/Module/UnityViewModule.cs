@@ -62,7 +62,7 @@ namespace Life.Unity.Controller.Module
 			ViewProxy.AddRequest (context);
 
 
-			this.mvc.ModelHandler.RegisterProxy<UnityViewProxy> (this.ViewProxy);
+			this.mvc.ModelHandler.RegisterModelProxy (this.ViewProxy);
 
 
 			this.updateHandler.Registry (UpdateAction);
@@ -110,7 +110,7 @@ namespace Life.Unity.Controller.Module
 
 			// The update is removed before the proxy, so no frame update reaches a proxy that is
 			// gone.
-			this.mvc.ModelHandler.RemoveProxy<UnityViewProxy> ();
+			this.mvc.ModelHandler.RemoveModelProxy<UnityViewProxy> ();
 			
 			this.Shutdown = null;
 		}

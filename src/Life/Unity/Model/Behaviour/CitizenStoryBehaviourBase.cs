@@ -52,7 +52,7 @@ namespace Life.Unity.Model.Behaviour
             {
                 // Quests are read from the model behind the mediator's view, so View must be a
                 // ViewProxy.
-                QuestItemGroup character = ((ViewProxy)behaviour.Mediator.View).Model.Quests();
+                QuestItemGroup character = ((ViewProxy)behaviour.Mediator.GetView()).Model.Quests();
 
                 var availableQuests = character.Where(
                     delegate(QuestItem questItem)
@@ -76,7 +76,7 @@ namespace Life.Unity.Model.Behaviour
 					}
                     // Creation is asked of the controller, and the entity is tied to its quest
                     // only when the callback gets the new item.
-                    behaviour.Mediator.Controller.Notify(new CharacterCreateSingleNotification()
+                    behaviour.Mediator.GetController().SendNotification(new CharacterCreateSingleNotification()
                     {
 						Definition = rootDefinitions[UnityEngine.Random.Range(0,rootDefinitions.Length)] as CharacterDefinition,
                         Owner = behaviour.Mediator,
@@ -117,7 +117,7 @@ namespace Life.Unity.Model.Behaviour
                 // A root is picked at random from the matches, so repeated changes can give
                 // different characters; a root that is not a CharacterDefinition goes through as
                 // null.
-                behaviour.Mediator.Controller.Notify(new CharacterCreateSingleNotification()
+                behaviour.Mediator.GetController().SendNotification(new CharacterCreateSingleNotification()
                 {
 					Definition = rootDefinitions[UnityEngine.Random.Range(0, rootDefinitions.Length)] as CharacterDefinition,
                     Owner = behaviour.Mediator,

@@ -156,7 +156,7 @@ namespace Life.Unity.Model.Behaviour
 		public sealed class AddCharacterAction : TreeAction
         {
             public AddCharacterAction(CitizenStoryEntityBehaviourBase behaviour, string citizenBehaviour)
-                : base(context => behaviour.Mediator.View.Notify(new UnityCitizenAddNotification(behaviour.CharacterItem, citizenBehaviour)))
+                : base(context => behaviour.Mediator.GetView().NotifyObservers(new UnityCitizenAddNotification(behaviour.CharacterItem, citizenBehaviour)))
             {
             }
         }
@@ -167,7 +167,7 @@ namespace Life.Unity.Model.Behaviour
 		public sealed class RemoveCharacterAction : TreeAction
         {
             public RemoveCharacterAction(CitizenStoryEntityBehaviourBase behaviour)
-                : base(context => behaviour.Mediator.View.Notify(new UnityCitizenRemoveNotification(behaviour.CharacterItem)))
+                : base(context => behaviour.Mediator.GetView().NotifyObservers(new UnityCitizenRemoveNotification(behaviour.CharacterItem)))
             {
             }
         }
@@ -182,7 +182,7 @@ namespace Life.Unity.Model.Behaviour
                 {
                     // The view is resolved from the mediator on every run, so a replaced view is
                     // picked up.
-                    IView view = behaviour.Mediator.View;
+                    IView view = behaviour.Mediator.GetView();
                     var notification = new UnityIngameIconSetNotification();
                     notification.Item = behaviour.CharacterItem;
                     notification.Asset = asset;
@@ -200,7 +200,7 @@ namespace Life.Unity.Model.Behaviour
             public RemoveIconAction(CitizenStoryEntityBehaviourBase behaviour)
                 : base(context =>
                 {
-                    IView view = behaviour.Mediator.View;
+                    IView view = behaviour.Mediator.GetView();
                     var notification = new UnityIngameIconRemoveNotification();
                     notification.Item = behaviour.CharacterItem;
                     view.NotifyObservers(notification);
@@ -224,7 +224,7 @@ namespace Life.Unity.Model.Behaviour
                         // Position is copied into the notification at this moment; later movement
                         // of the character does not affect it.
                         IDisplayObject displayObject = behaviour.Mediator.Context.DisplayObjects.Get(behaviour.CharacterItem);
-                        IView view = behaviour.Mediator.View;
+                        IView view = behaviour.Mediator.GetView();
                         var notification = new UnityIngameIconOneShotNotification();
                         notification.Position = displayObject.Position;
                         notification.Asset = asset;
@@ -243,7 +243,7 @@ namespace Life.Unity.Model.Behaviour
             public OpenQuestItemAction(CitizenStoryEntityBehaviourBase behaviour, string asset)
                 : base(context =>
                 {
-                    IView view = behaviour.Mediator.View;
+                    IView view = behaviour.Mediator.GetView();
                     var notification = new UnityOpenQuestItemNotification();
                     notification.QuestItem = behaviour.QuestItem;
                     notification.Asset = asset;
@@ -271,7 +271,7 @@ namespace Life.Unity.Model.Behaviour
                     // Unlike OneShotIconAction there is no Contains check, so the character must
                     // already have a display object when this runs.
                     IDisplayObject displayObject = behaviour.Mediator.Context.DisplayObjects.Get(behaviour.CharacterItem);
-                    IView view = behaviour.Mediator.View;
+                    IView view = behaviour.Mediator.GetView();
                     var notification = new UnityIngameIconOneShotNotification();
                     notification.Position = displayObject.Position;
                     notification.Asset = asset;

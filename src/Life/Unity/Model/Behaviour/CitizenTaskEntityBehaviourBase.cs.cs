@@ -69,7 +69,7 @@ namespace Life.Unity.Model.Behaviour
 			public IsTaskExpiredEventOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour)
 				: base(delegate(object notification)
 				{
-					if (behaviour.B() != (notification as TaskExpiredEvent).A())
+					if (behaviour.B() != (notification as TaskExpiredEvent).TaskEntity)
 					{
 						return false;
 					}
@@ -82,7 +82,7 @@ namespace Life.Unity.Model.Behaviour
 		public sealed class IsTaskExpiredDecorator : Decorator
 		{
 			public IsTaskExpiredDecorator(CitizenTaskEntityBehaviourBase behaviour)
-				: base((object notification) => behaviour.B().c())
+				: base((object notification) => behaviour.B().Completed())
 			{
 			}
 		}
@@ -94,7 +94,7 @@ namespace Life.Unity.Model.Behaviour
 		public sealed class IsExpiredTaskNotLockedDecorator : Decorator
 		{
 			public IsExpiredTaskNotLockedDecorator()
-				: base((object notification) => !(notification as TaskExpiredEvent).A().C())
+				: base((object notification) => !(notification as TaskExpiredEvent).TaskEntity.C())
 			{
 			}
 		}
@@ -102,7 +102,7 @@ namespace Life.Unity.Model.Behaviour
 		public sealed class IsTaskStartedDecorator : Decorator
 		{
 			public IsTaskStartedDecorator(CitizenTaskEntityBehaviourBase behaviour)
-				: base((object notification) => behaviour.B().b())
+				: base((object notification) => behaviour.B().IsAssembled())
 			{
 			}
 		}
@@ -116,7 +116,7 @@ namespace Life.Unity.Model.Behaviour
 			public IsSelectedIconParentDecorator(CitizenTaskEntityBehaviourBase behaviour)
 				: base(delegate(object notification)
 				{
-					EntityItemBase obj = behaviour.B().A();
+					EntityItemBase obj = behaviour.B().CitizenOfferReceiver;
 					EntityItemBase entityItemBase = ((notification as NotificationEvent).Notification as UnityIngameIconSelectedNotification).C();
 					if (obj != entityItemBase)
 					{
@@ -151,10 +151,10 @@ namespace Life.Unity.Model.Behaviour
 					// Resources are matched by exact, case-sensitive name. If no definition has
 					// that name, the decorator returns false rather than treating the stock as
 					// zero.
-					ResourceDefinition resource = Enumerable.C<ResourceDefinition>(behaviour.a().C().c().B().C(), (ResourceDefinition ri) => 0 == string.Compare(ri.ao, name));
+					ResourceDefinition resource = Enumerable.FirstOrDefault<ResourceDefinition>(behaviour.a().Facade.c().B().C(), (ResourceDefinition ri) => 0 == string.Compare(ri.ao, name));
 					if (null != resource)
 					{
-						long num = behaviour.a().C().D().C()
+						long num = behaviour.a().Facade.D().C()
 							.A(resource);
 						// The range is inclusive at both ends. With min 5 and max 10, stock
 						// amounts of 5 and 10 pass, while 4 and 11 fail.
@@ -214,7 +214,7 @@ namespace Life.Unity.Model.Behaviour
 					// This compares against the parent item of the task entity, not the entity
 					// itself, so updates addressed to the task entity do not match here. Equals
 					// throws if that parent is null.
-					if (!behaviour.B().A().Equals(((notification as NotificationEvent).Notification as OfferUpdatedNotification).Owner))
+					if (!behaviour.B().CitizenOfferReceiver.Equals(((notification as NotificationEvent).Notification as OfferUpdatedNotification).Owner))
 					{
 						return false;
 					}
@@ -231,7 +231,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					// A requirement is matched by the name of the first root definition it holds.
 					// An unknown name yields false.
-					RequirementDefinition requirement = Enumerable.C<RequirementDefinition>(behaviour.B().a().e().C(), (RequirementDefinition ri) => 0 == string.Compare(Enumerable.c<RootDefinition>(ri.D()).ao, name));
+					RequirementDefinition requirement = Enumerable.FirstOrDefault<RequirementDefinition>(behaviour.B().a().e().C(), (RequirementDefinition ri) => 0 == string.Compare(Enumerable.First<RootDefinition>(ri.D()).ao, name));
 					if (null != requirement)
 					{
 						// This also uses an inclusive range: with Bg 2 and BI 4, amounts 2 to 4
@@ -258,9 +258,9 @@ namespace Life.Unity.Model.Behaviour
 			public SendCreateTaskOffersAction(CitizenTaskEntityBehaviourBase behaviour)
 				: base(delegate
 				{
-					behaviour.a().b().A(new OfferCreateListNotification
+					behaviour.a().GetController().SendNotification(new OfferCreateListNotification
 					{
-						Definitions = behaviour.a().C().c().G().A(Family.OfferSupport),
+						Definitions = behaviour.a().Facade.c().G().A(Family.OfferSupport),
 						Owner = behaviour.B()
 					});
 				})
@@ -276,13 +276,13 @@ namespace Life.Unity.Model.Behaviour
 					OfferCreatedNotification offerCreatedNotification = (notification as NotificationEvent).Notification as OfferCreatedNotification;
 					// Only offer items in state OK are candidates. If none are OK, no task is
 					// started and the notification is otherwise ignored.
-					List<OfferItem> offerItems = Enumerable.i<OfferItem>(Enumerable.H<OfferItem>(offerCreatedNotification.OfferItems, (OfferItem ri) => OfferState.OK == ri.B()));
+					List<OfferItem> offerItems = Enumerable.ToList<OfferItem>(Enumerable.Where<OfferItem>(offerCreatedNotification.OfferItems, (OfferItem ri) => OfferState.OK == ri.B()));
 					if (0 < offerItems.Count)
 					{
 						// UnityEngine.Random.Range with int arguments excludes the upper bound, so
 						// every index from 0 to Count-1 can be picked.
 						OfferItem offerItem = offerItems[UnityEngine.Random.Range(0, offerItems.Count)];
-						behaviour.a().A(behaviour.B().A() as CharacterItem, offerItem, duration);
+						behaviour.a().A(behaviour.B().CitizenOfferReceiver as CharacterItem, offerItem, duration);
 					}
 				})
 			{
@@ -298,10 +298,10 @@ namespace Life.Unity.Model.Behaviour
 			public SendExecuteOfferAction(CitizenTaskEntityBehaviourBase behaviour)
 				: base(delegate
 				{
-					behaviour.a().b().A(new OfferExecuteNotification
+					behaviour.a().GetController().SendNotification(new OfferExecuteNotification
 					{
 						OfferItem = behaviour.B().a(),
-						Owner = behaviour.B().A()
+						Owner = behaviour.B().CitizenOfferReceiver
 					});
 				})
 			{
@@ -313,7 +313,7 @@ namespace Life.Unity.Model.Behaviour
 			public RemoveTaskAction(CitizenTaskEntityBehaviourBase behaviour)
 				: base(delegate
 				{
-					behaviour.a().b((behaviour.B().A() as CharacterItem));
+					behaviour.a().b((behaviour.B().CitizenOfferReceiver as CharacterItem));
 				})
 			{
 			}
@@ -350,9 +350,9 @@ namespace Life.Unity.Model.Behaviour
 			public SendAddItemAction(CitizenTaskEntityBehaviourBase behaviour, string asset)
 				: base(delegate
 				{
-					behaviour.a().B().A(new UnityIngameIconSetNotification
+					behaviour.a().GetView().NotifyObservers(new UnityIngameIconSetNotification
 					{
-						Item = behaviour.B().A(),
+						Item = behaviour.B().CitizenOfferReceiver,
 						Asset = asset
 					});
 				})
@@ -365,7 +365,7 @@ namespace Life.Unity.Model.Behaviour
 			public OpenTaskPromptAction(CitizenTaskEntityBehaviourBase behaviour, string asset, string icon)
 				: base(delegate
 				{
-					behaviour.a().B().A(new UnityOpenPromptNotification(new UnityPromptPurchaseViewComponent(behaviour.a(), behaviour.a().C(), asset, icon, behaviour.B().a()), behaviour.B(), behaviour.B()));
+					behaviour.a().GetView().NotifyObservers(new UnityOpenPromptNotification(new UnityPromptPurchaseViewComponent(behaviour.a(), behaviour.a().Facade, asset, icon, behaviour.B().a()), behaviour.B(), behaviour.B()));
 				})
 			{
 			}
@@ -376,9 +376,9 @@ namespace Life.Unity.Model.Behaviour
 			public SendRemoveIconAction(CitizenTaskEntityBehaviourBase behaviour)
 				: base(delegate
 				{
-					behaviour.a().B().A(new UnityIngameIconRemoveNotification
+					behaviour.a().GetView().NotifyObservers(new UnityIngameIconRemoveNotification
 					{
-						Item = behaviour.B().A()
+						Item = behaviour.B().CitizenOfferReceiver
 					});
 				})
 			{
@@ -390,9 +390,9 @@ namespace Life.Unity.Model.Behaviour
 			public SendChangeBehaviourAction(CitizenTaskEntityBehaviourBase behaviour, string citizenBehaviour)
 				: base(delegate
 				{
-					behaviour.a().B().A(new UnityCitizenChangeBehaviourNotification
+					behaviour.a().GetView().NotifyObservers(new UnityCitizenChangeBehaviourNotification
 					{
-						CharacterItem = (behaviour.B().A() as CharacterItem),
+						CharacterItem = (behaviour.B().CitizenOfferReceiver as CharacterItem),
 						Behaviour = citizenBehaviour
 					});
 				})
@@ -405,9 +405,9 @@ namespace Life.Unity.Model.Behaviour
 			public SendOneShotBehaviourAction(CitizenTaskEntityBehaviourBase behaviour, string citizenBehaviour)
 				: base(delegate
 				{
-					behaviour.a().B().A(new UnityCitizenOneShotBehaviourNotification
+					behaviour.a().GetView().NotifyObservers(new UnityCitizenOneShotBehaviourNotification
 					{
-						CharacterItem = (behaviour.B().A() as CharacterItem),
+						CharacterItem = (behaviour.B().CitizenOfferReceiver as CharacterItem),
 						Behaviour = citizenBehaviour
 					});
 				})
@@ -422,7 +422,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					// There is no purchase target, so the prompt is a simple view with null
 					// actions and an empty argument array.
-					behaviour.a().B().A(new UnityOpenPromptNotification(new UnityPromptSimpleViewComponent(behaviour.B(), behaviour.a().C(), asset, icon, null, null), behaviour.B(), new object[0]));
+					behaviour.a().GetView().NotifyObservers(new UnityOpenPromptNotification(new UnityPromptSimpleViewComponent(behaviour.B(), behaviour.a().Facade, asset, icon, null, null), behaviour.B(), new object[0]));
 				})
 			{
 			}
@@ -433,7 +433,7 @@ namespace Life.Unity.Model.Behaviour
 			public UpdateOfferAction(CitizenTaskEntityBehaviourBase behaviour)
 				: base(delegate
 				{
-					behaviour.a().b().A(new OfferUpdateSingleNotification
+					behaviour.a().GetController().SendNotification(new OfferUpdateSingleNotification
 					{
 						OfferItem = behaviour.B().a(),
 						Owner = behaviour.B()

@@ -19,6 +19,11 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsUnityEventArguments : Decorator
 		{
+			public IsUnityEventArguments(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
+
 			private static bool OnEvaluate(object evt)
 			{
 				return null != evt && evt is ViewEventArguments;
@@ -29,7 +34,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private ViewEventAction action;
 
-			public bool OnEvaluate(object evt)
+			public IsUnityEventArgumentAction(ViewEventAction action, Composite<object> child)
+				: base(child)
+			{
+				this.action = action;
+			}
+
+			protected override bool Check(object evt)
 			{
 				if (null != evt && evt is ViewEventArguments)
 				{
@@ -50,7 +61,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private string parameter;
 
-			public bool OnEvaluate(object evt)
+			public IsViewEventStringParameterAction(string parameter, Composite<object> child)
+				: base(child)
+			{
+				this.parameter = parameter;
+			}
+
+			protected override bool Check(object evt)
 			{
 				if (null != evt && evt is ViewEventArguments)
 				{
@@ -66,6 +83,11 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsTileObjectPlaceEvent : Decorator
 		{
+			public IsTileObjectPlaceEvent(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
+
 			private static bool OnEvaluate(object evt)
 			{
 				return (null != evt) && (evt is TileObjectPlaceEvent);
@@ -74,6 +96,11 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsInitializeEvent : Decorator
 		{
+			public IsInitializeEvent(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
+
 			private static bool OnEvaluate(object evt)
 			{
 				return null != evt && evt is Life.Model.InitializeEvent;
@@ -82,6 +109,11 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsCancelEvent : Decorator
 		{
+			public IsCancelEvent(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
+
 			private static bool OnEvaluate(object evt)
 			{
 				return null != evt && evt is Life.Model.CancelEvent;
@@ -90,6 +122,11 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsDestructEvent : Decorator
 		{
+			public IsDestructEvent(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
+
 			private static bool OnEvaluate(object evt)
 			{
 				return null != evt && evt is ViewDestructEvent;
@@ -98,6 +135,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsRepresentationLoadedEventDecorator : Decorator
 		{
+			public IsRepresentationLoadedEventDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object e)
 			{
@@ -111,6 +152,10 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsRepresentationLoadedOrViewStateChangedEventDecorator : Decorator
 		{
+			public IsRepresentationLoadedOrViewStateChangedEventDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object e)
 			{
@@ -126,6 +171,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsAddTaskEventDecorator : Decorator
 		{
+			public IsAddTaskEventDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object e)
 			{
@@ -135,6 +184,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsCreateTaskTimerExpiredEventDecorator : Decorator
 		{
+			public IsCreateTaskTimerExpiredEventDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object e)
 			{
@@ -144,6 +197,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsTaskExpiredEventDecorator : Decorator
 		{
+			public IsTaskExpiredEventDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object e)
 			{
@@ -153,6 +210,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsViewStartedNotificationDecorator : Decorator
 		{
+			public IsViewStartedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -162,6 +223,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsCharacterCreatedNotificationDecorator : Decorator
 		{
+			public IsCharacterCreatedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -171,6 +236,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsIconSelectedNotificationDecorator : Decorator
 		{
+			public IsIconSelectedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -180,6 +249,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsUserUpdateItemValueNotificationDecorator : Decorator
 		{
+			public IsUserUpdateItemValueNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -194,6 +267,10 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsPlayfieldModifiedDecorator : Decorator
 		{
+			public IsPlayfieldModifiedDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -206,6 +283,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsQuestTaskFinishedNotificationDecorator : Decorator
 		{
+			public IsQuestTaskFinishedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -215,6 +296,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsQuestViewStateChangedNotificationDecorator : Decorator
 		{
+			public IsQuestViewStateChangedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -230,7 +315,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private QuestViewState state;
 
-			public bool OnEvaluate(object o)
+			public IsChangedQuestPreviousViewStateDecorator(QuestViewState state, Composite<object> child)
+				: base(child)
+			{
+				this.state = state;
+			}
+
+			protected override bool Check(object o)
 			{
 				var notification = (o as NotificationEvent).Notification as QuestViewStateChangedNotification;
 				return this.state == notification.PreviousViewState;
@@ -241,7 +332,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private QuestViewState state;
 
-			public bool OnEvaluate(object o)
+			public IsNotChangedQuestPreviousViewStateDecorator(QuestViewState state, Composite<object> child)
+				: base(child)
+			{
+				this.state = state;
+			}
+
+			protected override bool Check(object o)
 			{
 				var notification = (o as NotificationEvent).Notification as QuestViewStateChangedNotification;
 				return this.state != notification.PreviousViewState;
@@ -256,7 +353,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private QuestViewState state;
 
-			public bool OnEvaluate(object o)
+			public IsChangedQuestViewStateDecorator(QuestViewState state, Composite<object> child)
+				: base(child)
+			{
+				this.state = state;
+			}
+
+			protected override bool Check(object o)
 			{
 				var notification = (o as NotificationEvent).Notification as QuestViewStateChangedNotification;
 				return this.state == notification.QuestItem.State;
@@ -271,7 +374,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private Family[] families;
 
-			public bool OnEvaluate(object o)
+			public IsChangedQuestFamilyDecorator(Family[] families, Composite<object> child)
+				: base(child)
+			{
+				this.families = families;
+			}
+
+			protected override bool Check(object o)
 			{
 				var notification = (o as NotificationEvent).Notification as QuestViewStateChangedNotification;
 				return this.families.Any(family => family == notification.QuestItem.Definition.Family);
@@ -280,6 +389,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class HasChangedQuestOutroDecorator : Decorator
 		{
+			public HasChangedQuestOutroDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -291,6 +404,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsOfferExecutedNotificationDecorator : Decorator
 		{
+			public IsOfferExecutedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -300,6 +417,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsSocialPublishedNotificationDecorator : Decorator
 		{
+			public IsSocialPublishedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -315,7 +436,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private bool result;
 
-			public bool OnEvaluate(object o)
+			public IsSocialPublishedNotificationResultDecorator(bool result, Composite<object> child)
+				: base(child)
+			{
+				this.result = result;
+			}
+
+			protected override bool Check(object o)
 			{
 				// Compares two booleans, so a result of Success with result = false yields false,
 				// and any non-success with result = false yields true.
@@ -333,7 +460,14 @@ namespace Life.Unity.Model.Behaviour
 			private string asset;
 			private string icon;
 
-			public void OnAction(object o)
+			public OpenPromptAction(IFacadeBehaviour behaviour, string asset, string icon)
+			{
+				this.behaviour = behaviour;
+				this.asset = asset;
+				this.icon = icon;
+			}
+
+			protected override void Execute(object o)
 			{
 				this.behaviour.Proxy.Notifier.SendNotification(
 					new UnityOpenPromptNotification(
@@ -359,7 +493,15 @@ namespace Life.Unity.Model.Behaviour
 			private IEnumerable<uint> campaignIds;
 			private ItemManager itemManager;
 
-			public bool OnEvaluate(object o)
+			public IsAnyCampaignRunningDecorator(DefinitionManager definitionManager, ItemManager itemManager, IEnumerable<uint> campaignIds, Composite<object> child)
+				: base(child)
+			{
+				this.definitionManager = definitionManager;
+				this.campaignIds = campaignIds;
+				this.itemManager = itemManager;
+			}
+
+			protected override bool Check(object o)
 			{
 				return
 					this.definitionManager.Definitions.CampaignDefinitions.Any(
@@ -373,6 +515,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsCustomEventDecorator : Decorator
 		{
+			public IsCustomEventDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -384,7 +530,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private ViewEventAction evt;
 
-			public bool OnEvaluate(object o)
+			public IsCustomEventNameDecorator(ViewEventAction evt, Composite<object> child)
+				: base(child)
+			{
+				this.evt = evt;
+			}
+
+			protected override bool Check(object o)
 			{
 				return this.evt == ((o as NotificationEvent).Notification as UnityDefaultCustomEventNotification).Event;
 			}
@@ -398,7 +550,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private string parameter;
 
-			public bool OnEvaluate(object o)
+			public IsCustomEventParameterDecorator(string parameter, Composite<object> child)
+				: base(child)
+			{
+				this.parameter = parameter;
+			}
+
+			protected override bool Check(object o)
 			{
 				return this.parameter.Equals(((o as NotificationEvent).Notification as UnityDefaultCustomEventNotification).Parameter);
 			}
@@ -408,7 +566,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private Type type;
 
-			public bool OnEvaluate(object o)
+			public IsCustomEventArgumentOfTypeDecorator(Type type, Composite<object> child)
+				: base(child)
+			{
+				this.type = type;
+			}
+
+			protected override bool Check(object o)
 			{
 				var notification = (o as NotificationEvent).Notification as UnityDefaultCustomEventNotification;
 				// Requires exactly one object parameter; a null array, zero parameters or two or
@@ -420,6 +584,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsFocusListChangedDecorator : Decorator
 		{
+			public IsFocusListChangedDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -429,6 +597,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsPlayfieldZoneSelectedEventDecorator : Decorator
 		{
+			public IsPlayfieldZoneSelectedEventDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -438,6 +610,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsViewStateChangedNotificationDecorator : Decorator
 		{
+			public IsViewStateChangedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -447,6 +623,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsActionStateChangedNotificationDecorator : Decorator
 		{
+			public IsActionStateChangedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -456,6 +636,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsOfferCreatedNotificationDecorator : Decorator
 		{
+			public IsOfferCreatedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -470,6 +654,10 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class HaveCreatedOfferItemsNoBailmentChargesDecorator : Decorator
 		{
+			public HaveCreatedOfferItemsNoBailmentChargesDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -486,7 +674,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private OfferState state;
 
-			public bool OnEvaluate(object o)
+			public IsCreatedOfferStateDecorator(OfferState state, Composite<object> child)
+				: base(child)
+			{
+				this.state = state;
+			}
+
+			protected override bool Check(object o)
 			{
 				var notification = (o as NotificationEvent).Notification as OfferCreatedNotification;
 				var itemIterator = notification.OfferItems.GetEnumerator();
@@ -502,7 +696,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private string[] currencyAssets;
 
-			public bool OnEvaluate(object o)
+			public CreatedOfferContainsDeficienciesDecorator(string[] currencyAssets, Composite<object> child)
+				: base(child)
+			{
+				this.currencyAssets = currencyAssets;
+			}
+
+			protected override bool Check(object o)
 			{
 				ICollection<OfferItem> offerItems = ((o as NotificationEvent).Notification as OfferCreatedNotification).OfferItems;
 				// An invoice counts only when it lacks currency and its currency asset is one of
@@ -520,7 +720,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private string[] currencyAssets;
 
-			public bool OnEvaluate(object o)
+			public ExecuteOfferEventContainsDeficienciesDecorator(string[] currencyAssets, Composite<object> child)
+				: base(child)
+			{
+				this.currencyAssets = currencyAssets;
+			}
+
+			protected override bool Check(object o)
 			{
 				OfferItem offerItem = (o as ExecuteOfferEvent).Item;
 				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.HasMissingCurrencies && this.currencyAssets.Any(u => u == invoice.Currency.Asset));
@@ -530,6 +736,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsOfferUpdatedNotificationDecorator : Decorator
 		{
+			public IsOfferUpdatedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -541,7 +751,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private OfferState state;
 
-			public bool OnEvaluate(object o)
+			public IsExecuteOfferEventStateDecorator(OfferState state, Composite<object> child)
+				: base(child)
+			{
+				this.state = state;
+			}
+
+			protected override bool Check(object o)
 			{
 				return this.state == (o as ExecuteOfferEvent).Item.State;
 			}
@@ -549,6 +765,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsCreateOfferItemsEvent : Decorator
 		{
+			public IsCreateOfferItemsEvent(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -562,6 +782,10 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsCreateOfferItemsEmptyDecorator : Decorator
 		{
+			public IsCreateOfferItemsEmptyDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -571,6 +795,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsExecuteOfferEvent : Decorator
 		{
+			public IsExecuteOfferEvent(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -582,7 +810,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private OfferState state;
 
-			public bool OnEvaluate(object o)
+			public IsUpdatedOfferStateDecorator(OfferState state, Composite<object> child)
+				: base(child)
+			{
+				this.state = state;
+			}
+
+			protected override bool Check(object o)
 			{
 				var notification = (o as NotificationEvent).Notification as OfferUpdatedNotification;
 				return this.state == notification.OfferItem.State;
@@ -594,6 +828,10 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsUpdatedOfferExceedsLimitDecorator : Decorator
 		{
+			public IsUpdatedOfferExceedsLimitDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -606,7 +844,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private string[] currencyAssets;
 
-			public bool OnEvaluate(object o)
+			public UpdatedOfferContainsDeficienciesDecorator(string[] currencyAssets, Composite<object> child)
+				: base(child)
+			{
+				this.currencyAssets = currencyAssets;
+			}
+
+			protected override bool Check(object o)
 			{
 				OfferItem offerItem = ((o as NotificationEvent).Notification as OfferUpdatedNotification).OfferItem;
 				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.HasMissingCurrencies && this.currencyAssets.Any(u => u == invoice.Currency.Asset));
@@ -623,7 +867,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private OfferState state;
 
-			public bool OnEvaluate(object o)
+			public IsViewEventOfferStateDecorator(OfferState state, Composite<object> child)
+				: base(child)
+			{
+				this.state = state;
+			}
+
+			protected override bool Check(object o)
 			{
 				OfferItem offerItem = (o as ViewEventArguments).ObjectParameter as OfferItem;
 				return this.state == offerItem.State;
@@ -632,6 +882,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsViewEventOfferTileObjectDecorator : Decorator
 		{
+			public IsViewEventOfferTileObjectDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -648,7 +902,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private uint[] ids;
 
-			public bool OnEvaluate(object o)
+			public IsViewEventOfferDefinitionIdDecorator(uint[] ids, Composite<object> child)
+				: base(child)
+			{
+				this.ids = ids;
+			}
+
+			protected override bool Check(object o)
 			{
 				OfferItem offerItem = (o as ViewEventArguments).ObjectParameter as OfferItem;
 				return this.ids.Any(id => id == offerItem.Definition.Id);
@@ -662,7 +922,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private uint offerOwnerDefinitionId;
 
-			public bool OnEvaluate(object o)
+			public HasViewEventOfferOwnerDefinitionIdDecorator(uint offerOwnerDefinitionId, Composite<object> child)
+				: base(child)
+			{
+				this.offerOwnerDefinitionId = offerOwnerDefinitionId;
+			}
+
+			protected override bool Check(object o)
 			{
 				OfferItem offerItem = (o as ViewEventArguments).ObjectParameter as OfferItem;
 				return offerItem.Definition.Owners.Any(v => v.Id == this.offerOwnerDefinitionId);
@@ -673,7 +939,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private string[] currencyAssets;
 
-			public bool OnEvaluate(object o)
+			public ViewEventOfferContainsDeficienciesDecorator(string[] currencyAssets, Composite<object> child)
+				: base(child)
+			{
+				this.currencyAssets = currencyAssets;
+			}
+
+			protected override bool Check(object o)
 			{
 				OfferItem offerItem = (o as ViewEventArguments).ObjectParameter as OfferItem;
 				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.HasMissingCurrencies && this.currencyAssets.Any(u => u == invoice.Currency.Asset));
@@ -683,6 +955,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsUserUpdateManagerEntryNotificationDecorator : Decorator
 		{
+			public IsUserUpdateManagerEntryNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -696,6 +972,11 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public abstract class IsUserUpdateManagerEntryTypeDecorator<T> : Decorator where T : RootItem
 		{
+			protected IsUserUpdateManagerEntryTypeDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
+
 			private static bool OnEvaluate(object o)
 			{
 				var notification = (o as NotificationEvent).Notification as UserUpdateManagerEntryNotification;
@@ -715,6 +996,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsUserRewardedNotificationDecorator : Decorator
 		{
+			public IsUserRewardedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -724,6 +1009,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsDisplayObjectChangedNotificationDecorator : Decorator
 		{
+			public IsDisplayObjectChangedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -739,7 +1028,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private TileObjectActionState actionState;
 
-			public bool OnEvaluate(object o)
+			public IsChangedActionStateDecorator(TileObjectActionState actionState, Composite<object> child)
+				: base(child)
+			{
+				this.actionState = actionState;
+			}
+
+			protected override bool Check(object o)
 			{
 				return this.actionState == ((o as NotificationEvent).Notification as PlayfieldTileObjectActionStateChangedNotification).TileObjectItem.ActionState;
 			}
@@ -747,6 +1042,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsPaymentRetrievedNotificationDecorator : Decorator
 		{
+			public IsPaymentRetrievedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -758,7 +1057,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private PaymentResult result;
 
-			public bool OnEvaluate(object o)
+			public IsPaymentRetrievedResultDecorator(PaymentResult result, Composite<object> child)
+				: base(child)
+			{
+				this.result = result;
+			}
+
+			protected override bool Check(object o)
 			{
 				return this.result == ((o as NotificationEvent).Notification as PaymentRetrievedNotification).Result;
 			}
@@ -766,6 +1071,10 @@ namespace Life.Unity.Model.Behaviour
 
 		public sealed class IsPaymentPurchasedNotificationDecorator : Decorator
 		{
+			public IsPaymentPurchasedNotificationDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
 
 			private static bool OnEvaluate(object o)
 			{
@@ -777,7 +1086,13 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private PaymentResult result;
 
-			public bool OnEvaluate(object o)
+			public IsPaymentPurchasedResultDecorator(PaymentResult result, Composite<object> child)
+				: base(child)
+			{
+				this.result = result;
+			}
+
+			protected override bool Check(object o)
 			{
 				return this.result == ((o as NotificationEvent).Notification as PaymentPurchasedNotification).Result;
 			}
@@ -797,7 +1112,13 @@ namespace Life.Unity.Model.Behaviour
 			private IFacadeBehaviour behaviour;
 			private string id;
 
-			public void OnAction(object o)
+			public AudioPlayGroupAction(string id, IFacadeBehaviour behaviour)
+			{
+				this.behaviour = behaviour;
+				this.id = id;
+			}
+
+			protected override void Execute(object o)
 			{
 				this.behaviour.Root.Audio.PlayGroup(id);
 			}
@@ -826,7 +1147,12 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private IViewBehaviour behaviour;
 
-			public void OnAction(object o)
+			public TileObjectEditDisableAction(IViewBehaviour behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object o)
 			{
 				this.behaviour.Notifier.SendNotification(new UnityTileObjectEditDisableNotification());
 			}
@@ -836,7 +1162,12 @@ namespace Life.Unity.Model.Behaviour
 		{
 			private IViewBehaviour behaviour;
 
-			public void OnAction(object o)
+			public TileObjectEditEnableAction(IViewBehaviour behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object o)
 			{
 				this.behaviour.Notifier.SendNotification(new UnityTileObjectEditEnableNotification());
 			}

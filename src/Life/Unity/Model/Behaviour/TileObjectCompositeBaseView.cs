@@ -1,18 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Life.Event;
 using Life.Model;
 using Life.Model.CustomData;
 using Life.Model.Data;
 using Life.Unity.Common.Mvc;
-using Life.Unity.Event;
 using Life.Unity.Model.Behaviour;
-using Life.Unity.Tool;
 using Life.Unity.Utility;
 using Life.Unity.View;
 using Life.Controller;
-using Life.Util;
 using Common.Collection;
 using Common.Linq;
 using Common.Logging;
@@ -75,7 +71,7 @@ namespace Life.Unity.Model.Behaviour
 		public IView View
 		{
 			// View, Controller, Model and ViewProxy all require Mediator to be set.
-			get{ return Mediator.View; }
+			get{ return Mediator.GetView(); }
 		} 
 
 		/// <summary>
@@ -83,7 +79,7 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public IController Controller
 		{
-			get{ return Mediator.Controller; }
+			get{ return Mediator.GetController(); }
 		} 
 
 		/// <summary>
@@ -99,7 +95,7 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public UnityViewProxy ViewProxy
 		{
-			get{ return Mediator.UnityViewProxy; }
+			get{ return Mediator.Facade; }
 		}
 		#endregion
 
@@ -1431,7 +1427,7 @@ namespace Life.Unity.Model.Behaviour
 				e =>
 				{
 					// The playfield is taken from the PlayfieldProxy and cast to PlayfieldItem.
-					var playfieldItem	=  behaviour.Mediator.Model.GetProxy<PlayfieldProxy>().Playfield;
+					var playfieldItem	=  behaviour.Mediator.GetProxy<PlayfieldProxy>().Playfield;
 					return behaviour.ActorItem.IsInsidePlayfieldZones( (PlayfieldItem)playfieldItem );
 				}
 			)
@@ -1522,11 +1518,11 @@ namespace Life.Unity.Model.Behaviour
 				{
 					// The event is routed through the controller so that it reaches this actor's
 					// registered behaviour.
-					var controller				= behaviour.Mediator.Controller;
+					var controller				= behaviour.Mediator.GetController();
 					var notification				= new BehaviourFireEventRegisteredNotification();
 					notification.BehaviourTreeEvent	= evt;
 					notification.BehaviourActor		= behaviour.ActorItem;
-					controller.FireNotification( notification );
+					controller.SendNotification( notification );
 				}
 			)
 			{ /* empty */ }

@@ -142,7 +142,7 @@ namespace Life.Unity.Model.Behaviour
                     // offer, and its reply comes back as an OfferUpdatedNotification owned by this
                     // mediator.
                     UnityTileObjectPlaceOfferSetItemNotification setItemNotification = (treeEvent as NotificationEvent).Notification as UnityTileObjectPlaceOfferSetItemNotification;
-                    IController controller = ((CustomMediator<UnityTileObjectOfferMediator>)this.behaviour.Mediator).b();
+                    IController controller = ((CustomMediator<UnityTileObjectOfferMediator>)this.behaviour.Mediator).GetController();
                     OfferUpdateSingleNotification updateNotification = new OfferUpdateSingleNotification();
                     updateNotification.OfferItem = setItemNotification.OfferItem;
                     // Owner is what the owner decorator later matches against, so it must be this
@@ -176,7 +176,7 @@ namespace Life.Unity.Model.Behaviour
                 internal void Execute(object treeEvent)
                 {
                     OfferUpdatedNotification updatedNotification = (treeEvent as NotificationEvent).Notification as OfferUpdatedNotification;
-                    IController controller = ((CustomMediator<UnityTileObjectOfferMediator>)this.behaviour.Mediator).b();
+                    IController controller = ((CustomMediator<UnityTileObjectOfferMediator>)this.behaviour.Mediator).GetController();
                     PlayfieldTileObjectCreateNotification createNotification = new PlayfieldTileObjectCreateNotification();
                     // The definition is taken from the updated offer item; if it is not a
                     // TileObjectDefinition the cast leaves Definition null.
@@ -272,7 +272,7 @@ namespace Life.Unity.Model.Behaviour
         public IView A()
         {
             // The view is the one held by the mediator, so it changes if Mediator is replaced.
-            return ((CustomMediator<UnityTileObjectOfferMediator>)this.Mediator).B();
+            return ((CustomMediator<UnityTileObjectOfferMediator>)this.Mediator).GetView();
         }
     }
 }

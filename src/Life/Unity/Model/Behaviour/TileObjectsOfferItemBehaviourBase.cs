@@ -87,7 +87,7 @@ namespace Life.Unity.Model.Behaviour
                 {
                     // True when any invoice of the offer is deficient in one of the configured
                     // currency assets; an empty invoice list gives false.
-                    bool containsDeficiencies = global::Common.Linq.Enumerable.a<ChargeInvoice>(this.behaviour.OfferItem.Invoices, new Func<ChargeInvoice, bool>(this.IsDeficientCurrency));
+                    bool containsDeficiencies = global::Common.Linq.Enumerable.Any<ChargeInvoice>(this.behaviour.OfferItem.Invoices, new Func<ChargeInvoice, bool>(this.IsDeficientCurrency));
                     return containsDeficiencies;
                 }
 
@@ -95,7 +95,7 @@ namespace Life.Unity.Model.Behaviour
                 {
                     // An invoice counts only when its own check passes and its asset name is in
                     // currencyAssets.
-                    return invoice.b() && global::Common.Linq.Enumerable.a<string>(this.currencyAssets, asset => asset == invoice.a().ao);
+                    return invoice.b() && global::Common.Linq.Enumerable.Any<string>(this.currencyAssets, asset => asset == invoice.a().ao);
                 }
             }
         }

@@ -14,7 +14,7 @@ namespace Life.Unity.Model.Graphic
 		private Dictionary<int, TileObjectLevelAsset> _levels;
 		
 		[Property(PropertyName = "levels", Required = Required.Always)]
-		public Dictionary<int, TileObjectLevelAsset> levels
+		public Dictionary<int, TileObjectLevelAsset> LevelAssets
 		{
 			get
 			{
@@ -39,7 +39,7 @@ namespace Life.Unity.Model.Graphic
 		private TileObjectSprite[] _sprites;
 
 		[Property(PropertyName = "thumbnail", Required = Required.Always)]
-		public string thumbnail
+		public string Thumbnail
 		{
 			get
 			{
@@ -52,7 +52,7 @@ namespace Life.Unity.Model.Graphic
 		}
 		
 		[Property(PropertyName = "sprites", Required = Required.Default)]
-		public TileObjectSprite[] sprites
+		public TileObjectSprite[] Sprites
 		{
 			get
 			{
@@ -81,7 +81,7 @@ namespace Life.Unity.Model.Graphic
 		private global::Common.Math.Vector2F _position;
 
 		[Property(PropertyName = "asset", Required = Required.Always)]
-		public string asset
+		public string SourcePath
 		{
 			get
 			{
@@ -119,8 +119,8 @@ namespace Life.Unity.Model.Graphic
 		{
 			get
 			{
-				return za.bhw.ACy() + GetPosition().A().ToString(global::System.Globalization.NumberFormatInfo.InvariantInfo) + za.bhw.ju() 
-					+ GetPosition().a().ToString(global::System.Globalization.NumberFormatInfo.InvariantInfo) + za.bhw.ACz();
+				return za.bhw.ACy() + GetPosition().X.ToString(global::System.Globalization.NumberFormatInfo.InvariantInfo) + za.bhw.ju() 
+					+ GetPosition().Y.ToString(global::System.Globalization.NumberFormatInfo.InvariantInfo) + za.bhw.ACz();
 			}
 			set
 			{

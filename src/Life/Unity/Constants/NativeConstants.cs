@@ -1,5 +1,5 @@
 // constant holder
-namespace CastleLife.View;
+namespace Life.Unity.Constants;
 
 public static class NativeConstants
 {
@@ -9,7 +9,7 @@ public static class NativeConstants
         public const string PROMPT_CHARGE_DEFICIENCIES_VIEW_MESSAGE = "PROMPT_CHARGE_DEFICIENCIES_VIEW_MESSAGE";
         public const string PROMPT_CHARGE_DEFICIENCIES_VIEW_TITLE_MESSAGE = "PROMPT_CHARGE_DEFICIENCIES_VIEW_TITLE_MESSAGE";
         public const string PROMPT_OPEN_HANDLER_CURRENCY_INFO = "PROMPT_OPEN_HANDLER_CURRENCY_INFO";
-        public const string VIEW_CUSTOM_DATA_OBJECT = "VIEW_CUSTOM_DATA_OBJECT";
+        public static readonly string VIEW_CUSTOM_DATA_OBJECT = global::za.bhw.Hp();
     }
     public static class P31
     {

@@ -1,0 +1,53 @@
+namespace Life.Controller.Behaviour
+{
+    using Common.Tree;
+
+    using Life.Model;
+
+    //
+    // Default behaviour of a story quest: start it once available, check its tasks while it runs,
+    // then reward it by its result.
+    internal class DefaultStoryBehaviour : QuestBehaviourBase
+    {
+        public override Composite<QuestBehaviourContext> CreateComposite()
+        {
+            return new PrioritySelector<QuestBehaviourContext>
+            (
+                new IsUnacceptedCondition(this, new IsAvailableCondition(this, new Sequence<QuestBehaviourContext>
+                (
+                    new RestartAction(this),
+                    new FirstStartRewardAction(this),
+                    new SetViewStateDecoratorContinue(this, QuestViewState.Running)
+                ))),
+
+                new IsWaitingCondition(this, new SetViewStateDecoratorContinue(this, QuestViewState.Waiting)),
+
+                // A running quest fails on timeout, or succeeds once every task passed its check.
+                new IsRunningCondition(this, new IsTimeoutChoice(this,
+                    new SetResultAction(this, false),
+                    new Sequence<QuestBehaviourContext>
+                    (
+                        new DynamicMultiplexSequence<QuestBehaviourContext, TaskDefinition>
+                        (
+                            startup: new CheckTaskAndNotifyDecorator(this),
+                            activator: delegate(TaskDefinition task, QuestBehaviourContext context)
+                            {
+                                context.Task = task;
+                                return context;
+                            },
+                            construct: context => context.Quest.c().QuestObserveTasks
+                        ),
+                        new SetResultAction(this, true)
+                    ))),
+
+                new IsUncompletedCondition(this, new Sequence<QuestBehaviourContext>
+                (
+                    new StopAction(this),
+                    new IsSuccessChoice(this, new SuccessRewardAction(this), new FailureRewardAction(this)),
+                    new SetViewStateDecoratorContinue(this, QuestViewState.Completed),
+                    new RemoveBehaviourAction(this)
+                ))
+            );
+        }
+    }
+}

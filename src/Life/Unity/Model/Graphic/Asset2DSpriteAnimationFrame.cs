@@ -1,0 +1,9 @@
+namespace Life.Unity.Model.Graphic
+{
+	/// <summary>
+	/// One frame of an Asset2DSpriteAnimation.
+	/// </summary>
+	public class Asset2DSpriteAnimationFrame
+	{
+	}
+}

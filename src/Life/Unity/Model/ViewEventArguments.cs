@@ -1,0 +1,35 @@
+using System;
+
+namespace Life.Unity.Model
+{
+	/// <summary>
+	/// An event raised by a window: the action, a string parameter and the objects it concerns.
+	/// </summary>
+	public class ViewEventArguments : EventArgs
+	{
+		public ViewEventArguments(ViewEventAction action) : this(action, string.Empty)
+		{
+		}
+
+		public ViewEventArguments(ViewEventAction action, string parameter, params object[] objectParameters)
+		{
+			this.Action = action;
+			this.Parameter = parameter;
+			this.ObjectParameters = objectParameters;
+		}
+
+		public ViewEventAction Action { get; private set; }
+
+		public string Parameter { get; private set; }
+
+		public object[] ObjectParameters { get; private set; }
+
+		/// <summary>
+		/// The first object parameter, or null when there is none.
+		/// </summary>
+		public object ObjectParameter
+		{
+			get { return null != ObjectParameters && 0 < ObjectParameters.Length ? ObjectParameters[0] : null; }
+		}
+	}
+}

@@ -1,0 +1,2 @@
+// Stands in for the GAN SDK's event interface (the game's GANSdkPlugin implements it).
+public interface IGANSdkEvents { }
