@@ -748,7 +748,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 			return false;
 		}
 		
-		View mvcView = unityLoader.Mvc.GetView();
+		IView mvcView = unityLoader.Mvc.GetView();
 		
 		UnityConfig.DisplayMetrics.Refresh();
 		windowManager.ChangeOrthographicSize(UnityConfig.GetOrtographicSize());

@@ -184,7 +184,7 @@ namespace CastleLife.View
             {
                 viewStarted = true;
                 // Assumes the view is a ViewProxy; the cast throws otherwise.
-                var item = ((ViewProxy)this.GetView()).DataProxy.PlayerItem.DemandItem;
+                var item = ((ViewProxy)this.Facade).DataProxy.PlayerItem.DemandItem;
                 PrepareSubscriptions(item);
                 UpdateAmbassadorDisplayObject(item);
                 StartAmbassadorBehaviour(item);
@@ -224,7 +224,7 @@ namespace CastleLife.View
 
             PrepareSubscriptions(item);
             viewComponent = new UnityUISimpleViewComponent(
-                this.GetView(),
+                this.Facade,
                 NativeConstants.P31.GAMEOBJECT_NAME_VIEW_TRADING_POST,
                 new UnityUISimpleViewComponent.Settings { Callback = OnUIHandler });
             viewComponent.SetCustomData(new ViewCustomDataSet
@@ -322,7 +322,7 @@ namespace CastleLife.View
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_PROMPT_HOLD:
                 {
                     this.NotifySync(new UnityOpenPromptNotification(
-                        new UnityPromptCurrencyInfoViewComponent(this, this.GetView(), this.GetController(),
+                        new UnityPromptCurrencyInfoViewComponent(this, this.Facade, this.GetController(),
                             NativeConstants.Global.PROMPT_OPEN_HANDLER_CURRENCY_INFO, string.Empty,
                             e.GetData() as RootDefinition),
                         this, null));
@@ -597,7 +597,7 @@ namespace CastleLife.View
             this.NotifySync(new UnityOpenPromptNotification(
                 new UnityPromptChargeDeficienciesViewComponent(
                     this,
-                    this.GetView(),
+                    this.Facade,
                     NativeConstants.Global.PROMPT_CHARGE_DEFICIENCIES_VIEW_TITLE_MESSAGE,
                     NativeConstants.Global.PROMPT_CHARGE_DEFICIENCIES_VIEW_MESSAGE,
                     offerItem,
@@ -625,7 +625,7 @@ namespace CastleLife.View
         {
             // Requests the ambassador asset; OnAmbassadorLoadComplete sets up the display object
             // and behaviour when it arrives.
-            this.GetView().Asset.Get<GameObject>(ambassadorAsset, OnAmbassadorLoadComplete, true);
+            this.Facade.Asset.Get<GameObject>(ambassadorAsset, OnAmbassadorLoadComplete, true);
         }
 
         private void OnUpdate(UnityInputHandler inputHandler, Single timeBetweenFixedUpdate)
@@ -636,12 +636,12 @@ namespace CastleLife.View
                 return;
             }
 
-            var ray = this.GetView().Scene.Camera.ToWorldRay(inputHandler.Position);
+            var ray = this.Facade.Scene.Camera.ToWorldRay(inputHandler.Position);
             UnityRaycastHit hitInfo;
             if (!UnityCollision.Raycast(
                 ray,
                 out hitInfo,
-                this.GetView().Scene.Camera.CullingMask))
+                this.Facade.Scene.Camera.CullingMask))
             {
                 return;
             }

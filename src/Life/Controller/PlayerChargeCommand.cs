@@ -106,7 +106,7 @@ namespace Life.Controller.Commands
         {
           var castedNotification = notification as PlayerChargesDebitNotification;
 
-          module.Debit(castedNotification.ChargeDefinitions, castedNotification.Count, castedNotification.Share);
+          module.CollectChargesByDefinition(castedNotification.ChargeDefinitions, castedNotification.Count, castedNotification.Share);
 
           silent = castedNotification.Silent;
         }
@@ -114,7 +114,7 @@ namespace Life.Controller.Commands
         {
           var castedNotification = notification as PlayerChargesBailmentNotification;
 
-          module.Debit(castedNotification.ChargeDefinitions, castedNotification.Share, castedNotification.LinkedItem);
+          module.CollectLoans(castedNotification.ChargeDefinitions, castedNotification.Share, castedNotification.LinkedItem);
 
           silent = castedNotification.Silent;
         }
@@ -122,7 +122,7 @@ namespace Life.Controller.Commands
         {
           var castedNotification = notification as PlayerChargesRefundNotification;
 
-          module.Refund(castedNotification.ChargeDefinitions, castedNotification.Count, castedNotification.Share);
+          module.BookLoans(castedNotification.ChargeDefinitions, castedNotification.Count, castedNotification.Share);
 
           silent = castedNotification.Silent;
         }

@@ -54,7 +54,7 @@ namespace Life.Controller.Commands
         var castedNotification = notification as PlayerRemoveFromRepositoriesNotification;
         module.PlayerProxy.B();
 
-        module.Remove(castedNotification.Item);
+        module.RemoveFromRepositories(castedNotification.Item);
 
         if (!castedNotification.Silent)
         {

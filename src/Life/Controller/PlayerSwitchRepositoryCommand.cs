@@ -57,7 +57,7 @@ namespace Life.Controller.Commands
         var castedNotification = notification as PlayerSwitchRepositoryNotification;
         module.PlayerProxy.B();
 
-        module.Switch(castedNotification.Item, castedNotification.Target);
+        module.SwitchRepository(castedNotification.Item, castedNotification.Target);
 
         if (!castedNotification.Silent)
         {

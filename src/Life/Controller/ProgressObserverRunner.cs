@@ -151,7 +151,7 @@ namespace Life.Controller
           if (silent)
             return;
           // The result is passed to OnSaveResult synchronously, on the calling thread.
-          this.OnSaveResult(this.progressProxy.c().A(source, this.playerProxy.A(), silent));
+          this.OnSaveResult(this.progressProxy.c().Save(source, this.playerProxy.A(), silent));
         }
         finally
         {
@@ -180,7 +180,7 @@ namespace Life.Controller
           // throws. Silent saves report neither.
           if (!silent)
             this.progressProxy.A(ProgressStatus.Pending, source, null);
-          ThreadPool.QueueUserWorkItem(new WaitCallback(this.RunSaveJob), this.progressProxy.c().A(source, this.playerProxy.A(), new Action<ProgressResult>(this.OnSaveResult), silent));
+          ThreadPool.QueueUserWorkItem(new WaitCallback(this.RunSaveJob), this.progressProxy.c().PrepareSave(source, this.playerProxy.A(), new Action<ProgressResult>(this.OnSaveResult), silent));
         }
         catch
         {
@@ -198,7 +198,7 @@ namespace Life.Controller
     private void RunSaveJob(object state)
     {
       SaveJobState saveJobState = state as SaveJobState;
-      ProgressResult progressResult = this.progressProxy.c().A(saveJobState);
+      ProgressResult progressResult = this.progressProxy.c().Save(saveJobState);
       // When C() is true, neither Completed nor the callback is reported.
       if (saveJobState.C())
         return;
@@ -211,10 +211,10 @@ namespace Life.Controller
     private void OnSaveResult(ProgressResult progressResult)
     {
       // On error, only the first queued exception is passed along.
-      if (progressResult.A() == ProgressResult.ErrorStatus.NoError)
+      if (progressResult.Status == ProgressResult.ErrorStatus.OK)
         this.progressProxy.A(progressResult, null);
       else
-        this.progressProxy.A(progressResult, progressResult.a().Peek());
+        this.progressProxy.A(progressResult, progressResult.Exceptions.Peek());
     }
 
     internal void Restore(ProgressSource source, ProgressSource target)
@@ -227,7 +227,7 @@ namespace Life.Controller
         // Status goes to Pending before the job is queued. It becomes Failed if queuing throws,
         // and Completed when the job finishes.
         this.progressProxy.A(ProgressStatus.Pending);
-        ThreadPool.QueueUserWorkItem(new WaitCallback(this.RunRestoreJob), this.progressProxy.c().A(source, target));
+        ThreadPool.QueueUserWorkItem(new WaitCallback(this.RunRestoreJob), this.progressProxy.c().Prepare(source, target));
       }
       catch
       {
@@ -243,10 +243,10 @@ namespace Life.Controller
     private void RunRestoreJob(object state)
     {
       RestoreJobState restoreJobState = state as RestoreJobState;
-      ProgressResult progressResult = this.progressProxy.c().A(restoreJobState.A(), restoreJobState.a(), new string[0]);
+      ProgressResult progressResult = this.progressProxy.c().Restore(restoreJobState.A(), restoreJobState.a(), new string[0]);
       // Only Failure throws, on a pool thread. Warnings still count as Completed.
-      if (progressResult.A() == ProgressResult.ErrorStatus.Failure)
-        throw progressResult.a().Peek();
+      if (progressResult.Status == ProgressResult.ErrorStatus.Failure)
+        throw progressResult.Exceptions.Peek();
       this.progressProxy.A(ProgressStatus.Completed);
       this.progressProxy.d();
     }

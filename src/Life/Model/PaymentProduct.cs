@@ -148,6 +148,15 @@ namespace Life.Model
             set;
         }
 
+        /// <summary>
+        /// True while the purchase still waits for the server's verification.
+        /// </summary>
+        public bool NeedsOnlineCheck
+        {
+            get;
+            set;
+        }
+
         public PaymentVerifyData()
         {
 

@@ -24,6 +24,11 @@ namespace CastleLife.Model.Behaviour
 		/// </summary>
 		internal sealed class HasQuestTaskFinishedRewardsDecorator : Decorator
 		{
+			public HasQuestTaskFinishedRewardsDecorator(Composite<object> child)
+				: base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(object arguments)
 			{
 				QuestTaskFinishedNotification notification =
@@ -40,6 +45,11 @@ namespace CastleLife.Model.Behaviour
 		/// </summary>
 		internal sealed class IsFinishedTaskAchievementItemDecorator : Decorator
 		{
+			public IsFinishedTaskAchievementItemDecorator(Composite<object> child)
+				: base(Evaluate, child)
+			{
+			}
+
 			private static bool Evaluate(object arguments)
 			{
 				QuestTaskFinishedNotification notification =
@@ -52,7 +62,13 @@ namespace CastleLife.Model.Behaviour
 		{
 			private string asset;
 
-			private bool Evaluate(object arguments)
+			public IsFinishedTaskQuestAssetNameDecorator(string asset, Composite<object> child)
+				: base(child)
+			{
+				this.asset = asset;
+			}
+
+			protected override bool Check(object arguments)
 			{
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
@@ -68,7 +84,13 @@ namespace CastleLife.Model.Behaviour
 		{
 			private RewardBehaviourBase behaviour;
 
-			private bool Evaluate(object arguments)
+			public IsFinishedTaskQuestContainedInMappingTableDecorator(RewardBehaviourBase behaviour, Composite<object> child)
+				: base(child)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override bool Check(object arguments)
 			{
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
@@ -83,7 +105,13 @@ namespace CastleLife.Model.Behaviour
 		{
 			private RewardBehaviourBase behaviour;
 
-			private bool Evaluate(object arguments)
+			public IsRewardPublishedParentDecorator(RewardBehaviourBase behaviour, Composite<object> child)
+				: base(child)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override bool Check(object arguments)
 			{
 				SocialPublishedNotification notification =
 					(arguments as NotificationEvent).Notification as SocialPublishedNotification;
@@ -105,7 +133,13 @@ namespace CastleLife.Model.Behaviour
 
 			private string asset;
 
-			private void Execute(object arguments)
+			public OpenAction(RewardBehaviourBase behaviour, string asset)
+			{
+				this.behaviour = behaviour;
+				this.asset = asset;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
@@ -117,7 +151,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private RewardBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public OpenMappedAction(RewardBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
@@ -129,7 +168,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private RewardBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public CloseAction(RewardBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				this.behaviour.Mediator.Facade;
 			}
@@ -139,7 +183,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private RewardBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public PublishAction(RewardBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				this.behaviour.Mediator.c();
 			}
@@ -149,7 +198,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private RewardBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public RewardPublishedAction(RewardBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				this.behaviour.Mediator.D();
 			}
@@ -159,7 +213,12 @@ namespace CastleLife.Model.Behaviour
 		{
 			private RewardBehaviourBase behaviour;
 
-			private void Execute(object arguments)
+			public RewardPublishFailedAction(RewardBehaviourBase behaviour)
+			{
+				this.behaviour = behaviour;
+			}
+
+			protected override void Execute(object arguments)
 			{
 				this.behaviour.Mediator.d();
 			}

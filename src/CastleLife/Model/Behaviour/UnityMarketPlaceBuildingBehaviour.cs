@@ -44,6 +44,11 @@ namespace CastleLife.Model.Behaviour
 		/// </summary>
 		public class IsMarketPlaceOfferHolderChangedDecorator : Decorator 
 		{ 
+			public IsMarketPlaceOfferHolderChangedDecorator(Composite<object> child)
+				: base(IsUnityMarketPlaceOfferChangeBehaviour, child)
+			{
+			}
+
 			private static bool IsUnityMarketPlaceOfferChangeBehaviour(object e) { return e is UnityMarketPlaceOfferChangeBehaviour; }
 		}
 		

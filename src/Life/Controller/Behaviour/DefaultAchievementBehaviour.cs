@@ -39,7 +39,7 @@ namespace Life.Controller.Behaviour
                             {
                                 // The task is stored on the shared context, which is returned as
                                 // is; each task reuses the same context object.
-                                context.A(task);
+                                context.Task = task;
 
                                 return context;
                             },
@@ -47,7 +47,7 @@ namespace Life.Controller.Behaviour
                             construct: delegate(QuestBehaviourContext context)
                             {
                                 // Supplies the task sequence the multiplex sequence iterates.
-                                return context.a().c().f().I();
+                                return context.Quest.c().QuestObserveTasks;
                             }
 
                         ),

@@ -207,6 +207,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class IsStartProductionEventCondition : Condition<TileObjectBehaviourContext>
         {
+            public IsStartProductionEventCondition(Composite<TileObjectBehaviourContext> child)
+                : base(Evaluate, child)
+            {
+            }
+
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
                 return a.HasEvent<PlayfieldStartProductionEvent>();
@@ -215,6 +220,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class IsNotHarvestedCondition : Condition<TileObjectBehaviourContext>
         {
+            public IsNotHarvestedCondition(HarvestBuildingBehaviourBase b, Composite<TileObjectBehaviourContext> child)
+                : base(Evaluate, child)
+            {
+            }
+
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
                 // A harvest time of 0 means the current cycle has not been harvested.
@@ -225,6 +235,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class ProduceRestartAction : TreeAction<TileObjectBehaviourContext>
         {
+            public ProduceRestartAction(HarvestBuildingBehaviourBase b, Source source)
+                : base(a => Execute(a, source))
+            {
+            }
+
             public enum Source
             {
                 None,
@@ -264,6 +279,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class ProduceResumeDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
         {
+            public ProduceResumeDecoratorContinue(HarvestBuildingBehaviourBase b)
+                : base(Evaluate, DecorateSuccess)
+            {
+            }
+
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
                 // A previous cycle can be resumed only if a history entry exists and its end time
@@ -288,6 +308,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class IsProducingChoice : Choice<TileObjectBehaviourContext>
         {
+            public IsProducingChoice(HarvestBuildingBehaviourBase b, Composite<TileObjectBehaviourContext> first, Composite<TileObjectBehaviourContext> second)
+                : base(Evaluate, first, second)
+            {
+            }
+
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
                 // An end time of 0 means the building is not producing; ProduceStopAction writes 0
@@ -298,6 +323,15 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class ProduceBoostAction : TreeAction<TileObjectBehaviourContext>
         {
+            public ProduceBoostAction(HarvestBuildingBehaviourBase b)
+                : base(a =>
+                {
+                    if (Check(a))
+                        Execute(a);
+                })
+            {
+            }
+
             private static bool Check(TileObjectBehaviourContext a)
             {
                 return a.HasEvent<BoostEvent>();
@@ -325,6 +359,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class IsProduceFinishCondition : Condition<TileObjectBehaviourContext>
         {
+            public IsProduceFinishCondition(HarvestBuildingBehaviourBase b, Composite<TileObjectBehaviourContext> child)
+                : base(Evaluate, child)
+            {
+            }
+
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
                 // The context timestamp is compared directly with stored ticks, so both must use
@@ -335,6 +374,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class IsReadyForHarvestCondition : Condition<TileObjectBehaviourContext>
         {
+            public IsReadyForHarvestCondition(HarvestBuildingBehaviourBase b, float mininumCapacityFactor, Composite<TileObjectBehaviourContext> child)
+                : base(a => Evaluate(a, mininumCapacityFactor), child)
+            {
+            }
+
             /// <summary>
             /// The cycle start is rebuilt as the end time minus the duration, and the cycle is
             /// ready once the factor's share of the duration has passed. For example, with a
@@ -353,6 +397,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class ProduceStopAction : TreeAction<TileObjectBehaviourContext>
         {
+            public ProduceStopAction(HarvestBuildingBehaviourBase b)
+                : base(Execute)
+            {
+            }
+
             private static void Execute(TileObjectBehaviourContext a)
             {
                 a.GetItem<HarvestBuildingItem>().SetProductionEndTime(0);
@@ -362,6 +411,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class ProduceHarvestAndRewardsAction : TreeAction<TileObjectBehaviourContext>
         {
+            public ProduceHarvestAndRewardsAction(HarvestBuildingBehaviourBase b)
+                : base(a => Execute(a, b))
+            {
+            }
+
             /// <summary>
             /// Rewards are sent only when gear reward definitions exist. They are scaled by the
             /// harvest factor, and a factor below 1 counts as an ideal harvest rather than a full
@@ -396,6 +450,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class BecomeBrokenChoice : Choice<TileObjectBehaviourContext>
         {
+            public BecomeBrokenChoice(int minimumSuccessCount, int maximumSuccessCount, double chanceToSurvive, Composite<TileObjectBehaviourContext> first, Composite<TileObjectBehaviourContext> second)
+                : base(a => Evaluate(a, minimumSuccessCount, maximumSuccessCount, chanceToSurvive), first, second)
+            {
+            }
+
             /// <summary>
             /// While the production count is at or below the minimum, the building never breaks.
             /// Above it, a threshold is drawn in two steps: first a lower bound between min and min
@@ -454,6 +513,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class IsUnrepairedCondition : Condition<TileObjectBehaviourContext>
         {
+            public IsUnrepairedCondition(HarvestBuildingBehaviourBase b, Composite<TileObjectBehaviourContext> child)
+                : base(Evaluate, child)
+            {
+            }
+
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
                 return 0 == a.GetItem<HarvestBuildingItem>().GetBroken();
@@ -462,6 +526,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class IsRepairFinishCondition : Condition<TileObjectBehaviourContext>
         {
+            public IsRepairFinishCondition(HarvestBuildingBehaviourBase b, Composite<TileObjectBehaviourContext> child)
+                : base(Evaluate, child)
+            {
+            }
+
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
                 return a.GetUnixTimeStamp() >= a.GetItem<HarvestBuildingItem>().GetRepairTime();
@@ -470,6 +539,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class IsRepairingChoice : Choice<TileObjectBehaviourContext>
         {
+            public IsRepairingChoice(HarvestBuildingBehaviourBase b, Composite<TileObjectBehaviourContext> first, Composite<TileObjectBehaviourContext> second)
+                : base(Evaluate, first, second)
+            {
+            }
+
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
                 // A repair time greater than 0 means a repair is in progress.
@@ -479,6 +553,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class RepairStartAction : TreeAction<TileObjectBehaviourContext>
         {
+            public RepairStartAction(HarvestBuildingBehaviourBase b)
+                : base(Execute)
+            {
+            }
+
             /// <summary>
             /// Repair completes RepairDuration seconds after the current timestamp.
             /// </summary>
@@ -492,6 +571,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class RepairBoostDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
         {
+            public RepairBoostDecoratorContinue(HarvestBuildingBehaviourBase b)
+                : base(Evaluate, DecorateSuccess)
+            {
+            }
+
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
                 return a.HasEvent<BoostEvent>();
@@ -514,6 +598,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class RepairStopAction : TreeAction<TileObjectBehaviourContext>
         {
+            public RepairStopAction(HarvestBuildingBehaviourBase b)
+                : base(Execute)
+            {
+            }
+
             /// <summary>
             /// Broken takes the repair time. The repair count goes up only when a repair actually
             /// ran, meaning the repair time was positive.
@@ -531,6 +620,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class RepairResetAction : TreeAction<TileObjectBehaviourContext>
         {
+            public RepairResetAction(HarvestBuildingBehaviourBase b, uint meterDefinitionId)
+                : base(a => Execute(a, b, meterDefinitionId))
+            {
+            }
+
             /// <summary>
             /// A book notification is sent only for a non-zero meter id. Zeroing the production
             /// count makes BecomeBrokenChoice's minimum apply again.
@@ -551,6 +645,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class RepairAutoAction : TreeAction<TileObjectBehaviourContext>
         {
+            public RepairAutoAction(HarvestBuildingBehaviourBase b)
+                : base(Execute)
+            {
+            }
+
             /// <summary>
             /// Setting the repair time to now lets IsRepairFinishCondition pass on the next
             /// evaluation, so the repair completes at once.
@@ -563,6 +662,11 @@ namespace Life.Controller.Behaviour
 
         protected sealed partial class RepairStartRewardDecoratorContinue : DecoratorContinue<TileObjectBehaviourContext>
         {
+            public RepairStartRewardDecoratorContinue(HarvestBuildingBehaviourBase b)
+                : base(Evaluate, a => DecorateSuccess(a, b))
+            {
+            }
+
             /// <summary>
             /// The heal reward is granted only while heal time is 0. Setting it here keeps the
             /// reward to once, until RepairResetAction clears it.

@@ -60,6 +60,11 @@ namespace Life.Controller.Behaviour
         // @Condition - whether the current event is an ApplyEvent.
         protected sealed class IsApplyEventCondition : Condition<ProgressBehaviourContext>
         {
+            public IsApplyEventCondition(Composite<ProgressBehaviourContext> child = null)
+                : base(Evaluate, child)
+            {
+            }
+
             /// <summary>
             /// Matches only when an event is present and is an ApplyEvent; a null event never
             /// matches.
@@ -75,6 +80,11 @@ namespace Life.Controller.Behaviour
         // @Condition - whether the current event is an InitializeEvent.
         protected sealed class IsInitializeEventCondition : Condition<ProgressBehaviourContext>
         {
+            public IsInitializeEventCondition(Composite<ProgressBehaviourContext> child)
+                : base(Evaluate, child)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 return context.IsEvent<InitializeEvent>();
@@ -85,6 +95,11 @@ namespace Life.Controller.Behaviour
         // @Condition - whether the current event is a CancelEvent.
         protected sealed class IsCancelEventCondition : Condition<ProgressBehaviourContext>
         {
+            public IsCancelEventCondition(Composite<ProgressBehaviourContext> child = null)
+                : base(Evaluate, child)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 return context.IsEvent<CancelEvent>();
@@ -95,6 +110,11 @@ namespace Life.Controller.Behaviour
         // @Condition - whether the current event is a RemoveEvent.
         protected sealed class IsRemoveEventCondition : Condition<ProgressBehaviourContext>
         {
+            public IsRemoveEventCondition(Composite<ProgressBehaviourContext> child)
+                : base(Evaluate, child)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 return context.IsEvent<RemoveEvent>();
@@ -105,6 +125,11 @@ namespace Life.Controller.Behaviour
         // @Condition - whether the current event is a LogoutEvent.
         protected sealed class IsLogoutEventCondition : Condition<ProgressBehaviourContext>
         {
+            public IsLogoutEventCondition(Composite<ProgressBehaviourContext> child)
+                : base(Evaluate, child)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 return context.IsEvent<LogoutEvent>();
@@ -115,6 +140,11 @@ namespace Life.Controller.Behaviour
         // @Condition - whether the behaviour is loadable.
         protected sealed class CanLoadCondition : Condition<ProgressBehaviourContext>
         {
+            public CanLoadCondition(Composite<ProgressBehaviourContext> child)
+                : base(Evaluate, child)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 // Reads the load flag that SetCanLoadDecoratorContinue writes on the actor.
@@ -126,6 +156,11 @@ namespace Life.Controller.Behaviour
         // @Condition - compare whether the expectation of the behaviour matches the result
         protected sealed class ConnectCloudCondition : Condition<ProgressBehaviourContext>
         {
+            public ConnectCloudCondition(bool? expected, Composite<ProgressBehaviourContext> child = null)
+                : base(new Comparator { expected = expected }.Compare, child)
+            {
+            }
+
             //
             // Compare the behaviour actor to a nullable boolean.
             private sealed class Comparator
@@ -152,6 +187,11 @@ namespace Life.Controller.Behaviour
         // @Choice - whether the login attempts of the user has values.
         protected sealed class HasUserLoginAttemptsChoice : Choice<ProgressBehaviourContext>
         {
+            public HasUserLoginAttemptsChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second)
+                : base(Evaluate, first, second)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 // A count of zero or less counts as no attempts made.
@@ -163,6 +203,11 @@ namespace Life.Controller.Behaviour
         // @Choice - whether the login attempts of the system has values.
         protected sealed class HasSilentLoginAttemptsChoice : Choice<ProgressBehaviourContext>
         {
+            public HasSilentLoginAttemptsChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second)
+                : base(Evaluate, first, second)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 // Same rule as the user count, kept as a separate counter for silent logins.
@@ -174,6 +219,11 @@ namespace Life.Controller.Behaviour
         // @Choice - whether the user is logged in to a service.
         protected sealed class IsLoggedInChoice : Choice<ProgressBehaviourContext>
         {
+            public IsLoggedInChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second)
+                : base(Evaluate, first, second)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 return context.BehaviourActor.e();
@@ -184,6 +234,11 @@ namespace Life.Controller.Behaviour
         // @Choice - whether the behaviour actor has an expected identifier.
         protected sealed class HasExpectedIdentifierChoice : Choice<ProgressBehaviourContext>
         {
+            public HasExpectedIdentifierChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second = null)
+                : base(Evaluate, first, second)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 return context.BehaviourActor.f();
@@ -194,6 +249,11 @@ namespace Life.Controller.Behaviour
         // @Action - set the behaviour actor value to connect to a cloud.
         protected sealed class SetConnectCloudDecoratorContinue : DecoratorContinue<ProgressBehaviourContext>
         {
+            public SetConnectCloudDecoratorContinue(bool? value)
+                : base(new TreeAction<ProgressBehaviourContext>(new Setter { value = value }.Set))
+            {
+            }
+
             //
             // Set the state and update the progress proxy with the value.
             private sealed class Setter
@@ -222,6 +282,11 @@ namespace Life.Controller.Behaviour
         // @Action - increment the login attempts of the system then continue.
         protected sealed class IncreaseSilentLoginAttemptsDecoratorContinue : DecoratorContinue<ProgressBehaviourContext>
         {
+            public IncreaseSilentLoginAttemptsDecoratorContinue()
+                : base(new TreeAction<ProgressBehaviourContext>(Execute))
+            {
+            }
+
             private static void Execute(ProgressBehaviourContext context)
             {
                 ProgressBehaviourActor actor = context.BehaviourActor;
@@ -234,6 +299,11 @@ namespace Life.Controller.Behaviour
         // @Action - increment the login attempts of the user then continue.
         protected sealed class IncreaseUserLoginAttemptsDecoratorContinue : DecoratorContinue<ProgressBehaviourContext>
         {
+            public IncreaseUserLoginAttemptsDecoratorContinue()
+                : base(new TreeAction<ProgressBehaviourContext>(Execute))
+            {
+            }
+
             private static void Execute(ProgressBehaviourContext context)
             {
                 ProgressBehaviourActor actor = context.BehaviourActor;
@@ -246,6 +316,11 @@ namespace Life.Controller.Behaviour
         // @Action - reset the login attempts of the user then continue.
         protected sealed class ResetUserLoginAttemptsDecoratorContinue : DecoratorContinue<ProgressBehaviourContext>
         {
+            public ResetUserLoginAttemptsDecoratorContinue()
+                : base(new TreeAction<ProgressBehaviourContext>(Execute))
+            {
+            }
+
             private static void Execute(ProgressBehaviourContext context)
             {
                 // Only the user counter is cleared; silent attempts keep their count.
@@ -257,6 +332,11 @@ namespace Life.Controller.Behaviour
         // @Action - set load value then continue.
         protected sealed class SetCanLoadDecoratorContinue : DecoratorContinue<ProgressBehaviourContext>
         {
+            public SetCanLoadDecoratorContinue(bool value)
+                : base(new TreeAction<ProgressBehaviourContext>(new Setter { value = value }.Set))
+            {
+            }
+
             //
             // Execute an state setter.
             private sealed class Setter
@@ -276,6 +356,11 @@ namespace Life.Controller.Behaviour
         // @Action - login to the progress behaviour actor.
         protected sealed class LoginAction : TreeAction<ProgressBehaviourContext>
         {
+            public LoginAction(bool silent)
+                : base(new Invoker { silent = silent }.Invoke)
+            {
+            }
+
             //
             // Login to the progress behaviour actor.
             private sealed class Invoker
@@ -324,6 +409,11 @@ namespace Life.Controller.Behaviour
         // @Action - clears the expected identifier cloudID or set the current cloudID as the expected identifier.
         protected sealed class ReplaceExpectedIdentifierAction : DecoratorContinue<ProgressBehaviourContext>
         {
+            public ReplaceExpectedIdentifierAction(bool reset)
+                : base(new TreeAction<ProgressBehaviourContext>(new Replacer { reset = reset }.Replace))
+            {
+            }
+
             //
             // Replaces the cloud ID of the expections.
             private sealed class Replacer
@@ -372,6 +462,11 @@ namespace Life.Controller.Behaviour
         // @Choice - whether a list of progresses are available.
         protected sealed class IsProgressListAvailableChoice : Choice<ProgressBehaviourContext>
         {
+            public IsProgressListAvailableChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second)
+                : base(Evaluate, first, second)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 ProgressProxy proxy = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>();
@@ -385,6 +480,11 @@ namespace Life.Controller.Behaviour
         // @Choice - whether there are multiple user identifiers.
         protected sealed class HasMultipleOwnersChoice : Choice<ProgressBehaviourContext>
         {
+            public HasMultipleOwnersChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second)
+                : base(Evaluate, first, second)
+            {
+            }
+
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 ProgressProxy proxy = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>();
@@ -397,6 +497,11 @@ namespace Life.Controller.Behaviour
         // @Action - filter the progresses.
         protected sealed class FilterProgressesAction : TreeAction<ProgressBehaviourContext>
         {
+            public FilterProgressesAction(ProgressSource source)
+                : base(new Filter { source = source }.Apply)
+            {
+            }
+
             //
             // Filter progresses to a specified value.
             private sealed class Filter
@@ -456,6 +561,11 @@ namespace Life.Controller.Behaviour
         // @Action - Reset the local progress.
         protected sealed class ProgressResetAction : TreeAction<ProgressBehaviourContext>
         {
+            public ProgressResetAction(ProgressSource source)
+                : base(new Destroyer { source = source }.Destroy)
+            {
+            }
+
             //
             // Reset the current progress source.
             private sealed class Destroyer
@@ -564,6 +674,11 @@ namespace Life.Controller.Behaviour
         // @Action - prompts for an specified game event.
         protected sealed class PromptAction : TreeAction<ProgressBehaviourContext>
         {
+            public PromptAction(ProgressPrompt prompt)
+                : base(new Invoker { prompt = prompt }.Invoke)
+            {
+            }
+
             //
             // Prompts for an specified event.
             private sealed class Invoker

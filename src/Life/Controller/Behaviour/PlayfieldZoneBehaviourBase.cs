@@ -47,17 +47,17 @@ namespace Life.Controller.Behaviour
 			{
 				// An unlock time of zero means locked, so a zone unlocked at time zero would look
 				// locked.
-				return 0L == context.Zone.UnlockTime;
+				return 0L == context.Zone.UnlockRewarded;
 			}
 
 			static void UnlockReward( PlayfieldZoneBehaviourBase behaviour, PlayfieldZoneBehaviourContext context )
 			{
 				// Zones without unlock rewards send no notification but are still marked unlocked.
-				if( 0 < context.Zone.Definition.UnlockRewards.Count )
+				if( 0 < context.Zone.CastedDefinition.UnlockRewards.Count )
 				{
 					behaviour.Controller.SendNotification( new PlayerRewardsNotification
 					{
-						RewardDefinitions = context.Zone.Definition.UnlockRewards,
+						RewardDefinitions = context.Zone.CastedDefinition.UnlockRewards,
 						Factor = 1f,
 						ParentItem = context.Zone
 					} );
@@ -65,7 +65,7 @@ namespace Life.Controller.Behaviour
 
 				// Setting the unlock time makes IsLocked false, so the reward is granted only once
 				// per zone.
-				context.Zone.UnlockTime = context.CurrentTime;
+				context.Zone.UnlockRewarded = context.CurrentTime;
 			}
 		}
 

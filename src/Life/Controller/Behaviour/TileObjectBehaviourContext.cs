@@ -55,9 +55,9 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		public long Id
 		{
-			// Throws if TileObjectItem or its SimpleItem has not been set, so assign
+			// Throws if TileObjectItem has not been set, so assign
 			// TileObjectItem before reading Id.
-			get { return this.TileObjectItem.SimpleItem.Id; }
+			get { return this.TileObjectItem.Id; }
 		}
 
 		/// <summary>

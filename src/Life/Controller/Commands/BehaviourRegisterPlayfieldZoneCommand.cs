@@ -44,17 +44,17 @@ namespace Life.Controller.Commands
 					// already have thrown ArgumentNullException for a null zone.
 					if (null != item.PlayfieldZoneItem)
 					{
-						EntityDefinitionBase pza = item.PlayfieldZoneItem.Archetype();
+						EntityDefinitionBase pza = item.PlayfieldZoneItem.Definition;
 						// Only zones whose archetype Id is one of these two values refresh their
 						// quest buildings.
 						if (pza.Id == 3426u
 							||
 							pza.Id == 3436u)
 						{
-							IdleBuildingItemGroup group = item.PlayfieldZoneItem.SimpleItem.GetIdleBuildingItemGroup();
+							IdleBuildingItemGroup group = item.PlayfieldZoneItem.B().c();
 							foreach (IdleBuildingItem tileObject in group.Where<IdleBuildingItem>((value) =>
 							{
-								return value.Definition().TypeCode == Family.IdleBuildingQuestBuildingStatic;
+								return value.Definition.Family == Family.IdleBuildingQuestBuildingStatic;
 							}))
 							{
 								// A view-state notification is sent only for buildings whose state

@@ -75,7 +75,7 @@ namespace Life.Controller.Module
 
 			// The state check is passed in as a callback, so each created character gets its state
 			// from the proxy's create path.
-			return this.characterProxy.CreateCharacter(definition, owner, this.CheckCharacterState);
+			return this.characterProxy.A(definition, owner, this.CheckCharacterState);
 		}
 
 		/// <summary>
@@ -87,7 +87,7 @@ namespace Life.Controller.Module
 		internal ICollection<CharacterItem> CreateCharacters(IEnumerable<CharacterDefinition> definitions, object owner)
 		{
 			// Definitions are not null-checked here; their handling is left to the proxy.
-			return this.characterProxy.CreateCharacters(definitions, owner, this.CheckCharacterState);
+			return this.characterProxy.A(definitions, owner, this.CheckCharacterState);
 		}
 
 		/// <summary>
@@ -98,13 +98,13 @@ namespace Life.Controller.Module
 		{
 			ItemManager itemManager = this.UserProxy.ItemManager;
 			// Every character ends with either NoRequirements or OK; no other state is set here.
-			if (!a.Requirements().Check(itemManager))
+			if (!a.Definition.A(itemManager))
 			{
-				a.State(CharacterState.NoRequirements);
+				a.CurrentLocation = CharacterState.NoRequirements;
 			}
 			else
 			{
-				a.State(CharacterState.OK);
+				a.CurrentLocation = CharacterState.OK;
 			}
 		}
 	}

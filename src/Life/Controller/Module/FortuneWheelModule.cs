@@ -43,7 +43,7 @@ namespace Life.Controller.Module
         {
             var userProxy = this.mvcHandler.ModelHandler.RetrieveModelProxy(this.userProxyName) as IUserProxy;
             // Looks up an existing demand with this definition before booking a new one.
-            var fortuneWheelDemand = userProxy.User().AllDemand().ItemById(entityDefinitionId);
+            var fortuneWheelDemand = userProxy.ItemManager.m().C(entityDefinitionId);
 
             if(fortuneWheelDemand == null)
             {

@@ -218,7 +218,7 @@ namespace Life.Controller.Module
 
       if (handleHistoryOnStartup)
       {
-        paymentImplementor.PurchaseHistoryRestore(UserProxy.Player.Definitions.Offers.Definitions.Select(HandleOfferId));
+        paymentImplementor.PurchaseHistoryRestore(UserProxy.ItemManager.Definitions.Offers.GetPaidOffers().Select(HandleOfferId));
       }
 
       mvc.GetController().RegisterCommand(PaymentRetrieveNotification.ID, new PaymentRetrieveCommand(this));
@@ -242,7 +242,7 @@ namespace Life.Controller.Module
       }
 
       // try to find the offer
-      var definition = UserProxy.Player.Definitions.Offers.GetById(paymentIdentifier);
+      var definition = UserProxy.ItemManager.Definitions.Offers.GetDefinition(paymentIdentifier);
 
       if (null == definition)
       {
@@ -263,7 +263,7 @@ namespace Life.Controller.Module
         notification.Definition = definition;
         notification.Callback = offer =>
         {
-          offer.State = Model.OfferState.Purchased;
+          offer.A(Model.OfferState.Purchased);
 
           var execute = new OfferExecuteNotification();
           execute.OfferItem = offer;
@@ -298,7 +298,7 @@ namespace Life.Controller.Module
     /// <returns>Offer identifier.</returns>
     private static string HandleOfferId(Model.OfferDefinition offerDefinition)
     {
-      return offerDefinition.Id;
+      return offerDefinition.PaymentIdentifier;
     }
 
     #endregion

@@ -146,15 +146,15 @@ namespace Life.Controller.Module
         throw new ArgumentNullException(za.bhw.qY());
       lock (this.syncRoot)
       {
-        ProgressResult progressResult = this.ProgressProxy.c().a(this.PlayerProxy.A());
-        if (progressResult.A() == ProgressResult.ErrorStatus.Warnings)
+        ProgressResult progressResult = this.ProgressProxy.c().Load(this.PlayerProxy.A());
+        if (progressResult.Status == ProgressResult.ErrorStatus.Warnings)
           Log.Error(za.bhw.qy(), za.bhw.qZ(), new object[1]
           {
-            string.Join(za.bhw.P(), Common.Linq.Enumerable.ToArray<string>(Common.Linq.Enumerable.Select<Exception, string>(progressResult.a(), (Func<Exception, string>) (error => error.Message))))
+            string.Join(za.bhw.P(), Common.Linq.Enumerable.ToArray<string>(Common.Linq.Enumerable.Select<Exception, string>(progressResult.Exceptions, (Func<Exception, string>) (error => error.Message))))
           });
-        else if (progressResult.A() != ProgressResult.ErrorStatus.NoError)
+        else if (progressResult.Status != ProgressResult.ErrorStatus.OK)
         {
-          callback(false, progressResult.a().Peek());
+          callback(false, progressResult.Exceptions.Peek());
           return;
         }
         callback(true, null);
@@ -169,7 +169,7 @@ namespace Life.Controller.Module
       if (callback == null)
         throw new ArgumentNullException(za.bhw.qY());
       lock (this.syncRoot)
-        this.ProgressProxy.c().A(this.PlayerProxy.A(), new Action(() => callback(this.ProgressProxy.c().B())));
+        this.ProgressProxy.c().Initialize(this.PlayerProxy.A(), new Action(() => callback(this.ProgressProxy.c().HasItems)));
     }
 
     internal void FetchCompare(Action<bool, ProgressMeta> callback, ProgressSource source)
@@ -177,13 +177,13 @@ namespace Life.Controller.Module
       if (callback == null)
         throw new ArgumentNullException(za.bhw.qY());
       lock (this.syncRoot)
-        this.ProgressProxy.c().A(new Action<bool, ProgressMeta, ProgressSource>((isValid, meta, comparedSource) => callback(isValid, meta)), source);
+        this.ProgressProxy.c().Compare(new Action<bool, ProgressMeta, ProgressSource>((isValid, meta, comparedSource) => callback(isValid, meta)), source);
     }
 
     internal void Recheck(ProgressSource source)
     {
       lock (this.syncRoot)
-        this.ProgressProxy.c().A(new Action<bool, ProgressMeta, ProgressSource>(this.OnCompared), source);
+        this.ProgressProxy.c().Compare(new Action<bool, ProgressMeta, ProgressSource>(this.OnCompared), source);
     }
 
     /// <summary>
@@ -219,7 +219,7 @@ namespace Life.Controller.Module
       {
         if (this.PlayerProxy == null)
           return;
-        this.ProgressProxy.c().b(source);
+        this.ProgressProxy.c().CleanJunk(source);
       }
       catch (Exception)
       {
@@ -248,7 +248,7 @@ namespace Life.Controller.Module
       {
         if (this.PlayerProxy == null)
           return;
-        this.ProgressProxy.c().C(source);
+        this.ProgressProxy.c().FlushProgress(source);
       }
       catch (Exception)
       {

@@ -157,11 +157,11 @@ namespace Life.Controller.Module
 		{
 			lock(this.syncRoot)
 			{
-				QuestItemGroup qig = this.UserProxy.Root.Quests;
+				QuestItemGroup qig = this.UserProxy.ItemManager.J();
 				foreach(QuestItem qi in qig)
 				{
-					// Only quests with zero or fewer pings get a behaviour here.
-					if(0 >= qi.Pings)
+					// Only quests not yet finished get a behaviour here.
+					if(0 >= qi.QuestTimeFinished)
 					{
 						this.SetupBehaviour(qi);
 					}
@@ -171,7 +171,7 @@ namespace Life.Controller.Module
 
 		internal void OfferExecuteNotification(OfferItem offerItem, TaskDefinition taskDefinition, QuestItem questItem)
 		{
-			if(!offerItem.Definition.Tasks.Contains(taskDefinition))
+			if(!taskDefinition.HighlightOffers.Contains(offerItem.e()))
 			{
 				throw new InvalidOperationException(string.Format(Logs.Quest_TaskDefinitionNotFoundInOffer, offerItem.Definition.Id, taskDefinition.Id));
 			}
@@ -219,7 +219,7 @@ namespace Life.Controller.Module
 			if(null != questBehaviour)
 			{
 				questBehaviour.Controller = this.mvc.GetController();
-				questBehaviour.Settings = this.UserProxy.Settings;
+				questBehaviour.ItemManager = this.UserProxy.ItemManager;
 
 				this.mvc.GetController().SendNotification(
 					new BehaviourRegisterQuestNotification

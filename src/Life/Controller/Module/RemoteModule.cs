@@ -270,7 +270,7 @@ namespace Life.Controller.Module
             try
             {
                 var createRequestData = new AccountCreateData();
-                var responseMessage = this.remoteClient.A(createRequestData.A(), createRequestData);
+                var responseMessage = this.remoteClient.Request(createRequestData.URI, createRequestData);
                 var content = responseMessage.Content;
                 var createJson = this.jsonHandler.DecodeDictionary(content);
                 accountId = createJson[za.bhw.RC()] as string;
@@ -350,7 +350,7 @@ namespace Life.Controller.Module
                 {
                     Package = package
                 };
-                var responseMessage = this.remoteClient.A(mandateData.A(), mandateData);
+                var responseMessage = this.remoteClient.Request(mandateData.URI, mandateData);
                 var mandateJson = this.jsonHandler.DecodeDictionary(responseMessage.Content);
                 mandate = mandateJson[za.bhw.RD()] as string;
             }
@@ -374,9 +374,9 @@ namespace Life.Controller.Module
             }
 
             var paymentData = new PaymentVerifyData();
-            paymentData.c(receipt);
-            paymentData.d(signature);
-            paymentData.D(mandate);
+            paymentData.PurchaseData = receipt;
+            paymentData.Signature = signature;
+            paymentData.Receipt = mandate;
             try
             {
                 var verifyPurchase = new PurchaseVerifyData
@@ -384,46 +384,46 @@ namespace Life.Controller.Module
                     PurchaseDataBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(receipt)),
                     Signature = signature
                 };
-                var responseMessage = this.remoteClient.A(verifyPurchase.A(), verifyPurchase);
+                var responseMessage = this.remoteClient.Request(verifyPurchase.URI, verifyPurchase);
                 var verifyJson = this.jsonHandler.DecodeDictionary(responseMessage.Content);
                 if (Convert.ToBoolean(verifyJson[za.bhw.gr()]))
                 {
-                    paymentData.A(true);
+                    paymentData.Verified = true;
                 }
 
                 if (verifyJson.ContainsKey(za.bhw.Rd()) && Convert.ToBoolean(verifyJson[za.bhw.Rd()]))
                 {
-                    paymentData.a(true);
+                    paymentData.HandleException = true;
                 }
 
                 if (verifyJson.ContainsKey(za.bhw.RE()))
                 {
-                    paymentData.b(verifyJson[za.bhw.RE()] as string);
+                    paymentData.ProductID = verifyJson[za.bhw.RE()] as string;
                 }
 
                 if (verifyJson.ContainsKey(za.bhw.Re()))
                 {
-                    paymentData.C(verifyJson[za.bhw.Re()] as string);
+                    paymentData.TransactionID = verifyJson[za.bhw.Re()] as string;
                 }
 
                 if (verifyJson.ContainsKey(za.bhw.RF()))
                 {
-                    paymentData.a(verifyJson[za.bhw.RF()] as string);
+                    paymentData.OriginalTransactionID = verifyJson[za.bhw.RF()] as string;
                 }
 
                 if (verifyJson.ContainsKey(za.bhw.Rf()))
                 {
-                    paymentData.A(Convert.ToInt64(verifyJson[za.bhw.Rf()]));
+                    paymentData.TransactionDate = Convert.ToInt64(verifyJson[za.bhw.Rf()]);
                 }
 
                 if (verifyJson.ContainsKey(za.bhw.RG()))
                 {
-                    paymentData.B(verifyJson[za.bhw.RG()] as string);
+                    paymentData.CancellationID = verifyJson[za.bhw.RG()] as string;
                 }
 
                 if (verifyJson.ContainsKey(za.bhw.Rg()))
                 {
-                    paymentData.a(Convert.ToInt64(verifyJson[za.bhw.Rg()]));
+                    paymentData.CancellationDate = Convert.ToInt64(verifyJson[za.bhw.Rg()]);
                 }
             }
             catch (Exception)
@@ -445,7 +445,7 @@ namespace Life.Controller.Module
             try
             {
                 var accountCode = new AccountCodeData();
-                var responseMessage = this.remoteClient.A(accountCode.A(), accountCode);
+                var responseMessage = this.remoteClient.Request(accountCode.URI, accountCode);
                 if (responseMessage.IsError == false)
                 {
                     var content = responseMessage.Content;
@@ -499,7 +499,7 @@ namespace Life.Controller.Module
                 };
                 // Stored so the completion callback can report which code it was for.
                 this.currentSupportCode = supportCode;
-                this.supportRequestOperation = this.remoteClient.A(supportData.A(), supportData, new Action<RestAsyncCompletedEventArgs>(this.OnSupportCodeCompleted));
+                this.supportRequestOperation = this.remoteClient.Request(supportData.URI, supportData, new Action<RestAsyncCompletedEventArgs>(this.OnSupportCodeCompleted));
             }
             catch
             {
@@ -593,7 +593,7 @@ namespace Life.Controller.Module
 
             // This send is not wrapped in a try, so a synchronous throw here leaves the promo
             // locker taken.
-            this.promosRequestOperation = this.remoteClient.A(new BookingPromosData().A(), new Action<RestAsyncCompletedEventArgs>(this.OnPromosCompleted));
+            this.promosRequestOperation = this.remoteClient.Request(new BookingPromosData().URI, new Action<RestAsyncCompletedEventArgs>(this.OnPromosCompleted));
         }
 
         private void OnPromosCompleted(RestAsyncCompletedEventArgs args)
@@ -652,7 +652,7 @@ namespace Life.Controller.Module
             try
             {
                 sessionData.Language = this.metaData.Language;
-                this.sessionRequestOperation = this.remoteClient.A(sessionData.A(), sessionData, new Action<RestAsyncCompletedEventArgs>(this.OnSessionCompleted));
+                this.sessionRequestOperation = this.remoteClient.Request(sessionData.URI, sessionData, new Action<RestAsyncCompletedEventArgs>(this.OnSessionCompleted));
             }
             catch
             {
@@ -714,7 +714,7 @@ namespace Life.Controller.Module
                         Token = token,
                         Network = network
                     };
-                    this.accountConnectRequestOperation = this.remoteClient.A(connectJson.A(), connectJson, new Action<RestAsyncCompletedEventArgs>(this.OnAccountConnectCompleted));
+                    this.accountConnectRequestOperation = this.remoteClient.Request(connectJson.URI, connectJson, new Action<RestAsyncCompletedEventArgs>(this.OnAccountConnectCompleted));
                 }
                 else
                 {
@@ -836,7 +836,7 @@ namespace Life.Controller.Module
                     Limit = limit,
                     Offset = offset
                 };
-                this.friendRequestOperation = this.remoteClient.A(friendListData.A(), friendListData, new Action<RestAsyncCompletedEventArgs>(this.OnFriendListCompleted));
+                this.friendRequestOperation = this.remoteClient.Request(friendListData.URI, friendListData, new Action<RestAsyncCompletedEventArgs>(this.OnFriendListCompleted));
             }
             catch
             {

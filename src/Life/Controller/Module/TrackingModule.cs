@@ -44,7 +44,7 @@ namespace Life.Controller.Module
 				// UserId.
 				string text = string.Empty;
 				if (mvc.ModelHandler.Exists<RemoteProxy>()) {
-					text = mvc.ModelHandler.GetProxy<RemoteProxy>().GetSerialId();
+					text = mvc.ModelHandler.GetProxy<RemoteProxy>().c();
 				}
                 
 				foreach (ITrackingPurchaseImplementor trackingPurchaseImplementor in this.purchaseTrackers) {

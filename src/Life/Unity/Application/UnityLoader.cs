@@ -170,7 +170,7 @@ namespace Life.Unity.Application
 			this.targetFrameRate = targetFrameRate;
 			this.bricksBase = bricksBase;
 
-			Mvc = UnityBootstrap.createMvc(ViewUpdateHandler);
+			Mvc = UnityBootstrap.CreateMvcHandler(ViewUpdateHandler);
 
 			I18nManager = UnityBootstrap.createI18nManager();
 			ApplicationContext = context;
@@ -445,7 +445,7 @@ namespace Life.Unity.Application
 		public void LoadMediators(string groupName)
 		{
 			// The enumeration is read twice, once for the set and once for subscribing.
-			var mediators = Mvc.GetView().GetMediators(groupName).Enumerate<IUnityModuleMediator>();
+			var mediators = Mvc.GetView().GetMediators(groupName).OfType<IUnityModuleMediator>();
 
 			var list = new EnhancedHashSet<IUnityModuleMediator>(mediators);
 			var group = new MediatorGroup
@@ -467,7 +467,7 @@ namespace Life.Unity.Application
 
 		public void UnloadMediators(string groupName)
 		{
-			var mediators = Mvc.GetView().GetMediators(groupName).Enumerate<IUnityModuleMediator>();
+			var mediators = Mvc.GetView().GetMediators(groupName).OfType<IUnityModuleMediator>();
 			foreach (var mediator in mediators)
 			{
 				mediator.RemoveAllLoadFinishedCallbacks();
@@ -485,7 +485,7 @@ namespace Life.Unity.Application
 
 		public void DisposeMediators(IMvcHandler mvc, string groupName)
 		{
-			var mediators = mvc.GetView().GetMediators(groupName).Enumerate<IUnityModuleMediator>();
+			var mediators = mvc.GetView().GetMediators(groupName).OfType<IUnityModuleMediator>();
 			foreach (var mediator in mediators)
 			{
 				var disposable = mediator as IDisposable;

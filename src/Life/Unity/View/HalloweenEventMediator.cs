@@ -152,10 +152,10 @@ namespace Life.Unity.View
 					updateHandler.RemoveListener(viewComponent.Update);
 					viewComponent.Dispose();
 					viewComponent = null;
-					base.ViewSubscriptions.UnsubscribeFrom(PlayfieldTileObjectViewStateChangedNotification.ID, this);
-					base.ViewSubscriptions.UnsubscribeFrom(UserUpdateManagerEntryNotification.ID, this);
-					base.ViewSubscriptions.UnsubscribeFrom(UserUpdateItemValueNotification.ID, this);
-					base.ViewSubscriptions.UnsubscribeFrom(ViewStartedNotification.ID, this);
+					base.GetView().RemoveNotification(PlayfieldTileObjectViewStateChangedNotification.ID, this);
+					base.GetView().RemoveNotification(UserUpdateManagerEntryNotification.ID, this);
+					base.GetView().RemoveNotification(UserUpdateItemValueNotification.ID, this);
+					base.GetView().RemoveNotification(ViewStartedNotification.ID, this);
 					spawnGhostEffectLoopEnabled = false;
 					isFinished = true;
 				}

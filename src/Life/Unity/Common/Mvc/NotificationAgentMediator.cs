@@ -70,12 +70,12 @@ namespace Life.Unity.Common.Mvc
 		public override void Initialize()
 		{
 			// Update is driven by the view update handler, tying delivery to the frame loop.
-			updateHandler.Register(OnUpdate);
+			updateHandler.Register(Update);
 		}
 
 		public override void Destroyed()
 		{
-			updateHandler.Unregister(OnUpdate);
+			updateHandler.Unregister(Update);
 		}
 
 		public override void HandleNotification(IViewNotification notification)
@@ -97,7 +97,7 @@ namespace Life.Unity.Common.Mvc
 		/// 属于主线程 执行视图操作.
 		/// </summary>
 		/// <param name="delta">帧间隔时间.</param>
-		public void OnUpdate(float delta)
+		public void Update(float delta)
 		{
 			IViewNotification[] newly = null;
 			lock (syncRoot)

@@ -27,6 +27,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class IsCitizenAddDecorator : Decorator
         {
+            public IsCitizenAddDecorator(Composite<object> child)
+                : base(IsCitizenAddNotification, child)
+            {
+            }
+
             /// <summary>
             /// If object is NotificationEvent It sets the check to NotificationEvent.Notification is IsCitizenAdd.
             /// </summary>
@@ -44,6 +49,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class IsCitizenRemoveDecorator : Decorator
         {
+            public IsCitizenRemoveDecorator(Composite<object> child)
+                : base(IsCitizenRemoveNotification, child)
+            {
+            }
+
             /// <summary>
             /// If object is NotificationEvent It sets the check to NotificationEvent.Notification is IsCitizenRemove.
             /// </summary>
@@ -59,6 +69,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class IsCitizenChangeBehaviourDecorator : Decorator
         {
+            public IsCitizenChangeBehaviourDecorator(Composite<object> child)
+                : base(IsCitizenChangeBehaviourNotification, child)
+            {
+            }
+
             /// <summary>
             /// If object is NotificationEvent It sets the check to NotificationEvent.Notification is IsChangeCitizenBehaviour.
             /// </summary>
@@ -74,6 +89,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class IsCitizenOneShotBehaviourDecorator : Decorator
         {
+            public IsCitizenOneShotBehaviourDecorator(Composite<object> child)
+                : base(IsCitizenOneShotBehaviourNotification, child)
+            {
+            }
+
             /// <summary>
             /// If object is NotificationEvent It sets the check to NotificationEvent.Notification is IsOneShotCitizenBehaviour.
             /// </summary>
@@ -91,6 +111,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class UpdateMapDataAction : TreeAction
         {
+            public UpdateMapDataAction(CitizenMainBehaviourBase behaviour)
+                : base(o => UpdateMapData(behaviour, o))
+            {
+            }
+
             /// <summary>
             /// Updates the map data.
             /// </summary>
@@ -108,6 +133,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class AddCitizenAction : TreeAction
         {
+            public AddCitizenAction(CitizenMainBehaviourBase behaviour)
+                : base(o => AddCitizen(behaviour, o))
+            {
+            }
+
             /// <summary>
             /// Adds a citizen to the map.
             /// </summary>
@@ -129,6 +159,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class RemoveCitizenAction : TreeAction
         {
+            public RemoveCitizenAction(CitizenMainBehaviourBase behaviour)
+                : base(o => RemoveCitizen(behaviour, o))
+            {
+            }
+
             /// <summary>
             /// Removes a citizen from the map.
             /// </summary>
@@ -148,6 +183,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class ApplyCitizenBehaviourAction : TreeAction
         {
+            public ApplyCitizenBehaviourAction(CitizenMainBehaviourBase behaviour)
+                : base(o => ApplyCitizenBehaviour(behaviour, o))
+            {
+            }
+
             /// <summary>
             /// Changes a citizen behaviour on the map.
             /// </summary>
@@ -167,6 +207,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class OneShotCitizenBehaviourAction : TreeAction
         {
+            public OneShotCitizenBehaviourAction(CitizenMainBehaviourBase behaviour)
+                : base(o => PlayOneShotCitizenBehaviour(behaviour, o))
+            {
+            }
+
             /// <summary>
             /// Plays a one shot citizen behaviour on the map.
             /// </summary>

@@ -29,6 +29,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class InitializeCitizenStoryEntitiesAction : TreeAction
         {
+            public InitializeCitizenStoryEntitiesAction()
+                : base(InitializeEntities)
+            {
+            }
+
             /// <summary>
             /// Initializes the citizen story entities.
             /// </summary>
@@ -43,6 +48,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class CreateAllAvailableCitizenStoryEntitiesAction : TreeAction
         {
+            public CreateAllAvailableCitizenStoryEntitiesAction(CitizenStoryBehaviourBase behaviour)
+                : base(o => CreateAllAvailableEntities(behaviour, o))
+            {
+            }
+
             /// <summary>
             /// Creates a citizen for each available quest.
             /// </summary>
@@ -94,6 +104,11 @@ namespace Life.Unity.Model.Behaviour
         /// </summary>
         public sealed class CreateChangedCitizenStoryEntityAction : TreeAction
         {
+            public CreateChangedCitizenStoryEntityAction(CitizenStoryBehaviourBase behaviour)
+                : base(o => CreateChangedEntity(behaviour, o))
+            {
+            }
+
             /// <summary>
             /// Creates a citizen for the quest whose view state changed.
             /// </summary>

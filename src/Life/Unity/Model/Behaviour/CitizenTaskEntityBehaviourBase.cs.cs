@@ -24,7 +24,7 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsAddTaskEventOwnerDecorator : Decorator
 		{
-			public IsAddTaskEventOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour)
+			public IsAddTaskEventOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
 				: base(delegate(object notification)
 				{
 					if (behaviour.B() != (notification as AddTaskEvent).A())
@@ -32,7 +32,7 @@ namespace Life.Unity.Model.Behaviour
 						return false;
 					}
 					return true;
-				})
+				}, child)
 			{
 			}
 		}
@@ -43,7 +43,7 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsOfferCreatedOwnerDecorator : Decorator
 		{
-			public IsOfferCreatedOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour)
+			public IsOfferCreatedOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
 				: base(delegate(object notification)
 				{
 					if (behaviour.B() != ((notification as NotificationEvent).Notification as OfferCreatedNotification).Owner)
@@ -51,22 +51,22 @@ namespace Life.Unity.Model.Behaviour
 						return false;
 					}
 					return true;
-				})
+				}, child)
 			{
 			}
 		}
 
 		public sealed class HasValidTaskDecorator : Decorator
 		{
-			public HasValidTaskDecorator(CitizenTaskEntityBehaviourBase behaviour)
-				: base((object notification) => behaviour.B().D())
+			public HasValidTaskDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
+				: base((object notification) => behaviour.B().D(), child)
 			{
 			}
 		}
 
 		public sealed class IsTaskExpiredEventOwnerDecorator : Decorator
 		{
-			public IsTaskExpiredEventOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour)
+			public IsTaskExpiredEventOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
 				: base(delegate(object notification)
 				{
 					if (behaviour.B() != (notification as TaskExpiredEvent).TaskEntity)
@@ -74,15 +74,15 @@ namespace Life.Unity.Model.Behaviour
 						return false;
 					}
 					return true;
-				})
+				}, child)
 			{
 			}
 		}
 
 		public sealed class IsTaskExpiredDecorator : Decorator
 		{
-			public IsTaskExpiredDecorator(CitizenTaskEntityBehaviourBase behaviour)
-				: base((object notification) => behaviour.B().Completed())
+			public IsTaskExpiredDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
+				: base((object notification) => behaviour.B().Completed(), child)
 			{
 			}
 		}
@@ -93,16 +93,16 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsExpiredTaskNotLockedDecorator : Decorator
 		{
-			public IsExpiredTaskNotLockedDecorator()
-				: base((object notification) => !(notification as TaskExpiredEvent).TaskEntity.C())
+			public IsExpiredTaskNotLockedDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
+				: base((object notification) => !(notification as TaskExpiredEvent).TaskEntity.C(), child)
 			{
 			}
 		}
 
 		public sealed class IsTaskStartedDecorator : Decorator
 		{
-			public IsTaskStartedDecorator(CitizenTaskEntityBehaviourBase behaviour)
-				: base((object notification) => behaviour.B().IsAssembled())
+			public IsTaskStartedDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
+				: base((object notification) => behaviour.B().IsAssembled(), child)
 			{
 			}
 		}
@@ -113,7 +113,7 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsSelectedIconParentDecorator : Decorator
 		{
-			public IsSelectedIconParentDecorator(CitizenTaskEntityBehaviourBase behaviour)
+			public IsSelectedIconParentDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
 				: base(delegate(object notification)
 				{
 					EntityItemBase obj = behaviour.B().CitizenOfferReceiver;
@@ -123,14 +123,14 @@ namespace Life.Unity.Model.Behaviour
 						return false;
 					}
 					return true;
-				})
+				}, child)
 			{
 			}
 		}
 
 		public sealed class IsCustomEventOwnerDecorator : Decorator
 		{
-			public IsCustomEventOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour)
+			public IsCustomEventOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
 				: base(delegate(object notification)
 				{
 					if (behaviour.B() != ((notification as NotificationEvent).Notification as UnityDefaultCustomEventNotification).Owner)
@@ -138,14 +138,14 @@ namespace Life.Unity.Model.Behaviour
 						return false;
 					}
 					return true;
-				})
+				}, child)
 			{
 			}
 		}
 
 		public sealed class HasResourceStockAmountDecorator : Decorator
 		{
-			public HasResourceStockAmountDecorator(CitizenTaskEntityBehaviourBase behaviour, string name, int min, int max)
+			public HasResourceStockAmountDecorator(CitizenTaskEntityBehaviourBase behaviour, string name, int min, int max, Composite<object> child)
 				: base(delegate
 				{
 					// Resources are matched by exact, case-sensitive name. If no definition has
@@ -165,7 +165,7 @@ namespace Life.Unity.Model.Behaviour
 						return true;
 					}
 					return false;
-				})
+				}, child)
 			{
 			}
 		}
@@ -176,7 +176,7 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class HasOfferExecutedItemDecorator : Decorator
 		{
-			public HasOfferExecutedItemDecorator(CitizenTaskEntityBehaviourBase behaviour)
+			public HasOfferExecutedItemDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
 				: base(delegate(object notification)
 				{
 					EntityItemBase offerItem = behaviour.B().a();
@@ -186,14 +186,14 @@ namespace Life.Unity.Model.Behaviour
 						return false;
 					}
 					return true;
-				})
+				}, child)
 			{
 			}
 		}
 
 		public sealed class IsOfferUpdatedOwnerDecorator : Decorator
 		{
-			public IsOfferUpdatedOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour)
+			public IsOfferUpdatedOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
 				: base(delegate(object notification)
 				{
 					if (behaviour.B() != ((notification as NotificationEvent).Notification as OfferUpdatedNotification).Owner)
@@ -201,14 +201,14 @@ namespace Life.Unity.Model.Behaviour
 						return false;
 					}
 					return true;
-				})
+				}, child)
 			{
 			}
 		}
 
 		public sealed class IsParentOfferUpdatedOwnerDecorator : Decorator
 		{
-			public IsParentOfferUpdatedOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour)
+			public IsParentOfferUpdatedOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
 				: base(delegate(object notification)
 				{
 					// This compares against the parent item of the task entity, not the entity
@@ -219,14 +219,14 @@ namespace Life.Unity.Model.Behaviour
 						return false;
 					}
 					return true;
-				})
+				}, child)
 			{
 			}
 		}
 
 		public sealed class IsOfferRequirementAmountDecorator : Decorator
 		{
-			public IsOfferRequirementAmountDecorator(CitizenTaskEntityBehaviourBase behaviour, string name, int amount)
+			public IsOfferRequirementAmountDecorator(CitizenTaskEntityBehaviourBase behaviour, string name, int amount, Composite<object> child)
 				: base(delegate
 				{
 					// A requirement is matched by the name of the first root definition it holds.
@@ -244,7 +244,7 @@ namespace Life.Unity.Model.Behaviour
 						return true;
 					}
 					return false;
-				})
+				}, child)
 			{
 			}
 		}

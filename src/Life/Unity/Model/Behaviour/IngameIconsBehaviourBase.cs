@@ -35,6 +35,11 @@ namespace Life.Unity.Model.Behaviour
     {
       private static Func<object, bool> Expression;
 
+      public IsIngameIconsSetNotificationDecorator(Composite<object> child)
+        : base(Expression ?? (Expression = Method), child)
+      {
+      }
+
       private static bool Method(object node)
       {
         // Matches only a NotificationEvent whose payload is an icon-set notification; null nodes
@@ -50,6 +55,11 @@ namespace Life.Unity.Model.Behaviour
     {
       private static Func<object, bool> Expression;
 
+      public IsIngameIconsRemoveNotificationDecorator(Composite<object> child)
+        : base(Expression ?? (Expression = Method), child)
+      {
+      }
+
       private static bool Method(object node)
       {
         if (node != null && node is NotificationEvent)
@@ -61,6 +71,11 @@ namespace Life.Unity.Model.Behaviour
     public class IsIngameIconRemoveAllFromItemNotificationDecorator : Decorator
     {
       private static Func<object, bool> Expression;
+
+      public IsIngameIconRemoveAllFromItemNotificationDecorator(Composite<object> child)
+        : base(Expression ?? (Expression = Method), child)
+      {
+      }
 
       private static bool Method(object node)
       {
@@ -74,6 +89,11 @@ namespace Life.Unity.Model.Behaviour
     {
       private static Func<object, bool> Expression;
 
+      public IsIngameIconsOneShotNotificationDecorator(Composite<object> child)
+        : base(Expression ?? (Expression = Method), child)
+      {
+      }
+
       private static bool Method(object node)
       {
         if (node != null && node is NotificationEvent)
@@ -86,6 +106,11 @@ namespace Life.Unity.Model.Behaviour
     {
       private static Func<object, bool> Expression;
 
+      public IsIngameIconsOneShotItemNotificationDecorator(Composite<object> child)
+        : base(Expression ?? (Expression = Method), child)
+      {
+      }
+
       private static bool Method(object node)
       {
         if (node != null && node is NotificationEvent)
@@ -96,6 +121,11 @@ namespace Life.Unity.Model.Behaviour
 
     public sealed class SetItemIcon : TreeAction
     {
+      public SetItemIcon(IngameIconsBehaviourBase behaviour)
+        : base(new Handler { behaviour = behaviour }.Method)
+      {
+      }
+
       internal sealed class Handler
       {
         internal IngameIconsBehaviourBase behaviour;
@@ -114,6 +144,11 @@ namespace Life.Unity.Model.Behaviour
 
     public sealed class RemoveItemIcon : TreeAction
     {
+      public RemoveItemIcon(IngameIconsBehaviourBase behaviour)
+        : base(new Handler { behaviour = behaviour }.Method)
+      {
+      }
+
       internal sealed class Handler
       {
         internal IngameIconsBehaviourBase behaviour;
@@ -130,6 +165,11 @@ namespace Life.Unity.Model.Behaviour
 
     public sealed class RemoveAllItemIcons : TreeAction
     {
+      public RemoveAllItemIcons(IngameIconsBehaviourBase behaviour)
+        : base(new Handler { behaviour = behaviour }.Method)
+      {
+      }
+
       internal sealed class Handler
       {
         internal IngameIconsBehaviourBase behaviour;
@@ -145,6 +185,11 @@ namespace Life.Unity.Model.Behaviour
 
     public sealed class ShotRewardIconsAction : TreeAction
     {
+      public ShotRewardIconsAction(IngameIconsBehaviourBase behaviour, string asset)
+        : base(new Handler { behaviour = behaviour, asset = asset }.Method)
+      {
+      }
+
       internal sealed class Handler
       {
         internal IngameIconsBehaviourBase behaviour;
@@ -168,6 +213,11 @@ namespace Life.Unity.Model.Behaviour
 
     public sealed class UpdateParentDisplayObject : TreeAction
     {
+      public UpdateParentDisplayObject(IngameIconsBehaviourBase behaviour)
+        : base(new Handler { behaviour = behaviour }.Method)
+      {
+      }
+
       internal sealed class Handler
       {
         internal IngameIconsBehaviourBase behaviour;
@@ -184,6 +234,11 @@ namespace Life.Unity.Model.Behaviour
 
     public sealed class IngameIconOneShotAction : TreeAction
     {
+      public IngameIconOneShotAction(IngameIconsBehaviourBase behaviour)
+        : base(new Handler { behaviour = behaviour }.Method)
+      {
+      }
+
       internal sealed class Handler
       {
         internal IngameIconsBehaviourBase behaviour;
@@ -199,6 +254,11 @@ namespace Life.Unity.Model.Behaviour
 
     public sealed class IngameIconOneShotItemAction : TreeAction
     {
+      public IngameIconOneShotItemAction(IngameIconsBehaviourBase behaviour)
+        : base(new Handler { behaviour = behaviour }.Method)
+      {
+      }
+
       internal sealed class Handler
       {
         internal IngameIconsBehaviourBase behaviour;

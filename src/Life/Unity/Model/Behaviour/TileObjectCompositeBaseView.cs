@@ -42,9 +42,19 @@ namespace Life.Unity.Model.Behaviour
 		/// <summary>
 		/// Stellt die Basisstruktur des Verhaltens des Visitors dar.
 		/// </summary>
-		public abstract Composite<object> Composite
+		public Composite<object> Composite
 		{
-			get;
+			get{ return tree; }
+		}
+
+		public virtual Composite<object> tree
+		{
+			get{ return CreateComposite(); }
+		}
+
+		public virtual Composite<object> CreateComposite()
+		{
+			return null;
 		}
 
 		/// <summary>
@@ -858,7 +868,8 @@ namespace Life.Unity.Model.Behaviour
 			public HasUpgradeOfferCondition
 			(
 				TileObjectCompositeBaseView	behaviour,
-				IEnumerable<OfferState>		includeOfferStates 
+				IEnumerable<OfferState>		includeOfferStates,
+				Composite<object>			node
 			) : base
 			(
 				e => 
@@ -878,7 +889,8 @@ namespace Life.Unity.Model.Behaviour
 					// FireNotification returns. If the callback runs later, this condition returns
 					// false.
 					return result;
-				}
+				},
+				node
 			)
 			{ /* empty */ }
 		}
@@ -889,6 +901,11 @@ namespace Life.Unity.Model.Behaviour
 		public sealed class IsBehaviourTreeEventDecorator : Decorator
 		{
 			private static Func<object, bool> EVENT_TIMER = o => o is TileObjectBehaviourTreeEvent;
+
+			public IsBehaviourTreeEventDecorator( Composite<object> node )
+				: base( EVENT_TIMER, node )
+			{
+			}
 		}
 
 		
@@ -922,13 +939,15 @@ namespace Life.Unity.Model.Behaviour
 			public IsDefinitionId
 			(
 				TileObjectCompositeBaseView	behaviour,
-				uint						id
+				uint						id,
+				Composite<object>			node
 			) : base
 			(
 				e =>
 				{
 					return behaviour.ActorItem.RootDefinition.Id == id;
-				}
+				},
+				node
 			)
 			{ /* empty */ }
 		}
@@ -1060,14 +1079,16 @@ namespace Life.Unity.Model.Behaviour
 			public HasUpgradeFromItemsMinDecorator
 			(
 				TileObjectCompositeBaseView	behaviour,
-				int							amountMin
+				int							amountMin,
+				Composite<object>			node
 			)
 				: base
 				(
 					e => 
 					{
 						return amountMin <= behaviour.ActorItem.UpgradeList.Count;
-					}
+					},
+					node
 				)
 			{
 				/* empty */
@@ -1081,7 +1102,8 @@ namespace Life.Unity.Model.Behaviour
 		{
 			public HasNoneBuildingSiteOffersDecorator
 			(
-				TileObjectCompositeBaseView	behaviour
+				TileObjectCompositeBaseView	behaviour,
+				Composite<object>			node
 			)
 				: base
 				(
@@ -1102,7 +1124,8 @@ namespace Life.Unity.Model.Behaviour
 								return o.Offered.Family != Family.TileObjectBuildingSites && o.Offered.Family != Family.TileObjectBuildingSiteStatic;
 							}
 						);
-					}
+					},
+					node
 				)
 			{
 				/* empty */
@@ -1394,6 +1417,11 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsViewStateChangedNotificationDecorator : Decorator
 		{
+			public IsViewStateChangedNotificationDecorator( Composite<object> node )
+				: base( EVENT_TIMER, node )
+			{
+			}
+
 			private static Func<object, bool> EVENT_TIMER = o => 
 				null != o && o is NotificationEvent && ( o as NotificationEvent ).Notification is PlayfieldTileObjectViewStateChangedNotification;
 		}
@@ -1403,7 +1431,7 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsCreatedOfferItemsParentDecorator : Decorator
 		{
-			public IsCreatedOfferItemsParentDecorator( TileObjectCompositeBaseView behaviour ) : base
+			public IsCreatedOfferItemsParentDecorator( TileObjectCompositeBaseView behaviour, Composite<object> node ) : base
 			(
 				e =>
 				{
@@ -1411,7 +1439,8 @@ namespace Life.Unity.Model.Behaviour
 					// The check compares the owner with ActorItem by reference.
 					var	notification 	= ( e as NotificationEvent ).Notification as OfferCreatedNotification;
 					return ( notification.Owner as TileObjectItem ) == behaviour.ActorItem;
-				}
+				},
+				node
 			)
 			{ /* empty */ }			
 		}
@@ -1422,14 +1451,15 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public sealed class IsInsideOwningPlayfieldZonesDecorator : Decorator
 		{
-			public IsInsideOwningPlayfieldZonesDecorator( TileObjectCompositeBaseView behaviour ) : base
+			public IsInsideOwningPlayfieldZonesDecorator( TileObjectCompositeBaseView behaviour, Composite<object> node ) : base
 			(
 				e =>
 				{
 					// The playfield is taken from the PlayfieldProxy and cast to PlayfieldItem.
 					var playfieldItem	=  behaviour.Mediator.GetProxy<PlayfieldProxy>().Playfield;
 					return behaviour.ActorItem.IsInsidePlayfieldZones( (PlayfieldItem)playfieldItem );
-				}
+				},
+				node
 			)
 			{ /* empty */ }			
 		}
@@ -2482,6 +2512,11 @@ namespace Life.Unity.Model.Behaviour
 		public sealed class IsRemoveEventDecorator : Decorator
 		{
 			private static Func<object, bool> EVENT_TIMER = o => o != null && o is TileObjectRemoveEvent;
+
+			public IsRemoveEventDecorator( Composite<object> node )
+				: base( EVENT_TIMER, node )
+			{
+			}
 		}
 
 		public sealed class RepairLoopDecorator : Decorator

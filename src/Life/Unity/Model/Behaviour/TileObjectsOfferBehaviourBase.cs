@@ -25,6 +25,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class IsOfferUpdatedDecorator : Decorator
         {
+            public IsOfferUpdatedDecorator(Composite<object> child)
+                : base(IsOfferUpdated, child)
+            {
+            }
+
             private static Boolean IsOfferUpdated(Object treeEvent)
             {
                 // Accepts only a NotificationEvent carrying an OfferUpdatedNotification; any other
@@ -35,6 +40,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class IsTileObjectCreatedDecorator : Decorator
         {
+            public IsTileObjectCreatedDecorator(Composite<object> child)
+                : base(IsTileObjectCreated, child)
+            {
+            }
+
             private static Boolean IsTileObjectCreated(Object treeEvent)
             {
                 // Matches the notification sent back once the playfield has created the requested
@@ -46,6 +56,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class IsOfferEnableDecorator : Decorator
         {
+            public IsOfferEnableDecorator(Composite<object> child)
+                : base(IsOfferEnable, child)
+            {
+            }
+
             private static Boolean IsOfferEnable(Object treeEvent)
             {
                 return treeEvent != null && treeEvent is NotificationEvent && (treeEvent as NotificationEvent).Notification is UnityTileObjectPlaceOfferEnableNotification;
@@ -54,6 +69,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class IsOfferSetItemDecorator : Decorator
         {
+            public IsOfferSetItemDecorator(Composite<object> child)
+                : base(IsOfferSetItem, child)
+            {
+            }
+
             private static Boolean IsOfferSetItem(Object treeEvent)
             {
                 return treeEvent != null && treeEvent is NotificationEvent && (treeEvent as NotificationEvent).Notification is UnityTileObjectPlaceOfferSetItemNotification;
@@ -62,6 +82,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class IsOfferDisableDecorator : Decorator
         {
+            public IsOfferDisableDecorator(Composite<object> child)
+                : base(IsOfferDisable, child)
+            {
+            }
+
             private static Boolean IsOfferDisable(Object treeEvent)
             {
                 return treeEvent != null && treeEvent is NotificationEvent && (treeEvent as NotificationEvent).Notification is UnityTileObjectPlaceOfferDisableNotification;
@@ -70,6 +95,11 @@ namespace Life.Unity.Model.Behaviour
         
         public sealed class IsTileObjectMultiPlaceTypeDecorator : Decorator
         {
+            public IsTileObjectMultiPlaceTypeDecorator(Composite<object> child)
+                : base(IsMultiPlaceType, child)
+            {
+            }
+
             private static Boolean IsMultiPlaceType(Object treeEvent)
             {
                 RepresentationLoadedEvent representationLoadedEvent = treeEvent as RepresentationLoadedEvent;
@@ -85,6 +115,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class IsTileObjectLimitDecorator : Decorator
         {
+            public IsTileObjectLimitDecorator(int limit, Composite<object> child)
+                : base(new LimitCondition { limit = limit }.Matches, child)
+            {
+            }
+
             internal sealed class LimitCondition
             {
                 internal int limit;
@@ -101,6 +136,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class IsOfferUpdatedOwnerDecorator : Decorator
         {
+            public IsOfferUpdatedOwnerDecorator(TileObjectsOfferBehaviourBase behaviour, Composite<object> child)
+                : base(new OwnerCondition { behaviour = behaviour }.Matches, child)
+            {
+            }
+
             internal sealed class OwnerCondition
             {
                 internal TileObjectsOfferBehaviourBase behaviour;
@@ -116,6 +156,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class SetActiveAction : TreeAction
         {
+            public SetActiveAction(TileObjectsOfferBehaviourBase behaviour, bool active)
+                : base(new ActiveStep { behaviour = behaviour, active = active }.Execute)
+            {
+            }
+
             internal sealed class ActiveStep
             {
                 internal TileObjectsOfferBehaviourBase behaviour;
@@ -132,6 +177,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class UpdateOfferItemAction : TreeAction
         {
+            public UpdateOfferItemAction(TileObjectsOfferBehaviourBase behaviour)
+                : base(new UpdateStep { behaviour = behaviour }.Execute)
+            {
+            }
+
             internal sealed class UpdateStep
             {
                 internal TileObjectsOfferBehaviourBase behaviour;
@@ -155,6 +205,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class SetOfferItemAction : TreeAction
         {
+            public SetOfferItemAction(TileObjectsOfferBehaviourBase behaviour)
+                : base(new SetItemStep { behaviour = behaviour }.Execute)
+            {
+            }
+
             internal sealed class SetItemStep
             {
                 internal TileObjectsOfferBehaviourBase behaviour;
@@ -169,6 +224,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class CreateTileObjectAction : TreeAction
         {
+            public CreateTileObjectAction(TileObjectsOfferBehaviourBase behaviour)
+                : base(new CreateStep { behaviour = behaviour }.Execute)
+            {
+            }
+
             internal sealed class CreateStep
             {
                 internal TileObjectsOfferBehaviourBase behaviour;
@@ -190,6 +250,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class EndOfferAction : TreeAction
         {
+            public EndOfferAction(IViewBehaviour behaviour)
+                : base(new DisableStep { behaviour = behaviour }.Execute)
+            {
+            }
+
             internal sealed class DisableStep
             {
                 internal IViewBehaviour behaviour;
@@ -207,6 +272,11 @@ namespace Life.Unity.Model.Behaviour
         
         public sealed class LoadItemRepresentationAction : TreeAction
         {
+            public LoadItemRepresentationAction(TileObjectsOfferBehaviourBase behaviour)
+                : base(new LoadStep { behaviour = behaviour }.Execute)
+            {
+            }
+
             internal sealed class LoadStep
             {
                 internal TileObjectsOfferBehaviourBase behaviour;
@@ -223,6 +293,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class UnloadItemRepresentationAction : TreeAction
         {
+            public UnloadItemRepresentationAction(TileObjectsOfferBehaviourBase behaviour)
+                : base(new UnloadStep { behaviour = behaviour }.Execute)
+            {
+            }
+
             internal sealed class UnloadStep
             {
                 internal TileObjectsOfferBehaviourBase behaviour;
@@ -242,6 +317,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class StartEditOfferedItemAction : TreeAction
         {
+            public StartEditOfferedItemAction(IViewBehaviour behaviour, ViewEventAction[] options)
+                : base(new StartEditStep { behaviour = behaviour, options = options }.Execute)
+            {
+            }
+
             internal sealed class StartEditStep
             {
                 internal IViewBehaviour behaviour;

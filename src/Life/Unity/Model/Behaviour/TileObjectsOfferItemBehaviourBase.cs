@@ -43,6 +43,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class IsOfferItemStateDecorator : Decorator
         {
+            public IsOfferItemStateDecorator(TileObjectsOfferItemBehaviourBase behaviour, OfferState state, Composite<object> child)
+                : base(new StateCondition { behaviour = behaviour, state = state }.Matches, child)
+            {
+            }
+
             internal sealed class StateCondition
             {
                 internal TileObjectsOfferItemBehaviourBase behaviour;
@@ -63,6 +68,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class IsCustomEventOwnerDecorator : Decorator
         {
+            public IsCustomEventOwnerDecorator(TileObjectsOfferItemBehaviourBase behaviour, Composite<object> child)
+                : base(new OwnerCondition { behaviour = behaviour }.Matches, child)
+            {
+            }
+
             internal sealed class OwnerCondition
             {
                 internal TileObjectsOfferItemBehaviourBase behaviour;
@@ -78,6 +88,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class OfferContainsDeficienciesDecorator : Decorator
         {
+            public OfferContainsDeficienciesDecorator(TileObjectsOfferItemBehaviourBase behaviour, string[] currencyAssets, Composite<object> child)
+                : base(new DeficiencyCondition { behaviour = behaviour, currencyAssets = currencyAssets }.Matches, child)
+            {
+            }
+
             internal sealed class DeficiencyCondition
             {
                 internal TileObjectsOfferItemBehaviourBase behaviour;
@@ -102,6 +117,11 @@ namespace Life.Unity.Model.Behaviour
         
         public sealed class PlaceOfferAction : TreeAction
         {
+            public PlaceOfferAction(TileObjectsOfferItemBehaviourBase behaviour)
+                : base(new PlaceStep { behaviour = behaviour }.Execute)
+            {
+            }
+
             internal sealed class PlaceStep
             {
                 internal TileObjectsOfferItemBehaviourBase behaviour;
@@ -125,6 +145,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class OpenDeficienciesPromptAction : TreeAction
         {
+            public OpenDeficienciesPromptAction(TileObjectsOfferItemBehaviourBase behaviour, string asset, string icon)
+                : base(new PromptStep { behaviour = behaviour, asset = asset, icon = icon }.Execute)
+            {
+            }
+
             internal sealed class PromptStep
             {
                 internal TileObjectsOfferItemBehaviourBase behaviour;
@@ -143,6 +168,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class CreateAnotherOfferAction : TreeAction
         {
+            public CreateAnotherOfferAction(TileObjectsOfferItemBehaviourBase behaviour)
+                : base(new CreateAnotherStep { behaviour = behaviour }.Execute)
+            {
+            }
+
             internal sealed class CreateAnotherStep
             {
                 internal TileObjectsOfferItemBehaviourBase behaviour;
@@ -160,6 +190,11 @@ namespace Life.Unity.Model.Behaviour
 
         public sealed class EndEditItemAction : TreeAction
         {
+            public EndEditItemAction(TileObjectsOfferItemBehaviourBase behaviour)
+                : base(new EndEditStep { behaviour = behaviour }.Execute)
+            {
+            }
+
             internal sealed class EndEditStep
             {
                 internal TileObjectsOfferItemBehaviourBase behaviour;
