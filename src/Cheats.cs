@@ -1,6 +1,5 @@
 using Common.Mvc;
 using Life.Unity.Application;
-using Life.Unity.Game.Model;
 
 // ReSharper disable once CheckNamespace
 

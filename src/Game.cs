@@ -23,17 +23,17 @@ public sealed class Game : UnityLoader
 	{
 	}
 
-	protected override void LoadingError(ErrorSource source, Exception error)
+	protected override void OnError(ErrorSource source, Exception error)
 	{
-		this.Error(source, error);
+		this.HandleError(source, error);
 	}
-	internal void Error(ErrorSource source, Exception error)
+	internal void HandleError(ErrorSource source, Exception error)
 	{
 		// Only the first error is handled; later errors arrive in Hold state and are ignored, so
 		// only one dialog appears.
-		if (State.Hold != this.CurrentState)
+		if (State.Hold != this.state)
 		{
-			this.SetState(State.Hold);
+			this.state = State.Hold;
 
             Mvc.GetController().SendNotification(new ProgressShutdownNotification());
 
@@ -85,7 +85,7 @@ public sealed class Game : UnityLoader
 		ShutDown();
 	}
 
-	protected override void Dispose()
+	protected override void OnUpdate()
 	{
 	}
 }

@@ -1,9 +1,27 @@
-// constant holder
-public class LifeHostBase
-{
-    public static readonly LifeHostBase Instance = new LifeHostBase();
-    public readonly AssetBundleKeys AssetBundles = new AssetBundleKeys();
+// The start: the scene's MonoBehaviour that Unity calls. It creates Game with itself and forwards Unity's
+// messages to it; the dialogs read their constant keys from its Instance.
+using UnityEngine;
 
+public class LifeHostBase : MonoBehaviour
+{
+    public static LifeHostBase Instance { get; private set; }
+    public readonly AssetBundleKeys AssetBundles = new AssetBundleKeys();
+    public Game Game { get; private set; }
+
+    private void Awake()
+    {
+        Instance = this;
+        Game = new Game(this);
+        Game.Awake();
+    }
+
+    private void Start() { Game.Start(); }
+    private void Update() { Game.Update(); }
+    private void LateUpdate() { Game.LateUpdate(); }
+    private void OnApplicationFocus(bool focus) { Game.OnApplicationFocus(focus); }
+    private void OnApplicationQuit() { Game.OnApplicationQuit(); }
+
+    // constant holder
     public sealed class AssetBundleKeys
     {
         public readonly string AdminFolderIcon = "AdminFolderIcon_{0}";

@@ -299,11 +299,54 @@ public partial class LifeViewMonoBehaviour {
       viewProxy = facade;
     }
 
+    public UnityViewProxy Facade {
+      get {
+        return viewProxy;
+      }
+    }
+
+    public I18nPlaceholders Placeholders {
+      get {
+        return I18nPlaceholders;
+      }
+    }
+
+    public I18nPlaceholders A() {
+      return I18nPlaceholders;
+    }
+
+    public UnityViewProxy a() {
+      return viewProxy;
+    }
+
+    public List<DialogueBase> D() {
+      return PendingLoadContent;
+    }
+
     public virtual void Load( UnityViewProxy facade ) {
+      A( facade );
+    }
+
+    public virtual void A( UnityViewProxy facade ) {
       viewProxy = facade;
     }
 
-    public virtual void Clear() {
+    public void Unload() {
+      Clear();
+    }
+
+    public void Clear() {
+      B();
+    }
+
+    public virtual void b() {
+      C();
+    }
+
+    protected virtual void C() {
+    }
+
+    public virtual void B() {
       I18nPlaceholders.Clear();
       requestedCategories.Clear();
       // ActivationCondition skips pending dialogues, so each one is cleared exactly once by the
@@ -345,6 +388,10 @@ public partial class LifeViewMonoBehaviour {
       }
     }
 
+    protected void E() {
+      LoadPendingContent();
+    }
+
     protected void LoadPendingContent() {
       viewProxy.ViewManager.InitializeTranslation( this );
       if ( 0 < PendingLoadContent.Count ) {
@@ -366,6 +413,14 @@ public partial class LifeViewMonoBehaviour {
 
     protected virtual void MarkAsFullyLoaded() {
       viewProxy.ViewManager.DoneLoading( this );
+    }
+
+    protected void e() {
+      OnPreloadCompleted();
+    }
+
+    protected void F() {
+      OnLoadCompleted();
     }
 
     protected void OnPreloadCompleted() {
@@ -407,7 +462,19 @@ public partial class LifeViewMonoBehaviour {
       I18nPlaceholders.Merge( value );
     }
 
+    public void A( I18nPlaceholders value ) {
+      AddI18nPlaceholders( value );
+    }
+
+    public virtual void A( ViewCustomDataSet value ) {
+      Setup( value );
+    }
+
     public virtual void Setup( ViewCustomDataSet value ) {
+    }
+
+    public void RaiseEvent( ViewEventArguments arguments ) {
+      TriggerEvent( arguments );
     }
 
     public virtual void TriggerEvent( ViewEventArguments arguments ) {

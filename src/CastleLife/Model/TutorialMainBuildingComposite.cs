@@ -5,11 +5,8 @@ using Life.Model.Data;
 using Life.Unity.Model;
 using Life.Model;
 using Life.Unity.View;
-using Life.Model.Json;
 using Life.Controller;
 using Life.Unity.Model.Behaviour;
-using Life.Unity.Model.AnimatorEvents;
-using Life.Unity.Common.Sound;
 
 
 namespace CastleLife.Model

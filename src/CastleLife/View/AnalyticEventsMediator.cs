@@ -225,7 +225,7 @@ namespace CastleLife.View
         // --------------------------------------------------------------------------------------------------------
         public override void OnRegister()
         {
-            // Registers for exactly the notifications handled in RespondToNotification. A handler
+            // Registers for exactly the notifications handled in HandleNotification. A handler
             // for a new notification only runs once its ID is also added here.
             GetView().RegisterMediator(this, CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID, CustomNotificationBase<UserUpdateItemValueNotification>.ID,
                                                       CustomNotificationBase<UserUpdateManagerEntryNotification>.ID, CustomNotificationBase<UserRewardedNotification>.ID, CustomNotificationBase<UserLeveledUpNotification>.ID,

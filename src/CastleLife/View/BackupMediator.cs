@@ -43,7 +43,7 @@ namespace CastleLife.View
 
         public override void RegisterNotificationInterests()
         {
-            this.AddViewListeners(UnityDefaultCustomEventNotification.ID
+            this.GetView().RegisterMediator(this, UnityDefaultCustomEventNotification.ID
                 , ProgressSaveStatusChangedNotification.ID
                 , ViewStartedNotification.ID);
         }
@@ -87,10 +87,10 @@ namespace CastleLife.View
                 // The setting holds ticks and is compared against Timer.Now, so both must use the
                 // same tick scale; with the two-day interval, a save at tick T triggers again once
                 // Now reaches T + 2 * TicksPerDay.
-                var lastTime = (long)this.ViewProxy.GameSetting.Get(Setting.LastProgressSavedRemote);
+                var lastTime = (long)this.Facade.GameSetting.Get(Setting.LastProgressSavedRemote);
                 var playerLevel = GetProxy<PlayerProxy>().Level;
                 // Level 10 is included, and an interval of exactly two days already triggers.
-                if (playerLevel >= AutoBackupLevelCap && lastTime + BackupInterval <= this.ViewProxy.Timer.Now)
+                if (playerLevel >= AutoBackupLevelCap && lastTime + BackupInterval <= this.Facade.Timer.Now)
                 {
                     // start backup automaticly
                     this.GetController().SendNotification(new ProgressBackupRemoteNotification

@@ -58,7 +58,7 @@ namespace CastleLife.View
 
         public override void RegisterNotificationInterests()
         {
-            this.AddViewListeners(UserUpdateManagerEntryNotification.ID,
+            this.GetView().RegisterMediator(this, UserUpdateManagerEntryNotification.ID,
                 PlayfieldFocusListChangedNotification.ID,
                 ViewStartedNotification.ID);
         }
@@ -276,7 +276,7 @@ namespace CastleLife.View
             // Spots of a recreated display object are dropped first, so the dictionary Add below
             // cannot collide with stale entries.
             this.ClearBirdSpots(tof);
-            if (!this.ViewProxy.Playfield.IsTileObjectItemExisted(tof))
+            if (!this.Facade.Playfield.IsTileObjectItemExisted(tof))
             {
                 return;
             }

@@ -142,7 +142,7 @@ namespace CastleLife.View
 		{
 			// The callback captures the entry. It sets the figure's position and scene only after
 			// the prefab has arrived, and uses the first loaded object.
-			campaignEntry.LoadJob = Proxy.AssetRepository.LoadPrefab<GameObject>(campaignEntry.CampaignConfiguration.AmbassadorAsset,
+			campaignEntry.LoadJob = Facade.AssetRepository.LoadPrefab<GameObject>(campaignEntry.CampaignConfiguration.AmbassadorAsset,
 				delegate(Dictionary<string, GameObject> loadedObjects, object[] parameters)
 				{
 					campaignEntry.LoadJob = null;
@@ -160,18 +160,18 @@ namespace CastleLife.View
 			// Only clicks on the world are raycast; clicks on the UI are ignored.
 			if (UnityInputHandler.EventTarget.World == inputHandler.Event)
 			{
-				Ray ray = Proxy.CurrentCamera.RaycastRay(inputHandler.WorldCoordinates);
+				Ray ray = Facade.CurrentCamera.RaycastRay(inputHandler.WorldCoordinates);
 				UnityRaycastHit hit;
 				// A hit counts only if it is the transform of a loaded ambassador. Entries still
 				// loading have no DisplayObject and are skipped.
-				if (UnityCollision.Raycast(ray, out hit, Proxy.CurrentCamera.Layers) &&
+				if (UnityCollision.Raycast(ray, out hit, Facade.CurrentCamera.Layers) &&
 				    campaignEntries.Any(entry => null != entry.Value.DisplayObject && entry.Value.DisplayObject.Transform == hit.Transform))
 				{
 					// find entry
 					KeyValuePair<CampaignItem, CampaignEntry> clickedEntry = campaignEntries.First(entry => null != entry.Value.DisplayObject && entry.Value.DisplayObject.Transform == hit.Transform);
 					
 					// open window
-					IView view = ViewComponent;
+					IView view = GetView();
 					// Passes the configured UIAsset so the window can use a campaign-specific
 					// asset.
 					CampaignOpenNotification campaignOpenNotif = new CampaignOpenNotification() { Campaign = clickedEntry.Key, CustomAsset = clickedEntry.Value.CampaignConfiguration.UIAsset };

@@ -76,14 +76,14 @@ namespace CastleLife.View
 		}
 		public override void OnRegister()
 		{
-			// The requirements are looked up here, so OnState relies on OnPause having run before
+			// The requirements are looked up here, so OnState relies on OnRegister having run before
 			// any notification arrives.
-			requirementLastQuestNotFinished = Proxy.TownHall.Requirements.TryGetDefinition(9824);
-			requirementLastQuestStarted = Proxy.TownHall.Requirements.TryGetDefinition(9849);
-			requirementForelastQuestFinished = Proxy.TownHall.Requirements.TryGetDefinition(9850);
-			requirementMiddleQuestStarted = Proxy.TownHall.Requirements.TryGetDefinition(9848);
-			requirementHasCampaign = Proxy.TownHall.Requirements.TryGetDefinition(9818);
-			requirementHasSandPeak = Proxy.TownHall.Requirements.TryGetDefinition(9819);
+			requirementLastQuestNotFinished = Facade.TownHall.Requirements.TryGetDefinition(9824);
+			requirementLastQuestStarted = Facade.TownHall.Requirements.TryGetDefinition(9849);
+			requirementForelastQuestFinished = Facade.TownHall.Requirements.TryGetDefinition(9850);
+			requirementMiddleQuestStarted = Facade.TownHall.Requirements.TryGetDefinition(9848);
+			requirementHasCampaign = Facade.TownHall.Requirements.TryGetDefinition(9818);
+			requirementHasSandPeak = Facade.TownHall.Requirements.TryGetDefinition(9819);
 			
 			base.OnRegister();
 		}
@@ -99,15 +99,15 @@ namespace CastleLife.View
 		/// </summary>
 		private void OnState()
 		{
-			if ((requirementHasCampaign.IsSatisfied(Proxy.CurrentPlot, null)) || (requirementHasSandPeak.IsSatisfied(Proxy.CurrentPlot, null)))
+			if ((requirementHasCampaign.IsSatisfied(Facade.CurrentPlot, null)) || (requirementHasSandPeak.IsSatisfied(Facade.CurrentPlot, null)))
 			{
-				if ((requirementLastQuestNotFinished.IsSatisfied(Proxy.CurrentPlot, null)))
+				if ((requirementLastQuestNotFinished.IsSatisfied(Facade.CurrentPlot, null)))
 				{
-					if ((requirementForelastQuestFinished.IsSatisfied(Proxy.CurrentPlot, null)))
+					if ((requirementForelastQuestFinished.IsSatisfied(Facade.CurrentPlot, null)))
 					{
 						SwitchState(State.Unknown);	
 					}
-					else if ((requirementMiddleQuestStarted.IsSatisfied(Proxy.CurrentPlot, null)))
+					else if ((requirementMiddleQuestStarted.IsSatisfied(Facade.CurrentPlot, null)))
 					{
 						SwitchState(State.Final);
 					}
@@ -138,7 +138,7 @@ namespace CastleLife.View
 		}
 		private bool IsActive()
 		{
-			return  ((requirementHasCampaign.IsSatisfied(Proxy.CurrentPlot, null)) || (requirementHasSandPeak.IsSatisfied(Proxy.CurrentPlot, null))) && (requirementLastQuestNotFinished.IsSatisfied(Proxy.CurrentPlot, null));
+			return  ((requirementHasCampaign.IsSatisfied(Facade.CurrentPlot, null)) || (requirementHasSandPeak.IsSatisfied(Facade.CurrentPlot, null))) && (requirementLastQuestNotFinished.IsSatisfied(Facade.CurrentPlot, null));
 		}
 		/// <summary>
 		/// Load callback. Sprite children are found by path under the prefab. OnState is run again
@@ -198,7 +198,7 @@ namespace CastleLife.View
 			}
 			else if (null == loadJob)
 			{
-				loadJob = Proxy.AssetRepository.LoadPrefab<GameObject>(displayObjectName, SetDisplayObject, true);
+				loadJob = Facade.AssetRepository.LoadPrefab<GameObject>(displayObjectName, SetDisplayObject, true);
 			}
 		}
 		#endregion

@@ -72,7 +72,7 @@ namespace CastleLife.View
 			}
 			
 			// create view component
-			CampaignHudViewComponent campaignHudViewComponent = new CampaignHudViewComponent(Proxy, string.Format(formatFilenameUIHud, campaignItem.Definition.FormatFilename), campaignItem);
+			CampaignHudViewComponent campaignHudViewComponent = new CampaignHudViewComponent(Facade, string.Format(formatFilenameUIHud, campaignItem.Definition.FormatFilename), campaignItem);
 			// The callback is attached before the component is stored, so badge clicks reach
 			// OnEventCallback.
 			campaignHudViewComponent.AddEventCallback(OnEventCallback);
@@ -100,7 +100,7 @@ namespace CastleLife.View
 					{
 						CampaignItem campaignItem = args.Parameter as CampaignItem;
 						
-					IView view = ViewComponent;
+					IView view = GetView();
 					// No CustomAsset is set here, unlike opening from an ambassador.
 					CampaignOpenNotification campaignOpenNotif = new CampaignOpenNotification() { Campaign = campaignItem };
 					view.NotifyObservers(campaignOpenNotif);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using com.sponsorpay.sdk.android.publisher;
 using Common.Collection;
 using Common.ExceptionHandling;
 using Common.GoogleAnalytics;
@@ -11,42 +10,14 @@ using Common.Util;
 using Common.WwwAccess;
 using Ionic.Zip;
 using JetBrains.Annotations;
-using Life.Asyn;
-using Life.Asyn.ItemAsynIven;
-using Life.Asynchronous;
-using Life.Asynchronous.Tile;
-using Life.Behaviour;
-using Life.Behaviour.BehaviourCommands;
-using Life.CommandTargeting;
 using Life.Controller;
-using Life.Controller.Command;
-using Life.Land;
 using Life.Model;
-using Life.Model.Asset;
 using Life.Model.Data;
-using Life.Model.Factory;
-using Life.Model.Validation;
-using Life.Model.Validation.Util;
-using Life.Request;
-using Life.Tilegrid;
 using Life.Unity;
-using Life.Unity.Common.Mvb;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
-using Life.Unity.Systems.UM.Model;
-using Life.Unity.Systems.UM.View;
-using Life.Unity.Systems.UM.View.Specialized;
 using Life.Unity.View;
-using Life.Unity.View.Specialized;
-using NGUI;
-using NGUI.Game;
-using NGUI.Login;
-using NGUI.Mvc;
-using Org.BouncyCastle.Pkcs;
-using Org.BouncyCastle.X509;
-using P31Unity.Extras;
 using ProtoBuf;
-using RestKit;
 using UnityEngine;
 
 namespace CastleLife.View
@@ -202,7 +173,7 @@ namespace CastleLife.View
             plugin.tapjoyReward -= onTapjoyReward;
             plugin.tapjoyCurrencyCb -= onTapjoyCurrencyCB;
             
-            // Unlike onRegister, base.onRemove is not called here.
+            // Unlike OnRegister, base.OnRemove is not called here.
             plugin.Dispose();
         }
 

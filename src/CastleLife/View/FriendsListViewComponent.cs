@@ -3,7 +3,6 @@ namespace CastleLife.View
     using System;
     using System.Collections.Generic;
     using static ApplicationViewMonoBehaviour;
-    using CastleLife.Controller.Command;
     using Common.Mvc;
     using Life.Model.Remote;
     using Life.Unity.Common.Mvc;

@@ -30,7 +30,7 @@ namespace CastleLife.View
          // The most recently built instance receives static calls; destroy clears it.
          instance = this;
          this.payment = payment;
-         // Unsubscribed in OnDestroy so the payment object no longer calls back into a destroyed
+         // Unsubscribed in OnRemove so the payment object no longer calls back into a destroyed
          // mediator.
          this.payment.OnProductCanceled += PaymentOnProductCanceled;
          this.viewComponentDelegate = viewComponentDelegate;
@@ -140,7 +140,7 @@ namespace CastleLife.View
             if (product != null)
             {
                // With no offer definition for the product, no dialog opens at all.
-               Life.Model.OfferDefinition offerDefinition = ViewProxy.Meta.OfferDefinition.GetOfferDefinition(product.PaymentIdentifier);
+               Life.Model.OfferDefinition offerDefinition = Facade.Meta.OfferDefinition.GetOfferDefinition(product.PaymentIdentifier);
                if (null != offerDefinition)
                {
                   GetController().SendNotification(new OfferCreateSingleNotification

@@ -1,5 +1,4 @@
 using System;
-using LifeView;
 using UnityEngine;
 using Common.Utility;
 

@@ -1,6 +1,4 @@
-using LifeView;
 using Common.Mvc;
-using UIElement;
 
 using Life.Unity.View;
 using Life.Unity.Utility;

@@ -309,7 +309,7 @@ namespace CastleLife.View
 				}
 			}
 
-			this.D();
+			this.Loaded();
 		}
 
 		/// <summary>

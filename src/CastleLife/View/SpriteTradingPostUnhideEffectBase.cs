@@ -3,7 +3,6 @@ using DG.Tweening;
 using Life.Model;
 using Life.Unity.Model;
 using Life.Unity.Utility;
-using Life.Utility;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;

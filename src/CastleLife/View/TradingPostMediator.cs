@@ -321,7 +321,7 @@ namespace CastleLife.View
                 }
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_PROMPT_HOLD:
                 {
-                    this.NotifySync(new UnityOpenPromptNotification(
+                    GetView().NotifyObservers(new UnityOpenPromptNotification(
                         new UnityPromptCurrencyInfoViewComponent(this, this.Facade, this.GetController(),
                             NativeConstants.Global.PROMPT_OPEN_HANDLER_CURRENCY_INFO, string.Empty,
                             e.GetData() as RootDefinition),
@@ -594,7 +594,7 @@ namespace CastleLife.View
 
         private void PromptChargeDeficiencies(OfferItem offerItem)
         {
-            this.NotifySync(new UnityOpenPromptNotification(
+            GetView().NotifyObservers(new UnityOpenPromptNotification(
                 new UnityPromptChargeDeficienciesViewComponent(
                     this,
                     this.Facade,

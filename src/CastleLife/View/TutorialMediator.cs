@@ -2,24 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CastleLife.Model;
-using CastleLife.Model.Data;
 using CastleLife.View.Tutorial;
 using Common.Mvc;
 using Life.Controller;
 using Life.Model;
 using Life.Model.Data;
 using Life.Unity.Common.Mvc;
-using Life.Unity.Frontend;
 using Life.Unity.Model;
 using Life.Unity.View;
-using Life.Unity.View.Asset;
 using Life.View;
-using Life.View.Effects;
-using Life.View.FloatingText;
-using Life.View.ViewEffects;
-using Mono.Common.View.Steam;
 using UnityEngine;
-using View2.Orders;
 
 namespace CastleLife.View
 {

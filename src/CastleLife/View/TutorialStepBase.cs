@@ -25,7 +25,7 @@ namespace CastleLife.View {
             }
         }
 
-        internal virtual void OnAchievementHint(uint tileObjectItemId) {
+        internal virtual void A(uint tileObjectItemId) {
         }
 
         protected void AddMarkerIcon(bool state, params Life.Model.TileObjectItem[] rootItems) {
@@ -138,9 +138,9 @@ namespace CastleLife.View {
             return true;
         }
 
-        internal abstract void DoSetup();
+        internal abstract void A();
 
-        internal abstract void DoRun();
+        internal abstract void a();
 
         internal enum QuestDefinitionId : uint {
             None = 0,

@@ -8,8 +8,6 @@ using Life.Unity.Model;
 using Life.Unity.Utility;
 using Life.Unity.View;
 using Life.View;
-using Life.View.Dialogue;
-using Life.View.Property;
 using UnityEngine;
 
 namespace CastleLife.View

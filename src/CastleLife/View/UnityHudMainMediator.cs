@@ -42,7 +42,7 @@ namespace CastleLife.View {
 
         public override void RegisterNotificationInterests() {
             // QuestTaskFinishedNotification is not registered here, so its branch in
-            // DoHandleNotification only runs if that notification reaches this mediator some other
+            // HandleNotification only runs if that notification reaches this mediator some other
             // way.
             GetView().RegisterMediator(this, QuestViewStateChangedNotification.ID, ViewStartedNotification.ID);
         }
@@ -82,7 +82,7 @@ namespace CastleLife.View {
             // loading inside the delegate call still counts down from the full total.
             viewComponentsLoading = items.Count;
 
-            // With no HUD items the counter starts at zero, UnityViewComponentLoaded is never
+            // With no HUD items the counter starts at zero, OnComponentLoaded is never
             // called, and NotifyViewComponentsLoaded never fires.
             foreach(RepositoryItem item in items) {
                 UnityHudMainViewComponent viewComponent = viewComponentDelegate(this, item);
@@ -106,7 +106,7 @@ namespace CastleLife.View {
             // below zero and the zero check would not fire again.
             viewComponentsLoading--;
             if(0 == viewComponentsLoading) {
-                NotifyViewComponentsLoaded();
+                Loaded();
             }
         }
 
@@ -332,7 +332,7 @@ namespace CastleLife.View {
             if(viewEventArguments.CustomEvent == ViewEventAction.Apply) {
                 // Views are disposed before shutdown is requested, so they get no notifications
                 // during teardown.
-                OnMediatorRemoved();
+                OnRemove();
                 GetController().SendNotification(new UnityViewShutdownInvokeNotification());
             }
         }

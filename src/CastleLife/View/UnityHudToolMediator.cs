@@ -6,7 +6,6 @@ namespace CastleLife.View
     using Common.Mvc;
     using Life.Model;
     using Life.Model.Data;
-    using Life.Model.Data.Behaviour.Tree.Configuration;
     using Life.Unity.Common.Mvc;
     using Life.Unity.Common.Tree;
     using Life.Unity.Model;
@@ -43,7 +42,7 @@ namespace CastleLife.View
         }
 
         /// <summary>
-        /// Notifications that arrive before OnActivate are dropped, because the executer only
+        /// Notifications that arrive before OnRegister are dropped, because the executer only
         /// exists after activation.
         /// </summary>
         public override void HandleNotification(IViewNotification notification)
@@ -72,7 +71,7 @@ namespace CastleLife.View
 
         /// <summary>
         /// Reads and writes lock on this instance. Setting the value also shows or hides the view,
-        /// which needs the view component created in OnActivate.
+        /// which needs the view component created in OnRegister.
         /// </summary>
         internal bool Active
         {

@@ -7,7 +7,6 @@ namespace CastleLife.View
     using Life.Controller;
     using Life.Model;
     using Life.Model.Data;
-    using Life.Model.Spatial;
     using Life.Unity.Common.Mvc;
     using Life.Unity.Model;
     using Life.Unity.View;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Life.Model;
-using Life.Unity.Common.Behaviour;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
 using UnityEngine;

@@ -3,7 +3,6 @@ using static ApplicationViewMonoBehaviour;
 using Life.Model;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
-using Life.Unity.Module;
 using Life.Unity.View;
 using UnityEngine;
 

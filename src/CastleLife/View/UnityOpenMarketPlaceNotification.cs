@@ -4,9 +4,7 @@ namespace CastleLife.View
     using Life.Controller;
     using Life.Model;
     using Life.Model.Data;
-    using Life.Model.Spatial;
     using Life.Unity.Common.Mvc;
-    using Life.Unity.Common.Utility;
     using Life.Unity.Model;
     using Life.Unity.Utility;
     using Life.Unity.View;

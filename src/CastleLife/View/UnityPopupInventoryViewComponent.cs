@@ -2,10 +2,8 @@ namespace CastleLife.View
 {
     using System;
     using System.Collections.Generic;
-    using CastleLife.Controller.Command;
     using Life.Model;
     using Life.Model.Data;
-    using Life.Model.Spatial;
     using Life.Unity.Common.Mvc;
     using Life.Unity.Model;
     using Life.Unity.View;

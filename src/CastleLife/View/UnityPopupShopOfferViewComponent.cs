@@ -30,7 +30,7 @@ namespace CastleLife.View
         /// If specified use this resource path instead of the default one.
         /// </param>
         public UnityPopupShopOfferViewComponent(UnityShopMediator mediator, string resourcePath)
-            : base(mediator, mediator.ViewProxy, za.bhw.@in() + resourcePath)
+            : base(mediator, mediator.Facade, za.bhw.@in() + resourcePath)
         {
         }
 

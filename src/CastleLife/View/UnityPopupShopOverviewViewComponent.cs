@@ -38,7 +38,7 @@ namespace CastleLife.View
         /// </param>
         /// <param name="shop">The shop definition.</param>
         public UnityPopupShopOverviewViewComponent(UnityShopMediator mediator, string resourcePath, InherenceDefinition shop)
-            : base(mediator, mediator.ViewProxy, za.bhw.@in() + resourcePath)
+            : base(mediator, mediator.Facade, za.bhw.@in() + resourcePath)
         {
             // The shop definition is fixed at construction, unlike the categories, which arrive
             // through SetData.

@@ -1,9 +1,6 @@
 using Life.Model;
 using Life.Model.Data;
 using Life.Unity.Common.Mvc;
-using Life.Unity.Common.Operation;
-using Life.Unity.Common.Operation.Commands.Dispatch;
-using Life.Unity.Common.Stream;
 using Life.Unity.Model;
 using Life.Unity.View;
 namespace CastleLife.View

@@ -68,7 +68,7 @@ namespace CastleLife.View
 
     public virtual void Open()
     {
-      this.Prepare();
+      this.RequestOffers();
     }
 
     public virtual void Close()
@@ -76,9 +76,11 @@ namespace CastleLife.View
       this.Dispose();
     }
 
-    protected override void A()
+    protected override void OnLoadComplete() => SetupViewElements();
+
+    protected virtual void SetupViewElements()
     {
-      base.A();
+      base.OnLoadComplete();
       // The view is kept hidden until its load completes. OnViewLoadComplete then shows it.
       this.b().C(false);
       this.b().B(true);
@@ -105,7 +107,7 @@ namespace CastleLife.View
 
     }
     #region Protected Methods
-    protected abstract void Prepare();
+    protected abstract void RequestOffers();
 
     protected void RequestOffers(IEnumerable<OfferDefinition> offersReceived)
     {
@@ -114,7 +116,7 @@ namespace CastleLife.View
       this.OnRequestOffers(this, new RequestOffersEventArgs(offersReceived));
     }
 
-    public abstract void UpdateOffers(ICollection<OfferItem> updatedItems);
+    public abstract void SetOffers(ICollection<OfferItem> updatedItems);
 
     public override void Dispose()
     {

@@ -31,7 +31,7 @@ namespace CastleLife.View
     {
     }
     #region Protected Methods
-    protected override void Prepare()
+    protected override void RequestOffers()
     {
       var offerDefinitions = ((RootDefinition)this.tileObjectItemComputed.F()).a();
 
@@ -50,7 +50,7 @@ namespace CastleLife.View
       }
     }
 
-    public override void UpdateOffers(ICollection<OfferItem> updatedItems)
+    public override void SetOffers(ICollection<OfferItem> updatedItems)
     {
       // Offers may arrive in several batches. They build up here until the count matches the
       // definitions.
@@ -122,7 +122,7 @@ namespace CastleLife.View
         base.UpdateOffer(offerItem, owner, obj);
     }
 
-    protected override void A()
+    protected override void SetupViewElements()
     {
       // Both processors must be present on the view. A missing one gives null and then an
       // exception.
@@ -132,8 +132,8 @@ namespace CastleLife.View
      var customProcessor = this.b().A<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
      customProcessor.A(this.invoiceOfferItems);
 
-      // The processors are filled before base.A(), because the base starts loading the view.
-      base.A();
+      // The processors are filled before base.SetupViewElements(), because the base starts loading the view.
+      base.SetupViewElements();
     }
     #endregion
 

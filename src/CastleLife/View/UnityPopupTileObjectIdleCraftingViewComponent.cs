@@ -146,12 +146,12 @@ namespace CastleLife.View
 			}
 		}
 
-		public override void OnOfferUpdatePayload(OfferItem offerItem, RootItem upgradeItem, object data)
+		public override void UpdateOffer(OfferItem offerItem, RootItem upgradeItem, object data)
 		{
 			// Refresh the offers first, then let the base handle the payload.
 			this.DelayedReload();
 
-			base.OnOfferUpdatePayload(offerItem, upgradeItem, data);
+			base.UpdateOffer(offerItem, upgradeItem, data);
 		}
 
 		protected override void SetupViewElements()

@@ -165,7 +165,7 @@ namespace CastleLife.View
       if (0 < this.viewComponentsComputed.Count) 
       {
         var toolbarViewComponent = this.viewComponentsComputed.Last();
-          toolbarViewComponent.UpdateOffers(updatedItems);  
+          toolbarViewComponent.SetOffers(updatedItems);  
       }
     }
     

@@ -4,7 +4,6 @@ using static ApplicationViewMonoBehaviour;
 using Common.Mvc;
 using Life;
 using Life.Controller;
-using Life.Extension;
 using Life.Model;
 using Life.Model.Data;
 using Life.Unity.Common;
@@ -49,7 +48,7 @@ namespace CastleLife.View
                         .Where(e => e.family == Family.InherenceShop && e.key.Equals(args.GetActionParameter()))
                         .FirstOrDefault();
 
-                this.Notify(
+                GetView().NotifyObservers(
                     new UnityShopEventNotification
                     {
                         Event = args.GetAction(),
@@ -68,7 +67,7 @@ namespace CastleLife.View
                         {
                             // The prompt is closed first, then the resource category is opened
                             // through a recursive SelectCategory event.
-                            this.Notify(
+                            GetView().NotifyObservers(
                                 new UnityDefaultCustomEventNotification
                                 {
                                     Event = ViewEventAction.Close,
@@ -110,7 +109,7 @@ namespace CastleLife.View
                                     }
                                 );
 
-                            this.Notify(
+                            GetView().NotifyObservers(
                                 new UnityShopEventNotification
                                 {
                                     Event = ViewEventAction.Close,
@@ -143,7 +142,7 @@ namespace CastleLife.View
                                         }
                                     );
 
-                                this.Notify(
+                                GetView().NotifyObservers(
                                     new UnityShopEventNotification
                                     {
                                         Event = ViewEventAction.Close,
@@ -186,7 +185,7 @@ namespace CastleLife.View
                                 break;
                             }
 
-                            this.Notify(
+                            GetView().NotifyObservers(
                                 new UnityShopEventNotification
                                 {
                                     Event = ViewEventAction.SelectCategory,
@@ -216,7 +215,7 @@ namespace CastleLife.View
                                     }
                                 );
 
-                            this.Notify(
+                            GetView().NotifyObservers(
                                 new UnityShopEventNotification
                                 {
                                     Event = ViewEventAction.Close,
@@ -233,7 +232,7 @@ namespace CastleLife.View
                 else
                 {
                     // forward event
-                    this.Notify(
+                    GetView().NotifyObservers(
                         new UnityDefaultCustomEventNotification
                         {
                             Event = args.GetAction(),

@@ -6,7 +6,6 @@ using Life.Unity.View;
 using UnityEngine;
 using static ApplicationViewMonoBehaviour;
 using Life;
-using Life.Extension;
 
 namespace CastleLife.View
 {

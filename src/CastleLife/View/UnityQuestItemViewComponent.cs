@@ -7,14 +7,12 @@ using Life.Unity.Controller.Module;
 using Life.Unity.Model;
 using Life.Unity.View;
 using UnityEngine;
-using Life.Extension;
 using Life;
 using static ApplicationViewMonoBehaviour;
 using Life.Controller;
 using System.Collections.Generic;
 using System.Linq;
 using Life.Unity.Common;
-using Life.Unity.Module;
 
 namespace CastleLife.View
 {

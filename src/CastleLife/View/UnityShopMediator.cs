@@ -95,7 +95,7 @@ namespace CastleLife.View
         {
             get
             {
-                // This is null before OnInitialize and again after Unintialize, so callers outside
+                // This is null before OnRegister and again after OnRemove, so callers outside
                 // that window must not dereference it.
                 return selectedCategoryIndexs;
             }
@@ -172,7 +172,7 @@ namespace CastleLife.View
             // therefore handle both a present key and a null value.
             this.SelectedCategoryIndexs = new Dictionary<global::Life.Model.InherenceDefinition, List<global::Life.Model.CategoryDefinition>>();
             IEnumerable<InherenceDefinition> definitions =
-               this.ViewProxy.DataStore.Definitions.Entries.Values;
+               this.Facade.DataStore.Definitions.Entries.Values;
 
             // Only definitions whose BaseFamily is InherenceShop get a tree, a view stack and a
             // category entry. Calls for any other definition are ignored by the ContainsKey
@@ -193,7 +193,7 @@ namespace CastleLife.View
 
             // This runs after every shop is registered, so nothing is notified before the trees
             // exist.
-            this.InitializeComplete();
+            this.Loaded();
         }
 
         /// <summary>
@@ -387,19 +387,19 @@ namespace CastleLife.View
             if (0 < offerItem.QuantityToBuy())
             {
                 var argsContent = new I18nPlaceholders();
-                argsContent.Add(za.bhw.gF(), this.ViewProxy.I18n.Get(offerItem.Item().EntityDefinition().id));
+                argsContent.Add(za.bhw.gF(), this.Facade.I18n.Get(offerItem.Item().EntityDefinition().id));
                 argsContent.Add(za.bhw.JJ(), offerItem.QuantityToBuy());
 
                 var promptContent = new I18nPlaceholders();
-                promptContent.Add(za.bhw.IN(), this.ViewProxy.I18n.Get(za.bhw.Jj(), argsContent));
-                promptContent.Add(za.bhw.IO(), this.ViewProxy.I18n.Get(za.bhw.JK(), argsContent));
-                promptContent.Add(za.bhw.IW(), this.ViewProxy.I18n.Get(za.bhw.fm()));
-                promptContent.Add(za.bhw.IP(), this.ViewProxy.I18n.Get(za.bhw.fN()));
+                promptContent.Add(za.bhw.IN(), this.Facade.I18n.Get(za.bhw.Jj(), argsContent));
+                promptContent.Add(za.bhw.IO(), this.Facade.I18n.Get(za.bhw.JK(), argsContent));
+                promptContent.Add(za.bhw.IW(), this.Facade.I18n.Get(za.bhw.fm()));
+                promptContent.Add(za.bhw.IP(), this.Facade.I18n.Get(za.bhw.fN()));
 
                 var args = new UnityOpenPromptNotification(
                     new UnityPromptSimpleViewComponent(
                         this,
-                        this.ViewProxy,
+                        this.Facade,
                         za.bhw.Iu(),
                         null,
                         promptContent,

@@ -9,33 +9,13 @@ using Common.Util;
 using Common.WwwAccess;
 using Ionic.Zip;
 using JetBrains.Annotations;
-using Life.Asyn;
-using Life.Asyn.ItemAsynIven;
-using Life.Asynchronous;
-using Life.Asynchronous.Tile;
-using Life.Behaviour;
-using Life.Behaviour.BehaviourCommands;
-using Life.CommandTargeting;
 using Life.Controller;
-using Life.Controller.Command;
-using Life.Land;
 using Life.Model;
-using Life.Model.Asset;
 using Life.Model.Data;
-using Life.Model.Factory;
-using Life.Model.Validation;
-using Life.Model.Validation.Util;
-using Life.Request;
-using Life.Tilegrid;
 using Life.Unity;
-using Life.Unity.Common.Mvb;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
-using Life.Unity.Systems.UM.Model;
-using Life.Unity.Systems.UM.View;
-using Life.Unity.Systems.UM.View.Specialized;
 using Life.Unity.View;
-using Life.Unity.View.Specialized;
 using ProtoBuf;
 using UnityEngine;
 
@@ -45,7 +25,7 @@ namespace CastleLife.View
     public sealed class UnityTileObjectEditMediator : UnityMediator<UnityTileObjectEditMediator>
     {
         /// <summary>
-        /// Factory called in onRegister with this mediator, so the component is null until
+        /// Factory called in OnRegister with this mediator, so the component is null until
         /// registration.
         /// </summary>
         private readonly Func<UnityTileObjectEditMediator, UnityTileObjectEditViewComponent> tileObjectsEditComponentDelegate;
@@ -128,7 +108,7 @@ namespace CastleLife.View
                 Item = tileObjectsEditComponent.WatchedTileObject,
                 BehaviourTreeEvent = new TileObjectPlaceEvent()
                 {
-                    PlayfieldItem = this.resolveDependency<PlayfieldProxy>().selected(),
+                    PlayfieldItem = this.GetProxy<PlayfieldProxy>().selected(),
                     PositionTileX = tile.X,
                     PositionTileZ = tile.Z,
                     Rotation = rotation

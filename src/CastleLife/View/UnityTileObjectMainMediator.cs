@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CastleLife.Mediator;
 using Common.Linq;
 using CastleLife.Model;
 using CastleLife.Model.Behaviour;
@@ -14,7 +13,6 @@ using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
 using Life.Unity.Model.Behaviour;
 using Life.Unity.View;
-using Realms.Shared;
 
 namespace CastleLife.View
 {
@@ -116,7 +114,7 @@ namespace CastleLife.View
           PlayfieldTileObjectViewStateChangedNotification castedNotif = notification as PlayfieldTileObjectViewStateChangedNotification;
 
           // Destructed items are queued for removal and their view-state change is queued too.
-          // DoUpdate fires the ViewStateChanged event before the removal, so the tree sees the
+          // BecomeDeaf fires the ViewStateChanged event before the removal, so the tree sees the
           // destruction before it is removed.
           if (castedNotif.ViewState == TileObjectViewState.Destructed)
             removeItems.Add(castedNotif.TileObjectItem);
@@ -133,7 +131,7 @@ namespace CastleLife.View
           PlayfieldTileObjectPlacedNotification castedNotif = notification as PlayfieldTileObjectPlacedNotification;
 
           // If a view of this item's type is still being loaded, the item joins that load straight
-          // away. Otherwise it waits for DoUpdate so that its view and behaviour tree are created
+          // away. Otherwise it waits for BecomeDeaf so that its view and behaviour tree are created
           // together.
           if (tileObjectsViewComponent.IsTypeItemBeingLoaded(castedNotif.TileObjectItem))
             tileObjectsViewComponent.LoadItems(new[] { castedNotif.TileObjectItem });
@@ -209,9 +207,9 @@ namespace CastleLife.View
         throw exception;
     }
 
-    public override void DoUpdate()
+    public override void BecomeDeaf()
     {
-      // DoUpdate does nothing until RegisterMediator has set up the view component. Until then
+      // BecomeDeaf does nothing until OnRegister has set up the view component. Until then
       // notifications keep filling the queues.
       if (tileObjectsViewComponent == null)
         return;
@@ -260,7 +258,7 @@ namespace CastleLife.View
     {
       // get the actual view
       tileObjectsViewComponent = this.tileObjectsComponentDelegate(this);
-      // Loaded is unsubscribed in UnregisterMediator. Registering twice without unregistering in
+      // Loaded is unsubscribed in OnRemove. Registering twice without unregistering in
       // between would deliver every load twice.
       tileObjectsViewComponent.Loaded += OnRepresentationLoaded;
 

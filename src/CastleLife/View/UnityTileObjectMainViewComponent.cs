@@ -207,7 +207,7 @@ namespace CastleLife.View
 			{
 				UnityEngine.Ray ray = this.facade.UnityView().UnityScene().ScreenPointToRay(eventArgs.InputInfo().WorldPosition);
 				System.Collections.Generic.IEnumerable<Life.Unity.Common.Collision.UnityRaycastHit> result = Life.Unity.Common.Collision.UnityCollision.RaycastAll(ray, this.facade.UnityView().UnityScene().Collider());
-				Life.Model.PlayfieldItem playfield = this.mediator.Facade().GetFacade<Life.Model.PlayfieldProxy>().GetPlayfield();
+				Life.Model.PlayfieldItem playfield = this.mediator.GetProxy<Life.Model.PlayfieldProxy>().GetPlayfield();
 				foreach (Life.Unity.Common.Collision.UnityRaycastHit hit in result)
 				{
 					// A hit collider may sit on a child object, so the parent transform is

@@ -41,7 +41,7 @@ namespace CastleLife.View
 		
 		public override void OnRegister()
 		{
-			this.ListNotificationInterests();
+			this.RegisterNotificationInterests();
 		}
 		
 		public override void OnRemove()

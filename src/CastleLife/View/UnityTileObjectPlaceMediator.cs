@@ -59,11 +59,11 @@ namespace CastleLife.View
 		
 		public override void OnRegister()
 		{
-			// The view component is created on each activation. Deactivate only unsubscribes, so a
-			// repeated Activate without Deactivate leaves the old handler attached.
+			// The view component is created on each activation. OnRemove only unsubscribes, so a
+			// repeated OnRegister without OnRemove leaves the old handler attached.
 			this.viewComponent = new Life.Unity.View.UnityTileObjectOfferViewComponent(this);
 			this.viewComponent.RepresentationLoaded += this.PlaceRepresentationLoaded;
-			this.ListNotificationInterests();
+			this.RegisterNotificationInterests();
 		}
 		
 		public override void OnRemove()

@@ -42,7 +42,7 @@ namespace CastleLife.View
         {
             // Focus regained is handled like a close so the queue moves on after the app returns
             // from an external view.
-            this.WithMediatorRoot().RegisterAsViewObserver(this, new string[] { UnityFocusRegainedNotification.ID, UnityWebViewOpenAddressNotification.ID });
+            this.GetView().RegisterMediator(this, new string[] { UnityFocusRegainedNotification.ID, UnityWebViewOpenAddressNotification.ID });
         }
 
         public override void HandleNotification(IViewNotification notification)
@@ -58,7 +58,7 @@ namespace CastleLife.View
 
                 // With the SMS payment mediator present, the request is only queued and its closed
                 // callback runs at once instead of opening a web view.
-                if (this.WithMediatorRoot().HasMediator<PixtelSmsPaymentMediator>())
+                if (this.GetView().HasMediator<PixtelSmsPaymentMediator>())
                 {
                     lock (this.syncRoot)
                     {
@@ -106,7 +106,7 @@ namespace CastleLife.View
 
         public override void OnRemove()
         {
-            // Cleared after disposal so a repeated Destroying does not dispose the view twice.
+            // Cleared after disposal so a repeated OnRemove does not dispose the view twice.
             if (null != this.webView)
             {
                 this.webView.Dispose();

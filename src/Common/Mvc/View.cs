@@ -38,6 +38,8 @@ namespace Common.Mvc
 		IViewMediator RemoveView(string mediatorName);
 
 		IEnumerable<IViewMediator> GetMediators(string groupName);
+
+		bool HasMediator<T>();
 	}
 
 	/// <summary>
@@ -135,6 +137,18 @@ namespace Common.Mvc
 					if (mediator.GetGroupName() == groupName) mediators.Add(mediator);
 				}
 				return mediators;
+			}
+		}
+
+		public bool HasMediator<T>()
+		{
+			lock (syncRoot)
+			{
+				foreach (var mediator in mediatorMap.Values)
+				{
+					if (mediator is T) return true;
+				}
+				return false;
 			}
 		}
 

@@ -97,7 +97,7 @@ namespace Life.Model
       return retVal;
     }
 
-    internal static bool Remove(ItemManager itemManager, uint itemUniqueId)
+    internal static bool A(ItemManager itemManager, uint itemUniqueId)
     {
       if (null == itemManager)
       {

@@ -227,6 +227,13 @@ namespace Life.Model
             return item;
         }
 
+        private T a<T>(Data.EntityDefinitionBase definition) where T : RootItem
+        {
+            var item = A<T>(definition);
+            item.A(this);
+            return item;
+        }
+
         /// <summary>
         /// Marks an id as taken; idsPool is guarded by entryLock.
         /// </summary>
@@ -401,11 +408,11 @@ namespace Life.Model
                 var resource = definition as ResourceDefinition;
                 if (null != (Data.EntityDefinitionBase) resource)
                 {
-                    count = C().A(resource, includeArchived);
+                    count = C().GetItemAmount(resource, includeArchived);
                 }
                 else if (null != predicate)
                 {
-                    count = b().A(definition, includeArchived).d(predicate);
+                    count = b().A(definition, includeArchived).Count(predicate);
                 }
                 else
                 {

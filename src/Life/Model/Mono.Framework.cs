@@ -487,11 +487,11 @@ namespace Life.Unity.Model
 
     public interface IUnityAudioManager
     {
-        void PlayMusic(string name);
+        void PlaySound(string nameSound);
+        void StartMusic();
         void StopMusic();
-        void PauseMusic();
-        bool IsMusicPlaying();
-        void PlaySound(string name, float volume);
+        bool IsPlayingMusic();
+        void SetVolume(string category, float volume);
     }
 
     public interface IUnityCamera
@@ -517,9 +517,9 @@ namespace Life.Unity.Model
 
     public interface IUnityScene
     {
-        void Add(IDisplayObject displayObject);
-        void Remove(IDisplayObject displayObject);
-        float GetDepth(IDisplayObject displayObject);
+        void AppendDisplayObject(IDisplayObject displayObject);
+        void DetachDisplayObject(IDisplayObject displayObject);
+        float CalculateDepth(IDisplayObject displayObject);
     }
 
     public interface IUnityWindowContentLoader
@@ -577,7 +577,7 @@ namespace Life.Unity.Model.Behaviour
 {
     public interface IFacadeBehaviour
     {
-        UnityViewProxy Facade { get; }
+        UnityViewProxy ViewProxy { get; }
     }
 
     public interface IViewBehaviour

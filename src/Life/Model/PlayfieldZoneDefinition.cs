@@ -173,7 +173,7 @@ namespace Life.Model
         /// bound to any <see cref="DefinitionManager"/> yet.</returns>
         public PlayfieldZoneDefinitionGroup GetPlayfieldZoneDefinitionGroup()
         {
-            return (null == this.EntityDefinitionGroup) ? null : this.EntityDefinitionGroup.PlayfieldZones;
+            return (null == this.Manager) ? null : this.Manager.PlayfieldZones;
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace Life.Model
                 this.GetPlayfieldZoneDefinitionGroup().Add(this);
                 // The definition is added to both its own zone group and the shared Roots group,
                 // so lookups by either route find it.
-                definitionManager.Definitions.Roots.Add(this);
+                definitionManager.Roots.Add(this);
             }
         }
         #endregion

@@ -50,10 +50,10 @@ namespace Life.Model
             // already dropped, so they are never checked.
             foreach (QuestDefinition questDefinition in this.DependenciesOnOtherQuests)
             {
-                QuestItem item = itemManager.Quests.Get(questDefinition);
+                QuestItem item = itemManager.J().C(questDefinition);
                 // A quest with no item at all fails the check in the same way as one whose
-                // StatusLevel is 0.
-                if (null == item || item.StatusLevel == 0)
+                // QuestFinishedCount is 0.
+                if (null == item || item.QuestFinishedCount == 0)
                 {
                     return false;
                 }
@@ -69,9 +69,9 @@ namespace Life.Model
         /// <returns><c>true</c> if one of the quest's categories has the given asset name.</returns>
         public bool IsContentsStore(string categoryAssetName)
         {
-            // Plain ordinal equality on each category's AssetName. Categories is built lazily on
+            // Plain ordinal equality on each category's Asset. Categories is built lazily on
             // first use.
-            return this.Categories.Any(category => { return category.AssetName.Equals(categoryAssetName); });
+            return this.Categories.Any(category => { return category.Asset.Equals(categoryAssetName); });
         }
         #endregion
 
@@ -89,7 +89,7 @@ namespace Life.Model
         /// bound to any <see cref="DefinitionManager"/> yet.</returns>
         public QuestDefinitionGroup GetQuestDefinitionGroup()
         {
-            return (null == this.EntityDefinitionGroup) ? null : this.EntityDefinitionGroup.Quests;
+            return (null == this.Manager) ? null : this.Manager.Quests;
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace Life.Model
                 // Call implementations of RootDefinition
                 this.GetQuestDefinitionGroup().Add(this);
                 // The quest is registered both in the Quests group and in the shared Roots group.
-                definitionManager.Definitions.Roots.Add(this);
+                definitionManager.Roots.Add(this);
             }
         }
         #endregion

@@ -114,7 +114,7 @@ namespace Life.Model{
         public long Amount(ItemManager itemManager, long calculatorResult = Int64.MinValue){
             // Task offers never count towards any observation, so every requirement of that family
             // reports zero regardless of the items held.
-            if(family == Family.TaskOffer)
+            if(Family == Family.TaskOffer)
                 return 0;
 
             var observableDefinitions = ObserveDefinitions;
@@ -148,20 +148,20 @@ namespace Life.Model{
                     var itemsOfDefinitions = new UnionEnumerable<RootItem>(4);
                     if(0 < observableDefinitions.Count){
                         foreach (var observableDefinition in observableDefinitions){
-                            var observeItems = itemManager.FinderModule.GetContents(observableDefinition, includeRepositories: true);
+                            var observeItems = itemManager.b().A(observableDefinition);
                             itemsOfDefinitions.Add(observeItems);
                         }
                     }
 
                     if(0 < observeGroupIds.Count){
                         foreach (var observeGroupId in observeGroupIds){
-                            var observeGroup = itemManager.GetGroupCollection(new GroupId(observeGroupId));
+                            var observeGroup = itemManager.GetGroup(new GroupId(observeGroupId));
                             // Group ids that resolve to no group are skipped here, but the
                             // counting path below dereferences the group without this check.
                             if (null == observeGroup) continue;
                             // Only ObserveExplicit equal to true selects explicit contents; false
                             // and null both take the deep observation.
-                            var observeItems = observeGroup.GetContents(ObserveExplicit == true);
+                            var observeItems = observeGroup.A(ObserveExplicit == true);
                             itemsOfDefinitions.Add(observeItems);
                         }
                     }
@@ -172,7 +172,7 @@ namespace Life.Model{
                             // Definition amounts are summed, so a definition listed twice would be
                             // counted twice. ObserveDefinitions is a set, which prevents
                             // duplicates.
-                            result += itemManager.GetAmount(observableDefinition, true, lambda);
+                            result += itemManager.A(observableDefinition, true, lambda);
                         }
                     }
 
@@ -182,9 +182,9 @@ namespace Life.Model{
                             // filter the matching items are counted one by one, so the result is
                             // an item count, not a summed amount.
                             if(null == lambda){
-                                result += itemManager.GetGroupCollection(new GroupId(observeGroupId)).BaseAmount;
+                                result += itemManager.GetGroup(new GroupId(observeGroupId)).Count;
                             }else{
-                                result += itemManager.GetGroupCollection(new GroupId(observeGroupId)).GetContents(ObserveExplicit == true).Where(lambda).Count();
+                                result += itemManager.GetGroup(new GroupId(observeGroupId)).A(ObserveExplicit == true).Where(lambda).Count();
                             }
                         }
                     }
@@ -193,9 +193,9 @@ namespace Life.Model{
                     // returned Int64.MinValue above.
                     if(0 == observeGroupIds.Count && 0 == observableDefinitions.Count){
                         if (null == lambda) {
-                            result += itemManager.BaseAmount;
+                            result += itemManager.b().Count;
                         } else {
-                            result += itemManager.GetContents().Where(lambda).Count();
+                            result += itemManager.b().Where(lambda).Count();
                         }
                     }
                 }
@@ -208,7 +208,7 @@ namespace Life.Model{
         /// The family enum is cast to uint so it can be compared with the stored family ids.
         /// </summary>
         private bool lambdaVerifyFamilies(RootItem item){
-            return ObserveFilterFamilyIds.Contains((uint) item.ItemDefinition.family);
+            return ObserveFilterFamilyIds.Contains((uint) item.Definition.Family);
         }
 
         /// <summary>
@@ -216,9 +216,9 @@ namespace Life.Model{
         /// that item.
         /// </summary>
         private bool lambdaVerifyRepositiories(RootItem item){
-            var repositories = item.Manager.RepositoryItemsCollection.GetRepositories();
+            var repositories = item.Manager.D();
             foreach (var repository in repositories){
-                if (ObserveFilterInsideRepositories.Contains(repository.Definition) && repository.IsObserved(item)){
+                if (ObserveFilterInsideRepositories.Contains(repository.CastedDefinition) && repository.Contains(item)){
                     return true;
                 }
             }
@@ -312,7 +312,7 @@ namespace Life.Model{
         /// <returns></returns>
         public RequirementDefinitionGroup GetDefinitionRequirementGroup() {
             // This returns null while no manager is set.
-            return null == Manager?null:Manager.RequirementDefinitionsGroup;
+            return null == Manager?null:Manager.Requirements;
         }
 
         internal override void A(DefinitionManager definitionManager) {
@@ -320,8 +320,8 @@ namespace Life.Model{
             // null manager leaves the definition unregistered.
             if (null != definitionManager) {
                 base.a(definitionManager);
-                GetDefinitionRequirementGroup().AddDefinition(this);
-                Manager.RootDefinitionsCollection.Add(this);
+                GetDefinitionRequirementGroup().A(this);
+                Manager.Roots.Add(this);
             }
         }
 
@@ -368,7 +368,7 @@ namespace Life.Model{
                             var length = null == internalObserveDefinitionsIds ? 0 : internalObserveDefinitionsIds.Length;
                             var createdObserveDefinitions = new EnhancedHashSet<RootDefinition>(length);
                             for (var i = 0; i < length; i++) {
-                                var contained = Manager.RootDefinitionsCollection.GetDefinition(internalObserveDefinitionsIds[i]);
+                                var contained = Manager.Roots.A(internalObserveDefinitionsIds[i]);
                                 if (null == contained) continue;
                                 createdObserveDefinitions.Add(contained);
                             }
@@ -409,7 +409,7 @@ namespace Life.Model{
                             var length = null == internalSubRequirementsIds ? 0 : internalSubRequirementsIds.Length;
                             var createdRequirementDefinitions = new List<RequirementDefinition>(length);
                             for (var i = 0; i < length; i++) {
-                                var contained = Manager.RequirementDefinitionsGroup.GetDefinition(internalSubRequirementsIds[i]);
+                                var contained = Manager.Requirements.GetDefinition(internalSubRequirementsIds[i]);
                                 if(null == contained) continue;
                                 createdRequirementDefinitions.Add(contained);
                             }
@@ -459,7 +459,7 @@ namespace Life.Model{
                             var length = null == internalObserveFilterInsideRepositoriesIds ? 0 : internalObserveFilterInsideRepositoriesIds.Length;
                             var createdObserveFilterInsideRepositories = new EnhancedHashSet<RepositoryDefinition>(length);
                             for (var i = 0; i < length; i++) {
-                                var contained = Manager.RepositoryDefinitionsGroup.GetDefinition(internalObserveFilterInsideRepositoriesIds[i]);
+                                var contained = Manager.Repositories.GetDefinition(internalObserveFilterInsideRepositoriesIds[i]);
                                 if(null == contained) continue;
                                 createdObserveFilterInsideRepositories.Add(contained);
                             }

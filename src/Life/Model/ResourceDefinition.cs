@@ -115,15 +115,15 @@ namespace Life.Model {
         public ResourceDefinitionGroup GetDefinitionResourceGroup() {
             // The group is reached through the master, so this returns null before SetManager has
             // run.
-            return this.GetMaster() == null ? null : ((DefinitionManager)this.GetMaster()).ResourceDefinitionsGroup;
+            return this.Manager == null ? null : this.Manager.Resources;
         }
 
         internal override void A(DefinitionManager definitionManager) {
             // SetMaster must precede the group lookup, which returns null without a master.
             if (null != definitionManager) {
                 base.a(definitionManager);
-                this.GetDefinitionResourceGroup().AddDefinition(this);
-                this.Manager.RootDefinitionsCollection.Add(this);
+                this.GetDefinitionResourceGroup().A(this);
+                this.Manager.Roots.Add(this);
             }
         }
 
@@ -200,7 +200,7 @@ namespace Life.Model {
 
                             var createdResources = new EnhancedHashSet<CategoryDefinition>(length);
                             for (var i = 0; i < length; i++) {
-                                var contained = this.Manager.CategoryDefinitionsGroup.GetDefinition(this.internalResourceCategoryDefinitionsIds[i]);
+                                var contained = this.Manager.Categories.GetDefinition(this.internalResourceCategoryDefinitionsIds[i]);
                                 if (null != contained) createdResources.Add(contained);
                             }
                             this.internalResourceCategoryDefinitionsList = new ReadOnlyEnhancedHashSet<CategoryDefinition>(createdResources);

@@ -148,7 +148,7 @@ namespace Life.Model {
 		/// <param name="itemManager">Item Manager.</param>
 		/// <param name="itemId">Item Id.</param>
 		/// <returns>true, if a matching reward item was found and removed.</returns>
-		internal static bool RemoveExistingReward(ItemManager itemManager, uint itemId) {
+		internal static bool A(ItemManager itemManager, uint itemId) {
 			#region Contracts
 
 			if (null == itemManager) {

@@ -1,17 +1,14 @@
 using System;
 using Life.Controller;
 using Life.Controller.Module;
-using Life.Controller.UI;
 using Life.Model;
 using Life.Model.Data;
-using Life.Model.Repository;
 using Common.Mvc;
 using CastleLife.Controller;
 using Common.Utility;
 using Common.Linq;
 using Common.Oven;
 using Common.Oven.Handler;
-using Life.Model.Oven;
 
 namespace CastleLife.Controller.Commands
 {

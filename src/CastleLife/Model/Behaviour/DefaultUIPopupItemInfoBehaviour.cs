@@ -1,15 +1,12 @@
 using Common.Linq;
 using Common.Mvc;
 using Common.Tree;
-using Life.Command;
 using Life.Controller;
 using Life.Model;
 using Life.Model.Data;
-using Life.Unity.Lib.Service;
 using Life.Unity.Model;
 using static Life.Unity.Model.Behaviour.GeneralComposites;
 using static Life.Unity.Model.Behaviour.TileObjectCompositeBaseView;
-using Life.Unity.Service;
 using Life.Unity.View;
 using System;
 using UnityEngine;

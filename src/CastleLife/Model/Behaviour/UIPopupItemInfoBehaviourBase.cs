@@ -7,12 +7,10 @@ using Common.Tree;
 using Life.Controller;
 using Life.Model;
 using Life.Model.Data;
-using Life.Unity.Lib.Service;
 using Life.Unity.Model;
 using static Life.Unity.Model.Behaviour.GeneralComposites;
 using static Life.Unity.Model.Behaviour.TileObjectCompositeBaseView;
 using Life.Unity.View;
-using Life.Unity.View.ViewComponent;
 
 using System;
 

@@ -6,7 +6,6 @@ using Life.Unity.Model.Behaviour;
 using static Life.Unity.Model.Behaviour.GeneralComposites;
 using Life.Unity.View;
 using IsRepresentationLoadedEventDecorator = Life.Unity.Model.Behaviour.GeneralComposites.IsRepresentationLoadedEventDecorator;
-using ViewState = Life.Unity.View.ViewState;
 
 namespace CastleLife.Model.Behaviour
 {

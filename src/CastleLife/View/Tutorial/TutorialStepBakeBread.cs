@@ -17,12 +17,12 @@ namespace CastleLife.View.Tutorial
 			this.currentTileObjectDefinitionId = currentTileObjectDefinitionId;
 		}
 		
-		internal override void Begin()
+		internal override void A()
 		{
 			this.TryToHighlightCurrentTileObject();
 		}
 		
-		internal override void End()
+		internal override void a()
 		{
 			// Set first so that state notifications arriving during teardown do not highlight
 			// again.

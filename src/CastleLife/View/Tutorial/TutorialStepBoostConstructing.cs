@@ -17,7 +17,7 @@ namespace CastleLife.View.Tutorial
 			this.CurrentTileObjectDefinitionId = currentTileObjectDefinitionId;
 		}
 		
-		internal override void Begin()
+		internal override void A()
 		{
 			this.tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(Common.Linq.Enumerable.Where<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.CurrentTileObjectDefinitionId)), false), ((Life.Model.TileObjectItem item) => 
       (item.ViewState() == Life.Model.TileObjectViewState.Constructing)
@@ -27,7 +27,7 @@ namespace CastleLife.View.Tutorial
 			ApplicationViewMonoBehaviour.TutorialConditionBase.DenyClick(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupConstructionBoostButton);
 		}
 		
-		internal override void End()
+		internal override void a()
 		{
 			// Relies on Begin having run; if End comes first the array is null.
 			this.Highlight(false, this.tileObjects);

@@ -18,12 +18,12 @@ namespace CastleLife.View.Tutorial
 			this.CurrentTileObjectDefinitionId = currentTileObjectDefinitionId;
 		}
 		
-		internal override void Begin()
+		internal override void A()
 		{
 			this.TryToHighlightCurrentTileObject();
 		}
 		
-		internal override void End()
+		internal override void a()
 		{
 			// Set first so that later Producing notifications cannot start the highlight again
 			// after the step ends.

@@ -25,7 +25,7 @@ namespace CastleLife.View.Tutorial {
 			this.definitionIds = definitionIds;
 		}
 
-		internal override void Start() {
+		internal override void A() {
 			// 배열의 가장 마지막은 최종적으로 업그레이드 될 타일 오브젝트이다.
 			// "tileObjectA" 타일 오브젝트의 개수만큼 (타일 오브젝트 업그레이드 or 건설)이 진행된다.
 			index = definitionIds.Length - 1;
@@ -52,7 +52,7 @@ namespace CastleLife.View.Tutorial {
 			});
 		}
 
-		internal override void End() {
+		internal override void a() {
 		}
 
 		// 타일 오브젝트가 건설 or 업그레이드 할 수 있는지 알려준다.
@@ -97,7 +97,7 @@ namespace CastleLife.View.Tutorial {
 						 data.TileObjectItem.State == TileObjectViewState.WaitForHarvestFull) {
 					// Re-running Start re-scans from the end of the array. The just-finished
 					// target now exists, so the step moves one link up the chain.
-					Start();
+					A();
 				}
 			}
 		}

@@ -435,7 +435,7 @@ namespace Life.Controller.Behaviour
                     {
                         a.GetItem<HarvestBuildingItem>().SetFullHarvestCount(a.GetItem<HarvestBuildingItem>().GetFullHarvestCount() + 1);
                     }
-                    behaviour.GetControllerInstance().SendNotification(
+                    behaviour.a().SendNotification(
                         new PlayerRewardsNotification
                         {
                             RewardDefinitions = a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().GetGearRewardDefinitions(),
@@ -633,7 +633,7 @@ namespace Life.Controller.Behaviour
             {
                 if (meterDefinitionId != 0u)
                 {
-                    behaviour.GetControllerInstance().SendNotification(
+                    behaviour.a().SendNotification(
                             new PlayerBookNotification { DefinitionId = meterDefinitionId });    
                 }
                 a.GetItem<HarvestBuildingItem>().SetHealTime(0);
@@ -680,7 +680,7 @@ namespace Life.Controller.Behaviour
             {
                 if (0 < a.GetItem<HarvestBuildingItem>().GetBehaviour().GetHealRewardDefinitions().Count)
                 {
-                    behaviour.GetControllerInstance().SendNotification(
+                    behaviour.a().SendNotification(
                         new PlayerRewardsNotification
                             {
                                 RewardDefinitions = a.GetItem<HarvestBuildingItem>().GetBehaviour().GetHealRewardDefinitions(),

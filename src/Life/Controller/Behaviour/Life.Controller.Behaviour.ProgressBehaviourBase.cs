@@ -148,7 +148,7 @@ namespace Life.Controller.Behaviour
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 // Reads the load flag that SetCanLoadDecoratorContinue writes on the actor.
-                return context.BehaviourActor.A();
+                return context.BehaviourActor.IsUseCloudStorage;
             }
         }
 
@@ -172,7 +172,7 @@ namespace Life.Controller.Behaviour
                 {
                     // The actor's cloud-connect state is tri-state; null is a distinct value, not
                     // false.
-                    bool? actual = context.BehaviourActor.a();
+                    bool? actual = context.BehaviourActor.IsEnableCloudStorage;
 
                     // Both value and HasValue must agree, so null only equals null: expected false
                     // against actual null gives false == false but HasValue false != true, so no
@@ -187,15 +187,15 @@ namespace Life.Controller.Behaviour
         // @Choice - whether the login attempts of the user has values.
         protected sealed class HasUserLoginAttemptsChoice : Choice<ProgressBehaviourContext>
         {
-            public HasUserLoginAttemptsChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second)
-                : base(Evaluate, first, second)
+            public HasUserLoginAttemptsChoice(Composite<ProgressBehaviourContext> match, Composite<ProgressBehaviourContext> mismatch)
+                : base(Evaluate, match, mismatch)
             {
             }
 
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 // A count of zero or less counts as no attempts made.
-                return context.BehaviourActor.C() > 0;
+                return context.BehaviourActor.ClaudSaveAttemptCount > 0;
             }
         }
 
@@ -203,15 +203,15 @@ namespace Life.Controller.Behaviour
         // @Choice - whether the login attempts of the system has values.
         protected sealed class HasSilentLoginAttemptsChoice : Choice<ProgressBehaviourContext>
         {
-            public HasSilentLoginAttemptsChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second)
-                : base(Evaluate, first, second)
+            public HasSilentLoginAttemptsChoice(Composite<ProgressBehaviourContext> match, Composite<ProgressBehaviourContext> mismatch)
+                : base(Evaluate, match, mismatch)
             {
             }
 
             private static bool Evaluate(ProgressBehaviourContext context)
             {
                 // Same rule as the user count, kept as a separate counter for silent logins.
-                return context.BehaviourActor.b() > 0;
+                return context.BehaviourActor.CloudLoadAttemptCount > 0;
             }
         }
 
@@ -219,14 +219,14 @@ namespace Life.Controller.Behaviour
         // @Choice - whether the user is logged in to a service.
         protected sealed class IsLoggedInChoice : Choice<ProgressBehaviourContext>
         {
-            public IsLoggedInChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second)
-                : base(Evaluate, first, second)
+            public IsLoggedInChoice(Composite<ProgressBehaviourContext> match, Composite<ProgressBehaviourContext> mismatch)
+                : base(Evaluate, match, mismatch)
             {
             }
 
             private static bool Evaluate(ProgressBehaviourContext context)
             {
-                return context.BehaviourActor.e();
+                return context.BehaviourActor.IsAvailableLocalOwner;
             }
         }
 
@@ -234,14 +234,14 @@ namespace Life.Controller.Behaviour
         // @Choice - whether the behaviour actor has an expected identifier.
         protected sealed class HasExpectedIdentifierChoice : Choice<ProgressBehaviourContext>
         {
-            public HasExpectedIdentifierChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second = null)
-                : base(Evaluate, first, second)
+            public HasExpectedIdentifierChoice(Composite<ProgressBehaviourContext> match, Composite<ProgressBehaviourContext> mismatch)
+                : base(Evaluate, match, mismatch)
             {
             }
 
             private static bool Evaluate(ProgressBehaviourContext context)
             {
-                return context.BehaviourActor.f();
+                return context.BehaviourActor.IsValidPublicOwner();
             }
         }
 
@@ -265,7 +265,7 @@ namespace Life.Controller.Behaviour
                 {
                     // Sets the actor first, then mirrors the value into the progress proxy when
                     // one is registered, so both hold the same tri-state value.
-                    context.BehaviourActor.A(value);
+                    context.BehaviourActor.IsEnableCloudStorage = value;
 
                     ProgressProxy progress = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>();
 
@@ -291,7 +291,7 @@ namespace Life.Controller.Behaviour
             {
                 ProgressBehaviourActor actor = context.BehaviourActor;
                 // Read-then-write increment: one silent attempt per tick, e.g. 2 becomes 3.
-                actor.A(actor.b() + 1);
+                actor.CloudLoadAttemptCount = actor.CloudLoadAttemptCount + 1;
             }
         }
 
@@ -308,7 +308,7 @@ namespace Life.Controller.Behaviour
             {
                 ProgressBehaviourActor actor = context.BehaviourActor;
                 // Increments the user counter only; the silent counter is left as it is.
-                actor.a(actor.C() + 1);
+                actor.ClaudSaveAttemptCount = actor.ClaudSaveAttemptCount + 1;
             }
         }
 
@@ -324,7 +324,7 @@ namespace Life.Controller.Behaviour
             private static void Execute(ProgressBehaviourContext context)
             {
                 // Only the user counter is cleared; silent attempts keep their count.
-                context.BehaviourActor.a(0);
+                context.BehaviourActor.ClaudSaveAttemptCount = 0;
             }
         }
 
@@ -347,7 +347,7 @@ namespace Life.Controller.Behaviour
                 internal void Set(ProgressBehaviourContext condition)
                 {
                     // Stores a plain bool, unlike the nullable cloud-connect value.
-                    condition.BehaviourActor.A(value);
+                    condition.BehaviourActor.IsUseCloudStorage = value;
                 }
             }
         }
@@ -372,7 +372,7 @@ namespace Life.Controller.Behaviour
                 {
                     // Login completes asynchronously; the callback posts a fire-event notification
                     // carrying the result event so the tree ticks again with it.
-                    context.BehaviourActor.A(silent,
+                    context.BehaviourActor.FindCloudData(silent,
 
                         delegate(IBehaviourTreeEvent evnt)
                         {
@@ -401,7 +401,7 @@ namespace Life.Controller.Behaviour
             {
                 // Only logs out the actor; expected identifier and local progress are handled by
                 // separate nodes in the calling sequence.
-                context.BehaviourActor.G();
+                context.BehaviourActor.ClearCloudData();
             }
         }
 
@@ -427,11 +427,11 @@ namespace Life.Controller.Behaviour
                     // one is stored as expected.
                     if (reset)
                     {
-                        context.BehaviourActor.H();
+                        context.BehaviourActor.ClearCloudPublicOwner();
                     }
                     else
                     {
-                        context.BehaviourActor.g();
+                        context.BehaviourActor.ForceOverwriteOnCloud();
                     }
                 }
             }
@@ -462,8 +462,8 @@ namespace Life.Controller.Behaviour
         // @Choice - whether a list of progresses are available.
         protected sealed class IsProgressListAvailableChoice : Choice<ProgressBehaviourContext>
         {
-            public IsProgressListAvailableChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second)
-                : base(Evaluate, first, second)
+            public IsProgressListAvailableChoice(Composite<ProgressBehaviourContext> match, Composite<ProgressBehaviourContext> mismatch)
+                : base(Evaluate, match, mismatch)
             {
             }
 
@@ -472,7 +472,7 @@ namespace Life.Controller.Behaviour
                 ProgressProxy proxy = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>();
 
                 // The proxy is not null-checked here, unlike in the setter and prompt actions.
-                return proxy.c().B();
+                return proxy.c().HasItems;
             }
         }
 
@@ -480,8 +480,8 @@ namespace Life.Controller.Behaviour
         // @Choice - whether there are multiple user identifiers.
         protected sealed class HasMultipleOwnersChoice : Choice<ProgressBehaviourContext>
         {
-            public HasMultipleOwnersChoice(Composite<ProgressBehaviourContext> first, Composite<ProgressBehaviourContext> second)
-                : base(Evaluate, first, second)
+            public HasMultipleOwnersChoice(Composite<ProgressBehaviourContext> match, Composite<ProgressBehaviourContext> mismatch)
+                : base(Evaluate, match, mismatch)
             {
             }
 
@@ -489,7 +489,7 @@ namespace Life.Controller.Behaviour
             {
                 ProgressProxy proxy = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>();
 
-                return proxy.c().C();
+                return proxy.c().HasConflictingOwnership();
             }
         }
 
@@ -513,7 +513,7 @@ namespace Life.Controller.Behaviour
                 {
                     // Filters the manager's list in place to the given source; later nodes read
                     // the filtered result.
-                    context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>().c().B(source);
+                    context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>().c().Reload(source);
                 }
             }
         }
@@ -535,8 +535,8 @@ namespace Life.Controller.Behaviour
                     {
                         // The callback runs whether or not adoption succeeded; the exception,
                         // possibly null, is stored on the actor for later nodes to inspect.
-                        context.BehaviourActor.a(true);
-                        context.BehaviourActor.A(exception);
+                        context.BehaviourActor.IsAvailableCloudStorage = true;
+                        context.BehaviourActor.Exception = exception;
                     }
                 });
             }
@@ -634,8 +634,8 @@ namespace Life.Controller.Behaviour
                     {
                         // The availability flag is set before the meta itself; a null meta means
                         // no cloud progress exists.
-                        context.BehaviourActor.a(null != meta);
-                        context.BehaviourActor.A(meta);
+                        context.BehaviourActor.IsAvailableCloudStorage = null != meta;
+                        context.BehaviourActor.CloudResult = meta;
 
                         // Re-ticks only after both values are stored, so the next tick sees a
                         // consistent comparison result.
@@ -665,8 +665,8 @@ namespace Life.Controller.Behaviour
                 ProgressManager manager = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>().c();
 
                 // Cloud and local lists are both taken from the same manager in one step.
-                context.BehaviourActor.A(manager.a(ProgressSource.Cloud));
-                context.BehaviourActor.a(manager.a(ProgressSource.Local));
+                context.BehaviourActor.CloudResult = manager.GetMeta(ProgressSource.Cloud);
+                context.BehaviourActor.LoadResult = manager.GetMeta(ProgressSource.Local);
             }
         }
 
@@ -708,7 +708,7 @@ namespace Life.Controller.Behaviour
                                     BehaviourTreeEvent = evnt
                                 });
                             }
-                        , context.BehaviourActor.E(), context.BehaviourActor.d());
+                        , context.BehaviourActor.LoadResult, context.BehaviourActor.CloudResult);
                     }
                 }
             }

@@ -47,7 +47,7 @@ namespace Life.Controller.Behaviour
                             // Tri-state outcome of the cloud fetch compare: true shows a source
                             // choice, false saves directly, null means not fetched yet, so the
                             // fetch runs first.
-                            return context.BehaviourActor.B();
+                            return context.BehaviourActor.IsAvailableCloudStorage;
                         },
 
                         new SwitchArgument<ProgressBehaviourContext, bool?>(true, new PrioritySelector<ProgressBehaviourContext>

@@ -25,7 +25,7 @@ namespace Life.Controller.Behaviour
       return this.controller;
     }
 
-    internal void A(IController controller)
+    internal void Reinitialize(IController controller)
     {
       this.controller = controller;
     }

@@ -241,7 +241,7 @@ namespace Life.Controller.Module
 			{
 				// The job is destroyed before it is removed from the list, so a FireEvent in
 				// between can still schedule onto a dying job.
-				thisJob.Destroy(false);
+				thisJob.CanRun = false;
 
 				lock (this.jobList)
 				{

@@ -139,7 +139,7 @@ namespace Life.Controller.Module
                 {
                     if (null != offerItem.Definition.BookingPrototypeDefinition)
                     {
-                        Controller controller = this.mvc.GetController();
+                        IController controller = this.mvc.GetController();
                         PlayerBookNotification localNotification = new PlayerBookNotification {
                             Amount = offerItem.Definition.BookingPrototypeAmount,
                             DefinitionId = offerItem.Definition.BookingPrototypeDefinition.DefinitionId

@@ -82,7 +82,7 @@ namespace Life.Controller.Module
     {
       get
       {
-        return mvc.ModelHandler [userProxyName] as IUserProxy;
+        return mvc.ModelHandler.RetrieveModelProxy(userProxyName) as IUserProxy;
       }
     }
 
@@ -133,7 +133,7 @@ namespace Life.Controller.Module
       {
         // With no user proxy, repositoryItem stays null; the item then counts as new, and no
         // previous position is recorded.
-        repositoryItem = UserProxy.Logon.Repositories.FirstOrDefault (x => x.Contains (tileObjectItem));
+        repositoryItem = UserProxy.ItemManager.D ().FirstOrDefault (x => x.Contains (tileObjectItem));
       }
 
       // An explicit playfield wins over the repository found for the item; if neither gives a
@@ -149,7 +149,7 @@ namespace Life.Controller.Module
       {
         // TryChangePosition is given playfieldItem as passed, which can be null even when
         // p_Playfield was taken from the repository.
-        bool changedPosition = tileObjectItem.TryChangePosition (playfieldItem, positionTileX, positionTileZ);
+        bool changedPosition = tileObjectItem.b (playfieldItem, positionTileX, positionTileZ);
         if (changedPosition)
         {
           int? p_PrevTileX = null;
@@ -160,14 +160,14 @@ namespace Life.Controller.Module
           // restore or compare it; it stays null for items that were in no repository.
           if (null != repositoryItem)
           {
-            p_PrevTileX = tileObjectItem.TileX;
-            p_PrevTileZ = tileObjectItem.TileZ;
-            p_PrevRotation = tileObjectItem.Rotation;
+            p_PrevTileX = tileObjectItem.h ();
+            p_PrevTileZ = tileObjectItem.i ();
+            p_PrevRotation = tileObjectItem.g ();
           }
 
-          tileObjectItem.SetPositionX (positionTileX);
-          tileObjectItem.SetPositionZ (positionTileZ);
-          tileObjectItem.SetRotation (rotation);
+          tileObjectItem.a (positionTileX);
+          tileObjectItem.b (positionTileZ);
+          tileObjectItem.a (rotation);
 
           // IF the playfield of the tile object is different than its repositories playfield
           // changed its repository first.
@@ -182,7 +182,7 @@ namespace Life.Controller.Module
 
           // The revision is raised once per successful move, before the proxy records it.
           tileObjectItem.SetRevision (tileObjectItem.Revision + 1);
-          PlayfieldProxy.AddTileObject (p_Playfield, tileObjectItem, replaceItem, repositoryItem, p_PrevTileX, p_PrevTileZ, p_PrevRotation);
+          PlayfieldProxy.A (p_Playfield, tileObjectItem, replaceItem, repositoryItem, p_PrevTileX, p_PrevTileZ, p_PrevRotation);
  
         } else
         {
@@ -257,7 +257,7 @@ namespace Life.Controller.Module
 
                   // Create the new TileObject from the Offer as on TileObject.Placing
                   this.TileObjectStoreTrustAccount (tileObjectItem, offerItem);
-                  this.TileObjectImport (tileObjectItem, playfieldItem, replaceTileObject.TileX, replaceTileObject.TileZ, replaceTileObject.Rotation, replaceTileObject);
+                  this.TileObjectImport (tileObjectItem, playfieldItem, replaceTileObject.h (), replaceTileObject.i (), replaceTileObject.g (), replaceTileObject);
 
                   created = tileObjectItem;
                 }
@@ -345,7 +345,7 @@ namespace Life.Controller.Module
 
       if (UserProxy != null)
       {
-        foreach (var playfield in UserProxy.Logon.Playfields)
+        foreach (var playfield in UserProxy.ItemManager.g ())
         {
           foreach (var item in playfield.Items)
           {
@@ -576,7 +576,7 @@ namespace Life.Controller.Module
     internal void TileObjectOfferBehaviour (PlayfieldZoneItem playfieldZoneItem)
     {
       PlayfieldZoneBehaviourBase behaviour = new PlayfieldZoneDefaultBehaviour ();
-      behaviour.Reinitialize (this.mvc.GetController());
+      behaviour.Controller = this.mvc.GetController();
       this.mvc.GetController().SendNotification (new BehaviourRegisterPlayfieldZoneNotification {
         PlayfieldZoneItem = playfieldZoneItem,
         Behaviour = behaviour

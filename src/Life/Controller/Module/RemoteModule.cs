@@ -528,14 +528,14 @@ namespace Life.Controller.Module
                     {
                         foreach (var pendingAsset in bookingAssets)
                         {
-                            if (!this.sessionNonces.Contains(pendingAsset.aE))
+                            if (!this.sessionNonces.Contains(pendingAsset.NotificationCode))
                             {
-                                this.sessionNonces.Add(pendingAsset.aE);
+                                this.sessionNonces.Add(pendingAsset.NotificationCode);
                                 // The asset is marked as seen even when no player is present, so
                                 // it is not granted later.
-                                if (this.A().a() != null)
+                                if (this.A().TransactionManager != null)
                                 {
-                                    this.A().a().A(za.bhw.RH(), pendingAsset.ad, pendingAsset.aD);
+                                    this.A().TransactionManager.Set(za.bhw.RH(), pendingAsset.ClaimCode, pendingAsset.BookingId);
                                     this.mvc.GetController().SendNotification(new PlayerHandleTransactionsNotification
                                     {
                                         TransactionGroup = za.bhw.RH()
@@ -609,16 +609,16 @@ namespace Life.Controller.Module
                     {
                         foreach (var pendingAsset in bookingAssets)
                         {
-                            if (!this.sessionNonces.Contains(pendingAsset.aE))
+                            if (!this.sessionNonces.Contains(pendingAsset.NotificationCode))
                             {
-                                this.sessionNonces.Add(pendingAsset.aE);
+                                this.sessionNonces.Add(pendingAsset.NotificationCode);
                                 // Unlike the support code path, this does not check for a player
                                 // first.
-                                this.A().a().A(za.bhw.Ri(), pendingAsset.ad, pendingAsset.aD);
+                                this.A().TransactionManager.Set(za.bhw.Ri(), pendingAsset.ClaimCode, pendingAsset.BookingId);
                                 this.mvc.GetController().SendNotification(new PlayerHandleTransactionsNotification
                                 {
                                     TransactionGroup = za.bhw.Ri(),
-                                    ExpirationTick = pendingAsset.b(),
+                                    ExpirationTick = pendingAsset.Expire,
                                     SkipProgressScore = true
                                 });
                             }
@@ -676,7 +676,7 @@ namespace Life.Controller.Module
                     sessionAsset = this.jsonHandler.Deserialize<SessionAsset>(content);
                     // Account id is passed as null so the stored account is kept; only contact id
                     // and country are updated.
-                    this.SwitchAccount(null, sessionAsset.aj, sessionAsset.aK);
+                    this.SwitchAccount(null, sessionAsset.ClientId, sessionAsset.RegionCode);
                     result = RemoteResult.OK;
                 }
             }
@@ -744,14 +744,14 @@ namespace Life.Controller.Module
                     args.RaiseExceptionIfNecessary();
                     content = args.Response.Content;
                     connectAsset = this.jsonHandler.Deserialize<Life.Model.Remote.AccountConnectAsset>(content);
-                    var network = connectAsset.aB;
+                    var network = connectAsset.Network;
                     switch (args.Response.StatusCode)
                     {
                         case HttpStatusCode.OK:
-                            var accountId = connectAsset.ab;
-                            var connectAction = connectAsset.ac;
+                            var accountId = connectAsset.AccountId;
+                            var connectAction = connectAsset.Action;
                             var connectConnected = za.bhw.RK() == connectAction;
-                            if (connectAsset.aa)
+                            if (connectAsset.Result)
                             {
                                 if (connectConnected)
                                 {

@@ -48,6 +48,10 @@ namespace Life.Model.Data
 
         internal DefinitionManager B() { return Manager; }
 
+        internal DefinitionManager Group { get { return Manager; } }
+
+        internal DefinitionManager GetEntityDefinitionGroup() { return Manager; }
+
         internal uint X { get { return Id; } }
 
         internal Family y { get { return Family; } }

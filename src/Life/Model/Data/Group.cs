@@ -114,6 +114,14 @@ namespace Life.Model.Data
 
         public T A(uint id) { return this[id]; }
 
+        public T GetDefinition(uint id) { return this[id]; }
+
+        public T Get(uint id) { return this[id]; }
+
+        public ICollection<T> GetAll() { return Entries; }
+
+        internal void Add(T definition) { A(definition); }
+
         public T this[uint id]
         {
             get

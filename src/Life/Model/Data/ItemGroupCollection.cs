@@ -343,7 +343,7 @@ namespace Life.Model.Data
                     }
                     catch
                     {
-                        Log.Severe(new StackTrace(), "Failed to move: isn't not compatible. Instance ID: " + instanceId + ". Archivable Type: " + typeof(T0));
+                        Log.Severe(new StackTrace().ToString(), "Failed to move: isn't not compatible. Instance ID: " + instanceId + ". Archivable Type: " + typeof(T0));
                     }
                 }
             }

@@ -54,13 +54,13 @@ namespace Life.Model.Data
 		public static bool TryGetQuestIsRunning(RequirementDefinition o, IEnumerable<RootItem> items, long startTime, out long result)
 		{
 			result = 0L;
-			if ((PropertyID)o.PropertyID != PropertyID.QuestIsRunning)
+			if ((PropertyID)o.ObservePropertyId != PropertyID.QuestIsRunning)
 			{
 				return false;
 			}
-			// A quest counts only while running, never finished, with nothing left to destroy, not
-			// yet rewarded, and meeting its limit requirements; startTime plays no part here.
-			result = items.OfType<QuestItem>().Count((QuestItem item) => item.IsRunning && item.LastFinishedTime <= 0L && item.RemainingDestructionAmount <= 0L && item.IsRewarded == false && item.HasRequirementsForLimits(item.OwnerItem));
+			// A quest counts only while started, never finished and without a result; startTime
+			// plays no part here.
+			result = items.OfType<QuestItem>().Count((QuestItem item) => item.IsPendingForStart() && item.QuestTimeFinished <= 0L && !item.QuestResult.HasValue);
 			return true;
 		}
 
@@ -68,98 +68,98 @@ namespace Life.Model.Data
 		/// Each case casts every item to one concrete type, so items must hold only that type or an
 		/// InvalidCastException is thrown.
 		/// </summary>
-		public static long GetValue(RequirementDefinition o, IEnumerable<RootItem> items, long startTime = long.MinValue)
+		public static long GetAmount(RequirementDefinition o, IEnumerable<RootItem> items, long startTime = long.MinValue)
 		{
 			long result = 0L;
 			// Sum cases add up stored counters and ignore startTime; the time cases count items
 			// whose timestamp is set and not older than startTime.
-			switch ((PropertyID)o.PropertyID)
+			switch ((PropertyID)o.ObservePropertyId)
 			{
 			case PropertyID.StockPeakAmount:
-				result = items.Sum((RootItem item) => ((ResourceItem)item).PeakValue);
+				result = items.Sum((RootItem item) => ((ResourceItem)item).StockPeakAmount);
 				break;
 			case PropertyID.ProduceRewardedCount:
-				result = items.Sum((RootItem item) => ((HarvestBuildingItem)item).RewardedProducingCount);
+				result = items.Sum((RootItem item) => ((HarvestBuildingItem)item).cC);
 				break;
 			case PropertyID.RepairTimeFinishedCount:
-				result = items.Sum((RootItem item) => ((TileObjectItem)item).RepairTimeFinishedCount);
+				result = items.Sum((RootItem item) => ((TileObjectItem)item).Ci);
 				break;
 			case PropertyID.PlacedOnPlayfieldCount:
-				result = items.Sum((RootItem item) => ((TileObjectItem)item).PlacedOnPlayfieldCount);
+				result = items.Sum((RootItem item) => ((TileObjectItem)item).CJ);
 				break;
 			case PropertyID.ProduceBoostedCount:
-				result = items.Sum((RootItem item) => ((HarvestBuildingItem)item).ProducingBoostedCount);
+				result = items.Sum((RootItem item) => ((HarvestBuildingItem)item).cD);
 				break;
 			case PropertyID.ConstructBoostedCount:
-				result = items.Sum((RootItem item) => ((TileObjectItem)item).ConstructingBoostedCount);
+				result = items.Sum((RootItem item) => ((TileObjectItem)item).Ck);
 				break;
 			case PropertyID.DestructBoostedCount:
-				result = items.Sum((RootItem item) => ((TileObjectItem)item).DestructingBoostedCount);
+				result = items.Sum((RootItem item) => ((TileObjectItem)item).CL);
 				break;
 			case PropertyID.RepairBoostedCount:
-				result = items.Sum((RootItem item) => ((HarvestBuildingItem)item).RepairingBoostedCount);
+				result = items.Sum((RootItem item) => ((HarvestBuildingItem)item).cd);
 				break;
 			case PropertyID.ConstructInitialTimeFinished:
 				// A zero time means the event never happened, so it is skipped even when startTime
 				// is long.MinValue. Example: times 0, 50, 120 with startTime 100 give 1.
-				result = items.Select((RootItem item) => ((TileObjectItem)item).InitialParentedLastConstructingFinishedTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((TileObjectItem)item).Cl).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.ConstructVanillaTimeFinished:
-				result = items.Select((RootItem item) => ((TileObjectItem)item).VanillaConstructingFinishedTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((TileObjectItem)item).CM).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.StockTotalIncreasedAmount:
-				result = items.Sum((RootItem item) => ((ResourceItem)item).TotalIncreased);
+				result = items.Sum((RootItem item) => ((ResourceItem)item).StockTotalIncreasedAmount);
 				break;
 			case PropertyID.StockTotalDecreasedAmount:
-				result = items.Sum((RootItem item) => ((ResourceItem)item).TotalDecreased);
+				result = items.Sum((RootItem item) => ((ResourceItem)item).StockTotalDecreasedAmount);
 				break;
 			case PropertyID.DestructStartRewarded:
-				result = items.Select((RootItem item) => ((TileObjectItem)item).DestructingStartedRewardTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((TileObjectItem)item).CH).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.RepairStartRewarded:
-				result = items.Select((RootItem item) => ((HarvestBuildingItem)item).RepairingStartedRewardTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((HarvestBuildingItem)item).Cz).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.ConstructTimeFinished:
-				result = items.Select((RootItem item) => ((TileObjectItem)item).ConstructingFinishedTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((TileObjectItem)item).Ch).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.RepairTimeFinished:
-				result = items.Select((RootItem item) => ((HarvestBuildingItem)item).RepairingFinishedTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((HarvestBuildingItem)item).ca).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.QuestFinishedCount:
-				result = items.Sum((RootItem item) => ((QuestItem)item).FinishedCount);
+				result = items.Sum((RootItem item) => ((QuestItem)item).QuestFinishedCount);
 				break;
 			case PropertyID.QuestTimeStart:
-				result = items.Select((RootItem item) => ((QuestItem)item).StartedLastTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((QuestItem)item).QuestTimeStart).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.DestructTimeFinished:
-				result = items.Select((RootItem item) => ((TileObjectItem)item).DestructingFinishedTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((TileObjectItem)item).Cj).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.ProducePartialRewardedCount:
-				result = items.Sum((RootItem item) => ((HarvestBuildingItem)item).RewardedPartialProducingCount);
+				result = items.Sum((RootItem item) => ((HarvestBuildingItem)item).cc);
 				break;
 			case PropertyID.ProduceBoosted:
-				result = items.Select((RootItem item) => ((HarvestBuildingItem)item).ProducingBoostedTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((HarvestBuildingItem)item).cE).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.UnlockRewarded:
-				result = items.Select((RootItem item) => ((PlayfieldZoneItem)item).FirstTimeEntered).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((PlayfieldZoneItem)item).UnlockRewarded).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.ProduceRewardedSinceRepairCount:
-				result = items.Sum((RootItem item) => ((HarvestBuildingItem)item).RewardedProducingSinceRepairingCount);
+				result = items.Sum((RootItem item) => ((HarvestBuildingItem)item).ce);
 				break;
 			case PropertyID.QuestTimeFinished:
-				result = items.Select((RootItem item) => ((QuestItem)item).LastFinishedTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((QuestItem)item).QuestTimeFinished).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.ProduceRewarded:
-				result = items.Select((RootItem item) => ((HarvestBuildingItem)item).ProducingRewardedUnload1Time).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((HarvestBuildingItem)item).cb).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.ConstructStartRewarded:
-				result = items.Select((RootItem item) => ((TileObjectItem)item).ConstructingStartedRewardTime).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((TileObjectItem)item).CG).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.QuestFirstStartRewarded:
-				result = items.Select((RootItem item) => ((QuestItem)item).FirstTimeStarted).Where((long time) => time != 0L && time >= startTime).Count();
+				result = items.Select((RootItem item) => ((QuestItem)item).QuestFirstStartRewarded).Where((long time) => time != 0L && time >= startTime).Count();
 				break;
 			case PropertyID.DemandExecutedCount:
-				result = items.Sum((RootItem item) => ((DemandItem)item).TotalCount);
+				result = items.Sum((RootItem item) => ((DemandItem)item).ExecutedCount);
 				break;
 			// Any id without a case here, including Zero, falls through to the running-quest
 			// check.
@@ -168,7 +168,7 @@ namespace Life.Model.Data
 				{
 					// An id with no evaluation marks the requirement as not fulfilled and returns
 					// 0.
-					o.IsFulfilled = false;
+					o.OptimalFit = false;
 				}
 				break;
 			}

@@ -9,7 +9,7 @@ namespace Life.Unity.Application
 		/// Always returns the Android context; on other platforms its methods fall back to the base
 		/// class or return empty values.
 		/// </summary>
-		public static IApplicationContext A()
+		public static IApplicationContext Create()
 		{
 			return new UnityAndroidContext();
 		}

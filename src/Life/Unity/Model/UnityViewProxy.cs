@@ -72,7 +72,7 @@ namespace Life.Unity.Model
             base.OnRegister();
 
             // Load resources
-            foreach (var resourceDefinition in base.RepresentationManager.Definitions.ResourceDatabase.GetAll())
+            foreach (var resourceDefinition in this.RepresentationManager.Definitions.ResourceDatabase.GetAll())
             {
                 this.ResourceDefinition_PropertyChanged(resourceDefinition);
             }
@@ -89,22 +89,21 @@ namespace Life.Unity.Model
             base.OnRemove();
         }
 
-        public override void UpdateData()
+        public void UpdateData()
         {
             // Load resources
-            foreach (var resourceDefinition in base.RepresentationManager.Definitions.ResourceDatabase.GetAll())
+            foreach (var resourceDefinition in this.RepresentationManager.Definitions.ResourceDatabase.GetAll())
             {
                 ResourceDefinition_PropertyChanged(resourceDefinition);
             }
 
-            base.UpdateData();
         }
 
         internal void HandleTimeUpdate(float time)
         {
         }
 
-        protected override void ResourceItem_PropertyChanged(ItemManager.NotifyEventArgs args)
+        protected override void A(ItemManager.NotifyEventArgs args)
         {
             // Only stock amount changes on resource items reach the display. The value must be a
             // boxed long, or the unboxing cast throws.
@@ -112,11 +111,11 @@ namespace Life.Unity.Model
                 ResourceDefinition_PropertyChanged(args.SourceItem.Value as ResourceDefinition, (long)args.Value);
         }
 
-        protected override void HouseItem_PropertyChanged(ItemManager.NotifyEventArgs args)
+        protected override void a(ItemManager.NotifyEventArgs args)
         {
         }
 
-        protected override void BuildingItem_PropertyChanged(ItemManager.NotifyEventArgs args)
+        protected override void B(ItemManager.NotifyEventArgs args)
         {
         }
 
@@ -127,8 +126,8 @@ namespace Life.Unity.Model
                 return;
 
             // If either manager is not set, the alias is not written.
-            if (base.CameraManager != null && SettingManager != null)
-                base.CameraManager.Attributes.SetAttribute(Unity3dAttribute.UserAlias.GetKeyName(), SettingManager.GetValue(Setting.ContactId) as string);
+            if (this.CameraManager != null && SettingManager != null)
+                this.CameraManager.Attributes.SetAttribute(Unity3dAttribute.UserAlias.GetKeyName(), SettingManager.GetValue(Setting.ContactId) as string);
         }
 
         void ResourceDefinition_PropertyChanged(ResourceDefinition definition, long? amount = null)
@@ -139,12 +138,12 @@ namespace Life.Unity.Model
 
             // A null amount means "read the current count"; change events pass the new amount, so
             // no lookup is made.
-            long count = amount == null ? base.RepresentationManager.ResourceManager.GetCount(definition) : amount.Value;
+            long count = amount == null ? this.RepresentationManager.ResourceManager.GetCount(definition) : amount.Value;
             // For example, a GuiResourceKeyName of "Wood" gives the key MATERIAL_DICTIONARY_KEY
             // followed by "Wood".
             string targetKey = Unity3dMaterial.MATERIAL_DICTIONARY_KEY + definition.GuiResourceKeyName;
 
-            base.CameraManager.Attributes.SetAttribute(targetKey, count);
+            this.CameraManager.Attributes.SetAttribute(targetKey, count);
         }
     }
 }

@@ -206,12 +206,12 @@ namespace Life.Unity.Model
 			return null;
 		}
 
-		protected override void OnUpdateParent(UnityWindowElement newParent)
+		protected override void SetParent(UnityWindowElement newParent)
 		{
 			// The manager is captured before the base update, which may replace Manager. Both the
 			// old and new managers then get HierarchyChanged.
 			UnityWindowManager unityWindowManager = Manager;
-			base.OnUpdateParent(newParent);
+			base.SetParent(newParent);
 			// Detached: only the previous manager is notified.
 			if (newParent == null)
 			{

@@ -17,7 +17,7 @@ namespace Life.Unity.View
 	public sealed partial class HalloweenEventMediator : UnityMediator<HalloweenEventMediator>
 	{
 		/// <summary>
-		/// Builds the view component for this mediator; it is only invoked in Mediate, so
+		/// Builds the view component for this mediator; it is only invoked in OnRegister, so
 		/// viewComponent stays null and notifications are ignored until then.
 		/// </summary>
 		private readonly Func<IUnityModuleMediator, UnityHalloweenEventViewComponent> citizenComponentDelegate;
@@ -68,7 +68,7 @@ namespace Life.Unity.View
 		}
 
 		/// <summary>
-		/// Nothing is handled before Mediate creates the view component, or after the event has
+		/// Nothing is handled before OnRegister creates the view component, or after the event has
 		/// finished and the component was set to null.
 		/// </summary>
 		public override void HandleNotification(IViewNotification notification)

@@ -22,7 +22,7 @@ namespace Life.Unity.View
 
       public override void RegisterNotificationInterests()
       {
-         // Only these two notification kinds reach HandleViewNotification.
+         // Only these two notification kinds reach HandleNotification.
          GetView().RegisterMediator(this, CustomNotificationBase<IngameEffectOneShotItemNotification>.ID, CustomNotificationBase<UnityDisplayObjectChangedNotification>.ID);
       }
 
@@ -43,15 +43,15 @@ namespace Life.Unity.View
 
       public override void OnRegister()
       {
-          // Ties the view component's per-frame update to the handler; B removes the same
+          // Ties the view component's per-frame update to the handler; OnRemove removes the same
           // callback, so the two must stay paired.
           updateHandler.A(new UpdateHandler.UpdateCallback(viewComponent.A));
-          this.OnRender();
+          this.Loaded();
       }
 
       public override void OnRemove()
       {
-          // Undoes the subscription made in PreRegister.
+          // Undoes the subscription made in OnRegister.
           updateHandler.a(new UpdateHandler.UpdateCallback(viewComponent.A));
       }
 

@@ -95,14 +95,14 @@ namespace Life.Unity.View
 		public override void OnRegister()
 		{
 			this.citizenComponent = this.citizenComponentDelegate(this);
-			// The component gets frame updates from registration until OnRemoved takes the same
+			// The component gets frame updates from registration until OnRemove takes the same
 			// method off.
 			this.updateHandler.AddUpdateCallback(this.citizenComponent.OnUpdate);
 			
-			this.behaviour.SetMediator(this);
+			this.behaviour.Mediator = this;
 			// The tree executer needs the mediator set on the behaviour first, as its nodes call
 			// back into this mediator.
-			this.treeExecuter = new QueuedTreeExecuter(new TreeExecuter(this.behaviour.GetRootNode()), this.OnTickFinished);
+			this.treeExecuter = new QueuedTreeExecuter(new TreeExecuter(this.behaviour.BehaviourTree()), this.OnTickFinished);
 			
 			base.OnRegister();
 		}

@@ -44,7 +44,7 @@ namespace Life.Unity.View
 
         public override void RegisterNotificationInterests()
         {
-            this.GetFacadeInternal().RegisterObserver(
+            this.GetView().RegisterMediator(
                 this,
                 ViewStartedNotification.ID,
                 CharacterCreatedNotification.ID,
@@ -71,9 +71,9 @@ namespace Life.Unity.View
             // FinishedCallback resets the tree when it stops running, so it can react to later
             // events again.
             this.treeExecuter = new QueuedTreeExecuter(
-                new TreeExecuter(this.behaviour.Root),
+                new TreeExecuter(this.behaviour.BehaviourTree()),
                 this.FinishedCallback);
-            this.SetRegistered();
+            this.Loaded();
         }
 
         public void AddStoryEntity(QuestItem item, CharacterItem citizenOfferReceiver)
@@ -88,7 +88,7 @@ namespace Life.Unity.View
                     citizenOfferReceiver);
 
                 var executer =
-                    new QueuedTreeExecuter(new TreeExecuter(behaviour.Root), this.FinishedCallback);
+                    new QueuedTreeExecuter(new TreeExecuter(behaviour.BehaviourTree()), this.FinishedCallback);
                 this.storyEntityTrees.Add(item, executer);
                 // A new entity tree gets an InitializeEvent before it receives any notification.
                 executer.UpdateBehaviour(new InitializeEvent());

@@ -49,7 +49,7 @@ namespace Life.Unity.View
 
         public override void RegisterNotificationInterests()
         {
-            this.GetFacadeInternal().RegisterObserver(
+            this.GetView().RegisterMediator(
                 this,
                 ViewStartedNotification.ID,
                 UserUpdateItemValueNotification.ID,
@@ -90,7 +90,7 @@ namespace Life.Unity.View
             // Unlike the story mediator, this main tree is sent an InitializeEvent as soon as it
             // is registered.
             this.treeExecuter.UpdateBehaviour(new InitializeEvent());
-            this.SetRegistered();
+            this.Loaded();
         }
 
         public override void OnRemove()
@@ -130,7 +130,7 @@ namespace Life.Unity.View
             CitizenTaskEntityBehaviourBase behaviour = this.taskEntityDelegate.Invoke(this, args.Task);
 
             var executer =
-                new QueuedTreeExecuter(new TreeExecuter(behaviour.Root), this.FinishedCallback);
+                new QueuedTreeExecuter(new TreeExecuter(behaviour.BehaviourTree()), this.FinishedCallback);
             // Trees are keyed by the task's receiving citizen; a second task for the same citizen
             // throws while the first tree is still registered.
             this.taskEntityTrees.Add(args.Task.CitizenOfferReceiver, executer);

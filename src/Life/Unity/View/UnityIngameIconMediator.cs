@@ -58,7 +58,7 @@ namespace Life.Unity.View
 			behaviour.Initialize(ingameIconViewComponent);
 			// The tree is created only after behaviour.Initialize has received the view component,
 			// so the tree can rely on that component.
-			treeExecuter = new Common.Tree.QueuedTreeExecuter(new Common.Tree.TreeExecuter(behaviour.CreateTree()), HandleOnTickFinished);
+			treeExecuter = new Common.Tree.QueuedTreeExecuter(new Common.Tree.TreeExecuter(behaviour.BehaviourTree()), HandleOnTickFinished);
 			SubscribeGuiEvents();
 		}
 		

@@ -19,7 +19,7 @@ namespace Life.Unity.View
 		public void Dispose()
 		{}
 
-		public void A(string title, string message)
+		public void Show(string title, string message)
 		{
 		}
 

@@ -25,7 +25,7 @@ namespace Life.Unity.View
 			} catch (NullReferenceException nullReferenceException) {}
 		}
 
-		public void A(string title, string message)
+		public void Show(string title, string message)
 		{
 			#pragma warning disable
 			// Each call adds one more subscription. Only a remind-later event or Dispose removes

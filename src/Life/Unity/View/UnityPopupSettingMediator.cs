@@ -58,7 +58,7 @@ namespace Life.Unity.View
         /// <inheritdoc cref="IViewMediator"/>
         public override void RegisterNotificationInterests()
         {
-            // Each of these notification IDs must be handled in Notified; an ID registered here
+            // Each of these notification IDs must be handled in HandleNotification; an ID registered here
             // but not handled there is silently ignored.
             this.GetView().RegisterMediator(this, UnityOpenPopupSettingNotification.ID, RemoteSupportRequestedNotification.ID
                     , RemoteAccountConnectedNotification.ID, UnityDefaultCustomEventNotification.ID, ViewStartedNotification.ID);
@@ -104,9 +104,9 @@ namespace Life.Unity.View
                     {
                         case ViewEventAction.Apply:
                         {
-                            // Cleanup runs before the shutdown request, so the view is released
+                            // OnRemove runs before the shutdown request, so the view is released
                             // and the setting listener is removed first.
-                            this.Cleanup();
+                            this.OnRemove();
 
                             // Shutdown the view
                             this.GetController().SendNotification(new UnityViewShutdownInvokeNotification());
@@ -140,7 +140,7 @@ namespace Life.Unity.View
         /// <inheritdoc cref="IMediator"/>
         public override void Initialize()
         {
-            // This subscription is removed in Cleanup. Both methods must stay paired, or the
+            // This subscription is removed in OnRemove. Both methods must stay paired, or the
             // setting manager keeps calling a stale mediator.
             this.Facade.GetSettingManager()
                        .SettingUpdated += this.HandleSettingUpdated;
@@ -292,7 +292,7 @@ namespace Life.Unity.View
                     {
                         // Unknown parameters are re-raised as a custom event owned by this
                         // mediator. An Apply coming back this way reaches the Owner check in
-                        // Notified.
+                        // HandleNotification.
                         this.GetView().NotifyObservers(new UnityDefaultCustomEventNotification
                             {
                                     Event = e.Action,

@@ -43,7 +43,7 @@ namespace Life.Unity.View
 
 		public override void HandleNotification(IViewNotification note)
 		{
-			// Notifications arriving before PreRegister builds the executer are ignored.
+			// Notifications arriving before OnRegister builds the executer are ignored.
 			if (null != treeExecuter)
 			{
 				treeExecuter.Trigger(new NotificationEvent() { Notification = note });
@@ -61,7 +61,7 @@ namespace Life.Unity.View
 
 			behaviour.Register(this);
 
-			treeExecuter = new QueuedTreeExecuter(new TreeExecuter(behaviour.Create()), OnTreeExecuterTickFinished);
+			treeExecuter = new QueuedTreeExecuter(new TreeExecuter(behaviour.AssetBehaviour), OnTreeExecuterTickFinished);
 
 			OnViewRegistered();
 		}

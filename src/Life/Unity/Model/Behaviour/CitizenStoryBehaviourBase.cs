@@ -17,7 +17,7 @@ namespace Life.Unity.Model.Behaviour
         /// <summary>
         /// Gets the tree.
         /// </summary>
-        public abstract Composite<object> Tree { get; }
+        public abstract Composite<object> BehaviourTree();
 
         /// <summary>
         /// Gets or sets the citizen story mediator.

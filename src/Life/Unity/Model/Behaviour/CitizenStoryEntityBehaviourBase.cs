@@ -24,7 +24,7 @@ namespace Life.Unity.Model.Behaviour
 		/// <summary>
 		/// Returns the root behaviour tree.
 		/// </summary>
-		public abstract Composite<object> BehaviourTree { get; }
+		public abstract Composite<object> BehaviourTree();
 
         #region Properties
 

@@ -282,7 +282,7 @@ namespace Life.Unity.Model.Behaviour
 						// UnityEngine.Random.Range with int arguments excludes the upper bound, so
 						// every index from 0 to Count-1 can be picked.
 						OfferItem offerItem = offerItems[UnityEngine.Random.Range(0, offerItems.Count)];
-						behaviour.a().A(behaviour.B().CitizenOfferReceiver as CharacterItem, offerItem, duration);
+						behaviour.a().AssembleTask(behaviour.B().CitizenOfferReceiver as CharacterItem, offerItem, duration);
 					}
 				})
 			{
@@ -313,7 +313,7 @@ namespace Life.Unity.Model.Behaviour
 			public RemoveTaskAction(CitizenTaskEntityBehaviourBase behaviour)
 				: base(delegate
 				{
-					behaviour.a().b((behaviour.B().CitizenOfferReceiver as CharacterItem));
+					behaviour.a().RemoveTaskDone((behaviour.B().CitizenOfferReceiver as CharacterItem));
 				})
 			{
 			}
@@ -471,6 +471,6 @@ namespace Life.Unity.Model.Behaviour
 		/// Subclasses build their tree from these blocks. The tree's root receives every
 		/// notification.
 		/// </summary>
-		public abstract Composite<object> A();
+		public abstract Composite<object> BehaviourTree();
 	}
 }

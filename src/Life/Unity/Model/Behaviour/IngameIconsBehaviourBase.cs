@@ -29,7 +29,7 @@ namespace Life.Unity.Model.Behaviour
       }
     }
 
-    public abstract Composite<object> Root { get; }
+    public abstract Composite<object> BehaviourTree();
 
     public class IsIngameIconsSetNotificationDecorator : Decorator
     {

@@ -17,7 +17,7 @@ namespace Life.Unity.Model.Behaviour
         /// <summary>
         /// Returns the root composite the tree executer runs for each event.
         /// </summary>
-        public abstract Composite<object> a();
+        public abstract Composite<object> AssetBehaviour { get; }
 
         protected TileObjectsOfferBehaviourBase()
         {

@@ -17,7 +17,7 @@ namespace Life.Unity.Model.Behaviour
     {
         private IView view;
 
-        public abstract Composite<object> a();
+        public abstract Composite<object> AssetBehaviour { get; }
 
         protected TileObjectsOfferItemBehaviourBase()
         {
