@@ -29,14 +29,14 @@ public partial class ApplicationViewMonoBehaviour
 	{
 		#region DialogueBase Members
 
-		public override void Show(ViewCustomDataSet unityCustomDataSet)
+		public override void Setup(ViewCustomDataSet unityCustomDataSet)
 		{
 			if (unityCustomDataSet.Contains(UnityConstants.QuestItem))
 			{
 				this.questItem = unityCustomDataSet[UnityConstants.QuestItem] as QuestItem;
 			}
 
-			base.Show(unityCustomDataSet);
+			base.Setup(unityCustomDataSet);
 		}
 
 		#endregion
@@ -77,9 +77,9 @@ public partial class ApplicationViewMonoBehaviour
 
 		#region LifeViewMonoBehaviour.DialogueBase Members
 
-		public override void Show(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Show(viewProxy);
+			base.Load(viewProxy);
 
 			// questItem comes from the custom data set or Set; Show cannot build task rows without
 			// it.
@@ -101,7 +101,7 @@ public partial class ApplicationViewMonoBehaviour
 			this.UpdateDialogueElements();
 		}
 
-		public override void Close()
+		public override void Clear()
 		{
 			if (this.TaskGrid != null)
 			{
@@ -117,12 +117,12 @@ public partial class ApplicationViewMonoBehaviour
 				this.TaskGrid.DestroyChildren();
 			}
 
-			base.Close();
+			base.Clear();
 		}
 
-		public override void Refresh(ViewEventArguments eventArgs)
+		public override void TriggerEvent(ViewEventArguments eventArgs)
 		{
-			base.Refresh(eventArgs);
+			base.TriggerEvent(eventArgs);
 			this.UpdateTasks();
 			this.UpdateDialogueElements();
 		}
@@ -246,9 +246,9 @@ public partial class ApplicationViewMonoBehaviour
 
 		#region LifeViewMonoBehaviour.DialogueBase Members
 
-		public override void Show(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Show(viewProxy);
+			base.Load(viewProxy);
 
 			this.UpdateDescription();
 			// The localized long description is split into chunks of up to 100; the first chunk is
@@ -259,14 +259,14 @@ public partial class ApplicationViewMonoBehaviour
 			this.UpdateDialogueElements();
 		}
 
-		public override void Close()
+		public override void Clear()
 		{
 			this.dialogueSequenceTags = null;
 
-			base.Close();
+			base.Clear();
 		}
 
-		public override void Refresh(ViewEventArguments eventArgs)
+		public override void TriggerEvent(ViewEventArguments eventArgs)
 		{
 			var action = eventArgs.Action;
 			switch (action)
@@ -293,13 +293,13 @@ public partial class ApplicationViewMonoBehaviour
 					}
 					else
 					{
-						base.Refresh(eventArgs);
+						base.TriggerEvent(eventArgs);
 					}
 				}
 				break;
 				default:
 				{
-					base.Refresh(eventArgs);
+					base.TriggerEvent(eventArgs);
 				}
 				break;
 			}
@@ -322,9 +322,9 @@ public partial class ApplicationViewMonoBehaviour
 
 		#region LifeViewMonoBehaviour.DialogueBase Members
 
-		public override void Show(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Show(viewProxy);
+			base.Load(viewProxy);
 
 			this.OwnerMap().Add(UnityConstants.TextTag_Description, this.task.QuestTask.LongDescription.AsI18n());
 			if (this.task.HasOffer)
@@ -440,9 +440,9 @@ public partial class ApplicationViewMonoBehaviour
 
 		#region LifeViewMonoBehaviour.DialogueBase Members
 
-		public override void Show(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Show(viewProxy);
+			base.Load(viewProxy);
 
 			this.windows.Add(this.WindowPoll);
 			this.windows.Add(this.WindowFeedbackNeutral);
@@ -452,9 +452,9 @@ public partial class ApplicationViewMonoBehaviour
 			this.ShowDialogueElements();
 		}
 
-		public override void Close()
+		public override void Clear()
 		{
-			base.Close();
+			base.Clear();
 		}
 
 		#endregion
@@ -517,9 +517,9 @@ public partial class ApplicationViewMonoBehaviour
 	{
 		#region LifeViewMonoBehaviour.DialogueBase Members
 
-		public override void Show(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Show(viewProxy);
+			base.Load(viewProxy);
 
 			this.UpdateDescription();
 			this.ShowDialogueElements();
@@ -546,9 +546,9 @@ public partial class ApplicationViewMonoBehaviour
 	{
 		#region LifeViewMonoBehaviour.DialogueBase Members
 
-		public override void Show(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Show(viewProxy);
+			base.Load(viewProxy);
 
 			this.UpdateDescription();
 			this.ShowDialogueElements();
@@ -605,13 +605,13 @@ public partial class ApplicationViewMonoBehaviour
 
 		#region LifeViewMonoBehaviour.DialogueBase Members
 
-		public override void Show(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
 			// Views are cleared before the base show so the rows, icons and particle containers
 			// added below are the only child views.
 			this.Views.Clear();
 
-			base.Show(viewProxy);
+			base.Load(viewProxy);
 
 			this.PopulateRewards();
 			this.PopulateUnlocked();
@@ -625,7 +625,7 @@ public partial class ApplicationViewMonoBehaviour
 			this.UpdateDialogueElements();
 		}
 
-		public override void Close()
+		public override void Clear()
 		{
 			var particleContainers = UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueParticleContainerBase>(this, true);
 			foreach (var particleContainer in particleContainers)
@@ -671,25 +671,25 @@ public partial class ApplicationViewMonoBehaviour
 				this.resetScrollViewHelper.Reset();
 			}
 
-			base.Close();
+			base.Clear();
 		}
 
-		public override void Show(ViewCustomDataSet unityCustomDataSet)
+		public override void Setup(ViewCustomDataSet unityCustomDataSet)
 		{
 			if (unityCustomDataSet.Contains(UnityConstants.Task))
 			{
 				this.taskDefinition = unityCustomDataSet[UnityConstants.Task] as TaskDefinition;
 			}
 
-			base.Show(unityCustomDataSet);
+			base.Setup(unityCustomDataSet);
 		}
 
 		/// <summary>
 		/// Dialogue elements are shown again after images update, so they follow image changes.
 		/// </summary>
-		protected override void UpdateImages()
+		protected override void C()
 		{
-			base.UpdateImages();
+			base.C();
 			this.ShowDialogueElements();
 		}
 

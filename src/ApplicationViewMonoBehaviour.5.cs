@@ -17,7 +17,7 @@ public partial class ApplicationViewMonoBehaviour
     public abstract partial class DialogueTileObjectIdleCraftingBase : DialogueTileObjectBase, IUnityCustomOfferItemsProcessor, IUnityProduceOfferItemsProcessor, IUnityUpgradeOfferItemsProcessor, IUnitySelectedObjectsProcessor
     {
         #region DialogueBase methods
-        public override void ClearView()
+        public override void Clear()
         {
             // Child containers are cleared before the model fields are reset and before the base
             // clears its own state.
@@ -31,7 +31,7 @@ public partial class ApplicationViewMonoBehaviour
             customOfferItems = null;
             selectedHarvestBuildingDefinition = null;
 
-            base.ClearView();
+            base.Clear();
         }
         #endregion
 
@@ -78,7 +78,7 @@ public partial class ApplicationViewMonoBehaviour
         #endregion
 
         #region DialogueBase methods
-        public override void UpdateView()
+        public override void b()
         {
             // Set the produce offer item in each apply button
             InitializeHarvestableResourceButtons();
@@ -98,7 +98,7 @@ public partial class ApplicationViewMonoBehaviour
             foreach (var levelsContainer in BuildingLevelsContainers) levelsContainer.UpdateView();
 
             // Base update runs last, after every child container has its models and has updated.
-            base.UpdateView();
+            base.b();
         }
         #endregion
 
@@ -302,12 +302,12 @@ public partial class ApplicationViewMonoBehaviour
         }
 
         #region DialogueBase methods
-        public override void SetViewProxy(UnityViewProxy viewProxy)
+        public override void Load(UnityViewProxy viewProxy)
         {
             // Pending dialogs play audio, production dialogs turn it off; set before the base
             // proxy setup.
             SetPlayAudioSource(true);
-            base.SetViewProxy(viewProxy);
+            base.Load(viewProxy);
             
             SetupProgressMeter();
 
@@ -365,13 +365,13 @@ public partial class ApplicationViewMonoBehaviour
         {
         }
 
-        public override void SetViewProxy(UnityViewProxy viewProxy)
+        public override void Load(UnityViewProxy viewProxy)
         {
             // Runs before the base proxy setup, so offers must already be set through
             // SetCustomOfferItemModels when the proxy arrives.
             SetupOfferItems();
             SetPlayAudioSource(false);
-            base.SetViewProxy(viewProxy);
+            base.Load(viewProxy);
             
             SetupProgressMeter();
 
@@ -538,11 +538,11 @@ public partial class ApplicationViewMonoBehaviour
         }
 
         #region DialogueBase methods
-        public override void SetViewProxy(UnityViewProxy viewProxy)
+        public override void Load(UnityViewProxy viewProxy)
         {
             // The base call already sets up progress and elements; they run again here after the
             // task cost containers are filled.
-            base.SetViewProxy(viewProxy);
+            base.Load(viewProxy);
 
             SetupProgressMeter();
             RefreshTaskCostContainer();
@@ -550,15 +550,15 @@ public partial class ApplicationViewMonoBehaviour
             UpdateViewElements();
         }
 
-        public override void ClearView()
+        public override void Clear()
         {
             // Clear whatever may be in our data containers
             foreach (var offerItemsContainer in UpgradeOfferItemsContainers) offerItemsContainer.ClearView();
             
-            base.ClearView();
+            base.Clear();
         }
 
-        public override void UpdateView()
+        public override void b()
         {
             // All pending Task Costs should be updated in this container
             RefreshTaskCostContainer();
@@ -566,7 +566,7 @@ public partial class ApplicationViewMonoBehaviour
             // Update views
             foreach (var offerItemsContainer in UpgradeOfferItemsContainers) offerItemsContainer.UpdateView();
 
-            base.UpdateView();
+            base.b();
         }
         #endregion
         #endregion
@@ -625,12 +625,12 @@ public partial class ApplicationViewMonoBehaviour
         }
 
         #region DialogueBase methods
-        public override void SetViewProxy(UnityViewProxy viewProxy)
+        public override void Load(UnityViewProxy viewProxy)
         {
             // Runs before the base proxy setup; repair offers have to be supplied before this call
             // or no button is bound.
             SetupOfferItems();
-            base.SetViewProxy(viewProxy);
+            base.Load(viewProxy);
            
             SetupProgressMeter();
 
@@ -720,9 +720,9 @@ public partial class ApplicationViewMonoBehaviour
         }
 
         #region DialogueBase methods
-        public override void SetViewProxy(UnityViewProxy viewProxy)
+        public override void Load(UnityViewProxy viewProxy)
         {
-            base.SetViewProxy(viewProxy);
+            base.Load(viewProxy);
 
             // Eventually get parent transform (fix for instantiating twice reward item)
             if (null == rewardItemPrefabParentTransform)
@@ -736,12 +736,12 @@ public partial class ApplicationViewMonoBehaviour
             UpdateViewElements();
         }
 
-       public override void ClearView()
+       public override void Clear()
         {
-            base.ClearView();
+            base.Clear();
         }
 
-        public override void UpdateView()
+        public override void b()
         {
             this.RefreshContent();
 
@@ -751,15 +751,15 @@ public partial class ApplicationViewMonoBehaviour
                 textLabel.TranslateText();
             };
 
-            base.UpdateView();
+            base.b();
         }
 
-        protected override void RefreshView()
+        protected override void C()
         {
             this.RefreshContent();
             this.RefreshChargeInvoice();
 
-            base.RefreshView();
+            base.C();
         }
         #endregion
 

@@ -30,9 +30,9 @@ public partial class ApplicationViewMonoBehaviour
         }
         #region View framework
 
-        public override void OnReceiveLoadedView(Life.Unity.Model.UnityViewProxy viewProxy)
+        public override void Load(Life.Unity.Model.UnityViewProxy viewProxy)
         {
-            base.OnReceiveLoadedView(viewProxy);
+            base.Load(viewProxy);
 
             // The parent is found and the template hidden only once; a missing prefab is skipped.
             if (null == rewardPrefabParentTransform && null != RewardItemPrefab)
@@ -51,9 +51,9 @@ public partial class ApplicationViewMonoBehaviour
             UpdatePlaceholders();
         }
 
-        public override void OnReceiveUnloadedView()
+        public override void Clear()
         {
-            base.OnReceiveUnloadedView();
+            base.Clear();
         }
 
         public override void OnDisable()

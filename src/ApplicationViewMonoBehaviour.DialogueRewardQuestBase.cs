@@ -19,14 +19,14 @@ public partial class ApplicationViewMonoBehaviour
         /// Shows this component with data provided by given <see cref="UnityViewProxy"/>.
         /// </summary>
         /// <param name="facade">The facade to be shown.</param>
-        public override void Show(UnityViewProxy facade)
+        public override void Load(UnityViewProxy facade)
         {
             // init submodules
             submodules.Clear();
 
             // The base Show runs after submodules is cleared, so the containers and reward items
             // registered below are the only submodules for this showing.
-            base.Show(facade);
+            base.Load(facade);
 
             // init quest container:
             foreach (var container in UnityGameObjectHelper.FindComponentsRecursively<DialogueQuestContainerBase>(gameObject, true))
@@ -64,7 +64,7 @@ public partial class ApplicationViewMonoBehaviour
         /// <summary>
         /// Closes this component and releases all resources.
         /// </summary>
-        public override void Close()
+        public override void Clear()
         {
             // destroy page items:
             foreach (var container in UnityGameObjectHelper.FindComponentsRecursively<DialogueQuestContainerBase>(gameObject, true))
@@ -99,12 +99,12 @@ public partial class ApplicationViewMonoBehaviour
                 resetScrollViewHelper.Reset();
             }
 
-            base.Close();
+            base.Clear();
         }
         
-        protected override void refreshAllInfo()
+        protected override void C()
         {
-            base.refreshAllInfo();
+            base.C();
 
             refreshIntentButton();
         }

@@ -77,7 +77,7 @@ public partial class ApplicationViewMonoBehaviour
         /// Shows this component with data provided by given <see cref="UnityViewProxy"/>.
         /// </summary>
         /// <param name="facade">The facade to be shown.</param>
-        public override void Show(UnityViewProxy facade)
+        public override void Load(UnityViewProxy facade)
         {
             // The submodules list is rebuilt on every Show, so entries from a previous showing are
             // dropped.
@@ -87,7 +87,7 @@ public partial class ApplicationViewMonoBehaviour
             // task title, description, level and time limit.
             setI18nResolve();
 
-            base.Show(facade);
+            base.Load(facade);
 
             // Rewards must be created before ShowImplementation and refreshAll so those steps
             // include the reward submodules.
@@ -99,7 +99,7 @@ public partial class ApplicationViewMonoBehaviour
         /// <summary>
         /// Closes this component and releases all resources.
         /// </summary>
-        public override void Close()
+        public override void Clear()
         {
             // destroy reward items:
             if (null != ItemsGrid)
@@ -122,10 +122,10 @@ public partial class ApplicationViewMonoBehaviour
                 resetScrollViewHelper.Reset();
             }
 
-            base.Close();
+            base.Clear();
         }
         
-        public override void OnShow(ViewCustomDataSet customData)
+        public override void Setup(ViewCustomDataSet customData)
         {
             // Each value is taken only when its key is present, so a missing key keeps the value
             // from an earlier showing.
@@ -142,12 +142,12 @@ public partial class ApplicationViewMonoBehaviour
 
             // Values are stored before the base OnShow so it runs with the current quest item and
             // task definition.
-            base.OnShow(customData);
+            base.Setup(customData);
         }
 
-        protected override void refreshAllInfo()
+        protected override void C()
         {
-            base.refreshAllInfo();
+            base.C();
 
             refreshIntentButton();
         }

@@ -83,7 +83,7 @@ public partial class ApplicationViewMonoBehaviour
         /// Shows this component with data provided by given <see cref="UnityViewProxy"/>.
         /// </summary>
         /// <param name="facade">The facade to be shown.</param>
-        public override void Show(UnityViewProxy facade)
+        public override void Load(UnityViewProxy facade)
         {
             // Scroll views are collected only once, on the first Show, and reused for every later
             // page switch.
@@ -92,7 +92,7 @@ public partial class ApplicationViewMonoBehaviour
                 resetScrollViewHelpers = UnityUIHelper.ResetScrollViewHelper.CollectScrollViews(gameObject, true);
             }
 
-            base.Show(facade);
+            base.Load(facade);
 
             // The window list is appended to on every Show and never cleared, so repeated showings
             // add the same windows again; page switching still behaves the same because each entry
@@ -133,9 +133,9 @@ public partial class ApplicationViewMonoBehaviour
         /// <summary>
         /// Closes this component and releases all resources.
         /// </summary>
-        public override void Close()
+        public override void Clear()
         {
-            base.Close();
+            base.Clear();
         }
 
         /// <summary>

@@ -33,10 +33,10 @@ public partial class ApplicationViewMonoBehaviour
         /// Shows this container and registers all submodules.
         /// </summary>
         /// <param name="facade">The facade to be shown.</param>
-        public override void Show(UnityViewProxy facade)
+        public override void Load(UnityViewProxy facade)
         {
             // Only the base Show runs here; subclasses add their own value loading.
-            base.Show(facade);
+            base.Load(facade);
         }
 
         // needed method from hierarchy

@@ -37,10 +37,10 @@ public partial class ApplicationViewMonoBehaviour
 		/// Shows this container and registers all submodules.
 		/// </summary>
 		/// <param name="facade">The facade to be shown.</param>
-		public override void Show(UnityViewProxy facade)
+		public override void Load(UnityViewProxy facade)
 		{
 			// The base Show runs first so the facade is available to ShowImplementation.
-			base.Show(facade);
+			base.Load(facade);
 
 			// execute internal helpers
 			ShowImplementation();

@@ -21,9 +21,9 @@ public partial class ApplicationViewMonoBehaviour
 		/// Shows this container and registers all submodules.
 		/// </summary>
 		/// <param name="facade">The facade to be shown.</param>
-		public override void Show(UnityViewProxy facade)
+		public override void Load(UnityViewProxy facade)
 		{
-			base.Show(facade);
+			base.Load(facade);
 
 			// The stored setting must be a string, or this cast throws.
 			string settingValue = (string)this.Facade.Settings[this.SettingItem];

@@ -33,10 +33,10 @@ public partial class ApplicationViewMonoBehaviour
         /// Shows this container and registers all submodules.
         /// </summary>
         /// <param name="facade">The facade to be shown.</param>
-        public override void Show(UnityViewProxy facade)
+        public override void Load(UnityViewProxy facade)
         {
             // The base Show runs first so that Facade is set before the settings are read.
-            base.Show(facade);
+            base.Load(facade);
 
             // Every toggle below this object takes the same stored value, which must be a bool or
             // the cast throws.

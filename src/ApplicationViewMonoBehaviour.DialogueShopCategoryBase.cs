@@ -147,9 +147,9 @@ public partial class ApplicationViewMonoBehaviour
         {
         }
 
-        public override void OnReceiveLoadedView(Life.Unity.Model.UnityViewProxy viewProxy)
+        public override void Load(Life.Unity.Model.UnityViewProxy viewProxy)
         {
-            base.OnReceiveLoadedView(viewProxy);
+            base.Load(viewProxy);
 
             // Display only records the offer, so the grid and icons are built here once the view
             // is loaded; with no offer nothing is built.
@@ -160,7 +160,7 @@ public partial class ApplicationViewMonoBehaviour
             }
         }
 
-        public override void OnReceiveUnloadedView()
+        public override void Clear()
         {
             // Resource jobs are told to stop before the charge containers they may feed are
             // destroyed.
@@ -195,7 +195,7 @@ public partial class ApplicationViewMonoBehaviour
             // exactly once.
             loadedGameObjects.Clear();
 
-            base.OnReceiveUnloadedView();
+            base.Clear();
         }
 
         /// <summary>
@@ -256,9 +256,9 @@ public partial class ApplicationViewMonoBehaviour
 
         #region LifeViewMonoBehaviour implementation
 
-        public override void OnReceiveLoadedView(Life.Unity.Model.UnityViewProxy viewProxy)
+        public override void Load(Life.Unity.Model.UnityViewProxy viewProxy)
         {
-            base.OnReceiveLoadedView(viewProxy);
+            base.Load(viewProxy);
             // The parent and scroll helper are found once and kept across reloads, as the prefab
             // stays in the same hierarchy.
             if (null == itemsParent)
@@ -275,10 +275,10 @@ public partial class ApplicationViewMonoBehaviour
             UpdatePlaceholders();
         }
 
-        public override void OnReceiveUnloadedView()
+        public override void Clear()
         {
             Clean();
-            base.OnReceiveUnloadedView();
+            base.Clear();
         }
 
         #endregion
@@ -343,9 +343,9 @@ public partial class ApplicationViewMonoBehaviour
             LoadingIndicator.SetActive(visible);
         }
 
-        protected override void OnReceivedLoadedView()
+        protected override void C()
         {
-            base.OnReceivedLoadedView();
+            base.C();
 
             DefinePlaceholders();
             UpdateGraphics();
@@ -387,16 +387,16 @@ public partial class ApplicationViewMonoBehaviour
 
         #region LifeViewMonoBehaviour implementation
 
-        public override void OnReceiveLoadedView(Life.Unity.Model.UnityViewProxy viewProxy)
+        public override void Load(Life.Unity.Model.UnityViewProxy viewProxy)
         {
-            base.OnReceiveLoadedView(viewProxy);
+            base.Load(viewProxy);
 
             UpdatePlaceholders();
         }
 
-        public override void OnReceiveUnloadedView()
+        public override void Clear()
         {
-            base.OnReceiveUnloadedView();
+            base.Clear();
 
             // Once unloaded, the item ignores Display and any late profile callback, which keeps a
             // callback arriving after unload from touching the removed view.
@@ -425,9 +425,9 @@ public partial class ApplicationViewMonoBehaviour
             }
         }
 
-        protected override void OnReceivedLoadedView()
+        protected override void C()
         {
-            base.OnReceivedLoadedView();
+            base.C();
 
             DefinePlaceholders();
 

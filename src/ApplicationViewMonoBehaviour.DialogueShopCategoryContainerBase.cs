@@ -28,9 +28,9 @@ public partial class ApplicationViewMonoBehaviour
         /// Shows this component.
         /// </summary>
         /// <param name="facade">The facade to use.</param>
-        public override void Show(UnityViewProxy facade)
+        public override void Load(UnityViewProxy facade)
         {
-            base.Show(facade);
+            base.Load(facade);
             
             // execute internal helpers
             ShowImplementation();

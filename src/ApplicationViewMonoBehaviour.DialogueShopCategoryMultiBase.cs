@@ -42,13 +42,13 @@ public partial class ApplicationViewMonoBehaviour
         /// Shows this component with data provided by given <see cref="UnityViewProxy"/>.
         /// </summary>
         /// <param name="facade">The facade to be shown.</param>
-        public override void Show(UnityViewProxy facade)
+        public override void Load(UnityViewProxy facade)
         {
             // mainCategory is set by SetVisibleItems, which therefore has to run before Show.
             this.i18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nMainCategory, I18nPlaceholderExtensions.AsI18nKey(mainCategory.i18n, null));
 
             // The base Show runs before the buttons are mapped to categories.
-            base.Show(facade);
+            base.Load(facade);
 
             // use buttons and assign events
             for (int i = 0; i < this.SubCategoriesButtons.Length; ++i)
@@ -85,7 +85,7 @@ public partial class ApplicationViewMonoBehaviour
         /// <summary>
         /// Closes this component and releases all resources.
         /// </summary>
-        public override void Close()
+        public override void Clear()
         {
             // A pending icon load is cancelled so that its callback cannot touch buttons that are
             // about to be cleared.
@@ -98,15 +98,15 @@ public partial class ApplicationViewMonoBehaviour
             this.categorySelectButtons.Clear();
             this.categoryActiveButtons.Clear();
 
-            base.Close();
+            base.Clear();
         }
 
         /// <summary>
         /// Refreshes all UI elements of this <see cref="DialogueShopCategoryBase"/> implementation.
         /// </summary>
-        protected override void refreshAllInfo()
+        protected override void C()
         {
-            base.refreshAllInfo();
+            base.C();
 
             // Icon paths follow the order of visibleCategoryDefinitions, which is also the order
             // handed to onLoadIcon for matching results back.

@@ -36,9 +36,9 @@ public partial class ApplicationViewMonoBehaviour
 
         #region LifeViewMonoBehaviour implementation
 
-        public override void OnReceiveLoadedView(UnityViewProxy viewProxy)
+        public override void Load(UnityViewProxy viewProxy)
         {
-            base.OnReceiveLoadedView(viewProxy);
+            base.Load(viewProxy);
 
             // Tile placeholders are merged into the offer set before both are cleared, so the
             // merge uses values from the last Display; after the clears both sets start empty for
@@ -107,9 +107,9 @@ public partial class ApplicationViewMonoBehaviour
         /// <summary>
         /// Make all the heavy stuff, that visually equips the dialogue, here.
         /// </summary>
-        protected override void OnReceivedLoadedView()
+        protected override void C()
         {
-            base.OnReceivedLoadedView();
+            base.C();
 
             UpdateGraphics();
         }

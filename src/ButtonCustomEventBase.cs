@@ -45,7 +45,7 @@ public partial class LifeViewMonoBehaviour
 			base.Awake();
 		}
 
-		protected override void ContentLoader_OnPreloadComplete(object sender, EventArgs e)
+		protected override void HandlePropertyChanged(object sender, EventArgs e)
 		{
 			isReady = true;
 		}

@@ -20,7 +20,7 @@ public partial class LifeViewMonoBehaviour
 			button.onClick.Add(new EventDelegate(Trigger));
 		}
 
-		protected override void ContentLoader_OnPreloadComplete(object sender, EventArgs e)
+		protected override void HandlePropertyChanged(object sender, EventArgs e)
 		{
 
 		}

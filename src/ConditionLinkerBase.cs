@@ -47,22 +47,22 @@ public partial class LifeViewMonoBehaviour
                 {
                     // RequireAll is checked by value; Default is turned into RequireAll in Awake,
                     // so RequireAny is the only path to Any.
-                    conditionMeetsCriteria = registeredConditions.All(c => true == c.State);
+                    conditionMeetsCriteria = registeredConditions.All(c => true == c.Result);
                 }
 
                 else
                 {
-                    conditionMeetsCriteria = registeredConditions.Any(c => true == c.State);
+                    conditionMeetsCriteria = registeredConditions.Any(c => true == c.Result);
                 }
 
                 if (conditionMeetsCriteria)
                 {
-                    registeredConditions.ForEach(c => c.Open());
+                    registeredConditions.ForEach(c => c.ActivateChildren());
                 }
 
                 else
                 {
-                    registeredConditions.ForEach(c => c.Close());
+                    registeredConditions.ForEach(c => c.DeactivateChildren());
                 }
             }
         }

@@ -26,9 +26,8 @@ public partial class LifeViewMonoBehaviour
             CheckLogic();
         }
 
-        public override void CheckLogic()
+        public void CheckLogic()
         {
-            base.CheckLogic();
 
             bool validated = true;
 

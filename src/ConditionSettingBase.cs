@@ -25,12 +25,8 @@ public partial class LifeViewMonoBehaviour
             CheckLogic();
         }
 
-        /// <summary>
-        /// base.CheckLogic runs before this evaluation.
-        /// </summary>
-        public override void CheckLogic()
+        public void CheckLogic()
         {
-            base.CheckLogic();
 
             bool validation = false;
 

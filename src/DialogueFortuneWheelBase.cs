@@ -113,9 +113,9 @@ public class DialogueFortuneWheelBase : DialogueBase
 
     #region Event handling
 
-    public override void Bind(UnityViewProxy viewProxy)
+    public override void Load(UnityViewProxy viewProxy)
     {
-        base.Bind(viewProxy);
+        base.Load(viewProxy);
 
         if (dragItem != null)
         {
@@ -142,7 +142,7 @@ public class DialogueFortuneWheelBase : DialogueBase
         InitializeChildDialogueBases();
     }
 
-    public override void Unbind()
+    public override void Clear()
     {
         if (dragItem != null)
         {
@@ -166,7 +166,7 @@ public class DialogueFortuneWheelBase : DialogueBase
 
         allLoaded = false;
 
-        base.Unbind();
+        base.Clear();
     }
 
     protected override void Start()
@@ -230,7 +230,7 @@ public class DialogueFortuneWheelBase : DialogueBase
         base.OnDisable();
     }
 
-    public override void SetDataSource(ViewCustomDataSet dataSet)
+    public override void Setup(ViewCustomDataSet dataSet)
     {
         if (dataSet.Contains(Constants.ViewCustomData.ViewProxyLabel) &&
             dataSet[Constants.ViewCustomData.ViewProxyLabel] is FortuneWheelBridge)

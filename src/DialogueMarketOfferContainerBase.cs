@@ -27,9 +27,9 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         private bool isDirty = true;
 
-        public override void SetProxy(UnityViewProxy proxy)
+        public override void Load(UnityViewProxy proxy)
         {
-            base.SetProxy(proxy);
+            base.Load(proxy);
             this.ResetLabel();
             this.RefreshDialogue();
         }
@@ -38,7 +38,7 @@ public partial class ApplicationViewMonoBehaviour
         /// Spawned charge instances are destroyed and both caches cleared, so a reused view starts
         /// with no stale entries.
         /// </summary>
-        public override void CleanupDefaultView()
+        public override void Clear()
         {
             this.marketOffer = null;
             foreach (ApplicationViewMonoBehaviour.DialogueMarketOfferRewardsContainerBase rewardContainer in this.RewardContainers)
@@ -51,24 +51,24 @@ public partial class ApplicationViewMonoBehaviour
             }
             this.chargeDefinitionDialogueInstances.Clear();
             this.dialogueByChargeDefinition.Clear();
-            base.CleanupDefaultView();
+            base.Clear();
         }
 
-        public override void UpdateDefaultView()
+        public override void b()
         {
             this.DialogueDirty();
             foreach (LifeViewMonoBehaviour.WidgetLabelBase widget in UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(this, true))
             {
                 widget.ResetLabel();
             }
-            base.UpdateDefaultView();
+            base.b();
         }
 
-        protected override void UpdateDialogue()
+        protected override void C()
         {
             this.DialogueDirty();
             this.UpdateAndSetDialogueLabel();
-            base.UpdateDialogue();
+            base.C();
         }
 
         /// <summary>

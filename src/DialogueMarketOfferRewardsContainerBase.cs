@@ -24,17 +24,17 @@ public partial class ApplicationViewMonoBehaviour
         private Dictionary<RootDefinition, GameObject> dialogueByRewardDefinition = new Dictionary<RootDefinition, GameObject>();
         private bool isDirty = true;
 
-        public override void SetProxy(UnityViewProxy proxy)
+        public override void Load(UnityViewProxy proxy)
         {
             // Prefabs are hidden before the base proxy setup, so the templates themselves never
             // appear as entries.
             this.PrepareDialogue();
-            base.SetProxy(proxy);
+            base.Load(proxy);
             this.ResetLabel();
             this.RefreshDialogue();
         }
 
-        public override void CleanupDefaultView()
+        public override void Clear()
         {
             this.marketOffer = null;
             foreach (GameObject offeredDefinitionDialogueInstance in this.offeredDefinitionDialogueInstances)
@@ -49,10 +49,10 @@ public partial class ApplicationViewMonoBehaviour
             this.rewardDefinitionDialogueInstances.Clear();
             this.dialogueByOfferedDefinition.Clear();
             this.dialogueByRewardDefinition.Clear();
-            base.CleanupDefaultView();
+            base.Clear();
         }
 
-        public override void UpdateDefaultView()
+        public override void b()
         {
             this.DialogueDirty();
             foreach (LifeViewMonoBehaviour.WidgetLabelBase widget in
@@ -62,14 +62,14 @@ public partial class ApplicationViewMonoBehaviour
             {
                 widget.ResetLabel();
             }
-            base.UpdateDefaultView();
+            base.b();
         }
 
-        protected override void UpdateDialogue()
+        protected override void C()
         {
             this.DialogueDirty();
             this.UpdateAndSetDialogueLabel();
-            base.UpdateDialogue();
+            base.C();
         }
 
         /// <summary>

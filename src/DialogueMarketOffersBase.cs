@@ -25,9 +25,9 @@ public partial class ApplicationViewMonoBehaviour
         /// The selected-offer container is queued so it is initialized along with this dialogue's
         /// proxy setup.
         /// </summary>
-        public override void SetProxy(UnityViewProxy proxy)
+        public override void Load(UnityViewProxy proxy)
         {
-            base.SetProxy(proxy);
+            base.Load(proxy);
             this.ProcessDefinition();
             this.PrepareDialogue();
             if (null != this.SelectedOfferContainer)
@@ -37,7 +37,7 @@ public partial class ApplicationViewMonoBehaviour
             this.RefreshDialogue();
         }
 
-        public override void UpdateDefaultView()
+        public override void b()
         {
             this.PrepareDialogue();
             // Only labels passing IsNonLocLabel are reset here.
@@ -49,14 +49,14 @@ public partial class ApplicationViewMonoBehaviour
                 widget.ResetLabel();
             }
 
-            base.UpdateDefaultView();
+            base.b();
         }
 
         /// <summary>
         /// Spawned offer containers are cleaned before they are destroyed, and the selected
         /// container is cleaned but kept, since it is not in the spawned list.
         /// </summary>
-        public override void CleanupDefaultView()
+        public override void Clear()
         {
             this.marketOffers = null;
             foreach (DialogueMarketOfferContainerBase current in this.marketOfferDialogueInstances)
@@ -67,12 +67,12 @@ public partial class ApplicationViewMonoBehaviour
             this.marketOfferDialogueInstances.Clear();
             this.SelectedOfferContainer.CleanupDefaultView();
             this.dialogueByMarketOffer.Clear();
-            base.CleanupDefaultView();
+            base.Clear();
         }
 
-        protected override void UpdateDialogue()
+        protected override void C()
         {
-            base.UpdateDialogue();
+            base.C();
             this.ResetLabel();
             this.UpdateAndSetDialogueLabel();
         }

@@ -47,7 +47,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		public new TileObjectItem TileObjectItem { get; private set; }
 
-		public override void Initialize(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
 			// The parent is cached on the first run so clones are placed beside the prefab.
 			if (null == parentObject)
@@ -62,7 +62,7 @@ public partial class ApplicationViewMonoBehaviour
 			{
 				resetScrollViewHelpers = UnityUIHelper.ResetScrollViewHelper.CollectScrollViews(base.gameObject);
 			}
-			base.Initialize(viewProxy);
+			base.Load(viewProxy);
 			RefreshContent();
 			base.RefreshButtons();
 			base.RefreshAnimations();
@@ -72,7 +72,7 @@ public partial class ApplicationViewMonoBehaviour
 		/// Clones are destroyed and the map cleared, so SetCustomOfferItems can run again before
 		/// the next Initialize.
 		/// </summary>
-		public override void Finish()
+		public override void Clear()
 		{
 			foreach (DialogueShopOfferTileObjectBase value in objectByItem.Values)
 			{
@@ -80,7 +80,7 @@ public partial class ApplicationViewMonoBehaviour
 			}
 			objectByItem.Clear();
 			UnityUIHelper.ResetScrollViewHelper.ResetScrollViewHelpers(resetScrollViewHelpers);
-			base.Finish();
+			base.Clear();
 		}
 
 		private void RefreshContent()

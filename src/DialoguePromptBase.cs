@@ -13,9 +13,9 @@ public partial class LifeViewMonoBehaviour
 		public GameObject ItemPrefab;
 		private string iconAsset = string.Empty;
 
-		public override void ReceiveFormWindow(UnityViewProxy proxy)
+		public override void Load(UnityViewProxy proxy)
 		{
-			base.ReceiveFormWindow(proxy);
+			base.Load(proxy);
 
 			//Hide first item
 			if (null != ItemPrefab)

@@ -14,10 +14,10 @@ public partial class ApplicationViewMonoBehaviour
     /// The back button's shop placeholder is filled before the base setup runs, so it is in place
     /// when the base class builds the view.
     /// </summary>
-    public override void SetComponents(Life.Unity.Model.UnityViewProxy proxy)
+    public override void Load(Life.Unity.Model.UnityViewProxy proxy)
     {
       this.backButton.GetI18nPlaceholders().Add(Resource.I18N_SHOP, this.activeCategoryDefinition.LocalizationTag);
-      base.SetComponents(proxy);
+      base.Load(proxy);
       this.ShowCategory();
       this.RegisterBuyingEventHandler();
     }
@@ -25,9 +25,9 @@ public partial class ApplicationViewMonoBehaviour
     /// <summary>
     /// The buying handler registered during setup is removed here, after the base cleanup.
     /// </summary>
-    protected override void DoCleanup()
+    public override void Clear()
     {
-      base.DoCleanup();
+      base.Clear();
       this.UnregisterBuyingEventHandler();
     }
   }

@@ -10,9 +10,9 @@ public partial class ApplicationViewMonoBehaviour
   /// </summary>
   public abstract class DialogueShopChargeContainerBase : LifeViewMonoBehaviour.DialogueBase
   {
-    public override void SetComponents(Life.Unity.Model.UnityViewProxy proxy)
+    public override void Load(Life.Unity.Model.UnityViewProxy proxy)
     {
-      base.SetComponents(proxy);
+      base.Load(proxy);
       this.ShowButton();
       this.ShowContainerItemColor();
     }

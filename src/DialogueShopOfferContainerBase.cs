@@ -23,9 +23,9 @@ public partial class ApplicationViewMonoBehaviour
     public PaymentProduct PaymentProduct { get; private set; }
 
 
-    public override void SetComponents(Life.Unity.Model.UnityViewProxy proxy)
+    public override void Load(Life.Unity.Model.UnityViewProxy proxy)
     {
-      base.SetComponents(proxy);
+      base.Load(proxy);
 
       if (null != this.Offer && null != this.PaymentProduct)
       {
@@ -42,10 +42,10 @@ public partial class ApplicationViewMonoBehaviour
       this.ShowContainerItemColor();
     }
 
-    public override void Cleanup()
+    public override void Clear()
     {
       this.ShowHighlightStatus(State.Normal);
-      base.Cleanup();
+      base.Clear();
     }
 
     internal void SetComponents(OfferItem offer, PaymentProduct paymentProduct)

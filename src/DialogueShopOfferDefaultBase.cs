@@ -8,9 +8,9 @@ public partial class ApplicationViewMonoBehaviour
   /// </summary>
   public abstract class DialogueShopOfferDefaultBase : ApplicationViewMonoBehaviour.DialogueShopOfferBase
   {
-    public override void SetComponents(Life.Unity.Model.UnityViewProxy proxy)
+    public override void Load(Life.Unity.Model.UnityViewProxy proxy)
     {
-      base.SetComponents(proxy);
+      base.Load(proxy);
       if (null != this.Offer)
       {
         this.GetI18nPlaceholders().Set(Resource.I18N_BOARD_NEWS_MIX, UnityUIHelper.GetOfferLocalizationTag(this.Offer.GetDefinition()).I18n());
@@ -26,9 +26,9 @@ public partial class ApplicationViewMonoBehaviour
       this.RegisterBuyingEventHandler();
     }
 
-    protected override void DoCleanup()
+    public override void Clear()
     {
-      base.DoCleanup();
+      base.Clear();
       // Item colours are refreshed after the base cleanup.
       this.ShowContainerItemColor();
     }

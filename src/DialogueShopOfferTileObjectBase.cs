@@ -10,9 +10,9 @@ public partial class ApplicationViewMonoBehaviour
   /// </summary>
   public abstract class DialogueShopOfferTileObjectBase : ApplicationViewMonoBehaviour.DialogueShopOfferBase
   {
-    public override void SetComponents(Life.Unity.Model.UnityViewProxy proxy)
+    public override void Load(Life.Unity.Model.UnityViewProxy proxy)
     {
-      base.SetComponents(proxy);
+      base.Load(proxy);
       if (null != this.Offer)
       {
         // This assumes the offer's root definition is a TileObjectDefinition; any other type gives
@@ -169,9 +169,9 @@ public partial class ApplicationViewMonoBehaviour
       this.RegisterBuyingEventHandler();
     }
 
-    protected override void DoCleanup()
+    public override void Clear()
     {
-      base.DoCleanup();
+      base.Clear();
       this.ShowContainerItemColor();
     }
   }

@@ -23,9 +23,9 @@ public partial class ApplicationViewMonoBehaviour
     private readonly Dictionary<CategoryDefinition, GameObject> categoryGridItemByCategory = new Dictionary<CategoryDefinition, GameObject>();
     private Dictionary<string, GameObject> gridItemPrefabByTag = new Dictionary<string, GameObject>();
 
-    public override void SetComponents(Life.Unity.Model.UnityViewProxy proxy)
+    public override void Load(Life.Unity.Model.UnityViewProxy proxy)
     {
-      base.SetComponents(proxy);
+      base.Load(proxy);
       this.GetI18nPlaceholders().Set(Resource.I18N_BOARD_NEWS_MIX, this.shopDefinition.LocalizationTag.I18n());
       // Single requires exactly one grid with the category-grid name under this dialogue, and
       // throws otherwise.
@@ -36,7 +36,7 @@ public partial class ApplicationViewMonoBehaviour
       this.ShowGridItem();
     }
 
-    public override void Cleanup()
+    public override void Clear()
     {
       // Each item's container is cleaned up before its object is destroyed, and the map is cleared
       // so setting up again starts from an empty grid.
@@ -56,7 +56,7 @@ public partial class ApplicationViewMonoBehaviour
         this.thumbnailsResourceLoaderJob = null;
       }
 
-      base.Cleanup();
+      base.Clear();
     }
 
     public virtual void SetShopDefinition(InherenceDefinition shopDefinition)

@@ -35,7 +35,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		private IEnumerable<UnityUIHelper.ResetScrollViewHelper> resetScrollViewHelpers;
 
-		public override void Initialize(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
 			if (null == offerPrefabParentTransform)
 			{
@@ -48,7 +48,7 @@ public partial class ApplicationViewMonoBehaviour
 			{
 				resetScrollViewHelpers = UnityUIHelper.ResetScrollViewHelper.CollectScrollViews(base.gameObject);
 			}
-			base.Initialize(viewProxy);
+			base.Load(viewProxy);
 			RefreshWidgets();
 			// Widgets are filled before offers, and the shop is closed after both.
 			RefreshContent();
@@ -57,7 +57,7 @@ public partial class ApplicationViewMonoBehaviour
 			base.RefreshAnimations();
 		}
 
-		public override void Finish()
+		public override void Clear()
 		{
 			// GetDialogueKeys skips widget offers, so only keys that got a view are finished and
 			// destroyed. Any widget-offer keys are just cleared from the map.
@@ -68,7 +68,7 @@ public partial class ApplicationViewMonoBehaviour
 			}
 			objectByItem.Clear();
 			UnityUIHelper.ResetScrollViewHelper.ResetScrollViewHelpers(resetScrollViewHelpers);
-			base.Finish();
+			base.Clear();
 		}
 
 		public override void RefreshOffer(OfferItem offerItem, RootItem sourceItem, object sourceParameter)

@@ -23,9 +23,9 @@ public partial class ApplicationViewMonoBehaviour
 
 		private IViewLoadJob loadJob;
 
-		public override void Initialize(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Initialize(viewProxy);
+			base.Load(viewProxy);
 			// Without a texture nothing is loaded and buttons and animations are refreshed at
 			// once. Otherwise they wait for the load callback.
 			if (null == GetComponent<UIAdvancedTexture>())
@@ -43,7 +43,7 @@ public partial class ApplicationViewMonoBehaviour
 			loadJob = UnityTileObjectRepresentationFactory.FetchSprite(new TileObjectDefinition[1] { tileObjectDefinition }, OnSuccessLoad, null, GetViewLoadJobCallback());
 		}
 
-		public override void Finish()
+		public override void Clear()
 		{
 			// A pending load is finished so its callback cannot fire after close.
 			if (loadJob != null)
@@ -51,7 +51,7 @@ public partial class ApplicationViewMonoBehaviour
 				loadJob.Finish();
 				loadJob = null;
 			}
-			base.Finish();
+			base.Clear();
 		}
 
 		public void SetTileObjects(IEnumerable<TileObjectItem> tileObjectItems)

@@ -25,14 +25,14 @@ public partial class ApplicationViewMonoBehaviour
 
 		private HarvestBuildingDefinition selectedHarvestBuildingDefinition;
 
-		public override void Initialize(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
 			// The selection and levels are set before base initialization, and the items,
 			// selection and content after it. Buttons are refreshed before items and animations
 			// come last.
 			RefreshSelectedHarvestBuildings();
 			RefreshLevels();
-			base.Initialize(viewProxy);
+			base.Load(viewProxy);
 			base.RefreshButtons();
 			RefreshHarvestBuildingItems();
 			RefreshSelection();

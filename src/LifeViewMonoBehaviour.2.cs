@@ -31,9 +31,9 @@ public partial class LifeViewMonoBehaviour
 		/**
 		 * Updates the widget with the loaded texture.
 		 */
-		public override void Refresh(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Refresh(viewProxy);
+			base.Load(viewProxy);
 			
 			// Check if there is an advanced texture component, in this case we'll load the image ourselves
 			if (null == gameObject.GetComponent<UIAdvancedTexture>())
@@ -128,9 +128,9 @@ public partial class LifeViewMonoBehaviour
 		 * @param viewProxy
 		 *            The view proxy.
 		 */
-		public override void Refresh(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Refresh(viewProxy);
+			base.Load(viewProxy);
 
 			// The lookup is rebuilt on every refresh, so edits to OfferStates or StateItems take
 			// effect.
@@ -199,10 +199,10 @@ public partial class LifeViewMonoBehaviour
 		/**
 		 * Processes a few things just after refresh.
 		 */
-		protected override void AfterRefresh()
+		protected override void C()
 		{
 			QueueCommonHighlightJob();
-			base.AfterRefresh();
+			base.C();
 		}
 		#endregion
 
@@ -327,9 +327,9 @@ public partial class LifeViewMonoBehaviour
 		/**
 		 * Starts loading the particle asset.
 		 */
-		public override void Refresh(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Refresh(viewProxy);
+			base.Load(viewProxy);
 			loadJob = viewProxy.GetResourceLoader().Load<GameObject>(Asset, new LoadCallback<GameObject>(OnParticleLoaded), true);
 		}
 		
@@ -453,9 +453,9 @@ public partial class LifeViewMonoBehaviour
 		 * @param viewProxy
 		 *            The view proxy.
 		 */
-		public override void Refresh(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Refresh(viewProxy);
+			base.Load(viewProxy);
 			AssetLoadingComplete();
 			QueueCommonHighlightJob();
 		}
@@ -489,9 +489,9 @@ public partial class LifeViewMonoBehaviour
 		 * @param viewProxy
 		 * 			The view proxy.
 		 */
-		public override void Refresh(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Refresh(viewProxy);
+			base.Load(viewProxy);
 			AssetLoadingComplete();
 
 			// Icon and particle dialogues found in the hierarchy are added on every refresh, so
@@ -513,9 +513,9 @@ public partial class LifeViewMonoBehaviour
 		/**
 		 * Queues the common highlight job after the refresh.
 		 */
-		protected override void AfterRefresh()
+		protected override void C()
 		{
-			base.AfterRefresh();
+			base.C();
 			QueueCommonHighlightJob();
 		}
 		#endregion
@@ -562,9 +562,9 @@ public partial class LifeViewMonoBehaviour
 		  * @param viewProxy
 		  *            The view proxy.
 		  */
-		public override void Refresh(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Refresh(viewProxy);
+			base.Load(viewProxy);
 			
 			// PrepareModel must run before Refresh, because it sets item; otherwise item is null
 			// and this line throws.
@@ -699,9 +699,9 @@ public partial class LifeViewMonoBehaviour
 		/**
 		 * Updates the widget with the loaded texture.
 		 */
-		public override void Refresh(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Refresh(viewProxy);
+			base.Load(viewProxy);
 			
 			// Check if there is an advanced texture component, in this case we'll load the image ourselves
 			if (null == gameObject.GetComponent<UIAdvancedTexture>())
@@ -777,9 +777,9 @@ public partial class LifeViewMonoBehaviour
 		 * @param viewProxy
 		 *            The view proxy.
 		 */
-		public override void Refresh(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Refresh(viewProxy);
+			base.Load(viewProxy);
 			AssetLoadingComplete();
 			QueueCommonHighlightJob();
 		}
@@ -831,9 +831,9 @@ public partial class LifeViewMonoBehaviour
 		 * @param viewProxy
 		 *            The view proxy.
 		 */
-		public override void Refresh(UnityViewProxy viewProxy)
+		public override void Load(UnityViewProxy viewProxy)
 		{
-			base.Refresh(viewProxy);
+			base.Load(viewProxy);
 			
 			// Without deficiencies, no prompts or summary are built, but loading is still reported
 			// complete.
@@ -871,9 +871,9 @@ public partial class LifeViewMonoBehaviour
 		/**
 		 * Queues the common highlight job after the refresh.
 		 */
-		protected override void AfterRefresh()
+		protected override void C()
 		{
-			base.AfterRefresh();
+			base.C();
 			QueueCommonHighlightJob();
 		}
 		#endregion

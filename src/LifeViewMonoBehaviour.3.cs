@@ -39,9 +39,9 @@ public partial class LifeViewMonoBehaviour
 
         #region Interface: IUnityPromptOfferProcessor
 
-        public override void Render(UnityViewProxy proxy)
+        public override void Load(UnityViewProxy proxy)
         {
-            base.Render(proxy);
+            base.Load(proxy);
 
             if (null != offerItem)
             {
@@ -65,7 +65,7 @@ public partial class LifeViewMonoBehaviour
 
         #region Interface: ILifeController
 
-        public override void HandleLoseProxy()
+        public override void Clear()
         {
             offerItem = null;
             // Each row gets HandleLoseProxy before its grid is cleared; only reward rows are
@@ -88,14 +88,14 @@ public partial class LifeViewMonoBehaviour
                 }
                 RewardItemsGrid.DestroyChildren();
             }
-            base.HandleLoseProxy();
+            base.Clear();
         }
 
         #endregion Interface: ILifeController
         
-        protected override void LateRefreshContent()
+        protected override void C()
         {
-            base.LateRefreshContent();
+            base.C();
             if (null != this.RewardItemsRootGrid)
             {
                 this.RewardItemsRootGrid.Reposition();
@@ -189,9 +189,9 @@ public partial class LifeViewMonoBehaviour
 
         #region Interface: IUnityPromptOfferProcessor
 
-        public override void Render(UnityViewProxy proxy)
+        public override void Load(UnityViewProxy proxy)
         {
-            base.Render(proxy);
+            base.Load(proxy);
 
             BindingDefinition();
             BindingOwner();
@@ -202,10 +202,10 @@ public partial class LifeViewMonoBehaviour
 
         #region Interface: ILifeController
 
-        public override void HandleLoseProxy()
+        public override void Clear()
         {
             this.definition = null;
-            base.HandleLoseProxy();
+            base.Clear();
         }
 
         #endregion Interface: ILifeController
@@ -220,9 +220,9 @@ public partial class LifeViewMonoBehaviour
 
         #endregion Interface: IUnityPromptDefinitionsProcessor
 
-        protected override void LateRefreshContent()
+        protected override void C()
         {
-            base.LateRefreshContent();
+            base.C();
             LateRefresh();
         }
 
@@ -269,9 +269,9 @@ public partial class LifeViewMonoBehaviour
 
         #region Interface: IUnityPromptOfferProcessor
 
-        public override void Render(UnityViewProxy proxy)
+        public override void Load(UnityViewProxy proxy)
         {
-            base.Render(proxy);
+            base.Load(proxy);
 
             if (null != Offer)
             {
@@ -292,7 +292,7 @@ public partial class LifeViewMonoBehaviour
 
         #region Interface: ILifeController
 
-        public override void HandleLoseProxy()
+        public override void Clear()
         {
             if (null != ItemsGrid)
             {
@@ -304,16 +304,16 @@ public partial class LifeViewMonoBehaviour
             }
 
             Offer = null;
-            base.HandleLoseProxy();
+            base.Clear();
         }
 
         #endregion Interface: ILifeController
 
         #region Unity Lifecycle
 
-        protected override void LateRefreshContent()
+        protected override void C()
         {
-            base.LateRefreshContent();
+            base.C();
             LateRefresh();
         }
 
@@ -350,9 +350,9 @@ public partial class LifeViewMonoBehaviour
     {
         #region Interface: IUnityPromptOfferProcessor
 
-        public override void Render(UnityViewProxy proxy)
+        public override void Load(UnityViewProxy proxy)
         {
-            base.Render(proxy);
+            base.Load(proxy);
 
 
             RefreshContent();
@@ -362,9 +362,9 @@ public partial class LifeViewMonoBehaviour
 
         #region Unity Lifecycle
 
-        protected override void LateRefreshContent()
+        protected override void C()
         {
-            base.LateRefreshContent();
+            base.C();
             LateRefresh();
         }
 
@@ -819,7 +819,7 @@ public partial class LifeViewMonoBehaviour
 
         #region Implementation RefreshableBase
         
-        protected override void A(object sender, EventArgs e)
+        protected override void HandlePropertyChanged(object sender, EventArgs e)
         {
             RefreshWidget();
             PostRefreshContent();

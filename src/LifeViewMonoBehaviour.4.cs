@@ -103,7 +103,7 @@ public partial class LifeViewMonoBehaviour
         /// </summary>
         protected void RefreshSprite ()
         {
-            var LifeI18NPlaceholderManager = ((Life.Model.ViewProxy) this.Proxy).Resolver ().Placeholder ();
+            var LifeI18NPlaceholderManager = ((Life.Model.ViewProxy) this.ViewProxy).Resolver ().Placeholder ();
 
 
 
@@ -149,7 +149,7 @@ public partial class LifeViewMonoBehaviour
             }
         }
 
-        protected override void RefreshHandler (object sender, EventArgs e)
+        protected override void HandlePropertyChanged (object sender, EventArgs e)
         {
         }
     }
@@ -181,7 +181,7 @@ public partial class LifeViewMonoBehaviour
 
 
 
-		protected override void RefreshHandler (System.Object sender, EventArgs e)
+		protected override void HandlePropertyChanged (System.Object sender, EventArgs e)
 		{
 		}
 
@@ -194,7 +194,7 @@ public partial class LifeViewMonoBehaviour
 				// trigger.
 				if (isOver == true && this.trigger == Trigger.OnMouseOver || isOver == false && this.trigger == Trigger.OnMouseOut) 
 				{
-					this.Proxy.Audio ().PlayAudioGroup (this.audioGroupID);
+					this.ViewProxy.Audio ().PlayAudioGroup (this.audioGroupID);
 				}
 			}
 		}
@@ -206,7 +206,7 @@ public partial class LifeViewMonoBehaviour
 			{
 				if (isPressed == true && this.trigger == Trigger.OnPress || isPressed == false && this.trigger == Trigger.OnRelease) 
 				{
-					this.Proxy.Audio ().PlayAudioGroup (this.audioGroupID);
+					this.ViewProxy.Audio ().PlayAudioGroup (this.audioGroupID);
 				}
 			}
 		}
@@ -216,7 +216,7 @@ public partial class LifeViewMonoBehaviour
 		{
 			if (this.enabled == true)
 			{
-				if (this.trigger == Trigger.OnClick) this.Proxy.Audio ().PlayAudioGroup (this.audioGroupID);
+				if (this.trigger == Trigger.OnClick) this.ViewProxy.Audio ().PlayAudioGroup (this.audioGroupID);
 			}
 		}
 	}

@@ -19,7 +19,7 @@ public partial class LifeViewMonoBehaviour
 {
     public abstract partial class DialoguePromptBase : DialogueBase, IUnityPromptProcessor
     {
-        public override void Dispose()
+        public override void Destroy()
         {
             foreach (var infoIconContainer in UnityGameObjectHelper.FindComponentsRecursively<DialogueInfoIconContainerBase>(gameObject, true))
             {
@@ -29,7 +29,7 @@ public partial class LifeViewMonoBehaviour
             {
                 ItemsGrid.DestroyChildren();
             }
-            base.Dispose();
+            base.Destroy();
         }
 
         public void SetIconAsset(string asset)
@@ -54,9 +54,9 @@ public partial class LifeViewMonoBehaviour
         /// <summary>
         /// MapStates must run before OnRefreshUI, which looks up state items in the map.
         /// </summary>
-        public override void SetModel(UnityViewProxy model)
+        public override void Load(UnityViewProxy model)
         {
-            base.SetModel(model);
+            base.Load(model);
             MapStates();
             OnRefreshUI();
             OnSetLocalization();
@@ -67,7 +67,7 @@ public partial class LifeViewMonoBehaviour
         /// The pending load is cancelled so that a late callback does not reach a disposed dialog.
         /// Setting the map to null makes the state lookups return nothing afterwards.
         /// </summary>
-        public override void Dispose()
+        public override void Destroy()
         {
             if (null != resourceLoadJob)
             {
@@ -80,7 +80,7 @@ public partial class LifeViewMonoBehaviour
 
             chargeInvoice = null;
 
-            base.Dispose();
+            base.Destroy();
         }
 
         /// <summary>
@@ -127,10 +127,10 @@ public partial class LifeViewMonoBehaviour
             this.invoiceOfferItems = invoiceOfferItems;
         }
 
-        protected override void OnPostInitialize()
+        protected override void C()
         {
             Refresh();
-            base.OnPostInitialize();
+            base.C();
         }
 
         /// <summary>
@@ -289,15 +289,15 @@ public partial class LifeViewMonoBehaviour
         /// Child dialogs are mapped before the base SetModel so that GetDialogue works during the
         /// base initialization.
         /// </summary>
-        public override void SetModel(UnityViewProxy model)
+        public override void Load(UnityViewProxy model)
         {
             MapDialogues();
-            base.SetModel(model);
+            base.Load(model);
             OnSetLocalization();
             PostInitialize();
         }
 
-        public override void Dispose()
+        public override void Destroy()
         {
             dialogueById.Clear();
 
@@ -306,7 +306,7 @@ public partial class LifeViewMonoBehaviour
                 dialogue.Dispose();
             }
 
-            base.Dispose();
+            base.Destroy();
         }
 
         /// <summary>
@@ -346,9 +346,9 @@ public partial class LifeViewMonoBehaviour
 
     public abstract class DialogueContainerRewardBase : DialogueBase
     {
-        public override void SetModel(UnityViewProxy model)
+        public override void Load(UnityViewProxy model)
         {
-            base.SetModel(model);
+            base.Load(model);
             OnSetLocalization();
             Refresh();
         }
@@ -434,9 +434,9 @@ public partial class LifeViewMonoBehaviour
         /// and other definitions use the generic mockup pattern. Localization and
         /// post-initialization are deferred to OnLoadIcon whenever a load starts.
         /// </summary>
-        public override void SetModel(UnityViewProxy model)
+        public override void Load(UnityViewProxy model)
         {
-            base.SetModel(model);
+            base.Load(model);
             // This checks only this GameObject, while the lookups elsewhere search children too. A
             // texture that sits only on a child therefore takes this early path.
             if (null == GetComponent<UIAdvancedTexture>())
@@ -485,7 +485,7 @@ public partial class LifeViewMonoBehaviour
         /// <summary>
         /// This assumes a UIAdvancedTexture exists among the children.
         /// </summary>
-        public override void Dispose()
+        public override void Destroy()
         {
             if (null != resourceLoadJob)
             {
@@ -494,7 +494,7 @@ public partial class LifeViewMonoBehaviour
             UnityComponentHelper.FindComponent<UIAdvancedTexture>(this, true).material = null;
             UnityComponentHelper.FindComponent<UIAdvancedTexture>(this, true).mainTexture = null;
 
-            base.Dispose();
+            base.Destroy();
         }
 
         public void SetRootDefinition(RootDefinition rootDefinition)
@@ -547,12 +547,12 @@ public partial class LifeViewMonoBehaviour
         /// <summary>
         /// The grid and flags are prepared before the base SetModel.
         /// </summary>
-        public override void SetModel(UnityViewProxy model)
+        public override void Load(UnityViewProxy model)
         {
             InitializeItemsGrid();
             ApplyDialogueFlags();
 
-            base.SetModel(model);
+            base.Load(model);
 
             OnSetLocalization();
             PostInitialize();
@@ -561,7 +561,7 @@ public partial class LifeViewMonoBehaviour
         /// <summary>
         /// Child views are destroyed only after the lookup tables are cleared.
         /// </summary>
-        public override void Dispose()
+        public override void Destroy()
         {
             if (null != resourceLoadJob)
             {
@@ -575,7 +575,7 @@ public partial class LifeViewMonoBehaviour
 
             ItemsGrid.DestroyChildren();
 
-            base.Dispose();
+            base.Destroy();
         }
 
         /// <summary>
@@ -629,10 +629,10 @@ public partial class LifeViewMonoBehaviour
             }
         }
 
-        protected override void OnPostInitialize()
+        protected override void C()
         {
             Refresh();
-            base.OnPostInitialize();
+            base.C();
         }
     }
 }

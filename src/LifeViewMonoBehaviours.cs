@@ -28,8 +28,7 @@ public partial class LifeViewMonoBehaviour {
       LesserEqual
     };
 
-    protected override void HandleValueChanged( object sender, EventArgs e ) {
-      base.HandleValueChanged( sender, e );
+    protected override void HandlePropertyChanged( object sender, EventArgs e ) {
       Check();
     }
 
@@ -44,7 +43,7 @@ public partial class LifeViewMonoBehaviour {
       }
     }
 
-    private void compare( string toggleValue, int comparisonValue ) {
+    private void HandleStateChangeEvent( string toggleValue, int comparisonValue ) {
       Check();
     }
 
@@ -101,7 +100,7 @@ public partial class LifeViewMonoBehaviour {
         result = value;
         // The linker is notified on every assignment, even when the value is unchanged.
         if ( null != ParentConditionLinker ) {
-          ParentConditionLinker.HandleChildConditionResult( this );
+          ParentConditionLinker.Callback( this );
         }
       }
     }
@@ -113,9 +112,17 @@ public partial class LifeViewMonoBehaviour {
         Children = new[] { gameObject };
       }
       if ( null != ParentConditionLinker ) {
-        ParentConditionLinker.AddChildConditionBase( this );
+        ParentConditionLinker.Register( this );
       }
       base.Awake();
+    }
+
+    protected void TriggerOpen() {
+      OnTrueAction();
+    }
+
+    protected void TriggerClose() {
+      OnFalseAction();
     }
 
     protected virtual void OnTrueAction() {
@@ -335,7 +342,7 @@ public partial class LifeViewMonoBehaviour {
       Clear();
     }
 
-    public void Clear() {
+    public virtual void Clear() {
       B();
     }
 
@@ -532,6 +539,9 @@ public partial class LifeViewMonoBehaviour {
 
     protected virtual void OnDisable() {
       gameObject.NotifyStateChanged();
+    }
+
+    public virtual void LateUpdate() {
     }
 
     private bool ActivationCondition( DialogueBase dialogue ) {

@@ -18,8 +18,12 @@ public partial class LifeViewMonoBehaviour
 		private int seed;
 		public int RefreshIntervalInMilliSeconds;						//Time is specified per miliseconds - if it should be disabled enter negative or zero value
 
-		protected abstract void ContentLoader_OnPreloadComplete(object sender, EventArgs e);
+		protected abstract void HandlePropertyChanged(object sender, EventArgs e);
 		public IUnityWindowContentLoader ContentLoader { get { return this.contentLoader; } private set { this.contentLoader = value; } }
+		protected DialogueBase Substitute { get { return this.contentLoader as DialogueBase; } }
+		protected UnityViewProxy ViewProxy { get { return null != this.contentLoader ? this.contentLoader.Facade : null; } }
+		// True once per elapsed refresh interval; see CheckAutoRefresh.
+		protected bool RefreshFlag { get { return TimerIteration(); } }
 		protected float? interval;
 		protected float timer;
 
@@ -39,7 +43,7 @@ public partial class LifeViewMonoBehaviour
 
 			ContentLoader = (IUnityWindowContentLoader)UnityGameObjectHelper.FindParentComponent<DialogueBase>(this.gameObject, true);
 			if (ContentLoader != null)
-				ContentLoader.OnPreloadComplete += ContentLoader_OnPreloadComplete;
+				ContentLoader.OnPreloadComplete += HandlePropertyChanged;
 
 			isInitialized = true;
 		}
@@ -47,13 +51,28 @@ public partial class LifeViewMonoBehaviour
 		protected virtual void OnDestroy()
 		{
 			if (ContentLoader != null)
-				ContentLoader.OnPreloadComplete -= ContentLoader_OnPreloadComplete;
+				ContentLoader.OnPreloadComplete -= HandlePropertyChanged;
 		}
 
         public virtual void Refresh()
         {
 
         }
+
+        public void A()
+        {
+            Refresh();
+        }
+
+        public IUnityWindowContentLoader a()
+        {
+            return ContentLoader;
+        }
+
+		protected void CheckAutoRefresh()
+		{
+			TimerInit();
+		}
 
 		protected void TimerInit()
 		{

@@ -62,8 +62,8 @@ public partial class ApplicationViewMonoBehaviour {
 		protected void Init() {
 		}
 
-		public override void AddViewCallbacks( UnityViewProxy viewProxy ) {
-			base.AddViewCallbacks( viewProxy );
+		public override void Load(UnityViewProxy viewProxy) {
+			base.Load(viewProxy);
 
 			// The prefab parents and positions are captured once, before the prefabs are hidden,
 			// so later instances spawn where the prefabs were placed.
@@ -96,22 +96,22 @@ public partial class ApplicationViewMonoBehaviour {
 			SetHasViewCallback();
 		}
 
-		public override void RefreshUI() {
+		public override void b() {
 			// Only labels whose owner resolves to this dialogue are refreshed, so labels in nested
 			// dialogues are left alone.
 			foreach( var label in UnityComponentHelper.FindComponentsRecursively<WidgetLabelBase>( this, true ).Where(f => RefreshableIsResponsibleForThis(f))) {
 				label.ConditionalRefresh();
 			}
 
-			base.RefreshUI();
+			base.b();
 		}
 
-		public override void RemoveViewCallbacks() {
-			base.RemoveViewCallbacks();
+		public override void Clear() {
+			base.Clear();
 		}
 
-		protected override void HandleChangedContent() {
-			base.HandleChangedContent();
+		protected override void C() {
+			base.C();
 			ReApplyState();
 			ConditionalListenToViewCallbacks();
 
@@ -137,7 +137,7 @@ public partial class ApplicationViewMonoBehaviour {
 			base.OnEnable();
 		}
 
-		public override void UpdateCustomDataSet( ViewCustomDataSet customData ) {
+		public override void Setup(ViewCustomDataSet customData) {
 			// The bridge listeners are added each time this data arrives, with no matching removal
 			// here, so repeated data adds repeated listeners.
 			if( customData.Contains( za.bhw.Hp() ) ) {

@@ -20,7 +20,7 @@ namespace CastleLife.Model
 		//---------------------------------------------------------------
 		// IViewBehaviour
 		//---------------------------------------------------------------
-		public override Composite<object> AssetBehaviour
+		public override Composite<object> tree
 		{
 			get
 			{

@@ -19,7 +19,7 @@ namespace CastleLife.Model
 		//---------------------------------------------------------------
 		// IViewBehaviour
 		//---------------------------------------------------------------
-		public override Composite<object> AssetBehaviour
+		public override Composite<object> tree
 		{
 			get
 			{
@@ -49,12 +49,12 @@ namespace CastleLife.Model
 				{
 					// The prompt uses localisation keys for title, text and buttons; the behaviour
 					// itself is passed as the prompt's owner.
-					behaviour.View.View.BroadcastNotification(new UnityOpenPromptNotification
+					behaviour.View.NotifyObservers(new UnityOpenPromptNotification
 					                                     	(
 						                                     new UnityPromptGenericAlertViewComponent
 						                                     	(
 							                                     behaviour, 
-							                                     behaviour.View,
+							                                     behaviour.ViewProxy,
 						   	                                 	"IncreaseHardLevel_Popup_Title",
 							                                 	"Tutorial_Tooltip_Shop",
 							                                 	"Continue",

@@ -103,11 +103,11 @@ namespace CastleLife.View
 
         private void HandleOnTap(object sender, ViewEventArguments args)
         {
-            if (string.Compare(Constants.ButtonBackup, args.Name) == 0)
+            if (string.Compare(Constants.ButtonBackup, args.Parameter) == 0)
             {
                 this.GetController().SendNotification(new ProgressBackupRemoteNotification());
             }
-            else if (string.Compare(Constants.ButtonShare, args.Name) == 0)
+            else if (string.Compare(Constants.ButtonShare, args.Parameter) == 0)
             {
                 this.SendCodeToMail();
             }

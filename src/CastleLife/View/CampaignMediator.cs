@@ -446,7 +446,7 @@ namespace CastleLife.View
     {
       // Captured before the switch because Close nulls the field.
       CampaignViewComponent component = this.viewComponent;
-      switch(e.Event)
+      switch(e.Action)
       {
         case ViewEventAction.Close:
           this.ResetViewComponent();
@@ -465,7 +465,7 @@ namespace CastleLife.View
         default:
           UnityDefaultCustomEventNotification customEventNotification = new UnityDefaultCustomEventNotification()
           {
-            Event = e.Event,
+            Event = e.Action,
             Parameter = e.Parameter,
             ObjectParameters = new object[] { e.ObjectParameter }
           };

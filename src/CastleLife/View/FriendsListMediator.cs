@@ -90,7 +90,7 @@ namespace CastleLife.View
 
         private void OnCustomEvent(object sender, ViewEventArguments ee)
         {
-            var action = ee.ViewAction;
+            var action = ee.Action;
             if (action == ViewEventAction.Back)
             {
                 CloseFriendsListComponent();
@@ -102,11 +102,11 @@ namespace CastleLife.View
             }
             else
             {
-                if (string.Compare(ee.Param, ConnectParameter) == 0)
+                if (string.Compare(ee.Parameter, ConnectParameter) == 0)
                 {
                     ConnectFacebook();
                 }
-                else if (string.Compare(ee.Param, InviteParameter) == 0)
+                else if (string.Compare(ee.Parameter, InviteParameter) == 0)
                 {
                     RequestInvite();
                 }

@@ -96,7 +96,7 @@ namespace CastleLife.View
         /// </summary>
         private void OnGeneralClick(object sender, ViewEventArguments e)
         {
-            string actionParameter = e.GetActionParameter();
+            string actionParameter = e.Parameter;
 
             if (PackageProvider.ButtonGetCode == actionParameter)
             {

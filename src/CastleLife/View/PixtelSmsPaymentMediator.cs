@@ -207,7 +207,7 @@ namespace CastleLife.View
                else if (GetStateOfDialogue() == PixtelSmsPaymentState.CODE || GetStateOfDialogue() == PixtelSmsPaymentState.CODE_RETRY)
                {
                   // A rejected code keeps the dialog open in the retry state.
-                  if (payment.TryAddCode(args.ID))
+                  if (payment.TryAddCode(args.Parameter))
                   {
                      CloseCurrentDialogue();
                   }

@@ -97,7 +97,7 @@ namespace CastleLife.View
     /// </summary>
     internal class PromotionBundle : IPromotion
     {
-        public event Action<IPromotion> FinishedCallback;
+        public event Action<IPromotion> PromotionFinishedCallback;
 
         private const int StateUnknown = -1;
         private const int StateInactive = 0;
@@ -137,7 +137,7 @@ namespace CastleLife.View
             this.artifactDefinition = this.parentMediator.Facade.Domain.Definitions.Artifacts.Load(artifactId);
         }
 
-        public void Prepare()
+        public void PresentPromotion()
         {
             if (null != viewComponent)
             {
@@ -147,14 +147,14 @@ namespace CastleLife.View
             HandleUpdateState();
         }
 
-        public bool IsReady()
+        public bool CanPresentPromotion()
         {
             // Ready only while the player owns fewer of the artifact than its purchase
             // requirement.
             return !IsArtifactInUnitCountReady();
         }
 
-        public void HandleViewNotification(IViewNotification notification)
+        public void HandleNotification(IViewNotification notification)
         {
             if (null == viewComponent)
             {
@@ -167,9 +167,9 @@ namespace CastleLife.View
                 if (offerDefinition == executedNotification.OfferItem.Definition)
                 {
                     _RemovePointer();
-                    if (null != FinishedCallback)
+                    if (null != PromotionFinishedCallback)
                     {
-                        FinishedCallback(this);
+                        PromotionFinishedCallback(this);
                     }
                 }
             }
@@ -193,12 +193,12 @@ namespace CastleLife.View
                 case StateUnknown:
                     // First run: booking the running resource and then creating the offer decides
                     // in the callback whether the offer becomes active.
-                    Dispatcher.SendRootNotification(new PlayerBookNotification() { DefinitionId = this.runnginResourceId, Amount = 1, Silent = true, Callback = RestoreNewStateUnknown });
+                    this.parentMediator.GetController().SendNotification(new PlayerBookNotification() { DefinitionId = this.runnginResourceId, Amount = 1, Silent = true, Callback = RestoreNewStateUnknown });
                     break;
                 case StateInactive:
                     if (shouldChangeState)
                     {
-                        Dispatcher.SendRootNotification(new PlayerBookNotification() { DefinitionId = this.runnginResourceId, Amount = 1, Silent = true, Callback = RestoreNewStateActive });
+                        this.parentMediator.GetController().SendNotification(new PlayerBookNotification() { DefinitionId = this.runnginResourceId, Amount = 1, Silent = true, Callback = RestoreNewStateActive });
                     }
                     break;
                 case StateActive:
@@ -217,7 +217,7 @@ namespace CastleLife.View
                     {
                         // Still active: the offer is created again so the view can be shown with
                         // its remaining time.
-                        Dispatcher.SendRootNotification(new PlayerBookNotification() { DefinitionId = this.runnginResourceId, Amount = 1, Silent = true, Callback = RestoreNewStateInactive });
+                        this.parentMediator.GetController().SendNotification(new PlayerBookNotification() { DefinitionId = this.runnginResourceId, Amount = 1, Silent = true, Callback = RestoreNewStateInactive });
                     }
                     break;
             }
@@ -228,7 +228,7 @@ namespace CastleLife.View
             ResourceItem resourceItem = this.parentMediator.Facade.Domain.Player.Resources.FetchItem(this.runnginResourceId);
             if (null != resourceItem)
             {
-                Dispatcher.SendRootNotification(new PlayerDebitSingleNotification() { ItemId = resourceItem.Id, Amount = 1, Silent = true });
+                this.parentMediator.GetController().SendNotification(new PlayerDebitSingleNotification() { ItemId = resourceItem.Id, Amount = 1, Silent = true });
             }
         }
 
@@ -248,8 +248,7 @@ namespace CastleLife.View
         {
             if (ViewEventAction.Close != eventArguments.Action)
             {
-                Dispatcher.SendEvent(
-                    this.parentMediator.GetView(),
+                this.parentMediator.GetView().NotifyObservers(
                     new UnityShopEventNotification 
                     { 
                         Event = ViewEventAction.SelectCategory, 
@@ -265,9 +264,9 @@ namespace CastleLife.View
             // Every selection, including Close, removes the widget and finishes the promotion.
             _RemovePointer();
 
-            if (null != FinishedCallback)
+            if (null != PromotionFinishedCallback)
             {
-                FinishedCallback(this);
+                PromotionFinishedCallback(this);
             }
         }
 
@@ -314,17 +313,17 @@ namespace CastleLife.View
         /// </summary>
         private void RestoreNewStateUnknown(System.Collections.Generic.IList<RootItem> changedItems)
         {
-            Dispatcher.SendRootNotification(new OfferCreateSingleNotification() { Definition = offerDefinition, Count = 1, Callback = RestoreNewStateUnknown });
+            this.parentMediator.GetController().SendNotification(new OfferCreateSingleNotification() { Definition = offerDefinition, Count = 1, Callback = RestoreNewStateUnknown });
         }
 
         private void RestoreNewStateActive(System.Collections.Generic.IList<RootItem> changedItems)
         {
-            Dispatcher.SendRootNotification(new OfferCreateSingleNotification() { Definition = offerDefinition, Count = 1, Callback = RestoreNewStateActive });
+            this.parentMediator.GetController().SendNotification(new OfferCreateSingleNotification() { Definition = offerDefinition, Count = 1, Callback = RestoreNewStateActive });
         }
 
         private void RestoreNewStateInactive(System.Collections.Generic.IList<RootItem> changedItems)
         {
-            Dispatcher.SendRootNotification(new OfferCreateSingleNotification() { Definition = offerDefinition, Count = 1, Callback = RestoreNewStateInactive });
+            this.parentMediator.GetController().SendNotification(new OfferCreateSingleNotification() { Definition = offerDefinition, Count = 1, Callback = RestoreNewStateInactive });
         }
 
         private object _WaitTimer(System.Object dummyUsedWhoCaresWhatThisIs)

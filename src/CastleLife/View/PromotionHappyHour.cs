@@ -12,7 +12,7 @@ namespace CastleLife.View
 {
     internal class PromotionHappyHour : IPromotion
     {
-        public event Action<IPromotion> FinishedCallback;
+        public event Action<IPromotion> PromotionFinishedCallback;
 
         private readonly IUnityModuleMediator parentMediator;
         private readonly CampaignDefinition campaignDefinition;
@@ -38,17 +38,17 @@ namespace CastleLife.View
             waitFinishTick = _LoadState();
         }
 
-        public void Prepare()
+        public void PresentPromotion()
         {
             HandleUpdateState();
         }
 
-        public bool IsReady()
+        public bool CanPresentPromotion()
         {
             return !this.campaignDefinition.IsOneTimeUsed(this.parentMediator.Facade.Domain.Player.Assets);
         }
 
-        public void HandleViewNotification(IViewNotification notification)
+        public void HandleNotification(IViewNotification notification)
         {
 
         }
@@ -78,13 +78,13 @@ namespace CastleLife.View
                 // Compares an absolute tick time with a 60-second span.
                 if (MinimalTimeout < activationTimeout)
                 {
-                    Dispatcher.SendRootNotification(
+                    this.parentMediator.GetController().SendNotification(
                         new PlayerBookNotification()
                         {
                             DefinitionId = this.campaignDefinition.Id,
                             ExpirationTick = activationTimeout
                         });
-                    Dispatcher.SendRootNotification(new ProgressPushScoreNotification(){Weight = ProgressScoreWeight.Immediate});
+                    this.parentMediator.GetController().SendNotification(new ProgressPushScoreNotification(){Weight = ProgressScoreWeight.Immediate});
                 }
             }
             
@@ -92,7 +92,7 @@ namespace CastleLife.View
             // until the next Prepare.
             if (null != shouldRemove)
             {
-                Dispatcher.SendRootNotification(new PlayerDebitSingleNotification() { ItemId = shouldRemove.Id, Amount = 1 });
+                this.parentMediator.GetController().SendNotification(new PlayerDebitSingleNotification() { ItemId = shouldRemove.Id, Amount = 1 });
             }
         }
 

@@ -12,7 +12,7 @@ namespace CastleLife.View
     /// </summary>
     internal class PromotionOneTimeCampaign : IPromotion
     {
-        public event Action<IPromotion> FinishedCallback;
+        public event Action<IPromotion> PromotionFinishedCallback;
 
         private readonly IUnityModuleMediator parentMediator;
         private uint campaignId;
@@ -25,17 +25,17 @@ namespace CastleLife.View
             this.campaignId = campaignId;
         }
 
-        public void Prepare()
+        public void PresentPromotion()
         {
             
         }
 
-        public bool IsReady()
+        public bool CanPresentPromotion()
         {
             return !this.removed;
         }
 
-        public void HandleViewNotification(IViewNotification notification)
+        public void HandleNotification(IViewNotification notification)
         {
             if (notification.GetID() == OfferExecutedNotification.ID)
             {
@@ -44,11 +44,11 @@ namespace CastleLife.View
                 if (arguments.OfferItem.Definition.Requirements.Any(_FilterCampaign))
                 {
                     // The campaign id itself is sent as the item id for the debit.
-                    Dispatcher.SendRootNotification(new PlayerDebitSingleNotification() {ItemId = this.campaignId, Silent = false});
+                    this.parentMediator.GetController().SendNotification(new PlayerDebitSingleNotification() {ItemId = this.campaignId, Silent = false});
                     removed = true;
-                    // FinishedCallback is called without a null check, so a subscriber must be
+                    // PromotionFinishedCallback is called without a null check, so a subscriber must be
                     // registered before a matching offer runs.
-                    FinishedCallback(this);
+                    PromotionFinishedCallback(this);
                 }
             }
         }

@@ -427,7 +427,7 @@ namespace CastleLife.View
         private void ClickedVideoAd(object _, ViewEventArguments args)
         {
             // Other actions from the asset are ignored; only the open action triggers an ad.
-            if (string.Equals(args.action(), VideoAdOpenEventName))
+            if (string.Equals(args.Parameter, VideoAdOpenEventName))
             {
                 // A ready interstitial takes precedence and is consumed by one click.
                 if (interstitialAvailable)

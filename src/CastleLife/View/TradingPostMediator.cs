@@ -272,17 +272,17 @@ namespace CastleLife.View
         {
             // Close and Back only hide the panel, so the same view component is reused when the
             // ambassador is tapped again.
-            if ((ViewEventAction.Close == e.GetMajor()) || ((ViewEventAction.Back == e.GetMajor())))
+            if ((ViewEventAction.Close == e.Action) || ((ViewEventAction.Back == e.Action)))
             {
                 HidePromptView();
                 return;
             }
 
-            switch (e.GetMinor())
+            switch (e.Parameter)
             {
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_SELECT:
                 {
-                    var demandOfferItem = GetDemandOfferItem(e.GetData() as OfferItem);
+                    var demandOfferItem = GetDemandOfferItem(e.ObjectParameter as OfferItem);
                     bridge.SelectDemandOfferItem(demandOfferItem);
                     break;
                 }
@@ -293,7 +293,7 @@ namespace CastleLife.View
                         BehaviourActor = bridge.GetDemandItem(),
                         BehaviourTreeEvent = new ExecuteEvent
                         {
-                            Item = GetDemandOfferItem(e.GetData() as OfferItem),
+                            Item = GetDemandOfferItem(e.ObjectParameter as OfferItem),
                         },
                     });
                     break;
@@ -309,13 +309,13 @@ namespace CastleLife.View
                 }
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_CANCEL:
                 {
-                    var castedEvent = e.GetData() as OfferItem;
+                    var castedEvent = e.ObjectParameter as OfferItem;
                     TryCancelOffer(bridge.GetDemandItem(), castedEvent);
                     break;
                 }
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_BOOST:
                 {
-                    var castedEvent = e.GetData() as OfferItem;
+                    var castedEvent = e.ObjectParameter as OfferItem;
                     TryBoostOffer(bridge.GetDemandItem(), castedEvent);
                     break;
                 }
@@ -324,7 +324,7 @@ namespace CastleLife.View
                     GetView().NotifyObservers(new UnityOpenPromptNotification(
                         new UnityPromptCurrencyInfoViewComponent(this, this.Facade, this.GetController(),
                             NativeConstants.Global.PROMPT_OPEN_HANDLER_CURRENCY_INFO, string.Empty,
-                            e.GetData() as RootDefinition),
+                            e.ObjectParameter as RootDefinition),
                         this, null));
                     break;
                 }

@@ -88,7 +88,7 @@ namespace CastleLife.View
         {
             // Invoke throws if nothing is subscribed. The mediator subscribes right after creating
             // this component.
-            OnCustomEvent.Invoke(this, new CustomEventArgs(args.ViewAction, args.Param));
+            OnCustomEvent.Invoke(this, new CustomEventArgs(args.Action, args.Parameter));
         }
     }
 }

@@ -122,13 +122,13 @@ namespace CastleLife.View
         {
             // A "TileObjectItem" parameter takes priority over the action. Other events close the
             // popup only on Back or Close.
-            if (ee.Param == "TileObjectItem")
+            if (ee.Parameter == "TileObjectItem")
             {
                 InventoryPlayTileObject(ee.CustomData as TileObjectItem);
             }
             else
             {
-                var action = ee.ViewAction;
+                var action = ee.Action;
                 if (action == ViewEventAction.Back || action == ViewEventAction.Close)
                 {
                     CloseInventory();

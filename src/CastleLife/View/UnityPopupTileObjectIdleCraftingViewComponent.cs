@@ -183,9 +183,9 @@ namespace CastleLife.View
 				case ViewEventAction.Open:
 					// Only the topmost popup reopens the window with new parameters; the unit
 					// screen parameter falls through to the base.
-					if (this.ParentMediator.Popups.LastOrDefault() == this && "UnityPopupTileObjectWindow.#UnitScreen" != args.Parameters)
+					if (this.ParentMediator.Popups.LastOrDefault() == this && "UnityPopupTileObjectWindow.#UnitScreen" != args.Parameter)
 					{
-						this.ParentMediator.ShowWindowWith("UnityPopupTileObjectWindow", args.Parameters, this.TileObjectItem, null);
+						this.ParentMediator.ShowWindowWith("UnityPopupTileObjectWindow", args.Parameter, this.TileObjectItem, null);
 					}
 					else
 					{
@@ -207,7 +207,7 @@ namespace CastleLife.View
 		private void OnItemSelected(object sender, ViewEventArguments args)
 		{
 			var selectionViewElement = this.Window.HierarchyGroup.FindByType<IUnitySelectedObjectsProcessor>(false) as IUnitySelectedObjectsProcessor;
-			selectionViewElement.SetSelectedObjects(new object[]{args.SelectedObject});
+			selectionViewElement.SetSelectedObjects(new object[]{args.ObjectParameter});
 
 			this.Window.HierarchyGroup.GetGameObjectWidget().FindComponent<DialogueBase>(true).Open();
 		}

@@ -37,7 +37,7 @@ namespace CastleLife.View
             // Throws if the sender was not registered as a view component of this mediator.
             var currentData = this.viewComponents[sender as UnityUIViewComponentBase];
 
-            if (args.GetAction() == ViewEventAction.SelectCategory)
+            if (args.Action == ViewEventAction.SelectCategory)
             {
                 // Looks up the shop whose key equals the action parameter; if none matches, the
                 // shop is null and is passed on as is.
@@ -45,23 +45,23 @@ namespace CastleLife.View
                     this.Facade
                         .GetGameDefinitionStorage()
                         .GetShops()
-                        .Where(e => e.family == Family.InherenceShop && e.key.Equals(args.GetActionParameter()))
+                        .Where(e => e.family == Family.InherenceShop && e.key.Equals(args.Parameter))
                         .FirstOrDefault();
 
                 GetView().NotifyObservers(
                     new UnityShopEventNotification
                     {
-                        Event = args.GetAction(),
+                        Event = args.Action,
                         ShopDefinition = shop,
-                        ObjectParameters = new [] {args.GetObjectMessage()},
+                        ObjectParameters = new [] {args.ObjectParameter},
                     }
                 );
             }
             else
             {
-                if (args.GetAction() == ViewEventAction.TakeMeThere)
+                if (args.Action == ViewEventAction.TakeMeThere)
                 {
-                    switch (args.GetActionParameter())
+                    switch (args.Parameter)
                     {
                         case PackageProvider.TARGET_RESOURCE:
                         {
@@ -157,7 +157,7 @@ namespace CastleLife.View
                         }
                         case PackageProvider.TARGET_OFFER:
                         {
-                            OfferItem offerItem = args.GetObjectMessage() as OfferItem;
+                            OfferItem offerItem = args.ObjectParameter as OfferItem;
 
                             // Each missing piece stops the jump quietly; the prompt still closes.
                             if (null == offerItem)
@@ -235,17 +235,17 @@ namespace CastleLife.View
                     GetView().NotifyObservers(
                         new UnityDefaultCustomEventNotification
                         {
-                            Event = args.GetAction(),
-                            Parameter = args.GetActionParameter(),
+                            Event = args.Action,
+                            Parameter = args.Parameter,
                             ObjectParameters = currentData.Arguments,
                             Owner = currentData.Owner,
                         }
                     );
 
-                    if (args.GetAction() == ViewEventAction.Open)
+                    if (args.Action == ViewEventAction.Open)
                     {
                         // handle inplace transaction case
-                        if (string.Compare(args.GetActionParameter(), PackageProvider.ShopMarket) == 0)
+                        if (string.Compare(args.Parameter, PackageProvider.ShopMarket) == 0)
                         {
                             return;
                         }

@@ -227,7 +227,7 @@ namespace CastleLife.View
             IEnumerable<KeyValuePair<InherenceDefinition, Stack<IUnityPopupShop>>> activeStacks = this.stacks.Where(x => x.Value.Contains(sender as IUnityPopupShop));
             // The original object parameters are wrapped as the single element of a new array.
             // Tree handlers must unwrap one extra level.
-            var args = new ViewEventArguments(e.Event, e.Parameter, new object[] { e.ObjectParameters });
+            var args = new ViewEventArguments(e.Action, e.Parameter, new object[] { e.ObjectParameters });
 
             foreach (var pair in activeStacks)
             {
@@ -407,7 +407,7 @@ namespace CastleLife.View
                         {
                             // Any outcome other than Apply, including dismissing the prompt, sends
                             // Back to the tree.
-                            if (e.Event == ViewEventAction.Apply)
+                            if (e.Action == ViewEventAction.Apply)
                             {
                                 tree.Tick(new ViewEventArguments(ViewEventAction.Buy, string.Empty, offerItem));
                             }

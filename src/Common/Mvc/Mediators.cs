@@ -18,9 +18,12 @@ namespace Common.Mvc
 			this.name = name;
 		}
 
+		/// <summary>
+		/// A mediator built without a name goes by the name of its type.
+		/// </summary>
 		public string GetName()
 		{
-			return name;
+			return name ?? GetType().FullName;
 		}
 
 		public string GetGroupName()
@@ -59,12 +62,12 @@ namespace Common.Mvc
 	}
 
 	/// <summary>
-	/// Base of the game's mediators, one per type T: on registration it subscribes its
-	/// notifications, then sets itself up; it tears down when removed.
+	/// Base of the game's mediators: on registration it subscribes its notifications, then sets
+	/// itself up; it tears down when removed.
 	/// </summary>
 	public abstract class CustomMediator<T> : BaseMediator, IDisposable
 	{
-		protected CustomMediator() : base(typeof(T).FullName)
+		protected CustomMediator() : base(null)
 		{
 		}
 

@@ -16,7 +16,7 @@ namespace Life.Model
     /// </summary>
     public bool IsCompleted(ItemManager itemManager)
     {
-      return !IsAuthorized(itemManager);
+      return !A(itemManager);
     }
 
     /// <summary>
@@ -25,7 +25,7 @@ namespace Life.Model
     /// </summary>
     public bool IsActive(ItemManager itemManager)
     {
-      if (!itemManager.Campaigns.Any(IsCampaignDefinition))
+      if (!itemManager.L().Any(IsCampaignDefinition))
       {
         return false;
       }

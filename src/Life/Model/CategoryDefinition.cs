@@ -42,7 +42,7 @@ namespace Life.Model
     /// </summary>
     public bool HasOffers(RootDefinition owner, ItemManager itemManager)
     {
-      var query = from x in GetAllOffersRelatedToOwner(owner) where x.Value.Any(q => q.IsAuthorized(itemManager)) select x;
+      var query = from x in GetAllOffersRelatedToOwner(owner) where x.Value.Any(q => q.A(itemManager)) select x;
 
       return query.Any();
     }
@@ -70,7 +70,7 @@ namespace Life.Model
     /// </summary>
     private IEnumerable<OfferDefinition> GetAllOffers(RootDefinition owner)
     {
-      var offerList = (from y in Group.Offers.GetAll() where y.Owners.Contains(owner) && y.Categories.Contains(this) select y);
+      var offerList = (from y in Group.Offers.GetAll() where y.c().Contains(owner) && y.e().Contains(this) select y);
       return offerList;
     }
 

@@ -35,7 +35,7 @@ namespace Life.Model
 
     public CharacterItemGroup ItemGroup
     {
-      get { return Group == null ? null : Group.Characters; }
+      get { return B() == null ? null : B().K(); }
     }
 
     internal override System.Type[] A()
@@ -60,9 +60,9 @@ namespace Life.Model
 
         // The definition is resolved before SetOwner so that an item whose lookup fails leaves no
         // partial state.
-        if (0 < definitionID)
+        if (0 < aO)
         {
-          invoker = itemManager.Definitions.Characters.Get(definitionID);
+          invoker = itemManager.Definitions.Characters.Get(aO);
 
           if (null == invoker)
           {
@@ -72,13 +72,13 @@ namespace Life.Model
 
         base.a(itemManager);
 
-        if (0 < definitionID && itemManager != null)
+        if (0 < aO && itemManager != null)
         {
-          SetDefinition(invoker);
+          A(invoker);
         }
 
-        ItemGroup.Add(this);
-        itemManager.Roots.Add(this);
+        ItemGroup.a(this);
+        itemManager.b().a(this);
       }
     }
 

@@ -26,9 +26,9 @@ namespace Life.Model
     /// </summary>
     public static ICollection<ChargeInvoice> Invoice(OfferItem item, ItemManager itemManager)
     {
-      var charges = item.Definition.Charges;
-      var amount = item.Amount;
-      var weight = item.Weight;
+      var charges = item.e().d();
+      var amount = item.C();
+      var weight = item.c();
 
       if (null == itemManager)
       {
@@ -49,14 +49,14 @@ namespace Life.Model
 
         if (null == charge.FeeDefinition)
         {
-          throw new System.InvalidOperationException("Fee definition for charge definition: " + charge.ID + " not found.");
+          throw new System.InvalidOperationException("Fee definition for charge definition: " + charge.Id + " not found.");
         }
 
         ChargeInvoice invoice;
 
-        if (!dictionary.TryGetValue(feeDefinition.ID, out invoice))
+        if (!dictionary.TryGetValue(feeDefinition.Id, out invoice))
         {
-          var totalStockAmount = itemManager.GetTotalAmount(charge.FeeDefinition);
+          var totalStockAmount = itemManager.A(charge.FeeDefinition);
 
           invoice = new ChargeInvoice
                     {
@@ -65,7 +65,7 @@ namespace Life.Model
                         TotalFeeAmount = 0,
                     };
 
-          dictionary.Add(feeDefinition.ID, invoice);
+          dictionary.Add(feeDefinition.Id, invoice);
         }
 
         invoice.TotalFeeAmount += charge.CalculateFee(amount, weight);
@@ -104,12 +104,12 @@ namespace Life.Model
         throw new System.ArgumentNullException("itemManager");
       }
 
-      var itemToRemove = itemManager.Charges.FirstOrDefault(x => x.id == itemUniqueId);
+      var itemToRemove = itemManager.E().FirstOrDefault(x => x.e() == itemUniqueId);
 
       if (null != itemToRemove)
       {
-        Log.Severe("Magically I removed an Item with itemUniqueId: {0} yeah! Here it comes => {1}", itemUniqueId, itemToRemove);
-        itemManager.Charges.Remove(itemToRemove.UniqueID);
+        Log.Severe(nameof(ChargeDefinition), "Magically I removed an Item with itemUniqueId: {0} yeah! Here it comes => {1}", itemUniqueId, itemToRemove);
+        itemManager.E().a(itemToRemove.an);
         return true;
       }
       return false;

@@ -17,7 +17,7 @@ namespace Life.Model
 
 		/// <summary>
 		/// Determines all charge entries which belong to the specified <see cref="RootItem"/>
-		/// and have the onetime flag set.
+		/// and have the bailment flag set.
 		/// </summary>
 		/// <param name="rootItem">The root item.</param>
 		/// <returns>A collection of charge entries.</returns>
@@ -26,20 +26,20 @@ namespace Life.Model
 			// Only entries whose parent identifier equals the root item's identifier are returned;
 			// the result is lazy, so it reflects the manager's charge items at the time of
 			// enumeration, not at the time of the call.
-			return Common.Linq.Enumerable.Where<ChargeItem>(GetManager().GetChargeItems(), f => (f.ParentItemIdentifier == rootItem.Identifier) && (false != f.IsOneTime));
+			return Common.Linq.Enumerable.Where<ChargeItem>(this, f => (f.e() == rootItem.Id) && (false != f.f()));
 		}
 
 		/// <summary>
 		/// Determines all charge entries which belong to the specified <see cref="RootItem"/>
-		/// and do not have the onetime flag set.
+		/// and do not have the bailment flag set.
 		/// </summary>
 		/// <param name="rootItem">The root item.</param>
 		/// <returns>A collection of charge entries.</returns>
 		public IEnumerable<ChargeItem> GetRepeatableChargeItems(RootItem rootItem)
 		{
-			// Complement of the one-time filter: for a given root item, every charge entry lands
+			// Complement of the bailment filter: for a given root item, every charge entry lands
 			// in exactly one of the two results.
-			return Common.Linq.Enumerable.Where<ChargeItem>(GetManager().GetChargeItems(), f => (f.ParentItemIdentifier == rootItem.Identifier) && (false == f.IsOneTime));
+			return Common.Linq.Enumerable.Where<ChargeItem>(this, f => (f.e() == rootItem.Id) && (false == f.f()));
 		}
 
 		#region ItemGroupCollection & ItemCollection implementation

@@ -389,6 +389,10 @@ namespace Life.Model
             return this.GetValue(id, (long)intValue);
         }
 
+        public string B(string id) { return GetValue(id); }
+        public string b(string id) { return GetValueSimple(id); }
+        public string A(string id, I18nPlaceholders placeholders) { return Format(id, placeholders); }
+
         /// <summary>
         /// Returns TRUE if a translation exists for the given ID - Embedded keys extraction excluded
         /// </summary>

@@ -14,7 +14,7 @@ namespace Life.Model
 	/// </summary>
 	public sealed class PlayerProxy : CustomProxy<PlayerProxy>, IUserProxy
 	{
-		public static readonly string ID = CustomProxy<PlayerProxy>.A(typeof(PlayerProxy));
+		public static readonly string ID = CustomProxy<PlayerProxy>.NameOf(typeof(PlayerProxy));
 		/// <summary>
 		/// proxyLock is only taken and released through the paired lock and unlock methods;
 		/// notificationLock guards the two type sets.

@@ -35,7 +35,7 @@ public sealed class PlayfieldDefinition : RepositoryDefinition
 	}
 
 	public override Type A( ) { return typeof( PlayfieldItem ); }	
-	 public PlayfieldDefinitionGroup	a( ) { return ( null == this.	B( ) ) ? default( PlayfieldDefinitionGroup ) :	this.	B( ).	H( );	}
+	 public PlayfieldDefinitionGroup	a( ) { return ( null == this.	Manager ) ? default( PlayfieldDefinitionGroup ) :	this.	Manager.	H( );	}
 
 	internal override void		A(DefinitionManager manager) {
 		if (null != manager) {

@@ -38,6 +38,8 @@ namespace Life.Model
 
         #region Methods
 
+        public ZonePoints a() { return Points; }
+
         /// <summary>
         /// Bounding box of the zone outline, parsed from SvgPathData on first read and then cached
         /// for the life of the definition.
@@ -86,7 +88,7 @@ namespace Life.Model
         /// </summary>
         private void ParserSVG()
         {
-            ICollection<Vector3F> vector3fs = PlayfieldDefinition.ParsePointsToVectors3f(SvgHelper.GetFillZonePointsFromData(this.SvgPathData));
+            ICollection<Vector3F> vector3fs = PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(this.SvgPathData));
             // The minimum starts at float.MaxValue and the maximum at float.MinValue, so the first
             // point sets all four bounds. Points (3, 7) and (9, 2) give X 3..9 and Z 2..7.
             float minx = float.MaxValue;
@@ -132,9 +134,9 @@ namespace Life.Model
         /// <returns>The enumeration of all playfield zone definitions of all playfield zone items in the specified
         /// <see cref="ItemManager"/> (or an empty enumeration when there are no instances of <see cref="PlayfieldZoneItem"/>
         /// in the item manager).</returns>
-        public static IEnumerable<PlayfieldZoneDefinition> GetPlayfieldZoneDefinitionsFromPlayfieldZoneItems(ItemManager itemManager)
+        public static IEnumerable<PlayfieldZoneDefinition> A(ItemManager itemManager)
         {
-            PlayfieldZoneItemGroup playfieldZoneItemGroup = itemManager.PlayfieldZoneItemGroup;
+            PlayfieldZoneItemGroup playfieldZoneItemGroup = itemManager.h();
             // The query is lazy. Each enumeration reads the group again, and an item with no
             // definition yields null.
             return playfieldZoneItemGroup.Select(playfieldZoneItem => playfieldZoneItem.CastedDefinition);
@@ -146,15 +148,15 @@ namespace Life.Model
         /// <param name="itemManager">The item manager to check all playfield zones against.</param>
         /// <returns>The enumeration of all playfield zone definitions that have no instance in <paramref name="itemManager"/> (or an
         /// empty enumeration query if there are none of those).</returns>
-        public static IEnumerable<PlayfieldZoneDefinition> GetFreePlayfieldZoneDefinitions(ItemManager itemManager)
+        public static IEnumerable<PlayfieldZoneDefinition> a(ItemManager itemManager)
         {
             // The owned definitions are copied into a hash set once, so each check in the filter
             // below is a set lookup rather than a new scan of the items.
-            EnhancedHashSet<PlayfieldZoneDefinition> owningZonesDefinitions = new EnhancedHashSet<PlayfieldZoneDefinition>(PlayfieldZoneDefinition.GetPlayfieldZoneDefinitionsFromPlayfieldZoneItems(itemManager));
+            EnhancedHashSet<PlayfieldZoneDefinition> owningZonesDefinitions = new EnhancedHashSet<PlayfieldZoneDefinition>(PlayfieldZoneDefinition.A(itemManager));
 
             // The set is captured when this method is called, but the Where runs only when the
             // result is enumerated, against PlayfieldZones as they are then.
-            return itemManager.Definitions.PlayfieldZones.Where(playfieldZoneDef => !owningZonesDefinitions.Contains(playfieldZoneDef));
+            return itemManager.Definitions.PlayfieldZones.Entries.Where(playfieldZoneDef => !owningZonesDefinitions.Contains(playfieldZoneDef));
         }
 
         #endregion
@@ -342,6 +344,14 @@ namespace Life.Model
             public float X2 { get; private set; }
 
             public float Z2 { get; private set; }
+
+            public float A() { return X1; }
+
+            public float B() { return X2; }
+
+            public float a() { return Z1; }
+
+            public float b() { return Z2; }
         }
         #endregion
     }

@@ -130,7 +130,7 @@ namespace Life.Model
         /// <summary>
         /// Gets or sets the rewards chosen when this zone was unlocked.
         /// </summary>
-        [Property(PropertyName = "P160"),
+        [Common.Serialization.Property(PropertyName = "P160"),
         DefaultValue(0),
         ProtoMember(160)]
         internal long UnlockRewarded { get; set; }

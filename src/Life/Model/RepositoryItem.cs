@@ -57,6 +57,8 @@ namespace Life.Model
         {
         }
 
+        public ICollection<RootItem> D() { return EnumerateStock(); }
+
         /// <summary>
         /// This gives a read-only combined view, with persistent stock listed before floating
         /// stock.

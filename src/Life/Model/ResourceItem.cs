@@ -48,9 +48,7 @@ namespace Life.Model {
         /// </summary>
         /// <returns></returns>
         public long GetStockMaximumLimit() {
-            // The effective limit comes from the item collection for this definition, not directly
-            // from the definition's own StockMaxLimit.
-            return this.Manager.ResourceItemsCollection.GetStockMaximumLimit(this.GetDefinition());
+            return this.GetDefinition().GetMaximumStockLimit();
         }
 
         /// <summary>
@@ -71,7 +69,7 @@ namespace Life.Model {
         /// </summary>
         /// <returns></returns>
         public ResourceItemGroup GetItemGroup() {
-            return this.GetMaster() == null ? null : ((ItemManager)this.GetMaster()).ResourceItemsCollection;
+            return this.B() == null ? null : this.B().C();
         }
 
         /// <summary>
@@ -97,22 +95,26 @@ namespace Life.Model {
             if (itemManager == null) return;
 
             ResourceDefinition itemDefinition = null;
-            if (this.ItemDefinitionId > 0) {
-                itemDefinition = itemManager.Definitions.ResourceDefinitionsGroup.GetDefinition(this.ItemDefinitionId);
+            if (this.aO > 0) {
+                itemDefinition = itemManager.Definitions.Resources.GetDefinition(this.aO);
                 if (null == itemDefinition)
                     return;
             }
             // The master is set before SetDefinition and GetItemGroup, which depends on it. An
             // item with id 0 keeps its current definition.
             base.a(itemManager);
-            if (this.ItemDefinitionId > 0 && null != itemManager) {
-                SetDefinition(itemDefinition);
+            if (this.aO > 0 && null != itemManager) {
+                A(itemDefinition);
             }
             // The item is registered in both the resource collection and the general item
             // collection.
             this.GetItemGroup().a(this);
-            this.Manager.RootItemsCollection.Add(this);
+            this.Manager.b().a(this);
         }
+
+        internal long Amount { get { return StockAmount; } set { SetStockAmount(value); } }
+
+        internal long PeakAmount { get { return StockPeakAmount; } set { SetStockPeakAmount(value); } }
 
         /// <summary>
         /// Defines the amount in millinonths. Use GetStockAmount() and SetStockAmount() of the module FinderModule_Resources.
@@ -142,7 +144,7 @@ namespace Life.Model {
             // manager there is no notification. For example, 2500000 means 2.5 units.
             this.StockAmount = value;
             if (null != this.Manager)
-                this.Manager.OnGlobalItemStateChanged(ItemManager.Event.UpdatedValue, this.GetItemType(), this, Property.ResourceStockAmount, value);
+                this.Manager.A(ItemManager.Event.UpdatedValue, this.GetItemType(), this, Property.ResourceStockAmount, value);
         }
 
         /// <summary>
@@ -172,7 +174,7 @@ namespace Life.Model {
             // This follows the same order as SetStockAmount. The peak is not compared against the
             // current stock here.
             this.StockPeakAmount = value;
-            if (null != this.Manager) this.Manager.OnGlobalItemStateChanged(ItemManager.Event.UpdatedValue, this.GetItemType(), this, Property.ResourceStockPeakAmount, value);
+            if (null != this.Manager) this.Manager.A(ItemManager.Event.UpdatedValue, this.GetItemType(), this, Property.ResourceStockPeakAmount, value);
         }
 
         /// <summary>
@@ -202,7 +204,7 @@ namespace Life.Model {
             // The total is stored as given rather than accumulated, so the caller must pass the
             // new running total.
             this.StockTotalIncreasedAmount = value;
-            if (null != this.Manager) this.Manager.OnGlobalItemStateChanged(ItemManager.Event.UpdatedValue, this.GetItemType(), this, Property.ResourceStockTotalIncreasedAmount, value);
+            if (null != this.Manager) this.Manager.A(ItemManager.Event.UpdatedValue, this.GetItemType(), this, Property.ResourceStockTotalIncreasedAmount, value);
         }
 
         /// <summary>
@@ -232,7 +234,7 @@ namespace Life.Model {
             // As with the increase total, the caller supplies the full running total in
             // millionths.
             this.StockTotalDecreasedAmount = value;
-            if (null != this.Manager) this.Manager.OnGlobalItemStateChanged(ItemManager.Event.UpdatedValue, this.GetItemType(), this, Property.ResourceStockTotalDecreasedAmount, value);
+            if (null != this.Manager) this.Manager.A(ItemManager.Event.UpdatedValue, this.GetItemType(), this, Property.ResourceStockTotalDecreasedAmount, value);
         }
     }
 }

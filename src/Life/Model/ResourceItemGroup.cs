@@ -31,7 +31,7 @@ namespace Life.Model
 
 				// A different identifier means the base returned an existing item, so the
 				// incoming amount is moved onto it, capped like any other addition.
-				if (item.Identifier != addedItem.Identifier)
+				if (item.Id != addedItem.Id)
 				{
 					// The storage resource was merged into another one.
 					AddAmountToResource(addedItem, item.Amount);
@@ -48,7 +48,7 @@ namespace Life.Model
 		{
 			long amount = 0;
 
-			var resourceItem = GetItem(definition);
+			var resourceItem = C(definition);
 			if (null != resourceItem)
 			{
 				amount = resourceItem.Amount;
@@ -73,7 +73,7 @@ namespace Life.Model
 		/// <returns>The amount.</returns>
 		public long GetItemAmount(uint id)
 		{
-			var definition = this.GetManager().Definitions.GetResourceDefinitions().GetDefinition(id);
+			var definition = this.Manager.Definitions.Resources.GetDefinition(id);
 			return GetItemAmount(definition, false);
 		}
 
@@ -92,7 +92,7 @@ namespace Life.Model
 				throw new ArgumentException(FrameworkTexts.CreateItemNegativeAmount);
 			}
 
-			var item = GetManager().CreateItem<ResourceItem>(definition);
+			var item = Manager.B<ResourceItem>(definition);
 			AddAmountToResource(item, amount);
 			UpdateAssociation(definition);
 			return item;
@@ -104,11 +104,11 @@ namespace Life.Model
 			long points = amount;
 			lock (this.stockSyncRoot)
 			{
-				// Clamps to the cap. For example, with Cap 100, Amount 90 and amount 25, only 10
+				// Clamps to the cap. For example, with a cap of 100, Amount 90 and amount 25, only 10
 				// is added.
-				if (item.Amount + amount > definition.Cap)
+				if (item.Amount + amount > definition.GetMaximumStockLimit())
 				{
-					points = (definition.Cap - item.Amount);
+					points = (definition.GetMaximumStockLimit() - item.Amount);
 				}
 				item.Amount += points;
 				if (item.Amount > item.PeakAmount)
@@ -116,9 +116,9 @@ namespace Life.Model
 					item.PeakAmount = item.Amount;
 				}
 
-				// PointsAmount records what was actually added after capping, not what was
+				// The increased total records what was actually added after capping, not what was
 				// requested.
-				item.PointsAmount += points; // Accounting summary
+				item.SetStockTotalIncreasedAmount(item.StockTotalIncreasedAmount + points); // Accounting summary
 			}
 		}
 
@@ -134,7 +134,7 @@ namespace Life.Model
 				throw new ArgumentException(FrameworkTexts.RemoveItemNegativeAmount);
 			}
 
-			var items = base.GetItems(definition, false);
+			var items = base.A(definition, false);
 			ResourceItem defaultScapegoat = null;
 
 			lock (this.stockSyncRoot)
@@ -151,7 +151,7 @@ namespace Life.Model
 					amount -= removingAmount;
 					currentResourceItem.Amount -= removingAmount;
 
-					currentResourceItem.RemovedAmount += removingAmount; // Accounting summary
+					currentResourceItem.SetStockTotalDecreasedAmount(currentResourceItem.StockTotalDecreasedAmount + removingAmount); // Accounting summary
 				}
 
 				// Remove the remaining amount from one of the items
@@ -160,11 +160,11 @@ namespace Life.Model
 					long remainingAmount = amount;
 
 					// Whatever the items could not cover is taken from the first item. The result
-					// is kept at or above BonusSpread. For example, with Amount 0, remaining 5 and
-					// BonusSpread -3, only 3 is taken, giving -3.
-					if (defaultScapegoat.Amount - amount < definition.BonusSpread)
+					// is kept at or above the minimum stock limit. For example, with Amount 0, remaining 5
+					// and a limit of -3, only 3 is taken, giving -3.
+					if (defaultScapegoat.Amount - amount < definition.GetMinimumStockLimit())
 					{
-						remainingAmount = (defaultScapegoat.Amount - definition.BonusSpread) * -1;
+						remainingAmount = (defaultScapegoat.Amount - definition.GetMinimumStockLimit()) * -1;
 					}
 
 					defaultScapegoat.Amount -= remainingAmount;
@@ -194,20 +194,20 @@ namespace Life.Model
 		}
 
 		/// <summary>
-		/// Refreshes every definition whose tick or reward is the changed definition. If no item
+		/// Refreshes every definition whose numerator or denominator is the changed definition. If no item
 		/// exists for such a definition, one is created so that the percentage is stored.
 		/// </summary>
 		private void UpdateAssociation(ResourceDefinition updatedDefinition)
 		{
 			// If there were resources added or removed then outer caps can have been reached.
-			// The outer caps which are handled by a definition are defined in the tick or reward definitions.
+			// The outer caps which are handled by a definition are defined in the numerator or denominator definitions.
 			// Thus we have to update the resource entries which belong to definitions where the updated
 			// storage resource definition is associated. This is what the following functions are for.
-			var definitions = Common.Linq.Enumerable.Where(this.GetManager().Definitions.GetResourceDefinitions().GetDefinitions(),
-				d => (updatedDefinition.Equals(d.GetTick()) || updatedDefinition.Equals(d.GetReward())));
+			var definitions = Common.Linq.Enumerable.Where(this.Manager.Definitions.Resources.Entries,
+				d => (updatedDefinition.Equals(d.NumeratorResource) || updatedDefinition.Equals(d.DenominatorResource)));
 			foreach (var definition in definitions)
 			{
-				var resourceItems = GetItems(definition, false);
+				var resourceItems = A(definition, false);
 				if ((null != resourceItems) && (0 < resourceItems.Count))
 				{
 					foreach (var resourceItem in resourceItems)
@@ -217,7 +217,7 @@ namespace Life.Model
 				}
 				else
 				{
-					var resourceItem = GetManager().AddItem<ResourceItem>(definition);
+					var resourceItem = Manager.B<ResourceItem>(definition);
 					SetAssociationToResource(resourceItem);
 				}
 			}
@@ -226,10 +226,10 @@ namespace Life.Model
 		private void SetAssociationToResource(ResourceItem resourceItem)
 		{
 			// The snapshot is taken before the lock; the sums read the amounts under the lock.
-			var items = this.GetItems();
+			var items = this.GetIndexedValidItems();
 			lock (this.stockSyncRoot)
 			{
-				var rewardItems = Common.Linq.Enumerable.Where(items, ri => resourceItem.GetDefinition().GetReward().Equals(ri.GetDefinition()));
+				var rewardItems = Common.Linq.Enumerable.Where(items, ri => resourceItem.GetDefinition().DenominatorResource.Equals(ri.GetDefinition()));
 				var rewardSum = Common.Linq.Enumerable.Sum(rewardItems, ri => ri.Amount);
 
 				// Defaults to 100 (full) when no reward stock exists, which also avoids dividing
@@ -238,10 +238,10 @@ namespace Life.Model
 
 				if (0 < rewardSum)
 				{
-					var tickItems = Common.Linq.Enumerable.Where(items, ri => resourceItem.GetDefinition().GetTick().Equals(ri.GetDefinition()));
+					var tickItems = Common.Linq.Enumerable.Where(items, ri => resourceItem.GetDefinition().NumeratorResource.Equals(ri.GetDefinition()));
 					var tickSum = Common.Linq.Enumerable.Sum(tickItems, ri => ri.Amount);
-					// Fill percentage capped at 100. For example, tick 30 against reward 120 gives
-					// 25; tick 150 against reward 100 gives 100.
+					// Fill percentage capped at 100. For example, numerator 30 against denominator 120
+					// gives 25; 150 against 100 gives 100.
 					pv = Math.Min(100, (long)(((double)tickSum / (double)rewardSum) * 100.0));
 				}
 

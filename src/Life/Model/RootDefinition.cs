@@ -95,6 +95,8 @@ namespace Life.Model {
 
 		private int internalLimit;
 
+		internal int ap { get { return Limit; } }
+
 		public ICollection<RewardDefinition> LoansList {
 			get {
 				if (null == internalLoansList) {

@@ -44,6 +44,8 @@ namespace Life.Model {
 
 		private RootDefinition castedDefinition;
 
+		public RootDefinition C() { return Definition; }
+
 		public RootItemGroup ParentGroup {
 			get { return null == base.B() ? null : base.B().b(); }
 		}

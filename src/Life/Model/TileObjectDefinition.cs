@@ -52,8 +52,8 @@ namespace Life.Model
         }
 
         /// <summary>
-        /// Returns true only when the existing count plus quantity would be more than the limit ap.
-        /// If ap is zero or less there is no limit, so this never reports a breach. Throws if
+        /// Returns true only when the existing count plus quantity would be more than the Limit.
+        /// If Limit is zero or less there is no limit, so this never reports a breach. Throws if
         /// quantity is zero, but a negative quantity is allowed.
         /// </summary>
         public override bool ExceedsLimit( ItemManager itemManager, int quantity )
@@ -66,13 +66,13 @@ namespace Life.Model
             {
                 throw new ArgumentException( "quantity" );
             }
-            if( 0 >= ap )
+            if( 0 >= Limit )
             {
                 return false;
             }
             var current = itemManager.G().A( this, true );
-            var num = Enumerable.Sum<TileObjectItem>( current, c => c.E() );
-            return ap < num + quantity;
+            var num = Enumerable.Count<TileObjectItem>( current, c => c.E() );
+            return Limit < num + quantity;
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Life.Model
             {
                 throw new ArgumentNullException( "playfield" );
             }
-            var objects = ((RepositoryItem)playfield).b();
+            var objects = ((RepositoryItem)playfield).EnumerateStock();
             if( !includeChildren )
             {
                 return Enumerable.Cast<TileObjectItem>( ( Enumerable.Where<RootItem>( objects, IsOfThisDefinition ) ) );
@@ -151,7 +151,7 @@ namespace Life.Model
             {
                 throw new ArgumentNullException( "playfield" );
             }
-            var objects = ((RepositoryItem)playfield).b();
+            var objects = ((RepositoryItem)playfield).EnumerateStock();
             if( !includeChildren )
             {
                 return ( Enumerable.FirstOrDefault<RootItem>( objects, MatchesThisDefinition ) ) as TileObjectItem;
@@ -171,7 +171,7 @@ namespace Life.Model
         /// </summary>
         private TileObjectItem FindUpgradedItem( TileObjectDefinition def, ICollection<RootItem> items )
         {
-            var offers = Enumerable.Where<OfferDefinition>( B().G().A( Family.OfferConstruct ), offer => offer.B() == def );
+            var offers = Enumerable.Where<OfferDefinition>( B().G().GetByFamily( Family.OfferConstruct ), offer => offer.B() == def );
             foreach( var item in offers )
             {
                 var targets = Enumerable.Where<RootDefinition>( item.c(), ObjectHelper.IsOf<TileObjectDefinition> );
@@ -269,14 +269,14 @@ namespace Life.Model
 
         public bool B( PlayfieldItem playfield, int posX, int posZ )
         {
-            return FitsInZones( PlayfieldZoneDefinition.A( playfield.B() ), posX, posZ, true );
+            return FitsInZones( PlayfieldZoneDefinition.A( ((EntityItemBase)playfield).B() ), posX, posZ, true );
         }
 
         public bool b( PlayfieldItem playfield, int posX, int posZ )
         {
-            if( FitsInZones( PlayfieldZoneDefinition.A( playfield.B() ), posX, posZ, false ) )
+            if( FitsInZones( PlayfieldZoneDefinition.A( ((EntityItemBase)playfield).B() ), posX, posZ, false ) )
             {
-                var playfield2 = PlayfieldZoneDefinition.a( playfield.B() );
+                var playfield2 = PlayfieldZoneDefinition.a( ((EntityItemBase)playfield).B() );
                 return !OverlapsZones( playfield2, posX, posZ );
             }
             return false;

@@ -238,7 +238,7 @@ namespace CastleLife.Model.Behaviour
 					
 					// The prompt's view component is the clicked view component cast to
 					// RootDefinition; anything else passes null to it.
-					behaviour.DefaultItemMediator.getNotifier().notify( new UnityOpenPromptNotification( new UnityPromptCurrencyInfoViewComponent( behaviour.DefaultItemMediator, behaviour.DefaultItemMediator.getConnection(), behaviour.DefaultItemMediator.getController(), asset, string.Empty, vea.getViewComponent() as RootDefinition ), behaviour.DefaultItemMediator, null ) );
+					behaviour.DefaultItemMediator.getNotifier().notify( new UnityOpenPromptNotification( new UnityPromptCurrencyInfoViewComponent( behaviour.DefaultItemMediator, behaviour.DefaultItemMediator.getConnection(), behaviour.DefaultItemMediator.getController(), asset, string.Empty, vea.ObjectParameter as RootDefinition ), behaviour.DefaultItemMediator, null ) );
 				}
 			}
 		}
@@ -485,7 +485,7 @@ namespace CastleLife.Model.Behaviour
 				
                 internal void execute(object obj)
                 {
-                    behaviour.DefaultItemMediator.removeWidgetItem((obj as ViewEventArguments).getViewComponent() as WidgetItem);
+                    behaviour.DefaultItemMediator.removeWidgetItem((obj as ViewEventArguments).ObjectParameter as WidgetItem);
 				}
 			}
 		}
@@ -503,7 +503,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					behaviour.DefaultItemMediator.apply( (obj as ViewEventArguments).getViewComponent() as OfferItem );
+					behaviour.DefaultItemMediator.apply( (obj as ViewEventArguments).ObjectParameter as OfferItem );
 				}
 			}
 		}
@@ -521,7 +521,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					behaviour.DefaultItemMediator.boost( (obj as ViewEventArguments).getViewComponent() as OfferItem );
+					behaviour.DefaultItemMediator.boost( (obj as ViewEventArguments).ObjectParameter as OfferItem );
 				}
 			}
 		}
@@ -539,7 +539,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					OfferItem offerItem = (obj as ViewEventArguments).getViewComponent() as OfferItem;
+					OfferItem offerItem = (obj as ViewEventArguments).ObjectParameter as OfferItem;
 					// Sent after boosting so listeners refresh this single offer with its boosted
 					// state.
 					behaviour.DefaultItemMediator.getController().notify( new OfferUpdateSingleNotification() { OfferItem = offerItem, Owner = behaviour.DefaultItemMediator } );

@@ -52,7 +52,7 @@ namespace Life.Controller.Behaviour
 
 			static bool NeedsSetup( DemandBehaviourContext context )
 			{
-				return !context.Demand.IsSetup;
+				return !context.Demand.ExecutionPossible;
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace Life.Controller.Behaviour
 
 			static bool IsDemandSetup( DemandBehaviourContext context )
 			{
-				return context.Demand.IsSetup;
+				return context.Demand.ExecutionPossible;
 			}
 		}
 
@@ -129,13 +129,13 @@ namespace Life.Controller.Behaviour
 				// Boost is a share of the absence time: with AbsenceDuration of 4 hours in ticks
 				// and BoostFactor 0.5, the start moves 2 hours earlier.
 				double boost = (double)demand.AbsenceDuration * (double)( context.Event as BoostEvent ).BoostFactor;
-				long startTime = new DateTime( demand.StartTime ).AddTicks( (long)( boost * -1d ) ).Ticks;
+				long startTime = new DateTime( demand.DemandTimeStart ).AddTicks( (long)( boost * -1d ) ).Ticks;
 				// The start is clamped to now, so a large boost begins the demand immediately and
 				// never backdates it into its running window.
-				demand.StartTime = Math.Max( startTime, context.CurrentTime );
+				demand.DemandTimeStart = Math.Max( startTime, context.CurrentTime );
 				// The end is recomputed from the boosted start, which keeps the running length
 				// unchanged.
-				demand.EndTime = demand.StartTime + demand.RunningDuration;
+				demand.DemandTimeFinish = demand.DemandTimeStart + demand.RunningDuration;
 			}
 		}
 
@@ -185,7 +185,7 @@ namespace Life.Controller.Behaviour
 
 			static bool CanFinish( DemandBehaviourContext context )
 			{
-				return context.Demand.AllOffersExecuted;
+				return context.Demand.FinishGuaranteed;
 			}
 		}
 
@@ -198,7 +198,7 @@ namespace Life.Controller.Behaviour
 
 			static bool AllOffersExecuted( DemandBehaviourContext context )
 			{
-				return context.Demand.AllOffersExecuted;
+				return context.Demand.FinishGuaranteed;
 			}
 		}
 
@@ -213,14 +213,14 @@ namespace Life.Controller.Behaviour
 
 					behaviour.Controller.SendNotification( new OfferExecuteNotification
 					{
-						OfferItem = demandOfferItem.Offer,
+						OfferItem = demandOfferItem.ScenarioOffer,
 						Owner = demandOfferItem,
 						Callback = ( success, items ) =>
 						{
 							// The offer is only marked executed when the callback reports success;
 							// a failed execution leaves it open for another attempt.
 							if( success )
-								demandOfferItem.IsExecuted = true;
+								demandOfferItem.Executed = true;
 						}
 					} );
 				} )
@@ -233,10 +233,10 @@ namespace Life.Controller.Behaviour
 			public CancelDemandAction( DemandBehaviourBase behaviour )
 				: base( context =>
 				{
-					// Ending at the current time makes the demand count as finished (EndTime <=
+					// Ending at the current time makes the demand count as finished (DemandTimeFinish <=
 					// CurrentTime) on the next tick, which then renews it.
-					context.Demand.EndTime = context.CurrentTime;
-					context.Demand.FinishedTime = context.Demand.EndTime;
+					context.Demand.DemandTimeFinish = context.CurrentTime;
+					context.Demand.DemandTimeFinished = context.Demand.DemandTimeFinish;
 
 					// Rewards held for this demand are dismissed before the cancel notification
 					// goes out.
@@ -278,8 +278,8 @@ namespace Life.Controller.Behaviour
 						ParentItem = context.Demand
 					} );
 
-					context.Demand.EndTime = context.CurrentTime;
-					context.Demand.FinishedTime = context.Demand.EndTime;
+					context.Demand.DemandTimeFinish = context.CurrentTime;
+					context.Demand.DemandTimeFinished = context.Demand.DemandTimeFinish;
 
 					behaviour.Controller.SendNotification( new DemandIncreaseExecutedNotification
 					{
@@ -318,7 +318,7 @@ namespace Life.Controller.Behaviour
 			{
 				// Strictly less than now, unlike IsFinished, so a demand whose end equals now is
 				// finished but not yet expired.
-				return context.Demand.EndTime < context.CurrentTime;
+				return context.Demand.DemandTimeFinish < context.CurrentTime;
 			}
 		}
 		protected sealed partial class IsRunningChoice : Choice<DemandBehaviourContext>
@@ -332,8 +332,8 @@ namespace Life.Controller.Behaviour
 			{
 				// The running window is half-open: it includes the start tick and excludes the end
 				// tick.
-				return context.Demand.StartTime <= context.CurrentTime &&
-				       context.Demand.EndTime > context.CurrentTime;
+				return context.Demand.DemandTimeStart <= context.CurrentTime &&
+				       context.Demand.DemandTimeFinish > context.CurrentTime;
 			}
 		}
 		protected sealed partial class IsFinishedChoice : Choice<DemandBehaviourContext>
@@ -345,7 +345,7 @@ namespace Life.Controller.Behaviour
 
 			static bool IsFinished( DemandBehaviourContext context )
 			{
-				return context.Demand.EndTime <= context.CurrentTime;
+				return context.Demand.DemandTimeFinish <= context.CurrentTime;
 			}
 		}
 		protected sealed class SetViewStateDecoratorContinue : DecoratorContinue<DemandBehaviourContext>
@@ -356,7 +356,7 @@ namespace Life.Controller.Behaviour
 			/// </summary>
 			public SetViewStateDecoratorContinue( DemandBehaviourBase behaviour, DemandViewState viewState )
 				: base(
-					context => viewState != context.Demand.ViewState,
+					context => viewState != context.Demand.State,
 					context => behaviour.Controller.SendNotification( new DemandSetViewStateNotification
 					{
 						DemandItem = context.Demand,

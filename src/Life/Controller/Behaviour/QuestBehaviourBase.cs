@@ -72,7 +72,7 @@ namespace Life.Controller.Behaviour
 				// The second test only runs once the first is true, so the cast cannot yield null
 				// here.
 				return c.IsEvent<QuestTaskFinishEvent>() &&
-				       c.Task == (c.Event as QuestTaskFinishEvent).A();
+				       c.Task == (c.Event as QuestTaskFinishEvent).Definition;
 			}
 		}
 		/// <summary>
@@ -87,7 +87,7 @@ namespace Life.Controller.Behaviour
 
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
-				return 0L == c.Quest.F();
+				return 0L == c.Quest.QuestTimeFinished;
 			}
 		}
 		/// <summary>
@@ -101,9 +101,9 @@ namespace Life.Controller.Behaviour
 					// A nonzero value selects one availability check; zero selects a two-part
 					// check against the definition returned by c(), with an empty Family array as
 					// the second argument.
-					if (0L < context.Quest.I())
+					if (0L < context.Quest.QuestTimeStart)
 					{
-						return context.Quest.a(behaviour.ItemManager);
+						return context.Quest.c().HasQuestRequirements(behaviour.ItemManager);
 					}
 					else
 					{
@@ -126,7 +126,7 @@ namespace Life.Controller.Behaviour
 
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
-				return 0L == c.Quest.I();
+				return 0L == c.Quest.QuestTimeStart;
 			}
 		}
 		/// <summary>
@@ -141,7 +141,7 @@ namespace Life.Controller.Behaviour
 
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
-				return true == c.Quest.c().BD;
+				return true == c.Quest.c().AwaitsConfirmation;
 			}
 		}
 		/// <summary>
@@ -156,7 +156,7 @@ namespace Life.Controller.Behaviour
 
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
-				return false == c.Quest.G().HasValue;
+				return false == c.Quest.QuestResult.HasValue;
 			}
 		}
 		/// <summary>
@@ -173,7 +173,7 @@ namespace Life.Controller.Behaviour
 			{
 				// A later value than the context time means the quest is still before its
 				// scheduled moment.
-				return c.A() < c.Quest.I();
+				return c.A() < c.Quest.QuestTimeStart;
 			}
 		}
 		/// <summary>
@@ -188,7 +188,7 @@ namespace Life.Controller.Behaviour
 
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
-				return 0L < c.Quest.K();
+				return 0L < c.Quest.QuestTimeDeclined;
 			}
 		}
 		/// <summary>
@@ -206,7 +206,7 @@ namespace Life.Controller.Behaviour
 				var iq = c.Quest;
 				// Zero or a negative value disables the timeout, so only a positive value can
 				// expire the quest; the context time must be strictly past it.
-				return 0L < iq.E() && c.A() > iq.E();
+				return 0L < iq.QuestTimeFinish && c.A() > iq.QuestTimeFinish;
 			}
 		}
 		/// <summary>
@@ -222,17 +222,17 @@ namespace Life.Controller.Behaviour
 					{
 						// With includeNonPublic, any defined reward counts; otherwise both lists
 						// are first filtered against Quest.B() and only a remaining match counts.
-						return 0 < iqQuestItem.c().D().Count ||
-						       0 < iqQuestItem.c().E().Count;
+						return 0 < iqQuestItem.c().SuccessRewards.Count ||
+						       0 < iqQuestItem.c().FailureRewards.Count;
 					}
 					else
 					{
-						return iqQuestItem.c().D().
+						return iqQuestItem.c().SuccessRewards.
 							   A(context.Quest.B()).
-							   A() ||
-							   iqQuestItem.c().E().
+							   Any() ||
+							   iqQuestItem.c().FailureRewards.
 							   A(context.Quest.B()).
-							   A();
+							   Any();
 					}
 				}, child)
 			{
@@ -252,8 +252,8 @@ namespace Life.Controller.Behaviour
 			{
 				// A limit of zero means no looping. With a limit of 3, the choice holds while H()
 				// is 0 to 3, so H() values up to the limit itself still loop.
-				return 0u < c.Quest.c().az &&
-				       c.Quest.H() < c.Quest.c().az + 1u;
+				return 0u < c.Quest.c().Loops &&
+				       c.Quest.QuestFinishedCount < c.Quest.c().Loops + 1u;
 			}
 		}
 		#endregion
@@ -327,7 +327,7 @@ namespace Life.Controller.Behaviour
 
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
-				return c.Quest.i().Contains(c.Task.X);
+				return c.Quest.FinishedTaskIdsList.Contains(c.Task.X);
 			}
 		}
 		/// <summary>
@@ -342,7 +342,7 @@ namespace Life.Controller.Behaviour
 
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
-				return c.Quest.k().Contains(c.Task.X);
+				return c.Quest.RewardedTaskIdsList.Contains(c.Task.X);
 			}
 		}
 		/// <summary>
@@ -384,7 +384,7 @@ namespace Life.Controller.Behaviour
 		protected sealed class IsOptionalTaskCompletedDecoratorContinue : DecoratorContinue<QuestBehaviourContext>
 		{
 			public IsOptionalTaskCompletedDecoratorContinue(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
-				base(context => context.Task.A(behaviour.ItemManager, context.Quest.I()), child)
+				base(context => context.Task.IsMissionStepCompleted(behaviour.ItemManager, context.Quest.QuestTimeStart), child)
 			{
 			}
 		}
@@ -395,7 +395,7 @@ namespace Life.Controller.Behaviour
 		protected sealed class IsRequiredTaskCompletedDecorator : Decorator<QuestBehaviourContext>
 		{
 			public IsRequiredTaskCompletedDecorator(QuestBehaviourBase behaviour, Composite<QuestBehaviourContext> child) :
-				base(context => context.Task.A(behaviour.ItemManager, context.Quest.I()), child)
+				base(context => context.Task.IsMissionStepCompleted(behaviour.ItemManager, context.Quest.QuestTimeStart), child)
 			{
 			}
 		}
@@ -412,7 +412,7 @@ namespace Life.Controller.Behaviour
 			/// skipped if it already matches.
 			/// </summary>
 			public SetViewStateDecoratorContinue(QuestBehaviourBase behaviour, QuestViewState viewState) :
-				base(context => viewState != context.Quest.b(),
+				base(context => viewState != context.Quest.QuestViewState,
 					new TreeAction<QuestBehaviourContext>(context =>
 					{
 						behaviour.Controller.SendNotification(new QuestSetViewStateNotification
@@ -430,7 +430,7 @@ namespace Life.Controller.Behaviour
 		protected sealed class SetResultAction : TreeAction<QuestBehaviourContext>
 		{
 			public SetResultAction(QuestBehaviourBase behaviour, bool result) :
-				base(context => context.Quest.a(result))
+				base(context => context.Quest.SetQuestResult(result))
 			{
 			}
 		}
@@ -449,7 +449,7 @@ namespace Life.Controller.Behaviour
 			{
 				// Reads Value without a HasValue check, so this choice must only be evaluated
 				// after a result has been set.
-				return true == c.Quest.G().Value;
+				return true == c.Quest.QuestResult.Value;
 			}
 		}
 		/// <summary>
@@ -467,7 +467,7 @@ namespace Life.Controller.Behaviour
 				var iq = c.Quest;
 				// With no positive expiry the stop time is the current context time; otherwise the
 				// stop is stamped with the expiry time.
-				iq.b(0L >= iq.E() ? c.A() : iq.E());
+				iq.SetQuestTimeFinished(0L >= iq.QuestTimeFinish ? c.A() : iq.QuestTimeFinish);
 			}
 		}
 		/// <summary>
@@ -482,7 +482,7 @@ namespace Life.Controller.Behaviour
 
 			private static void Perform(QuestBehaviourContext c)
 			{
-				c.Quest.d(c.A());
+				c.Quest.SetQuestTimeDeclined(c.A());
 			}
 		}
 		/// <summary>
@@ -516,21 +516,21 @@ namespace Life.Controller.Behaviour
 				var iq = c.Quest;
 				// The next start is the current context time plus the definition's aZ seconds. For
 				// example, aZ = 3600 puts the restart one hour later.
-				var time = new DateTime(c.A()).AddSeconds(iq.c().aZ);
-				iq.c(time.Ticks);
+				var time = new DateTime(c.A()).AddSeconds(iq.c().StartDelay);
+				iq.SetQuestTimeStart(time.Ticks);
 				// The stop time and result are cleared so IsRunningCondition and
 				// IsUncompletedCondition hold again after the restart.
-				iq.b(0L);
-				iq.a(null);
+				iq.SetQuestTimeFinished(0L);
+				iq.SetQuestResult(null);
 				// A positive Bb gives the restarted quest an expiry Bb seconds after the new
 				// start; otherwise zero disables the timeout check.
-				if (0f < iq.c().Bb)
+				if (0f < iq.c().QuestTimeDuration)
 				{
-					iq.a(time.AddSeconds(iq.c().Bb).Ticks);
+					iq.SetQuestTimeFinish(time.AddSeconds(iq.c().QuestTimeDuration).Ticks);
 				}
 				else
 				{
-					iq.a(0L);
+					iq.SetQuestTimeFinish(0L);
 				}
 			}
 		}
@@ -557,25 +557,25 @@ namespace Life.Controller.Behaviour
 			private static bool Evaluate(QuestBehaviourContext c)
 			{
 				// Zero or negative means the start reward has not been marked yet.
-				return 0L >= c.Quest.M();
+				return 0L >= c.Quest.QuestFirstStartRewarded;
 			}
 
 			private static void GiveRewards(QuestBehaviourBase behaviour, QuestBehaviourContext context)
 			{
 				var iq = context.Quest;
-				if (0 < iq.c().k().Count)
+				if (0 < iq.c().FirstStartRewards.Count)
 				{
 					// Rewards are not retrieved directly into user's inventory, but
 					// send first to display reward views and then flush the inventory
 					behaviour.Controller.SendNotification(new PlayerRewardsNotification
 					{
-						RewardDefinitions = iq.c().k(),
+						RewardDefinitions = iq.c().FirstStartRewards,
 						Factor = 1f,
 						ParentItem = iq
 					});
 				}
 				// Mark reward
-				iq.e(behaviour.ItemManager.a());
+				iq.SetQuestFirstStartRewarded(behaviour.ItemManager.a());
 			}
 		}
 		/// <summary>
@@ -587,13 +587,13 @@ namespace Life.Controller.Behaviour
 				base(context =>
 				{
 					var iq = context.Quest;
-					if (0 < iq.c().D().Count)
+					if (0 < iq.c().SuccessRewards.Count)
 					{
 						// Rewards are not retrieved directly into user's inventory, but
 						// send first to display reward views and then flush the inventory
 						behaviour.Controller.SendNotification(new PlayerRewardsNotification
 						{
-							RewardDefinitions = iq.c().D(),
+							RewardDefinitions = iq.c().SuccessRewards,
 							Factor = 1f,
 							ParentItem = iq
 						});
@@ -611,13 +611,13 @@ namespace Life.Controller.Behaviour
 				base(context =>
 				{
 					var iq = context.Quest;
-					if (0 < iq.c().E().Count)
+					if (0 < iq.c().FailureRewards.Count)
 					{
 						// Rewards are not retrieved directly into user's inventory, but
 						// send first to display reward views and then flush the inventory
 						behaviour.Controller.SendNotification(new PlayerRewardsNotification
 						{
-							RewardDefinitions = iq.c().E(),
+							RewardDefinitions = iq.c().FailureRewards,
 							Factor = 1f,
 							ParentItem = iq
 						});
@@ -636,22 +636,22 @@ namespace Life.Controller.Behaviour
 				base(context =>
 				{
 					var td = context.Task;
-					if (0 < td.C().Count)
+					if (0 < td.FinishRewards.Count)
 					{
 						// Rewards are not retrieved directly into user's inventory, but
 						// send first to display reward views and then flush the inventory
 						behaviour.Controller.SendNotification(new PlayerRewardsNotification
 						{
-							RewardDefinitions = td.C(),
+							RewardDefinitions = td.FinishRewards,
 							Factor = 1f,
 							ParentItem = context.Quest
 						});
 					}
 					// The check keeps the rewarded list free of duplicates when the action runs
 					// again for the same task.
-					if (!context.Quest.k().Contains(td.X))
+					if (!context.Quest.RewardedTaskIdsList.Contains(td.X))
 					{
-						context.Quest.k().Add(td.X);
+						context.Quest.RewardedTaskIdsList.Add(td.X);
 					}
 				})
 			{
@@ -673,9 +673,9 @@ namespace Life.Controller.Behaviour
 				var td = c.Task;
 				// The task is pushed only on its first addition to the finished list, so a
 				// repeated stop sends no second notification.
-				if (!c.Quest.i().Contains(td.X))
+				if (!c.Quest.FinishedTaskIdsList.Contains(td.X))
 				{
-					c.Quest.i().Add(td.X);
+					c.Quest.FinishedTaskIdsList.Add(td.X);
 					if (!c.CompletedTaskDefinitions.Contains(td))
 					{
 						c.CompletedTaskDefinitions.Push(td);

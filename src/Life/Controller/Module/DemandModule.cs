@@ -92,12 +92,12 @@ namespace Life.Controller.Module
         {
             // Books a first demand only when the player has none; afterwards every non-custom
             // demand gets the default behaviour.
-            if (0 == this.A().ItemManager.m().a())
+            if (0 == this.A().ItemManager.m().Count)
             {
                 this.B();
             }
 
-            foreach (DemandItem item in this.A().ItemManager.m().Where(c => Family.DemandCustom != c.c().y))
+            foreach (DemandItem item in this.A().ItemManager.m().Where(c => Family.DemandCustom != c.Definition.y))
             {
                 this.mvc.GetController().SendNotification(new BehaviourRegisterDemandNotification {
                                     DemandItem = item, 
@@ -127,28 +127,28 @@ namespace Life.Controller.Module
         {
             // Realigns the start time to the most recent cycle boundary, so renewing late keeps
             // the cycle phase. Example: start 0, durations 60 + 40, now 250 gives 250 - 50 = 200.
-            long diff = this.A().ItemManager.a() - item.F();
-            diff %= item.L() + item.M();
+            long diff = this.A().ItemManager.a() - item.DemandTimeFinish;
+            diff %= item.AbsenceDuration + item.RunningDuration;
             diff = this.A().ItemManager.a() - diff;
-            item.a(diff);
-            item.e(t);
-            item.f(l);
-            item.d(item.E() + item.L());
-            item.b(item.J() + item.M());
-            item.c(0);
+            item.AbsenceTimeStarted = diff;
+            item.AbsenceDuration = t;
+            item.RunningDuration = l;
+            item.DemandTimeStart = item.AbsenceTimeStarted + item.AbsenceDuration;
+            item.DemandTimeFinish = item.DemandTimeStart + item.RunningDuration;
+            item.DemandTimeFinished = 0;
             // Existing offers are removed before new ones are generated, so a renewal never mixes
             // old and new offers.
             this.ClearOffers(item);
             this.GenerateOffers(item);
 
-            foreach (DemandOfferItem entry in item.h())
+            foreach (DemandOfferItem entry in item.Offers)
             {
-                OfferDefinition definition = this.A().ItemManager.Definitions.G().A(entry.D());
+                OfferDefinition definition = this.A().ItemManager.Definitions.G().A(entry.DemandOfferDefinitionId);
                 this.mvc.GetController().SendNotification(new OfferCreateSingleNotification {
                                     Definition = definition, 
-                                    Count = entry.E(), 
-                                    Share = entry.F(), 
-                                    Callback = entry.A
+                                    Count = entry.Count, 
+                                    Share = entry.Share, 
+                                    Callback = offer => entry.ScenarioOffer = offer
                                 });
             }
         }
@@ -157,7 +157,7 @@ namespace Life.Controller.Module
         {
             // Offers are generated only when none exist, so a restart reuses the offers already
             // stored.
-            if (0 == item.h().Count())
+            if (0 == item.Offers.Count())
             {
                 bool success = this.GenerateOffers(item);
                 if (!success)
@@ -168,23 +168,23 @@ namespace Life.Controller.Module
 
             // A non-positive value means the timer was never started, so the cycle begins now
             // rather than at a realigned boundary.
-            if (0 >= item.E())
+            if (0 >= item.AbsenceTimeStarted)
             {
-                item.a(this.A().ItemManager.a());
-                item.e(t);
-                item.f(l);
-                item.d(item.E() + item.L());
-                item.b(item.J() + item.M());
+                item.AbsenceTimeStarted = this.A().ItemManager.a();
+                item.AbsenceDuration = t;
+                item.RunningDuration = l;
+                item.DemandTimeStart = item.AbsenceTimeStarted + item.AbsenceDuration;
+                item.DemandTimeFinish = item.DemandTimeStart + item.RunningDuration;
             }
 
-            foreach (DemandOfferItem entry in item.h())
+            foreach (DemandOfferItem entry in item.Offers)
             {
-                OfferDefinition definition = this.A().ItemManager.Definitions.G().A(entry.D());
+                OfferDefinition definition = this.A().ItemManager.Definitions.G().A(entry.DemandOfferDefinitionId);
                 this.mvc.GetController().SendNotification(new OfferCreateSingleNotification {
                                     Definition = definition, 
-                                    Count = entry.E(), 
-                                    Share = entry.F(), 
-                                    Callback = entry.A
+                                    Count = entry.Count, 
+                                    Share = entry.Share, 
+                                    Callback = offer => entry.ScenarioOffer = offer
                                 });
             }
         }
@@ -193,16 +193,16 @@ namespace Life.Controller.Module
         {
             // Removes one entry per pass until the collection is empty, instead of removing while
             // enumerating it.
-            while (0 < item.h().Count())
+            while (0 < item.Offers.Count())
             {
-                item.h().Remove(item.h().A());
+                item.Offers.Remove(item.Offers.First);
             }
         }
 
         private bool GenerateOffers(DemandItem item)
         {
             // A false return leaves the item without new offers and without a reward.
-            if (!item.c().A(item.B()))
+            if (!item.Definition.A(item.B()))
             {
                 return false;
             }
@@ -217,7 +217,7 @@ namespace Life.Controller.Module
             int supportCount = 0;
             SafeAutoDictionary<RootDefinition, RandomList<MarketPlaceOfferScore>> scoreDefinitions = new SafeAutoDictionary<RootDefinition, RandomList<MarketPlaceOfferScore>>();
             
-            foreach (OfferDefinition offerDefinition in offerDefinitions.Where(c => c.c().Any(root => root == item.c()) && c.A(this.A().ItemManager)))
+            foreach (OfferDefinition offerDefinition in offerDefinitions.Where(c => c.c().Any(root => root == item.Definition) && c.A(this.A().ItemManager)))
             {
                 MarketPlaceOfferDefinition marketPlaceOfferDefinition = new MarketPlaceOfferDefinition(offerDefinition);
                 long diff = level - marketPlaceOfferDefinition.StartLevel;
@@ -300,7 +300,7 @@ namespace Life.Controller.Module
                     // remaining picks could cover at the maximum score each, which forces larger
                     // draws early and keeps later picks reachable.
                     double prec = totalScoreMin + Math.Max(0, tt - index) * totalScoreDiff;
-                    current = RandomHelper.A(prec, Math.Min(totalScore, totalScoreMax));
+                    current = RandomHelper.Between(prec, Math.Min(totalScore, totalScoreMax));
                     // Clamped at zero so later picks never aim for a negative score.
                     totalScore = Math.Max(0, totalScore - current);
                 }
@@ -350,10 +350,10 @@ namespace Life.Controller.Module
                                             // The booking is expected to return exactly one item;
                                             // Single throws otherwise.
                                             DemandOfferItem offerItem = items.Cast<DemandOfferItem>().Single();
-                                            offerItem.a(entry.MarketPlaceOfferDefinition.OfferDefinition.X);
-                                            offerItem.a(entry.Count);
-                                            offerItem.a(entry.Share);
-                                            item.h().A(offerItem);
+                                            offerItem.DemandOfferDefinitionId = entry.MarketPlaceOfferDefinition.OfferDefinition.X;
+                                            offerItem.Count = entry.Count;
+                                            offerItem.Share = entry.Share;
+                                            item.Offers.AddItem(offerItem);
                                         }
                                     });
             }
@@ -361,7 +361,7 @@ namespace Life.Controller.Module
             double selectedScoresTotalScore = 0;
             selectedOfferScores.ForEach(c => selectedScoresTotalScore += c.Score);
             SortedDictionary<double, RewardDefinition> rewards = new SortedDictionary<double, RewardDefinition>();
-            foreach (KeyValuePair<RewardDefinition, double> reward in item.c().B())
+            foreach (KeyValuePair<RewardDefinition, double> reward in item.Definition.B())
             {
                 rewards.Add(reward.Value, reward.Key);
             }

@@ -54,6 +54,8 @@ namespace Life.Model.Data
 
         internal uint X { get { return Id; } }
 
+        public uint DefinitionId { get { return Id; } }
+
         internal Family y { get { return Family; } }
 
         internal void a(DefinitionManager manager) { Manager = manager; }

@@ -128,7 +128,7 @@ namespace Life.Unity.Controller
         /// Updates the input handler.
         /// </summary>
         /// <param name="elapsedTime">Elapsed game time since last update.</param>
-        public void UpdateTarget(float elapsedTime)
+        public void Update(float elapsedTime)
         {
             // Click results last one frame: they are cleared first so a click raised last frame is
             // never seen again.

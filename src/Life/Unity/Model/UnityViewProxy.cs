@@ -49,6 +49,11 @@ namespace Life.Unity.Model
             set { cameraManager = value; }
         }
 
+        public UnityCamera GetCamera()
+        {
+            return cameraManager.GetCamera();
+        }
+
         public SettingManager SettingManager
         {
             get { return settingManager; }

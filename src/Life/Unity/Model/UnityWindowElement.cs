@@ -80,7 +80,7 @@ namespace Life.Unity.Model
 				{
 					// Looked up lazily on first access and cached; throws if the window has no
 					// IUnityWindowContentLoader.
-					content = WindowBase.gameObject.GetComponent(typeof(IUnityWindowContentLoader)) as IUnityWindowContentLoader;
+					content = Collection.gameObject.GetComponent(typeof(IUnityWindowContentLoader)) as IUnityWindowContentLoader;
 					if (content == null)
 					{
 						throw new NullReferenceException("IUnityWindowContentLoaderコンポーネントは見つかりませんでした。");
@@ -94,7 +94,7 @@ namespace Life.Unity.Model
 		{
 			get
 			{
-				return null != WindowBase && WindowBase.IsBlockingInput;
+				return null != Collection && Collection.IsBlockingInput;
 			}
 		}
 
@@ -104,9 +104,9 @@ namespace Life.Unity.Model
 		{
 			get
 			{
-				if (null != WindowBase)
+				if (null != Collection)
 				{
-					return WindowBase.Visibility;
+					return Collection.Visibility;
 				}
 				return visibility;
 			}
@@ -158,7 +158,7 @@ namespace Life.Unity.Model
 
 		public Component GetComponentInWindowGameObject<T>(bool allowNull = false)
 		{
-			Component component = WindowBase.gameObject.GetComponent(typeof(T));
+			Component component = Collection.gameObject.GetComponent(typeof(T));
 			if (null == component && !allowNull)
 			{
 				throw new NullReferenceException(string.Concat(typeof(T), "は見つかりませんでした。"));
@@ -188,15 +188,15 @@ namespace Life.Unity.Model
 
 		public void Dispose()
 		{
-			if (null != WindowBase)
+			if (null != Collection)
 			{
-				UnityEngine.Object.Destroy(WindowBase.gameObject);
+				UnityEngine.Object.Destroy(Collection.gameObject);
 			}
 		}
 
 		public object Clone()
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(WindowBase.gameObject);
+			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Collection.gameObject);
 			WidgetWindowBase widgetWindowBase = UnityGameObjectHelper.FindComponentRecursively<WidgetWindowBase>(gameObject, true);
 			if (null != widgetWindowBase)
 			{
@@ -231,7 +231,7 @@ namespace Life.Unity.Model
 			// attached one; other combinations do nothing.
 			if (reservation && base.Parent == null)
 			{
-				Manager.PriorAppend(this, WindowBase.TargetParent);
+				Manager.PriorAppend(this, Collection.TargetParent);
 			}
 			else if (!reservation && base.Parent != null)
 			{
@@ -251,7 +251,7 @@ namespace Life.Unity.Model
 			SetActiveInternal(IsActiveInHierarchy && IsActiveInSelf);
 			if (update)
 			{
-				SetElement(Parent);
+				Manager.UnityMessageDispatcher(UnityWindowManager.EventType.HierarchyChanged);
 			}
 		}
 
@@ -266,7 +266,7 @@ namespace Life.Unity.Model
 			SetActiveInternal(value && IsActiveInHierarchy);
 			if (update && Parent != null)
 			{
-				SetElement(Parent);
+				Manager.UnityMessageDispatcher(UnityWindowManager.EventType.HierarchyChanged);
 			}
 		}
 
@@ -279,32 +279,32 @@ namespace Life.Unity.Model
 				return;
 			}
 			activeInternal = value;
-			if (null != WindowBase)
+			if (null != Collection)
 			{
 				// Windows that remain visible are never deactivated here, only activated if their
 				// object is inactive.
-				if (!WindowBase.RemainsVisible)
+				if (!Collection.RemainsVisible)
 				{
-					UnityUIHelper.SetActive(WindowBase.gameObject, value);
+					UnityUIHelper.SetActive(Collection.gameObject, value);
 				}
-				else if (!WindowBase.gameObject.activeSelf)
+				else if (!Collection.gameObject.activeSelf)
 				{
-					UnityUIHelper.SetActive(WindowBase.gameObject, value);
+					UnityUIHelper.SetActive(Collection.gameObject, value);
 				}
 				if (value)
 				{
-					WidgetWindowListenerBase[] onActivate = WindowBase.OnActivate;
+					WidgetWindowListenerBase[] onActivate = Collection.OnActivate;
 					foreach (WidgetWindowListenerBase listener in onActivate)
 					{
-						listener.Initialize(Content.Args, !WindowBase.RemainsVisible);
+						listener.Initialize(Content.Args, !Collection.RemainsVisible);
 					}
 				}
 				else
 				{
-					WidgetWindowListenerBase[] onDeactivate = WindowBase.OnDeactivate;
+					WidgetWindowListenerBase[] onDeactivate = Collection.OnDeactivate;
 					foreach (WidgetWindowListenerBase listener in onDeactivate)
 					{
-						listener.Finalize(Content.Args, !WindowBase.RemainsVisible);
+						listener.Finalize(Content.Args, !Collection.RemainsVisible);
 					}
 				}
 			}
@@ -340,7 +340,7 @@ namespace Life.Unity.Model
 				OnInputEvent(this, inputEventArgs);
 			}
 			// A blocking window ends propagation even if no listener called Finish.
-			if (null != WindowBase && WindowBase.IsBlockingInput)
+			if (null != Collection && Collection.IsBlockingInput)
 			{
 				inputEventArgs.Finish();
 			}

@@ -69,7 +69,17 @@ namespace Life.Unity.Model
                 removed = value;
             }
 
-            public void B()
+            public bool IsDone
+            {
+                get { return !A(); }
+            }
+
+            public bool IsCancelled
+            {
+                get { return a(); }
+            }
+
+            public void Cancel()
             {
                 a(true);
             }
@@ -103,10 +113,10 @@ namespace Life.Unity.Model
                 A(A(windowWidgetSortOrder, widget));
                 // The root starts with an empty order path, so each child's path is built by
                 // appending indices to it.
-                A().a(true, false);
-                A().A(true, false);
-                A().A(new short[1]);
-                unityInputHandler.A(new UnityInputHandler.UpdateCallback(A));
+                A().SetActiveInSelf(true, false);
+                A().SetActiveInHierarchy(true, false);
+                A().Id = new short[1];
+                unityInputHandler.AddOnUpdateCallback(new UnityInputHandler.UpdateCallback(A));
             }
             else
             {
@@ -138,7 +148,7 @@ namespace Life.Unity.Model
         /// <summary>
         /// Only HierarchyChanged does any work; every other event type is ignored.
         /// </summary>
-        public void A(EventType windowManagerEvent, params object[] args)
+        public void UnityMessageDispatcher(EventType windowManagerEvent, params object[] args)
         {
             if (windowManagerEvent != EventType.HierarchyChanged)
             {
@@ -187,26 +197,26 @@ namespace Life.Unity.Model
         /// Returns an element to its free list; elements whose key was never registered are left
         /// untouched.
         /// </summary>
-        public void a(UnityWindowElement windowElement)
+        public void ClearUiSharingReference(UnityWindowElement windowElement)
         {
-            if (cachedWindowElements.ContainsKey(windowElement.a()))
+            if (cachedWindowElements.ContainsKey(windowElement.Name))
             {
-                activeCachedWindowElements[windowElement.a()].Remove(windowElement);
-                cachedWindowElements[windowElement.a()].Add(windowElement);
+                activeCachedWindowElements[windowElement.Name].Remove(windowElement);
+                cachedWindowElements[windowElement.Name].Add(windowElement);
             }
         }
 
         public UnityWindowElement a(string assetPath, WidgetWindowBase widget = null)
         {
             UnityWindowElement windowElement = A(widget);
-            A(windowElement, assetPath);
+            PriorAppend(windowElement, assetPath);
             return windowElement;
         }
 
         public UnityWindowElement A(string assetPath, string key, WidgetWindowBase widget = null)
         {
             UnityWindowElement result = A(key, widget);
-            A(result, assetPath);
+            PriorAppend(result, assetPath);
             return result;
         }
 
@@ -225,7 +235,7 @@ namespace Life.Unity.Model
             result.A(true);
             result.Asset = asset;
             result.Callback = D;
-            UnityUIWindowRepresentationFactory.A(asset, (assetObject, args) => A(assetObject, args), new object[]
+            UnityUIWindowRepresentationFactory.Load(asset, (assetObject, args) => A(assetObject, args), new object[]
             {
                 asset,
                 result
@@ -251,7 +261,7 @@ namespace Life.Unity.Model
             result.A(true);
             result.Asset = asset;
             result.Callback = windowElementCallback;
-            UnityUIWindowRepresentationFactory.A(asset, (assetObject, args) => A(assetObject, args), new object[]
+            UnityUIWindowRepresentationFactory.Load(asset, (assetObject, args) => A(assetObject, args), new object[]
             {
                 asset,
                 result
@@ -290,7 +300,7 @@ namespace Life.Unity.Model
                     break;
                 }
             }
-            C(element);
+            Detach(element);
         }
 
         private void A(LoadJob item)
@@ -374,7 +384,7 @@ namespace Life.Unity.Model
         {
             if (pendingWindowElement != null)
             {
-                pendingWindowElement.a(value, false);
+                pendingWindowElement.SetActiveInSelf(value, false);
             }
         }
 
@@ -401,7 +411,7 @@ namespace Life.Unity.Model
 
         private void a(WidgetWindowBase widget)
         {
-            widget.gameObject.transform.parent = ((WindowGroup)A()).B().transform;
+            widget.gameObject.transform.parent = A().Collection.transform;
             widget.gameObject.transform.localPosition = Vector3.zero;
             widget.gameObject.transform.localRotation = Quaternion.identity;
             widget.gameObject.transform.localScale = Vector3.one;
@@ -413,36 +423,36 @@ namespace Life.Unity.Model
         private void b(UnityWindowElement windowElement)
         {
             pendingWindowElement = windowElement;
-            pendingWindowElement.A(true, false);
-            pendingWindowElement.a(false, false);
+            pendingWindowElement.SetActiveInHierarchy(true, false);
+            pendingWindowElement.SetActiveInSelf(false, false);
         }
 
-        public void A(UnityWindowElement windowElement, string parentKey = null)
+        public void PriorAppend(UnityWindowElement windowElement, string parentKey = null)
         {
             // Attaches under the first in-use element for parentKey; an empty, unknown or unused
             // key attaches to the root.
             if (!string.IsNullOrEmpty(parentKey) && activeCachedWindowElements.ContainsKey(parentKey) && 0 < activeCachedWindowElements[parentKey].Count)
             {
                 UnityWindowElement r = activeCachedWindowElements[parentKey][0];
-                r.B(windowElement);
+                r.Add(windowElement);
             }
             else
             {
-                A().B(windowElement);
+                A().Add(windowElement);
             }
         }
 
-        public void C(UnityWindowElement windowElement)
+        public void Detach(UnityWindowElement windowElement)
         {
-            if (windowElement != null && ((WindowGroup)windowElement).A() != null)
+            if (windowElement != null && windowElement.Parent != null)
             {
-                ((WindowGroup)windowElement).A().b(windowElement);
+                windowElement.Parent.Remove(windowElement);
             }
         }
 
         private void A(UnityWindowElement windowElement, int depth)
         {
-            ((WindowGroup)windowElement).B().A(depth);
+            windowElement.Collection.A(depth);
         }
 
         /// <summary>
@@ -460,15 +470,15 @@ namespace Life.Unity.Model
             // Statements
             sort = windowElement =>
             {
-                if (null != ((WindowGroup)windowElement).B())
+                if (null != windowElement.Collection)
                 {
                     A(windowElement, ++depth);
                 }
             };
-            ((WindowGroup)A()).a().ForEach(windowElement =>
+            A().Children.ForEach(windowElement =>
             {
                 sort(windowElement);
-                ((WindowGroup)windowElement).a().ForEach(sort);
+                windowElement.Children.ForEach(sort);
             });
             cachedHierarchy.Clear();
             c(A());
@@ -479,46 +489,46 @@ namespace Life.Unity.Model
             // element found wins.
             A(A(), windowElement =>
             {
-                if (((WindowGroup)windowElement).A() != null && !((WindowGroup)windowElement).A().E())
+                if (windowElement.Parent != null && !windowElement.Parent.IsActiveInHierarchy)
                 {
                     return false;
                 }
-                if (windowElement.E())
+                if (windowElement.IsActiveInHierarchy)
                 {
-                    if (windowElement.c() == UnityWindowElement.VisibilityType.Single
-                        || windowElement.c() == UnityWindowElement.VisibilityType.Group)
+                    if (windowElement.Visibility == UnityWindowElement.VisibilityType.Single
+                        || windowElement.Visibility == UnityWindowElement.VisibilityType.Group)
                     {
                         visibilityElement = windowElement;
                     }
                 }
                 return true;
             });
-            foreach (UnityWindowElement windowElement in ((WindowGroup)A()).a())
+            foreach (UnityWindowElement windowElement in A().Children)
             {
                 A(windowElement, windowElement1 =>
                 {
-                    if (visibilityElement != null && windowElement1 == ((WindowGroup)visibilityElement).A())
+                    if (visibilityElement != null && windowElement1 == visibilityElement.Parent)
                     {
-                        windowElement1.A(true, false);
+                        windowElement1.SetActiveInHierarchy(true, false);
                         return true;
                     }
                     // Elements whose order path comes before visibilityElement are hidden and made
                     // non-interactive.
-                    if (visibilityElement != null && 0 < A(visibilityElement.A(), windowElement1.A()))
+                    if (visibilityElement != null && 0 < A(visibilityElement.Id, windowElement1.Id))
                     {
-                        windowElement1.A(false, false);
-                        windowElement1.a(false);
+                        windowElement1.SetActiveInHierarchy(false, false);
+                        windowElement1.IsFocused = false;
                         return true;
                     }
                     if (visibilityElement == windowElement1)
                     {
-                        windowElement1.A(true, false);
+                        windowElement1.SetActiveInHierarchy(true, false);
                     }
                     else
                     {
-                        windowElement1.A(((WindowGroup)windowElement1).A().d() && ((WindowGroup)windowElement1).A().E(), false);
+                        windowElement1.SetActiveInHierarchy(windowElement1.Parent.IsActiveInSelf && windowElement1.Parent.IsActiveInHierarchy, false);
                     }
-                    if (windowElement1.d() && windowElement1.E())
+                    if (windowElement1.IsActiveInSelf && windowElement1.IsActiveInHierarchy)
                     {
                         sortedActiveWindowElements.Add(windowElement1);
                     }
@@ -529,25 +539,25 @@ namespace Life.Unity.Model
             // The topmost blocking window is the last blocking entry in the ordered active list.
             for (int i = sortedActiveWindowElements.Count - 1; i >= 0; i--)
             {
-                if (sortedActiveWindowElements[i].b())
+                if (sortedActiveWindowElements[i].IsBlockingInput)
                 {
                     blockingElement = sortedActiveWindowElements[i];
                     break;
                 }
             }
-            foreach (UnityWindowElement windowElement in ((WindowGroup)A()).a())
+            foreach (UnityWindowElement windowElement in A().Children)
             {
                 A(windowElement, windowElement1 =>
                 {
                     // Everything ordered before the blocking window loses interaction; active
                     // windows from it onward get it back.
-                    if (blockingElement != null && 0 < A(blockingElement.A(), windowElement1.A()))
+                    if (blockingElement != null && 0 < A(blockingElement.Id, windowElement1.Id))
                     {
-                        windowElement1.a(false);
+                        windowElement1.IsFocused = false;
                     }
-                    else if (windowElement1.E())
+                    else if (windowElement1.IsActiveInHierarchy)
                     {
-                        windowElement1.a(true);
+                        windowElement1.IsFocused = true;
                     }
                     return true;
                 });
@@ -570,7 +580,7 @@ namespace Life.Unity.Model
             {
                 return false;
             }
-            foreach (UnityWindowElement windowElement in ((WindowGroup)element).a())
+            foreach (UnityWindowElement windowElement in element.Children)
             {
                 if (!A(windowElement, function))
                 {
@@ -587,16 +597,16 @@ namespace Life.Unity.Model
         private void c(UnityWindowElement windowElement)
         {
             cachedHierarchy.Add(windowElement);
-            for (short i = 0; i < ((WindowGroup)windowElement).a().Count; ++i)
+            for (short i = 0; i < windowElement.Children.Count; ++i)
             {
-                short[] _order = new short[windowElement.A().Length + 1];
-                for (int j = 0; j < windowElement.A().Length; ++j)
+                short[] _order = new short[windowElement.Id.Length + 1];
+                for (int j = 0; j < windowElement.Id.Length; ++j)
                 {
-                    _order[j] = windowElement.A()[j];
+                    _order[j] = windowElement.Id[j];
                 }
-                _order[windowElement.A().Length] = i;
-                ((WindowGroup)windowElement).a()[i].A(_order);
-                c(((WindowGroup)windowElement).a()[i]);
+                _order[windowElement.Id.Length] = i;
+                windowElement.Children[i].Id = _order;
+                c(windowElement.Children[i]);
             }
         }
 
@@ -632,7 +642,7 @@ namespace Life.Unity.Model
             {
                 for (int i = sortedActiveWindowElements.Count - 1; i >= 0; --i)
                 {
-                    if (sortedActiveWindowElements[i].A(inputHandler, frameTime))
+                    if (sortedActiveWindowElements[i].UnityMessageDispatcher(inputHandler, frameTime))
                     {
                         break;
                     }
@@ -642,7 +652,7 @@ namespace Life.Unity.Model
 
         public UnityWindowElement b(string windowKey)
         {
-            return A().a(windowKey);
+            return A().Find(windowKey);
         }
 
         public void C()
@@ -656,7 +666,7 @@ namespace Life.Unity.Model
 
         private void D(UnityWindowElement widget)
         {
-            a(widget);
+            ClearUiSharingReference(widget);
         }
     }
 }

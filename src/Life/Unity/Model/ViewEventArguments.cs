@@ -24,6 +24,12 @@ namespace Life.Unity.Model
 
 		public object[] ObjectParameters { get; private set; }
 
+		public ViewEventAction A() { return Action; }
+
+		public string a() { return Parameter; }
+
+		public object B() { return ObjectParameter; }
+
 		/// <summary>
 		/// The first object parameter, or null when there is none.
 		/// </summary>

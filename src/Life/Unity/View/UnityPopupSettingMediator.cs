@@ -142,7 +142,7 @@ namespace Life.Unity.View
         {
             // This subscription is removed in OnRemove. Both methods must stay paired, or the
             // setting manager keeps calling a stale mediator.
-            this.Facade.GetSettingManager()
+            this.Facade.SettingManager
                        .SettingUpdated += this.HandleSettingUpdated;
 
             base.Initialize();
@@ -151,7 +151,7 @@ namespace Life.Unity.View
         /// <inheritdoc cref="IMediator"/>
         public override void OnRemove()
         {
-            this.Facade.GetSettingManager()
+            this.Facade.SettingManager
                        .SettingUpdated -= this.HandleSettingUpdated;
 
             this.ProcessClose();
@@ -189,7 +189,7 @@ namespace Life.Unity.View
                 case ViewEventAction.Apply:
                     // Settings are saved before the view closes; Close alone discards nothing, but
                     // it does not save.
-                    this.Facade.GetSettingManager().Save();
+                    this.Facade.SettingManager.Save();
                     this.ProcessClose();
                     break;
 
@@ -208,7 +208,7 @@ namespace Life.Unity.View
                     {
                         // If a contact ID is stored, it replaces a placeholder in the support
                         // address; otherwise the address is opened unchanged.
-                        var contactId = this.Facade.GetSettingManager().GetValue(Life.Model.Setting.ContactId) as string;
+                        var contactId = this.Facade.SettingManager.GetValue(Life.Model.Setting.ContactId) as string;
                         var contactAddress = this.supportUrl;
                         if (null != contactId)
                         {

@@ -36,14 +36,14 @@ namespace Life.Unity.View
 
 		protected UnityWindowManager WindowManager
 		{
-			get { return this.Facade.F(); }
+			get { return this.Facade.WindowManager; }
 		}
 		
 		protected void LoadAsset(string asset) {
 			if(null != this.loadJob) {
 				// Starting a new load cancels or releases the previous job so that only the newest
 				// window arrives.
-				this.loadJob.B();
+				this.loadJob.Cancel();
 			}
 			this.loadJob = this.WindowManager.A(asset, new Action<UnityWindowElement>(this.OnWindowLoaded));
 		}
@@ -51,7 +51,7 @@ namespace Life.Unity.View
 		protected virtual void OnLoadComplete()
 		{
 			if(null != this.i18nPlaceholders) {
-				IUnityI18nPlaceholdersProcessor placeholdersProcessor = this.DisplayElement.A<IUnityI18nPlaceholdersProcessor>(false) as IUnityI18nPlaceholdersProcessor;
+				IUnityI18nPlaceholdersProcessor placeholdersProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityI18nPlaceholdersProcessor>(false) as IUnityI18nPlaceholdersProcessor;
 				// A prefab with placeholders set must have a placeholders processor, since a
 				// missing one causes a null dereference.
 				placeholdersProcessor.A(this.i18nPlaceholders);
@@ -64,13 +64,13 @@ namespace Life.Unity.View
 		public virtual void Dispose()
 		{
 			if(null != this.DisplayElement) {
-				this.DisplayElement.B().OnTriggerEvent -= new EventHandler<ViewEventArguments>(this.OnViewEvent);
-				this.DisplayElement.e();
+				this.DisplayElement.Collection.OnTriggerEvent -= new EventHandler<ViewEventArguments>(this.OnViewEvent);
+				this.DisplayElement.Finish();
 				this.DisplayElement = null;
 			}
 			// The job is released only when its check passes. Otherwise it is kept.
-			if(null != this.loadJob && this.loadJob.A()) {
-				this.loadJob.B();
+			if(null != this.loadJob && !this.loadJob.IsDone) {
+				this.loadJob.Cancel();
 				this.loadJob = null;
 			}
 		}
@@ -97,8 +97,8 @@ namespace Life.Unity.View
 		{
 			this.active = new bool?(value);
 			if(null != this.DisplayElement) {
-				this.DisplayElement.B(value);
-				this.DisplayElement.C(value);
+				this.DisplayElement.SetActiveInSelf(value);
+				this.DisplayElement.SelectCompatibleManager(value);
 				if(value) {
 					this.Refresh();
 				}
@@ -107,11 +107,11 @@ namespace Life.Unity.View
 
 		public virtual void Refresh()
 		{
-			if(null != this.DisplayElement && null != this.DisplayElement.B()) {
-				foreach(DialogueBase dialogue in UnityComponentHelper.FindComponents<DialogueBase>(this.DisplayElement.B(), true)) {
+			if(null != this.DisplayElement && null != this.DisplayElement.Collection) {
+				foreach(DialogueBase dialogue in UnityComponentHelper.FindComponents<DialogueBase>(this.DisplayElement.Collection, true)) {
 					dialogue.b();
 				}
-				foreach(RefreshableBase refreshable in UnityComponentHelper.FindComponentsRecursively<RefreshableBase>(this.DisplayElement.B(), true)) {
+				foreach(RefreshableBase refreshable in UnityComponentHelper.FindComponentsRecursively<RefreshableBase>(this.DisplayElement.Collection, true)) {
 					refreshable.A();
 				}
 			}
@@ -122,7 +122,7 @@ namespace Life.Unity.View
 			// This returns true only when the window blocks Back. The input is then marked so that
 			// it does not propagate further.
 			if(UnityEngine.Input.GetKeyUp(UnityEngine.KeyCode.Escape) && this.OnBack()) {
-				args.b();
+				args.Finish();
 			}
 		}
 
@@ -135,10 +135,10 @@ namespace Life.Unity.View
 		{
 			// A window that blocks Back never raises Close, and it reports that the key was
 			// handled.
-			if(null != this.DisplayElement && !this.DisplayElement.B().BlockBackEvent) {
+			if(null != this.DisplayElement && !this.DisplayElement.Collection.BlockBackEvent) {
 				this.RaiseEvent(this, new ViewEventArguments(ViewEventAction.Close));
 			}
-			return null != this.DisplayElement && this.DisplayElement.B().BlockBackEvent;
+			return null != this.DisplayElement && this.DisplayElement.Collection.BlockBackEvent;
 		}
 
 		private void OnWindowLoaded(UnityWindowElement displayObject)
@@ -146,9 +146,9 @@ namespace Life.Unity.View
 			this.DisplayElement = displayObject;
 			// Init and event wiring happen before SetActive and OnLoadComplete, because those may
 			// raise events or call Refresh.
-			this.DisplayElement.B().Init(this.Facade);
-			this.DisplayElement.B().OnTriggerEvent += new EventHandler<ViewEventArguments>(this.OnViewEvent);
-			this.DisplayElement.A(new EventHandler<UnityWindowElement.InputEventArgs>(this.OnInput));
+			this.DisplayElement.Collection.Init(this.Facade);
+			this.DisplayElement.Collection.OnTriggerEvent += new EventHandler<ViewEventArguments>(this.OnViewEvent);
+			this.DisplayElement.AddInputEventListener(new EventHandler<UnityWindowElement.InputEventArgs>(this.OnInput));
 			if(this.active.HasValue) {
 				this.SetActive(active.Value);
 			}

@@ -39,27 +39,27 @@ namespace Life.Unity.Controller.Module
 			// The proxy must get its requests before it is registered with the model.
 			ViewProxy                = new UnityViewProxy ();
 
-			ViewProxy.AddRequest (unityResource);
+			ViewProxy.ResourceManager = unityResource;
 
 
-			ViewProxy.AddRequest (definitionManager);
+			ViewProxy.A (definitionManager);
 
-			ViewProxy.AddRequest (itemManager);
+			ViewProxy.A (itemManager);
 
-			ViewProxy.AddRequest (i18nManager);
+			ViewProxy.A (i18nManager);
 
-			ViewProxy.AddRequest (unityRepresentation);
+			ViewProxy.RepresentationManager = unityRepresentation;
 
-			ViewProxy.AddRequest (unityWindow);
+			ViewProxy.WindowManager = unityWindow;
 
-			ViewProxy.AddRequest (unityCamera);
+			ViewProxy.CameraManager = unityCamera;
 
-			ViewProxy.AddRequest (settingManager);
+			ViewProxy.SettingManager = settingManager;
 
-			ViewProxy.AddRequest (audioManager);
+			ViewProxy.AudioManager = audioManager;
 
 
-			ViewProxy.AddRequest (context);
+			ViewProxy.A (context);
 
 
 			this.mvc.ModelHandler.RegisterModelProxy (this.ViewProxy);
@@ -96,7 +96,7 @@ namespace Life.Unity.Controller.Module
 
 		public void UpdateAction (float deltaTime)
 		{
-			this.ViewProxy.UpdateAction (deltaTime);
+			this.ViewProxy.HandleTimeUpdate (deltaTime);
 		}
 
 		public void Dispose ()

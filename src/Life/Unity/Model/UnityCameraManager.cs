@@ -1,0 +1,20 @@
+namespace Life.Unity.Model
+{
+	/// <summary>
+	/// Holds the camera of the game world.
+	/// </summary>
+	public sealed class UnityCameraManager
+	{
+		private readonly UnityCamera camera;
+
+		public UnityCameraManager(UnityCamera camera)
+		{
+			this.camera = camera;
+		}
+
+		public UnityCamera GetCamera()
+		{
+			return camera;
+		}
+	}
+}
