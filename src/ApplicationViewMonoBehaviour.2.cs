@@ -616,7 +616,7 @@ public partial class ApplicationViewMonoBehaviour
     {
         public UIRepositionGrid ItemsGrid;
 
-        private global::System.Collections.Generic.List<global::Life.Model.QuestItem> questItems;
+        private global::System.Collections.Generic.IList<global::Life.Model.QuestItem> questItems;
 
         private global::System.Collections.Generic.Dictionary<string, GameObject> gridItemPrefabByTag;
 
@@ -660,7 +660,7 @@ public partial class ApplicationViewMonoBehaviour
             base.B();
         }
 
-        public void A(global::System.Collections.Generic.List<global::Life.Model.QuestItem> items)
+        public void UpdateList(global::System.Collections.Generic.IList<global::Life.Model.QuestItem> items)
         {
             questItems = items;
         }
@@ -673,7 +673,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             int num = 0;
             GameObject gameObject = null;
-            global::System.Collections.Generic.List<global::Life.Model.QuestItem> list = questItems;
+            global::System.Collections.Generic.IList<global::Life.Model.QuestItem> list = questItems;
             global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem> enumerable = global::Common.Linq.Enumerable.OrderBy<global::Life.Model.QuestItem, string>((global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem>)list, quest => quest.c().ao);
             foreach (global::Life.Model.QuestItem item in enumerable)
             {
@@ -776,7 +776,7 @@ public partial class ApplicationViewMonoBehaviour
             F();
         }
 
-        public void A(global::Life.Model.QuestItem quest)
+        public void UpdateItem(global::Life.Model.QuestItem quest)
         {
             Quest = quest;
         }
@@ -820,7 +820,7 @@ public partial class ApplicationViewMonoBehaviour
             base.B();
         }
 
-        public void A(global::Life.Model.QuestItem quest)
+        public void UpdateItem(global::Life.Model.QuestItem quest)
         {
             questItem = quest;
         }

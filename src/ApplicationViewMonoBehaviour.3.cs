@@ -43,7 +43,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		#region IUnityQuestProcessor Members
 
-		public void Set(QuestItem questItem)
+		public void UpdateItem(QuestItem questItem)
 		{
 			this.questItem = questItem;
 		}
@@ -111,7 +111,7 @@ public partial class ApplicationViewMonoBehaviour
 				for (var gridChildIndex = 0; gridChildIndex < gridChildCount; gridChildIndex++)
 				{
 					var item = this.TaskGrid.transform.GetChild(gridChildIndex).FindComponent<ApplicationViewMonoBehaviour.DialogueQuestTaskContainerBase>(true);
-					item.Close();
+					item.Clear();
 				}
 
 				this.TaskGrid.DestroyChildren();
@@ -185,8 +185,8 @@ public partial class ApplicationViewMonoBehaviour
 			// this check runs before the take-me-there and offer branches, so a completed task
 			// never shows an offer.
 			if (this.questItem.CompletedTasks.Contains(task.Id) ||
-				(this.questItem.IsPeriodic && task.MatchesItem(this.Proxy.Context, this.questItem.TimesCompleted)) ||
-				task.MatchesItem(this.Proxy.Context, this.Proxy.Context.UntilTimestamp)
+				(this.questItem.IsPeriodic && task.MatchesItem(this.ViewProxy.Context, this.questItem.TimesCompleted)) ||
+				task.MatchesItem(this.ViewProxy.Context, this.ViewProxy.Context.UntilTimestamp)
 			)
 			{
 				return UnityUIHelper.CreateChild(TaskGrid.gameObject, TaskCompletedPrefab.gameObject, false);
@@ -224,7 +224,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		#region IUnityQuestTaskOffersProcessor Members
 
-		public void Set(IDictionary<TaskDefinition, OfferItem> offerItems)
+		public void UpdateInfo(Dictionary<TaskDefinition, OfferItem> offerItems)
 		{
 			this.offerItems = offerItems;
 		}
@@ -253,7 +253,7 @@ public partial class ApplicationViewMonoBehaviour
 			this.UpdateDescription();
 			// The localized long description is split into chunks of up to 100; the first chunk is
 			// dropped here, and each SelectCategory event shows and removes the next one.
-			this.dialogueSequenceTags = this.Proxy.Service.BrokenDescriptionSplit(this.Localize(this.questItem.QuestDefinition.LongDescription), 100);
+			this.dialogueSequenceTags = this.ViewProxy.Service.BrokenDescriptionSplit(this.Localize(this.questItem.QuestDefinition.LongDescription), 100);
 			this.dialogueSequenceTags.RemoveAt(0);
 
 			this.UpdateDialogueElements();
@@ -630,7 +630,7 @@ public partial class ApplicationViewMonoBehaviour
 			var particleContainers = UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueParticleContainerBase>(this, true);
 			foreach (var particleContainer in particleContainers)
 			{
-				particleContainer.Close();
+				particleContainer.Clear();
 			}
 
 			if (this.ItemsGrid != null)
@@ -641,7 +641,7 @@ public partial class ApplicationViewMonoBehaviour
 					// Each reward row is expected to hold a currency container; Close fails on a
 					// row without one.
 					var item = this.ItemsGrid.transform.GetChild(gridChildIndex).FindComponentRecursively<ApplicationViewMonoBehaviour.DialogueRewardCurrencyContainerBase>(true);
-					item.Close();
+					item.Clear();
 				}
 
 				this.ItemsGrid.DestroyChildren();
@@ -653,12 +653,12 @@ public partial class ApplicationViewMonoBehaviour
 				for (var gridChildIndex = 0; gridChildIndex < gridChildCount; gridChildIndex++)
 				{
 					var item = this.UnlockedItemsGrid.transform.GetChild(gridChildIndex).FindComponentRecursively<ApplicationViewMonoBehaviour.DialogueRewardItemContainerBase>(true);
-					item.Close();
+					item.Clear();
 
 					// Unlocked rows must carry both an item container and an info icon, and each
 					// is closed before the children are destroyed.
 					var infoIcon = this.UnlockedItemsGrid.transform.GetChild(gridChildIndex).FindComponentRecursively<LifeViewMonoBehaviour.DialogueInfoIconContainerBase>(true);
-					infoIcon.Close();
+					infoIcon.Clear();
 				}
 
 				this.UnlockedItemsGrid.DestroyChildren();
@@ -702,7 +702,7 @@ public partial class ApplicationViewMonoBehaviour
 			UnityUIHelper.HidePrefabs(this.ItemPrefab);
 			if (null != this.taskDefinition)
 			{
-				IEnumerable<RewardDefinition> rewardDefinitions = this.taskDefinition.Rewards.ForPrestige(this.Proxy.Context);
+				IEnumerable<RewardDefinition> rewardDefinitions = this.taskDefinition.Rewards.ForPrestige(this.ViewProxy.Context);
 				// Campaign rewards are left out of the level-up reward list.
 				rewardDefinitions = rewardDefinitions.Where(DialogueRewardLevelUpBase.RewardDefinitionIsNotCampaignDefinition);
 				foreach (RewardDefinition item in rewardDefinitions)
@@ -729,7 +729,7 @@ public partial class ApplicationViewMonoBehaviour
 			// Sorted by group id, then family, so the unlocked row order is stable for the same
 			// set of definitions.
 			IEnumerable<RootDefinition> unlockedRootDefinitions =
-				this.Proxy.Context.Definitions.QuestItems.AllItems.Where<RootDefinition>(UnlockPredicate)
+				this.ViewProxy.Context.Definitions.QuestItems.AllItems.Where<RootDefinition>(UnlockPredicate)
 				.OrderBy<RootDefinition, GroupId>(DialogueRewardLevelUpBase.DefinitionGroupId)
 				.ThenBy<RootDefinition, Family>(DialogueRewardLevelUpBase.DefinitionFamily);
 
@@ -759,13 +759,13 @@ public partial class ApplicationViewMonoBehaviour
 						// stay in the unlocked list.
 						var tuto = rootDefinition.Description.IndexOf(UnityConstants.OfferCategory_Tuto, StringComparison.OrdinalIgnoreCase) != -1;
 
-						if (tuto == false && offerDefinition.MatchesItem(this.Proxy.Context))
+						if (tuto == false && offerDefinition.MatchesItem(this.ViewProxy.Context))
 						{
 							// Only consulted for non-tutorial offers the context matches; the
 							// offer is hidden only when some tutorial offer exists and the context
 							// already has an entry for this offer's spec.
-							var unlocked = this.Proxy.Definitions.OfferItems.AllItems.FirstOrDefault(DialogueRewardLevelUpBase.OfferUnlocked);
-							if (null != unlocked && null != this.Proxy.Context.OfferEntries.GetEntry(offerDefinition.Spec))
+							var unlocked = this.ViewProxy.Definitions.OfferItems.AllItems.FirstOrDefault(DialogueRewardLevelUpBase.OfferUnlocked);
+							if (null != unlocked && null != this.ViewProxy.Context.OfferEntries.GetEntry(offerDefinition.Spec))
 							{
 								continue;
 							}
@@ -836,7 +836,7 @@ public partial class ApplicationViewMonoBehaviour
 
 						UnityBehaviourHelper<ApplicationViewMonoBehaviour.DialogueRewardItemContainerBase>.Call(itemGameObject.transform, delegate(ApplicationViewMonoBehaviour.DialogueRewardItemContainerBase item)
 						{
-							item.Show(this.Proxy);
+							item.Load(this.ViewProxy);
 						});
 
 						itemGameObject.SetActive(true);
@@ -886,7 +886,7 @@ public partial class ApplicationViewMonoBehaviour
 			// passes null when it lists none.
 			return
 				requirementDefinition.Family == Family.RequirementProgression &&
-				requirementDefinition.ReachLevel == this.Proxy.Context.Progress.CurrentLevel(requirementDefinition.Specs.Cast<ResourceDefinition>().SingleOrDefault());
+				requirementDefinition.ReachLevel == this.ViewProxy.Context.Progress.CurrentLevel(requirementDefinition.Specs.Cast<ResourceDefinition>().SingleOrDefault());
 		}
 
 		#endregion

@@ -342,7 +342,7 @@ public partial class ApplicationViewMonoBehaviour
 
         /// <summary>
         /// Button events are bound from offerItems before the base preparation runs. That means
-        /// offerItems must already have been set through a(...), because the null set in B() would
+        /// offerItems must already have been set through SetGeneralOfferItemModels(...), because the null set in B() would
         /// fail here.
         /// </summary>
         public override void A(UnityViewProxy facade)
@@ -370,12 +370,12 @@ public partial class ApplicationViewMonoBehaviour
             base.B();
         }
 
-        public void a(IEnumerable<OfferItem> offerItems)
+        public void SetGeneralOfferItemModels(IEnumerable<OfferItem> offerItems)
         {
             this.offerItems = offerItems;
         }
 
-        public void A(IEnumerable<OfferItem> offerItems)
+        public void SetCustomOfferItemModels(IEnumerable<OfferItem> offerItems)
         {
             this.invoiceOfferItems = offerItems;
         }
@@ -463,16 +463,16 @@ public partial class ApplicationViewMonoBehaviour
             {
                 if (haveOffers)
                 {
-                    IUnityGeneralOfferItemsProcessor generalProcessor = offerContainer.A<IUnityGeneralOfferItemsProcessor>(true);
+                    IUnityGeneralOfferItemsProcessor generalProcessor = offerContainer.GetComponent<IUnityGeneralOfferItemsProcessor>(true);
                     if (null != generalProcessor)
                     {
-                        generalProcessor.a(this.offerItems);
+                        generalProcessor.SetGeneralOfferItemModels(this.offerItems);
                     }
 
-                    IUnityCustomOfferItemsProcessor customProcessor = offerContainer.A<IUnityCustomOfferItemsProcessor>(true);
+                    IUnityCustomOfferItemsProcessor customProcessor = offerContainer.GetComponent<IUnityCustomOfferItemsProcessor>(true);
                     if (null != customProcessor)
                     {
-                        customProcessor.A(this.invoiceOfferItems);
+                        customProcessor.SetCustomOfferItemModels(this.invoiceOfferItems);
                     }
 
                     offerContainer.gameObject.SetActive(true);
@@ -552,7 +552,7 @@ public partial class ApplicationViewMonoBehaviour
             base.b();
         }
 
-        public void A(IEnumerable<HarvestBuildingDefinition> harvestBuildingDefinitions)
+        public void SetHarvestBuildingDefinitions(IEnumerable<HarvestBuildingDefinition> harvestBuildingDefinitions)
         {
             // Only one definition from the sequence is kept for this tab.
             this.harvestBuildingDefinition = harvestBuildingDefinitions.First();
@@ -711,14 +711,14 @@ public partial class ApplicationViewMonoBehaviour
             base.b();
         }
 
-        public void A(IEnumerable<TileObjectItem> tileObjectItems)
+        public void SetTileObjectItemModels(IEnumerable<TileObjectItem> tileObjectItems)
         {
             // Only a HarvestBuildingItem is kept from the given items; if none is found, the field
             // is set to null.
             this.harvestBuildingItem = tileObjectItems.FirstOrDefault(ObjectHelper.IsOf<HarvestBuildingItem>) as HarvestBuildingItem;
         }
 
-        public void A(IEnumerable<object> objects)
+        public void SetSelectedObjectModels(IEnumerable<object> objects)
         {
             // The selected definition is taken from the selected objects only when one is a
             // HarvestBuildingDefinition; otherwise the field is set to null.

@@ -21,9 +21,9 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Child containers are cleared before the model fields are reset and before the base
             // clears its own state.
-            foreach (var offerItemsContainer in ProduceOfferItemsContainers) offerItemsContainer.ClearView();
-            foreach (var offerItemsContainer in UpgradeOfferItemsContainers) offerItemsContainer.ClearView();
-            foreach (var levelsContainer in BuildingLevelsContainers) levelsContainer.ClearView();
+            foreach (var offerItemsContainer in ProduceOfferItemsContainers) offerItemsContainer.Clear();
+            foreach (var offerItemsContainer in UpgradeOfferItemsContainers) offerItemsContainer.Clear();
+            foreach (var levelsContainer in BuildingLevelsContainers) levelsContainer.Clear();
 
             // Reset so a reused dialog does not show offers from a previous tile.
             upgradeOfferItems = null;
@@ -93,9 +93,9 @@ public partial class ApplicationViewMonoBehaviour
             RefreshUpgradeOfferItemsContainers();
 
             // Update views
-            foreach (var offerItemsContainer in ProduceOfferItemsContainers) offerItemsContainer.UpdateView();
-            foreach (var offerItemsContainer in UpgradeOfferItemsContainers) offerItemsContainer.UpdateView();
-            foreach (var levelsContainer in BuildingLevelsContainers) levelsContainer.UpdateView();
+            foreach (var offerItemsContainer in ProduceOfferItemsContainers) offerItemsContainer.b();
+            foreach (var offerItemsContainer in UpgradeOfferItemsContainers) offerItemsContainer.b();
+            foreach (var levelsContainer in BuildingLevelsContainers) levelsContainer.b();
 
             // Base update runs last, after every child container has its models and has updated.
             base.b();
@@ -279,7 +279,7 @@ public partial class ApplicationViewMonoBehaviour
         /// Progress source depends on the popup kind; a value outside the enum falls through to 1,
         /// shown as complete.
         /// </summary>
-        protected override float GetProgress()
+        protected override float CalculateOfferShare()
         {
             switch (Popup) {
                 case PopupType.Constructing:
@@ -510,7 +510,7 @@ public partial class ApplicationViewMonoBehaviour
         #endregion
 
         #region Protected methods
-        protected override float GetProgress()
+        protected override float CalculateOfferShare()
         {
             // Non-harvest tile objects report zero production progress.
             if (GetTileObjectItem().IsOfType<HarvestBuildingItem>())
@@ -553,7 +553,7 @@ public partial class ApplicationViewMonoBehaviour
         public override void Clear()
         {
             // Clear whatever may be in our data containers
-            foreach (var offerItemsContainer in UpgradeOfferItemsContainers) offerItemsContainer.ClearView();
+            foreach (var offerItemsContainer in UpgradeOfferItemsContainers) offerItemsContainer.Clear();
             
             base.Clear();
         }
@@ -564,7 +564,7 @@ public partial class ApplicationViewMonoBehaviour
             RefreshTaskCostContainer();
 
             // Update views
-            foreach (var offerItemsContainer in UpgradeOfferItemsContainers) offerItemsContainer.UpdateView();
+            foreach (var offerItemsContainer in UpgradeOfferItemsContainers) offerItemsContainer.b();
 
             base.b();
         }
@@ -692,7 +692,7 @@ public partial class ApplicationViewMonoBehaviour
         #endregion
 
         #region DialogueBase Methods to Override
-        protected override float GetProgress()
+        protected override float CalculateOfferShare()
         {
             // A dialog waiting for repair always shows a full meter.
             return 1.0f;
@@ -793,7 +793,7 @@ public partial class ApplicationViewMonoBehaviour
             //Make sure we have a clean state before adding offered item
             foreach (var rewardItemPrefabInstance in rewardItemPrefabInstances)
             {
-                rewardItemPrefabInstance.ClearView();
+                rewardItemPrefabInstance.Clear();
 
                 GameObject.Destroy(rewardItemPrefabInstance.gameObject);
             }
@@ -814,7 +814,7 @@ public partial class ApplicationViewMonoBehaviour
                 rewardItemPrefabInstances.Add(rewardItemPrefabInstance);
                 // The proxy is set after the models, and the clone is shown only once both are in
                 // place.
-                rewardItemPrefabInstance.SetViewProxy(this.View);
+                rewardItemPrefabInstance.Load(this.View);
                 rewardItemPrefabInstance.gameObject.SetActive(true);
             }
 
@@ -828,7 +828,7 @@ public partial class ApplicationViewMonoBehaviour
                 // Unit count is cast to int, so a value above int range would wrap.
                 rewardItemPrefabInstance.SetPercentBasedRewardModels(reward, (int)this.demandOfferItem.Invoices.UnitCount, this.demandOfferItem.Invoices.UnitDuration);
                 rewardItemPrefabInstances.Add(rewardItemPrefabInstance);
-                rewardItemPrefabInstance.SetViewProxy(this.View);
+                rewardItemPrefabInstance.Load(this.View);
                 rewardItemPrefabInstance.gameObject.SetActive(true);
             }
         }

@@ -56,7 +56,7 @@ public partial class ApplicationViewMonoBehaviour
             base.Clear();
         }
 
-        public override void OnDisable()
+        protected override void OnDisable()
         {
             // Instances are cleaned when the object is disabled, before the base handling runs.
             Clean();

@@ -69,12 +69,12 @@ public partial class ApplicationViewMonoBehaviour
             // destroy page items:
             foreach (var container in UnityGameObjectHelper.FindComponentsRecursively<DialogueQuestContainerBase>(gameObject, true))
             {
-                container.Close();
+                container.Clear();
             }
 
             foreach (var container in UnityGameObjectHelper.FindComponentsRecursively<DialogueQuestGiverIconContainerBase>(gameObject, true))
             {
-                container.Close();
+                container.Clear();
             }
 
             // destroy reward items:
@@ -85,10 +85,10 @@ public partial class ApplicationViewMonoBehaviour
                 for (int i = 0; i < ItemsGrid.transform.childCount; ++i)
                 {
                     var item = UnityComponentHelper.FindComponentRecursively<DialogueRewardItemContainerBase>(ItemsGrid.transform.GetChild(i), true);
-                    item.Close();
+                    item.Clear();
 
                     var iconContainer = UnityComponentHelper.FindComponentRecursively<LifeViewMonoBehaviour.DialogueInfoIconContainerBase>(ItemsGrid.transform.GetChild(i), true);
-                    iconContainer.Close();
+                    iconContainer.Clear();
                 }
 
                 // Children are closed first and only then destroyed, so their resources are

@@ -109,10 +109,10 @@ public partial class ApplicationViewMonoBehaviour
                 for (int i = 0; i < ItemsGrid.transform.childCount; ++i)
                 {
                     var item = UnityComponentHelper.FindComponentRecursively<DialogueRewardItemContainerBase>(ItemsGrid.transform.GetChild(i), true);
-                    item.Close();
+                    item.Clear();
 
                     var iconContainer = UnityComponentHelper.FindComponentRecursively<LifeViewMonoBehaviour.DialogueInfoIconContainerBase>(ItemsGrid.transform.GetChild(i), true);
-                    iconContainer.Close();
+                    iconContainer.Clear();
                 }
 
                 // Children are destroyed only after every one of them has been closed.
@@ -187,7 +187,7 @@ public partial class ApplicationViewMonoBehaviour
 
                     // Unlike the quest variant, every task reward item is shown here with the
                     // current facade.
-                    rewardItemContainer.Show(this.Facade);
+                    rewardItemContainer.Load(this.Facade);
 
                     item.SetActive(true);
 

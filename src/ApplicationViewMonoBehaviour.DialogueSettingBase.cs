@@ -107,8 +107,8 @@ public partial class ApplicationViewMonoBehaviour
             
             // Toggle and checkbox containers are looked up including inactive objects, so settings
             // on hidden pages are filled in too.
-            UnityGameObjectHelper.Call<DialogueSettingToggleContainerBase>(gameObject, component => component.Show(facade), true);
-            UnityGameObjectHelper.Call<DialogueSettingCheckboxContainerBase>(gameObject, component => component.Show(facade), true);
+            UnityGameObjectHelper.Call<DialogueSettingToggleContainerBase>(gameObject, component => component.Load(facade), true);
+            UnityGameObjectHelper.Call<DialogueSettingCheckboxContainerBase>(gameObject, component => component.Load(facade), true);
 
             ShowImplementation();
 

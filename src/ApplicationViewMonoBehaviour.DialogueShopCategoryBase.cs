@@ -141,6 +141,11 @@ public partial class ApplicationViewMonoBehaviour
 
         public Life.Model.OfferItem OfferItem { get; private set; }
 
+        public void Bind(Life.Model.OfferItem offer, Life.Model.RootItem item = null)
+        {
+            OfferItem = offer;
+        }
+
         private readonly List<GameObject> loadedGameObjects = new List<GameObject>();
 
         protected DialogueShopOfferBase()
@@ -182,13 +187,13 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Each charge container gets its unload call before its GameObject is destroyed,
                 // so it can release its own state first.
-                UnityGameObjectHelper.FindComponent<DialogueShopChargeContainerBase>(loadedGameObject, true).OnReceiveUnloadedView();
+                UnityGameObjectHelper.FindComponent<DialogueShopChargeContainerBase>(loadedGameObject, true).Clear();
                 Object.Destroy(loadedGameObject);
             }
 
             foreach (var component in UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(gameObject, true))
             {
-                component.OnReceiveUnloadedView();
+                component.Clear();
             }
 
             // Cleared only after the loop so every child created for this offer is destroyed
@@ -359,7 +364,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             foreach (var gridItem in gridItemByRootDefinition)
             {
-                gridItem.Value.OnReceiveUnloadedView();
+                gridItem.Value.Clear();
                 Destroy(gridItem.Value.gameObject);
             }
 

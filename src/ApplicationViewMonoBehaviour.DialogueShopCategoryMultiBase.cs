@@ -44,7 +44,7 @@ public partial class ApplicationViewMonoBehaviour
         /// <param name="facade">The facade to be shown.</param>
         public override void Load(UnityViewProxy facade)
         {
-            // mainCategory is set by SetVisibleItems, which therefore has to run before Show.
+            // mainCategory is set by SetData, which therefore has to run before Load.
             this.i18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nMainCategory, I18nPlaceholderExtensions.AsI18nKey(mainCategory.i18n, null));
 
             // The base Show runs before the buttons are mapped to categories.
@@ -171,7 +171,7 @@ public partial class ApplicationViewMonoBehaviour
             }
 
             // last: refresh active state of buttons
-            this.RefreshCategoryDefinition(this.activeCategoryDefinition);
+            this.SetActiveCategory(this.activeCategoryDefinition);
 
             refreshIntentButton();
         }
@@ -181,7 +181,7 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         /// <param name="allCategories">All supported categories.</param>
         /// <param name="itemOffers">Items to use for the categories.</param>
-        public override void SetVisibleItems(ICollection<CategoryDefinition> allCategories, ICollection<OfferItem> itemOffers)
+        public override void SetData(ICollection<CategoryDefinition> allCategories, ICollection<OfferItem> itemOffers)
         {
             // The first category matching any supported name becomes the main category, and First
             // throws when none match.
@@ -191,7 +191,7 @@ public partial class ApplicationViewMonoBehaviour
             // names are required.
             this.filteredCategoryDefinitions = allCategories.WhereNamed(this.SupportedCategoryAssetNames[1]).ToList();
 
-            base.SetVisibleItems(this.filteredCategoryDefinitions, itemOffers);
+            base.SetData(this.filteredCategoryDefinitions, itemOffers);
         }
 
         /// <summary>
@@ -201,17 +201,17 @@ public partial class ApplicationViewMonoBehaviour
         /// </para>
         /// </summary>
         /// <param name="categoryDefinition">Currently active category definition.</param>
-        public override void RefreshCategoryDefinition(CategoryDefinition categoryDefinition)
+        public override void SetActiveCategory(CategoryDefinition categoryDefinition)
         {
             // A category that is not visible falls back to the first visible one; this throws when
             // no category is visible.
             if (this.visibleCategoryDefinitions.Contains(categoryDefinition))
             {
-                base.RefreshCategoryDefinition(categoryDefinition);
+                base.SetActiveCategory(categoryDefinition);
             }
             else
             {
-                base.RefreshCategoryDefinition(this.visibleCategoryDefinitions.First());
+                base.SetActiveCategory(this.visibleCategoryDefinitions.First());
             }
 
             // Set states for select buttons

@@ -27,7 +27,7 @@ public partial class ApplicationViewMonoBehaviour
 
         #region IUnityBoostOfferItemsProcessor implementation
 
-        public void Display(ICollection<OfferItem> offerItems)
+        public void SetOfferItems(ICollection<OfferItem> offerItems)
         {
             boostOfferItems = offerItems;
         }
@@ -41,7 +41,7 @@ public partial class ApplicationViewMonoBehaviour
             base.Load(viewProxy);
 
             // Tile placeholders are merged into the offer set before both are cleared, so the
-            // merge uses values from the last Display; after the clears both sets start empty for
+            // merge uses values from the last SetTileObjectItemModels; after the clears both sets start empty for
             // this load.
             UpdateOfferDefinitionI18nPlaceholders();
             OfferDefinitionsI18nPlaceholders.Clear();
@@ -53,14 +53,14 @@ public partial class ApplicationViewMonoBehaviour
             foreach (var processor in processors)
             {
                 // The dialogue finds itself among its processors and is skipped, so it does not
-                // call its own Display again.
+                // call its own SetTileObjectItemModels again.
                 if ((processor as DialogueTileObjectBase) == this)
                 {
                     continue;
                 }
 
                 // Child processors receive only the single item this dialogue holds.
-                processor.Display(new[] { TileObjectItem });
+                processor.SetTileObjectItemModels(new[] { TileObjectItem });
                 ChildDialogues.Add(processor as LifeViewMonoBehaviour.DialogueBase);
             }
         }
@@ -69,7 +69,7 @@ public partial class ApplicationViewMonoBehaviour
 
         #region IUnityTileObjectItemsData implementation
 
-        public virtual void Display(IEnumerable<Life.Model.TileObjectItem> tileObjectItem)
+        public virtual void SetTileObjectItemModels(IEnumerable<Life.Model.TileObjectItem> tileObjectItem)
         {
             // Only the first item is used; an empty sequence throws here.
             var item = tileObjectItem.First();
@@ -80,7 +80,7 @@ public partial class ApplicationViewMonoBehaviour
             CreateTileObjectPlaceholders(item.TileObjectDefinition, string.Empty);
         }
 
-        public virtual void Display(Life.Model.OfferItem offerItem, Life.Model.RootItem targetTileObjectItem, object value)
+        public virtual void RefreshOffer(Life.Model.OfferItem offerItem, Life.Model.RootItem targetTileObjectItem, object value)
         {
         }
 

@@ -518,14 +518,14 @@ public partial class ApplicationViewMonoBehaviour
 		// Public Methods
 		//
 
-		public void A(Life.Model.QuestItem f, Life.Model.QuestViewState g)
+		public void QuestStateUpdate(Life.Model.QuestItem f, Life.Model.QuestViewState g)
 		{
 			// Only story quests change the marker; other quest families are ignored.
 			if (Life.Model.Family.QuestStory == f.c().y)
 			{
 				Life.Model.QuestViewState h = f.b();
 				// The count of story quests that are unaccepted, running or yielding is taken
-				// before the early return, so A() can still show the pending icon.
+				// before the early return, so QuestsOpened() can still show the pending icon.
 				totalQuests = a().D().J().B(( Life.Model.QuestItem item ) => Life.Model.Family.QuestStory == item.c().y && ( QuestViewState.Unaccepted == item.b() || QuestViewState.Running == item.b() || QuestViewState.Yield == item.b() ));
 
 				// When the old state equals the item's current state nothing changed, so the icon
@@ -582,7 +582,7 @@ public partial class ApplicationViewMonoBehaviour
 			}
 		}
 
-		public void A()
+		public void QuestsOpened()
 		{
 			questStates.Clear();
 			// Clearing the states keeps the pending icon only while the last count was above zero;
@@ -639,7 +639,7 @@ public partial class ApplicationViewMonoBehaviour
             }
         }
 
-        public void A(ICollection<RepositoryItem> f)
+        public void SetupView(ICollection<RepositoryItem> f)
         {
             inventoryItems = f;
         }
@@ -649,7 +649,7 @@ public partial class ApplicationViewMonoBehaviour
                 inventoryItems.Remove(e);
         }
 
-        public void A(RepositoryItem f)
+        public void AddGroup(RepositoryItem f)
 		{
             a(f);
         }

@@ -42,7 +42,7 @@ public partial class LifeViewMonoBehaviour
         /// Any state not listed falls to the walk behaviour, which alone gets the move handler
         /// through the placeholders.
         /// </summary>
-        public override ICitizenBehaviour HandleCharacterState(ViewCitizenData viewCitizenData, string state, ViewCustomDataSet placeholders)
+        public override ICitizenBehaviour Create(ViewCitizenData viewCitizenData, string state, ViewCustomDataSet placeholders)
         {
             switch (state)
             {

@@ -29,8 +29,8 @@
 
         #region Event/ Delegates
 
-        /// <see cref="ConditionBase.OnChange(object, EventArgs)"/>
-        protected override void A(object sender, EventArgs e)
+        /// <see cref="RefreshableBase.HandlePropertyChanged(object, EventArgs)"/>
+        protected override void HandlePropertyChanged(object sender, EventArgs e)
         {
             // Facebook always counts as registered; None and any other value leave this false, so
             // a Registered condition hides and an Unregistered condition shows.

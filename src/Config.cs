@@ -25,6 +25,10 @@ internal class Config {
     /// </summary>
     private static readonly byte[] salt = System.Text.Encoding.UTF8.GetBytes("SALT_PLACEHOLDER_SALT_PLACEHOLDER");
 
+    // Subfolder of the local progress files; the transaction group is the key UnityBootstrap loads Config/Transaction under.
+    internal const string ProgressBackupSupport = "progress";
+    internal const string _TRANSACTION_GROUP_APPLICATION = "Config/Transaction";
+
     #endregion
 
     /// <summary>Application specific configuration.</summary>
@@ -131,7 +135,7 @@ internal class Config {
                 if (Amazon.Payment.Enabled) {
                     package = Config.Packages.AmazonGarroza;
                 } else if (!Google.Payment.Enabled) {
-                    package = Config.Packages.VodafonePeldador;
+                    package = Config.Packages.GalrotroPeldador;
                 } else {
                     // Only reached when Google payment is enabled; needs the context set in
                     // GetInstance, otherwise this throws NullReferenceException.
@@ -155,6 +159,35 @@ internal class Config {
     }
 
     #region Helper classes
+
+    // i18n keys and leaderboard ids
+    internal static class Localization {
+        internal static class FrontEnd {
+            internal const string CLOUD_TEXT_BACKUP01 = "CLOUD_TEXT_BACKUP01";
+            internal const string CLOUD_TEXT_BACKUP02 = "CLOUD_TEXT_BACKUP02";
+            internal const string FACEBOOK_WF_MSG = "FACEBOOK_WF_MSG";
+            internal const string POPUP_FRIENDS_ADD = "POPUP_FRIENDS_ADD";
+            internal const string POPUP_FRIENDS_TITLE = "POPUP_FRIENDS_TITLE";
+            internal const string RETRY_DOWNLOAD_PROGRESS_TITLE = "RETRY_DOWNLOAD_PROGRESS_TITLE";
+            internal const string RETRY_DOWNLOAD_PROGRESS_TEXT = "RETRY_DOWNLOAD_PROGRESS_TEXT";
+            internal const string RETRY_DOWNLOAD_PROGRESS_YES = "RETRY_DOWNLOAD_PROGRESS_YES";
+            internal const string RETRY_DOWNLOAD_PROGRESS_NO = "RETRY_DOWNLOAD_PROGRESS_NO";
+        }
+
+        internal static class IxdeRix {
+            internal const string ERROR_REPORT_REPLY = "ERROR_REPORT_REPLY";
+            internal const string ERROR_REPORT_RESULT = "ERROR_REPORT_RESULT";
+        }
+    }
+
+    internal static class Leaderboards {
+        internal const string ADMINISTRATOR_ANDROID = "ADMINISTRATOR_ANDROID";
+        internal const string CASTLE_COMMANDER_ANDROID = "CASTLE_COMMANDER_ANDROID";
+        internal const string CITY_CELEBRITY_ANDROID = "CITY_CELEBRITY_ANDROID";
+        internal const string SMARTEST_SLEEPY_HEAD_ANDROID = "SMARTEST_SLEEPY_HEAD_ANDROID";
+        internal const string WIDE_AWAKE_CITIZEN_ANDROID = "WIDE_AWAKE_CITIZEN_ANDROID";
+        internal const string XY_ICTROL_ANDROID = "XY_ICTROL_ANDROID";
+    }
 
     public sealed class ApplicationConfig {
         /// <summary>If true the target device sleep state will be overridden to 'prevent sleep'.</summary>
@@ -562,7 +595,7 @@ internal class Config {
         AmazonGarroza = 20U,
 
         //Via operator app gallery
-        VodafonePeldador = 30U,
+        GalrotroPeldador = 30U,
     }
 
     #endregion

@@ -300,7 +300,7 @@ public class DialogueFortuneWheelBase : DialogueBase
     {
         chargeContainer.SetInvoice(offerItem.Invoices.FirstOrDefault(e => e.HasPresentationData));
         chargeContainer.SetOfferItems(new[] { offerItem });
-        chargeContainer.UpdateView();
+        chargeContainer.b();
     }
 
     // Sets one reward in the progress bar to active or non active

@@ -53,7 +53,7 @@ public partial class ApplicationViewMonoBehaviour
 				{
 					dialogueHarvestBuildingLevelTabContainerBase = array[num++];
 					action(dialogueHarvestBuildingLevelTabContainerBase);
-					dialogueHarvestBuildingLevelTabContainerBase.Refresh();
+					dialogueHarvestBuildingLevelTabContainerBase.b();
 				}
 				else
 				{

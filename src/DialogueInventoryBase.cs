@@ -114,7 +114,7 @@ public partial class ApplicationViewMonoBehaviour
                 LifeViewMonoBehaviour.DialogueRootItemContainerBase itemContainer;
                 itemContainer = UnityGameObjectHelper.FindComponentRecursively<LifeViewMonoBehaviour.DialogueRootItemContainerBase>(newItemInstance, true);
                 itemContainer.SetItem(current, this.GetAmountToShowInContainer(current));
-                itemContainer.SetProxy(base.ViewProxy);
+                itemContainer.Load(base.ViewProxy);
 
                 foreach (LifeViewMonoBehaviour.ButtonCustomEventBase button in UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.ButtonCustomEventBase>(newItemInstance, true))
                 {
@@ -126,7 +126,7 @@ public partial class ApplicationViewMonoBehaviour
                 foreach (LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase iconContainer in UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(newItemInstance, true))
                 {
                     iconContainer.SetDefinition(current.Definition);
-                    iconContainer.SetProxy(base.ViewProxy);
+                    iconContainer.Load(base.ViewProxy);
                 }
                 UnityUIHelper.SetActive(newItemInstance, true);
             }

@@ -43,7 +43,7 @@ public partial class ApplicationViewMonoBehaviour
             this.marketOffer = null;
             foreach (ApplicationViewMonoBehaviour.DialogueMarketOfferRewardsContainerBase rewardContainer in this.RewardContainers)
             {
-                rewardContainer.CleanupDefaultView();
+                rewardContainer.Clear();
             }
             foreach (GameObject chargeDefinitionDialogueInstance in this.chargeDefinitionDialogueInstances)
             {
@@ -172,13 +172,13 @@ public partial class ApplicationViewMonoBehaviour
                 rewardContainer.SetOffer(this.marketOffer);
                 // Before the proxy exists, the child is queued to be initialized later instead of
                 // receiving a null proxy.
-                if (base.GetProxy() == null)
+                if (base.GetViewProxy() == null)
                 {
                     base.GetDialoguesToInitialize().Add(rewardContainer);
                 }
                 else
                 {
-                    rewardContainer.SetProxy(base.ViewProxy);
+                    rewardContainer.Load(base.ViewProxy);
                 }
             }
         }
@@ -203,13 +203,13 @@ public partial class ApplicationViewMonoBehaviour
                     current.Refresh(null);
                 }
 
-                if (base.GetProxy() == null)
+                if (base.GetViewProxy() == null)
                 {
                     base.GetDialoguesToInitialize().Add(current);
                 }
                 else
                 {
-                    current.SetProxy(base.ViewProxy);
+                    current.Load(base.ViewProxy);
                 }
 
             }

@@ -188,13 +188,13 @@ public partial class ApplicationViewMonoBehaviour
                         {
                             // Child dialogues of a fresh instance are queued for later
                             // initialization until the proxy exists.
-                            if (base.GetProxy() == null)
+                            if (base.GetViewProxy() == null)
                             {
                                 base.GetDialoguesToInitialize().Add(dialogue);
                             }
                             else
                             {
-                                dialogue.SetProxy(base.ViewProxy);
+                                dialogue.Load(base.ViewProxy);
                             }
                         }
                         this.offeredDefinitionDialogueInstances.Add(offeredInstance);
@@ -271,13 +271,13 @@ public partial class ApplicationViewMonoBehaviour
                         highIntensityAction(rewardInstance);
                         foreach (LifeViewMonoBehaviour.DialogueBase dialogue in UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueBase>(rewardInstance, true))
                         {
-                            if (base.GetProxy() == null)
+                            if (base.GetViewProxy() == null)
                             {
                                 base.GetDialoguesToInitialize().Add(dialogue);
                             }
                             else
                             {
-                                dialogue.SetProxy(base.ViewProxy);
+                                dialogue.Load(base.ViewProxy);
                             }
                         }
                         this.rewardDefinitionDialogueInstances.Add(rewardInstance);

@@ -61,11 +61,11 @@ public partial class ApplicationViewMonoBehaviour
             this.marketOffers = null;
             foreach (DialogueMarketOfferContainerBase current in this.marketOfferDialogueInstances)
             {
-                current.CleanupDefaultView();
+                current.Clear();
                 UnityEngine.Object.Destroy(current.gameObject);
             }
             this.marketOfferDialogueInstances.Clear();
-            this.SelectedOfferContainer.CleanupDefaultView();
+            this.SelectedOfferContainer.Clear();
             this.dialogueByMarketOffer.Clear();
             base.Clear();
         }

@@ -69,7 +69,7 @@ public partial class ApplicationViewMonoBehaviour
 		}
 
 		/// <summary>
-		/// Clones are destroyed and the map cleared, so SetCustomOfferItems can run again before
+		/// Clones are destroyed and the map cleared, so SetCustomOfferItemModels can run again before
 		/// the next Initialize.
 		/// </summary>
 		public override void Clear()
@@ -125,7 +125,7 @@ public partial class ApplicationViewMonoBehaviour
 		/// Items are stored with null views until RefreshContent creates them. A duplicate item
 		/// makes Add throw.
 		/// </summary>
-		public void SetCustomOfferItems(IEnumerable<OfferItem> offerItems)
+		public void SetCustomOfferItemModels(IEnumerable<OfferItem> offerItems)
 		{
 			foreach (OfferItem offerItem in offerItems)
 			{

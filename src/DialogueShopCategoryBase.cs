@@ -78,25 +78,25 @@ public partial class ApplicationViewMonoBehaviour {
         }
 
         #region SHOP RELATED METHODS
-        public virtual void A(ICollection<CategoryDefinition> categories, ICollection<OfferItem> offers) {
+        public virtual void SetData(ICollection<CategoryDefinition> categories, ICollection<OfferItem> offers) {
             // Categories must be set before the dialogue attaches, because Prompt iterates them
             // there.
             this.dhs = categories.ToList();
             this.unfilteredOfferItems = offers;
         }
 
-        public virtual void A(CategoryDefinition activeCategory) {
+        public virtual void SetActiveCategory(CategoryDefinition activeCategory) {
             this.activeCategoryDefinition = activeCategory;
         }
 
-        public void A(ICollection<OfferDefinition> highlights) {
+        public void SetHighlightOffers(ICollection<OfferDefinition> highlights) {
             this.highlightOffers = highlights; ;
         }
 
         /// <summary>
         /// Products may arrive after the tiles exist, so prices are applied again at once.
         /// </summary>
-        public void A(IEnumerable<PaymentProduct> products) {
+        public void ProcessPaymentProducts(IEnumerable<PaymentProduct> products) {
             this.paymentProducts = products;
 
             Payment();

@@ -42,7 +42,7 @@ public partial class ApplicationViewMonoBehaviour
       // so setting up again starts from an empty grid.
       foreach (var gridItem in this.categoryGridItemByCategory)
       {
-        UnityGameObjectHelper.FindComponent<DialogueShopCategoryContainerBase>(gridItem.Value, true).Cleanup();
+        UnityGameObjectHelper.FindComponent<DialogueShopCategoryContainerBase>(gridItem.Value, true).Clear();
         UnityEngine.Object.Destroy(gridItem.Value);
       }
 

@@ -63,7 +63,7 @@ public partial class ApplicationViewMonoBehaviour
 			// destroyed. Any widget-offer keys are just cleared from the map.
 			foreach (OfferItem item in GetDialogueKeys())
 			{
-				objectByItem[item].Finish();
+				objectByItem[item].Clear();
 				UnityEngine.Object.Destroy(objectByItem[item].gameObject);
 			}
 			objectByItem.Clear();
@@ -217,14 +217,14 @@ public partial class ApplicationViewMonoBehaviour
 		/// <summary>
 		/// Custom offers are ignored here; only general offers fill the map.
 		/// </summary>
-		public void SetCustomOfferItems(IEnumerable<OfferItem> offerItems)
+		public void SetCustomOfferItemModels(IEnumerable<OfferItem> offerItems)
 		{
 			foreach (OfferItem offerItem in offerItems)
 			{
 			}
 		}
 
-		public void SetGeneralOfferItems(IEnumerable<OfferItem> offerItems)
+		public void SetGeneralOfferItemModels(IEnumerable<OfferItem> offerItems)
 		{
 			foreach (OfferItem offerItem in offerItems)
 			{

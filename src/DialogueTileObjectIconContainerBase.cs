@@ -54,7 +54,7 @@ public partial class ApplicationViewMonoBehaviour
 			base.Clear();
 		}
 
-		public void SetTileObjects(IEnumerable<TileObjectItem> tileObjectItems)
+		public void SetTileObjectItemModels(IEnumerable<TileObjectItem> tileObjectItems)
 		{
 			// Only the first item is kept. An empty sequence makes First() throw.
 			tileObjectItem = tileObjectItems.First();

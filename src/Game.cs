@@ -47,11 +47,11 @@ public sealed class Game : UnityLoader
             // A version error offers an update from the store instead of a restart.
             if (Common.Utility.ExceptionHelper.InnerException<InvalidVersionException>(error))
 			{
-				String title = I18nManager.Term("i2_communicateHostError");
-				String description = I18nManager.Term("i2_invalidVersion");
-				String buttonText = I18nManager.Term("i2_update");
+				String title = I18nManager.GetValue("i2_communicateHostError");
+				String description = I18nManager.GetValue("i2_invalidVersion");
+				String buttonText = I18nManager.GetValue("i2_update");
 				Action buttonTouch = new Action(this.OnUpdateButton);
-				new UnityNativeDialogAlert(title, description, buttonText, buttonTouch).Alert();
+				new UnityNativeDialogAlert(title, description, buttonText, buttonTouch).Show();
 			}
 			else
 			{
@@ -64,16 +64,16 @@ public sealed class Game : UnityLoader
                 {
                     Log.Severe("Initial Of " + source + " Error", error.ToString());
                 }
-				String title = I18nManager.Term("i2_errorInitProgram");
-				String description = I18nManager.Term("i2_restartGame_errorInitProgram");
+				String title = I18nManager.GetValue("i2_errorInitProgram");
+				String description = I18nManager.GetValue("i2_restartGame_errorInitProgram");
 				// Progress module failures get their own restart message.
 				if (Common.Utility.ExceptionHelper.InnerException<ProgressModuleException>(error))
 				{
-					description = I18nManager.Term("i2_restartGame_revert");
+					description = I18nManager.GetValue("i2_restartGame_revert");
 				}
-				String buttonText = I18nManager.Term("i2_close");
+				String buttonText = I18nManager.GetValue("i2_close");
 				Action buttonTouch = new Action(this.ShutDown);
-				new UnityNativeDialogAlert(title, description, buttonText, buttonTouch).Alert();
+				new UnityNativeDialogAlert(title, description, buttonText, buttonTouch).Show();
 			}
 		}
 	}

@@ -46,12 +46,13 @@ public sealed class Initializer : UnityLoaderBrickBase
 	
 	private bool remoteInitialized;
 	private Config config;
+	private DefinitionManager definitionManager;
 	
 	private CastleLife.Controller.ProgressPromptHandler progressPromptHandler;
 
 	public override void Init(UnityLoader loader)
 	{
-		config = Config.CreateConfiguration(loader.ApplicationContext);
+		config = Config.GetInstance(loader.ApplicationContext);
 		
 		unityLoader = loader;
 		i18nManager = loader.I18nManager;
@@ -164,7 +165,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		progressPromptHandler = new CastleLife.Controller.ProgressPromptHandler(unityLoader, dialogText);
 		// The proxy routes local-versus-server conflicts to AddProgressBehaviourHandler, which
 		// uses progressPromptHandler. So progressPromptHandler must be created first.
-		unityLoader.Mvc.Proxy<ProgressProxy>().Initialize(AddProgressBehaviourHandler);
+		unityLoader.Mvc.Proxy<ProgressProxy>().A(AddProgressBehaviourHandler);
 
 		// progressBehaviourActor is kept in a field because RegisterProgressCloud reuses it later.
 		// cloud may still be null here if neither cloud store is enabled.
@@ -184,9 +185,9 @@ public sealed class Initializer : UnityLoaderBrickBase
 
 		// Errors after the first two steps go to the game's error handler, while earlier failures
 		// are only logged. In both cases the coroutine stops.
-		if(progressBehaviourActor.Error != null)
+		if(progressBehaviourActor.Exception != null)
 		{
-			(unityLoader as Game).HandleError(UnityLoader.ErrorSource.Start, progressBehaviourActor.Error);
+			(unityLoader as Game).HandleError(UnityLoader.ErrorSource.Start, progressBehaviourActor.Exception);
 			yield break;
 		}
 
@@ -218,13 +219,13 @@ public sealed class Initializer : UnityLoaderBrickBase
 		yield return new u.WaitForSeconds(0.1f);
 
 		// The worker pools are hooked to the view update only after the mediators have loaded.
-		unityLoader.ViewUpdateHandler.AddCallback(resourceWorkerPool.UpdateDeltaTime);
-		unityLoader.ViewLateUpdateHandler.AddCallback(behaviourWorkerPool.UpdateDeltaTime);
+		unityLoader.ViewUpdateHandler.Register(resourceWorkerPool.UpdateDeltaTime);
+		unityLoader.ViewLateUpdateHandler.Register(behaviourWorkerPool.UpdateDeltaTime);
 	}
 
 	private void InitModule()
 	{
-		UnityConfig.SetQualitySettings(config.Resources.GetGraphicsQualityLevel());
+		UnityConfig.SetQualitySettings(config.Resources.Resolutions);
 
 		// RemoteModule is added first, because ProgressManager below takes Proxy<RemoteProxy>()
 		// and needs it to exist.
@@ -234,7 +235,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 			new UriBuilder(config.Online.Analytics.Scheme, config.Online.Analytics.Host, config.Online.Analytics.Port).Uri,
 			config.Online.Analytics.PublicKey,
 			unityLoader.Version,
-			i18nManager.GetLanguageCode(),
+			i18nManager.Lang,
 			unityLoader.ApplicationContext.GetUniqueId()
 			));
 
@@ -252,7 +253,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		{
 			payment = new UnityApplePayment();
 		}
-		else if(config.GetApplicationPackageCode() ==  Config.Packages.GalrotroPeldador)
+		else if(config.Package ==  Config.Packages.GalrotroPeldador)
 		{
 			string ConsumerKey = "YOUR_CONSUMER_KEY";
 			string ConsumerSecret = "YOUR_CONSUMER_SECRET";
@@ -280,22 +281,22 @@ public sealed class Initializer : UnityLoaderBrickBase
 				new UnityLocalAssetBundleLoader(
 					Life.Unity.Application.UnityConfig.ASSET_BUNDLE_MANIFEST_FILE_PATH),
 				resourceWorkerPool);
-		resourceManager.Initialize(UnityConfig.GetGraphicQualitySuffix());
+		resourceManager.AssetBundleSuffix = UnityConfig.GetGraphicQualitySuffix();
 
 		UnityRepresentationManager representationManager = new UnityRepresentationManager();
 
-		windowManager = new UnityWindowManager(resourceManager, unityLoader.InputHandler, UnityConfig.GetOrtographicSize(), Life.Model.Family.ASPECT_RATIO_SIZES, Life.Model.Family.RESOLUTION_SCALE_SIZES);
+		windowManager = new UnityWindowManager(resourceManager, unityLoader.InputHandler, UnityConfig.GetOrtographicSize(), Family.ASPECT_RATIO_SIZES, Family.RESOLUTION_SCALE_SIZES);
 
 		UnityCameraManager cameraManager = new UnityCameraManager(
 			new UnityCamera(u.Camera.main, new UnityCameraConstraintStaticRect(new u.Vector2(-72f, 15f), new u.Vector2(77f, -85f)), 8f, 16f));
 
-		DefinitionManager definitionManager = UnityBootstrap.GetDefinitionProvider((uint)config.GetApplicationPackageCode());
+		definitionManager = UnityBootstrap.CreateDefinitionManager((uint)config.Package);
 
 		ItemManager itemManager = new ItemManager(definitionManager);
 
 		UnityAudioToolkitManager audioToolkitManager = new UnityAudioToolkitManager();
 
-		TransactionManager transactionManager = UnityBootstrap.GetTransactionProvider();
+		TransactionManager transactionManager = UnityBootstrap.CreateTransactionManager();
 		
 		ProgressConfig progressConfig = new ProgressConfig(unityLoader.Version.Code);
 
@@ -303,11 +304,11 @@ public sealed class Initializer : UnityLoaderBrickBase
 		// with them after the primary pair.
 		if(config.Progress.Encrypt)
 		{
-			progressConfig.ChangeEncryptIV(config.Progress.EncryptKey, config.Progress.EncryptIv);
+			progressConfig.AddEncryptionPair(config.Progress.EncryptKey, config.Progress.EncryptIv);
 
 			if(!string.IsNullOrEmpty(config.Progress.EncryptKeyFallback) && !string.IsNullOrEmpty(config.Progress.EncryptIvFallback))
 			{
-				progressConfig.ChangeEncryptIV(config.Progress.EncryptKeyFallback, config.Progress.EncryptIvFallback);
+				progressConfig.AddEncryptionPair(config.Progress.EncryptKeyFallback, config.Progress.EncryptIvFallback);
 			}
 		}
 
@@ -333,9 +334,9 @@ public sealed class Initializer : UnityLoaderBrickBase
 			new RemoteProgressIO(unityLoader.Mvc.Proxy<RemoteProxy>()),
 			new CloudProgressIO(cloud));
 		// The filter can suppress backups; see CheckProgressProgressBackupSupport.
-		progressManager.RegisterBackupFilter(CheckProgressProgressBackupSupport);
+		progressManager.ValidatingProgressContent += CheckProgressProgressBackupSupport;
 		// The handler reads the inherence value, defaulting to 14 when none is set.
-		progressManager.RegisterBackupHandler((progressItemManager) => progressItemManager.Inherence().GetValueOrDefault(14u));
+		progressManager.CalculatingProgressValue += (progressItemManager) => progressItemManager.Inherence().GetValueOrDefault(14u);
 		// The second argument marks this loading step differently from the other calls; its
 		// meaning lives in UnityLoader.
 		unityLoader.RegisterLoadingStep(progressManager.GetType(), true);
@@ -362,9 +363,9 @@ public sealed class Initializer : UnityLoaderBrickBase
 			audioToolkitManager
 			);
 		unityLoader.AddModule(unityViewModule);
-		// The component factory given here is SetupModelDone, which saves progress and marks the
+		// The shutdown handler given here is SetupModelDone, which saves progress and marks the
 		// loader as shutting down.
-		unityViewModule.AddComponentFactory(SetupModelDone);
+		unityViewModule.OnShutdown += SetupModelDone;
 
 		unityLoader.AddModule(new PlayfieldModule(unityLoader.Mvc, PlayerProxy.ID));
 		unityLoader.AddModule(new QuestModule(unityLoader.Mvc, PlayerProxy.ID));
@@ -381,9 +382,9 @@ public sealed class Initializer : UnityLoaderBrickBase
 		if(config.Plugins.Facebook.Enabled)
 		{
 			socialNetworks.Add(new UnityFacebookSocialNetwork(
-					config.Plugins.Facebook.AppId, string.Format(config.Plugins.Facebook.AppUrl, i18nManager.GetLanguageCode()),
+					config.Plugins.Facebook.AppId, string.Format(config.Plugins.Facebook.AppUrl, i18nManager.Lang),
 					config.Plugins.Facebook.IconUrl,
-					i18nManager.GetTexts().Get(Config.Localization.FrontEnd.FACEBOOK_WF_MSG) as string,
+					i18nManager.GetValue(Config.Localization.FrontEnd.FACEBOOK_WF_MSG),
 					false
 					));
 		}
@@ -393,10 +394,10 @@ public sealed class Initializer : UnityLoaderBrickBase
 			socialNetworks.Add(new UnityIxdeRixSocialNetwork(
 				                   new UriBuilder(config.Online.Analytics.Scheme, config.Online.Analytics.Host, config.Online.Analytics.Port).Uri,
 				                   unityLoader.SettingManager,
-				                   i18nManager.GetText(Config.Localization.IxdeRix.ERROR_REPORT_RESULT),
-				                   i18nManager.GetText(Config.Localization.IxdeRix.ERROR_REPORT_REPLY),
-				                   i18nManager.GetText(Config.Localization.FrontEnd.POPUP_FRIENDS_TITLE),
-				                   i18nManager.GetText(Config.Localization.FrontEnd.POPUP_FRIENDS_ADD)
+				                   i18nManager.GetValue(Config.Localization.IxdeRix.ERROR_REPORT_RESULT),
+				                   i18nManager.GetValue(Config.Localization.IxdeRix.ERROR_REPORT_REPLY),
+				                   i18nManager.GetValue(Config.Localization.FrontEnd.POPUP_FRIENDS_TITLE),
+				                   i18nManager.GetValue(Config.Localization.FrontEnd.POPUP_FRIENDS_ADD)
 				                   ));
 		}
 
@@ -433,7 +434,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		List<UnityWindowElement> tileObjectElements = new List<UnityWindowElement>();
 		List<UnityWindowElement> iconElements = new List<UnityWindowElement>();
 
-		UnityWindowManager manager = unityLoader.Mvc.Proxy<UnityViewProxy>().GetWindowManager();
+		UnityWindowManager manager = unityLoader.Mvc.Proxy<UnityViewProxy>().WindowManager;
 
 		// Windows must be added before FindElement or GetElement can return them. WINDOW_GAME is
 		// the one element shared by the camera, playfield, tile and icon lists.
@@ -485,7 +486,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		meshLutEntries.Add(Family.ASSET_FRONT_OF_DRILLSITE, Family.ASSET_FRONT);
 		meshLutEntries.Add(Family.ASSET_FRONT_OF_FIRESTATION, Family.ASSET_FRONT);
 		meshLutEntries.Add(Family.ASSET_FRONT_OF_PORT_AUTHORITY, Family.ASSET_FRONT);
-		UnityTileObjectRepresentationFactory.AddLutMeshElements(meshLutEntries);
+		UnityTileObjectRepresentationFactory.SetAssetMapping(meshLutEntries);
 
 		TradingPostMediator tradingPostMediator = new TradingPostMediator(playfieldScene, unityLoader.InputHandler);
 		unityLoader.RegisterMediator(tradingPostMediator, MediatorGroupName);
@@ -493,7 +494,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		BirdsMediator birdsMediator = new BirdsMediator(playfieldScene);
 		unityLoader.RegisterMediator(birdsMediator, MediatorGroupName);
 
-		FortuneWheelMediator fortuneWheelMediator = new FortuneWheelMediator(Family.ASSET_FORTUNE_WHEEL_BG, Family.ASSET_FORTUNE_WHEEL_ARROW, Family.ASSET_FORTUNE_WHEEL_CENTER, playfieldScene, Family.OfferProduce, Family.OfferBoostProduce, unityLoader.InputHandler);
+		FortuneWheelMediator fortuneWheelMediator = new FortuneWheelMediator(Family.ASSET_FORTUNE_WHEEL_BG, Family.ASSET_FORTUNE_WHEEL_ARROW, Family.ASSET_FORTUNE_WHEEL_CENTER, playfieldScene, Life.Model.Family.OfferProduce, Life.Model.Family.OfferBoostProduce, unityLoader.InputHandler);
 		unityLoader.RegisterMediator(fortuneWheelMediator, MediatorGroupName);
 		
 		unityLoader.RegisterMediator(new AutobotMediator(), MediatorGroupName);
@@ -544,7 +545,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		{
 			downloadAction = delegate(ProgressMeta _progressMeta)
 			                 {
-			                 	progressPromptHandler.StartPrompt(ProgressMetaHandler, _progressMeta);
+			                 	progressPromptHandler.A(ProgressMetaHandler, _progressMeta);
 			                 };
 		}
 		unityLoader.RegisterMediator(new UnityProgressMediator(Family.ASSET_PROGRESS_DIALOG, unityLoader.ViewUpdateHandler, downloadAction), MediatorGroupName);
@@ -596,7 +597,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		string mobileSupport = string.Empty;
 		if(!string.IsNullOrEmpty(config.Online.Web.MobileSupportPage))
 		{
-			mobileSupport = string.Format(config.Online.Web.MobileSupportPage, i18nManager.GetLanguageCode());
+			mobileSupport = string.Format(config.Online.Web.MobileSupportPage, i18nManager.Lang);
 		}
 
 		System.Action<bool> reportToast = null;
@@ -608,7 +609,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 			{
 				if(completed)
 				{
-					progressPromptHandler.StartPrompt(CloudRegisterPromptHandler);
+					progressPromptHandler.A(CloudRegisterPromptHandler);
 				}
 				else
 				{
@@ -624,7 +625,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		Func<UnityViewProxy, bool> cloudPromptValidstor = null;
 		if(config.Google.GameServices.Storage.Enabled){ cloudPromptValidstor = ShowPromptForPlayerGoogle; }
 		else if(config.Apple.Cloud.Enabled) { cloudPromptValidstor = ShowPromptForPlayerApple; }
-		unityLoader.RegisterMediator(new UnityPopupSettingMediator(mobileSupport, startPromptCloud, (UnityViewProxy unityViewProxy) => new UnityPopupSettingViewComponent(unityViewProxy, new UnityPopupSettingViewComponent.Setup{UseImprint = config.GetApplicationPackageCode() == Config.Packages.AmazonGarroza || Config.Packages.AppleDorvora == config.GetApplicationPackageCode()}, "PopupSetting"), cloudPromptValidstor, reportToast), MediatorGroupName);
+		unityLoader.RegisterMediator(new UnityPopupSettingMediator(mobileSupport, startPromptCloud, (UnityViewProxy unityViewProxy) => new UnityPopupSettingViewComponent(unityViewProxy, new UnityPopupSettingViewComponent.Setup{UseImprint = config.Package == Config.Packages.AmazonGarroza || Config.Packages.AppleDorvora == config.Package}, "PopupSetting"), cloudPromptValidstor, reportToast), MediatorGroupName);
 		unityLoader.RegisterMediator(new SupportHotfixMediator(), MediatorGroupName);
 		unityLoader.RegisterMediator(new UnityQuestMediator(new DefaultQuestBookBehaviour()), MediatorGroupName);
 
@@ -669,9 +670,9 @@ public sealed class Initializer : UnityLoaderBrickBase
 				{
 					switch(operationType)
 					{
-						case 0: return new UnityPopupTileObjectPendingViewComponent(_unityPopupTileObjectMediator, Family.OfferBoostConstruct, _url, _tileObject);
-						case 1: return new UnityPopupTileObjectPendingViewComponent(_unityPopupTileObjectMediator, Family.OfferBoostDestruct, _url, _tileObject);
-						case 2: return new UnityPopupTileObjectPendingViewComponent(_unityPopupTileObjectMediator, Family.OfferBoostRepair, _url, _tileObject);
+						case 0: return new UnityPopupTileObjectPendingViewComponent(_unityPopupTileObjectMediator, Life.Model.Family.OfferBoostConstruct, _url, _tileObject);
+						case 1: return new UnityPopupTileObjectPendingViewComponent(_unityPopupTileObjectMediator, Life.Model.Family.OfferBoostDestruct, _url, _tileObject);
+						case 2: return new UnityPopupTileObjectPendingViewComponent(_unityPopupTileObjectMediator, Life.Model.Family.OfferBoostRepair, _url, _tileObject);
 						case 3: return new UnityPopupTileObjectProducingViewComponent(_unityPopupTileObjectMediator, _url, _tileObject, true);
 						case 4: return new UnityPopupTileObjectIdleCraftingViewComponent(_unityPopupTileObjectMediator, _url, _tileObject);
 						case 5: return new UnityPopupTileObjectWaitForRepairViewComponent(_unityPopupTileObjectMediator, _url, _tileObject);
@@ -688,11 +689,11 @@ public sealed class Initializer : UnityLoaderBrickBase
 		unityLoader.RegisterMediator(new UnityBackgroundMediator(delegate(IUnityModuleMediator g) { return new UnityBackgroundViewComponent(g, new FloatRange(3662f, 3663f)); }), MediatorGroupName);
 
 		unityLoader.RegisterMediator(new UnityCitizenRepresentationMediator(delegate(IUnityModuleMediator m) { return new UnityCitizenRepresentationViewComponent(m, playfieldScene); }, unityLoader.ViewUpdateHandler, new DefaultCitizenMainBehaviour()), MediatorGroupName);
-		unityLoader.RegisterMediator(new UnityCitizenTaskMediator(delegate(IUnityModuleMediator m) { return new UnityCitizenTaskViewComponent(m); }, unityLoader.ViewUpdateHandler, new DefaultCitizenTaskBehaviour(), delegate (UnityCitizenTaskMediator mediator, ViewCitizenTaskEntity viewCitizenTaskEntity) { var b = new DefaultCitizenTaskEntityBehaviour(); b.SetMediator(mediator); b.SetViewCitizenTaskEntity(viewCitizenTaskEntity); return b; }), MediatorGroupName);
-		unityLoader.RegisterMediator(new UnityCitizenStoryMediator(delegate(IUnityModuleMediator m) { return new UnityCitizenStoryViewComponent(m); }, new DefaultCitizenStoryBehaviour(), delegate (UnityCitizenStoryMediator mediator, QuestItem quest, CharacterItem character) { var b = new DefaultCitizenStoryEntityBehaviour(); b.SetMediator(mediator); b.SetQuest(quest); b.SetCharacter(character); return b; }), MediatorGroupName);
+		unityLoader.RegisterMediator(new UnityCitizenTaskMediator(delegate(IUnityModuleMediator m) { return new UnityCitizenTaskViewComponent(m); }, unityLoader.ViewUpdateHandler, new DefaultCitizenTaskBehaviour(), delegate (UnityCitizenTaskMediator mediator, ViewCitizenTaskEntity viewCitizenTaskEntity) { var b = new DefaultCitizenTaskEntityBehaviour(); b.A(mediator); b.A(viewCitizenTaskEntity); return b; }), MediatorGroupName);
+		unityLoader.RegisterMediator(new UnityCitizenStoryMediator(delegate(IUnityModuleMediator m) { return new UnityCitizenStoryViewComponent(m); }, new DefaultCitizenStoryBehaviour(), delegate (UnityCitizenStoryMediator mediator, QuestItem quest, CharacterItem character) { var b = new DefaultCitizenStoryEntityBehaviour(); b.Mediator = mediator; b.QuestItem = quest; b.CharacterItem = character; return b; }), MediatorGroupName);
 
 		string[] environmentAssets = new string[] { 
-				Life.Model.Family.ASSET_CAPABILITY_TERRAIN_CLIFF, Life.Model.Family.ASSET_CAPABILITY_TERRAIN_COAST 
+				Family.ASSET_CAPABILITY_TERRAIN_CLIFF, Family.ASSET_CAPABILITY_TERRAIN_COAST 
 		};
 		unityLoader.RegisterMediator(new UnityEnvironmentMediator(mediator => new UnityEnvironmentViewComponent(mediator, playfieldScene, environmentAssets)), MediatorGroupName);
 		unityLoader.RegisterMediator(new UnityAlertMediator(), MediatorGroupName);
@@ -758,7 +759,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		// 8; at 8 inches it is 12. Example: a 6-inch screen gives 8 + 4·0.5 = 10. Below 4 inches
 		// the fraction goes negative, so the offset drops below 8.
 		float cameraDistanceOffset = 8f + (4f*UnityEngine.Mathf.Min(1f, (UnityConfig.GetPhysicalSizeInInch() - cameraDistanceReferenceMin)/(cameraDistanceReferenceMax - cameraDistanceReferenceMin)));
-		unityLoader.Mvc.Proxy<UnityViewProxy>().GetCameraManager().GetCamera().SetCameraDistanceOffset(cameraDistanceOffset, 16f);
+		unityLoader.Mvc.Proxy<UnityViewProxy>().GetCamera().SetCameraDistanceOffset(cameraDistanceOffset, 16f);
 		
 		TutorialMediator tutorialMediator = new TutorialMediator();
 		// The tutorial and web view mediators are registered directly on the view, outside the
@@ -769,11 +770,11 @@ public sealed class Initializer : UnityLoaderBrickBase
 		string mobileHelp = string.Empty;
 		if(!string.IsNullOrEmpty(config.Online.Web.MobileHelpPage))
 		{
-			mobileHelp = string.Format(config.Online.Web.MobileHelpPage, i18nManager.GetLanguageCode());
+			mobileHelp = string.Format(config.Online.Web.MobileHelpPage, i18nManager.Lang);
 		}
 		mvcView.RegisterMediator(new WebViewMediator(mobileHelp));
 
-		var promotions = new List<Func<IUnityModuleMediator, IPromotion>> { _mediator => new PromotionStarterPack(_mediator, m => new PromoStarterPackViewComponent(m, Life.Model.Family.ASSET_PROMO_STARTERPACK_DIALOG)), _mediator => new PromotionBundle(_mediator, m => new PromoBundleViewComponent(m, Life.Model.Family.ASSET_PROMO_BUNDLE_DIALOG)), _mediator => new PromotionOneTimeCampaign(_mediator, 9122u) };
+		var promotions = new List<Func<IUnityModuleMediator, IPromotion>> { _mediator => new PromotionStarterPack(_mediator, m => new PromoStarterPackViewComponent(m, Family.ASSET_PROMO_STARTERPACK_DIALOG)), _mediator => new PromotionBundle(_mediator, m => new PromoBundleViewComponent(m, Family.ASSET_PROMO_BUNDLE_DIALOG)), _mediator => new PromotionOneTimeCampaign(_mediator, 9122u) };
 		var promotionsMediator = new PromotionsMediator(promotions);
 		mvcView.RegisterMediator(promotionsMediator, MediatorGroupName);
 		promotionsMediator.SetupHandler();
@@ -821,11 +822,11 @@ public sealed class Initializer : UnityLoaderBrickBase
 		
 		if(args.Success)
 		{
-			EtceteraAndroid.showToast(unityLoader.I18nManager.GetText(Config.Localization.FrontEnd.CLOUD_TEXT_BACKUP02), false);
+			EtceteraAndroid.showToast(unityLoader.I18nManager.GetValue(Config.Localization.FrontEnd.CLOUD_TEXT_BACKUP02), false);
 		}
 		else
 		{
-			EtceteraAndroid.showToast(unityLoader.I18nManager.GetText(Config.Localization.FrontEnd.CLOUD_TEXT_BACKUP01), false);
+			EtceteraAndroid.showToast(unityLoader.I18nManager.GetValue(Config.Localization.FrontEnd.CLOUD_TEXT_BACKUP01), false);
 		}
 	}
 
@@ -848,7 +849,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 
 	private void AddProgressBehaviourHandler(ProgressPrompt progressPrompt, Action<IBehaviourTreeEvent> handlerAction, ProgressMeta localMeta, ProgressMeta serverMeta)
 	{
-		progressPromptHandler.StartPrompt(progressPrompt, handlerAction, localMeta, serverMeta);
+		progressPromptHandler.A(progressPrompt, handlerAction, localMeta, serverMeta);
 	}
 
 	private void ProgressMetaHandler(IBehaviourTreeEvent behaviourTreeEvent)
@@ -890,7 +891,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 	{
 		// No prompt is shown when the cloud toggle is already on, or when definition 9273's
 		// requirements are not met at the current time.
-		if((bool)unityViewProxy.GetOptions().Get(Life.Model.Setting.GoogleCloudToggle))
+		if((bool)unityViewProxy.SettingManager.Get(Life.Model.Setting.GoogleCloudToggle))
 		{
 			return false;
 		}
@@ -905,7 +906,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 
 	private bool ShowPromptForPlayerApple(UnityViewProxy unityViewProxy)
 	{
-		if((bool)unityViewProxy.GetOptions().Get(Life.Model.Setting.AppleCloudToggle))
+		if((bool)unityViewProxy.SettingManager.Get(Life.Model.Setting.AppleCloudToggle))
 		{
 			return false;
 		}
@@ -926,11 +927,11 @@ public sealed class Initializer : UnityLoaderBrickBase
 		if(!completed)
 		{
 			UnityNativeDialogChoice dialog = new UnityNativeDialogChoice(
-				i18nManager.Get(Life.Model.Setting.LanguageDeviceCode),
-				i18nManager.Get(Config.Localization.FrontEnd.RETRY_DOWNLOAD_PROGRESS_TEXT),
+				i18nManager.GetValue(Config.Localization.FrontEnd.RETRY_DOWNLOAD_PROGRESS_TITLE),
+				i18nManager.GetValue(Config.Localization.FrontEnd.RETRY_DOWNLOAD_PROGRESS_TEXT),
 				false,
-				i18nManager.Get(Life.Model.Setting.YesAnswer),
-				i18nManager.Get(Config.Localization.FrontEnd.RETRY_DOWNLOAD_PROGRESS_NO),
+				i18nManager.GetValue(Config.Localization.FrontEnd.RETRY_DOWNLOAD_PROGRESS_YES),
+				i18nManager.GetValue(Config.Localization.FrontEnd.RETRY_DOWNLOAD_PROGRESS_NO),
 				"",
 				HandleDownloadRetryDialogChoice);
 			dialog.Show();
@@ -952,5 +953,58 @@ public sealed class Initializer : UnityLoaderBrickBase
 				unityLoader.ShutDown();
 				break;
 		}
+	}
+
+	// constant holder: window, asset and node names (Life.Model.Family is the enum)
+	private static class Family
+	{
+		public const string ASPECT_RATIO_SIZES = "ASPECT_RATIO_SIZES";
+		public const string ASSET_ACHIEVEMENT_DIALOG = "ASSET_ACHIEVEMENT_DIALOG";
+		public const string ASSET_AUDIO_CONFIG = "ASSET_AUDIO_CONFIG";
+		public const string ASSET_BACKUP_DIALOG = "ASSET_BACKUP_DIALOG";
+		public const string ASSET_CAMPAIGN_AMBASSADOR_RABBIT = "ASSET_CAMPAIGN_AMBASSADOR_RABBIT";
+		public const string ASSET_CAMPAIGN_UI_RABBIT = "ASSET_CAMPAIGN_UI_RABBIT";
+		public const string ASSET_CAPABILITY_TERRAIN_CLIFF = "ASSET_CAPABILITY_TERRAIN_CLIFF";
+		public const string ASSET_CAPABILITY_TERRAIN_COAST = "ASSET_CAPABILITY_TERRAIN_COAST";
+		public const string ASSET_FORTUNE_WHEEL_ARROW = "ASSET_FORTUNE_WHEEL_ARROW";
+		public const string ASSET_FORTUNE_WHEEL_BG = "ASSET_FORTUNE_WHEEL_BG";
+		public const string ASSET_FORTUNE_WHEEL_CENTER = "ASSET_FORTUNE_WHEEL_CENTER";
+		public const string ASSET_FRIENDLIST_DIALOG = "ASSET_FRIENDLIST_DIALOG";
+		public const string ASSET_FRONT = "ASSET_FRONT";
+		public const string ASSET_FRONT_OF_BARRACK = "ASSET_FRONT_OF_BARRACK";
+		public const string ASSET_FRONT_OF_DRILLSITE = "ASSET_FRONT_OF_DRILLSITE";
+		public const string ASSET_FRONT_OF_FIRESTATION = "ASSET_FRONT_OF_FIRESTATION";
+		public const string ASSET_FRONT_OF_PORT_AUTHORITY = "ASSET_FRONT_OF_PORT_AUTHORITY";
+		public const string ASSET_FRONT_OF_POWER_FACTORY = "ASSET_FRONT_OF_POWER_FACTORY";
+		public const string ASSET_FRONT_OF_RESEARCH_CENTER = "ASSET_FRONT_OF_RESEARCH_CENTER";
+		public const string ASSET_PROGRESS_DIALOG = "ASSET_PROGRESS_DIALOG";
+		public const string ASSET_PROMO_BUNDLE_DIALOG = "ASSET_PROMO_BUNDLE_DIALOG";
+		public const string ASSET_PROMO_STARTERPACK_DIALOG = "ASSET_PROMO_STARTERPACK_DIALOG";
+		public const string ASSET_REWARD_EFFECT = "ASSET_REWARD_EFFECT";
+		public const string ASSET_SMS_DIALOG = "ASSET_SMS_DIALOG";
+		public const string ASSET_VIDEO_AD_BUTTON = "ASSET_VIDEO_AD_BUTTON";
+		public const string ASSET_VIDEO_AD_DIALOG = "ASSET_VIDEO_AD_DIALOG";
+		public const string GAN_CONFIG_BACKEND_MOBILE = "GAN_CONFIG_BACKEND_MOBILE";
+		public const string ITEM_SELECTED = "ITEM_SELECTED";
+		public const string ITEM_SELECTED_WAIT_FOR_REPAIR = "ITEM_SELECTED_WAIT_FOR_REPAIR";
+		public const string ITEM_SELECTED_WITH_PENDING_CONSTRUCTION = "ITEM_SELECTED_WITH_PENDING_CONSTRUCTION";
+		public const string ITEM_SELECTED_WITH_PENDING_DESTRUCTION = "ITEM_SELECTED_WITH_PENDING_DESTRUCTION";
+		public const string ITEM_SELECTED_WITH_PENDING_REPAIR = "ITEM_SELECTED_WITH_PENDING_REPAIR";
+		public const string ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION = "ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION";
+		public const string ITEM_SELECTED_WITH_PROGRESS_IDLING = "ITEM_SELECTED_WITH_PROGRESS_IDLING";
+		public const string ITEM_SELECTED_WITH_PROGRESS_PRODUCTION = "ITEM_SELECTED_WITH_PROGRESS_PRODUCTION";
+		public const string OFFERABLES = "OFFERABLES";
+		public const string RESOLUTION_SCALE_SIZES = "RESOLUTION_SCALE_SIZES";
+		public const string WINDOW_CAMPAIGN = "WINDOW_CAMPAIGN";
+		public const string WINDOW_CAMPAIGN_BACKGROUND = "WINDOW_CAMPAIGN_BACKGROUND";
+		public const string WINDOW_EDIT = "WINDOW_EDIT";
+		public const string WINDOW_EDIT_SELECT = "WINDOW_EDIT_SELECT";
+		public const string WINDOW_FOCUS = "WINDOW_FOCUS";
+		public const string WINDOW_GAME = "WINDOW_GAME";
+		public const string WINDOW_LOBBY = "WINDOW_LOBBY";
+		public const string WINDOW_MAIN = "WINDOW_MAIN";
+		public const string WINDOW_OVERLAY = "WINDOW_OVERLAY";
+		public const string WINDOW_PLAYFIELD = "WINDOW_PLAYFIELD";
+		public const string WINDOW_SPLASH = "WINDOW_SPLASH";
 	}
 }

@@ -43,16 +43,16 @@ public partial class LifeViewMonoBehaviour
                 this.ChangeToFrame((++this.currentFrame) % this.Frames.Length);
         }
 
-        public override void ApplyRotation(byte rotation)
+        public override void SetHorizontalFlip(byte rotation)
         {
             this.rotation = rotation;
-            base.ApplyRotation(rotation);
+            base.SetHorizontalFlip(rotation);
         }
 
         /// <summary>
         /// Re-applies the current frame so a rotation change swaps the UV mirroring at once.
         /// </summary>
-        protected override void RedrawTile(byte previous) { this.ChangeToFrame(this.currentFrame); }
+        protected override void ProcessUV(byte previous) { this.ChangeToFrame(this.currentFrame); }
 
         private void ChangeToFrame(int frame)
         {
@@ -121,7 +121,7 @@ public partial class LifeViewMonoBehaviour
                 }
             }
 
-            // The next change is measured from this redraw, so a RedrawTile call restarts the
+            // The next change is measured from this redraw, so a ProcessUV call restarts the
             // current frame's duration.
             this.nextChange = Time.time + frameData.Duration;
         }

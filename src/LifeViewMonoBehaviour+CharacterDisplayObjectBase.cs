@@ -269,21 +269,21 @@ public partial class LifeViewMonoBehaviour
         #region IDisplayObject members
         public event Action<IDisplayObject> BecameDirtyEvent;
 
-        public UnityEngine.Transform UnityTransform
+        public UnityEngine.Transform Transform
         {
             get { return this.transform; }
         }
 
-        public void SetUnityScene(IUnityScene iUnityScene)
+        public void SetScene(IUnityScene iUnityScene)
         {
-            if (this.UnityScene != null)
+            if (this.Scene != null)
             {
-                this.UnityScene.RemoveDisplayObject(this);
+                this.Scene.RemoveDisplayObject(this);
             }
             if (iUnityScene != null)
             {
-                this.UnityScene = iUnityScene;
-                this.UnityScene.AddDisplayObject(this);
+                this.Scene = iUnityScene;
+                this.Scene.AddDisplayObject(this);
                 // The z depth is applied when the object joins a scene, so sorting is right from
                 // the start.
                 CallSortLayersOn_SortingEventHandler();
@@ -293,18 +293,18 @@ public partial class LifeViewMonoBehaviour
         void CallSortLayersOn_SortingEventHandler()
         {
             var p = this.transform.position;
-            p.z = this.UnityScene.GetZ(this);
+            p.z = this.Scene.GetZ(this);
             this.transform.position = p;
         }
 
 
-        public Vector3F FrameSize
+        public Vector3F Size
         {
             get
             {
                 if (this.frameSize.HasValue == false)
                 {
-                    var r = this.UnityTransform.gameObject.FindComponentsRecursively<Renderer>().FirstOrDefault();
+                    var r = this.Transform.gameObject.FindComponentsRecursively<Renderer>().FirstOrDefault();
                     if (r != null)
                     {
                         // Bounds are doubled on every axis and cached on first read, so later
@@ -321,13 +321,13 @@ public partial class LifeViewMonoBehaviour
             }
         }
 
-        public Vector3F Pivot
+        public Vector3F Center
         {
             get { return Common.Math.Vector3F.Zero; }
         }
 
 
-        public void UpdatePosition(Common.Math.Vector3F position)
+        public void SetPosition(Common.Math.Vector3F position)
         {
             this.position = position;
             var iso = UnityConfig.IsometricTransform;
@@ -347,7 +347,7 @@ public partial class LifeViewMonoBehaviour
             }
         }
 
-        public void UpdateDirection(float directionAngle)
+        public void SetRotation(float directionAngle)
         {
             // Radians are converted to whole degrees and rounded; e.g. 1.0 rad gives 57°, which is
             // NORTHEAST. A negative angle gives a negative remainder and falls to EAST.
@@ -398,15 +398,15 @@ public partial class LifeViewMonoBehaviour
             }
         }
 
-        public void Delete()
+        public void Destroy()
         {
             // Marked invalid first so observers see the object as invalid before it leaves the
             // scene.
             this.isValid = false;
 
-            if (this.UnityScene != null)
+            if (this.Scene != null)
             {
-                this.UnityScene.RemoveDisplayObject(this);
+                this.Scene.RemoveDisplayObject(this);
             }
             // Unity destroys the object at the end of the frame, not at once.
             GameObject.Destroy(this.gameObject);
@@ -429,15 +429,15 @@ public partial class LifeViewMonoBehaviour
         {
             get
             {
-                if (this.UnityScene != null)
+                if (this.Scene != null)
                 {
-                    return this.UnityScene.GetZ(this);
+                    return this.Scene.GetZ(this);
                 }
                 return 0.0f;
             }
         }
 
-        public float Angle
+        public float Rotation
         {
             get;
             private set;
@@ -448,7 +448,7 @@ public partial class LifeViewMonoBehaviour
 
         #region IDisplayObject scene
 
-        public IUnityScene UnityScene
+        public IUnityScene Scene
         {
             get;
             private set;

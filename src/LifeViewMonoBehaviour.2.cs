@@ -186,7 +186,7 @@ public partial class LifeViewMonoBehaviour
 		* 
 		* @param collection Collection of offer items to process.
 		*/
-		public void ProcessOfferItems(IEnumerable<OfferItem> collection)
+		public void SetGeneralOfferItemModels(IEnumerable<OfferItem> collection)
 		{
 			// Only the first offer item is kept; an empty collection sets Offer to null and leaves
 			// the items as they are.
@@ -815,7 +815,7 @@ public partial class LifeViewMonoBehaviour
 		/**
 		 * Sets the collection of charge deficiencies.
 		 */
-		public void Refresh(ICollection<ChargeDefinition.ChargeInvoice> deficiencies) {this.deficiencies = deficiencies;}
+		public void SetDeficiencies(ICollection<ChargeDefinition.ChargeInvoice> deficiencies) {this.deficiencies = deficiencies;}
 		
 		/**
 		 * The collection of charge deficiencies.

@@ -75,7 +75,7 @@ public partial class LifeViewMonoBehaviour
                 for (int i = 0; i < ItemsGrid.transform.childCount; i++)
                 {
                     DialoguePromptAmountContainerBase componentInternal = ItemsGrid.transform.GetChild(i).FindComponent<DialoguePromptAmountContainerBase>(true);
-                    componentInternal.HandleLoseProxy();
+                    componentInternal.Clear();
                 }
             }
 
@@ -84,7 +84,7 @@ public partial class LifeViewMonoBehaviour
                 for (int i = 0; i < RewardItemsGrid.transform.childCount; i++)
                 {
                     DialoguePromptAmountContainerBase componentInternal = RewardItemsGrid.transform.GetChild(i).FindComponent<DialoguePromptAmountContainerBase>(true);
-                    componentInternal.HandleLoseProxy();
+                    componentInternal.Clear();
                 }
                 RewardItemsGrid.DestroyChildren();
             }
@@ -212,7 +212,7 @@ public partial class LifeViewMonoBehaviour
 
         #region Interface: IUnityPromptDefinitionsProcessor
 
-        public void Bind(IEnumerable<RootDefinition> definitions)
+        public void A(IEnumerable<RootDefinition> definitions)
         {
             // Single turns the sequence into the one definition this prompt shows.
             this.definition = definitions.Single();
@@ -299,7 +299,7 @@ public partial class LifeViewMonoBehaviour
                 for (int i = 0; i < ItemsGrid.transform.childCount; i++)
                 {
                     DialoguePromptAmountContainerBase componentInternal = ItemsGrid.transform.GetChild(i).FindComponent<DialoguePromptAmountContainerBase>(true);
-                    componentInternal.HandleLoseProxy();
+                    componentInternal.Clear();
                 }
             }
 
@@ -405,7 +405,7 @@ public partial class LifeViewMonoBehaviour
             }
         }
         
-        protected override void A(object sender, EventArgs e)
+        protected override void HandlePropertyChanged(object sender, EventArgs e)
         {
             RefreshWidget();
             PostRefreshContent();

@@ -49,7 +49,7 @@ public partial class LifeViewMonoBehaviour
 							Refresh(dialogue, invoice);
 							if (null != GetViewProxy())
 							{
-								dialogue.Refresh(GetViewProxy());
+								dialogue.Load(GetViewProxy());
 							}
 							else
 							{
@@ -94,10 +94,10 @@ public partial class LifeViewMonoBehaviour
 			// The item prefab must carry both processor components; otherwise the cast yields null
 			// and the call throws.
 			var invoiceProcessor = dialogue.GetComponent(typeof(IUnityChargeInvoiceProcessor)) as IUnityChargeInvoiceProcessor;
-			invoiceProcessor.Refresh(chargeInvoice);
+			invoiceProcessor.SetChargeInvoice(chargeInvoice);
 			
 			var offerItemsProcessor = dialogue.GetComponent(typeof(IUnityCustomOfferItemsProcessor)) as IUnityCustomOfferItemsProcessor;
-			offerItemsProcessor.Refresh(invoiceOfferItems);
+			offerItemsProcessor.SetCustomOfferItemModels(invoiceOfferItems);
 		}
 		
 		#endregion

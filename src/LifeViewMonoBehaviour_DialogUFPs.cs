@@ -23,7 +23,7 @@ public partial class LifeViewMonoBehaviour
         {
             foreach (var infoIconContainer in UnityGameObjectHelper.FindComponentsRecursively<DialogueInfoIconContainerBase>(gameObject, true))
             {
-                infoIconContainer.Dispose();
+                infoIconContainer.Destroy();
             }
             if (null != ItemsGrid)
             {
@@ -32,7 +32,7 @@ public partial class LifeViewMonoBehaviour
             base.Destroy();
         }
 
-        public void SetIconAsset(string asset)
+        public void A(string asset)
         {
             iconAsset = asset;
         }
@@ -117,7 +117,7 @@ public partial class LifeViewMonoBehaviour
             this.chargeInvoice = chargeInvoice;
         }
 
-        public void SetInvoiceOfferItems(IEnumerable<OfferItem> invoiceOfferItems)
+        public void SetCustomOfferItemModels(IEnumerable<OfferItem> invoiceOfferItems)
         {
             if (this.invoiceOfferItems != invoiceOfferItems)
             {
@@ -265,7 +265,7 @@ public partial class LifeViewMonoBehaviour
             // amount equals the invoice amount and whose state is not NoRequirements; null when
             // none match. The product is cast to int, so it is truncated toward zero: Quantity 3,
             // AmountFactor 1.5 and Amount 10 give 45, and 2.9 in total would match an invoice of
-            // 2. An offerItems of null throws here, so SetInvoiceOfferItems must run before a
+            // 2. An offerItems of null throws here, so SetCustomOfferItemModels must run before a
             // non-null invoice is refreshed.
             return (from offerItem in offerItems
                    where offerItem.OfferDefinition.RootDefinition == chargeInvoice.StockTypeDefinition
@@ -303,7 +303,7 @@ public partial class LifeViewMonoBehaviour
 
             foreach (DialogueBase dialogue in Dialogues)
             {
-                dialogue.Dispose();
+                dialogue.Destroy();
             }
 
             base.Destroy();
@@ -594,7 +594,7 @@ public partial class LifeViewMonoBehaviour
             base.LateUpdate();
         }
 
-        public void SetInvoiceOfferItems(IEnumerable<OfferItem> invoiceOfferItems)
+        public void SetCustomOfferItemModels(IEnumerable<OfferItem> invoiceOfferItems)
         {
             if (this.invoiceOfferItems != invoiceOfferItems)
             {
@@ -603,7 +603,7 @@ public partial class LifeViewMonoBehaviour
             this.invoiceOfferItems = invoiceOfferItems;
         }
 
-        public void SetOfferItems(IEnumerable<OfferItem> offerItems)
+        public void SetGeneralOfferItemModels(IEnumerable<OfferItem> offerItems)
         {
             if (this.offerItems != offerItems)
             {

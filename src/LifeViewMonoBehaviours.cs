@@ -318,6 +318,24 @@ public partial class LifeViewMonoBehaviour {
       }
     }
 
+    public UnityViewProxy ViewProxy {
+      get {
+        return viewProxy;
+      }
+    }
+
+    public UnityViewProxy GetViewProxy() {
+      return viewProxy;
+    }
+
+    public I18nPlaceholders GetModel() {
+      return I18nPlaceholders;
+    }
+
+    public I18nPlaceholders GetI18nPlaceholders() {
+      return I18nPlaceholders;
+    }
+
     public I18nPlaceholders A() {
       return I18nPlaceholders;
     }
@@ -379,6 +397,10 @@ public partial class LifeViewMonoBehaviour {
       return component as T;
     }
 
+    public T GetInheritedComponent<T>( bool isOptional = false ) where T : class {
+      return GetComponent<T>( isOptional );
+    }
+
     public T[] GetComponents<T>( bool includeInactive ) where T : class {
       // Includes components on this GameObject as well as on its descendants.
       var components = gameObject.GetComponentsInChildren( typeof( T ), includeInactive );
@@ -424,6 +446,14 @@ public partial class LifeViewMonoBehaviour {
 
     protected void e() {
       OnPreloadCompleted();
+    }
+
+    protected void QueueCommonHighlightJob() {
+      OnPreloadCompleted();
+    }
+
+    protected void AssetLoadingComplete() {
+      LoadPendingContent();
     }
 
     protected void F() {
@@ -542,6 +572,10 @@ public partial class LifeViewMonoBehaviour {
     }
 
     public virtual void LateUpdate() {
+    }
+
+    public virtual void RefreshParentPanels() {
+      UnityUIHelper.RefreshParentPanels( gameObject );
     }
 
     private bool ActivationCondition( DialogueBase dialogue ) {

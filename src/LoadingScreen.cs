@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public sealed class LoadingScreen : UnityLoaderBrickBase
 {
-    private IUnityLoadingScreen loadingScreen;
+    private CastleLife.View.IUnityLoadingScreen loadingScreen;
     private UnityLoader unityLoader;
     /// <summary>
     /// Static, so the step transforms are shared by every instance and hold whatever the latest
@@ -40,11 +40,11 @@ public sealed class LoadingScreen : UnityLoaderBrickBase
             var g = UnityEngine.Object.Instantiate(l) as GameObject;
             if(null != g)
             {
-                loadingScreen = g.GetComponent(typeof(IUnityLoadingScreen)) as IUnityLoadingScreen;
+                loadingScreen = g.GetComponent(typeof(CastleLife.View.IUnityLoadingScreen)) as CastleLife.View.IUnityLoadingScreen;
                 if(loadingScreen != null)
                 {
                     loadingScreen.SetProgress(0.5f);
-                    var s = unityLoader.SettingManager.GetValue(Life.Model.Setting.ContactId) as string;
+                    var s = unityLoader.SettingManager.Get(Life.Model.Setting.ContactId) as string;
                     // The prefix is only added to a non-empty code, so an empty or missing code
                     // leaves the contact labels blank or null.
                     if(!string.IsNullOrEmpty(s)) s = jdjfk.shhps.VyE() + s;

@@ -38,9 +38,9 @@ public partial class LifeViewMonoBehaviour
 
         private IsometricTransformation transformation = UnityConfig.IsometricTransform;
 
-        public Vector3F position { get; private set; }
+        public Vector3F Position { get; private set; }
 
-        public float worldZOffset { get; private set; }
+        public float Rotation { get; private set; }
 
         private Vector3F? size;
 
@@ -60,9 +60,9 @@ public partial class LifeViewMonoBehaviour
                         var collider = GetComponentsInChildren<IUnityCollider>(true);
                         if (0 < collider.Length)
                         {
-                            Bounds bounds = collider.First().Bounds;
+                            Bounds bounds = collider.First().bounds;
                             foreach (IUnityCollider c in collider)
-                                bounds.Encapsulate(c.Bounds);
+                                bounds.Encapsulate(c.bounds);
                             // Height is measured from the renderer's pivot rather than the
                             // collider bottom, so a collider that starts above the pivot adds that
                             // gap to the height.
@@ -105,6 +105,8 @@ public partial class LifeViewMonoBehaviour
 
         public IUnityScene Scene { get; private set; }
 
+        public Vector3F Center { get { return Vector3F.Zero; } }
+
         public Transform Transform { get { return transform; } }
 
         #endregion
@@ -113,7 +115,7 @@ public partial class LifeViewMonoBehaviour
 
         public virtual void SetPosition(Vector3F cellBottom)
         {
-            position = cellBottom;
+            Position = cellBottom;
             Vector3 unityPosition = UnityConversionHelper.CommonToUnity(transformation.Transform(cellBottom));
             Vector3 currentPosition = transform.position;
             currentPosition.x = unityPosition.x;
@@ -129,9 +131,9 @@ public partial class LifeViewMonoBehaviour
 
         private byte mirror = 0;
 
-        public virtual void SetOrientation(float rotation)
+        public virtual void SetRotation(float rotation)
         {
-            worldZOffset = rotation;
+            Rotation = rotation;
 
             byte test = GetMirrorByRotation(rotation);
             // Flipping only on a change matters: the child z negation below toggles on every run,
@@ -153,7 +155,7 @@ public partial class LifeViewMonoBehaviour
             // This includes nested display objects, which take the same rotation and apply their
             // own mirror state.
             foreach (var displayObject in this.FindComponentsInChilds<TileObjectDisplayObjectBase>(true))
-                displayObject.SetOrientation(rotation);
+                displayObject.SetRotation(rotation);
 
             if (null != BecameDirtyEvent)
                 BecameDirtyEvent(this);
@@ -482,7 +484,7 @@ public partial class LifeViewMonoBehaviour
             }
         }
 
-        public void CustomDataProcessor(ViewCustomDataSet viewCustomData)
+        public void A(ViewCustomDataSet viewCustomData)
         {
             // Both keys are required. A value of the wrong type still turns into null through the
             // as cast rather than throwing.

@@ -47,7 +47,7 @@ public sealed class Tracker : UnityLoaderBrickBase
     {
         // Config is loaded here because OnAwake, OnLoaded and PushRemoteLogMessage all read it and
         // assume it is set.
-        config = Config.Load(loaderReference.ApplicationContext);
+        config = Config.GetInstance(loaderReference.ApplicationContext);
 
         // Exceptions raised inside MonoBehaviour callbacks reach the log only through Unity's log
         // callback, so they are hooked here before any plugin starts.
@@ -110,14 +110,14 @@ public sealed class Tracker : UnityLoaderBrickBase
             );
             // The session resume time is cast to long because the plugin takes it in that type;
             // OnResume passes the same value again.
-            this.flurry.OnStart((long)this.config.Plugins.Flurry.SessionResumeTime);
+            this.flurry.StartSession((long)this.config.Plugins.Flurry.SessionResumeTime);
         }
 
         // adjust.io
         if (this.config.Plugins.AdjustIo.Enabled)
         {
             this.adjustIo = new UnityTrackingAdjustIo(this.config.Plugins.AdjustIo.AppToken);
-            this.adjustIo.OnStart();
+            this.adjustIo.Initialize();
         }
 
         // mobile app tracking
@@ -129,7 +129,7 @@ public sealed class Tracker : UnityLoaderBrickBase
                 this.config.Plugins.MobileAppTracking.SiteId,
                 this.config.Plugins.MobileAppTracking.VerifyPurchases
             );
-            this.mobileAppTracking.Start();
+            this.mobileAppTracking.TrackMeasureSession();
         }
 
         // chartboost
@@ -162,12 +162,12 @@ public sealed class Tracker : UnityLoaderBrickBase
         // flurry
         if (null != this.flurry)
         {
-            this.flurry.OnStop();
+            this.flurry.EndSession();
         }
 
         if (null != this.adjustIo)
         {
-            this.adjustIo.OnStop();
+            this.adjustIo.Pause();
         }
 
         // GetTotalMemory(true) forces a collection before measuring, which makes the pause figure
@@ -180,12 +180,12 @@ public sealed class Tracker : UnityLoaderBrickBase
         // flurry
         if (null != this.flurry)
         {
-            this.flurry.OnStart((long)this.config.Plugins.Flurry.SessionResumeTime);
+            this.flurry.StartSession((long)this.config.Plugins.Flurry.SessionResumeTime);
         }
 
         if (null != this.adjustIo)
         {
-            this.adjustIo.OnStart();
+            this.adjustIo.Resume();
         }
 
         Log.Notice(za.bhw.Tc(), GC.GetTotalMemory(false));
@@ -196,12 +196,12 @@ public sealed class Tracker : UnityLoaderBrickBase
         // flurry
         if (null != this.flurry)
         {
-            this.flurry.OnStop();
+            this.flurry.EndSession();
         }
 
         if (null != this.adjustIo)
         {
-            this.adjustIo.OnStop();
+            this.adjustIo.Pause();
         }
 
         Log.Notice(za.bhw.TD(), GC.GetTotalMemory(false));
@@ -222,7 +222,7 @@ public sealed class Tracker : UnityLoaderBrickBase
             this.unityLoader.RegisterMediator(
                     new MobileAppTrackingMediator(
                         this.mobileAppTracking,
-                        Config.Packages.AppleDorvora == this.config.GetPackage()
+                        Config.Packages.AppleDorvora == this.config.Package
                     ),
                     MediatorGroupName
                 );
@@ -230,12 +230,12 @@ public sealed class Tracker : UnityLoaderBrickBase
 
         // GooglePeldador gets its own payment mediator fed by adjust.io and game analytics,
         // GalrotroPeldador gets none, and every other package uses the Unity mediator.
-        if (Config.Packages.GooglePeldador == this.config.GetPackage())
+        if (Config.Packages.GooglePeldador == this.config.Package)
         {
             // adjustIo and gameAnalytics are null when their plugins are disabled.
             this.unityLoader.RegisterMediator(new PaymentTrackingPeldadorMediator(this.adjustIo, this.gameAnalytics), MediatorGroupName);
         }
-        else if (Config.Packages.GalrotroPeldador != this.config.GetPackage())
+        else if (Config.Packages.GalrotroPeldador != this.config.Package)
         {
             this.unityLoader.RegisterMediator(new UnityPaymentTrackingMediator(), MediatorGroupName);
         }
@@ -352,7 +352,7 @@ public sealed class Tracker : UnityLoaderBrickBase
         // is called from the main thread.
         if (!Thread.CurrentThread.IsThreadPoolThread && null != this.flurry && this.flurry.TrackErrors)
         {
-            this.flurry.OnError(String.Format(za.bhw.TG(), section), message, section);
+            this.flurry.LogError(String.Format(za.bhw.TG(), section), message, section);
         }
     }
 

@@ -148,7 +148,7 @@ public partial class ApplicationViewMonoBehaviour {
 				bridge.AddListenerItemRewardsGained( HandleItemRewardsGainedEvent );
 				bridge.AddListenerItemBoostNowStateChanged( HandleItemBoostNowAmountStateChanged );
 				bridge.AddListenerItemsStateChanged( HandleItemsStateChanged );
-				this.RefreshUI();
+				this.b();
 			}
 		}
 

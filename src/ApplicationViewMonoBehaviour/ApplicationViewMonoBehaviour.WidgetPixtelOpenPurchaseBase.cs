@@ -8,7 +8,7 @@ public partial class ApplicationViewMonoBehaviour {
 		protected WidgetPixtelOpenPurchaseBase() {
 		}
 
-		public override void TriggerExecution() {
+		public override void Trigger() {
 			// The offer container is looked up from the parent; without one the tap does nothing.
 			var dialogue = transform.parent.gameObject.FindComponent<DialogueShopOfferContainerBase>( true );
 			if( null != dialogue ) {

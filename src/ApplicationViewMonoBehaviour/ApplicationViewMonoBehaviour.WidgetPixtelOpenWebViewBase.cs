@@ -14,7 +14,7 @@ public partial class ApplicationViewMonoBehaviour {
 		/// <summary>
 		/// Opens the web view of the type configured on this button.
 		/// </summary>
-		public override void TriggerExecution() {
+		public override void Trigger() {
 			CastleLife.View.PixtelSmsPaymentMediator.A( WebViewType );
 		}
 	}

@@ -69,8 +69,8 @@ namespace CastleLife.View
             if (viewComponent == null)
             {
                 viewComponent = new UnityUISimpleViewComponent(Facade, asset, new UnityUISimpleViewComponent.Settings());
-                viewComponent.OnCustomEvent += OnCustomEvent;
-                viewComponent.SetupView();
+                viewComponent.OnEvent += OnCustomEvent;
+                viewComponent.InitializeResources();
                 viewComponent.SetActive(true);
             }
         }

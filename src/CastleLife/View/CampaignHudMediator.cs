@@ -60,7 +60,7 @@ namespace CastleLife.View
 		private void OnCampaignBecomeActive(CampaignItem campaignItem)
 		{
 			// check if campaign is have a ui string for the hud
-			if (string.IsNullOrEmpty(campaignItem.Definition.FormatFilename))
+			if (string.IsNullOrEmpty(campaignItem.Definition.Asset))
 			{
 				return;
 			}
@@ -72,10 +72,10 @@ namespace CastleLife.View
 			}
 			
 			// create view component
-			CampaignHudViewComponent campaignHudViewComponent = new CampaignHudViewComponent(Facade, string.Format(formatFilenameUIHud, campaignItem.Definition.FormatFilename), campaignItem);
+			CampaignHudViewComponent campaignHudViewComponent = new CampaignHudViewComponent(Facade, string.Format(formatFilenameUIHud, campaignItem.Definition.Asset), campaignItem);
 			// The callback is attached before the component is stored, so badge clicks reach
 			// OnEventCallback.
-			campaignHudViewComponent.AddEventCallback(OnEventCallback);
+			campaignHudViewComponent.OnEvent += OnEventCallback;
 			viewComponentsByCampaign.Add(campaignItem, campaignHudViewComponent);
 		}
 		private void OnCampaignBecomeInactive(CampaignItem campaign)
@@ -98,7 +98,7 @@ namespace CastleLife.View
 			{
 				case ViewEventAction.Open:
 					{
-						CampaignItem campaignItem = args.Parameter as CampaignItem;
+						CampaignItem campaignItem = args.ObjectParameter as CampaignItem;
 						
 					IView view = GetView();
 					// No CustomAsset is set here, unlike opening from an ambassador.

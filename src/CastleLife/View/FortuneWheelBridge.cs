@@ -17,18 +17,24 @@ namespace CastleLife.View
     /// </summary>
     public bool AnimationRunning;
 
-    public OfferItem IncentivizedVideoOffer { get; private set; }
+    public OfferItem CurrentCoinsOfferItem { get; private set; }
 
-    public OfferItem InterstitialVideoOffer { get; private set; }
+    public OfferItem A() { return CurrentCoinsOfferItem; }
 
-    public DemandItem CurrentDemand { get; private set; }
+    public OfferItem BoostOfferItem { get; private set; }
+
+    public OfferItem a() { return BoostOfferItem; }
+
+    public DemandItem CurrentDemandItem { get; private set; }
+
+    public DemandItem B() { return CurrentDemandItem; }
 
     public FortuneWheelBridge(DemandItem demand)
     {
-      this.CurrentDemand = demand;
+      this.CurrentDemandItem = demand;
     }
 
-    public event System.Action OffersUpdated
+    public event System.Action DataUpdated
     {
       add
       {
@@ -40,7 +46,7 @@ namespace CastleLife.View
       }
     }
 
-    public event System.Action<IList<RewardDefinition.RewardStruct>> UserRewarded
+    public event System.Action<IList<RewardDefinition.RewardStruct>> RewardsGranted
     {
       add
       {
@@ -52,7 +58,7 @@ namespace CastleLife.View
       }
     }
 
-    public event System.Action BoostOfferClicked
+    public event System.Action TriggerAnimation
     {
       add
       {
@@ -68,10 +74,10 @@ namespace CastleLife.View
     /// Both offers get replaced together, even when either one is null, and listeners are told only
     /// afterwards, so they see the new pair.
     /// </summary>
-    public void SetOffers(OfferItem incentivized, OfferItem interstitial)
+    public void A(OfferItem incentivized, OfferItem interstitial)
     {
-      this.IncentivizedVideoOffer = incentivized;
-      this.InterstitialVideoOffer = interstitial;
+      this.CurrentCoinsOfferItem = incentivized;
+      this.BoostOfferItem = interstitial;
       // With no subscribers the offers are still stored; only the notification is skipped.
       if (this.OffersUpdatedEvent == null)
         return;
@@ -81,14 +87,14 @@ namespace CastleLife.View
     /// <summary>
     /// The rewards list reaches listeners as given, without being copied or checked.
     /// </summary>
-    public void NotifyUserRewarded(IList<RewardDefinition.RewardStruct> rewards)
+    public void A(IList<RewardDefinition.RewardStruct> rewards)
     {
       if (this.UserRewardedEvent == null)
         return;
       this.UserRewardedEvent(rewards);
     }
 
-    public void NotifyBoostOfferClicked()
+    public void b()
     {
       if (this.BoostOfferClickedEvent == null)
         return;

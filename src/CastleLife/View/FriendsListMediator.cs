@@ -118,7 +118,7 @@ namespace CastleLife.View
             if (!IsComponentOpen())
             {
                 viewComponent = new FriendsListViewComponent(this, asset, user, friends);
-                viewComponent.OnCustomEvent += OnCustomEvent;
+                viewComponent.OnEvent += OnCustomEvent;
                 // A popup reopened while a request is pending shows the loading indicator at once.
                 viewComponent.EnableLoadingController(currentJob != Job.NONE);
             }
@@ -143,7 +143,7 @@ namespace CastleLife.View
         /// </summary>
         private bool MustRequestFacebook()
         {
-            return !Facade.ConfigurationService.Get<bool>(Setting.SocialFacebookConnected);
+            return !(bool)Facade.SettingManager.Get(Setting.SocialFacebookConnected);
         }
 
         private void ConnectFacebook()
@@ -166,8 +166,8 @@ namespace CastleLife.View
                 Network = SocialNetwork.Facebook,
                 InviteEntity = new SocialInviteEntity
                 {
-                    Title = Facade.getUiStringText("InviteFriend"),
-                    Message = Facade.getUiStringText("JoinMeInTheCastleCrafters")
+                    Title = Facade.d().GetValue("InviteFriend"),
+                    Message = Facade.d().GetValue("JoinMeInTheCastleCrafters")
                 }
             });
         }

@@ -41,7 +41,7 @@ namespace CastleLife.View
             {
                 OfferExecutedNotification arguments = notification as OfferExecutedNotification;
                 // Matches any requirement of the executed offer that lists the campaign id.
-                if (arguments.OfferItem.Definition.Requirements.Any(_FilterCampaign))
+                if (arguments.OfferItem.Definition.RequirementsList.Any(_FilterCampaign))
                 {
                     // The campaign id itself is sent as the item id for the debit.
                     this.parentMediator.GetController().SendNotification(new PlayerDebitSingleNotification() {ItemId = this.campaignId, Silent = false});
@@ -60,7 +60,7 @@ namespace CastleLife.View
 
         private bool _FilterCampaign(RequirementDefinition definition)
         {
-            return definition.Items.Any(_ => _.Id == this.campaignId);
+            return definition.ObserveDefinitions.Any(_ => _.Id == this.campaignId);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace CastleLife.View
 		{
 			if (this.bridge != null)
 			{
-				this.bridge.RemoveOnUpdatedEvent(OnUpdated);
+				this.bridge.DataUpdated -= OnUpdated;
 			}
 		}
 		public void Setup(FortuneWheelBridge bridge)
@@ -33,10 +33,10 @@ namespace CastleLife.View
 			// never double-subscribes.
 			if (this.bridge != null)
 			{
-				this.bridge.RemoveOnUpdatedEvent(OnUpdated);
+				this.bridge.DataUpdated -= OnUpdated;
 			}
 			this.bridge = bridge;
-			this.bridge.AddOnUpdatedEvent(OnUpdated);
+			this.bridge.DataUpdated += OnUpdated;
 		}
 		public void SetCoinAvaible(bool coinAvaible)
 		{
@@ -48,7 +48,7 @@ namespace CastleLife.View
 		private void OnUpdated()
 		{
 			// Any missing piece reads as no spin available, hiding the marker.
-			this.SetCoinAvaible(this.bridge != null && this.bridge.BonusGame != null && this.bridge.BonusGame.State == OfferState.OK);
+			this.SetCoinAvaible(this.bridge != null && this.bridge.CurrentCoinsOfferItem != null && this.bridge.CurrentCoinsOfferItem.State == OfferState.OK);
 		}
 	}
 }

@@ -27,7 +27,7 @@ namespace CastleLife.View
 
         public override void RegisterNotificationInterests()
         {
-            this.Mediatrix.AddMediator(this, new String[] { UnityAlertAndShutdownNotification.ID, UnityDefaultCustomEventNotification.ID });
+            this.GetView().RegisterMediator(this, new String[] { UnityAlertAndShutdownNotification.ID, UnityDefaultCustomEventNotification.ID });
         }
 
         public override void HandleNotification(IViewNotification notification)
@@ -52,7 +52,7 @@ namespace CastleLife.View
                     // Closing the alert is the only way out; it hands shutdown over to the
                     // controller layer.
                     case ViewEventAction.Close:
-                        this.ControllerMediatrix.DispatchController(new UnityViewShutdownInvokeNotification());
+                        this.GetController().SendNotification(new UnityViewShutdownInvokeNotification());
                         break;
 
                         // Skip other possible events
@@ -62,9 +62,9 @@ namespace CastleLife.View
 
         private void DisplayAlert()
         {
-            this.Mediatrix.DispatchView(
+            this.GetView().NotifyObservers(
                 new UnityOpenPromptNotification(
-                    new UnityPromptSimpleViewComponent(this, this.ActiveUnityMediatrix, configShutdownPromptScene, configShutdownPromptIcon),
+                    new UnityPromptSimpleViewComponent(this, this.Facade, configShutdownPromptScene, configShutdownPromptIcon),
                     this,
                     configShutdownParameter
                 )

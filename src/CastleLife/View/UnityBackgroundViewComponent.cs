@@ -4,6 +4,7 @@ using System.Linq;
 using Common.Math;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
+using Life.Unity.View;
 using UnityEngine;
 
 namespace CastleLife.View
@@ -21,7 +22,7 @@ namespace CastleLife.View
 						
 			// Both background layers are requested in one call, and OnComplete runs once with all
 			// results.
-			this.parentMediator.Facade.Resources.Request<GameObject> (new[]{ "Background/BG_BACK", "Background/BG_FRONT" },
+			this.parentMediator.Facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject> (new[]{ "Background/BG_BACK", "Background/BG_FRONT" },
 			                                                  this.OnComplete, null, true);
 		}
 		
@@ -35,11 +36,11 @@ namespace CastleLife.View
 					gameObject.Value.GetComponent<Renderer> ().material.mainTextureScale = new Vector2 (10, 1);
 					// The back layer sits at the far end of the depth range (1) and the front
 					// layer at the near end (0).
-					gameObject.Value.transform.localPosition = new Vector3 (0, 0, this.depthRange.Val (1));
+					gameObject.Value.transform.localPosition = new Vector3 (0, 0, this.depthRange.Max);
 				} else if (gameObject.Key.Contains ("BG_FRONT")) {
 					gameObject.Value.transform.localScale = new Vector3 (10, 6, 1);
 					gameObject.Value.GetComponent<Renderer> ().material.mainTextureScale = new Vector2 (10, 6);
-					gameObject.Value.transform.localPosition = new Vector3 (0, -95.94f, this.depthRange.Val (0));
+					gameObject.Value.transform.localPosition = new Vector3 (0, -95.94f, this.depthRange.Min);
 				}
 
 				// Set per result because the far background must stay inside the camera's view

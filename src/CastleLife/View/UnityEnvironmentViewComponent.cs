@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Common.Math;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Model;
+using Life.Unity.View;
 using UnityEngine;
 
 namespace CastleLife.View
@@ -22,7 +23,7 @@ namespace CastleLife.View
       this.scene = scene;
       // Everything happens in OnAssetsLoaded, so the component places nothing until loading
       // completes.
-      this.facade.c().A<GameObject>(assetNames, new LoadCallback<GameObject>(this.OnAssetsLoaded), (object[]) null, true);
+      this.facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(assetNames, new LoadCallback<GameObject>(this.OnAssetsLoaded), (object[]) null, true);
     }
 
     private void OnAssetsLoaded(Dictionary<string, GameObject> assets, object[] arg)
@@ -42,10 +43,10 @@ namespace CastleLife.View
             {
               IDisplayObject displayObject = componentsInChild as IDisplayObject;
               this.displayObjects.Add(displayObject);
-              displayObject.A(this.scene);
+              displayObject.SetScene(this.scene);
               // Random start on the ground plane: x from 0 to 35, fixed height 1.5, z from -5 to
               // -35.
-              displayObject.A(new Vector3F(UnityEngine.Random.Range(0.0f, 35f), 1.5f, -UnityEngine.Random.Range(5f, 35f)));
+              displayObject.SetPosition(new Vector3F(UnityEngine.Random.Range(0.0f, 35f), 1.5f, -UnityEngine.Random.Range(5f, 35f)));
             }
           }
         }
@@ -61,7 +62,7 @@ namespace CastleLife.View
             {
               IDisplayObject displayObject = componentsInChild as IDisplayObject;
               this.displayObjects.Add(displayObject);
-              displayObject.A(this.scene);
+              displayObject.SetScene(this.scene);
             }
           }
         }

@@ -31,7 +31,7 @@ namespace CastleLife.View
         /// </summary>
         public UnityMarketPlaceViewComponent(IUnityModuleMediator mediator, string name) : base(mediator.Facade)
         {
-            this.Remember(name);
+            this.LoadAsset(name);
         }
 
         public void Open()
@@ -47,8 +47,8 @@ namespace CastleLife.View
 
                 // Open and Close do nothing visible before load; OnComponentLoaded applies isOpen
                 // when load finishes.
-                this.GetComponent().Switch(true);
-                this.GetComponent().SwitchChildren(true);
+                this.DisplayElement.SetActiveInSelf(true);
+                this.DisplayElement.SelectCompatibleManager(true);
             }
         }
 
@@ -58,8 +58,8 @@ namespace CastleLife.View
 
             if (this.isLoaded)
             {
-                this.GetComponent().Switch(false);
-                this.GetComponent().SwitchChildren(false);
+                this.DisplayElement.SetActiveInSelf(false);
+                this.DisplayElement.SelectCompatibleManager(false);
             }
         }
 
@@ -71,7 +71,7 @@ namespace CastleLife.View
 
             if (this.isLoaded && this.isOpen)
             {
-                DialogueMarketOffersBase viewData = this.GetComponent().FindCast<DialogueMarketOffersBase>() as DialogueMarketOffersBase;
+                DialogueMarketOffersBase viewData = this.DisplayElement.GetComponentInWindowGameObject<DialogueMarketOffersBase>() as DialogueMarketOffersBase;
                 viewData.UpdateCollection(this.offerHolders);
                 
                 if (refresh)
@@ -89,7 +89,7 @@ namespace CastleLife.View
         {
             if (this.isLoaded)
             {
-                DialogueMarketOffersBase viewData = this.GetComponent().FindCast<DialogueMarketOffersBase>() as DialogueMarketOffersBase;
+                DialogueMarketOffersBase viewData = this.DisplayElement.GetComponentInWindowGameObject<DialogueMarketOffersBase>() as DialogueMarketOffersBase;
                 viewData.RefreshList();
             }
         }
@@ -110,7 +110,7 @@ namespace CastleLife.View
         {
             if (this.isLoaded)
             {
-                DialogueMarketOffersBase viewData = this.GetComponent().FindCast<DialogueMarketOffersBase>() as DialogueMarketOffersBase;
+                DialogueMarketOffersBase viewData = this.DisplayElement.GetComponentInWindowGameObject<DialogueMarketOffersBase>() as DialogueMarketOffersBase;
                 viewData.UpdateData(offerHolder);
 
                 if (refresh)
@@ -120,18 +120,18 @@ namespace CastleLife.View
             }
         }
 
-        protected override void Load()
+        protected override void OnLoadComplete()
         {
             // Children stay hidden until the behaviour finishes loading, so a partly loaded dialog
             // is never shown.
-            this.GetComponent().SwitchChildren(false);
-            this.GetComponent().Switch(true);
+            this.DisplayElement.SelectCompatibleManager(false);
+            this.DisplayElement.SetActiveInSelf(true);
 
-            DialogueMarketOffersBase viewData = this.GetComponent().FindCast<DialogueMarketOffersBase>() as DialogueMarketOffersBase;
+            DialogueMarketOffersBase viewData = this.DisplayElement.GetComponentInWindowGameObject<DialogueMarketOffersBase>() as DialogueMarketOffersBase;
             viewData.UpdateCollection(this.offerHolders);
 
-            this.GetComponent().GetBehaviour().OnLoadComplete += this.OnComponentLoaded;
-            this.GetComponent().GetBehaviour().Load(this.Facade);
+            this.DisplayElement.Content.OnLoadComplete += this.OnComponentLoaded;
+            this.DisplayElement.Content.Load(this.Facade);
             
             base.Load();
         }
@@ -139,14 +139,14 @@ namespace CastleLife.View
         private void OnComponentLoaded(object sender, System.EventArgs args)
         {
             // Unsubscribing first keeps a repeated load-complete event from running this twice.
-            this.GetComponent().GetBehaviour().OnLoadComplete -= this.OnComponentLoaded;
+            this.DisplayElement.Content.OnLoadComplete -= this.OnComponentLoaded;
             this.isLoaded = true;
 
-            DialogueMarketOffersBase viewData = this.GetComponent().FindCast<DialogueMarketOffersBase>() as DialogueMarketOffersBase;
+            DialogueMarketOffersBase viewData = this.DisplayElement.GetComponentInWindowGameObject<DialogueMarketOffersBase>() as DialogueMarketOffersBase;
             viewData.UpdateCollection(this.offerHolders);
             viewData.RefreshList();
 
-            this.GetComponent().SwitchChildren(this.isOpen);
+            this.DisplayElement.SelectCompatibleManager(this.isOpen);
         }
     }
 }

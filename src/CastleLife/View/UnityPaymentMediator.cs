@@ -74,7 +74,7 @@ namespace CastleLife.View
 			{
 				RewardDefinitions = new List<RewardDefinition>
 				{
-					base.Facade.GetCacheList().GetRewards().Get(8322u)
+					base.Facade.c().Rewards.Get(8322u)
 				}
 			});
 		}
@@ -96,7 +96,7 @@ namespace CastleLife.View
 				// back to the in-game prompt.
 				if (!string.IsNullOrEmpty(message))
 				{
-					new UnityNativeDialogAlert(base.Facade.GetLocalization().GetTranslation("generic.error"), message, base.Facade.GetLocalization().GetTranslation("generic.ok"), null).Show();
+					new UnityNativeDialogAlert(base.Facade.d().GetValue("generic.error"), message, base.Facade.d().GetValue("generic.ok"), null).Show();
 				}
 				else
 				{

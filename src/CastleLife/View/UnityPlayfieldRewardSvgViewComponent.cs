@@ -24,7 +24,7 @@ namespace CastleLife.View
 		/// </summary>
 		public PlayfieldReward[] DeterminePlayfieldZoneRewardPosition(PlayfieldZoneItem itemDefinition, IList<RewardDefinition.RewardStruct> rewards)
 		{
-			var poligon = PlayfieldDefinition.GetPositionsFromSvg( SvgHelper.ParsePath( itemDefinition.Definition.Area ) );
+			var poligon = PlayfieldDefinition.A( SvgHelper.ToSvgPathElements( itemDefinition.CastedDefinition.SvgPathData ) );
 					
 			var maxX = float.MinValue;
 			var minX = float.MaxValue;
@@ -66,7 +66,7 @@ namespace CastleLife.View
 				rewardsDialog [i] = new PlayfieldReward {
 						Position = dialogPosition+ offset * i, 
 						Asset = asset, 
-						Content = string.Format( "{0} {1}", rewards[i].TotalAmount, rewards[i].Definition.DisplayName )
+						Content = string.Format( "{0} {1}", rewards[i].TotalAmount, rewards[i].Definition.LocalizationTag )
 					};
 			}
 			

@@ -82,21 +82,21 @@ namespace CastleLife.View
     {
       base.OnLoadComplete();
       // The view is kept hidden until its load completes. OnViewLoadComplete then shows it.
-      this.b().C(false);
-      this.b().B(true);
-      var toolbarableComponent = this.b().A<IUnityTileObjectItemsProcessor>(false) as IUnityTileObjectItemsProcessor;
-      toolbarableComponent.A(new TileObjectItem[] { this.tileObjectItemComputed });
+      this.DisplayElement.SelectCompatibleManager(false);
+      this.DisplayElement.SetActiveInSelf(true);
+      var toolbarableComponent = this.DisplayElement.GetComponentInWindowGameObject<IUnityTileObjectItemsProcessor>(false) as IUnityTileObjectItemsProcessor;
+      toolbarableComponent.SetTileObjectItemModels(new TileObjectItem[] { this.tileObjectItemComputed });
       // Subscribes before loading starts, so a load that finishes at once is not missed.
-      this.b().B().OnLoadComplete += new EventHandler<EventArgs>(OnViewLoadComplete);
-      this.b().B().A(this.Facade);
+      this.DisplayElement.Content.OnLoadComplete += new EventHandler<EventArgs>(OnViewLoadComplete);
+      this.DisplayElement.Content.Load(this.Facade);
 
     }
 
     private void OnViewLoadComplete(object sender, EventArgs eventArgs)
     {
       // Unsubscribes right away, so a later reload cannot raise this handler twice.
-      this.b().B().OnLoadComplete -= new EventHandler<EventArgs>(OnViewLoadComplete);
-      this.b().C(true);
+      this.DisplayElement.Content.OnLoadComplete -= new EventHandler<EventArgs>(OnViewLoadComplete);
+      this.DisplayElement.SelectCompatibleManager(true);
 
     }
 

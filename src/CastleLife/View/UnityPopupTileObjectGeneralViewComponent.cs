@@ -46,7 +46,7 @@ namespace CastleLife.View
       }
       else
       {
-        this.A(Asset);
+        this.LoadAsset(Asset);
       }
     }
 
@@ -108,14 +108,14 @@ namespace CastleLife.View
     {
       this.UpdateOfferItems();
 
-      if(this.b() != null)
+      if(this.DisplayElement != null)
       {
-        var gameObject = ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)this.b()).B().gameObject;
+        var gameObject = this.DisplayElement.Collection.gameObject;
         var aop = UnityGameObjectHelper.FindComponent<ApplicationViewMonoBehaviour.DialogueTileObjectBase>(gameObject, false);
 
         if(null != aop)
         {
-          aop.A(offerItem, owner, obj);
+          aop.RefreshOffer(offerItem, owner, obj);
         }
       }
 
@@ -126,10 +126,10 @@ namespace CastleLife.View
     {
       // Both processors must be present on the view. A missing one gives null and then an
       // exception.
-      var generalProcessor = this.b().A<IUnityGeneralOfferItemsProcessor>(false) as IUnityGeneralOfferItemsProcessor;
+      var generalProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityGeneralOfferItemsProcessor>(false) as IUnityGeneralOfferItemsProcessor;
       generalProcessor.a(this.offerItems.AsReadOnly());
 
-     var customProcessor = this.b().A<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
+     var customProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
      customProcessor.A(this.invoiceOfferItems);
 
       // The processors are filled before base.SetupViewElements(), because the base starts loading the view.
@@ -155,7 +155,7 @@ namespace CastleLife.View
 
     private void OnLoad(object sender, EventArgs eventArgs)
     {
-      if (this.b().D() && this.b().E())
+      if (this.DisplayElement.IsActiveInHierarchy && this.DisplayElement.IsActiveInSelf)
       {
         this.UpdateOfferItems();
       }
@@ -163,9 +163,9 @@ namespace CastleLife.View
 
     private void OnOfferItemsUpdated(IEnumerable<OfferItem> items)
     {
-      if(this.b() != null)
+      if(this.DisplayElement != null)
       {
-        var component = UnityGameObjectHelper.FindComponent<DialogueBase>(((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)this.b()).B().gameObject, true);
+        var component = UnityGameObjectHelper.FindComponent<DialogueBase>(this.DisplayElement.Collection.gameObject, true);
         component.b();
       }
     }

@@ -44,10 +44,10 @@ namespace CastleLife.View
 		protected override void RequestOffers()
 		{
 			List<OfferDefinition> offersBag	= new List<OfferDefinition>();
-			IList<OfferDefinition> offersConstruct	= this.TileObjectItem.Definition.GetOfferListByFamily(Family.OfferConstruct);
+			IList<OfferDefinition> offersConstruct	= this.tileObjectItemComputed.Definition.GetOfferListByFamily(Family.OfferConstruct);
 			// Cast with "as", so a tile object that is not a HarvestBuildingItem gives null and
 			// this call throws.
-			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> producedOffersMap	= (TileObjectItem as HarvestBuildingItem).GetOfferListByFamily(Family.OfferProduce);
+			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> producedOffersMap	= (this.tileObjectItemComputed as HarvestBuildingItem).GetOfferListByFamily(Family.OfferProduce);
 			List<OfferDefinition> offersProduce = new List<OfferDefinition>();
 			foreach (KeyValuePair<HarvestBuildingItem, IList<OfferDefinition>> offerRow in producedOffersMap) 
 			{
@@ -84,7 +84,7 @@ namespace CastleLife.View
 			}
 			else
 			{
-				this.RemoveView(this.Asset);
+				this.LoadAsset(this.Asset);
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace CastleLife.View
 										// open.
 										if(this.invoiceOfferItems.Count== notifications.Count)
 										{
-											base.RemoveView(this.Asset);
+											base.LoadAsset(this.Asset);
 										}
 									}
 								}
@@ -141,7 +141,7 @@ namespace CastleLife.View
 				}
 				else
 				{
-					base.RemoveView(this.Asset);
+					base.LoadAsset(this.Asset);
 				}
 			}
 		}
@@ -158,17 +158,17 @@ namespace CastleLife.View
 		{
 			// FindByType is called with false and the result is used without a null check, so the
 			// window must hold each of these elements.
-			var upgradeOffersViewElement = this.Window.HierarchyGroup.FindByType<IUnityUpgradeOfferItemsProcessor>(false) as IUnityUpgradeOfferItemsProcessor;
+			var upgradeOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityUpgradeOfferItemsProcessor>(false) as IUnityUpgradeOfferItemsProcessor;
 			upgradeOffersViewElement.SetOfferItems(this.upgradeOfferItems);
 
-			var produceOffersViewElement = this.Window.HierarchyGroup.FindByType<IUnityProduceOfferItemsProcessor>(false) as IUnityProduceOfferItemsProcessor;
+			var produceOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityProduceOfferItemsProcessor>(false) as IUnityProduceOfferItemsProcessor;
 			produceOffersViewElement.SetOfferItems(this.produceOfferItems);
 
-			var invoiceOffersViewElement = this.Window.HierarchyGroup.FindByType<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
+			var invoiceOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
 			invoiceOffersViewElement.SetOfferItems(this.invoiceOfferItems);
 
-			var selectionViewElement = this.Window.HierarchyGroup.FindByType<IUnitySelectedObjectsProcessor>(false) as IUnitySelectedObjectsProcessor;
-			selectionViewElement.SetSelectedObjects(new TileObjectDefinition[]{this.TileObjectItem.Definition});
+			var selectionViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnitySelectedObjectsProcessor>(false) as IUnitySelectedObjectsProcessor;
+			selectionViewElement.SetSelectedObjects(new TileObjectDefinition[]{this.tileObjectItemComputed.Definition});
 
 			base.SetupViewElements();
 
@@ -185,7 +185,7 @@ namespace CastleLife.View
 					// screen parameter falls through to the base.
 					if (this.ParentMediator.Popups.LastOrDefault() == this && "UnityPopupTileObjectWindow.#UnitScreen" != args.Parameter)
 					{
-						this.ParentMediator.ShowWindowWith("UnityPopupTileObjectWindow", args.Parameter, this.TileObjectItem, null);
+						this.ParentMediator.ShowWindowWith("UnityPopupTileObjectWindow", args.Parameter, this.tileObjectItemComputed, null);
 					}
 					else
 					{
@@ -206,7 +206,7 @@ namespace CastleLife.View
 
 		private void OnItemSelected(object sender, ViewEventArguments args)
 		{
-			var selectionViewElement = this.Window.HierarchyGroup.FindByType<IUnitySelectedObjectsProcessor>(false) as IUnitySelectedObjectsProcessor;
+			var selectionViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnitySelectedObjectsProcessor>(false) as IUnitySelectedObjectsProcessor;
 			selectionViewElement.SetSelectedObjects(new object[]{args.ObjectParameter});
 
 			this.Window.HierarchyGroup.GetGameObjectWidget().FindComponent<DialogueBase>(true).Open();

@@ -36,7 +36,7 @@ namespace CastleLife.View
 
 		protected override void RequestOffers()
 		{
-			IList<OfferDefinition> offers	= this.TileObjectItem.Definition.GetOfferListByFamily(this.offerFamily);
+			IList<OfferDefinition> offers	= this.tileObjectItemComputed.Definition.GetOfferListByFamily(this.offerFamily);
 
 			base.RequestOffers(offers);
 		}
@@ -45,12 +45,12 @@ namespace CastleLife.View
 		{
 			// The collection is kept as given; the boost element reads it after setup.
 			boostOfferItems = offerItems;
-			this.RemoveView(this.Asset);
+			this.LoadAsset(this.Asset);
 		}
 
 		protected override void SetupViewElements()
 		{
-			IUnityBoostOfferItemsProcessor offersViewElement = this.Window.HierarchyGroup.FindByType<IUnityBoostOfferItemsProcessor>(false) as IUnityBoostOfferItemsProcessor;
+			IUnityBoostOfferItemsProcessor offersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityBoostOfferItemsProcessor>(false) as IUnityBoostOfferItemsProcessor;
 
 			offersViewElement.SetOfferItems(this.boostOfferItems);
 

@@ -38,7 +38,7 @@ namespace CastleLife.View
 			// Definition; otherwise, or for other tile objects, the base item definition is used.
 			if (this.useProduceBoostFix)
 			{
-				HarvestBuildingItem building = this.TileObjectItem as HarvestBuildingItem;
+				HarvestBuildingItem building = this.tileObjectItemComputed as HarvestBuildingItem;
 
 				if (null != building)
 				{
@@ -47,15 +47,15 @@ namespace CastleLife.View
 				}
 				else
 				{
-					offersBoosts = this.TileObjectItem.Definition.GetOfferListByFamily(Family.OfferBoostProduce);
-					offersUpgrade = this.TileObjectItem.Definition.GetOfferListByFamily(Family.OfferConstruct);
+					offersBoosts = this.tileObjectItemComputed.Definition.GetOfferListByFamily(Family.OfferBoostProduce);
+					offersUpgrade = this.tileObjectItemComputed.Definition.GetOfferListByFamily(Family.OfferConstruct);
 				}
 
 			}
 			else
 			{
-				offersBoosts = this.TileObjectItem.Definition.GetOfferListByFamily(Family.OfferBoostProduce);
-				offersUpgrade = this.TileObjectItem.Definition.GetOfferListByFamily(Family.OfferConstruct);
+				offersBoosts = this.tileObjectItemComputed.Definition.GetOfferListByFamily(Family.OfferBoostProduce);
+				offersUpgrade = this.tileObjectItemComputed.Definition.GetOfferListByFamily(Family.OfferConstruct);
 			}
 
 			offersBag.AddRange(offersBoosts);
@@ -83,7 +83,7 @@ namespace CastleLife.View
 			}
 			else
 			{
-				this.RemoveView(this.Asset);
+				this.LoadAsset(this.Asset);
 			}
 		}
 
@@ -120,7 +120,7 @@ namespace CastleLife.View
 										// an earlier round can make this happen early.
 										if(this.invoiceOfferItems.Count== notifications.Count)
 										{
-											base.RemoveView(this.Asset);
+											base.LoadAsset(this.Asset);
 										}
 									}
 								}
@@ -136,24 +136,24 @@ namespace CastleLife.View
 				}
 				else
 				{
-					base.RemoveView(this.Asset);
+					base.LoadAsset(this.Asset);
 				}
 			}
 		}
 
 		protected override void SetupViewElements()
 		{
-			var boostOffersViewElement = this.Window.HierarchyGroup.FindByType<IUnityBoostOfferItemsProcessor>(false) as IUnityBoostOfferItemsProcessor;
+			var boostOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityBoostOfferItemsProcessor>(false) as IUnityBoostOfferItemsProcessor;
 			// Read-only wrappers let the view see later additions without being able to change the
 			// lists.
 			boostOffersViewElement.SetOfferItems(this.BoostOfferItems.AsReadOnly());
 
-			var upgradeOffersViewElement = this.Window.HierarchyGroup.FindByType<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
+			var upgradeOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
 			upgradeOffersViewElement.SetOfferItems(this.UpgradeOfferItems.AsReadOnly());
 
 			// FindByType is called with true here and the result is checked for null, so this
 			// element may be absent from the window.
-			var custInvOffersViewElement = this.Window.HierarchyGroup.FindByType<IUnityInvoiceOfferItemsProcessor>(true) as IUnityInvoiceOfferItemsProcessor;
+			var custInvOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityInvoiceOfferItemsProcessor>(true) as IUnityInvoiceOfferItemsProcessor;
 			if (null != custInvOffersViewElement)
 			{
 				custInvOffersViewElement.SetOfferItems(this.invoiceOfferItems.AsReadOnly());

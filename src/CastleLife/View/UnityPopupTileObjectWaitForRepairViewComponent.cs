@@ -29,7 +29,7 @@ namespace CastleLife.View
 
 		protected override void RequestOffers()
 		{
-			IList<OfferDefinition> RepairOffers	= this.TileObjectItem.Definition.GetOfferListByFamily(Family.OfferRepair);
+			IList<OfferDefinition> RepairOffers	= this.tileObjectItemComputed.Definition.GetOfferListByFamily(Family.OfferRepair);
 
 			// Without repair offers no request is made and the loading view closes at once.
 			if (0 < RepairOffers.Count)
@@ -38,7 +38,7 @@ namespace CastleLife.View
 			}
 			else
 			{
-				this.RemoveView(this.Asset);
+				this.LoadAsset(this.Asset);
 			}
 		}
 
@@ -46,12 +46,12 @@ namespace CastleLife.View
 		{
 			repairOfferItems = offerItems;
 
-			this.RemoveView(this.Asset);
+			this.LoadAsset(this.Asset);
 		}
 
 		protected override void SetupViewElements()
 		{
-			IUnityCustomOfferItemsProcessor offersViewElement = this.Window.HierarchyGroup.FindByType<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
+			IUnityCustomOfferItemsProcessor offersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
 
 			// repairOfferItems is null until SetOffers has run.
 			offersViewElement.SetOfferItems(this.repairOfferItems);

@@ -36,7 +36,7 @@ namespace CastleLife.View
             // Listening starts at construction and stops either on load completion or on Dispose.
             this.Facade.GetEvent().Listen(this);
             this.asset = PackageProvider.DialogueAssetRoot + asset;
-            this.Remember(this.asset);
+            this.LoadAsset(this.asset);
         }
 
         public override void Dispose()
@@ -48,9 +48,9 @@ namespace CastleLife.View
         /// <summary>
         /// Load the view component.
         /// </summary>
-        protected override void Load()
+        protected override void OnLoadComplete()
         {
-            var dialogueData = this.GetComponent().FindCast<IUnityQuestListProcessor>() as IUnityQuestListProcessor;
+            var dialogueData = this.DisplayElement.GetComponentInWindowGameObject<IUnityQuestListProcessor>() as IUnityQuestListProcessor;
 
             var source = this.Facade.GetIdle().GetQuests();
 
@@ -62,11 +62,11 @@ namespace CastleLife.View
             dialogueData.UpdateList(items);
 
             // Children stay hidden until the behaviour reports load complete.
-            this.GetComponent().SwitchChildren(false);
-            this.GetComponent().Switch(true);
+            this.DisplayElement.SelectCompatibleManager(false);
+            this.DisplayElement.SetActiveInSelf(true);
 
-            this.GetComponent().GetBehaviour().OnLoadComplete += this.OnComponentLoaded;
-            this.GetComponent().GetBehaviour().Load(this.Facade);
+            this.DisplayElement.Content.OnLoadComplete += this.OnComponentLoaded;
+            this.DisplayElement.Content.Load(this.Facade);
         }
 
         /// <summary>
@@ -76,8 +76,8 @@ namespace CastleLife.View
         /// <param name="args">Event arguments.</param>
         private void OnComponentLoaded(object sender, System.EventArgs args)
         {
-            this.GetComponent().GetBehaviour().OnLoadComplete -= this.OnComponentLoaded;
-            this.GetComponent().SwitchChildren(true);
+            this.DisplayElement.Content.OnLoadComplete -= this.OnComponentLoaded;
+            this.DisplayElement.SelectCompatibleManager(true);
             // Listening stops once loaded; Dispose unlistens again.
             this.Facade.GetEvent().Unlisten(this);
         }

@@ -35,23 +35,23 @@ namespace CastleLife.View
             this.Asset = PackageProvider.DialogueAssetRoot + asset;
             this.item = item;
 
-            this.Remember(this.Asset);
+            this.LoadAsset(this.Asset);
         }
 
         /// <summary>
         /// Load the view component.
         /// </summary>
-        protected override void Load()
+        protected override void OnLoadComplete()
         {
-            this.GetComponent().SwitchChildren(false);
-            this.GetComponent().Switch(true);
+            this.DisplayElement.SelectCompatibleManager(false);
+            this.DisplayElement.SetActiveInSelf(true);
 
-            var component = this.GetComponent().FindCast<IUnityQuestProcessor>() as IUnityQuestProcessor;
+            var component = this.DisplayElement.GetComponentInWindowGameObject<IUnityQuestProcessor>() as IUnityQuestProcessor;
 
             component.UpdateItem(this.item);
             // Offers are optional; without an offers processor, task offers are skipped.
             IUnityQuestTaskOffersProcessor componentOffers =
-                this.GetComponent().FindCast<IUnityQuestTaskOffersProcessor>(true) as IUnityQuestTaskOffersProcessor;
+                this.DisplayElement.GetComponentInWindowGameObject<IUnityQuestTaskOffersProcessor>(true) as IUnityQuestTaskOffersProcessor;
 
             if (null != componentOffers)
             {
@@ -88,8 +88,8 @@ namespace CastleLife.View
                 componentOffers.UpdateInfo(taskOfferItems);
             }
 
-            this.GetComponent().GetBehaviour().OnLoadComplete += this.OnComponentLoaded;
-            this.GetComponent().GetBehaviour().Load(this.Facade);
+            this.DisplayElement.Content.OnLoadComplete += this.OnComponentLoaded;
+            this.DisplayElement.Content.Load(this.Facade);
         }
 
         /// <summary>
@@ -99,8 +99,8 @@ namespace CastleLife.View
         /// <param name="args">Event arguments.</param>
         private void OnComponentLoaded(object sender, System.EventArgs args)
         {
-            this.GetComponent().GetBehaviour().OnLoadComplete -= this.OnComponentLoaded;
-            this.GetComponent().SwitchChildren(true);
+            this.DisplayElement.Content.OnLoadComplete -= this.OnComponentLoaded;
+            this.DisplayElement.SelectCompatibleManager(true);
         }
     }
 }

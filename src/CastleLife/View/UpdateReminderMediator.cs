@@ -35,7 +35,7 @@ namespace CastleLife.View
 
 				// Prompts only when the session succeeded and reports a positive code above the
 				// running version; 0 means no version was sent.
-				if ((int)sessionReceivedNotification.Result == (int)RemoteOperationResultType.Success && 0 < sessionReceivedNotification.Session.aI && this.currentVersionCode < sessionReceivedNotification.Session.aI)
+				if ((int)sessionReceivedNotification.Result == (int)RemoteOperationResultType.Success && 0 < sessionReceivedNotification.Session.CodeVersion && this.currentVersionCode < sessionReceivedNotification.Session.CodeVersion)
 				{
 					this.GetView().NotifyObservers(new UnityOpenPromptNotification(
 							new UnityPromptSimpleViewComponent(this, this.Facade, Lbl.UnityPromptUpdate_Name, null, null, null), this));

@@ -317,7 +317,7 @@ namespace Life.Model
 			get {
 				// A QuestId of zero means no quest and never touches the manager. A nonzero id
 				// needs an attached ItemManager, and an id the manager does not know yields null.
-				return 0u < this.QuestId && this.B().QuestEntities.HasQuestItemId(this.QuestId) ? this.B().QuestEntities.GetQuestItem(this.QuestId) : null;
+				return 0u < this.QuestId && this.B().J().Contains(this.QuestId) ? this.B().J()[this.QuestId] : null;
 			}
 			set {
 				// Only the id is stored, so every read looks the quest up again. The event carries
@@ -362,7 +362,7 @@ namespace Life.Model
 				// assigned after the first read are not applied to it.
 				if (null == internalDemandOffers) {
 					internalDemandOffers = new ItemCollection<DemandOfferItem>(this);
-					internalDemandOffers.InitializeIds(internalDemandOffersIds);
+					internalDemandOffers.SetIdList(internalDemandOffersIds);
 				}
 				return this.internalDemandOffers;
 			}
@@ -379,7 +379,7 @@ namespace Life.Model
 			get {
 				// Every read refreshes the stored ids from the live collection, so a save reflects
 				// the current offers.
-				internalDemandOffersIds = Offers.Keys;
+				internalDemandOffersIds = Offers.GetIdList();
 				if (internalDemandOffersIds.Length == 0) {
 					// Null matches DefaultValue(null), so an empty offer list is left out of the
 					// save.

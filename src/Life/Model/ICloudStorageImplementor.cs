@@ -6,34 +6,34 @@ namespace Life.Model
 	public interface ICloudStorageImplementor
 	{
 		/// <summary>
-		/// Enabling reports its outcome through callback; SetUnavailable has no callback.
+		/// Signing in reports its outcome through callback; SignOut has no callback.
 		/// </summary>
-		void SetAvailable (Boolean enable, Action<Boolean> callback);
+		void SignIn (Boolean silent, Action<Boolean> callback);
 
-		void SetUnavailable ();
+		void SignOut ();
 
-		Boolean IsAvailable { get; }
+		Boolean LoggedIn { get; }
 
-		Boolean IsConnected { get; }
+		Boolean Online { get; }
 
-		Boolean IsKeyValueStoreAvailable { get; }
+		Boolean SignedIn { get; }
 
-		Boolean IsSupported { get; }
+		Boolean Enabled { get; }
 
 		/// <summary>
 		/// mergeCallback receives two byte buffers and returns a single merged buffer.
 		/// </summary>
-		void SaveBandwidthState (String type, byte[] buffer, Object state, Func<byte[], byte[], byte[]> mergeCallback);
+		void Upload (String type, byte[] buffer, Object state, Func<byte[], byte[], byte[]> mergeCallback);
 
-		void ClearBandwidthState (String type, Object state);
+		void Download (String type, Object state);
 
-		event EventHandler OnChanged;
+		event EventHandler UploadComplete;
 
-		event EventHandler OnAvailabilityChanged;
+		event EventHandler DownloadComplete;
 
-		String Identifier { get; }
+		String Id { get; }
 
-		String ContainerIdentifier { get; }
+		String Identifier { get; set; }
 
 		/// <summary>
 		/// Write-only; the policy is given as a string.

@@ -5,12 +5,12 @@ namespace Life.Model
 		/// <summary>
 		/// Returns a bool, so callers can detect a failed write.
 		/// </summary>
-		bool SetString (string key, string value);
+		bool Set (string key, string value);
 
-		string GetString (string key);
+		string Get (string key);
 
-		bool IsAvailable ();
+		bool Save ();
 
-		void Restart ();
+		void Clear ();
 	}
 }

@@ -4,50 +4,50 @@ namespace Life.Model
 	using Common.Math;
 
 	/// <summary>
-	/// Every operation except Cleanup reports its result through a callback rather than a return
+	/// Every operation except Logout reports its result through a callback rather than a return
 	/// value.
 	/// </summary>
 	public interface ISocialNetworkImplementor
 	{
-		Boolean IsConnected { get; }
+		Boolean IsUseButton { get; }
 
-		String TokenUsed { get; }
+		String Name { get; }
 
-		Boolean IsLoginPremitted { get; }
+		Boolean LoggedIn { get; }
 
-		Boolean IsUserInfoPermitted { get; }
+		Boolean Online { get; }
 
-		void Connect (Action<SocialResult, String> process);
+		void Login (Action<SocialResult, String> process);
 
 		void Publish (Action<SocialResult> process, SocialPublishEntity publish);
 
 		void Invite (Action<SocialResult> process, SocialInviteEntity invite);
 
-		void GetProfile (Action<SocialResult, ISocialProfile> process, String identifier, Vector2I dimension);
+		void Request (Action<SocialResult, ISocialProfile> process, String identifier, Vector2I dimension);
 
-		void Cleanup ();
+		void Logout ();
 	}
 
 	/// <summary>
-	/// Read-only profile data returned by GetProfile.
+	/// Read-only profile data returned by Request.
 	/// </summary>
 	public interface ISocialProfile
 	{
-		string Identifier{ get; }
+		string TranslationKey{ get; }
 
-		string FirstName{ get; }
+		string Key{ get; }
 
-		string DisplayName{ get; }
+		string Name{ get; }
 
-		string LastName{ get; }
+		string ProfileUrl{ get; }
 
 		SocialProfileGender Gender { get; }
 
-		object OriginalSource { get; }
+		object Icon { get; }
 
 		/// <summary>
-		/// Bday is a long, and its unit and epoch are set by the implementor.
+		/// JoinDate is a long, and its unit and epoch are set by the implementor.
 		/// </summary>
-		long Bday{ get; }
+		long JoinDate{ get; }
 	}
 }

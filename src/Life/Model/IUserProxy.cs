@@ -17,6 +17,6 @@ namespace Life.Model
 
 		void D ();
 
-		Int64 GetSpan ();
+		Int64 d ();
 	}
 }

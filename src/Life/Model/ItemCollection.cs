@@ -34,8 +34,8 @@ namespace Life.Model
 			this.parentItem = item;
 			// The collection types are read once here; each of them gets a notification whenever
 			// membership changes.
-			this.itemTypes = item.GetCollectionTypes();
-			this.manager = item.GetManager();
+			this.itemTypes = item.A();
+			this.manager = item.Manager;
 		}
 		#endregion
 
@@ -51,7 +51,7 @@ namespace Life.Model
 				lock (this.syncRoot)
 				{
 					// Linear scan; throws if two items share an identifier.
-					return Common.Linq.Enumerable.SingleOrDefault<T0>(this.innerCollection, i => (i.Identifier == identifier));
+					return Common.Linq.Enumerable.SingleOrDefault<T0>(this.innerCollection, i => (i.Id == identifier));
 				}
 			}
 		}
@@ -67,7 +67,7 @@ namespace Life.Model
 			{
 				// Ids the manager cannot resolve to T0 become null, which is then looked up as a
 				// null item.
-				return this.innerCollection.Contains(this.manager.GetEntities().Get(identifier) as T0);
+				return this.innerCollection.Contains(this.manager.b()[identifier] as T0);
 			}
 		}
 
@@ -161,7 +161,7 @@ namespace Life.Model
 			{
 				foreach (var idItem in ids)
 				{
-					var item = this.manager.GetEntities().Get(idItem) as T0;
+					var item = this.manager.b()[idItem] as T0;
 
 					if (null != item)
 					{
@@ -189,7 +189,7 @@ namespace Life.Model
 				{
 					// Ids follow the set's enumeration order, which is not necessarily insertion
 					// order.
-					ids[index++] = item.Identifier;
+					ids[index++] = item.Id;
 				}
 				return ids;
 			}
@@ -201,7 +201,7 @@ namespace Life.Model
 			{
 				foreach (var type in this.itemTypes)
 				{
-					this.manager.Notify(ItemManager.Event.UpdatedValue, type, this.parentItem, Property.None, null);
+					this.manager.A(ItemManager.Event.UpdatedValue, type, this.parentItem, Property.None, null);
 				}
 			}
 		}

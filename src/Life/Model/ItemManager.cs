@@ -227,7 +227,7 @@ namespace Life.Model
             return item;
         }
 
-        private T a<T>(Data.EntityDefinitionBase definition) where T : RootItem
+        internal T a<T>(Data.EntityDefinitionBase definition) where T : RootItem
         {
             var item = A<T>(definition);
             item.A(this);

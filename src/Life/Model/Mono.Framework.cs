@@ -424,8 +424,8 @@ namespace Life.Unity.Common.Collision
         /// the mask tests layers 0 through 30 but never layer 31. Pass ~0 or -1 to include that
         /// layer too.
         /// </summary>
-        bool Raycast(Ray ray, out UnityRaycastHit hit, int layerMask = 2147483647);
-        UnityEngine.Bounds Bounds { get; }
+        bool TestRaycast(Ray ray, out UnityRaycastHit hit, int layerMask = 2147483647);
+        UnityEngine.Bounds bounds { get; }
     }
 
     /// <summary>
@@ -471,14 +471,14 @@ namespace Life.Unity.Model
 {
     public interface IDisplayObject
     {
-        event System.Action<IDisplayObject> Changed;
+        event System.Action<IDisplayObject> BecameDirtyEvent;
         global::Common.Math.Vector3F Position { get; }
         float Rotation { get; }
         global::Common.Math.Vector3F Size { get; }
         global::Common.Math.Vector3F Center { get; }
         Transform Transform { get; }
         IUnityScene Scene { get; }
-        bool IsVisible { get; }
+        bool IsValid { get; }
         void SetPosition(global::Common.Math.Vector3F position);
         void SetRotation(float rotation);
         void SetScene(IUnityScene scene);
@@ -590,11 +590,11 @@ namespace Life.Unity.View
 {
     public interface ICitizenBehaviour
     {
-        ViewCitizenData Data { get; }
-        void Activate();
-        void Deactivate();
-        void Reset();
-        void Tick(float deltaTime);
+        ViewCitizenData CharacterData { get; }
+        void OnEnter();
+        void OnExit();
+        void OnLeave();
+        void OnUpdate(float deltaSeconds);
     }
 
     public interface IIngameIcon
@@ -614,42 +614,42 @@ namespace Life.Unity.View
     {
         [System.Reflection.Obfuscation(Exclude = true)]
         event System.Action<OfferItem, float> TriggerOfferUpdate;
-        void ProcessBoostOfferItems(ICollection<OfferItem> offers);
+        void SetOfferItems(ICollection<OfferItem> offers);
     }
 
     public interface IUnityChargeInvoiceProcessor
     {
-        void ProcessChargeInvoice(ChargeDefinition.ChargeInvoice invoice);
+        void SetChargeInvoice(ChargeDefinition.ChargeInvoice invoice);
     }
 
     public interface IUnityCustomDataProcessor
     {
-        void ProcessCustomData(ViewCustomDataSet dataSet);
+        void A(ViewCustomDataSet dataSet);
     }
 
     public interface IUnityCustomOfferItemsProcessor
     {
-        void ProcessCustomOfferItems(IEnumerable<OfferItem> offers);
+        void SetCustomOfferItemModels(IEnumerable<OfferItem> offers);
     }
 
     public interface IUnityDataProcessor
     {
-        void ProcessData(IDictionary<string, object> data);
+        void A(IDictionary<string, object> data);
     }
 
     public interface IUnityGeneralOfferItemsProcessor
     {
-        void ProcessGeneralOfferItems(IEnumerable<OfferItem> offers);
+        void SetGeneralOfferItemModels(IEnumerable<OfferItem> offers);
     }
 
     public interface IUnityI18nPlaceholdersProcessor
     {
-        void ProcessI18nPlaceholders(I18nPlaceholders placeholders);
+        void A(I18nPlaceholders placeholders);
     }
 
     public interface IUnityInvoiceOfferItemsProcessor
     {
-        void ProcessInvoiceOfferItems(IEnumerable<OfferItem> offers);
+        void SetInvoiceOfferItemModels(IEnumerable<OfferItem> offers);
     }
 
     public interface IUnityNativeDialogPromptReview : System.IDisposable
@@ -659,17 +659,17 @@ namespace Life.Unity.View
 
     public interface IUnityProduceOfferItemsProcessor
     {
-        void ProcessProduceOfferItems(IEnumerable<OfferItem> offers);
+        void SetProduceOfferItemsModel(IEnumerable<OfferItem> offers);
     }
 
     public interface IUnityPromptChargeDeficienciesProcessor
     {
-        void ProcessPromptChargeDeficiencies(ICollection<ChargeDefinition.ChargeInvoice> invoices);
+        void SetDeficiencies(ICollection<ChargeDefinition.ChargeInvoice> invoices);
     }
 
     public interface IUnityPromptDefinitionsProcessor
     {
-        void ProcessPromptDefinitions(IEnumerable<RootDefinition> definitions);
+        void A(IEnumerable<RootDefinition> definitions);
     }
 
     public interface IUnityPromptItemsProcessor
@@ -683,22 +683,22 @@ namespace Life.Unity.View
         /// The null default for item is compiled into each call site. If it changes, callers built
         /// against the old default keep passing null until they are recompiled.
         /// </summary>
-        void ProcessPromptOffer(OfferItem offer, RootItem item = null);
+        void Bind(OfferItem offer, RootItem item = null);
     }
 
     public interface IUnityPromptProcessor
     {
-        void ProcessPrompt(string message);
+        void A(string message);
     }
 
     public interface IUnitySelectedObjectsProcessor
     {
-        void ProcessSelectedObjects(IEnumerable<object> selectedObjects);
+        void SetSelectedObjectModels(IEnumerable<object> selectedObjects);
     }
 
     public interface IUnityUpgradeOfferItemsProcessor
     {
-        void ProcessUpgradeOfferItems(IEnumerable<OfferItem> offers);
+        void SetUpgradeOfferItemsModel(IEnumerable<OfferItem> offers);
     }
 }
 

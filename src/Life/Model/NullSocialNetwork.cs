@@ -86,12 +86,12 @@ namespace Life.Model
         /// </summary>
         public NullSocialNetwork()
         {
-            // The pool starts with a single profile: the first GetProfileInformation succeeds and
+            // The pool starts with a single profile: the first Request succeeds and
             // every later call fails.
             this.pool.Enqueue(new SocialNullProfile { TranslationKey = Locale.Get("Base_EveryMan"), Name = Locale.Get("Base_Anonyomous"), ProfileUrl = Locale.Get("Base_Null"), Gender = SocialProfileGender.Male });
         }
 
-        public bool IsSupporting
+        public bool IsUseButton
         {
             get
             {
@@ -100,7 +100,7 @@ namespace Life.Model
             }
         }
 
-        public string Key
+        public string Name
         {
             get
             {
@@ -108,7 +108,7 @@ namespace Life.Model
             }
         }
 
-        public bool IsLoggedIn
+        public bool LoggedIn
         {
             get
             {
@@ -116,7 +116,7 @@ namespace Life.Model
             }
         }
 
-        public bool IsFriendFinderEnabled
+        public bool Online
         {
             get
             {
@@ -144,7 +144,7 @@ namespace Life.Model
             }
         }
 
-        public void GetProfileInformation(SocialResultActionBoth2 completitionCallback, string contextUser, Vector2I pictureSize)
+        public void Request(SocialResultActionBoth2 completitionCallback, string contextUser, Vector2I pictureSize)
         {
             if (null != completitionCallback)
             {

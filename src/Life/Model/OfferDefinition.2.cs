@@ -344,6 +344,8 @@ namespace Life.Model {
             }
         }
         
+        public string PaymentIdentifier { get { return bC; } }
+
         /// <summary>
         /// Gets the identifier of an additional and corresponding payment definition.
         /// </summary>

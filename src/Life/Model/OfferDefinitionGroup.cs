@@ -33,7 +33,7 @@ namespace Life.Model
 			{
 				// SingleOrDefault throws when two definitions share a payment identifier, so
 				// payment identifiers must be unique among definitions.
-				return Common.Linq.Enumerable.SingleOrDefault<OfferDefinition>(GetDefinitions(), d => (d.PaymentIdentifier == payment));
+				return Common.Linq.Enumerable.SingleOrDefault<OfferDefinition>(Entries, d => (d.PaymentIdentifier == payment));
 			}
 			else
 			{
@@ -49,7 +49,7 @@ namespace Life.Model
 		{
 			// Returns the same set that the payment overload of GetDefinition can reach one by
 			// one.
-			return Common.Linq.Enumerable.Where<OfferDefinition>(GetDefinitions(), OfferDefinitionGroup.IsPaidOffer);
+			return Common.Linq.Enumerable.Where<OfferDefinition>(Entries, OfferDefinitionGroup.IsPaidOffer);
 		}
 
 		/// <summary>
@@ -66,13 +66,13 @@ namespace Life.Model
 			{
 				// Parents are compared by reference equality unless the definition type overloads
 				// ==; more than one offer under the same parent throws.
-				return Common.Linq.Enumerable.SingleOrDefault<OfferDefinition>(GetDefinitions(), d => (d.GetParent() == rootDefinition));
+				return Common.Linq.Enumerable.SingleOrDefault<OfferDefinition>(Entries, d => (d.B() == rootDefinition));
 			}
 			else
 			{
 				// The parent check runs first, so the predicate is only called for this root's
 				// offers.
-				return Common.Linq.Enumerable.SingleOrDefault<OfferDefinition>(GetDefinitions(), d => ((d.GetParent() == rootDefinition) && predicate(d)));
+				return Common.Linq.Enumerable.SingleOrDefault<OfferDefinition>(Entries, d => ((d.B() == rootDefinition) && predicate(d)));
 			}
 		}
 

@@ -45,6 +45,10 @@ namespace Life.Model
 			this.levelResourceId = resourceId;
 		}
 
+		public ItemManager ItemManager { get { return this.A(); } }
+
+		public TransactionManager TransactionManager { get { return this.a(); } }
+
 		public ItemManager A()
 		{
 			return this.itemManager;
@@ -75,7 +79,7 @@ namespace Life.Model
 		/// </summary>
 		public long d()
 		{
-			return this.A().C().B(this.GetLevelResourceId());
+			return this.A().C().GetItemAmount(this.GetLevelResourceId());
 		}
 
 		/// <summary>
@@ -120,12 +124,13 @@ namespace Life.Model
 
 		public T F<T>() where T : RootItem
 		{
-			return this.A().A<T>();
+			return Common.Linq.Enumerable.FirstOrDefault(Common.Linq.Enumerable.OfType<T>(this.A().b()));
 		}
 
 		public T A<T>(T item) where T : RootItem
 		{
-			return this.A().A<T>(item);
+			item.A(this.A());
+			return item;
 		}
 
 		public void A(EntityItemBase item, string value)
@@ -151,7 +156,7 @@ namespace Life.Model
 				{
 					num = new DateTime(num).AddSeconds((double)delaySeconds).Ticks;
 				}
-				item.a(num);
+				item.ArchivedTime = num;
 				this.A().A(new RootItem[]
 				{
 					item
@@ -191,7 +196,7 @@ namespace Life.Model
 		{
 			// Only archivable items whose value is zero take the timed path, with no delay; every
 			// other item takes the plain path.
-			if (((EntityItemBase)item).b() == 0 && ItemManager.PersistenceType.Archivable == item.a())
+			if (item.ArchivedTime == 0 && ItemManager.PersistenceType.Archivable == item.a())
 			{
 				this.A(item, 0);
 			}
@@ -311,7 +316,7 @@ namespace Life.Model
 			{
 				tick = this.A().a();
 			}
-			item.b(tick);
+			item.ExpiredTime = tick;
 		}
 
 		/// <summary>
@@ -348,7 +353,7 @@ namespace Life.Model
 				// candidates; adding the same item twice has no effect.
 				foreach (RootItem item in Common.Linq.Enumerable.Where<RootItem>(this.A().b(), delegate(RootItem candidate)
 				{
-					if (0L < candidate.e())
+					if (0L < candidate.ExpiredTime)
 					{
 						return !(candidate is ResourceItem);
 					}
@@ -373,7 +378,7 @@ namespace Life.Model
 			{
 				if (ItemManager.Event.UpdatedValue == eventType)
 				{
-					if (null != sourceItem && 0L < sourceItem.e() && !(sourceItem is ResourceItem))
+					if (null != sourceItem && 0L < sourceItem.ExpiredTime && !(sourceItem is ResourceItem))
 					{
 						object obj = this.expirationCandidates;
 						System.Threading.Monitor.Enter(obj);
@@ -409,7 +414,7 @@ namespace Life.Model
 		/// </summary>
 		private bool IsExpired(RootItem item)
 		{
-			return item.e() <= this.A().a();
+			return item.ExpiredTime <= this.A().a();
 		}
 	}
 }

@@ -105,8 +105,12 @@ namespace Life.Model
         public Exception Exception
         {
             get { return this._exception; }
-            set { this._exception = value; }
+            set { this._exception = value; this.completed = true; }
         }
+
+        // Set once the adopt step stores its result (the exception, possibly null).
+        private bool completed;
+        public bool IsCompleted() { return this.completed; }
 
         public ProgressMeta LoadResult
         {

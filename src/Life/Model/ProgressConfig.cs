@@ -22,7 +22,7 @@ namespace Life.Model
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private int _instanceId;
 
-        public int InstanceId
+        public int VersionCode
         {
             get { return _instanceId; }
             private set { _instanceId = value; }
@@ -67,7 +67,7 @@ namespace Life.Model
 
         public ProgressConfig(int instanceId)
         {
-            this.InstanceId = instanceId;
+            this.VersionCode = instanceId;
         }
 
         #region Setting

@@ -97,7 +97,7 @@ namespace Life.Model {
                 var handler = this.GetHandler(source);
 
                 lock (this.syncRoot) {
-                    var entity = Enumerable.FirstOrDefault<ProgressEntity>(this.progressList, item => item.Handler == handler);
+                    var entity = Enumerable.FirstOrDefault<ProgressEntity>(this.progressList, item => item.IO == handler);
 
                     if (null != entity)
                         return entity.Meta;
@@ -135,7 +135,7 @@ namespace Life.Model {
             lock (this.syncRoot) {
                 // Removes every entity owned by this source's handler, so later loads cannot pick
                 // up its copies.
-                CollectionHelper.RemoveAll<ProgressEntity>(this.progressList, entity => entity.Handler == handler);
+                CollectionHelper.RemoveAll<ProgressEntity>(this.progressList, entity => entity.IO == handler);
             }
         }
 
@@ -162,7 +162,7 @@ namespace Life.Model {
             lock (this.syncRoot) {
                 this.progressList.A(entities);
 
-                if (state.Counter.A()) {
+                if (state.Counter.Lock()) {
                     this.IsInitialized = true;
                     if (null != state.Callback) {
                         state.Callback();
@@ -204,7 +204,7 @@ namespace Life.Model {
 
                     valid = false;
 
-                    using (var deserializer = CreateDeserializer(progressEntity.SerializationType)) {
+                    using (var deserializer = CreateDeserializer(progressEntity.GetSerializationType())) {
                         try {
                             // A copy written by a newer version stops the whole search, so older
                             // copies after it are never tried.
@@ -223,8 +223,8 @@ namespace Life.Model {
                                 }
 
                                 // Preferences are applied only from the copy that was accepted.
-                                foreach (var preferenceItem in progressEntity.PreferenceItems) {
-                                    this.settingManager.B((Setting) preferenceItem.Setting, preferenceItem.Value);
+                                foreach (var preferenceItem in progressEntity.Preferences) {
+                                    this.settingManager.Set((Setting) preferenceItem.Index, preferenceItem.Value);
                                 }
 
                                 valid = true;
@@ -279,7 +279,7 @@ namespace Life.Model {
             lock (this.syncRoot) {
                 state.ProgressEntities.AddRange(entities);
 
-                if (state.Counter.A()) {
+                if (state.Counter.Lock()) {
                     var newer = false;
 
                     // Assumes the list is not empty; an empty list would throw here.
@@ -345,7 +345,7 @@ namespace Life.Model {
             state.A(this.CalculateValue(manager));
             state.A(destination);
             state.A(callback);
-            state.A(this.settingManager.A(this.config.PrivateOwnerSetting) as String);
+            state.A(this.settingManager.Get(this.config.PrivateOwnerSetting) as String);
             state.A(overwrite);
 
             return state;
@@ -394,7 +394,7 @@ namespace Life.Model {
                             // The serialized stream is rewound so the zip reads it from its start.
                             serialized.Position = 0L;
 
-                            var entry = zip.AddEntry(((IGroup) group).A().A(), serialized);
+                            var entry = zip.AddEntry(GroupNameAttribute.A(group.GetType()), serialized);
                             entry.AlternateEncoding = Encoding.GetEncoding(Strings.C1589);
                             entry.AlternateEncodingUsage = Ionic.Zip.ZipOption.Always;
                         }
@@ -411,9 +411,9 @@ namespace Life.Model {
                         // The time of a remote save is recorded in UTC ticks before the settings
                         // are persisted.
                         if (state.a() == ProgressSource.Remote)
-                            this.settingManager.B(Setting.LastProgressSavedRemote, DateTime.UtcNow.Ticks);
+                            this.settingManager.Set(Setting.LastProgressSavedRemote, DateTime.UtcNow.Ticks);
 
-                        this.settingManager.A();
+                        this.settingManager.Save();
                     }
                 }
             } catch (Exception e) {
@@ -431,10 +431,10 @@ namespace Life.Model {
             lock (this.groupCacheSyncRoot) {
                 if (null == this.cachedPersistentGroups) {
                     this.cachedPersistentGroups =
-                            manager.A().H(
-                                    collection => (ItemManager.PersistenceType.None != collection.PersistenceType) &&
+                            manager.Groups.Where(
+                                    collection => (ItemManager.PersistenceType.NotPersistent != collection.PersistenceType) &&
                                                   (ItemManager.PersistenceType.Root != collection.PersistenceType)
-                            ).i().AsReadOnly();
+                            ).ToList().AsReadOnly();
                 }
 
                 var table = new Dictionary<IItemGroupCollection, System.Collections.IList>(this.cachedPersistentGroups.Count);
@@ -493,7 +493,7 @@ namespace Life.Model {
                         writeHandler.Cleanup();
 
                         this.progressList.A(jsonOrProtobufStream, serializationType, 0L, null, this.GetPreferenceItems(), new IProgressIO[] { writeHandler });
-                        this.settingManager.A();
+                        this.settingManager.Save();
                     }
                 } catch (Exception e) {
                     result.AddException(e, ProgressResult.ErrorStatus.Failure);
@@ -504,15 +504,15 @@ namespace Life.Model {
         }
 
         /// <summary>
-        /// Collects only the settings for which settingManager.A returns false.
+        /// Collects only the global settings whose value differs from their default.
         /// </summary>
         private IList<ProgressPreferenceItem> GetPreferenceItems() {
             var preferenceItems = new List<ProgressPreferenceItem>();
 
-            foreach (Setting setting in this.settingManager.b()) {
+            foreach (Setting setting in this.settingManager.GetScopedSettings()) {
                 Object value;
 
-                if (!this.settingManager.A(setting, out value)) {
+                if (this.settingManager.IsValueChanged(setting, out value)) {
                     preferenceItems.Add(new ProgressPreferenceItem((Int32) setting, value));
                 }
             }
@@ -530,7 +530,7 @@ namespace Life.Model {
                 writeHandler.Cleanup();
             }
 
-            this.settingManager.C();
+            this.settingManager.ResetGlobalSettings();
         }
 
         private static IProgressSerializer CreateSerializer(ProgressSerializationType serializationType) {
@@ -561,7 +561,7 @@ namespace Life.Model {
         /// </summary>
         private IEnumerable<KeyValuePair<String, Stream>> ReadEntries(ProgressEntity entity) {
             Ionic.Zip.ZipFile zipFile = null;
-            var zip = entity.ZipStream;
+            var zip = entity.GetStreamContent();
 
             var options = new Ionic.Zip.ReadOptions { Encoding = Encoding.GetEncoding(Strings.C1584) };
 

@@ -2,7 +2,6 @@ using Common.Collection;
 using Common.Serialization;
 using Common.Utility;
 using Life.Model.Data;
-using Life.Model.Runtime;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
@@ -101,8 +100,8 @@ namespace Life.Model
             {
                 this.QuestTimeFinish,
                 this.QuestTimeFinished,
-                CollectionHelper.A(this.FinishedTaskIdsList, za.bhw.ACq()),
-                CollectionHelper.A(this.RewardedTaskIdsList, za.bhw.ACq()),
+                CollectionHelper.Join(this.FinishedTaskIdsList, za.bhw.ACq()),
+                CollectionHelper.Join(this.RewardedTaskIdsList, za.bhw.ACq()),
                 this.QuestTimeStart,
                 this.QuestResult
             });
@@ -375,7 +374,7 @@ namespace Life.Model
                         this.internalFinishedTaskIdsListCollection = new ValueCollection<uint>(this, this.internalFinishedTaskIdsListValues);
                     }
                 }
-                return this.internalFinishedTaskIdsListCollection.ToProtobufValue(new List<uint>());
+                return this.internalFinishedTaskIdsListCollection.MovedToIfChanged(new List<uint>());
             }
             // This assigns the list field only. The wrapper, if it was already created, keeps
             // pointing at the list it was built over, so loading is expected to happen before the
@@ -460,7 +459,7 @@ namespace Life.Model
                         this.internalRewardedTaskIdsListCollection = new ValueCollection<uint>(this, this.internalRewardedTaskIdsListValues);
                     }
                 }
-                return this.internalRewardedTaskIdsListCollection.ToProtobufValue(new List<uint>());
+                return this.internalRewardedTaskIdsListCollection.MovedToIfChanged(new List<uint>());
             }
             // This only replaces the list field. A RewardedTaskIdsList wrapper created earlier
             // still refers to the previous list.

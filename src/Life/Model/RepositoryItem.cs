@@ -4,7 +4,6 @@ using Common.Linq;
 using Common.Serialization;
 using Common.Utility;
 using Life.Model.Data;
-using Life.Model.Runtime;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
@@ -148,7 +147,7 @@ namespace Life.Model
                 if (null == this.internalPersistentStock)
                 {
                     this.internalPersistentStock = new ItemCollection<RootItem>(this);
-                    this.internalPersistentStock.AddRange(this.internalPersistentStockIds);
+                    this.internalPersistentStock.SetIdList(this.internalPersistentStockIds);
                 }
                 return this.internalPersistentStock;
             }
@@ -164,7 +163,7 @@ namespace Life.Model
         {
             get
             {
-                this.internalPersistentStockIds = this.PersistentStock.ToArray();
+                this.internalPersistentStockIds = this.PersistentStock.GetIdList();
                 if (this.internalPersistentStockIds.Length == 0)
                 {
                     return null;

@@ -30,7 +30,7 @@ namespace Life.Model
 			}
 			foreach (ISocialNetworkImplementor network in this.socialNetworks)
 			{
-				if (network.a() == networkName)
+				if (network.Name == networkName)
 				{
 					return network;
 				}

@@ -87,7 +87,7 @@ namespace Life.Model
 				return long.MinValue;
 			};
 
-			return base.IsCompleted(itemManager, getRequirmentCompleteTime);
+			return base.A(itemManager, getRequirmentCompleteTime);
 		}
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace Life.Model
 		/// </summary>
 		public long IsCompleted(ItemManager itemManager, Func<TaskDefinition, long> getRequirmentCompleteTime)
 		{
-			return base.IsCompleted(itemManager, getRequirmentCompleteTime(this));
+			return base.Amount(itemManager, getRequirmentCompleteTime(this));
 		}
 
 		public override Type A()
@@ -112,7 +112,7 @@ namespace Life.Model
 		{
 			// Returns null when the definition is not yet attached to a root, so callers of Group
 			// must handle null.
-			get { return DefinitionRoot == null ? null : DefinitionRoot.TaskDefinitionGroup; }
+			get { return Manager == null ? null : Manager.Tasks; }
 		}
 
 		/// <remarks>
@@ -123,14 +123,14 @@ namespace Life.Model
 			if (manager != null)
 			{
 				// The root must be set before Group is read below, because Group resolves through
-				// DefinitionRoot and would be null otherwise.
+				// Manager and would be null otherwise.
 				base.a(manager);
 				//Set the group to which the entity definition belongs.
 				Group.Add(this);
 				//add created definition to the requirement manager
-				manager.RequirementDefinitionManager.Add(this);
+				manager.Requirements.Add(this);
 				//add the task to the task manager
-				manager.TaskDefinitionManager.Add(this);
+				manager.Roots.Add(this);
 			}
 		}
 
@@ -157,7 +157,7 @@ namespace Life.Model
 								// Ids with no matching offer are dropped silently, so the list can
 								// be shorter than the id array; three ids with one unknown give
 								// two offers.
-								OfferDefinition highlightOffer = DefinitionRoot.OfferDefinitionGroup.Get(internalHighlightOffers[i]);
+								OfferDefinition highlightOffer = Manager.Offers.Get(internalHighlightOffers[i]);
 								if (null != highlightOffer)
 								{
 									reactionDefinitionList.Add(highlightOffer);
@@ -204,7 +204,7 @@ namespace Life.Model
 							for (int i = 0; i < count; i++)
 							{
 								// Unknown reward ids are skipped, as with highlight offers.
-								RewardDefinition finishReward = DefinitionRoot.RewardDefinitionGroup.Get(internalFinishRewards[i]);
+								RewardDefinition finishReward = Manager.Rewards.Get(internalFinishRewards[i]);
 								if (null != finishReward)
 								{
 									reactionDefinitionList.Add(finishReward);
@@ -258,7 +258,7 @@ namespace Life.Model
 				if (CategoryId > 0
 					&& null == internalLinkedCategoryDefinition)
 				{
-					internalLinkedCategoryDefinition = DefinitionRoot.TaskCategoryDefinitionGroup.Get(CategoryId);
+					internalLinkedCategoryDefinition = Manager.Categories.Get(CategoryId);
 				}
 
 				return internalLinkedCategoryDefinition;
@@ -290,7 +290,7 @@ namespace Life.Model
 				if (ShopId > 0
 					&& null == internalLinkedShopDefinition)
 				{
-					internalLinkedShopDefinition = DefinitionRoot.TaskShopDefinitionGroup.Get(ShopId);
+					internalLinkedShopDefinition = Manager.Inherences.Get(ShopId);
 				}
 
 				return internalLinkedShopDefinition;

@@ -104,7 +104,7 @@ namespace Life.Model
 				if (this.internalTestResourceList == null)
 				{
 					this.internalTestResourceList = new ItemCollection<ResourceItem>(this);
-					this.internalTestResourceList.InternalSetIds(this.internalTestResourceListIds);
+					this.internalTestResourceList.SetIdList(this.internalTestResourceListIds);
 				}
 				return this.internalTestResourceList;
 			}
@@ -119,7 +119,7 @@ namespace Life.Model
 		{
 			get
 			{
-				this.internalTestResourceListIds = this.TestResourceList.InternalGetIds();
+				this.internalTestResourceListIds = this.TestResourceList.GetIdList();
 				if (this.internalTestResourceListIds.Length == 0)
 				{
 					return null;
@@ -140,7 +140,7 @@ namespace Life.Model
 		{
 			get
 			{
-				if (0u < this.InternalTestResourceId && base.B().C().IsValidId(this.InternalTestResourceId))
+				if (0u < this.InternalTestResourceId && base.B().C().Contains(this.InternalTestResourceId))
 				{
 					return base.B().C()[this.InternalTestResourceId];
 				}
@@ -150,7 +150,7 @@ namespace Life.Model
 			// of a named property.
 			set
 			{
-				this.InternalTestResourceId = ((null != value) ? value.InternalId : 0u);
+				this.InternalTestResourceId = ((null != value) ? value.Id : 0u);
 				if (base.B() != null)
 				{
 					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.None, null);
@@ -239,7 +239,7 @@ namespace Life.Model
 						this.internalTestDescriptorListListCollection = new ValueCollection<string>(this, this.internalTestDescriptorListListValues);
 					}
 				}
-				return this.internalTestDescriptorListListCollection.InternalGetList(new List<string>
+				return this.internalTestDescriptorListListCollection.MovedToIfChanged(new List<string>
 				{
 					string.Empty
 				});

@@ -115,7 +115,7 @@ namespace Life.Model
         {
             if (this.T().Count == 1)
             {
-                TileObjectItem upgradeFrom = this.T().A();
+                TileObjectItem upgradeFrom = this.T().First;
                 return upgradeFrom.F();
             }
             return null;
@@ -256,7 +256,7 @@ namespace Life.Model
             zones.Any<PlayfieldZoneDefinition>(zone => !(((int) zone.a().B() < (overridePosX - (int) (this.F().BS - 1u))) || ((int) zone.a().A() > overridePosX) || ((int) zone.a().a() > (overridePosZ + (int) (this.F().BT - 1u))) || ((int) zone.a().b() < overridePosZ)));
 
         public bool A(PlayfieldZoneItem zoneItem) => 
-            this.IntersectsAnyZone(new PlayfieldZoneDefinition[] { zoneItem.C() }, this.h(), this.i());
+            this.IntersectsAnyZone(new PlayfieldZoneDefinition[] { zoneItem.CastedDefinition }, this.h(), this.i());
 
         public bool A(PlayfieldItem playfield) => 
             this.A(playfield, this.h(), this.i());
@@ -294,13 +294,13 @@ namespace Life.Model
         /// </summary>
         public bool B(PlayfieldItem playfield, int overridePosX, int overridePosZ)
         {
-            IEnumerable<TileObjectItem> enumerable = playfield.D().B<TileObjectItem>();
+            IEnumerable<TileObjectItem> enumerable = playfield.D().OfType<TileObjectItem>();
             return (this.A(enumerable, overridePosX, overridePosZ) && this.A(playfield, overridePosX, overridePosZ));
         }
 
         public bool b(PlayfieldItem playfield, int overridePosX, int overridePosZ)
         {
-            IEnumerable<TileObjectItem> enumerable = playfield.D().B<TileObjectItem>();
+            IEnumerable<TileObjectItem> enumerable = playfield.D().OfType<TileObjectItem>();
             return (this.A(enumerable, overridePosX, overridePosZ) && this.a(playfield, overridePosX, overridePosZ));
         }
 
@@ -688,7 +688,7 @@ namespace Life.Model
             if (null == this.internalUpgradeFromItems)
             {
                 this.internalUpgradeFromItems = new ItemCollection<TileObjectItem>(this);
-                this.internalUpgradeFromItems.A(this.internalUpgradeFromItemsIds);
+                this.internalUpgradeFromItems.SetIdList(this.internalUpgradeFromItemsIds);
             }
             return this.internalUpgradeFromItems;
         }
@@ -702,7 +702,7 @@ namespace Life.Model
         {
             get
             {
-                this.internalUpgradeFromItemsIds = this.T().a();
+                this.internalUpgradeFromItemsIds = this.T().GetIdList();
                 return ((this.internalUpgradeFromItemsIds.Length != 0) ? this.internalUpgradeFromItemsIds : null);
             }
             set => 

@@ -214,7 +214,7 @@ namespace Life.Controller.Behaviour
 
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
-                return a.HasEvent<PlayfieldStartProductionEvent>();
+                return a.C<PlayfieldStartProductionEvent>();
             }
         }
 
@@ -334,7 +334,7 @@ namespace Life.Controller.Behaviour
 
             private static bool Check(TileObjectBehaviourContext a)
             {
-                return a.HasEvent<BoostEvent>();
+                return a.C<BoostEvent>();
             }
 
             /// <summary>
@@ -346,7 +346,7 @@ namespace Life.Controller.Behaviour
             private static void Execute(TileObjectBehaviourContext a)
             {
                 var boostedProductionDuration = a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().ProductionDuration *
-                                                (a.GetEvent() as BoostEvent).BoostFactor;
+                                                a.GetEvent<BoostEvent>().BoostFactor;
 
                 a.GetItem<HarvestBuildingItem>().SetProductionEndTime(
                     Math.Max(new DateTime(a.GetItem<HarvestBuildingItem>().GetProductionEndTime()).AddSeconds(boostedProductionDuration * -1).Ticks, 
@@ -578,7 +578,7 @@ namespace Life.Controller.Behaviour
 
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
-                return a.HasEvent<BoostEvent>();
+                return a.C<BoostEvent>();
             }
 
             private static void DecorateSuccess(TileObjectBehaviourContext a)
@@ -586,7 +586,7 @@ namespace Life.Controller.Behaviour
                 // Uses the same clamped shortening as the production boost, so a boosted repair
                 // never ends before now.
                 var boostedRepairDuration = a.GetItem<HarvestBuildingItem>().GetBehaviour().RepairDuration *
-                                            (a.GetEvent() as BoostEvent).BoostFactor;
+                                            a.GetEvent<BoostEvent>().BoostFactor;
 
                 a.GetItem<HarvestBuildingItem>().SetRepairTime(
                     System.Math.Max(new DateTime(a.GetItem<HarvestBuildingItem>().GetRepairTime()).AddSeconds(boostedRepairDuration * -1).Ticks,

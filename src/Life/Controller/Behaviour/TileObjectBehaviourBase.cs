@@ -116,7 +116,7 @@ namespace Life.Controller.Behaviour
         // Construction counts as finished once the current time ticks reach the stored finish
         // ticks; equality counts as finished, so a boost that clamps the finish to now completes
         // on the same tick.
-        return context.A() >= context.a().j();
+        return context.GetUnixTimeStamp() >= context.a().j();
       }
     }
 
@@ -147,7 +147,7 @@ namespace Life.Controller.Behaviour
         // Context.A() gives the current time in DateTime ticks. The finish time is now plus Bt
         // seconds, stored as ticks, and a non-zero value marks the object as under construction
         // for IsConstructingChoice.
-        DateTime dateTime = new DateTime(context.A());
+        DateTime dateTime = new DateTime(context.GetUnixTimeStamp());
         DateTime delayedClaimingTime =dateTime.AddSeconds((double) context.a().F().Bt);
         context.a().b(delayedClaimingTime.Ticks);
         // With an empty T() collection, only the finish time is set and nothing is copied from the
@@ -198,7 +198,7 @@ namespace Life.Controller.Behaviour
         long finishTime = dateTime.AddSeconds((double)(reduction * -1f)).Ticks;
         // The new finish time is never set earlier than the current time, so repeated boosts
         // cannot push it into the past. The finish check then sees it as done at once.
-        context.a().b(Math.Max(finishTime, context.A()));
+        context.a().b(Math.Max(finishTime, context.GetUnixTimeStamp()));
         TileObjectItem item = context.a();
         // Counts the boosts applied to this construction. The counter goes up even when the clamp
         // left the finish time where it was.
@@ -277,7 +277,7 @@ namespace Life.Controller.Behaviour
           }
           // The stamp is written even when there are no rewards to pay, so the check above does
           // not run again.
-          context.a().d(context.A());
+          context.a().d(context.GetUnixTimeStamp());
         }
       }
     }
@@ -328,7 +328,7 @@ namespace Life.Controller.Behaviour
             IController controller2 = controller1;
             controller2.SendNotification((IControllerNotification) rewardsNotification);
           }
-          context.a().c(context.A());
+          context.a().c(context.GetUnixTimeStamp());
         }
       }
     }
@@ -403,7 +403,7 @@ namespace Life.Controller.Behaviour
       private static bool IsDestructFinished(TileObjectBehaviourContext context)
       {
         // Equality counts as finished, as with construction.
-        return context.A() >= context.a().p();
+        return context.GetUnixTimeStamp() >= context.a().p();
       }
     }
 
@@ -431,7 +431,7 @@ namespace Life.Controller.Behaviour
 
       private static void Execute(TileObjectBehaviourContext context)
       {
-        DateTime dateTime = new DateTime(context.A());
+        DateTime dateTime = new DateTime(context.GetUnixTimeStamp());
         DateTime destructDate = dateTime.AddSeconds((double) context.a().F().BX);
         context.a().h(destructDate.Ticks);
       }
@@ -456,7 +456,7 @@ namespace Life.Controller.Behaviour
         float reduction = context.a().F().BX * (context.b() as BoostEvent).BoostFactor;
         DateTime dateTime = new DateTime(context.a().p());
         long finishTime = dateTime.AddSeconds((double)(reduction * -1f)).Ticks;
-        context.a().h(Math.Max(finishTime, context.A()));
+        context.a().h(Math.Max(finishTime, context.GetUnixTimeStamp()));
         TileObjectItem item = context.a();
         item.d(item.v() + 1u);
       }
@@ -519,7 +519,7 @@ namespace Life.Controller.Behaviour
             IController controller2 = controller1;
             controller2.SendNotification((IControllerNotification) rewardsNotification);
           }
-          context.a().f(context.A());
+          context.a().f(context.GetUnixTimeStamp());
         }
       }
     }
@@ -553,7 +553,7 @@ namespace Life.Controller.Behaviour
             IController controller2 = controller1;
             controller2.SendNotification((IControllerNotification) rewardsNotification);
           }
-          context.a().e(context.A());
+          context.a().e(context.GetUnixTimeStamp());
         }
       }
     }
@@ -587,7 +587,7 @@ namespace Life.Controller.Behaviour
 
       private static bool IsItemArchived(TileObjectBehaviourContext context)
       {
-        return context.a().b();
+        return ((RootItem) context.a()).b();
       }
     }
 
@@ -893,7 +893,7 @@ namespace Life.Controller.Behaviour
           // it stops if either is missing.
           if (0 >= filter.context.a().T().Count)
             return;
-          OfferDefinition offerDefinition1 = Enumerable.FirstOrDefault<OfferDefinition>((IEnumerable<OfferDefinition>) ((DefinitionGroupCollection<OfferDefinition>) filter.context.a().F().B().G()).A(Life.Model.Family.OfferConstruct), new Func<OfferDefinition, bool>(filter.ContainsDefinition));
+          OfferDefinition offerDefinition1 = Enumerable.FirstOrDefault<OfferDefinition>((IEnumerable<OfferDefinition>) ((DefinitionGroupCollection<OfferDefinition>) filter.context.a().F().B().G()).GetByFamily(Life.Model.Family.OfferConstruct), new Func<OfferDefinition, bool>(filter.ContainsDefinition));
           if ((EntityDefinitionBase) null == (EntityDefinitionBase) offerDefinition1)
             return;
           TileObjectBehaviourBase.DowngradeBehaviourAction.DowngradeHandler.ReplaceHandler replace = new TileObjectBehaviourBase.DowngradeBehaviourAction.DowngradeHandler.ReplaceHandler();
@@ -931,7 +931,7 @@ namespace Life.Controller.Behaviour
 
           internal bool ContainsItem(PlayfieldItem item)
           {
-            return item.A((RootItem) this.filter.context.a());
+            return item.Contains((RootItem) this.filter.context.a());
           }
 
           internal void Execute(OfferItem offerItem)

@@ -26,28 +26,48 @@ namespace Life.Controller.Behaviour
 		/// <summary>
 		/// 得到Tile対象。
 		/// </summary>
-		internal TileObjectItem TileObjectItem
+		internal TileObjectItem a()
 		{
-			get { return this.tileObjectItem; }
-			set { this.tileObjectItem = value; }
+			return this.tileObjectItem;
+		}
+
+		internal void A(TileObjectItem value)
+		{
+			this.tileObjectItem = value;
 		}
 
 		/// <summary>
 		/// 得到烏満対象。
 		/// </summary>
-		internal HarvestBuildingItem HarvestBuildingItem
+		internal T GetItem<T>() where T : TileObjectItem
 		{
-			get { return this.harvestBuildingItem; }
-			set { this.harvestBuildingItem = value; }
+			return this.harvestBuildingItem as T;
+		}
+
+		internal void A(HarvestBuildingItem value)
+		{
+			this.harvestBuildingItem = value;
 		}
 
 		/// <summary>
 		/// 得到昀逹行事嶄。
 		/// </summary>
-		internal IBehaviourTreeEvent ActiveBehaviourTreeEvent
+		internal IBehaviourTreeEvent b()
 		{
-			get { return this.activeBehaviourTreeEvent; }
-			set { this.activeBehaviourTreeEvent = value; }
+			return this.activeBehaviourTreeEvent;
+		}
+
+		internal void A(IBehaviourTreeEvent value)
+		{
+			this.activeBehaviourTreeEvent = value;
+		}
+
+		/// <summary>
+		/// The current time in ticks of the item manager that holds the tile object.
+		/// </summary>
+		internal long GetUnixTimeStamp()
+		{
+			return ((Life.Model.Data.EntityItemBase)this.tileObjectItem).B().a();
 		}
 
 		/// <summary>
@@ -55,30 +75,30 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		public long Id
 		{
-			// Throws if TileObjectItem has not been set, so assign
-			// TileObjectItem before reading Id.
-			get { return this.TileObjectItem.Id; }
+			// Throws if the tile object has not been set, so call
+			// A(TileObjectItem) before reading Id.
+			get { return this.tileObjectItem.Id; }
 		}
 
 		/// <summary>
 		/// 診断該Tileの種別否為参数T命令。
 		/// </summary>
 		/// <returns>該Tileの種別和。</returns>
-		internal bool IsTypeFor<T>() where T : IBehaviourTreeEvent
+		internal bool C<T>() where T : IBehaviourTreeEvent
 		{
 			// Returns false when no event is active, rather than throwing.
-			return null != this.ActiveBehaviourTreeEvent && this.ActiveBehaviourTreeEvent.IsTypeOf<T>();
+			return null != this.activeBehaviourTreeEvent && this.activeBehaviourTreeEvent.IsTypeOf<T>();
 		}
 
 		/// <summary>
 		/// 得到当前的命令。範型得。
 		/// </summary>
 		/// <returns>当前的命令。</returns>
-		internal T GetBehaviourTreeEvent<T>() where T : class, IBehaviourTreeEvent
+		internal T GetEvent<T>() where T : class, IBehaviourTreeEvent
 		{
 			// Returns null both when no event is active and when the active event is not of type
 			// T, so callers cannot tell these two cases apart.
-			return this.ActiveBehaviourTreeEvent as T;
+			return this.activeBehaviourTreeEvent as T;
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace Life.Controller.Commands
 			public void OnBegin(SocialModule socialModule, ISocialNetworkImplementor implementor)
 			{
 				module = socialModule;
-				implementor.RequestProfile(new Action<SocialResult, ISocialProfile>(OnFinished), Notification.NetworkId, Notification.PictureDimension);
+				implementor.Request(new Action<SocialResult, ISocialProfile>(OnFinished), Notification.NetworkId, Notification.PictureDimension);
 			}
 
 			/// <summary>
@@ -73,7 +73,7 @@ namespace Life.Controller.Commands
 			/// </summary>
 			public bool ShouldProgressEnqueue(ISocialNetworkImplementor implementor)
 			{
-				return implementor.IsLogin;
+				return implementor.LoggedIn;
 			}
 		}
 	}

@@ -64,7 +64,7 @@ namespace Life.Controller.Module
             {
                 throw new ArgumentNullException("definition");
             }
-            return this.offerProxy.Create(definition, new Action<OfferItem>(this.UpdateResourceRequirement), new Action<OfferItem>(this.UpdateCharges), count, share, owner, limitOffset, tradeIns);
+            return this.offerProxy.A(definition, new Action<OfferItem>(this.UpdateResourceRequirement), new Action<OfferItem>(this.UpdateCharges), count, share, owner, limitOffset, tradeIns);
         }
 
         internal ICollection<OfferItem> Create(ICollection<OfferDefinition> definitions, object owner, short limitOffset, RootItem[] tradeIns = null)
@@ -73,7 +73,7 @@ namespace Life.Controller.Module
             {
                 throw new ArgumentNullException("definitions");
             }
-            return this.offerProxy.Create(definitions, new Action<OfferItem>(this.UpdateResourceRequirement), new Action<OfferItem>(this.UpdateCharges), owner, limitOffset, tradeIns);
+            return this.offerProxy.A(definitions, new Action<OfferItem>(this.UpdateResourceRequirement), new Action<OfferItem>(this.UpdateCharges), owner, limitOffset, tradeIns);
         }
 
         /// <summary>
@@ -88,17 +88,17 @@ namespace Life.Controller.Module
             }
             if (count.HasValue)
             {
-                offerItem.Count = count.Value;
+                offerItem.A(count.Value);
             }
             if (share.HasValue)
             {
-                offerItem.Share = share.Value;
+                offerItem.A(share.Value);
             }
             this.UpdateResourceRequirement(offerItem);
             this.UpdateCharges(offerItem);
             if (notificationPerProxy)
             {
-                this.offerProxy.Update(offerItem, owner);
+                this.offerProxy.A(offerItem, owner);
             }
         }
 
@@ -115,34 +115,34 @@ namespace Life.Controller.Module
                 throw new ArgumentNullException("offerItem");
             }
             // A booked offer cannot run twice, which would charge the player again.
-            if (offerItem.State == OfferState.Booked)
+            if (offerItem.B() == OfferState.Booked)
             {
                 throw new ArgumentException("You tried to execute a booked offer again! Anything wrong?");
             }
             // Purchased offers skip re-evaluation so their Purchased state is not overwritten by a
             // fresh check.
-            if (offerItem.State != OfferState.Purchased)
+            if (offerItem.B() != OfferState.Purchased)
             {
-                this.UpdateOfferItem(offerItem, new ushort?(offerItem.Count), new float?(offerItem.Share), owner, false);
+                this.UpdateOfferItem(offerItem, new ushort?(offerItem.C()), new float?(offerItem.c()), owner, false);
             }
             List<RootItem> bookedItems2 = new List<RootItem>();
             // Any state other than OK or Purchased is a refusal: nothing is charged and the proxy
             // is told with no booked item.
-            if ((offerItem.State != OfferState.OK) && (offerItem.State != OfferState.Purchased))
+            if ((offerItem.B() != OfferState.OK) && (offerItem.B() != OfferState.Purchased))
             {
-                this.offerProxy.Executed(offerItem, owner);
+                this.offerProxy.A(offerItem, null, 0, owner);
             }
             else
             {
-                this.mvc.GetController().SendNotification(new PlayerChargesDebitNotification { ChargeDefinitions = offerItem.Definition.ChargeDefinitions, Count = offerItem.Count, Share = offerItem.Share });
+                this.mvc.GetController().SendNotification(new PlayerChargesDebitNotification { ChargeDefinitions = offerItem.e().d(), Count = offerItem.C(), Share = offerItem.c() });
                 try
                 {
-                    if (null != offerItem.Definition.BookingPrototypeDefinition)
+                    if (null != offerItem.e().B())
                     {
                         IController controller = this.mvc.GetController();
                         PlayerBookNotification localNotification = new PlayerBookNotification {
-                            Amount = offerItem.Definition.BookingPrototypeAmount,
-                            DefinitionId = offerItem.Definition.BookingPrototypeDefinition.DefinitionId
+                            Amount = offerItem.e().bA,
+                            DefinitionId = offerItem.e().B().X
                         };
                         if (action == null)
                         {
@@ -152,8 +152,8 @@ namespace Life.Controller.Module
                                 if (0 < i.Count)
                                 {
                                     bookedItems2.AddRange(i);
-                                    bookedItems2.Where<RootItem>(r => !r.IsResource()).ForEach<RootItem>(delegate (RootItem b) {
-                                        this.mvc.GetController().SendNotification(new PlayerChargesBailmentNotification { ChargeDefinitions = offerItem.Definition.ChargeDefinitions, Share = offerItem.Share, LinkedItem = b });
+                                    bookedItems2.Where<RootItem>(r => !(r is ResourceItem)).ForEach<RootItem>(delegate (RootItem b) {
+                                        this.mvc.GetController().SendNotification(new PlayerChargesBailmentNotification { ChargeDefinitions = offerItem.e().d(), Share = offerItem.c(), LinkedItem = b });
                                     });
                                 }
                             };
@@ -161,40 +161,40 @@ namespace Life.Controller.Module
                         localNotification.Callback = action;
                         controller.SendNotification(localNotification);
                     }
-                    if (0 < offerItem.Definition.BookingRewards.Count)
+                    if (0 < offerItem.e().G().Count)
                     {
                         // Reward factor is Count times Share, e.g. 3 units at share 0.5 gives
                         // factor 1.5.
-                        this.mvc.GetController().SendNotification(new PlayerRewardsNotification { RewardDefinitions = offerItem.Definition.BookingRewards, Factor = offerItem.Count * offerItem.Share, Silent = true, ParentItem = owner as RootItem });
+                        this.mvc.GetController().SendNotification(new PlayerRewardsNotification { RewardDefinitions = offerItem.e().G(), Factor = offerItem.C() * offerItem.c(), Silent = true, ParentItem = owner as RootItem });
                     }
-                    if (0 < offerItem.Definition.UpfrontRewards.Count)
+                    if (0 < offerItem.e().H().Count)
                     {
-                        this.mvc.GetController().SendNotification(new PlayerRewardsNotification { RewardDefinitions = offerItem.Definition.UpfrontRewards, Factor = offerItem.Count * offerItem.Share, RewardType = RewardDefinition.RewardType.Upfront, Silent = true, ParentItem = owner as RootItem });
+                        this.mvc.GetController().SendNotification(new PlayerRewardsNotification { RewardDefinitions = offerItem.e().H(), Factor = offerItem.C() * offerItem.c(), RewardType = RewardDefinition.RewardType.Upfront, Silent = true, ParentItem = owner as RootItem });
                     }
-                    offerItem.State = OfferState.Booked;
+                    offerItem.A(OfferState.Booked);
                 }
                 catch (PlayerModuleException)
                 {
                     // Refund mirrors the debit with identical definitions, count and share.
-                    this.mvc.GetController().SendNotification(new PlayerChargesRefundNotification { ChargeDefinitions = offerItem.Definition.ChargeDefinitions, Count = offerItem.Count, Share = offerItem.Share });
+                    this.mvc.GetController().SendNotification(new PlayerChargesRefundNotification { ChargeDefinitions = offerItem.e().d(), Count = offerItem.C(), Share = offerItem.c() });
                     throw;
                 }
                 // The proxy is always notified at least once, with index 0 and no item when
                 // nothing was booked.
                 if (bookedItems2.Count == 0)
                 {
-                    this.offerProxy.Executed(offerItem, null, 0, owner);
+                    this.offerProxy.A(offerItem, null, 0, owner);
                 }
                 else
                 {
                     for (int i = 0; i < bookedItems2.Count; i++)
                     {
-                        this.offerProxy.Executed(offerItem, bookedItems2[i], i, owner);
+                        this.offerProxy.A(offerItem, bookedItems2[i], i, owner);
                     }
                 }
             }
             bookedItems = bookedItems2;
-            return (OfferState.Booked == offerItem.State);
+            return (OfferState.Booked == offerItem.B());
         }
 
         /// <summary>
@@ -205,27 +205,27 @@ namespace Life.Controller.Module
         {
             // Skipped when there is no required resource or no item manager; RequirementMiss then
             // keeps its previous value.
-            if (((null == offerItem.Definition.RequiredResourceDefinition) || (this.UserProxy.ItemManager == null)) ? false : true)
+            if (((null == offerItem.e().B()) || (this.UserProxy.ItemManager == null)) ? false : true)
             {
                 long num = 0L;
-                ResourceDefinition requiredResourceDefinition = offerItem.Definition.RequiredResourceDefinition as ResourceDefinition;
+                ResourceDefinition requiredResourceDefinition = offerItem.e().B() as ResourceDefinition;
                 if (null != requiredResourceDefinition)
                 {
-                    if (requiredResourceDefinition.IsCountable())
+                    if (requiredResourceDefinition.HasMaximumStockLimit())
                     {
-                        num = requiredResourceDefinition.Count.Value;
+                        num = requiredResourceDefinition.GetMaximumStockLimit();
                     }
                 }
                 else
                 {
-                    num = offerItem.Definition.RequiredResourceDefinition.Universe;
+                    num = offerItem.e().B().Limit;
                 }
                 // A limit of 0, including a non-countable resource, means no limit.
                 if (num != 0L)
                 {
-                    uint requestedCount = offerItem.RequestedCount;
-                    long num3 = this.offerProxy.CountOffered(offerItem, this.UserProxy.ItemManager);
-                    offerItem.RequirementMiss = Math.Max((long)0L, (long)((num3 + requestedCount) - num));
+                    uint requestedCount = offerItem.E();
+                    long num3 = this.offerProxy.A(offerItem, this.UserProxy.ItemManager);
+                    offerItem.A(Math.Max((long)0L, (long)((num3 + requestedCount) - num));
                 }
             }
         }
@@ -237,25 +237,25 @@ namespace Life.Controller.Module
         private void UpdateCharges(OfferItem offerItem)
         {
             ItemManager itemManager = this.UserProxy.ItemManager;
-            ICollection<ChargeDefinition.ChargeInvoice> invoices = ChargeDefinition.Create(offerItem, itemManager);
+            ICollection<ChargeDefinition.ChargeInvoice> invoices = ChargeDefinition.Invoice(offerItem, itemManager);
             if (0 < invoices.Count)
             {
-                if (offerItem.TradeIns != null)
+                if (offerItem.b() != null)
                 {
-                    for (int i = 0; i < offerItem.TradeIns.Length; i++)
+                    for (int i = 0; i < offerItem.b().Length; i++)
                     {
-                        using (var enumerator = itemManager.Charges.RetrieveLinked(offerItem.TradeIns[i]).GetEnumerator())
+                        using (var enumerator = itemManager.E().GetOneTimeChargeItems(offerItem.b()[i]).GetEnumerator())
                         {
                             while (enumerator.MoveNext())
                             {
                                 var bailment = enumerator.Current;
 
-                                ChargeDefinition.ChargeInvoice invoice = invoices.FirstOrDefault<ChargeDefinition.ChargeInvoice>(c => c.Definition.DefinitionId == bailment.DefinitionId);
+                                ChargeDefinition.ChargeInvoice invoice = invoices.FirstOrDefault<ChargeDefinition.ChargeInvoice>(c => c.ChargeDefinition.X == bailment.d());
                                 if (invoice != null)
                                 {
                                     // Example: fee 100 with 30 bailed on a trade-in leaves 70 to
                                     // pay; 0 or less drops the invoice.
-                                    invoice.TotalFeeAmount -= bailment.Amount;
+                                    invoice.TotalFeeAmount -= bailment.c();
                                 }
                             }
                         }
@@ -265,7 +265,7 @@ namespace Life.Controller.Module
                 // its previous value.
                 offerItem.Invoices = invoices.Where<ChargeDefinition.ChargeInvoice>(CheckSufficientBalance);
             }
-            offerItem.State = this.RetrieveState(offerItem);
+            offerItem.A(this.RetrieveState(offerItem));
         }
 
         /// <summary>
@@ -275,8 +275,8 @@ namespace Life.Controller.Module
         private OfferState RetrieveState(OfferItem offerItem)
         {
             OfferState unknown = OfferState.Unknown;
-            OfferDefinition definition = offerItem.Definition;
-            ushort count = offerItem.Count;
+            OfferDefinition definition = offerItem.e();
+            ushort count = offerItem.C();
             int amount = Common.Math.MathFunctions.Clamp((float)count);
             if ((0 < count) && (null != definition))
             {
@@ -284,11 +284,11 @@ namespace Life.Controller.Module
                 {
                     unknown = OfferState.NoRequirements;
                 }
-                else if (!this.CheckRequirements(definition.RequiredResourceDefinition))
+                else if (!this.CheckRequirements(definition.B()))
                 {
                     unknown = OfferState.NoOfferedRequirements;
                 }
-                else if (this.ReachedOfferLimit(definition, amount, offerItem.LimitOffset))
+                else if (this.ReachedOfferLimit(definition, amount, offerItem.D()))
                 {
                     unknown = OfferState.LimitExceeded;
                 }
@@ -300,7 +300,7 @@ namespace Life.Controller.Module
                 {
                     unknown = OfferState.NoRepositorySpace;
                 }
-                else if (!string.IsNullOrEmpty(definition.ConfirmationMessage))
+                else if (!string.IsNullOrEmpty(definition.PaymentIdentifier))
                 {
                     unknown = OfferState.RequiresPayment;
                 }
@@ -328,17 +328,17 @@ namespace Life.Controller.Module
         }
 
         /// <summary>
-        /// Limit amount is count times OfferLimitPart plus limitOffset; e.g. 2 times 3 plus -1 is
+        /// Limit amount is count times the offered amount plus limitOffset; e.g. 2 times 3 plus -1 is
         /// 5. A result of 0 or less never counts as reached.
         /// </summary>
         private bool ReachedOfferLimit(OfferDefinition offerDefinition, int countNum, short limitOffset)
         {
-            int num = (countNum * offerDefinition.OfferLimitPart) + limitOffset;
+            int num = (countNum * (int) offerDefinition.bA) + limitOffset;
             if (0 >= num)
             {
                 return false;
             }
-            return ((null != offerDefinition.RequiredResourceDefinition) && offerDefinition.RequiredResourceDefinition.IsLimitReached(this.UserProxy.ItemManager, num));
+            return ((null != offerDefinition.B()) && offerDefinition.B().ExceedsLimit(this.UserProxy.ItemManager, num));
         }
 
         /// <summary>
@@ -346,13 +346,13 @@ namespace Life.Controller.Module
         /// </summary>
         private bool CheckRequirements(RootDefinition requirements)
         {
-            bool flag = (null == requirements) || requirements.IsReachable(this.UserProxy.ItemManager, new Family[0]);
+            bool flag = (null == requirements) || requirements.A(this.UserProxy.ItemManager, new Family[0]);
             return flag;
         }
 
         private static bool IsPayable(ChargeDefinition.ChargeInvoice invoice)
         {
-            return invoice.IsPayable();
+            return invoice.Underflow;
         }
     }
 }

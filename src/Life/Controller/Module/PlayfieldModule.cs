@@ -181,7 +181,7 @@ namespace Life.Controller.Module
           }
 
           // The revision is raised once per successful move, before the proxy records it.
-          tileObjectItem.SetRevision (tileObjectItem.Revision + 1);
+          tileObjectItem.b ((uint) (tileObjectItem.r () + 1));
           PlayfieldProxy.A (p_Playfield, tileObjectItem, replaceItem, repositoryItem, p_PrevTileX, p_PrevTileZ, p_PrevRotation);
  
         } else
@@ -247,12 +247,12 @@ namespace Life.Controller.Module
                   this.TileObjectRemove (replaceTileObject);
 
                   // On an upgrade, the old object and the new item are linked both ways: the new
-                  // item contains the old one, and the old one lists the new item as a widget. A
+                  // item lists the old one as upgraded from, and the old one lists the new item as its upgrade. A
                   // downgrade leaves no such link.
                   if (!isDowngrade)
               {
-                tileObjectItem.Container.Add (replaceTileObject);
-                replaceTileObject.Widgets.Add (tileObjectItem);
+                tileObjectItem.T ().Add (replaceTileObject);
+                replaceTileObject.B ().Add (tileObjectItem);
               }
 
                   // Create the new TileObject from the Offer as on TileObject.Placing
@@ -304,7 +304,7 @@ namespace Life.Controller.Module
 
       // Only widgets whose Owner is this object are debited. ToList takes a snapshot before
       // debiting starts, so the debits cannot change the collection while it is being walked.
-      foreach (WidgetItem widget in tileObjectItem.Widgets.All.Where (x => x.Owner == tileObjectItem.Id).ToList ())
+      foreach (WidgetItem widget in ((Life.Model.Data.EntityItemBase) tileObjectItem).B ().n ().Where (x => x.WidgetOwnerItemId == tileObjectItem.Id).ToList ())
       {
         this.mvc.GetController().SendNotification (new PlayerDebitSingleNotification {
           ItemId = widget.Id,
@@ -347,7 +347,7 @@ namespace Life.Controller.Module
       {
         foreach (var playfield in UserProxy.ItemManager.g ())
         {
-          foreach (var item in playfield.Items)
+          foreach (var item in playfield.EnumerateStock ())
           {
             var tileObjectItem = item as TileObjectItem;
             if (null != tileObjectItem)
@@ -378,7 +378,7 @@ namespace Life.Controller.Module
       {
         // The offer definition must appear in one of the parent's OfferProduce lists, or an
         // InvalidOperationException is thrown.
-        if (!parentHarvestBuildingItem.Offers [Family.OfferProduce].Values.Any (x => x.Contains (offerItem.Definition)))
+        if (!parentHarvestBuildingItem.A (Family.OfferProduce).Values.Any (x => x.Contains (offerItem.e ())))
         {
           throw new InvalidOperationException (Locale.PLAYFIELD_BUILDINGOFFERITEM_WRONG_DEFINTION);
         }
@@ -423,7 +423,7 @@ namespace Life.Controller.Module
           {
             foreach (var item in items.Where (x => x is WidgetItem))
             {
-              ((item as WidgetItem)).Owner = parentTileObjectItem.Id;
+              ((item as WidgetItem)).WidgetOwnerItemId = parentTileObjectItem.Id;
             }
           }
         }

@@ -29,6 +29,8 @@ namespace Life.Model.Data
         [Common.Serialization.Property("d", Required = Common.Serialization.Required.Always)]
         public uint aO { get; internal set; }
 
+        internal uint DefinitionId { get { return aO; } set { aO = value; } }
+
         #endregion
 
         public ItemManager Manager { get; protected set; }

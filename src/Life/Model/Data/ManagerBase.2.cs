@@ -19,6 +19,12 @@ namespace Life.Model.Data
             _groups.Add(GroupNameAttribute.A(group.GetType()), group);
             Register(group);
         }
+        internal T0 Get(string name)
+        {
+            T0 group;
+            _groups.TryGetValue(name, out group);
+            return group;
+        }
         internal IEnumerable<T0> A()
         {
             // Returns the live value collection of the dictionary; adding a group while a caller

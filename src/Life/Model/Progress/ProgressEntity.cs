@@ -27,16 +27,18 @@ namespace Life.Model.Progress
             this.slot = slot;
         }
 
+        internal bool IsEmpty { get { return null == this.slot.DataStream || 0L == this.slot.DataStream.Length; } }
+
         internal ProgressMeta Meta
         {
-            get { return this.slot.GetMeta(); }
+            get { return this.slot.Meta; }
         }
         /// <summary>
         /// Returns the player's progress Preferences hashtable
         /// </summary>
         internal IList<ProgressPreferenceItem> Preferences
         {
-            get { return this.slot.GetPreferences(); }
+            get { return this.slot.Preferences; }
         }
 
         /// <summary>
@@ -45,7 +47,7 @@ namespace Life.Model.Progress
         /// <returns></returns>
         internal ProgressSerializationType GetSerializationType()
         {
-            return this.slot.GetMeta().SerializationType;
+            return this.slot.Meta.SerializationType;
         }
 
         /// <summary>
@@ -55,8 +57,8 @@ namespace Life.Model.Progress
         {
             // Rewinds the shared slot stream so every reader starts at byte zero; readers must not
             // rely on an earlier position.
-            this.slot.GetStreamContent().Position = 0;
-            return this.slot.GetStreamContent();
+            this.slot.DataStream.Position = 0;
+            return this.slot.DataStream;
         }
 
         /// <summary>
@@ -67,19 +69,19 @@ namespace Life.Model.Progress
         {
             // True when either the id is zero or the hash is missing, so an entity with no hash
             // counts as valid without any check.
-            return this.slot.GetMeta().Id == 0
-                || String.IsNullOrEmpty(this.slot.GetMeta().ContentHash);
+            return this.slot.Meta.Id == 0
+                || String.IsNullOrEmpty(this.slot.Meta.ContentHash);
         }
 
         internal bool UpdateIsValid()
         {
             // Recomputes the hash over the slot bytes and compares it with the stored hash.
-            return HashHelper.ValidateSum(this.slot.GetBytes(), this.slot.GetMeta().ContentHash);
+            return HashHelper.ValidateSum(this.slot.DataStream.ToByteArray(), this.slot.Meta.ContentHash);
         }
 
         public override string ToString()
         {
-            return string.Format(@"ProgressEntity value:[{0}] ticks:[{1}] meta:[{2}]", this.IO, this.slot.GetName(), this.Meta);
+            return string.Format(@"ProgressEntity value:[{0}] ticks:[{1}] meta:[{2}]", this.IO, this.slot.Order, this.Meta);
         }
 
         public int CompareTo(object obj)
@@ -88,7 +90,7 @@ namespace Life.Model.Progress
             if (value != null)
             {
                 // Negated so a higher Value sorts first; non-entities compare equal to everything.
-                return (this.slot.GetMeta().Value.CompareTo(value.slot.GetMeta().Value)) * -1;
+                return (this.slot.Meta.Value.CompareTo(value.slot.Meta.Value)) * -1;
             }
             else
                 return 0;
@@ -121,10 +123,10 @@ namespace Life.Model.Progress
         public ProgressEntityList(ProgressConfig config)
         {
             this.MaxRotations = (int)config.Rotations;
-            this.versionCode = config.GetVersionCode();
+            this.versionCode = config.VersionCode;
         }
 
-        public void Load(IProgressIO ioHander, Action<ICollection<ProgressEntity>> onLoaded)
+        public void A(IProgressIO ioHander, Action<ICollection<ProgressEntity>> onLoaded)
         {
             ioHander.Load(slotsGroup =>
             {
@@ -145,7 +147,7 @@ namespace Life.Model.Progress
         /// which will be sorted according to their value, ticks and id.
         /// </summary>
         /// <param name="entities">Entities collection to use</param>
-        public void Load(ICollection<ProgressEntity> entities)
+        public void A(ICollection<ProgressEntity> entities)
         {
             if (entities.Count > 0)
             {
@@ -170,7 +172,7 @@ namespace Life.Model.Progress
         /// Generates a new <code>ProgressEntity</code> referenced by all the given handlers.
         /// </summary>
         /// <param name="stream"></param>
-        internal void Generate(Stream stream, ProgressSerializationType serializationType, long score, string owner, IList<ProgressPreferenceItem> preferences, params IProgressIO[] handlers)
+        internal void A(Stream stream, ProgressSerializationType serializationType, long score, string owner, IList<ProgressPreferenceItem> preferences, params IProgressIO[] handlers)
         {
             // The id is taken before any write, so a failed write still uses up a number.
             this.highestId++;
@@ -214,7 +216,7 @@ namespace Life.Model.Progress
             }
         }
 
-        public IEnumerator<ProgressEntity> EnumProgressEntity()
+        public IEnumerator<ProgressEntity> a()
         {
             foreach (var item in this)
             {

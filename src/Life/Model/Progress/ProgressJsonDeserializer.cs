@@ -35,7 +35,7 @@ namespace Life.Model.Progress {
                     var dictionaries = this.jsonHandler.DecodeList(serialized, null);
 
                     foreach (var dictionary in dictionaries) {
-                        var items = dictionary.A();
+                        var items = this.jsonHandler.Serialize(dictionary);
 
                         var rootObject = this.jsonHandler.Deserialize(items);
                         var root = this.jsonHandler.Deserialize(rootObject, typeof(RootItem)) as RootItem;
@@ -47,12 +47,12 @@ namespace Life.Model.Progress {
                                 var rootDef = itemManager.Definitions.a().A(root.DefinitionId);
 
                                 if (null != rootDef) {
-                                    type = itemManager.Definitions.a().A(root.DefinitionId).TypeOf();
+                                    type = itemManager.Definitions.a().A(root.DefinitionId).A();
                                 } else {
                                     continue;
                                 }
                             } else {
-                                var itemGroup = itemManager.A(new GroupId(kvp.Key));
+                                var itemGroup = itemManager.Get(kvp.Key);
 
                                 if (null != itemGroup) {
                                     type = itemGroup.ItemType;

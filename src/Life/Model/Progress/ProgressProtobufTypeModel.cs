@@ -106,7 +106,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
     // means the item belongs to the item group of groupId and takes the group's item type instead.
     if (0U < definitionId)
     {
-      RootDefinition definition = this.itemManager.Definitions.GetGlobal().Get(definitionId);
+      RootDefinition definition = this.itemManager.Definitions.Roots.Get(definitionId);
       // If the definition is unknown, the item is dropped and null is returned, not an exception.
       if ((EntityDefinitionBase) null != (EntityDefinitionBase) definition)
       {
@@ -119,7 +119,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
     }
     else
     {
-      IItemGroupCollection itemGroupCollection = ((ManagerBase<IItemGroupCollection>) this.itemManager).Get(new GroupId(this.groupId));
+      IItemGroupCollection itemGroupCollection = ((ManagerBase<IItemGroupCollection>) this.itemManager).Get(this.groupId);
       // If there is no group for groupId, the item is dropped and null is returned.
       if (itemGroupCollection != null)
       {
@@ -147,7 +147,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
     }
     // This runs only after every field is set, so the hook sees the fully loaded state together
     // with the item manager.
-    entityItemBase.OnAfterDeserialization(this.itemManager);
+    entityItemBase.A(this.itemManager);
     return (object) entityItemBase;
   }
 
@@ -617,4 +617,9 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
     public ProgressProtobufTypeModel.ReadFunction ReadFunction;
     public object DefaultValue;
   }
+}
+
+internal static class ProgressStrings
+{
+  public static string Get(this int id) => id.ToString();
 }

@@ -66,7 +66,7 @@ namespace Life.Model.Progress
                 var packages = new List<Package>();
 
                 // metaのみを走査します
-                foreach (var metaEntry in zip.H(a => a.FileName.EndsWith(config.DefaultMetaSuffix)))
+                foreach (var metaEntry in zip.Entries.Where(a => a.FileName.EndsWith(config.DefaultMetaSuffix)))
                 {
                     var signatureFileName = metaEntry.FileName.Substring(0, metaEntry.FileName.LastIndexOf('.')) + config.DefaultSignatureSuffix;
                     var prefFileName = metaEntry.FileName.Substring(0, metaEntry.FileName.LastIndexOf('.')) + config.DefaultPreferenceSuffix;
@@ -90,7 +90,7 @@ namespace Life.Model.Progress
                         using (var reader = dataEntry.OpenReader())
                         {
                             // ハッシュチェック用に
-                            StreamHelper.A(reader, memory, true);
+                            StreamHelper.Copy(reader, memory, true);
                             memory.Flush();
                             memory.Position = 0;
                         }
@@ -109,14 +109,14 @@ namespace Life.Model.Progress
                                     prefeList = json.Deserialize<List<ProgressPreferenceItem>>(prefJson, null);
                                 }
 
-                                var publicInfo = prefeList.FirstOrDefault(a => a.Z == (int) config.PublicOwnerSetting);
-                                var privateInfo = prefeList.FirstOrDefault(a => a.Z == (int) config.PrivateOwnerSetting);
+                                var publicInfo = prefeList.FirstOrDefault(a => a.Index == (int) config.PublicOwnerSetting);
+                                var privateInfo = prefeList.FirstOrDefault(a => a.Index == (int) config.PrivateOwnerSetting);
 
                                 if (publicInfo != null)
-                                    meta.PublicOwner = publicInfo.z as string;
+                                    meta.PublicOwner = publicInfo.Value as string;
 
                                 if (privateInfo != null)
-                                    meta.PrivateOwner = privateInfo.z as string;
+                                    meta.PrivateOwner = privateInfo.Value as string;
                             }
                             catch (Exception)
                             {

@@ -45,7 +45,7 @@ namespace Life.Unity.Application
 				// Keyed by asset name, so two assets with the same name throw on Add.
 				files.Add(asset.name, asset.text);
 			}
-			JsonMapper.LoadFiles(result, files);
+			JsonMapper.A(result, files);
 			return result;
 		}
 		public static I18nManager CreateI18nManager()
@@ -75,11 +75,16 @@ namespace Life.Unity.Application
 				files.Add(long.Parse(asset.name), asset.text);
 			}
 			TransactionManager manager = new TransactionManager();
-			manager.LoadFiles("Config/Transaction", files);
+			manager.Set("Config/Transaction", files);
 			return manager;
 		}
         private static long GetDefinitionName(TextAsset value) {
             return long.Parse(value.name);
         }
+	}
+
+	public class NotFoundException : Exception
+	{
+		public NotFoundException(string message) : base(message) { }
 	}
 }

@@ -15,6 +15,7 @@ public static class UnityConfig
     public const int QualityStep = 40;
     public const float ScreenWidthStep = 480f;
     public const float ScreenHeightStep = 320f;
+    public const string ASSET_BUNDLE_MANIFEST_FILE_PATH = "Local/01/";
     public static IsometricTransformation IsometricTransform { get; set; }
     public static float GetPhysicalSizeInInch()
     {

@@ -172,32 +172,32 @@ namespace Life.Unity.Application
 
 			Mvc = UnityBootstrap.CreateMvcHandler(ViewUpdateHandler);
 
-			I18nManager = UnityBootstrap.createI18nManager();
+			I18nManager = UnityBootstrap.CreateI18nManager();
 			ApplicationContext = context;
 			Version = context.GetVersion();
 
 			// A stored locale setting wins; the platform locale is used only when the setting is
 			// null or empty.
-			var locale = SettingManager.GetValue(Setting.Locale) as string;
+			var locale = SettingManager.Get(Setting.Locale) as string;
 			if (string.IsNullOrEmpty(locale))
 			{
 				locale = context.GetLocale(I18nManager.FallbackLocale);
 			}
 
 			//国际化初始化
-			I18nManager.Initialize(locales);
-			I18nManager.ChangeLocale(locale);
+			I18nManager.AddLocales(locales);
+			I18nManager.SetLocale(locale);
 			MaintainLogger.Notice("if you want change locale, " +
 					 "you can visit playerPref, key : {0}, and input : {1}",
-					 I18nManager.LocaleSettingKey, I18nManager.GetSupportedLocale());
+					 Setting.Locale, string.Join(",", I18nManager.Locales.ToArray()));
 
 			//添加图片格式化组件.
-			I18nManager.RegisterCustomFormatter(new UnityI18nIconFormatter());
+			I18nManager.AddFormatter(new UnityI18nIconFormatter());
 
-			var i18n = I18nManager.GetI18nValue();
-			i18n.Put(I18nValueKey.ApplicationLabel, context.GetApplicationLabel() ?? "unknown app label");
-			i18n.Put(I18nValueKey.VersionName, Version.Name ?? "unknown version name");
-			i18n.Put(I18nValueKey.VersionCode, Version.Code);
+			var i18n = I18nManager.Placeholders;
+			i18n.Set(I18nValueKey.ApplicationLabel, context.GetApplicationLabel() ?? "unknown app label");
+			i18n.Set(I18nValueKey.VersionName, Version.Name ?? "unknown version name");
+			i18n.Set(I18nValueKey.VersionCode, Version.Code);
 
 			// Loading runs with high background priority and an uncapped-looking frame rate; the
 			// configured rate is restored only once every brick reports loaded.
@@ -294,7 +294,7 @@ namespace Life.Unity.Application
 				}
 				else
 				{
-					SettingManager.Update();
+					SettingManager.ProcessQueue();
 					OnUpdate();
 					if (IsActive())
 					{

@@ -8,7 +8,7 @@ namespace Life.Unity.Model
     public class TileObjectBehaviourTreeEvent : IBehaviourTreeEvent
     {
         /// <summary>
-        /// Omitting the argument leaves UserArg null.
+        /// Omitting the argument leaves Data null.
         /// </summary>
         public TileObjectBehaviourTreeEvent(TileObjectBehaviourTreeEventType eventType)
             : this(eventType, null)
@@ -17,12 +17,12 @@ namespace Life.Unity.Model
 
         public TileObjectBehaviourTreeEvent(TileObjectBehaviourTreeEventType eventType, object userArg)
         {
-            this.EventType = eventType;
-            this.UserArg = userArg;
+            this.Type = eventType;
+            this.Data = userArg;
         }
         
-        public TileObjectBehaviourTreeEventType EventType { get; private set; }
+        public TileObjectBehaviourTreeEventType Type { get; private set; }
 
-        public object UserArg { get; private set; }
+        public object Data { get; private set; }
     }
 }

@@ -62,7 +62,7 @@ namespace Life.Unity.Model
 		{
             // Returns null and raises no event when the item has no representation, so removing
             // twice is harmless.
-            IDisplayObject representation = HasRepresentation(item) ? GetRepresentation(item) : null;
+            IDisplayObject representation = HasDisplayObject(item) ? GetDisplayObject(item) : null;
 
             if (null != representation)
             {
@@ -79,7 +79,7 @@ namespace Life.Unity.Model
 		/// <summary>
 		/// Determines whether this instance has view of item.
 		/// </summary>
-		public bool HasRepresentation(RootItem item)
+		public bool HasDisplayObject(RootItem item)
 		{
 			return this.itemRepresentations.ContainsKey(item);
 		}
@@ -87,9 +87,9 @@ namespace Life.Unity.Model
 		/// <summary>
 		/// Gets the representation of item.
 		/// </summary>
-        public IDisplayObject GetRepresentation(RootItem item)
+        public IDisplayObject GetDisplayObject(RootItem item)
 		{
-			// Throws KeyNotFoundException when the item is missing; check HasRepresentation first.
+			// Throws KeyNotFoundException when the item is missing; check HasDisplayObject first.
 			return this.itemRepresentations[item];
 		}
 		

@@ -99,7 +99,12 @@ namespace Life.Unity.Model
 				}
 			}
 			
-			public bool Canceled
+			public bool IsDone
+			{
+				get { return !this.executing; }
+			}
+
+			public bool IsCancelled
 			{
 				get
 				{
@@ -116,7 +121,7 @@ namespace Life.Unity.Model
 			{
 				// A cancelled job still finishes loading and fills the caches; only the completion
 				// callback is suppressed.
-				if (!this.Canceled)
+				if (!this.IsCancelled)
 				{
 					this.Executing = false;
 					this.callback(assets, this.callbackArguments);
@@ -126,7 +131,7 @@ namespace Life.Unity.Model
 			public void Cancel()
 			{
 				this.Executing = false;
-				this.Canceled = true;
+				this.IsCancelled = true;
 			}
 		}
 		

@@ -73,6 +73,14 @@ namespace Life.Unity.Model {
 			}
 		}
 
+		public void Pause()
+		{
+			if (this.trackerClass != null && this.appToken != null && this.initialized)
+			{
+				this.trackerClass.CallStatic("onPause", new object[0]);
+			}
+		}
+
 		public void TrackEvent(string eventToken)
 		{
 			if (this.trackerClass != null)

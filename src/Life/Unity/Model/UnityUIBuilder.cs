@@ -273,6 +273,7 @@ namespace Life.Unity.Model
             public IEnumerable<UILabel> UILabels { get; private set; }
             public bool IsLoading { get; private set; }
             public bool IsDone { get; private set; }
+            public bool IsCancelled { get; private set; }
 
             public LoadJob(GameObject[] gameObject, UIResourcesLoadCallback callback, object[] args)
             {
@@ -312,10 +313,11 @@ namespace Life.Unity.Model
                 }
             }
 
-            public void Kill()
+            public void Cancel()
             {
                 IsLoading = false;
                 IsDone = true;
+                IsCancelled = true;
             }
         }
     }

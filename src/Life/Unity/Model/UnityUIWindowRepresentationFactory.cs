@@ -66,6 +66,7 @@ namespace Life.Unity.Model
             public UnityUIBuilder.LoadJob ChildJob { get; set; }
             public bool IsLoading { get; private set; }
             public bool IsDone { get; private set; }
+            public bool IsCancelled { get; private set; }
 
             internal LoadJob(long newID, Action<GameObject, object[]> callback, object[] args)
             {
@@ -94,15 +95,16 @@ namespace Life.Unity.Model
                 }
             }
 
-            public void Kill()
+            public void Cancel()
             {
                 IsLoading = false;
                 IsDone = true;
+                IsCancelled = true;
                 // Once the builder job exists the resource load is over, so only one of the two is
                 // stopped.
                 if (null != ChildJob)
                 {
-                    ChildJob.Kill();
+                    ChildJob.Cancel();
                 }
                 else if (null != ResourceLoaderJob)
                 {

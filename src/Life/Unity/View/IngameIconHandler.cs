@@ -543,6 +543,7 @@ namespace Life.Unity.View {
 
 public sealed class UnityIngameIconOneShotNotification : CustomViewNotification<UnityIngameIconOneShotNotification> {
 
+	public const string ConfigurationAssetName = "{0}";
 	public Vector3F Position;
 	public ViewCustomDataSet Data;
 	public string Asset;

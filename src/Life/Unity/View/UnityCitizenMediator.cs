@@ -78,10 +78,10 @@ namespace Life.Unity.View
 			{
 				// Binding and first proxy creation run immediately instead of through the queued
 				// tree.
-				citizenComponent.OnBind();
+				citizenComponent.SetStarted();
 				
 				//! First character creation is executed directly
-				citizenComponent.OnCreateProxyView();
+				citizenComponent.CreateCitizenRepresentationsFinishedCallback();
 			}
 			else if(treeExecuter != null)
 			{
@@ -97,7 +97,7 @@ namespace Life.Unity.View
 			this.citizenComponent = this.citizenComponentDelegate(this);
 			// The component gets frame updates from registration until OnRemove takes the same
 			// method off.
-			this.updateHandler.AddUpdateCallback(this.citizenComponent.OnUpdate);
+			this.updateHandler.AddUpdateCallback(this.citizenComponent.Update);
 			
 			this.behaviour.Mediator = this;
 			// The tree executer needs the mediator set on the behaviour first, as its nodes call
@@ -109,7 +109,7 @@ namespace Life.Unity.View
 
 		public override void OnRemove()
 		{
-			this.updateHandler.RemoveUpdateCallback(this.citizenComponent.OnUpdate);
+			this.updateHandler.RemoveUpdateCallback(this.citizenComponent.Update);
 		}
 		
 		private void OnTickFinished(QueuedTreeExecuter executer)
@@ -122,28 +122,28 @@ namespace Life.Unity.View
 			}
 		}
 
-		internal void CreateView(CharacterItem item, string behaviour)
+		internal void AddCitizen(CharacterItem item, string behaviour)
 		{
-			citizenComponent.CreateView(item, behaviour);
+			citizenComponent.AddCitizenIntern(item, behaviour);
 		}
 		
-		internal void DestroyView(CharacterItem item)
+		internal void RemoveCitizen(CharacterItem item)
 		{
-			citizenComponent.DestroyView(item);
+			citizenComponent.RemoveCharacterCallback(item);
 		}
 
-		internal void ChangeBehaviour(CharacterItem item, string behaviour)
+		internal void ChangeCitizenBehaviour(CharacterItem item, string behaviour)
 		{
-			citizenComponent.ChangeBehaviour(item, behaviour);
+			citizenComponent.BehaviourChangedCallback(item, behaviour);
 		}
-		internal void OneShotBehaviour(CharacterItem item, string behaviour)
+		internal void PlayOneShotCitizenBehaviour(CharacterItem item, string behaviour)
 		{
-			citizenComponent.OneShotBehaviour(item, behaviour);
+			citizenComponent.OneShotBehaviourCallback(item, behaviour);
 		}
 
-		internal void ChangeVisibility()
+		internal void UpdateMapData()
 		{
-			citizenComponent.OnCreateProxyView();
+			citizenComponent.CreateCitizenRepresentationsFinishedCallback();
 		}
 	}
 }

@@ -96,8 +96,8 @@ namespace Life.Unity.View
             if (this.citizenBehaviours.ContainsKey(item))
             {
                 ICitizenBehaviour behaviour = this.citizenBehaviours[item];
-                this.facade.GetObjectHolder().RemoveObject(behaviour.Data.ParentItem);
-                behaviour.Data.DisplayObject.Dispose();
+                this.facade.GetObjectHolder().RemoveObject(behaviour.CharacterData.ParentItem);
+                behaviour.CharacterData.DisplayObject.Dispose();
                 this.citizenBehaviours.Remove(item);
             }
 
@@ -114,13 +114,13 @@ namespace Life.Unity.View
             if (this.citizenBehaviours.ContainsKey(item))
             {
                 ICitizenBehaviour behaviour = this.citizenBehaviours[item];
-                behaviour.Stop();
-                this.citizenBehaviours[item] = this.CreateBehaviour(item, behaviour.Data, behaviourName);
+                behaviour.OnExit();
+                this.citizenBehaviours[item] = this.CreateBehaviour(item, behaviour.CharacterData, behaviourName);
                 // A queued one-off keeps control; the new looping behaviour waits and is started
                 // once the queue empties.
                 if (this.citizenOneShotBehaviours[item].Count == 0)
                 {
-                    this.citizenBehaviours[item].Start();
+                    this.citizenBehaviours[item].OnEnter();
                 }
             }
         }
@@ -130,8 +130,8 @@ namespace Life.Unity.View
             if (this.citizenBehaviours.ContainsKey(item))
             {
                 ICitizenBehaviour currentBehaviour = this.citizenBehaviours[item];
-                currentBehaviour.Stop();
-                ICitizenBehaviour newBehaviour = this.CreateBehaviour(item, currentBehaviour.Data, behaviourName);
+                currentBehaviour.OnExit();
+                ICitizenBehaviour newBehaviour = this.CreateBehaviour(item, currentBehaviour.CharacterData, behaviourName);
 
                 this.citizenOneShotBehaviours[item].Enqueue(newBehaviour);
                 // Only the first queued one-off starts now; later ones start from
@@ -166,7 +166,7 @@ namespace Life.Unity.View
 
             foreach (var behaviour in this.citizenBehaviours.Values)
             {
-                bool pathFound = behaviour.Data.NavigationPath.Computing(behaviour.Data.Delta, this.navigationMap.Nodes);
+                bool pathFound = behaviour.CharacterData.NavigationPath.Computing(behaviour.CharacterData.Delta, this.navigationMap.Nodes);
                 if (!pathFound)
                 {
                     NavigationMapPath path = this.CreateRandomPath();
@@ -178,9 +178,9 @@ namespace Life.Unity.View
                         pathArray.SetValue(new Vector3F(node.X, 0, node.Y), i);
                     }
 
-                    behaviour.Data.Points = new Vector3FList(pathArray);
-                    behaviour.Data.NavigationPath = path;
-                    behaviour.Data.Delta = UnityEngine.Random.value;
+                    behaviour.CharacterData.Points = new Vector3FList(pathArray);
+                    behaviour.CharacterData.NavigationPath = path;
+                    behaviour.CharacterData.Delta = UnityEngine.Random.value;
                 }
             }
         }
@@ -238,7 +238,7 @@ namespace Life.Unity.View
                 this.citizenOneShotBehaviours.Add(data.ParentItem, new Queue<ICitizenBehaviour>());
                 this.facade.GetObjectHolder().AddElement(data.ParentItem, data.DisplayObject);
                 data.DisplayObject.SetScene(this.scene);
-                this.citizenBehaviours[data.ParentItem].Start();
+                this.citizenBehaviours[data.ParentItem].OnEnter();
             }
         }
 
@@ -253,8 +253,8 @@ namespace Life.Unity.View
         internal void StartBehaviourInternal(ICitizenBehaviour behaviour)
         {
             // Clears the conditions of the citizen's looping behaviour before the one-off starts.
-            this.citizenBehaviours[behaviour.Data.ParentItem].RemoveConditions();
-            behaviour.Start();
+            this.citizenBehaviours[behaviour.CharacterData.ParentItem].OnLeave();
+            behaviour.OnEnter();
         }
 
         private NavigationMapPath CreateRandomPath()
@@ -331,20 +331,20 @@ namespace Life.Unity.View
         {
             foreach (ICitizenBehaviour behaviour in this.citizenBehaviours.Values)
             {
-                if (!behaviour.Data.IsValid())
+                if (!behaviour.CharacterData.IsValid())
                 {
                     continue;
                 }
 
                 // While one-offs are queued only the head is updated, so the looping behaviour
                 // pauses.
-                if (this.citizenOneShotBehaviours[behaviour.Data.ParentItem].Count > 0)
+                if (this.citizenOneShotBehaviours[behaviour.CharacterData.ParentItem].Count > 0)
                 {
-                    this.citizenOneShotBehaviours[behaviour.Data.ParentItem].Peek().Update(deltaTime);
+                    this.citizenOneShotBehaviours[behaviour.CharacterData.ParentItem].Peek().OnUpdate(deltaTime);
                 }
                 else
                 {
-                    behaviour.Update(deltaTime);
+                    behaviour.OnUpdate(deltaTime);
                 }
             }
         }
@@ -352,20 +352,20 @@ namespace Life.Unity.View
         internal void BehaviourFinishedIntern(ICitizenBehaviour behaviour)
         {
             // Ignores finish reports for citizens that are not registered.
-            if (this.citizenOneShotBehaviours.ContainsKey(behaviour.Data.ParentItem))
+            if (this.citizenOneShotBehaviours.ContainsKey(behaviour.CharacterData.ParentItem))
             {
-                behaviour.Stop();
+                behaviour.OnExit();
                 // Assumes the finished behaviour is the queue head; the queue is dequeued without
                 // checking which behaviour reported.
-                this.citizenOneShotBehaviours[behaviour.Data.ParentItem].Dequeue();
-                if (this.citizenOneShotBehaviours[behaviour.Data.ParentItem].Count > 0)
+                this.citizenOneShotBehaviours[behaviour.CharacterData.ParentItem].Dequeue();
+                if (this.citizenOneShotBehaviours[behaviour.CharacterData.ParentItem].Count > 0)
                 {
-                    this.StartBehaviourInternal(this.citizenOneShotBehaviours[behaviour.Data.ParentItem].Peek());
+                    this.StartBehaviourInternal(this.citizenOneShotBehaviours[behaviour.CharacterData.ParentItem].Peek());
                 }
                 else
                 {
                     // Queue is empty, so control goes back to the citizen's looping behaviour.
-                    this.citizenBehaviours[behaviour.Data.ParentItem].Start();
+                    this.citizenBehaviours[behaviour.CharacterData.ParentItem].OnEnter();
                 }
             }
         }

@@ -67,7 +67,7 @@ namespace Life.Unity.View
         public override void OnRegister()
         {
             this.citizenComponent = this.citizenComponentDelegate.Invoke(this);
-            this.behaviour.Init(this);
+            this.behaviour.Mediator = this;
             // FinishedCallback resets the tree when it stops running, so it can react to later
             // events again.
             this.treeExecuter = new QueuedTreeExecuter(
@@ -76,7 +76,7 @@ namespace Life.Unity.View
             this.Loaded();
         }
 
-        public void AddStoryEntity(QuestItem item, CharacterItem citizenOfferReceiver)
+        public void AddCitizenStoryEntity(QuestItem item, CharacterItem citizenOfferReceiver)
         {
             // Adding an entity that already has a tree does nothing, so a quest item gets at most
             // one tree.
@@ -95,7 +95,7 @@ namespace Life.Unity.View
             }
         }
 
-        public void RemoveStoryEntity(QuestItem item)
+        public void RemoveCitizenStoryEntity(QuestItem item)
         {
             if (this.storyEntityTrees.ContainsKey(item))
             {

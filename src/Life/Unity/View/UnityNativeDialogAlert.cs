@@ -29,7 +29,7 @@ namespace Life.Unity.View
 			this.callback = null;
 		}
 
-		public void A()
+		public void Show()
 		{
 			#pragma warning disable
 			Prime31.EtceteraAndroidManager.alertButtonClickedEvent += this.OnAlertButtonClicked;

@@ -56,7 +56,7 @@ namespace Life.Unity.View
 		/// <summary>
 		/// Without a callback, no event handlers are subscribed and the dialog only shows.
 		/// </summary>
-		public void A()
+		public void Show()
 		{
 			if (null != this.callback) {
 				NativeUtilsAndroidManager.promptButtonClickedEvent += this.OnButtonClicked;

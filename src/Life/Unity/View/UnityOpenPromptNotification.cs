@@ -27,7 +27,7 @@ namespace Life.Unity.View
             private set;
         }
 
-		public UnityOpenPromptNotification(UnityPromptViewComponentBase popUp, object owner, object[] arguments)
+		public UnityOpenPromptNotification(UnityPromptViewComponentBase popUp, object owner, params object[] arguments)
 		{
 			PopUp = popUp;
 			Owner = owner;

@@ -74,7 +74,7 @@ namespace Life.Unity.View
                 if (null == this.viewComponent)
                 {
                     this.viewComponent = this.viewComponentDelegate.Invoke(this.Facade);
-                    this.viewComponent.Event += this.HandleViewEvent;
+                    this.viewComponent.OnEvent += this.HandleViewEvent;
                 }
             }
             else
@@ -381,7 +381,7 @@ namespace Life.Unity.View
         {
             if (null != this.viewComponent)
             {
-                this.viewComponent.Event -= this.HandleViewEvent;
+                this.viewComponent.OnEvent -= this.HandleViewEvent;
                 this.viewComponent.Dispose();
 
                 this.viewComponent = null;

@@ -25,10 +25,10 @@ namespace Life.Unity.View
         public UnityPopupSettingViewComponent(Life.Unity.Model.UnityViewProxy facade, Setup setup, string viewAssetPath)
             : base(facade)
         {
-            // The setup must be stored before Initialize, because OnInitializeView passes it to
+            // The setup must be stored before the load starts, because OnLoadComplete passes it to
             // the dialogue.
             this.setup = setup;
-            this.Initialize(viewAssetPath);
+            this.LoadAsset(viewAssetPath);
         }
         #endregion
 
@@ -48,16 +48,15 @@ namespace Life.Unity.View
         #region Initialization
 
         /// <inheritdoc cref="UnityUIViewComponentBase"/>
-        protected override void OnInitializeView()
+        protected override void OnLoadComplete()
         {
-            // The asset is shown as soon as it is created, and the dialogue starts on the options
+            // The window is shown as soon as it is loaded, and the dialogue starts on the options
             // page.
-            this.AssetComponent.GetAssetSetup().SetFacadeObject(this.Facade);
-            this.AssetComponent.IsShowingViewOnCreation = true;
-            this.AssetComponent.SettingLifecycle = true;
-            this.dialogue = this.AssetComponent.GetNguiComponent<ApplicationViewMonoBehaviour.DialogueSettingBase>(false) as ApplicationViewMonoBehaviour.DialogueSettingBase;
+            this.SetActive(true);
+            this.dialogue = Life.Unity.Utility.UnityComponentHelper.FindComponentRecursively<ApplicationViewMonoBehaviour.DialogueSettingBase>(this.DisplayElement.Collection, true);
             this.dialogue.Initialize(this.setup);
             this.dialogue.OpenOptions();
+            base.OnLoadComplete();
         }
 
         #endregion

@@ -27,18 +27,17 @@ namespace Life.Unity.View
 			this.offerItem = offerItem;
 		}
 
-		protected override void OnViewRegistered()
+		protected override void OnLoadComplete()
 		{
 			// Only invoices reporting IsBroken are passed on, as a read-only snapshot.
 			ReadOnlyCollection<ChargeInvoice> deficiencies = offerItem.Invoices.Where((c) => c.IsBroken()).ToList().AsReadOnly();
 
-			IUnityPromptChargeDeficienciesProcessor processor = Representation.GetComponent<IUnityPromptChargeDeficienciesProcessor>(false) as IUnityPromptChargeDeficienciesProcessor;
+			IUnityPromptChargeDeficienciesProcessor processor = DisplayElement.GetComponentInWindowGameObject<IUnityPromptChargeDeficienciesProcessor>(false) as IUnityPromptChargeDeficienciesProcessor;
 
 			processor.SetDeficiencies(deficiencies);
 
-			// Deficiencies are set before the base registration hides the representation and
-			// starts loading.
-			base.OnViewRegistered();
+			// Deficiencies are set before the base fills the prompt and shows it.
+			base.OnLoadComplete();
 		}
 	}
 }

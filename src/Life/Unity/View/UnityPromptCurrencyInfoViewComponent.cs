@@ -30,8 +30,8 @@ namespace Life.Unity.View
 		
 		protected override void OnLoadComplete()
 		{
-			this.DisplayElement.C(false);
-			this.DisplayElement.B(true);
+			this.DisplayElement.SelectCompatibleManager(false);
+			this.DisplayElement.SetActiveInSelf(true);
 			List<OfferDefinition> list = new List<OfferDefinition>();
 			ResourceDefinition resourceDefinition = this.definition as ResourceDefinition;
 			// Only a ResourceDefinition can count as a currency, so anything else goes to the
@@ -105,7 +105,7 @@ namespace Life.Unity.View
 						}
 					};
 				}
-				IUnityDataProcessor unityDataProcessor = this.DisplayElement.A<IUnityDataProcessor>(false) as IUnityDataProcessor;
+				IUnityDataProcessor unityDataProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityDataProcessor>(false) as IUnityDataProcessor;
 				unityDataProcessor.A(customData);
 			}
 			else
@@ -135,7 +135,7 @@ namespace Life.Unity.View
 									value
 								}
 							};
-							IUnityDataProcessor itemsProcessor = this.DisplayElement.A<IUnityDataProcessor>(false) as IUnityDataProcessor;
+							IUnityDataProcessor itemsProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityDataProcessor>(false) as IUnityDataProcessor;
 							itemsProcessor.A(itemsData);
 						}
 					});
@@ -149,7 +149,7 @@ namespace Life.Unity.View
 							this.definition
 						}
 					};
-					IUnityDataProcessor definitionProcessor = this.DisplayElement.A<IUnityDataProcessor>(false) as IUnityDataProcessor;
+					IUnityDataProcessor definitionProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityDataProcessor>(false) as IUnityDataProcessor;
 					definitionProcessor.A(definitionData);
 				}
 			}

@@ -18,12 +18,12 @@ namespace Life.Unity.View
 		{
 			// The window gets a one-element array, so the processor must accept a list even for a
 			// single definition.
-			IUnityPromptDefinitionsProcessor definitionsProcessor = this.DisplayElement.A<IUnityPromptDefinitionsProcessor>(false) as IUnityPromptDefinitionsProcessor;
+			IUnityPromptDefinitionsProcessor definitionsProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptDefinitionsProcessor>(false) as IUnityPromptDefinitionsProcessor;
 			definitionsProcessor.A(new RootDefinition[]
 			{
 				this.definition
 			});
-			IUnityPromptProcessor promptProcessor = this.DisplayElement.A<IUnityPromptProcessor>(false) as IUnityPromptProcessor;
+			IUnityPromptProcessor promptProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptProcessor>(false) as IUnityPromptProcessor;
 			// The icon is passed to the prompt processor even when it is null or empty, unlike the
 			// check in UnityPromptSimpleViewComponent.
 			promptProcessor.A(this.iconAsset);

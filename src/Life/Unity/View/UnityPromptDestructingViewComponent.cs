@@ -32,9 +32,9 @@ namespace Life.Unity.View
 
 		protected override void OnLoadComplete()
 		{
-			IUnityPromptOfferProcessor offerProcessor = this.DisplayElement.A<IUnityPromptOfferProcessor>(false) as IUnityPromptOfferProcessor;
+			IUnityPromptOfferProcessor offerProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptOfferProcessor>(false) as IUnityPromptOfferProcessor;
 			offerProcessor.A(this.destructOfferItem, this.tileObjectItem);
-			IUnityPromptProcessor promptProcessor = this.DisplayElement.A<IUnityPromptProcessor>(false) as IUnityPromptProcessor;
+			IUnityPromptProcessor promptProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptProcessor>(false) as IUnityPromptProcessor;
 			promptProcessor.A(this.iconAsset);
 			base.OnLoadComplete();
 		}

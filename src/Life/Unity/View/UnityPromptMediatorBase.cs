@@ -48,7 +48,7 @@ namespace Life.Unity.View
 		{
 			viewComponents.Add(popUpViewComponent, new CurrentData() { Owner = owner, Arguments = arguments });
 
-			popUpViewComponent.OnActivationChanged += OnActivationChanged;
+			popUpViewComponent.OnEvent += OnActivationChanged;
 			popUpViewComponent.InitializeResources();
 		}
 
@@ -61,7 +61,7 @@ namespace Life.Unity.View
 			{
 				viewComponents.Remove(component);
 
-				component.OnActivationChanged -= OnActivationChanged;
+				component.OnEvent -= OnActivationChanged;
 				component.Dispose();
 			}
 		}

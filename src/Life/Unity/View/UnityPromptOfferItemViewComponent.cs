@@ -18,7 +18,7 @@ namespace Life.Unity.View
 
 		protected override void OnLoadComplete()
 		{
-			IUnityPromptOfferProcessor offerProcessor = this.DisplayElement.A<IUnityPromptOfferProcessor>(false) as IUnityPromptOfferProcessor;
+			IUnityPromptOfferProcessor offerProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptOfferProcessor>(false) as IUnityPromptOfferProcessor;
 			// No tile object is passed, unlike the destruction prompt.
 			offerProcessor.A(this.offerItem, null);
 			base.OnLoadComplete();

@@ -29,7 +29,7 @@ namespace Life.Unity.View
 			// leaves the icon alone.
 			if (!string.IsNullOrEmpty(this.IconAsset))
 			{
-				IUnityPromptProcessor unityPromptProcessor = this.DisplayElement.A<IUnityPromptProcessor>(false) as IUnityPromptProcessor;
+				IUnityPromptProcessor unityPromptProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptProcessor>(false) as IUnityPromptProcessor;
 				if (unityPromptProcessor != null)
 				{
 					unityPromptProcessor.A(this.IconAsset);

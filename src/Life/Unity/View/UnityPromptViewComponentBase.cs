@@ -21,36 +21,21 @@ namespace Life.Unity.View
 
         public void InitializeResources()
         {
-			AssetBundlingSetup(Common.Values.ASSETBUNDLES_PREFIX + asset);
-        }
-
-        protected override void OnViewRegistered()
-        {
-			base.OnViewRegistered();
-
-			// Stays hidden until loading completes.
-			Representation.SetActive(false);
-			Representation.SetDefaultScale(true);
-			Representation.Loader.OnLoadComplete += OnRepresentationLoaded;
-			Representation.Loader.Initialize(Facade);
+			LoadAsset(Common.Values.ASSETBUNDLES_PREFIX + asset);
         }
 
 		/// <summary>
-		/// The handler unsubscribes itself so it runs only once; a requested activation state is
-		/// applied, otherwise the popup is shown.
+		/// Stays hidden until loading completes; an activation state requested before then has
+		/// been applied on load, otherwise the popup is shown.
 		/// </summary>
-		private void OnRepresentationLoaded(object s, EventArgs e)
-		{
-			Representation.Loader.OnLoadComplete -= OnRepresentationLoaded;
+        protected override void OnLoadComplete()
+        {
+			base.OnLoadComplete();
 
-			if (active != null)
+			if (active == null)
 			{
-				SetActiveInternal(active.Value);
+				SetActive(true);
 			}
-			else
-			{
-				SetActiveInternal(true);
-			}
-		}
+        }
     }
 }

@@ -63,7 +63,7 @@ namespace Life.Unity.View
 
 			treeExecuter = new QueuedTreeExecuter(new TreeExecuter(behaviour.AssetBehaviour), OnTreeExecuterTickFinished);
 
-			OnViewRegistered();
+			Loaded();
 		}
 
 		public override void OnRemove()

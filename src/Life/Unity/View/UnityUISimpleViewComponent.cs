@@ -47,7 +47,7 @@ namespace Life.Unity.View
 			if (null != this.DisplayElement) {
 				// This runs before base.Dispose, while DisplayElement is still set. The base
 				// clears DisplayElement.
-				this.DisplayElement.B().B();
+				this.DisplayElement.Collection.B();
 			}
 			base.Dispose();
 		}
@@ -55,7 +55,7 @@ namespace Life.Unity.View
 		public void SetCustomData(ViewCustomDataSet data)
 		{
 			if (null != this.DisplayElement) {
-				IUnityCustomDataProcessor unityCustomDataProcessor = this.DisplayElement.A<IUnityCustomDataProcessor>(false) as IUnityCustomDataProcessor;
+				IUnityCustomDataProcessor unityCustomDataProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityCustomDataProcessor>(false) as IUnityCustomDataProcessor;
 				if (null != unityCustomDataProcessor) {
 					unityCustomDataProcessor.A(data);
 				}
@@ -70,13 +70,13 @@ namespace Life.Unity.View
 			// IconAsset is never assigned in this class, so this branch runs only if a subclass
 			// sets it.
 			if (!string.IsNullOrEmpty(this.IconAsset)) {
-				IUnityPromptProcessor unityPromptProcessor = this.DisplayElement.A<IUnityPromptProcessor>(false) as IUnityPromptProcessor;
+				IUnityPromptProcessor unityPromptProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptProcessor>(false) as IUnityPromptProcessor;
 				if (null != unityPromptProcessor) {
 					unityPromptProcessor.A(this.IconAsset);
 				}
 			}
 			if (0 < this.pendingCustomData.Count) {
-				IUnityCustomDataProcessor unityCustomDataProcessor = this.DisplayElement.A<IUnityCustomDataProcessor>(false) as IUnityCustomDataProcessor;
+				IUnityCustomDataProcessor unityCustomDataProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityCustomDataProcessor>(false) as IUnityCustomDataProcessor;
 				if (null != unityCustomDataProcessor) {
 					foreach (var data in this.pendingCustomData) {
 						unityCustomDataProcessor.A(data);
@@ -89,7 +89,7 @@ namespace Life.Unity.View
 			// Only the first button setting is applied, and only to the first UIButton found. Any
 			// sprite starting with "spr_btn" has its name replaced.
 			if (null != this.settings.Buttons && 0 < this.settings.Buttons.Count()) {
-				var button = UnityComponentHelper.FindComponentRecursively<UIButton>(this.DisplayElement.B(), true);
+				var button = UnityComponentHelper.FindComponentRecursively<UIButton>(this.DisplayElement.Collection, true);
 				if (null != button) {
 					var buttonSetting = this.settings.Buttons.First();
 					var sprite = UnityComponentHelper.FindComponentsRecursively<UISprite>(button, true).FirstOrDefault(c => c.spriteName.StartsWith("spr_btn"));
@@ -102,7 +102,7 @@ namespace Life.Unity.View
 			}
 			if (null != this.settings.TargetParent) {
 				// A null TargetParent leaves the prefab's own value unchanged.
-				this.DisplayElement.B().TargetParent = this.settings.TargetParent;
+				this.DisplayElement.Collection.TargetParent = this.settings.TargetParent;
 			}
 			base.OnLoadComplete();
 		}

@@ -34,7 +34,7 @@ namespace Life.Unity.Common.Collision
 			foreach (var collider in colliders)
 			{
 				UnityRaycastHit hit;
-				if (collider.Raycast(inputRay, out hit, layerMask))
+				if (collider.TestRaycast(inputRay, out hit, layerMask))
 				{
 					hits.Add(hit);
 				}

@@ -14,10 +14,20 @@ namespace Life.Unity.Model.Behaviour
     /// </summary>
     public abstract class TileObjectsOfferBehaviourBase : IViewBehaviour
     {
+        public IView View
+        {
+            get { return Mediator.GetView(); }
+        }
+
         /// <summary>
         /// Returns the root composite the tree executer runs for each event.
         /// </summary>
         public abstract Composite<object> AssetBehaviour { get; }
+
+        public void Register(UnityTileObjectOfferMediator mediator)
+        {
+            Mediator = mediator;
+        }
 
         protected TileObjectsOfferBehaviourBase()
         {
@@ -170,7 +180,7 @@ namespace Life.Unity.Model.Behaviour
                 {
                     // Forwards the configured active flag to the mediator; the event itself is not
                     // read.
-                    this.behaviour.Mediator.A(this.active);
+                    this.behaviour.Mediator.SetActiveInternal(this.active);
                 }
             }
         }
@@ -217,7 +227,7 @@ namespace Life.Unity.Model.Behaviour
                 internal void Execute(object treeEvent)
                 {
                     OfferUpdatedNotification updatedNotification = (treeEvent as NotificationEvent).Notification as OfferUpdatedNotification;
-                    this.behaviour.Mediator.A(updatedNotification.OfferItem);
+                    this.behaviour.Mediator.CurrentOfferItem = updatedNotification.OfferItem;
                 }
             }
         }
@@ -265,7 +275,7 @@ namespace Life.Unity.Model.Behaviour
                 /// </summary>
                 internal void Execute(object treeEvent)
                 {
-                    ((INotifier)this.behaviour.A()).NotifyObservers((IViewNotification)new UnityTileObjectPlaceOfferDisableNotification());
+                    ((INotifier)this.behaviour.View).NotifyObservers((IViewNotification)new UnityTileObjectPlaceOfferDisableNotification());
                 }
             }
         }
@@ -286,7 +296,7 @@ namespace Life.Unity.Model.Behaviour
                     PlayfieldTileObjectCreatedNotification createdNotification = (treeEvent as NotificationEvent).Notification as PlayfieldTileObjectCreatedNotification;
                     // Hands the newly created tile object to the mediator so its representation
                     // gets loaded.
-                    this.behaviour.Mediator.A(createdNotification.TileObjectItem);
+                    this.behaviour.Mediator.FireRepresentationLoaded(createdNotification.TileObjectItem);
                 }
             }
         }
@@ -304,7 +314,7 @@ namespace Life.Unity.Model.Behaviour
 
                 internal void Execute(object treeEvent)
                 {
-                    this.behaviour.Mediator.c();
+                    this.behaviour.Mediator.CreateItem();
                 }
             }
         }
@@ -332,13 +342,13 @@ namespace Life.Unity.Model.Behaviour
                     // Focuses the camera on the loaded item before opening the edit options, in
                     // that order, on the same view.
                     RepresentationLoadedEvent representationLoadedEvent = treeEvent as RepresentationLoadedEvent;
-                    IView focusView = this.behaviour.A();
+                    IView focusView = this.behaviour.View;
                     UnityCameraFocusTileObjectNotification focusNotification = new UnityCameraFocusTileObjectNotification();
                     focusNotification.TileObjectItem = representationLoadedEvent.Item as TileObjectItem;
                     // Camera focus duration, 0.3 units as passed to the focus notification.
                     focusNotification.Duration = 0.3f;
                     ((INotifier)focusView).NotifyObservers((IViewNotification)focusNotification);
-                    IView editView = this.behaviour.A();
+                    IView editView = this.behaviour.View;
                     UnityTileObjectEditSetItemNotification editNotification = new UnityTileObjectEditSetItemNotification();
                     editNotification.Item = representationLoadedEvent.Item as TileObjectItem;
                     // The options array is passed through as is, so the edit view shows the

@@ -17,6 +17,12 @@ namespace Life.Unity.Model.Behaviour
     {
         private IView view;
 
+        public IView View
+        {
+            get { return view; }
+            set { view = value; }
+        }
+
         public abstract Composite<object> AssetBehaviour { get; }
 
         protected TileObjectsOfferItemBehaviourBase()
@@ -158,7 +164,7 @@ namespace Life.Unity.Model.Behaviour
 
                 internal void Execute(object treeEvent)
                 {
-                    ((INotifier)this.behaviour.A()).NotifyObservers((IViewNotification)new UnityOpenPromptNotification(
+                    ((INotifier)this.behaviour.View).NotifyObservers((IViewNotification)new UnityOpenPromptNotification(
                         new UnityPromptChargeDeficienciesViewComponent(this.behaviour.OfferItem, this.behaviour.ViewProxy, this.asset, this.icon, this.behaviour.OfferItem, null),
                         this.behaviour.OfferItem,
                         null));
@@ -179,7 +185,7 @@ namespace Life.Unity.Model.Behaviour
 
                 internal void Execute(object treeEvent)
                 {
-                    IView currentView = this.behaviour.A();
+                    IView currentView = this.behaviour.View;
                     UnityTileObjectPlaceOfferSetItemNotification setItemNotification = new UnityTileObjectPlaceOfferSetItemNotification();
                     // Re-sends the same offer item so a new placement of it starts after this one.
                     setItemNotification.OfferItem = this.behaviour.OfferItem;
@@ -201,7 +207,7 @@ namespace Life.Unity.Model.Behaviour
 
                 internal void Execute(object treeEvent)
                 {
-                    IView currentView = this.behaviour.A();
+                    IView currentView = this.behaviour.View;
                     UnityTileObjectEditItemFinishedNotification finishedNotification = new UnityTileObjectEditItemFinishedNotification();
                     // Reports the edited tile object, not the offer item, as finished.
                     finishedNotification.Item = this.behaviour.TileObjectItem;
