@@ -227,7 +227,7 @@ public partial class ApplicationViewMonoBehaviour
                 GameObject child = UnityUIHelper.CreateChild(ChargeGrid.gameObject, prefab, false);
                 var chargeContainer = UnityGameObjectHelper.FindComponent<DialogueShopChargeContainerBase>(child.gameObject, true);
                 chargeContainer.Display(chargeInvoice);
-                ChildDialogues.Add(chargeContainer);
+                PendingLoadContent.Add(chargeContainer);
                 loadedGameObjects.Add(child);
                 child.SetActive(true);
             }
@@ -241,7 +241,7 @@ public partial class ApplicationViewMonoBehaviour
             foreach (var component in UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(gameObject, true))
             {
                 component.ProcessDefinition(OfferItem.OfferDefinition);
-                ChildDialogues.Add(component);
+                PendingLoadContent.Add(component);
             }
         }
     }

@@ -46,7 +46,7 @@ public partial class ApplicationViewMonoBehaviour
             UpdateOfferDefinitionI18nPlaceholders();
             OfferDefinitionsI18nPlaceholders.Clear();
             TileObjectI18nPlaceholders.Clear();
-            ChildDialogues.Clear();
+            PendingLoadContent.Clear();
 
             IUnityTileObjectItemsProcessor[] processors = GetProcessors<IUnityTileObjectItemsProcessor>(true);
 
@@ -61,7 +61,7 @@ public partial class ApplicationViewMonoBehaviour
 
                 // Child processors receive only the single item this dialogue holds.
                 processor.SetTileObjectItemModels(new[] { TileObjectItem });
-                ChildDialogues.Add(processor as LifeViewMonoBehaviour.DialogueBase);
+                PendingLoadContent.Add(processor as LifeViewMonoBehaviour.DialogueBase);
             }
         }
 

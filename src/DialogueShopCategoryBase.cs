@@ -109,7 +109,7 @@ public partial class ApplicationViewMonoBehaviour {
             GameObject[] poolPrefabPrefabs = poolPrefab.Prefabs;
 
             // Hide pool prefabs (as they're referenced from the scene); must be done before reusing prefabs
-            poolPrefabPrefabs.HidePrefabs();
+            UnityUIHelper.HidePrefabs(poolPrefabPrefabs);
 
             // Tags and prefabs are paired by index; surplus entries in the longer array are
             // ignored.

@@ -137,7 +137,7 @@ public partial class LifeViewMonoBehaviour
 			BuildItemDictionary();
 			RefreshItemDetails();
 			AssetLoadingComplete();
-			RefreshChildDialogues();
+			LoadPendingContent();
 		}
 		#endregion
 
@@ -504,7 +504,7 @@ public partial class LifeViewMonoBehaviour
 
 			DialogueBase[] particles = UnityComponentHelper.FindComponentsRecursively<DialogueParticleContainerBase>(this, true);
 			GetChildDialogues().AddRange(particles);
-			RefreshChildDialogues();
+			LoadPendingContent();
 		}
 		#endregion
 
@@ -579,7 +579,7 @@ public partial class LifeViewMonoBehaviour
 				widget.Refresh(item.GetDefinition());
 				GetChildDialogues().Add(widget);
 			}
-			RefreshChildDialogues();
+			LoadPendingContent();
 		}
 		#endregion
 
@@ -844,7 +844,7 @@ public partial class LifeViewMonoBehaviour
 			}
 
 			AssetLoadingComplete();
-			RefreshChildDialogues();
+			LoadPendingContent();
 		}
 
 		/**

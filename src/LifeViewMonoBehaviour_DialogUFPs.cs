@@ -59,8 +59,8 @@ public partial class LifeViewMonoBehaviour
             base.Load(model);
             MapStates();
             OnRefreshUI();
-            OnSetLocalization();
-            PostInitialize();
+            OnPreloadCompleted();
+            LoadPendingContent();
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ public partial class LifeViewMonoBehaviour
 
         protected override void C()
         {
-            Refresh();
+            OnRefreshUI();
             base.C();
         }
 
@@ -157,7 +157,7 @@ public partial class LifeViewMonoBehaviour
             }
 
             // These values go to i18nPlaceholders, while exchangeFee below goes to
-            // GetLocalization(). The exchange fee is only set when a matching offer exists, so
+            // GetI18nPlaceholders(). The exchange fee is only set when a matching offer exists, so
             // with no offer it keeps whatever value it had before.
             i18nPlaceholders.SetValue(i18nPlaceholderKeys.iconAsset, chargeInvoice.StockTypeDefinition.IconName.ToI18nPlaceholder());
             i18nPlaceholders.SetValue(i18nPlaceholderKeys.totalStock, chargeInvoice.TotalStockAmount);
@@ -168,7 +168,7 @@ public partial class LifeViewMonoBehaviour
             if (null != offerExchange)
             {
                 // Single() throws unless the matched offer carries exactly one invoice.
-                GetLocalization().SetValue(i18nPlaceholderKeys.exchangeFee, offerExchange.Invoices.Single().TotalFeeAmount);
+                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.exchangeFee, offerExchange.Invoices.Single().TotalFeeAmount);
 
                 ButtonCustomEventBase[] buttonCustomComponents = UnityGameObjectHelper.FindComponentsRecursively<ButtonCustomEventBase>(gameObject, true);
                 foreach (ButtonCustomEventBase button in buttonCustomComponents)
@@ -293,8 +293,8 @@ public partial class LifeViewMonoBehaviour
         {
             MapDialogues();
             base.Load(model);
-            OnSetLocalization();
-            PostInitialize();
+            OnPreloadCompleted();
+            LoadPendingContent();
         }
 
         public override void Destroy()
@@ -349,8 +349,8 @@ public partial class LifeViewMonoBehaviour
         public override void Load(UnityViewProxy model)
         {
             base.Load(model);
-            OnSetLocalization();
-            Refresh();
+            OnPreloadCompleted();
+            b();
         }
 
         public void SetRootDefinition(RootDefinition rootDefinition, uint amount)
@@ -358,8 +358,8 @@ public partial class LifeViewMonoBehaviour
             // A null definition leaves any earlier icon and amount in place.
             if (null != rootDefinition)
             {
-                GetLocalization().SetValue(i18nPlaceholderKeys.iconAsset, rootDefinition.IconName.ToI18nPlaceholder());
-                GetLocalization().SetValue(i18nPlaceholderKeys.totalStock, amount);
+                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.iconAsset, rootDefinition.IconName.ToI18nPlaceholder());
+                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.totalStock, amount);
 
                 // Screen widgets.
                 foreach (WidgetSpriteBase widgetSprite in UnityComponentHelper.FindComponentsRecursively<WidgetSpriteBase>(this, true))
@@ -377,10 +377,10 @@ public partial class LifeViewMonoBehaviour
         {
             if (null != rewardDefinition)
             {
-                GetLocalization().SetValue(i18nPlaceholderKeys.iconAsset, rewardDefinition.RootDefinition.IconName.ToI18nPlaceholder());
+                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.iconAsset, rewardDefinition.RootDefinition.IconName.ToI18nPlaceholder());
                 // The amount is scaled by the level factor as a float: 10 with a factor of 1.5 is
                 // passed to GetAmount as 15.0.
-                GetLocalization().SetValue(i18nPlaceholderKeys.totalStock, rewardDefinition.GetAmount(rewardAmount * levelFactor));
+                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.totalStock, rewardDefinition.GetAmount(rewardAmount * levelFactor));
 
                 // Screen widgets.
                 foreach (WidgetSpriteBase widgetSprite in UnityComponentHelper.FindComponentsRecursively<WidgetSpriteBase>(this, true))
@@ -398,8 +398,8 @@ public partial class LifeViewMonoBehaviour
         {
             if (reward != null)
             {
-                GetLocalization().SetValue(i18nPlaceholderKeys.iconAsset, reward.Definition.IconName.ToI18nPlaceholder());
-                GetLocalization().SetValue(i18nPlaceholderKeys.totalStock, reward.TotalAmount);
+                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.iconAsset, reward.Definition.IconName.ToI18nPlaceholder());
+                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.totalStock, reward.TotalAmount);
 
                 // Screen widgets.
                 foreach (WidgetSpriteBase widgetSprite in UnityComponentHelper.FindComponentsRecursively<WidgetSpriteBase>(this, true))
@@ -441,8 +441,8 @@ public partial class LifeViewMonoBehaviour
             // texture that sits only on a child therefore takes this early path.
             if (null == GetComponent<UIAdvancedTexture>())
             {
-                OnSetLocalization();
-                OnPostInitialize();
+                OnPreloadCompleted();
+                C();
             }
             else
             {
@@ -451,33 +451,33 @@ public partial class LifeViewMonoBehaviour
                 OfferDefinition offerDefinition = rootDefinition as OfferDefinition;
                 if (null != offerDefinition && !string.IsNullOrEmpty(offerDefinition.IconAsset) && offerDefinition.IconAsset.Contains('/'))
                 {
-                    resourceLoadJob = Model.ResourceLoader.LoadObjectsAsync<Texture2D>(new[] { rootDefinition.IconAsset }, OnLoadIcon);
+                    resourceLoadJob = ViewProxy.ResourceLoader.LoadObjectsAsync<Texture2D>(new[] { rootDefinition.IconAsset }, OnLoadIcon);
                 }
                 else if (null != offerDefinition && null != offerDefinition.RootDefinition && offerDefinition.RootDefinition is TileObjectDefinition)
                 {
                     if (!string.IsNullOrEmpty(rootDefinition.IconAsset))
                     {
-                        resourceLoadJob = Model.ResourceLoader.LoadObjectsAsync<Texture2D>(new[] { string.Format(assetPatterns.ICON_TILE_OBJECT_MOCKUP_RELATIVE, rootDefinition.IconAsset) }, OnLoadIcon);
+                        resourceLoadJob = ViewProxy.ResourceLoader.LoadObjectsAsync<Texture2D>(new[] { string.Format(assetPatterns.ICON_TILE_OBJECT_MOCKUP_RELATIVE, rootDefinition.IconAsset) }, OnLoadIcon);
                     }
                     else
                     {
                         // These mockup paths do not set resourceLoadJob, so Dispose does not
                         // cancel them.
-                        Textures.Add(UnityTileObjectRepresentationFactory.CreateMockup(new[] { offerDefinition.RootDefinition as TileObjectDefinition }, OnLoadIcon, null, Model.ResourceLoader));
+                        Textures.Add(UnityTileObjectRepresentationFactory.CreateMockup(new[] { offerDefinition.RootDefinition as TileObjectDefinition }, OnLoadIcon, null, ViewProxy.ResourceLoader));
                     }
                 }
                 else if (typeof(TileObjectDefinition).IsInstanceOfType(rootDefinition))
                 {
-                    Textures.Add(UnityTileObjectRepresentationFactory.CreateMockup(new[] { rootDefinition as TileObjectDefinition }, OnLoadIcon, null, Model.ResourceLoader));
+                    Textures.Add(UnityTileObjectRepresentationFactory.CreateMockup(new[] { rootDefinition as TileObjectDefinition }, OnLoadIcon, null, ViewProxy.ResourceLoader));
                 }
                 else if (!string.IsNullOrEmpty(rootDefinition.IconAsset))
                 {
-                    resourceLoadJob = Model.ResourceLoader.LoadObjectsAsync<Texture2D>(new[] { string.Format(assetPatterns.ICON_MOCKUP_RELATIVE, rootDefinition.IconAsset) }, OnLoadIcon);
+                    resourceLoadJob = ViewProxy.ResourceLoader.LoadObjectsAsync<Texture2D>(new[] { string.Format(assetPatterns.ICON_MOCKUP_RELATIVE, rootDefinition.IconAsset) }, OnLoadIcon);
                 }
                 else
                 {
-                    OnSetLocalization();
-                    OnPostInitialize();
+                    OnPreloadCompleted();
+                    C();
                 }
             }
         }
@@ -523,8 +523,8 @@ public partial class LifeViewMonoBehaviour
                 textureMockup = kv.Value;
                 SetIconTexture(textureMockup);
             }
-            OnSetLocalization();
-            OnPostInitialize();
+            OnPreloadCompleted();
+            C();
         }
     }
 
@@ -554,8 +554,8 @@ public partial class LifeViewMonoBehaviour
 
             base.Load(model);
 
-            OnSetLocalization();
-            PostInitialize();
+            OnPreloadCompleted();
+            LoadPendingContent();
         }
 
         /// <summary>

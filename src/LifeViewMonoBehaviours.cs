@@ -449,11 +449,15 @@ public partial class LifeViewMonoBehaviour {
     }
 
     protected void QueueCommonHighlightJob() {
-      OnPreloadCompleted();
+      OnLoadCompleted();
     }
 
     protected void AssetLoadingComplete() {
-      LoadPendingContent();
+      OnPreloadCompleted();
+    }
+
+    public List<DialogueBase> GetChildDialogues() {
+      return PendingLoadContent;
     }
 
     protected void F() {

@@ -48,7 +48,7 @@ namespace CastleLife.Model
 		public AutoExecuteOfferAction(uint offerId, TileObjectCompositeBaseView behaviour)
 			: base(behaviourTreeEventArgs =>
 			{
-				var offerDefinition = behaviour.View.Definitions.Offer.GetByApiId(offerId);
+				var offerDefinition = behaviour.ViewProxy.c().Offers.Get(offerId);
 				behaviour.Controller.SendNotification(new OfferCreateSingleNotification()
 				{
 					Definition = offerDefinition,
@@ -59,8 +59,8 @@ namespace CastleLife.Model
 						behaviour.Controller.SendNotification(new PlayfieldTileObjectReplaceOfferNotification()
 						{
 							OfferItem = offerItem,
-							PlayfieldItem = behaviour.View.Model.PlayfieldProxy.PlayfieldItem,
-							ReplaceTileObjectItem = behaviour.Item
+							PlayfieldItem = behaviour.Mediator.GetProxy<PlayfieldProxy>().c(),
+							ReplaceTileObjectItem = behaviour.ActorItem
 						});
 					}
 				});

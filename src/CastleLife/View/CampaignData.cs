@@ -94,7 +94,7 @@ namespace CastleLife.View
 		/// </summary>
 		public long GetRemainingSeconds(long currentTicks)
 		{
-			return Math.Max(0, Campaign.ExpireTime - currentTicks);
+			return Math.Max(0, Campaign.ExpiredTime - currentTicks);
 		}
 		#endregion
 	}

@@ -29,7 +29,7 @@ namespace CastleLife.View
             this.user = user;
             this.friends = friends;
 
-            SetupController(asset);
+            LoadAsset(asset);
         }
 
         /// <summary>
@@ -44,45 +44,45 @@ namespace CastleLife.View
             if (null == dialogue || 0 < dialogue.Friends.Count)
                 return;
 
-            RefreshView();
+            Refresh();
         }
 
-        public override void RefreshView()
+        public override void Refresh()
         {
-            base.RefreshView();
+            base.Refresh();
             SetupFacebookProfile();
         }
 
         public void EnableLoadingController(bool enable)
         {
-            // The value is stored so that a dialogue found later in OnInitializeView starts in the
+            // The value is stored so that a dialogue found later in OnLoadComplete starts in the
             // same state.
             enableLoadingController = enable;
             if (null != dialogue)
                 dialogue.EnableLoadingController(enable);
         }
 
-        protected override void OnInitializeView()
+        protected override void OnLoadComplete()
         {
-            base.OnInitializeView();
-            this.Controller.ViewComponent.OnLoadComplete += OnLoadComplete;
+            base.OnLoadComplete();
+            this.DisplayElement.Content.OnLoadComplete += OnLoadComplete;
 
             // The background stays off until OnLoadComplete turns it on after the data is applied.
-            this.Controller.SetBackgroundState(false);
-            this.Controller.SetActive(true);
+            this.DisplayElement.SelectCompatibleManager(false);
+            this.DisplayElement.SetActiveInSelf(true);
 
-            dialogue = UnityComponentHelper.FindComponent<DialogueFriendsListBase>(this.Controller.ViewComponent, true);
+            dialogue = UnityComponentHelper.FindComponent<DialogueFriendsListBase>(this.DisplayElement.Collection, true);
             dialogue.EnableLoadingController(enableLoadingController);
 
-            this.Controller.ViewComponent.ConnectHud(Facade);
+            this.DisplayElement.Content.Load(Facade);
         }
 
         private void OnLoadComplete(object sender, EventArgs e)
         {
             // It unsubscribes first, so a second load completion does not apply the data again.
-            this.Controller.ViewComponent.OnLoadComplete -= OnLoadComplete;
+            this.DisplayElement.Content.OnLoadComplete -= OnLoadComplete;
             SetupFacebookProfile(user, friends);
-            this.Controller.SetBackgroundState(true);
+            this.DisplayElement.SelectCompatibleManager(true);
         }
 
         private void SetupFacebookProfile()

@@ -47,11 +47,11 @@ namespace CastleLife.View
 				QuestViewStateChangedNotification questViewStateChangedNotification = notification as QuestViewStateChangedNotification;
 				// Both Yield and Completed are treated as finishing the quest, so the session may
 				// be measured once for each state.
-				if (questViewStateChangedNotification.QuestItem.GetQuestViewState() == QuestViewState.Yield || questViewStateChangedNotification.QuestItem.GetQuestViewState() == QuestViewState.Completed)
+				if (questViewStateChangedNotification.QuestItem.QuestViewState == QuestViewState.Yield || questViewStateChangedNotification.QuestItem.QuestViewState == QuestViewState.Completed)
 				{
 					if (questViewStateChangedNotification.QuestItem.Id == QuestIdQuestbook02)
 					{
-						mobileAppTracking.MeasureSession();
+						mobileAppTracking.TrackMeasureSession();
 					}
 				}
 			}
@@ -61,7 +61,7 @@ namespace CastleLife.View
 				// Only levels 1 to 5 are reported, each as an event such as "Level 3".
 				if (userLeveledUpNotification.Level < 6)
 				{
-					mobileAppTracking.MeasureEvent(string.Format(LevelFormat, userLeveledUpNotification.Level), null);
+					mobileAppTracking.TrackMeasureAction(string.Format(LevelFormat, userLeveledUpNotification.Level), null);
 				}
 			}
 		}

@@ -124,7 +124,7 @@ namespace CastleLife.View
             // Only successful purchases that did not fail verification are tracked, so failed or
             // unverified orders never reach analytics.
             if (notification.Result == PaymentResult.Success &&
-                false == notification.VerifyResult.VerificationFailed())
+                notification.VerifyResult.Verified)
             {
                TrackTransaction(PaymentPurchaseState.Purchased, notification.ProductId, notification.OrderId);
             }
@@ -159,7 +159,7 @@ namespace CastleLife.View
                {
                   // The cast to int keeps cents exactly, since every table value is far below int
                   // range.
-                  gameAnalytics.TrackAction(string.Format(AMA.Purchase.GA_successGA_PURCHASE_PRODUCT, productId), setCurrency, (int)chargedPriceCents);
+                  gameAnalytics.TrackPurchaseEvent(string.Format(AMA.Purchase.GA_successGA_PURCHASE_PRODUCT, productId), setCurrency, (int)chargedPriceCents);
                }
 
                // The remote request is only built when something listens for it, which avoids

@@ -138,7 +138,7 @@ namespace CastleLife.View
          {
             var notification = viewNotification as PaymentPurchasedNotification;
             // Unsuccessful or unverified purchases are never tracked.
-            if (notification.Result == PaymentResult.Success && false == notification.VerifyResult.VerificationFailed())
+            if (notification.Result == PaymentResult.Success && notification.VerifyResult.Verified)
             {
                TrackTransaction(PaymentPurchaseState.Purchased, notification.ProductId);
             }
@@ -169,7 +169,7 @@ namespace CastleLife.View
                   // analytics still records it.
                   if (adjustIoMapping.TryGetValue(productId, out adjustIoId))
                   {
-                     adjustIo.TrackPuchase(purchaseState, adjustIoId, price);
+                     adjustIo.TrackRevenue(purchaseState, adjustIoId, price);
                   }
                   else
                   {
@@ -180,7 +180,7 @@ namespace CastleLife.View
                if (gameAnalytics != null)
                {
                   // Game analytics receives cents, not the converted price.
-                  gameAnalytics.TrackAction(string.Format(AMA.Purchase.GA_successGA_PURCHASE_PRODUCT, productId), AMA.Core.Release.EVER, (int)priceCents);
+                  gameAnalytics.TrackPurchaseEvent(string.Format(AMA.Purchase.GA_successGA_PURCHASE_PRODUCT, productId), AMA.Core.Release.EVER, (int)priceCents);
                }
             }
             else

@@ -52,7 +52,7 @@ namespace CastleLife.View
 				if (null != changedItems && changedItems.AffectedItemTypes.Contains(typeof(ResourceItem)))
 				{
 					// Reads the amount of item type 14 as the player's experience.
-					long xp	= this.UnityModule.UserModel.PlayerItems.GetAmount( this.UnityModule.DataModel.ItemTypeRegistry.Get(14)); 
+					long xp	= this.Facade.D().C().GetItemAmount( 14u); 
 					if(xp >= triggerLimitXp)
 					{
 						// The flag is set before the dialog opens, so a crash or quit after this
@@ -113,8 +113,8 @@ namespace CastleLife.View
 			if (viewComponent == null)
 			{
 				pollData = new PollData(Name);
-				viewComponent = new PollViewComponent(this.UnityModule, pollData, "Prefabs/UIElements/UI elements/Popups/PollDialog");
-				viewComponent.ViewEvent += OnCloseView;
+				viewComponent = new PollViewComponent(this.Facade, pollData, "Prefabs/UIElements/UI elements/Popups/PollDialog");
+				viewComponent.OnEvent += OnCloseView;
 				viewComponent.OpenView();
 			}
 		}
@@ -124,7 +124,7 @@ namespace CastleLife.View
 		{
 			if(viewComponent != null)
 			{
-				viewComponent.ViewEvent -= OnCloseView;
+				viewComponent.OnEvent -= OnCloseView;
 				viewComponent.Dispose();
 				viewComponent = null;
 			}

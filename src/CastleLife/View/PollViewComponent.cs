@@ -22,7 +22,7 @@ namespace CastleLife.View
 		{
 			this.data = data;
 			
-			Initialize(assetName);
+			LoadAsset(assetName);
 		}
 		
 		
@@ -37,14 +37,14 @@ namespace CastleLife.View
 		}
 		
 		
-		protected override void BLOCKED_BetweenLoadingAndInitialization ()
+		protected override void OnLoadComplete ()
 		{
 			base.UnitView.RenderComponent.SetRenderMode (Facade);
 			base.UnitView.SetEventBarrierVisibility (true);
 			base.UnitView.SetEventBarrierPass(true);
 
 
-			dialogue = base.UnitView.GetComponentInChildren<ApplicationViewMonoBehaviour.DialoguePollBase>(false) as ApplicationViewMonoBehaviour.DialoguePollBase;
+			dialogue = base.DisplayElement.GetComponentInWindowGameObject<ApplicationViewMonoBehaviour.DialoguePollBase>(false) as ApplicationViewMonoBehaviour.DialoguePollBase;
 			// The bridge is looked up from the dialogue, so a missing dialogue or bridge fails
 			// here.
 			pollBridge = UnityComponentHelper.FindComponent<ApplicationViewMonoBehaviour.BridgePollDataBase>( dialogue, true );
@@ -70,7 +70,7 @@ namespace CastleLife.View
 			}
 		}
 		
-		protected override bool ShouldBlockViewTransitionWhileAsynchronLoading ()
+		protected override bool OnBack ()
 		{
 			return true; 
 		}

@@ -83,7 +83,7 @@ namespace CastleLife.View {
         protected void OpenCameraPositionOn(Life.Model.RootItem rootItem) {
             if(ParentMediator.Facade.RootDisplayObjectGroup.Contains(rootItem)) {
                 Life.Unity.Model.IDisplayObject displayObject = ParentMediator.Facade.RootDisplayObjectGroup.Find(rootItem);
-                Life.Unity.Model.UnityCamera camera = ParentMediator.Facade.Camera.UnityCamera;
+                Life.Unity.Model.UnityCamera camera = ParentMediator.Facade.GetCamera();
                 Vector3 cameraPosition = camera.Position;
 
                 // Calculate the object's position on the screen.
@@ -129,7 +129,7 @@ namespace CastleLife.View {
                 Common.Math.IsometricTransformation Transform = Life.Unity.Application.UnityConfig.IsometricTransform;
                 Vector3F Offset = displayObject.Position + new Vector3F(0, displayObject.Size.Y * 0.85f, 0);
                 Vector3 positionOnScreen = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(Transform.Transform(Offset));
-                Vector3 screenCoordinateFromCenter = ParentMediator.Facade.Camera.UnityCamera.ScreenToViewport(positionOnScreen);
+                Vector3 screenCoordinateFromCenter = ParentMediator.Facade.GetCamera().ScreenToViewport(positionOnScreen);
                 // Visible means inside the middle 60% of the viewport on both axes, 0.2 to 0.8
                 // inclusive.
                 return !((0.2f > screenCoordinateFromCenter.x || 0.8f < screenCoordinateFromCenter.x) || (0.2f > screenCoordinateFromCenter.y || 0.8f < screenCoordinateFromCenter.y));

@@ -48,7 +48,7 @@ namespace CastleLife.View
         public override void HandleNotification(IViewNotification notification)
         {
             if (null != treeExecuter)
-                treeExecuter.OnUpdate(new NotificationEvent { Notification = notification });
+                treeExecuter.ExecTree(new NotificationEvent { Notification = notification });
         }
 
         public override void OnRegister()
@@ -56,10 +56,10 @@ namespace CastleLife.View
             viewComponent = viewComponentDelegate(this);
             viewComponent.OnCustomEvent += OnCustomEvent;
 
-            behaviour.SetOwner(this);
+            behaviour.View = this;
             // The owner is set before the executer is built, so the tree runs against this
             // mediator.
-            treeExecuter = new QueuedTreeExecuter(new TreeExecuter(behaviour.Root), OnTickFinished);
+            treeExecuter = new QueuedTreeExecuter(new TreeExecuter(behaviour.AssetBehaviour), OnTickFinished);
         }
 
         public override void OnRemove()
@@ -101,10 +101,10 @@ namespace CastleLife.View
         /// </summary>
         private void OnTickFinished(QueuedTreeExecuter executer)
         {
-            if (!executer.Ready)
+            if (executer.IsQueueEmpty)
                 return;
 
-            executer.Reexecute();
+            executer.Exec();
         }
 
     }

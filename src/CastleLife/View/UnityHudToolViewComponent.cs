@@ -38,7 +38,7 @@ namespace CastleLife.View
             this.windowElement = windowElement;
             this.parentWindowElement = parentWindowElement;
 
-            SetupController(Controllers.Start);
+            LoadAsset(Controllers.Start);
         }
 
         /// <summary>
@@ -55,18 +55,18 @@ namespace CastleLife.View
             // The window is activated through the facade first, and the controller state is
             // updated afterwards to match.
             if (active)
-                Facade.ACTIVATE(windowElement, parentWindowElement);
+                Facade.WindowManager.PriorAppend(windowElement, parentWindowElement);
             else
-                Facade.DEACTIVATE(windowElement);
+                Facade.WindowManager.Detach(windowElement);
             this.active = active;
 
-            this.Controller.SetActive(active);
-            this.Controller.SetBackgroundState(active);
+            this.DisplayElement.SetActiveInSelf(active);
+            this.DisplayElement.SelectCompatibleManager(active);
         }
 
-        protected override void OnInitializeView()
+        protected override void OnLoadComplete()
         {
-            var root = this.Controller.ViewComponent.gameObject;
+            var root = this.DisplayElement.Collection.gameObject;
             // The root starts hidden. It is shown below only if SetActive(true) was called before
             // the view loaded.
             UnityUIHelper.SetActive(root, false);
@@ -77,8 +77,8 @@ namespace CastleLife.View
             foreach (var toolButton in toolButtons)
                 toolButton.OnTriggerEvent += HANDLE_EVENT;
 
-            this.Controller.ViewComponent.ConnectHud(Facade);
-            this.Controller.SetActive(IsActive());
+            this.DisplayElement.Content.Load(Facade);
+            this.DisplayElement.SetActiveInSelf(IsActive());
 
             // The mediator is told last, once the buttons and the HUD are connected.
             parentMediator.OnComponentLoaded(this);

@@ -46,7 +46,7 @@ namespace CastleLife.View
          // Notifications that arrive before hooking completes have no executer and are dropped.
          if (null != this.treeExecuter)
          {
-            this.treeExecuter.OnTick(new NotificationEvent() { Notification = viewNotification });
+            this.treeExecuter.ExecTree(new NotificationEvent() { Notification = viewNotification });
          }
       }
 
@@ -80,7 +80,7 @@ namespace CastleLife.View
          this.behaviour.Initialize(this);
          this.treeExecuter = new QueuedTreeExecuter(new TreeExecuter(this.behaviour.Root), this.OnTickFinished);
 
-         this.Playfield = this.GetProxy<PlayfieldProxy>().Current;
+         this.Playfield = this.GetProxy<PlayfieldProxy>().c();
          if (null != this.Playfield)
          {
             this.playfieldViewComponent.ShowPlayfield(this.Playfield);
@@ -103,18 +103,17 @@ namespace CastleLife.View
 
       private void OnTickFinished(QueuedTreeExecuter treeExecuter)
       {
-         // A tree that did not return to idle after a tick is reset, so the next event starts from
-         // the root.
-         if (false == treeExecuter.IsIdle)
+         // Events queued during a tick run next.
+         if (false == treeExecuter.IsQueueEmpty)
          {
-            treeExecuter.Reset();
+            treeExecuter.Exec();
          }
       }
 
       private void OnZoneSelected(object sender, UnityPlayfieldMainViewComponent.ZoneSelectedEventArgs e)
       {
          // Assumes hooking has completed, since the event is only subscribed there.
-         this.treeExecuter.OnTick(new PlayfieldZoneSelectedEvent { PlayfieldZoneDefinition = e.Selected});
+         this.treeExecuter.ExecTree(new PlayfieldZoneSelectedEvent { PlayfieldZoneDefinition = e.Selected});
       }
 
       internal void CleanUp()

@@ -28,41 +28,41 @@ namespace CastleLife.View
             this.groupItems = groupItems;
             Asset = asset;
 
-            SetupController(Asset);
+            LoadAsset(Asset);
         }
 
         public void AddInventoryItem(RepositoryItem inventory)
         {
             // Queued actions are replayed in call order in OnLoadComplete.
-            if (this.Controller == null)
+            if (this.DisplayElement == null)
             {
                 pendingActions.Add(() =>
                 {
-                    var inventoryGroup = this.Controller.Get<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
+                    var inventoryGroup = this.DisplayElement.GetComponentInWindowGameObject<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
                     inventoryGroup.AddGroup(inventory);
                 });
             }
             else
             {
-                var inventoryGroup = this.Controller.Get<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
+                var inventoryGroup = this.DisplayElement.GetComponentInWindowGameObject<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
                 inventoryGroup.AddGroup(inventory);
             }
         }
 
-        protected override void OnInitializeView()
+        protected override void OnLoadComplete()
         {
-            base.OnInitializeView();
-            this.Controller.ViewComponent.OnLoadComplete += OnLoadComplete;
+            base.OnLoadComplete();
+            this.DisplayElement.Content.OnLoadComplete += OnLoadComplete;
 
-            this.Controller.SetBackgroundState(false);
-            this.Controller.SetActive(true);
+            this.DisplayElement.SelectCompatibleManager(false);
+            this.DisplayElement.SetActiveInSelf(true);
 
             // Groups given at construction are set up during initialization. Groups added later go
             // through AddGroup.
-            var itemInventory = this.Controller.Get<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
+            var itemInventory = this.DisplayElement.GetComponentInWindowGameObject<IUnityInventoryItemsProcessor>(false) as IUnityInventoryItemsProcessor;
             itemInventory.SetupView(groupItems);
 
-            this.Controller.ViewComponent.ConnectHud(Facade);
+            this.DisplayElement.Content.Load(Facade);
         }
 
         protected void CloseWorldBuilderAndOpenMarketPlace()
@@ -79,13 +79,13 @@ namespace CastleLife.View
         {
             // It unsubscribes before replaying, and the queue is cleared afterwards so each action
             // runs once.
-            this.Controller.ViewComponent.OnLoadComplete -= OnLoadComplete;
+            this.DisplayElement.Content.OnLoadComplete -= OnLoadComplete;
             foreach (var action in pendingActions)
             {
                 action();
             }
             pendingActions.Clear();
-            this.Controller.SetBackgroundState(true);
+            this.DisplayElement.SelectCompatibleManager(true);
         }
     }
 }

@@ -104,7 +104,7 @@ namespace CastleLife.View
             // The replacement listener stays registered until loading finishes; see
             // OnReferenceLoadComplete.
             this.I18n.AddReplacementListener(this);
-            this.CreateCanvasGroup(this.Asset);
+            this.LoadAsset(this.Asset);
         }
 
         /// <summary>
@@ -132,16 +132,16 @@ namespace CastleLife.View
         /// <summary>
         /// Sets up the reference.
         /// </summary>
-        protected override void OnSetupReference()
+        protected override void OnLoadComplete()
         {
             // fetch
             this.offerCategoriesProcessor =
-                this.UnityReference.GetMonoBehaviour<IUnityShopOfferCategoriesProcessor>(false) as IUnityShopOfferCategoriesProcessor;
+                this.DisplayElement.GetComponentInWindowGameObject<IUnityShopOfferCategoriesProcessor>(false) as IUnityShopOfferCategoriesProcessor;
 
             // The processors are used without null checks, so the prefab must contain both
             // components.
             this.paymentProductsProcessor =
-                this.UnityReference.GetMonoBehaviour<IUnityShopPaymentProductsProcessor>(false) as IUnityShopPaymentProductsProcessor;
+                this.DisplayElement.GetComponentInWindowGameObject<IUnityShopPaymentProductsProcessor>(false) as IUnityShopPaymentProductsProcessor;
 
             // bind
             this.offerCategoriesProcessor.SetData(this.categoryDefinitions, this.offerItems);
@@ -167,15 +167,15 @@ namespace CastleLife.View
             this.offerCategoriesProcessor.OnCategoryChanged += this.OnCategoryChanged;
 
             // hide
-            this.UnityReference.IsVisible = false;
+            this.DisplayElement.SelectCompatibleManager(false);
 
             // load
-            this.UnityReference.IsLoaded = true;
+            this.DisplayElement.SetActiveInSelf(true);
             // Both handlers are attached before Load, so a load that finishes synchronously still
             // triggers them.
-            this.UnityReference.Reference.OnPreloadComplete += this.OnReferenceLoadPreComplete;
-            this.UnityReference.Reference.OnLoadComplete += this.OnReferenceLoadComplete;
-            this.UnityReference.Reference.Load(this.Facade);
+            this.DisplayElement.Content.OnPreloadComplete += this.OnReferenceLoadPreComplete;
+            this.DisplayElement.Content.OnLoadComplete += this.OnReferenceLoadComplete;
+            this.DisplayElement.Content.Load(this.Facade);
         }
 
         /// <summary>
@@ -187,10 +187,10 @@ namespace CastleLife.View
         {
             // Back buttons are shown only when this view is top of a stack. It was pushed before
             // loading, so it is normally on top at this point.
-            this.UnityReference.Reference.OnPreloadComplete -= this.OnReferenceLoadPreComplete;
+            this.DisplayElement.Content.OnPreloadComplete -= this.OnReferenceLoadPreComplete;
 
             // find visible buttons
-            var buttonBehaviours = UnityComponentHelper.FindComponentsRecursively<ButtonCustomEventBase>(this.UnityReference.Reference.Root, true);
+            var buttonBehaviours = UnityComponentHelper.FindComponentsRecursively<ButtonCustomEventBase>(this.DisplayElement.Collection, true);
             var relevantBehaviours = buttonBehaviours.Where(x => x.OnClickEvent == ViewEventAction.Back);
 
             // The cast assumes the parent mediator is a UnityShopMediator; anything else throws
@@ -212,10 +212,10 @@ namespace CastleLife.View
         private void OnReferenceLoadComplete(object sender, System.EventArgs e)
         {
             // unregister
-            this.UnityReference.Reference.OnLoadComplete -= this.OnReferenceLoadComplete;
+            this.DisplayElement.Content.OnLoadComplete -= this.OnReferenceLoadComplete;
 
             // show
-            this.UnityReference.IsVisible = true;
+            this.DisplayElement.SelectCompatibleManager(true);
             // The replacement listener is removed once loading finishes, so text replacements only
             // apply during loading.
             this.I18n.RemoveReplacementListener(this);

@@ -54,7 +54,7 @@ namespace CastleLife.View
 
             this.offerItem = definition;
 
-            this.CreateCanvasGroup(this.Asset);
+            this.LoadAsset(this.Asset);
         }
 
         #endregion Public Methods
@@ -64,24 +64,24 @@ namespace CastleLife.View
         /// <summary>
         /// Sets up the reference.
         /// </summary>
-        protected override void OnSetupReference()
+        protected override void OnLoadComplete()
         {
             // hide
-            this.UnityReference.IsVisible = false;
+            this.DisplayElement.SelectCompatibleManager(false);
             // The reference is marked loaded and kept hidden before the processor gets its data.
             // It becomes visible only in OnReferenceObserver.
-            this.UnityReference.IsLoaded = true;
+            this.DisplayElement.SetActiveInSelf(true);
 
             // fetch
-            var overviewProcessor = this.UnityReference.GetMonoBehaviour<IUnityPromptOfferProcessor>(false) as IUnityPromptOfferProcessor;
+            var overviewProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptOfferProcessor>(false) as IUnityPromptOfferProcessor;
 
             // inject
-            overviewProcessor.SetData(this.offerItem, null);
+            overviewProcessor.Bind(this.offerItem, null);
 
             // load
-            this.UnityReference.Reference.OnLoadComplete += this.OnReferenceObserver;
+            this.DisplayElement.Content.OnLoadComplete += this.OnReferenceObserver;
             // The handler is attached before Load, so a synchronous load still shows the view.
-            this.UnityReference.Reference.Load(this.Facade);
+            this.DisplayElement.Content.Load(this.Facade);
         }
 
         /// <summary>
@@ -92,10 +92,10 @@ namespace CastleLife.View
         private void OnReferenceObserver(object sender, System.EventArgs e)
         {
             // unregister
-            this.UnityReference.Reference.OnLoadComplete -= this.OnReferenceObserver;
+            this.DisplayElement.Content.OnLoadComplete -= this.OnReferenceObserver;
 
             // show
-            this.UnityReference.IsVisible = true;
+            this.DisplayElement.SelectCompatibleManager(true);
 
             this.OnViewShown();
         }

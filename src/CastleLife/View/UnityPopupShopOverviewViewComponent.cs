@@ -70,7 +70,7 @@ namespace CastleLife.View
 
             this.categories = categories;
 
-            this.CreateCanvasGroup(this.Asset);
+            this.LoadAsset(this.Asset);
         }
 
         /// <summary>
@@ -89,14 +89,14 @@ namespace CastleLife.View
         /// <summary>
         /// Sets up the reference.
         /// </summary>
-        protected override void OnSetupReference()
+        protected override void OnLoadComplete()
         {
             // hide
-            this.UnityReference.IsVisible = false;
-            this.UnityReference.IsLoaded = true;
+            this.DisplayElement.SelectCompatibleManager(false);
+            this.DisplayElement.SetActiveInSelf(true);
 
             // fetch
-            var overviewProcessor = this.UnityReference.Root.GetComponent<DialogueShopOverviewBase>();
+            var overviewProcessor = this.DisplayElement.Collection.GetComponent<DialogueShopOverviewBase>();
 
             // inject
             overviewProcessor.SetDefinition(this.shopDefinition);
@@ -105,8 +105,8 @@ namespace CastleLife.View
             overviewProcessor.SetOfferCategories(this.categories);
 
             // load
-            this.UnityReference.Reference.OnLoadComplete += this.OnReferenceObserver;
-            this.UnityReference.Reference.Load(this.Facade);
+            this.DisplayElement.Content.OnLoadComplete += this.OnReferenceObserver;
+            this.DisplayElement.Content.Load(this.Facade);
         }
 
         /// <summary>
@@ -117,10 +117,10 @@ namespace CastleLife.View
         private void OnReferenceObserver(object sender, System.EventArgs e)
         {
             // unregister
-            this.UnityReference.Reference.OnLoadComplete -= this.OnReferenceObserver;
+            this.DisplayElement.Content.OnLoadComplete -= this.OnReferenceObserver;
 
             // show
-            this.UnityReference.IsVisible = true;
+            this.DisplayElement.SelectCompatibleManager(true);
 
             this.OnViewShown();
             // The listener is removed only after OnViewShown, so text replacement is still active

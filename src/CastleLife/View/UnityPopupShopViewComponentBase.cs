@@ -34,20 +34,20 @@ namespace CastleLife.View
 		{
 			get
 			{
-				return base.Window;
+				return base.DisplayElement;
 			}
 		}
 
-		protected void OnBackEvent()
+		protected void OnViewShown()
 		{
-			// Only a UnityShopMediator parent is told to dispose; any other parent is left as is.
+			// Only a UnityShopMediator parent is told the view is built; any other parent is left as is.
 			if (ParentMediator is UnityShopMediator)
 			{
-				(ParentMediator as UnityShopMediator).OnDispose();
+				(ParentMediator as UnityShopMediator).ResetViewInProgress();
 			}
 		}
 
-		protected override bool NavigateBack()
+		protected override bool OnBack()
 		{
 			OnViewEvent(this, new ViewEventArguments(ViewEventAction.Back));
 

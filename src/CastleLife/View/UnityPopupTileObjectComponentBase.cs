@@ -122,7 +122,7 @@ namespace CastleLife.View
     {
       foreach(var job in this.jobs)
       {
-        job.B();
+        job.Cancel();
       }
       base.Dispose();
     }

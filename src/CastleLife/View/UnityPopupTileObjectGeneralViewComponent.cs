@@ -127,10 +127,10 @@ namespace CastleLife.View
       // Both processors must be present on the view. A missing one gives null and then an
       // exception.
       var generalProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityGeneralOfferItemsProcessor>(false) as IUnityGeneralOfferItemsProcessor;
-      generalProcessor.a(this.offerItems.AsReadOnly());
+      generalProcessor.SetGeneralOfferItemModels(this.offerItems.AsReadOnly());
 
      var customProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
-     customProcessor.A(this.invoiceOfferItems);
+     customProcessor.SetCustomOfferItemModels(this.invoiceOfferItems);
 
       // The processors are filled before base.SetupViewElements(), because the base starts loading the view.
       base.SetupViewElements();

@@ -159,16 +159,16 @@ namespace CastleLife.View
 			// FindByType is called with false and the result is used without a null check, so the
 			// window must hold each of these elements.
 			var upgradeOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityUpgradeOfferItemsProcessor>(false) as IUnityUpgradeOfferItemsProcessor;
-			upgradeOffersViewElement.SetOfferItems(this.upgradeOfferItems);
+			upgradeOffersViewElement.SetUpgradeOfferItemsModel(this.upgradeOfferItems);
 
 			var produceOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityProduceOfferItemsProcessor>(false) as IUnityProduceOfferItemsProcessor;
-			produceOffersViewElement.SetOfferItems(this.produceOfferItems);
+			produceOffersViewElement.SetProduceOfferItemsModel(this.produceOfferItems);
 
 			var invoiceOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
-			invoiceOffersViewElement.SetOfferItems(this.invoiceOfferItems);
+			invoiceOffersViewElement.SetCustomOfferItemModels(this.invoiceOfferItems);
 
 			var selectionViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnitySelectedObjectsProcessor>(false) as IUnitySelectedObjectsProcessor;
-			selectionViewElement.SetSelectedObjects(new TileObjectDefinition[]{this.tileObjectItemComputed.Definition});
+			selectionViewElement.SetSelectedObjectModels(new TileObjectDefinition[]{this.tileObjectItemComputed.Definition});
 
 			base.SetupViewElements();
 
@@ -207,7 +207,7 @@ namespace CastleLife.View
 		private void OnItemSelected(object sender, ViewEventArguments args)
 		{
 			var selectionViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnitySelectedObjectsProcessor>(false) as IUnitySelectedObjectsProcessor;
-			selectionViewElement.SetSelectedObjects(new object[]{args.ObjectParameter});
+			selectionViewElement.SetSelectedObjectModels(new object[]{args.ObjectParameter});
 
 			this.Window.HierarchyGroup.GetGameObjectWidget().FindComponent<DialogueBase>(true).Open();
 		}

@@ -68,7 +68,7 @@ namespace CastleLife.View
       // A notification that arrives before a() has built the tree is dropped. It is not queued.
       if (null != this.tree)
       {
-        this.tree.A(new NotificationEvent {Notification = notification});
+        this.tree.ExecTree(new NotificationEvent {Notification = notification});
       }
     }
     
@@ -154,7 +154,7 @@ namespace CastleLife.View
     {
       // The sender is passed along so the tree can send the created offers back to the component
       // that asked for them.
-      tree.A(new CreateOfferItemsEvent(e.OffersReceived, new RootItem[] {this.viewComputed}, sender));
+      tree.ExecTree(new CreateOfferItemsEvent(e.OffersReceived, new RootItem[] {this.viewComputed}, sender));
     }
     
     /// <summary>
@@ -198,7 +198,7 @@ namespace CastleLife.View
 
     private void OnRequestViewEvent(object sender, ViewEventArguments e)
     {
-      tree.A(e);
+      tree.ExecTree(e);
     }
 
     internal void OnExecuteOffer(OfferItem offerItem, IBehaviourTreeEvent eventToFire)
@@ -222,10 +222,10 @@ namespace CastleLife.View
 
     private void OnTick(QueuedTreeExecuter treeExecuter)
     {
-      // Advances the queue only when A() reports false.
-      if (!treeExecuter.A())
+      // Advances the queue while contexts wait in it.
+      if (!treeExecuter.IsQueueEmpty)
       {
-        treeExecuter.B();
+        treeExecuter.Exec();
       }
     }
 
@@ -372,7 +372,7 @@ namespace CastleLife.View
       var evt = new ExecuteOfferEvent();
       evt.A(offerItem);
       evt.A(new ApplyEvent());
-      this.tree.A(evt);
+      this.tree.ExecTree(evt);
     }
 
     internal void OnInvokeFastForwardHarvest(OfferItem offerItem)
@@ -382,7 +382,7 @@ namespace CastleLife.View
       // The boost factor comes from the offer's booster definition. The 'as' cast gives null for
       // any other definition type, and reading By then throws.
       evt.A(new BoostEvent { BoostFactor = (offerItem.e().B() as BoosterDefinition).By }); 
-      tree.A(evt);
+      tree.ExecTree(evt);
     }
   }
 }

@@ -62,9 +62,9 @@ namespace CastleLife.View
 		private void OnUpdateOfferItem(OfferItem offer, float boost)
 		{
 			// Clamps the boost to at least 1E-07, so zero or negative values never reach
-			// UpdateBoost; for example, 0 becomes 1E-07.
+			// the mediator; for example, 0 becomes 1E-07.
 			var kbostAsd = Math.Max(boost , 1E-07f);
-			this.ParentMediator.UpdateBoost(offer,kbostAsd);
+			this.ParentMediator.OnRequestOfferShareUpdate(offer,kbostAsd);
 		}
 
 		#endregion

@@ -149,14 +149,14 @@ namespace CastleLife.View
 			boostOffersViewElement.SetOfferItems(this.BoostOfferItems.AsReadOnly());
 
 			var upgradeOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
-			upgradeOffersViewElement.SetOfferItems(this.UpgradeOfferItems.AsReadOnly());
+			upgradeOffersViewElement.SetCustomOfferItemModels(this.UpgradeOfferItems.AsReadOnly());
 
 			// FindByType is called with true here and the result is checked for null, so this
 			// element may be absent from the window.
 			var custInvOffersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityInvoiceOfferItemsProcessor>(true) as IUnityInvoiceOfferItemsProcessor;
 			if (null != custInvOffersViewElement)
 			{
-				custInvOffersViewElement.SetOfferItems(this.invoiceOfferItems.AsReadOnly());
+				custInvOffersViewElement.SetInvoiceOfferItemModels(this.invoiceOfferItems.AsReadOnly());
 			}
 
 			base.SetupViewElements();

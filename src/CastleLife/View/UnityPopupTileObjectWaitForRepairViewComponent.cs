@@ -54,7 +54,7 @@ namespace CastleLife.View
 			IUnityCustomOfferItemsProcessor offersViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnityCustomOfferItemsProcessor>(false) as IUnityCustomOfferItemsProcessor;
 
 			// repairOfferItems is null until SetOffers has run.
-			offersViewElement.SetOfferItems(this.repairOfferItems);
+			offersViewElement.SetCustomOfferItemModels(this.repairOfferItems);
 
 			base.SetupViewElements();
 		}

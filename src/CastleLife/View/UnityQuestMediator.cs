@@ -62,7 +62,7 @@ namespace CastleLife.View
 			// Notifications that arrive before OnRegister has built the executer are dropped.
 			if (null != treeExecuter)
 			{
-				treeExecuter.AddCommand(new NotificationEvent
+				treeExecuter.ExecTree(new NotificationEvent
 				{
 					Notification = notification
 				});
@@ -92,13 +92,13 @@ namespace CastleLife.View
 		{
 			// Runs the tree only when the executer is not already queued, so a command added
 			// during a run waits instead of re-entering the tree.
-			if (!executer.IsQueued)
-				executer.Execute();
+			if (!executer.IsQueueEmpty)
+				executer.Exec();
 		}
 
 		private void OnViewEvent(object sender, ViewEventArguments args)
 		{
-			treeExecuter.AddCommand(args);
+			treeExecuter.ExecTree(args);
 		}
 
 		internal void OpenBook(string asset)

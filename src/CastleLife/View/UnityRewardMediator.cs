@@ -76,7 +76,7 @@ namespace CastleLife.View
 		{
 			if (null != treeExecuter)
 			{
-				treeExecuter.AddCommand(new NotificationEvent
+				treeExecuter.ExecTree(new NotificationEvent
 				{
 					Notification = notification
 				});
@@ -97,13 +97,13 @@ namespace CastleLife.View
 
 		private void ExecuteRewardCommand(QueuedTreeExecuter executer)
 		{
-			if (!executer.IsQueued)
-				executer.Execute();
+			if (!executer.IsQueueEmpty)
+				executer.Exec();
 		}
 
 		private void OnViewEvent(object sender, ViewEventArguments args)
 		{
-			treeExecuter.AddCommand(args);
+			treeExecuter.ExecTree(args);
 		}
 
 		internal bool HasGooglePlayGamesAchievement(

@@ -146,7 +146,7 @@ namespace CastleLife.View
                 if (null != eventNotification.ShopDefinition &&
                     this.trees.ContainsKey(eventNotification.ShopDefinition))
                 {
-                    this.trees[eventNotification.ShopDefinition].Tick(
+                    this.trees[eventNotification.ShopDefinition].ExecTree(
                         new ViewEventArguments(eventNotification.Event, eventNotification.Parameter, eventNotification.ObjectParameters));
                 }
             }
@@ -158,7 +158,7 @@ namespace CastleLife.View
 
                 foreach (var t in this.trees.Values)
                 {
-                    t.Tick(nEvent);
+                    t.ExecTree(nEvent);
                 }
             }
         }
@@ -172,21 +172,21 @@ namespace CastleLife.View
             // therefore handle both a present key and a null value.
             this.SelectedCategoryIndexs = new Dictionary<global::Life.Model.InherenceDefinition, List<global::Life.Model.CategoryDefinition>>();
             IEnumerable<InherenceDefinition> definitions =
-               this.Facade.DataStore.Definitions.Entries.Values;
+               this.Facade.c().Inherences.Entries;
 
-            // Only definitions whose BaseFamily is InherenceShop get a tree, a view stack and a
+            // Only definitions whose Family is InherenceShop get a tree, a view stack and a
             // category entry. Calls for any other definition are ignored by the ContainsKey
             // checks.
             foreach (var inherenceDefinition in definitions.Where(InherenceShopDefinitions))
             {
                 // A fresh behaviour is built for each shop, so trees never share behaviour state.
                 var te = this.behaviourDelegate();
-                te.Mediator = this;
-                te.Initialize(inherenceDefinition);
+                te.A(this);
+                te.A(inherenceDefinition);
 
                 // The finished-tick callback lets the queued executer run input that arrived while
                 // it was still busy.
-                this.trees.Add(inherenceDefinition, new QueuedTreeExecuter(new TreeExecuter(te.OnInitialize()), OnTreeExecuterTickFinished));
+                this.trees.Add(inherenceDefinition, new QueuedTreeExecuter(new TreeExecuter(te.CreateBehaviour()), OnTreeExecuterTickFinished));
                 this.stacks.Add(inherenceDefinition, new Stack<IUnityPopupShop>());
                 this.SelectedCategoryIndexs.Add(inherenceDefinition, null);
             }
@@ -233,7 +233,7 @@ namespace CastleLife.View
             {
                 if (this.trees.ContainsKey(pair.Key))
                 {
-                    this.trees[pair.Key].Tick(args);
+                    this.trees[pair.Key].ExecTree(args);
                     // Only the first matching shop's tree is ticked, even if the same view sits in
                     // several stacks.
                     break;
@@ -251,11 +251,11 @@ namespace CastleLife.View
         {
             // Queued work is only drained once the tree has fully stopped executing. This keeps
             // ticks from running inside one another.
-            if (!tree.IsExecuting)
+            if (tree.IsActive)
             {
-                if (tree.IsPending)
+                if (!tree.IsQueueEmpty)
                 {
-                    tree.Execute();
+                    tree.Exec();
                 }
             }
         }
@@ -288,7 +288,7 @@ namespace CastleLife.View
                 this.stacks[shop].Push(overview);
 
                 ((this.stacks[shop].Peek() as UnityPopupShopViewComponentBase))
-                    .RegisterViewDelegate(this.OnViewComponentEvent);
+                    .OnEvent += this.OnViewComponentEvent;
 
                 overview.SetData(offerCategories);
             }
@@ -326,7 +326,7 @@ namespace CastleLife.View
                 this.stacks[shop].Push(overview);
 
                 ((this.stacks[shop].Peek() as UnityPopupShopViewComponentBase))
-                    .RegisterViewDelegate(this.OnViewComponentEvent);
+                    .OnEvent += this.OnViewComponentEvent;
 
                 // highlightDefinitions may be null, and the category view applies it only when a
                 // category is active.
@@ -358,7 +358,7 @@ namespace CastleLife.View
                 this.stacks[shop].Push(offerOview);
 
                 ((this.stacks[shop].Peek() as UnityPopupShopViewComponentBase))
-                    .RegisterViewDelegate(this.OnViewComponentEvent);
+                    .OnEvent += this.OnViewComponentEvent;
 
                 offerOview.SetData(offerItem);
             }
@@ -409,11 +409,11 @@ namespace CastleLife.View
                             // Back to the tree.
                             if (e.Action == ViewEventAction.Apply)
                             {
-                                tree.Tick(new ViewEventArguments(ViewEventAction.Buy, string.Empty, offerItem));
+                                tree.ExecTree(new ViewEventArguments(ViewEventAction.Buy, string.Empty, offerItem));
                             }
                             else
                             {
-                                tree.Tick(new ViewEventArguments(ViewEventAction.Back, string.Empty, offerItem));
+                                tree.ExecTree(new ViewEventArguments(ViewEventAction.Back, string.Empty, offerItem));
                             }
                         }),
                     null,
@@ -423,7 +423,7 @@ namespace CastleLife.View
             }
             else
             {
-                tree.Tick(new ViewEventArguments(ViewEventAction.Buy, string.Empty, offerItem));
+                tree.ExecTree(new ViewEventArguments(ViewEventAction.Buy, string.Empty, offerItem));
             }
         }
 
@@ -523,6 +523,19 @@ namespace CastleLife.View
         }
 
         /// <summary>
+        /// Closes every shop view and asks for the market place.
+        /// </summary>
+        internal void CloseAndMarketPlace()
+        {
+            foreach (var shop in this.stacks.Keys)
+            {
+                this.CleanupStack(shop);
+            }
+
+            this.GetView().NotifyObservers(new UnityOpenMarketPlaceNotification());
+        }
+
+        /// <summary>
         /// Reset the mediator so shop view components can be created again.
         /// </summary>
         internal void ResetViewInProgress()
@@ -539,7 +552,7 @@ namespace CastleLife.View
         /// <returns></returns>
         private static bool InherenceShopDefinitions(InherenceDefinition x)
         {
-            return x.BaseFamily == Family.InherenceShop;
+            return x.Family == Family.InherenceShop;
         }
 
         #endregion Private Methods

@@ -73,7 +73,7 @@ namespace CastleLife.View
         #endregion
         #region Inherited methods.
 
-        protected override void OnInitializeView()
+        protected override void OnLoadComplete()
         {
             // The view starts hidden until an open request arrives and the asset has loaded.
             AssetComponent.IsShowingViewOnCreation = false;
@@ -82,7 +82,7 @@ namespace CastleLife.View
             AssetComponent.GetAssetSetup().OnLoadComplete += HandleAssetSetup;
             AssetComponent.GetAssetSetup().SetFacadeObject(Facade);
 
-            base.OnInitializeView();
+            base.OnLoadComplete();
         }
 
         #endregion

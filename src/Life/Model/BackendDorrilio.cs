@@ -81,7 +81,7 @@ namespace Life.Model
 				uc.Data[Strings.USERKEY] = userMeta.Username;
 			}
 			if (userMeta.LastLogin.HasValue) {
-				uc.Data[Strings.LASTLOGIN] = DateTimeHelper.ToUnixTimeSecs(userMeta.LastLogin.Value);
+				uc.Data[Strings.LASTLOGIN] = DateTimeHelper.ToUnixTimeS(userMeta.LastLogin.Value);
 			}
 
 			// This overload sends the content body rather than the message itself.
@@ -105,7 +105,7 @@ namespace Life.Model
 		{
 			string text = jsonHandler.Serialize(message);
 			byte[] inArray = hasher.ComputeHash(utf8encoding.GetBytes(text));
-			restClient.Post<string>(message.Api, new object[] {
+			restClient.Post<string>(message.ToUri(), new object[] {
 				callback,
 				text,
 				Convert.ToBase64String(inArray)
@@ -120,7 +120,7 @@ namespace Life.Model
 		{
 			string text = jsonHandler.Serialize(content);
 			byte[] inArray = hasher.ComputeHash(utf8encoding.GetBytes(text));
-			restClient.Put<string>(message.Api, string.Empty, new object[] {
+			restClient.Put<string>(message.ToUri(), string.Empty, new object[] {
 				callback,
 				text,
 				Convert.ToBase64String(inArray)

@@ -44,11 +44,11 @@ namespace Life.Model
       };
       if (!userId.HasValue)
       {
-        backend.a(userMeta, new System.Action<BackendResponseState, BackendUserMetaObject>(this.OnUserMetaReceivedWithNewId));
+        backend.GetUserInfo(userMeta, new System.Action<BackendResponseState, BackendUserMetaObject>(this.OnUserMetaReceivedWithNewId));
       }
       else
       {
-        backend.A(userMeta, new System.Action<BackendResponseState, BackendUserMetaObject>(this.OnUserMetaReceived));
+        backend.UpdateUserInfo(userMeta, new System.Action<BackendResponseState, BackendUserMetaObject>(this.OnUserMetaReceived));
       }
     }
 

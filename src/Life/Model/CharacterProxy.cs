@@ -14,7 +14,7 @@ namespace Life.Model
     private const ushort DefaultCount = 1;
 
     /// <summary>
-    /// The initializer runs before the check of B(), so it can set the value that decides whether
+    /// The initializer runs before the check of CurrentLocation, so it can set the value that decides whether
     /// the notification goes out. A null item is returned without any notification.
     /// </summary>
     public CharacterItem A(CharacterDefinition definition, object owner, Action<CharacterItem> initializer)
@@ -27,7 +27,7 @@ namespace Life.Model
         {
           initializer((CharacterItem)item);
         }
-        if ((int)item.B() != 0)
+        if ((int)item.CurrentLocation != 0)
         {
           IView view;
           CharacterCreatedNotification notification;
@@ -66,7 +66,7 @@ namespace Life.Model
           {
             initializer((CharacterItem)item);
           }
-          if ((int)item.B() != 0)
+          if ((int)item.CurrentLocation != 0)
           {
             items.Add(item);
           }

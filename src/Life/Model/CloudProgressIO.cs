@@ -37,8 +37,8 @@ namespace Life.Model
 			var order = implementors.Count;
 			implementors.Add(implementor, new ProgressSlot(order++));
 
-			implementor.UploadCompleted += OnUpload;
-			implementor.DownloadCompleted += OnDownload;
+			implementor.UploadComplete += OnUpload;
+			implementor.DownloadComplete += OnDownload;
 		}
 
 		/// <summary>
@@ -48,8 +48,8 @@ namespace Life.Model
 		{
 			foreach (var item in implementors)
 			{
-				item.Key.UploadCompleted -= OnUpload;
-				item.Key.DownloadCompleted -= OnDownload;
+				item.Key.UploadComplete -= OnUpload;
+				item.Key.DownloadComplete -= OnDownload;
 			}
 		}
 
@@ -67,7 +67,7 @@ namespace Life.Model
 			foreach (var item in implementors)
 			{
 				var implementor = item.Key;
-				if (implementor.CanFetch() && implementor.IsAvailable())
+				if (implementor.Enabled && implementor.Online)
 				{
 					implementor.Download(docName, new DownloadState() { Callback = callback, Implementor = implementor });
 				}
@@ -124,7 +124,7 @@ namespace Life.Model
 				var slot = item.Value;
 				var implementor = item.Key;
 
-				if (implementor.CanUpload() && implementor.IsAuthenticated() && implementor.IsAvailable())
+				if (implementor.Enabled && implementor.SignedIn && implementor.Online)
 				{
 					slot.Meta = metaInfo;
 					slot.DataHash = metaInfo.ContentHash;

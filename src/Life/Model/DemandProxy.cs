@@ -30,7 +30,7 @@ namespace Life.Model
       }
       // The count is raised before the notification, so listeners already read the new value. It
       // is unsigned, so it wraps to zero after the maximum.
-      demand.B(demand.K() + 1u);
+      demand.ExecutedCount = demand.ExecutedCount + 1u;
       view = A();
       notification = new DemandExecutedIncreasedNotification();
       notification.DemandItem = demand;
@@ -76,8 +76,8 @@ namespace Life.Model
       notification.DemandItem = demand;
       // The previous state has to be read before the new one is set, or both would show the same
       // value.
-      notification.PreviousViewState = demand.B();
-      demand.A(viewState);
+      notification.PreviousViewState = demand.State;
+      demand.State = viewState;
       ((INotifier)A()).NotifyObservers((IViewNotification)notification);
     }
   }

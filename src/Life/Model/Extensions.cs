@@ -7,10 +7,10 @@ namespace Life.Model
     public static class Extensions
     {
         /// <summary>
-        /// Keeps rewards whose Bp flag is false and that A accepts for this ItemManager with no
+        /// Keeps rewards whose IsInternal flag is false and that A accepts for this ItemManager with no
         /// family filter.
         /// </summary>
         public static IEnumerable<RewardDefinition> A(this IEnumerable<RewardDefinition> items, ItemManager itemManager) => 
-            items.Where<RewardDefinition>(reward => (reward.Bp == false) && reward.A(itemManager, new Family[0]));
+            items.Where<RewardDefinition>(reward => (reward.IsInternal == false) && reward.A(itemManager, new Family[0]));
     }
 }

@@ -24,6 +24,7 @@ namespace Life.Model
 		readonly JsonHandler json = new JsonHandler(new JsonOptions().IgnoreCase(true));
 		readonly LinkedList<ProgressSlot> slotList = new LinkedList<ProgressSlot>();
 		readonly string backupFolder;
+		const string FileCheckerHack = "*";
 
 		ProgressConfig config;
 		string extension;

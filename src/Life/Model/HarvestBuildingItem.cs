@@ -297,8 +297,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 	public HarvestBuildingItem p() {
 		// A parent id of 0, or an id unknown to the group, gives null. When cF is nonzero, B()
 		// must be non-null here.
-		if (0u < this.cF && ((Data.EntityItemBase)this).B().k().B(this.cF))
-			return ((Data.EntityItemBase)this).B().k().b(this.cF);
+		if (0u < this.cF && ((Data.EntityItemBase)this).B().k().Contains(this.cF))
+			return ((Data.EntityItemBase)this).B().k()[this.cF];
 		return null;
 	}
 

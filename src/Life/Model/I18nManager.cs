@@ -97,9 +97,9 @@ namespace Life.Model
         /// <param name="formatter">Formatter to add</param>
         public void AddFormatter(I18nFormatterBase formatter)
         {
-            if (!this.formatProvider.GetFormatters().ContainsKey(formatter.GetId()))
+            if (!this.formatProvider.Formatters.ContainsKey(formatter.Pattern))
             {
-                this.formatProvider.GetFormatters().Add(formatter.GetId(), formatter);
+                this.formatProvider.Formatters.Add(formatter.Pattern, formatter);
             }
         }
 
@@ -109,7 +109,7 @@ namespace Life.Model
         /// <param name="formatterId">ID of the formatter to remove</param>
         public void RemoveFormatter(string formatterId)
         {
-            this.formatProvider.GetFormatters().Remove(formatterId);
+            this.formatProvider.Formatters.Remove(formatterId);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace Life.Model
                     localeUsed = FallbackLocale;
                     this.culture = CultureInfo.GetCultureInfo(localeUsed);
                 }
-                this.formatProvider.SetCultureInfo(this.culture);
+                this.formatProvider.Provider = this.culture;
                 // Takes everything after the language and dash as the country, e.g. "it-IT" gives
                 // "IT"; names of three characters or fewer give an empty country.
                 this.country = this.culture.Name.Length > 3 ? this.culture.Name.Substring(3) : string.Empty;
@@ -282,9 +282,9 @@ namespace Life.Model
 
             // Runs after all nested keys are expanded, so format tokens coming from embedded texts
             // are also processed.
-            StringBuilder finalSb = I18nFormatHelper.ReplaceFormatProviderTokens(
+            StringBuilder finalSb = I18nFormatHelper.FormatString(
                 resultSb.ToString(),
-                new Func<string, string, string>((key, format) => I18nFormatHelper.FormatToken(key, format, this, mergedPlaceholders, this.formatProvider)));
+                new Func<string, string, string>((key, format) => I18nFormatHelper.FormatString(key, format, this, mergedPlaceholders, this.formatProvider)));
 
             return finalSb.ToString();
         }
@@ -306,9 +306,9 @@ namespace Life.Model
             // scanned for nested keys.
             if (mergedPlaceholders != null)
             {
-                // The hash covers the id plus the placeholders, so the same id with different
-                // placeholder values gets a different cache key.
-                long localeCrc64 = I18nFormatHelper.Get64BitHashCode(id + ":", mergedPlaceholders);
+                // The count for plural texts is read from the placeholder named after the id plus
+                // ":"; without one it is 0.
+                long localeCrc64 = I18nFormatHelper.GetPlaceholderValue(id + ":", mergedPlaceholders);
                 msg = this.resourceManager.GetString(this.culture, id, localeCrc64);
                 sb = sb.Append(msg);
             }
@@ -324,14 +324,12 @@ namespace Life.Model
             string content = sb.ToString();
             // Each nested key is translated on its own and replaced at every occurrence; a key
             // whose text refers back to itself recurses without limit.
-            var elements = I18nFormatHelper.GetSequenceMatchValues(ref content);
+            var elements = I18nFormatHelper.GetSubTags(ref content);
             foreach (string id in elements)
             {
                 StringBuilder innerSb = new StringBuilder();
                 Format(id, mergedPlaceholders, innerSb);
-                // Builds the search text from I18nFormatHelper tags, not from this file's
-                // OpenSubtag and CloseSubtag constants.
-                sb = sb.Replace(I18nFormatHelper.OpenTag + id + I18nFormatHelper.CloseTag, innerSb.ToString());
+                sb = sb.Replace(I18nPlaceholders.OpenSubTag + id + I18nPlaceholders.CloseSubTag, innerSb.ToString());
             }
         }
         /// <summary>
@@ -553,6 +551,14 @@ namespace Life.Model
         {
             this[name] = value;
         }
+
+        public void a(string name, object value) { Set(name, value); }
+
+        public void SetValue(string name, object value) { Set(name, value); }
+
+        public void SetPlaceholderValue(string name, object value) { Set(name, value); }
+
+        public void SetForPlaceholder(string name, object value) { Set(name, value); }
 
         public I18nPlaceholders Add(params I18nPlaceholders[] otherPlaceholders)
         {

@@ -34,10 +34,5 @@ namespace Life.Model
 		String Id { get; }
 
 		String Identifier { get; set; }
-
-		/// <summary>
-		/// Write-only; the policy is given as a string.
-		/// </summary>
-		String PreferredSnapshotConflictResolutionPolicy { set; }
 	}
 }

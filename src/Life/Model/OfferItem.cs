@@ -31,6 +31,7 @@ public sealed class OfferItem : RootItem
 	internal OfferItem( ) { }
 
 	public	OfferState					B( ) { return this.	state;	}
+	public	OfferState					State { get { return this.	state;	} }
 	public			void				A( OfferState value ) { this.	state = value;	}
 
 	public	RootItem[]					b( ) { return this.	dependencies;	}
@@ -63,6 +64,7 @@ public sealed class OfferItem : RootItem
 	public override string ToString( ) { return base.ToString( ) + string.Format( za.bhw.yk( ), this.	B( ), this.	C( ), this.	c( ) );	}
 
 	private OfferDefinition castedDefinition;
+	public	OfferDefinition				OfferDefinition { get { return this.	e( );	} }
 	 public OfferDefinition		e( ) { return (	null == (	Data.EntityDefinitionBase )	this.	castedDefinition ) ?
 			(	this.		castedDefinition =  (	OfferDefinition )	this.		definition )	// Assignment important / darf nicht entfernt werden
 		:	(	OfferDefinition )	this.	castedDefinition;	}

@@ -60,7 +60,7 @@ namespace Life.Model
         {
             this.cloudImplementor = cloud;
 
-            if ((cloudImplementor == null) || (!(cloudImplementor.IsLoaded())))
+            if ((cloudImplementor == null) || (!(cloudImplementor.LoggedIn)))
             {
                 this.IsUseCloudStorage = true;
             }
@@ -128,7 +128,7 @@ namespace Life.Model
         {
             get
             {
-                var result = (cloudImplementor == null) || (cloudImplementor.IsAvailable);
+                var result = (cloudImplementor == null) || (cloudImplementor.Online);
                 return result;
             }
         }
@@ -137,7 +137,7 @@ namespace Life.Model
         {
             get
             {
-                var result = cloudImplementor == null ? string.Empty : cloudImplementor.PublicOwner;
+                var result = cloudImplementor == null ? string.Empty : cloudImplementor.Identifier;
                 return result;
             }
         }
@@ -147,7 +147,7 @@ namespace Life.Model
             if ((cloudImplementor == null) || (string.IsNullOrEmpty(this.PublicOwner)))
                 return true;
 
-            return this.PublicOwner == cloudImplementor.PrivateOwner;
+            return this.PublicOwner == cloudImplementor.Id;
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace Life.Model
             if (cloudImplementor == null)
                 callback(null);
             else
-                cloudImplementor.AcquireInformation(asynclonousTarget, u => callback(null));
+                cloudImplementor.SignIn(asynclonousTarget, u => callback(null));
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace Life.Model
         {
             if (cloudImplementor != null)
             {
-                cloudImplementor.Clear();
+                cloudImplementor.SignOut();
             }
         }
 
@@ -184,7 +184,7 @@ namespace Life.Model
         {
             if (cloudImplementor != null)
                 // 現在ログインしているユーザー名をクラウドに時指定する
-                cloudImplementor.PublicOwner = cloudImplementor.PrivateOwner ?? string.Empty;
+                cloudImplementor.Identifier = cloudImplementor.Id ?? string.Empty;
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace Life.Model
         public void ClearCloudPublicOwner()
         {
             if (cloudImplementor != null)
-                cloudImplementor.PublicOwner = string.Empty;
+                cloudImplementor.Identifier = string.Empty;
         }
 
         #region override object

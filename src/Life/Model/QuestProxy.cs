@@ -15,7 +15,7 @@ namespace Life.Model
 			{
 				throw new ArgumentNullException(za.bhw.dQ());
 			}
-			questItem.A(container);
+			questItem.BehaviourContainer = container;
 		}
 
 		public void A(QuestItem questItem, QuestViewState viewState)
@@ -29,9 +29,9 @@ namespace Life.Model
 			QuestViewStateChangedNotification notification = new QuestViewStateChangedNotification
 			{
 				QuestItem = questItem,
-				PreviousViewState = questItem.b()
+				PreviousViewState = questItem.QuestViewState
 			};
-			questItem.A(viewState);
+			questItem.QuestViewState = viewState;
 			// The notification is sent only after the item holds the new state, so listeners see
 			// both the old and the current value.
 			this.A().NotifyObservers(notification);

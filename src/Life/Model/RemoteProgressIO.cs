@@ -65,12 +65,12 @@ namespace Life.Model
 			var remoteMeta = new ProgressRemoteMeta()
 			{
 				Id = metaInfo.Id,
-				ContainerType = (int)metaInfo.ContainerType
+				ContainerType = (int)metaInfo.SerializationType
 			};
 
 			// Meta.Value is sent as the version, and the Id and container type go as base64 JSON.
-			var remoteResult = remoteProxy.Upload("recent_progress", packedStream, metaInfo.Value, Convert.ToBase64String(Encoding.UTF8.GetBytes(remoteMeta.Serialize())));
-			if (RemoteResult.Ok == remoteResult)
+			var remoteResult = remoteProxy.A("recent_progress", packedStream, metaInfo.Value, Convert.ToBase64String(Encoding.UTF8.GetBytes(json.Serialize(remoteMeta))));
+			if (RemoteResult.OK == remoteResult)
 			{
 				callback(true, this, slot);
 			}
@@ -91,10 +91,10 @@ namespace Life.Model
 				// Only the last MaxBackups local saves are zipped, renumbered from 0, with
 				// compression turned off.
 				foreach (var entity in entities
-				         .Where(x => x.GetProvider() is FileSystemProgressIO)
+				         .Where(x => x.IO is FileSystemProgressIO)
 				         .TakeLast<ProgressEntity>(MaxBackups))
 				{
-					var packedStream = SignaturePacker.Pack(config, entity.GetMeta(), null, true, entity.GetConvertedStream());
+					var packedStream = SignaturePacker.Pack(config, entity.Meta, null, true, entity.GetStreamContent());
 					zipFile.AddEntry(string.Format(config.DefaultFileFormat, order, config.DefaultContainerSuffix), packedStream);
 					order++;
 				}
@@ -105,7 +105,7 @@ namespace Life.Model
 					{
 						zipFile.Save(output);
 						output.Position = 0;
-						remoteProxy.Request(new SupportProgressData() { File = Convert.ToBase64String(output.ToArray()) });
+						remoteProxy.A(new SupportProgressData() { File = Convert.ToBase64String(output.ToArray()) });
 					}
 				}
 			}
@@ -122,10 +122,10 @@ namespace Life.Model
 				Stream stream;
 				// Any download or unpack error is logged and turned into false, so failures never
 				// leave this method as exceptions.
-				if(RemoteResult.Ok == remoteProxy.Download("recent_progress", 0, out stream, out message))
+				if(RemoteResult.OK == remoteProxy.A("recent_progress", 0, out stream, out message))
 				{
 					var package = SignaturePacker.Unpack(config, stream).Single();
-					type = package.Meta.ContainerType;
+					type = package.Meta.SerializationType;
 					file = package.DataStream;
 					return true;
 				}

@@ -35,7 +35,7 @@ namespace Life.Model
 
 		public override void OnRegister()
 		{
-			this.remoteQueueRunner.A();
+			this.remoteQueueRunner.Start();
 		}
 
 		public override void OnRemove()
@@ -44,13 +44,13 @@ namespace Life.Model
 			// assigned.
 			if (this.remoteQueueRunner != null)
 			{
-				this.remoteQueueRunner.a();
+				this.remoteQueueRunner.Stop();
 			}
 		}
 
 		public void A(IRequestData requestData)
 		{
-			this.remoteQueueRunner.A(requestData);
+			this.remoteQueueRunner.Add(requestData);
 		}
 
 		public void A(RemoteResult result, string code)
@@ -82,7 +82,7 @@ namespace Life.Model
 
 		public void A(RestResponseMessage response, string rawBody)
 		{
-			remoteClient.A(response);
+			remoteClient.LatestResponse = response;
 			// Only status 200 counts as OK; any other code, including other 2xx codes, is reported
 			// as Error.
 			RemoteResult result = ((int)response.StatusCode != 200) ? RemoteResult.Error : RemoteResult.OK;
@@ -123,7 +123,7 @@ namespace Life.Model
 				// The cast throws for anything but a MemoryStream; the catch below then turns that
 				// into Error.
 				byte[] array = ((MemoryStream)stream).ToArray();
-				RestResponseMessage restResponseMessage = remoteClient.A(binaryData.A(), binaryData, array);
+				RestResponseMessage restResponseMessage = remoteClient.Request(binaryData.URI, binaryData, array);
 				if (!restResponseMessage.HasContent)
 				{
 					result = RemoteResult.NoConnection;
@@ -155,7 +155,7 @@ namespace Life.Model
 					Fragmentation = BinaryData.BinaryFragmentation.Full,
 					Value = value
 				};
-				RestResponseMessage restResponseMessage = remoteClient.a(binaryData.A(), binaryData);
+				RestResponseMessage restResponseMessage = remoteClient.RequestBinary(binaryData.URI, binaryData);
 				if (!restResponseMessage.HasContent)
 				{
 					result = RemoteResult.NoConnection;

@@ -38,6 +38,14 @@ namespace Life.Model {
 
 		private int internalGainMinimumAmount = 1;
 
+		public long Amount { get { return GainAmount; } }
+
+		public int Min { get { return GainMinimumAmount; } }
+
+		public RootDefinition ItemDefinition { get { return GainDefinition; } }
+
+		public RootDefinition GetDefinition() { return GainDefinition; }
+
 		public RootDefinition GainDefinition {
 			get {
 				// Zero means no linked definition; the lookup runs only until it succeeds, so a

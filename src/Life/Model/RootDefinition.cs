@@ -291,6 +291,8 @@ namespace Life.Model {
 			return cachedResult;
 		}
 
+		public IList<OfferDefinition> GetOfferListByFamily(Family family) { return A(family); }
+
 		/// <summary>
 		/// 	Gets all offer definitions where this definition is added.
 		/// </summary>

@@ -81,6 +81,12 @@ namespace Life.Model
         public TileObjectViewState C() => 
             this.viewState;
 
+        public TileObjectViewState State => this.viewState;
+
+        public TileObjectViewState ViewState() => this.viewState;
+
+        public TileObjectDefinition RootDefinition => this.F();
+
         internal void A(TileObjectViewState state)
         {
             this.viewState = state;

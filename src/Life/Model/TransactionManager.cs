@@ -122,7 +122,7 @@ namespace Life.Model
 		private void ProcessContainer(string transactionKey, string json, long transactionId = 0L)
 		{
 			// Parsing happens outside the lock; only the shared dictionary is touched under it.
-			var jsonTransactions = this.transactionJson.DeserializeAll(json);
+			var jsonTransactions = this.transactionJson.DecodeList(json);
 			var helpChainJsonContainer = new TransactionContainer
 			{
 				TransactionId = transactionId, 
@@ -131,13 +131,13 @@ namespace Life.Model
 			foreach (var jsonTransaction in jsonTransactions)
 			{
 				var transactionItem = new TransactionItem();
-				transactionItem.DefinitionId = jsonTransaction.Get<uint>("DefinitionId");
+				transactionItem.DefinitionId = jsonTransaction.Value<uint>("DefinitionId");
 				// A missing amount is taken from the parser, replacing the +1 field default.
-				transactionItem.TransactionAmount = jsonTransaction.Get<long>("TransactionAmount");
-				transactionItem.RepositoryId = jsonTransaction.Get<uint>("RepositoryId");
+				transactionItem.TransactionAmount = jsonTransaction.Value<long>("TransactionAmount");
+				transactionItem.RepositoryId = jsonTransaction.Value<uint>("RepositoryId");
 				// The raw json of each entry is kept for callers that need fields not copied
 				// above.
-				transactionItem.Json = jsonTransaction.Get();
+				transactionItem.Json = this.transactionJson.Serialize(jsonTransaction);
 
 				helpChainJsonContainer.Items.Add(transactionItem);
 			}

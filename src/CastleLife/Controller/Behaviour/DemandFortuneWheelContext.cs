@@ -59,7 +59,7 @@ namespace CastleLife.Controller.Behaviour
         {
             // Time comes from the demand's item manager, so all checks share the model clock
             // rather than the system clock.
-            return Demand().Manager.Now();
+            return Demand().Manager.a();
         }
     }
 }

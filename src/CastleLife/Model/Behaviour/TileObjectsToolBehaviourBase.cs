@@ -35,6 +35,8 @@ namespace CastleLife.Model.Behaviour
             get { return View.GetView(); }
         }
 
+        IView IViewBehaviour.View { get { return BehaviourView; } }
+
         //---------------------------------------------------------------
         // Custom Classes
         //---------------------------------------------------------------

@@ -32,8 +32,10 @@ namespace CastleLife.Model.Behaviour
 		/// Each concrete shop screen supplies its own tree, and the nested decorators, conditions
 		/// and actions serve as its nodes.
 		/// </summary>
-		public abstract Composite<object> a();
+		public abstract Composite<object> CreateBehaviour();
 		
+		IView IViewBehaviour.View { get { return A(); } }
+
 		public IView A()
 		{
 			// The mediator must also be a CustomMediator<UnityShopMediator>. Otherwise this cast

@@ -57,14 +57,14 @@ namespace Life.Controller.Commands
 								return value.Definition.Family == Family.IdleBuildingQuestBuildingStatic;
 							}))
 							{
-								// A view-state notification is sent only for buildings whose state
-								// actually changed, so unchanged buildings are not redrawn.
-								if (tileObject.DetectViewStateChanged(item.PlayfieldZoneItem))
+								// A view-state notification is sent only for buildings inside the
+								// zone, so buildings elsewhere are not redrawn.
+								if (tileObject.A(item.PlayfieldZoneItem))
 								{
 									IController c = this.Controller;
 									PlayfieldTileObjectSetViewStateNotification n = new PlayfieldTileObjectSetViewStateNotification();
 									n.TileObjectItem = tileObject;
-									n.ViewState = tileObject.ViewState();
+									n.ViewState = tileObject.C();
 									c.SendNotification(n);
 								}
 							}

@@ -79,7 +79,7 @@ namespace Life.Controller.Module
             {
                 this.OfferDefinition = definition;
                 // First throws when the definition has no progression requirement.
-                this.StartLevel = (int)(from r in definition.C()
+                this.StartLevel = (int)(from r in definition.RequirementsList
                                         where r.y == Family.RequirementProgression
                                         select r).First().Bg;
                 this.LevelCap = definition.ap;
@@ -210,7 +210,7 @@ namespace Life.Controller.Module
             uint levelDefintionId = 100;
             uint rarityDefinitionId = 12;
             int levelSpread = 6;
-            long level = this.A().ItemManager.C().B(levelDefintionId);
+            long level = this.A().ItemManager.C().GetItemAmount(levelDefintionId);
             IEnumerable<OfferDefinition> offerDefinitions = from c in this.A().ItemManager.Definitions.G().C()
                                                             where Family.OfferMarketPlace == c.y
                                                             select c;
@@ -240,7 +240,7 @@ namespace Life.Controller.Module
                             );
                     if (0 < i)
                     {
-                        float unit = currency.au / 1.15f;
+                        float unit = currency.feeAmount / 1.15f;
                         uint maxOffers = marketPlaceOfferDefinition.OfferDefinition.bA;
                         // The unit value cancels out, so Share reduces to 1.15^i * (maxOffers + 1
                         // - 0.1 * l) / maxOffers / Count. Example: i = 1, l = 2, maxOffers = 4
@@ -255,7 +255,7 @@ namespace Life.Controller.Module
                     // Each score part is capped at its weight: currency up to 20, distance from
                     // the start level to the player up to 45, levels past the cap up to 20, and
                     // the level step up to 15, for a maximum of 100.
-                    double offerCurrency = Math.Min(1, currency.au / 15d) * 20;
+                    double offerCurrency = Math.Min(1, currency.feeAmount / 15d) * 20;
                     // diff is negative when the player is below StartLevel, but the loop then adds
                     // no entries.
                     double offerDistanceToCurPlayer = Math.Min(1, diff / 20d) * 45;

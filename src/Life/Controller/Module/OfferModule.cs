@@ -152,7 +152,7 @@ namespace Life.Controller.Module
                                 if (0 < i.Count)
                                 {
                                     bookedItems2.AddRange(i);
-                                    bookedItems2.Where<RootItem>(r => !(r is ResourceItem)).ForEach<RootItem>(delegate (RootItem b) {
+                                    bookedItems2.Where<RootItem>(r => !(r is ResourceItem)).ToList().ForEach(delegate (RootItem b) {
                                         this.mvc.GetController().SendNotification(new PlayerChargesBailmentNotification { ChargeDefinitions = offerItem.e().d(), Share = offerItem.c(), LinkedItem = b });
                                     });
                                 }
@@ -225,7 +225,7 @@ namespace Life.Controller.Module
                 {
                     uint requestedCount = offerItem.E();
                     long num3 = this.offerProxy.A(offerItem, this.UserProxy.ItemManager);
-                    offerItem.A(Math.Max((long)0L, (long)((num3 + requestedCount) - num));
+                    offerItem.A(Math.Max((long)0L, (long)((num3 + requestedCount) - num)));
                 }
             }
         }

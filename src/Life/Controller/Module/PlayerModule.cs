@@ -61,7 +61,7 @@ namespace Life.Controller.Module
             this.updateHandler = updateHandler;
 
             this.PlayerProxy = new PlayerProxy(itemManager, transactionManager, container);
-            this.PlayerProxy.SetTime(getTickDelegate());
+            this.PlayerProxy.a(getTickDelegate());
             this.mvc.ModelHandler.RegisterModelProxy(PlayerProxy);
 
             if (this.updateHandler != null)
@@ -159,7 +159,7 @@ namespace Life.Controller.Module
 
             foreach (RewardDefinition definition in definitions)
             {
-                if (!definition.Valid(PlayerProxy.Rank))
+                if (!definition.Valid(PlayerProxy.d()))
                 {
                     continue;
                 }
@@ -169,16 +169,16 @@ namespace Life.Controller.Module
 
                 foreach (RewardDefinition loan in loans)
                 {
-                    if (null == loan.ItemDefinition)
+                    if (null == loan.GainDefinition)
                     {
                         continue;
                     }
 
-                    long availableAmount = loan.CalculateReward(chance);
+                    long availableAmount = loan.GetGainAmount(chance);
 
-                    if (availableAmount < loan.Min)
+                    if (availableAmount < loan.GainMinimumAmount)
                     {
-                        availableAmount = loan.Min;
+                        availableAmount = loan.GainMinimumAmount;
                     }
 
                     if (0 >= availableAmount)
@@ -189,14 +189,14 @@ namespace Life.Controller.Module
                     // Booking also checks the deposit tree and books each created item's own
                     // deposits through BookLoans. A definition whose tree does not resolve books
                     // nothing.
-                    BookCountableItem(loan.ItemDefinition.Id, availableAmount, 0, 0);
+                    BookCountableItem(loan.GainDefinition.Id, availableAmount, 0, 0);
 
                     if (store && true == loan.Achievement)
                     {
                         achievements.Add(
                             new RewardDefinition.RewardStruct
                             {
-                                Definition = loan.ItemDefinition,
+                                Definition = loan.GainDefinition,
                                 TotalAmount = availableAmount
                             }
                         );
@@ -206,7 +206,7 @@ namespace Life.Controller.Module
 
             if (store && null != sourceItem)
             {
-                PlayerProxy.Store(achievements, sourceItem);
+                PlayerProxy.A(achievements, sourceItem);
             }
         }
 
@@ -237,7 +237,7 @@ namespace Life.Controller.Module
                     achievements.Add(
                         new RewardDefinition.RewardStruct
                         {
-                            Definition = PlayerProxy.ItemManager.Definitions.RootDefinitions[item.Definition],
+                            Definition = PlayerProxy.ItemManager.Definitions.Roots[item.Definition],
                             TotalAmount = item.Amount
                         }
                         );
@@ -246,7 +246,7 @@ namespace Life.Controller.Module
 
             if (store && null != targetItem)
             {
-                PlayerProxy.Store(achievements, targetItem);
+                PlayerProxy.A(achievements, targetItem);
             }
         }
 
@@ -271,7 +271,7 @@ namespace Life.Controller.Module
 
             foreach (RewardDefinition definition in definitions)
             {
-                if (!definition.Valid(PlayerProxy.Rank))
+                if (!definition.Valid(PlayerProxy.d()))
                 {
                     continue;
                 }
@@ -288,11 +288,11 @@ namespace Life.Controller.Module
                 // Collect them.
                 foreach (RewardDefinition reward in rewards)
                 {
-                    long availableAmount = reward.CalculateReward(chance);
+                    long availableAmount = reward.GetGainAmount(chance);
 
-                    if (availableAmount < reward.Min)
+                    if (availableAmount < reward.GainMinimumAmount)
                     {
-                        availableAmount = reward.Min;
+                        availableAmount = reward.GainMinimumAmount;
                     }
 
                     // Each created item gets a kind-1 RewardItem pointing at it with sourceItem as
@@ -310,7 +310,7 @@ namespace Life.Controller.Module
                         achievements.Add(
                             new RewardDefinition.RewardStruct
                             {
-                                Definition = reward.ItemDefinition,
+                                Definition = reward.GainDefinition,
                                 TotalAmount = availableAmount
                             }
                         );
@@ -322,7 +322,7 @@ namespace Life.Controller.Module
             // be non-null here.
             if (store)
             {
-                PlayerProxy.Store(achievements, sourceItem);
+                PlayerProxy.A(achievements, sourceItem);
             }
         }
 
@@ -345,7 +345,7 @@ namespace Life.Controller.Module
 
             foreach (RewardDefinition definition in definitions)
             {
-                if(!definition.Valid(PlayerProxy.Rank))
+                if(!definition.Valid(PlayerProxy.d()))
                 {
                     continue;
                 }
@@ -355,16 +355,16 @@ namespace Life.Controller.Module
 
                 foreach (RewardDefinition reward in rewards)
                 {
-                    if (null == reward.ItemDefinition)
+                    if (null == reward.GainDefinition)
                     {
                         continue;
                     }
 
-                    long availableAmount = reward.CalculateReward(chance);
+                    long availableAmount = reward.GetGainAmount(chance);
 
-                    if (availableAmount < reward.Min)
+                    if (availableAmount < reward.GainMinimumAmount)
                     {
-                        availableAmount = reward.Min;
+                        availableAmount = reward.GainMinimumAmount;
                     }
 
                     CollectRewardItem(reward, availableAmount, sourceItem);
@@ -384,7 +384,7 @@ namespace Life.Controller.Module
             rewards.Add(definition);
 
             // Shortcut.
-            if (0 == definition.Deposits.Count)
+            if (0 == definition.SubRewardsList.Count)
             {
                 return;
             }
@@ -400,8 +400,8 @@ namespace Life.Controller.Module
             // Only deposits that are valid for the current rank are kept. When validateLoan is
             // set, a deposit is also kept only if its whole definition tree resolves. Its weights
             // are then handed to RandomHelper.Pick.
-            Dictionary<RewardDefinition, double> temp = definition.Deposits.
-                Where(item => item.Key.Valid(PlayerProxy.Rank) && (!validateLoan || DepositExist(item.Key.Id))).
+            Dictionary<RewardDefinition, double> temp = definition.SubRewardsList.
+                Where(item => item.Key.Valid(PlayerProxy.d()) && (!validateLoan || DepositExist(item.Key.Id))).
                 ToDictionary(item => item.Key, item => item.Value);
 
             if (0 == temp.Count)
@@ -487,7 +487,7 @@ namespace Life.Controller.Module
         {
             // An unknown id throws ArgumentException. The callers that refund charges or import
             // transactions catch this and carry on.
-            RootDefinition apply = PlayerProxy.ItemManager.Definitions.RootDefinitions[definitionId];
+            RootDefinition apply = PlayerProxy.ItemManager.Definitions.Roots[definitionId];
 
             if (null == apply)
             {
@@ -501,7 +501,7 @@ namespace Life.Controller.Module
             // Resources should always 'stack up'.
             if (null != resource)
             {
-                ResourceItem resourceItem = PlayerProxy.ResourceContainer.Add(resource, amount);
+                ResourceItem resourceItem = PlayerProxy.A().C().CreateItem(resource, amount);
                 rootItems.Add(resourceItem);
             }
             else
@@ -510,7 +510,7 @@ namespace Life.Controller.Module
                 // separate items. An amount of 0 or less creates none.
                 for (int i = 0; i < amount; i++)
                 {
-                    RootItem rootItem = PlayerProxy.Create<RootItem>(apply);
+                    RootItem rootItem = PlayerProxy.A<RootItem>(apply);
                     rootItems.Add(rootItem);
                 }
             }
@@ -530,7 +530,7 @@ namespace Life.Controller.Module
         /// </summary>
         internal bool CollectCountableItem(uint definitionId, long amount = 1)
         {
-            RootItem rootItem = PlayerProxy.ItemManager.RootItems.Get(definitionId);
+            RootItem rootItem = PlayerProxy.A().b()[definitionId];
 
             return CollectCountableItem(rootItem, amount) && CollectBookLoans(rootItem) && CollectCharges(rootItem);
         }
@@ -561,12 +561,12 @@ namespace Life.Controller.Module
                 {
                     long toRemove = amount;
 
-                    PlayerProxy.ResourceContainer.Remove(resource.Definition, toRemove);
+                    PlayerProxy.A().C().RemoveItem(resource.Definition, toRemove);
                 }
             }
             else
             {
-                PlayerProxy.Remove(rootItem);
+                PlayerProxy.a(rootItem);
             }
 
             return true;
@@ -585,15 +585,15 @@ namespace Life.Controller.Module
             bool valid = true;
 
             // This goes from bottom, to the top.
-            IEnumerable<ChargeItem> charges = PlayerProxy.PlayerChargeContainer.ByLender(rootItem);
+            IEnumerable<ChargeItem> charges = PlayerProxy.A().E().GetOneTimeChargeItems(rootItem);
 
             foreach (ChargeItem charge in charges)
             {
-                PlayerProxy.Delete(charge);
+                PlayerProxy.a(charge);
 
                 try
                 {
-                    PrepareLoot(charge.Definition, charge.Amount, 0);
+                    PrepareLoot(charge.d(), charge.c(), 0);
                 }
                 catch (ArgumentNullException)
                 {
@@ -630,13 +630,13 @@ namespace Life.Controller.Module
 
                 foreach (RewardItem reward in rewards)
                 {
-                    PlayerProxy.Delete(reward);
+                    PlayerProxy.a(reward);
 
                     if (1 == reward.Kind)
                     {
                         try
                         {
-                            RootItem loanedItem = PlayerProxy.ItemManager.RootItems.Get(reward.Target);
+                            RootItem loanedItem = PlayerProxy.A().b()[reward.Target];
 
                             if (null != loanedItem)
                             {
@@ -674,13 +674,13 @@ namespace Life.Controller.Module
         {
             foreach (ChargeDefinition charge in chargeDefinition)
             {
-                long amountPerCharge = charge.Calculate(additionalCount, additionalRatio);
+                long amountPerCharge = charge.CalculateFee(additionalCount, additionalRatio);
 
-                ResourceDefinition resourceDefinition = charge.Item as ResourceDefinition;
+                ResourceDefinition resourceDefinition = charge.FeeDefinition as ResourceDefinition;
 
                 if (null != resourceDefinition)
                 {
-                    PlayerProxy.ResourceContainer.Remove(resourceDefinition, amountPerCharge);
+                    PlayerProxy.A().C().RemoveItem(resourceDefinition, amountPerCharge);
                 }
             }
 
@@ -695,9 +695,9 @@ namespace Life.Controller.Module
         {
             foreach (ChargeDefinition charge in chargeDefinition)
             {
-                long amountPerCharge = charge.Calculate(additionalCount, additionalRatio);
+                long amountPerCharge = charge.CalculateFee(additionalCount, additionalRatio);
 
-                this.BookCountableItem(charge.Item.Id, amountPerCharge);
+                this.BookCountableItem(charge.FeeDefinition.Id, amountPerCharge);
             }
 
             return true;
@@ -716,12 +716,12 @@ namespace Life.Controller.Module
                 // definition to rootItem, using an amount calculated for a count of 1.
                 if (charge.Family == Family.ChargeBailment)
                 {
-                    long basedAmount = charge.Calculate(1, chance);
+                    long basedAmount = charge.CalculateFee(1, chance);
 
-                    ChargeItem item = PlayerProxy.Create<ChargeItem>(charge);
-                    item.ChargeAmount = basedAmount;
-                    item.Source = charge.Item.Id;
-                    item.Target = rootItem.Id;
+                    ChargeItem item = PlayerProxy.A<ChargeItem>(charge);
+                    item.a(basedAmount);
+                    item.a(charge.FeeDefinition.Id);
+                    item.b(rootItem.Id);
                 }
             }
         }
@@ -739,11 +739,11 @@ namespace Life.Controller.Module
 
             foreach (ChargeDefinition.ChargeInvoice invoice in chargeInvoices)
             {
-                ChargeItem charge = PlayerProxy.Create<ChargeItem>(invoice.ChargeDefinition);
-                charge.ChargeAmount = invoice.TotalFeeAmount;
-                charge.Source = invoice.ChargeDefinition.Item.Id;
-                charge.Target = rootItem.Id;
-                charge.Premature = false;
+                ChargeItem charge = PlayerProxy.A<ChargeItem>(invoice.ChargeDefinition);
+                charge.a(invoice.TotalFeeAmount);
+                charge.a(invoice.ChargeDefinition.FeeDefinition.Id);
+                charge.b(rootItem.Id);
+                charge.a((bool?) false);
             }
         }
 
@@ -756,12 +756,12 @@ namespace Life.Controller.Module
 
             // Charges sourced from the item are deleted with no refund. BookPrematureLoans is the
             // variant that gives the amounts back.
-            IEnumerable<ChargeItem> charges = PlayerProxy.PlayerChargeContainer.BySource(rootItem);
+            IEnumerable<ChargeItem> charges = PlayerProxy.A().E().GetRepeatableChargeItems(rootItem);
 
             // Delete them directly.
             foreach (ChargeItem charge in charges)
             {
-                PlayerProxy.Delete(charge);
+                PlayerProxy.a(charge);
             }
         }
 
@@ -781,16 +781,16 @@ namespace Life.Controller.Module
 
             bool valid = true;
 
-            IEnumerable<ChargeItem> charges = PlayerProxy.PlayerChargeContainer.BySource(rootItem);
+            IEnumerable<ChargeItem> charges = PlayerProxy.A().E().GetRepeatableChargeItems(rootItem);
 
             // This goes from bottom, to the top.
             foreach (ChargeItem charge in charges)
             {
-                PlayerProxy.Delete(charge);
+                PlayerProxy.a(charge);
 
                 try
                 {
-                    PrepareLoot(charge.Definition, charge.Amount, 0);
+                    PrepareLoot(charge.d(), charge.c(), 0);
                 }
                 catch (ArgumentNullException)
                 {
@@ -821,23 +821,23 @@ namespace Life.Controller.Module
                 throw new ArgumentNullException("token");
             }
 
-            if (PlayerProxy.ServerTime == null)
+            if (PlayerProxy.a() == null)
             {
                 throw new InvalidOperationException("Lord of rings is missing!");
             }
 
             Dictionary<long, uint> keys = new Dictionary<long, uint>();
-            ICollection<TransactionHistoryItem> history = PlayerProxy.Transactions.History;
+            ICollection<TransactionHistoryItem> history = PlayerProxy.A().i();
 
             // One timestamp is taken for the whole call, so all history entries written by this
             // import share the same Imported value.
             long ticks = DateTime.UtcNow.Ticks;
 
-            foreach (TransactionContainer transaction in PlayerProxy.ServerTime.TransactionParser(token))
+            foreach (TransactionContainer transaction in PlayerProxy.a().GetTransactions(token))
             {
                 long transactionId = transaction.TransactionId;
 
-                if (transactionId != 0 && history.Any(t => t.Key.Equals(transactionId)))
+                if (transactionId != 0 && history.Any(t => t.TransactionId.Equals(transactionId)))
                 {
                     continue;
                 }
@@ -859,22 +859,22 @@ namespace Life.Controller.Module
                         {
                             foreach (RootItem rootItem in rootItems)
                             {
-                                PlayerProxy.StoreTemplate(rootItem, item.Json);
+                                PlayerProxy.A(rootItem, item.Json);
 
                                 // Move this item into a desired repository.
                                 if (0 < item.RepositoryId)
                                 {
-                                    RepositoryItem repositoryItem = PlayerProxy.ItemManager.RepositoryItems.Get(item.RepositoryId);
+                                    RepositoryItem repositoryItem = PlayerProxy.A().D()[item.RepositoryId];
                                     if (null != repositoryItem)
                                     {
-                                        repositoryItem.Contents.Add(rootItem);
+                                        repositoryItem.PersistentStock.Add(rootItem);
                                     }
                                 }
 
                                 // Set expiration date, if the given duration is greater 0.
                                 if (0 < expiration)
                                 {
-                                    PlayerProxy.StoreExpiration(rootItem, expiration);
+                                    PlayerProxy.A(rootItem, expiration);
                                 }
 
                                 if (DepositExist(definitionId))
@@ -913,10 +913,10 @@ namespace Life.Controller.Module
 
                 if (keys.TryGetValue(transactionId, out numberOfItems))
                 {
-                    TransactionHistoryItem historyItem = PlayerProxy.CreateHistory<TransactionHistoryItem>();
-                    historyItem.Key = transactionId;
-                    historyItem.TotalItems = numberOfItems;
-                    historyItem.Imported = ticks;
+                    TransactionHistoryItem historyItem = PlayerProxy.F<TransactionHistoryItem>();
+                    historyItem.TransactionId = transactionId;
+                    historyItem.TransactionItemCount = numberOfItems;
+                    historyItem.TransactionBooked = ticks;
                 }
 
                 PlayerProxy.ClearHistory();
@@ -924,7 +924,7 @@ namespace Life.Controller.Module
 
             // Marks the token after every transaction has been processed, including ones that were
             // skipped or failed.
-            PlayerProxy.ServerTime.MarkTransactions(token);
+            PlayerProxy.a().Unregister(token);
 
             return 0 < keys.Count;
         }
@@ -951,7 +951,7 @@ namespace Life.Controller.Module
 
             RemoveFromRepositories(rootItem);
 
-            repositoryDefinition.Contents.Add(rootItem);
+            repositoryDefinition.PersistentStock.Add(rootItem);
         }
 
         /// <summary>
@@ -966,11 +966,11 @@ namespace Life.Controller.Module
 
             // The matches are evaluated lazily while Contents change inside the loop. Whether that
             // is allowed depends on how RepositoryItems enumerates.
-            IEnumerable<RepositoryItem> repositories = PlayerProxy.ItemManager.RepositoryItems.Where(r => r.Contains(rootItem));
+            IEnumerable<RepositoryItem> repositories = PlayerProxy.ItemManager.D().Where(r => r.Contains(rootItem));
 
             foreach (RepositoryItem repository in repositories)
             {
-                repository.Contents.Remove(rootItem);
+                repository.PersistentStock.Remove(rootItem);
             }
         }
 
@@ -980,22 +980,22 @@ namespace Life.Controller.Module
         {
             ItemManager inventory = PlayerProxy.ItemManager;
 
-            IEnumerable<TileObjectItem> tileObjects = inventory.Tiles.Backpack;
+            IEnumerable<TileObjectItem> tileObjects = inventory.G();
 
             // For each backpack tile, the tile is added to the Extension list of each of its
             // extensions, which gives the reverse link. Running this twice adds the tile again.
             foreach (TileObjectItem tileObject in tileObjects)
             {
-                foreach (TileObjectItem extensionObject in tileObject.Extensions)
+                foreach (TileObjectItem extensionObject in tileObject.T())
                 {
-                    extensionObject.Extension.Add(tileObject);
+                    extensionObject.B().Add(tileObject);
                 }
             }
         }
 
         internal void SetupRepositories()
         {
-            SetupRepositories(PlayerProxy.ItemManager.RootItems);
+            SetupRepositories(PlayerProxy.ItemManager.b());
         }
 
         internal void SetupRepositories(IEnumerable<RootItem> items)
@@ -1010,18 +1010,18 @@ namespace Life.Controller.Module
             foreach (RootItem item in items)
             {
                 // Items without a template are left out of all repositories.
-                if (null != item.Template)
+                if (null != item.Definition)
                 {
-                    foreach (RepositoryDefinition definition in item.Template.Repositories)
+                    foreach (RepositoryDefinition definition in item.Definition.RepositorysList)
                     {
                         // Each item goes into every existing repository item of each definition
                         // its template lists. If none exists, nothing is added for that
                         // definition.
-                        ICollection<RepositoryItem> list = record.RepositoryItems.ByDefinitionId(definition.Id, false);
+                        ICollection<RepositoryItem> list = record.D().GetItemsFromDefinition(definition.Id, false);
 
                         foreach (RepositoryItem pointer in list)
                         {
-                            pointer.Contents.Add(item);
+                            pointer.PersistentStock.Add(item);
                         }
                     }
                 }
@@ -1045,7 +1045,7 @@ namespace Life.Controller.Module
                         "Reached the maximum loan depth ({0})! Aborting to book charges", MaxBookLoanDepth));
                 }
 
-                RootDefinition rootDefinition = PlayerProxy.ItemManager.Definitions.RootDefinitions[itemId];
+                RootDefinition rootDefinition = PlayerProxy.ItemManager.Definitions.Roots[itemId];
 
                 if (null == rootDefinition)
                 {
@@ -1056,9 +1056,9 @@ namespace Life.Controller.Module
                 // Every deposit branch is walked, not a random pick. One unknown definition
                 // anywhere in the tree makes the whole check false, and the walk still goes on
                 // through the other branches.
-                foreach (RewardDefinition deposit in rootDefinition.Deposits)
+                foreach (RewardDefinition deposit in rootDefinition.LoansList)
                 {
-                    collectDelegate(deposit.ItemDefinition.Id, deposit.BaseAmount, depth);
+                    collectDelegate(deposit.GainDefinition.Id, deposit.GainAmount, depth);
                 }
             };
 
@@ -1079,11 +1079,11 @@ namespace Life.Controller.Module
             Action<RootItem> bookLoansDelegate = null;
             bookLoansDelegate = delegate(RootItem rootItem)
             {
-                foreach (RewardDefinition bank in rootItem.Template.Deposits)
+                foreach (RewardDefinition bank in rootItem.Definition.LoansList)
                 {
                     // The deposit's BaseAmount is used, so the amount passed to the public callers
                     // does not scale loan deposits.
-                    List<RootItem> loaned = CollectReward(bank, bank.BaseAmount, rootItem, transactionId);
+                    List<RootItem> loaned = CollectReward(bank, bank.GainAmount, rootItem, transactionId);
                     bookedItems.AddRange(loaned);
 
                     foreach (RootItem bankedItem in loaned)
@@ -1103,7 +1103,7 @@ namespace Life.Controller.Module
 
         private List<RootItem> CollectReward(RewardDefinition deposit, long amount, RootItem loanedFrom, long transactionId = 0)
         {
-            RootDefinition rootDefinition = deposit.ItemDefinition;
+            RootDefinition rootDefinition = deposit.GainDefinition;
 
             // The transaction id lands in PrepareLoot's parent slot, so it only shows up in error
             // messages.
@@ -1120,11 +1120,11 @@ namespace Life.Controller.Module
                     modifiedAmount = amount;
                 }
 
-                RewardItem reward = PlayerProxy.Create<RewardItem>(deposit);
-                reward.Amount = modifiedAmount;
-                reward.Target = item.Id;
-                reward.Source = loanedFrom.Id;
-                reward.Kind = 1;
+                RewardItem reward = PlayerProxy.A<RewardItem>(deposit);
+                reward.GainedAmount = modifiedAmount;
+                reward.GainedItemId = item.Id;
+                reward.RewardSourceItemId = loanedFrom.Id;
+                reward.RewardType = 1;
             }
 
             return items;
@@ -1132,13 +1132,13 @@ namespace Life.Controller.Module
 
         private RewardItem CollectRewardItem(RewardDefinition deposit, long amount, RootItem loanedFrom)
         {
-            RootDefinition rootDefinition = deposit.ItemDefinition;
+            RootDefinition rootDefinition = deposit.GainDefinition;
 
-            RewardItem reward = PlayerProxy.Create<RewardItem>(deposit);
-            reward.Amount = amount;
-            reward.Definition = rootDefinition.Id;
-            reward.Source = loanedFrom.Id;
-            reward.Kind = 2;
+            RewardItem reward = PlayerProxy.A<RewardItem>(deposit);
+            reward.GainedAmount = amount;
+            reward.GainUpfrontDefinitionId = rootDefinition.Id;
+            reward.RewardSourceItemId = loanedFrom.Id;
+            reward.RewardType = 2;
 
             return reward;
         }
@@ -1149,7 +1149,7 @@ namespace Life.Controller.Module
         /// </summary>
         private void Update(float time)
         {
-            PlayerProxy.SetTime(getTickDelegate());
+            PlayerProxy.a(getTickDelegate());
         }
 
         /// <summary>
@@ -1159,7 +1159,7 @@ namespace Life.Controller.Module
         private void UpdateMinute(float time)
         {
             List<RootItem> expired;
-            if (PlayerProxy.CollectExpired(out expired))
+            if (PlayerProxy.A(out expired))
             {
                 this.mvc.GetController().SendNotification(new PlayerDebitListNotification
                     {

@@ -112,8 +112,8 @@ namespace Life.Controller.Module
     #region Import/Export
 
     /// <summary>
-    /// Precondition: the item must be of the TileObject family. Throws InvalidOperationException
-    /// when TryChangePosition refuses the new position, and nothing is changed in that case.
+    /// Precondition: the item must have a tile object definition. Throws InvalidOperationException
+    /// when the placement check b() refuses the new position, and nothing is changed in that case.
     /// </summary>
     internal void TileObjectImport (TileObjectItem tileObjectItem, PlayfieldItem playfieldItem, int positionTileX, int positionTileZ, byte rotation, TileObjectItem replaceItem = null)
     {
@@ -121,7 +121,7 @@ namespace Life.Controller.Module
       if (null == tileObjectItem)
       {
         throw new ArgumentNullException (Locale.PLAYFIELD_TILEOBJECTITEM_IS_NULL);
-      } else if (tileObjectItem.Family != Family.TileObject)
+      } else if (!(tileObjectItem.Definition is TileObjectDefinition))
       {
         throw new ArgumentException (Locale.PLAYFIELD_TILEOBJECTITEM_IS_NO_TILEOBJECT);
       }
@@ -147,7 +147,7 @@ namespace Life.Controller.Module
       // Persist the previous position if there is any before applying the new position.
       lock (syncRoot)
       {
-        // TryChangePosition is given playfieldItem as passed, which can be null even when
+        // The placement check is given playfieldItem as passed, which can be null even when
         // p_Playfield was taken from the repository.
         bool changedPosition = tileObjectItem.b (playfieldItem, positionTileX, positionTileZ);
         if (changedPosition)
@@ -227,7 +227,7 @@ namespace Life.Controller.Module
     internal TileObjectItem TileObjectOffer (OfferItem offerItem, PlayfieldItem playfieldItem, TileObjectItem replaceTileObject, bool isDowngrade)
     {
 
-      if (offerItem.PositionsX != 1)
+      if (offerItem.C () != 1)
       {
         throw new ArgumentException (Locale.PLAYFIELD_TILEOBJECT_REPLACEOFFER_LOWER_POSITIONVALUE_ONLY);
       }

@@ -87,9 +87,9 @@ namespace Life.Controller.Module
 					if (socialNetworkImplementor == null) {
 						return;
 					}
-					// The job starts directly when the network is cancelling or the job needs no
+					// The job starts directly when the network is logged in or the job needs no
 					// login; otherwise the module logs in first.
-					if (socialNetworkImplementor.IsCancel || !socialJob.ShouldProgressEnqueue(socialNetworkImplementor)) {
+					if (socialNetworkImplementor.LoggedIn || !socialJob.ShouldProgressEnqueue(socialNetworkImplementor)) {
 						try {
 							socialJob.OnBegin(this, socialNetworkImplementor);
 						} catch {

@@ -103,7 +103,7 @@ namespace Life.Model.I18n
         {
             if (Placeholders != null)
             {
-                object placeholder = Placeholders.Get(operand);
+                object placeholder = Placeholders.Value(operand);
 
                 // An unknown name stays literal, which lets numbers and other plain tokens pass
                 // through.
@@ -118,7 +118,7 @@ namespace Life.Model.I18n
                 // one, their ToString is used.
                 if (po != null && Translator != null)
                 {
-                    return po.GetValue(Translator, Placeholders).ToString();
+                    return po.Value(Translator, Placeholders).ToString();
                 }
 
                 return placeholder.ToString();

@@ -9,6 +9,10 @@ namespace Life.Model.I18n
     internal static partial class I18nFormatHelper
     {
 
+        internal const char PlaceholderFunctionSeparator = '|';
+
+        internal const string ParamPlaceholder = "{0}";
+
         private static readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.ICollection<string>> subTagsCache;
 
         /// <summary>
@@ -54,7 +58,7 @@ namespace Life.Model.I18n
         {
             if (placeholders != null)
             {
-                object value = placeholders.Get(key);
+                object value = placeholders.Value(key);
 
                 if (value != null)
                 {
@@ -230,7 +234,7 @@ namespace Life.Model.I18n
             if (po != null)
             {
                 // The placeholder object is replaced by its resolved value before it is formatted.
-                o = po.GetValue(translator, placeholders);
+                o = po.Value(translator, placeholders);
             }
 
             // when there is an object at all the ToString() function should be called, either with a given format or not

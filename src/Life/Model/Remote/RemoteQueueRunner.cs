@@ -134,7 +134,7 @@ namespace Life.Model.Remote {
                 RestResponseMessage response = remoteClient.Request(uri, requestDataItems.ToArray());
                 string responseText = response.ReadAsText();
                 if (remoteProxy != null) {
-                    remoteProxy.PostProcessResponse(response, responseText);
+                    remoteProxy.A(response, responseText);
                 }
             }
         }

@@ -141,7 +141,7 @@ namespace Life.Unity.Model
 			int _minZ = int.MaxValue;
 			int _maxZ = int.MinValue;
 			
-			ICollection<Life.Model.StreetItem> _items = itemManager.F().E();
+			ICollection<Life.Model.StreetItem> _items = itemManager.F().GetIndexedValidItems();
 			
 			foreach (Life.Model.StreetItem item in _items)
 			{
@@ -254,7 +254,7 @@ namespace Life.Unity.Model
 					// link and is explored next.
 					if (!_hasLeft(_neighbor) || _hasUp(_neighbor) || _hasDown(_neighbor))
 					{
-						_neighbors.Add(_neighbor.A());
+						_neighbors.Add(_neighbor.Id);
 						_collectNeighbors(island, _neighbor);
 						break;
 					}
@@ -276,7 +276,7 @@ namespace Life.Unity.Model
 					
 					if (!_hasRight(_neighbor) || _hasUp(_neighbor) || _hasDown(_neighbor))
 					{
-						_neighbors.Add(_neighbor.A());
+						_neighbors.Add(_neighbor.Id);
 						_collectNeighbors(island, _neighbor);
 						break;
 					}
@@ -298,7 +298,7 @@ namespace Life.Unity.Model
 					
 					if (!_hasDown(_neighbor) || _hasLeft(_neighbor) || _hasRight(_neighbor))
 					{
-						_neighbors.Add(_neighbor.A());
+						_neighbors.Add(_neighbor.Id);
 						_collectNeighbors(island, _neighbor);
 						break;
 					}
@@ -320,7 +320,7 @@ namespace Life.Unity.Model
 					
 					if (!_hasUp(_neighbor) || _hasLeft(_neighbor) || _hasRight(_neighbor))
 					{
-						_neighbors.Add(_neighbor.A());
+						_neighbors.Add(_neighbor.Id);
 						_collectNeighbors(island, _neighbor);
 						break;
 					}
@@ -328,7 +328,7 @@ namespace Life.Unity.Model
 				
 				// Links are set after all four walks, so this node's list never includes nodes
 				// already visited earlier in the same walk.
-				node.A(_neighbors.ToArray());
+				node.Connections = _neighbors.ToArray();
 			};
 			
 			var _nodeCollection = new List<Dictionary<int, NavigationMapStreet.Node>>();
@@ -359,12 +359,12 @@ namespace Life.Unity.Model
 		}
 		
 		/// <summary>
-		/// Row-major cell id using A() of the X range plus one as the row width. For example, if
-		/// Min is 0 on both axes and A() returns 9, cell (2,3) gets 3*10+2 = 32.
+		/// Row-major cell id using the Range of the X range plus one as the row width. For example, if
+		/// Min is 0 on both axes and Range is 9, cell (2,3) gets 3*10+2 = 32.
 		/// </summary>
 		private int GetNodeId(int x, int z, IntRange xRange, IntRange zRange)
 		{
-			return (z - zRange.Min) * (xRange.A() + 1) + (x - xRange.Min);
+			return (z - zRange.Min) * (xRange.Range + 1) + (x - xRange.Min);
 		}
 		
 		private static int CompareByCount(Dictionary<int, NavigationMapStreet.Node> first, Dictionary<int, NavigationMapStreet.Node> second)

@@ -40,12 +40,12 @@ namespace Life.Unity.View
 					// When the end is passed, a new random path is generated from the last node,
 					// with the node before it as the second argument. This needs the path to hold
 					// at least two nodes.
-					global::Life.Unity.Model.NavigationMapPath navigationMapPath = this.generateRandomPathHandler(this.characterData.NavigationPath, this.characterData.NavigationPath.A()[this.characterData.NavigationPath.A().Length - 1], this.characterData.NavigationPath.A()[this.characterData.NavigationPath.A().Length - 2]);
-					global::Common.Math.Vector3F[] array = new global::Common.Math.Vector3F[navigationMapPath.A().Length];
-					for (int i = 0; i < navigationMapPath.A().Length; i++)
+					global::Life.Unity.Model.NavigationMapPath navigationMapPath = this.generateRandomPathHandler(this.characterData.NavigationPath, this.characterData.NavigationPath.GetNodes()[this.characterData.NavigationPath.GetNodes().Length - 1], this.characterData.NavigationPath.GetNodes()[this.characterData.NavigationPath.GetNodes().Length - 2]);
+					global::Common.Math.Vector3F[] array = new global::Common.Math.Vector3F[navigationMapPath.GetNodes().Length];
+					for (int i = 0; i < navigationMapPath.GetNodes().Length; i++)
 					{
-						global::Life.Unity.Model.NavigationMapStreet.Node node = navigationMapPath.A()[i];
-						array.SetValue(new global::Common.Math.Vector3F((float)node.A(), 0f, (float)node.a()), i);
+						global::Life.Unity.Model.NavigationMapStreet.Node node = navigationMapPath.GetNodes()[i];
+						array.SetValue(new global::Common.Math.Vector3F((float)node.GetX(), 0f, (float)node.GetZ()), i);
 					}
 					this.characterData.Points = new global::Common.Math.Vector3FList(array);
 					this.characterData.NavigationPath = navigationMapPath;

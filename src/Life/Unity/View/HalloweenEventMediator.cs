@@ -148,8 +148,8 @@ namespace Life.Unity.View
 				// event finished.
 				if (!flag)
 				{
-					updateHandler.RemoveListener(OnUpdate);
-					updateHandler.RemoveListener(viewComponent.Update);
+					updateHandler.Unregister(OnUpdate);
+					updateHandler.Unregister(viewComponent.Update);
 					viewComponent.Dispose();
 					viewComponent = null;
 					base.GetView().RemoveNotification(PlayfieldTileObjectViewStateChangedNotification.ID, this);
@@ -164,8 +164,8 @@ namespace Life.Unity.View
 			{
 				// Both the mediator loop and the view's character movement are driven by the
 				// shared update handler.
-				updateHandler.AddListener(OnUpdate);
-				updateHandler.AddListener(viewComponent.Update);
+				updateHandler.Register(OnUpdate);
+				updateHandler.Register(viewComponent.Update);
 				viewComponent.CreateItems();
 				viewComponent.RequestUpdatePaths();
 				// The ghost loop only starts if spawn events are currently allowed.

@@ -45,14 +45,14 @@ namespace Life.Unity.View
       {
           // Ties the view component's per-frame update to the handler; OnRemove removes the same
           // callback, so the two must stay paired.
-          updateHandler.A(new UpdateHandler.UpdateCallback(viewComponent.A));
+          updateHandler.Register(new UpdateHandler.UpdateCallback(viewComponent.A));
           this.Loaded();
       }
 
       public override void OnRemove()
       {
           // Undoes the subscription made in OnRegister.
-          updateHandler.a(new UpdateHandler.UpdateCallback(viewComponent.A));
+          updateHandler.Unregister(new UpdateHandler.UpdateCallback(viewComponent.A));
       }
 
       internal void PlayEffect(Vector3F from, Vector3F to, string asset)

@@ -296,7 +296,7 @@ namespace Life.Unity.View
 					for(int i = 0; i < randomPath.GetNodes().Length; ++i)
 					{
 						NavigationMapStreet.Node node = (NavigationMapStreet.Node) randomPath.GetNodes().GetValue(i);
-						randomPathPoints.SetValue(new Vector3F(node.GetX(), 0, node.GetY()), i);
+						randomPathPoints.SetValue(new Vector3F(node.GetX(), 0, node.GetZ()), i);
 						
 					}
 					

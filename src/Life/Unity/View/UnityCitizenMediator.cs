@@ -85,7 +85,7 @@ namespace Life.Unity.View
 			}
 			else if(treeExecuter != null)
 			{
-				treeExecuter.AddNewSource(new NotificationEvent
+				treeExecuter.UpdateBehaviour(new NotificationEvent
 				                          {
 				                          	Notification = notification
 				                          });
@@ -97,7 +97,7 @@ namespace Life.Unity.View
 			this.citizenComponent = this.citizenComponentDelegate(this);
 			// The component gets frame updates from registration until OnRemove takes the same
 			// method off.
-			this.updateHandler.AddUpdateCallback(this.citizenComponent.Update);
+			this.updateHandler.Register(this.citizenComponent.Update);
 			
 			this.behaviour.Mediator = this;
 			// The tree executer needs the mediator set on the behaviour first, as its nodes call
@@ -109,16 +109,16 @@ namespace Life.Unity.View
 
 		public override void OnRemove()
 		{
-			this.updateHandler.RemoveUpdateCallback(this.citizenComponent.Update);
+			this.updateHandler.Unregister(this.citizenComponent.Update);
 		}
 		
 		private void OnTickFinished(QueuedTreeExecuter executer)
 		{
 			// Ticks again after each tick finishes, draining queued notifications one at a time
 			// until empty.
-			if(!executer.IsEmpty())
+			if(!executer.IsQueueEmpty)
 			{
-				executer.Tick();
+				executer.Exec();
 			}
 		}
 

@@ -166,16 +166,16 @@ namespace Life.Unity.View
 
             foreach (var behaviour in this.citizenBehaviours.Values)
             {
-                bool pathFound = behaviour.CharacterData.NavigationPath.Computing(behaviour.CharacterData.Delta, this.navigationMap.Nodes);
+                bool pathFound = behaviour.CharacterData.NavigationPath.IsRemainingPathInAreas(behaviour.CharacterData.Delta, this.navigationMap.Nodes);
                 if (!pathFound)
                 {
                     NavigationMapPath path = this.CreateRandomPath();
-                    var pathArray = new Vector3F[path.Path.Length];
-                    for (int i = 0; i < path.Path.Length; i++)
+                    var pathArray = new Vector3F[path.GetNodes().Length];
+                    for (int i = 0; i < path.GetNodes().Length; i++)
                     {
-                        NavigationMapStreet.Node node = path.Path[i];
+                        NavigationMapStreet.Node node = path.GetNodes()[i];
                         // Map node X/Y become world X/Z with height 0.
-                        pathArray.SetValue(new Vector3F(node.X, 0, node.Y), i);
+                        pathArray.SetValue(new Vector3F(node.GetX(), 0, node.GetZ()), i);
                     }
 
                     behaviour.CharacterData.Points = new Vector3FList(pathArray);
@@ -212,11 +212,11 @@ namespace Life.Unity.View
         private void OnGameObjectLoaded(IDisplayObject displayObject, CharacterItem item, string behaviourName)
         {
             NavigationMapPath path = this.CreateRandomPath();
-            var pathArray = new Vector3F[path.Path.Length];
-            for (int i = 0; i < path.Path.Length; i++)
+            var pathArray = new Vector3F[path.GetNodes().Length];
+            for (int i = 0; i < path.GetNodes().Length; i++)
             {
-                NavigationMapStreet.Node node = path.Path[i];
-                pathArray.SetValue(new Vector3F(node.X, 0, node.Y), i);
+                NavigationMapStreet.Node node = path.GetNodes()[i];
+                pathArray.SetValue(new Vector3F(node.GetX(), 0, node.GetZ()), i);
             }
 
             var data = new ViewCitizenData
@@ -264,7 +264,7 @@ namespace Life.Unity.View
             NavigationMapStreet.Node nodeStart =
                 this.navigationMap.Nodes[UnityEngine.Random.Range(0, this.navigationMap.Nodes.Length)];
             NavigationMapStreet.Node nodeEnd =
-                this.navigationMap.Node(nodeStart.Nodes[UnityEngine.Random.Range(0, nodeStart.Nodes.Length)]);
+                this.navigationMap.GetNode(nodeStart.Connections[UnityEngine.Random.Range(0, nodeStart.Connections.Length)]);
             return new NavigationMapPath(new[] { nodeStart, nodeEnd });
         }
 
@@ -275,10 +275,10 @@ namespace Life.Unity.View
         {
             // Continues from the end of the previous path; returns null when that path has fewer
             // than two nodes.
-            if ((lastPath.Path != null) && (lastPath.Path.Length > 1))
+            if ((lastPath.GetNodes() != null) && (lastPath.GetNodes().Length > 1))
             {
-                NavigationMapStreet.Node nodeLast = this.navigationMap.Node(nodeEnd);
-                NavigationMapStreet.Node nodeSecondLastType = this.navigationMap.Node(nodeSecondLast);
+                NavigationMapStreet.Node nodeLast = this.navigationMap.GetNode(nodeEnd);
+                NavigationMapStreet.Node nodeSecondLastType = this.navigationMap.GetNode(nodeSecondLast);
 
                 var path = new List<NavigationMapStreet.Node> { nodeLast };
 
@@ -286,16 +286,16 @@ namespace Life.Unity.View
                 // random neighbour other than the one just come from.
                 Func<NavigationMapStreet.Node> symmetrizedNode = () =>
                 {
-                    if (nodeLast.Nodes.Length == 1)
+                    if (nodeLast.Connections.Length == 1)
                     {
-                        return this.navigationMap.Node(nodeLast.Nodes[0]);
+                        return this.navigationMap.GetNode(nodeLast.Connections[0]);
                     }
 
                     int index =
                         RandomHelper.Between(
-                            nodeLast.Nodes.Where(x => (x != nodeSecondLastType.Type)));
+                            nodeLast.Connections.Where(x => (x != nodeSecondLastType.Id)));
 
-                    return this.navigationMap.Node(index);
+                    return this.navigationMap.GetNode(index);
                 };
 
                 // Caps a walk at 10 nodes, the start included, even if no stopping node is
@@ -324,7 +324,7 @@ namespace Life.Unity.View
         {
             // The walk stops at dead ends (1 link) and junctions (3 or 4 links); nodes with 2
             // links are passed through.
-            return ((node.Nodes.Length == 1) || (node.Nodes.Length == 3) || (node.Nodes.Length == 4));
+            return ((node.Connections.Length == 1) || (node.Connections.Length == 3) || (node.Connections.Length == 4));
         }
 
         internal void Update(float deltaTime)

@@ -107,9 +107,9 @@ namespace Life.Unity.View
 
         private void FinishedCallback(QueuedTreeExecuter treeExecuter)
         {
-            if (!treeExecuter.IsRunning)
+            if (!treeExecuter.IsQueueEmpty)
             {
-                treeExecuter.ResetTree();
+                treeExecuter.Exec();
             }
         }
 
@@ -120,7 +120,7 @@ namespace Life.Unity.View
             var trees = this.storyEntityTrees.Values.ToList();
             foreach (QueuedTreeExecuter executer in trees)
             {
-                if (executer.IsAktiv)
+                if (executer.IsActive)
                 {
                     executer.UpdateBehaviour(notification);
                 }

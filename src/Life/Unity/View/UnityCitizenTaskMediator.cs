@@ -77,7 +77,7 @@ namespace Life.Unity.View
             this.citizenComponent = this.citizenComponentDelegate.Invoke(this);
             // The view component's Update is driven by the update handler and is unregistered
             // again in OnRemove.
-            this.updateHandler.RegisterCallback(this.citizenComponent.Update);
+            this.updateHandler.Register(this.citizenComponent.Update);
             this.citizenComponent.AddTask += this.AddTask;
             this.citizenComponent.RemoveTask += this.RemoveTask;
             this.citizenComponent.CreateTaskTimerExpired += this.CreateTaskTimerExpired;
@@ -95,7 +95,7 @@ namespace Life.Unity.View
 
         public override void OnRemove()
         {
-            this.updateHandler.UnregisterCallback(this.citizenComponent.Update);
+            this.updateHandler.Unregister(this.citizenComponent.Update);
             this.citizenComponent.AddTask -= this.AddTask;
             this.citizenComponent.RemoveTask -= this.RemoveTask;
             this.citizenComponent.CreateTaskTimerExpired -= this.CreateTaskTimerExpired;
@@ -119,9 +119,9 @@ namespace Life.Unity.View
 
         private void FinishedCallback(QueuedTreeExecuter treeExecuter)
         {
-            if (!treeExecuter.IsRunning)
+            if (!treeExecuter.IsQueueEmpty)
             {
-                treeExecuter.ResetTree();
+                treeExecuter.Exec();
             }
         }
 
@@ -209,7 +209,7 @@ namespace Life.Unity.View
             var trees = this.taskEntityTrees.Values.ToList();
             foreach (QueuedTreeExecuter executer in trees)
             {
-                if (executer.IsAktiv)
+                if (executer.IsActive)
                 {
                     executer.UpdateBehaviour(notification);
                 }

@@ -112,15 +112,15 @@ namespace Life.Unity.View
 			navigationMap = new NavigationMapStreet(facade.GetModel());
 			foreach (DisplayObjectData key in displayObjects.Keys)
 			{
-				bool flag = key.NavigationPath.IsMemberOfMap(key.Delta, navigationMap.Nodes);
+				bool flag = key.NavigationPath.IsRemainingPathInAreas(key.Delta, navigationMap.Nodes);
 				if (!flag)
 				{
 					NavigationMapPath navigationMapPath = CreateNavigationPath();
-					Vector3F[] array = new Vector3F[navigationMapPath.GetPaths().Length];
-					for (int i = 0; i < navigationMapPath.GetPaths().Length; i++)
+					Vector3F[] array = new Vector3F[navigationMapPath.GetNodes().Length];
+					for (int i = 0; i < navigationMapPath.GetNodes().Length; i++)
 					{
-						NavigationMapStreet.Node node = navigationMapPath.GetPaths()[i];
-						array.SetValue(new Vector3F(node.GetX(), 0f, node.GetY()), i);
+						NavigationMapStreet.Node node = navigationMapPath.GetNodes()[i];
+						array.SetValue(new Vector3F(node.GetX(), 0f, node.GetZ()), i);
 					}
 					key.Points = new Vector3FList(array);
 					key.NavigationPath = navigationMapPath;
@@ -150,11 +150,11 @@ namespace Life.Unity.View
 		private void SetupDisplayObject(IDisplayObject displayObject)
 		{
 			NavigationMapPath navigationMapPath = CreateNavigationPath();
-			Vector3F[] array = new Vector3F[navigationMapPath.GetPaths().Length];
-			for (int i = 0; i < navigationMapPath.GetPaths().Length; i++)
+			Vector3F[] array = new Vector3F[navigationMapPath.GetNodes().Length];
+			for (int i = 0; i < navigationMapPath.GetNodes().Length; i++)
 			{
-				NavigationMapStreet.Node node = navigationMapPath.GetPaths()[i];
-				array.SetValue(new Vector3F(node.GetX(), 0f, node.GetY()), i);
+				NavigationMapStreet.Node node = navigationMapPath.GetNodes()[i];
+				array.SetValue(new Vector3F(node.GetX(), 0f, node.GetZ()), i);
 			}
 			DisplayObjectData key = new DisplayObjectData
 			{
@@ -176,7 +176,7 @@ namespace Life.Unity.View
 		private NavigationMapPath CreateNavigationPath()
 		{
 			NavigationMapStreet.Node node = navigationMap.Nodes[Random.Range(0, navigationMap.Nodes.Length)];
-			NavigationMapStreet.Node node2 = navigationMap.GetNode(node.GetNeighbours()[Random.Range(0, node.GetNeighbours().Length)]);
+			NavigationMapStreet.Node node2 = navigationMap.GetNode(node.Connections[Random.Range(0, node.Connections.Length)]);
 			return new NavigationMapPath(new NavigationMapStreet.Node[2] { node, node2 });
 		}
 
@@ -186,7 +186,7 @@ namespace Life.Unity.View
 		/// </summary>
 		private NavigationMapPath CreateRandomNavigationPath(NavigationMapPath path, NavigationMapStreet.Node lastNode, NavigationMapStreet.Node secondLastNode)
 		{
-			if (path.GetPaths() != null && 1 < path.GetPaths().Length)
+			if (path.GetNodes() != null && 1 < path.GetNodes().Length)
 			{
 				NavigationMapStreet.Node nodeLast = navigationMap.GetNode(lastNode);
 				NavigationMapStreet.Node nodeSecondLast = navigationMap.GetNode(secondLastNode);
@@ -194,11 +194,11 @@ namespace Life.Unity.View
 				list.Add(nodeLast);
 				Func<NavigationMapStreet.Node> func = delegate
 				{
-					if (nodeLast.GetNeighbours().Length == 1)
+					if (nodeLast.Connections.Length == 1)
 					{
-						return navigationMap.GetNode(nodeLast.GetNeighbours()[0]);
+						return navigationMap.GetNode(nodeLast.Connections[0]);
 					}
-					int nodeId = nodeLast.GetNeighbours().Where((int n) => n != nodeSecondLast.Id).RandomElement();
+					int nodeId = nodeLast.Connections.Where((int n) => n != nodeSecondLast.Id).RandomElement();
 					return navigationMap.GetNode(nodeId);
 				};
 				// The walk stops at 10 nodes, or earlier at the first crossing or dead end that is
@@ -226,7 +226,7 @@ namespace Life.Unity.View
 		/// </summary>
 		private bool IsCrossing(NavigationMapStreet.Node node)
 		{
-			return node.GetNeighbours().Length == 1 || node.GetNeighbours().Length == 3 || node.GetNeighbours().Length == 4;
+			return node.Connections.Length == 1 || node.Connections.Length == 3 || node.Connections.Length == 4;
 		}
 
 		internal void Update(float delta)

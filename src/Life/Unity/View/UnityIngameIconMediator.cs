@@ -41,7 +41,7 @@ namespace Life.Unity.View
 			// are not buffered.
 			if (treeExecuter != null)
 			{
-				treeExecuter.Update(new Model.NotificationEvent
+				treeExecuter.UpdateBehaviour(new Model.NotificationEvent
 				{
 					Notification = notification
 				});
@@ -53,7 +53,7 @@ namespace Life.Unity.View
 			// The view component is created here, not in the constructor, so every member that
 			// uses it must only be called after registration.
 			ingameIconViewComponent = viewComponentDelegate(this);
-			updateHandler.Add(ingameIconViewComponent.Update);
+			updateHandler.Register(ingameIconViewComponent.Update);
 			ingameIconViewComponent.OnIconSelected += HandleOnIconSelected;
 			behaviour.Initialize(ingameIconViewComponent);
 			// The tree is created only after behaviour.Initialize has received the view component,
@@ -66,7 +66,7 @@ namespace Life.Unity.View
 		{
 			// Unhooks the same Update delegate and selection handler that OnRegister added; the
 			// tree executer is kept.
-			updateHandler.Remove(ingameIconViewComponent.Update);
+			updateHandler.Unregister(ingameIconViewComponent.Update);
 			ingameIconViewComponent.OnIconSelected -= HandleOnIconSelected;
 		}
 		
@@ -86,14 +86,13 @@ namespace Life.Unity.View
 		}
 		
 		/// <summary>
-		/// After each tree tick, the tree is reset only when no notification events are still
-		/// queued, so queued events keep running against the current tree state.
+		/// After each tree tick, the next queued notification event runs, until none is left.
 		/// </summary>
 		private void HandleOnTickFinished(Common.Tree.QueuedTreeExecuter sender)
 		{
-			if (!sender.HasNotificationEvents())
+			if (!sender.IsQueueEmpty)
 			{
-				sender.ResetTree();
+				sender.Exec();
 			}
 		}
 		

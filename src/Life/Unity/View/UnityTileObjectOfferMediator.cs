@@ -46,7 +46,7 @@ namespace Life.Unity.View
 			// Notifications arriving before OnRegister builds the executer are ignored.
 			if (null != treeExecuter)
 			{
-				treeExecuter.Trigger(new NotificationEvent() { Notification = note });
+				treeExecuter.UpdateBehaviour(new NotificationEvent() { Notification = note });
 			}
 		}
 
@@ -105,18 +105,17 @@ namespace Life.Unity.View
 
 		private void OnRepresentationLoaded(object s, UnityTileObjectOfferViewComponent.LoadedEventArgs e)
 		{
-			treeExecuter.Trigger(new RepresentationLoadedEvent() { Item = e.Item });
+			treeExecuter.UpdateBehaviour(new RepresentationLoadedEvent() { Item = e.Item });
 		}
 
 		/// <summary>
-		/// The tree restarts after each tick unless it asked to repeat the outer tick, so it keeps
-		/// running.
+		/// After each tick the tree runs the next queued event, until none is left.
 		/// </summary>
 		private void OnTreeExecuterTickFinished(QueuedTreeExecuter tree)
 		{
-			if (!tree.RepeatOuterTick)
+			if (!tree.IsQueueEmpty)
 			{
-				tree.Start();
+				tree.Exec();
 			}
 		}
 	}

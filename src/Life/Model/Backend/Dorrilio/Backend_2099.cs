@@ -24,7 +24,7 @@ namespace Life.Model.Backend.Dorrilio
             RelativeUri = relativeUri;
             // The timestamp is taken once, at construction, so it records when the message was
             // built, not when it was sent.
-            Timestamp = Common.Utility.DateTimeHelper.A();
+            Timestamp = Common.Utility.DateTimeHelper.Now();
         }
 
         public virtual string ToUri()

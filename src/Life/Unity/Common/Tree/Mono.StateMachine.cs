@@ -76,6 +76,8 @@ namespace Life.Unity.Common.Tree
 		    }
 	    }
 
+	    public void UpdateBehaviour(object context) { ExecTree(context); }
+
 	    /// <summary>
 	    /// 큐에 저장된 Context로부터 이 그젝2해드를 시도합니다. 
 	    /// </summary>

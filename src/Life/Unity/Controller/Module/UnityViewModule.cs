@@ -65,7 +65,7 @@ namespace Life.Unity.Controller.Module
 			this.mvc.ModelHandler.RegisterModelProxy (this.ViewProxy);
 
 
-			this.updateHandler.Registry (UpdateAction);
+			this.updateHandler.Register (UpdateAction);
 
 
 			// Notification IDs come from each notification type, so each type maps to one command.
@@ -105,7 +105,7 @@ namespace Life.Unity.Controller.Module
 											   CustomNotificationBase<UnityViewShutdownInvokeNotification>.ID);
 
 
-			this.updateHandler.Remove (UpdateAction);
+			this.updateHandler.Unregister (UpdateAction);
 
 
 			// The update is removed before the proxy, so no frame update reaches a proxy that is

@@ -149,8 +149,8 @@ namespace Life.Unity.Model.Behaviour
                 // checked again.
                 UnityCitizenAddNotification notification = (updateEvent as NotificationEvent).Notification as UnityCitizenAddNotification;
 
-                // The position carried by the notification decides where the citizen is placed.
-                behaviour.Mediator.AddCitizen(notification.CitizenItem, notification.Position);
+                // The behaviour name carried by the notification is the citizen's first behaviour.
+                behaviour.Mediator.AddCitizen(notification.CharacterItem, notification.Behaviour);
             }
         }
 
@@ -174,7 +174,7 @@ namespace Life.Unity.Model.Behaviour
                 UnityCitizenRemoveNotification notification = (updateEvent as NotificationEvent).Notification as UnityCitizenRemoveNotification;
 
                 // Removal goes by the citizen item alone; no position is needed.
-                behaviour.Mediator.RemoveCitizen(notification.CitizenItem);
+                behaviour.Mediator.RemoveCitizen(notification.CharacterItem);
             }
         }
 

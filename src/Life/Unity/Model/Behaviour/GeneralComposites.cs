@@ -281,6 +281,28 @@ namespace Life.Unity.Model.Behaviour
 			}
 		}
 
+		public sealed class IsUpdateItemValueResourceItemDecorator : Decorator
+		{
+			public IsUpdateItemValueResourceItemDecorator(Composite<object> child)
+				: base(OnEvaluate, child)
+			{
+			}
+
+			private static bool OnEvaluate(object o)
+			{
+				var notification = (o as NotificationEvent).Notification as UserUpdateItemValueNotification;
+				return notification.AffectedItemTypes.Contains(typeof (ResourceItem));
+			}
+		}
+
+		public sealed class IfElseDecorator : Decorator
+		{
+			public IfElseDecorator(Composite<object> ifChild, Composite<object> elseChild, Func<object, bool> ifCondition, Func<object, bool> elseCondition)
+				: base(new PrioritySelector(new Decorator(ifCondition, ifChild), new Decorator(elseCondition, elseChild)))
+			{
+			}
+		}
+
 		public sealed class IsQuestTaskFinishedNotificationDecorator : Decorator
 		{
 			public IsQuestTaskFinishedNotificationDecorator(Composite<object> child)
@@ -707,7 +729,7 @@ namespace Life.Unity.Model.Behaviour
 				ICollection<OfferItem> offerItems = ((o as NotificationEvent).Notification as OfferCreatedNotification).OfferItems;
 				// An invoice counts only when it lacks currency and its currency asset is one of
 				// the configured assets; an empty asset list never reports a deficiency.
-				bool deficienciesExist = offerItems.First().Invoices.Any(invoice => invoice.HasMissingCurrencies && this.currencyAssets.Any(u => u == invoice.Currency.Asset));
+				bool deficienciesExist = offerItems.First().Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
 				return deficienciesExist;
 			}
 		}
@@ -728,8 +750,8 @@ namespace Life.Unity.Model.Behaviour
 
 			protected override bool Check(object o)
 			{
-				OfferItem offerItem = (o as ExecuteOfferEvent).Item;
-				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.HasMissingCurrencies && this.currencyAssets.Any(u => u == invoice.Currency.Asset));
+				OfferItem offerItem = (o as ExecuteOfferEvent).OfferItem;
+				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
 				return deficienciesExist;
 			}
 		}
@@ -759,7 +781,7 @@ namespace Life.Unity.Model.Behaviour
 
 			protected override bool Check(object o)
 			{
-				return this.state == (o as ExecuteOfferEvent).Item.State;
+				return this.state == (o as ExecuteOfferEvent).OfferItem.State;
 			}
 		}
 
@@ -789,7 +811,7 @@ namespace Life.Unity.Model.Behaviour
 
 			private static bool OnEvaluate(object o)
 			{
-				return 0 == (o as CreateOfferItemsEvent).Items.Count();
+				return 0 == (o as CreateOfferItemsEvent).OfferDefinitions.Count();
 			}
 		}
 
@@ -853,7 +875,7 @@ namespace Life.Unity.Model.Behaviour
 			protected override bool Check(object o)
 			{
 				OfferItem offerItem = ((o as NotificationEvent).Notification as OfferUpdatedNotification).OfferItem;
-				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.HasMissingCurrencies && this.currencyAssets.Any(u => u == invoice.Currency.Asset));
+				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
 				return deficienciesExist;
 			}
 		}
@@ -948,7 +970,7 @@ namespace Life.Unity.Model.Behaviour
 			protected override bool Check(object o)
 			{
 				OfferItem offerItem = (o as ViewEventArguments).ObjectParameter as OfferItem;
-				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.HasMissingCurrencies && this.currencyAssets.Any(u => u == invoice.Currency.Asset));
+				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
 				return deficienciesExist;
 			}
 		}

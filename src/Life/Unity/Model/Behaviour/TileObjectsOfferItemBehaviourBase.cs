@@ -116,7 +116,7 @@ namespace Life.Unity.Model.Behaviour
                 {
                     // An invoice counts only when its own check passes and its asset name is in
                     // currencyAssets.
-                    return invoice.b() && global::Common.Linq.Enumerable.Any<string>(this.currencyAssets, asset => asset == invoice.a().ao);
+                    return invoice.Underflow && global::Common.Linq.Enumerable.Any<string>(this.currencyAssets, asset => asset == invoice.FeeDefinition.Asset);
                 }
             }
         }

@@ -1,0 +1,6 @@
+namespace Life.Model
+{
+	public interface IBackendImplementor
+	{
+	}
+}
