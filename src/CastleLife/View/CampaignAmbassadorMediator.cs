@@ -93,7 +93,7 @@ namespace CastleLife.View
 		private void OnCampaignBecomeActive(CampaignItem campaignItem)
 		{
 			// check if campaign ambassador is there
-			if (!configurations.Any(config => config.CampaignDefinitionId == campaignItem.Definition.ID))
+			if (!configurations.Any(config => config.CampaignDefinitionId == campaignItem.Definition.Id))
 			{
 				return;
 			}
@@ -104,7 +104,7 @@ namespace CastleLife.View
 				return;
 			}
 			
-			CampaignConfiguration configuration = configurations.First(config => config.CampaignDefinitionId == campaignItem.Definition.ID);
+			CampaignConfiguration configuration = configurations.First(config => config.CampaignDefinitionId == campaignItem.Definition.Id);
 			
 			// create entry
 			CampaignEntry newEntry = new CampaignEntry() { CampaignItem = campaignItem, CampaignConfiguration = configuration };

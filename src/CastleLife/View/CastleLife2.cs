@@ -187,7 +187,7 @@ namespace CastleLife.View
             {
                 UnityShopOfferItemSelectedNotification notification = e as UnityShopOfferItemSelectedNotification;
 
-                if (notification.OfferItem.Definition.ID == 8052)
+                if (notification.OfferItem.Definition.Id == 8052)
                 {
                     plugin.showOfferwallWithCurrencyID();
                 }

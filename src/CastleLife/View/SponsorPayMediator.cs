@@ -99,7 +99,7 @@ namespace CastleLife.View
                 UnityShopOfferItemSelectedNotification notification = e as UnityShopOfferItemSelectedNotification;
                 // Selecting this shop offer books one unit of a definition for the player before
                 // opening the offer wall.
-                if (notification.OfferItem.Definition.ID == 5310)
+                if (notification.OfferItem.Definition.Id == 5310)
                 {
                     this.GetController().SendNotification(new PlayerBookNotification()
                     {

@@ -28,6 +28,14 @@ namespace CastleLife.View {
         internal virtual void A(uint tileObjectItemId) {
         }
 
+        protected Life.Model.ItemManager B() { return gameItemCollectionProxy; }
+
+        protected void A(bool state, params Life.Model.TileObjectItem[] rootItems) { AddMarkerIcon(state, rootItems); }
+
+        protected void A(bool state, Life.Model.RootItem item, string iconId, Vector3F offset) { AddMarkerIcon(state, item, iconId, offset); }
+
+        protected void A(bool state, ApplicationViewMonoBehaviour.TutorialConditionBase.UISection section) { SetTutorialConditionUIState(state, section); }
+
         protected void AddMarkerIcon(bool state, params Life.Model.TileObjectItem[] rootItems) {
             if ((null == rootItems)) {
                 return;

@@ -83,7 +83,7 @@ namespace CastleLife.View
          this.Playfield = this.GetProxy<PlayfieldProxy>().c();
          if (null != this.Playfield)
          {
-            this.playfieldViewComponent.ShowPlayfield(this.Playfield);
+            this.playfieldViewComponent.Initialize(this.Playfield);
          }
          else
          {
@@ -113,22 +113,22 @@ namespace CastleLife.View
       private void OnZoneSelected(object sender, UnityPlayfieldMainViewComponent.ZoneSelectedEventArgs e)
       {
          // Assumes hooking has completed, since the event is only subscribed there.
-         this.treeExecuter.ExecTree(new PlayfieldZoneSelectedEvent { PlayfieldZoneDefinition = e.Selected});
+         this.treeExecuter.ExecTree(new PlayfieldZoneSelectedEvent { PlayfieldZoneDefinition = e.Zone});
       }
 
       internal void CleanUp()
       {
-         this.playfieldViewComponent.CleanUp();
+         this.playfieldViewComponent.Close();
       }
 
       internal ICollection<PlayfieldZoneDefinition> AnimateToZone(PlayfieldZoneDefinition zone)
       {
-         return this.playfieldViewComponent.AnimateToZone(zone);
+         return this.playfieldViewComponent.CheckZoneIsTooThin(zone);
       }
 
       internal void AssignNewUnits(PlayfieldZoneDefinition[] defs, bool freshSpawn)
       {
-         this.playfieldViewComponent.AssignNewUnits(defs, freshSpawn);
+         this.playfieldViewComponent.TriggerHighlightZone(defs, freshSpawn);
       }
 
       #region Properties

@@ -73,11 +73,11 @@ namespace CastleLife.View
 		{
 			// The behaviour is registered before its tree is read, so it can hold this mediator
 			// before the executer is built from GetBehaviourTree.
-			questBookBehaviour.OnRegister(this);
+			questBookBehaviour.Mediator = this;
 
 			treeExecuter = new QueuedTreeExecuter(
 				new TreeExecuter(
-					questBookBehaviour.GetBehaviourTree()),
+					questBookBehaviour.Root),
 					ExecuteQuestCommand);
 
 			base.OnRegister();

@@ -67,7 +67,8 @@ namespace Life.Controller.Commands
         module.PlayerProxy.B();
 
         var castedNotification = notification as PlayerBookNotification;
-        var items = module.Book(castedNotification.DefinitionId, castedNotification.Amount, castedNotification.ExpirationTick);
+        var items = module.BookCountableItem(castedNotification.DefinitionId, castedNotification.Amount);
+        if (0 < castedNotification.ExpirationTick) items.ForEach(item => module.PlayerProxy.A(item, castedNotification.ExpirationTick));
 
         if (!castedNotification.Silent)
         {

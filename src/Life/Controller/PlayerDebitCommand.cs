@@ -80,7 +80,7 @@ namespace Life.Controller.Commands
         if (notification.GetID() == PlayerDebitSingleNotification.ID)
         {
           var castedNotification = notification as PlayerDebitSingleNotification;
-          var result = module.Debit(castedNotification.ItemId, castedNotification.Amount);
+          var result = module.CollectCountableItem(castedNotification.ItemId, castedNotification.Amount);
 
           if (!castedNotification.Silent)
           {
@@ -98,7 +98,7 @@ namespace Life.Controller.Commands
 
           foreach (var itemId in castedNotification.ItemIds)
           {
-            module.Debit(itemId, castedNotification.Amount);
+            module.CollectCountableItem(itemId, castedNotification.Amount);
           }
 
           if (!castedNotification.Silent)

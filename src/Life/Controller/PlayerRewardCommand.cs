@@ -91,15 +91,15 @@ namespace Life.Controller.Commands
           switch (castedNotification.RewardType)
           {
             case RewardDefinition.RewardType.Loan:
-              module.Loan(castedNotification.RewardDefinitions, castedNotification.ParentItem, castedNotification.Factor, !castedNotification.DoNotNotify);
+              module.CollectReward(castedNotification.RewardDefinitions, castedNotification.ParentItem, castedNotification.Factor, !castedNotification.DoNotNotify);
 
               break;
             case RewardDefinition.RewardType.Upfront:
-              module.RewardUpfront(castedNotification.RewardDefinitions, castedNotification.ParentItem, castedNotification.Factor);
+              module.CollectRewardItem(castedNotification.RewardDefinitions, castedNotification.ParentItem, castedNotification.Factor);
 
               break;
             default:
-              module.RewardNormal(castedNotification.RewardDefinitions, castedNotification.ParentItem, castedNotification.Factor, !castedNotification.DoNotNotify);
+              module.BookReward(castedNotification.RewardDefinitions, castedNotification.ParentItem, castedNotification.Factor, !castedNotification.DoNotNotify);
 
               break;
           }
@@ -114,7 +114,7 @@ namespace Life.Controller.Commands
           var castedNotification = notification as PlayerDismissRewardsNotification;
           module.PlayerProxy.B();
 
-          module.Dismiss(castedNotification.ParentItem, !castedNotification.DoNotNotify);
+          module.DebitRewards(castedNotification.ParentItem, castedNotification.DoNotNotify);
 
           if (!castedNotification.Silent)
           {

@@ -54,11 +54,11 @@ namespace Life.Controller.Commands
         var n = notification as PlayerRewardUpfrontNotification;
         module.PlayerProxy.B();
 
-        var rewards = n.ParentItem.Rewards.UpfrontRewards.Where(r => r.ParentId == n.ParentItem.Id).ToList();
+        var rewards = ((Life.Model.Data.EntityItemBase) n.ParentItem).B().d().Where(r => 2 == r.RewardType && r.RewardSourceItemId == n.ParentItem.Id).ToList();
 
         if (0 < rewards.Count)
         {
-          module.RewardUpfront(rewards, n.ParentItem, n.Notify);
+          module.BookRewardItem(rewards, n.ParentItem, n.Notify);
 
           var itemIds = rewards.Select(r => r.Id).ToList();
 

@@ -141,7 +141,7 @@ namespace CastleLife.Model.Behaviour
 		}
 
 		/// <summary>
-		/// Compares the configured flag with the mediator's D() result, so one class covers both
+		/// Compares the configured flag with the mediator's CanProceed() result, so one class covers both
 		/// the open and the not-open branch.
 		/// </summary>
 		internal sealed class IsQuestItemOpenDecorator : Decorator
@@ -159,7 +159,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override bool Check(object arguments)
 			{
-				return this.state == this.behaviour.Mediator.D();
+				return this.state == this.behaviour.Mediator.CanProceed();
 			}
 		}
 
@@ -198,7 +198,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				return 0 ==
 				       ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)
-					       ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.F().b(this.name)).a().Count;
+					       ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.WindowManager.b(this.name)).Children.Count;
 			}
 
 			/// <summary>
@@ -212,8 +212,8 @@ namespace CastleLife.Model.Behaviour
 				{
 					string containerName = array[i];
 					if (0 != ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)
-						         ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.F().b(containerName))
-					         .a().Count)
+						         ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.WindowManager.b(containerName))
+					         .Children.Count)
 					{
 						return false;
 					}
@@ -276,7 +276,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				UnityOpenQuestBookNotification notification =
 					(arguments as NotificationEvent).Notification as UnityOpenQuestBookNotification;
-				this.behaviour.Mediator.A(notification.AssetName);
+				this.behaviour.Mediator.OpenBook(notification.AssetName);
 			}
 		}
 
@@ -291,7 +291,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				this.behaviour.Mediator.e();
+				this.behaviour.Mediator.ClearBook();
 			}
 		}
 
@@ -306,7 +306,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				this.behaviour.Mediator.F();
+				this.behaviour.Mediator.ClearReward();
 			}
 		}
 
@@ -321,7 +321,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				this.behaviour.Mediator.E();
+				this.behaviour.Mediator.Clear();
 			}
 		}
 
@@ -421,7 +421,7 @@ namespace CastleLife.Model.Behaviour
 			protected override void Execute(object arguments)
 			{
 				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
-				this.behaviour.Mediator.A(questItem, this.asset);
+				this.behaviour.Mediator.OpenItem(questItem, this.asset);
 			}
 		}
 
@@ -441,7 +441,7 @@ namespace CastleLife.Model.Behaviour
 				// The selection is stored before the view opens, so a start triggered from that
 				// view applies to this quest.
 				this.behaviour.selectedQuestItem = notification.QuestItem;
-				this.behaviour.Mediator.A(notification.QuestItem, notification.Asset);
+				this.behaviour.Mediator.OpenItem(notification.QuestItem, notification.Asset);
 			}
 		}
 
@@ -461,7 +461,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				QuestViewStateChangedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
-				this.behaviour.Mediator.A(notification.QuestItem, this.asset);
+				this.behaviour.Mediator.OpenItem(notification.QuestItem, this.asset);
 			}
 		}
 
@@ -480,7 +480,7 @@ namespace CastleLife.Model.Behaviour
 			protected override void Execute(object arguments)
 			{
 				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
-				this.behaviour.Mediator.a(questItem, this.asset);
+				this.behaviour.Mediator.OpenReward(questItem, this.asset);
 			}
 		}
 
@@ -500,7 +500,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				QuestViewStateChangedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
-				this.behaviour.Mediator.a(notification.QuestItem, this.asset);
+				this.behaviour.Mediator.OpenReward(notification.QuestItem, this.asset);
 			}
 		}
 
@@ -549,9 +549,9 @@ namespace CastleLife.Model.Behaviour
 				if (taskEntity != null)
 				{
 					TaskDefinition task = taskEntity.a();
-					// Both values are required up front because the shop fallback uses e() as the
-					// shop and d() as the category. Without them neither branch runs.
-					if (null != task.e() && null != task.d())
+					// Both values are required up front because the shop fallback uses Shop as the
+					// shop and Category as the category. Without them neither branch runs.
+					if (null != task.Shop && null != task.Category)
 					{
 						TileObjectItem tileObjectItem = null;
 						// The playfield is searched only for QuestNpc quests. Every other family
@@ -562,7 +562,7 @@ namespace CastleLife.Model.Behaviour
 							// Only tile object definitions among the requirements are tried. The
 							// first one that resolves to an item on the playfield wins.
 							foreach (RootDefinition current in Common.Linq.Enumerable.Where<RootDefinition>(
-								((RequirementDefinition)task).D(), ObjectHelper.IsOf<TileObjectDefinition>))
+								((RequirementDefinition)task).ObserveDefinitions, ObjectHelper.IsOf<TileObjectDefinition>))
 							{
 								tileObjectItem = (current as TileObjectDefinition).a(playfield, true);
 								if (null != tileObjectItem)
@@ -592,13 +592,13 @@ namespace CastleLife.Model.Behaviour
 							Common.Mvc.IView shopView = this.behaviour.Mediator.GetView();
 							UnityShopEventNotification shopNotification = new UnityShopEventNotification();
 							shopNotification.Event = ViewEventAction.SelectCategory;
-							shopNotification.ShopDefinition = task.e();
+							shopNotification.ShopDefinition = task.Shop;
 							// The shop receives the category first, then the result of
 							// Enumerable.ToArray applied to the task's offers.
 							shopNotification.ObjectParameters = new object[]
 							{
-								task.d(),
-								Common.Linq.Enumerable.ToArray<OfferDefinition>(task.B())
+								task.Category,
+								Common.Linq.Enumerable.ToArray<OfferDefinition>(task.HighlightOffers)
 							};
 							shopView.NotifyObservers(shopNotification);
 						}
@@ -619,7 +619,7 @@ namespace CastleLife.Model.Behaviour
 			protected override void Execute(object arguments)
 			{
 				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
-				this.behaviour.Mediator.A(questItem);
+				this.behaviour.Mediator.ShareQuestItem(questItem);
 			}
 		}
 
@@ -634,7 +634,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				this.behaviour.Mediator.Facade;
+				this.behaviour.Mediator.ResetReward();
 			}
 		}
 
@@ -649,7 +649,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				this.behaviour.Mediator.c();
+				this.behaviour.Mediator.ResetBook();
 			}
 		}
 

@@ -29,9 +29,9 @@ namespace CastleLife.View.Tutorial
 			this.done = true;
 			// All objects of the definition are un-highlighted, not only the idle ones, since the
 			// highlighted set may have changed since Begin.
-			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.currentTileObjectDefinitionId)), false));
-			this.Highlight(false, tileObjects);
-			ApplicationViewMonoBehaviour.TutorialConditionBase.Clear();
+			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(this.gameItemCollectionProxy.G().GetItemsFromDefinition(((uint)(this.currentTileObjectDefinitionId)), false));
+			this.AddMarkerIcon(false, tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a();
 		}
 		
 		internal void OnTileObjectViewStateChangeNotification(Life.Model.PlayfieldTileObjectViewStateChangedNotification notification)
@@ -48,12 +48,12 @@ namespace CastleLife.View.Tutorial
 		
 		void TryToHighlightCurrentTileObject()
 		{
-			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(Common.Linq.Enumerable.Where<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.currentTileObjectDefinitionId)), false), ((Life.Model.TileObjectItem item) => 
+			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(Common.Linq.Enumerable.Where<Life.Model.TileObjectItem>(this.gameItemCollectionProxy.G().GetItemsFromDefinition(((uint)(this.currentTileObjectDefinitionId)), false), ((Life.Model.TileObjectItem item) => 
       (item.ViewState() == Life.Model.TileObjectViewState.Idle)
       )));
-			this.Highlight(true, tileObjects);
-			ApplicationViewMonoBehaviour.TutorialConditionBase.StartTimerForTarget((uint)(this.currentTileObjectDefinitionId));
-			ApplicationViewMonoBehaviour.TutorialConditionBase.DenyClick(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.CraftingPopupProduceButton);
+			this.AddMarkerIcon(true, tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a((uint)(this.currentTileObjectDefinitionId));
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.CraftingPopupProduceButton);
 		}
 	}
 }

@@ -19,19 +19,19 @@ namespace CastleLife.View.Tutorial
 		
 		internal override void A()
 		{
-			this.tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(Common.Linq.Enumerable.Where<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.CurrentTileObjectDefinitionId)), false), ((Life.Model.TileObjectItem item) => 
+			this.tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(Common.Linq.Enumerable.Where<Life.Model.TileObjectItem>(this.gameItemCollectionProxy.G().GetItemsFromDefinition(((uint)(this.CurrentTileObjectDefinitionId)), false), ((Life.Model.TileObjectItem item) => 
       (item.ViewState() == Life.Model.TileObjectViewState.Constructing)
       )));
-			this.Highlight(true, this.tileObjects);
-			ApplicationViewMonoBehaviour.TutorialConditionBase.StartTimerForTarget((uint)(this.CurrentTileObjectDefinitionId));
-			ApplicationViewMonoBehaviour.TutorialConditionBase.DenyClick(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupConstructionBoostButton);
+			this.AddMarkerIcon(true, this.tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a((uint)(this.CurrentTileObjectDefinitionId));
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupConstructionBoostButton);
 		}
 		
 		internal override void a()
 		{
 			// Relies on Begin having run; if End comes first the array is null.
-			this.Highlight(false, this.tileObjects);
-			ApplicationViewMonoBehaviour.TutorialConditionBase.Clear();
+			this.AddMarkerIcon(false, this.tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a();
 		}
 	}
 }

@@ -30,9 +30,9 @@ namespace CastleLife.View.Tutorial
 			this.done = true;
 			// Un-highlights every object of the definition, because more may have been highlighted
 			// as they started producing.
-			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.CurrentTileObjectDefinitionId)), false));
-			this.Highlight(false, tileObjects);
-			ApplicationViewMonoBehaviour.TutorialConditionBase.Clear();
+			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(this.gameItemCollectionProxy.G().GetItemsFromDefinition(((uint)(this.CurrentTileObjectDefinitionId)), false));
+			this.AddMarkerIcon(false, tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a();
 		}
 		
 		internal void OnTileObjectViewStateChangeNotification(Life.Model.PlayfieldTileObjectViewStateChangedNotification notification)
@@ -50,12 +50,12 @@ namespace CastleLife.View.Tutorial
 		
 		void TryToHighlightCurrentTileObject()
 		{
-			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(Common.Linq.Enumerable.Where<Life.Model.TileObjectItem>(this.Facade().TileObjectFacade().GetTileObjects(((uint)(this.CurrentTileObjectDefinitionId)), false), ((Life.Model.TileObjectItem item) => 
+			Life.Model.TileObjectItem[] tileObjects = Common.Linq.Enumerable.ToArray<Life.Model.TileObjectItem>(Common.Linq.Enumerable.Where<Life.Model.TileObjectItem>(this.gameItemCollectionProxy.G().GetItemsFromDefinition(((uint)(this.CurrentTileObjectDefinitionId)), false), ((Life.Model.TileObjectItem item) => 
       (item.ViewState() == Life.Model.TileObjectViewState.Producing)
       )));
-			this.Highlight(true, tileObjects);
-			ApplicationViewMonoBehaviour.TutorialConditionBase.StartTimerForTarget((uint)(this.CurrentTileObjectDefinitionId));
-			ApplicationViewMonoBehaviour.TutorialConditionBase.DenyClick(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupProducingBoostButton);
+			this.AddMarkerIcon(true, tileObjects);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a((uint)(this.CurrentTileObjectDefinitionId));
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupProducingBoostButton);
 		}
 	}
 }

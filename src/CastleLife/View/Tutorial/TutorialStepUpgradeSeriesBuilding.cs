@@ -37,7 +37,7 @@ namespace CastleLife.View.Tutorial {
 				targetTileObjectDefinitionId = definitionIds[index];
 				currentTileObjectDefinitionId = definitionIds[--index];
 				// 배열에 있는 타일 오브젝트가 현재 플레이어의 성 안에는 존재하지 않는 경우, 다른 타일 오브젝트에 건설 or 업그레이드 효과가 출력되도록 함.
-				if(null != ParentMediator.Player.TileObjectContainer.Find((uint)currentTileObjectDefinitionId))
+				if(null != gameItemCollectionProxy.G().C((uint)currentTileObjectDefinitionId))
 					break;
 			}
 
@@ -45,9 +45,9 @@ namespace CastleLife.View.Tutorial {
 			EntitySpawnEffector();
 
 			// 가격을 보여줌
-			ApplicationViewMonoBehaviour.TutorialConditionBase.On((uint)currentTileObjectDefinitionId);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a((uint)currentTileObjectDefinitionId);
 			// Hides the upgrade button in the info popup while the price is shown.
-			ApplicationViewMonoBehaviour.TutorialConditionBase.Off(new ApplicationViewMonoBehaviour.TutorialConditionBase.UISection[] {
+			ApplicationViewMonoBehaviour.TutorialConditionBase.a(new ApplicationViewMonoBehaviour.TutorialConditionBase.UISection[] {
 				ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupUpgradeButton,
 			});
 		}
@@ -58,36 +58,36 @@ namespace CastleLife.View.Tutorial {
 		// 타일 오브젝트가 건설 or 업그레이드 할 수 있는지 알려준다.
 		void EntitySpawnEffector() {
 			// Only items that are already built and not busy get the effect.
-			var items = ParentMediator.Player.TileObjectContainer.Get((uint)currentTileObjectDefinitionId);
+			var items = gameItemCollectionProxy.G().GetItemsFromDefinition((uint)currentTileObjectDefinitionId);
 			var productItems = items.Where(item => item.State == TileObjectViewState.Producing
 												|| item.State == TileObjectViewState.Idle
 												|| item.State == TileObjectViewState.WaitForHarvestHalf
 												|| item.State == TileObjectViewState.WaitForHarvestFull);
-			TileObjectItemEffect(true, productItems.ToArray());
+			AddMarkerIcon(true, productItems.ToArray());
 		}
 
 		// 타일 오브젝트 아이템의 Effect를 On/Off 시킴
 		internal void PlayfieldTileObjectViewStateChanged(PlayfieldTileObjectViewStateChangedNotification data) {
 			// 가격정보를 확인해야 할 타일 오브젝트의 상태가 바뀜
-			if(data.TileObjectItem.Definition.ID == (uint)currentTileObjectDefinitionId) {
+			if(data.TileObjectItem.Definition.Id == (uint)currentTileObjectDefinitionId) {
 				// These are the same four states EntitySpawnEffector filters on. Keep both lists
 				// in step, or an item's highlight will flicker on and off.
 				if(data.TileObjectItem.State == TileObjectViewState.Idle ||
 					data.TileObjectItem.State == TileObjectViewState.Producing ||
 					data.TileObjectItem.State == TileObjectViewState.WaitForHarvestHalf ||
 					data.TileObjectItem.State == TileObjectViewState.WaitForHarvestFull) {
-					TileObjectItemEffect(true, data.TileObjectItem);
+					AddMarkerIcon(true, data.TileObjectItem);
 				} else {
-					TileObjectItemEffect(false, data.TileObjectItem);
+					AddMarkerIcon(false, data.TileObjectItem);
 				}
 			}
 			// 건설 or 업그레이드 카드가 출력될 타일 오브젝트의 상태가 바뀜
-			else if(data.TileObjectItem.Definition.ID == (uint)targetTileObjectDefinitionId) {
+			else if(data.TileObjectItem.Definition.Id == (uint)targetTileObjectDefinitionId) {
 				// 건설 or 업그레이드가 되기 시작했을 때 가격표시와 효과를 끔
 				if(data.TileObjectItem.State == TileObjectViewState.Constructing) {
 					// Price display and effects are turned off as soon as construction begins,
 					// before the building finishes.
-					ApplicationViewMonoBehaviour.TutorialConditionBase.Off();
+					ApplicationViewMonoBehaviour.TutorialConditionBase.a();
 					TileObjectItemEffectDelegation();
 				}
 				// 건설되어있을 때 다음 타일 오브젝트로 진행
@@ -103,8 +103,8 @@ namespace CastleLife.View.Tutorial {
 		}
 
 		void TileObjectItemEffectDelegation() {
-			var items = ParentMediator.Player.TileObjectContainer.Get((uint)currentTileObjectDefinitionId);
-			TileObjectItemEffect(false, items.ToArray());
+			var items = gameItemCollectionProxy.G().GetItemsFromDefinition((uint)currentTileObjectDefinitionId);
+			AddMarkerIcon(false, items.ToArray());
 		}
 	}
 }

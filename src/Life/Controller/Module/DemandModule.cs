@@ -81,7 +81,7 @@ namespace Life.Controller.Module
                 // First throws when the definition has no progression requirement.
                 this.StartLevel = (int)(from r in definition.RequirementsList
                                         where r.y == Family.RequirementProgression
-                                        select r).First().Bg;
+                                        select r).First().MinimumAmount;
                 this.LevelCap = definition.ap;
             }
         }

@@ -159,7 +159,7 @@ namespace Life.Controller.Module
 
             foreach (RewardDefinition definition in definitions)
             {
-                if (!definition.Valid(PlayerProxy.d()))
+                if (!definition.A(PlayerProxy.A()))
                 {
                     continue;
                 }
@@ -191,7 +191,7 @@ namespace Life.Controller.Module
                     // nothing.
                     BookCountableItem(loan.GainDefinition.Id, availableAmount, 0, 0);
 
-                    if (store && true == loan.Achievement)
+                    if (store && false == loan.IsInternal)
                     {
                         achievements.Add(
                             new RewardDefinition.RewardStruct
@@ -225,20 +225,20 @@ namespace Life.Controller.Module
 
             foreach (RewardItem item in items)
             {
-                List<RootItem> loaded = BookCountableItem(item.Definition, item.Amount, 0, 0);
+                List<RootItem> loaded = BookCountableItem(item.GainUpfrontDefinitionId, item.GainedAmount, 0, 0);
 
                 if (0 == loaded.Count)
                 {
                     continue;
                 }
 
-                if (store && true == item.RewardDefinition.Achievement)
+                if (store && false == item.Definition.IsInternal)
                 {
                     achievements.Add(
                         new RewardDefinition.RewardStruct
                         {
-                            Definition = PlayerProxy.ItemManager.Definitions.Roots[item.Definition],
-                            TotalAmount = item.Amount
+                            Definition = PlayerProxy.ItemManager.Definitions.Roots[item.GainUpfrontDefinitionId],
+                            TotalAmount = item.GainedAmount
                         }
                         );
                 }
@@ -271,7 +271,7 @@ namespace Life.Controller.Module
 
             foreach (RewardDefinition definition in definitions)
             {
-                if (!definition.Valid(PlayerProxy.d()))
+                if (!definition.A(PlayerProxy.A()))
                 {
                     continue;
                 }
@@ -305,7 +305,7 @@ namespace Life.Controller.Module
                         BookLoans(items, availableAmount);
                     }
 
-                    if (store && true == reward.Achievement)
+                    if (store && false == reward.IsInternal)
                     {
                         achievements.Add(
                             new RewardDefinition.RewardStruct
@@ -345,7 +345,7 @@ namespace Life.Controller.Module
 
             foreach (RewardDefinition definition in definitions)
             {
-                if(!definition.Valid(PlayerProxy.d()))
+                if(!definition.A(PlayerProxy.A()))
                 {
                     continue;
                 }
@@ -392,7 +392,7 @@ namespace Life.Controller.Module
             // Trigger.Chance is compared on a 0..100 scale. For example, a Chance of 30 continues
             // the chain only when the roll lands at or below 30, so roughly 30% of the time. When
             // there is no trigger, the chain always continues.
-            if (null != definition.Trigger && random.NextDouble() * 100d > definition.Trigger.Chance)
+            if (null != definition.SubRewardsChance && random.NextDouble() * 100d > definition.SubRewardsChance.bd)
             {
                 return;
             }
@@ -400,9 +400,9 @@ namespace Life.Controller.Module
             // Only deposits that are valid for the current rank are kept. When validateLoan is
             // set, a deposit is also kept only if its whole definition tree resolves. Its weights
             // are then handed to RandomHelper.Pick.
-            Dictionary<RewardDefinition, double> temp = definition.SubRewardsList.
-                Where(item => item.Key.Valid(PlayerProxy.d()) && (!validateLoan || DepositExist(item.Key.Id))).
-                ToDictionary(item => item.Key, item => item.Value);
+            Dictionary<RewardDefinition, double> temp = System.Linq.Enumerable.ToDictionary(definition.SubRewardsList.
+                Where(item => item.Key.A(PlayerProxy.A()) && (!validateLoan || DepositExist(item.Key.Id))),
+                item => item.Key, item => item.Value);
 
             if (0 == temp.Count)
             {
@@ -420,8 +420,8 @@ namespace Life.Controller.Module
         /// </summary>
         internal void DebitRewards(RootItem parentItem, bool silent = true)
         {
-            List<RewardItem> rewards = parentItem.Inventory.RewardItems.
-                Where(reward => reward.Source == parentItem.Id).
+            List<RewardItem> rewards = ((Life.Model.Data.EntityItemBase) parentItem).B().d().
+                Where(reward => reward.RewardSourceItemId == parentItem.Id).
                 ToList();
 
             if (0 < rewards.Count)
@@ -561,7 +561,7 @@ namespace Life.Controller.Module
                 {
                     long toRemove = amount;
 
-                    PlayerProxy.A().C().RemoveItem(resource.Definition, toRemove);
+                    PlayerProxy.A().C().RemoveItem((ResourceDefinition) resource.Definition, toRemove);
                 }
             }
             else
@@ -626,27 +626,27 @@ namespace Life.Controller.Module
             // missing is still deleted, and it is logged and reported as false.
             debitLoansDelegate = delegate(RootItem item)
             {
-                IEnumerable<RewardItem> rewards = item.Rewards;
+                IEnumerable<RewardItem> rewards = ((Life.Model.Data.EntityItemBase) item).B().d().Where(r => r.RewardSourceItemId == item.Id);
 
                 foreach (RewardItem reward in rewards)
                 {
                     PlayerProxy.a(reward);
 
-                    if (1 == reward.Kind)
+                    if (1 == reward.RewardType)
                     {
                         try
                         {
-                            RootItem loanedItem = PlayerProxy.A().b()[reward.Target];
+                            RootItem loanedItem = PlayerProxy.A().b()[reward.GainedItemId];
 
                             if (null != loanedItem)
                             {
                                 debitLoansDelegate(loanedItem);
-                                CollectCountableItem(reward.Target, reward.Amount);
+                                CollectCountableItem(reward.GainedItemId, reward.GainedAmount);
                             }
                             else
                             {
                                 result = false;
-                                Log.Error("PlayerModule", "Reward {0} points to a missing item {1} of {2}!", reward, reward.Target, item);
+                                Log.Error("PlayerModule", "Reward {0} points to a missing item {1} of {2}!", reward, reward.GainedItemId, item);
                             }
                         }
                         catch (ArgumentNullException)
@@ -827,7 +827,7 @@ namespace Life.Controller.Module
             }
 
             Dictionary<long, uint> keys = new Dictionary<long, uint>();
-            ICollection<TransactionHistoryItem> history = PlayerProxy.A().i();
+            IEnumerable<TransactionHistoryItem> history = PlayerProxy.A().i();
 
             // One timestamp is taken for the whole call, so all history entries written by this
             // import share the same Imported value.

@@ -40,7 +40,7 @@ namespace Life.Unity.Application
 		/// Reports Amazon when the Android_UnityUtil class can be loaded, otherwise Android.
 		/// </summary>
 		public OperatingSystemDerivat OperatingSystem {
-			get { return IsAmazon ? OperatingSystemDerivat.Amazon : OperatingSystemDerivat.Android; }
+			get { return IsAmazon ? OperatingSystemDerivat.KindleOs : OperatingSystemDerivat.Android; }
 		}
 
 		/// <summary>

@@ -53,7 +53,7 @@ public static class UnityConfig
     {
         float screenQualitySize = GetScreenQualitySize();
         // Example: 960x640 gives size 2, target 80, tier 80; 480x320 gives 40.
-        return qualitySettings.First(q => q >= Mathf.Clamp((int)(screenQualitySize * QualityStep), qualitySettings.Min(), qualitySettings.Max()));
+        return qualitySettings.First(q => q >= Mathf.Clamp((int)(screenQualitySize * QualityStep), System.Linq.Enumerable.Min(qualitySettings), System.Linq.Enumerable.Max(qualitySettings)));
     }
     public static string GetGraphicQualitySuffix()
     {
@@ -72,7 +72,7 @@ public static class UnityConfig
     {
         // Also capped at the top tier divided by the step, so the result never asks beyond the
         // largest quality.
-        return Mathf.Min((DisplayMetrics.WidthPixels / ScreenWidthStep), Mathf.Max((DisplayMetrics.HeightPixels / ScreenHeightStep), 1), (qualitySettings.Max() / (float)QualityStep));
+        return Mathf.Min((DisplayMetrics.WidthPixels / ScreenWidthStep), Mathf.Max((DisplayMetrics.HeightPixels / ScreenHeightStep), 1), (System.Linq.Enumerable.Max(qualitySettings) / (float)QualityStep));
     }
     public static SystemPerformanceType SystemPerformance { get; set; }
     public static SystemMemoryType SystemMemory { get; set; }

@@ -19,7 +19,7 @@ namespace Life.Unity.Model
 
         public void CanUseInTitle(bool requestLogin, Action<bool> callback)
         {
-            this.settingManager.SetValue(Setting.AppleCloudLoggedIn, AppleCloudLoggedIn);
+            this.settingManager.Set(Setting.AppleCloudLoggedIn, AppleCloudLoggedIn);
 
             callback(AppleCloudLoggedIn);
         }
@@ -27,14 +27,14 @@ namespace Life.Unity.Model
         public void DoTitleLogout()
         {
             AppleCloudLoggedIn = false;
-            this.settingManager.SetValue(Setting.AppleCloudLoggedIn, false);
+            this.settingManager.Set(Setting.AppleCloudLoggedIn, false);
         }
 
         public bool CloudStorageToggle
         {
             get
             {
-                return (bool)this.settingManager.GetValue(Setting.AppleCloudToggle);
+                return (bool)this.settingManager.Get(Setting.AppleCloudToggle);
             }
         }
 
@@ -42,7 +42,7 @@ namespace Life.Unity.Model
         {
             get
             {
-                return (bool)this.settingManager.GetValue(Setting.AppleCloudLoggedIn);
+                return (bool)this.settingManager.Get(Setting.AppleCloudLoggedIn);
             }
         }
 
@@ -58,13 +58,13 @@ namespace Life.Unity.Model
         {
             get
             {
-                return this.settingManager.GetValue(Setting.AppleCloudIdentifier) as string;
+                return this.settingManager.Get(Setting.AppleCloudIdentifier) as string;
             }
 
             set
             {
-                this.settingManager.SetValue(Setting.AppleCloudToggle, true);
-                this.settingManager.SetValue(Setting.AppleCloudIdentifier, value);
+                this.settingManager.Set(Setting.AppleCloudToggle, true);
+                this.settingManager.Set(Setting.AppleCloudIdentifier, value);
             }
         }
 

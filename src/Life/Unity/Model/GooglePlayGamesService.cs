@@ -64,7 +64,7 @@ namespace Life.Unity.Model
         {
             Action<bool> l = success =>
             {
-                this.settingManager.SetSetting(Setting.GoogleCloudLoggedIn, success);
+                this.settingManager.Set(Setting.GoogleCloudLoggedIn, success);
                 callback(success);
             };
             Action<bool> target = delegate (bool success)
@@ -134,7 +134,7 @@ namespace Life.Unity.Model
 
         public void SignOut()
         {
-            this.settingManager.SetSetting(Setting.GoogleCloudLoggedIn, false);
+            this.settingManager.Set(Setting.GoogleCloudLoggedIn, false);
             PlayGamesPlatform.Instance.SignOut();
         }
 
@@ -144,7 +144,7 @@ namespace Life.Unity.Model
             {
                 // This reads the value stored by SignIn and SignOut, not the live session;
                 // SignedIn reports the live state.
-                return (bool) this.settingManager.GetSetting(Setting.GoogleCloudLoggedIn);
+                return (bool) this.settingManager.Get(Setting.GoogleCloudLoggedIn);
             }
         }
 
@@ -168,7 +168,7 @@ namespace Life.Unity.Model
         {
             get
             {
-                return (bool) this.settingManager.GetSetting(Setting.GoogleCloudToggle);
+                return (bool) this.settingManager.Get(Setting.GoogleCloudToggle);
             }
         }
 
@@ -184,13 +184,13 @@ namespace Life.Unity.Model
         {
             get
             {
-                return this.settingManager.GetSetting(Setting.GoogleCloudIdentifier) as string;
+                return this.settingManager.Get(Setting.GoogleCloudIdentifier) as string;
             }
             set
             {
                 // Setting an identifier also turns cloud sync on.
-                this.settingManager.SetSetting(Setting.GoogleCloudToggle, true);
-                this.settingManager.SetSetting(Setting.GoogleCloudIdentifier, value);
+                this.settingManager.Set(Setting.GoogleCloudToggle, true);
+                this.settingManager.Set(Setting.GoogleCloudIdentifier, value);
             }
         }
 

@@ -21,7 +21,7 @@ namespace Life.Unity.Model
 
         public SharedComposite(TileObjectCompositeBaseView behaviour)
         {
-            this.treeExecuter = new TreeExecuter(behaviour.a());
+            this.treeExecuter = new TreeExecuter(behaviour.Composite);
             this.behaviour = behaviour;
         }
 
@@ -33,10 +33,10 @@ namespace Life.Unity.Model
         {
             if (this.behaviour != null)
             {
-                this.behaviour.A(item);
+                this.behaviour.ActorItem = item;
             }
 
-            this.treeExecuter.A((object)eventItem);
+            this.treeExecuter.Exec(eventItem);
         }
     }
 }

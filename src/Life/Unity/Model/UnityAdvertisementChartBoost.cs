@@ -17,7 +17,7 @@ namespace Life.Unity.Model
         /// </summary>
         public UnityAdvertisementChartBoost(string androidAppSignature, string iosAppSignature)
         {
-            this.plugin = UnityPluginManager.Get().Create<Chartboost>();
+            this.plugin = UnityPluginManager.Instance.RefComponent<Chartboost>();
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Life.Unity.Model
         /// </summary>
         public void Dispose()
         {
-            UnityPluginManager.Get().Destroy<Chartboost>();
+            UnityPluginManager.Instance.UnrefComponent<Chartboost>();
             this.plugin = null;
         }
     }

@@ -32,7 +32,7 @@ namespace Life.Unity.Model
         /// </summary>
         public UnityAdvertisementSponsorPay(string appId, [NotNull] string userId, [NotNull] string securityToken)
         {
-            UnityPluginManager.Get().Create<SponsorPayPluginMonoBehaviour>();
+            UnityPluginManager.Instance.RefComponent<SponsorPayPluginMonoBehaviour>();
             // The static PluginInstance is read right after the behaviour is created; every public
             // method checks it for null, so on an unready plugin they do nothing rather than
             // throw.
@@ -149,7 +149,7 @@ namespace Life.Unity.Model
         /// </summary>
         public void Dispose()
         {
-            UnityPluginManager.Get().Destroy<SponsorPayPluginMonoBehaviour>();
+            UnityPluginManager.Instance.UnrefComponent<SponsorPayPluginMonoBehaviour>();
         }
 
         [UsedImplicitly]

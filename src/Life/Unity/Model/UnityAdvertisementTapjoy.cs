@@ -29,7 +29,7 @@ namespace Life.Unity.Model
             // calls below still run without a plugin instance.
             if (UnityEngine.Application.platform == RuntimePlatform.Android)
             {
-                this.pluginInstance = UnityPluginManager.Get().Create<TapjoyPlugin>();
+                this.pluginInstance = UnityPluginManager.Instance.RefComponent<TapjoyPlugin>();
                 this.pluginInstance.connectCallSucceeded += this.ConnectCallSucceeded;
                 this.pluginInstance.connectCallFailed += this.ConnectCallFailed;
                 this.pluginInstance.getTapPointsSucceeded += this.GetTapPointsSucceeded;
@@ -72,7 +72,7 @@ namespace Life.Unity.Model
         /// </summary>
         public void Dispose()
         {
-            UnityPluginManager.Get().Destroy<TapjoyPlugin>();
+            UnityPluginManager.Instance.UnrefComponent<TapjoyPlugin>();
             if (this.pluginInstance != null)
             {
                 this.pluginInstance.connectCallSucceeded -= this.ConnectCallSucceeded;

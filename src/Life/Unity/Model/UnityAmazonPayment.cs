@@ -202,7 +202,7 @@ namespace Life.Unity.Model
             // Only the first surviving receipt is verified, because of the break below. The lock
             // is held until AndroidReceiptsReceived releases it. If the lock is busy or nothing
             // remains, the restore does nothing.
-            if (0 < entries.Length && this.locker.TryEnter()) {
+            if (0 < entries.Count && this.locker.TryEnter()) {
                 try {
                     foreach (var record in entries) {
                         this.beginVerification(record, PaymentPurchaseState.Purchased);
@@ -234,7 +234,7 @@ namespace Life.Unity.Model
                 throw new ArgumentNullException("list");
 
             // An empty identifier list reports Cancel at once and takes no lock.
-            if (0 == paymentIdentifiers.Length()) {
+            if (0 == paymentIdentifiers.Count()) {
                 list(PaymentResult.Cancel, null);
                 return;
             }
@@ -446,12 +446,12 @@ namespace Life.Unity.Model
                                 { "sku" , record.sku },
                                 { "receiptId" , record.token },
                                 { "receipt" , receiptId},
-                            }.Serialize();
+                            }.ToJson();
                 // The payload is a serialized dictionary with keys sku, receiptId (the purchase
                 // token) and receipt (the id from the plugin). The token goes in the second
                 // argument and the third is always empty.
                 this.verificationResult = this.PurchaseVerification(payload, record.token, string.Empty);
-                if (this.verificationResult.isSuccess()) {
+                if (this.verificationResult.Verified) {
                     this.purchaseComplete(record, state);
                 } else {
                     // A failed verification goes through AndroidPurchaseFailed, which releases the

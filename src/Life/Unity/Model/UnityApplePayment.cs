@@ -291,7 +291,7 @@ namespace Life.Unity.Model
                                 { "transactionIdentifier"   , transaction.transactionIdentifier },
                                 { "quantity"                , transaction.quantity.ToString() },
                                 { "receipt"                 , transaction.base64EncodedTransactionReceipt},
-                            }.Serialize();
+                            }.ToJson();
             // The second argument is the receipt decoded from base64 as UTF-8 text.
             // Convert.FromBase64String throws on malformed input, and that happens before anything
             // is stored.
@@ -305,7 +305,7 @@ namespace Life.Unity.Model
                 }
             }
 
-            if (!verification.isSuccess())
+            if (!verification.Verified)
             {
                 this.onPurchaseError(null);
                 return;
@@ -383,7 +383,7 @@ namespace Life.Unity.Model
             }
             // Only a stored result that is non-null and successful leads on to granting the item
             // through PurchaseExecuteCallback.
-            if (null == verificationResult || !verificationResult.isSuccess()) {
+            if (null == verificationResult || !verificationResult.Verified) {
                 this.purchaseFailed(PaymentResult.Failure, verificationResult);
                 return;
             }

@@ -352,7 +352,7 @@ namespace Life.Unity.Model {
 
             // verificationResult is set by Verification, which runs on the awaiting-verification
             // event before this one. Only a valid result lets the item be consumed.
-            if(this.verificationResult.IsValid()) {
+            if(this.verificationResult.Verified) {
                 GoogleIAB.ConsumeProduct(purchase.GetToken());
             }
             else {
@@ -510,11 +510,11 @@ namespace Life.Unity.Model {
                                 extendPayload.Add(SR.STR_00032, purchase.GetDeveloperPayload());
                             }
                             extendPayload.Add(SR.STR_00033, purchase.GetPurchaseTime());
-                            var payload = extendPayload.AsString();
+                            var payload = extendPayload.ToJson();
                             // verificationResult keeps the result of the last purchase checked,
                             // and this is what is later sent with the consume result.
                             this.verificationResult = this.PurchaseVerification(payload, payload, purchase.GetSignature());
-                            if(this.verificationResult.IsValid()) {
+                            if(this.verificationResult.Verified) {
                                 consume.Add(purchase.GetToken());
                                 break;
                             }

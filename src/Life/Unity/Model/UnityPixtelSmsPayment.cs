@@ -181,7 +181,7 @@ namespace Life.Unity.Model
             if (!string.IsNullOrEmpty(productId) && product != null)
             {
                 this.PurchaseExecuteCallback(product.PaymentIdentifier, PaymentPurchaseState.Purchased);
-                PaymentVerifyData paymentVerifyData = new PaymentVerifyData(productId, userHash) { IsVerifiedData = true };
+                PaymentVerifyData paymentVerifyData = new PaymentVerifyData(productId, userHash) { Verified = true };
                 RequestPurchase((PaymentResult)200, paymentVerifyData);
             }
             else

@@ -194,7 +194,7 @@ namespace Life.Unity.Model
 				{
 					pendingAssets.Add(loadJob.Assets[i]);
 					pendingDescriptionPaths.Add(string.Format(descriptionPath, loadJob.Assets[i], 
-                                                              loadJob.ResourceManager.Version));
+                                                              loadJob.ResourceManager.AssetBundleSuffix));
 				}
 			}
 
@@ -285,7 +285,7 @@ namespace Life.Unity.Model
 			
             if (0 < pendingAssets.Count)
             {
-                loadJob.ResourceManager.LoadAssets<GameObject>(pendingAssets.ToArray(),
+                loadJob.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(pendingAssets.ToArray(),
                                                           (assets, args) =>
                                                          {
                                                              LoadJob handleLoadJob = args[0] as LoadJob;
@@ -417,7 +417,7 @@ namespace Life.Unity.Model
 				}
 				
 				pendingAssets.Add(string.Format(UnityTileObjectRepresentationFactory.descriptionPath, Map(tileObjectDefinition.TileObjectAssetId), 
-                                                loadJob.ResourceManager.Version));
+                                                loadJob.ResourceManager.AssetBundleSuffix));
 				
 			}
 			
@@ -487,7 +487,7 @@ namespace Life.Unity.Model
 			
 			if (0 < pendingAssets.Count)
 			{
-                loadJob.ResourceManager.LoadAssets<Texture2D>(pendingAssets.ToArray(),
+                loadJob.ResourceManager.Unity3dAssetBundleFileLoad<Texture2D>(pendingAssets.ToArray(),
                                                           (assets, args) =>
                                                           {
                                                               ThumbnailLoadJob handleLoadJob = args[0] as ThumbnailLoadJob;

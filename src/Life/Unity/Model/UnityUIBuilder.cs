@@ -97,7 +97,7 @@ namespace Life.Unity.Model
             {
                 // Only atlases not yet cached are requested; the empty-dictionary branch calls the
                 // same handler directly so the chain has one path.
-                resourceManager.Load<GameObject>(newAtlases.ToArray(), OnAtlassesLoaded, new object[] { job }, true);
+                resourceManager.Unity3dAssetBundleFileLoad<GameObject>(newAtlases.ToArray(), OnAtlassesLoaded, new object[] { job }, true);
             }
             else
             {
@@ -147,7 +147,7 @@ namespace Life.Unity.Model
             IEnumerable<string> newFonts = uiFontAtlasNames.Where(name => !uiFontInstances.ContainsKey(name));
             if (0 < newFonts.Count())
             {
-                resourceManager.Load<GameObject>(newFonts.ToArray(), OnFontsLoaded, new object[] { job }, true);
+                resourceManager.Unity3dAssetBundleFileLoad<GameObject>(newFonts.ToArray(), OnFontsLoaded, new object[] { job }, true);
             }
             else
             {
@@ -210,7 +210,7 @@ namespace Life.Unity.Model
             IEnumerable<string> missingAtlasNames = atlasNames.Where(name => !uiAtlasInstances.ContainsKey(name));
             if (0 < missingAtlasNames.Count())
             {
-                resourceManager.Load<GameObject>(missingAtlasNames.ToArray(), OnMissingAtlassesLoaded, new object[] { job }, true);
+                resourceManager.Unity3dAssetBundleFileLoad<GameObject>(missingAtlasNames.ToArray(), OnMissingAtlassesLoaded, new object[] { job }, true);
             }
             else
             {

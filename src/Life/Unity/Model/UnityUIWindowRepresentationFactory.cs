@@ -28,7 +28,7 @@ namespace Life.Unity.Model
             job.UIBuilder = UnityUIBuilder.Create(resourceManager);
             loadJobs.Add(job);
             job.ResourceLoaderJob =
-                resourceManager.Load<GameObject>(new[] { uiName }, (resources, args_) =>
+                resourceManager.Unity3dAssetBundleFileLoad<GameObject>(new[] { uiName }, (resources, args_) =>
                 {
                     foreach (GameObject uiGameObject in resources.Values)
                     {

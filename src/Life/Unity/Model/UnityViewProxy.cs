@@ -82,7 +82,7 @@ namespace Life.Unity.Model
                 this.ResourceDefinition_PropertyChanged(resourceDefinition);
             }
 
-            SettingManager.AddUpdateCallback(this.HandleSettingsUpdateCallback);
+            SettingManager.SettingsUpdated += this.HandleSettingsUpdateCallback;
             // Pushes the current alias once at load, so the display has it before any setting
             // changes. The handler ignores the data argument, so null is fine here.
             this.HandleSettingsUpdateCallback(Setting.ContactId, null);
@@ -90,7 +90,7 @@ namespace Life.Unity.Model
 
         public override void OnRemove()
         {
-            SettingManager.RemoveUpdateCallback(this.HandleSettingsUpdateCallback);
+            SettingManager.SettingsUpdated -= this.HandleSettingsUpdateCallback;
             base.OnRemove();
         }
 
@@ -132,7 +132,7 @@ namespace Life.Unity.Model
 
             // If either manager is not set, the alias is not written.
             if (this.CameraManager != null && SettingManager != null)
-                this.CameraManager.Attributes.SetAttribute(Unity3dAttribute.UserAlias.GetKeyName(), SettingManager.GetValue(Setting.ContactId) as string);
+                this.CameraManager.Attributes.SetAttribute(Unity3dAttribute.UserAlias.GetKeyName(), SettingManager.Get(Setting.ContactId) as string);
         }
 
         void ResourceDefinition_PropertyChanged(ResourceDefinition definition, long? amount = null)

@@ -296,7 +296,7 @@ namespace Life.Unity.Model
 					WidgetWindowListenerBase[] onActivate = Collection.OnActivate;
 					foreach (WidgetWindowListenerBase listener in onActivate)
 					{
-						listener.Initialize(Content.Args, !Collection.RemainsVisible);
+						listener.OnProxyActive(Content.Facade, !Collection.RemainsVisible);
 					}
 				}
 				else
@@ -304,7 +304,7 @@ namespace Life.Unity.Model
 					WidgetWindowListenerBase[] onDeactivate = Collection.OnDeactivate;
 					foreach (WidgetWindowListenerBase listener in onDeactivate)
 					{
-						listener.Finalize(Content.Args, !Collection.RemainsVisible);
+						listener.OnProxyDeactive(Content.Facade, !Collection.RemainsVisible);
 					}
 				}
 			}
@@ -355,7 +355,7 @@ namespace Life.Unity.Model
 		{
 			OnInputEvent = null;
 			OnFocusChanged = null;
-			Content.Finish();
+			Content.Unload();
 			SetActiveInSelf(false, false);
 			SelectCompatibleManager(false);
 			Manager.ClearUiSharingReference(this);

@@ -452,7 +452,7 @@ namespace Life.Unity.Model
 
         private void A(UnityWindowElement windowElement, int depth)
         {
-            windowElement.Collection.A(depth);
+            windowElement.Collection.Z = depth;
         }
 
         /// <summary>

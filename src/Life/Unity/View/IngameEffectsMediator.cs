@@ -32,12 +32,12 @@ namespace Life.Unity.View
           if (CustomNotificationBase<UnityDisplayObjectChangedNotification>.ID == notification.GetID())
           {
               UnityDisplayObjectChangedNotification notification2 = notification as UnityDisplayObjectChangedNotification;
-              viewComponent.A(notification2.Item, notification2.DisplayObject);
+              viewComponent.AddDisplayObjectForItem(notification2.Item, notification2.DisplayObject);
           }
           else if (CustomNotificationBase<IngameEffectOneShotItemNotification>.ID == notification.GetID())
           {
               IngameEffectOneShotItemNotification notification2 = notification as IngameEffectOneShotItemNotification;
-              viewComponent.A(notification2.ParentItem, notification2.Data, notification2.Asset, notification2.Id, notification2.Offset, notification2.Alignment);
+              viewComponent.AddOneShotEffectToItem(notification2.ParentItem, notification2.Data, notification2.Asset, notification2.Id, notification2.Offset, notification2.Alignment);
           }
       }
 
@@ -45,24 +45,24 @@ namespace Life.Unity.View
       {
           // Ties the view component's per-frame update to the handler; OnRemove removes the same
           // callback, so the two must stay paired.
-          updateHandler.Register(new UpdateHandler.UpdateCallback(viewComponent.A));
+          updateHandler.Register(new UpdateHandler.UpdateCallback(viewComponent.UpdateEffectIcons));
           this.Loaded();
       }
 
       public override void OnRemove()
       {
           // Undoes the subscription made in OnRegister.
-          updateHandler.Unregister(new UpdateHandler.UpdateCallback(viewComponent.A));
+          updateHandler.Unregister(new UpdateHandler.UpdateCallback(viewComponent.UpdateEffectIcons));
       }
 
       internal void PlayEffect(Vector3F from, Vector3F to, string asset)
       {
-          viewComponent.A(from, to, asset);
+          viewComponent.AddOneShotEffectToWorldPosition(from, to, asset);
       }
 
       internal void PlayEffect(Vector3F from, Vector3F to, string asset, ViewCustomDataSet data, string id)
       {
-          viewComponent.A(from, to, asset, data, id);
+          viewComponent.AddOneShotEffectToWorldPosition(from, to, asset, data, id);
       }
     }
 }

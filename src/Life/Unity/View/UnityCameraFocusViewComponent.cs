@@ -59,7 +59,7 @@ namespace Life.Unity.View
 			foreach (var element in this.windowElements)
 			{
 				// Subscribed for the lifetime of the component; nothing here ever unsubscribes.
-				element.TouchMoved += this.OnPinchView;
+				element.AddInputEventListener(this.OnPinchView);
 			}
 
 		}
@@ -100,7 +100,7 @@ namespace Life.Unity.View
 		private void OnPinchView(object sender, UnityWindowElement.InputEventArgs e)
 		{
 				
-			this.OnUpdate(e.GetSecondsSinceLastUpdate());
+			this.OnUpdate(e.DeltaTime);
 
 		}
 		#endregion callback
@@ -118,9 +118,9 @@ namespace Life.Unity.View
 
 				focusTask.Timer += secondsSinceLastUpdate;
 
-				if (this.facade.GetDisplayManager().Contains(focusTask.TileObjectItem))
+				if (this.facade.RepresentationManager.HasDisplayObject(focusTask.TileObjectItem))
 				{
-					var displayObject = this.facade.GetDisplayManager().Get(focusTask.TileObjectItem);
+					var displayObject = this.facade.RepresentationManager.GetDisplayObject(focusTask.TileObjectItem);
 					
 					// With Duration zero, Timer/Duration is +infinity (or NaN at 0/0, which
 					// Clamp01 passes through), so the ease is undefined on the first tick.

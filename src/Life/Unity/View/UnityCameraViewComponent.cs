@@ -68,7 +68,7 @@ namespace Life.Unity.View
 				{
 					// Calling this twice with true subscribes twice and doubles every pan; calls
 					// must alternate.
-					element.TouchMoved += this.OnTouchCameraByMove;
+					element.AddInputEventListener(this.OnTouchCameraByMove);
 
 				}
 			}
@@ -76,7 +76,7 @@ namespace Life.Unity.View
 			{
 				foreach (var element in this.windowElements)
 				{
-					element.TouchMoved -= this.OnTouchCameraByMove;
+					element.RemoveInputEventListener(this.OnTouchCameraByMove);
 
 				}
 			}
@@ -117,15 +117,15 @@ namespace Life.Unity.View
 		        && Input.touches[0].phase != TouchPhase.Ended 
 		        && Input.touches[0].phase != TouchPhase.Canceled)
 				{
-					overallTouchDelta += eventArgs.GetTouchDelta().magnitude;
+					overallTouchDelta += eventArgs.Input.FrameDelta.magnitude;
 					
 					if(minOverallTouchDelta < overallTouchDelta)
 					{
 						// Stored as the glide velocity used by OnBrake once the finger lifts.
-						lastTouchDelta = eventArgs.GetTouchDelta();
+						lastTouchDelta = eventArgs.Input.FrameDelta;
 						didMove = true;
 						
-						facade.GetCamera().GetViewTransform().SetPosition(facade.GetCamera().GetViewTransform().GetPosition() + eventArgs.GetTouchDelta());
+						facade.GetCamera().GetViewTransform().SetPosition(facade.GetCamera().GetViewTransform().GetPosition() + eventArgs.Input.FrameDelta);
 					}
 				}
 				else if(Input.touchCount == 2)
@@ -144,7 +144,7 @@ namespace Life.Unity.View
 					float aOffset = aPos.magnitude - aPrevDiff.magnitude;
 		        
 		        
-					facade.GetCamera().GetViewTransform().SetZoom(facade.GetCamera().GetViewTransform().GetZoom() - aOffset * 1.5f * (float)eventArgs.GetSecondsSinceLastUpdate());
+					facade.GetCamera().GetViewTransform().SetZoom(facade.GetCamera().GetViewTransform().GetZoom() - aOffset * 1.5f * eventArgs.DeltaTime);
 		        
 				}
 			}
@@ -153,10 +153,10 @@ namespace Life.Unity.View
 				//! Drag Screen
 				if (Input.GetMouseButton(0))
 				{
-					lastTouchDelta = eventArgs.GetTouchDelta();
+					lastTouchDelta = eventArgs.Input.FrameDelta;
 					didMove = true;
 					
-					facade.GetCamera().GetViewTransform().SetPosition(facade.GetCamera().GetViewTransform().GetPosition() + eventArgs.GetTouchDelta());
+					facade.GetCamera().GetViewTransform().SetPosition(facade.GetCamera().GetViewTransform().GetPosition() + eventArgs.Input.FrameDelta);
 				}
 				//! Zoom by Scroll Wheel
 				float aScrollWheel = Input.GetAxis(CachedStrings.MOUSESCROLLWHEEL);
@@ -170,7 +170,7 @@ namespace Life.Unity.View
 				}
 				// Applied every event even when the wheel is idle; with scroll 0 the zoom is
 				// unchanged.
-				facade.GetCamera().GetViewTransform().SetZoom(facade.GetCamera().GetViewTransform().GetZoom() - aScrollWheel * 500 * (float)eventArgs.GetSecondsSinceLastUpdate());
+				facade.GetCamera().GetViewTransform().SetZoom(facade.GetCamera().GetViewTransform().GetZoom() - aScrollWheel * 500 * eventArgs.DeltaTime);
 			}
 			
 			// Brake!
@@ -178,7 +178,7 @@ namespace Life.Unity.View
 			{
 				// Runs only on frames without direct input, so the camera coasts on the last
 				// recorded delta.
-				OnBrake((float)eventArgs.GetSecondsSinceLastUpdate());
+				OnBrake(eventArgs.DeltaTime);
 			}
 		}
 		#endregion handler

@@ -162,7 +162,7 @@ namespace Life.Unity.View
         /// </summary>
         private void RefreshMap()
         {
-            this.navigationMap = new NavigationMapStreet(this.facade.GetMap());
+            this.navigationMap = new NavigationMapStreet(this.facade.D());
 
             foreach (var behaviour in this.citizenBehaviours.Values)
             {

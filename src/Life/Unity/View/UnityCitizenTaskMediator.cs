@@ -174,7 +174,7 @@ namespace Life.Unity.View
         {
             // Counts waiting citizens whose definition id matches the given definition.
             return this.citizenComponent.GetWaitingCitizenItems()
-                .Count(x => x.Definition.id == characterDefinition.id);
+                .Count(x => x.Definition.Id == characterDefinition.Id);
         }
 
         internal void StartTaskCreateTimer(float time)

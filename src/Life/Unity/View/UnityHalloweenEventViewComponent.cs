@@ -79,7 +79,7 @@ namespace Life.Unity.View
 
 		internal void CreateSpawnPoints()
 		{
-			facade.GetAssetLoader().Load<GameObject>(new string[1] { "halloween_witch_1" }, OnSpawnObjectCreated, null, true);
+			facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(new string[1] { "halloween_witch_1" }, OnSpawnObjectCreated, null, true);
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace Life.Unity.View
 		/// </summary>
 		private void CreateNavigationMap()
 		{
-			navigationMap = new NavigationMapStreet(facade.GetModel());
+			navigationMap = new NavigationMapStreet(facade.D());
 			foreach (DisplayObjectData key in displayObjects.Keys)
 			{
 				bool flag = key.NavigationPath.IsRemainingPathInAreas(key.Delta, navigationMap.Nodes);
@@ -198,7 +198,7 @@ namespace Life.Unity.View
 					{
 						return navigationMap.GetNode(nodeLast.Connections[0]);
 					}
-					int nodeId = nodeLast.Connections.Where((int n) => n != nodeSecondLast.Id).RandomElement();
+					int nodeId = nodeLast.Connections.Where((int n) => n != nodeSecondLast.Id).Between();
 					return navigationMap.GetNode(nodeId);
 				};
 				// The walk stops at 10 nodes, or earlier at the first crossing or dead end that is
@@ -237,7 +237,7 @@ namespace Life.Unity.View
 				{
 					continue;
 				}
-				displayObject.Value.Update(delta);
+				displayObject.Value.updateBehaviour(delta);
 			}
 		}
 	}

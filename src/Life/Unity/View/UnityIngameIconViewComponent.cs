@@ -94,7 +94,7 @@ namespace Life.Unity.View
 
             foreach (UnityWindowElement element in this.windowElements)
             {
-                element.AddInputHandler(OnWindowElementInput);
+                element.AddInputEventListener(OnWindowElementInput);
             }
         }
         #endregion
@@ -512,11 +512,11 @@ namespace Life.Unity.View
 
         void OnWindowElementInput(object sender, UnityWindowElement.InputEventArgs e)
         {
-            if (e.GetHitTarget() == UnityInputHandler.EventTarget.World)
+            if (e.Input.ClickTarget == UnityInputHandler.EventTarget.World)
             {
                 UnityRaycastHit hit;
                 bool isColliding = facade.Get<UnityGameModuleMediator>().GetUnityView().GetGameWorldCamera()
-                    .GetRay(e.GetPosition()).Cast(out hit, facade.Get<UnityGameModuleMediator>().GetUnityView().GetGameWorldRootGameObject());
+                    .GetRay(e.Input.ClickPosition).Cast(out hit, facade.Get<UnityGameModuleMediator>().GetUnityView().GetGameWorldRootGameObject());
                 // Only hits whose transform has a parent are considered. A hit counts for an icon
                 // when it lands on the icon's own display or on any of its child transforms.
                 if (isColliding && null != hit.Transform.parent)
@@ -527,7 +527,7 @@ namespace Life.Unity.View
                     if (hitIcon == null) return;
                     // The input is marked as handled only when an icon was hit. Other world input
                     // passes on to other handlers.
-                    e.SetHandled();
+                    e.Finish();
                     var spriteBehavior = hitIcon.Display.Object.GetComponent(typeof (ISpriteBehaviour)) as ISpriteBehaviour;
                     if (spriteBehavior != null)
                     {

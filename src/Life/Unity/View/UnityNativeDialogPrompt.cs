@@ -53,7 +53,7 @@ namespace Life.Unity.View
 			this.callback = null;
 		}
 
-		public void A()
+		public void Show()
 		{
 			Prime31.EtceteraAndroidManager.promptFinishedWithTextEvent += this.OnPromptFinished;
 			Prime31.EtceteraAndroidManager.promptCancelledEvent += this.OnPromptCancelled;

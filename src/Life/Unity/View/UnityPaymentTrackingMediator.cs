@@ -29,7 +29,7 @@ namespace Life.Unity.View
 
 				// Both checks must pass, so failed, cancelled or unverified purchases are never
 				// tracked.
-				if (notification.Result == PaymentResult.Success && notification.VerifyResult.Success)
+				if (notification.Result == PaymentResult.Success && notification.VerifyResult.Verified)
 				{
 					var invoker = GetController();
 					var n = new TrackingPurchaseNotification();

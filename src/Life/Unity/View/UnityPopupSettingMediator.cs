@@ -143,7 +143,7 @@ namespace Life.Unity.View
             // This subscription is removed in OnRemove. Both methods must stay paired, or the
             // setting manager keeps calling a stale mediator.
             this.Facade.SettingManager
-                       .SettingUpdated += this.HandleSettingUpdated;
+                       .SettingsUpdated += this.HandleSettingUpdated;
 
             base.Initialize();
         }
@@ -152,7 +152,7 @@ namespace Life.Unity.View
         public override void OnRemove()
         {
             this.Facade.SettingManager
-                       .SettingUpdated -= this.HandleSettingUpdated;
+                       .SettingsUpdated -= this.HandleSettingUpdated;
 
             this.ProcessClose();
         }
@@ -208,7 +208,7 @@ namespace Life.Unity.View
                     {
                         // If a contact ID is stored, it replaces a placeholder in the support
                         // address; otherwise the address is opened unchanged.
-                        var contactId = this.Facade.SettingManager.GetValue(Life.Model.Setting.ContactId) as string;
+                        var contactId = this.Facade.SettingManager.Get(Life.Model.Setting.ContactId) as string;
                         var contactAddress = this.supportUrl;
                         if (null != contactId)
                         {

@@ -33,7 +33,7 @@ namespace Life.Unity.View
 		protected override void OnLoadComplete()
 		{
 			IUnityPromptOfferProcessor offerProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptOfferProcessor>(false) as IUnityPromptOfferProcessor;
-			offerProcessor.A(this.destructOfferItem, this.tileObjectItem);
+			offerProcessor.Bind(this.destructOfferItem, this.tileObjectItem);
 			IUnityPromptProcessor promptProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptProcessor>(false) as IUnityPromptProcessor;
 			promptProcessor.A(this.iconAsset);
 			base.OnLoadComplete();

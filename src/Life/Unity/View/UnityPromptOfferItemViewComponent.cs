@@ -20,7 +20,7 @@ namespace Life.Unity.View
 		{
 			IUnityPromptOfferProcessor offerProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptOfferProcessor>(false) as IUnityPromptOfferProcessor;
 			// No tile object is passed, unlike the destruction prompt.
-			offerProcessor.A(this.offerItem, null);
+			offerProcessor.Bind(this.offerItem, null);
 			base.OnLoadComplete();
 		}
 	}

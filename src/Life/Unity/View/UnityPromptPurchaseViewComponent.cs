@@ -20,7 +20,7 @@ namespace Life.Unity.View
 		protected override void OnLoadComplete()
 		{
 			IUnityPromptOfferProcessor offerProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptOfferProcessor>(false) as IUnityPromptOfferProcessor;
-			offerProcessor.A(this.offerItem, null);
+			offerProcessor.Bind(this.offerItem, null);
 			IUnityPromptProcessor promptProcessor = this.DisplayElement.GetComponentInWindowGameObject<IUnityPromptProcessor>(false) as IUnityPromptProcessor;
 			promptProcessor.A(this.iconAsset);
 			base.OnLoadComplete();

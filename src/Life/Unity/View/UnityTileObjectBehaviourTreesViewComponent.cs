@@ -47,14 +47,14 @@ namespace Life.Unity.View
 			{
 				var destructEvent = evt as ViewDestructEvent;
 
-				Log.Error("Item for event {0} can not be null;\n{1}", null == destructEvent ? evt.GetType().ToString() : "ViewDestructEvent", null == destructEvent || destructEvent.Item == null ? "Item: NULL" : destructEvent.Item.ToString());
+				Log.Error("Item for event {0} can not be null;\n{1}", null == destructEvent ? evt.GetType().ToString() : "ViewDestructEvent", null == destructEvent || destructEvent.OfferItem == null ? "Item: NULL" : destructEvent.OfferItem.ToString());
 			}
 
 			SharedComposite composite;
 
 			if (sharedBehaviour.TryGetValue(item, out composite))
 			{
-				composite.FireEvent(item, evt);
+				composite.Execute(item, evt);
 			}
 		}
 	}

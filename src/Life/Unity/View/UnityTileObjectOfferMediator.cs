@@ -72,8 +72,8 @@ namespace Life.Unity.View
 		}
 
 		/// <summary>
-		/// Activating creates the window element as first child of the parent element; deactivating
-		/// force-destroys it.
+		/// Activating appends the window element under the parent element; deactivating detaches
+		/// it.
 		/// </summary>
 		internal void SetActiveInternal(bool active)
 		{
@@ -81,11 +81,11 @@ namespace Life.Unity.View
 
 			if (active)
 			{
-				Facade.Windows.CreateWindowElementAsFirstChildOf(windowElement, parentWindowElement);
+				Facade.WindowManager.PriorAppend(windowElement, parentWindowElement);
 			}
 			else
 			{
-				Facade.Windows.ForceDestroyWindowElement(windowElement);
+				Facade.WindowManager.Detach(windowElement);
 			}
 		}
 

@@ -47,7 +47,7 @@ namespace Life.Unity.View
 			if (null != this.DisplayElement) {
 				// This runs before base.Dispose, while DisplayElement is still set. The base
 				// clears DisplayElement.
-				this.DisplayElement.Collection.B();
+				this.DisplayElement.Content.Unload();
 			}
 			base.Dispose();
 		}

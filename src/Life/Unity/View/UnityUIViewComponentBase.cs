@@ -64,7 +64,7 @@ namespace Life.Unity.View
 		public virtual void Dispose()
 		{
 			if(null != this.DisplayElement) {
-				this.DisplayElement.Collection.OnTriggerEvent -= new EventHandler<ViewEventArguments>(this.OnViewEvent);
+				this.DisplayElement.Content.OnTriggerEvent -= new EventHandler<ViewEventArguments>(this.OnViewEvent);
 				this.DisplayElement.Finish();
 				this.DisplayElement = null;
 			}
@@ -84,7 +84,7 @@ namespace Life.Unity.View
 		{
 			if(null != this.i18nPlaceholders) {
 				// Later placeholders are merged into the existing set rather than replacing it.
-				this.i18nPlaceholders.A(new I18nPlaceholders[]
+				this.i18nPlaceholders.Add(new I18nPlaceholders[]
 				{
 					placeholders
 				});
@@ -146,8 +146,8 @@ namespace Life.Unity.View
 			this.DisplayElement = displayObject;
 			// Init and event wiring happen before SetActive and OnLoadComplete, because those may
 			// raise events or call Refresh.
-			this.DisplayElement.Collection.Init(this.Facade);
-			this.DisplayElement.Collection.OnTriggerEvent += new EventHandler<ViewEventArguments>(this.OnViewEvent);
+			this.DisplayElement.Content.Init(this.Facade);
+			this.DisplayElement.Content.OnTriggerEvent += new EventHandler<ViewEventArguments>(this.OnViewEvent);
 			this.DisplayElement.AddInputEventListener(new EventHandler<UnityWindowElement.InputEventArgs>(this.OnInput));
 			if(this.active.HasValue) {
 				this.SetActive(active.Value);

@@ -21,7 +21,7 @@ namespace Life.Unity.Controller.Commands
 		/// </summary>
 		public override void Execute (IControllerNotification notification)
 		{
-			this.viewModule.ViewProxy.StartupFinish ();
+			this.viewModule.ViewProxy.A ();
 		}
 	}
 }

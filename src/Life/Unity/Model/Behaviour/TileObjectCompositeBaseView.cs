@@ -97,7 +97,7 @@ namespace Life.Unity.Model.Behaviour
 		/// </summary>
 		public IModel Model
 		{
-			get{ return Mediator.Model; }
+			get{ return ((BaseMediator)Mediator).Mvc.ModelHandler; }
 		} 
 
 		/// <summary>
@@ -842,7 +842,7 @@ namespace Life.Unity.Model.Behaviour
 					// reading OfferDestructItem then throws.
 					var viewDestructEvent 	= e as ViewDestructEvent;
 					var notification 		= new OfferExecuteNotification();
-					notification.OfferItem  = viewDestructEvent.OfferDestructItem;
+					notification.OfferItem  = viewDestructEvent.OfferItem;
 					// The RemoveEvent is raised from the offer callback whatever the success flag
 					// says, so removal follows every completed destruct offer, successful or not.
 					notification.Callback 	= ( success, results ) => 
