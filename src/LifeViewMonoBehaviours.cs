@@ -607,10 +607,10 @@ public partial class LifeViewMonoBehaviour {
 
     #region Functions
 
-    public void ResetView() {
+    public void Reset() {
     }
 
-    public void UpdateView() {
+    public void OnAdded() {
       // Requires Setup(ViewCustomDataSet) to have run first, since facade and parent are only
       // assigned there.
       if ( !facade.DisplayObjectProvider.HasDisplayObject( parent ) ) {
@@ -621,7 +621,7 @@ public partial class LifeViewMonoBehaviour {
       PopulateFeedAnimation();
     }
 
-    public void Setup() {
+    public void OnRemoved() {
       if ( !facade.DisplayObjectProvider.HasDisplayObject( parent ) ) {
         return;
       }
@@ -675,15 +675,15 @@ public partial class LifeViewMonoBehaviour {
 
     #region Functions
 
-    public void ResetView() {
+    public void Reset() {
       ProgressIndicator.fillAmount = 0.0f;
 
     }
 
-    public void UpdateView() {
+    public void OnAdded() {
     }
 
-    public void Setup() {
+    public void OnRemoved() {
     }
 
     [System.Reflection.Obfuscation(Exclude = true)]
@@ -811,7 +811,7 @@ public partial class LifeViewMonoBehaviour {
 
     #region Functions
 
-    public void ResetView() {
+    public void Reset() {
       // stop everything
       StopAllCoroutines();
 

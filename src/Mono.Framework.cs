@@ -347,7 +347,7 @@ public partial class LifeViewMonoBehaviour
 
         #region ISpriteBehaviour
 
-        public void Open()
+        public void OnAdded()
         {
             foreach (UITweener tween in this.FindComponentsRecursively<UITweener>(true))
             {
@@ -362,7 +362,7 @@ public partial class LifeViewMonoBehaviour
             }
         }
 
-        public void Close(){}
+        public void OnRemoved(){}
 
         [Obfuscation(Exclude = true)]
         public void OnSelected(Transform selectedObject){}
@@ -390,7 +390,7 @@ public partial class LifeViewMonoBehaviour
 
         #region ISpriteBehaviour
 
-        public void Open()
+        public void OnAdded()
         {
             // Ids 12, 14 and 17 are excluded here and placed in the second pass below, where they
             // are selected straight away.
@@ -469,7 +469,7 @@ public partial class LifeViewMonoBehaviour
             StartCoroutine(TriggerSpriteHitsAutomatically());
         }
 
-        public void Close()
+        public void OnRemoved()
         {
         }
 

@@ -132,7 +132,7 @@ namespace CastleLife.View
          if (viewComponent == null)
          {
             viewComponent = viewComponentDelegate(this);
-            viewComponent.ViewEvent += DialogueOnStateChange;
+            viewComponent.OnEvent += DialogueOnStateChange;
          }
          // A request while a dialog is open is ignored, so an open flow is never replaced.
          if (viewComponent.IsOpen == false)

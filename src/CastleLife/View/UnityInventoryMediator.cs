@@ -68,7 +68,7 @@ namespace CastleLife.View
                             }
 
                             viewComponent = viewComponentDelegate(this, items, "-- BOLSO --");
-                            viewComponent.OnCustomEvent += OnCustomEvent;
+                            viewComponent.OnEvent += OnCustomEvent;
 
                             // The optional key "selectedInventoryId" holds a definition id. The
                             // matching listed repository is added as a group, or nothing is added

@@ -147,7 +147,7 @@ namespace CastleLife.View
         public override void OnRemove()
         {
             if(viewComponent != null) {
-                viewComponent.ViewEvent -= Base_ViewEvent;
+                viewComponent.OnEvent -= Base_ViewEvent;
                 viewComponent.Dispose();
                 viewComponent = null;
             }
@@ -476,7 +476,7 @@ namespace CastleLife.View
         {
             if(viewComponent == null) {
                 viewComponent = new UnityMarketPlaceViewComponent(this, Resources.MarketPlaceViewComponent);
-                viewComponent.ViewEvent += Base_ViewEvent;
+                viewComponent.OnEvent += Base_ViewEvent;
             }
 
             foreach(var offerHolder in offerHolders) {

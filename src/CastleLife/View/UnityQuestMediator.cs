@@ -108,10 +108,10 @@ namespace CastleLife.View
 			if (null == viewBookComponent)
 			{
 				viewBookComponent = new UnityQuestBookViewComponent(
-					ViewProxy,
+					Facade,
 					asset);
 
-				viewBookComponent.AddCallback(OnViewEvent);
+				viewBookComponent.OnEvent += OnViewEvent;
 			}
 		}
 
@@ -122,7 +122,7 @@ namespace CastleLife.View
 				questItem,
 				asset);
 
-			viewComponent.AddCallback(OnViewEvent);
+			viewComponent.OnEvent += OnViewEvent;
 
 			// Item views stack up with no upper limit; CanProceed reports true while any remain.
 			itemViewComponents.Add(viewComponent);
@@ -135,14 +135,14 @@ namespace CastleLife.View
 			if (null == rewardViewComponent)
 			{
 				rewardViewComponent = new UnityUISimpleViewComponent(
-					ViewProxy,
+					Facade,
 					Model.UnityAssetKeys.TemplatePrefix + asset,
 					new UnityUISimpleViewComponent.Settings
 					{
 						Callback = OnViewEvent
 					});
 
-				rewardViewComponent.SetViewData(
+				rewardViewComponent.SetCustomData(
 					new ViewCustomDataSet
 					{
 						{
@@ -151,7 +151,7 @@ namespace CastleLife.View
 						}
 					});
 
-				rewardViewComponent.Initialize();
+				rewardViewComponent.InitializeResources();
 			}
 		}
 
@@ -256,7 +256,7 @@ namespace CastleLife.View
 				-1 < i;
 				--i)
 			{
-				itemViewComponents[i].RemoveCallback(OnViewEvent);
+				itemViewComponents[i].OnEvent -= OnViewEvent;
 
 				itemViewComponents[i].Dispose();
 			}
@@ -268,7 +268,7 @@ namespace CastleLife.View
 		{
 			if (null != viewBookComponent)
 			{
-				viewBookComponent.RemoveCallback(OnViewEvent);
+				viewBookComponent.OnEvent -= OnViewEvent;
 
 				viewBookComponent.Dispose();
 
@@ -280,7 +280,7 @@ namespace CastleLife.View
 		{
 			if (null != rewardViewComponent)
 			{
-				rewardViewComponent.RemoveCallback(OnViewEvent);
+				rewardViewComponent.OnEvent -= OnViewEvent;
 
 				rewardViewComponent.Dispose();
 
@@ -295,7 +295,7 @@ namespace CastleLife.View
 				if (itemViewComponent.Asset.Contains(
 					Model.UnityAssetKeys.Story))
 				{
-					itemViewComponent.RemoveCallback(OnViewEvent);
+					itemViewComponent.OnEvent -= OnViewEvent;
 
 					itemViewComponent.Dispose();
 

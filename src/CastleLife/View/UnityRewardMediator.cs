@@ -85,11 +85,11 @@ namespace CastleLife.View
 
 		public override void OnRegister()
 		{
-			behaviour.OnRegister(this);
+			behaviour.Mediator = this;
 
 			treeExecuter = new QueuedTreeExecuter(
 				new TreeExecuter(
-					behaviour.GetBehaviourTree()),
+					behaviour.Root),
 					ExecuteRewardCommand);
 
 			base.OnRegister();
@@ -173,7 +173,7 @@ namespace CastleLife.View
 				// popup appears.
 				var viewComponent = viewComponents.Last();
 
-				viewComponent.RemoveCallback(OnViewEvent);
+				viewComponent.OnEvent -= OnViewEvent;
 
 				viewComponent.Dispose();
 
@@ -181,7 +181,7 @@ namespace CastleLife.View
 
 				if (0 < viewComponents.Count)
 				{
-					viewComponents.Last().Initialize();
+					viewComponents.Last().InitializeResources();
 				}
 			}
 		}
@@ -228,14 +228,14 @@ namespace CastleLife.View
 		private void OpenReward(QuestItem questItem, TaskDefinition taskDefinition, string asset)
 		{
 			var viewComponent = new UnityUISimpleViewComponent(
-				ViewProxy,
+				Facade,
 				Model.UnityAssetKeys.TemplatePrefix + asset,
 				new UnityUISimpleViewComponent.Settings
 				{
 					Callback = OnViewEvent
 				});
 
-			viewComponent.SetViewData(
+			viewComponent.SetCustomData(
 				new ViewCustomDataSet
 				{
 					{
@@ -254,7 +254,7 @@ namespace CastleLife.View
 			// reaches them.
 			if (1 == viewComponents.Count)
 			{
-				viewComponent.Initialize();
+				viewComponent.InitializeResources();
 			}
 		}
 

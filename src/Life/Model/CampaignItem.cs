@@ -18,6 +18,7 @@ namespace Life.Model
         {
         }
 
+        public new CampaignDefinition Definition { get { return B(); } }
         public CampaignDefinition B()
         {
             if (null == this.castedDefinition)

@@ -104,6 +104,7 @@ public sealed class HarvestBuildingItem : TileObjectItem
 		return Common.Linq.Enumerable.FirstOrDefault<KeyValuePair<HarvestBuildingItem, IList<OfferDefinition>>>(offers, entry => entry.Value.Contains(offerDefinition)).Key;
 	}
 
+	public new HarvestBuildingDefinition Definition { get { return b(); } }
 	/// <summary>
 	/// Caches the cast definition. While the definition is null the cast is retried on every call.
 	/// </summary>

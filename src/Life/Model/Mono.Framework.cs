@@ -599,13 +599,14 @@ namespace Life.Unity.View
 
     public interface IIngameIcon
     {
-        void UpdateIcon();
+        void Reset();
     }
 
     public interface ISpriteBehaviour
     {
-        void Show();
-        void Hide();
+        void OnAdded();
+        void OnRemoved();
+        void Reset();
         [System.Reflection.Obfuscation(Exclude = true)]
         void OnSelected(Transform selectedObject);
     }

@@ -65,6 +65,7 @@ public sealed class OfferItem : RootItem
 
 	private OfferDefinition castedDefinition;
 	public	OfferDefinition				OfferDefinition { get { return this.	e( );	} }
+	public new OfferDefinition Definition { get { return e(); } }
 	 public OfferDefinition		e( ) { return (	null == (	Data.EntityDefinitionBase )	this.	castedDefinition ) ?
 			(	this.		castedDefinition =  (	OfferDefinition )	this.		definition )	// Assignment important / darf nicht entfernt werden
 		:	(	OfferDefinition )	this.	castedDefinition;	}

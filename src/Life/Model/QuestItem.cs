@@ -107,6 +107,7 @@ namespace Life.Model
             });
         }
 
+        public new QuestDefinition Definition { get { return c(); } }
         /// <summary>
         /// The cast is done once and cached. A definition that is not a QuestDefinition throws
         /// InvalidCastException on first access.

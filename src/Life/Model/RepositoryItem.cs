@@ -79,6 +79,7 @@ namespace Life.Model
             return null != item && (this.PersistentStock.Contains(item) || this.FloatingStock.Contains(item));
         }
 
+        public new RepositoryDefinition Definition { get { return CastedDefinition; } }
         public RepositoryDefinition CastedDefinition
         {
             get

@@ -51,6 +51,7 @@ namespace Life.Model {
             return this.GetDefinition().GetMaximumStockLimit();
         }
 
+        public new ResourceDefinition Definition { get { return GetDefinition(); } }
         /// <summary>
         /// Returns the instance of the value of the definition.
         /// </summary>

@@ -356,6 +356,7 @@ namespace Life.Model
         public override string ToString() => 
             (base.ToString() + string.Format(za.bhw.yl(), new object[] { this.h(), this.i(), this.p(), this.s() }));
 
+        public new TileObjectDefinition Definition { get { return F(); } }
         /// <summary>
         /// Caches the cast of the definition on first use. A null definition is cast again on every
         /// call.

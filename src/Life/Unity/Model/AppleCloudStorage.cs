@@ -17,20 +17,20 @@ namespace Life.Unity.Model
             this.settingManager = settingManager;
         }
 
-        public void CanUseInTitle(bool requestLogin, Action<bool> callback)
+        public void SignIn(bool requestLogin, Action<bool> callback)
         {
             this.settingManager.Set(Setting.AppleCloudLoggedIn, AppleCloudLoggedIn);
 
             callback(AppleCloudLoggedIn);
         }
 
-        public void DoTitleLogout()
+        public void SignOut()
         {
             AppleCloudLoggedIn = false;
             this.settingManager.Set(Setting.AppleCloudLoggedIn, false);
         }
 
-        public bool CloudStorageToggle
+        public bool Enabled
         {
             get
             {
@@ -38,7 +38,7 @@ namespace Life.Unity.Model
             }
         }
 
-        public bool CloudStorageLoggedIn
+        public bool LoggedIn
         {
             get
             {
@@ -46,7 +46,7 @@ namespace Life.Unity.Model
             }
         }
 
-        public bool CanUse
+        public bool SignedIn
         {
             get
             {
@@ -54,7 +54,15 @@ namespace Life.Unity.Model
             }
         }
 
-        public string UserIdentifier
+        public bool Online
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public string Identifier
         {
             get
             {
@@ -68,7 +76,7 @@ namespace Life.Unity.Model
             }
         }
 
-        public string UserEmail
+        public string Id
         {
             get
             {
@@ -86,7 +94,7 @@ namespace Life.Unity.Model
 
         private string Fix(string identifier)
         {
-            return StringExtensions.DeviceId() == identifier ? "B0F8A8FB" : identifier;
+            return UnityEngine.SystemInfo.deviceUniqueIdentifier == identifier ? "B0F8A8FB" : identifier;
         }
 
         sealed class JCloudState

@@ -200,7 +200,7 @@ namespace Life.Unity.Model
 
             if (0 < pendingAssets.Count)
             {
-                loadJob.ResourceManager.Load<TextAsset>(pendingDescriptionPaths.ToArray(), 
+                loadJob.ResourceManager.Unity3dAssetBundleFileLoad<TextAsset>(pendingDescriptionPaths.ToArray(), 
                                                           (assets, args) =>
                 {
                     TileObjectAsset asset = null;
@@ -425,7 +425,7 @@ namespace Life.Unity.Model
 			// path was skipped.
 			if (0 < descriptions.Length)
 			{
-                loadJob.ResourceManager.Load<TextAsset>(pendingAssets.ToArray(),
+                loadJob.ResourceManager.Unity3dAssetBundleFileLoad<TextAsset>(pendingAssets.ToArray(),
                                                           (assets, args) =>
                                                           {
                                                               TileObjectAsset asset = null;

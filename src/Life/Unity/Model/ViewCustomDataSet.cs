@@ -9,7 +9,7 @@ namespace Life.Unity.Model
 	/// Named values handed from behaviours and mediators to a view. A name that was never set reads
 	/// as null.
 	/// </summary>
-	public class ViewCustomDataSet
+	public class ViewCustomDataSet : System.Collections.IEnumerable
 	{
 		private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
@@ -27,6 +27,8 @@ namespace Life.Unity.Model
 		{
 			return values.ContainsKey(key);
 		}
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return values.GetEnumerator(); }
 
 		public void Add(string key, object value)
 		{
