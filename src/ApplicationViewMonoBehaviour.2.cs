@@ -10,7 +10,7 @@ public partial class ApplicationViewMonoBehaviour
         /// when the pool runs out. num counts how many pooled containers are in use, so it also
         /// marks where the unused tail starts.
         /// </summary>
-        private void c()
+        private void PrepareDialogue()
         {
             dialogueByMarketOffer.Clear();
             int num = 0;
@@ -26,7 +26,7 @@ public partial class ApplicationViewMonoBehaviour
                         dialogueMarketOfferContainerBase = marketOfferDialogueInstances[num];
                         num++;
                         dialogueMarketOfferContainerBase.name = string.Format(za.bhw.xq(), (object)item.Index);
-                        dialogueMarketOfferContainerBase.A(item);
+                        dialogueMarketOfferContainerBase.SetOffer(item);
                         // Labels in a reused container still show the previous offer's text until
                         // they are refreshed after A(item).
                         global::LifeViewMonoBehaviour.WidgetLabelBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetLabelBase>(dialogueMarketOfferContainerBase, true);
@@ -43,7 +43,7 @@ public partial class ApplicationViewMonoBehaviour
                         dialogueMarketOfferContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueMarketOfferContainerBase>(global::Life.Unity.Utility.UnityUIHelper.CreateChild(MarketOffersGrid.gameObject, MarketOfferPrefab.gameObject, false), true);
                         dialogueMarketOfferContainerBase.name = string.Format(za.bhw.xq(), (object)item.Index);
                         num++;
-                        dialogueMarketOfferContainerBase.A(item);
+                        dialogueMarketOfferContainerBase.SetOffer(item);
                         marketOfferDialogueInstances.Add(dialogueMarketOfferContainerBase);
                         // A new container must be attached to a parent dialogue. When a() is set
                         // it is used as that parent; otherwise the row goes into this dialogue's
@@ -75,7 +75,7 @@ public partial class ApplicationViewMonoBehaviour
             MarketOffersGrid.Reposition();
         }
 
-        private void D()
+        private void ProcessDefinition()
         {
             global::Life.Unity.Utility.UnityUIHelper.HidePrefabs(new GameObject[1] { MarketOfferPrefab.gameObject });
         }
@@ -84,7 +84,7 @@ public partial class ApplicationViewMonoBehaviour
         /// Keeps only labels whose owner resolves to this dialogue, so labels belonging to nested
         /// dialogues are excluded.
         /// </summary>
-        private bool A(global::LifeViewMonoBehaviour.WidgetLabelBase label)
+        private bool IsNonLocLabel(global::LifeViewMonoBehaviour.WidgetLabelBase label)
         {
             return ((global::LifeViewMonoBehaviour.RefreshableBase)label).a() as ApplicationViewMonoBehaviour.DialogueMarketOffersBase == this;
         }
@@ -870,7 +870,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 throw new global::System.InvalidOperationException(za.bhw.xv());
             }
-            dhs.AddRange((global::System.Collections.Generic.IEnumerable<global::Life.Model.CategoryDefinition>)questItem.c().i());
+            dhs.AddRange((global::System.Collections.Generic.IEnumerable<global::Life.Model.CategoryDefinition>)questItem.c().Categories);
             c();
             D().Clear();
             base.A(proxy);

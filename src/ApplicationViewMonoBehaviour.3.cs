@@ -97,8 +97,8 @@ public partial class ApplicationViewMonoBehaviour
 			UnityUIHelper.HidePrefabs(this.TaskCompletedPrefab.gameObject);
 
 			this.UpdateTasks();
-			this.UpdateDescription();
-			this.UpdateDialogueElements();
+			this.OnPreloadCompleted();
+			this.LoadPendingContent();
 		}
 
 		public override void Clear()
@@ -124,7 +124,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			base.TriggerEvent(eventArgs);
 			this.UpdateTasks();
-			this.UpdateDialogueElements();
+			this.LoadPendingContent();
 		}
 
 		#endregion
@@ -140,7 +140,7 @@ public partial class ApplicationViewMonoBehaviour
 				var createdGameObjects = new List<GameObject>();
 				Int32 index = 0;
 
-				foreach (TaskDefinition task in this.questItem.QuestDefinition.Tasks)
+				foreach (TaskDefinition task in this.questItem.Definition.QuestObserveTasks)
 				{
 					// Tasks without an entry in the offer map, or with no map set at all, get a
 					// null offer and fall through to the plain or take-me-there row.
@@ -155,7 +155,7 @@ public partial class ApplicationViewMonoBehaviour
 					var dialogueQuestTaskContainerBase = UnityGameObjectHelper.FindComponent<ApplicationViewMonoBehaviour.DialogueQuestTaskContainerBase>(offerGameObject, true);
 					dialogueQuestTaskContainerBase.Show(viewQuestTask);
 
-					this.Views.Add(dialogueQuestTaskContainerBase);
+					this.PendingLoadContent.Add(dialogueQuestTaskContainerBase);
 
 					offerGameObject.SetActive(true);
 					createdGameObjects.Add(offerGameObject);
@@ -184,8 +184,8 @@ public partial class ApplicationViewMonoBehaviour
 			// completion count matches, or when it matches as of the context's until-timestamp;
 			// this check runs before the take-me-there and offer branches, so a completed task
 			// never shows an offer.
-			if (this.questItem.CompletedTasks.Contains(task.Id) ||
-				(this.questItem.IsPeriodic && task.MatchesItem(this.ViewProxy.Context, this.questItem.TimesCompleted)) ||
+			if (this.questItem.FinishedTaskIdsList.Contains(task.Id) ||
+				(this.questItem.IsPeriodic && task.MatchesItem(this.ViewProxy.Context, this.questItem.QuestFinishedCount)) ||
 				task.MatchesItem(this.ViewProxy.Context, this.ViewProxy.Context.UntilTimestamp)
 			)
 			{
@@ -250,13 +250,13 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			base.Load(viewProxy);
 
-			this.UpdateDescription();
+			this.OnPreloadCompleted();
 			// The localized long description is split into chunks of up to 100; the first chunk is
 			// dropped here, and each SelectCategory event shows and removes the next one.
-			this.dialogueSequenceTags = this.ViewProxy.Service.BrokenDescriptionSplit(this.Localize(this.questItem.QuestDefinition.LongDescription), 100);
+			this.dialogueSequenceTags = this.ViewProxy.Service.BrokenDescriptionSplit(this.Localize(this.questItem.Definition.LongDescription), 100);
 			this.dialogueSequenceTags.RemoveAt(0);
 
-			this.UpdateDialogueElements();
+			this.LoadPendingContent();
 		}
 
 		public override void Clear()
@@ -281,7 +281,7 @@ public partial class ApplicationViewMonoBehaviour
 						{
 							// The label text is set through the owner map, so every label must be
 							// refreshed to show the new chunk.
-							this.OwnerMap().Add(this.TagDescription, dialogueSequenceTag.AsI18n());
+							this.I18nPlaceholders.Add(this.TagDescription, dialogueSequenceTag.AsI18n());
 
 							var widgetLabels = UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(this, true);
 							foreach (var widgetLabel in widgetLabels)
@@ -326,7 +326,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			base.Load(viewProxy);
 
-			this.OwnerMap().Add(UnityConstants.TextTag_Description, this.task.QuestTask.LongDescription.AsI18n());
+			this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, this.task.QuestTask.LongDescription.AsI18n());
 			if (this.task.HasOffer)
 			{
 				IEnumerable<ChargeInvoice> invoices = this.task.Offer.Invoices;
@@ -337,21 +337,21 @@ public partial class ApplicationViewMonoBehaviour
 				{
 					// The sprite amount is capped at what is in stock, while the fee amount is
 					// shown uncapped, e.g. fee 50 with stock 30 shows 30 and 50.
-					this.OwnerMap().Add(UnityConstants.TextTag_SpriteAmount, Math.Min(invoice.TotalFeeAmount, invoice.TotalStockAmount));
-					this.OwnerMap().Add(UnityConstants.TextTag_AmountWithFee, invoice.TotalFeeAmount);
+					this.I18nPlaceholders.Add(UnityConstants.TextTag_SpriteAmount, Math.Min(invoice.TotalFeeAmount, invoice.TotalStockAmount));
+					this.I18nPlaceholders.Add(UnityConstants.TextTag_AmountWithFee, invoice.TotalFeeAmount);
 
 					var widgetSprites = UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetSpriteBase>(this, true);
 					foreach (var widgetSprite in widgetSprites)
 					{
-						widgetSprite.Refresh(invoice.Spec.Description);
+						widgetSprite.Refresh(invoice.FeeDefinition.Description);
 					}
 				}
 			}
 			else
 			{
 				// Without an offer the row shows progress against the task's reach level.
-				this.OwnerMap().Add(UnityConstants.TextTag_Amount, task.QuestTask.FormatRequirementDefinitionsValuesString(this.task.Entry.Definition, GetProgressRequirementValue));
-				this.OwnerMap().Add(UnityConstants.TextTag_MaxAmount, this.task.QuestTask.ReachLevel);
+				this.I18nPlaceholders.Add(UnityConstants.TextTag_Amount, task.QuestTask.FormatRequirementDefinitionsValuesString(this.task.Entry.Definition, GetProgressRequirementValue));
+				this.I18nPlaceholders.Add(UnityConstants.TextTag_MaxAmount, this.task.QuestTask.ReachLevel);
 			}
 
 			var buttonCustomEvent = this.gameObject.FindComponentRecursively<LifeViewMonoBehaviour.ButtonCustomEventBase>(true);
@@ -360,8 +360,8 @@ public partial class ApplicationViewMonoBehaviour
 				buttonCustomEvent.ObjectParameter = task;
 			}
 
-			this.UpdateDescription();
-			this.ShowDialogueElements();
+			this.OnPreloadCompleted();
+			this.LoadPendingContent();
 		}
 
 		#endregion
@@ -382,7 +382,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		private static Boolean ItemHasValue(ChargeInvoice invoice)
 		{
-			return invoice.Spec is ResourceDefinition;
+			return invoice.FeeDefinition is ResourceDefinition;
 		}
 
 		private Int64 GetProgressRequirementValue(TaskDefinition requirement)
@@ -448,8 +448,8 @@ public partial class ApplicationViewMonoBehaviour
 			this.windows.Add(this.WindowFeedbackNeutral);
 			this.windows.Add(this.WindowFeedbackNegative);
 
-			this.UpdateDescription();
-			this.ShowDialogueElements();
+			this.OnPreloadCompleted();
+			this.LoadPendingContent();
 		}
 
 		public override void Clear()
@@ -521,8 +521,8 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			base.Load(viewProxy);
 
-			this.UpdateDescription();
-			this.ShowDialogueElements();
+			this.OnPreloadCompleted();
+			this.LoadPendingContent();
 		}
 
 		#endregion
@@ -531,8 +531,8 @@ public partial class ApplicationViewMonoBehaviour
 
 		internal void Set(RewardDefinition rewardDefinition)
 		{
-			this.OwnerMap().Add(UnityConstants.TextTag_Amount, rewardDefinition.RewardBalance);
-			this.OwnerMap().Add(UnityConstants.TextTag_Currency, UnityUIHelper.GetIconString(rewardDefinition.Spec.Description));
+			this.I18nPlaceholders.Add(UnityConstants.TextTag_Amount, rewardDefinition.GainAmount);
+			this.I18nPlaceholders.Add(UnityConstants.TextTag_Currency, UnityUIHelper.GetIconString(rewardDefinition.GainDefinition.Description));
 		}
 
 		#endregion
@@ -550,8 +550,8 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			base.Load(viewProxy);
 
-			this.UpdateDescription();
-			this.ShowDialogueElements();
+			this.OnPreloadCompleted();
+			this.LoadPendingContent();
 		}
 
 		#endregion
@@ -561,9 +561,9 @@ public partial class ApplicationViewMonoBehaviour
 		internal void Set(RootDefinition rootDefinition)
 		{
 			if (rootDefinition is OfferDefinition)
-				this.OwnerMap().Add(UnityConstants.TextTag_Description, UnityUIHelper.GetOfferLocalizationTag(rootDefinition as OfferDefinition).AsI18n());
+				this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, UnityUIHelper.GetOfferLocalizationTag(rootDefinition as OfferDefinition).AsI18n());
 			else
-				this.OwnerMap().Add(UnityConstants.TextTag_Description, rootDefinition.LongDescription.AsI18n());
+				this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, rootDefinition.LongDescription.AsI18n());
 		}
 
 		#endregion
@@ -609,7 +609,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			// Views are cleared before the base show so the rows, icons and particle containers
 			// added below are the only child views.
-			this.Views.Clear();
+			this.PendingLoadContent.Clear();
 
 			base.Load(viewProxy);
 
@@ -619,10 +619,10 @@ public partial class ApplicationViewMonoBehaviour
 			// Particle containers are added after the grids are filled, so their views follow the
 			// reward rows.
 			var particleContainers = UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueParticleContainerBase>(this, true);
-			this.Views.AddRange(particleContainers);
+			this.PendingLoadContent.AddRange(particleContainers);
 
-			this.UpdateDescription();
-			this.UpdateDialogueElements();
+			this.OnPreloadCompleted();
+			this.LoadPendingContent();
 		}
 
 		public override void Clear()
@@ -690,7 +690,7 @@ public partial class ApplicationViewMonoBehaviour
 		protected override void C()
 		{
 			base.C();
-			this.ShowDialogueElements();
+			this.LoadPendingContent();
 		}
 
 		#endregion
@@ -714,7 +714,7 @@ public partial class ApplicationViewMonoBehaviour
 					var dialogueRewardCurrencyContainerBase = itemGameObject.FindComponentRecursively<ApplicationViewMonoBehaviour.DialogueRewardCurrencyContainerBase>(true);
 					dialogueRewardCurrencyContainerBase.Set(item);
 
-					this.Views.Add(dialogueRewardCurrencyContainerBase);
+					this.PendingLoadContent.Add(dialogueRewardCurrencyContainerBase);
 
 					UnityUIHelper.MakePixelPerfect(dialogueRewardCurrencyContainerBase.transform);
 					itemGameObject.SetActive(true);
@@ -825,9 +825,9 @@ public partial class ApplicationViewMonoBehaviour
 						RootDefinition unlockedDefinition = filteredDefinitions[index];
 
 						var infoIconContainer = itemGameObject.FindComponentRecursively<LifeViewMonoBehaviour.DialogueInfoIconContainerBase>(true);
-						infoIconContainer.Set(infoIconKey);
+						infoIconContainer.Init(infoIconKey);
 
-						this.Views.Add(infoIconContainer);
+						this.PendingLoadContent.Add(infoIconContainer);
 
 						UnityBehaviourHelper<ApplicationViewMonoBehaviour.DialogueRewardItemContainerBase>.Call(itemGameObject.transform, delegate(ApplicationViewMonoBehaviour.DialogueRewardItemContainerBase item)
 						{

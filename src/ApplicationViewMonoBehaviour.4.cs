@@ -444,7 +444,7 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     // With a filter, the button takes an offer whose family wrapper is in
                     // OfferFamiliesFilter.
-                    offerButton.A().ObjectParameter = (this.offerItems.FirstOrDefault((item) => offerButton.OfferFamiliesFilter.A(ViewFamilyWrapper.A(item.e().y))));
+                    offerButton.A().ObjectParameter = (this.offerItems.FirstOrDefault((item) => offerButton.OfferFamiliesFilter.Contains(item.e().y)));
                 }
                 else
                 {

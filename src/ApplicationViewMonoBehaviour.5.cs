@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Life.Extensions;
 using Life.Model;
 using Life.Unity.Model;
-using Life.Unity.Service;
 using Life.Unity.Utility;
 using Life.Unity.View;
 using Life.Model.Data;
@@ -66,14 +64,14 @@ public partial class ApplicationViewMonoBehaviour
             // Show time placeholder
             TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.IDLECRAFTINGBUILDING_SELECTEDHARVESTBUILDING_INFO_TIME.ToString(), selectedHarvestBuildingDefinition.TransformProperty(time => UnityUIHelper.GetTimeString(selectedHarvestBuildingDefinition.ProductionTimeSeconds)));
 
-            Show(selectedHarvestBuildingDefinition);
+            CreateTileObjectPlaceholders(selectedHarvestBuildingDefinition, string.Empty);
 
             // Forwards the full selection, not only the harvest definition, to each building
             // levels container.
             foreach (var buildingLevelsContainer in BuildingLevelsContainers) buildingLevelsContainer.GetInheritedComponent<IUnitySelectedObjectsProcessor>(false).SetSelectedObjectModels(objects);
 
             // It has to be last
-            Show();
+            b();
         }
         #endregion
 
@@ -119,7 +117,7 @@ public partial class ApplicationViewMonoBehaviour
                 buttonCustomEventBase.ObjectParameter = produceOfferItems.FirstOrDefault(item => item.OfferDefinition == offerDefinitions.FirstOrDefault());
             }
 
-            Show(selectedHarvestBuildingDefinition);
+            CreateTileObjectPlaceholders(selectedHarvestBuildingDefinition, string.Empty);
         }
 
         private void RefreshUpgradeOfferItems()
@@ -148,7 +146,7 @@ public partial class ApplicationViewMonoBehaviour
                     buttonCustomEventBasesEnumerator.Current.ObjectParameter = offerItem;
                 }
 
-                Show(offerItem.OfferDefinition.ResultEntityDefinition.Object as TileObjectDefinition, priorityInfo);
+                CreateTileObjectPlaceholders(offerItem.OfferDefinition.B() as TileObjectDefinition, priorityInfo);
             }
         }
 
@@ -246,7 +244,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Returns the offer definitions of the produce family keyed by the given harvest
             // definition; when no key matches, the default pair yields null.
-            return (GetTileObjectItem() as HarvestBuildingItem).GetOfferDefinitions(Family.OfferProduce).FirstOrDefault(i => i.Key.Object == definition).Value;
+            return (GetTileObjectItem() as HarvestBuildingItem).A(Family.OfferProduce).FirstOrDefault(i => i.Key.Object == definition).Value;
         }
 
         private IEnumerable<OfferItem> GetFilteredProductOfferItems(HarvestBuildingDefinition definition)
@@ -283,13 +281,13 @@ public partial class ApplicationViewMonoBehaviour
         {
             switch (Popup) {
                 case PopupType.Constructing:
-                    return GetTileObjectItem().GetConstructionPercentage(View.Proxy.ServerClock.GetCurrentTime());
+                    return GetTileObjectItem().GetConstructionPercentage(ViewProxy.ServerClock.GetCurrentTime());
                 case PopupType.Destructing:
-                    return GetTileObjectItem().GetDestructionPercentage(View.Proxy.ServerClock.GetCurrentTime());
+                    return GetTileObjectItem().GetDestructionPercentage(ViewProxy.ServerClock.GetCurrentTime());
                 case PopupType.Repairing:
                     // Repair progress needs a HarvestBuildingItem; any other tile object gives
                     // null here.
-                    return (GetTileObjectItem() as HarvestBuildingItem).GetRepairProgress(View.Proxy.ServerClock.GetCurrentTime());
+                    return (GetTileObjectItem() as HarvestBuildingItem).a(ViewProxy.ServerClock.GetCurrentTime());
             }
 
             return 1.0f;
@@ -323,7 +321,7 @@ public partial class ApplicationViewMonoBehaviour
             
             // The countdown uses the first tile object item; which end time is read depends on
             // Popup.
-            I18nController.SetPlaceholderValue(CastleLife.View.TEXKEY.TILEOBJECTITEM_PENDING_ACTION_REMAINING_TIME.ToString(), tileObjectItem.FirstOrDefault().TransformProperty(this.GetRemainingSeconds));
+            TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.TILEOBJECTITEM_PENDING_ACTION_REMAINING_TIME.ToString(), tileObjectItem.FirstOrDefault().TransformProperty(this.GetRemainingSeconds));
         } 
         #endregion
 
@@ -334,19 +332,19 @@ public partial class ApplicationViewMonoBehaviour
             switch (Popup)
             {
                 case PopupType.Constructing:
-                    endTime = (o as TileObjectItem).ConstructionEndTime;
+                    endTime = (o as TileObjectItem).j();
                     break;
                 case PopupType.Destructing:
-                    endTime = (o as TileObjectItem).DestructionEndTime;
+                    endTime = (o as TileObjectItem).p();
                     break;
                 case PopupType.Repairing:
-                    endTime = (o as HarvestBuildingItem).RepairEndTime;
+                    endTime = (o as HarvestBuildingItem).G();
                     break;
             }
             // TimeSpan ticks are 100 ns units, so the difference between end time and server time
             // is read as ticks; clamping at zero keeps an end time already passed from showing a
             // negative countdown.
-            var timeSpan = new TimeSpan(Math.Max(endTime - View.Proxy.ServerClock.GetCurrentTime(), 0));
+            var timeSpan = new TimeSpan(Math.Max(endTime - ViewProxy.ServerClock.GetCurrentTime(), 0));
             // Whole seconds are truncated, not rounded: 25,000,000 ticks is 2.5 s and shows as 2.
             return (long)timeSpan.TotalSeconds;
         }
@@ -444,7 +442,7 @@ public partial class ApplicationViewMonoBehaviour
                 foreach (var chargeInvoice in invoices)
                 {
                     long totalFeeAmount = chargeInvoice.TotalFeeAmount;
-                    string feeCurrencyIcon = UnityUIHelper.GetIconString(chargeInvoice.FeeCurrencyDefinition.Icon);
+                    string feeCurrencyIcon = UnityUIHelper.GetIconString(chargeInvoice.FeeDefinition.Icon);
 
                     // Overwrite placeholder values
                     OfferDefinitionsI18nPlaceholders.SetPlaceholderValue(priorityInfo + CastleLife.View.TEXKEY.CHARGEINVOICE_PREFIX + (1 + invoiceCount) + CastleLife.View.TEXKEY.CHARGEINVOICE_FEEAMOUNT_SUFFIX, totalFeeAmount);
@@ -453,7 +451,7 @@ public partial class ApplicationViewMonoBehaviour
                     invoiceCount++;
                 }
 
-                Show(offerItem.OfferDefinition.ResultEntityDefinition.Object as TileObjectDefinition, priorityInfo); 
+                CreateTileObjectPlaceholders(offerItem.OfferDefinition.B() as TileObjectDefinition, priorityInfo); 
             }
         }
 
@@ -461,7 +459,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Only harvest buildings get time, percentage and reward placeholders; other tile
             // objects leave them unchanged.
-            if (tileObjectItem.IsOfType<HarvestBuildingItem>())
+            if (tileObjectItem is HarvestBuildingItem)
             {
                 // Show time placeholder
                 TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.IDLECRAFTINGBUILDING_SELECTEDHARVESTBUILDING_INFO_TIME.ToString(), tileObjectItem.TransformProperty(GetProductionTimeRemaining));
@@ -475,7 +473,7 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     // Rewards are resolved against the server clock, so the set may differ from
                     // call to call.
-                    var percentBasedRewards = new List<RewardDefinition>(harvestBuildingItem.TileObjectDefinition.PercentBasedRewards.GetRewardDefinitions(View.Proxy.ServerClock));
+                    var percentBasedRewards = new List<RewardDefinition>(harvestBuildingItem.TileObjectDefinition.PercentBasedRewards.GetRewardDefinitions(ViewProxy.ServerClock));
 
                     // Keys are 1-based to match the localized text, so the first reward writes
                     // value, formatted value and icon under index 1.
@@ -484,9 +482,9 @@ public partial class ApplicationViewMonoBehaviour
                         RewardDefinition r = percentBasedRewards[i - 1];
 
                         // Overwrite placeholder values
-                        TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_PREFIX + i + CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_VALUE_SUFFIX, r.RewardValue);
-                        TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_PREFIX + i + CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_FORMATTEDVALUE_SUFFIX, View.Proxy.Localization.GetFormattedValue(r.RewardTypeDefinition.ReferProperty, r.RewardValue));
-                        TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_PREFIX + i + CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_ICON_SUFFIX, UnityUIHelper.GetIconString(r.RewardTypeDefinition.Icon));
+                        TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_PREFIX + i + CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_VALUE_SUFFIX, r.GainAmount);
+                        TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_PREFIX + i + CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_FORMATTEDVALUE_SUFFIX, View.Proxy.Localization.GetFormattedValue(r.GainDefinition.ReferProperty, r.GainAmount));
+                        TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_PREFIX + i + CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_ICON_SUFFIX, UnityUIHelper.GetIconString(r.GainDefinition.Icon));
                     }
                 }
             }
@@ -496,7 +494,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Same tick-based clamp as the pending countdown; an end time in the past yields zero
             // rather than a negative value.
-            var timeSpan = new TimeSpan(Math.Max((o as HarvestBuildingItem).ProductionEndTime - View.Proxy.ServerClock.GetCurrentTime(), 0));
+            var timeSpan = new TimeSpan(Math.Max((o as HarvestBuildingItem).D() - ViewProxy.ServerClock.GetCurrentTime(), 0));
             
             return (int)timeSpan.TotalSeconds;
         }
@@ -505,7 +503,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // The product percentage is scaled to 0..100 and rounded up, so 0.421 shows as 43 and
             // any started production shows at least 1.
-            return Math.Ceiling(100.0f * (o as HarvestBuildingItem).GetProductPercentage(View.Proxy.ServerClock.GetCurrentTime()));
+            return Math.Ceiling(100.0f * (o as HarvestBuildingItem).A(ViewProxy.ServerClock.GetCurrentTime()));
         }
         #endregion
 
@@ -515,7 +513,7 @@ public partial class ApplicationViewMonoBehaviour
             // Non-harvest tile objects report zero production progress.
             if (GetTileObjectItem().IsOfType<HarvestBuildingItem>())
             {
-                return (GetTileObjectItem() as HarvestBuildingItem).GetProductPercentage(View.Proxy.ServerClock.GetCurrentTime());
+                return (GetTileObjectItem() as HarvestBuildingItem).A(ViewProxy.ServerClock.GetCurrentTime());
             }
             return 0.0f;
         }
@@ -676,7 +674,7 @@ public partial class ApplicationViewMonoBehaviour
                 foreach (var chargeInvoice in invoices)
                 {
                     long totalFeeAmount = chargeInvoice.TotalFeeAmount;
-                    string feeCurrencyIcon = UnityUIHelper.GetIconString(chargeInvoice.FeeCurrencyDefinition.Icon);
+                    string feeCurrencyIcon = UnityUIHelper.GetIconString(chargeInvoice.FeeDefinition.Icon);
 
                     // Overwrite placeholder values
                     TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.CHARGEINVOICE_PREFIX.ToString() + (1 + priority) + CastleLife.View.TEXKEY.REPAIR_PRIORITY_INFIX + (1 + invoiceCount) + CastleLife.View.TEXKEY.CHARGEINVOICE_FEEAMOUNT_SUFFIX, totalFeeAmount);
@@ -748,7 +746,7 @@ public partial class ApplicationViewMonoBehaviour
             // Update TextLabel instance text
             foreach( var textLabel in this.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>( true ) )
             {
-                textLabel.TranslateText();
+                textLabel.RefreshWidget();
             };
 
             base.b();
@@ -819,7 +817,7 @@ public partial class ApplicationViewMonoBehaviour
             }
 
             //Instantiate additional percent based reward containers
-            var percentBasedRewards = new List<RewardDefinition>(this.demandOfferItem.Invoices.Offered.PercentBasedRewards.GetRewardDefinitions(this.View.ServerClock));
+            var percentBasedRewards = new List<RewardDefinition>(this.demandOfferItem.Invoices.Offered.PercentBasedRewards.GetRewardDefinitions(this.ViewProxy.ServerClock));
 
             foreach (var reward in percentBasedRewards)
             {

@@ -117,7 +117,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Rewards are resolved against the current player before display; questItem must
             // already be set by this point.
-            var rewards = questItem.Target.Rewards.Concat(this.Facade.Player);
+            var rewards = questItem.Definition.SuccessRewards.Concat(this.Facade.Player);
 
             // The prefab itself is hidden so that only the clones created below appear in the
             // grid.

@@ -140,6 +140,7 @@ public partial class ApplicationViewMonoBehaviour
         protected readonly List<Common.Resource.IResourceLoaderJob> ResourceLoadJobs = new List<Common.Resource.IResourceLoaderJob>();
 
         public Life.Model.OfferItem OfferItem { get; private set; }
+        public Life.Model.OfferItem Offer { get { return OfferItem; } }
 
         public void Bind(Life.Model.OfferItem offer, Life.Model.RootItem item = null)
         {
@@ -226,7 +227,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 GameObject child = UnityUIHelper.CreateChild(ChargeGrid.gameObject, prefab, false);
                 var chargeContainer = UnityGameObjectHelper.FindComponent<DialogueShopChargeContainerBase>(child.gameObject, true);
-                chargeContainer.Display(chargeInvoice);
+                chargeContainer.ShowIcon(chargeInvoice);
                 PendingLoadContent.Add(chargeContainer);
                 loadedGameObjects.Add(child);
                 child.SetActive(true);
@@ -480,7 +481,7 @@ public partial class ApplicationViewMonoBehaviour
                 // them.
                 foreach (LifeViewMonoBehaviour.WidgetLabelBase widgetLabel in UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(this, true))
                 {
-                    widgetLabel.UpdateText();
+                    widgetLabel.RefreshWidget();
                 }
 
                 UpdateGraphics();

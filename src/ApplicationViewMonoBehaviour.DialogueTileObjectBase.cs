@@ -19,7 +19,9 @@ public partial class ApplicationViewMonoBehaviour
         protected readonly I18nPlaceholders OfferDefinitionsI18nPlaceholders = new I18nPlaceholders();
 
         public Life.Model.TileObjectItem TileObjectItem { get; private set; }
+        protected Life.Model.TileObjectItem GetTileObjectItem() { return TileObjectItem; }
         protected ICollection<OfferItem> boostOfferItems;
+        protected readonly List<LifeViewMonoBehaviour.DialogueBase> UpdateContainers = new List<LifeViewMonoBehaviour.DialogueBase>();
 
         protected DialogueTileObjectBase()
         {
@@ -48,7 +50,7 @@ public partial class ApplicationViewMonoBehaviour
             TileObjectI18nPlaceholders.Clear();
             PendingLoadContent.Clear();
 
-            IUnityTileObjectItemsProcessor[] processors = GetProcessors<IUnityTileObjectItemsProcessor>(true);
+            IUnityTileObjectItemsProcessor[] processors = GetComponents<IUnityTileObjectItemsProcessor>(true);
 
             foreach (var processor in processors)
             {
@@ -90,7 +92,7 @@ public partial class ApplicationViewMonoBehaviour
 
         protected void UpdateOfferDefinitionI18nPlaceholders()
         {
-            I18nPlaceholders.Set(TileObjectI18nPlaceholders, OfferDefinitionsI18nPlaceholders);
+            I18nPlaceholders.Add(TileObjectI18nPlaceholders, OfferDefinitionsI18nPlaceholders);
         }
 
         #endregion
@@ -112,6 +114,19 @@ public partial class ApplicationViewMonoBehaviour
             base.C();
 
             UpdateGraphics();
+
+            foreach (var container in UpdateContainers) container.b();
+            UpdateContainers.Clear();
+        }
+
+        protected void SetupProgressMeter()
+        {
+            foreach (var progressBar in this.FindComponentsRecursively<UIProgressBar>(true)) progressBar.value = CalculateOfferShare();
+        }
+
+        protected void SetPlayAudioSource(bool play)
+        {
+            foreach (var sound in this.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetSoundBase>(true)) sound.enabled = play;
         }
 
         protected void CreateOfferDefinitionsPlaceholders(bool filterAlreatyAvailable)
@@ -145,7 +160,7 @@ public partial class ApplicationViewMonoBehaviour
 
                 buttonEnumerator.Current.ObjectParameter = _offerItem;
 
-                var boosterDefinition = (offerDefinition.ContentDefinition as BoosterDefinition);
+                var boosterDefinition = (offerDefinition.B() as BoosterDefinition);
 
                 // The booster value becomes a whole percentage truncated toward zero, e.g. 0.257
                 // becomes 25; the index is 1-based, so the first shown offer uses
@@ -204,8 +219,8 @@ public partial class ApplicationViewMonoBehaviour
                     var reward = rewards[i - 1];
 
                     TileObjectI18nPlaceholders.Set(placeholderName + "_harvest_reward_" + i + "_amount", reward.Amount);
-                    TileObjectI18nPlaceholders.Set(placeholderName + "_harvest_reward_" + i + "_times", reward.ResourceDefinition.Name.ToLocalizedCountString());
-                    TileObjectI18nPlaceholders.Set(placeholderName + "_harvest_reward_" + i + "_iconstring", UnityUIHelper.GetIconString(reward.ResourceDefinition.IconName));
+                    TileObjectI18nPlaceholders.Set(placeholderName + "_harvest_reward_" + i + "_times", reward.GainDefinition.Name.ToLocalizedCountString());
+                    TileObjectI18nPlaceholders.Set(placeholderName + "_harvest_reward_" + i + "_iconstring", UnityUIHelper.GetIconString(reward.GainDefinition.IconName));
                 }
 
                 TileObjectI18nPlaceholders.Set(placeholderName + "_harvest_gather_time", UnityUIHelper.GetTimeString((int)buildingDefinition.GatherDuration));
@@ -226,7 +241,7 @@ public partial class ApplicationViewMonoBehaviour
                 var reward = rewards[i - 1];
 
                 TileObjectI18nPlaceholders.Set(placeholderName + "_purchase_resource_" + i + "_amount", reward.Amount);
-                TileObjectI18nPlaceholders.Set(placeholderName + "_purchase_resource_" + i + "_iconstring", UnityUIHelper.GetIconString(reward.ResourceDefinition.IconName));
+                TileObjectI18nPlaceholders.Set(placeholderName + "_purchase_resource_" + i + "_iconstring", UnityUIHelper.GetIconString(reward.GainDefinition.IconName));
             }
 
             // Sell and remove rewards share one numbered series in the same way.
@@ -238,7 +253,7 @@ public partial class ApplicationViewMonoBehaviour
                 var reward = rewards[i - 1];
 
                 TileObjectI18nPlaceholders.Set(placeholderName + "_sell_remove_resource_" + i + "_amount", reward.Amount);
-                TileObjectI18nPlaceholders.Set(placeholderName + "_sell_remove_resource_" + i + "_iconstring", UnityUIHelper.GetIconString(reward.ResourceDefinition.IconName));
+                TileObjectI18nPlaceholders.Set(placeholderName + "_sell_remove_resource_" + i + "_iconstring", UnityUIHelper.GetIconString(reward.GainDefinition.IconName));
             }
 
             // Drop and object rewards are numbered together under end_of_life.
@@ -250,7 +265,7 @@ public partial class ApplicationViewMonoBehaviour
                 var reward = rewards[i - 1];
 
                 TileObjectI18nPlaceholders.Set(placeholderName + "_end_of_life_" + i + "_amount", reward.Amount);
-                TileObjectI18nPlaceholders.Set(placeholderName + "_end_of_life_" + i + "_iconstring", UnityUIHelper.GetIconString(reward.ResourceDefinition.IconName));
+                TileObjectI18nPlaceholders.Set(placeholderName + "_end_of_life_" + i + "_iconstring", UnityUIHelper.GetIconString(reward.GainDefinition.IconName));
             }
         }
 

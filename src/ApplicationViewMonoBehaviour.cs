@@ -405,6 +405,8 @@ public partial class ApplicationViewMonoBehaviour
 			return widgetItem;
 		}
 
+		public Life.Model.WidgetItem WidgetItem { get { return widgetItem; } }
+
 		private void SetWidgetItem(Life.Model.WidgetItem f)
 		{
 			widgetItem = f;
@@ -431,7 +433,7 @@ public partial class ApplicationViewMonoBehaviour
 		}
 		#endregion DialogueBase
 
-		public void A(Life.Model.WidgetItem f, State g)
+		public void SetWidget(Life.Model.WidgetItem f, State g)
 		{
 			SetWidgetItem(f);
 
@@ -439,10 +441,10 @@ public partial class ApplicationViewMonoBehaviour
 			UpdateLabels(f);
 			SetButtonParameter(f);
 
-			A(g);
+			SetState(g);
 		}
 
-		public void A(State f)
+		public void SetState(State f)
 		{
 			// The three state objects are toggled together, so exactly one of Empty, Normal and
 			// Highlight is active; all three fields must be assigned.

@@ -25,7 +25,7 @@ public partial class ApplicationViewMonoBehaviour
     {
       data = pollData;
       data.B(FeedbackLabel.label.text);
-      data.a(PollToggle.A());
+      data.a(PollToggle.InternalValue);
     }
 
     private void HandlePollToggleStateChanged(string toggleName, int index)

@@ -40,7 +40,7 @@ public partial class LifeViewMonoBehaviour
 			DialogueBase[] components = GetComponentsInParent<DialogueBase>(true);
 			foreach (DialogueBase component in components)
 			{
-				component.AddButton(this);
+				component.AddHandler(this);
 			}
 			base.Awake();
 		}

@@ -9,7 +9,7 @@ public partial class LifeViewMonoBehaviour
 		/// <summary>
 		/// Family filter used with the event button found in this object or its children.
 		/// </summary>
-		public ViewFamilyWrapper.Family[] OfferFamiliesFilter;
+		public Life.Model.Family[] OfferFamiliesFilter;
 
 		public ButtonCustomEventBase GetCustomEvent()
 		{

@@ -63,7 +63,7 @@ public partial class LifeViewMonoBehaviour
                 return false;
             }
 
-            ICollection<CategoryDefinition> categoryDefinitions = dialogueView.Entities;
+            ICollection<CategoryDefinition> categoryDefinitions = dialogueView.Categories;
             // Duplicate ids in DefinitionIds are counted once each, which affects the ContainsAll
             // count.
             IEnumerable<int> containsCategories = DefinitionIds.Where(id => categoryDefinitions.Any(d => d.Id == id));

@@ -58,11 +58,11 @@
             if ((ConditionType.Registered == this.Condition && mediatorRegistered != false) ||
                 ConditionType.Unregistered == this.Condition && !mediatorRegistered)
             {
-                this.B();
+                this.TriggerOpen();
             }
             else
             {
-                this.b();
+                this.TriggerClose();
             }
         }
 

@@ -1,5 +1,4 @@
 using System;
-using Life.Unity.Data;
 
 public partial class LifeViewMonoBehaviour
 {

@@ -5,9 +5,7 @@ using CastleLife.View;
 using Common.Linq;
 using Life;
 using Life.Model;
-using Life.Model.Contracts;
 using Life.Model.Data;
-using Life.Unity.Collections;
 using Life.Unity.Model;
 using Life.Unity.Utility;
 using Life.View;
@@ -124,9 +122,9 @@ public class DialogueFortuneWheelBase : DialogueBase
 
         if (buyAnimatorObserver != null)
         {
-            buyAnimatorObserver.AnimationStarted += OnAnimationStarted;
-            buyAnimatorObserver.AnimationEnded += OnAnimationTrigger;
-            buyAnimatorObserver.AnimationExited += OnAnimationEnded;
+            buyAnimatorObserver.AddOnStartedListener(OnAnimationStarted);
+            buyAnimatorObserver.AddOnCustomEventListener(OnAnimationTrigger);
+            buyAnimatorObserver.AddOnReadyListener(OnAnimationEnded);
         }
 
         // Register all sub views.
@@ -136,10 +134,10 @@ public class DialogueFortuneWheelBase : DialogueBase
         // avoid the dialogue registering as its own child.
         foreach (DialogueBase item in children.Where(FindNotSelf))
         {
-            ChildDialogueBases.Add(item);
+            PendingLoadContent.Add(item);
         }
 
-        InitializeChildDialogueBases();
+        LoadPendingContent();
     }
 
     public override void Clear()
@@ -151,9 +149,9 @@ public class DialogueFortuneWheelBase : DialogueBase
 
         if (buyAnimatorObserver != null)
         {
-            buyAnimatorObserver.AnimationStarted -= OnAnimationStarted;
-            buyAnimatorObserver.AnimationEnded -= OnAnimationTrigger;
-            buyAnimatorObserver.AnimationExited -= OnAnimationEnded;
+            buyAnimatorObserver.RemoveOnStartedListener(OnAnimationStarted);
+            buyAnimatorObserver.RemoveOnCustomEventListener(OnAnimationTrigger);
+            buyAnimatorObserver.RemoveOnReadyListener(OnAnimationEnded);
         }
 
         // The bridge can still be null if SetDataSource never received one.
@@ -169,16 +167,16 @@ public class DialogueFortuneWheelBase : DialogueBase
         base.Clear();
     }
 
-    protected override void Start()
+    protected override void MarkAsFullyLoaded()
     {
         // Initialize manager/bridge and fill model data.
-        base.Start();
+        base.MarkAsFullyLoaded();
 
         // Register to data updates.
-        base.RequestHandleDataUpdates();
+        base.OnPreloadCompleted();
 
         // Generate child data views.
-        base.UpdateChildViewProxy();
+        base.b();
 
         // Set "allLoaded" flag.
         allLoaded = true;
@@ -348,8 +346,8 @@ public class DialogueFortuneWheelBase : DialogueBase
         {
             foreach (RequirementDefinition requirement in reward.Requirements)
             {
-                if (progression >= requirement.Min &&
-                    (progression <= requirement.Max || requirement.Min == -1))
+                if (progression >= requirement.MinimumAmount &&
+                    (progression <= requirement.MaximumAmount || requirement.MinimumAmount == -1))
                 {
                     return reward;
                 }
@@ -448,7 +446,7 @@ public class DialogueFortuneWheelBase : DialogueBase
         {
             HideHint();
 
-            FireViewEvent(new ViewEventArguments(ViewEventAction.Apply));
+            TriggerEvent(new ViewEventArguments(ViewEventAction.Apply));
 
             OnAnimationTrigger();
 
@@ -615,7 +613,7 @@ public class DialogueFortuneWheelBase : DialogueBase
         {
             bridge.AnimationRunning = true;
 
-            buyAnimatorObserver.SetTrigger(Constants.Animations.BuyAnimationTrigger);
+            buyAnimatorObserver.animator.SetTrigger(Constants.Animations.BuyAnimationTrigger);
         }
     }
 

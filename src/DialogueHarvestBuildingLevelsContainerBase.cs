@@ -84,7 +84,7 @@ public partial class ApplicationViewMonoBehaviour
 		/// </summary>
 		private IEnumerable<HarvestBuildingDefinition> GetHarvestBuildingsLevels()
 		{
-			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> dictionary = harvestBuildingItem.CollectOfferItems<HarvestBuildingItem>(Family.OfferProduce);
+			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> dictionary = harvestBuildingItem.A(Family.OfferProduce);
 			HarvestBuildingItem[] array = dictionary.Keys.ToArray();
 			Array.Sort(array, delegate(HarvestBuildingItem a, HarvestBuildingItem b)
 			{
@@ -117,7 +117,7 @@ public partial class ApplicationViewMonoBehaviour
 		/// </summary>
 		private bool IsCurrentlySelected(HarvestBuildingDefinition harvestBuildingDefinition)
 		{
-			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> dictionary = harvestBuildingItem.CollectOfferItems<HarvestBuildingItem>(Family.OfferProduce);
+			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> dictionary = harvestBuildingItem.A(Family.OfferProduce);
 			return dictionary.Any(delegate(KeyValuePair<HarvestBuildingItem, IList<OfferDefinition>> i)
 			{
 				return i.Key.Definition == harvestBuildingDefinition;

@@ -76,7 +76,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 return;
             }
-            this.GetDialogueLabelWidget().SetLabel(za.bhw.IN(), base.ViewProxy.LocMan.GetItemName(this.activeInventoryItem.Definition.Type));
+            this.I18nPlaceholders.Set(za.bhw.IN(), base.ViewProxy.LocMan.GetItemName(this.activeInventoryItem.Definition.Type));
         }
         /// <summary>
         /// Grid cells are cached per root definition and never destroyed here; a definition absent

@@ -30,8 +30,8 @@ public partial class ApplicationViewMonoBehaviour
         public override void Load(UnityViewProxy proxy)
         {
             base.Load(proxy);
-            this.ResetLabel();
-            this.RefreshDialogue();
+            this.OnPreloadCompleted();
+            this.b();
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ public partial class ApplicationViewMonoBehaviour
         protected override void C()
         {
             this.DialogueDirty();
-            this.UpdateAndSetDialogueLabel();
+            this.OnPreloadCompleted();
             base.C();
         }
 
@@ -149,7 +149,7 @@ public partial class ApplicationViewMonoBehaviour
                 // least one invoice or First throws.
                 localParameters.Set(za.bhw.xr(), Enumerable.First(this.marketOffer.GetChargeDefinition().Invoices).TotalFeeAmount);
                 localParameters.Set(za.bhw.gF(), I18nPlaceholderExtensions.ToPlaceholderValue(this.marketOffer.LocalizationTag, null));
-                this.GetDialogueLabelWidget().SetLabel(new Life.Model.I18nPlaceholders[]
+                this.I18nPlaceholders.Add(new Life.Model.I18nPlaceholders[]
                 {
                     localParameters
                 });
@@ -157,7 +157,7 @@ public partial class ApplicationViewMonoBehaviour
                 // use time, fee and name.
                 foreach (LifeViewMonoBehaviour.DialogueBase dialogue in UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueBase>(this, true))
                 {
-                    dialogue.SetLabel(localParameters);
+                    dialogue.AddI18nPlaceholders(localParameters);
                 }
             }
             // Cleared only after the whole redraw, so a throw above leaves the view dirty for the

@@ -30,8 +30,8 @@ public partial class ApplicationViewMonoBehaviour
             // appear as entries.
             this.PrepareDialogue();
             base.Load(proxy);
-            this.ResetLabel();
-            this.RefreshDialogue();
+            this.OnPreloadCompleted();
+            this.b();
         }
 
         public override void Clear()
@@ -68,7 +68,7 @@ public partial class ApplicationViewMonoBehaviour
         protected override void C()
         {
             this.DialogueDirty();
-            this.UpdateAndSetDialogueLabel();
+            this.OnPreloadCompleted();
             base.C();
         }
 
@@ -104,13 +104,13 @@ public partial class ApplicationViewMonoBehaviour
             this.ProcessDefinitions();
             if (this.marketOffer != null)
             {
-                this.GetDialogueLabelWidget().SetLabel(
+                this.I18nPlaceholders.Set(
                     za.bhw.To(),
                     I18nPlaceholderExtensions.ToPlaceholderValue(this.marketOffer, new Func<object, object>(this.GetSecondsUntilFinish)));
-                this.GetDialogueLabelWidget().SetLabel(
+                this.I18nPlaceholders.Set(
                     za.bhw.xr(),
                     Enumerable.First(this.marketOffer.GetChargeDefinition().Invoices).TotalFeeAmount);
-                this.GetDialogueLabelWidget().SetLabel(
+                this.I18nPlaceholders.Set(
                     za.bhw.gF(),
                     I18nPlaceholderExtensions.ToPlaceholderValue(this.marketOffer.LocalizationTag, null));
             }
@@ -141,7 +141,7 @@ public partial class ApplicationViewMonoBehaviour
                         uint amount = 0u;
                         foreach (OfferItem offerItem in group)
                         {
-                            amount += offerItem.ItemAmount;
+                            amount += offerItem.E();
                         }
                         Life.Model.I18nPlaceholders _localPlaceholders;
                         _localPlaceholders = new Life.Model.I18nPlaceholders(new Life.Model.I18nPlaceholders[0]);

@@ -34,7 +34,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 base.GetDialoguesToInitialize().Add(this.SelectedOfferContainer);
             }
-            this.RefreshDialogue();
+            this.b();
         }
 
         public override void b()
@@ -73,11 +73,16 @@ public partial class ApplicationViewMonoBehaviour
         protected override void C()
         {
             base.C();
-            this.ResetLabel();
-            this.UpdateAndSetDialogueLabel();
+            this.OnPreloadCompleted();
+            this.OnPreloadCompleted();
         }
 
-        public void SetOffers(IList<ViewMarketPlaceOfferHolder> offers)
+        public void RefreshList()
+        {
+            this.b();
+        }
+
+        public void UpdateCollection(IList<ViewMarketPlaceOfferHolder> offers)
         {
             this.marketOffers = offers;
         }
@@ -86,7 +91,7 @@ public partial class ApplicationViewMonoBehaviour
         /// The selected container gets the offer, and every button in this dialogue is pointed at
         /// it so clicks act on the current selection.
         /// </summary>
-        public void SetOffer(ViewMarketPlaceOfferHolder offer)
+        public void UpdateData(ViewMarketPlaceOfferHolder offer)
         {
             this.SelectedOfferContainer.SetOffer(offer);
             foreach (LifeViewMonoBehaviour.ButtonCustomEventBase current in UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.ButtonCustomEventBase>(this, true))

@@ -29,12 +29,12 @@ public partial class LifeViewMonoBehaviour
 			foreach (LifeViewMonoBehaviour.DialogueInfoIconContainerBase component in components)
 			{
 				// iconAsset is only ever the initial empty string here.
-				component.AssignIcon(iconAsset);
+				component.Init(iconAsset);
 			}
 
-			// The icon containers are added to RefreshableChildren on each call, with no duplicate
+			// The icon containers are added to PendingLoadContent on each call, with no duplicate
 			// check.
-			RefreshableChildren.AddRange(components);
+			PendingLoadContent.AddRange(components);
 		}
 	}
 }

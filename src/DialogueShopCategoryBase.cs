@@ -207,7 +207,7 @@ public partial class ApplicationViewMonoBehaviour {
             if (null != this.paymentProducts) {
                 foreach (PaymentProduct paymentProduct in this.paymentProducts) {
                     // SingleOrDefault throws if two placed offers share a product id.
-                    OfferItem matchingOfferItem = this.categoryGridItemByOffer.Keys.SingleOrDefault(value => value.bC == paymentProduct.ProductId);
+                    OfferItem matchingOfferItem = this.categoryGridItemByOffer.Keys.SingleOrDefault(value => value.e().bC == paymentProduct.ProductId);
                     if (null != matchingOfferItem) {
                         var gridItem = this.categoryGridItemByOffer[matchingOfferItem];
                         var offerItemContainer = gridItem.View.FindComponent<ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase>(true);
@@ -372,7 +372,7 @@ public partial class ApplicationViewMonoBehaviour {
             if (null != paymentProducts) {
                 // Returns null when products are not loaded yet or none match; more than one match
                 // throws.
-                return paymentProducts.SingleOrDefault(paymentProduct => item.bC == paymentProduct.ProductId);
+                return paymentProducts.SingleOrDefault(paymentProduct => item.e().bC == paymentProduct.ProductId);
             }
 
             return null;

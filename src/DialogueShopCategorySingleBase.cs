@@ -19,7 +19,7 @@ public partial class ApplicationViewMonoBehaviour
       this.backButton.GetI18nPlaceholders().Add(Resource.I18N_SHOP, this.activeCategoryDefinition.LocalizationTag);
       base.Load(proxy);
       this.ShowCategory();
-      this.RegisterBuyingEventHandler();
+      this.RefreshButtons();
     }
 
     /// <summary>

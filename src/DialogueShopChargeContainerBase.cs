@@ -13,8 +13,8 @@ public partial class ApplicationViewMonoBehaviour
     public override void Load(Life.Unity.Model.UnityViewProxy proxy)
     {
       base.Load(proxy);
-      this.ShowButton();
-      this.ShowContainerItemColor();
+      this.RefreshButtons();
+      this.RefreshParentPanels();
     }
 
     /// <summary>

@@ -22,15 +22,15 @@ public partial class ApplicationViewMonoBehaviour
         UnityBehaviourHelper<LifeViewMonoBehaviour.ButtonCustomEventBase>.Call(this.gameObject.transform, this.SetCallbackParam);
       }
 
-      this.ShowButton();
-      this.RegisterBuyingEventHandler();
+      this.RefreshButtons();
+      this.RefreshButtons();
     }
 
     public override void Clear()
     {
       base.Clear();
       // Item colours are refreshed after the base cleanup.
-      this.ShowContainerItemColor();
+      this.RefreshParentPanels();
     }
 
     private void SetCallbackParam(LifeViewMonoBehaviour.ButtonCustomEventBase component)

@@ -18,7 +18,7 @@ public partial class ApplicationViewMonoBehaviour
         // This assumes the offer's root definition is a TileObjectDefinition; any other type gives
         // null and the next line throws.
         var tileObject = this.Offer.GetDefinition().GetRootDefinition() as TileObjectDefinition;
-        var reward = tileObject.Rewards.ForPlayer(this.application.Player).FirstOrDefault();
+        var reward = tileObject.Rewards.ForPlayer(this.ViewProxy.Player).FirstOrDefault();
         // These defaults, 0 and an empty icon, are shown when the player has no reward.
         var harvestReward = 0L;
         var harvestRewardIcon = string.Empty;
@@ -72,7 +72,7 @@ public partial class ApplicationViewMonoBehaviour
           int suffixBaseNumber = 1;
 
           //収穫報酬を追加
-          var harvestRewards = harvestBuilding.HarvestRewards.ForPlayer(this.application.Player);
+          var harvestRewards = harvestBuilding.HarvestRewards.ForPlayer(this.ViewProxy.Player);
           // Only rewards in the resource-currency family are listed here. The first takes the base
           // suffix, and later ones take numbered suffixes starting at 2.
           foreach (var harvestRewardPoint in harvestRewards.Where(x => x.GetDefinition().Family == Family.ResourceCurrencies))
@@ -103,7 +103,7 @@ public partial class ApplicationViewMonoBehaviour
             }
             else
             {
-              placeholders.Set(suffixString + Resource.I18N_BOARD_NEWS_MIX, this.application.View.GetI18nMessage(harvestRewardPoint.GetDefinition().LocalizationTag, harvestRewardPoint.Quantity));
+              placeholders.Set(suffixString + Resource.I18N_BOARD_NEWS_MIX, this.ViewProxy.View.GetI18nMessage(harvestRewardPoint.GetDefinition().LocalizationTag, harvestRewardPoint.Quantity));
             }
           }
 
@@ -119,7 +119,7 @@ public partial class ApplicationViewMonoBehaviour
           {
             // The harvest interval is cast to int before formatting, so any fractional part is
             // dropped.
-            placeholders.Set(Resource.I18N_PONYLAND_BUSINESS_HOUR_1, UnityUIHelper.GetTimeString((int)harvestBuilding.HarvestInterval));
+            placeholders.Set(Resource.I18N_PONYLAND_BUSINESS_HOUR_1, UnityUIHelper.GetTimeString((int)harvestBuilding.HarvestDuration));
           }
 
           var promptAmountContainers = UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialoguePromptAmountContainerBase>(this, true);
@@ -128,7 +128,7 @@ public partial class ApplicationViewMonoBehaviour
           {
             foreach (var promptAmountContainer in promptAmountContainers)
             {
-              promptAmountContainer.SetAmount(rewardDenominater.Quantity, rewardDenominater.GetDefinition());
+              promptAmountContainer.Bind(rewardDenominater.GainAmount, rewardDenominater.GetDefinition());
             }
           }
 
@@ -142,7 +142,7 @@ public partial class ApplicationViewMonoBehaviour
           // Only a bonus whose definition is a ResourceDefinition is shown; if none exists, 0 and
           // an empty icon are shown.
           RewardDefinition timingBonusReward = tileObject.TimingBonusRewards.FirstOrDefault((x) => x.GetDefinition() is ResourceDefinition);
-          placeholders.Set(Resource.I18N_PONY_EXIT_FEE, null != timingBonusReward ? timingBonusReward.Quantity : 0L);
+          placeholders.Set(Resource.I18N_PONY_EXIT_FEE, null != timingBonusReward ? timingBonusReward.GainAmount : 0L);
           placeholders.Set(Resource.I18N_PONY_EXIT_FEE_ICON, null != timingBonusReward ? UnityUIHelper.GetIconString(timingBonusReward.GetDefinition().Icon) : string.Empty);
         }
 
@@ -165,14 +165,14 @@ public partial class ApplicationViewMonoBehaviour
         });
       }
 
-      this.ShowButton();
-      this.RegisterBuyingEventHandler();
+      this.RefreshButtons();
+      this.RefreshButtons();
     }
 
     public override void Clear()
     {
       base.Clear();
-      this.ShowContainerItemColor();
+      this.RefreshParentPanels();
     }
   }
 }

@@ -113,7 +113,7 @@ public partial class ApplicationViewMonoBehaviour
           {
             dialogueShopCategoryContainerBase.SetCategory(category);
             dialogueShopCategoryContainerBase.SetComponents(category, this.HandleCategoryContainerEvent);
-            dialogueShopCategoryContainerBase.SetComponents(this.application);
+            dialogueShopCategoryContainerBase.SetComponents(this.ViewProxy);
           }
 
           // Add throws on a duplicate category, and also on two categories that share an icon,
@@ -128,11 +128,11 @@ public partial class ApplicationViewMonoBehaviour
       // The grid is repositioned only after all children are active, so the layout includes every
       // item.
       this.categoryGrid.Reposition();
-      this.ShowButton();
+      this.RefreshButtons();
 
       // The ids are passed along with the load so the callback can map each loaded texture back to
       // its category.
-      this.thumbnailsResourceLoaderJob = this.application
+      this.thumbnailsResourceLoaderJob = this.ViewProxy
                                              .GetResourceLoader()
                                              .LoadAsync<Texture2D>(Common.Linq.Enumerable.ToReadOnlyCollection(urlByThumbnailIdDictionary.Keys), this.SetTextures, new object[] { urlByThumbnailIdDictionary }, true);
     }
@@ -140,7 +140,7 @@ public partial class ApplicationViewMonoBehaviour
     private Dictionary<CategoryDefinition, string> CollectThumbnailTags()
     {
       DialogueShopCategoryFilterDefaultBase template = UnityComponentHelper.FindComponent<DialogueShopCategoryFilterDefaultBase>(this, true);
-      return template.FilterCategories(categoryDefinitions, shopDefinition, this.application.Player);
+      return template.FilterCategories(categoryDefinitions, shopDefinition, this.ViewProxy.Player);
     }
 
     private void SetTextures(Dictionary<string, Texture2D> textureByThumbnailId, object[] parameters)
@@ -171,7 +171,7 @@ public partial class ApplicationViewMonoBehaviour
       // The job is cleared once it finishes, so Cleanup does not abort a load that is already
       // complete.
       this.thumbnailsResourceLoaderJob = null;
-      this.ShowContainerItemColor();
+      this.RefreshParentPanels();
     }
 
     [System.Reflection.ObfuscationAttribute(Exclude = true)]

@@ -36,9 +36,9 @@ public partial class ApplicationViewMonoBehaviour
 			}
 			TileObjectDefinition tileObjectDefinition = tileObjectItem.Definition;
 			// The last entry of UpgradableFrom is used, and only when the list is non-empty.
-			if (DisplayUpgradeFromItem && 0 < tileObjectItem.UpgradableFrom.Count)
+			if (DisplayUpgradeFromItem && 0 < tileObjectItem.T().Count)
 			{
-				tileObjectDefinition = tileObjectItem.UpgradableFrom.Last().Definition;
+				tileObjectDefinition = tileObjectItem.T().Last().Definition;
 			}
 			loadJob = UnityTileObjectRepresentationFactory.FetchSprite(new TileObjectDefinition[1] { tileObjectDefinition }, OnSuccessLoad, null, GetViewLoadJobCallback());
 		}

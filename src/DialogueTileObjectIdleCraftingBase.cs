@@ -31,7 +31,7 @@ public partial class ApplicationViewMonoBehaviour
 			// selection and content after it. Buttons are refreshed before items and animations
 			// come last.
 			RefreshSelectedHarvestBuildings();
-			RefreshLevels();
+			RefreshBuildingLevelsContainers();
 			base.Load(viewProxy);
 			base.RefreshButtons();
 			RefreshHarvestBuildingItems();

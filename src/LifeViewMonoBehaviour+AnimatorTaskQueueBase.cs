@@ -33,7 +33,7 @@ public partial class LifeViewMonoBehaviour
                 {
                     // The Animator is looked up lazily and cached; each task captures the
                     // reference from when it was queued.
-                    this.animator = this.FindComponent<Animator>();
+                    this.animator = this.FindComponent<Animator>(true);
                 }
 
                 return this.animator;
@@ -50,7 +50,7 @@ public partial class LifeViewMonoBehaviour
                     // Widgets are collected once on first use; children added later are not marked
                     // as changed.
                     this.uiWidgets
-                        = this.FindComponentsRecursively<UIWidget>();
+                        = this.FindComponentsRecursively<UIWidget>(true);
                 }
 
 
@@ -89,7 +89,7 @@ public partial class LifeViewMonoBehaviour
 
 
         // - public methods ------------------------------------------------------
-        public void SetInteger(string name, int value)
+        public void SetAnimatorIntParameter(string name, int value)
         {
             this.tasks.Enqueue(
                 new TaskSetInteger(this.Animator_, name, value));
@@ -114,7 +114,7 @@ public partial class LifeViewMonoBehaviour
         }
 
 
-        public void SetBool(string name, bool value)
+        public void SetAnimatorBoolParameter(string name, bool value)
         {
             this.tasks.Enqueue(
                 new TaskSetBool(this.Animator_, name, value));
@@ -125,7 +125,7 @@ public partial class LifeViewMonoBehaviour
             }
         }
 
-        public void Play(string name)
+        public void QueueAnimationTask(string name)
         {
             this.tasks.Enqueue(
                 new TaskPlay(this.Animator_, name));
@@ -140,7 +140,7 @@ public partial class LifeViewMonoBehaviour
         /// <summary>
         /// enqueueされたタスクをクリアする
         /// </summary>
-        public void ClearTasks()
+        public void ClearAllAnimationQueueTasks()
         {
             // Drops pending calls that have not been applied yet; calls already applied are kept.
             this.tasks.Clear();

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Life.Unity.Sound;
 
 /// <summary>
 /// This class is for internal use only.

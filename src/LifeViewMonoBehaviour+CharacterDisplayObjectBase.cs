@@ -75,8 +75,8 @@ public partial class LifeViewMonoBehaviour
             public Layer(GameObject gameobj, float frameDurationInSeconds)
             {
                 this.frameDurationInSeconds = frameDurationInSeconds;
-                this.meshFilter = gameobj.FindComponent<MeshFilter>();
-                this.renderer = gameobj.FindComponent<MeshRenderer>();
+                this.meshFilter = gameobj.FindComponent<MeshFilter>(true);
+                this.renderer = gameobj.FindComponent<MeshRenderer>(true);
                 this.mesh1 = UnityMeshHelper.CreateSimpleMesh();
                 this.mesh2 = UnityMeshHelper.CreateSimpleMesh();
             }
@@ -304,7 +304,7 @@ public partial class LifeViewMonoBehaviour
             {
                 if (this.frameSize.HasValue == false)
                 {
-                    var r = this.Transform.gameObject.FindComponentsRecursively<Renderer>().FirstOrDefault();
+                    var r = this.Transform.gameObject.FindComponentsRecursively<Renderer>(true).FirstOrDefault();
                     if (r != null)
                     {
                         // Bounds are doubled on every axis and cached on first read, so later

@@ -622,7 +622,7 @@ public partial class LifeViewMonoBehaviour
 			if (null != harvestBuilding)
 			{
 				// Harvest rewards
-				rewards = new List<RewardDefinition>(Life.Model.Extensions.ToRewards(harvestBuilding.GetHarvestRewards(), ((ViewProxy)GetViewProxy()).GetDefinitions()));
+				rewards = new List<RewardDefinition>(Life.Model.Extensions.ToRewards(harvestBuilding.HarvestRewards, ((ViewProxy)GetViewProxy()).GetDefinitions()));
 				// Reward keys are numbered from 1. Two rewards fill the key base + "1" + suffix
 				// and the key base + "2" + suffix.
 				for (var i = 1; i <= rewards.Count; i++)
@@ -711,7 +711,7 @@ public partial class LifeViewMonoBehaviour
 				return;
 			}
 
-			// The asset name must be set through SetAsset before Refresh; this loader takes a
+			// The asset name must be set through Init before Load; this loader takes a
 			// single name, not an array.
 			loadJob = viewProxy.GetResourceLoader().Load<Texture2D>(asset, new LoadCallback<Texture2D>(OnAssetLoaded), true);
 		}
@@ -735,7 +735,7 @@ public partial class LifeViewMonoBehaviour
 		/**
 		 * Sets the texture asset name.
 		 */
-		public void SetAsset(string asset)
+		public void Init(string asset)
 		{
 			this.asset = asset;
 		}
@@ -785,7 +785,7 @@ public partial class LifeViewMonoBehaviour
 		}
 		#endregion
 		#region Refresh hook methods
-		public void Refresh(long amount, RootDefinition resource)
+		public void Bind(long amount, RootDefinition resource)
 		{
 			GetModel().Set(Life.Model.UnityTypes.Keys.Quantity, amount);
 			GetModel().Set(Life.Model.UnityTypes.Keys.ResourceImage, UnityUIHelper.GetIconString(resource.Image));
@@ -799,7 +799,7 @@ public partial class LifeViewMonoBehaviour
 			}
 			foreach (var widget in UnityComponentHelper.FindComponentsRecursively<WidgetDefinitionSpriteBase>(this, true))
 			{
-				widget.Refresh(resource);
+				widget.SetSpriteDefinition(resource);
 			}
 		}
 		#endregion
@@ -916,7 +916,7 @@ public partial class LifeViewMonoBehaviour
                     UnityUIHelper.MakePixelPerfect(go.transform);
 
                     var dialogue = UnityGameObjectHelper.FindComponent<DialoguePromptAmountContainerBase>(go, true);
-                    dialogue.Refresh(deficiency.GetAmount(), deficiency.GetResource());
+                    dialogue.Bind(deficiency.GetAmount(), deficiency.GetResource());
                     GetChildDialogues().Add(dialogue);
 
                     var category = CategoryForChargeInvoice(deficiency);

@@ -50,8 +50,8 @@ public partial class LifeViewMonoBehaviour
 
             // This runs outside the null check above, so it needs an offer bound before Render or
             // it throws.
-            I18n().Set("PROMPT:UI_PROMPT_CITIZENTASK_BODY", string.Format(ViewProxy.I.GetText("UI_PROMPT_CITIZENTASK_BODYTEMPLATE"), offerItem.Definition.Name).ToI18nPlaceholders());
-            BindingOwner();
+            I18nPlaceholders.Set("PROMPT:UI_PROMPT_CITIZENTASK_BODY", string.Format(ViewProxy.I.GetText("UI_PROMPT_CITIZENTASK_BODYTEMPLATE"), offerItem.Definition.Name).ToI18nPlaceholders());
+            RefreshButtons();
             RefreshContent();
         }
 
@@ -109,7 +109,7 @@ public partial class LifeViewMonoBehaviour
             {
                 this.ItemsGrid.Reposition();
             }
-            LateRefresh();
+            RefreshParentPanels();
         }
 
         protected virtual void BindingCharges()
@@ -137,8 +137,8 @@ public partial class LifeViewMonoBehaviour
                         gameObject.SetActive(true);
                         UnityUIHelper.MakePixelPerfect(gameObject.transform);
                         DialoguePromptAmountContainerBase componentInternal = UnityGameObjectHelper.FindComponent<DialoguePromptAmountContainerBase>(gameObject, true);
-                        componentInternal.Bind(c.TotalFeeAmount, c.Currency);
-                        this.DialogueController.Add(componentInternal);
+                        componentInternal.Bind(c.TotalFeeAmount, c.FeeDefinition);
+                        this.PendingLoadContent.Add(componentInternal);
                     }
                 }
                 chargeGridComponent.Reposition();
@@ -157,7 +157,7 @@ public partial class LifeViewMonoBehaviour
                 rewardsGridComponent.DestroyChildren();
                 // Rewards are expanded first and entries without an item are skipped; the reward
                 // root is hidden when none remain.
-                using (IEnumerator<RewardDefinition> enumerator = offerItem.Definition.Rewards.Explode(this.ViewProxy.R).Where((RewardDefinition f) => null != f.RewardItem).GetEnumerator())
+                using (IEnumerator<RewardDefinition> enumerator = offerItem.Definition.Rewards.Explode(this.ViewProxy.R).Where((RewardDefinition f) => null != f.GainDefinition).GetEnumerator())
                 {
                     bool rewardItemsRootGridVisible = false;
                     int rewardIndex = 0;
@@ -171,8 +171,8 @@ public partial class LifeViewMonoBehaviour
                         gameObject.SetActive(true);
                         UnityUIHelper.MakePixelPerfect(gameObject.transform);
                         DialoguePromptAmountContainerBase componentInternal = UnityGameObjectHelper.FindComponent<DialoguePromptAmountContainerBase>(gameObject, true);
-                        componentInternal.Bind(c.Amount, c.RewardItem);
-                        this.DialogueController.Add(componentInternal);
+                        componentInternal.Bind(c.Amount, c.GainDefinition);
+                        this.PendingLoadContent.Add(componentInternal);
                     }
                     // This runs only when the reward grids are assigned; with no rewards left, the
                     // whole reward section is hidden rather than shown empty.
@@ -194,7 +194,7 @@ public partial class LifeViewMonoBehaviour
             base.Load(proxy);
 
             BindingDefinition();
-            BindingOwner();
+            RefreshButtons();
             RefreshContent();
         }
 
@@ -223,7 +223,7 @@ public partial class LifeViewMonoBehaviour
         protected override void C()
         {
             base.C();
-            LateRefresh();
+            RefreshParentPanels();
         }
 
         private void BindingDefinition()
@@ -231,11 +231,11 @@ public partial class LifeViewMonoBehaviour
             if (null != this.definition)
             {
                 // The name placeholder holds the definition key, and the placeholders produced by
-                // Bind(definition) are merged in afterwards.
-                I18n().Set(ResourceField.NAME, definition.Key);
-                I18n().CopyFromOther(new I18nPlaceholders[]
+                // CreatePlaceholdersForRequirements(definition) are merged in afterwards.
+                I18nPlaceholders.Set(ResourceField.NAME, definition.Key);
+                I18nPlaceholders.CopyFromOther(new I18nPlaceholders[]
                 {
-                    base.Bind(definition)
+                    CreatePlaceholdersForRequirements(definition)
                 });
             }
         }
@@ -255,7 +255,7 @@ public partial class LifeViewMonoBehaviour
             {
                 // Maximum condition is truncated to an int for display.
                 int num = (int) this.TileObjectOwner.Definition.MaxCondition;
-                I18n().Set("S_DEST_C2", num);
+                I18nPlaceholders.Set("S_DEST_C2", num);
             }
             base.BindingCharges();
         }
@@ -278,7 +278,7 @@ public partial class LifeViewMonoBehaviour
                 BindingCharges();
             }
 
-            BindingOwner();
+            RefreshButtons();
             RefreshContent();
         }
 
@@ -314,7 +314,7 @@ public partial class LifeViewMonoBehaviour
         protected override void C()
         {
             base.C();
-            LateRefresh();
+            RefreshParentPanels();
         }
 
         #endregion Unity Lifecycle
@@ -339,8 +339,8 @@ public partial class LifeViewMonoBehaviour
                     gameObject.SetActive(true);
                     UnityUIHelper.MakePixelPerfect(gameObject.transform);
                     DialoguePromptAmountContainerBase componentInternal = UnityGameObjectHelper.FindComponent<DialoguePromptAmountContainerBase>(gameObject, true);
-                    componentInternal.Bind(c.TotalFeeAmount, c.Currency);
-                    this.DialogueController.Add(componentInternal);
+                    componentInternal.Bind(c.TotalFeeAmount, c.FeeDefinition);
+                    this.PendingLoadContent.Add(componentInternal);
                 }
             }
         }
@@ -365,7 +365,7 @@ public partial class LifeViewMonoBehaviour
         protected override void C()
         {
             base.C();
-            LateRefresh();
+            RefreshParentPanels();
         }
 
         #endregion Unity Lifecycle
@@ -399,7 +399,7 @@ public partial class LifeViewMonoBehaviour
 
         private void Update()
         {
-            if (IsUnityDirty())
+            if (RefreshFlag)
             {
                 RefreshWidget();
             }
@@ -408,7 +408,7 @@ public partial class LifeViewMonoBehaviour
         protected override void HandlePropertyChanged(object sender, EventArgs e)
         {
             RefreshWidget();
-            PostRefreshContent();
+            CheckAutoRefresh();
         }
 
         private void RefreshWidget()
@@ -491,7 +491,7 @@ public partial class LifeViewMonoBehaviour
 
         private bool IsMyAchievement(QuestItem q)
         {
-            return q.Definition.Family == Family.QuestAchievement && q.Definition.AssetName.Equals(AchievementAssetName);
+            return q.Definition.Family == Family.QuestAchievement && q.Definition.Asset.Equals(AchievementAssetName);
         }
     }
 
@@ -615,11 +615,13 @@ public partial class LifeViewMonoBehaviour
             button = gameObject.FindComponent<UIButton>(true);
         }
 
-        public void Bind(RootDefinition definition)
+        public void SetDefinition(RootDefinition definition) { SetSpriteDefinition(definition); }
+
+        public void SetSpriteDefinition(RootDefinition definition)
         {
             // The sprite name comes from the asset name wrapped in Content, for example "[{0}]"
             // with "house" gives "[house]". A missing sprite leaves the current one in place.
-            var sprintName = string.Format(Content, definition.AssetName);
+            var sprintName = string.Format(Content, definition.Asset);
             UISpriteData sprite = this.sprite.atlas.GetSprite(sprintName);
             if (null != sprite)
             {
@@ -803,7 +805,7 @@ public partial class LifeViewMonoBehaviour
 
         private void Update()
         {
-            if (hasLabel && null != ViewProxy && IsUnityDirty())
+            if (hasLabel && null != ViewProxy && RefreshFlag)
             {
                 RefreshWidget();
             }
@@ -822,10 +824,14 @@ public partial class LifeViewMonoBehaviour
         protected override void HandlePropertyChanged(object sender, EventArgs e)
         {
             RefreshWidget();
-            PostRefreshContent();
+            CheckAutoRefresh();
         }
 
         #endregion Implementation RefreshableBase
+
+        public void SetLabel(I18nPlaceholders replacements) { Bind(replacements); }
+
+        public void ResetLabel() { RefreshWidget(); }
 
         public void Bind(I18nPlaceholders replacements)
         {

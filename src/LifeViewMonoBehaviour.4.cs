@@ -246,7 +246,15 @@ public partial class LifeViewMonoBehaviour
 		/// Each content string that names a sprite in the atlas wins over earlier ones, so the last
 		/// match is what remains.
 		/// </summary>
-		public void RefreshSpriteName (params string[] contents)
+		public void A (params string[] contents) { this.SetSprite (contents); }
+
+		public void SetSpriteAssets (params string[] contents) { this.SetSprite (contents); }
+
+		public void Open (params string[] contents) { this.SetSprite (contents); }
+
+		public void Refresh (params string[] contents) { this.SetSprite (contents); }
+
+		public void SetSprite (params string[] contents)
 		{
 			foreach (var content in contents)
 			{

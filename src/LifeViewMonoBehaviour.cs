@@ -129,7 +129,7 @@ public partial class LifeViewMonoBehaviour
 		private bool IsFamilyValid(OfferItem offerItem)
 		{
 			// A null offer item never passes the family filter.
-			return null != offerItem && OfferFamiliesFilter.Contains(ViewFamilyWrapper.ToViewFamily(offerItem.GetDefinition().Family));
+			return null != offerItem && OfferFamiliesFilter.Contains(offerItem.GetDefinition().Family);
 		}
 		#endregion
 	}

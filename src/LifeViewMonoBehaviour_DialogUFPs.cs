@@ -9,7 +9,6 @@ using Life.Model.Data;
 using Life.Unity.Model;
 using Life.Unity.Utility;
 using Life.Unity.View;
-using Life.Unity.View.Controller;
 using UnityEngine;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
@@ -95,7 +94,7 @@ public partial class LifeViewMonoBehaviour
                 foreach (WidgetLabelBase label in
                     UnityComponentHelper.FindComponentsRecursively<WidgetLabelBase>(this, true))
                 {
-                    label.OnSetLocalization();
+                    label.RefreshWidget();
                 }
                 isDirty = false;
             }
@@ -221,7 +220,7 @@ public partial class LifeViewMonoBehaviour
                 return new GameObject[0];
             }
 
-            if (!chargeInvoice.HasEnoughStock())
+            if (chargeInvoice.Underflow)
             {
                 return new GameObject[] { itemByInvoiceState[InvoiceState.OK] };
             }
@@ -246,7 +245,7 @@ public partial class LifeViewMonoBehaviour
                 return new GameObject[0];
             }
 
-            if (!chargeInvoice.HasEnoughStock())
+            if (chargeInvoice.Underflow)
             {
                 return itemByInvoiceState.Where(kv => InvoiceState.OK != kv.Key).Select(kv => kv.Value);
             }
@@ -269,8 +268,8 @@ public partial class LifeViewMonoBehaviour
             // non-null invoice is refreshed.
             return (from offerItem in offerItems
                    where offerItem.OfferDefinition.RootDefinition == chargeInvoice.StockTypeDefinition
-                       && (int)(offerItem.Quantity * offerItem.AmountFactor * (float)offerItem.OfferDefinition.Amount)
-                            == chargeInvoice.InvoiceAmount
+                       && (int)(offerItem.C() * offerItem.c() * (float)offerItem.OfferDefinition.bA)
+                            == chargeInvoice.TotalFeeAmount
                    where OfferState.NoRequirements != offerItem.OfferState
                    select offerItem).FirstOrDefault();
         }
@@ -377,19 +376,19 @@ public partial class LifeViewMonoBehaviour
         {
             if (null != rewardDefinition)
             {
-                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.iconAsset, rewardDefinition.RootDefinition.IconName.ToI18nPlaceholder());
+                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.iconAsset, rewardDefinition.GainDefinition.IconName.ToI18nPlaceholder());
                 // The amount is scaled by the level factor as a float: 10 with a factor of 1.5 is
                 // passed to GetAmount as 15.0.
-                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.totalStock, rewardDefinition.GetAmount(rewardAmount * levelFactor));
+                GetI18nPlaceholders().SetValue(i18nPlaceholderKeys.totalStock, rewardDefinition.GetGainAmount(rewardAmount * levelFactor));
 
                 // Screen widgets.
                 foreach (WidgetSpriteBase widgetSprite in UnityComponentHelper.FindComponentsRecursively<WidgetSpriteBase>(this, true))
                 {
-                    widgetSprite.SetSpriteAssets(new string[] { rewardDefinition.RootDefinition.IconAsset });
+                    widgetSprite.SetSpriteAssets(new string[] { rewardDefinition.GainDefinition.IconAsset });
                 }
                 foreach (WidgetDefinitionSpriteBase widgetDefinitionSprite in UnityComponentHelper.FindComponentsRecursively<WidgetDefinitionSpriteBase>(this, true))
                 {
-                    widgetDefinitionSprite.SetSpriteDefinition(rewardDefinition.RootDefinition);
+                    widgetDefinitionSprite.SetSpriteDefinition(rewardDefinition.GainDefinition);
                 }
             }
         }
@@ -532,7 +531,7 @@ public partial class LifeViewMonoBehaviour
     {
         public GameObject ItemPrefab;
         public UIRepositionGrid ItemsGrid;
-        public ViewFamilyWrapper.Family[] OfferFamiliesFilter;
+        public Life.Model.Family[] OfferFamiliesFilter;
 
         List<DialogueBase> dialogueInstances = new List<DialogueBase>();
         Dictionary<ChargeInvoice, DialogueBase> dialogueByChargeInvoice = new Dictionary<ChargeInvoice, DialogueBase>();
@@ -614,9 +613,9 @@ public partial class LifeViewMonoBehaviour
             // lazy and is evaluated again on every enumeration.
             if (0 < OfferFamiliesFilter.Length)
             {
-                if (null != offerItems && offerItems.Any(offerItem => ViewFamilyWrapper.IsInAnyFamily(new OfferDefinitionWrapper(offerItem.OfferDefinition), OfferFamiliesFilter)))
+                if (null != offerItems && offerItems.Any(offerItem => OfferFamiliesFilter.Contains(offerItem.OfferDefinition.Family)))
                 {
-                    this.offerItems = offerItems.Where(offerItem => ViewFamilyWrapper.IsInAnyFamily(new OfferDefinitionWrapper(offerItem.OfferDefinition), OfferFamiliesFilter));
+                    this.offerItems = offerItems.Where(offerItem => OfferFamiliesFilter.Contains(offerItem.OfferDefinition.Family));
                 }
                 else
                 {

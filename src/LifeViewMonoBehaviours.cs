@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Life.Model;
-using Life.Model.Data.ActiveSkill;
-using Life.Model.Data.Enum;
 using static Life.Model.RepositoryItem;
 using Life.Unity.Common.Resource;
 using Life.Unity.Model;
-using Life.Unity.Model.Animation;
-using Life.Unity.Model.Observer;
-using Life.Unity.Model.Profile;
 using Life.Unity.Utility;
 using Life.Unity.View;
 using UnityEngine;
@@ -35,7 +30,7 @@ public partial class LifeViewMonoBehaviour {
     protected void Check() {
       // Casting both to object picks the object overload below. Both sides are parsed as Int64, so
       // "12" and 12 compare numerically.
-      if ( compare( (object) ToggleGroup.CurrentValueAsString(), (object) CompareValue ) ) {
+      if ( compare( (object) ToggleGroup.InternalValue, (object) CompareValue ) ) {
         OnTrueAction();
       }
       else {
@@ -324,6 +319,12 @@ public partial class LifeViewMonoBehaviour {
       }
     }
 
+    protected UnityViewProxy DialogueParent {
+      get {
+        return viewProxy;
+      }
+    }
+
     public UnityViewProxy GetViewProxy() {
       return viewProxy;
     }
@@ -346,6 +347,65 @@ public partial class LifeViewMonoBehaviour {
 
     public List<DialogueBase> D() {
       return PendingLoadContent;
+    }
+
+    public List<DialogueBase> GetDialoguesToInitialize() {
+      return PendingLoadContent;
+    }
+
+    protected List<DialogueBase> submodules {
+      get {
+        return PendingLoadContent;
+      }
+    }
+
+    protected void ShowImplementation() {
+      LoadPendingContent();
+    }
+
+    protected void refreshAll() {
+      b();
+    }
+
+    protected void refreshIntentButton() {
+      OnPreloadCompleted();
+    }
+
+    public DialogueBase ContentParent { get; private set; }
+
+    public void SetContentParent( DialogueBase parent ) {
+      ContentParent = parent;
+    }
+
+    protected void RefreshButtons() {
+      foreach ( var button in this.FindComponentsRecursively<ButtonCustomEventBase>( true ) ) {
+        AddHandler( button );
+      }
+    }
+
+    protected void UnregisterBuyingEventHandler() {
+      foreach ( var button in this.FindComponentsRecursively<ButtonCustomEventBase>( true ) ) {
+        button.OnTriggerEvent -= HandleEventCallback;
+      }
+    }
+
+    protected void RefreshAnimations() {
+      foreach ( var tweenTrigger in this.FindComponentsRecursively<WidgetTweenTriggerBase>( true ) ) {
+        tweenTrigger.Play();
+      }
+    }
+
+    protected void RefreshContent() {
+      LoadPendingContent();
+    }
+
+    protected void UpdateViewElements() {
+      b();
+    }
+
+    protected virtual void UpdateGraphics() {
+      RefreshButtons();
+      RefreshAnimations();
     }
 
     public virtual void Load( UnityViewProxy facade ) {
@@ -500,7 +560,7 @@ public partial class LifeViewMonoBehaviour {
     }
 
     public void AddI18nPlaceholders( I18nPlaceholders value ) {
-      I18nPlaceholders.Merge( value );
+      I18nPlaceholders.Add( value );
     }
 
     public void A( I18nPlaceholders value ) {
@@ -537,10 +597,10 @@ public partial class LifeViewMonoBehaviour {
       // "R42_TargetCount" for content Id 42.
       if ( null != definition && 0 < definition.Requirements.Count ) {
         foreach ( RequirementDefinition requirement in definition.Requirements ) {
-          if ( 0 < requirement.Contents.Count ) {
-            RootDefinition content = requirement.Contents.First();
-            placeholders.Add( "R" + content.Id + "_CurrentCount", requirement.CurrentCount );
-            placeholders.Add( "R" + content.Id + "_TargetCount", requirement.TargetCount );
+          if ( 0 < requirement.D().Count ) {
+            RootDefinition content = requirement.D().First();
+            placeholders.Set( "R" + content.Id + "_CurrentCount", requirement.CurrentCount );
+            placeholders.Set( "R" + content.Id + "_TargetCount", requirement.MinimumAmount );
           }
         }
       }
@@ -627,7 +687,7 @@ public partial class LifeViewMonoBehaviour {
       }
       facade.DisplayObjectProvider.PullDisplayObject( parent, HandleFeedAnimationCallback );
       IDisplayObject displayObject = facade.DisplayObjectProvider.GetDisplayObject( parent );
-      TileObjectMonsterDisplayObjectBase spriteBehaviour = displayObject.GameObject().FindComponentRecursively<TileObjectMonsterDisplayObjectBase>( true );
+      TileObjectMonsterDisplayObjectBase spriteBehaviour = displayObject.GameObject.FindComponentRecursively<TileObjectMonsterDisplayObjectBase>( true );
     }
 
     [System.Reflection.Obfuscation(Exclude = true)]
@@ -653,7 +713,7 @@ public partial class LifeViewMonoBehaviour {
 
     private void PopulateFeedAnimation() {
       IDisplayObject displayObject = facade.DisplayObjectProvider.GetDisplayObject( parent );
-      TileObjectMonsterDisplayObjectBase spriteBehaviour = displayObject.GameObject().FindComponentRecursively<TileObjectMonsterDisplayObjectBase>( true );
+      TileObjectMonsterDisplayObjectBase spriteBehaviour = displayObject.GameObject.FindComponentRecursively<TileObjectMonsterDisplayObjectBase>( true );
 
       spriteBehaviour.PopulateAnimation( TileObjectMonsterDisplayObjectBase.State.FEED );
     }
@@ -704,15 +764,15 @@ public partial class LifeViewMonoBehaviour {
 
     private void Update() {
       if ( item != null ) {
-        TileObjectViewState objectState = item.GetCurrentViewState();
+        TileObjectViewState objectState = item.C();
         if ( objectState == TileObjectViewState.Constructing ) {
           // Each state reads its progress from the current UTC time of the facade's time provider.
           // States not listed leave the fill unchanged.
-          float normalizedProgressData = item.NormalizedProgress( facade.getTimeProvider().getCurrentUtcTime() );
+          float normalizedProgressData = item.a( facade.getTimeProvider().getCurrentUtcTime() );
           ProgressIndicator.fillAmount = normalizedProgressData;
         }
         else if ( objectState == TileObjectViewState.Destructing ) {
-          float normalizedProgressData = item.NormalizedRemoveTimeProgress( facade.getTimeProvider().getCurrentUtcTime() );
+          float normalizedProgressData = item.A( facade.getTimeProvider().getCurrentUtcTime() );
           ProgressIndicator.fillAmount = normalizedProgressData;
         }
         else if ( objectState == TileObjectViewState.Repairing ) {
@@ -832,7 +892,7 @@ public partial class LifeViewMonoBehaviour {
         // Restore each pooled sprite to the start position and settings captured in Awake, so its
         // next use starts from the prefab values.
         trajectorySpriteObject.StopAllCoroutines();
-        trajectorySpriteObject.FindComponent<TweenScale>().enabled = true;
+        trajectorySpriteObject.FindComponent<TweenScale>(false).enabled = true;
         trajectorySpriteObject.transform.localPosition = trajectorySpriteStartPos;
         trajectorySpriteObject.Duration = trajectorySpriteDuration;
         trajectorySpriteObject.AmplitudeMin = trajectorySpriteAmplitudeMin;

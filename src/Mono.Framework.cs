@@ -94,7 +94,7 @@ public partial class LifeViewMonoBehaviour
                     // Cached on first read; if Item is still null then, Blocks stays zero even
                     // after Item is set.
                     if (null != Item)
-                        blocks = new Vector3F(Item.Structure.Width, Item.Structure.Depth, Item.Structure.Height);
+                        blocks = new Vector3F(Item.F().BS, Item.F().BT, Item.F().Bs);
                     else
                         blocks = Vector3F.Zero;
                 }
@@ -275,7 +275,7 @@ public partial class LifeViewMonoBehaviour
             constructTop = parentDisplayObject.FindChildrenWithTag("ConstructTop").ToArray();
 
             UpdateTowerTransforms();
-            SetAllTransformsOpaque(false);
+            SetConstructActiveState(false);
         }
 
         private void Update()
@@ -288,19 +288,19 @@ public partial class LifeViewMonoBehaviour
 
         private void OnViewChanged(TileObjectViewState from)
         {
-            SetAllTransformsOpaque(false);
+            SetConstructActiveState(false);
 
             TileObjectViewState to = parentDisplayObject.Item.State;
 
             if (to == TileObjectViewState.Constructing)
-                SetAllTransformsOpaque(true);
+                SetConstructActiveState(true);
 
             lastViewState = parentDisplayObject.Item.State;
         }
 
         private void UpdateTowerTransforms()
         {
-            ushort blockHeight = parentDisplayObject.Item.Structure.Height;
+            ushort blockHeight = (ushort)parentDisplayObject.Item.F().Bs;
 
             Vector3 offset = Vector3.zero;
 
@@ -506,7 +506,7 @@ public partial class LifeViewMonoBehaviour
             foreach (TrajectoryBehaviourBase sprite in activeTrajectoryObjects.Keys)
             {
                 sprite.gameObject.SetActive(true);
-                sprite.Animate();
+                sprite.StartTrajectory();
             }
 
             yield return new WaitForSeconds(TriggerAutomaticDelay);
@@ -518,7 +518,7 @@ public partial class LifeViewMonoBehaviour
                 // OnSpriteSelected returns early for sprites that were already triggered, so the
                 // sprites selected in Open are only returned to the pool here.
                 this.OnSpriteSelected(sprite);
-                this.SetTrajectoryObjectCached(sprite);
+                this.DeactivateCachedJumpObject(sprite);
                 this.activeTrajectoryObjects.Remove(sprite);
 
                 yield return new WaitForSeconds(0.2f);
@@ -571,7 +571,7 @@ public partial class LifeViewMonoBehaviour
 
             behaviour.transform.localScale = scale;
 
-            behaviour.Animate();
+            behaviour.StartTrajectory();
         }
 
         private void OnSpriteHit(TrajectoryBehaviourBase behaviour)
@@ -583,6 +583,8 @@ public partial class LifeViewMonoBehaviour
             hit.gameObject.SetActive(true);
             hit.Play();
         }
+        private const string RewardDisplayFormat = "{0} {1}";
+
         private void SetFadeText(GameObject fade, RewardStruct reward)
         {
             string text = string.Format(RewardDisplayFormat, reward.TotalAmount, facade.GetLocalizationManager().GetStringWithCurrencyEnding(reward.Definition.Name, reward.TotalAmount)).ToUpper();
@@ -621,7 +623,7 @@ public partial class LifeViewMonoBehaviour
             return jumpSpriteObject.FindComponent<TrajectoryBehaviourBase>(true);
         }
 
-        private void SetTrajectoryObjectCached(TrajectoryBehaviourBase behaviour)
+        private void DeactivateCachedJumpObject(TrajectoryBehaviourBase behaviour)
         {
             cachedTrajectoryObjects.Add(behaviour);
         }
@@ -644,7 +646,7 @@ public partial class LifeViewMonoBehaviour
             return fadeObject;
         }
 
-        private void SetFadeObjectCached(GameObject fade)
+        private void DeactivateCachedFadeObject(GameObject fade)
         {
             cachedFadeObjects.Add(fade);
         }
@@ -664,7 +666,7 @@ public partial class LifeViewMonoBehaviour
             return ps;
         }
 
-        private void SetHitObjectCached(ParticleSystem hit)
+        private void DeactivateCachedHitObject(ParticleSystem hit)
         {
             // Hidden before it goes back into the pool, and GetHitObject turns it on again when it
             // is reused.

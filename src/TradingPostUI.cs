@@ -48,7 +48,7 @@ public class TradingPostUI : MonoBehaviour
 
         // DemandItem must be set through SetDemandItem before the first GUI pass, or this line
         // throws on null.
-        foreach (var consumable in this.DemandItem.GetOfferedItems())
+        foreach (var consumable in this.DemandItem.Offers)
         {
             // Every offered item opens a horizontal row, even when it gets no buttons, so each row
             // must be closed below.
@@ -112,7 +112,7 @@ public class TradingPostUI : MonoBehaviour
                         // computed above in this pass.
                         this.Controller.SendNotification(new PlayerBookNotification
                                 {
-                                        DefinitionId = resourceDefinition.UniqueId,
+                                        DefinitionId = resourceDefinition.Id,
                                         Amount = yieldPerHour
                                 });
                     }

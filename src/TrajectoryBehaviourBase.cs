@@ -108,4 +108,23 @@ public partial class LifeViewMonoBehaviour
 
 		#endregion
 	}
+
+	/// <summary>
+	/// A quadratic Bezier arc from one point to another, bent by pull * amplitude at its middle.
+	/// The curve is walked by distance: 0 is the start, TrajectoryLinearLegth the end.
+	/// </summary>
+	private static class Trajectory
+	{
+		public static float TrajectoryLinearLegth(Vector3F from, Vector3F to, float amplitude)
+		{
+			return (to - from).Magnitude + amplitude;
+		}
+
+		public static Vector3F TrajectoryBezierCurve(Vector3F from, Vector3F to, Vector3F pull, float amplitude, float distance)
+		{
+			float t = Mathf.Clamp01(distance / TrajectoryLinearLegth(from, to, amplitude));
+			Vector3F control = (from + to) * 0.5f + pull * amplitude;
+			return from * ((1f - t) * (1f - t)) + control * (2f * (1f - t) * t) + to * (t * t);
+		}
+	}
 }

@@ -23,9 +23,9 @@ public partial class ApplicationViewMonoBehaviour {
 			// Without a dialogue parent the container registers as an instance of this dialogue;
 			// otherwise it takes over the parent.
 			if( null == DialogueParent ) {
-				AddDialogueInstance( ChargeInvoiceContainer );
+				PendingLoadContent.Add( ChargeInvoiceContainer );
 			} else {
-				ChargeInvoiceContainer.UpdateDialogueParent( DialogueParent );
+				ChargeInvoiceContainer.Load( DialogueParent );
 			}
 		}
 	}

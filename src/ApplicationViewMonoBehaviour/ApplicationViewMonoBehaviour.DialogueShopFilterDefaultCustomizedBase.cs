@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Common.Linq;
 using Common.Logging;
 using Life.Model;
-using ServerClientCommon;
 
 public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class DialogueShopFilterDefaultCustomizedBase : DialogueShopFilterDefaultBase {

@@ -5,11 +5,8 @@ using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 
-using ServerCommon.Events;
 using Life.Model;
 using Life.Model.Data;
-using Life.Model.Network;
-using Life.Model.Scene;
 using Life.Unity.Model;
 using Life.Unity.Utility;
 using static LifeViewMonoBehaviour;
@@ -100,7 +97,7 @@ public partial class ApplicationViewMonoBehaviour {
 			// Only labels whose owner resolves to this dialogue are refreshed, so labels in nested
 			// dialogues are left alone.
 			foreach( var label in UnityComponentHelper.FindComponentsRecursively<WidgetLabelBase>( this, true ).Where(f => RefreshableIsResponsibleForThis(f))) {
-				label.ConditionalRefresh();
+				label.RefreshWidget();
 			}
 
 			base.b();
@@ -235,9 +232,9 @@ public partial class ApplicationViewMonoBehaviour {
 				gameObjectInstance.UpdateRewardDefinition( reward );
 				publicRewardsInstances.Add( gameObjectInstance );
 				if( null != DialogueParent ) {
-					gameObjectInstance.UpdateDialogueParent( DialogueParent );
+					gameObjectInstance.Load( DialogueParent );
 				} else {
-					AddDialogueInstance( gameObjectInstance );
+					PendingLoadContent.Add( gameObjectInstance );
 				}
 				gameObjectInstance.gameObject.SetActive(true);
 			}
@@ -247,9 +244,9 @@ public partial class ApplicationViewMonoBehaviour {
 			foreach( var container in this.HiddenRewardContainers ) {
 				container.UpdateRewardDefinition( bridge.c().ToSingleEnumerable() );
 				if( null != DialogueParent ) {
-					container.UpdateDialogueParent( DialogueParent );
+					container.Load( DialogueParent );
 				} else {
-					AddDialogueInstance( container );
+					PendingLoadContent.Add( container );
 				}
 			}
 		}
@@ -309,7 +306,7 @@ public partial class ApplicationViewMonoBehaviour {
 			offerContainerByItem.Clear();
 
 			int index = 0;
-			foreach( var offerItem in item.h() ) {
+			foreach( var offerItem in item.Offers ) {
 				if( index >= this.OfferItemContainers.Length ) {
 					break;
 				}
@@ -356,7 +353,7 @@ public partial class ApplicationViewMonoBehaviour {
 				var conditionTimedDestruction = newRewardEffect.FindComponent<ConditionTimedDestructionBase>( true );
 				this.timedDestructors.Add( conditionTimedDestruction );
 				newRewardEffect.FindComponentRecursively<UILabel>( true ).text = za.bhw.ACW() + reward.GainedAmount;
-				newRewardEffect.FindComponentRecursively<WidgetSpriteBase>( true ).UpdateEnumeratedRules( new[] { reward.GainedDefinition.ao } );
+				newRewardEffect.FindComponentRecursively<WidgetSpriteBase>( true ).SetSprite( new[] { reward.GainedDefinition.ao } );
 				newRewardEffect.SetActive( true );
 
 				newRewardEffect.FindComponent<Animator>( true ).SetLayerWeight( 1, animatorNextDelay );

@@ -1,7 +1,6 @@
 using Life.Model;
 using Life.Model.Data;
 using static LifeViewMonoBehaviour;
-using ServerCommon.Events;
 
 public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class WidgetPixtelOpenPurchaseBase : ButtonTriggerableBase {

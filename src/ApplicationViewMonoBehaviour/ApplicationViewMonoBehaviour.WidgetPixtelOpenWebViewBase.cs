@@ -2,7 +2,6 @@ using Life.Model;
 using Life.Model.Data;
 using Life.Unity.Model;
 using static LifeViewMonoBehaviour;
-using ServerCommon.Events;
 
 public partial class ApplicationViewMonoBehaviour {
 	public abstract partial class WidgetPixtelOpenWebViewBase : ButtonTriggerableBase {

@@ -26,7 +26,7 @@ namespace CastleLife
                     definition => null != definition.Object as HarvestBuildingDefinition
                 ))
                 {
-                    HarvestBuildingDefinition harvestBuilding = offer.Object as HarvestBuildingDefinition;
+                    HarvestBuildingDefinition harvestBuilding = offer.B() as HarvestBuildingDefinition;
                     // Only buildings that have a repair offer get a row; others are skipped
                     // silently.
                     if (viewProxy.Model.OfferDefinitions.Definitions(Family.OfferRepair).Any(definition => definition.Targets.Any(target => target == harvestBuilding)))
@@ -47,7 +47,7 @@ namespace CastleLife
                             upgradeBuilding = null;
                             if (null != upgradeOffer)
                             {
-                                upgradeBuilding = upgradeOffer.Object as HarvestBuildingDefinition;
+                                upgradeBuilding = upgradeOffer.B() as HarvestBuildingDefinition;
                                 repairFeeUpgrade += fee(Family.OfferRepair, upgradeBuilding, 12);
                                 repairFeeBoostUpgrade += fee(Family.OfferBoostRepair, upgradeBuilding, 13); 
                                 ++repairUpgradeCount;
@@ -60,9 +60,9 @@ namespace CastleLife
                         repairFeeBoostUpgrade = (Int64)((float)repairFeeBoostUpgrade / (1 + repairUpgradeCount));
                         Int64 time = 0;
                         // Production time stays 0 when no requirement targets id 100.
-                        if (harvestBuilding.Requirements.Any(requirement => requirement.Targets.Any(target => target.Id == 100u)))
+                        if (harvestBuilding.Requirements.Any(requirement => requirement.D().Any(target => target.Id == 100u)))
                         {
-                            time = harvestBuilding.Requirements.First(requirement => requirement.Targets.Any(target => target.Id == 100u)).HaveRequirement;
+                            time = harvestBuilding.Requirements.First(requirement => requirement.D().Any(target => target.Id == 100u)).HaveRequirement;
                         }
                         log.AppendLine(String.Format(@"building,{0},{1},{2},{3},{4},{5},{6}",
                             viewProxy.ResourceDefinitions.Definitions(harvestBuilding.ResourceId), 

@@ -121,6 +121,7 @@ public class UIAtlas : MonoBehaviour
 public class UISpriteData
 {
     public string name;
+    public int x, y, width, height;
 }
 
 public class UIFont : MonoBehaviour
@@ -202,9 +203,12 @@ public class UIDragScrollView : MonoBehaviour
     public UIScrollView scrollView;
 }
 
+public class UIRoot : MonoBehaviour { }
+
 public class UIDragDropItem : MonoBehaviour
 {
-    protected virtual void OnDragDropStart() { }
+    protected UIRoot mRoot;
+    protected virtual void OnDragDropStart() { mRoot = NGUITools.FindInParents<UIRoot>(gameObject); }
     protected virtual void OnDragDropMove(Vector3 delta) { }
     protected virtual void OnDragDropRelease(GameObject surface) { }
 }

@@ -322,9 +322,9 @@ namespace CastleLife.View
         {
             if (trackingQuests.Contains(questItem.Definition.DefinitionId)) {
                 string subCategory = null;
-                if (questItem.ViewState == QuestViewState.Completed) {
+                if (questItem.QuestViewState == QuestViewState.Completed) {
                     subCategory = SubCategoryQuestFinished;
-                } else if (questItem.ViewState == QuestViewState.Running && previousState != QuestViewState.Undefined) {
+                } else if (questItem.QuestViewState == QuestViewState.Running && previousState != QuestViewState.Undefined) {
                     subCategory = SubCategoryQuestStarted;
                 }
 
@@ -340,7 +340,7 @@ namespace CastleLife.View
 
             // Tutorial completion is checked separately from the trackingQuests set. These two
             // quests therefore produce both a quest event and a User tutorial event.
-            if (questItem.ViewState == QuestViewState.Completed) {
+            if (questItem.QuestViewState == QuestViewState.Completed) {
                 string subCategory = null;
                 if (questItem.Definition.DefinitionId == QuestIdQuestbook02) {
                     subCategory = SubCategoryUserTutorial01Finished;
@@ -486,7 +486,7 @@ namespace CastleLife.View
         {
             // A reward belongs to this demand when its payback item has the demand's ID. If
             // several match, only the first in list order is reported.
-            var demandPaybackRewards = item.Owner.GetRewards().Where(reward => reward.DemandPaybackItem.ID == item.ID).ToList();
+            var demandPaybackRewards = item.Owner.GetRewards().Where(reward => reward.DemandPaybackItem.ID == item.Id).ToList();
             if (demandPaybackRewards.Count > 0) {
                 return demandPaybackRewards[0];
             }

@@ -128,9 +128,9 @@ namespace CastleLife.View
 						// Only artifacts in category certCatId count. Any hard-currency charge in
 						// the list decides between the two deed meters.
 						CategoryDefinition categoryDefinition = ((EntityDefinitionBase)offerDefinition).Definitions.Categories.Get(certCatId);
-						if (offerDefinition.Categories.Contains(categoryDefinition))
+						if (offerDefinition.e().Contains(categoryDefinition))
 						{
-							if (offerDefinition.ChargeList.Any(new Func<ChargeDefinition, Boolean>(IsHardCurrencyCharge)))
+							if (offerDefinition.d().Any(new Func<ChargeDefinition, Boolean>(IsHardCurrencyCharge)))
 							{
 								IncrementMeter(za.bhw.gz(), 1L);
 							}
@@ -140,7 +140,7 @@ namespace CastleLife.View
 							}
 						}
 					}
-					else if (offerDefinition.ReferencedItem is TileObjectDefinition && offerDefinition.ChargeList.Any(new Func<ChargeDefinition, Boolean>(IsHardCurrencyBuildingCharge)))
+					else if (offerDefinition.ReferencedItem is TileObjectDefinition && offerDefinition.d().Any(new Func<ChargeDefinition, Boolean>(IsHardCurrencyBuildingCharge)))
 					{
 						// Buildings count only when some charge is hard currency. Other buildings
 						// are not metered.

@@ -88,7 +88,7 @@ namespace CastleLife.View
 					BehaviourTreeEvent = new ApplyEvent(),
 					BehaviourActor = questItem
 				});
-				foreach (UInt32 entry in questItem.TaskIds)
+				foreach (UInt32 entry in questItem.FinishedTaskIdsList)
 				{
 					// Jobs are keyed by definition, so tasks are matched by id.
 					TaskDefinition taskDefinition = jobs.Keys.FirstOrDefault((TaskDefinition x) => entry == ((EntityDefinitionBase)x).Id);
@@ -156,7 +156,7 @@ namespace CastleLife.View
 
 		private IEnumerable<TaskDefinition> GetOpenTasks(QuestItem questItem)
 		{
-			return questItem.Definition.Tasks.Where((TaskDefinition x) => !questItem.TaskIds.Contains(((EntityDefinitionBase)x).Id));
+			return questItem.Definition.QuestObserveTasks.Where((TaskDefinition x) => !questItem.FinishedTaskIdsList.Contains(((EntityDefinitionBase)x).Id));
 		}
 
 		private Boolean HasNoJob(TaskDefinition taskDefinition)

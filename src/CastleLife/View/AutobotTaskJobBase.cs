@@ -100,7 +100,7 @@ namespace CastleLife.View
 		{
 			// A task counts as done once its definition ID appears in the quest item's completed
 			// details; the progress counters are not consulted here.
-			return  this.questItem.CompletedDetails.Contains (this.taskDefinition.ID);
+			return  this.questItem.FinishedTaskIdsList.Contains (this.taskDefinition.Id);
 		}
 
 		/// <summary>
@@ -145,7 +145,7 @@ namespace CastleLife.View
 		/// <returns>The job quantity.</returns>
 		protected long GetJobQuantity ()
 		{
-			return this.taskDefinition.CountMin;
+			return this.taskDefinition.MinimumAmount;
 		}
 
 		/// <summary>
@@ -172,7 +172,7 @@ namespace CastleLife.View
 				for (int dX = (int)zone.X.Min; dX <= (int)zone.X.Max; dX ++) {
 					for (int dZ = (int)zone.Z.Min; dZ <= (int)zone.Z.Max; dZ ++) {
 						var tile = new ViewPlayfieldTile (dX, 0, dZ);
-						if (mTileObjectDefinition.Check (GetPlayfield (), tile.X, tile.Z)) {
+						if (mTileObjectDefinition.A (GetPlayfield (), tile.X, tile.Z)) {
 							viewTile = tile;
 							return true;
 						}
@@ -233,7 +233,7 @@ namespace CastleLife.View
 			var success = false;
 			// An existing building of this definition is upgraded in place; with none on the field
 			// the code falls through to buying and placing a new one.
-			TileObjectItem tileObjectItem = mTileObjectDefinition.Get (GetPlayfield (), true);
+			TileObjectItem tileObjectItem = mTileObjectDefinition.a (GetPlayfield (), true);
 
 			// update
 			if (null != tileObjectItem) {

@@ -75,7 +75,7 @@ namespace CastleLife.View
             }
             else if (note.GetID() == PlayfieldFocusListChangedNotification.ID)
             {
-                focusList = this.GetProxy<PlayfieldProxy>().GetFocusList<TileObjectItem>();
+                focusList = this.GetProxy<PlayfieldProxy>().D<TileObjectItem>();
 
                 foreach (var tof in focusList.Where(ContainsBirdSpots))
                 {
@@ -147,7 +147,7 @@ namespace CastleLife.View
             {
                 foreach (OfferDefinition offer in ViewProxy.GameContext.Offer.GetAll(Family.OfferShop).Where(o => o.MainDefinition == definition))
                 {
-                    foreach (RootDefinition tileObject in offer.Definitions.Where(d => d is TileObjectDefinition))
+                    foreach (RootDefinition tileObject in offer.c().Where(d => d is TileObjectDefinition))
                     {
                         if (!tileObjectsThatCanOwnBirds.Contains(tileObject))
                         {
@@ -168,7 +168,7 @@ namespace CastleLife.View
             {
                 component.SetScene(scene);
 
-                var birdBehaviour = UnityComponentHelper.FindComponent<SpriteBirdBehaviourBase>(component.transform, true);
+                var birdBehaviour = UnityComponentHelper.FindComponent<SpriteBirdBehaviourBase>(component.Transform, true);
                 // Add throws if a bird asset holds more than one display object, because the same
                 // widget would be added twice.
                 spriteByWidget.Add(item, birdBehaviour);
@@ -182,7 +182,7 @@ namespace CastleLife.View
         {
             // PlaceStatus is matched against tile object IDs to find the owner building; only
             // buildings whose spots are already known can match.
-            var tileObjectItem = birdSpotsByTileObject.Keys.FirstOrDefault(tof => tof.ID == item.PlaceStatus);
+            var tileObjectItem = birdSpotsByTileObject.Keys.FirstOrDefault(tof => tof.Id == item.PlaceStatus);
             Transform initialSpot;
             // if bird owner tof exists
             if (null != tileObjectItem)
@@ -281,22 +281,22 @@ namespace CastleLife.View
                 return;
             }
 
-            if (displayObject.transform.childCount == 0)
+            if (displayObject.Transform.childCount == 0)
             {
                 return;
             }
 
             List<Transform> birdSpots = null;
             // find bird spots
-            for (int i = 0; i < displayObject.transform.childCount; i++)
+            for (int i = 0; i < displayObject.Transform.childCount; i++)
             {
-                var child = displayObject.transform.GetChild(i);
+                var child = displayObject.Transform.GetChild(i);
                 if (child.name.StartsWith(Constants.BirdSpotNamePrefix))
                 {
                     if (null == birdSpots)
                     {
                         // Capacity uses the child count as an upper bound on the number of spots.
-                        birdSpots = new List<Transform>(displayObject.transform.childCount);
+                        birdSpots = new List<Transform>(displayObject.Transform.childCount);
                     }
 
                     birdSpots.Add(child);

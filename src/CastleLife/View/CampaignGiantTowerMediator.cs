@@ -99,15 +99,15 @@ namespace CastleLife.View
 		/// </summary>
 		private void OnState()
 		{
-			if ((requirementHasCampaign.IsSatisfied(Facade.CurrentPlot, null)) || (requirementHasSandPeak.IsSatisfied(Facade.CurrentPlot, null)))
+			if ((requirementHasCampaign.A(Facade.D(), null)) || (requirementHasSandPeak.A(Facade.D(), null)))
 			{
-				if ((requirementLastQuestNotFinished.IsSatisfied(Facade.CurrentPlot, null)))
+				if ((requirementLastQuestNotFinished.A(Facade.D(), null)))
 				{
-					if ((requirementForelastQuestFinished.IsSatisfied(Facade.CurrentPlot, null)))
+					if ((requirementForelastQuestFinished.A(Facade.D(), null)))
 					{
 						SwitchState(State.Unknown);	
 					}
-					else if ((requirementMiddleQuestStarted.IsSatisfied(Facade.CurrentPlot, null)))
+					else if ((requirementMiddleQuestStarted.A(Facade.D(), null)))
 					{
 						SwitchState(State.Final);
 					}
@@ -138,7 +138,7 @@ namespace CastleLife.View
 		}
 		private bool IsActive()
 		{
-			return  ((requirementHasCampaign.IsSatisfied(Facade.CurrentPlot, null)) || (requirementHasSandPeak.IsSatisfied(Facade.CurrentPlot, null))) && (requirementLastQuestNotFinished.IsSatisfied(Facade.CurrentPlot, null));
+			return  ((requirementHasCampaign.A(Facade.D(), null)) || (requirementHasSandPeak.A(Facade.D(), null))) && (requirementLastQuestNotFinished.A(Facade.D(), null));
 		}
 		/// <summary>
 		/// Load callback. Sprite children are found by path under the prefab. OnState is run again

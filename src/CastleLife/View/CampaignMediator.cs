@@ -154,7 +154,7 @@ namespace CastleLife.View
       // source re-checks only those campaigns.
       foreach (RequirementDefinition requirementDefinition in campaignItem.Definition.Requirements)
       {
-        foreach (RootDefinition rootDefinition in requirementDefinition.Sources)
+        foreach (RootDefinition rootDefinition in requirementDefinition.D())
         {
           if (false == this.stateChangeDefinitions.ContainsKey(rootDefinition))
           {
@@ -355,7 +355,7 @@ namespace CastleLife.View
       {
         Event = ViewEventAction.SelectCategory,
         ShopDefinition = shopDefinition,
-        ObjectParameters = new object[] { Enumerable.First(selectOfferItem.Definition.OfferCategoryDefinitions) }
+        ObjectParameters = new object[] { Enumerable.First(selectOfferItem.Definition.e()) }
       };
       
       GetView().NotifyObservers(shopNotification);
@@ -495,7 +495,7 @@ namespace CastleLife.View
       
       // The first shop source is used; a shop family source that is not an InherenceDefinition
       // gives null.
-      InherenceDefinition inherenceDefinition = Enumerable.FirstOrDefault(offerItem.Definition.Sources, p_ => Family.InherenceShop == p_.Family) as InherenceDefinition;
+      InherenceDefinition inherenceDefinition = Enumerable.FirstOrDefault(offerItem.Definition.c(), p_ => Family.InherenceShop == p_.Family) as InherenceDefinition;
       if (null == inherenceDefinition)
       {
         return null;

@@ -98,26 +98,26 @@ namespace CastleLife.View
 
             foreach (TileObjectItem tileObjectItem in landbase)
             {
-                if ((now + veil) < tileObjectItem.buildEnd())
+                if ((now + veil) < tileObjectItem.j())
                 {
-                    tileObjectItem.buildEnd(now);
+                    tileObjectItem.b(now);
                 }
-                if ((now + veil) < tileObjectItem.accelerationBaseTime())
+                if ((now + veil) < tileObjectItem.p())
                 {
-                    tileObjectItem.accelerationBaseTime(now);
+                    tileObjectItem.h(now);
                 }
 
                 // Harvest buildings also carry collect timers, which get the same clamping.
                 HarvestBuildingItem harvest = tileObjectItem as HarvestBuildingItem;
                 if (null != harvest)
                 {
-                    if ((now + veil) < harvest.collectAvailable())
+                    if ((now + veil) < harvest.D())
                     {
-                        harvest.collectAvailable(now);
+                        harvest.b(now);
                     }
-                    if ((now + veil) < harvest.nextCollect())
+                    if ((now + veil) < harvest.G())
                     {
-                        harvest.nextCollect(now);
+                        harvest.e(now);
                     }
                 }
             }

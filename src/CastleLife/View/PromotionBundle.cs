@@ -133,8 +133,8 @@ namespace CastleLife.View
         {
             this.parentMediator = parentMediator;
             this.viewComponentDelegate = viewComponentCreateDelegate;
-            this.offerDefinition = this.parentMediator.Facade.Domain.Definitions.Offers.Load(offerId);
-            this.artifactDefinition = this.parentMediator.Facade.Domain.Definitions.Artifacts.Load(artifactId);
+            this.offerDefinition = this.parentMediator.Facade.c().Offers.Get(offerId);
+            this.artifactDefinition = this.parentMediator.Facade.c().Artifacts.Get(artifactId);
         }
 
         public void PresentPromotion()
@@ -182,7 +182,7 @@ namespace CastleLife.View
 
         private void HandleUpdateState()
         {
-            long now = this.parentMediator.Facade.Timebase.Ticks;
+            long now = this.parentMediator.Facade.D().a();
 
             int state = _GetState();
             // If nothing is stored, the change time is Int64.MinValue, so any current time counts
@@ -211,7 +211,7 @@ namespace CastleLife.View
                         // Random.Range with int arguments excludes the maximum, so the result is
                         // from 172800 up to 215999 seconds, turned into ticks.
                         long changeTime = UnityEngine.Random.Range(this.durationInactiveInSecondsMin, this.durationInactiveInSecondsMax) * TimeSpan.TicksPerSecond;
-                        _SetState(StateInactive, this.parentMediator.Facade.Timebase.Ticks + changeTime);
+                        _SetState(StateInactive, this.parentMediator.Facade.D().a() + changeTime);
                     }
                     else
                     {
@@ -225,7 +225,7 @@ namespace CastleLife.View
 
         private void _RemoveRunningCount()
         {
-            ResourceItem resourceItem = this.parentMediator.Facade.Domain.Player.Resources.FetchItem(this.runnginResourceId);
+            ResourceItem resourceItem = this.parentMediator.Facade.D().C().C(this.runnginResourceId);
             if (null != resourceItem)
             {
                 this.parentMediator.GetController().SendNotification(new PlayerDebitSingleNotification() { ItemId = resourceItem.Id, Amount = 1, Silent = true });
@@ -252,10 +252,10 @@ namespace CastleLife.View
                     new UnityShopEventNotification 
                     { 
                         Event = ViewEventAction.SelectCategory, 
-                        ShopDefinition = this.offerDefinition.Categories.FirstOrDefault() as InherenceDefinition, 
+                        ShopDefinition = this.offerDefinition.e().FirstOrDefault() as InherenceDefinition, 
                         ObjectParameters = new object[] 
                         { 
-                            this.offerDefinition.OfferCategories.FirstOrDefault(), 
+                            this.offerDefinition.e().FirstOrDefault(), 
                             new OfferDefinition[] { offerDefinition } 
                         } 
                     });
@@ -272,7 +272,7 @@ namespace CastleLife.View
 
         private bool IsArtifactInUnitCountReady()
         {
-            int currentCount = parentMediator.Facade.Domain.Player.Artifacts.FetchItems(this.artifactDefinition).Count;
+            int currentCount = parentMediator.Facade.D().j().A(this.artifactDefinition).Count;
             return currentCount >= this.artifactDefinition.PurchaseRequirements;
         }
 
@@ -328,7 +328,7 @@ namespace CastleLife.View
 
         private object _WaitTimer(System.Object dummyUsedWhoCaresWhatThisIs)
         {
-            long now = this.parentMediator.Facade.Timebase.Ticks;
+            long now = this.parentMediator.Facade.D().a();
             // Remaining seconds to the state change, never below zero.
             return Math.Max(0,(int)TimeSpan.FromTicks(_GetStateChangeTime() - now).TotalSeconds);
         }
@@ -340,7 +340,7 @@ namespace CastleLife.View
             if (null != changedItem && changedItem.State == OfferState.RequiresPayment)
             {
                 long stateCountTime = this.durationActiveInSeconds * TimeSpan.TicksPerSecond;
-                _SetState(StateActive, this.parentMediator.Facade.Timebase.Ticks + stateCountTime);
+                _SetState(StateActive, this.parentMediator.Facade.D().a() + stateCountTime);
                 _CreateViewComponent();
             }
             else
@@ -354,7 +354,7 @@ namespace CastleLife.View
             if (null != changedItem && changedItem.State == OfferState.RequiresPayment)
             {
                 long stateCountTime = this.durationActiveInSeconds * TimeSpan.TicksPerSecond;
-                _SetState(StateActive, this.parentMediator.Facade.Timebase.Ticks + stateCountTime);
+                _SetState(StateActive, this.parentMediator.Facade.D().a() + stateCountTime);
                 _CreateViewComponent();
             }
             else

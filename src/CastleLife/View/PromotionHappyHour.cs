@@ -33,7 +33,7 @@ namespace CastleLife.View
 
         public PromotionHappyHour(uint campaignId, IUnityModuleMediator parentMediator)
         {
-            this.campaignDefinition = parentMediator.Facade.Domain.Definitions.Campaigns.Load(campaignId);
+            this.campaignDefinition = parentMediator.Facade.c().Campaigns.Get(campaignId);
             this.parentMediator = parentMediator;
             waitFinishTick = _LoadState();
         }
@@ -45,7 +45,7 @@ namespace CastleLife.View
 
         public bool CanPresentPromotion()
         {
-            return !this.campaignDefinition.IsOneTimeUsed(this.parentMediator.Facade.Domain.Player.Assets);
+            return !this.campaignDefinition.IsOneTimeUsed(this.parentMediator.Facade.D());
         }
 
         public void HandleNotification(IViewNotification notification)
@@ -60,11 +60,11 @@ namespace CastleLife.View
 
         private void HandleUpdateState()
         {
-            long now = parentMediator.Facade.Timebase.Ticks;
-            CampaignItem shouldRemove = parentMediator.Facade.Domain.Player.Campaigns.FetchItem(campaignDefinition);
+            long now = parentMediator.Facade.D().a();
+            CampaignItem shouldRemove = parentMediator.Facade.D().L().C(campaignDefinition);
             // A new cycle starts only once the last wait has run out, no campaign item is present,
             // and the campaign is not yet used.
-            if (waitFinishTick < now && null == shouldRemove && !campaignDefinition.IsOneTimeUsed(parentMediator.Facade.Domain.Player.Assets))
+            if (waitFinishTick < now && null == shouldRemove && !campaignDefinition.IsOneTimeUsed(parentMediator.Facade.D()))
             {
                 // We need to wait and show an active state
                 Int32 waitTime = UnityEngine.Random.Range(DurationInactiveInSecondsMin, DurationInactiveInSecondsMax);

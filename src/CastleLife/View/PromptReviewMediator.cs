@@ -55,7 +55,7 @@ namespace CastleLife.View
 			{
 				// Reads the amount of resource definition 14 from user data and compares it to the
 				// XP limit; for example, 2499 does nothing and 2500 opens the prompt.
-				var availableXp = this.Facade.D().C().A(this.Facade.c().B().A(14u));
+				var availableXp = this.Facade.D().C().GetItemAmount(14u);
 
 				if (availableXp >= this.triggerLimitXp)
 				{
@@ -63,7 +63,7 @@ namespace CastleLife.View
 					// open it twice.
 					this.shown = true;
 					var i18n = this.Facade.d();
-					this.prompt.A(i18n.B(this.titleTag), i18n.B(this.messageTag));
+					this.prompt.Show(i18n.B(this.titleTag), i18n.B(this.messageTag));
 					// Unsubscribing stops any further checks after the single display.
 					this.GetView().RemoveNotification(CustomNotificationBase<UserUpdateItemValueNotification>.ID, this);
 				}

@@ -89,7 +89,7 @@ namespace CastleLife.View
                         FillReward(
                             demandOfferItem,
                             castedNotification.BookedItem.Definition,
-                            castedNotification.OfferItem.Count);
+                            castedNotification.OfferItem.C());
                     }
 
                     UpdateDemandOfferItems();
@@ -474,7 +474,7 @@ namespace CastleLife.View
                     BehaviourActor = item,
                     BehaviourTreeEvent = new BoostEvent
                     {
-                        BoostFactor = (offerItem.Definition.Product as BoosterDefinition).BoostFactor,
+                        BoostFactor = (offerItem.Definition.B() as BoosterDefinition).BoostFactor,
                     },
                 });
             }
@@ -490,7 +490,7 @@ namespace CastleLife.View
             {
                 // First throws if no child transform carries the running name. Inactive children
                 // are included in the search, so a figure that was hidden can still be found.
-                var gameObject = ambassadorDisplayObject.RootTransform.gameObject.FindComponentsRecursively<Transform>(true)
+                var gameObject = ambassadorDisplayObject.Transform.gameObject.FindComponentsRecursively<Transform>(true)
                     .First(IsRunningAmbassador).gameObject;
                 if (null != item)
                 {
@@ -648,7 +648,7 @@ namespace CastleLife.View
 
             // Only a hit on the root transform counts. A collider on a child object would not
             // match.
-            if (ambassadorDisplayObject.RootTransform == hitInfo.Transform)
+            if (ambassadorDisplayObject.Transform == hitInfo.Transform)
             {
                 // Creates the view once; after that the call returns early and only visibility
                 // changes.

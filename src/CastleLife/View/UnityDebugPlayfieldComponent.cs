@@ -24,14 +24,14 @@ namespace CastleLife.View
       this.facade = facade;
     }
 
-    internal void ShowCoolDownPreview(PlayfieldItem pItem)
+    internal void SetPlayfield(PlayfieldItem pItem)
     {
       // The pItem argument is not read; the call only requests the highlight material, and zones
       // get drawn once it arrives.
       this.facade.c().A<Material>(AssetGroundHighlight, new LoadCallback<Material>(this.OnGroundMaterialLoaded), true);
     }
 
-    internal void HideZonePreview()
+    internal void FinishEdit()
     {
       foreach (KeyValuePair<PlayfieldZoneDefinition, GameObject> keyValuePair in this.playfieldZoneHighlighted)
         keyValuePair.Value.SetActive(false);
@@ -84,7 +84,7 @@ namespace CastleLife.View
         return;
       this.groundSelectMaterial = enumerator.Current.Value;
       this.ShowZones((IEnumerable<PlayfieldZoneDefinition>) ((ViewProxy) this.facade).c().I().C(), true);
-      // Reactivates every cached zone, including ones HideZonePreview switched off earlier.
+      // Reactivates every cached zone, including ones FinishEdit switched off earlier.
       foreach (KeyValuePair<PlayfieldZoneDefinition, GameObject> keyValuePair in this.playfieldZoneHighlighted)
         keyValuePair.Value.SetActive(true);
     }

@@ -32,7 +32,7 @@ namespace CastleLife.View
     {
         // The playfield is read at registration so edit mode has a playfield before any change
         // notification arrives.
-        this.Playfield = this.GetProxy<PlayfieldProxy>().ActivePlayfield;
+        this.Playfield = this.GetProxy<PlayfieldProxy>().Playfield;
 
         GetView().RegisterMediator(
         this,
@@ -50,7 +50,7 @@ namespace CastleLife.View
         // Type checks are used here instead of comparing notification IDs.
         if (notification is PlayfieldActiveChangedNotification)
         {
-            this.Playfield = this.GetProxy<PlayfieldProxy>().ActivePlayfield;
+            this.Playfield = this.GetProxy<PlayfieldProxy>().Playfield;
             // A change of the active playfield is passed straight to the editor component.
             this.playfieldViewComponent.SetPlayfield(Playfield);
         }
@@ -73,7 +73,7 @@ namespace CastleLife.View
     public override void Initialize(
       )
     {
-
+        base.Initialize();
     }
     private UnityDebugPlayfieldComponent playfieldViewComponent = null;
     

@@ -208,9 +208,9 @@ namespace CastleLife.View {
             if(!(bool)Facade.CoreValueRepository.Get(Setting.GoogleCloudSaveHintDisplayed)) {
                 UnityUISimpleViewComponent.Settings viewComponentSettings = new UnityUISimpleViewComponent.Settings();
                 viewComponentSettings.I18NPlaceholders = new I18nPlaceholders {
-                    { I18N.TutorialDialogFSTitleName, Facade.ItemCollectionProxy.LocalizeText(I18N.FsTitle) },
-                    { I18N.TutorialDialogFSQuestDescriptionName, Facade.ItemCollectionProxy.LocalizeText(I18N.FsText) },
-                    { I18N.TutorialDialogFSEnough, Facade.ItemCollectionProxy.LocalizeText(I18N.FsEnough) }
+                    { I18N.TutorialDialogFSTitleName, Facade.d().GetValue(I18N.FsTitle) },
+                    { I18N.TutorialDialogFSQuestDescriptionName, Facade.d().GetValue(I18N.FsText) },
+                    { I18N.TutorialDialogFSEnough, Facade.d().GetValue(I18N.FsEnough) }
                 };
                 viewComponentSettings.Buttons = new UnityUISimpleViewComponent.Button[] {
                     new UnityUISimpleViewComponent.Button {
@@ -222,7 +222,7 @@ namespace CastleLife.View {
                 GetView().NotifyObservers(new UnityOpenPromptNotification(new UnityUISimpleViewComponent(Facade, UnityPath.TutorialPrompt, viewComponentSettings), null, null));
             } else {
                 // showToast is an Android-only Etcetera call.
-                EtceteraAndroid.showToast(Facade.ItemCollectionProxy.LocalizeText(I18N.CloudSaveStartedHint), false);
+                EtceteraAndroid.showToast(Facade.d().GetValue(I18N.CloudSaveStartedHint), false);
                 GetController().SendNotification(new ProgressSaveCloudNotification());
             }
         }
@@ -298,7 +298,7 @@ namespace CastleLife.View {
         private bool IsAchievement(QuestItem questItem, TaskDefinition taskDefinition) {
             //Pre condition: the QuestAchievement exists, it's not the internal fallback quest
             //               and the active TaskDefinition contains Rewards.
-            return null != questItem && Family.QuestAchievement == questItem.Definition.Family && !string.Equals(UnityQuest.ID.Fallback, questItem.Definition.Assetname) && null != taskDefinition.Rewards && taskDefinition.Rewards.GetByDescriptor(questItem.EntityDescriptor).Any();
+            return null != questItem && Family.QuestAchievement == questItem.Definition.Family && !string.Equals(UnityQuest.ID.Fallback, questItem.Definition.Asset) && null != taskDefinition.Rewards && taskDefinition.Rewards.GetByDescriptor(questItem.EntityDescriptor).Any();
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace CastleLife.View {
 
         private void OnGoogleCloudSaveHintOkButtonPressed(object source, ViewEventArguments viewEventArguments) {
             Facade.CoreValueRepository.Set(Setting.GoogleCloudSaveHintDisplayed, true);
-            EtceteraAndroid.showToast(Facade.ItemCollectionProxy.LocalizeText(I18N.CloudSaveStartedHint), false);
+            EtceteraAndroid.showToast(Facade.d().GetValue(I18N.CloudSaveStartedHint), false);
             GetController().SendNotification(new ProgressSaveCloudNotification());
         }
 

@@ -28,7 +28,7 @@ namespace CastleLife.View {
             this.hudItem = hudItem;
             this.homepageUrl = homepageUrl;
 
-            AssetPath = UnityPath.Hud + ((RootDefinition)this.hudItem.Definition).Assetname;
+            AssetPath = UnityPath.Hud + ((RootDefinition)this.hudItem.Definition).Asset;
         }
 
         protected override void Register() {

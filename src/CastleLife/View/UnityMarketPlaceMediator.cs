@@ -208,7 +208,7 @@ namespace CastleLife.View
                     var levelCapDelta = Math.Max(0, levelLength - startLevelOffer.LevelCap);
                     for(var level = startLevelOffer.StartLevel; level <= startLevelOffer.LevelCap; level++) {
                         // Single throws unless the offer has exactly one charge.
-                        var charge = startLevelOffer.OfferDefinition.Charges.Single();
+                        var charge = startLevelOffer.OfferDefinition.d().Single();
                         var i = (level - startLevelOffer.StartLevel);
                         // Levels above the current prize are never scored, so an offer only gets
                         // entries up to min(LevelCap, prize).
@@ -223,7 +223,7 @@ namespace CastleLife.View
                         offerScore.Count = (ushort)(i+1);
                         if(0 < i) {
                         var max = charge.Amount / 1.4f;
-                        var offerAmount = startLevelOffer.OfferDefinition.Amount;
+                        var offerAmount = startLevelOffer.OfferDefinition.bA;
                         // The first level of an offer keeps a share of 1; each later level i
                         // raises the share by 1.4 to the power i, divided by Count, and the (1 -
                         // level * 0.1) term lowers it as the level rises.
@@ -421,7 +421,7 @@ namespace CastleLife.View
                 );
             }
             foreach(var offerItem in offerItems) {
-                foreach(var prizeStruct in offerItem.Definition.Reward.GetRewardStruct(ViewProxy.ModelProxy)) {
+                foreach(var prizeStruct in offerItem.Definition.Rewards.GetRewardStruct(ViewProxy.ModelProxy)) {
                     if(!rewardCollectionStructs.ContainsKey(prizeStruct.Definition)) {
                         rewardCollectionStructs.Add(prizeStruct.Definition, new RewardDefinition.RewardStruct { Definition = prizeStruct.Definition, TotalAmount = 0 });
                     }
@@ -619,7 +619,7 @@ namespace CastleLife.View
         private bool IsMarketPlaceOffer(OfferDefinition def)
         {
             // Only offers tied to this market place definition count.
-            return def.Family == Family.OfferMarketPlace && def.CommunityLocations.Contains(marketPlaceDefinition);
+            return def.Family == Family.OfferMarketPlace && def.c().Contains(marketPlaceDefinition);
         }
 
         private bool IsMarketPlaceRefreshOffer(OfferDefinition def)

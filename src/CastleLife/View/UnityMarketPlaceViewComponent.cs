@@ -133,7 +133,7 @@ namespace CastleLife.View
             this.DisplayElement.Content.OnLoadComplete += this.OnComponentLoaded;
             this.DisplayElement.Content.Load(this.Facade);
             
-            base.Load();
+            base.OnLoadComplete();
         }
 
         private void OnComponentLoaded(object sender, System.EventArgs args)

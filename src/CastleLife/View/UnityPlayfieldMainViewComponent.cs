@@ -9,6 +9,7 @@ using Common.Utility;
 using Life.Unity.Common.Mvc;
 using Life.Unity.Controller;
 using Life.Unity.Model;
+using Life.Unity.View;
 using Life.Model;
 using Life.Model.Data;
 
@@ -125,7 +126,7 @@ namespace CastleLife.View
 			playfieldItem = item;
 			
 			foreach (var element in windowElements) {
-				element.InputReceived += OnInputReceived;
+				element.AddInputEventListener(OnInputReceived);
 			}
 			
 			Clear();
@@ -175,7 +176,7 @@ namespace CastleLife.View
 			//       tolerance of a point of the checked zone.
 			
 			var maxLengthSquared = Mathf.Pow(1.00001f, 2);
-			var svgCoordinates = PlayfieldDefinition.GetPositionsFromSvg(SvgHelper.ParsePath(playfieldZone.Area));
+			var svgCoordinates = PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(playfieldZone.SvgPathData));
 			var overlappingZoneDefinitions = new List<PlayfieldZoneDefinition>();
 			var placedZones = playfieldItem.BaseDefinition.Zones();
 			
@@ -186,7 +187,7 @@ namespace CastleLife.View
 					continue;
 				}
 				
-				var definedArea = PlayfieldDefinition.GetPositionsFromSvg(SvgHelper.ParsePath(placedZone.Definition.Area));
+				var definedArea = PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(placedZone.Definition.Area));
 				var pointsNearDefinedArea = definedArea.Where(
 					(point) => svgCoordinates.Any(
 						(coordinate) => (coordinate - point).GetLengthSquared() < maxLengthSquared
@@ -216,8 +217,8 @@ namespace CastleLife.View
 						if (playfieldZoneHighlighted.ContainsKey(zoneDefinition)) {
 							playfieldZoneHighlighted[zoneDefinition].SetActive(highlight);
 						} else {
-							var svgCoordinates = PlayfieldDefinition.GetPositionsFromSvg(
-								SvgHelper.ParsePath(zoneDefinition.Area)
+							var svgCoordinates = PlayfieldDefinition.A(
+								SvgHelper.ToSvgPathElements(zoneDefinition.SvgPathData)
 							);
 							var highlightZoneObject =
 								UnityPlayfieldRepresentationFactory.CreateHighlightMesh(
@@ -254,8 +255,8 @@ namespace CastleLife.View
 			UnityWindowElement.InputEventArgs args
 		)
 		{
-			if (UnityInputHandler.EventTarget.World == args.InputState.EventTarget) {
-				var ray = Camera.main.ScreenPointToRay(args.InputState.ScreenPosition);
+			if (UnityInputHandler.EventTarget.World == args.Input.ClickTarget) {
+				var ray = Camera.main.ScreenPointToRay(args.Input.ClickPosition);
 				// Every hit along the ray is tested, in the order Physics.RaycastAll returns them,
 				// which is not sorted by distance. The first hit that belongs to an overlay
 				// selects its zone and consumes the event.
@@ -270,7 +271,7 @@ namespace CastleLife.View
 						if (null != OnZoneSelected) {
 							OnZoneSelected(this, new ZoneSelectedEventArgs(zone));
 						}
-						args.ConsumeEvent();
+						args.Finish();
 						break;
 					}
 				}
@@ -327,7 +328,7 @@ namespace CastleLife.View
 				
 				GameObject playfieldZoneBorderObject = null;
 				try {
-					var svgCoordinates = PlayfieldDefinition.GetPositionsFromSvg(SvgHelper.ParsePath(playfieldZone.Area));
+					var svgCoordinates = PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(playfieldZone.SvgPathData));
 					
 					var playfieldZoneObject =
 						UnityPlayfieldRepresentationFactory.CreateFlatMesh(
@@ -404,7 +405,7 @@ namespace CastleLife.View
 			var definitions = PlayfieldZoneDefinition.Overlays(playfieldItem.BaseDefinition);
 			foreach (var definition in definitions) {
 				var playfieldZoneOverlay = UnityPlayfieldRepresentationFactory.CreateFlatMesh(
-					PlayfieldDefinition.GetPositionsFromSvg(SvgHelper.ParsePath(definition.Area)),
+					PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(definition.SvgPathData)),
 					new Vector3F(0.0f, 0.0f, 0.0f),
 					null,
 					Vector3F.One * 32.0f

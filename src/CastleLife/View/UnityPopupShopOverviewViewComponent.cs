@@ -99,10 +99,10 @@ namespace CastleLife.View
             var overviewProcessor = this.DisplayElement.Collection.GetComponent<DialogueShopOverviewBase>();
 
             // inject
-            overviewProcessor.SetDefinition(this.shopDefinition);
+            overviewProcessor.SetShopDefinition(this.shopDefinition);
             // The root component is used without a null check, so the prefab root must hold a
             // DialogueShopOverviewBase.
-            overviewProcessor.SetOfferCategories(this.categories);
+            overviewProcessor.SetCategories(this.categories);
 
             // load
             this.DisplayElement.Content.OnLoadComplete += this.OnReferenceObserver;

@@ -83,7 +83,7 @@ namespace CastleLife.View
               // The view loads once, after the last invoice offer arrives.
               if(invoiceOfferItems.Count == notifications.Count)
               {
-                this.A(this.Asset);
+                this.LoadAsset(this.Asset);
               }
             },
           });          
@@ -100,7 +100,7 @@ namespace CastleLife.View
       }
       else
       {
-        this.A(this.Asset);
+        this.LoadAsset(this.Asset);
       }
     }
 

@@ -47,7 +47,7 @@ namespace CastleLife.View
 			IList<OfferDefinition> offersConstruct	= this.tileObjectItemComputed.Definition.GetOfferListByFamily(Family.OfferConstruct);
 			// Cast with "as", so a tile object that is not a HarvestBuildingItem gives null and
 			// this call throws.
-			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> producedOffersMap	= (this.tileObjectItemComputed as HarvestBuildingItem).GetOfferListByFamily(Family.OfferProduce);
+			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> producedOffersMap	= (this.tileObjectItemComputed as HarvestBuildingItem).A(Family.OfferProduce);
 			List<OfferDefinition> offersProduce = new List<OfferDefinition>();
 			foreach (KeyValuePair<HarvestBuildingItem, IList<OfferDefinition>> offerRow in producedOffersMap) 
 			{
@@ -108,14 +108,14 @@ namespace CastleLife.View
 				{
 					// Only absent charges need an offer for the missing material; invoices whose
 					// id has no definition are skipped.
-					foreach (ChargeDefinition.ChargeInvoice invoice in oi.Invoices.Where(i => i.IsAbsence()))
+					foreach (ChargeDefinition.ChargeInvoice invoice in oi.Invoices.Where(i => i.Underflow))
 					{
-						if (null != this.Facade.GetDefinitions().GetByKey (invoice.GetId(),null)) 
+						if (null != invoice.FeeDefinition) 
 						{
 							notifications.Add (new OfferCreateSingleNotification ()
 								{
-									Definition=this.Facade.GetDefinitions().GetByKey (invoice.GetId(),null),
-									Count=(ushort)invoice.GetAmount(),
+									Definition=invoice.FeeDefinition,
+									Count=(ushort)invoice.OriginalFeeAmount,
 									Callback=(OfferItem item)=>
 									{	
 										this.invoiceOfferItems.Add(item);

@@ -25,7 +25,7 @@ namespace CastleLife.View
     private readonly Model.Behaviour.UIPopupItemInfoBehaviourBase behaviour;
 
     /// <summary>
-    /// Stays null until a() runs. Until then notifications are dropped, and calls that use tree
+    /// Stays null until OnRegister runs. Until then notifications are dropped, and calls that use tree
     /// directly would throw.
     /// </summary>
     private QueuedTreeExecuter tree;
@@ -65,7 +65,7 @@ namespace CastleLife.View
 
     public override void HandleNotification(IViewNotification notification)
     {
-      // A notification that arrives before a() has built the tree is dropped. It is not queued.
+      // A notification that arrives before OnRegister has built the tree is dropped. It is not queued.
       if (null != this.tree)
       {
         this.tree.ExecTree(new NotificationEvent {Notification = notification});
@@ -78,8 +78,8 @@ namespace CastleLife.View
     {
       // The behaviour is given this mediator before its tree is built, so the tree is created
       // already bound to it.
-      this.behaviour.A(this);
-      this.tree = new QueuedTreeExecuter(new TreeExecuter(this.behaviour.A()), this.OnTick); 
+      this.behaviour.DefaultItemMediator = this;
+      this.tree = new QueuedTreeExecuter(new TreeExecuter(this.behaviour.Behaviour), this.OnTick); 
       base.Loaded();
     }
 
@@ -96,9 +96,9 @@ namespace CastleLife.View
         // The cast gives null if the delegate returns another component type, and the next line
         // then throws.
         var viewComponent = viewComponentDelegate(vv, this, asset, parent) as UnityPopupTileObjectComponentBase;
-        viewComponent.A(new EventHandler<Life.Unity.Model.ViewEventArguments>(OnRequestViewEvent));
+        viewComponent.OnEvent += new EventHandler<Life.Unity.Model.ViewEventArguments>(OnRequestViewEvent);
         viewComponent.OnRequestOffers += new EventHandler<UnityPopupTileObjectComponentBase.RequestOffersEventArgs>(OnRequestCreateOffers);
-        viewComponent.A(placeholders);
+        viewComponent.SetPlaceholders(placeholders);
         // The component is added before Open. Open may request offers at once, and UpdateList and
         // OnUpdateOffer look at the last entry in the list.
         this.viewComponentsComputed.Add(viewComponent);  
@@ -121,7 +121,7 @@ namespace CastleLife.View
           this.viewComponentsComputed.Remove(tovc);
           // Handlers are detached before Close, so a closing component cannot raise events back
           // into this mediator.
-          tovc.a(new EventHandler<Life.Unity.Model.ViewEventArguments>(OnRequestViewEvent));
+          tovc.OnEvent -= new EventHandler<Life.Unity.Model.ViewEventArguments>(OnRequestViewEvent);
           tovc.OnRequestOffers -= new EventHandler<UnityPopupTileObjectComponentBase.RequestOffersEventArgs>(OnRequestCreateOffers);
           tovc.Close();
         }
@@ -134,7 +134,7 @@ namespace CastleLife.View
       {
         var toolbarViewComponent = this.viewComponentsComputed.Last();
         this.viewComponentsComputed.Remove(toolbarViewComponent);
-        toolbarViewComponent.a(new EventHandler<Life.Unity.Model.ViewEventArguments>(OnRequestViewEvent));
+        toolbarViewComponent.OnEvent -= new EventHandler<Life.Unity.Model.ViewEventArguments>(OnRequestViewEvent);
         toolbarViewComponent.OnRequestOffers -= new EventHandler<UnityPopupTileObjectComponentBase.RequestOffersEventArgs>(OnRequestCreateOffers);
         toolbarViewComponent.Close();  
       }
@@ -272,15 +272,15 @@ namespace CastleLife.View
           }
         };
 
-      ((INotifier)behaviour.a().B()).NotifyObservers(
+      ((INotifier)this.GetView()).NotifyObservers(
         new UnityOpenPromptNotification(
           new UnityPromptOfferItemViewComponent(
-            behaviour.a(),
-            behaviour.a().C(),
+            this,
+            this.Facade,
             za.bhw.JL(),
             offerItem,
             onRequestOfferGambleCompletion),
-            behaviour.a(),
+            this,
             null));
     }
 
@@ -331,17 +331,17 @@ namespace CastleLife.View
       placeholders.A(za.bhw.IW(), ((Life.Model.ViewProxy)this.Facade).d().B(za.bhw.fm()));
       placeholders.A(za.bhw.IP(), ((Life.Model.ViewProxy)this.Facade).d().B(za.bhw.fN()));
 
-      ((INotifier)behaviour.a().B())
+      ((INotifier)this.GetView())
         .NotifyObservers(
           new UnityOpenPromptNotification(
               new UnityPromptSimpleViewComponent(
-                behaviour.a(),
-                behaviour.a().C(),
+                this,
+                this.Facade,
                 za.bhw.Iu(),
                 null,
                 placeholders,
                 onRequestOfferDestructCompletion),
-                behaviour.a(),
+                this,
             null)); 
     }
 
@@ -370,18 +370,18 @@ namespace CastleLife.View
     private void OnOfferUpdated(OfferItem offerItem)
     {
       var evt = new ExecuteOfferEvent();
-      evt.A(offerItem);
-      evt.A(new ApplyEvent());
+      evt.OfferItem = offerItem;
+      evt.InnerEvent = new ApplyEvent();
       this.tree.ExecTree(evt);
     }
 
     internal void OnInvokeFastForwardHarvest(OfferItem offerItem)
     {
       var evt = new ExecuteOfferEvent();
-      evt.A(offerItem);
+      evt.OfferItem = offerItem;
       // The boost factor comes from the offer's booster definition. The 'as' cast gives null for
       // any other definition type, and reading By then throws.
-      evt.A(new BoostEvent { BoostFactor = (offerItem.e().B() as BoosterDefinition).By }); 
+      evt.InnerEvent = new BoostEvent { BoostFactor = (offerItem.e().B() as BoosterDefinition).By }; 
       tree.ExecTree(evt);
     }
   }

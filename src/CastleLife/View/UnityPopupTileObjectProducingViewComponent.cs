@@ -104,14 +104,14 @@ namespace CastleLife.View
 				List<OfferCreateSingleNotification> notifications = new List<OfferCreateSingleNotification>();
 				foreach (OfferItem oi in joinedOfferItems)
 				{
-					foreach (ChargeDefinition.ChargeInvoice invoice in oi.Invoices.Where(i => i.IsAbsence()))
+					foreach (ChargeDefinition.ChargeInvoice invoice in oi.Invoices.Where(i => i.Underflow))
 					{
-						if (null != this.Facade.GetDefinitions().GetByKey (invoice.GetId(),null)) 
+						if (null != invoice.FeeDefinition) 
 						{
 							notifications.Add (new OfferCreateSingleNotification ()
 								{
-									Definition=this.Facade.GetDefinitions().GetByKey (invoice.GetId(),null),
-									Count=(ushort)invoice.GetAmount(),
+									Definition=invoice.FeeDefinition,
+									Count=(ushort)invoice.OriginalFeeAmount,
 									Callback=(OfferItem item)=>
 									{	
 										this.invoiceOfferItems.Add(item);

@@ -68,7 +68,7 @@ namespace CastleLife.View
             else if (ProgressSavedNotification.ID == notification.GetID())
             {
                 ProgressSavedNotification progressNotification = notification as ProgressSavedNotification;
-                if (ProgressResult.ErrorStatus.Failure == progressNotification.Result.ErrorStatus)
+                if (ProgressResult.ErrorStatus.Failure == progressNotification.Result.Status)
                 {
                     // A failed save is rethrown here, which ends handling of this notification.
                     throw progressNotification.LastError;
@@ -113,8 +113,8 @@ namespace CastleLife.View
         {
             UnityUISimpleViewComponent.Settings settings = new UnityUISimpleViewComponent.Settings();
             viewComponent = new UnityUISimpleViewComponent(Facade, asset, settings);
-            viewComponent.SetWaitForOpenDelegate(OnOpened);
-            viewComponent.Initialize();
+            viewComponent.OnLoadCompleteEvent += OnOpened;
+            viewComponent.InitializeResources();
         }
 
         public override void OnRemove()
@@ -162,7 +162,7 @@ namespace CastleLife.View
         {
             if (null != viewComponent)
             {
-                viewComponent.UpdateActiveState(state);
+                viewComponent.SetActive(state);
             }
         }
 
@@ -175,33 +175,33 @@ namespace CastleLife.View
             }
 
             this.cloudRecheckIntervalInSeconds = this.cloudRecheckStartIntervalInSeconds;
-            this.nextCloudCheckTick = Facade.Timebase.Ticks + TimeSpan.FromSeconds(this.cloudRecheckIntervalInSeconds).Ticks;
+            this.nextCloudCheckTick = Facade.D().a() + TimeSpan.FromSeconds(this.cloudRecheckIntervalInSeconds).Ticks;
 
             // The update handler calls back every 30 seconds, but _CloudUpdate acts only when
             // nextCloudCheckTick has passed, so later rechecks follow the doubled delay rather
             // than the callback rate.
-            updateHandler.AddUpdateCallback(_CloudUpdate,(float)this.cloudRecheckStartIntervalInSeconds,(float)this.cloudRecheckStartIntervalInSeconds);
+            updateHandler.Register(_CloudUpdate,(float)this.cloudRecheckStartIntervalInSeconds,(float)this.cloudRecheckStartIntervalInSeconds);
 
             return true;
         }
 
         private void CancelRecheckForCloudProgress()
         {
-            updateHandler.RemoveUpdateCallback(_CloudUpdate);
+            updateHandler.Unregister(_CloudUpdate);
         }
 
         private void _CloudUpdate(float dummyUseless)
         {
             // No recheck before the view has started; the next due time is kept, so the check runs
             // on the first callback after start.
-            if (!this.started || (this.nextCloudCheckTick > this.Facade.Timebase.Ticks))
+            if (!this.started || (this.nextCloudCheckTick > this.Facade.D().a()))
             {
                 return;
             }
 
             // Doubles the delay before the next recheck, e.g. 30 s becomes 60 s.
             this.cloudRecheckIntervalInSeconds *= 2.0;
-            this.nextCloudCheckTick = Facade.Timebase.Ticks + TimeSpan.FromSeconds(this.cloudRecheckIntervalInSeconds).Ticks;
+            this.nextCloudCheckTick = Facade.D().a() + TimeSpan.FromSeconds(this.cloudRecheckIntervalInSeconds).Ticks;
 
             GetController().SendNotification(new ProgressRecheckCloudNotification());
         }
@@ -211,7 +211,7 @@ namespace CastleLife.View
             // Reapplies the status that arrived before the view was opened.
             HandleStatusChange(status);
 
-            _RequestOpenPrompt();
+            _RequestRecheckForCloudProgress();
         }
 
         private void OpenPromptForSaveOnClose(object sender, ViewEventArguments eventArguments)

@@ -32,7 +32,7 @@ namespace CastleLife.View
         /// </summary>
         /// <param name="sender">An instance of component in view.</param>
         /// <param name="args">The view event arguments.</param>
-        protected override void OnEvent(object sender, ViewEventArguments args)
+        protected override void OnActivationChanged(object sender, ViewEventArguments args)
         {
             // Throws if the sender was not registered as a view component of this mediator.
             var currentData = this.viewComponents[sender as UnityUIViewComponentBase];
@@ -254,7 +254,7 @@ namespace CastleLife.View
             }
 
             // Reached by every path except the market Open return above.
-            this.OnClose(sender as UnityUIViewComponentBase);
+            this.ClosePromptComponent(sender as UnityUIViewComponentBase);
         }
     }
 }

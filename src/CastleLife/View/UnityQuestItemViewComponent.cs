@@ -60,7 +60,7 @@ namespace CastleLife.View
                 Dictionary<TaskDefinition, OfferItem> taskOfferItems = new Dictionary<TaskDefinition, OfferItem>();
 
                 // setup task offers display
-                foreach (TaskDefinition taskDefinition in this.item.GetEntityDefinition().GetTaskDefinitions())
+                foreach (TaskDefinition taskDefinition in this.item.Definition.QuestObserveTasks)
                 {
                     // Only the first offer child of the quest-task family is used per task.
                     OfferDefinition offerDefinition =

@@ -201,7 +201,7 @@ namespace CastleLife.View
 							// rewarded categories; non-resource rewards never get the bonus.
 							var rewardDefinitions = new List<RewardDefinition>(
 								from reward
-								in questItem.Definition.Rewards.Join(
+								in questItem.Definition.SuccessRewards.Join(
 									ViewProxy.Definition.RewardTypes)
 								where
 									null != (reward.Asset as ResourceDefinition) &&

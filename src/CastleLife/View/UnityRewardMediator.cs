@@ -115,7 +115,7 @@ namespace CastleLife.View
 				return false;
 
 			if (googlePlayGamesAchievementsMapping.ContainsKey(
-				questItem.Definition.InstanceDefinitionId))
+				questItem.Definition.Id))
 			{
 				return true;
 			}
@@ -152,12 +152,12 @@ namespace CastleLife.View
 			}
 
 			if (googlePlayGamesAchievementsMapping.ContainsKey(
-				questItem.Definition.InstanceDefinitionId) &&
+				questItem.Definition.Id) &&
 				googlePlayGamesService.IsAuthenticated())
 			{
 				var achievementId =
 					googlePlayGamesAchievementsMapping[
-						questItem.Definition.InstanceDefinitionId];
+						questItem.Definition.Id];
 
 				googlePlayGamesService.UnlockAchievement(
 					achievementId,

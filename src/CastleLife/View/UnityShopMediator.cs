@@ -384,11 +384,11 @@ namespace CastleLife.View
 
             // Offers with a positive quantity get a confirmation prompt first. A quantity of zero
             // or less buys at once.
-            if (0 < offerItem.QuantityToBuy())
+            if (0 < offerItem.C())
             {
                 var argsContent = new I18nPlaceholders();
                 argsContent.Add(za.bhw.gF(), this.Facade.I18n.Get(offerItem.Item().EntityDefinition().id));
-                argsContent.Add(za.bhw.JJ(), offerItem.QuantityToBuy());
+                argsContent.Add(za.bhw.JJ(), offerItem.C());
 
                 var promptContent = new I18nPlaceholders();
                 promptContent.Add(za.bhw.IN(), this.Facade.I18n.Get(za.bhw.Jj(), argsContent));

@@ -49,9 +49,9 @@ namespace CastleLife.View
             if (e.GetID() == UnityTileObjectEditEnableNotification.ID)
             {
                 // Enabling twice has no effect; the started state guards the hiding of the HUD.
-                if (!tileObjectsEditComponent.started())
+                if (!tileObjectsEditComponent.IsActive)
                 {
-                    tileObjectsEditComponent.start(true);
+                    tileObjectsEditComponent.Status(true);
 
                     // While editing, the offer box and all HUD button groups are hidden; disabling
                     // restores them in the same order.
@@ -63,9 +63,9 @@ namespace CastleLife.View
             }
             else if (e.GetID() == UnityTileObjectEditDisableNotification.ID)
             {
-                if (tileObjectsEditComponent.started())
+                if (tileObjectsEditComponent.IsActive)
                 {
-                    tileObjectsEditComponent.start(false);
+                    tileObjectsEditComponent.Status(false);
 
                     this.view().unity().ScreenLockOfferBox(ApiKeys.ITEM_HEADLINE).setActive(true);
                     this.view().uiManager().setUiFunctionButtonsVisibility(true);
@@ -77,12 +77,12 @@ namespace CastleLife.View
             {
                 UnityTileObjectEditSetItemNotification n = e as UnityTileObjectEditSetItemNotification;
 
-                tileObjectsEditComponent.shake(n.Item, n.Options);
+                tileObjectsEditComponent.Configure(n.Item, n.Options);
             }
             else if (e.GetID() == UnityTileObjectEditItemFinishedNotification.ID)
             {
                 // Null item and options stop the highlighted object and clear the edit target.
-                tileObjectsEditComponent.shake(null, null);
+                tileObjectsEditComponent.Configure(null, null);
             }
         }
 
@@ -101,14 +101,14 @@ namespace CastleLife.View
         /// Raises a place event for the watched object at the tile and rotation on the selected
         /// playfield.
         /// </summary>
-        internal void place(ViewPlayfieldTile tile, byte rotation)
+        internal void Finish(ViewPlayfieldTile tile, byte rotation)
         {
             this.GetView().NotifyObservers(new UnityTileObjectFireEventNotification()
             {
-                Item = tileObjectsEditComponent.WatchedTileObject,
+                Item = tileObjectsEditComponent.TileObjectItem,
                 BehaviourTreeEvent = new TileObjectPlaceEvent()
                 {
-                    PlayfieldItem = this.GetProxy<PlayfieldProxy>().selected(),
+                    PlayfieldItem = this.GetProxy<PlayfieldProxy>().Playfield,
                     PositionTileX = tile.X,
                     PositionTileZ = tile.Z,
                     Rotation = rotation
@@ -119,11 +119,11 @@ namespace CastleLife.View
         /// <summary>
         /// Opens the destruct option for the watched object.
         /// </summary>
-        internal void destruct()
+        internal void FinishDestruct()
         {
             this.GetView().NotifyObservers(new UnityTileObjectOptionOpenNotification()
             {
-                Item = tileObjectsEditComponent.WatchedTileObject,
+                Item = tileObjectsEditComponent.TileObjectItem,
                 Action = ViewEventAction.Destruct
             });
         }
@@ -131,11 +131,11 @@ namespace CastleLife.View
         /// <summary>
         /// Opens the move-to-inventory option for the watched object.
         /// </summary>
-        internal void inventory()
+        internal void FinishInventory()
         {
             this.GetView().NotifyObservers(new UnityTileObjectOptionOpenNotification()
             {
-                Item = tileObjectsEditComponent.WatchedTileObject,
+                Item = tileObjectsEditComponent.TileObjectItem,
                 Action = ViewEventAction.Inventory
             });
         }
@@ -143,11 +143,11 @@ namespace CastleLife.View
         /// <summary>
         /// Sends a cancel event so the watched object's behaviour tree leaves edit placement.
         /// </summary>
-        internal void cancel()
+        internal void FinishCancel()
         {
             this.GetView().NotifyObservers(new UnityTileObjectFireEventNotification()
             {
-                Item = tileObjectsEditComponent.WatchedTileObject,
+                Item = tileObjectsEditComponent.TileObjectItem,
                 BehaviourTreeEvent = new CancelEvent()
             });
         }

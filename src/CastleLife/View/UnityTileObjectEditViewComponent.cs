@@ -206,16 +206,16 @@ namespace CastleLife.View
 			LifeViewMonoBehaviour.TileObjectDisplayObjectBase tileObjectView = targetView as LifeViewMonoBehaviour.TileObjectDisplayObjectBase;
 			
 			dragData.CurrentPosition = tileObjectView.transform.position;
-			dragData.CurrentRotation = tileObjectItem.RotationFactor;
-			dragData.CurrentTile = UnityConversionHelper.CommonToTile(new Vector3F(tileObjectItem.TileX, 0f, tileObjectItem.TileZ));
+			dragData.CurrentRotation = tileObjectItem.Rotation;
+			dragData.CurrentTile = UnityConversionHelper.CommonToTile(new Vector3F(tileObjectItem.PositionTileX, 0f, tileObjectItem.PositionTileZ));
 			dragData.Representation = targetView;
 			// Reading Renderer.material gives this renderer its own material instance. It is kept
 			// so Reset can put back the original look and scene.
-			dragData.Material = targetView.CachedGameObject.GetComponent<Renderer>().material;
-			dragData.Representation.CachedGameObject.GetComponent<Renderer>().material = tileObjectMaterial;
+			dragData.Material = targetView.Transform.gameObject.GetComponent<Renderer>().material;
+			dragData.Representation.Transform.gameObject.GetComponent<Renderer>().material = tileObjectMaterial;
 			// Copies the object's texture onto the edit material instance, so the highlighted
 			// object keeps its look while using the edit shader.
-			dragData.Representation.CachedGameObject.GetComponent<Renderer>().material.mainTexture = dragData.Material.mainTexture;
+			dragData.Representation.Transform.gameObject.GetComponent<Renderer>().material.mainTexture = dragData.Material.mainTexture;
 			dragData.InitialScene = targetView.CurrentScene;
 			dragData.Representation.SetScene(highlightScene);
 			SetOperationStatus(tileObjectItem, dragData);
@@ -256,7 +256,7 @@ namespace CastleLife.View
 				case ViewEventAction.Apply:
 					{
 						// only finish operation if definition reports success
-						bool isSuccess = tileObjectItem.IsExtendedFootprintWithCollisionDetectionValid(parentMediator.Proxies.GetProxy<PlayfieldProxy>().Item, dragData.CurrentTile.X, dragData.CurrentTile.Z);
+						bool isSuccess = tileObjectItem.b(parentMediator.Proxies.GetProxy<PlayfieldProxy>().Item, dragData.CurrentTile.X, dragData.CurrentTile.Z);
 						
 						// IsUsed is cleared on every Configure. Apply takes effect only while it
 						// is false and the check succeeded; otherwise the click does nothing.
@@ -359,7 +359,7 @@ namespace CastleLife.View
 					// While not dragging, the free-floating drag position is snapped back to the
 					// placed tile, so the next drag starts from where the object is shown rather
 					// than from a stale offset.
-					var backwardTransformedPosition = transformComponent.Transform(dragData.Representation.PlayfieldPosition);
+					var backwardTransformedPosition = transformComponent.Transform(dragData.Representation.Position);
 					dragData.CurrentPosition = UnityConversionHelper.CommonToUnity(backwardTransformedPosition);
 				}
 				}
@@ -436,17 +436,17 @@ namespace CastleLife.View
 			// attach green and red tiles for all positions
 			int currentAvailableTileIndex = 0;
 			int currentUnavailableTileIndex = 0;
-			for (long tileZ = status.CurrentTile.Z; tileZ < status.CurrentTile.Z + (long)itemToManipulate.TileObjectDefinition.TileFootprintZ; tileZ++)
+			for (long tileZ = status.CurrentTile.Z; tileZ < status.CurrentTile.Z + (long)itemToManipulate.TileObjectDefinition.TileLength; tileZ++)
 			{
 				// The footprint extends toward lower X from the anchor tile and toward higher Z.
 				// For a 3x2 footprint anchored at (10,5) this marks X 8..10 and Z 5..6, six
 				// markers. Max(0, ...) keeps a zero X footprint to the anchor column alone.
-				for (long tileX = (status.CurrentTile.X - System.Math.Max(0, (int)itemToManipulate.TileObjectDefinition.TileFootprintX - 1)); tileX <= status.CurrentTile.X; tileX++)
+				for (long tileX = (status.CurrentTile.X - System.Math.Max(0, (int)itemToManipulate.TileObjectDefinition.TileWidth - 1)); tileX <= status.CurrentTile.X; tileX++)
 				{
 					// Uses the same extent rule for the other items (X from TileX - footprintX + 1
 					// up to TileX, Z from TileZ up to TileZ + footprintZ - 1), so a cell is red
 					// exactly when it lies inside an overlaid footprint.
-					bool isPositionAvailable = !toBeOverlayedItems.Any(entry => ((tileX > entry.TileX - entry.TileObjectDefinition.TileFootprintX) && tileX <= entry.TileX) && (tileZ >= entry.TileZ && tileZ < entry.TileZ + entry.TileObjectDefinition.TileFootprintZ));
+					bool isPositionAvailable = !toBeOverlayedItems.Any(entry => ((tileX > entry.PositionTileX - entry.TileObjectDefinition.TileWidth) && tileX <= entry.PositionTileX) && (tileZ >= entry.PositionTileZ && tileZ < entry.PositionTileZ + entry.TileObjectDefinition.TileLength));
 					// set the position here
 					var newPosition = UnityConversionHelper.CommonToUnity(UnityConfig.IsometricTransform.Transform(new Vector3F(tileX, 0, tileZ)));
 					// position the tiles
@@ -542,9 +542,9 @@ namespace CastleLife.View
 				if (dragData.Representation.IsGroundLevel())
 				{
 					// calculate the desired position - the top of the item, lowered by half of its mesh height
-					var anchor = dragData.Representation.CachedGameObject.GetComponent<Renderer>().bounds.center;
-					anchor.y += dragData.Representation.CachedGameObject.GetComponent<Renderer>().bounds.size.y;
-					anchor.y -= dragData.Representation.CachedGameObject.GetComponent<MeshFilter>().mesh.bounds.size.y * 0.5f;
+					var anchor = dragData.Representation.Transform.gameObject.GetComponent<Renderer>().bounds.center;
+					anchor.y += dragData.Representation.Transform.gameObject.GetComponent<Renderer>().bounds.size.y;
+					anchor.y -= dragData.Representation.Transform.gameObject.GetComponent<MeshFilter>().mesh.bounds.size.y * 0.5f;
 					var vector = Facade.Config().Camera.WorldToScreenPoint(anchor);
 					// Converts from a screen position measured from the bottom-left corner to one
 					// measured from the centre, then scales by orthographic size to get UI local
@@ -581,8 +581,8 @@ namespace CastleLife.View
 				// This is the per-renderer instance made while setting up the edit display. It is
 				// destroyed after the original material is restored, so edit materials do not pile
 				// up across edit sessions.
-				Material currentMaterial = dragData.Representation.CachedGameObject.GetComponent<Renderer>().material;
-				dragData.Representation.CachedGameObject.GetComponent<Renderer>().material = dragData.Material;
+				Material currentMaterial = dragData.Representation.Transform.gameObject.GetComponent<Renderer>().material;
+				dragData.Representation.Transform.gameObject.GetComponent<Renderer>().material = dragData.Material;
 				dragData.Representation.SetScene(dragData.InitialScene);
 				// Clearing the representation makes input handling and GUI positioning no-ops
 				// until Configure sets up a new item.
@@ -651,7 +651,7 @@ namespace CastleLife.View
 		{
 			var playfield = parentMediator.Proxies.GetProxy<PlayfieldProxy>().Item;
 			var playfieldTransform = UnityConfig.IsometricTransform;
-			var tilePosition = UnityConversionHelper.CommonToTile(dragData.Representation.PlayfieldPosition);
+			var tilePosition = UnityConversionHelper.CommonToTile(dragData.Representation.Position);
 			var tilePositionInFloat = playfieldTransform.BackwardTransform(UnityConversionHelper.UnityToCommon(dragData.CurrentPosition));
 			var tileCoordinatesInFloat = UnityConversionHelper.FloatToTile(tilePositionInFloat.X, 0, tilePositionInFloat.Z);
 			if (this.TileObjectItem.IsFootprintWithCollisionDetectionValid(playfield, tilePosition.X, tileCoordinatesInFloat.Z))

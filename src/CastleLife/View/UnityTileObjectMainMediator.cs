@@ -85,7 +85,7 @@ namespace CastleLife.View
             // If ParentOwner is not a RootItem, ParentItem becomes null.
             this.GetView().NotifyObservers(new IngameEffectOneShotItemNotification() { Asset = this.assetEffectAutoRepair, ParentItem = castedNotif.ParentOwner as RootItem, Alignment = IngameIconAlignment.CenteredBottom });
           }
-          else if (castedNotif.OfferItem.Definition.RootItem is WidgetDefinition && castedNotif.OfferItem.Definition.RootItem.IdentificationName.StartsWith(za.bhw.iI())) // "bird_"
+          else if (castedNotif.OfferItem.Definition.B() is WidgetDefinition && castedNotif.OfferItem.Definition.B().IdentificationName.StartsWith(za.bhw.iI())) // "bird_"
           {
             this.GetView().NotifyObservers(new IngameEffectOneShotItemNotification() { Asset = this.assetEffectBoughtBird, ParentItem = castedNotif.ParentOwner as RootItem, Alignment = IngameIconAlignment.CenteredBottom });
           }
@@ -96,7 +96,7 @@ namespace CastleLife.View
           // content. The first change after access comes back is compared against that stale list.
           if (this.useAccessTileObject)
           {
-            var focusList = GetProxy<PlayfieldProxy>().GetFocusList<TileObjectItem>();
+            var focusList = GetProxy<PlayfieldProxy>().D<TileObjectItem>();
 
             // unfocus old ones
             foreach (TileObjectItem item in currentFocusList.Where(x => !focusList.Contains(x)))

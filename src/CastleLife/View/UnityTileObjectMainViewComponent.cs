@@ -96,7 +96,7 @@ namespace CastleLife.View
 			if (this.facade.WorldFacade().OwnsDisplay(item))
 			{
 				Life.Unity.Model.IDisplayObject display = this.facade.WorldFacade().GetDisplay(item);
-				display.Position = new Common.Math.Vector3F(item.PositionX, 0.0f, item.PositionZ);
+				display.Position = new Common.Math.Vector3F(item.PositionTileX, 0.0f, item.PositionTileZ);
 				display.Rotation = LifeViewMonoBehaviour.TileObjectDisplayObjectBase.DegreeToDirection(item.Rotation);
 			}
 		}
@@ -129,7 +129,7 @@ namespace CastleLife.View
 		
 		void ItemChangeRepresentation(Life.Model.TileObjectItem item, Life.Unity.Model.IDisplayObject display)
 		{
-			display.ParentScene = this.scene;
+			display.SetScene(this.scene);
 			this.facade.WorldFacade().AddDisplay(item, display);
 		}
 		
@@ -145,7 +145,7 @@ namespace CastleLife.View
 				Life.Unity.Model.IDisplayObject display = this.facade.WorldFacade().RemoveDisplay(item);
 				if (remove)
 				{
-					display.Release();
+					display.Destroy();
 				}
 			}
 		}
@@ -207,7 +207,7 @@ namespace CastleLife.View
 			{
 				UnityEngine.Ray ray = this.facade.UnityView().UnityScene().ScreenPointToRay(eventArgs.InputInfo().WorldPosition);
 				System.Collections.Generic.IEnumerable<Life.Unity.Common.Collision.UnityRaycastHit> result = Life.Unity.Common.Collision.UnityCollision.RaycastAll(ray, this.facade.UnityView().UnityScene().Collider());
-				Life.Model.PlayfieldItem playfield = this.mediator.GetProxy<Life.Model.PlayfieldProxy>().GetPlayfield();
+				Life.Model.PlayfieldItem playfield = this.mediator.GetProxy<Life.Model.PlayfieldProxy>().Playfield;
 				foreach (Life.Unity.Common.Collision.UnityRaycastHit hit in result)
 				{
 					// A hit collider may sit on a child object, so the parent transform is

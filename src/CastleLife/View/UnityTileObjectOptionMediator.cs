@@ -54,7 +54,7 @@ namespace CastleLife.View
 			// definition. Without a match nothing opens. SingleOrDefault throws on more than one
 			// match.
 			Life.Model.OfferDefinition offer = Common.Linq.Enumerable.SingleOrDefault<Life.Model.OfferDefinition>(item.Definition.Definitions.Offers(), ((Life.Model.OfferDefinition def) => 
-      def.Family == Life.Model.Family.OfferDestruct && def.ConstructionSitesRequired.Contains(item.Definition)
+      def.Family == Life.Model.Family.OfferDestruct && def.c().Contains(item.Definition)
     ));
 			if ((null != offer))
 			{

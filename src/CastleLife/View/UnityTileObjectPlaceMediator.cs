@@ -62,13 +62,13 @@ namespace CastleLife.View
 			// The view component is created on each activation. OnRemove only unsubscribes, so a
 			// repeated OnRegister without OnRemove leaves the old handler attached.
 			this.viewComponent = new Life.Unity.View.UnityTileObjectOfferViewComponent(this);
-			this.viewComponent.RepresentationLoaded += this.PlaceRepresentationLoaded;
+			this.viewComponent.OnRepresentationLoaded += this.PlaceRepresentationLoaded;
 			this.RegisterNotificationInterests();
 		}
 		
 		public override void OnRemove()
 		{
-			this.viewComponent.RepresentationLoaded -= this.PlaceRepresentationLoaded;
+			this.viewComponent.OnRepresentationLoaded -= this.PlaceRepresentationLoaded;
 		}
 		
 		void Add(Life.Model.TileObjectItem item)
@@ -77,8 +77,8 @@ namespace CastleLife.View
 			// are matched against it.
 			this.item = item;
 			this.Facade.WindowFacade().ToggleWindowElement(this.windowElement, this.parentWindowElement);
-			this.viewComponent.SetBuildMode(true);
-			this.viewComponent.ChangeRepresentation(item, true);
+			this.viewComponent.SetActiveInternal(true);
+			this.viewComponent.SetTileObjectItem(item, true);
 		}
 		
 		void Apply(Life.Model.TileObjectItem item, Life.Unity.Model.TileObjectPlaceEvent eventData)
@@ -101,8 +101,8 @@ namespace CastleLife.View
       );
 			// The preview is dropped with false, unlike Cancel, so the display is not released
 			// after the item has been placed.
-			this.viewComponent.ChangeRepresentation(null, false);
-			this.viewComponent.SetBuildMode(false);
+			this.viewComponent.SetTileObjectItem(null, false);
+			this.viewComponent.SetActiveInternal(false);
 			this.Facade.WindowFacade().CloseWindowElement(this.windowElement);
 		}
 		
@@ -119,8 +119,8 @@ namespace CastleLife.View
 				// cancel before loading completes does nothing here.
 				this.Facade.WorldFacade().RemoveDisplay(item);
 			}
-			this.viewComponent.ChangeRepresentation(null, true);
-			this.viewComponent.SetBuildMode(false);
+			this.viewComponent.SetTileObjectItem(null, true);
+			this.viewComponent.SetActiveInternal(false);
 			this.Facade.WindowFacade().CloseWindowElement(this.windowElement);
 		}
 		

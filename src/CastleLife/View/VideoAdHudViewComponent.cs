@@ -36,7 +36,7 @@ namespace CastleLife.View
         public VideoAdHudViewComponent(Life.Unity.Model.UnityViewProxy facade, string viewAssetPath)
             : base(facade)
         {
-            this.Initialize(viewAssetPath);
+            this.LoadAsset(viewAssetPath);
         }
 
         #endregion
@@ -53,7 +53,7 @@ namespace CastleLife.View
 
             if (isLoaded)
             {
-                AssetComponent.IsShowingViewOnCreation = true;
+                SetActive(true);
             }
         }
 
@@ -66,7 +66,7 @@ namespace CastleLife.View
 
             if (isLoaded)
             {
-                AssetComponent.IsShowingViewOnCreation = false;
+                SetActive(false);
             }
         }
 
@@ -76,11 +76,7 @@ namespace CastleLife.View
         protected override void OnLoadComplete()
         {
             // The view starts hidden until an open request arrives and the asset has loaded.
-            AssetComponent.IsShowingViewOnCreation = false;
-            AssetComponent.SettingLifecycle = true;
-
-            AssetComponent.GetAssetSetup().OnLoadComplete += HandleAssetSetup;
-            AssetComponent.GetAssetSetup().SetFacadeObject(Facade);
+            HandleAssetSetup(this, EventArgs.Empty);
 
             base.OnLoadComplete();
         }
@@ -90,11 +86,9 @@ namespace CastleLife.View
 
         private void HandleAssetSetup(object sender, EventArgs e)
         {
-            // Load completion is handled once; the handler removes itself and applies whichever
-            // Open or Close came last.
-            AssetComponent.GetAssetSetup().OnLoadComplete -= HandleAssetSetup;
+            // Applies whichever Open or Close came last.
             isLoaded = true;
-            AssetComponent.IsShowingViewOnCreation = isOpen;
+            SetActive(isOpen);
         }
 
         #endregion

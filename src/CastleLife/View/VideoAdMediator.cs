@@ -111,7 +111,7 @@ namespace CastleLife.View
         public override void Initialize()
         {
             this.hudViewComponent = new VideoAdHudViewComponent(this.Facade,this.hudAsset);
-            this.hudViewComponent.Event += this.HandleViewEvent;
+            this.hudViewComponent.OnEvent += this.HandleViewEvent;
 
             base.Initialize();
         }
@@ -129,14 +129,13 @@ namespace CastleLife.View
 
             if (null != plugin)
             {
-                plugin.Unregister();
-                plugin.RemoveOnInit(OnInit);
-                plugin.RemoveOnInitErr(OnInitErr);
-                plugin.RemoveOnShow(OnShow);
-                plugin.RemoveOnClose(OnClose);
-                plugin.RemoveOnClick(OnClick);
-                plugin.RemoveOnAdErr(OnAdErr);
-                plugin.RemoveOnReward(OnReward);
+                plugin.OnAdvertisingSetupFinished -= OnInit;
+                plugin.OnAdvertisingSetupFailed -= OnInitErr;
+                plugin.OnAdvertisingWillShow -= OnShow;
+                plugin.OnAdvertisingDidHide -= OnClose;
+                plugin.OnAdvertisingClicked -= OnClick;
+                plugin.OnAdvertisingFailedToLoad -= OnAdErr;
+                plugin.OnAdvertisingNotAvailable -= OnReward;
 
                 // The view job is disposed here only when a plugin exists, because both are
                 // created together in OpenView.
@@ -170,7 +169,7 @@ namespace CastleLife.View
                         // A video is requested only from AVAILABLE, so repeated taps while one is
                         // fetching or playing are ignored.
                         this.state.State = VideoAdState.StateId.PREFETCHING;
-                        this.viewJob.Pop();
+                        this.viewJob.Play();
                     }
                     break;
                 }
@@ -247,23 +246,23 @@ namespace CastleLife.View
         private void OnClose()
         {
             this.LogState(Res.jF
-                    + this.viewJob.State + Res.bkq + this.viewJob.PlayedMilliseconds);
+                    + this.viewJob.State + Res.bkq + this.viewJob.PlayerProgress);
 
             if (this.viewJob.State == VideoAdViewJob.StateId.PLAYING)
             {
-                // A close with no played time does not count as a view. The played milliseconds
-                // add up in the int RewardProgress.
-                if (0 < this.viewJob.PlayedMilliseconds)
+                // A close with no played progress does not count as a view. The played percentage
+                // adds up in the int RewardProgress.
+                if (0 < this.viewJob.PlayerProgress)
                 {
                     ++this.state.ViewsOverall;
                     ++this.state.ViewsSession;
-                    this.state.RewardProgress += this.viewJob.PlayedMilliseconds;
+                    this.state.RewardProgress += this.viewJob.PlayerProgress;
                 }
 
                 // Counters are saved right after they change, so a restart keeps them.
                 this.ResetState(this.state);
 
-                this.viewJob.Stop();
+                this.viewJob.Restart();
 
                 // The job restarts unless the session limit is reached and the lockout has already
                 // passed.
@@ -293,7 +292,7 @@ namespace CastleLife.View
                 return;
             }
 
-            this.viewJob.Stop();
+            this.viewJob.Restart();
 
             this.UpdateState();
 
@@ -320,7 +319,7 @@ namespace CastleLife.View
                 return;
             }
 
-            this.viewJob.Stop();
+            this.viewJob.Restart();
 
             this.UpdateState();
 
@@ -392,13 +391,13 @@ namespace CastleLife.View
                 if (null == this.plugin)
                 {
                     this.plugin = new UnityAdvertisementGan(this.publisherId);
-                    this.plugin.OnInit(this.OnInit);
-                    this.plugin.OnInitErr(this.OnInitErr);
-                    this.plugin.OnShow(this.OnShow);
-                    this.plugin.OnClick(this.OnClick);
-                    this.plugin.OnClose(this.OnClose);
-                    this.plugin.OnAdErr(this.OnAdErr);
-                    this.plugin.OnReward(this.OnReward);
+                    this.plugin.OnAdvertisingSetupFinished += this.OnInit;
+                    this.plugin.OnAdvertisingSetupFailed += this.OnInitErr;
+                    this.plugin.OnAdvertisingWillShow += this.OnShow;
+                    this.plugin.OnAdvertisingClicked += this.OnClick;
+                    this.plugin.OnAdvertisingDidHide += this.OnClose;
+                    this.plugin.OnAdvertisingFailedToLoad += this.OnAdErr;
+                    this.plugin.OnAdvertisingNotAvailable += this.OnReward;
                 }
 
                 // A new view job is built every time the state is INITIALIZING, even when the
@@ -409,16 +408,16 @@ namespace CastleLife.View
             if (null == this.viewComponent)
             {
                 this.viewComponent = new VideoAdViewComponent(this.Facade, this.asset, this.settings,this.state);
-                this.viewComponent.Event += this.HandleViewEvent;
+                this.viewComponent.OnEvent += this.HandleViewEvent;
             }
 
             // The update callback runs only while the view is open; ResetView unregisters it.
             this.updateHandlerCallbackHelper.Register();
 
             if (null != this.plugin
-                    && !this.plugin.IsInitialized())
+                    && !this.plugin.IsSetup)
             {
-                this.plugin.Initialize();
+                this.plugin.Setup();
             }
         }
 
@@ -435,7 +434,7 @@ namespace CastleLife.View
 
             if (null != this.viewJob)
             {
-                this.viewJob.Stop();
+                this.viewJob.Restart();
             }
         }
 
@@ -457,7 +456,7 @@ namespace CastleLife.View
             }
 
             if (null != this.plugin
-                    && this.plugin.IsInitialized())
+                    && this.plugin.IsSetup)
             {
                 this.state.State = VideoAdState.StateId.AVAILABLE;
             }
@@ -494,7 +493,7 @@ namespace CastleLife.View
             return !IsExceededReward()
                     && CheckIfIntelockCompleted()
                     && this.viewJob.State != VideoAdViewJob.StateId.PLAYING
-                    && this.plugin.IsInitialized();
+                    && this.plugin.IsSetup;
         }
 
         private bool IsExceededReward()

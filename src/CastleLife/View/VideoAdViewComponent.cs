@@ -38,8 +38,8 @@ namespace CastleLife.View
             this.settings = settings;
             // Registered before Setup so no state change is lost, but StateChanged ignores changes
             // until the dialogue reference exists.
-            this.state.RegisterChanged(StateChanged);
-            this.Setup(uiName);
+            this.state.StateChanged += StateChanged;
+            this.LoadAsset(uiName);
         }
 
         #endregion
@@ -53,7 +53,7 @@ namespace CastleLife.View
         {
             // Without this the state keeps a reference to this component and calls StateChanged
             // after the dialog is gone.
-            this.state.UnregisterChanged(StateChanged);
+            this.state.StateChanged -= StateChanged;
 
             base.Dispose();
         }
@@ -73,9 +73,9 @@ namespace CastleLife.View
             if (null == this.dialogue)
                 return;
 
-            // The window is picked from this.state.Id, not from the id passed in, so both give the
+            // The window is picked from this.state.State, not from the id passed in, so both give the
             // same result only while they refer to the same state object.
-            this.ActivateWindow(state.Id);
+            this.ActivateWindow(state.State);
         }
 
         #endregion
@@ -106,8 +106,8 @@ namespace CastleLife.View
             }
 
             // this comparison is needed to interrupt the endless loop in the dialogue window show dismiss behaviour
-            if (this.dialogue.ActiveWindow != this.windowByState[this.state.Id])
-                this.dialogue.ActiveWindow = this.windowByState[this.state.Id];
+            if (this.dialogue.ActiveWindow != this.windowByState[this.state.State])
+                this.dialogue.ShowWindow(this.windowByState[this.state.State]);
         }
         #endregion
 
@@ -117,46 +117,33 @@ namespace CastleLife.View
         ///<summary>
         ///<para>inplement here the special setup additions for your component after callinng the super class</para>
         ///</summary>
-        protected override void Setup()
+        protected override void OnLoadComplete()
         {
             // do not show the dialog until we completed the setup of the data
-            UnityUIHandlerStorage.Active = false;
-            // Set together with Active = false so the dialog stays hidden until SetupWindow turns
-            // it on after loading.
-            UnityUIHandlerStorage.DisableActiveContextCheck = true;
+            this.SetActive(false);
 
             //  Setup the active tabs 
-            this.dialogue = UnityUIHandlerStorage.Current as GameView;
+            this.dialogue = this.DisplayElement.GetComponentInWindowGameObject<GameView>(false) as GameView;
 
             // we only need the number of counter items for the display since the reward is nevery changing
-            this.dialogue.DialogueController.RegisterData(bhw.Mn(), this.I18nPlaceholder(StateText));
+            this.dialogue.I18nPlaceholders.Set(bhw.Mn(), this.ToI18nPlaceholder(StateText));
             // Each placeholder is resolved through a callback, so the text reflects the state and
             // settings at the time it is drawn, not at registration.
-            this.dialogue.DialogueController.RegisterData(bhw.XY(), this.I18nPlaceholder(RewardText));
-            this.dialogue.DialogueController.RegisterData(bhw.Xy(), this.I18nPlaceholder(AvailableText));
+            this.dialogue.I18nPlaceholders.Set(bhw.XY(), this.ToI18nPlaceholder(RewardText));
+            this.dialogue.I18nPlaceholders.Set(bhw.Xy(), this.ToI18nPlaceholder(AvailableText));
 
-            // in order to set up the window we need to wait until it is loaded
-            UnityUIHandlerStorage.Current.OnLoadComplete += this.SetupWindow;
+            this.SetupWindow(this, EventArgs.Empty);
 
-            // The load-complete handler must be attached before Initialize, otherwise a load that
-            // completes at once would never trigger SetupWindow.
-            UnityUIHandlerStorage.Current.Initialize(this.Facade);
-
-
-            base.Setup();
+            base.OnLoadComplete();
         }
 
         private void SetupWindow(object sender, EventArgs e)
         {
-            // Unsubscribed first so a later load of the same handler does not run the window setup
-            // again.
-            UnityUIHandlerStorage.Current.OnLoadComplete -= this.SetupWindow;
-
-            this.ActivateWindow(this.state.Id);
+            this.ActivateWindow(this.state.State);
 
             // Showing the dialog only after the window is chosen avoids a frame with the wrong
             // window visible.
-            UnityUIHandlerStorage.Active = true;
+            this.SetActive(true);
         }
 
         #endregion
@@ -165,7 +152,7 @@ namespace CastleLife.View
 
         private object StateText(object arg)
         {
-            return this.state.Counter;
+            return this.state.ViewsSession;
         }
 
         private object RewardText(object arg)
@@ -179,7 +166,7 @@ namespace CastleLife.View
             // ticks left gives 60 seconds. A past Until gives a negative count.
             long time = ((ViewProxy)this.Facade).DataStorage.UtcNowTicks;
             // The cast to int truncates fractional seconds.
-            return UnityUIHelper.GetTimeString((int)new TimeSpan(this.state.Until - time).TotalSeconds);
+            return UnityUIHelper.GetTimeString((int)new TimeSpan(this.state.InterlockViewsFinishTime - time).TotalSeconds);
         }
         #endregion
     }

@@ -59,9 +59,9 @@ namespace CastleLife.View
             this.plugin = plugin;
 
             // register all required events
-            plugin.RegisterVideoStart(this.OnStartPlaying);
-            plugin.RegisterEvent(this.OnPlayerAction);
-            plugin.RegisterPrefetchingFinished(this.OnPrefetchingFinished);
+            plugin.OnAdvertisingWillShow += this.OnStartPlaying;
+            plugin.OnAdvertisingEventTracked += this.OnPlayerAction;
+            plugin.OnAdvertisingPrefetchingDidComplete += this.OnPrefetchingFinished;
 
             // Restart also initializes the plugin, so constructing a job starts from UNSTARTED
             // with zero progress.
@@ -73,9 +73,9 @@ namespace CastleLife.View
         #region IDisposable
         public void Dispose()
         {
-            this.plugin.UnregisterVideoStart(this.OnStartPlaying);
-            this.plugin.UnregisterEvent(this.OnPlayerAction);
-            this.plugin.UnregisterPrefetchingFinished(this.OnPrefetchingFinished);
+            this.plugin.OnAdvertisingWillShow -= this.OnStartPlaying;
+            this.plugin.OnAdvertisingEventTracked -= this.OnPlayerAction;
+            this.plugin.OnAdvertisingPrefetchingDidComplete -= this.OnPrefetchingFinished;
         }
         #endregion
 
@@ -88,12 +88,12 @@ namespace CastleLife.View
 
             this.playWhenPrefetchingFinished = false;
 
-            this.plugin.Initialize();
+            this.plugin.Setup();
         }
 
         #region player logic
 
-        public void DoPrefetching()
+        public void Start()
         {
             // Prefetching is only started from an idle state; calls while prefetching, ready or
             // playing do nothing.
@@ -101,7 +101,7 @@ namespace CastleLife.View
             {
                 this.State = StateId.PREFETCHING;
 
-                this.plugin.Prefetch();
+                this.plugin.PrefetchAdvertisements();
             }
         }
 
@@ -114,12 +114,12 @@ namespace CastleLife.View
             // prefetching, and a running prefetch defers the show.
             if (StateId.READYTOPLAY == this.State)
             {
-                this.plugin.Show();
+                this.plugin.DisplayRandomAd();
             }
             else if (this.VideoCanPlay)
             {
                 this.State = StateId.PREFETCHING;
-                this.plugin.Show();
+                this.plugin.DisplayRandomAd();
             }
             else if (StateId.PREFETCHING == this.State)
             {
@@ -158,7 +158,7 @@ namespace CastleLife.View
 
             if (this.playWhenPrefetchingFinished)
             {
-                this.plugin.Show();
+                this.plugin.DisplayRandomAd();
             }
         }
 

@@ -31,7 +31,7 @@ namespace CastleLife.View
             : base()
         {
             this.webView = new UnityNativeDialogWebView(false);
-            this.webView.RegisterClosed(this.OnWebViewClose);
+            this.webView.WebViewClosedEvent += this.OnWebViewClose;
             this.defaultUrl = url;
         }
         #endregion
@@ -64,7 +64,7 @@ namespace CastleLife.View
                     {
                         this.pendingWebViewJobs.Enqueue(json);
                     }
-                    PixtelSmsPaymentMediator.SendWebViewState(UnityPixtelSmsPayment.WebViewType.Game);
+                    PixtelSmsPaymentMediator.SetPixtelWebViewType(UnityPixtelSmsPayment.WebViewType.Game);
 
                     if (json.Sender is UnityHudMainMediator)
                     {
@@ -132,14 +132,14 @@ namespace CastleLife.View
             {
                 if (url.Contains(bhw.jj()))
                 {
-                    url += bhw.jK() + RandomHelper.Next();
+                    url += bhw.jK() + RandomHelper.NextInteger();
                 }
                 else
                 {
-                    url += bhw.jj() + RandomHelper.Next();
+                    url += bhw.jj() + RandomHelper.NextInteger();
                 }
             }
-            this.webView.ShowDialog(url);
+            this.webView.A(url);
         }
 
         /// <summary>

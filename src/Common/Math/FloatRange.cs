@@ -31,6 +31,8 @@ namespace Common.Math
 		}
 	}
 
+	public float Calculate( float percent ) { return this.Min + ( this.Max - this.Min ) * percent; }
+
 	public float GetPercent( float value )
 		{
 		// Min and Max are passed as stored, not sorted.

@@ -207,6 +207,10 @@ namespace Life.Model
         get { return ChargeDefinition.FeeDefinition; }
       }
 
+      public RootDefinition StockTypeDefinition { get { return FeeDefinition; } }
+
+      public RootDefinition GetRootDefinition() { return FeeDefinition; }
+
       public long OriginalFeeAmount
       {
         // Equals fee minus stock, e.g. stock 10 and fee 4 gives -6; the value is positive only

@@ -44,6 +44,12 @@ namespace Life.Model
 			get { return this.state; }
 			internal set { this.state = value; }
 		}
+
+		public DemandViewState RunningStatus { get { return this.State; } }
+
+		public DemandDefinition c() { return this.Definition; }
+
+		public ItemManager ItemManager { get { return this.Manager; } }
 		
 		#endregion
 		#region ExecutionPossible

@@ -167,6 +167,10 @@ namespace Life.Model {
                 this.internalProduceTimeDuration = value;
             }
         }
+
+        public float HarvestDuration { get { return this.CN; } }
+
+        public ICollection<RewardDefinition> HarvestRewards { get { return this.B(); } }
         
         /// <summary>
         /// Gets a read-only list of rewards which get rewarded when repair state is entered.

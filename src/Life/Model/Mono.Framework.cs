@@ -483,6 +483,18 @@ namespace Life.Unity.Model
         void SetRotation(float rotation);
         void SetScene(IUnityScene scene);
         void Destroy();
+        global::Common.Math.Vector3F A() { return Position; }
+        void A(global::Common.Math.Vector3F position) { SetPosition(position); }
+        void Set(global::Common.Math.Vector3F position) { SetPosition(position); }
+        global::Common.Math.Vector3F ParallaxPosition { get { return Position; } set { SetPosition(value); } }
+        global::Common.Math.Vector3F GetDimensions() { return Size; }
+        global::Common.Math.Vector3F Scale { get { return Size; } }
+        Transform C() { return Transform; }
+        Transform Object { get { return Transform; } }
+        GameObject GameObject { get { return Transform.gameObject; } }
+        IUnityScene CurrentScene { get { return Scene; } set { SetScene(value); } }
+        event System.Action<IDisplayObject> PositionChanged { add { BecameDirtyEvent += value; } remove { BecameDirtyEvent -= value; } }
+        event System.Action<IDisplayObject> OnTransformDirty { add { BecameDirtyEvent += value; } remove { BecameDirtyEvent -= value; } }
     }
 
     public interface IUnityAudioManager

@@ -126,6 +126,18 @@ namespace Life.Model {
             // Return definition
             return this.internalOfferedDefinition;
         }
+
+        public RootDefinition Spec { get { return this.B(); } }
+
+        public RootDefinition RootDefinition { get { return this.B(); } }
+
+        public RootDefinition Offered { get { return this.B(); } }
+
+        public RootDefinition ReferencedItem { get { return this.B(); } }
+
+        public RootDefinition AsCachedObject { get { return this.B(); } }
+
+        public ICollection<RewardDefinition> Rewards { get { return this.G(); } }
         
         /// <summary>
         /// Gets the identifier of the definition which is offered (default value = <value>0</value>).

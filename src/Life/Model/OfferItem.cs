@@ -32,6 +32,8 @@ public sealed class OfferItem : RootItem
 
 	public	OfferState					B( ) { return this.	state;	}
 	public	OfferState					State { get { return this.	state;	} }
+	public	OfferState					OfferState { get { return this.	state;	} }
+	public	OfferState					GetState( ) { return this.	state;	}
 	public			void				A( OfferState value ) { this.	state = value;	}
 
 	public	RootItem[]					b( ) { return this.	dependencies;	}
@@ -66,6 +68,7 @@ public sealed class OfferItem : RootItem
 	private OfferDefinition castedDefinition;
 	public	OfferDefinition				OfferDefinition { get { return this.	e( );	} }
 	public new OfferDefinition Definition { get { return e(); } }
+	public OfferDefinition GetDefinition( ) { return e( ); }
 	 public OfferDefinition		e( ) { return (	null == (	Data.EntityDefinitionBase )	this.	castedDefinition ) ?
 			(	this.		castedDefinition =  (	OfferDefinition )	this.		definition )	// Assignment important / darf nicht entfernt werden
 		:	(	OfferDefinition )	this.	castedDefinition;	}

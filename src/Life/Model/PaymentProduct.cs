@@ -157,6 +157,18 @@ namespace Life.Model
             set;
         }
 
+        // Prices in millionths of the currency unit.
+        public long Price { get; set; }
+        public string Currency { get; set; }
+        public long RealPrice { get; set; }
+        public string RealCurrency { get; set; }
+        public string DeveloperPayload { get; set; }
+
+        public bool IsReal()
+        {
+            return !String.IsNullOrEmpty(RealCurrency);
+        }
+
         public PaymentVerifyData()
         {
 

@@ -133,6 +133,14 @@ namespace Life.Model
 			return item;
 		}
 
+		// Counts the item under its transaction's history entry, so HandleTransactions skips that id later.
+		public void StoreTransaction(RootItem item, long transactionId)
+		{
+			TransactionHistoryItem history = Common.Linq.Enumerable.FirstOrDefault(this.A().i(), h => h.TransactionId == transactionId)
+				?? this.A(new TransactionHistoryItem { TransactionId = transactionId, TransactionBooked = DateTime.UtcNow.Ticks });
+			history.TransactionItemCount++;
+		}
+
 		public void A(EntityItemBase item, string value)
 		{
 			// Items owned by a different item manager are ignored without any error.

@@ -29,6 +29,10 @@ namespace Life.Model
       return activePlayfield;
     }
 
+    public PlayfieldItem Playfield { get { return c(); } }
+
+    public PlayfieldItem Item { get { return c(); } }
+
     private void SetActivePlayfield(PlayfieldItem playfield)
     {
       activePlayfield = playfield;

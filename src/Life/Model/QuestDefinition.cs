@@ -485,6 +485,10 @@ namespace Life.Model
         private uint[] internalQuestCategoryDefinitionIds;
 
 
+        internal string Be { get { return QuestLocalizationOutroTag; } }
+
+        public ICollection<TaskDefinition> f() { return QuestObserveTasks; }
+
         /// <summary>
         /// Gets the string table index when this quest has finished.
         /// </summary>

@@ -81,6 +81,10 @@ namespace Life.Model
             }
         }
 
+        public QuestViewState State { get { return this.QuestViewState; } }
+
+        public long I() { return this.QuestTimeStart; }
+
         internal QuestItem()
         {
         }

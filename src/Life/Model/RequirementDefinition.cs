@@ -396,6 +396,16 @@ namespace Life.Model{
             internal set { internalObserveMaximumAmount = value; }
         }
 
+        internal long Bg { get { return MinimumAmount; } }
+
+        internal uint BH { get { return ObservePropertyId; } }
+
+        internal long BI { get { return MaximumAmount; } }
+
+        public ICollection<RootDefinition> D() { return ObserveDefinitions; }
+
+        public ICollection<RootDefinition> RequirementRule { get { return ObserveDefinitions; } }
+
         /// <summary>
         /// Returns the collection of sub requirements.
         /// </summary>

@@ -46,6 +46,12 @@ namespace Life.Model {
 
 		public RootDefinition GetDefinition() { return GainDefinition; }
 
+		public RootDefinition b() { return GainDefinition; }
+
+		public RootDefinition RewardRootDefinition { get { return GainDefinition; } }
+
+		internal long BO { get { return GainAmount; } }
+
 		public RootDefinition GainDefinition {
 			get {
 				// Zero means no linked definition; the lookup runs only until it succeeds, so a

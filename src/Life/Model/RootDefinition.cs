@@ -293,6 +293,28 @@ namespace Life.Model {
 
 		public IList<OfferDefinition> GetOfferListByFamily(Family family) { return A(family); }
 
+		public IList<OfferDefinition> GetOffers(Family family) { return A(family); }
+
+		public ICollection<RequirementDefinition> Requirements { get { return RequirementsList; } }
+
+		public ICollection<RequirementDefinition> C() { return RequirementsList; }
+
+		public string IdentificationName { get { return Name; } }
+
+		public string Title { get { return Name; } }
+
+		public string IconAsset { get { return Asset; } }
+
+		public string Image { get { return Asset; } }
+
+		public string Icon { get { return Asset; } }
+
+		public string IconName { get { return Asset; } }
+
+		internal string ao { get { return Asset; } }
+
+		internal string aq { get { return LocalizationTag; } }
+
 		/// <summary>
 		/// 	Gets all offer definitions where this definition is added.
 		/// </summary>

@@ -90,6 +90,8 @@ namespace Life.Model
 			return base.A(itemManager, getRequirmentCompleteTime);
 		}
 
+		public bool A(ItemManager itemManager, long questStartTime) { return IsMissionStepCompleted(itemManager, questStartTime); }
+
 		/// <summary>
 		/// The caller decides the start time for this task alone; the delegate is invoked once with
 		/// this instance before the base check runs.
@@ -185,6 +187,8 @@ namespace Life.Model
 			private get { return this.internalHighlightOffers; }
 			set { this.internalHighlightOffers = value; }
 		}
+
+		public ICollection<RewardDefinition> Rewards { get { return FinishRewards; } }
 
 		///<remarks>
 		///Gets the finish rewards resolved from their ids.

@@ -350,6 +350,14 @@ namespace Life.Model
             return typeof( TileObjectItem );
         }
 
+        public ushort Level { get { return BV; } }
+        public uint TileWidth { get { return BS; } }
+        public uint TileLength { get { return BT; } }
+        public uint Xrange { get { return BS; } }
+        public uint Yrange { get { return BT; } }
+        public string TileObjectAssetId { get { return Asset; } }
+        public IEnumerable<TileObjectItem> Evaluate( PlayfieldItem playfield, bool includeChildren ) { return A( playfield, includeChildren ); }
+
         public TileObjectDefinitionGroup a()
         {
             if( B() != null )

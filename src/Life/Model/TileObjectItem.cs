@@ -86,6 +86,15 @@ namespace Life.Model
         public TileObjectViewState ViewState() => this.viewState;
 
         public TileObjectDefinition RootDefinition => this.F();
+        public TileObjectDefinition TileObjectDefinition => this.F();
+        public TileObjectDefinition GetDefinition() => this.F();
+        public TileObjectActionState ActionState => this.c();
+        public string ConstructAsset => this.D();
+        public int PositionTileX { get { return this.h(); } set { this.a(value); } }
+        public int PositionTileZ { get { return this.i(); } set { this.b(value); } }
+        public byte Rotation { get { return this.g(); } set { this.a(value); } }
+        public bool IsPlaceable(PlayfieldItem playfield, int posX, int posZ) => this.b(playfield, posX, posZ);
+        public bool IsFootprintWithCollisionDetectionValid(PlayfieldItem playfield, int posX, int posZ) => this.B(playfield, posX, posZ);
 
         internal void A(TileObjectViewState state)
         {

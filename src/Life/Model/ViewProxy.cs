@@ -18,6 +18,12 @@ namespace Life.Model
 			return this.definitionManager;
 		}
 
+		public DefinitionManager GetDefinitions() { return this.c(); }
+
+		public ItemManager ModelProxy { get { return this.D(); } }
+
+		public I18nManager I18n { get { return this.d(); } }
+
 		public void A(DefinitionManager manager)
 		{
 			this.definitionManager = manager;

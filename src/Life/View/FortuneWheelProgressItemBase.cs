@@ -65,7 +65,7 @@ namespace Life.View
 			}
 			if (reward != null && this.ressoureMgr != null)
 			{
-				this.ressoureMgr.SetRessourceDisplayed(Convert.ToString(reward.Amount), reward.Definition.Icon);
+				this.ressoureMgr.SetRessourceDisplayed(Convert.ToString(reward.Amount), reward.GainDefinition.Icon);
 			}
 		}
 	}

@@ -44,8 +44,8 @@ namespace CastleLife.Model.Behaviour
 
 							// Campaigns
 							new IsAnyCampaignRunningDecorator(
-								Mediator.Model.Disco,
-								Mediator.Model.CampaignFamilies,
+								Mediator.Facade.c(),
+								Mediator.Facade.D(),
 								new uint[]
 								{
 									8110,
@@ -80,8 +80,8 @@ namespace CastleLife.Model.Behaviour
 
 							// Campaigns
 							new IsAnyCampaignRunningDecorator(
-								Mediator.Model.Disco,
-								Mediator.Model.CampaignFamilies,
+								Mediator.Facade.c(),
+								Mediator.Facade.D(),
 								new uint[]
 								{
 									8110,

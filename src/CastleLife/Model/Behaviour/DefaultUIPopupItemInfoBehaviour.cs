@@ -105,9 +105,9 @@ namespace CastleLife.Model.Behaviour
 								OfferState.NoChargeBalance,
 								new PrioritySelector
 								(
-									new ExecuteOfferEventContainsDeficienciesDecorator( DefaultItemMediator.getConnection().getModel(), new String[]{ Asset.I18N_ASSET_OFFER_DEFICIENCY_DESCRIPTION_GEMS }, new OpenDeficienciesPromptAction( this, Asset.MODAL_OFFER_DEFICIENCY_GEMS, Asset.UI_ASSET_OFFER_DEFICIENCY_ICON ) ),
-									new ExecuteOfferEventContainsDeficienciesDecorator( DefaultItemMediator.getConnection().getModel(), new String[]{ Asset.I18N_ASSET_OFFER_DEFICIENCY_DESCRIPTION_BRAIN, Asset.I18N_ASSET_OFFER_DEFICIENCY_DESCRIPTION_BRAIN_MUTATION, Asset.I18N_ASSET_OFFER_DEFICIENCY_DESCRIPTION_BRAIN_SEASON }, new OpenDeficienciesPromptAction( this, Asset.MODAL_OFFER_DEFICIENCY_BRAINS, Asset.UI_ASSET_OFFER_DEFICIENCY_ICON ) ),
-									new ExecuteOfferEventContainsDeficienciesDecorator( DefaultItemMediator.getConnection().getModel(), new String[]{ Asset.I18N_ASSET_OFFER_DEFICIENCY_DESCRIPTION_RESOURCE }, new OpenDeficienciesPromptAction( this, Asset.MODAL_OFFER_DEFICIENCY_RESOURCES, Asset.UI_ASSET_OFFER_DEFICIENCY_RESOURCE_ICON ) ),
+									new ExecuteOfferEventContainsDeficienciesDecorator( new String[]{ Asset.I18N_ASSET_OFFER_DEFICIENCY_DESCRIPTION_GEMS }, new OpenDeficienciesPromptAction( this, Asset.MODAL_OFFER_DEFICIENCY_GEMS, Asset.UI_ASSET_OFFER_DEFICIENCY_ICON ) ),
+									new ExecuteOfferEventContainsDeficienciesDecorator( new String[]{ Asset.I18N_ASSET_OFFER_DEFICIENCY_DESCRIPTION_BRAIN, Asset.I18N_ASSET_OFFER_DEFICIENCY_DESCRIPTION_BRAIN_MUTATION, Asset.I18N_ASSET_OFFER_DEFICIENCY_DESCRIPTION_BRAIN_SEASON }, new OpenDeficienciesPromptAction( this, Asset.MODAL_OFFER_DEFICIENCY_BRAINS, Asset.UI_ASSET_OFFER_DEFICIENCY_ICON ) ),
+									new ExecuteOfferEventContainsDeficienciesDecorator( new String[]{ Asset.I18N_ASSET_OFFER_DEFICIENCY_DESCRIPTION_RESOURCE }, new OpenDeficienciesPromptAction( this, Asset.MODAL_OFFER_DEFICIENCY_RESOURCES, Asset.UI_ASSET_OFFER_DEFICIENCY_RESOURCE_ICON ) ),
 									new OpenDeficienciesPromptAction( this, Asset.MODAL_OFFER_DEFICIENCY_COMBINED, Asset.UI_ASSET_OFFER_DEFICIENCY_COMBINED_ICON )
 								)
 							)

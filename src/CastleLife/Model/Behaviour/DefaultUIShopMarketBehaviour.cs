@@ -121,15 +121,15 @@ namespace CastleLife.Model.Behaviour {
 						})
 					})),
 					new IsViewEventOfferStateDecorator(OfferState.NoChargeBalance, new PrioritySelector(new Composite<object>[] {
-						new ViewEventOfferContainsDeficienciesDecorator(((ViewProxy) ((UnityMediator<UnityShopMediator>) GetMediator()).Facade).GetUserProxy(), this.deficiencyDefaultResources,
+						new ViewEventOfferContainsDeficienciesDecorator(this.deficiencyDefaultResources,
 							new OpenViewEventOfferDeficienciesPromptAction(this, SmartFoxKeys.ResourceTypeCash, SmartFoxKeys.ResourceTypeLocalizedCash)),
-						new ViewEventOfferContainsDeficienciesDecorator(((ViewProxy) ((UnityMediator<UnityShopMediator>) GetMediator()).Facade).GetUserProxy(), new string[] {
+						new ViewEventOfferContainsDeficienciesDecorator(new string[] {
 							SmartFoxKeys.ResourceTypeLifetime
 						}, new OpenViewEventOfferDeficienciesPromptAction(this, SmartFoxKeys.ResourceTypeLocalizedLifetime, SmartFoxKeys.ResourceTypeLifetimeUnit)),
-						new ViewEventOfferContainsDeficienciesDecorator(((ViewProxy) ((UnityMediator<UnityShopMediator>) GetMediator()).Facade).GetUserProxy(), new string[] {
+						new ViewEventOfferContainsDeficienciesDecorator(new string[] {
 							SmartFoxKeys.ResourceTypeCustom01
 						}, new OpenViewEventOfferDeficienciesPromptAction(this, SmartFoxKeys.ResourceTypeLocalizedCustom01, SmartFoxKeys.ResourceTypeCustom01Unit)),
-						new ViewEventOfferContainsDeficienciesDecorator(((ViewProxy) ((UnityMediator<UnityShopMediator>) GetMediator()).Facade).GetUserProxy(), new string[] {
+						new ViewEventOfferContainsDeficienciesDecorator(new string[] {
 							SmartFoxKeys.ResourceTypeTime
 						}, new OpenViewEventOfferDeficienciesPromptAction(this, SmartFoxKeys.ResourceTypeLocalizedTime, SmartFoxKeys.ResourceTypeTimeUnit)),
 						new OpenViewEventOfferDeficienciesPromptAction(this, SmartFoxKeys.ResourceTypeLicense, SmartFoxKeys.ResourceTypeLocalizedLicense)

@@ -75,7 +75,7 @@ namespace CastleLife.Model.Behaviour
                     // Only the first focused item is checked, so with several focused items the
                     // result depends on list order; an empty list yields false and blocks the
                     // child.
-                    var zones = behaviour.View.GetProxy<PlayfieldProxy>().GetFocused<TileObjectItem>();
+                    var zones = behaviour.View.GetProxy<PlayfieldProxy>().D<TileObjectItem>();
 
                     var result = false;
                     
@@ -137,7 +137,7 @@ namespace CastleLife.Model.Behaviour
             public RequestEditFocusedItemAction(TileObjectsToolBehaviourBase behaviour)
                 : base(behaviourTreeEventArgs =>
                 {
-                    var selection = behaviour.View.GetProxy<PlayfieldProxy>().GetFocused<RootItem>();
+                    var selection = behaviour.View.GetProxy<PlayfieldProxy>().D<RootItem>();
 
                     if (0 < selection.Count)
                     {

@@ -100,7 +100,7 @@ namespace CastleLife.Model.Behaviour
             /// </summary>
             private static Func<object, bool> condition = delegate( object evt )
 			{
-				OfferItem offerItem = ( evt as ExecuteOfferEvent ).getOfferItem();
+				OfferItem offerItem = ( evt as ExecuteOfferEvent ).OfferItem;
 				return null != offerItem && offerItem.getDefinition().getFamily() == Family.OfferConstruct;
 			};
 		}
@@ -114,7 +114,7 @@ namespace CastleLife.Model.Behaviour
 
             private static Func<object, bool> condition = delegate( object evt )
 			{
-				OfferItem offerItem = ( evt as ExecuteOfferEvent ).getOfferItem();
+				OfferItem offerItem = ( evt as ExecuteOfferEvent ).OfferItem;
 				return null != offerItem && offerItem.getDefinition().getFamily() == Family.OfferProduce;
 			};
 		}
@@ -128,7 +128,7 @@ namespace CastleLife.Model.Behaviour
 
             private static Func<object, bool> condition = delegate( object evt )
             {
-                var offerItem = (evt as ExecuteOfferEvent).getOfferItem();
+                var offerItem = (evt as ExecuteOfferEvent).OfferItem;
                 // Matches any offer whose default item is a widget definition; offers without a
                 // default item fall through to the other branches.
                 return null != offerItem && null != offerItem.getDefinition().getDefaultItem() && offerItem.getDefinition().getDefaultItem() is WidgetDefinition;
@@ -413,7 +413,7 @@ namespace CastleLife.Model.Behaviour
 				{
                     ExecuteOfferEvent eoe = obj as ExecuteOfferEvent;
                     
-					behaviour.DefaultItemMediator.execute( eoe.getOfferItem(), eoe.getParentOwner() );
+					behaviour.DefaultItemMediator.execute( eoe.OfferItem, eoe.getParentOwner() );
 				}
 			}
 		}
@@ -431,7 +431,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					behaviour.DefaultItemMediator.executeUpgradeOffer( ( obj as ExecuteOfferEvent ).getOfferItem() );
+					behaviour.DefaultItemMediator.executeUpgradeOffer( ( obj as ExecuteOfferEvent ).OfferItem );
 				}
 			}
 		}
@@ -449,7 +449,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					behaviour.DefaultItemMediator.executeProduceOffer( ( obj as ExecuteOfferEvent).getOfferItem() );
+					behaviour.DefaultItemMediator.executeProduceOffer( ( obj as ExecuteOfferEvent).OfferItem );
 				}
 			}
 		}
@@ -467,7 +467,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					behaviour.DefaultItemMediator.executeWidgetOffer( (obj as ExecuteOfferEvent).getOfferItem() );
+					behaviour.DefaultItemMediator.executeWidgetOffer( (obj as ExecuteOfferEvent).OfferItem );
 				}
 			}
 		}
@@ -561,7 +561,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					OfferItem offerItem = (obj as ExecuteOfferEvent).getOfferItem();
+					OfferItem offerItem = (obj as ExecuteOfferEvent).OfferItem;
 					// The offer item goes into the prompt and also as the notification's argument,
 					// so the prompt can refer back to the offer that failed.
 					behaviour.DefaultItemMediator.getNotifier().notify( new UnityOpenPromptNotification( new UnityPromptChargeDeficienciesViewComponent( behaviour.DefaultItemMediator, behaviour.DefaultItemMediator.getConnection(), asset, icon, offerItem, null ), behaviour.DefaultItemMediator, new object[]{ offerItem } ) );

@@ -36,7 +36,7 @@ namespace CastleLife.View.Tutorial
 		
 		internal void OnTileObjectViewStateChangeNotification(Life.Model.PlayfieldTileObjectViewStateChangedNotification notification)
 		{
-			if (((false == this.done) && (notification.TileObjectItem.Definition.stringIdAsULong == (uint)this.currentTileObjectDefinitionId)))
+			if (((false == this.done) && (notification.TileObjectItem.Definition.Id == (uint)this.currentTileObjectDefinitionId)))
 			{
 				if ((notification.TileObjectItem.ViewState() == Life.Model.TileObjectViewState.Producing))
 				{

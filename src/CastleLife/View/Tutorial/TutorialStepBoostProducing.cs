@@ -37,7 +37,7 @@ namespace CastleLife.View.Tutorial
 		
 		internal void OnTileObjectViewStateChangeNotification(Life.Model.PlayfieldTileObjectViewStateChangedNotification notification)
 		{
-			if (((false == this.done) && (notification.TileObjectItem.Definition.stringIdAsULong == (uint)this.CurrentTileObjectDefinitionId)))
+			if (((false == this.done) && (notification.TileObjectItem.Definition.Id == (uint)this.CurrentTileObjectDefinitionId)))
 			{
 				if ((notification.TileObjectItem.ViewState() == Life.Model.TileObjectViewState.Producing))
 				{

@@ -120,8 +120,8 @@ namespace Life.Controller.Behaviour
             /// </summary>
             private static bool IsLongRunning(TileObjectBehaviourContext a)
             {
-                return 900f <= a.GetItem<HarvestBuildingItem>().GetBehaviour().ProductionDuration
-                    && 0f <= a.GetItem<HarvestBuildingItem>().GetBehaviour().RepairDuration;
+                return 900f <= a.GetItem<HarvestBuildingItem>().B().CN
+                    && 0f <= a.GetItem<HarvestBuildingItem>().B().CO;
             }
         }
 
@@ -229,7 +229,7 @@ namespace Life.Controller.Behaviour
             {
                 // A harvest time of 0 means the current cycle has not been harvested.
                 // ProduceRestartAction resets it to 0 for each new cycle.
-                return 0 == a.GetItem<HarvestBuildingItem>().GetHarvestTime();
+                return 0 == a.GetItem<HarvestBuildingItem>().I();
             }
         }
 
@@ -258,22 +258,22 @@ namespace Life.Controller.Behaviour
             private static void Execute(TileObjectBehaviourContext a, Source source)
             {
                 var x = a.GetEvent<PlayfieldStartProductionEvent>();
-                // The source id is taken from the start-production event when one exists;
+                // The producing building is taken from the start-production event when one exists;
                 // otherwise it is cleared to null.
-                a.GetItem<HarvestBuildingItem>().SetSourceId(
-                    x == null ? (LongGuid?)null : x.GetLastHarvestDeveloperGUID());
+                a.GetItem<HarvestBuildingItem>().A(
+                    x == null ? null : x.HarvestBuildingItem);
                 var earliestStart = a.GetUnixTimeStamp();
                 switch (source)
                 {
-                    case Source.Harvest: earliestStart = a.GetItem<HarvestBuildingItem>().GetLastHarvestTime(); break;
-                    case Source.Repairing: earliestStart = a.GetItem<HarvestBuildingItem>().GetBroken(); break;
-                    case Source.Constructing: earliestStart = ((TileObjectItem)a.GetItem<HarvestBuildingItem>()).GetLastModified(); break;
+                    case Source.Harvest: earliestStart = a.GetItem<HarvestBuildingItem>().J(); break;
+                    case Source.Repairing: earliestStart = a.GetItem<HarvestBuildingItem>().H(); break;
+                    case Source.Constructing: earliestStart = ((TileObjectItem)a.GetItem<HarvestBuildingItem>()).o(); break;
                 }
-                a.GetItem<HarvestBuildingItem>().SetProductionStartTime(earliestStart);
-                a.GetItem<HarvestBuildingItem>().SetProductionEndTime(
-                    new DateTime(a.GetItem<HarvestBuildingItem>().GetProductionStartTime())
-                        .AddSeconds(a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().ProductionDuration).Ticks);
-                a.GetItem<HarvestBuildingItem>().SetHarvestTime(0);
+                a.GetItem<HarvestBuildingItem>().c(earliestStart);
+                a.GetItem<HarvestBuildingItem>().b(
+                    new DateTime(a.GetItem<HarvestBuildingItem>().E())
+                        .AddSeconds(a.GetItem<HarvestBuildingItem>().B().CN).Ticks);
+                a.GetItem<HarvestBuildingItem>().g(0L);
             }
         }
 
@@ -286,23 +286,23 @@ namespace Life.Controller.Behaviour
 
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
-                // A previous cycle can be resumed only if a history entry exists and its end time
+                // A previous cycle can be resumed only if an upgraded-from building exists and its end time
                 // is positive.
-                var lastHarvest = a.GetItem<HarvestBuildingItem>().GetHistory().OfType<HarvestBuildingItem>().GetFirstEntryOrNull();
-                return null != lastHarvest && 0 < lastHarvest.GetProductionEndTime();
+                var lastHarvest = a.GetItem<HarvestBuildingItem>().T().OfType<HarvestBuildingItem>().FirstOrDefault();
+                return null != lastHarvest && 0 < lastHarvest.D();
             }
 
             /// <summary>
-            /// Copies the cycle fields (source id, start, end and harvest time) back from history,
+            /// Copies the cycle fields (producer, start, end and harvest time) back from the upgraded-from building,
             /// so the cycle continues from where it was rather than starting again.
             /// </summary>
             private static void DecorateSuccess(TileObjectBehaviourContext a)
             {
-                var lastHarvest = a.GetItem<HarvestBuildingItem>().GetHistory().OfType<HarvestBuildingItem>().GetLastEntryOrNull();
-                a.GetItem<HarvestBuildingItem>().SetSourceId(lastHarvest.GetSourceId());
-                a.GetItem<HarvestBuildingItem>().SetProductionStartTime(lastHarvest.GetProductionStartTime());
-                a.GetItem<HarvestBuildingItem>().SetProductionEndTime(lastHarvest.GetProductionEndTime());
-                a.GetItem<HarvestBuildingItem>().SetHarvestTime(lastHarvest.GetHarvestTime());
+                var lastHarvest = System.Linq.Enumerable.LastOrDefault(a.GetItem<HarvestBuildingItem>().T().OfType<HarvestBuildingItem>());
+                a.GetItem<HarvestBuildingItem>().A(lastHarvest.p());
+                a.GetItem<HarvestBuildingItem>().c(lastHarvest.E());
+                a.GetItem<HarvestBuildingItem>().b(lastHarvest.D());
+                a.GetItem<HarvestBuildingItem>().g(lastHarvest.I());
             }
         }
 
@@ -317,7 +317,7 @@ namespace Life.Controller.Behaviour
             {
                 // An end time of 0 means the building is not producing; ProduceStopAction writes 0
                 // there.
-                return 0 < a.GetItem<HarvestBuildingItem>().GetProductionEndTime();
+                return 0 < a.GetItem<HarvestBuildingItem>().D();
             }
         }
 
@@ -345,15 +345,15 @@ namespace Life.Controller.Behaviour
             /// </summary>
             private static void Execute(TileObjectBehaviourContext a)
             {
-                var boostedProductionDuration = a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().ProductionDuration *
+                var boostedProductionDuration = a.GetItem<HarvestBuildingItem>().B().CN *
                                                 a.GetEvent<BoostEvent>().BoostFactor;
 
-                a.GetItem<HarvestBuildingItem>().SetProductionEndTime(
-                    Math.Max(new DateTime(a.GetItem<HarvestBuildingItem>().GetProductionEndTime()).AddSeconds(boostedProductionDuration * -1).Ticks, 
+                a.GetItem<HarvestBuildingItem>().b(
+                    Math.Max(new DateTime(a.GetItem<HarvestBuildingItem>().D()).AddSeconds(boostedProductionDuration * -1).Ticks, 
                         a.GetUnixTimeStamp()));
 
-                a.GetItem<HarvestBuildingItem>().SetBoostCount(a.GetItem<HarvestBuildingItem>().GetBoostCount() + 1);
-                a.GetItem<HarvestBuildingItem>().SetLastModified(a.GetUnixTimeStamp());
+                a.GetItem<HarvestBuildingItem>().c(a.GetItem<HarvestBuildingItem>().M() + 1);
+                a.GetItem<HarvestBuildingItem>().i(a.GetUnixTimeStamp());
             }
         }
 
@@ -368,7 +368,7 @@ namespace Life.Controller.Behaviour
             {
                 // The context timestamp is compared directly with stored ticks, so both must use
                 // the same unit.
-                return a.GetUnixTimeStamp() >= a.GetItem<HarvestBuildingItem>().GetProductionEndTime();
+                return a.GetUnixTimeStamp() >= a.GetItem<HarvestBuildingItem>().D();
             }
         }
 
@@ -388,8 +388,8 @@ namespace Life.Controller.Behaviour
             /// </summary>
             private static bool Evaluate(TileObjectBehaviourContext a, float mininumCapacityFactor)
             {
-                var productionDuration = a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().ProductionDuration;
-                var elementWindow = new DateTime(a.GetItem<HarvestBuildingItem>().GetProductionEndTime())
+                var productionDuration = a.GetItem<HarvestBuildingItem>().B().CN;
+                var elementWindow = new DateTime(a.GetItem<HarvestBuildingItem>().D())
                                         .AddSeconds(productionDuration * -1).AddSeconds(productionDuration * mininumCapacityFactor).Ticks;
                 return a.GetUnixTimeStamp() >= elementWindow;
             }
@@ -404,8 +404,8 @@ namespace Life.Controller.Behaviour
 
             private static void Execute(TileObjectBehaviourContext a)
             {
-                a.GetItem<HarvestBuildingItem>().SetProductionEndTime(0);
-                a.GetItem<HarvestBuildingItem>().SetHarvestTime(a.GetItem<HarvestBuildingItem>().GetProductionEndTime());
+                a.GetItem<HarvestBuildingItem>().b(0L);
+                a.GetItem<HarvestBuildingItem>().g(a.GetItem<HarvestBuildingItem>().D());
             }
         }
 
@@ -424,27 +424,27 @@ namespace Life.Controller.Behaviour
             /// </summary>
             private static void Execute(TileObjectBehaviourContext a, HarvestBuildingBehaviourBase behaviour)
             {
-                if (0 < a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().GetGearRewardDefinitions().Count)
+                if (0 < a.GetItem<HarvestBuildingItem>().B().B().Count)
                 {
-                    var harvestFactor = a.GetItem<HarvestBuildingItem>().GetProductionHarvestFactor(a.GetUnixTimeStamp());
+                    var harvestFactor = a.GetItem<HarvestBuildingItem>().A(a.GetUnixTimeStamp());
                     if (harvestFactor < 1)
                     {
-                        a.GetItem<HarvestBuildingItem>().SetIdealHarvestCount(a.GetItem<HarvestBuildingItem>().GetIdealHarvestCount() + 1);
+                        a.GetItem<HarvestBuildingItem>().b(a.GetItem<HarvestBuildingItem>().L() + 1);
                     }
                     else
                     {
-                        a.GetItem<HarvestBuildingItem>().SetFullHarvestCount(a.GetItem<HarvestBuildingItem>().GetFullHarvestCount() + 1);
+                        a.GetItem<HarvestBuildingItem>().a(a.GetItem<HarvestBuildingItem>().K() + 1);
                     }
                     behaviour.a().SendNotification(
                         new PlayerRewardsNotification
                         {
-                            RewardDefinitions = a.GetItem<HarvestBuildingItem>().GetHarvestBehaviour().GetGearRewardDefinitions(),
+                            RewardDefinitions = a.GetItem<HarvestBuildingItem>().B().B(),
                             Factor = harvestFactor,
                             ParentItem = a.GetItem<HarvestBuildingItem>()
                         });
                 }
-                a.GetItem<HarvestBuildingItem>().SetLastHarvestTime(a.GetUnixTimeStamp());
-                a.GetItem<HarvestBuildingItem>().SetProductionCount(a.GetItem<HarvestBuildingItem>().GetProductionCount() + 1);
+                a.GetItem<HarvestBuildingItem>().h(a.GetUnixTimeStamp());
+                a.GetItem<HarvestBuildingItem>().e(a.GetItem<HarvestBuildingItem>().P() + 1);
             }
         }
 
@@ -464,7 +464,7 @@ namespace Life.Controller.Behaviour
             /// </summary>
             private static bool Evaluate(TileObjectBehaviourContext a, int minimumSuccessCount, int maximumSuccessCount, double chanceToSurvive)
             {
-                if (a.GetItem<HarvestBuildingItem>().GetProductionCount() <= minimumSuccessCount)
+                if (a.GetItem<HarvestBuildingItem>().P() <= minimumSuccessCount)
                 {
                     return false;
                 }
@@ -472,7 +472,7 @@ namespace Life.Controller.Behaviour
                 var minimumSuccessChance = (maximumSuccessCount - minimumSuccessCount) * chanceToSurvive;
                 var minimumSuccess = RandomHelper.Between(minimumSuccessCount, minimumSuccessCount + minimumSuccessChance);
                 var chanceChangedToDecay = RandomHelper.Between(minimumSuccess, maximumSuccessCount);
-                return a.GetItem<HarvestBuildingItem>().GetProductionCount() > chanceChangedToDecay;
+                return a.GetItem<HarvestBuildingItem>().P() > chanceChangedToDecay;
             }
         }
 
@@ -520,7 +520,7 @@ namespace Life.Controller.Behaviour
 
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
-                return 0 == a.GetItem<HarvestBuildingItem>().GetBroken();
+                return 0 == a.GetItem<HarvestBuildingItem>().H();
             }
         }
 
@@ -533,7 +533,7 @@ namespace Life.Controller.Behaviour
 
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
-                return a.GetUnixTimeStamp() >= a.GetItem<HarvestBuildingItem>().GetRepairTime();
+                return a.GetUnixTimeStamp() >= a.GetItem<HarvestBuildingItem>().G();
             }
         }
 
@@ -547,7 +547,7 @@ namespace Life.Controller.Behaviour
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
                 // A repair time greater than 0 means a repair is in progress.
-                return 0 < a.GetItem<HarvestBuildingItem>().GetRepairTime();
+                return 0 < a.GetItem<HarvestBuildingItem>().G();
             }
         }
 
@@ -563,9 +563,9 @@ namespace Life.Controller.Behaviour
             /// </summary>
             private static void Execute(TileObjectBehaviourContext a)
             {
-                var repairCompletionTime = new DateTime(a.GetUnixTimeStamp()).AddSeconds(a.GetItem<HarvestBuildingItem>().GetBehaviour().RepairDuration);
-                a.GetItem<HarvestBuildingItem>().SetRepairTime(repairCompletionTime.Ticks);
-                a.GetItem<HarvestBuildingItem>().SetBroken(0);
+                var repairCompletionTime = new DateTime(a.GetUnixTimeStamp()).AddSeconds(a.GetItem<HarvestBuildingItem>().B().CO);
+                a.GetItem<HarvestBuildingItem>().e(repairCompletionTime.Ticks);
+                a.GetItem<HarvestBuildingItem>().f(0L);
             }
         }
 
@@ -585,14 +585,14 @@ namespace Life.Controller.Behaviour
             {
                 // Uses the same clamped shortening as the production boost, so a boosted repair
                 // never ends before now.
-                var boostedRepairDuration = a.GetItem<HarvestBuildingItem>().GetBehaviour().RepairDuration *
+                var boostedRepairDuration = a.GetItem<HarvestBuildingItem>().B().CO *
                                             a.GetEvent<BoostEvent>().BoostFactor;
 
-                a.GetItem<HarvestBuildingItem>().SetRepairTime(
-                    System.Math.Max(new DateTime(a.GetItem<HarvestBuildingItem>().GetRepairTime()).AddSeconds(boostedRepairDuration * -1).Ticks,
+                a.GetItem<HarvestBuildingItem>().e(
+                    System.Math.Max(new DateTime(a.GetItem<HarvestBuildingItem>().G()).AddSeconds(boostedRepairDuration * -1).Ticks,
                         a.GetUnixTimeStamp()));
 
-                a.GetItem<HarvestBuildingItem>().SetRepairBoostCount(a.GetItem<HarvestBuildingItem>().GetRepairBoostCount() + 1);
+                a.GetItem<HarvestBuildingItem>().d(a.GetItem<HarvestBuildingItem>().N() + 1);
             }
         }
 
@@ -609,11 +609,11 @@ namespace Life.Controller.Behaviour
             /// </summary>
             private static void Execute(TileObjectBehaviourContext a)
             {
-                a.GetItem<HarvestBuildingItem>().SetBroken(a.GetItem<HarvestBuildingItem>().GetRepairTime());
-                if (0 < a.GetItem<HarvestBuildingItem>().GetRepairTime())
+                a.GetItem<HarvestBuildingItem>().f(a.GetItem<HarvestBuildingItem>().G());
+                if (0 < a.GetItem<HarvestBuildingItem>().G())
                 {
                     var tileObjectItem = (TileObjectItem)a.GetItem<HarvestBuildingItem>();
-                    tileObjectItem.SetRepairCount(tileObjectItem.GetRepairCount() + 1);
+                    tileObjectItem.a(tileObjectItem.q() + 1);
                 }
             }
         }
@@ -636,10 +636,10 @@ namespace Life.Controller.Behaviour
                     behaviour.a().SendNotification(
                             new PlayerBookNotification { DefinitionId = meterDefinitionId });    
                 }
-                a.GetItem<HarvestBuildingItem>().SetHealTime(0);
-                a.GetItem<HarvestBuildingItem>().SetRepairTime(0);
-                a.GetItem<HarvestBuildingItem>().SetBroken(0);
-                a.GetItem<HarvestBuildingItem>().SetProductionCount(0);
+                a.GetItem<HarvestBuildingItem>().d(0L);
+                a.GetItem<HarvestBuildingItem>().e(0L);
+                a.GetItem<HarvestBuildingItem>().f(0L);
+                a.GetItem<HarvestBuildingItem>().e(0);
             }
         }
 
@@ -656,7 +656,7 @@ namespace Life.Controller.Behaviour
             /// </summary>
             private static void Execute(TileObjectBehaviourContext a)
             {
-                a.GetItem<HarvestBuildingItem>().SetRepairTime(a.GetUnixTimeStamp());
+                a.GetItem<HarvestBuildingItem>().e(a.GetUnixTimeStamp());
             }
         }    
 
@@ -673,22 +673,22 @@ namespace Life.Controller.Behaviour
             /// </summary>
             private static bool Evaluate(TileObjectBehaviourContext a)
             {
-                return 0 == a.GetItem<HarvestBuildingItem>().GetHealTime();
+                return 0 == a.GetItem<HarvestBuildingItem>().F();
             }
 
             private static void DecorateSuccess(TileObjectBehaviourContext a, HarvestBuildingBehaviourBase behaviour)
             {
-                if (0 < a.GetItem<HarvestBuildingItem>().GetBehaviour().GetHealRewardDefinitions().Count)
+                if (0 < a.GetItem<HarvestBuildingItem>().B().c().Count)
                 {
                     behaviour.a().SendNotification(
                         new PlayerRewardsNotification
                             {
-                                RewardDefinitions = a.GetItem<HarvestBuildingItem>().GetBehaviour().GetHealRewardDefinitions(),
+                                RewardDefinitions = a.GetItem<HarvestBuildingItem>().B().c(),
                                 Factor = 1,
                                 ParentItem = a.GetItem<HarvestBuildingItem>()
                             });
                 }
-                a.GetItem<HarvestBuildingItem>().SetHealTime(a.GetUnixTimeStamp());
+                a.GetItem<HarvestBuildingItem>().d(a.GetUnixTimeStamp());
             }
         }
     }

@@ -919,7 +919,7 @@ namespace Life.Controller.Module
                     historyItem.TransactionBooked = ticks;
                 }
 
-                PlayerProxy.ClearHistory();
+                PlayerProxy.D();
             }
 
             // Marks the token after every transaction has been processed, including ones that were

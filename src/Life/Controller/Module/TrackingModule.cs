@@ -59,9 +59,9 @@ namespace Life.Controller.Module
 					// RealCurrency is preferred. When the tracker does not support it, Currency
 					// and Price are used. When it supports neither, it is skipped.
 					if (trackingPurchaseImplementor.HasEventTracking(verifyData.RealCurrency)) {
-						trackingPurchaseImplementor.TrackBalanceChangedEvent(verifyData.Package, verifyData.RealCurrency, verifyData.RealPrice, verifyData.Receipt, verifyData.DeveloperPayload);
+						trackingPurchaseImplementor.TrackBalanceChangedEvent(verifyData.ProductID, verifyData.RealCurrency, verifyData.RealPrice, verifyData.Receipt, verifyData.DeveloperPayload);
 					} else if (trackingPurchaseImplementor.HasEventTracking(verifyData.Currency)) {
-						trackingPurchaseImplementor.TrackBalanceChangedEvent(verifyData.Package, verifyData.Currency, verifyData.Price, verifyData.Receipt, verifyData.DeveloperPayload);
+						trackingPurchaseImplementor.TrackBalanceChangedEvent(verifyData.ProductID, verifyData.Currency, verifyData.Price, verifyData.Receipt, verifyData.DeveloperPayload);
 					}
 				}
 
@@ -72,8 +72,8 @@ namespace Life.Controller.Module
                     RemoteEnqueueRequestNotification notification = new RemoteEnqueueRequestNotification();
 
                     AnalyticsPurchaseData analyticsPurchaseData = new AnalyticsPurchaseData();
-					analyticsPurchaseData.Package = verifyData.Package;
-					analyticsPurchaseData.OrderId = verifyData.OrderId;
+					analyticsPurchaseData.Package = verifyData.ProductID;
+					analyticsPurchaseData.OrderId = verifyData.TransactionID;
 					// Prices are given in millionths of the currency unit, so 4990000 becomes
 					// 4.99.
 					analyticsPurchaseData.Revenue = verifyData.Price / 1000000f;

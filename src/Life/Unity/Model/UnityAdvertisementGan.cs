@@ -32,6 +32,7 @@ namespace Life.Unity.Model
         [UsedImplicitly]
         private event Action OnAdvertisingSetupFinishedEvent;
 
+        private const string GanSDKGameObjectName = "GANSdkPlugin";
         private readonly string publisherId;
         private readonly GANSdkPlugin plugin;
 
@@ -48,16 +49,16 @@ namespace Life.Unity.Model
 
             // Handlers are attached before Setup can be called, so setup callbacks raised as soon
             // as Setup runs are not missed.
-            plugin.OnAdvertisingSetupFailed += this.GANSetupFailed;
-            plugin.OnAdvertisingSetupFinished += this.GANSetupFinished;
-            plugin.OnAdvertisingWillShowEvent += this.GANWillShow;
-            plugin.OnAdvertisingPrefetchingDidComplete += this.GANPrefetchingDidComplete;
-            plugin.OnAdvertisingNotAvailableEvent += this.GANNotAvailable;
-            plugin.OnAdvertisingIsReadyToPlayEvent += this.GANIsReadyToPlay;
-            plugin.OnAdvertisingEventTrackEvent += this.GANEventTracked;
-            plugin.OnAdvertisingFailedToLoadEvent += this.GANFailedToLoad;
-            plugin.OnAdvertisingDidHideEvent += this.GANDidHide;
-            plugin.OnAdvertisingClickedEvent += this.GANClicked;
+            plugin.onAdvertisingSetupFailedEvent += this.GANSetupFailed;
+            plugin.onAdvertisingSetupFinishedEvent += this.GANSetupFinished;
+            plugin.onAdvertisingWillShowEvent += this.GANWillShow;
+            plugin.onAdvertisingPrefetchingDidCompleteEvent += this.GANPrefetchingDidComplete;
+            plugin.onAdvertisingNotAvailableEvent += this.GANNotAvailable;
+            plugin.onAdvertisingIsReadyToPlayEvent += this.GANIsReadyToPlay;
+            plugin.onAdvertisingEventTrackedEvent += this.GANEventTracked;
+            plugin.onAdvertisingFailedToLoadEvent += this.GANFailedToLoad;
+            plugin.onAdvertisingDidHideEvent += this.GANDidHide;
+            plugin.onAdvertisingClickedEvent += this.GANClicked;
         }
 
         /// <summary>
@@ -68,16 +69,16 @@ namespace Life.Unity.Model
         {
             // Each removal must name the same method as its subscription in the constructor; a
             // mismatch leaves a handler attached that keeps this wrapper alive.
-            plugin.OnAdvertisingSetupFailed -= this.GANSetupFailed;
-            plugin.OnAdvertisingSetupFinished -= this.GANSetupFinished;
-            plugin.OnAdvertisingWillShowEvent -= this.GANWillShow;
-            plugin.OnAdvertisingPrefetchingDidComplete -= this.GANPrefetchingDidComplete;
-            plugin.OnAdvertisingNotAvailableEvent -= this.GANNotAvailable;
-            plugin.OnAdvertisingIsReadyToPlayEvent -= this.GANIsReadyToPlay;
-            plugin.OnAdvertisingEventTrackEvent -= this.GANEventTracked;
-            plugin.OnAdvertisingFailedToLoadEvent -= this.GANFailedToLoad;
-            plugin.OnAdvertisingDidHideEvent -= this.GANDidHide;
-            plugin.OnAdvertisingClickedEvent -= this.GANClicked;
+            plugin.onAdvertisingSetupFailedEvent -= this.GANSetupFailed;
+            plugin.onAdvertisingSetupFinishedEvent -= this.GANSetupFinished;
+            plugin.onAdvertisingWillShowEvent -= this.GANWillShow;
+            plugin.onAdvertisingPrefetchingDidCompleteEvent -= this.GANPrefetchingDidComplete;
+            plugin.onAdvertisingNotAvailableEvent -= this.GANNotAvailable;
+            plugin.onAdvertisingIsReadyToPlayEvent -= this.GANIsReadyToPlay;
+            plugin.onAdvertisingEventTrackedEvent -= this.GANEventTracked;
+            plugin.onAdvertisingFailedToLoadEvent -= this.GANFailedToLoad;
+            plugin.onAdvertisingDidHideEvent -= this.GANDidHide;
+            plugin.onAdvertisingClickedEvent -= this.GANClicked;
         }
 
         [UsedImplicitly]
@@ -170,22 +171,17 @@ namespace Life.Unity.Model
         /// </summary>
         public void Setup()
         {
-            this.plugin.Setup(this.publisherId);
+            this.plugin.registerWithPublisherID(this.publisherId);
         }
 
         public void DisplayRandomAd()
         {
-            this.plugin.ShowAdvertisement();
-        }
-
-        public void ShowInterstitialAdvertisement()
-        {
-            this.plugin.ShowInterstitialAdvertisement();
+            this.plugin.playAdvertising();
         }
 
         public void PrefetchAdvertisements()
         {
-            this.plugin.PrefetchAdvertisements();
+            this.plugin.startPrefetch();
         }
 
         private void GANSetupFailed()

@@ -47,7 +47,7 @@ namespace Life.Unity.Model
 			}
 			// Example: center 50, Size.Y 3, Size.Z 1, Anchor.Z 0.5, gap 2 gives 50 - 1.5 * 2 = 47.
 			// The result is not clamped to the range.
-			return depthCenter - (displayObject.Size.Y - displayObject.Size.Z - displayObject.Anchor.Z) * depthGap;
+			return depthCenter - (displayObject.Size.Y - displayObject.Size.Z - displayObject.Center.Z) * depthGap;
 		}
 	}
 }

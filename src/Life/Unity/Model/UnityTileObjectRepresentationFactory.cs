@@ -147,7 +147,7 @@ namespace Life.Unity.Model
             foreach (TileObjectItem item in items)
             {
                 assets.Add(item.Definition.TileObjectAssetId);
-                levels.Add(item.Definition.TileObjectLevelId);
+                levels.Add(item.Definition.Level);
             }
 
             Create(items, assets.ToArray(), levels.ToArray(), callback, callbackArguments, resourceManager);
@@ -216,7 +216,7 @@ namespace Life.Unity.Model
                         // resource manager returning them in request order.
                         if (false == descriptionsCache.ContainsKey(names[j]))
                         {
-                            asset = json.From<TileObjectAsset>(representation.text);
+                            asset = json.Deserialize<TileObjectAsset>(representation.text, null);
                             descriptionsCache.Add(names[j], asset);
                         }
                         j++;
@@ -447,7 +447,7 @@ namespace Life.Unity.Model
 
                                                                   if (false == descriptionsCache.ContainsKey(definitions[j].TileObjectAssetId))
                                                                   {
-                                                                      asset = json.From<TileObjectAsset>(pair.Value.text);
+                                                                      asset = json.Deserialize<TileObjectAsset>(pair.Value.text, null);
                                                                       descriptionsCache.Add(definitions[j].TileObjectAssetId, asset);
                                                                   }
                                                                   j++;
@@ -472,7 +472,7 @@ namespace Life.Unity.Model
 				TileObjectAsset asset = descriptionsCache[tileObjectDefinition.TileObjectAssetId];
 				// Same level choice as for display objects: the first entry with key at or below
 				// the definition's level, and a throw if none matches.
-				KeyValuePair<int, TileObjectLevelAsset> level = asset.LevelAssets.First(l => tileObjectDefinition.TileObjectLevelId >= l.Key);
+				KeyValuePair<int, TileObjectLevelAsset> level = asset.LevelAssets.First(l => tileObjectDefinition.Level >= l.Key);
 				string assetPath = string.Format(UnityTileObjectRepresentationFactory.assetPath, Path.GetFileName(level.Value.Thumbnail));
 				
 				if (false == thumbnailsCache.ContainsKey(assetPath))

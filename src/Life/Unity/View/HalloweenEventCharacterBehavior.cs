@@ -54,26 +54,26 @@ namespace Life.Unity.View
 					this.characterData.Delta = 0f;
 				}
 				// The (-0.5, 0, 0.5) offset is added to every sampled point before it is placed.
-				this.characterData.DisplayObject.A(global::Common.Math.Vector3F.Add(this.characterData.Points.CalcLinerPos(this.characterData.Delta), new global::Common.Math.Vector3F(-0.5f, 0f, 0.5f)));
+				this.characterData.DisplayObject.SetPosition(global::Common.Math.Vector3F.Add(this.characterData.Points.CalcLinerPos(this.characterData.Delta), new global::Common.Math.Vector3F(-0.5f, 0f, 0.5f)));
 				global::Common.Math.Vector3F vector3F = this.characterData.Points.CalcLinerDirection(this.characterData.Delta);
 				// Facing snaps to 0 or π/4 radians (0.7853982), based on the sign of the
 				// direction's A() component and then B(). Any direction that is not negative ends
 				// up at π/4.
 				if (vector3F.X < 0f)
 				{
-					this.characterData.DisplayObject.A(0f);
+					this.characterData.DisplayObject.SetRotation(0f);
 				}
 				else if (vector3F.X > 0f)
 				{
-					this.characterData.DisplayObject.A(0.7853982f);
+					this.characterData.DisplayObject.SetRotation(0.7853982f);
 				}
 				else if (vector3F.Z < 0f)
 				{
-					this.characterData.DisplayObject.A(0f);
+					this.characterData.DisplayObject.SetRotation(0f);
 				}
 				else
 				{
-					this.characterData.DisplayObject.A(0.7853982f);
+					this.characterData.DisplayObject.SetRotation(0.7853982f);
 				}
 				// This always reports true.
 				return true;

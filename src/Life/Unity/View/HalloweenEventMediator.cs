@@ -207,7 +207,7 @@ namespace Life.Unity.View
 		private void SpawnGhostIconEffects()
 		{
 			spawnGhostEffectLoopEnabled = true;
-			PlayfieldItem playfield = base.GetProxy<PlayfieldProxy>().GetPlayfield();
+			PlayfieldItem playfield = base.GetProxy<PlayfieldProxy>().Playfield;
 			IEnumerable<TileObjectItem> tileObjects = playfield.GetItems().Cast<TileObjectItem>();
 			foreach (TileObjectItem item in tileObjects.Where(t => ((EntityDefinitionBase)t.GetDefinition()).Id == 8131u || ((EntityDefinitionBase)t.GetDefinition()).Id == 8124u))
 			{

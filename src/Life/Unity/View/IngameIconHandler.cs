@@ -120,13 +120,13 @@ namespace Life.Unity.View {
 					// height. Any other parent gives the zero vector.
 					if (ObjectHelper.IsOf<TileObjectItem>(Parent)) {
 						TileObjectItem tileObjectItem = Parent as TileObjectItem;
-						Vector3F tileObjectItemPosition = new Vector3F((float)tileObjectItem.X, 0.0f, (float)tileObjectItem.Y);
+						Vector3F tileObjectItemPosition = new Vector3F((float)tileObjectItem.PositionTileX, 0.0f, (float)tileObjectItem.PositionTileZ);
 						tileObjectItemPosition.Y += (float)tileObjectItem.AddressedSceneObject.Y;
 						return tileObjectItemPosition;
 					}
 				}
 				else {
-					Vector3F pos = ParentDisplayObject.GetPosition();
+					Vector3F pos = ParentDisplayObject.Position;
 					// The position is the parent's position plus its dimensions scaled per axis by
 					// the alignment fractions. With dimensions (2, 4, 2) and CenteredTopFront this
 					// adds (0, 4, 0).
@@ -428,7 +428,7 @@ namespace Life.Unity.View {
 
             effects.Add(icon);
 
-            icon.DisplayObject.UnityCmp(scene);
+            icon.DisplayObject.SetScene(scene);
 
             if (args.IsOneShot) {
                 LifeViewMonoBehaviour.ConditionTimedDestructionBase c =

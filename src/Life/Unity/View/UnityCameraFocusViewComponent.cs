@@ -131,7 +131,7 @@ namespace Life.Unity.View
 					factor = 1.0f - factor;
 					factor = 1.0f - factor * factor;
 
-					UnityEngine.Vector3 targetPosition = UnityConversionHelper.CommonToUnity(UnityConfig.IsometricTransform.Transform(displayObject.GetMeshPosition()) + focusTask.Offset);
+					UnityEngine.Vector3 targetPosition = UnityConversionHelper.CommonToUnity(UnityConfig.IsometricTransform.Transform(displayObject.Position) + focusTask.Offset);
 					// Keeps the camera's depth from the start so only the view plane position
 					// glides.
 					targetPosition.z = focusTask.StartPosition.z;

@@ -284,7 +284,7 @@ namespace Life.Unity.View
 				
 				// Delta is progress 0..1 along Points, advanced by distance over path length; a
 				// path of length zero divides by zero.
-				characterData.Delta += deltaSeconds * (characterData.CharacterController.MoveSpeed / characterData.Points.GetLength());
+				characterData.Delta += deltaSeconds * (characterData.CharacterController.MoveSpeed / characterData.Points.Length);
 			
 				if(characterData.Delta > 1)
 				{
@@ -310,9 +310,9 @@ namespace Life.Unity.View
 				}
 		
 				// Fixed offset of half a tile on x and z applied to every point on the path.
-				characterData.DisplayObject.SetPosition(Vector3F.Add(characterData.Points.GetPoint((float)characterData.Delta), new Vector3F(-0.5F, 0, 0.5F)));
+				characterData.DisplayObject.SetPosition(Vector3F.Add(characterData.Points.CalcLinerPos((float)characterData.Delta), new Vector3F(-0.5F, 0, 0.5F)));
 				
-				moveHandler(characterData.Points.GetForward(characterData.Delta));
+				moveHandler(characterData.Points.CalcLinerDirection(characterData.Delta));
 				return true;
 			}
 			

@@ -77,7 +77,7 @@ namespace Life.Unity.View
         {
             // The custom params carry the item and behaviour name as a pair; OnGameObjectLoaded
             // reads them back two at a time in that order.
-            IResourceLoaderJob handle = this.facade.GetGameObjectResourceLoader().Load<GameObject>(
+            IResourceLoaderJob handle = this.facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(
                 new[] { UnityScenePrefabPaths.UnityCitizenPrefabsPrefab + item.Definition.Prefab },
                 new LoadCallback<GameObject>(
                     this.OnGameObjectLoaded),
@@ -96,8 +96,8 @@ namespace Life.Unity.View
             if (this.citizenBehaviours.ContainsKey(item))
             {
                 ICitizenBehaviour behaviour = this.citizenBehaviours[item];
-                this.facade.GetObjectHolder().RemoveObject(behaviour.CharacterData.ParentItem);
-                behaviour.CharacterData.DisplayObject.Dispose();
+                this.facade.RepresentationManager.RemoveRepresentation(behaviour.CharacterData.ParentItem);
+                behaviour.CharacterData.DisplayObject.Destroy();
                 this.citizenBehaviours.Remove(item);
             }
 
@@ -223,7 +223,7 @@ namespace Life.Unity.View
             {
                 CharacterController =
                     UnityComponentHelper.FindComponentRecursively<LifeViewMonoBehaviour.CharacterControllerDefaultBase>(
-                        displayObject.GetGameObject(),
+                        displayObject.GameObject,
                         true),
                 ParentItem = item,
                 DisplayObject = displayObject,
@@ -236,7 +236,7 @@ namespace Life.Unity.View
             {
                 this.citizenBehaviours.Add(data.ParentItem, this.CreateBehaviour(data.ParentItem, data, behaviourName));
                 this.citizenOneShotBehaviours.Add(data.ParentItem, new Queue<ICitizenBehaviour>());
-                this.facade.GetObjectHolder().AddElement(data.ParentItem, data.DisplayObject);
+                this.facade.RepresentationManager.AddRepresentation(data.ParentItem, data.DisplayObject);
                 data.DisplayObject.SetScene(this.scene);
                 this.citizenBehaviours[data.ParentItem].OnEnter();
             }

@@ -55,11 +55,10 @@ namespace Life.Unity.View
 			ingameIconViewComponent = viewComponentDelegate(this);
 			updateHandler.Register(ingameIconViewComponent.Update);
 			ingameIconViewComponent.OnIconSelected += HandleOnIconSelected;
-			behaviour.Initialize(ingameIconViewComponent);
-			// The tree is created only after behaviour.Initialize has received the view component,
+			behaviour.ViewComponent = ingameIconViewComponent;
+			// The tree is created only after the behaviour has received the view component,
 			// so the tree can rely on that component.
 			treeExecuter = new Common.Tree.QueuedTreeExecuter(new Common.Tree.TreeExecuter(behaviour.BehaviourTree()), HandleOnTickFinished);
-			SubscribeGuiEvents();
 		}
 		
 		public override void OnRemove()
@@ -77,12 +76,12 @@ namespace Life.Unity.View
 		
 		internal void AddIcon(global::Common.Math.Vector3F location, global::Common.Math.Vector3F rotationCompesation, string iconName)
 		{
-			ingameIconViewComponent.AddIcon(location, rotationCompesation, iconName);
+			ingameIconViewComponent.AddOneShotIcon(location, rotationCompesation, iconName);
 		}
 		
 		internal void AddIcon(global::Common.Math.Vector3F location, global::Common.Math.Vector3F rotationCompensation, string iconName, Model.ViewCustomDataSet viewData, string id)
 		{
-			ingameIconViewComponent.AddIcon(location, rotationCompensation, iconName, viewData, id);
+			ingameIconViewComponent.AddOneShotIcon(location, rotationCompensation, iconName, viewData, id);
 		}
 		
 		/// <summary>
@@ -97,12 +96,12 @@ namespace Life.Unity.View
 		}
 		
 		/// <summary>
-		/// Turns a view-level selection into a facade notification carrying the icon's location,
-		/// rotation and name.
+		/// Turns a view-level selection into a facade notification carrying the icon's display
+		/// object, item and id.
 		/// </summary>
 		private void HandleOnIconSelected(object source, UnityIngameIconViewComponent.IconSelectedEventArgs eventArgs)
 		{
-			GetView().NotifyObservers(new UnityIngameIconSelectedNotification(eventArgs.GetLocation(), eventArgs.GetRotation(), eventArgs.GetIconName()));
+			GetView().NotifyObservers(new UnityIngameIconSelectedNotification(eventArgs.ParallaxObject, eventArgs.RootItemId, eventArgs.Id));
 		}
 	}
 }

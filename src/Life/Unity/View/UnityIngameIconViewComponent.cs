@@ -716,7 +716,7 @@ namespace Life.Unity.View
                     {
                         // If TileObject has no displayObject create a position based on the ParcelTransferGround
                         var tileObject = ParentItem as TileObjectItem;
-                        var tilePos = new Vector3F(tileObject.X, 0.0f, tileObject.Y);
+                        var tilePos = new Vector3F(tileObject.PositionTileX, 0.0f, tileObject.PositionTileZ);
                         tilePos.Y = tilePos.Y + tileObject.WorldPosition.Height;
                         return tilePos;
                     }

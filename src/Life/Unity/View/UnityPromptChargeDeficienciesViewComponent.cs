@@ -30,7 +30,7 @@ namespace Life.Unity.View
 		protected override void OnLoadComplete()
 		{
 			// Only invoices reporting IsBroken are passed on, as a read-only snapshot.
-			ReadOnlyCollection<ChargeInvoice> deficiencies = offerItem.Invoices.Where((c) => c.IsBroken()).ToList().AsReadOnly();
+			ReadOnlyCollection<ChargeInvoice> deficiencies = offerItem.Invoices.Where((c) => c.Underflow).ToList().AsReadOnly();
 
 			IUnityPromptChargeDeficienciesProcessor processor = DisplayElement.GetComponentInWindowGameObject<IUnityPromptChargeDeficienciesProcessor>(false) as IUnityPromptChargeDeficienciesProcessor;
 

@@ -86,7 +86,7 @@ namespace Life.Unity.View
 			{
 				definitionsHistory.Add(tileObjectItem.Definition);
 				tilesHistory.Add(UnityConversionHelper.CommonToTile(tileObject.Position));
-				rotationHistory.Add(tileObject.Angle);
+				rotationHistory.Add(tileObject.Rotation);
 				mode = ItemPlaceMode.Continue;
 			}
 			else if (0 < definitionsHistory.Count)
@@ -167,9 +167,9 @@ namespace Life.Unity.View
 
 			isoTile = GetValidTile(transformation.BackwardTransform(UnityConversionHelper.UnityToCommon(commonCamPivot)));
 
-			tileObjectItem.X = isoTile.X;
+			tileObjectItem.PositionTileX = isoTile.X;
 			// The item's Y holds the tile's Z coordinate.
-			tileObjectItem.Y = isoTile.Z;
+			tileObjectItem.PositionTileZ = isoTile.Z;
 
 			tileObject.Position = UnityConversionHelper.TileToCommon(isoTile);
 		}
@@ -232,14 +232,14 @@ namespace Life.Unity.View
 
 		private void SetContinue(ViewPlayfieldTile tile, float rotation)
 		{
-			tileObjectItem.X = tile.X;
-			tileObjectItem.Y = tile.Z;
+			tileObjectItem.PositionTileX = tile.X;
+			tileObjectItem.PositionTileZ = tile.Z;
 
 			tileObject.Position = UnityConversionHelper.TileToCommon(tile);
 			// The rotation state is derived from the last angle, so item and display object stay
 			// consistent.
 			tileObjectItem.RotationState = LifeViewMonoBehaviour.TileObjectDisplayObjectBase.GetRotationState(rotation);
-			tileObject.Angle = rotation;
+			tileObject.SetRotation(rotation);
 		}
 
 		/// <summary>
@@ -309,7 +309,7 @@ namespace Life.Unity.View
 
 			foreach (var v in tiles)
 			{
-				if (tileObjectItem.IsPlaceableIgnoreTerrain(playfieldProxy.Item, v.Tile.X, v.Tile.Z))
+				if (tileObjectItem.B(playfieldProxy.Item, v.Tile.X, v.Tile.Z))
 				{
 					return v.Tile;
 				}

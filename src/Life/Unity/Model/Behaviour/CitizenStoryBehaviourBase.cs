@@ -60,9 +60,8 @@ namespace Life.Unity.Model.Behaviour
             /// <param name="enterFrame">Enter frame.</param>
             private static void CreateAllAvailableEntities(CitizenStoryBehaviourBase behaviour, object enterFrame)
             {
-                // Quests are read from the model behind the mediator's view, so View must be a
-                // ViewProxy.
-                QuestItemGroup character = ((ViewProxy)behaviour.Mediator.GetView()).Model.Quests();
+                // Quests are read from the item manager of the mediator's facade.
+                QuestItemGroup character = behaviour.Mediator.Facade.D().J();
 
                 var availableQuests = character.Where(
                     delegate(QuestItem questItem)
@@ -77,7 +76,7 @@ namespace Life.Unity.Model.Behaviour
                 foreach (QuestItem questItem in availableQuests)
                 {
 					// Only character-NPC roots can be spawned; a quest without any gets no entity.
-					var rootDefinitions = questItem.Definition.CharacterRoot.Where(delegate(RootDefinition item) {
+					var rootDefinitions = questItem.Definition.OwnerDefinitions.Where(delegate(RootDefinition item) {
 						return Family.CharacterNpc == item.Family;
 					}).ToArray();
 					if(rootDefinitions.Length == 0)
@@ -121,7 +120,7 @@ namespace Life.Unity.Model.Behaviour
                 QuestViewStateChangedNotification notification = (updateEvent as NotificationEvent).Notification as QuestViewStateChangedNotification;
 
                 QuestItem questItem = notification.QuestItem;
-                var rootDefinitions = questItem.Definition.CharacterRoot.Where(delegate(RootDefinition item) {
+                var rootDefinitions = questItem.Definition.OwnerDefinitions.Where(delegate(RootDefinition item) {
 					return Family.CharacterNpc == item.Family;
 				}).ToArray();
 				if(rootDefinitions.Length == 0)

@@ -82,7 +82,7 @@ namespace Life.Unity.Model.Behaviour
 		public sealed class IsQuestViewStateDecorator : Decorator
         {
             public IsQuestViewStateDecorator(CitizenStoryEntityBehaviourBase behaviour, QuestViewState state, Composite<object> decorated)
-                : base(context => state == behaviour.QuestItem.ViewState, decorated)
+                : base(context => state == behaviour.QuestItem.QuestViewState, decorated)
             {
             }
         }
@@ -93,7 +93,7 @@ namespace Life.Unity.Model.Behaviour
 		public sealed class HasQuestItemOutroDecorator : Decorator
         {
             public HasQuestItemOutroDecorator(CitizenStoryEntityBehaviourBase behaviour, Composite<object> decorated)
-                : base(context => !string.IsNullOrEmpty(behaviour.QuestItem.Data.Outro), decorated)
+                : base(context => !string.IsNullOrEmpty(behaviour.QuestItem.Definition.QuestLocalizationOutroTag), decorated)
             {
             }
         }
@@ -219,11 +219,11 @@ namespace Life.Unity.Model.Behaviour
                 {
                     // The animation is skipped silently when the character has no display object,
                     // since its position is needed.
-                    if (behaviour.Mediator.Context.DisplayObjects.Contains(behaviour.CharacterItem))
+                    if (behaviour.Mediator.Facade.RepresentationManager.HasDisplayObject(behaviour.CharacterItem))
                     {
                         // Position is copied into the notification at this moment; later movement
                         // of the character does not affect it.
-                        IDisplayObject displayObject = behaviour.Mediator.Context.DisplayObjects.Get(behaviour.CharacterItem);
+                        IDisplayObject displayObject = behaviour.Mediator.Facade.RepresentationManager.GetDisplayObject(behaviour.CharacterItem);
                         IView view = behaviour.Mediator.GetView();
                         var notification = new UnityIngameIconOneShotNotification();
                         notification.Position = displayObject.Position;
@@ -270,7 +270,7 @@ namespace Life.Unity.Model.Behaviour
                     data.Add(EncryptedStrings.RewardedDataKey(), rewarded.Rewarded);
                     // Unlike OneShotIconAction there is no Contains check, so the character must
                     // already have a display object when this runs.
-                    IDisplayObject displayObject = behaviour.Mediator.Context.DisplayObjects.Get(behaviour.CharacterItem);
+                    IDisplayObject displayObject = behaviour.Mediator.Facade.RepresentationManager.GetDisplayObject(behaviour.CharacterItem);
                     IView view = behaviour.Mediator.GetView();
                     var notification = new UnityIngameIconOneShotNotification();
                     notification.Position = displayObject.Position;

@@ -420,7 +420,7 @@ namespace Life.Unity.Model.Behaviour
 			{
 				var notification = (o as NotificationEvent).Notification as QuestViewStateChangedNotification;
 				// A null or empty outro counts as no outro.
-				return ! string.IsNullOrEmpty(notification.QuestItem.Definition.outro);
+				return ! string.IsNullOrEmpty(notification.QuestItem.Definition.QuestLocalizationOutroTag);
 			}
 		}
 
@@ -684,7 +684,7 @@ namespace Life.Unity.Model.Behaviour
 			private static bool OnEvaluate(object o)
 			{
 				var notification = (o as NotificationEvent).Notification as OfferCreatedNotification;
-				return notification.OfferItems.Any(offerItem => offerItem.Definition.charges.Any(charge => ! Family.ChargeBailment.Equals(charge.Family)));
+				return notification.OfferItems.Any(offerItem => offerItem.Definition.d().Any(charge => ! Family.ChargeBailment.Equals(charge.Family)));
 			}
 		}
 
@@ -912,7 +912,7 @@ namespace Life.Unity.Model.Behaviour
 			private static bool OnEvaluate(object o)
 			{
 				OfferItem offerItem = (o as ViewEventArguments).ObjectParameter as OfferItem;
-				return offerItem.Definition.Item is TileObjectDefinition;
+				return offerItem.Definition.B() is TileObjectDefinition;
 			}
 		}
 
@@ -953,7 +953,7 @@ namespace Life.Unity.Model.Behaviour
 			protected override bool Check(object o)
 			{
 				OfferItem offerItem = (o as ViewEventArguments).ObjectParameter as OfferItem;
-				return offerItem.Definition.Owners.Any(v => v.Id == this.offerOwnerDefinitionId);
+				return offerItem.Definition.c().Any(v => v.Id == this.offerOwnerDefinitionId);
 			}
 		}
 

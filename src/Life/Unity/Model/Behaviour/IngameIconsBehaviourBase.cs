@@ -2,7 +2,6 @@ using System;
 using Common.Math;
 using Common.Tree;
 using Life.Model;
-using Life.Unity.Model.UI.Elements;
 using Life.Unity.View;
 using UnityEngine;
 
@@ -137,7 +136,7 @@ namespace Life.Unity.Model.Behaviour
           UnityIngameIconSetNotification notification = (node as NotificationEvent).Notification as UnityIngameIconSetNotification;
           // The last argument is passed as an empty string, so icons placed through this path
           // carry no extra text.
-          this.behaviour.ViewComponent.SetIcon(notification.Item, notification.Asset, notification.IconId, notification.Offset, notification.Alignment, notification.Data, string.Empty);
+          this.behaviour.ViewComponent.AddIcon(notification.Item, notification.Asset, notification.IconId, notification.Offset, notification.Alignment, notification.Data, string.Empty);
         }
       }
     }
@@ -178,7 +177,7 @@ namespace Life.Unity.Model.Behaviour
         {
           // Relies on the remove-all decorator having filtered the node.
           UnityIngameIconRemoveAllFromItemNotification notification = (node as NotificationEvent).Notification as UnityIngameIconRemoveAllFromItemNotification;
-          this.behaviour.ViewComponent.RemoveAllIcons(notification.Item);
+          this.behaviour.ViewComponent.RemoveIcons(notification.Item);
         }
       }
     }
@@ -206,7 +205,7 @@ namespace Life.Unity.Model.Behaviour
           data.Add(StringResources.RewardedDataKey(), notification.Rewarded);
           // Reward icons always use the fixed reward icon id, a zero offset and centred-top-front
           // alignment; only the asset varies, and it comes from the handler's asset field.
-          this.behaviour.ViewComponent.ShowOneShot(notification.ParentItem, data, this.asset, StringResources.RewardIconId(), Vector3F.Zero, IngameIconAlignment.CenteredTopFront);
+          this.behaviour.ViewComponent.AddOneShotIcon(notification.ParentItem, data, this.asset, StringResources.RewardIconId(), Vector3F.Zero, IngameIconAlignment.CenteredTopFront);
         }
       }
     }
@@ -227,7 +226,7 @@ namespace Life.Unity.Model.Behaviour
           // Only display-object-changed notifications may reach this action, since the cast is not
           // checked.
           UnityDisplayObjectChangedNotification notification = (node as NotificationEvent).Notification as UnityDisplayObjectChangedNotification;
-          this.behaviour.ViewComponent.UpdateDisplayObject(notification.Item, notification.DisplayObject);
+          this.behaviour.ViewComponent.NotifyAttached(notification.Item, notification.DisplayObject);
         }
       }
     }
@@ -247,7 +246,7 @@ namespace Life.Unity.Model.Behaviour
         {
           UnityIngameIconOneShotNotification notification = (node as NotificationEvent).Notification as UnityIngameIconOneShotNotification;
           // Position-based one-shot: shown at a world position rather than on an item.
-          this.behaviour.ViewComponent.ShowOneShot(notification.Position, notification.Alignment, notification.Asset, notification.Data, notification.Content);
+          this.behaviour.ViewComponent.AddOneShotIcon(notification.Position, notification.Alignment, notification.Asset, notification.Data, notification.Content);
         }
       }
     }
@@ -268,7 +267,7 @@ namespace Life.Unity.Model.Behaviour
           UnityIngameIconOneShotItemNotification notification = (node as NotificationEvent).Notification as UnityIngameIconOneShotItemNotification;
           // Item one-shots share one fixed icon id, while offset and alignment come from the
           // notification.
-          this.behaviour.ViewComponent.ShowOneShot(notification.Item, notification.Data, notification.Asset, StringResources.OneShotItemIconId(), notification.Offset, notification.Alignment);
+          this.behaviour.ViewComponent.AddOneShotIcon(notification.Item, notification.Data, notification.Asset, StringResources.OneShotItemIconId(), notification.Offset, notification.Alignment);
         }
       }
     }

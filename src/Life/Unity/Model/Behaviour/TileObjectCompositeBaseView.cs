@@ -711,7 +711,7 @@ namespace Life.Unity.Model.Behaviour
 					// This requires a TileObjectPlaceEvent. EditLoopDecorator only reaches this
 					// through IsTileObjectPlaceEvent.
 					var tileObjectEvent		= e as TileObjectPlaceEvent;				
-					return behaviour.ActorItem.CanBePlaced( tileObjectEvent.PositionTileX, tileObjectEvent.PositionTileZ, tileObjectEvent.Rotation, tileObjectEvent.PlayfieldItem );
+					return behaviour.ActorItem.A( tileObjectEvent.PositionTileX, tileObjectEvent.PositionTileZ, tileObjectEvent.Rotation, tileObjectEvent.PlayfieldItem );
 				},
 				node
 			)
@@ -1034,7 +1034,7 @@ namespace Life.Unity.Model.Behaviour
 						 // The rewards are evaluated for the current server time. The check
 						 // matches when any harvested reward's asset equals the given name,
 						 // compared ordinally and case-sensitively.
-						 var results = ( behaviour.ActorItem as HarvestBuildingItem ).Definition.Rewards.GetHarvest( behaviour.ViewProxy.LifeServerTime );
+						 var results = ( behaviour.ActorItem as HarvestBuildingItem ).Definition.HarvestRewards.GetHarvest( behaviour.ViewProxy.LifeServerTime );
 						 return results.Any( r => string.Equals( r.Definition.Asset, asset ) );
 					},
 					node
@@ -1060,7 +1060,7 @@ namespace Life.Unity.Model.Behaviour
 					e => 
 					{
 						// Any entry in UpgradeList counts as upgrading.
-						return 0 < behaviour.ActorItem.UpgradeList.Count;
+						return 0 < behaviour.ActorItem.B().Count;
 					},
 					node
 				)
@@ -1086,7 +1086,7 @@ namespace Life.Unity.Model.Behaviour
 				(
 					e => 
 					{
-						return amountMin <= behaviour.ActorItem.UpgradeList.Count;
+						return amountMin <= behaviour.ActorItem.B().Count;
 					},
 					node
 				)
@@ -1457,7 +1457,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					// The playfield is taken from the PlayfieldProxy and cast to PlayfieldItem.
 					var playfieldItem	=  behaviour.Mediator.GetProxy<PlayfieldProxy>().Playfield;
-					return behaviour.ActorItem.IsInsidePlayfieldZones( (PlayfieldItem)playfieldItem );
+					return behaviour.ActorItem.A( (PlayfieldItem)playfieldItem );
 				},
 				node
 			)
@@ -1477,8 +1477,8 @@ namespace Life.Unity.Model.Behaviour
 					// The cast with "as" yields null for an actor that is not a
 					// HarvestBuildingItem, so the next member access throws. Use this only on
 					// harvest buildings.
-					var produceTime												= ( behaviour.ActorItem as HarvestBuildingItem ).Definition.HarvestTime;
-					var lastProcuceTime											= new DateTime( ( behaviour.ActorItem as HarvestBuildingItem ).LastProduceTick );
+					var produceTime												= ( behaviour.ActorItem as HarvestBuildingItem ).Definition.HarvestDuration;
+					var lastProcuceTime											= new DateTime( ( behaviour.ActorItem as HarvestBuildingItem ).I() );
 					// The threshold is LastProduceTick minus 0.9 × HarvestTime seconds (−1.0 +
 					// 0.1). For example, HarvestTime 100 gives 90 s before LastProduceTick. The
 					// check passes once server time is strictly past that point.
@@ -1712,7 +1712,7 @@ namespace Life.Unity.Model.Behaviour
 			(
 				e =>
 				{
-					var harvests													= ( behaviour.ActorItem as HarvestBuildingItem ).Definition.Rewards.GetHarvest( behaviour.ViewProxy.LifeServerTime );
+					var harvests													= ( behaviour.ActorItem as HarvestBuildingItem ).Definition.HarvestRewards.GetHarvest( behaviour.ViewProxy.LifeServerTime );
 					// Only the first harvest reward with a non-empty asset name gets an icon.
 					// Without one, nothing is sent and any existing icon stays.
 					RewardDefinition harvest 												= harvests.FirstOrDefault( r => !string.IsNullOrEmpty( r.Definition.Asset ) );
@@ -1721,7 +1721,7 @@ namespace Life.Unity.Model.Behaviour
 					{
 						var notification = new UnityIngameIconSetNotification();
 						notification.Item				= behaviour.ActorItem;
-						notification.Asset				= string.Format( TileObjectIngameIconSettings.REWARD_FORMAT, harvest.Definition.Asset );
+						notification.Asset				= string.Format( TileObjectIngameIconSettings.REWARD_FORMAT, harvest.GainDefinition.Asset );
 						notification.Offset				= offset;
 						behaviour.View.NotifyObservers( notification );
 					}				

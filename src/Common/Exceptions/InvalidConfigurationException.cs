@@ -1,0 +1,11 @@
+namespace Common.Exceptions
+{
+	using System;
+
+	public class InvalidConfigurationException : Exception
+	{
+		public InvalidConfigurationException(string message) : base(message)
+		{
+		}
+	}
+}
