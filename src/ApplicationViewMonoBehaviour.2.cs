@@ -520,7 +520,7 @@ public partial class ApplicationViewMonoBehaviour
                     }
                     // Logging an error here does not stop execution. A null container or category
                     // then throws in the following call and is caught below.
-                    global::ApplicationViewMonoBehaviour.DialogueShopCategoryContainerBase dialogueShopCategoryContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueShopCategoryContainerBase>(global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid, PrefabCategory, false), true);
+                    global::ApplicationViewMonoBehaviour.DialogueShopCategoryContainerBase dialogueShopCategoryContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueShopCategoryContainerBase>(global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, PrefabCategory, false), true);
                     if (null == dialogueShopCategoryContainerBase)
                     {
                         Log.Error(za.bhw.yp(), za.bhw.yS());
@@ -543,7 +543,7 @@ public partial class ApplicationViewMonoBehaviour
                     int num = 0;
                     foreach (global::Life.Model.OfferItem item2 in enumerable2)
                     {
-                        global::ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase dialogueShopOfferContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase>(global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid, ItemPrefab, false), true);
+                        global::ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase dialogueShopOfferContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase>(global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, ItemPrefab, false), true);
                         if (null == dialogueShopOfferContainerBase)
                         {
                             Log.Error(za.bhw.yp(), za.bhw.yt());
@@ -697,7 +697,7 @@ public partial class ApplicationViewMonoBehaviour
                     GameObject gameObject2 = global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, gameObject, false);
                     gameObject2.name = text;
                     global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(gameObject2.gameObject, true);
-                    dialogueQuestContainerBase.A(item);
+                    dialogueQuestContainerBase.UpdateItem(item);
                     // The quest must be set before the parent so that the container can read Quest
                     // when it initialises.
                     dialogueQuestContainerBase.A(a());
@@ -717,7 +717,7 @@ public partial class ApplicationViewMonoBehaviour
                     GameObject gameObject2 = global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, gameObject, false);
                     gameObject2.name = text;
                     global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(gameObject2.gameObject, true);
-                    dialogueQuestContainerBase.A(item);
+                    dialogueQuestContainerBase.UpdateItem(item);
                     dialogueQuestContainerBase.A(a());
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetSpriteBase>(dialogueQuestContainerBase, true);
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array2 = array;
@@ -735,7 +735,7 @@ public partial class ApplicationViewMonoBehaviour
                     GameObject gameObject2 = global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, gameObject, false);
                     gameObject2.name = text;
                     global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(gameObject2.gameObject, true);
-                    dialogueQuestContainerBase.A(item);
+                    dialogueQuestContainerBase.UpdateItem(item);
                     dialogueQuestContainerBase.A(a());
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetSpriteBase>(dialogueQuestContainerBase, true);
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array2 = array;
@@ -870,7 +870,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 throw new global::System.InvalidOperationException(za.bhw.xv());
             }
-            dhs.AddRange((global::System.Collections.Generic.IEnumerable<global::Life.Model.CategoryDefinition>)questItem.c().Categories);
+            requestedCategories.AddRange((global::System.Collections.Generic.IEnumerable<global::Life.Model.CategoryDefinition>)questItem.c().Categories);
             c();
             D().Clear();
             base.A(proxy);
@@ -880,14 +880,14 @@ public partial class ApplicationViewMonoBehaviour
             global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase[] array2 = array;
             foreach (global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase in array2)
             {
-                dialogueQuestContainerBase.A(questItem);
+                dialogueQuestContainerBase.UpdateItem(questItem);
             }
             D().AddRange((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueBase>)array);
             global::ApplicationViewMonoBehaviour.DialogueQuestGiverIconContainerBase[] array3 = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponentsRecursively<global::ApplicationViewMonoBehaviour.DialogueQuestGiverIconContainerBase>(base.gameObject, true);
             global::ApplicationViewMonoBehaviour.DialogueQuestGiverIconContainerBase[] array4 = array3;
             foreach (global::ApplicationViewMonoBehaviour.DialogueQuestGiverIconContainerBase dialogueQuestGiverIconContainerBase in array4)
             {
-                dialogueQuestGiverIconContainerBase.A(questItem);
+                dialogueQuestGiverIconContainerBase.UpdateItem(questItem);
             }
             D().AddRange((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueBase>)array3);
             global::LifeViewMonoBehaviour.ButtonCustomEventBase[] array5 = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.ButtonCustomEventBase>(base.gameObject, true);

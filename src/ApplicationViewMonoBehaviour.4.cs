@@ -558,7 +558,7 @@ public partial class ApplicationViewMonoBehaviour
             this.harvestBuildingDefinition = harvestBuildingDefinitions.First();
         }
 
-        public void A(State state)
+        public void SetState(State state)
         {
             switch (state)
             {

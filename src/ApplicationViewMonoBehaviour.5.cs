@@ -281,9 +281,9 @@ public partial class ApplicationViewMonoBehaviour
         {
             switch (Popup) {
                 case PopupType.Constructing:
-                    return GetTileObjectItem().GetConstructionPercentage(ViewProxy.ServerClock.GetCurrentTime());
+                    return GetTileObjectItem().a(ViewProxy.ServerClock.GetCurrentTime());
                 case PopupType.Destructing:
-                    return GetTileObjectItem().GetDestructionPercentage(ViewProxy.ServerClock.GetCurrentTime());
+                    return GetTileObjectItem().A(ViewProxy.ServerClock.GetCurrentTime());
                 case PopupType.Repairing:
                     // Repair progress needs a HarvestBuildingItem; any other tile object gives
                     // null here.
@@ -511,7 +511,7 @@ public partial class ApplicationViewMonoBehaviour
         protected override float CalculateOfferShare()
         {
             // Non-harvest tile objects report zero production progress.
-            if (GetTileObjectItem().IsOfType<HarvestBuildingItem>())
+            if (GetTileObjectItem() is HarvestBuildingItem)
             {
                 return (GetTileObjectItem() as HarvestBuildingItem).A(ViewProxy.ServerClock.GetCurrentTime());
             }
@@ -730,7 +730,7 @@ public partial class ApplicationViewMonoBehaviour
                 UnityUIHelper.HidePrefabs(RewardItemPrefab.gameObject); // hide definitively the prefab
             }
 
-            this.SetupChargeInvoice();
+            this.UpdateChargeInvoiceContainer();
             UpdateViewElements();
         }
 
@@ -755,7 +755,7 @@ public partial class ApplicationViewMonoBehaviour
         protected override void C()
         {
             this.RefreshContent();
-            this.RefreshChargeInvoice();
+            this.UpdateChargeInvoiceContainer();
 
             base.C();
         }
@@ -779,14 +779,14 @@ public partial class ApplicationViewMonoBehaviour
         private void RefreshContent()
         {
             this.UpdateRewardItem();
-            this.UpdateChargeInvoice();
+            this.UpdateChargeInvoiceContainer();
         }
 
         private void UpdateRewardItem()
         {
             // Without a proxy, clones are neither removed nor made, since the server clock and
             // proxy are needed.
-            if (this.View == null) return;
+            if (this.ViewProxy == null) return;
 
             //Make sure we have a clean state before adding offered item
             foreach (var rewardItemPrefabInstance in rewardItemPrefabInstances)
@@ -812,7 +812,7 @@ public partial class ApplicationViewMonoBehaviour
                 rewardItemPrefabInstances.Add(rewardItemPrefabInstance);
                 // The proxy is set after the models, and the clone is shown only once both are in
                 // place.
-                rewardItemPrefabInstance.Load(this.View);
+                rewardItemPrefabInstance.Load(this.ViewProxy);
                 rewardItemPrefabInstance.gameObject.SetActive(true);
             }
 
@@ -826,7 +826,7 @@ public partial class ApplicationViewMonoBehaviour
                 // Unit count is cast to int, so a value above int range would wrap.
                 rewardItemPrefabInstance.SetPercentBasedRewardModels(reward, (int)this.demandOfferItem.Invoices.UnitCount, this.demandOfferItem.Invoices.UnitDuration);
                 rewardItemPrefabInstances.Add(rewardItemPrefabInstance);
-                rewardItemPrefabInstance.Load(this.View);
+                rewardItemPrefabInstance.Load(this.ViewProxy);
                 rewardItemPrefabInstance.gameObject.SetActive(true);
             }
         }

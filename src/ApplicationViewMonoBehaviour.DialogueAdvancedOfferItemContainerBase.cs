@@ -47,7 +47,6 @@ public partial class ApplicationViewMonoBehaviour
                 UnityUIHelper.HidePrefabs(ChargeInvoicePrefab.gameObject);
             }
 
-            DefinePlaceholders();
             UpdatePlaceholders();
         }
 
@@ -61,6 +60,22 @@ public partial class ApplicationViewMonoBehaviour
             // Instances are cleaned when the object is disabled, before the base handling runs.
             Clean();
             base.OnDisable();
+        }
+
+        private void Clean()
+        {
+            foreach (var rewardPrefabInstance in rewardPrefabInstances)
+            {
+                rewardPrefabInstance.B();
+                Object.Destroy(rewardPrefabInstance.gameObject);
+            }
+            rewardPrefabInstances.Clear();
+            foreach (var chargePrefabInstance in chargePrefabInstances)
+            {
+                chargePrefabInstance.B();
+                Object.Destroy(chargePrefabInstance.gameObject);
+            }
+            chargePrefabInstances.Clear();
         }
 
         #endregion

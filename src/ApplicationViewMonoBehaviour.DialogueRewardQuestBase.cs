@@ -33,14 +33,14 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Containers are found including inactive objects, so every container in the
                 // hierarchy receives the quest item even if currently hidden.
-                container.Init(this.questItem);
+                container.UpdateItem(this.questItem);
                 submodules.Add(container);
             }
 
             // init quest giver icon container:
             foreach (var container in UnityGameObjectHelper.FindComponentsRecursively<DialogueQuestGiverIconContainerBase>(gameObject, true))
             {
-                container.Init(this.questItem);
+                container.UpdateItem(this.questItem);
                 submodules.Add(container);
             }
 

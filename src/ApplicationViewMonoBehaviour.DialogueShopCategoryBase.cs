@@ -18,7 +18,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             public void Init(GameObject uiObject, string tag)
             {
-                UIObject = uiObject;
+                View = uiObject;
                 Tag = tag;
             }
 
@@ -177,12 +177,12 @@ public partial class ApplicationViewMonoBehaviour
 
             ResourceLoadJobs.Clear();
 
-            foreach (var job in ViewLoadJobs)
+            foreach (var job in LoadJobs)
             {
-                job.OnReceiveUnloadedView();
+                job.Cancel();
             }
 
-            ViewLoadJobs.Clear();
+            LoadJobs.Clear();
 
             foreach (var loadedGameObject in loadedGameObjects)
             {
@@ -241,7 +241,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             foreach (var component in UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(gameObject, true))
             {
-                component.ProcessDefinition(OfferItem.OfferDefinition);
+                component.SetDefinition(OfferItem.OfferDefinition);
                 PendingLoadContent.Add(component);
             }
         }
@@ -353,7 +353,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             base.C();
 
-            DefinePlaceholders();
+            UpdatePlaceholders();
             UpdateGraphics();
         }
 
@@ -427,7 +427,7 @@ public partial class ApplicationViewMonoBehaviour
                 loadingPlaceholders.Add(I18nPlaceholderName.@string.ToString(), I18nPlaceholderName.loading.ToString());
                 loadingPlaceholders.Add(I18nPlaceholderName.level_number.ToString(), I18nPlaceholderName.loading.ToString());
 
-                I18nParameters(loadingPlaceholders);
+                AddI18nPlaceholders(loadingPlaceholders);
             }
         }
 
@@ -435,7 +435,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             base.C();
 
-            DefinePlaceholders();
+            UpdatePlaceholders();
 
             if (isValid)
             {
@@ -475,7 +475,7 @@ public partial class ApplicationViewMonoBehaviour
                 // The level placeholder is filled from membership_id, not from the profile.
                 loadingPlaceholders.Add(I18nPlaceholderName.level_number.ToString(), user.membership_id.ToString());
 
-                I18nParameters(loadingPlaceholders);
+                AddI18nPlaceholders(loadingPlaceholders);
 
                 // Labels are refreshed directly, since changed parameters alone do not redraw
                 // them.

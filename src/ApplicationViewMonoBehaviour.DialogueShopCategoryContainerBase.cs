@@ -45,7 +45,7 @@ public partial class ApplicationViewMonoBehaviour
             // placeholders are resolved.
             i18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nArg1, I18nPlaceholderExtensions.AsI18nKey(listViewItem.i18n, null));
 
-            i18nPlaceholders.PerformPlaceholderResolving(this.GetSubPlaceholdersToResolve(listViewItem));
+            i18nPlaceholders.Add(this.GetI18nPlaceholders(listViewItem));
         }
 
         /// <summary>

@@ -34,6 +34,11 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         public GameObject[] SubCategoriesLabels;
 
+        /// <summary>
+        /// The first name selects the main category, the second the sub categories.
+        /// </summary>
+        public string[] SupportedCategoryAssetNames;
+
         #endregion
 
         #region Methods
@@ -185,11 +190,11 @@ public partial class ApplicationViewMonoBehaviour
         {
             // The first category matching any supported name becomes the main category, and First
             // throws when none match.
-            this.mainCategory = allCategories.WhereNamed(this.SupportedCategoryAssetNames).First();
+            this.mainCategory = allCategories.Where(c => this.SupportedCategoryAssetNames.Contains(c.asset)).First();
 
             // Only the second supported name selects the sub categories, so at least two supported
             // names are required.
-            this.filteredCategoryDefinitions = allCategories.WhereNamed(this.SupportedCategoryAssetNames[1]).ToList();
+            this.filteredCategoryDefinitions = allCategories.Where(c => this.SupportedCategoryAssetNames[1] == c.asset).ToList();
 
             base.SetData(this.filteredCategoryDefinitions, itemOffers);
         }
@@ -276,6 +281,11 @@ public partial class ApplicationViewMonoBehaviour
         /// Filtered category definitions used the in the list.
         /// </summary>
         IList<CategoryDefinition> filteredCategoryDefinitions;
+
+        /// <summary>
+        /// The categories that got a select button, in button order.
+        /// </summary>
+        ICollection<CategoryDefinition> visibleCategoryDefinitions { get { return this.categorySelectButtons.Keys; } }
 
         #endregion
     }

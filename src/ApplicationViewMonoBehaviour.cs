@@ -21,7 +21,7 @@ public partial class ApplicationViewMonoBehaviour
 		// Public methods
 		//
 
-		public void A(Life.Model.OfferItem f, Life.Model.PaymentProduct g, System.Collections.Generic.IEnumerable<Life.Model.RewardDefinition> h = null)
+		public void SetOfferItem(Life.Model.OfferItem f, Life.Model.PaymentProduct g, System.Collections.Generic.IEnumerable<Life.Model.RewardDefinition> h = null)
 		{
 			foreach(LifeViewMonoBehaviour.ButtonCustomEventBase buttonCustomEventBase in Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.ButtonCustomEventBase>(this, true))
 			{
@@ -162,7 +162,7 @@ public partial class ApplicationViewMonoBehaviour
 			{
 				LifeViewMonoBehaviour.DialogueContainerRewardBase i = (UnityUIHelper.CreateChild(rewardPrefabParentTransform.gameObject, RewardItemPrefab.gameObject, false)).FindComponent<LifeViewMonoBehaviour.DialogueContainerRewardBase>(true);
 				i.name = za.bhw.dL();
-				i.A(offerItem.e().B(), offerItem.E());
+				i.SetRootDefinition(offerItem.e().B(), offerItem.E());
 				rewardPrefabInstances.Add(i);
 				i.A(a());
 				i.gameObject.SetActive(true);
@@ -174,7 +174,7 @@ public partial class ApplicationViewMonoBehaviour
 				// Each row's name is formatted from the reward's Y value, which keeps the rows
 				// apart in the hierarchy.
 				k.name = string.Format(za.bhw.xq(), j.Y);
-				k.A(j, (int)offerItem.C(), offerItem.c());
+				k.SetRewardDefinition(j, (int)offerItem.C(), offerItem.c());
 				rewardPrefabInstances.Add(k);
 				k.A(a());
 				k.gameObject.SetActive(true);
@@ -192,8 +192,8 @@ public partial class ApplicationViewMonoBehaviour
 			foreach (Life.Model.ChargeDefinition.ChargeInvoice m in offerItem.Invoices.Where((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A()))
 			{
 				LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase n = (UnityUIHelper.CreateChild(chargePrefabParentTransform.gameObject, ChargeInvoicePrefab.gameObject, false)).FindComponent<LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase>(true);
-				n.A(m);
-				n.A(new List<Life.Model.OfferItem>
+				n.SetChargeInvoice(m);
+				n.SetCustomOfferItemModels(new List<Life.Model.OfferItem>
 				{
 					offerItem
 				});
@@ -271,6 +271,8 @@ public partial class ApplicationViewMonoBehaviour
 				SetButtonParameter(f);
 			}
 		}
+
+		internal void UpdateDemandItem(Life.Model.OfferItem f, Life.Model.PaymentProduct g) { A(f, g); }
 
 		private void UpdatePlaceholders(Life.Model.OfferItem f, Life.Model.PaymentProduct g)
 		{
@@ -351,11 +353,11 @@ public partial class ApplicationViewMonoBehaviour
 				// Every charge container under this view is given the same invoice and a one-item
 				// list with this offer, then refreshed with b().
 				foreach (LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase i in g) {
-					i.A(new List<Life.Model.OfferItem>
+					i.SetCustomOfferItemModels(new List<Life.Model.OfferItem>
 					{
 						f
 					});
-					i.A(h);
+					i.SetChargeInvoice(h);
 					i.b();
 				}
 			}
@@ -633,11 +635,11 @@ public partial class ApplicationViewMonoBehaviour
         [System.Reflection.ObfuscationAttribute( Exclude = true )]
         public void OnSelectInventory()
         {
-            RepositoryItem inventoryItem = inventoryItemsTabs.A(UIButton.current.gameObject);
+            RepositoryItem inventoryItem = inventoryItemsTabs.GetData(UIButton.current.gameObject);
 
             if (null != inventoryItem)
             {
-                a(inventoryItem);
+                SetActiveInventoryItem(inventoryItem);
             }
         }
 
@@ -653,7 +655,7 @@ public partial class ApplicationViewMonoBehaviour
 
         public void AddGroup(RepositoryItem f)
 		{
-            a(f);
+            SetActiveInventoryItem(f);
         }
 
         public event EventHandler<InventoryEventArgs> OnInventoryChanged;
@@ -680,8 +682,8 @@ public partial class ApplicationViewMonoBehaviour
                 parentTransformByPrefab.Add(TileObjectPrefab, TileObjectPrefab.transform.parent);
             UnityUIHelper.HidePrefabs(ItemPrefab, LimitedItemPrefab, TileObjectPrefab);
 
-            a(inventoryItems.D());
-            c();
+            SetActiveInventoryItem(inventoryItems.FirstOrDefault());
+            FillInventoryTabHeaders();
             E();
         }
 

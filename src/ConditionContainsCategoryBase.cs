@@ -55,7 +55,7 @@ public partial class LifeViewMonoBehaviour
 
         private bool Validate()
         {
-            DialogueBase dialogueView = this.FindParentComponent<DialogueBase>(true);
+            DialogueBase dialogueView = this.gameObject.FindParentComponent<DialogueBase>(true);
 
             // Without a parent dialogue the condition always closes.
             if (null == (UnityEngine.Object)dialogueView)

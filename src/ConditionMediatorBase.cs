@@ -45,11 +45,11 @@
                 case MediatorType.PixtelSmsPayment:
                     // Payment mediators count only when their mediator type is found through the
                     // view-proxy chain at the moment the change event fires.
-                    mediatorRegistered = ((RefreshableBase)this).a().a().A().B<PixtelSmsPaymentMediator>();
+                    mediatorRegistered = ((RefreshableBase)this).a().Facade.View.HasMediator<PixtelSmsPaymentMediator>();
                     break;
 
                 case MediatorType.Peldador:
-                    mediatorRegistered = ((RefreshableBase)this).a().a().A().B<PeldadorMediator>();
+                    mediatorRegistered = ((RefreshableBase)this).a().Facade.View.HasMediator<PeldadorMediator>();
                     break;
             }
 

@@ -24,7 +24,7 @@ public partial class LifeViewMonoBehaviour
         {
             if (null != Substitute && RefreshFlag)
             {
-                CheckLogic();
+                Check();
             }
         }
     }

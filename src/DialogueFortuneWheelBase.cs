@@ -296,8 +296,8 @@ public class DialogueFortuneWheelBase : DialogueBase
 
     private void UpdateChargeInvoiceContainer(DialogueChargeInvoiceContainerBase chargeContainer, OfferItem offerItem)
     {
-        chargeContainer.SetInvoice(offerItem.Invoices.FirstOrDefault(e => e.HasPresentationData));
-        chargeContainer.SetOfferItems(new[] { offerItem });
+        chargeContainer.SetChargeInvoice(offerItem.Invoices.FirstOrDefault(e => e.HasPresentationData));
+        chargeContainer.SetCustomOfferItemModels(new[] { offerItem });
         chargeContainer.b();
     }
 
@@ -569,7 +569,7 @@ public class DialogueFortuneWheelBase : DialogueBase
             // The drop objects are created here, and nothing in this method destroys them
             // afterwards.
             FortuneWheelResourceRewardBase resourceRewardBase = UnityUIHelper
-                .CreateChild(rewardParentTransform, resourceRewardPrefab, false)
+                .CreateChild(rewardParentTransform.gameObject, resourceRewardPrefab, false)
                 .GetComponent<FortuneWheelResourceRewardBase>();
 
             resourceRewardBase.Transform.localPosition = Vector3.zero;

@@ -11,7 +11,7 @@ public partial class ApplicationViewMonoBehaviour
 {
 	public abstract partial class DialogueHarvestBuildingLevelsContainerBase : LifeViewMonoBehaviour.DialogueBase, IUnityTileObjectItemsProcessor, IUnitySelectedObjectsProcessor
 	{
-		private void Refresh()
+		private void RefreshGrids()
 		{
 			if (null == harvestBuildingItem)
 			{
@@ -47,7 +47,7 @@ public partial class ApplicationViewMonoBehaviour
 					}
 				};
 				DialogueHarvestBuildingLevelTabContainerBase dialogueHarvestBuildingLevelTabContainerBase = null;
-				// Reused tabs keep their old name and are not added to Contents again; only new
+				// Reused tabs keep their old name and are not added to PendingLoadContent again; only new
 				// tabs are named and added.
 				if (num < array.Length)
 				{
@@ -57,12 +57,12 @@ public partial class ApplicationViewMonoBehaviour
 				}
 				else
 				{
-					dialogueHarvestBuildingLevelTabContainerBase = UnityGameObjectHelper.FindComponent<DialogueHarvestBuildingLevelTabContainerBase>(UnityUIHelper.CreateChild(ItemsGrid.gameObject, ItemPrefab.gameObject));
+					dialogueHarvestBuildingLevelTabContainerBase = UnityGameObjectHelper.FindComponent<DialogueHarvestBuildingLevelTabContainerBase>(UnityUIHelper.CreateChild(ItemsGrid.gameObject, ItemPrefab.gameObject), true);
 					// Names get a two-digit running index, for example the third tab becomes
 					// "<TypeName>-02".
 					dialogueHarvestBuildingLevelTabContainerBase.name = string.Format(GetType().Name + "-{0:00}", num++);
 					action(dialogueHarvestBuildingLevelTabContainerBase);
-					Contents.Add(dialogueHarvestBuildingLevelTabContainerBase);
+					PendingLoadContent.Add(dialogueHarvestBuildingLevelTabContainerBase);
 				}
 				// Reused tabs may have been hidden, so every tab used this round is activated
 				// again. Surplus old tabs beyond the level count are left as they are.
@@ -73,7 +73,7 @@ public partial class ApplicationViewMonoBehaviour
 			ItemsGrid.Reposition();
 		}
 
-		private void HidePrefabs()
+		private void PrepareGameObjects()
 		{
 			UnityUIHelper.HidePrefabs(ItemPrefab.gameObject);
 		}

@@ -36,13 +36,13 @@ public partial class ApplicationViewMonoBehaviour
                 UnityEngine.GameObject obj;
                 // The same name goes onto the tab header and onto the content linked to that
                 // header.
-                obj = this.inventoryItemsTabs.GetHeader(repositoryItems);
+                obj = this.inventoryItemsTabs.GetActiveButton(repositoryItems);
                 foreach (LifeViewMonoBehaviour.WidgetLabelBase item in UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(obj, true))
                 {
                     item.SetLabel(_localPlaceholders);
                 }
                 {
-                    UnityEngine.GameObject current = this.inventoryItemsTabs.GetChildFromHeader(repositoryItems);
+                    UnityEngine.GameObject current = this.inventoryItemsTabs.GetInactiveButton(repositoryItems);
                     foreach (LifeViewMonoBehaviour.WidgetLabelBase item in UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(current, true))
                     {
                         item.SetLabel(_localPlaceholders);
@@ -61,7 +61,7 @@ public partial class ApplicationViewMonoBehaviour
                 this.activeInventoryItem = item;
                 // The active storage is stored before the event is raised and the grid rebuilt, so
                 // handlers and the fill methods below read the new selection.
-                this.inventoryItemsTabs.ActivateTab(new Life.Model.RepositoryItem[] { item });
+                this.inventoryItemsTabs.Update(new Life.Model.RepositoryItem[] { item });
                 if (null != this.OnInventoryChanged)
                 {
                     this.OnInventoryChanged(this, new InventoryEventArgs(item));
@@ -113,7 +113,7 @@ public partial class ApplicationViewMonoBehaviour
 
                 LifeViewMonoBehaviour.DialogueRootItemContainerBase itemContainer;
                 itemContainer = UnityGameObjectHelper.FindComponentRecursively<LifeViewMonoBehaviour.DialogueRootItemContainerBase>(newItemInstance, true);
-                itemContainer.SetItem(current, this.GetAmountToShowInContainer(current));
+                itemContainer.PrepareModel(current, this.GetAmountToShowInContainer(current));
                 itemContainer.Load(base.ViewProxy);
 
                 foreach (LifeViewMonoBehaviour.ButtonCustomEventBase button in UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.ButtonCustomEventBase>(newItemInstance, true))

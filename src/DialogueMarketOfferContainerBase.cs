@@ -194,13 +194,13 @@ public partial class ApplicationViewMonoBehaviour
             {
                 if (this.marketOffer != null && this.marketOffer.OfferEntities != null)
                 {
-                    current.SetOfferItems(this.marketOffer.OfferItems);
-                    current.Refresh(this.marketOffer.OfferItems);
+                    current.SetGeneralOfferItemModels(this.marketOffer.OfferItems);
+                    current.Refresh();
                 }
                 else
                 {
-                    current.SetOfferItems(null);
-                    current.Refresh(null);
+                    current.SetGeneralOfferItemModels(null);
+                    current.Refresh();
                 }
 
                 if (base.GetViewProxy() == null)

@@ -97,27 +97,27 @@ public partial class ApplicationViewMonoBehaviour
 				DialogueShopOfferTileObjectBase dialogueShopOfferTileObjectBase;
 				if (item2.State == OfferState.NoOfferedRequirements)
 				{
-					dialogueShopOfferTileObjectBase = UnityGameObjectHelper.FindComponent<DialogueShopOfferTileObjectBase>(UnityUIHelper.CreateChild(parentObject, OfferNoRequirementPrefab.gameObject));
+					dialogueShopOfferTileObjectBase = UnityGameObjectHelper.FindComponent<DialogueShopOfferTileObjectBase>(UnityUIHelper.CreateChild(parentObject, OfferNoRequirementPrefab.gameObject), true);
 				}
 				else if (item2.State == OfferState.LimitExceeded)
 				{
-					dialogueShopOfferTileObjectBase = UnityGameObjectHelper.FindComponent<DialogueShopOfferTileObjectBase>(UnityUIHelper.CreateChild(parentObject, OfferLimitExceededPrefab.gameObject));
+					dialogueShopOfferTileObjectBase = UnityGameObjectHelper.FindComponent<DialogueShopOfferTileObjectBase>(UnityUIHelper.CreateChild(parentObject, OfferLimitExceededPrefab.gameObject), true);
 				}
 				else
 				{
-					dialogueShopOfferTileObjectBase = UnityGameObjectHelper.FindComponent<DialogueShopOfferTileObjectBase>(UnityUIHelper.CreateChild(parentObject, OfferPrefab.gameObject));
+					dialogueShopOfferTileObjectBase = UnityGameObjectHelper.FindComponent<DialogueShopOfferTileObjectBase>(UnityUIHelper.CreateChild(parentObject, OfferPrefab.gameObject), true);
 				}
 				// The button, if any, carries the offer item as its parameter so a click knows
 				// which offer was chosen.
-				if (null != UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueShopOfferTileObjectBase))
+				if (null != UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueShopOfferTileObjectBase, true))
 				{
-					UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueShopOfferTileObjectBase).ObjectParameter = item2;
+					UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueShopOfferTileObjectBase, true).ObjectParameter = item2;
 				}
 				dialogueShopOfferTileObjectBase.name = string.Format(GetType().Name + "-{0:00}", num++);
-				dialogueShopOfferTileObjectBase.SetPlantPatchOfferItem(item2, null);
+				dialogueShopOfferTileObjectBase.Bind(item2, null);
 				dialogueShopOfferTileObjectBase.gameObject.SetActive(true);
 				objectByItem[item2] = dialogueShopOfferTileObjectBase;
-				Contents.Add(dialogueShopOfferTileObjectBase);
+				PendingLoadContent.Add(dialogueShopOfferTileObjectBase);
 			}
 		}
 

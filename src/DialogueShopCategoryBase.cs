@@ -50,7 +50,7 @@ public partial class ApplicationViewMonoBehaviour {
         public override void A(UnityViewProxy view) {
             // Child lists and pending queue are reset before the base attach, since tiles from an
             // earlier opening are registered again below.
-            base.c().Clear();
+            base.D().Clear();
             this.pendingOfferItems.Clear();
 
             base.A(view);
@@ -81,7 +81,7 @@ public partial class ApplicationViewMonoBehaviour {
         public virtual void SetData(ICollection<CategoryDefinition> categories, ICollection<OfferItem> offers) {
             // Categories must be set before the dialogue attaches, because Prompt iterates them
             // there.
-            this.dhs = categories.ToList();
+            this.requestedCategories = categories.ToList();
             this.unfilteredOfferItems = offers;
         }
 
@@ -114,7 +114,7 @@ public partial class ApplicationViewMonoBehaviour {
             // Tags and prefabs are paired by index; surplus entries in the longer array are
             // ignored.
             for (int i = 0; i < Mathf.Min(poolPrefabTags.Length, poolPrefabPrefabs.Length); ++i) {
-                DialogueShopCategoryBase.Pool.A(poolPrefabPrefabs[i], poolPrefabTags[i]);
+                DialogueShopCategoryBase.Pool.Store(poolPrefabPrefabs[i], poolPrefabTags[i]);
             }
         }
         #endregion
@@ -150,7 +150,7 @@ public partial class ApplicationViewMonoBehaviour {
 
                 // highlight is defined by currently active category highlight list
                 if (null != this.highlightOffers && this.highlightOffers.Contains(OfferItemsTag.Key.e())) {
-                    offerItemContainer.A(ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase.State.Highlight);
+                    offerItemContainer.ShowHighlightStatus(ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase.State.Highlight);
 
                     // Only the first highlighted tile in iteration order becomes the scroll
                     // target.
@@ -158,7 +158,7 @@ public partial class ApplicationViewMonoBehaviour {
                         scrollTo = gridItem.View;
                     }
                 } else {
-                    offerItemContainer.A(ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase.State.Normal);
+                    offerItemContainer.ShowHighlightStatus(ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase.State.Normal);
                 }
 
                 foreach (ApplicationViewMonoBehaviour.TutorialConditionBase child in offerItemContainer.FindComponentsRecursively<ApplicationViewMonoBehaviour.TutorialConditionBase>(true)) {
@@ -196,7 +196,7 @@ public partial class ApplicationViewMonoBehaviour {
 
             // refresh after optimizer
             foreach(LifeViewMonoBehaviour.WidgetClippedScrollViewOptimizerBase optimizer in this.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetClippedScrollViewOptimizerBase>(true)) {
-                optimizer.A();
+                optimizer.OnParentIndexingComplete();
             }
             if(null != this.OfferItemsPanel.panel) {
                 this.OfferItemsPanel.panel.Refresh();
@@ -212,9 +212,9 @@ public partial class ApplicationViewMonoBehaviour {
                         var gridItem = this.categoryGridItemByOffer[matchingOfferItem];
                         var offerItemContainer = gridItem.View.FindComponent<ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase>(true);
 
-                        offerItemContainer.A(matchingOfferItem, paymentProduct);
-                        offerItemContainer.A(paymentProduct, HandleOfferContainerEvent);
-                        offerItemContainer.d();
+                        offerItemContainer.SetComponents(matchingOfferItem, paymentProduct);
+                        offerItemContainer.SetComponents(paymentProduct, HandleOfferContainerEvent);
+                        offerItemContainer.UpdateIfValid();
                     }
                 }
             }
@@ -227,7 +227,7 @@ public partial class ApplicationViewMonoBehaviour {
 
             // An offer found in several categories keeps the tag from the first category that
             // yields it.
-            foreach (CategoryDefinition category in this.dhs) {
+            foreach (CategoryDefinition category in this.requestedCategories) {
                 var OfferItemsTagsByOfferItems = B(category).Where(pair => tagsByOfferItems.ContainsKey(pair.Key) == false);
 
                 foreach (KeyValuePair<OfferItem, string> pair in OfferItemsTagsByOfferItems) {
@@ -255,18 +255,18 @@ public partial class ApplicationViewMonoBehaviour {
                     // When the cached tile was built for another tag, its view goes back to the
                     // pool and a tile for the new tag is taken; the old tile's icon definition is
                     // reapplied to the view afterwards.
-                    if (false == gridItem.a(tagsByOfferItem.Value)) {
+                    if (false == gridItem.Equals(tagsByOfferItem.Value)) {
                         // switch item type
-                        DialogueShopCategoryBase.Pool.A(gridItem.View);
+                        DialogueShopCategoryBase.Pool.Dispose(gridItem.View);
 
-                        var itemSelectorSibling = DialogueShopCategoryBase.Pool.A(tagsByOfferItem.Value);
+                        var itemSelectorSibling = DialogueShopCategoryBase.Pool.Restore(tagsByOfferItem.Value);
                         if (null != iconContainer) {
                             foreach (LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase childIconContainer in gridItem.View.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(true)) {
                                 childIconContainer.A(iconContainer.c());
                             }
                         }
 
-                        gridItem.A(itemSelectorSibling, tagsByOfferItem.Value);
+                        gridItem.Init(itemSelectorSibling, tagsByOfferItem.Value);
 
                         this.A(gridItem, tagsByOfferItem.Key, loadOnDemand);
                     } else if(null == iconContainer) {
@@ -277,8 +277,8 @@ public partial class ApplicationViewMonoBehaviour {
                 } else {
                     gridItem = new GridItem(tagsByOfferItem.Key.e());
 
-                    var itemSelectorSibling = DialogueShopCategoryBase.Pool.A(tagsByOfferItem.Value);
-                    gridItem.A(itemSelectorSibling, tagsByOfferItem.Value);
+                    var itemSelectorSibling = DialogueShopCategoryBase.Pool.Restore(tagsByOfferItem.Value);
+                    gridItem.Init(itemSelectorSibling, tagsByOfferItem.Value);
 
                     offerItemContainer = itemSelectorSibling.FindComponent<ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase>(true);
 
@@ -292,9 +292,9 @@ public partial class ApplicationViewMonoBehaviour {
                 // Offers with a product id are bound to their store price, possibly null until
                 // products arrive; the rest are shown without one.
                 if (false == string.IsNullOrEmpty(tagsByOfferItem.Key.e().bC)) {
-                    offerItemContainer.A(tagsByOfferItem.Key, matchingPaymentProduct);
+                    offerItemContainer.SetComponents(tagsByOfferItem.Key, matchingPaymentProduct);
                 } else {
-                    offerItemContainer.a(tagsByOfferItem.Key);
+                    offerItemContainer.SetComponents(tagsByOfferItem.Key);
                 }
 
                 // add to grid
@@ -322,7 +322,7 @@ public partial class ApplicationViewMonoBehaviour {
             var offerItemContainer = gridItem.View.FindComponent<ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase>(true);
 
             // triggers prepare
-            offerItemContainer.A(source, this.HandleOfferContainerEvent);
+            offerItemContainer.SetComponents(source, this.HandleOfferContainerEvent);
             base.D().Add(offerItemContainer);
 
             var decorativeTagContainer =
@@ -349,17 +349,17 @@ public partial class ApplicationViewMonoBehaviour {
         private Dictionary<OfferItem, string> B(CategoryDefinition category) {
             // The first filter that accepts the category decides the tiles; with no matching
             // filter the category is empty. More than one matching filter throws.
-            var filter = this.FindComponents<ApplicationViewMonoBehaviour.DialogueShopFilterDefaultBase>(true).SingleOrDefault(dialog => dialog.A(category));
+            var filter = this.FindComponents<ApplicationViewMonoBehaviour.DialogueShopFilterDefaultBase>(true).SingleOrDefault(dialog => dialog.IsSupported(category));
 
             if (null != filter) {
                 var offerItems = this.unfilteredOfferItems.Where(item => item.e().e().Contains(category));
 
-                filter.A(this.a());
-                Dictionary<OfferItem, string> displayItemsTags = filter.A(offerItems, this.a().D());
+                filter.SetFacade(this.a());
+                Dictionary<OfferItem, string> displayItemsTags = filter.Filter(offerItems, this.a().D());
 
                 // customize item tags
                 foreach (var customizer in this.FindComponents<ApplicationViewMonoBehaviour.DialogueShopOfferCustomizerBase>(true)) {
-                    customizer.A(displayItemsTags, this.a());
+                    customizer.Customize(displayItemsTags, this.a());
                 }
 
                 return displayItemsTags;
@@ -379,7 +379,7 @@ public partial class ApplicationViewMonoBehaviour {
         }
         [Obfuscation(Exclude = true)]
         private void HandleOfferContainerEvent(object sender, Life.Unity.Model.ViewEventArguments args) {
-            this.A(args);
+            this.TriggerEvent(args);
         }
 
         protected partial class GridItem {

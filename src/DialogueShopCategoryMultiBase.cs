@@ -20,10 +20,10 @@ public partial class ApplicationViewMonoBehaviour
         // Single throws if two categories share the same button object, so each button must map to
         // exactly one category.
         var selectCategory = this.categorySelectButtons.Single((x) => x.Value == UIButton.current.gameObject);
-        this.ChangeCategory(selectCategory.Key);
+        this.SetActiveCategory(selectCategory.Key);
         // The category is switched before it is shown and before listeners are told, so handlers
         // see the new active category.
-        base.ShowCategory(this.activeCategoryDefinition);
+        base.ApplyCategory(this.activeCategoryDefinition);
 
         if (this.OnCategoryChanged != null)
         {

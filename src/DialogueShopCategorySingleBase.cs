@@ -10,6 +10,8 @@ public partial class ApplicationViewMonoBehaviour
     [System.Reflection.ObfuscationAttribute(Exclude = true)]
     public override event EventHandler<EventArgs> OnCategoryChanged;
 
+    public LifeViewMonoBehaviour.DialogueBase backButton;
+
     /// <summary>
     /// The back button's shop placeholder is filled before the base setup runs, so it is in place
     /// when the base class builds the view.
@@ -18,7 +20,7 @@ public partial class ApplicationViewMonoBehaviour
     {
       this.backButton.GetI18nPlaceholders().Add(Resource.I18N_SHOP, this.activeCategoryDefinition.LocalizationTag);
       base.Load(proxy);
-      this.ShowCategory();
+      this.ApplyCategory(this.activeCategoryDefinition);
       this.RefreshButtons();
     }
 

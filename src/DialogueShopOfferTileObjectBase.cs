@@ -99,7 +99,7 @@ public partial class ApplicationViewMonoBehaviour
              || harvestRewardPoint.GetDefinition().Id == 17u
              || harvestRewardPoint.GetDefinition().Id == 13u)
             {
-              placeholders.Set(suffixString + Resource.I18N_BOARD_NEWS_MIX, placeholders.Get(suffixString + Resource.I18N_ICON));
+              placeholders.Set(suffixString + Resource.I18N_BOARD_NEWS_MIX, placeholders.Value(suffixString + Resource.I18N_ICON));
             }
             else
             {
@@ -134,7 +134,7 @@ public partial class ApplicationViewMonoBehaviour
 
           // The prompt containers are added to mutableBehaviourList even when no denominator was
           // found.
-          this.mutableBehaviourList.AddRange(promptAmountContainers);
+          this.PendingLoadContent.AddRange(promptAmountContainers);
         }
 
         if (0 < tileObject.TimingBonusRewards.Count)

@@ -111,9 +111,9 @@ public partial class ApplicationViewMonoBehaviour
           DialogueShopCategoryContainerBase dialogueShopCategoryContainerBase = UnityGameObjectHelper.FindComponent<DialogueShopCategoryContainerBase>(child.gameObject, true);
           if (null != dialogueShopCategoryContainerBase)
           {
-            dialogueShopCategoryContainerBase.SetCategory(category);
-            dialogueShopCategoryContainerBase.SetComponents(category, this.HandleCategoryContainerEvent);
-            dialogueShopCategoryContainerBase.SetComponents(this.ViewProxy);
+            dialogueShopCategoryContainerBase.InitWithListView(category);
+            dialogueShopCategoryContainerBase.SetEventHandler(category, this.HandleCategoryContainerEvent);
+            dialogueShopCategoryContainerBase.Init(this.ViewProxy);
           }
 
           // Add throws on a duplicate category, and also on two categories that share an icon,
@@ -140,7 +140,7 @@ public partial class ApplicationViewMonoBehaviour
     private Dictionary<CategoryDefinition, string> CollectThumbnailTags()
     {
       DialogueShopCategoryFilterDefaultBase template = UnityComponentHelper.FindComponent<DialogueShopCategoryFilterDefaultBase>(this, true);
-      return template.FilterCategories(categoryDefinitions, shopDefinition, this.ViewProxy.Player);
+      return template.GetSubCategories(categoryDefinitions, shopDefinition, this.ViewProxy.Player);
     }
 
     private void SetTextures(Dictionary<string, Texture2D> textureByThumbnailId, object[] parameters)
@@ -177,7 +177,7 @@ public partial class ApplicationViewMonoBehaviour
     [System.Reflection.ObfuscationAttribute(Exclude = true)]
     private void HandleCategoryContainerEvent(object sender, Life.Unity.Model.ViewEventArguments args)
     {
-      this.HandleEvent(args);
+      this.TriggerEvent(args);
     }
   }
 }

@@ -101,7 +101,7 @@ public partial class ApplicationViewMonoBehaviour
 			DialogueWidgetItemContainerBase[] widgetItemContainers = WidgetItemContainers;
 			foreach (DialogueWidgetItemContainerBase dialogueWidgetItemContainerBase in widgetItemContainers)
 			{
-				UIButton[] componentsRecursively = UnityComponentHelper.FindComponentsRecursively<UIButton>(dialogueWidgetItemContainerBase.transform);
+				UIButton[] componentsRecursively = UnityComponentHelper.FindComponentsRecursively<UIButton>(dialogueWidgetItemContainerBase.transform, true);
 				if (componentsRecursively.Any((UIButton b) => b == UIButton.current))
 				{
 					dialogueWidgetItemContainerBase.SetState(DialogueWidgetItemContainerBase.State.Highlight);
@@ -135,14 +135,14 @@ public partial class ApplicationViewMonoBehaviour
 				DialogueWidgetItemContainerBase dialogueWidgetItemContainerBase = WidgetItemContainers[num];
 				dialogueWidgetItemContainerBase.SetWidget(item, DialogueWidgetItemContainerBase.State.Normal);
 				// With a content parent, slots are attached to it rather than added to this
-				// dialog's Contents.
+				// dialog's PendingLoadContent.
 				if (base.ContentParent != null)
 				{
 					dialogueWidgetItemContainerBase.SetContentParent(base.ContentParent);
 				}
 				else
 				{
-					Contents.Add(dialogueWidgetItemContainerBase);
+					PendingLoadContent.Add(dialogueWidgetItemContainerBase);
 				}
 				num++;
 			}
@@ -156,7 +156,7 @@ public partial class ApplicationViewMonoBehaviour
 				}
 				else
 				{
-					Contents.Add(dialogueWidgetItemContainerBase2);
+					PendingLoadContent.Add(dialogueWidgetItemContainerBase2);
 				}
 			}
 			// States are reapplied from each slot's widget, which clears any earlier highlight.
@@ -185,19 +185,19 @@ public partial class ApplicationViewMonoBehaviour
 				DialogueAdvancedOfferItemContainerBase dialogueAdvancedOfferItemContainerBase;
 				if (item2.State == OfferState.NoOfferedRequirements)
 				{
-					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferNoRequirementPrefab.gameObject));
+					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferNoRequirementPrefab.gameObject), true);
 				}
 				else if (item2.State == OfferState.LimitExceeded)
 				{
-					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferLimitExceededPrefab.gameObject));
+					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferLimitExceededPrefab.gameObject), true);
 				}
 				else
 				{
-					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferPrefab.gameObject));
+					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferPrefab.gameObject), true);
 				}
-				if (null != UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueAdvancedOfferItemContainerBase))
+				if (null != UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueAdvancedOfferItemContainerBase, true))
 				{
-					UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueAdvancedOfferItemContainerBase).ObjectParameter = item2;
+					UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueAdvancedOfferItemContainerBase, true).ObjectParameter = item2;
 				}
 				dialogueAdvancedOfferItemContainerBase.name = string.Format(GetType().Name + "-{0:00}", num++);
 				dialogueAdvancedOfferItemContainerBase.SetOfferItem(item2, null, item2.OfferDefinition.Rewards.CollectRewardDefinitions());
@@ -209,7 +209,7 @@ public partial class ApplicationViewMonoBehaviour
 				}
 				else
 				{
-					Contents.Add(dialogueAdvancedOfferItemContainerBase);
+					PendingLoadContent.Add(dialogueAdvancedOfferItemContainerBase);
 				}
 			}
 		}

@@ -40,7 +40,7 @@ public partial class ApplicationViewMonoBehaviour
 			{
 				tileObjectDefinition = tileObjectItem.T().Last().Definition;
 			}
-			loadJob = UnityTileObjectRepresentationFactory.FetchSprite(new TileObjectDefinition[1] { tileObjectDefinition }, OnSuccessLoad, null, GetViewLoadJobCallback());
+			loadJob = UnityTileObjectRepresentationFactory.CreateThumbnails(new TileObjectDefinition[1] { tileObjectDefinition }, OnSuccessLoad, null, viewProxy.ResourceManager);
 		}
 
 		public override void Clear()
@@ -48,7 +48,7 @@ public partial class ApplicationViewMonoBehaviour
 			// A pending load is finished so its callback cannot fire after close.
 			if (loadJob != null)
 			{
-				loadJob.Finish();
+				loadJob.Cancel();
 				loadJob = null;
 			}
 			base.Clear();

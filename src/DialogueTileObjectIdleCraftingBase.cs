@@ -39,5 +39,24 @@ public partial class ApplicationViewMonoBehaviour
 			RefreshContent();
 			base.RefreshAnimations();
 		}
+
+		private void RefreshSelectedHarvestBuildings()
+		{
+			// Without a selection the building itself is selected.
+			if (null == selectedHarvestBuildingDefinition) selectedHarvestBuildingDefinition = (GetTileObjectItem() as HarvestBuildingItem).Definition;
+		}
+
+		private void RefreshHarvestBuildingItems()
+		{
+			InitializeHarvestableResourceButtons();
+			RefreshUpgradeOfferItems();
+			RefreshProduceOfferItems();
+			RefreshUpgradeOfferItemsContainers();
+		}
+
+		private void RefreshSelection()
+		{
+			foreach (var buildingLevelsContainer in BuildingLevelsContainers) buildingLevelsContainer.GetInheritedComponent<IUnitySelectedObjectsProcessor>(false).SetSelectedObjectModels(new object[] { selectedHarvestBuildingDefinition });
+		}
 	}
 }

@@ -59,7 +59,7 @@ public partial class LifeViewMonoBehaviour
             this.currentFrame = frame;
             // Writing uv on the instance mesh from MeshFilter.mesh affects only this tile, not the
             // shared asset.
-            Mesh mesh = this.FindComponent<MeshFilter>().mesh;
+            Mesh mesh = this.FindComponent<MeshFilter>(true).mesh;
             Frame frameData = this.Frames[this.currentFrame];
             // An 8-vertex mesh is treated as two quads that both get the same frame UVs; any other
             // count is treated as one quad.

@@ -278,12 +278,12 @@ public partial class LifeViewMonoBehaviour
         {
             if (this.Scene != null)
             {
-                this.Scene.RemoveDisplayObject(this);
+                this.Scene.DetachDisplayObject(this);
             }
             if (iUnityScene != null)
             {
                 this.Scene = iUnityScene;
-                this.Scene.AddDisplayObject(this);
+                this.Scene.AppendDisplayObject(this);
                 // The z depth is applied when the object joins a scene, so sorting is right from
                 // the start.
                 CallSortLayersOn_SortingEventHandler();
@@ -293,7 +293,7 @@ public partial class LifeViewMonoBehaviour
         void CallSortLayersOn_SortingEventHandler()
         {
             var p = this.transform.position;
-            p.z = this.Scene.GetZ(this);
+            p.z = this.Scene.CalculateDepth(this);
             this.transform.position = p;
         }
 
@@ -406,7 +406,7 @@ public partial class LifeViewMonoBehaviour
 
             if (this.Scene != null)
             {
-                this.Scene.RemoveDisplayObject(this);
+                this.Scene.DetachDisplayObject(this);
             }
             // Unity destroys the object at the end of the frame, not at once.
             GameObject.Destroy(this.gameObject);
@@ -431,7 +431,7 @@ public partial class LifeViewMonoBehaviour
             {
                 if (this.Scene != null)
                 {
-                    return this.Scene.GetZ(this);
+                    return this.Scene.CalculateDepth(this);
                 }
                 return 0.0f;
             }

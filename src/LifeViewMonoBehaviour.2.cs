@@ -576,7 +576,7 @@ public partial class LifeViewMonoBehaviour
 			
 			foreach (var widget in UnityComponentHelper.FindComponentsRecursively<DialogueDefinitionIconContainerBase>(this, true))
 			{
-				widget.Refresh(item.GetDefinition());
+				widget.SetDefinition(item.GetDefinition());
 				GetChildDialogues().Add(widget);
 			}
 			LoadPendingContent();
@@ -977,6 +977,26 @@ public partial class LifeViewMonoBehaviour
 		private bool IsPrimaryActionableCharge(ChargeDefinition.ChargeInvoice charge)
 		{
 			return charge.IsPrimary() && null != CategoryForChargeInvoice(charge);
+		}
+
+		/**
+		 * An offer can take the player there only when a shop category lists it.
+		 */
+		private static bool IsTakeMeThereOffer(OfferDefinition offer)
+		{
+			return 0 < offer.e().Count;
+		}
+
+		/**
+		 * Enables a take me there action on a button, carrying the category to open.
+		 */
+		private static void OnTakeMeThere(ButtonCustomEventBase buttonEvent, CategoryDefinition category)
+		{
+			if (ViewEventAction.SelectCategory == buttonEvent.OnClickEvent)
+			{
+				buttonEvent.gameObject.SetActive(true);
+				buttonEvent.ObjectParameter = category;
+			}
 		}
 
 		/**

@@ -833,6 +833,12 @@ public partial class LifeViewMonoBehaviour
 
         public void ResetLabel() { RefreshWidget(); }
 
+        public void SetTextData(string key, object value)
+        {
+            LocalI18nPlaceholders.Set(key, value);
+            RefreshWidget();
+        }
+
         public void Bind(I18nPlaceholders replacements)
         {
             LocalI18nPlaceholders.CopyFromOther(new I18nPlaceholders[]
@@ -848,12 +854,11 @@ public partial class LifeViewMonoBehaviour
                 return;
             }
             I18nManager i18n = ViewProxy.I.I18n;
-            // The widget's own placeholders are listed ahead of the shared ones from the view
-            // proxy.
+            // The widget's own placeholders are listed ahead of the dialogue's.
             I18nPlaceholders r = new I18nPlaceholders(new I18nPlaceholders[]
             {
                 LocalI18nPlaceholders,
-                ViewProxy.A()
+                ContentLoader.Placeholders
             });
             string i18nStr = i18n.GetText(I18nTag, r);
             RefreshContentValue(i18nStr);

@@ -14,7 +14,7 @@ public partial class LifeViewMonoBehaviour
         /**
 		 * Refreshes the instances, recreating as necessary.
 		 */
-		private void Refresh()
+		public void Refresh()
 		{
 			// The map from invoice to dialogue is rebuilt on every pass, so it only holds invoices
 			// of the current offer items.

@@ -427,7 +427,7 @@ public partial class LifeViewMonoBehaviour
         }
 
         /// <summary>
-        /// rootDefinition must be set through SetRootDefinition before this call whenever a texture
+        /// rootDefinition must be set through SetDefinition before this call whenever a texture
         /// component is present. The branch order matters: an offer whose icon is a path (contains
         /// '/') loads directly, tile-object offers use the tile mockup pattern or build a mockup,
         /// and other definitions use the generic mockup pattern. Localization and
@@ -462,12 +462,12 @@ public partial class LifeViewMonoBehaviour
                     {
                         // These mockup paths do not set resourceLoadJob, so Dispose does not
                         // cancel them.
-                        Textures.Add(UnityTileObjectRepresentationFactory.CreateMockup(new[] { offerDefinition.RootDefinition as TileObjectDefinition }, OnLoadIcon, null, ViewProxy.ResourceLoader));
+                        LoadJobs.Add(UnityTileObjectRepresentationFactory.CreateThumbnails(new[] { offerDefinition.RootDefinition as TileObjectDefinition }, OnLoadIcon, null, ViewProxy.ResourceLoader));
                     }
                 }
                 else if (typeof(TileObjectDefinition).IsInstanceOfType(rootDefinition))
                 {
-                    Textures.Add(UnityTileObjectRepresentationFactory.CreateMockup(new[] { rootDefinition as TileObjectDefinition }, OnLoadIcon, null, ViewProxy.ResourceLoader));
+                    LoadJobs.Add(UnityTileObjectRepresentationFactory.CreateThumbnails(new[] { rootDefinition as TileObjectDefinition }, OnLoadIcon, null, ViewProxy.ResourceLoader));
                 }
                 else if (!string.IsNullOrEmpty(rootDefinition.IconAsset))
                 {
@@ -496,10 +496,14 @@ public partial class LifeViewMonoBehaviour
             base.Destroy();
         }
 
-        public void SetRootDefinition(RootDefinition rootDefinition)
+        public void SetDefinition(RootDefinition rootDefinition)
         {
             this.rootDefinition = rootDefinition;
         }
+
+        public void A(RootDefinition rootDefinition) { SetDefinition(rootDefinition); }
+
+        public RootDefinition c() { return rootDefinition; }
 
         public void SetIconTexture(Texture texture)
         {
@@ -548,7 +552,7 @@ public partial class LifeViewMonoBehaviour
         /// </summary>
         public override void Load(UnityViewProxy model)
         {
-            InitializeItemsGrid();
+            HideItemPrefab();
             ApplyDialogueFlags();
 
             base.Load(model);
@@ -632,6 +636,12 @@ public partial class LifeViewMonoBehaviour
         {
             Refresh();
             base.C();
+        }
+
+        private void ApplyDialogueFlags()
+        {
+            // Instances are rebuilt only when the offer models changed since the last pass.
+            if (isDirty) Refresh();
         }
     }
 }

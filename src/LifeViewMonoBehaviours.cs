@@ -301,6 +301,10 @@ public partial class LifeViewMonoBehaviour {
       viewProxy = facade;
     }
 
+    public void AddViewCallbacks( UnityViewProxy facade ) {
+      Load( facade );
+    }
+
     public UnityViewProxy Facade {
       get {
         return viewProxy;
@@ -341,6 +345,14 @@ public partial class LifeViewMonoBehaviour {
       return I18nPlaceholders;
     }
 
+    public I18nPlaceholders GetI18nPlaceholders( RootDefinition definition ) {
+      return CreatePlaceholdersForRequirements( definition );
+    }
+
+    public I18nPlaceholders A( RootDefinition definition ) {
+      return GetI18nPlaceholders( definition );
+    }
+
     public UnityViewProxy a() {
       return viewProxy;
     }
@@ -375,6 +387,7 @@ public partial class LifeViewMonoBehaviour {
 
     public void SetContentParent( DialogueBase parent ) {
       ContentParent = parent;
+      parent.PendingLoadContent.Add( this );
     }
 
     protected void RefreshButtons() {
@@ -397,6 +410,12 @@ public partial class LifeViewMonoBehaviour {
 
     protected void RefreshContent() {
       LoadPendingContent();
+    }
+
+    protected void UpdatePlaceholders() {
+      foreach ( var label in this.FindComponentsRecursively<WidgetLabelBase>( true ) ) {
+        label.RefreshWidget();
+      }
     }
 
     protected void UpdateViewElements() {
@@ -715,7 +734,7 @@ public partial class LifeViewMonoBehaviour {
       IDisplayObject displayObject = facade.DisplayObjectProvider.GetDisplayObject( parent );
       TileObjectMonsterDisplayObjectBase spriteBehaviour = displayObject.GameObject.FindComponentRecursively<TileObjectMonsterDisplayObjectBase>( true );
 
-      spriteBehaviour.PopulateAnimation( TileObjectMonsterDisplayObjectBase.State.FEED );
+      spriteBehaviour.SetState( TileObjectMonsterDisplayObjectBase.State.FEED );
     }
     #endregion
 

@@ -19,7 +19,7 @@ public partial class LifeViewMonoBehaviour
         public bool TestRaycast(Ray ray, out UnityRaycastHit hit, int layermask = Int32.MaxValue)
         {
             // No renderer or a layer outside the mask means a miss, not an exception.
-            if (null != this.gameObject.GetComponent<Renderer>() && layermask.HasBit(1 << this.gameObject.layer))
+            if (null != this.gameObject.GetComponent<Renderer>() && layermask.IsSet(1 << this.gameObject.layer))
             {
                 Bounds _bounds = bounds;
 

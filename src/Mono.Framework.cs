@@ -166,13 +166,13 @@ public partial class LifeViewMonoBehaviour
             // Unregisters from the previous scene first. A null argument unregisters but keeps
             // Scene set to the old value.
             if (null != Scene)
-                Scene.RemoveFromDisplayObjectMapping(this);
+                Scene.DetachDisplayObject(this);
 
             if (null != scene)
             {
                 Scene = scene;
 
-                Scene.AddToDisplayObjectMapping(this);
+                Scene.AppendDisplayObject(this);
                 // UpdateTransform reads Scene directly, so it must run only after Scene is
                 // assigned.
                 UpdateTransform();
@@ -203,7 +203,7 @@ public partial class LifeViewMonoBehaviour
             isValid = false;
 
             if (null != Scene)
-                Scene.RemoveFromDisplayObjectMapping(this);
+                Scene.DetachDisplayObject(this);
 
             GameObject.Destroy(gameObject);
         }
@@ -220,7 +220,7 @@ public partial class LifeViewMonoBehaviour
         private float GetSceneZOffsetOrZero()
         {
             if (null != Scene)
-                return Scene.GetWorldZOffset(this);
+                return Scene.CalculateDepth(this);
 
             return 0;
         }
@@ -228,7 +228,7 @@ public partial class LifeViewMonoBehaviour
         private void UpdateTransform()
         {
             Vector3 pos = transform.position;
-            pos.z = Scene.GetWorldZOffset(this);
+            pos.z = Scene.CalculateDepth(this);
             transform.position = pos;
         }
 

@@ -24,7 +24,7 @@ public partial class LifeViewMonoBehaviour
 
         public bool TestRaycast(Ray ray, out UnityRaycastHit hit, int layermask = Int32.MaxValue)
         {
-            if (null != this.gameObject.GetComponent<Renderer>() && layermask.HasBit(1 << this.gameObject.layer))
+            if (null != this.gameObject.GetComponent<Renderer>() && layermask.IsSet(1 << this.gameObject.layer))
             {
                 Bounds _bounds = bounds;
 

@@ -22,7 +22,7 @@ public partial class LifeViewMonoBehaviour
 
             // The collider is looked up again on each call; with no collider or a masked-out layer
             // the raycast is not attempted.
-            if (null != this.gameObject.GetComponent<Collider>() && layermask.HasBit(1 << this.gameObject.layer) && this.gameObject.GetComponent<Collider>().Raycast(ray, out _hit, float.MaxValue))
+            if (null != this.gameObject.GetComponent<Collider>() && layermask.IsSet(1 << this.gameObject.layer) && this.gameObject.GetComponent<Collider>().Raycast(ray, out _hit, float.MaxValue))
             {
                 // Distance comes from the physics hit, so it is the exact surface distance rather
                 // than a bounds distance.

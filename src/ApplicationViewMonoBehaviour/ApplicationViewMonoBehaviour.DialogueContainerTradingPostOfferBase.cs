@@ -13,11 +13,11 @@ public partial class ApplicationViewMonoBehaviour {
 		/// </summary>
 		void UpdateChargeInvoiceContainer() {
 			if( null != demandOfferItem ) {
-				ChargeInvoiceContainer.UpdateChargeInvoice( demandOfferItem.Parent.Invoices.FirstOrDefault( f => f.IsVisibleInRecipe ) );
-				ChargeInvoiceContainer.UpdateDemandOfferItems( new OfferItem[] { demandOfferItem.Parent } );
+				ChargeInvoiceContainer.SetChargeInvoice( demandOfferItem.Parent.Invoices.FirstOrDefault( f => f.IsVisibleInRecipe ) );
+				ChargeInvoiceContainer.SetCustomOfferItemModels( new OfferItem[] { demandOfferItem.Parent } );
 			} else {
-				ChargeInvoiceContainer.UpdateChargeInvoice( ( ChargeDefinition.ChargeInvoice )null );
-				ChargeInvoiceContainer.UpdateDemandOfferItems( ( IEnumerable<OfferItem> )null );
+				ChargeInvoiceContainer.SetChargeInvoice( ( ChargeDefinition.ChargeInvoice )null );
+				ChargeInvoiceContainer.SetCustomOfferItemModels( ( IEnumerable<OfferItem> )null );
 			}
 
 			// Without a dialogue parent the container registers as an instance of this dialogue;

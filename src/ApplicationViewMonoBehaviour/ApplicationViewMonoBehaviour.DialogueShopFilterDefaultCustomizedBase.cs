@@ -22,8 +22,8 @@ public partial class ApplicationViewMonoBehaviour {
 		public override Dictionary<OfferItem, string> Filter( IEnumerable<OfferItem> items, ItemManager itemManager ) {
 			var dictionary = this.Filter( items );
 			var freeOfferRequirementSignString = za.bhw.Sl();
-			var sponsorPayEnabled = this.facade.A().B<CastleLife.View.SponsorPayMediator>();
-			var tapjoyEnabled = this.facade.A().B<CastleLife.View.TapjoyMediator>();
+			var sponsorPayEnabled = this.facade.View.HasMediator<CastleLife.View.SponsorPayMediator>();
+			var tapjoyEnabled = this.facade.View.HasMediator<CastleLife.View.TapjoyMediator>();
 			// Sponsor-pay and tapjoy free offers exclude each other: tapjoy counts as ready only
 			// when sponsor-pay is disabled.
 			var tapjoyFreeOfferReady = false == sponsorPayEnabled && za.bhw.Sl().Equals( freeOfferRequirementSignString );
@@ -45,10 +45,10 @@ public partial class ApplicationViewMonoBehaviour {
 
 			// With SMS payment active, offers needing payment survive only if their payment
 			// identifier is listed; all other offers pass.
-			if( facade.A().B<CastleLife.View.PixtelSmsPaymentMediator>() ) {
+			if( facade.View.HasMediator<CastleLife.View.PixtelSmsPaymentMediator>() ) {
 				var reFilteredDictionary = new Dictionary<OfferItem, string>();
 				foreach( var kvp in dictionary ) {
-					if( ( OfferState.RequiresPayment != kvp.Key.B() ) || ( PixtelSmsIncludesByPaymentIdentifier.A( kvp.Key.e().bC ) ) ) {
+					if( ( OfferState.RequiresPayment != kvp.Key.B() ) || ( PixtelSmsIncludesByPaymentIdentifier.Contains( kvp.Key.e().bC ) ) ) {
 						reFilteredDictionary.Add( kvp.Key, kvp.Value );
 					}
 				}

@@ -27,6 +27,7 @@ public partial class ApplicationViewMonoBehaviour {
 		public SpriteTradingPostUnhideEffectBase RewardUnhideEffect;
 		public DialogueContainerRewardBase PublicRewardPrefab;
 		public DialogueContainerRewardBase[] HiddenRewardContainers;
+		public WidgetLabelBase TextDataItemDescription;
 
 		public AnimationClip AnimationOfferItemStartNotPurchaseable;
 		public AnimationClip AnimationOfferItemStartOk;
@@ -46,6 +47,7 @@ public partial class ApplicationViewMonoBehaviour {
 		Transform offerRewardEffectParentTransform;
 
 		CastleLife.View.TradingPostBridge bridge;
+		bool hasViewCallback;
 
 		/// <summary>
 		/// Reward effects still counting down to self-destruction; destroyed on enable so effects
@@ -115,13 +117,13 @@ public partial class ApplicationViewMonoBehaviour {
 			// A bridge exists only after custom data supplied one; until then there is no demand
 			// item to show.
 			if( null != this.bridge ) {
-				UpdateDemandItem( bridge.A() );
+				UpdateDemandItem( bridge.Demand );
 			}
 		}
 
 		protected override void OnEnable() {
 			if( null != bridge ) {
-				UpdateDemandItem( bridge.A() );
+				UpdateDemandItem( bridge.Demand );
 			}
 
 			// Pending reward effects are destroyed before the base enable runs, so a reopened
@@ -139,12 +141,12 @@ public partial class ApplicationViewMonoBehaviour {
 			// here, so repeated data adds repeated listeners.
 			if( customData.Contains( za.bhw.Hp() ) ) {
 				bridge = customData[ za.bhw.Hp() ] as CastleLife.View.TradingPostBridge;
-				bridge.AddListenerShowRewards( HandleItemStateShowRewards );
-				bridge.AddListenerUpdateDemandItem( HandleItemStateWaiting );
-				bridge.AddListenerAccelrateDemandItem( HandleItemStateAccelerate );
-				bridge.AddListenerItemRewardsGained( HandleItemRewardsGainedEvent );
-				bridge.AddListenerItemBoostNowStateChanged( HandleItemBoostNowAmountStateChanged );
-				bridge.AddListenerItemsStateChanged( HandleItemsStateChanged );
+				bridge.OnViewStateChangedEvent += HandleItemStateShowRewards;
+				bridge.OnPublicRewardsChangedEvent += HandleItemStateWaiting;
+				bridge.OnHiddenRewardsChangedEvent += HandleItemStateAccelerate;
+				bridge.OnOfferExecutedEvent += HandleItemRewardsGainedEvent;
+				bridge.OnResetEvent += HandleItemBoostNowAmountStateChanged;
+				bridge.OnSelectedOfferChangedEvent += HandleItemsStateChanged;
 				this.b();
 			}
 		}
@@ -159,35 +161,35 @@ public partial class ApplicationViewMonoBehaviour {
 			this.RewardUnhideEffect.gameObject.SetActive(false);
 			// Waiting hides all offer containers; running and complete refill them first, because
 			// the active set depends on the map that filling rebuilds.
-			switch( item.B() ) {
+			switch( item.State ) {
 			case DemandViewState.Waiting:
 				SetItemStateWaiting();
 				// Countdown seconds are clamped at zero, so a time already passed shows 0 rather
 				// than a negative value.
-				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.J() - ( (Life.Model.Data.EntityItemBase)item ).B().a() ).TotalSeconds ) ) ) );
+				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.DemandTimeStart - ( (Life.Model.Data.EntityItemBase)item ).B().a() ).TotalSeconds ) ) ) );
 				break;
 			case DemandViewState.Running:
 				this.HandleItemOfferItemsUpdated( item );
 				SetItemStateStartedOrDone();
-				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.F() - ( (Life.Model.Data.EntityItemBase)item ).B().a() ).TotalSeconds ) ) ) );
+				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.DemandTimeFinish - ( (Life.Model.Data.EntityItemBase)item ).B().a() ).TotalSeconds ) ) ) );
 				break;
 			case DemandViewState.Complete:
 				this.HandleItemOfferItemsUpdated( item );
 				SetItemStateStartedOrDone();
-				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.F() - ( (Life.Model.Data.EntityItemBase)item ).B().a() ).TotalSeconds ) ) ) );
+				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.DemandTimeFinish - ( (Life.Model.Data.EntityItemBase)item ).B().a() ).TotalSeconds ) ) ) );
 				this.RewardUnhideEffect.gameObject.SetActive(true);
-				this.RewardUnhideEffect.a( Common.Linq.Enumerable.First( bridge.c() ) );
+				this.RewardUnhideEffect.ShowImmediate( Common.Linq.Enumerable.First( bridge.HiddenRewards ) );
 				break;
 			}
 
-			this.CancelOfferItemContainer.UpdateDemandItem( bridge.B(), null );
-			this.BoostOfferItemContainer.UpdateDemandItem( bridge.b(), null );
+			this.CancelOfferItemContainer.UpdateDemandItem( bridge.BestOffer, null );
+			this.BoostOfferItemContainer.UpdateDemandItem( bridge.ChosenOffer, null );
 
 			var animator = GetComponent<Animator>();
-			animator.SetInteger( za.bhw.Ya(), (int)item.B() );
+			animator.SetInteger( za.bhw.Ya(), (int)item.State );
 			// Passes the count of offers whose flag is true to the animator before the state
 			// animation plays.
-			animator.SetInteger( za.bhw.YB(), bridge.A().h().Where(f => f.G() == true).B() );
+			animator.SetInteger( za.bhw.YB(), bridge.Demand.Offers.Where(f => f.Executed == true).Count() );
 			animator.Play( za.bhw.Yb() );
 
 			HandleItemRewards( bridge );
@@ -199,18 +201,18 @@ public partial class ApplicationViewMonoBehaviour {
 
 		void HandleDemandOfferSelection( DemandOfferItem item ) {
 			if( null != item ) {
-				SelectedOfferItemContainer.UpdateDemandOfferItem( item );
+				SelectedOfferItemContainer.SetDemandOfferItemModels( item );
 				// Shown only for a state value of 7 or less and when the flag is not true; a null
 				// flag counts as not true here.
-				SelectedOfferItemContainer.gameObject.SetActive( ( (int)item.B().B() ) <= 7 && false == item.G() );
-				SelectedOfferItemContainer.GetComponent<Animator>().SetInteger( za.bhw.YC(), (int)item.B().B() );
+				SelectedOfferItemContainer.gameObject.SetActive( ( (int)item.ScenarioOffer.State ) <= 7 && false == item.Executed );
+				SelectedOfferItemContainer.GetComponent<Animator>().SetInteger( za.bhw.YC(), (int)item.ScenarioOffer.State );
 				SelectedOfferItemContainer.GetComponent<Animator>().Play( za.bhw.Yc() );
 
 				var offerContainer = offerContainerByItem[ item ];
 				var animationStack = offerContainer.GetComponent<AnimatorTaskQueueBase>();
 				animationStack.ClearAllAnimationQueueTasks();
-				animationStack.SetAnimatorIntParameter( za.bhw.YC(), (int)item.B().B() );
-				animationStack.SetAnimatorBoolParameter( za.bhw.YD(), item.G().GetValueOrDefault() );
+				animationStack.SetAnimatorIntParameter( za.bhw.YC(), (int)item.ScenarioOffer.State );
+				animationStack.SetAnimatorBoolParameter( za.bhw.YD(), item.Executed.GetValueOrDefault() );
 				animationStack.QueueAnimationTask( za.bhw.Yc() );
 			} else {
 				SelectedOfferItemContainer.gameObject.SetActive( false );
@@ -221,15 +223,15 @@ public partial class ApplicationViewMonoBehaviour {
 
 		void HandleItemRewards( CastleLife.View.TradingPostBridge bridge ) {
 			foreach( var instance in publicRewardsInstances ) {
-				instance.ClearActions();
+				instance.Clear();
 				GameObject.Destroy( instance.gameObject );
 			}
 			publicRewardsInstances.Clear();
-			foreach( var reward in bridge.C() ) {
+			foreach( var reward in bridge.PublicRewards ) {
 				// Old instances are destroyed first so reward entries never pile up across
 				// refreshes.
-				var gameObjectInstance = UnityUIHelper.CreateChild( publicRewardsParentTransform, PublicRewardPrefab.gameObject, false ).FindComponent<DialogueContainerRewardBase>( true );
-				gameObjectInstance.UpdateRewardDefinition( reward );
+				var gameObjectInstance = UnityUIHelper.CreateChild( publicRewardsParentTransform.gameObject, PublicRewardPrefab.gameObject, false ).FindComponent<DialogueContainerRewardBase>( true );
+				gameObjectInstance.SetRewardDefinition( reward );
 				publicRewardsInstances.Add( gameObjectInstance );
 				if( null != DialogueParent ) {
 					gameObjectInstance.Load( DialogueParent );
@@ -242,7 +244,7 @@ public partial class ApplicationViewMonoBehaviour {
 
 		void HandleUnhideableRewards( CastleLife.View.TradingPostBridge bridge ) {
 			foreach( var container in this.HiddenRewardContainers ) {
-				container.UpdateRewardDefinition( bridge.c().ToSingleEnumerable() );
+				container.SetRewardDefinition( Common.Linq.Enumerable.First( bridge.HiddenRewards ) );
 				if( null != DialogueParent ) {
 					container.Load( DialogueParent );
 				} else {
@@ -257,7 +259,7 @@ public partial class ApplicationViewMonoBehaviour {
 		/// </summary>
 		void HandleItemStateShowRewards( DemandItem item, DemandViewState state ) {
 			UpdateDemandItem( item );
-			if( item.B() == DemandViewState.Complete ) {
+			if( item.State == DemandViewState.Complete ) {
 				HandleItemStateChosen();
 			}
 		}
@@ -276,18 +278,18 @@ public partial class ApplicationViewMonoBehaviour {
 			HandleDemandOfferSelection( item );
 			var animationStack = offerContainerByItem[ item ].GetComponent<AnimatorTaskQueueBase>();
 			animationStack.ClearAllAnimationQueueTasks();
-			animationStack.SetAnimatorIntParameter( za.bhw.YC(), (int)item.B().B() );
-			animationStack.SetAnimatorBoolParameter( za.bhw.YD(), item.G().GetValueOrDefault() );
+			animationStack.SetAnimatorIntParameter( za.bhw.YC(), (int)item.ScenarioOffer.State );
+			animationStack.SetAnimatorBoolParameter( za.bhw.YD(), item.Executed.GetValueOrDefault() );
 			animationStack.QueueAnimationTask( za.bhw.JQ() );
 
-			GetComponent<Animator>().SetInteger( za.bhw.YB(), bridge.A().h().Where(f => f.G() == true).B() );
+			GetComponent<Animator>().SetInteger( za.bhw.YB(), bridge.Demand.Offers.Where(f => f.Executed == true).Count() );
 			GetComponent<Animator>().Play( za.bhw.Yb() );
 
 			ShowRewardEffect( item, rewards );
 		}
 
 		public void HandleItemBoostNowAmountStateChanged() {
-			UpdateDemandItem( bridge.A() );
+			UpdateDemandItem( bridge.Demand );
 		}
 
 		public void HandleItemsStateChanged( DemandOfferItem item ) {
@@ -311,13 +313,13 @@ public partial class ApplicationViewMonoBehaviour {
 					break;
 				}
 				var container = this.OfferItemContainers[ index ];
-				container.UpdateDemandItem( offerItem.B(), null );
+				container.UpdateDemandItem( offerItem.ScenarioOffer, null );
 				offerContainerByItem.Add( offerItem, container );
 
 				var animationStack = container.GetComponent<AnimatorTaskQueueBase>();
 				animationStack.ClearAllAnimationQueueTasks();
-				animationStack.SetAnimatorIntParameter( za.bhw.YC(), (int)offerItem.B().B() );
-				animationStack.SetAnimatorBoolParameter( za.bhw.YD(), offerItem.G().GetValueOrDefault() );
+				animationStack.SetAnimatorIntParameter( za.bhw.YC(), (int)offerItem.ScenarioOffer.State );
+				animationStack.SetAnimatorBoolParameter( za.bhw.YD(), offerItem.Executed.GetValueOrDefault() );
 				animationStack.QueueAnimationTask( za.bhw.Yb() );
 
 				++index;
@@ -347,7 +349,7 @@ public partial class ApplicationViewMonoBehaviour {
 			var animatorNextDelay = 0f;
 			var itemContainer = offerContainerByItem[ offerItem ];
 			foreach( var reward in rewards ) {
-				var newRewardEffect = UnityUIHelper.CreateChild( offerRewardEffectParentTransform, OfferRewardEffectPrefab, false );
+				var newRewardEffect = UnityUIHelper.CreateChild( offerRewardEffectParentTransform.gameObject, OfferRewardEffectPrefab, false );
 				newRewardEffect.transform.position = itemContainer.transform.position;
 
 				var conditionTimedDestruction = newRewardEffect.FindComponent<ConditionTimedDestructionBase>( true );
@@ -364,13 +366,38 @@ public partial class ApplicationViewMonoBehaviour {
 				newRewardEffect.FindComponent<UIPanel>( true ).depth = newRewardEffect.transform.parent.FindComponent<UIPanel>( true ).depth + 10;
 				// Once the effect destroys itself, the callback removes it from the pending list
 				// so enable does not destroy it again.
-				conditionTimedDestruction.Init( true, OnEndReached );
+				conditionTimedDestruction.StartTimer( true, OnEndReached );
 			}
 		}
 
 		void HandleItemStateChosen() {
 			this.RewardUnhideEffect.gameObject.SetActive(true);
-			this.RewardUnhideEffect.UpdateRewards( Common.Linq.Enumerable.First( bridge.c() ) );
+			this.RewardUnhideEffect.Play( Common.Linq.Enumerable.First( bridge.HiddenRewards ) );
+		}
+
+		void SetHasViewCallback() {
+			hasViewCallback = true;
+		}
+
+		/// <summary>
+		/// Once the containers are loaded, buttons added since are routed to this dialogue.
+		/// </summary>
+		void ConditionalListenToViewCallbacks() {
+			if( hasViewCallback ) {
+				RefreshButtons();
+			}
+		}
+
+		void ReApplyState() {
+			// A running reveal stops; the state is applied again from the demand item.
+			RewardUnhideEffect.Stop();
+		}
+
+		void RefreshUI() {
+			foreach( var label in UnityComponentHelper.FindComponentsRecursively<WidgetLabelBase>( this, true ).Where(f => RefreshableIsResponsibleForThis(f))) {
+				label.RefreshWidget();
+			}
+			RefreshParentPanels();
 		}
 
 		bool RefreshableIsResponsibleForThis( WidgetLabelBase f ) {

@@ -161,5 +161,16 @@ namespace UnityEngine
         public Color[] colors { get; set; }
         public Color32[] colors32 { get; set; }
         public void Optimize() { }
+
+        public Bounds bounds
+        {
+            get
+            {
+                if (vertices == null || vertices.Length == 0) return new Bounds();
+                var b = new Bounds(vertices[0], Vector3.zero);
+                foreach (var v in vertices) b.Encapsulate(v);
+                return b;
+            }
+        }
     }
 }

@@ -127,6 +127,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { }
         public void SetInteger(string name, int value) { }
         public void SetLayerWeight(int layerIndex, float weight) { }
+        public void SetTrigger(string name) { }
     }
 
     public struct Keyframe

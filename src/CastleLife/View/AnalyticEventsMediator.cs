@@ -596,9 +596,9 @@ namespace CastleLife.View
                 // A numeric "credsSum" entry is also sent to GameAnalytics as the event value. If
                 // it is missing or does not parse as a float, the event goes out without a value.
                 if (customData.ContainsKey("credsSum") && float.TryParse(customData["credsSum"], out value)) {
-                    gameAnalytics.Track(CreateCategory(customData, categories), value);
+                    gameAnalytics.TrackDesignEvent(CreateCategory(customData, categories), value);
                 } else {
-                    gameAnalytics.Track(CreateCategory(customData, categories));
+                    gameAnalytics.TrackDesignEvent(CreateCategory(customData, categories));
                 }
             }
 
@@ -611,7 +611,7 @@ namespace CastleLife.View
                 // 5.
                 if (customData.Count <= 10) {
                     if (flurry != null && flurry.TrackEvents) {
-                        flurry.trackEvent(CreateCategory(categories), customData);
+                        flurry.LogEvent(CreateCategory(categories), customData);
                     }
                 }
             } catch (Exception ex) {
@@ -626,7 +626,7 @@ namespace CastleLife.View
                     // nothing is sent.
                     var key = CreateAdjustioEventKey(customData, categories);
                     if (key != null) {
-                        adjustIo.Track(key);
+                        adjustIo.TrackEvent(key);
                     }
                 }
             } catch (Exception ex) {

@@ -147,7 +147,7 @@ namespace CastleLife.View
 			}
 			// Finished jobs are copied to an array first, because removing from the dictionary
 			// while enumerating it would throw.
-			var array = jobs.Where((KeyValuePair<TaskDefinition, AutobotTaskJobBase> x) => x.Value.IsDone()).ToArray();
+			var array = jobs.Where((KeyValuePair<TaskDefinition, AutobotTaskJobBase> x) => x.Value.JobComplete()).ToArray();
 			foreach (var keyValuePair in array)
 			{
 				jobs.Remove(keyValuePair.Key);

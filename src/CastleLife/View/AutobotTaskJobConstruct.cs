@@ -21,7 +21,7 @@ namespace CastleLife.View
 
 			// Task IDs 55 and 174 go through the upgrade path and 75 through the construct path;
 			// every other ID does nothing.
-			switch (this.taskDefinition.TaskDefinitionID) {
+			switch (this.taskDefinition.Id) {
 			case 55:
 			case 174:
 				HandleUpgradeTask (this.taskDefinition, this.questItem);

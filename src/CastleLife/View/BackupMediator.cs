@@ -121,11 +121,11 @@ namespace CastleLife.View
             // dialog.
             if (viewComponent == null)
             {
-                viewComponent = new UnityUISimpleViewComponent(ViewProxy, asset, new UnityUISimpleViewComponent.Settings
+                viewComponent = new UnityUISimpleViewComponent(this.Facade, asset, new UnityUISimpleViewComponent.Settings
                                  {
                                     Callback = HandleOnTap,
                                  });
-                viewComponent.Show();
+                viewComponent.InitializeResources();
             }
         }
 
@@ -150,7 +150,7 @@ namespace CastleLife.View
             var args = new I18nPlaceholders();
             args.Add(Constants.LCodeArgname, code);
 
-            mail.SendMail(string.Empty
+            mail.A(string.Empty
                 , ViewProxy.Localization.GetText(Constants.LTitle, args)
                 , ViewProxy.Localization.GetText(Constants.LBody, args)
                 , false);
@@ -159,7 +159,7 @@ namespace CastleLife.View
         private void UpdateViewComponentStatus(ProgressStatus status)
         {
             this.progressStatus = status;
-            viewComponent.UpdateView(new ViewCustomDataSet { { Constants.StatusKey, status } });
+            viewComponent.SetCustomData(new ViewCustomDataSet { { Constants.StatusKey, status } });
         }
 
         private void RequestAccountCode()
@@ -181,7 +181,7 @@ namespace CastleLife.View
         {
             code = newCode;
 
-            viewComponent.UpdateView(new ViewCustomDataSet{ { Constants.ErrorKey, result},
+            viewComponent.SetCustomData(new ViewCustomDataSet{ { Constants.ErrorKey, result},
                 { Constants.LCodeArgname, newCode} });
         }
     }

@@ -56,7 +56,7 @@ namespace CastleLife.View
 			this.configurations = configurations;
 			
 			// add callback to raycast on right click
-			inputHandler.AddCallback(OnMouseRightDown);
+			inputHandler.AddOnUpdateCallback(OnMouseRightDown);
 		}
 		#endregion
 		#region Life time management
@@ -158,9 +158,9 @@ namespace CastleLife.View
 		private void OnMouseRightDown(UnityInputHandler inputHandler, float delta)
 		{
 			// Only clicks on the world are raycast; clicks on the UI are ignored.
-			if (UnityInputHandler.EventTarget.World == inputHandler.Event)
+			if (UnityInputHandler.EventTarget.World == inputHandler.ClickTarget)
 			{
-				Ray ray = Facade.CurrentCamera.RaycastRay(inputHandler.WorldCoordinates);
+				Ray ray = Facade.CurrentCamera.RaycastRay(inputHandler.ClickPosition);
 				UnityRaycastHit hit;
 				// A hit counts only if it is the transform of a loaded ambassador. Entries still
 				// loading have no DisplayObject and are skipped.

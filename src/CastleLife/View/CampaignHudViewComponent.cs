@@ -26,7 +26,7 @@ namespace CastleLife.View
 		{
 			this.campaignItem = campaignItem;
 			
-			LoadUIMovie(filename);
+			LoadAsset(filename);
 		}
 		#endregion
 		#region Life time management
@@ -46,13 +46,13 @@ namespace CastleLife.View
 		}
 		#endregion
 		#region Life cycle
-		protected override void OnAutomationComplete()
+		protected override void OnLoadComplete()
 		{
 			// Kept hidden until the popup reports load complete, to avoid showing a half-loaded
 			// badge.
-			WindowElement.SetVisible(false);
-			WindowElement.Center(true);
-			dialogue = WindowElement.PopupHandle as LifeViewMonoBehaviour.DialogueBase;
+			DisplayElement.SelectCompatibleManager(false);
+			DisplayElement.SetActiveInSelf(true);
+			dialogue = DisplayElement.Content as LifeViewMonoBehaviour.DialogueBase;
 			
 			ButtonCustomEventBase[] guiButtons = UnityComponentHelper.FindComponentsRecursively<ButtonCustomEventBase>(dialogue, true);
 			// Open buttons carry the campaign item, which HudMediator reads from args.Parameter.
@@ -72,8 +72,8 @@ namespace CastleLife.View
 					parentView = campaignGridGameObject.FindComponent<UIRepositionGrid>(true);
 					if (null != parentView)
 					{
-						WindowElement.PopupHandle.name = string.Format("CampaignHud{0}", campaignItem.Definition.Id);
-						WindowElement.PopupHandle.transform.parent = campaignGridGameObject.transform;
+						dialogue.name = string.Format("CampaignHud{0}", campaignItem.Definition.Id);
+						dialogue.transform.parent = campaignGridGameObject.transform;
 						parentView.Reposition();
 					}
 				}
@@ -81,23 +81,23 @@ namespace CastleLife.View
 			
 			// Evaluated on each read: remaining seconds from model ticks, clamped at 0. For
 			// example, 50,000,000 ticks left gives 5.
-			dialogue.Variables.SetContent("vars.campaignRemaining", dialogue.ToPlaceholder((System.Func<object, object>)delegate(object i) {
-				long currentTicks = ((ViewProxy)Facade).Model.Ticks;
-				return (long)TimeSpan.FromTicks(Math.Max(0, campaignItem.ExpireTime - currentTicks)).TotalSeconds;
+			dialogue.Placeholders.Set("vars.campaignRemaining", dialogue.ToI18nPlaceholder((System.Func<object, object>)delegate(object i) {
+				long currentTicks = Facade.D().a();
+				return (long)TimeSpan.FromTicks(Math.Max(0, campaignItem.ExpiredTime - currentTicks)).TotalSeconds;
 			}));
 			
-			WindowElement.PopupHandle.OnLoadComplete += this.OnLoadComplete;
-			WindowElement.PopupHandle.AddToContainer(Facade);
+			DisplayElement.Content.OnLoadComplete += this.OnLoadComplete;
+			DisplayElement.Content.Load(Facade);
 			
-			base.OnAutomationComplete();
+			base.OnLoadComplete();
 		}
 		private void OnLoadComplete(object sender, System.EventArgs args)
 		{
 			// Unsubscribes right away so the badge is made visible only once.
-			WindowElement.PopupHandle.OnLoadComplete -= this.OnLoadComplete;
-			WindowElement.SetVisible(true);
+			DisplayElement.Content.OnLoadComplete -= this.OnLoadComplete;
+			DisplayElement.SelectCompatibleManager(true);
 		}
-		protected override bool BlockInput()
+		protected override bool OnBack()
 		{
 			// The badge lets input pass through to the world and HUD.
 			return false;

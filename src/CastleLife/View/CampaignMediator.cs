@@ -74,7 +74,7 @@ namespace CastleLife.View
         CampaignData data = paymentRetrievedNotification.Owner as CampaignData;
         if (null != data)
         {
-          data.UpdatePaymentProperties(paymentRetrievedNotification.PaymentProducts, paymentRetrievedNotification.Result);
+          data.SetPaymentProducts(paymentRetrievedNotification.PaymentProducts, paymentRetrievedNotification.Result);
         }
       }
       else if (CampaignOpenNotification.ID == notification.GetID())
@@ -97,7 +97,7 @@ namespace CastleLife.View
     {
       // Polls once per second so campaigns that start or expire by time are picked up without an
       // event.
-      this.updateHandler.SetDelegate(this.UpdateHandler, this.updateInterval, 0f, 0);
+      this.updateHandler.Register(this.UpdateHandler, this.updateInterval, 0f, 0);
         
       base.Initialize();
     }
@@ -108,7 +108,7 @@ namespace CastleLife.View
     {
       // Stops polling before the dialog is disposed so no refresh runs against a torn down
       // mediator.
-      this.updateHandler.RemoveDelegate(this.UpdateHandler);
+      this.updateHandler.Unregister(this.UpdateHandler);
       
       this.ResetViewComponent();
 
@@ -237,7 +237,7 @@ namespace CastleLife.View
       {
         // evaluate with user which offers are (still) available to him and which should be seen in this campaign
         List<OfferDefinition> eligibleOffers =
-          Enumerable.ToList(Enumerable.Where(ViewProxy.OfferProxy.OfferDefinitions, p_ => Enumerable.Any(p_.Requirements, r_ => r_.Sources.Contains(data.Data.Definition) || Enumerable.Any(r_.Restrictions, re_ => re_.Sources.Contains(data.Data.Definition))) ));
+          Enumerable.ToList(Enumerable.Where(ViewProxy.OfferProxy.OfferDefinitions, p_ => Enumerable.Any(p_.Requirements, r_ => r_.Sources.Contains(data.Campaign.Definition) || Enumerable.Any(r_.Restrictions, re_ => re_.Sources.Contains(data.Campaign.Definition))) ));
 
         // The teaser is shown unless the offer callback finds at least one offer with requirements
         // the player can meet.
@@ -252,7 +252,7 @@ namespace CastleLife.View
               IEnumerable<OfferItem> filteredOfferItems =
                 Enumerable.Where(p_, p_op => false == (OfferState.NoRequirements == p_op.State));
               
-              data.SetOfferItems(filteredOfferItems);
+              data.SetOffers(filteredOfferItems);
 
               // check if we even have visible offer items
               showTeaser = false == Enumerable.Any(filteredOfferItems);
@@ -279,7 +279,7 @@ namespace CastleLife.View
 
         
         // check for any pending paymentproducts & retrieve them
-        List<OfferItem> paymentOffers = Enumerable.ToList(Enumerable.Where(data.OfferItems, p_=> OfferState.RequiresPayment == p_.State));
+        List<OfferItem> paymentOffers = Enumerable.ToList(Enumerable.Where(data.Offers, p_=> OfferState.RequiresPayment == p_.State));
         // Offers needing real money ask the store for product details; the result comes back
         // through a payment retrieved notification.
         if (0 < paymentOffers.Count)
@@ -294,7 +294,7 @@ namespace CastleLife.View
         }
         
         // Subscribe last so no event reaches the handler before the component is assigned.
-        this.viewComponent.EventHandler += this.HandleEvent;
+        this.viewComponent.OnEvent += this.HandleEvent;
       }
     }
     
@@ -328,11 +328,11 @@ namespace CastleLife.View
 
       // we want to preselect an offer category
       // the first offer with a new tileobject or inherenceshops as target is what we use
-      OfferItem selectOfferItem = Enumerable.FirstOrDefault(campaignData.OfferItems, p_ => p_.Definition.Target is TileObjectDefinition && Enumerable.Any(p_.Definition.Sources, s_ => Family.InherenceShop == s_.Family));
+      OfferItem selectOfferItem = Enumerable.FirstOrDefault(campaignData.Offers, p_ => p_.Definition.Target is TileObjectDefinition && Enumerable.Any(p_.Definition.Sources, s_ => Family.InherenceShop == s_.Family));
       // Falls back to any shop offer when no shop offer targets a tile object.
       if (null == selectOfferItem)
       {
-        selectOfferItem = Enumerable.FirstOrDefault(campaignData.OfferItems, p_ => Enumerable.Any(p_.Definition.Sources, s_ => Family.InherenceShop == s_.Family));
+        selectOfferItem = Enumerable.FirstOrDefault(campaignData.Offers, p_ => Enumerable.Any(p_.Definition.Sources, s_ => Family.InherenceShop == s_.Family));
       }
       
       if (null == selectOfferItem)
@@ -373,7 +373,7 @@ namespace CastleLife.View
         // A payment product stands in for the offer; exactly one offer must share its payment
         // identifier, or Single throws.
         paymentProduct = arguments.ObjectParameter as PaymentProduct;
-        offerItem = Enumerable.Single(campaignData.OfferItems, op_ => String.Compare(op_.Definition.PaymentIdentifier, paymentProduct.PaymentIdentifier) == 0);
+        offerItem = Enumerable.Single(campaignData.Offers, op_ => String.Compare(op_.Definition.PaymentIdentifier, paymentProduct.PaymentIdentifier) == 0);
       }
       
       InherenceDefinition shopDefinition = this.GetInherenceDefinitionByOfferItemId(offerItem);
@@ -413,7 +413,7 @@ namespace CastleLife.View
             continue;
           }
           
-          if (campaignData.Data.Definition.RequirementUnfilled(ViewProxy.CampaignProxy))
+          if (campaignData.Campaign.Definition.RequirementUnfilled(ViewProxy.CampaignProxy))
           {
             if (null == stateChangedCampaigns)
             {
@@ -430,7 +430,7 @@ namespace CastleLife.View
         // Deactivation runs after the scan because it edits the lists being walked above.
         foreach (CampaignData campaignData in stateChangedCampaigns)
         {
-          this.DeactivateCampaignItem(campaignData.Data);
+          this.DeactivateCampaignItem(campaignData.Campaign);
         }
       }
     }

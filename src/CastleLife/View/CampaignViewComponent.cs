@@ -30,14 +30,14 @@ namespace CastleLife.View
 			// Data is set first because the bridges and the base initialisation read it.
 			this.Data = data;
       
-      foreach (OfferItem offerItem in this.Data.OfferItems)
+      foreach (OfferItem offerItem in this.Data.Offers)
       {
         // Bridges are built from the offers present at construction; offers set later are not
         // shown.
         this.bridgeByOfferItem.Add(offerItem, new OfferItemBridge(data, offerItem));
       }
       
-      base.Initialize(filename);
+      base.LoadAsset(filename);
     }
 
     ////////////////////////////////////////////////////////////////////////////////
@@ -59,15 +59,15 @@ namespace CastleLife.View
     ////////////////////////////////////////////////////////////////////////////////
     // UnityUIViewComponentBase
     ////////////////////////////////////////////////////////////////////////////////
-    protected override void OnViewLoad(
+    protected override void OnLoadComplete(
       )
     {
       // hide window for now
-      this.View.IsVisible = false;
+      this.DisplayElement.SelectCompatibleManager(false);
       // Kept hidden until the load transition ends, so partly built content is never shown.
-      this.View.IsPreLoaded = true;
+      this.DisplayElement.SetActiveInSelf(true);
       
-      this.dialogue = this.View.RootAsset as LifeViewMonoBehaviour.DialogueBase;
+      this.dialogue = this.DisplayElement.Content as LifeViewMonoBehaviour.DialogueBase;
       
       
       // iterate through all the offer items 
@@ -82,20 +82,20 @@ namespace CastleLife.View
         foreach ( OfferItemBridge offerItemBridge in bridgeByOfferItem.Values)
         {
           // Groups are named by position, for example SaleGroup0 and SaleGroup1 for two offers.
-          offerItemBridge.Initialize(grid.gameObject, uiPrefab.GetPrefab("SalePrefab"), String.Format("SaleGroup{0}", count++));
-          dialogue.ComponentDataFields.Add(offerItemBridge.ObjectPlaceholder);
-          offerItemBridge.ObjectPlaceholder.gameObject.SetActive(true);
+          offerItemBridge.AddToParent(grid.gameObject, uiPrefab.GetPrefab("SalePrefab"), String.Format("SaleGroup{0}", count++));
+          dialogue.GetChildDialogues().Add(offerItemBridge.ReferenceOfferItem);
+          offerItemBridge.ReferenceOfferItem.gameObject.SetActive(true);
         }
       }
       
       
     
-      this.dialogue.TextPlaceholder.SetTextForField("expirationTime", I18nPlaceholderExtensions.ToPlaceholder(this, this.LocalizationCallback));
-      this.View.RootAsset.OnLoadComplete += this.TransitionInCompleteHandler;
+      this.dialogue.I18nPlaceholders.Set("expirationTime", I18nPlaceholderExtensions.ToI18nPlaceholder(this, this.LocalizationCallback));
+      this.DisplayElement.Content.OnLoadComplete += this.TransitionInCompleteHandler;
       
-      this.View.RootAsset.LoadView(Facade);
+      this.DisplayElement.Content.Load(Facade);
       
-      base.OnViewLoad();
+      base.OnLoadComplete();
     }
     
     private void TransitionInCompleteHandler(
@@ -103,8 +103,8 @@ namespace CastleLife.View
       EventArgs e)
     {
       // Unsubscribed at once so the window is shown only for the first load completion.
-      this.View.RootAsset.OnLoadComplete -= this.TransitionInCompleteHandler;
-      this.View.IsVisible = true;
+      this.DisplayElement.Content.OnLoadComplete -= this.TransitionInCompleteHandler;
+      this.DisplayElement.SelectCompatibleManager(true);
     }
     
 
@@ -112,9 +112,9 @@ namespace CastleLife.View
     private object LocalizationCallback(
       object obj)
     {
-      long timestamp = ((ViewProxy)Facade).CampaignProxy.ServerTimeStamp;
+      long timestamp = Facade.D().a();
       // Remaining time is in ticks and is shown as whole seconds; 90 million ticks give 9 seconds.
-      return (long)TimeSpan.FromTicks(this.Data.RemainingTime(timestamp)).TotalSeconds;
+      return (long)TimeSpan.FromTicks(this.Data.GetRemainingSeconds(timestamp)).TotalSeconds;
     }
 
 

@@ -162,16 +162,16 @@ namespace CastleLife.View
         {
             // Reward reports spend requests; the currency callback confirms the spend, which then
             // credits the player.
-            plugin.tapjoyReward += onTapjoyReward;
-            plugin.tapjoyCurrencyCb += onTapjoyCurrencyCB;
+            plugin.OnAdvertisingCoinsReceived += onTapjoyReward;
+            plugin.OnAdvertisingCoinsSpent += onTapjoyCurrencyCB;
 
             base.OnRegister();
         }
 
         public override void OnRemove()
         {
-            plugin.tapjoyReward -= onTapjoyReward;
-            plugin.tapjoyCurrencyCb -= onTapjoyCurrencyCB;
+            plugin.OnAdvertisingCoinsReceived -= onTapjoyReward;
+            plugin.OnAdvertisingCoinsSpent -= onTapjoyCurrencyCB;
             
             // Unlike OnRegister, base.OnRemove is not called here.
             plugin.Dispose();
@@ -181,7 +181,7 @@ namespace CastleLife.View
         {
             if (UnityFocusRegainedNotification.ID == e.GetID())
             {
-                plugin.queryCurrency();
+                plugin.FetchCoinTotals();
             }
             else if (UnityShopOfferItemSelectedNotification.ID == e.GetID())
             {
@@ -189,23 +189,23 @@ namespace CastleLife.View
 
                 if (notification.OfferItem.Definition.Id == 8052)
                 {
-                    plugin.showOfferwallWithCurrencyID();
+                    plugin.ShowTapjoyOffers();
                 }
             }
             else if (ViewStartedNotification.ID == e.GetID())
             {
                 // Queries in both non-blocking and blocking form at view start.
-                plugin.queryCurrencyNonBlocking();
-                plugin.queryCurrency();
+                plugin.FetchCoinTotals();
+                plugin.FetchCoinTotals();
             }
         }
 
         private void onTapjoyReward(object _, UnityAdvertisementTapjoy.CoinsArgs args)
         {
-            if (0 < args.Coins())
+            if (0 < args.Coins)
             {
                 // Only rewards above zero are queued.
-                jobs.Enqueue(new Job() {SpendAmount = args.Coins()});
+                jobs.Enqueue(new Job() {SpendAmount = args.Coins});
 
                 // Spends run one at a time: a new job is pushed only if the queue was empty,
                 // otherwise the completion of the previous one pushes it.
@@ -229,7 +229,7 @@ namespace CastleLife.View
             {
                 // Peek leaves the job queued until the currency callback confirms it.
                 var job = jobs.Peek();
-                plugin.spendCurrency(job.SpendAmount);
+                plugin.SubtractCoins(job.SpendAmount);
             }
         }
 

@@ -31,13 +31,13 @@ namespace CastleLife.View
 
       // Both callbacks clear the busy flag, so another more games request is accepted once the
       // page has started or stopped.
-      this.chartBoost.AddStartedCallback(this.HandleChartBoostStarted);
+      this.chartBoost.OnAdvertisingWillDisplayEvent += this.HandleChartBoostStarted;
       this.chartBoost.AddStoppedCallback(this.HandleChartBoostStopped);
     }
 
       public override void OnRemove()
       {
-        this.chartBoost.RemoveStartedCallback(this.HandleChartBoostStarted);
+        this.chartBoost.OnAdvertisingWillDisplayEvent -= this.HandleChartBoostStarted;
         this.chartBoost.RemoveStoppedCallback(this.HandleChartBoostStopped);
     }
 
@@ -66,7 +66,7 @@ namespace CastleLife.View
       // Set before showing so repeat requests are refused until a callback clears it.
       this.isBusy = true;
 
-	  this.chartBoost.ShowMoreApps(CBLocation.Settings);
+	  this.chartBoost.ShowAdvertisement(CBLocation.Settings);
     }
     
     

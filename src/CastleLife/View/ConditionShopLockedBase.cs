@@ -49,12 +49,12 @@ namespace CastleLife.View
 
         #region Event/ Delegates
 
-        /// <see cref="ConditionBase.OnChange(object, EventArgs)"/>
-        protected override void A(object sender, EventArgs e)
+        /// <see cref="RefreshableBase.HandlePropertyChanged(object, EventArgs)"/>
+        protected override void HandlePropertyChanged(object sender, EventArgs e)
         {
             // The lock hint is set up before the base placeholder handling runs, so the
             // placeholder values are ready when the base applies them.
-            UnityViewProxy unityViewProxy = ((RefreshableBase)this).a().a();
+            UnityViewProxy unityViewProxy = this.ViewProxy;
 
             OfferItem offerItem = null;
             if (ConditionSection.Category == this.Section)
@@ -89,7 +89,7 @@ namespace CastleLife.View
                             // The hint is filled with the merchant-house name so the player knows
                             // which building unlocks the offer.
                             TileObjectDefinition merchantDefinition = unityViewProxy.c().g().A(checkId);
-                            ((RefreshableBase)this).a().A().A(
+                            this.ContentLoader.Placeholders.Set(
                                 za.bhw.Zm(),
                                 merchantDefinition.aq.A());
                         }
@@ -98,7 +98,7 @@ namespace CastleLife.View
             }
 
             // The base runs on every path, including when no offer is found or nothing is locked.
-            base.A(sender, e);
+            base.HandlePropertyChanged(sender, e);
         }
 
         #endregion Event/ Delegates

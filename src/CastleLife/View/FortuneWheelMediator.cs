@@ -22,7 +22,7 @@ namespace CastleLife.View
 			this.scene = scene;
 			this.executeOfferFamily = executeOfferFamily;
 			this.boostOfferFamily = boostOfferFamily;
-			inputHandler.A(new global::Life.Unity.Controller.UnityInputHandler.UpdateCallback(this.OnInputUpdate));
+			inputHandler.AddOnUpdateCallback(new global::Life.Unity.Controller.UnityInputHandler.UpdateCallback(this.OnInputUpdate));
 			this.representationPosition = new global::Common.Math.Vector3F(13.2f, 1.1f, 5f);
 		}
 
@@ -105,12 +105,12 @@ namespace CastleLife.View
 		private void OnRepresentationLoaded(global::System.Collections.Generic.Dictionary<string, global::UnityEngine.GameObject> objectDictionary, object[] varArgs)
 		{
 			this.representation = global::Common.Linq.Enumerable.First<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.GameObject>>(objectDictionary).Value.GetComponent<global::CastleLife.View.TileObjectFortuneWheelBase>();
-			this.representation.A(false);
-			this.representation.A(this.representationPosition);
-			this.representation.A(this.scene);
+			this.representation.SetCoinAvaible(false);
+			this.representation.SetPosition(this.representationPosition);
+			this.representation.SetScene(this.scene);
 			if (this.HasBridge())
 			{
-				this.representation.A(this.bridge);
+				this.representation.Setup(this.bridge);
 			}
 			this.Loaded();
 		}
@@ -119,7 +119,7 @@ namespace CastleLife.View
 		{
 			this.representationZoomed = global::Common.Linq.Enumerable.First<global::System.Collections.Generic.KeyValuePair<string, global::UnityEngine.GameObject>>(objectDictionary).Value.GetComponent<global::Life.Unity.Model.IDisplayObject>();
 			this.representationZoomed.A(this.representationPosition);
-			this.representationZoomed.A(this.scene);
+			this.representationZoomed.SetScene(this.scene);
 			this.representationZoomed.C().gameObject.SetActive(false);
 		}
 
@@ -183,12 +183,12 @@ namespace CastleLife.View
 
 		private void OnInputUpdate(global::Life.Unity.Controller.UnityInputHandler inputHandler, float deltaTime)
 		{
-			if (inputHandler.a() == global::Life.Unity.Controller.UnityInputHandler.EventTarget.World)
+			if (inputHandler.ClickTarget == global::Life.Unity.Controller.UnityInputHandler.EventTarget.World)
 			{
-				UnityEngine.Ray ray = this.Facade.d().A().a(inputHandler.B());
+				UnityEngine.Ray ray = this.Facade.d().A().a(inputHandler.ClickPosition);
 				global::Life.Unity.Common.Collision.UnityRaycastHit unityRaycastHit;
 				// Only a world tap whose ray hits the unzoomed wheel's transform counts.
-				if (global::Life.Unity.Common.Collision.UnityCollision.A(ray, out unityRaycastHit, this.Facade.d().A().E()) && unityRaycastHit.Transform == this.representation.C())
+				if (global::Life.Unity.Common.Collision.UnityCollision.Raycast(ray, out unityRaycastHit, this.Facade.d().A().E()) && unityRaycastHit.Transform == this.representation.Transform)
 				{
 					if (this.HasBridge())
 					{
@@ -201,7 +201,7 @@ namespace CastleLife.View
 						{
 							this.storedCameraPosition = this.Facade.d().A().A();
 							this.storedCameraOrthographicsize = this.Facade.d().A().a();
-							this.MoveCamera(new global::UnityEngine.Vector3(this.representation.C().position.x, this.representation.C().position.y, this.Facade.d().A().A().z), 3f, true);
+							this.MoveCamera(new global::UnityEngine.Vector3(this.representation.Transform.position.x, this.representation.Transform.position.y, this.Facade.d().A().A().z), 3f, true);
 							return;
 						}
 						// The execute offer exists but cannot be afforded, so the missing-resource
@@ -231,7 +231,7 @@ namespace CastleLife.View
 				// On opening, the zoomed model is swapped in before the tween. The size is also
 				// set immediately, so the size tween below starts from the target size and has
 				// nothing left to animate.
-				this.representation.C().gameObject.SetActive(false);
+				this.representation.Transform.gameObject.SetActive(false);
 				this.representationZoomed.C().gameObject.SetActive(true);
 				this.Facade.d().A().c(orthographicsize);
 			}
@@ -262,7 +262,7 @@ namespace CastleLife.View
 				this.ShowView();
 				return;
 			}
-			this.representation.C().gameObject.SetActive(true);
+			this.representation.Transform.gameObject.SetActive(true);
 			this.representationZoomed.C().gameObject.SetActive(false);
 			this.Facade.d().A().e();
 		}
@@ -288,28 +288,28 @@ namespace CastleLife.View
 				{
 					Callback = new global::System.Action<object, global::Life.Unity.Model.ViewEventArguments>(this.OnViewEvent)
 				});
-				this.uiComponent.A(new global::Life.Unity.Model.ViewCustomDataSet
+				this.uiComponent.SetCustomData(new global::Life.Unity.Model.ViewCustomDataSet
 				{
 					{
 						global::za.bhw.Hp(),
 						this.bridge
 					}
 				});
-				this.uiComponent.b();
+				this.uiComponent.InitializeResources();
 				return;
 			}
 			this.GetController().SendNotification(new global::Life.Controller.OfferUpdateSingleNotification
 			{
 				OfferItem = this.bridge.A()
 			});
-			this.uiComponent.A(true);
+			this.uiComponent.SetActive(true);
 		}
 
 		private void HideView()
 		{
 			if (this.uiComponent != null)
 			{
-				this.uiComponent.A(false);
+				this.uiComponent.SetActive(false);
 			}
 		}
 

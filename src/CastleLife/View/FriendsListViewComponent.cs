@@ -59,7 +59,7 @@ namespace CastleLife.View
             // same state.
             enableLoadingController = enable;
             if (null != dialogue)
-                dialogue.EnableLoadingController(enable);
+                dialogue.DisplayLoadingIndicator(enable);
         }
 
         protected override void OnLoadComplete()
@@ -72,7 +72,7 @@ namespace CastleLife.View
             this.DisplayElement.SetActiveInSelf(true);
 
             dialogue = UnityComponentHelper.FindComponent<DialogueFriendsListBase>(this.DisplayElement.Collection, true);
-            dialogue.EnableLoadingController(enableLoadingController);
+            dialogue.DisplayLoadingIndicator(enableLoadingController);
 
             this.DisplayElement.Content.Load(Facade);
         }
@@ -89,7 +89,7 @@ namespace CastleLife.View
         {
             // Does nothing until the dialogue has been found.
             if (null != dialogue)
-                dialogue.SetupView(user, friends, controller);
+                dialogue.DisplayFriends(user, friends, controller);
         }
     }
 }

@@ -139,7 +139,7 @@ namespace CastleLife.View
                             new UnityUISimpleViewComponent.Settings {Callback = this.OnGeneralClick}
                         );
 
-                this.viewComponent.Open();
+                this.viewComponent.InitializeResources();
             }
             else
             {
@@ -179,7 +179,7 @@ namespace CastleLife.View
 
         private void SetStatus(ProgressStatus status)
         {
-            this.viewComponent.Open(new ViewCustomDataSet
+            this.viewComponent.SetCustomData(new ViewCustomDataSet
             {
                 {PackageProvider.Status, status}
             });
@@ -219,7 +219,7 @@ namespace CastleLife.View
             };
 
             // An empty recipient is passed; the last argument is false.
-            new UnityNativeMailComposer().Compose
+            new UnityNativeMailComposer().A
                 (
                     string.Empty,
                     this.Facade.GetLocalization().Translate(PackageProvider.HelpMailTitle, frameData),
@@ -234,7 +234,7 @@ namespace CastleLife.View
             // came back.
             this.ixdeRixCode = blob;
 
-            this.viewComponent.Open(new ViewCustomDataSet
+            this.viewComponent.SetCustomData(new ViewCustomDataSet
             {
                 {PackageProvider.Result, result},
                 {PackageProvider.Code, blob},

@@ -29,12 +29,12 @@ namespace CastleLife.View
 
             // The handler is registered in the constructor and removed in Dispose, so Dispose has
             // to be called or the campaign keeps this bridge alive.
-            this.campaignData.addPaymentsUpdateHandler(this.PaymentsUpdateHandler);
+            this.campaignData.PaymentProductsChangedEvent += this.PaymentsUpdateHandler;
         }
 
         public void Dispose()
         {
-            this.campaignData.removePaymentsUpdateHandler(this.PaymentsUpdateHandler);
+            this.campaignData.PaymentProductsChangedEvent -= this.PaymentsUpdateHandler;
             if (null != ReferenceOfferItem)
             {
                 GameObject.Destroy(ReferenceOfferItem.gameObject);
@@ -48,20 +48,20 @@ namespace CastleLife.View
         {
             var gameObject = UnityUIHelper.CreateChild(parent, gameObjectPrefab);
             gameObject.name = name;
-            this.ReferenceOfferItem = UnityGameObjectHelper.FindComponent<ApplicationViewMonoBehaviour.DialogueOfferItemContainerBase>(gameObject);
+            this.ReferenceOfferItem = UnityGameObjectHelper.FindComponent<ApplicationViewMonoBehaviour.DialogueOfferItemContainerBase>(gameObject, true);
 
-            // The product may be null when the storage is null or has no match, so Init has to
+            // The product may be null when the storage is null or has no match, so A has to
             // accept a missing product.
-            this.ReferenceOfferItem.Init(this.OfferItem, this.FindPaymentProductById(this.OfferItem, this.campaignData.Storage));
+            this.ReferenceOfferItem.A(this.OfferItem, this.FindPaymentProductById(this.OfferItem, this.campaignData.PaymentProducts));
         }
 
         private void PaymentsUpdateHandler(IEnumerable<PaymentProduct> storage, PaymentResult result)
         {
             if (null != this.ReferenceOfferItem)
             {
-                // The product is read again from campaignData.Storage rather than from the
+                // The product is read again from campaignData.PaymentProducts rather than from the
                 // handler's storage argument.
-                this.ReferenceOfferItem.Init(this.OfferItem, this.FindPaymentProductById(this.OfferItem, this.campaignData.Storage));
+                this.ReferenceOfferItem.A(this.OfferItem, this.FindPaymentProductById(this.OfferItem, this.campaignData.PaymentProducts));
             }
         }
 

@@ -32,7 +32,7 @@ namespace CastleLife.View
          this.payment = payment;
          // Unsubscribed in OnRemove so the payment object no longer calls back into a destroyed
          // mediator.
-         this.payment.OnProductCanceled += PaymentOnProductCanceled;
+         this.payment.CompletePurchaseRequest += PaymentOnProductCanceled;
          this.viewComponentDelegate = viewComponentDelegate;
       }
 
@@ -86,7 +86,7 @@ namespace CastleLife.View
       {
          if (viewNotification.GetID() == UnityFocusRegainedNotification.ID)
          {
-            payment.OnApplicationResume();
+            payment.RestorePurchaseRequest();
          }
       }
 
@@ -97,7 +97,7 @@ namespace CastleLife.View
             viewComponent.Dispose();
          }
          viewComponent = null;
-         payment.OnProductCanceled -= PaymentOnProductCanceled;
+         payment.CompletePurchaseRequest -= PaymentOnProductCanceled;
          instance = null;
          base.OnRemove();
       }
@@ -106,7 +106,7 @@ namespace CastleLife.View
       {
          // A product already in process resumes at the pending dialog instead of asking for
          // confirmation again.
-         if (payment.CheckProductForProcess(product.ProductId))
+         if (payment.CheckCompletePurchaseRequest(product.ProductId))
          {
             OpenDialogue(PixtelSmsPaymentState.PENDING, product);
          }
@@ -123,7 +123,7 @@ namespace CastleLife.View
 
       private void SetPixtelWebViewTypeInternal(UnityPixtelSmsPayment.WebViewType webViewType)
       {
-         payment.SetPixtelWebViewType(webViewType);
+         payment.ShowWebView(webViewType);
       }
 
       private void OpenDialogue(PixtelSmsPaymentState nextState, PaymentProduct product = null)
@@ -198,7 +198,7 @@ namespace CastleLife.View
                if (GetStateOfDialogue() == PixtelSmsPaymentState.CONFIRM)
                {
                   SetStateOfDialogue(PixtelSmsPaymentState.SENDING);
-                  this.paymentManager = payment.BookProduct(viewComponent.Product.ProductId, this.CheckForProductBookComplete);
+                  this.paymentManager = payment.CheckTransaction(viewComponent.Product.ProductId, this.CheckForProductBookComplete);
                }
                else if (GetStateOfDialogue() == PixtelSmsPaymentState.PENDING || GetStateOfDialogue() == PixtelSmsPaymentState.FAILED)
                {
@@ -207,7 +207,7 @@ namespace CastleLife.View
                else if (GetStateOfDialogue() == PixtelSmsPaymentState.CODE || GetStateOfDialogue() == PixtelSmsPaymentState.CODE_RETRY)
                {
                   // A rejected code keeps the dialog open in the retry state.
-                  if (payment.TryAddCode(args.Parameter))
+                  if (payment.CheckInAppPurchase(args.Parameter))
                   {
                      CloseCurrentDialogue();
                   }

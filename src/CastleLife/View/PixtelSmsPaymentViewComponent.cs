@@ -30,7 +30,7 @@ namespace CastleLife.View
          : base(parentMediator.Facade)
       {
          this.parentMediator = parentMediator;
-         this.Initialize(resourcePack);
+         this.LoadAsset(resourcePack);
       }
 
       public void OpenDialogue(PixtelSmsPaymentState state, PaymentProduct product, OfferItem offerItem)
@@ -41,8 +41,8 @@ namespace CastleLife.View
          this.SetCurrentPaymentProduct(product, offerItem);
          if (isLoaded)
          {
-            this.DisplayArea.SetActive(true);
-            this.DisplayArea.SetVisible(true);
+            this.DisplayElement.SetActiveInSelf(true);
+            this.DisplayElement.SelectCompatibleManager(true);
          }
       }
 
@@ -55,8 +55,8 @@ namespace CastleLife.View
          this.offerItem = null;
          if (isLoaded)
          {
-            this.DisplayArea.SetVisible(false);
-            this.DisplayArea.SetActive(false);
+            this.DisplayElement.SelectCompatibleManager(false);
+            this.DisplayElement.SetActiveInSelf(false);
          }
       }
 
@@ -66,7 +66,7 @@ namespace CastleLife.View
          if (isLoaded && isOpen)
          {
             // Throws for a state without a mapped dialog, such as undefined, once loaded and open.
-            this.cachedProcessor.SetDialog(this.dialogueByState[newState]);
+            this.cachedProcessor.A(this.dialogueByState[newState]);
          }
       }
 
@@ -76,7 +76,7 @@ namespace CastleLife.View
          this.offerItem = offerItem;
          if (isLoaded)
          {
-            this.cachedProcessor.SetOffer(product, offerItem);
+            this.cachedProcessor.A(product, offerItem);
          }
       }
 
@@ -104,24 +104,24 @@ namespace CastleLife.View
          }
       }
 
-      protected override void OnInitialize()
+      protected override void OnLoadComplete()
       {
          // Hidden until loading finishes and a dialog is requested.
-         this.DisplayArea.SetActive(false);
+         this.DisplayElement.SetActiveInSelf(false);
          
-         this.DisplayArea.Loader.OnLoadComplete += this.OnLoadComplete;
-         this.DisplayArea.Loader.Load(this.Facade);
+         this.DisplayElement.Content.OnLoadComplete += this.OnLoadComplete;
+         this.DisplayElement.Content.Load(this.Facade);
          
-         base.OnInitialize();
+         base.OnLoadComplete();
       }
 
       private void OnLoadComplete(object sender, System.EventArgs e)
       {
          // The handler removes itself so the state dialogs are added only once; adding them twice
          // would throw.
-         this.DisplayArea.Loader.OnLoadComplete -= this.OnLoadComplete;
+         this.DisplayElement.Content.OnLoadComplete -= this.OnLoadComplete;
 
-         this.cachedProcessor = this.DisplayArea.GetProcessor<ApplicationViewMonoBehaviour.DialoguePixtelSmsPaymentBase>(false) as ApplicationViewMonoBehaviour.DialoguePixtelSmsPaymentBase;
+         this.cachedProcessor = this.DisplayElement.GetComponentInWindowGameObject<ApplicationViewMonoBehaviour.DialoguePixtelSmsPaymentBase>(false) as ApplicationViewMonoBehaviour.DialoguePixtelSmsPaymentBase;
          this.dialogueByState.Add(PixtelSmsPaymentState.CODE, this.cachedProcessor.DialogueCode);
          this.dialogueByState.Add(PixtelSmsPaymentState.CODE_RETRY, this.cachedProcessor.DialogueCodeRetry);
          this.dialogueByState.Add(PixtelSmsPaymentState.CONFIRM, this.cachedProcessor.DialogueConfirm);
@@ -137,7 +137,7 @@ namespace CastleLife.View
          }
          else
          {
-            this.DisplayArea.SetActive(false);
+            this.DisplayElement.SetActiveInSelf(false);
          }
       }
    }

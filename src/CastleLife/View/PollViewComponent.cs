@@ -39,19 +39,19 @@ namespace CastleLife.View
 		
 		protected override void OnLoadComplete ()
 		{
-			base.UnitView.RenderComponent.SetRenderMode (Facade);
-			base.UnitView.SetEventBarrierVisibility (true);
-			base.UnitView.SetEventBarrierPass(true);
+			base.DisplayElement.Content.Load (Facade);
+			base.DisplayElement.SelectCompatibleManager (true);
+			base.DisplayElement.SetActiveInSelf(true);
 
 
 			dialogue = base.DisplayElement.GetComponentInWindowGameObject<ApplicationViewMonoBehaviour.DialoguePollBase>(false) as ApplicationViewMonoBehaviour.DialoguePollBase;
 			// The bridge is looked up from the dialogue, so a missing dialogue or bridge fails
 			// here.
 			pollBridge = UnityComponentHelper.FindComponent<ApplicationViewMonoBehaviour.BridgePollDataBase>( dialogue, true );
-			pollBridge.LoadData( data );
+			pollBridge.SetData( data );
 			// The dialog starts closed; PollMediator opens it through OpenView right after
 			// construction.
-			dialogue.ClickClose();
+			dialogue.c();
 		}
 		
 		
@@ -59,14 +59,14 @@ namespace CastleLife.View
 		{
 			// Before the view has finished loading, dialogue is null, so both calls do nothing.
 			if (null != dialogue) {
-				dialogue.ClickClose();
+				dialogue.c();
 			}
 		}
 		
 		public void OpenView()
 		{
 			if (null != dialogue) {
-				dialogue.ClickOpen();
+				dialogue.D();
 			}
 		}
 		

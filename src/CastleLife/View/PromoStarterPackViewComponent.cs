@@ -23,7 +23,7 @@ namespace CastleLife.View
         public PromoStarterPackViewComponent(IUnityModuleMediator mediator, String asset)
             : base(mediator.Facade)
         {
-            this.Setup(asset);
+            this.LoadAsset(asset);
         }
 
         public override void Dispose()
@@ -48,20 +48,20 @@ namespace CastleLife.View
         {
             this.activeState = active;
 
-            if (null != this.Instantiated)
+            if (null != this.DisplayElement)
             {
-                this.Instantiated.UpdateActiveState(active);
+                this.DisplayElement.SetActiveInSelf(active);
             }
         }
 
-        protected override void SetupWindow()
+        protected override void OnLoadComplete()
         {
-            base.SetupWindow();
+            base.OnLoadComplete();
             // HACK because setup of UI widgets only works (partially) after
-            // the call to HandleShopLoad.
-            this.Instantiated.GenericContainer.HandleShopLoad(Facade);
+            // the call to Load.
+            this.DisplayElement.Content.Load(Facade);
 
-            GameObject asWidget = this.Instantiated.Self.gameObject;
+            GameObject asWidget = this.DisplayElement.Collection.gameObject;
             ButtonCustomEventBase[] customButtonEvents = asWidget.FindComponentsRecursively<ButtonCustomEventBase>(true);
             foreach (ButtonCustomEventBase eventButton in customButtonEvents)
             {
@@ -75,21 +75,21 @@ namespace CastleLife.View
                 if (null != parentView)
                 {
                     // Every instance gets the same name, "Promo0".
-                    this.Instantiated.Self.gameObject.name = String.Format("Promo{0}", 0);
-                    this.Instantiated.Self.transform.parent = parentGameObject.transform;
+                    this.DisplayElement.Collection.gameObject.name = String.Format("Promo{0}", 0);
+                    this.DisplayElement.Collection.transform.parent = parentGameObject.transform;
                     // Repositions after reparenting so the grid makes room for the new widget.
                     parentView.Reposition();
                 }
             }
 
-            this.Instantiated.GenericContainer.OnLoadComplete += _OnLoadComplete;
-            this.Instantiated.GenericContainer.HandleShopLoad(Facade);
+            this.DisplayElement.Content.OnLoadComplete += _OnLoadComplete;
+            this.DisplayElement.Content.Load(Facade);
         }
 
         private void _OnLoadComplete(object sender, EventArgs e)
         {
             // Unsubscribes so the stored state is reapplied only once, after loading completes.
-            this.Instantiated.GenericContainer.OnLoadComplete -= _OnLoadComplete;
+            this.DisplayElement.Content.OnLoadComplete -= _OnLoadComplete;
 
             Activate(this.activeState);
         }
@@ -102,7 +102,7 @@ namespace CastleLife.View
             }
         }
 
-        protected override bool MakeAdopted()
+        protected override bool OnBack()
         {
             return false;
         }

@@ -29,7 +29,7 @@ namespace CastleLife.View
         {
             this.parentMediator = mediator;
 
-            Setup(asset);
+            LoadAsset(asset);
         }
 
         internal void Activate()
@@ -43,36 +43,36 @@ namespace CastleLife.View
             // loading.
             this.activeState = active;
 
-            if (null != this.Instantiated)
+            if (null != this.DisplayElement)
             {
-                this.Instantiated.UpdateActiveState(active);
+                this.DisplayElement.SetActiveInSelf(active);
             }
         }
 
-        protected override void SetupWindow()
+        protected override void OnLoadComplete()
         {
-            base.SetupWindow();
+            base.OnLoadComplete();
             // HACK because setup of UI widgets only works (partially) after
-            // the call to HandleShopLoad.
-            this.Instantiated.GenericContainer.HandleShopLoad(Facade);
+            // the call to Load.
+            this.DisplayElement.Content.Load(Facade);
 
-            GameObject asWidget = this.Instantiated.Self.gameObject;
+            GameObject asWidget = this.DisplayElement.Collection.gameObject;
             ButtonCustomEventBase[] customButtonEvents = asWidget.FindComponentsRecursively<ButtonCustomEventBase>(true);
             foreach (ButtonCustomEventBase eventButton in customButtonEvents)
             {
                 eventButton.OnTriggerEvent += WidgetOnEvent;
             }
 
-            // The handler is attached before the second HandleShopLoad so the load-complete event
+            // The handler is attached before the second Load so the load-complete event
             // is not missed.
-            this.Instantiated.GenericContainer.OnLoadComplete += _OnLoadComplete;
-            this.Instantiated.GenericContainer.HandleShopLoad(Facade);
+            this.DisplayElement.Content.OnLoadComplete += _OnLoadComplete;
+            this.DisplayElement.Content.Load(Facade);
         }
 
         private void _OnLoadComplete(object sender, EventArgs e)
         {
             // Unsubscribes so the state is reapplied only on the first load completion.
-            this.Instantiated.GenericContainer.OnLoadComplete -= _OnLoadComplete;
+            this.DisplayElement.Content.OnLoadComplete -= _OnLoadComplete;
 
             Activate(this.activeState);
         }
@@ -85,7 +85,7 @@ namespace CastleLife.View
             }
         }
 
-        protected override bool MakeAdopted()
+        protected override bool OnBack()
         {
             return false;
         }
@@ -236,11 +236,11 @@ namespace CastleLife.View
         {
             viewComponent = viewComponentDelegate(this.parentMediator);
 
-            viewComponent.Initialize(new I18nPlaceholders
+            viewComponent.SetPlaceholders(new I18nPlaceholders
                                           {
-                                              { I18TextKey.Timer, this.AsPlaceholder(_WaitTimer) }
+                                              { I18TextKey.Timer, this.ToI18nPlaceholder(_WaitTimer) }
                                           });
-            viewComponent.OnViewEvent += OnSelectCallback;
+            viewComponent.OnEvent += OnSelectCallback;
             viewComponent.Activate();
         }
 

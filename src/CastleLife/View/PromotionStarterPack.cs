@@ -87,13 +87,13 @@ namespace CastleLife.View
 			// so this relies on PresentPromotion being called once per view start.
 			this.viewComponent = this.viewComponentDelegate(this.parentMediator);
 
-			this.viewComponent.CallToActionButtonPressed += OnCallToActionButtonPressed;
+			this.viewComponent.Selected += OnCallToActionButtonPressed;
 
 			// SwitchService runs only while the pack is still buyable; otherwise the view stays in
 			// the state the delegate created.
 			if (this.CanBuyStarterPack())
 			{
-				this.viewComponent.SwitchService();
+				this.viewComponent.Activate();
 			}
 		}
 
@@ -124,11 +124,11 @@ namespace CastleLife.View
 
 			// While the view is unfinished, an item value update re-checks buyability so the view
 			// can switch once the resource condition becomes true.
-			if (!this.viewComponent.IsFinished() && UserUpdateItemValueNotification.ID == notification.GetID())
+			if (!this.viewComponent.Activated && UserUpdateItemValueNotification.ID == notification.GetID())
 			{
 				if (this.CanBuyStarterPack())
 				{
-					this.viewComponent.SwitchService();
+					this.viewComponent.Activate();
 				}
 			}
 			else if (OfferExecutedNotification.ID == notification.GetID())
@@ -156,7 +156,7 @@ namespace CastleLife.View
 				{
 					// Reaching the level task changes whether the pack is buyable, so the view is
 					// told the current result.
-					this.viewComponent.UpdatePromoAchievementLevelState(this.CanBuyStarterPack());
+					this.viewComponent.Activate(this.CanBuyStarterPack());
 				}
 			}
 		}

@@ -245,7 +245,7 @@ namespace CastleLife.View
 			if (this.viewComponent == null)
 			{
 				this.viewComponent = new RatingPollViewComponent(this.Facade, Lbl.UnityRatePoll_Name);
-				this.viewComponent.ActionBarEventHandler += this.HandleActionBarEvent;
+				this.viewComponent.OnEvent += this.HandleActionBarEvent;
 				// Reset sets selectedOption back to -1 and re-enables the confirm prompt for the
 				// newly opened view.
 				this.ClosePollDialog();
@@ -259,7 +259,7 @@ namespace CastleLife.View
 		{
 			if (this.viewComponent != null)
 			{
-				this.viewComponent.ActionBarEventHandler -= this.HandleActionBarEvent;
+				this.viewComponent.OnEvent -= this.HandleActionBarEvent;
 				this.viewComponent.Dispose();
 				this.viewComponent = null;
 			}

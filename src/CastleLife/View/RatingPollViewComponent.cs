@@ -22,7 +22,7 @@ namespace CastleLife.View
 		/// <param name="resourceName">View resource name.</param>
 		public RatingPollViewComponent(UnityViewProxy proxy, string resourceName) : base(proxy)
 		{
-			this.A(resourceName);
+			this.LoadAsset(resourceName);
 		}
 
 		/// <summary>
@@ -33,9 +33,9 @@ namespace CastleLife.View
 		{
 			// Null from the dialogue, or no dialogue, becomes an empty string so callers can rely
 			// on IsNullOrEmpty.
-			if (dialogue != null && dialogue.ReviewInput() != null)
+			if (dialogue != null && dialogue.Feedback != null)
 			{
-				return dialogue.ReviewInput();
+				return dialogue.Feedback;
 			}
 
 			return string.Empty;
@@ -47,9 +47,9 @@ namespace CastleLife.View
 		/// <returns>The click response.</returns>
 		public string Answer()
 		{
-			if (dialogue != null && dialogue.SelectionAnswer() != null)
+			if (dialogue != null && dialogue.EMailAddress != null)
 			{
-				return dialogue.SelectionAnswer();
+				return dialogue.EMailAddress;
 			}
 
 			return string.Empty;
@@ -67,16 +67,16 @@ namespace CastleLife.View
 		/// <summary>
 		/// Opens the view.
 		/// </summary>
-		protected override void A()
+		protected override void OnLoadComplete()
 		{
-			this.b().B().A(this.Facade);
-			this.b().C(true);
-			this.b().B(true);
+			this.DisplayElement.Content.Load(this.Facade);
+			this.DisplayElement.SelectCompatibleManager(true);
+			this.DisplayElement.SetActiveInSelf(true);
 
 			// The dialogue is created hidden and then put on its closed page, so the poll starts
 			// with no confirm page shown.
-			this.dialogue = this.b().A<DialogueRatingPollBase>(false) as DialogueRatingPollBase;
-			this.dialogue.ClosePage();
+			this.dialogue = this.DisplayElement.GetComponentInWindowGameObject<DialogueRatingPollBase>(false) as DialogueRatingPollBase;
+			this.dialogue.ShowWindowPoll();
 		}
 
 		/// <summary>
@@ -86,7 +86,7 @@ namespace CastleLife.View
 		{
 			if (this.dialogue != null)
 			{
-				this.dialogue.ClosePage();
+				this.dialogue.ShowWindowPoll();
 			}
 		}
 
@@ -98,7 +98,7 @@ namespace CastleLife.View
 			// Open Confirm page.
 			if (this.dialogue != null)
 			{
-				this.dialogue.OpenConfirmPageType01();
+				this.dialogue.ShowWindowFeedbackNegative();
 			}
 		}
 
@@ -110,7 +110,7 @@ namespace CastleLife.View
 			// Open Confirm page.
 			if (this.dialogue != null)
 			{
-				this.dialogue.OpenConfirmPageType02();
+				this.dialogue.ShowWindowFeedbackNeutral();
 			}
 		}
 	}

@@ -91,7 +91,7 @@ namespace CastleLife.View
             {
                 // Returning from background re-prepares the plugin, then OnResume forces a fresh
                 // requirement check.
-                plugin.prepareAdvertisement(currencyName);
+                plugin.RequestNewAdvertisingCoins(currencyName);
                 OnResume();
             }
             else if (UnityShopOfferItemSelectedNotification.ID == e.GetID())
@@ -107,12 +107,12 @@ namespace CastleLife.View
                         DefinitionId = 9129,
                         Silent = false
                     });
-                    plugin.showOfferWall(currencyName);
+                    plugin.LaunchAdvertisingOfferWall(currencyName);
                 }
             }
             else if (ViewStartedNotification.ID == e.GetID())
             {
-                plugin.prepareAdvertisement(currencyName);
+                plugin.RequestNewAdvertisingCoins(currencyName);
 
                 // At view start the campaign may not be resolved yet; OnResume would do nothing
                 // without it.
@@ -129,18 +129,18 @@ namespace CastleLife.View
             // Handlers are attached before initialize so callbacks raised during initialization
             // are not lost.
             plugin.videoAdStartedCB += onVideoStartedCB;
-            plugin.coinDeltaCB += onDeltaCB;
+            plugin.OnAdvertisingCoinDeltaReceived += onDeltaCB;
             plugin.setVideoAdCaching(true);
             plugin.setInterstitialAdCaching(true);
-            plugin.VideoAdCacheAvailabilityChangedCB += onVideoCachingInfo;
-            plugin.videoAdClosedCB += onClosedCB;
-            plugin.offerWallOpenCB += onOfferWallOpenCB;
-            plugin.offerwallCachingAvailabilityChangedCB += onOfferWallCachingInfo;
-            plugin.offerWallCachingRequestErrorCB += onOfferWallFetchErrorCB;
-            plugin.UserDidNotCompleteOfferCB += onVideoUnavailableCB;
+            plugin.OnAdvertisingBrandEngageRequestResponseReceived += onVideoCachingInfo;
+            plugin.OnAdvertisingBrandEngageResultReceived += onClosedCB;
+            plugin.OnAdvertisingOfferWallResultReceived += onOfferWallOpenCB;
+            plugin.OnAdvertisingInterstitialRequestErrorReceived += onOfferWallCachingInfo;
+            plugin.OnAdvertisingInterstitialRequestResponseReceived += onOfferWallFetchErrorCB;
+            plugin.OnAdvertisingBrandEngageRequestErrorReceived += onVideoUnavailableCB;
             plugin.UserDidCompleteOfferCB += onVideoCompletedCB;
             // Initialization runs last, after caching flags and all handlers are in place.
-            plugin.initialize();
+            plugin.StartSponsorPay();
             base.OnRegister();
         }
 
@@ -148,13 +148,13 @@ namespace CastleLife.View
         public override void OnRemove()
         {
             plugin.videoAdStartedCB -= onVideoStartedCB;
-            plugin.coinDeltaCB -= onDeltaCB;
-            plugin.VideoAdCacheAvailabilityChangedCB -= onVideoCachingInfo;
-            plugin.videoAdClosedCB -= onClosedCB;
-            plugin.offerWallOpenCB -= onOfferWallOpenCB;
-            plugin.offerwallCachingAvailabilityChangedCB -= onOfferWallCachingInfo;
-            plugin.offerWallCachingRequestErrorCB -= onOfferWallFetchErrorCB;
-            plugin.UserDidNotCompleteOfferCB -= onVideoUnavailableCB;
+            plugin.OnAdvertisingCoinDeltaReceived -= onDeltaCB;
+            plugin.OnAdvertisingBrandEngageRequestResponseReceived -= onVideoCachingInfo;
+            plugin.OnAdvertisingBrandEngageResultReceived -= onClosedCB;
+            plugin.OnAdvertisingOfferWallResultReceived -= onOfferWallOpenCB;
+            plugin.OnAdvertisingInterstitialRequestErrorReceived -= onOfferWallCachingInfo;
+            plugin.OnAdvertisingInterstitialRequestResponseReceived -= onOfferWallFetchErrorCB;
+            plugin.OnAdvertisingBrandEngageRequestErrorReceived -= onVideoUnavailableCB;
             plugin.UserDidCompleteOfferCB -= onVideoCompletedCB;
             // Handlers are detached before Dispose so no callback reaches this mediator during
             // teardown.
@@ -177,13 +177,13 @@ namespace CastleLife.View
                     interstitialCampaignItem = newInterstitialCampaignItem;
                     // Polls the requirements through the update handler with an interval argument
                     // of 1.
-                    updateHandler.registerOptimizedUpdateMethod(OptimizedUpdateMethod, 1);
+                    updateHandler.Register(OptimizedUpdateMethod, 1f, 0f);
                 }
             }
             else if (null == newCampaignItem)
             {
                 // The campaign vanished: polling stops and any visible video button is torn down.
-                updateHandler.unregisterOptimizedUpdateMethod(OptimizedUpdateMethod);
+                updateHandler.Unregister(OptimizedUpdateMethod);
                 videoCampaignItem = null;
                 interstitialCampaignItem = null;
                 if (null != videoAdViewComponent)
@@ -261,14 +261,14 @@ namespace CastleLife.View
         private void onVideoStartedCB(string obj)
         {
             _showOfferWallFeaturedTabTooltipAsTemplate();
-            plugin.prepareAdvertisement(currencyName);
+            plugin.RequestNewAdvertisingCoins(currencyName);
         }
 
         private void onDeltaCB(object _, UnityAdvertisementSponsorPay.CoinDeltaArgs args)
         {
             // Rounds half away from zero, e.g. 2.5 coins become 3 and 0.4 become 0, which books
             // nothing.
-            long amountEarned = Convert.ToInt64(System.Math.Round(args.Coins(), MidpointRounding.AwayFromZero));
+            long amountEarned = Convert.ToInt64(System.Math.Round(args.CoinDelta, MidpointRounding.AwayFromZero));
             if (0 < amountEarned)
             {
                 // Books the rounded amount and asks for an immediate progress score push.
@@ -316,7 +316,7 @@ namespace CastleLife.View
                 // The prompt is opened through the messenger; this mediator keeps no reference to
                 // it.
                 GetView().NotifyObservers(new UnityOpenPromptNotification(
-                    new UnityUISimpleViewComponent(view(), "Prompt", offerWallPrompt)));
+                    new UnityUISimpleViewComponent(this.Facade, "Prompt", offerWallPrompt), this, null));
             }
         }
 
@@ -363,17 +363,17 @@ namespace CastleLife.View
             // After a video closes, another interstitial is cached and a new video requested so
             // the button can reappear.
             this.runInterstitialAd();
-            plugin.requestVideo();
+            plugin.StartBrandEngage();
         }
 
         private void onVideoUnavailableCB(string _)
         {
-            plugin.requestVideo();
+            plugin.StartBrandEngage();
         }
 
         private void runVideoAd()
         {
-            plugin.requestVideoWithCurrencyID(currencyName, true);
+            plugin.RequestNewBrandEngageOffers(currencyName, true);
         }
 
         private void onOfferWallOpenCB(string _)
@@ -384,7 +384,7 @@ namespace CastleLife.View
         private void onVideoCompletedCB(string b)
         {
             // After a completed offer the button hides until caching reports a new video.
-            plugin.prepareAdvertisement(currencyName);
+            plugin.RequestNewAdvertisingCoins(currencyName);
             VideoAdRevealTest(false);
             runVideoAd();
         }
@@ -394,7 +394,7 @@ namespace CastleLife.View
             // Cleared before caching so a click cannot show an interstitial that is still being
             // fetched.
             interstitialAvailable = false;
-            plugin.cacheInterstitialAd(currencyName);
+            plugin.StartInterstitialAds(currencyName);
         }
 
         private void VideoAdRevealTest(bool show)
@@ -405,13 +405,13 @@ namespace CastleLife.View
                 // Creation happens only once; repeated show calls keep the existing component.
                 if (videoAdViewComponent == null)
                 {
-                    videoAdViewComponent = new UnityUISimpleViewComponent(view(), videoAdUIAsset,
+                    videoAdViewComponent = new UnityUISimpleViewComponent(this.Facade, videoAdUIAsset,
                         new UnityUISimpleViewComponent.Settings()
                         {
                             Callback = ClickedVideoAd
                         });
 
-                    videoAdViewComponent.start();
+                    videoAdViewComponent.InitializeResources();
                 }
             }
             else
@@ -433,11 +433,11 @@ namespace CastleLife.View
                 if (interstitialAvailable)
                 {
                     interstitialAvailable = false;
-                    plugin.showInterstitialAd();
+                    plugin.ShowInterstitialAd();
                 }
                 else
                 {
-                    plugin.requestVideo();
+                    plugin.StartBrandEngage();
                 }
             }
         }

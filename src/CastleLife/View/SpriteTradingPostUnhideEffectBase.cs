@@ -109,7 +109,7 @@ public partial class ApplicationViewMonoBehaviour
             }
 
             // Runs only after the loop ends normally, never if the coroutine is stopped early.
-            this.a(reward);
+            this.ShowImmediate(reward);
         }
     }
 }

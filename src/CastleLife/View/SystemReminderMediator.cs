@@ -96,7 +96,7 @@ namespace CastleLife.View
 					if (durationLeft.TotalSeconds > 15 * 60)
 					{
 						this.eventProduceTimeFull = bestHarvestTime;
-						this.reminder.A(this.Facade.d().B(Lbl.UnityAppReminder_NextHarvest_Title),
+						this.reminder.AddNotification(this.Facade.d().B(Lbl.UnityAppReminder_NextHarvest_Title),
 							this.Facade.d().b(Lbl.UnityAppReminder_NextHarvest_Body),
 							this.Facade.d().b(Lbl.UnityAppReminder_NextHarvest_Body), (int)new TimeSpan(eventProduceTimeFull - currentTime).TotalSeconds, HarvestReminderId);
 					}
@@ -115,8 +115,8 @@ namespace CastleLife.View
 		{
 			// Despite the name, this clears both reminders and then schedules the daily one again,
 			// repeating every 86,400 seconds.
-			this.reminder.A(new[] { HarvestReminderId }, new[] { DailyReminderId });
-			this.reminder.A(
+			this.reminder.RecancelAlarm(new[] { HarvestReminderId }, new[] { DailyReminderId });
+			this.reminder.AddNotification(
 				this.Facade.d().B(Lbl.UnityAppReminder_PlopPlop_Title),
 				this.Facade.d().b(Lbl.UnityAppReminder_PlopPlop_Body),
 				this.Facade.d().b(Lbl.UnityAppReminder_PlopPlop_Body),

@@ -58,7 +58,7 @@ namespace CastleLife.View
             scene = g;
             // The tap handler is registered at construction, before the ambassador object exists.
             // Taps before loading completes reach OnUpdate with no display object.
-            h.Add(OnUpdate);
+            h.AddOnUpdateCallback(OnUpdate);
         }
 
         public override void RegisterNotificationInterests()
@@ -231,14 +231,14 @@ namespace CastleLife.View
             {
                 {NativeConstants.Global.VIEW_CUSTOM_DATA_OBJECT, bridge},
             });
-            viewComponent.Show();
+            viewComponent.InitializeResources();
         }
 
         private void HidePromptView()
         {
             if (null != viewComponent)
             {
-                viewComponent.Visible = false;
+                viewComponent.SetActive(false);
             }
         }
 
@@ -246,7 +246,7 @@ namespace CastleLife.View
         {
             if (null != viewComponent)
             {
-                viewComponent.Visible = true;
+                viewComponent.SetActive(true);
             }
         }
 
@@ -631,12 +631,12 @@ namespace CastleLife.View
         private void OnUpdate(UnityInputHandler inputHandler, Single timeBetweenFixedUpdate)
         {
             // Only taps aimed at the world are considered, so taps on UI never open the panel.
-            if (inputHandler.Target != UnityInputHandler.EventTarget.World)
+            if (inputHandler.ClickTarget != UnityInputHandler.EventTarget.World)
             {
                 return;
             }
 
-            var ray = this.Facade.Scene.Camera.ToWorldRay(inputHandler.Position);
+            var ray = this.Facade.Scene.Camera.ToWorldRay(inputHandler.ClickPosition);
             UnityRaycastHit hitInfo;
             if (!UnityCollision.Raycast(
                 ray,

@@ -94,8 +94,8 @@ public partial class ApplicationViewMonoBehaviour
 
         #region Event/ Delegates
 
-        /// <see cref="ConditionBase.OnChange"/>
-        protected override void A(object sender, EventArgs e)
+        /// <see cref="RefreshableBase.HandlePropertyChanged"/>
+        protected override void HandlePropertyChanged(object sender, EventArgs e)
         {
             // Any condition change re-runs the same check that Update runs every frame.
             this.Update();
@@ -362,6 +362,10 @@ public partial class ApplicationViewMonoBehaviour
             // This only toggles the object directly; the next Update may override it.
             this.gameObject.SetActive(show);
         }
+
+        private void B() { TriggerOpen(); }
+
+        private void b() { TriggerClose(); }
 
         #endregion Function
     }

@@ -199,7 +199,7 @@ namespace CastleLife.View
 			// this mediator.
 			this.InherenceShopDefinition = Common.Linq.Enumerable.FirstOrDefault(((ViewProxy)base.Facade).D().Definitions.f().C(), _ => _.y == Family.InherenceShop);
 			// Must be set before the steps are created, in case their constructors read it.
-			this.Playfield = base.OnRegister().A<PlayfieldProxy>().c();
+			this.Playfield = base.GetProxy<PlayfieldProxy>().c();
 			TutorialStepUpgradeCastle tutorialStepUpgradeCastle = new TutorialStepUpgradeCastle(this);
 			TutorialStepQuestBook tutorialStepQuestBook = new TutorialStepQuestBook(this, new TutorialStepBase.TargetDefinitionId[]
 			{
@@ -329,7 +329,7 @@ namespace CastleLife.View
 			{
 				Enable = new Action(tutorialStepBoostProducing.A),
 				Disable = new Action(tutorialStepBoostProducing.a),
-				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepBoostProducing.A)
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepBoostProducing.OnTileObjectViewStateChangeNotification)
 			});
 			this.configuration.Add(4443u, new TutorialObserver
 			{
@@ -451,12 +451,12 @@ namespace CastleLife.View
 					TileObjectItem = idleBuildingItem
 				});
 				TutorialMainBuildingComposite tutorialMainBuildingComposite = new TutorialMainBuildingComposite();
-				tutorialMainBuildingComposite.A(this);
-				tutorialMainBuildingComposite.A(idleBuildingItem);
+				tutorialMainBuildingComposite.Mediator = this;
+				tutorialMainBuildingComposite.ActorItem = idleBuildingItem;
 				base.GetView().NotifyObservers(new UnityTileObjectRegisterBehaviourNotification
 				{
 					TileObjectItem = idleBuildingItem,
-					Composite = tutorialMainBuildingComposite.a()
+					Composite = tutorialMainBuildingComposite.Composite
 				});
 			}
 		}
@@ -478,12 +478,12 @@ namespace CastleLife.View
 					TileObjectItem = idleBuildingItem
 				});
 				TutorialMarketPlaceBehaviour tutorialMarketPlaceBehaviour = new TutorialMarketPlaceBehaviour();
-				tutorialMarketPlaceBehaviour.A(this);
-				tutorialMarketPlaceBehaviour.A(idleBuildingItem);
+				tutorialMarketPlaceBehaviour.Mediator = this;
+				tutorialMarketPlaceBehaviour.ActorItem = idleBuildingItem;
 				base.GetView().NotifyObservers(new UnityTileObjectRegisterBehaviourNotification
 				{
 					TileObjectItem = idleBuildingItem,
-					Composite = tutorialMarketPlaceBehaviour.a()
+					Composite = tutorialMarketPlaceBehaviour.Composite
 				});
 				// Returns so the restore branch below is not evaluated after the tutorial
 				// behaviour is installed.
@@ -498,12 +498,12 @@ namespace CastleLife.View
 					TileObjectItem = idleBuildingItem
 				});
 				CastleLife.Model.Behaviour.UnityMarketPlaceBuildingBehaviour unityMarketPlaceBuildingBehaviour = new CastleLife.Model.Behaviour.UnityMarketPlaceBuildingBehaviour();
-				unityMarketPlaceBuildingBehaviour.A(this);
-				unityMarketPlaceBuildingBehaviour.A(idleBuildingItem);
+				unityMarketPlaceBuildingBehaviour.Mediator = this;
+				unityMarketPlaceBuildingBehaviour.ActorItem = idleBuildingItem;
 				base.GetView().NotifyObservers(new UnityTileObjectRegisterBehaviourNotification
 				{
 					TileObjectItem = idleBuildingItem,
-					Composite = unityMarketPlaceBuildingBehaviour.a()
+					Composite = unityMarketPlaceBuildingBehaviour.Composite
 				});
 			}
 		}

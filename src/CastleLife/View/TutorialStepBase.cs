@@ -21,7 +21,7 @@ namespace CastleLife.View {
 
         protected Life.Model.ItemManager gameItemCollectionProxy {
             get {
-                return ParentMediator.GetProxy<Life.Model.PlayerProxy>().GameItemCollectionProxy;
+                return ParentMediator.GetProxy<Life.Model.PlayerProxy>().A();
             }
         }
 
@@ -81,16 +81,16 @@ namespace CastleLife.View {
             Life.Unity.Model.UnityWindowManager WindowRepositoryItemGroup = ParentMediator.GetProxy<Life.Unity.Model.UnityViewProxy>().WindowManager;
             // Reaches every TutorialConditionBase under the content root, but changes only those
             // of the given section.
-            Life.Unity.Utility.UnityGameObjectHelper.Call<ApplicationViewMonoBehaviour.TutorialConditionBase>(WindowRepositoryItemGroup.ApplicationViewContainer.ContentRoot.gameObject, tutorialConditionBase => {
+            Life.Unity.Utility.UnityGameObjectHelper.Call<ApplicationViewMonoBehaviour.TutorialConditionBase>(WindowRepositoryItemGroup.A().Collection.gameObject, tutorialConditionBase => {
                 if(tutorialConditionBase.Section == section) {
-                    tutorialConditionBase.SetUIHandleState(state);
+                    tutorialConditionBase.A(state);
                 }
             }, true);
         }
 
         protected void OpenCameraPositionOn(Life.Model.RootItem rootItem) {
-            if(ParentMediator.Facade.RootDisplayObjectGroup.Contains(rootItem)) {
-                Life.Unity.Model.IDisplayObject displayObject = ParentMediator.Facade.RootDisplayObjectGroup.Find(rootItem);
+            if(ParentMediator.Facade.RepresentationManager.HasDisplayObject(rootItem)) {
+                Life.Unity.Model.IDisplayObject displayObject = ParentMediator.Facade.RepresentationManager.GetDisplayObject(rootItem);
                 Life.Unity.Model.UnityCamera camera = ParentMediator.Facade.GetCamera();
                 Vector3 cameraPosition = camera.Position;
 
@@ -132,8 +132,8 @@ namespace CastleLife.View {
         }
 
         protected bool IsCurrentlyVisible(Life.Model.RootItem rootItem) {
-            if(ParentMediator.Facade.RootDisplayObjectGroup.Contains(rootItem)) {
-                Life.Unity.Model.IDisplayObject displayObject = ParentMediator.Facade.RootDisplayObjectGroup.Find(rootItem);
+            if(ParentMediator.Facade.RepresentationManager.HasDisplayObject(rootItem)) {
+                Life.Unity.Model.IDisplayObject displayObject = ParentMediator.Facade.RepresentationManager.GetDisplayObject(rootItem);
                 Common.Math.IsometricTransformation Transform = Life.Unity.Application.UnityConfig.IsometricTransform;
                 Vector3F Offset = displayObject.Position + new Vector3F(0, displayObject.Size.Y * 0.85f, 0);
                 Vector3 positionOnScreen = Life.Unity.Utility.UnityConversionHelper.CommonToUnity(Transform.Transform(Offset));

@@ -86,7 +86,7 @@ namespace CastleLife.View {
             // called, and NotifyViewComponentsLoaded never fires.
             foreach(RepositoryItem item in items) {
                 UnityHudMainViewComponent viewComponent = viewComponentDelegate(this, item);
-                viewComponent.RegisterEventCallback(HandleCustomPromptEvent);
+                viewComponent.OnEvent += HandleCustomPromptEvent;
                 viewComponents.Add(viewComponent);
             }
         }
@@ -260,7 +260,7 @@ namespace CastleLife.View {
             }
             else {
                 GetView().NotifyObservers(new UnityDefaultCustomEventNotification {
-                    Event = viewEventArguments.CustomEvent,
+                    Event = viewEventArguments.Action,
                     Parameter = viewEventArguments.Parameter,
                     Owner = null
                 });
@@ -329,7 +329,7 @@ namespace CastleLife.View {
         }
 
         private void OnResetPromptCallback(object source, ViewEventArguments viewEventArguments) {
-            if(viewEventArguments.CustomEvent == ViewEventAction.Apply) {
+            if(viewEventArguments.Action == ViewEventAction.Apply) {
                 // Views are disposed before shutdown is requested, so they get no notifications
                 // during teardown.
                 OnRemove();

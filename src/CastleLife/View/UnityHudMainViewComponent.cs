@@ -28,15 +28,15 @@ namespace CastleLife.View {
             this.hudItem = hudItem;
             this.homepageUrl = homepageUrl;
 
-            AssetPath = UnityPath.Hud + ((RootDefinition)this.hudItem.Definition).Asset;
+            LoadAsset(UnityPath.Hud + ((RootDefinition)this.hudItem.Definition).Asset);
         }
 
-        protected override void Register() {
+        protected override void OnLoadComplete() {
             // The content root has to be initialized before buttons and widgets under it are
             // searched.
-            Window.ContentRoot.Initialize(Facade);
+            DisplayElement.Content.Init(Facade);
 
-            GameObject viewRoot = Window.ContentRoot.gameObject;
+            GameObject viewRoot = DisplayElement.Collection.gameObject;
             ButtonHudEventBase[] buttonList = UnityGameObjectHelper.FindComponentsRecursively<ButtonHudEventBase>(viewRoot, true);
             foreach(ButtonHudEventBase button in buttonList) {
                 button.EventCallbacks += OnViewEvent;
@@ -45,14 +45,14 @@ namespace CastleLife.View {
             UnityBehaviourHelper<WidgetMultiSpriteBase>.Call(viewRoot.transform, updateMultiSprite);
                 
             // The quest state processor is optional; every use checks it for null.
-            questStateProcessor = Window.FindWidget<IUnityQuestStateProcessor>(true) as IUnityQuestStateProcessor;
+            questStateProcessor = DisplayElement.GetComponentInWindowGameObject<IUnityQuestStateProcessor>(true) as IUnityQuestStateProcessor;
             // Reports loaded only after callbacks and widgets are wired, so the mediator's
             // all-loaded signal follows full setup.
-            parentMediator.UnityViewComponentLoaded(this);
+            parentMediator.OnComponentLoaded(this);
         }
 
         internal void OnViewStarted() {
-                Window.SetVisibility(true);
+                DisplayElement.SetActiveInSelf(true);
         }
 
         internal void QuestStateUpdate(QuestItem questItem, QuestViewState previousState) {
@@ -105,7 +105,7 @@ namespace CastleLife.View {
             }
         }
 
-        protected override bool OnViewBack() {
+        protected override bool OnBack() {
             // The back action opens the reset prompt and returns true so the back event is treated
             // as handled.
             parentMediator.OnOpenReset();

@@ -124,7 +124,7 @@ namespace CastleLife.View
             // popup only on Back or Close.
             if (ee.Parameter == "TileObjectItem")
             {
-                InventoryPlayTileObject(ee.CustomData as TileObjectItem);
+                InventoryPlayTileObject(ee.ObjectParameter as TileObjectItem);
             }
             else
             {

@@ -121,7 +121,7 @@ namespace CastleLife.View
             }else if(notification.GetID() == CustomNotificationBase<ViewStartedNotification>.ID) {
                 // The flag keeps a second start notification from registering Update twice.
                 if(!updateCallbackRegistered) {
-                    updateHandler.RegisterUpdateCallback(Update);
+                    updateHandler.Register(Update);
                 }
                 updateCallbackRegistered = true;
 
@@ -153,7 +153,7 @@ namespace CastleLife.View
             }
 
             if(updateCallbackRegistered) {
-                updateHandler.UnregisterUpdateCallback(Update);
+                updateHandler.Unregister(Update);
             }
             updateCallbackRegistered = false;
             offerHolders.Clear();

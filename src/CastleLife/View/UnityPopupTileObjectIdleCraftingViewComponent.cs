@@ -173,7 +173,7 @@ namespace CastleLife.View
 			base.SetupViewElements();
 
 			// Each input tick from the window can trigger a reload through OnEditRecallTimer.
-			this.Window.InputProcessor += this.OnEditRecallTimer;
+			this.DisplayElement.AddInputEventListener(this.OnEditRecallTimer);
 		}
 
 		protected override void OnViewEvent(object sender, ViewEventArguments args)
@@ -183,9 +183,9 @@ namespace CastleLife.View
 				case ViewEventAction.Open:
 					// Only the topmost popup reopens the window with new parameters; the unit
 					// screen parameter falls through to the base.
-					if (this.ParentMediator.Popups.LastOrDefault() == this && "UnityPopupTileObjectWindow.#UnitScreen" != args.Parameter)
+					if (this.ParentMediator.viewComponentsComputed.LastOrDefault() == this && "UnityPopupTileObjectWindow.#UnitScreen" != args.Parameter)
 					{
-						this.ParentMediator.ShowWindowWith("UnityPopupTileObjectWindow", args.Parameter, this.tileObjectItemComputed, null);
+						this.ParentMediator.CreateNewView("UnityPopupTileObjectWindow", args.Parameter, this.tileObjectItemComputed, null);
 					}
 					else
 					{
@@ -209,7 +209,7 @@ namespace CastleLife.View
 			var selectionViewElement = this.DisplayElement.GetComponentInWindowGameObject<IUnitySelectedObjectsProcessor>(false) as IUnitySelectedObjectsProcessor;
 			selectionViewElement.SetSelectedObjectModels(new object[]{args.ObjectParameter});
 
-			this.Window.HierarchyGroup.GetGameObjectWidget().FindComponent<DialogueBase>(true).Open();
+			this.Refresh();
 		}
 
 		private void DelayedReload()
@@ -248,9 +248,9 @@ namespace CastleLife.View
 			{
 				// The window may be gone by the time the callback runs, so it is checked before
 				// reopening the dialogue.
-				if (null != this.Window)
+				if (null != this.DisplayElement)
 				{
-					this.Window.HierarchyGroup.GetGameObjectWidget().FindComponent<DialogueBase>(true).Open();
+					this.Refresh();
 				}
 			};
 				
@@ -261,7 +261,7 @@ namespace CastleLife.View
 		{
 			// Reload only while the window is loaded and shown, so hidden popups do not send
 			// update requests.
-			if (this.Window.WasLoaded && this.Window.IsWindowOpen)
+			if (this.DisplayElement.IsActiveInHierarchy && this.DisplayElement.IsActiveInSelf)
 			{
 				this.DelayedReload();
 			}

@@ -137,9 +137,9 @@ namespace CastleLife.View
             UnityUISimpleViewComponent.Settings settings = new UnityUISimpleViewComponent.Settings();
             settings.I18NPlaceholders = new I18nPlaceholders
                 {
-                    { I18TextKey.Text, Facade.View.Translate(I18TextKey.Text) },
-                    { I18TextKey.Caption, Facade.View.Translate(I18TextKey.Caption) },
-                    { I18TextKey.Close, Facade.View.Translate(I18TextKey.Close) }
+                    { I18TextKey.Text, Facade.I18n.GetValue(I18TextKey.Text) },
+                    { I18TextKey.Caption, Facade.I18n.GetValue(I18TextKey.Caption) },
+                    { I18TextKey.Close, Facade.I18n.GetValue(I18TextKey.Close) }
                 };
 
             settings.Buttons = new UnityUISimpleViewComponent.Button[]

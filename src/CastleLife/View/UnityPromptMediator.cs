@@ -83,9 +83,9 @@ namespace CastleLife.View
                                     .Where(e => e.id == PackageProvider.ShopResourceCategory)
                                     .FirstOrDefault();
 
-                            // The recursive call also ends by closing the sender, so OnClose runs
+                            // The recursive call also ends by closing the sender, so ClosePromptComponent runs
                             // twice for this component.
-                            this.OnEvent(sender,
+                            this.OnActivationChanged(sender,
                                 new ViewEventArguments(ViewEventAction.SelectCategory, PackageProvider.ShopResource,
                                     categoryDefinition));
 

@@ -64,7 +64,7 @@ namespace CastleLife.View
                 {
                     // Only the first offer child of the quest-task family is used per task.
                     OfferDefinition offerDefinition =
-                        taskDefinition.GetChildren(Family.OfferQuestTask).OfType<OfferDefinition>().FirstOrDefault();
+                        taskDefinition.GetOfferListByFamily(Family.OfferQuestTask).OfType<OfferDefinition>().FirstOrDefault();
 
                     // setup request - fetch offer item to retrieve resource definition
                     if (null != offerDefinition)

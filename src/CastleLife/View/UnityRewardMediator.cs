@@ -153,7 +153,7 @@ namespace CastleLife.View
 
 			if (googlePlayGamesAchievementsMapping.ContainsKey(
 				questItem.Definition.Id) &&
-				googlePlayGamesService.IsAuthenticated())
+				googlePlayGamesService.SignedIn)
 			{
 				var achievementId =
 					googlePlayGamesAchievementsMapping[

@@ -387,14 +387,14 @@ namespace CastleLife.View
             if (0 < offerItem.C())
             {
                 var argsContent = new I18nPlaceholders();
-                argsContent.Add(za.bhw.gF(), this.Facade.I18n.Get(offerItem.Item().EntityDefinition().id));
+                argsContent.Add(za.bhw.gF(), this.Facade.I18n.GetValue(offerItem.e().B().LocalizationTag));
                 argsContent.Add(za.bhw.JJ(), offerItem.C());
 
                 var promptContent = new I18nPlaceholders();
-                promptContent.Add(za.bhw.IN(), this.Facade.I18n.Get(za.bhw.Jj(), argsContent));
-                promptContent.Add(za.bhw.IO(), this.Facade.I18n.Get(za.bhw.JK(), argsContent));
-                promptContent.Add(za.bhw.IW(), this.Facade.I18n.Get(za.bhw.fm()));
-                promptContent.Add(za.bhw.IP(), this.Facade.I18n.Get(za.bhw.fN()));
+                promptContent.Add(za.bhw.IN(), this.Facade.I18n.Format(za.bhw.Jj(), argsContent));
+                promptContent.Add(za.bhw.IO(), this.Facade.I18n.Format(za.bhw.JK(), argsContent));
+                promptContent.Add(za.bhw.IW(), this.Facade.I18n.GetValue(za.bhw.fm()));
+                promptContent.Add(za.bhw.IP(), this.Facade.I18n.GetValue(za.bhw.fN()));
 
                 var args = new UnityOpenPromptNotification(
                     new UnityPromptSimpleViewComponent(

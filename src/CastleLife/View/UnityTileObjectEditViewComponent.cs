@@ -73,7 +73,7 @@ namespace CastleLife.View
 			this.depthRange = depthRange;
 
 			// load necessary assets
-			Facade.LoadAsync<Material>(new[] { AssetNameGridMaterial, AssetNameTileGridMaterial, AssetNameTileMaterial }, OnMaterialsLoaded, null, true);
+			Facade.ResourceManager.Unity3dAssetBundleFileLoad<Material>(new[] { AssetNameGridMaterial, AssetNameTileGridMaterial, AssetNameTileMaterial }, OnMaterialsLoaded, null, true);
 			base.LoadAsset(AssetNameUIMoveInteractFunctions);
 		}
 
@@ -130,9 +130,9 @@ namespace CastleLife.View
 				{
 					tileObjectItem = itemToManipulate;
 					// create a display for the item - if necessary
-					if (Facade.Config().IsTileObjectDefinitionCompletelyLoadedOrNotUsed(itemToManipulate))
+					if (Facade.RepresentationManager.HasDisplayObject(itemToManipulate))
 					{
-						SetupTileObjectInfo(Facade.Config().GetEntityRepresentationInViewMode(itemToManipulate));
+						SetupTileObjectInfo(Facade.RepresentationManager.GetDisplayObject(itemToManipulate));
 					}
 				}
 			}
@@ -148,7 +148,7 @@ namespace CastleLife.View
 			CommandSystem.ViewProxy = Facade;
 
 			// register on the events to catch created messages
-			LifeViewMonoBehaviour.ButtonCustomEventBase[] allEntries = base.WindowElement.TargetParent.GetComponentsInChildren<LifeViewMonoBehaviour.ButtonCustomEventBase>(true);
+			LifeViewMonoBehaviour.ButtonCustomEventBase[] allEntries = base.DisplayElement.Collection.GetComponentsInChildren<LifeViewMonoBehaviour.ButtonCustomEventBase>(true);
 			foreach (LifeViewMonoBehaviour.ButtonCustomEventBase entry in allEntries)
 			{
 				entry.OnTriggerEvent += OnTriggerEvent;
@@ -220,10 +220,10 @@ namespace CastleLife.View
 			dragData.Representation.SetScene(highlightScene);
 			SetOperationStatus(tileObjectItem, dragData);
 
-			Facade.AssetHandling.SetParent(windowElement, parentWindowElement);
-			Facade.AssetHandling.SetParent(base.WindowElement, base.WindowElement.TargetParent.TargetParent);
-			windowElement.IsActive = true;
-			base.WindowElement.IsActive = true;
+			Facade.WindowManager.PriorAppend(windowElement, parentWindowElement);
+			Facade.WindowManager.PriorAppend(base.DisplayElement, base.DisplayElement.Collection.TargetParent);
+			windowElement.SetActiveInSelf(true);
+			base.DisplayElement.SetActiveInSelf(true);
 
 			// set the button to inactive
 			var allowedEventButtons = from entry in windowElementOptions where !editOptions.Contains(entry.Key) select entry;
@@ -317,13 +317,13 @@ namespace CastleLife.View
 				{
 				var transformComponent = UnityConfig.IsometricTransform;
 				// move the representation
-				if (IsDraggingAllowed(eventArguments.InputRelation))
+				if (IsDraggingAllowed(eventArguments.Input))
 				{
 					var formerPosition = dragData.CurrentTile;
 					// The input delta is negated, as GetDragIntensity returns, and accumulated in
 					// world space. The tile is only derived from it through the isometric
 					// transform.
-					dragData.CurrentPosition += GetDragIntensity(eventArguments.InputRelation);
+					dragData.CurrentPosition += GetDragIntensity(eventArguments.Input);
 					var newPosition = transformComponent.BackwardTransform(UnityConversionHelper.UnityToCommon(dragData.CurrentPosition));
 					var newTile = UnityConversionHelper.FloatToTile(newPosition.X, 0, newPosition.Z);
 					// show the representation in the new position only of the movement is valid
@@ -364,7 +364,7 @@ namespace CastleLife.View
 				}
 				}
 				// touch or mouse processing
-				HandleScreenNavigationUserInput(eventArguments.InputRelation, eventArguments.IntensityFactor);
+				HandleScreenNavigationUserInput(eventArguments.Input, eventArguments.DeltaTime);
 				// update the ui when the representation has changed its position
 				UpdateGuiPosition();
 			}
@@ -374,7 +374,7 @@ namespace CastleLife.View
 		{
 			// Grids are created only for zones that have none yet, so repeated activation reuses
 			// them instead of duplicating them.
-			var zoneItems = from entry in Facade.PlayfieldProxy.CollectionZones where !playfieldZoneGrids.ContainsKey(entry) select entry;
+			var zoneItems = from entry in Facade.ModelProxy.CollectionZones where !playfieldZoneGrids.ContainsKey(entry) select entry;
 			foreach (var zoneItem in zoneItems)
 			{
 				var points = PlayfieldDefinition.ParsePlayfieldBoundingBoxString(SvgHelper.ParseSvgString(zoneItem.ItemDefinition.ViewSpecification));
@@ -391,7 +391,7 @@ namespace CastleLife.View
 			PlayfieldItem playfield = parentMediator.Proxies.GetProxy<PlayfieldProxy>().Item;
 
 			// find the items on the playfield which footprints are overlayed and any validation related
-			IEnumerable<TileObjectItem> toBeOverlayedItems = tileObjectItem.FindEffectOverlayings(playfield.CollectionEntities.OfType<TileObjectItem>(), status.CurrentTile.X, status.CurrentTile.Z);
+			IEnumerable<TileObjectItem> toBeOverlayedItems = tileObjectItem.a(playfield.CollectionEntities.OfType<TileObjectItem>(), status.CurrentTile.X, status.CurrentTile.Z);
 
 			// create all available and unavailable tiles if needed - they will be recycled to be displayed in red or green 
 			if (this.availableTiles.Count == 0)
@@ -507,7 +507,7 @@ namespace CastleLife.View
 					// 200 px apart now and 180 before gives 20, which lowers the zoom value by 60
 					// times the frame seconds.
 					var distanceModifier = half1.magnitude - half2.magnitude;
-					Facade.Config().Camera.Zoom(Facade.Config().Camera.Zoom() - distanceModifier * 3 * deltaInSec);
+					Facade.GetCamera().GetViewTransform().SetZoom(Facade.GetCamera().GetViewTransform().GetZoom() - distanceModifier * 3 * deltaInSec);
 				}
 			}
 			// for mouse
@@ -531,7 +531,7 @@ namespace CastleLife.View
 				float scroll = Input.GetAxis(bhw.Kj());
 				// The wheel axis raises the zoom value, scaled by 500 per second of the frame
 				// time.
-				Facade.Config().Camera.Zoom(Facade.Config().Camera.Zoom() + scroll * 500 * deltaInSec);
+				Facade.GetCamera().GetViewTransform().SetZoom(Facade.GetCamera().GetViewTransform().GetZoom() + scroll * 500 * deltaInSec);
 			}
 		}
 
@@ -545,7 +545,7 @@ namespace CastleLife.View
 					var anchor = dragData.Representation.Transform.gameObject.GetComponent<Renderer>().bounds.center;
 					anchor.y += dragData.Representation.Transform.gameObject.GetComponent<Renderer>().bounds.size.y;
 					anchor.y -= dragData.Representation.Transform.gameObject.GetComponent<MeshFilter>().mesh.bounds.size.y * 0.5f;
-					var vector = Facade.Config().Camera.WorldToScreenPoint(anchor);
+					var vector = Facade.GetCamera().WorldToScreenPoint(anchor);
 					// Converts from a screen position measured from the bottom-left corner to one
 					// measured from the centre, then scales by orthographic size to get UI local
 					// units.
@@ -553,7 +553,7 @@ namespace CastleLife.View
 					vector.y -= Screen.height * 0.5f;
 					vector *= UnityConfig.GetOrtographicSize();
 
-					base.WindowElement.TargetParent.transform.localPosition = new Vector3(vector.x, vector.y, base.WindowElement.TargetParent.transform.localPosition.z);
+					base.DisplayElement.Collection.transform.localPosition = new Vector3(vector.x, vector.y, base.DisplayElement.Collection.transform.localPosition.z);
 				}
 			}
 		}
@@ -570,10 +570,10 @@ namespace CastleLife.View
 		private void Reset()
 		{
 			// deactivate the move element
-			Facade.AssetHandling.RemoveParent(base.WindowElement);
-			Facade.AssetHandling.RemoveParent(windowElement);
-			base.WindowElement.IsActive = false;
-			windowElement.IsActive = false;
+			Facade.WindowManager.Detach(base.DisplayElement);
+			Facade.WindowManager.Detach(windowElement);
+			base.DisplayElement.SetActiveInSelf(false);
+			windowElement.SetActiveInSelf(false);
 
 			// dispose the current material - it will be regained every time a new representation is created
 			if (dragData.Representation != null)
@@ -631,9 +631,9 @@ namespace CastleLife.View
 			{
 				// On touch devices every touch movement counts as a drag. With a mouse only the
 				// left button held down drags.
-				return -inputRelation.PositionDelta;
+				return -inputRelation.FrameDelta;
 			}
-			return Input.GetMouseButton(0) ? -inputRelation.PositionDelta : Vector3.zero;
+			return Input.GetMouseButton(0) ? -inputRelation.FrameDelta : Vector3.zero;
 		}
 
 		private bool IsDraggingAllowed(UnityInputHandler inputRelation)
@@ -642,9 +642,9 @@ namespace CastleLife.View
 			{
 				// A drag needs exactly one touch or the left mouse button, and no UI element under
 				// the input. Two touches are left for pinch zoom.
-				return Input.touchCount == 1 && inputRelation.Target == UnityInputHandler.EventTarget.None;
+				return Input.touchCount == 1 && inputRelation.ClickTarget == UnityInputHandler.EventTarget.None;
 			}
-			return Input.GetMouseButton(0) && inputRelation.Target == UnityInputHandler.EventTarget.None;
+			return Input.GetMouseButton(0) && inputRelation.ClickTarget == UnityInputHandler.EventTarget.None;
 		}
 
 		private ViewPlayfieldTile AnalyzeExtendedPosition()

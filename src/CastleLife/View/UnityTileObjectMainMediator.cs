@@ -68,7 +68,7 @@ namespace CastleLife.View
         if (notification.GetID() == UnityIngameIconSelectedNotification.ID)
         {
           UnityIngameIconSelectedNotification notif = notification as UnityIngameIconSelectedNotification;
-          if (null != notif.Item && notif.Item.IsType<TileObjectItem>() && string.IsNullOrEmpty(notif.IconName))
+          if (null != notif.Item && notif.Item is TileObjectItem && string.IsNullOrEmpty(notif.IconId))
           {
             // if we haven't selected an icon, but the item itself
             behaviourTreesViewComponent.FireEvent(notif.Item as TileObjectItem, new TileObjectBehaviourTreeEvent(TileObjectBehaviourTreeEventType.Focused));

@@ -51,7 +51,7 @@ namespace CastleLife.View
 			// reach Input.
 			foreach (Life.Unity.Model.UnityWindowElement item in this.windowElements)
 			{
-				item.UnityInput += this.Input;
+				item.AddInputEventListener(this.Input);
 			}
 		}
 		
@@ -59,10 +59,10 @@ namespace CastleLife.View
 		{
 			// The parent is the single tracked item listed among this item's children.
 			// SingleOrDefault throws if more than one tracked item matches.
-			if ((0 < item.ChildTileObjects.Count))
+			if ((0 < item.T().Count))
 			{
 				Life.Model.TileObjectItem parent = Common.Linq.Enumerable.SingleOrDefault<Life.Model.TileObjectItem>(this.items, ((Life.Model.TileObjectItem item1) => 
-        item.ChildTileObjects.Contains(item1)
+        item.T().Contains(item1)
         ));
 				if ((null != parent))
 				{
@@ -116,7 +116,7 @@ namespace CastleLife.View
 			// Getting the job first invalidates any earlier pending load for this item. Only this
 			// newest result will be applied.
 			CastleLife.View.UnityTileObjectMainViewComponent.LoadJob job = this.GetLoadJobForItem(item);
-			Life.Unity.Model.UnityTileObjectRepresentationFactory.Load(new Life.Model.TileObjectItem[] {
+			Life.Unity.Model.UnityTileObjectRepresentationFactory.Create(new Life.Model.TileObjectItem[] {
         item
       }, new string[] {
         bundle
@@ -203,10 +203,10 @@ namespace CastleLife.View
 		
 		void Input(object sender, Life.Unity.Model.UnityWindowElement.InputEventArgs eventArgs)
 		{
-			if ((eventArgs.InputInfo().EventTarget == Life.Unity.Controller.UnityInputHandler.EventTarget.World))
+			if ((eventArgs.Input.ClickTarget == Life.Unity.Controller.UnityInputHandler.EventTarget.World))
 			{
-				UnityEngine.Ray ray = this.facade.UnityView().UnityScene().ScreenPointToRay(eventArgs.InputInfo().WorldPosition);
-				System.Collections.Generic.IEnumerable<Life.Unity.Common.Collision.UnityRaycastHit> result = Life.Unity.Common.Collision.UnityCollision.RaycastAll(ray, this.facade.UnityView().UnityScene().Collider());
+				UnityEngine.Ray ray = this.facade.UnityView().UnityScene().ScreenPointToRay(eventArgs.Input.ClickPosition);
+				System.Collections.Generic.IEnumerable<Life.Unity.Common.Collision.UnityRaycastHit> result = Life.Unity.Common.Collision.UnityCollision.Raycast(ray, this.facade.UnityView().UnityScene().Collider());
 				Life.Model.PlayfieldItem playfield = this.mediator.GetProxy<Life.Model.PlayfieldProxy>().Playfield;
 				foreach (Life.Unity.Common.Collision.UnityRaycastHit hit in result)
 				{
@@ -225,7 +225,7 @@ namespace CastleLife.View
 						{
 							// Only the item for which IsFirst holds takes the click. Blocking
 							// stops other handlers from receiving it.
-							eventArgs.Block();
+							eventArgs.Finish();
 							UnityEngine.Vector3 v = ray.origin;
 							// Z is zeroed before the isometric conversion. The mediator gets a
 							// delta from the display's current position, not an absolute target.

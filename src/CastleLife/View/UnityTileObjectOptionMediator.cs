@@ -63,12 +63,12 @@ namespace CastleLife.View
           Callback = delegate(Life.Model.OfferItem offerItem) {
             // With the offer in OK state a destruct confirmation is shown. Any other state opens
             // the charge-deficiencies prompt for the same offer.
-            if ((offerItem.State() == Life.Model.OfferState.OK))
+            if ((offerItem.State == Life.Model.OfferState.OK))
             {
               Life.Unity.View.UnityPromptDestructingViewComponent prompt = new Life.Unity.View.UnityPromptDestructingViewComponent(this, this.Facade, za.bhw.Tp(), za.bhw.TQ(), item, offerItem, delegate (object sender, Life.Unity.Model.ViewEventArguments eventArguments) {
                 // The destruct event fires only when the player confirms with Apply. Other actions
                 // close the prompt without destroying anything.
-                if ((eventArguments.Action() == Life.Unity.Model.ViewEventAction.Apply))
+                if ((eventArguments.Action == Life.Unity.Model.ViewEventAction.Apply))
                 {
                   this.GetView().NotifyObservers(new Life.Unity.View.UnityTileObjectFireEventNotification() {
                     Item = item, BehaviourTreeEvent = new Life.Unity.Model.ViewDestructEvent(offerItem)
@@ -77,8 +77,8 @@ namespace CastleLife.View
               });
               Life.Model.I18nPlaceholders description = new Life.Model.I18nPlaceholders(new Life.Model.I18nPlaceholders[0]);
               // Fills the description placeholder with the building's localized name.
-              description.PutPlaceholder(za.bhw.gF(), this.Facade.DefinitionFacade().LocaStringId2String(((Life.Model.RootDefinition)item.Definition).stringId));
-              prompt.Description = description;
+              description.Set(za.bhw.gF(), this.Facade.DefinitionFacade().LocaStringId2String(((Life.Model.RootDefinition)item.Definition).stringId));
+              prompt.AddPlaceholders(description);
               this.GetView().NotifyObservers(new Life.Unity.View.UnityOpenPromptNotification(prompt, this, new object[] {
               offer}
               )

@@ -408,6 +408,14 @@ namespace Life.Model
             return new I18nPlaceholderObject(obj, callback);
         }
 
+        public static I18nPlaceholderObject A(object obj, Func<object, object> callback) { return ToI18nPlaceholder(obj, callback); }
+
+        public static I18nPlaceholderObject ToPlaceholder(object obj, Func<object, object> callback) { return ToI18nPlaceholder(obj, callback); }
+
+        public static I18nPlaceholderObject ToPlaceholderValue(object obj, Func<object, object> callback) { return ToI18nPlaceholder(obj, callback); }
+
+        public static I18nPlaceholderObject AsI18nKey(object obj, Func<object, object> callback) { return ToI18nPlaceholder(obj, callback); }
+
         [Obsolete("Use ToI18nPlaceholder(this object obj, Func<I18nPlaceholderObject, object> callback, object[] parameters)")]
         public static I18nPlaceholderObject ToI18nPlaceholder(this object obj, Func<object, object[], object> callback, object[] parameters)
         {
@@ -559,6 +567,14 @@ namespace Life.Model
         public void SetPlaceholderValue(string name, object value) { Set(name, value); }
 
         public void SetForPlaceholder(string name, object value) { Set(name, value); }
+
+        public void Add(string name, object value) { Set(name, value); }
+
+        public void A(string name, object value) { Set(name, value); }
+
+        public I18nPlaceholders A(params I18nPlaceholders[] otherPlaceholders) { return Add(otherPlaceholders); }
+
+        public I18nPlaceholders CopyFromOther(params I18nPlaceholders[] otherPlaceholders) { return Add(otherPlaceholders); }
 
         public I18nPlaceholders Add(params I18nPlaceholders[] otherPlaceholders)
         {

@@ -315,6 +315,8 @@ namespace Life.Model {
 
 		internal string aq { get { return LocalizationTag; } }
 
+		public string i18n { get { return LocalizationTag; } }
+
 		/// <summary>
 		/// 	Gets all offer definitions where this definition is added.
 		/// </summary>

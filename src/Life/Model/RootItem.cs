@@ -46,6 +46,8 @@ namespace Life.Model {
 
 		public RootDefinition C() { return Definition; }
 
+		public RootDefinition GetDefinition() { return Definition; }
+
 		public RootItemGroup ParentGroup {
 			get { return null == base.B() ? null : base.B().b(); }
 		}

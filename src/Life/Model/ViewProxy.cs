@@ -24,6 +24,10 @@ namespace Life.Model
 
 		public I18nManager I18n { get { return this.d(); } }
 
+		public DefinitionManager Definitions { get { return this.c(); } }
+
+		public IView View { get { return base.A(); } }
+
 		public void A(DefinitionManager manager)
 		{
 			this.definitionManager = manager;

@@ -47,7 +47,7 @@ namespace Life.View
 		/// A null reward hides the reward view entirely, so days without a reward show only the day
 		/// label and reached marker.
 		/// </summary>
-		public void DisplayProgressItem(bool progressReached, string day, RewardDefinition reward = default(RewardDefinition))
+		public void SetProgressItem(bool progressReached, string day, RewardDefinition reward = default(RewardDefinition))
 		{
 			if (this.progressReachedView != null)
 			{
@@ -65,7 +65,7 @@ namespace Life.View
 			}
 			if (reward != null && this.ressoureMgr != null)
 			{
-				this.ressoureMgr.SetRessourceDisplayed(Convert.ToString(reward.Amount), reward.GainDefinition.Icon);
+				this.ressoureMgr.SetValues(Convert.ToString(reward.Amount), reward.GainDefinition.Icon);
 			}
 		}
 	}

@@ -19,7 +19,7 @@ namespace Life.View
 		public FortuneWheelResourceRewardBase()
 		{
 		}
-		internal Transform transformCached
+		internal Transform Transform
 		{
 			get
 			{
@@ -41,7 +41,7 @@ namespace Life.View
 				return this.localcachedGameObject;
 			}
 		}
-		public void SetRessourceDisplayed(string text, string icon)
+		public void SetValues(string text, string icon)
 		{
 			if (this.label != null)
 			{
@@ -50,12 +50,12 @@ namespace Life.View
 			if (this.ressourceSprite != null)
 			{
 				// The sprite API takes an array of names, so the single icon is wrapped.
-				this.ressourceSprite.SetSpriteName(new string[] { icon });
+				this.ressourceSprite.SetSprite(new string[] { icon });
 			}
 		}
-		public Animator AnimatorCached()
+		public Animator Animator
 		{
-			return this.animator;
+			get { return this.animator; }
 		}
 	}
 }

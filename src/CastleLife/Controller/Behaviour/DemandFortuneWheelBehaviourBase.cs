@@ -148,7 +148,7 @@ namespace CastleLife.Controller.Behaviour
                 {
                     return returnList;
                 }
-                var mostExpensiveRewardCappedLevel =MathFunctions.Max((int)(amount*0.5f), possibleItems[possibleRandomRewards.Max().Value]);
+                var mostExpensiveRewardCappedLevel =MathFunctions.Max((int)(amount*0.5f), possibleItems[possibleRandomRewards.Max(Temp=>Temp.Value)]);
                 int selectedIndex = 0;
                 if(firstPick)
                 {

@@ -38,7 +38,7 @@ namespace CastleLife.Model.Behaviour
 				return new PrioritySelector(
 					//is offer enable event -> set offer behaviour active, start edit
 					new IsOfferEnableDecorator(new Sequence(
-						new SetActiveAction(true, this),
+						new SetActiveAction(this, true),
 						new TileObjectEditEnableAction(this))
 					),
 					//update offer item
@@ -50,7 +50,7 @@ namespace CastleLife.Model.Behaviour
 					new IsOfferDisableDecorator(new Sequence(
 						new TileObjectEditDisableAction(this),
 						new UnloadItemRepresentationAction(this),
-						new SetActiveAction(false, this))
+						new SetActiveAction(this, false))
 					),
 					//is offer update event (owner and non owner)
 					new IsOfferUpdatedDecorator(
@@ -95,15 +95,15 @@ namespace CastleLife.Model.Behaviour
 					var repEvent = behaviourTreeEventArgs as RepresentationLoadedEvent;
 					var item = repEvent.Item as TileObjectItem;
 
-					// The item behaviour takes playfield, controller, view and offer from this
-					// offer behaviour's view, so both act on the same offer.
+					// The item behaviour takes view proxy, controller, view and offer from this
+					// offer behaviour's mediator, so both act on the same offer.
 					var itemBehaviour = new TileObjectsOfferItemMultiPlaceBehaviour
 					{
-						Playfield = behaviour.View.Playfield,
-						Controller = behaviour.View.Controller,
-						View = behaviour.View.View,
-						Item = item,
-						Offer = behaviour.View.Offer,
+						ViewProxy = behaviour.Mediator.Facade,
+						Controller = behaviour.Mediator.GetController(),
+						View = behaviour.View,
+						TileObjectItem = item,
+						OfferItem = behaviour.Mediator.CurrentOfferItem,
 					};
 
 					var eventArgs = new UnityTileObjectRegisterBehaviourNotification
@@ -114,7 +114,7 @@ namespace CastleLife.Model.Behaviour
 					
 					// The composite is handed over by broadcast rather than run here; the receiver
 					// attaches it to the item.
-					behaviour.View.View.BroadcastNotification(eventArgs);
+					behaviour.View.NotifyObservers(eventArgs);
 				})
 			{
 			}
@@ -134,11 +134,11 @@ namespace CastleLife.Model.Behaviour
 
 					var itemBehaviour = new TileObjectsOfferItemSinglePlaceBehaviour
 					{
-						Playfield = behaviour.View.Playfield,
-						Controller = behaviour.View.Controller,
-						View = behaviour.View.View,
-						Item = item,
-						Offer = behaviour.View.Offer,
+						ViewProxy = behaviour.Mediator.Facade,
+						Controller = behaviour.Mediator.GetController(),
+						View = behaviour.View,
+						TileObjectItem = item,
+						OfferItem = behaviour.Mediator.CurrentOfferItem,
 					};
 
 					var eventArgs = new UnityTileObjectRegisterBehaviourNotification
@@ -147,7 +147,7 @@ namespace CastleLife.Model.Behaviour
 						Composite = itemBehaviour.AssetBehaviour
 					};
 
-					behaviour.View.View.BroadcastNotification(eventArgs);
+					behaviour.View.NotifyObservers(eventArgs);
 				})
 			{
 			}

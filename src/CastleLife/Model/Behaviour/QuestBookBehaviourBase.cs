@@ -66,12 +66,12 @@ namespace CastleLife.Model.Behaviour
 					// task's parent quest supplies the state.
 					questItem = ((arguments as ViewEventArguments).B() as ViewQuestTaskEntity).A();
 				}
-				return null != questItem && this.state == questItem.b();
+				return null != questItem && this.state == questItem.QuestViewState;
 			}
 		}
 
 		/// <summary>
-		/// Passes only when the quest's definition has a non-empty Be value. A task parameter is
+		/// Passes only when the quest's definition has a non-empty outro tag. A task parameter is
 		/// resolved to its parent quest first, as in the state check.
 		/// </summary>
 		internal sealed class HasEventQuestItemOutroDecorator : Decorator
@@ -88,7 +88,7 @@ namespace CastleLife.Model.Behaviour
 				{
 					questItem = ((arguments as ViewEventArguments).B() as ViewQuestTaskEntity).A();
 				}
-				return null != questItem && !string.IsNullOrEmpty(questItem.c().Be);
+				return null != questItem && !string.IsNullOrEmpty(questItem.c().QuestLocalizationOutroTag);
 			}
 		}
 
@@ -136,7 +136,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				QuestViewStateChangedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestViewStateChangedNotification;
-				return notification.QuestItem.c().A(this.category);
+				return notification.QuestItem.c().IsContentsStore(this.category);
 			}
 		}
 
@@ -198,7 +198,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				return 0 ==
 				       ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)
-					       ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.WindowManager.b(this.name)).Children.Count;
+					       ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.WindowManager.FindElement(this.name)).Children.Count;
 			}
 
 			/// <summary>
@@ -212,7 +212,7 @@ namespace CastleLife.Model.Behaviour
 				{
 					string containerName = array[i];
 					if (0 != ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)
-						         ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.WindowManager.b(containerName))
+						         ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.WindowManager.FindElement(containerName))
 					         .Children.Count)
 					{
 						return false;

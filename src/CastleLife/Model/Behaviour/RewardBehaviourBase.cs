@@ -33,8 +33,8 @@ namespace CastleLife.Model.Behaviour
 			{
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
-				return notification.TaskDefinition.C() != null &&
-				       Common.Linq.Enumerable.Any<RewardDefinition>(Life.Model.Extensions.A(notification.TaskDefinition.C(),
+				return notification.TaskDefinition.FinishRewards != null &&
+				       Common.Linq.Enumerable.Any<RewardDefinition>(Life.Model.Extensions.A(notification.TaskDefinition.FinishRewards,
 					       ((EntityItemBase)notification.ParentQuestItem).B()));
 			}
 		}
@@ -94,7 +94,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
-				return this.behaviour.Mediator.A(notification.ParentQuestItem, notification.TaskDefinition);
+				return this.behaviour.Mediator.HasGooglePlayGamesAchievement(notification.ParentQuestItem, notification.TaskDefinition);
 			}
 		}
 
@@ -143,7 +143,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
-				this.behaviour.Mediator.A(notification.ParentQuestItem, notification.TaskDefinition, this.asset);
+				this.behaviour.Mediator.Enqueue(notification.ParentQuestItem, notification.TaskDefinition, this.asset);
 			}
 		}
 
@@ -160,7 +160,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
-				this.behaviour.Mediator.a(notification.ParentQuestItem, notification.TaskDefinition);
+				this.behaviour.Mediator.UnlockGooglePlayGamesAchievement(notification.ParentQuestItem, notification.TaskDefinition);
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				this.behaviour.Mediator.Facade;
+				this.behaviour.Mediator.Close();
 			}
 		}
 
@@ -190,7 +190,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				this.behaviour.Mediator.c();
+				this.behaviour.Mediator.Share();
 			}
 		}
 
@@ -205,7 +205,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				this.behaviour.Mediator.D();
+				this.behaviour.Mediator.Enter();
 			}
 		}
 
@@ -220,7 +220,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				this.behaviour.Mediator.d();
+				this.behaviour.Mediator.Clear();
 			}
 		}
 

@@ -41,7 +41,7 @@ namespace Life.Unity.Model
 		{
 			// Tiles whose model is a StreetItem always take the maximum depth instead of the
 			// computed one.
-			if (displayObject is TileObjectDisplayObjectBase && (displayObject as TileObjectDisplayObjectBase).ModelData is StreetItem)
+			if (displayObject is TileObjectDisplayObjectBase && (displayObject as TileObjectDisplayObjectBase).Item is StreetItem)
 			{
 				return depthRange.Max;
 			}

@@ -359,8 +359,8 @@ namespace Life.Unity.Model
 				assets.Add(assetPath, instance);
 				LifeViewMonoBehaviour.TileObjectDisplayObjectBase graphic = instance.FindComponent<LifeViewMonoBehaviour.TileObjectDisplayObjectBase>(true);
 
-				graphic.TileObjectItem = loadJob.Items[i];
-				graphic.Asset = loadJob.Descriptions[i];
+				graphic.Item = loadJob.Items[i];
+				graphic.GraphicLibrary = loadJob.Descriptions[i];
 				
                 // Spreads sprite depths between 0 and -1: with 3 sprites the z values are -1/4,
                 // -2/4 and -3/4, so later sprites sit in front.

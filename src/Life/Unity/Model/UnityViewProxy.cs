@@ -77,7 +77,7 @@ namespace Life.Unity.Model
             base.OnRegister();
 
             // Load resources
-            foreach (var resourceDefinition in this.RepresentationManager.Definitions.ResourceDatabase.GetAll())
+            foreach (var resourceDefinition in this.Definitions.Resources.GetAll())
             {
                 this.ResourceDefinition_PropertyChanged(resourceDefinition);
             }
@@ -97,7 +97,7 @@ namespace Life.Unity.Model
         public void UpdateData()
         {
             // Load resources
-            foreach (var resourceDefinition in this.RepresentationManager.Definitions.ResourceDatabase.GetAll())
+            foreach (var resourceDefinition in this.Definitions.Resources.GetAll())
             {
                 ResourceDefinition_PropertyChanged(resourceDefinition);
             }
@@ -113,7 +113,7 @@ namespace Life.Unity.Model
             // Only stock amount changes on resource items reach the display. The value must be a
             // boxed long, or the unboxing cast throws.
             if (args.Type == typeof(ResourceItem) && args.Property == Property.ResourceStockAmount)
-                ResourceDefinition_PropertyChanged(args.SourceItem.Value as ResourceDefinition, (long)args.Value);
+                ResourceDefinition_PropertyChanged(args.SourceItem.Definition as ResourceDefinition, (long)args.Value);
         }
 
         protected override void a(ItemManager.NotifyEventArgs args)
@@ -143,7 +143,7 @@ namespace Life.Unity.Model
 
             // A null amount means "read the current count"; change events pass the new amount, so
             // no lookup is made.
-            long count = amount == null ? this.RepresentationManager.ResourceManager.GetCount(definition) : amount.Value;
+            long count = amount == null ? this.ModelProxy.C().GetItemAmount(definition) : amount.Value;
             // For example, a GuiResourceKeyName of "Wood" gives the key MATERIAL_DICTIONARY_KEY
             // followed by "Wood".
             string targetKey = Unity3dMaterial.MATERIAL_DICTIONARY_KEY + definition.GuiResourceKeyName;

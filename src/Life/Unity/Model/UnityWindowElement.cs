@@ -116,6 +116,8 @@ namespace Life.Unity.Model
 			}
 		}
 
+		public void SetVisibility(VisibilityType value) { Visibility = value; }
+
 		public bool IsFocused
 		{
 			get

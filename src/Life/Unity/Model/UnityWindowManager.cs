@@ -96,7 +96,7 @@ namespace Life.Unity.Model
 
             // Statements
             A(unityResourceManager);
-            A(cameraOrthographicSize);
+            ChangeOrthographicSize(cameraOrthographicSize);
             // The UI root must exist in the scene; if it is missing, GameObject.Find returns null
             // and the next line throws.
             GameObject elementRoot = GameObject.Find("UI Root (2D)");
@@ -213,7 +213,9 @@ namespace Life.Unity.Model
             return windowElement;
         }
 
-        public UnityWindowElement A(string assetPath, string key, WidgetWindowBase widget = null)
+        public UnityWindowElement AddWindowSize(string key, WidgetWindowBase widget = null) { return AddWindowSize(key, null, widget); }
+
+        public UnityWindowElement AddWindowSize(string key, string assetPath, WidgetWindowBase widget = null)
         {
             UnityWindowElement result = A(key, widget);
             PriorAppend(result, assetPath);
@@ -269,7 +271,7 @@ namespace Life.Unity.Model
             return result;
         }
 
-        public void A(float cameraOrthographicSize)
+        public void ChangeOrthographicSize(float cameraOrthographicSize)
         {
             GameObject elementRoot = GameObject.Find("UI Root (2D)");
             elementRoot.transform.GetChild(0).FindComponent<Camera>(true).orthographicSize = cameraOrthographicSize;
@@ -650,9 +652,14 @@ namespace Life.Unity.Model
             }
         }
 
-        public UnityWindowElement b(string windowKey)
+        public UnityWindowElement FindElement(string windowKey)
         {
             return A().Find(windowKey);
+        }
+
+        public UnityWindowElement GetElement(string key)
+        {
+            return activeCachedWindowElements[key][0];
         }
 
         public void C()

@@ -297,10 +297,10 @@ namespace Life.Unity.View {
             else {
                 // Waits for the item's scene object to load, except for animated items, which are
                 // handled without a display object.
-                if (!facade.SceneManager.HasBeenLoaded(args.ParentItem) && !args.ParentItem.IsAnimated()) {
+                if (!facade.RepresentationManager.HasDisplayObject(args.ParentItem) && !args.ParentItem.IsAnimated()) {
                     Action<RootItem, IDisplayObject> callback =
                         (i, d) => { LoadEffectPrefab(asset, args); };
-                    facade.SceneManager.CallWhenLoaded(args.ParentItem, callback);
+                    facade.RepresentationManager.AddCallbackToRepresentationAdd(args.ParentItem, callback);
                 }
                 else {
                     LoadEffectPrefab(asset, args);
@@ -323,7 +323,7 @@ namespace Life.Unity.View {
                 if (!pendingLoadJobs.ContainsKey(asset)) {
                     pendingLoadJobs.Add(asset, new List<LoadArgs>());
                     pendingLoadJobs[asset].Add(args);
-                    args.LoadJob = facade.AssetBundleManager.LoadAssets<GameObject>(
+                    args.LoadJob = facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(
                         new[] {asset}, AssetCallback, new object[] {args}, true);
                 }
                 else {
@@ -338,7 +338,7 @@ namespace Life.Unity.View {
                 // The loaded prefab stays inactive because it becomes the pool template. Only
                 // instances are activated, in SetupEffectIcon.
                 gameObject.SetActive(false);
-                UnityUIBuilder.For(facade.AssetBundleManager).BuildUIResources(gameObject, (resources, loadingArgs) => {
+                UnityUIBuilder.Create(facade.ResourceManager).Load(gameObject, (resources, loadingArgs) => {
                     AddIconToCache(entry.Key, gameObject);
                     // The job list is copied and its key removed before instantiating. Removing
                     // first lets requests arriving later find the asset cached through
@@ -368,13 +368,13 @@ namespace Life.Unity.View {
             }
             // A permanent effect on an animated item that has not been loaded is not created. Only
             // one-shot effects are allowed without a loaded scene object.
-            if (facade.SceneManager.HasBeenLoaded(args.ParentItem) ||
+            if (facade.RepresentationManager.HasDisplayObject(args.ParentItem) ||
                 (args.ParentItem.IsAnimated() && args.IsOneShot)) {
                 GameObject gameObject = InstantiateIconFromPool(assetId);
 
                 IDisplayObject pItem;
                 if (!args.ParentItem.IsAnimated()) {
-                    pItem = facade.SceneManager.GetDisplayObjectFromLoadedWorldObject(args.ParentItem);
+                    pItem = facade.RepresentationManager.GetDisplayObject(args.ParentItem);
                 }
                 else {
                     pItem = null;
@@ -412,7 +412,7 @@ namespace Life.Unity.View {
                 // Data must not be null when the prefab has a custom data processor. Calls that
                 // leave it null rely on prefabs without one.
                 args.Data.Add(DefBase.SimulationContextIdentifier, facade);
-                customDataProcessor.OverrideCustomData(args.Data);
+                customDataProcessor.A(args.Data);
             }
             if (!args.IsOneShot) {
                 // Replaces an existing effect with the same id on this item, keeping at most one
@@ -437,7 +437,7 @@ namespace Life.Unity.View {
                 if (c != null) {
                     // A one-shot effect is only returned to the pool through its timed destruction
                     // component. Without one, it stays in the effects list.
-                    c.SetDestroySequence(false, r => {
+                    c.StartTimer(false, r => {
                         effects.Remove(icon);
                         icon.Destroy();
                         CacheObject(gameObject);
@@ -523,7 +523,7 @@ namespace Life.Unity.View {
             IIngameIcon ingameIcon = icon.GetComponent(typeof(IIngameIcon)) as IIngameIcon;
       
             if (ingameIcon != null) {
-                ingameIcon.CacheContent();
+                ingameIcon.Reset();
                 icon.SetActive(false);
                 // This throws if the icon was never registered in activeObjects, for example the
                 // template or an instance that was already returned to the pool.

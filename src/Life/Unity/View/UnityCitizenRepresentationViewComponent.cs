@@ -222,7 +222,7 @@ namespace Life.Unity.View
             var data = new ViewCitizenData
             {
                 CharacterController =
-                    UnityComponentHelper.FindComponentRecursively<LifeViewMonoBehaviour.CharacterControllerDefaultBase>(
+                    UnityGameObjectHelper.FindComponentRecursively<LifeViewMonoBehaviour.CharacterControllerDefaultBase>(
                         displayObject.GameObject,
                         true),
                 ParentItem = item,
@@ -247,7 +247,7 @@ namespace Life.Unity.View
             var customDataSet = new ViewCustomDataSet();
             customDataSet[ViewCustomDataKey.CIT_REP_DATA_BEHAVIOUR_FINISHED_EVENT] = behaviourFinishedCallback;
             customDataSet[ViewCustomDataKey.CIT_REP_DATA_RANDOM_PATH_EVENT] = randomPathCallback;
-            return data.CharacterController.CreateBehaviour(data, behaviourType, customDataSet);
+            return data.CharacterController.Create(data, behaviourType, customDataSet);
         }
 
         internal void StartBehaviourInternal(ICitizenBehaviour behaviour)

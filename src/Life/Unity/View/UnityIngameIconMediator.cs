@@ -71,7 +71,7 @@ namespace Life.Unity.View
 		
 		internal void ShowIcons(Life.Model.RootItem item, Model.ViewCustomDataSet viewdata, string itemOffset, string itemScale, global::Common.Math.Vector3F rotationCompesation, global::Common.Math.Vector3F rotation)
 		{
-			ingameIconViewComponent.ShowIcons(item, viewdata, itemOffset, itemScale, rotationCompesation, rotation);
+			ingameIconViewComponent.AddOneShotIcon(item, viewdata, itemOffset, itemScale, rotationCompesation, rotation);
 		}
 		
 		internal void AddIcon(global::Common.Math.Vector3F location, global::Common.Math.Vector3F rotationCompesation, string iconName)

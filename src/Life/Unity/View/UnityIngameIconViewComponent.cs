@@ -287,10 +287,10 @@ namespace Life.Unity.View
             {
                 LoadIcon(asset, loadArgs);
             }
-            else if(!facade.Get<UnityGameModuleMediator>().IsRootItemLoaded(loadArgs.ParentItem) && !loadArgs.ParentItem.IsDeleteInProcess())
+            else if(!facade.RepresentationManager.HasDisplayObject(loadArgs.ParentItem) && !loadArgs.ParentItem.IsDeleteInProcess())
             {
                 Action<RootItem, IDisplayObject> action = (parent, display) => { LoadIcon(asset, loadArgs); };
-                facade.Get<UnityGameModuleMediator>().LoadRootItemDisplay(loadArgs.ParentItem, action);
+                facade.RepresentationManager.AddCallbackToRepresentationAdd(loadArgs.ParentItem, action);
             }
             else
             {
@@ -324,7 +324,7 @@ namespace Life.Unity.View
 
                     // Loads a single asset. The load arguments go along as the callback argument
                     // and the job is kept on them.
-                    loadArgs.LoadJob = facade.GetResource().LoadObject<GameObject>(new[] { asset }, OnIconsLoaded, new object[] { loadArgs }, true);
+                    loadArgs.LoadJob = facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(new[] { asset }, OnIconsLoaded, new object[] { loadArgs }, true);
                 }
                 else
                 {
@@ -342,7 +342,7 @@ namespace Life.Unity.View
                 // copy is switched on in SetupIconObject.
                 obj.SetActive(false);
 
-                UnityUIBuilder.FromModuleMediator(facade.GetResource()).AttachResources(obj,
+                UnityUIBuilder.Create(facade.ResourceManager).Load(obj,
                                                                           (children, args2) =>
                                                                           {
                                                                               // The object is cached before the queued requests
@@ -388,14 +388,14 @@ namespace Life.Unity.View
             }
 
             // only create the icon if the parent has a display, or for a one-shot icon while the parent is being deleted
-            if (facade.Get<UnityGameModuleMediator>().IsRootItemLoaded(loadArgs.ParentItem) ||
+            if (facade.RepresentationManager.HasDisplayObject(loadArgs.ParentItem) ||
                 (loadArgs.ParentItem.IsDeleteInProcess() && loadArgs.IsOneShot))
             {
                 GameObject gameObject = GetIconObject(asset);
                 IDisplayObject displayObject;
                 if (!loadArgs.ParentItem.IsDeleteInProcess())
                 {
-                    displayObject = facade.Get<UnityGameModuleMediator>().GetRootItemDisplay(loadArgs.ParentItem) as IDisplayObject;
+                    displayObject = facade.RepresentationManager.GetDisplayObject(loadArgs.ParentItem) as IDisplayObject;
                 }
                 else
                 {
@@ -446,7 +446,7 @@ namespace Life.Unity.View
                 // Passes the facade to the processor inside its custom data, stored under the full
                 // name of the mediator interface.
                 loadArgs.Data.Add(typeof(IUnityModuleMediator).FullName, facade);
-                customDataProcessor.CustomData = loadArgs.Data;
+                customDataProcessor.A(loadArgs.Data);
             }
 
             // Store the icon.
@@ -477,7 +477,7 @@ namespace Life.Unity.View
                 var destruction = UnityGameObjectHelper.FindComponentRecursively<LifeViewMonoBehaviour.ConditionTimedDestructionBase>(gameObject, true);
                 if (null != destruction)
                 {
-                    destruction.AddOnCompleteHandler(false, (part) =>
+                    destruction.StartTimer(false, (part) =>
                     {
                         if (spriteBehavior != null)
                             spriteBehavior.OnRemoved();
@@ -515,8 +515,7 @@ namespace Life.Unity.View
             if (e.Input.ClickTarget == UnityInputHandler.EventTarget.World)
             {
                 UnityRaycastHit hit;
-                bool isColliding = facade.Get<UnityGameModuleMediator>().GetUnityView().GetGameWorldCamera()
-                    .GetRay(e.Input.ClickPosition).Cast(out hit, facade.Get<UnityGameModuleMediator>().GetUnityView().GetGameWorldRootGameObject());
+                bool isColliding = UnityCollision.Raycast(Camera.main.ScreenPointToRay(e.Input.ClickPosition), out hit);
                 // Only hits whose transform has a parent are considered. A hit counts for an icon
                 // when it lands on the icon's own display or on any of its child transforms.
                 if (isColliding && null != hit.Transform.parent)

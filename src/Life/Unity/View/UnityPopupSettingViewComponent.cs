@@ -54,8 +54,8 @@ namespace Life.Unity.View
             // page.
             this.SetActive(true);
             this.dialogue = Life.Unity.Utility.UnityComponentHelper.FindComponentRecursively<ApplicationViewMonoBehaviour.DialogueSettingBase>(this.DisplayElement.Collection, true);
-            this.dialogue.Initialize(this.setup);
-            this.dialogue.OpenOptions();
+            this.dialogue.Show(this.setup);
+            this.dialogue.ShowWindowOverview();
             base.OnLoadComplete();
         }
 
@@ -69,7 +69,7 @@ namespace Life.Unity.View
         {
             if (null != this.dialogue)
             {
-                this.dialogue.OpenOptions();
+                this.dialogue.ShowWindowOverview();
             }
         }
 
@@ -77,7 +77,7 @@ namespace Life.Unity.View
         {
             if (null != this.dialogue)
             {
-                this.dialogue.OpenCloudSettings();
+                this.dialogue.ShowWindowBackupOptions();
             }
         }
 
@@ -101,7 +101,7 @@ namespace Life.Unity.View
         {
             if (null != this.dialogue)
             {
-                this.dialogue.OpenCodeRequested();
+                this.dialogue.ShowWindowCodeInputWaiting();
             }
         }
 
@@ -109,7 +109,7 @@ namespace Life.Unity.View
         {
             if (null != this.dialogue)
             {
-                this.dialogue.OpenCodeErrored();
+                this.dialogue.ShowWindowCodeInputFailed();
             }
         }
 

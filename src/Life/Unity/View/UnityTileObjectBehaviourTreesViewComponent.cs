@@ -18,12 +18,12 @@ namespace Life.Unity.View
 		/// Dictionary Add throws if the item already has a tree, so remove it before adding
 		/// another.
 		/// </summary>
-		public void AddBehaviourTree(TileObjectItem item, SharedComposite sharedComposite)
+		public void SetComposite(TileObjectItem item, SharedComposite sharedComposite)
 		{
 			sharedBehaviour.Add(item, sharedComposite);
 		}
 
-		public void RemoveBehaviourTree(TileObjectItem item)
+		public void RemoveComposite(TileObjectItem item)
 		{
 			sharedBehaviour.Remove(item);
 		}
@@ -31,7 +31,7 @@ namespace Life.Unity.View
 		/// <summary>
 		/// Lets callers check for a tree first, because adding twice throws.
 		/// </summary>
-		public bool HasBehavior(TileObjectItem item)
+		public bool HasComposite(TileObjectItem item)
 		{
 			return sharedBehaviour.ContainsKey(item);
 		}
@@ -39,7 +39,7 @@ namespace Life.Unity.View
 		/// <summary>
 		/// Events for items without a registered tree are dropped silently.
 		/// </summary>
-		public void FireBehaviourTreeEvent(TileObjectItem item, IBehaviourTreeEvent evt)
+		public void FireEvent(TileObjectItem item, IBehaviourTreeEvent evt)
 		{
 			// A null item is logged, and for a destruct event the log names the event's own item;
 			// execution still reaches the lookup below.

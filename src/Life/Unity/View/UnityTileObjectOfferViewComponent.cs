@@ -103,7 +103,7 @@ namespace Life.Unity.View
 
 				// Loading is asynchronous; the placement mode travels as the single callback
 				// argument.
-				UnityTileObjectRepresentationFactory.Load(new TileObjectItem[] { newItem }, OnTileObjectRepresentationCreated, new object[] { mode }, facade.Gateway);
+				UnityTileObjectRepresentationFactory.Create(new TileObjectItem[] { newItem }, OnTileObjectRepresentationCreated, new object[] { mode }, facade.ResourceManager);
 			}
 			else
 			{
@@ -171,7 +171,7 @@ namespace Life.Unity.View
 			// The item's Y holds the tile's Z coordinate.
 			tileObjectItem.PositionTileZ = isoTile.Z;
 
-			tileObject.Position = UnityConversionHelper.TileToCommon(isoTile);
+			tileObject.SetPosition(UnityConversionHelper.TileToCommon(isoTile));
 		}
 
 		private void SetContinued()
@@ -235,10 +235,10 @@ namespace Life.Unity.View
 			tileObjectItem.PositionTileX = tile.X;
 			tileObjectItem.PositionTileZ = tile.Z;
 
-			tileObject.Position = UnityConversionHelper.TileToCommon(tile);
+			tileObject.SetPosition(UnityConversionHelper.TileToCommon(tile));
 			// The rotation state is derived from the last angle, so item and display object stay
 			// consistent.
-			tileObjectItem.RotationState = LifeViewMonoBehaviour.TileObjectDisplayObjectBase.GetRotationState(rotation);
+			tileObjectItem.Rotation = LifeViewMonoBehaviour.TileObjectDisplayObjectBase.GetMirrorByRotation(rotation);
 			tileObject.SetRotation(rotation);
 		}
 
@@ -272,17 +272,16 @@ namespace Life.Unity.View
 		/// </summary>
 		private ViewPlayfieldTile GetValidTile(Vector3F lookAtTile)
 		{
-			var zones = PlayfieldZoneDefinition.GetZones(facade.Game);
+			var zones = PlayfieldZoneDefinition.A(facade.ModelProxy);
 			var closestTile = UnityConversionHelper.FloatToTile(lookAtTile.X, 0, lookAtTile.Z);
 			var tiles = new List<TileDistanceVO>();
 
 			foreach (var zone in zones)
 			{
-				// Loops run inclusively up to Position.Width and Position.Height, used here as
-				// upper bounds.
-				for (int x = (int)zone.Position.X; x <= zone.Position.Width; x++)
+				// Loops run inclusively up to the zone's end coordinates.
+				for (int x = zone.ZoneStartX; x <= zone.ZoneEndX; x++)
 				{
-					for (int y = (int)zone.Position.Y; y <= zone.Position.Height; y++)
+					for (int y = zone.ZoneStartZ; y <= zone.ZoneEndZ; y++)
 					{
 						tiles.Add(new TileDistanceVO() { Tile = new ViewPlayfieldTile(x, 0, y), Distance = (new Vector3F(x, 0, y) - lookAtTile).Magnitude });
 					}

@@ -47,12 +47,12 @@ namespace Life.Unity.Common.Collision
 			return results;
 		}
 
-		public static void AddCollider(IUnityCollider collider)
+		public static void Add(IUnityCollider collider)
 		{
 			colliders.Add(collider);
 		}
 
-		public static void RemoveCollider(IUnityCollider collider)
+		public static void Remove(IUnityCollider collider)
 		{
 			colliders.Remove(collider);
 		}

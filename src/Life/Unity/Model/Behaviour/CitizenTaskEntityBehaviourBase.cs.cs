@@ -117,7 +117,7 @@ namespace Life.Unity.Model.Behaviour
 				: base(delegate(object notification)
 				{
 					EntityItemBase obj = behaviour.B().CitizenOfferReceiver;
-					EntityItemBase entityItemBase = ((notification as NotificationEvent).Notification as UnityIngameIconSelectedNotification).C();
+					EntityItemBase entityItemBase = ((notification as NotificationEvent).Notification as UnityIngameIconSelectedNotification).Item;
 					if (obj != entityItemBase)
 					{
 						return false;

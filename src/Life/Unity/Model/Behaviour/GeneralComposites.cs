@@ -491,14 +491,15 @@ namespace Life.Unity.Model.Behaviour
 
 			protected override void Execute(object o)
 			{
-				this.behaviour.Proxy.Notifier.SendNotification(
+				this.behaviour.ViewProxy.View.NotifyObservers(
 					new UnityOpenPromptNotification(
 						new UnityPromptSimpleViewComponent(
 							null,
-							this.behaviour.Root,
+							this.behaviour.ViewProxy,
 							this.asset,
 							this.icon
-						)
+						),
+						null
 					)
 				);
 			}
@@ -526,7 +527,7 @@ namespace Life.Unity.Model.Behaviour
 			protected override bool Check(object o)
 			{
 				return
-					this.definitionManager.Definitions.CampaignDefinitions.Any(
+					this.definitionManager.Campaigns.Entries.Any(
 					campaignDefinition => this.campaignIds.Contains(campaignDefinition.Id) && campaignDefinition.IsActive(this.itemManager)
 				);
 			}
@@ -1142,7 +1143,7 @@ namespace Life.Unity.Model.Behaviour
 
 			protected override void Execute(object o)
 			{
-				this.behaviour.Root.Audio.PlayGroup(id);
+				this.behaviour.ViewProxy.AudioManager.PlaySound(id);
 			}
 		}
 
@@ -1176,7 +1177,7 @@ namespace Life.Unity.Model.Behaviour
 
 			protected override void Execute(object o)
 			{
-				this.behaviour.Notifier.SendNotification(new UnityTileObjectEditDisableNotification());
+				this.behaviour.View.NotifyObservers(new UnityTileObjectEditDisableNotification());
 			}
 		}
 
@@ -1191,7 +1192,7 @@ namespace Life.Unity.Model.Behaviour
 
 			protected override void Execute(object o)
 			{
-				this.behaviour.Notifier.SendNotification(new UnityTileObjectEditEnableNotification());
+				this.behaviour.View.NotifyObservers(new UnityTileObjectEditEnableNotification());
 			}
 		}
 

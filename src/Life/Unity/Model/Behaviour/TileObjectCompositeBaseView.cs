@@ -1180,7 +1180,7 @@ namespace Life.Unity.Model.Behaviour
 			(
 				e =>
 				{
-					return viewState == behaviour.ActorItem.ViewState;
+					return viewState == behaviour.ActorItem.ViewState();
 				}
 			)
 			{ /* empty */ }
@@ -1200,7 +1200,7 @@ namespace Life.Unity.Model.Behaviour
 			(
 				e =>
 				{
-					return !viewStates.Contains( behaviour.ActorItem.ViewState );
+					return !viewStates.Contains( behaviour.ActorItem.ViewState() );
 				},
 				node
 			)
@@ -1242,7 +1242,7 @@ namespace Life.Unity.Model.Behaviour
 			(
 				e =>
 				{
-					return state == behaviour.ActorItem.ViewState;
+					return state == behaviour.ActorItem.ViewState();
 				},
 				node
 			)
@@ -1264,7 +1264,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					// Constructing, Repairing, Destructing and Producing are the active states;
 					// every other state counts as passive.
-					switch ( behaviour.ActorItem.ViewState )
+					switch ( behaviour.ActorItem.ViewState() )
 					{
 						case TileObjectViewState.Constructing:
 						case TileObjectViewState.Repairing:
@@ -1316,7 +1316,7 @@ namespace Life.Unity.Model.Behaviour
 			(
 				e =>
 				{
-					return state == behaviour.ActorItem.ViewState;
+					return state == behaviour.ActorItem.ViewState();
 				},
 				node
 			)
@@ -1510,7 +1510,7 @@ namespace Life.Unity.Model.Behaviour
 							var display		= displayManager.GetDisplayObject( behaviour.ActorItem ) as LifeViewMonoBehaviour.TileObjectDisplayObjectBase;
 							// This returns false when no representation is loaded yet. The cast
 							// assumes the display object is a TileObjectDisplayObjectBase.
-							return display.GetTaggedSprites( tag ).Count() > 0;
+							return display.FindChildrenWithTag( tag ).Count() > 0;
 						}
 						return false;
 					}
@@ -1659,7 +1659,7 @@ namespace Life.Unity.Model.Behaviour
 					var notification				= new UnityTileObjectOptionOpenNotification();
 					notification.Item				= behaviour.ActorItem;
 					notification.Action				= action;
-					behaviour.ViewProxy.View.FireNotification( notification );
+					behaviour.ViewProxy.View.NotifyObservers( notification );
 				}
 			)
 			{
@@ -1849,7 +1849,7 @@ namespace Life.Unity.Model.Behaviour
 					if ( displayManager.HasDisplayObject( behaviour.ActorItem ) )
 					{
 						var display		= displayManager.GetDisplayObject( behaviour.ActorItem ) as LifeViewMonoBehaviour.TileObjectDisplayObjectBase;
-						foreach ( var s in display.GetTaggedSprites( tag ) )
+						foreach ( var s in display.FindChildrenWithTag( tag ) )
 						{
 							s.gameObject.SetActive( enable );
 						}
@@ -1963,8 +1963,8 @@ namespace Life.Unity.Model.Behaviour
 			( 
 				e =>
 				{
-					// The event must wrap an OfferCreatedNotification. The offer items are copied
-					// to arrays both for the view component and as prompt arguments.
+					// The event must wrap an OfferCreatedNotification. The view component shows the
+					// first offer item; all of them go as an array into the prompt arguments.
 					var	notification		= ( e as NotificationEvent ).Notification as OfferCreatedNotification;
 					behaviour.View.NotifyObservers
 					( new UnityOpenPromptNotification
@@ -1975,7 +1975,7 @@ namespace Life.Unity.Model.Behaviour
 								behaviour.ViewProxy,
 								asset,
 								icon,
-								notification.OfferItems.ToArray(),
+								notification.OfferItems.First(),
 								null
 							),
 							behaviour.ActorItem,
@@ -2301,7 +2301,7 @@ namespace Life.Unity.Model.Behaviour
 					{
 						// WaitForHarvestHalf counts as producing here, so decorators built on this
 						// also fire in the half-ready state.
-						return TileObjectViewState.Producing == behaviour.ActorItem.ViewState || TileObjectViewState.WaitForHarvestHalf == behaviour.ActorItem.ViewState;
+						return TileObjectViewState.Producing == behaviour.ActorItem.ViewState() || TileObjectViewState.WaitForHarvestHalf == behaviour.ActorItem.ViewState();
 					},
 					node
 				)
@@ -2324,7 +2324,7 @@ namespace Life.Unity.Model.Behaviour
 				(
 					e =>
 					{
-						return TileObjectViewState.WaitForHarvestFull == behaviour.ActorItem.ViewState;
+						return TileObjectViewState.WaitForHarvestFull == behaviour.ActorItem.ViewState();
 					},
 					node
 				)
@@ -2537,11 +2537,11 @@ namespace Life.Unity.Model.Behaviour
 						new RepairAction( behaviour ),
 						e =>
 						{
-							return TileObjectViewState.WaitForRepair == behaviour.ActorItem.ViewState;
+							return TileObjectViewState.WaitForRepair == behaviour.ActorItem.ViewState();
 						},
 						e =>
 						{
-							return TileObjectViewState.Repairing == behaviour.ActorItem.ViewState;
+							return TileObjectViewState.Repairing == behaviour.ActorItem.ViewState();
 						}
 					)
 				)
@@ -2564,7 +2564,7 @@ namespace Life.Unity.Model.Behaviour
 				(
 					e =>
 					{
-						return TileObjectViewState.WaitForRepair == behaviour.ActorItem.ViewState;
+						return TileObjectViewState.WaitForRepair == behaviour.ActorItem.ViewState();
 					},
 					node
 				)
