@@ -344,7 +344,7 @@ public partial class ApplicationViewMonoBehaviour
             }
             // Only this dialogue's own labels are refreshed. Labels in nested dialogues are left
             // to their owners.
-            global::LifeViewMonoBehaviour.WidgetLabelBase[] array5 = global::Common.Linq.Enumerable.Where<global::LifeViewMonoBehaviour.WidgetLabelBase>((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.WidgetLabelBase>)global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetLabelBase>(this, true), new global::System.Func<global::LifeViewMonoBehaviour.WidgetLabelBase, bool>(IsOwnLabel));
+            global::LifeViewMonoBehaviour.WidgetLabelBase[] array5 = global::Common.Linq.Enumerable.ToArray(global::Common.Linq.Enumerable.Where<global::LifeViewMonoBehaviour.WidgetLabelBase>((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.WidgetLabelBase>)global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetLabelBase>(this, true), new global::System.Func<global::LifeViewMonoBehaviour.WidgetLabelBase, bool>(IsOwnLabel)));
             global::LifeViewMonoBehaviour.WidgetLabelBase[] array6 = array5;
             foreach (global::LifeViewMonoBehaviour.WidgetLabelBase widgetLabelBase in array6)
             {
@@ -525,7 +525,7 @@ public partial class ApplicationViewMonoBehaviour
                     {
                         Log.Error(za.bhw.yp(), za.bhw.yS());
                     }
-                    dialogueShopCategoryContainerBase.a(categoryDefinition);
+                    dialogueShopCategoryContainerBase.InitWithListView(categoryDefinition);
                     AddInstance(dialogueShopCategoryContainerBase, categoryDefinition);
                     CategoryObjects.SetActive(true);
                     OffersObjects.SetActive(false);
@@ -549,7 +549,7 @@ public partial class ApplicationViewMonoBehaviour
                             Log.Error(za.bhw.yp(), za.bhw.yt());
                         }
                         dialogueShopOfferContainerBase.name = string.Format(za.bhw.gH(), (object)num++);
-                        dialogueShopOfferContainerBase.a(item2);
+                        dialogueShopOfferContainerBase.SetComponents(item2);
                         global::LifeViewMonoBehaviour.ButtonCustomEventBase buttonCustomEventBase = global::Life.Unity.Utility.UnityComponentHelper.FindComponent<global::LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueShopOfferContainerBase, true);
                         // The button is optional in the row prefab. When present, it carries the
                         // offer so that a click identifies that offer.
@@ -683,7 +683,7 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     continue;
                 }
-                global::Life.Model.QuestViewState questViewState = item.b();
+                global::Life.Model.QuestViewState questViewState = item.State;
                 switch (questViewState)
                 {
                 case global::Life.Model.QuestViewState.Yield:

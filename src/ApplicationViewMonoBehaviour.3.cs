@@ -185,8 +185,8 @@ public partial class ApplicationViewMonoBehaviour
 			// this check runs before the take-me-there and offer branches, so a completed task
 			// never shows an offer.
 			if (this.questItem.FinishedTaskIdsList.Contains(task.Id) ||
-				(this.questItem.IsPeriodic && task.MatchesItem(this.ViewProxy.Context, this.questItem.QuestFinishedCount)) ||
-				task.MatchesItem(this.ViewProxy.Context, this.ViewProxy.Context.UntilTimestamp)
+				(this.questItem.IsPeriodic && task.MatchesItem(this.ViewProxy.ModelProxy, this.questItem.QuestFinishedCount)) ||
+				task.MatchesItem(this.ViewProxy.ModelProxy, this.ViewProxy.ModelProxy.TimeStamp)
 			)
 			{
 				return UnityUIHelper.CreateChild(TaskGrid.gameObject, TaskCompletedPrefab.gameObject, false);
@@ -253,7 +253,7 @@ public partial class ApplicationViewMonoBehaviour
 			this.OnPreloadCompleted();
 			// The localized long description is split into chunks of up to 100; the first chunk is
 			// dropped here, and each SelectCategory event shows and removes the next one.
-			this.dialogueSequenceTags = this.ViewProxy.Service.BrokenDescriptionSplit(this.Localize(this.questItem.Definition.LongDescription), 100);
+			this.dialogueSequenceTags = this.ViewProxy.Service.BrokenDescriptionSplit(this.ViewProxy.I18n.Format(this.questItem.Definition.LongDescription, this.I18nPlaceholders), 100);
 			this.dialogueSequenceTags.RemoveAt(0);
 
 			this.LoadPendingContent();
@@ -281,7 +281,7 @@ public partial class ApplicationViewMonoBehaviour
 						{
 							// The label text is set through the owner map, so every label must be
 							// refreshed to show the new chunk.
-							this.I18nPlaceholders.Add(this.TagDescription, dialogueSequenceTag.AsI18n());
+							this.I18nPlaceholders.Add(this.TagDescription, dialogueSequenceTag.ToI18nPlaceholder());
 
 							var widgetLabels = UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(this, true);
 							foreach (var widgetLabel in widgetLabels)
@@ -561,7 +561,7 @@ public partial class ApplicationViewMonoBehaviour
 		internal void Set(RootDefinition rootDefinition)
 		{
 			if (rootDefinition is OfferDefinition)
-				this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, UnityUIHelper.GetOfferLocalizationTag(rootDefinition as OfferDefinition).AsI18n());
+				this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, UnityUIHelper.GetOfferLocalizationTag(rootDefinition as OfferDefinition).ToI18nPlaceholder());
 			else
 				this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, rootDefinition.LongDescription.AsI18n());
 		}
@@ -702,7 +702,7 @@ public partial class ApplicationViewMonoBehaviour
 			UnityUIHelper.HidePrefabs(this.ItemPrefab);
 			if (null != this.taskDefinition)
 			{
-				IEnumerable<RewardDefinition> rewardDefinitions = this.taskDefinition.Rewards.ForPrestige(this.ViewProxy.Context);
+				IEnumerable<RewardDefinition> rewardDefinitions = this.taskDefinition.Rewards.ForPrestige(this.ViewProxy.ModelProxy);
 				// Campaign rewards are left out of the level-up reward list.
 				rewardDefinitions = rewardDefinitions.Where(DialogueRewardLevelUpBase.RewardDefinitionIsNotCampaignDefinition);
 				foreach (RewardDefinition item in rewardDefinitions)
@@ -729,7 +729,7 @@ public partial class ApplicationViewMonoBehaviour
 			// Sorted by group id, then family, so the unlocked row order is stable for the same
 			// set of definitions.
 			IEnumerable<RootDefinition> unlockedRootDefinitions =
-				this.ViewProxy.Context.Definitions.QuestItems.AllItems.Where<RootDefinition>(UnlockPredicate)
+				this.ViewProxy.ModelProxy.Definitions.QuestItems.AllItems.Where<RootDefinition>(UnlockPredicate)
 				.OrderBy<RootDefinition, GroupId>(DialogueRewardLevelUpBase.DefinitionGroupId)
 				.ThenBy<RootDefinition, Family>(DialogueRewardLevelUpBase.DefinitionFamily);
 
@@ -759,13 +759,13 @@ public partial class ApplicationViewMonoBehaviour
 						// stay in the unlocked list.
 						var tuto = rootDefinition.Description.IndexOf(UnityConstants.OfferCategory_Tuto, StringComparison.OrdinalIgnoreCase) != -1;
 
-						if (tuto == false && offerDefinition.MatchesItem(this.ViewProxy.Context))
+						if (tuto == false && offerDefinition.MatchesItem(this.ViewProxy.ModelProxy))
 						{
 							// Only consulted for non-tutorial offers the context matches; the
 							// offer is hidden only when some tutorial offer exists and the context
 							// already has an entry for this offer's spec.
 							var unlocked = this.ViewProxy.Definitions.OfferItems.AllItems.FirstOrDefault(DialogueRewardLevelUpBase.OfferUnlocked);
-							if (null != unlocked && null != this.ViewProxy.Context.OfferEntries.GetEntry(offerDefinition.Spec))
+							if (null != unlocked && null != this.ViewProxy.ModelProxy.OfferEntries.GetEntry(offerDefinition.Spec))
 							{
 								continue;
 							}
@@ -886,7 +886,7 @@ public partial class ApplicationViewMonoBehaviour
 			// passes null when it lists none.
 			return
 				requirementDefinition.Family == Family.RequirementProgression &&
-				requirementDefinition.ReachLevel == this.ViewProxy.Context.Progress.CurrentLevel(requirementDefinition.Specs.Cast<ResourceDefinition>().SingleOrDefault());
+				requirementDefinition.ReachLevel == this.ViewProxy.ModelProxy.Progress.CurrentLevel(requirementDefinition.Specs.Cast<ResourceDefinition>().SingleOrDefault());
 		}
 
 		#endregion

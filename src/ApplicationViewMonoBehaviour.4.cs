@@ -59,10 +59,16 @@ public partial class ApplicationViewMonoBehaviour
 
         public override void Customize(Dictionary<OfferItem, string> tagByOfferItem, UnityViewProxy facade)
         {
-            foreach (var kvp in tagByOfferItem.H(ToCustomize).I())
+            foreach (var kvp in tagByOfferItem.Where(ToCustomize).ToArray())
             {
                 tagByOfferItem[kvp.Key] = GetTagByOffer(kvp.Key, kvp.Value);
             }
+        }
+
+        bool ToCustomize(KeyValuePair<OfferItem, string> pair)
+        {
+            // Only offers whose definition id is listed are retagged.
+            return this.DefinitionIDs.Contains((int)pair.Key.e().X);
         }
 
         string GetTagByOffer(OfferItem offerItem, string tag)
@@ -103,7 +109,7 @@ public partial class ApplicationViewMonoBehaviour
 
         public override void Customize(Dictionary<OfferItem, string> tagByOfferItem, UnityViewProxy facade)
         {
-            foreach (var kvp in tagByOfferItem.H(ToCustomizeTag).I())
+            foreach (var kvp in tagByOfferItem.Where(ToCustomizeTag).ToArray())
             {
                 // Every selected offer gets the same Tag, whatever tag it had before.
                 tagByOfferItem[kvp.Key] = this.Tag; 
@@ -188,7 +194,7 @@ public partial class ApplicationViewMonoBehaviour
 
         public override void Customize(Dictionary<OfferItem, string> tagByOfferItem, UnityViewProxy facade)
         {
-            foreach (var kvp in tagByOfferItem.H(ToCustomize).I())
+            foreach (var kvp in tagByOfferItem.Where(ToCustomize).ToArray())
             {
                 tagByOfferItem[kvp.Key] = this.CustomizeTag(kvp.Key, kvp.Value, facade);
             }
@@ -225,7 +231,7 @@ public partial class ApplicationViewMonoBehaviour
 
         private static bool ContainsNpcQuestRequirement(RequirementDefinition a)
         {
-            return a.D().a(ContainsNpcQuestRequirement);
+            return a.D().Any(ContainsNpcQuestRequirement);
         }
 
         private static bool ContainsNpcQuestRequirement(RootDefinition a)
@@ -428,7 +434,7 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     applyOfferEventsEnumerator.Current.ObjectParameter = (offerItem);
                 }
-                this.A(offerItem.e().B() as TileObjectDefinition, actionName);    
+                this.CreateTileObjectPlaceholders(offerItem.e().B() as TileObjectDefinition, actionName);    
             }
         }
 
@@ -444,11 +450,11 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     // With a filter, the button takes an offer whose family wrapper is in
                     // OfferFamiliesFilter.
-                    offerButton.A().ObjectParameter = (this.offerItems.FirstOrDefault((item) => offerButton.OfferFamiliesFilter.Contains(item.e().y)));
+                    offerButton.GetCustomEvent().ObjectParameter = (this.offerItems.FirstOrDefault((item) => offerButton.OfferFamiliesFilter.Contains(item.e().y)));
                 }
                 else
                 {
-                    offerButton.A().ObjectParameter = (this.offerItems.FirstOrDefault());
+                    offerButton.GetCustomEvent().ObjectParameter = (this.offerItems.FirstOrDefault());
                 }
             }
         }

@@ -59,7 +59,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Takes the first selected object that is a harvest building definition; when none is,
             // the field becomes null and the placeholders and Show receive null.
-            this.selectedHarvestBuildingDefinition = objects.FirstOrDefault(o => o.IsOfType<HarvestBuildingDefinition>()) as HarvestBuildingDefinition;
+            this.selectedHarvestBuildingDefinition = objects.FirstOrDefault(o => o.IsOf<HarvestBuildingDefinition>()) as HarvestBuildingDefinition;
 
             // Show time placeholder
             TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.IDLECRAFTINGBUILDING_SELECTEDHARVESTBUILDING_INFO_TIME.ToString(), selectedHarvestBuildingDefinition.TransformProperty(time => UnityUIHelper.GetTimeString(selectedHarvestBuildingDefinition.ProductionTimeSeconds)));
@@ -281,13 +281,13 @@ public partial class ApplicationViewMonoBehaviour
         {
             switch (Popup) {
                 case PopupType.Constructing:
-                    return GetTileObjectItem().a(ViewProxy.ServerClock.GetCurrentTime());
+                    return GetTileObjectItem().a(ViewProxy.ModelProxy.TimeStamp);
                 case PopupType.Destructing:
-                    return GetTileObjectItem().A(ViewProxy.ServerClock.GetCurrentTime());
+                    return GetTileObjectItem().A(ViewProxy.ModelProxy.TimeStamp);
                 case PopupType.Repairing:
                     // Repair progress needs a HarvestBuildingItem; any other tile object gives
                     // null here.
-                    return (GetTileObjectItem() as HarvestBuildingItem).a(ViewProxy.ServerClock.GetCurrentTime());
+                    return (GetTileObjectItem() as HarvestBuildingItem).a(ViewProxy.ModelProxy.TimeStamp);
             }
 
             return 1.0f;
@@ -344,7 +344,7 @@ public partial class ApplicationViewMonoBehaviour
             // TimeSpan ticks are 100 ns units, so the difference between end time and server time
             // is read as ticks; clamping at zero keeps an end time already passed from showing a
             // negative countdown.
-            var timeSpan = new TimeSpan(Math.Max(endTime - ViewProxy.ServerClock.GetCurrentTime(), 0));
+            var timeSpan = new TimeSpan(Math.Max(endTime - ViewProxy.ModelProxy.TimeStamp, 0));
             // Whole seconds are truncated, not rounded: 25,000,000 ticks is 2.5 s and shows as 2.
             return (long)timeSpan.TotalSeconds;
         }
@@ -473,7 +473,7 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     // Rewards are resolved against the server clock, so the set may differ from
                     // call to call.
-                    var percentBasedRewards = new List<RewardDefinition>(harvestBuildingItem.TileObjectDefinition.PercentBasedRewards.GetRewardDefinitions(ViewProxy.ServerClock));
+                    var percentBasedRewards = new List<RewardDefinition>(harvestBuildingItem.TileObjectDefinition.PercentBasedRewards.GetRewardDefinitions(ViewProxy.ModelProxy));
 
                     // Keys are 1-based to match the localized text, so the first reward writes
                     // value, formatted value and icon under index 1.
@@ -494,7 +494,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Same tick-based clamp as the pending countdown; an end time in the past yields zero
             // rather than a negative value.
-            var timeSpan = new TimeSpan(Math.Max((o as HarvestBuildingItem).D() - ViewProxy.ServerClock.GetCurrentTime(), 0));
+            var timeSpan = new TimeSpan(Math.Max((o as HarvestBuildingItem).D() - ViewProxy.ModelProxy.TimeStamp, 0));
             
             return (int)timeSpan.TotalSeconds;
         }
@@ -503,7 +503,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // The product percentage is scaled to 0..100 and rounded up, so 0.421 shows as 43 and
             // any started production shows at least 1.
-            return Math.Ceiling(100.0f * (o as HarvestBuildingItem).A(ViewProxy.ServerClock.GetCurrentTime()));
+            return Math.Ceiling(100.0f * (o as HarvestBuildingItem).A(ViewProxy.ModelProxy.TimeStamp));
         }
         #endregion
 
@@ -513,7 +513,7 @@ public partial class ApplicationViewMonoBehaviour
             // Non-harvest tile objects report zero production progress.
             if (GetTileObjectItem() is HarvestBuildingItem)
             {
-                return (GetTileObjectItem() as HarvestBuildingItem).A(ViewProxy.ServerClock.GetCurrentTime());
+                return (GetTileObjectItem() as HarvestBuildingItem).A(ViewProxy.ModelProxy.TimeStamp);
             }
             return 0.0f;
         }
@@ -808,7 +808,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 var rewardItemPrefabInstance = rewardItemPrefabParentTransform.gameObject.CreateChild(RewardItemPrefab.gameObject, false).FindComponent<LifeViewMonoBehaviour.DialogueContainerRewardBase>(true);
                 rewardItemPrefabInstance.name = "RewardItemPrefab_Archetype";
-                rewardItemPrefabInstance.SetRewardModels(this.demandOfferItem.Invoices.Offered.ResultEntityDefinition.Object, this.demandOfferItem.Invoices.ResultEntityCount);
+                rewardItemPrefabInstance.SetRootDefinition(this.demandOfferItem.Invoices.Offered.ResultEntityDefinition.Object, this.demandOfferItem.Invoices.ResultEntityCount);
                 rewardItemPrefabInstances.Add(rewardItemPrefabInstance);
                 // The proxy is set after the models, and the clone is shown only once both are in
                 // place.
@@ -817,14 +817,14 @@ public partial class ApplicationViewMonoBehaviour
             }
 
             //Instantiate additional percent based reward containers
-            var percentBasedRewards = new List<RewardDefinition>(this.demandOfferItem.Invoices.Offered.PercentBasedRewards.GetRewardDefinitions(this.ViewProxy.ServerClock));
+            var percentBasedRewards = new List<RewardDefinition>(this.demandOfferItem.Invoices.Offered.PercentBasedRewards.GetRewardDefinitions(this.ViewProxy.ModelProxy));
 
             foreach (var reward in percentBasedRewards)
             {
                 var rewardItemPrefabInstance = rewardItemPrefabParentTransform.gameObject.CreateChild(RewardItemPrefab.gameObject, false).FindComponent<LifeViewMonoBehaviour.DialogueContainerRewardBase>(true);
                 rewardItemPrefabInstance.name = string.Format("RewardItemPrefab_{0}", reward.Id);
                 // Unit count is cast to int, so a value above int range would wrap.
-                rewardItemPrefabInstance.SetPercentBasedRewardModels(reward, (int)this.demandOfferItem.Invoices.UnitCount, this.demandOfferItem.Invoices.UnitDuration);
+                rewardItemPrefabInstance.SetRewardDefinition(reward, (int)this.demandOfferItem.Invoices.UnitCount, this.demandOfferItem.Invoices.UnitDuration);
                 rewardItemPrefabInstances.Add(rewardItemPrefabInstance);
                 rewardItemPrefabInstance.Load(this.ViewProxy);
                 rewardItemPrefabInstance.gameObject.SetActive(true);

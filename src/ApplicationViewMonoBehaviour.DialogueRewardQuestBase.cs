@@ -117,7 +117,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Rewards are resolved against the current player before display; questItem must
             // already be set by this point.
-            var rewards = questItem.Definition.SuccessRewards.Concat(this.Facade.Player);
+            var rewards = questItem.Definition.SuccessRewards.Concat(this.Facade.ModelProxy);
 
             // The prefab itself is hidden so that only the clones created below appear in the
             // grid.
@@ -135,7 +135,7 @@ public partial class ApplicationViewMonoBehaviour
                 iconContainer.Init(LifeHostBase.Instance.AssetBundles.ItemIconPrefix + reward.Item.asset);
                 submodules.Add(iconContainer);
 
-                rewardItemContainer.i18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nArg1, reward.ItemAmount);
+                rewardItemContainer.I18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nArg1, reward.ItemAmount);
                 
                 item.SetActive(true);
 

@@ -171,7 +171,7 @@ public partial class ApplicationViewMonoBehaviour
             // repositioned.
             if (null != this.taskDefinition)
             {
-                var rewards = this.taskDefinition.Rewards.Concat(this.Facade.Player);
+                var rewards = this.taskDefinition.Rewards.Concat(this.Facade.ModelProxy);
                 foreach (var reward in rewards)
                 {
                     var item = UnityUIHelper.CreateChild(this.ItemsGrid.gameObject, this.ItemPrefab, false);
@@ -183,7 +183,7 @@ public partial class ApplicationViewMonoBehaviour
                     iconContainer.Init(LifeHostBase.Instance.AssetBundles.ItemIconPrefix + reward.Item.asset);
                     submodules.Add(iconContainer);
 
-                    rewardItemContainer.i18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nArg1, reward.ItemAmount);
+                    rewardItemContainer.I18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nArg1, reward.ItemAmount);
 
                     // Unlike the quest variant, every task reward item is shown here with the
                     // current facade.

@@ -26,7 +26,7 @@ public partial class ApplicationViewMonoBehaviour
 			base.Load(facade);
 
 			// The stored setting must be a string, or this cast throws.
-			string settingValue = (string)this.Facade.Settings[this.SettingItem];
+			string settingValue = (string)this.Facade.SettingManager.Get(this.SettingItem);
 			// Only the item whose StringValue equals the stored value is checked; all others are
 			// unchecked, and a null stored value matches only an item with a null StringValue.
 			UnityGameObjectHelper.Call<DialogueSettingCheckboxItemBase>(gameObject, component => component.GetComponent<UIToggle>().value = string.Equals(component.StringValue, settingValue), true);
@@ -42,7 +42,7 @@ public partial class ApplicationViewMonoBehaviour
 		internal override void OnItemTrigger(DialogueSettingCheckboxItemBase dialogueSettingCheckboxItem)
 		{
 			// Store new setting value to local store.
-			this.Facade.Settings[SettingItem] = dialogueSettingCheckboxItem.StringValue;
+			this.Facade.SettingManager.Set(SettingItem, dialogueSettingCheckboxItem.StringValue);
 
 			// Check language changing an inform about restart.
 			this.ShowRestartMessage(dialogueSettingCheckboxItem.StringValue, dialogueSettingCheckboxItem.RestartMessage);
@@ -59,7 +59,7 @@ public partial class ApplicationViewMonoBehaviour
 			if (null != LabelRestart)
             {
 				// reset restart message if old language is chosen.
-				if (this.Facade.Lang.CurrentLanguage == newLanguage.Substring(0,2))
+				if (this.Facade.I18n.Lang == newLanguage.Substring(0,2))
 				{
 					// Choosing the running language again clears the restart notice.
 					LabelRestart.text = string.Empty;

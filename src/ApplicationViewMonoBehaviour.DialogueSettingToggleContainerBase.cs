@@ -40,7 +40,7 @@ public partial class ApplicationViewMonoBehaviour
 
             // Every toggle below this object takes the same stored value, which must be a bool or
             // the cast throws.
-            UnityGameObjectHelper.Call<UIToggle>(gameObject, component => component.value = (bool)this.Facade.Settings[this.SettingItem], true);
+            UnityGameObjectHelper.Call<UIToggle>(gameObject, component => component.value = (bool)this.Facade.SettingManager.Get(this.SettingItem), true);
 
             ShowImplementation();
             refreshIntentButton();
@@ -52,7 +52,7 @@ public partial class ApplicationViewMonoBehaviour
         public void OnTrigger()
         {
             // Store new setting value to local store.
-            Facade.Settings[this.SettingItem] = UIToggle.current.value;
+            Facade.SettingManager.Set(this.SettingItem, UIToggle.current.value);
         }
 
         #endregion

@@ -329,7 +329,7 @@ public partial class ApplicationViewMonoBehaviour
                 if (null != gridItem)
                 {
                     gridItem.Display(entry, controller);
-                    gridItem.OnReceiveLoadedView(ViewProxy);
+                    gridItem.Load(ViewProxy);
                     // The user_id is recorded only after the row displays, which keeps duplicates
                     // out and lets Clean find every row through the map.
                     userIds.Add(entry.user_id);

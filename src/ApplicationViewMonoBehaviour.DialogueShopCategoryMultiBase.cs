@@ -124,7 +124,7 @@ public partial class ApplicationViewMonoBehaviour
 
             // A snapshot of the category list is passed along so that the callback works with the
             // order used for these paths.
-            resourceLoaderJob = this.Facade.UnityResources.Load<UnityEngine.Texture2D>(iconPaths, this.onLoadIcon, new object[] { this.visibleCategoryDefinitions.ToList().AsReadOnly() }, true);
+            resourceLoaderJob = this.Facade.ResourceManager.Unity3dAssetBundleFileLoad<UnityEngine.Texture2D>(iconPaths, this.onLoadIcon, new object[] { this.visibleCategoryDefinitions.ToList().AsReadOnly() }, true);
         }
 
         void onLoadIcon(Dictionary<string, UnityEngine.Texture2D> parameter, object[] customData)

@@ -99,7 +99,7 @@ public partial class ApplicationViewMonoBehaviour
 		}
 		private void UpdatePlaceholders(Life.Model.OfferItem f, Life.Model.PaymentProduct g)
 		{
-			Life.Model.I18nPlaceholderObject l = Life.Unity.Utility.UnityUIHelper.GetOfferLocalizationTag(f.e()).A(null);
+			Life.Model.I18nPlaceholderObject l = Life.Unity.Utility.UnityUIHelper.GetOfferLocalizationTag(f.e()).ToI18nPlaceholder(null);
 
 			// The price placeholder first gets a live dash mask; it stays only when no payment
 			// product sets a real locale price below.
@@ -276,7 +276,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		private void UpdatePlaceholders(Life.Model.OfferItem f, Life.Model.PaymentProduct g)
 		{
-			Life.Model.I18nPlaceholderObject l = Life.Unity.Utility.UnityUIHelper.GetOfferLocalizationTag(f.e()).A(null);
+			Life.Model.I18nPlaceholderObject l = Life.Unity.Utility.UnityUIHelper.GetOfferLocalizationTag(f.e()).ToI18nPlaceholder(null);
 
 			A().a(za.bhw.Mn(), new Life.Model.I18nPlaceholderObject(new Func<Life.Model.I18nPlaceholderObject, object>(delegate(Life.Model.I18nPlaceholderObject o) {
 				int stringLength = ((int)(( a().D().a() / System.TimeSpan.TicksPerSecond ) % 3L) * 2) - 1;
@@ -527,10 +527,10 @@ public partial class ApplicationViewMonoBehaviour
 			// Only story quests change the marker; other quest families are ignored.
 			if (Life.Model.Family.QuestStory == f.c().y)
 			{
-				Life.Model.QuestViewState h = f.b();
+				Life.Model.QuestViewState h = f.State;
 				// The count of story quests that are unaccepted, running or yielding is taken
 				// before the early return, so QuestsOpened() can still show the pending icon.
-				totalQuests = a().D().J().B(( Life.Model.QuestItem item ) => Life.Model.Family.QuestStory == item.c().y && ( QuestViewState.Unaccepted == item.b() || QuestViewState.Running == item.b() || QuestViewState.Yield == item.b() ));
+				totalQuests = a().D().J().Count(( Life.Model.QuestItem item ) => Life.Model.Family.QuestStory == item.c().y && ( QuestViewState.Unaccepted == item.State || QuestViewState.Running == item.State || QuestViewState.Yield == item.State ));
 
 				// When the old state equals the item's current state nothing changed, so the icon
 				// is left as it is.
@@ -558,8 +558,8 @@ public partial class ApplicationViewMonoBehaviour
 				// pending alone shows without the tween.
 				if (0 < questStates.Count)
 				{
-					var q = questStates.G();
-					switch (q.d().Value)
+					var q = questStates.First();
+					switch (q.Value)
 					{
 						case Life.Model.QuestViewState.Unaccepted:
 							i = StateUnacceptedAsset;

@@ -24,15 +24,15 @@ public partial class ApplicationViewMonoBehaviour
     public void SetData(PollData pollData)
     {
       data = pollData;
-      data.B(FeedbackLabel.label.text);
-      data.a(PollToggle.InternalValue);
+      data.setMessage(FeedbackLabel.label.text);
+      data.setSelection(PollToggle.InternalValue);
     }
 
     private void HandlePollToggleStateChanged(string toggleName, int index)
     {
       if (data != null)
       {
-        data.a(index);
+        data.setSelection(index);
       }
     }
 
@@ -41,7 +41,7 @@ public partial class ApplicationViewMonoBehaviour
     {
       if (data != null)
       {
-        data.B(UIInput.current.value);
+        data.setMessage(UIInput.current.value);
       }
     }
 
@@ -53,7 +53,7 @@ public partial class ApplicationViewMonoBehaviour
     {
       if (data != null)
       {
-        data.B(text);
+        data.setMessage(text);
       }
       return addedChar;
     }

@@ -53,7 +53,7 @@ public partial class LifeViewMonoBehaviour
                 I18nPlaceholders compositePlaceholders = new I18nPlaceholders(new I18nPlaceholders[]
                 {
                     Substitute.Placeholders,
-                    Substitute.ViewProxy.Data.Placeholders
+                    Substitute.ViewProxy.I18n.Placeholders
                 });
 
                 object compareValueObject;

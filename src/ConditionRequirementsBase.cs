@@ -43,7 +43,7 @@ public partial class LifeViewMonoBehaviour
                         // large value.
                         RootDefinition rootDefinition = Substitute.ViewProxy.Definitions.Root.Instantiate((uint)id);
 
-                        if (!rootDefinition.Fulfilled(Substitute.ViewProxy.Current))
+                        if (!rootDefinition.Fulfilled(Substitute.ViewProxy.ModelProxy))
                         {
                             validated = false;
                             break;
@@ -56,7 +56,7 @@ public partial class LifeViewMonoBehaviour
                     {
                         RequirementDefinition reqDef = Substitute.ViewProxy.Definitions.Requirements.Instantiate((uint)id);
 
-                        if (reqDef.Fulfilled(Substitute.ViewProxy.Current))
+                        if (reqDef.Fulfilled(Substitute.ViewProxy.ModelProxy))
                         {
                             validated = false;
                             break;

@@ -33,10 +33,10 @@ public partial class LifeViewMonoBehaviour
             switch (Comparison)
             {
                 case ComparisonType.IsNotDefault:
-                    validation = !Substitute.ViewProxy.Settings.Get(Setting);
+                    validation = !(bool)Substitute.ViewProxy.SettingManager.Get(Setting);
                     break;
                 case ComparisonType.IsDefault:
-                    validation = Substitute.ViewProxy.Settings.Get(Setting);
+                    validation = (bool)Substitute.ViewProxy.SettingManager.Get(Setting);
                     break;
             }
 

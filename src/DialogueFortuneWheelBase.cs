@@ -280,7 +280,7 @@ public class DialogueFortuneWheelBase : DialogueBase
             // bought. FirstOrDefault on a struct invoice yields a default value when none has
             // presentation data, and that default reads as zero stock.
             activeBoostButton.SetActive(boostTimeSpan.TotalStockAmount == 0 &&
-                                        bridge.CurrentCoinsOfferItem.IsValidPurchase(((ViewProxy)ViewProxy).Data));
+                                        bridge.CurrentCoinsOfferItem.IsValidPurchase(((ViewProxy)ViewProxy).ModelProxy));
 
             UpdateDragAbility();
             
@@ -307,7 +307,7 @@ public class DialogueFortuneWheelBase : DialogueBase
         RewardDefinition oldReward = null;
         RewardDefinition currentReward = null;
 
-        ResourceItem progressIndicator = ((ViewProxy)ViewProxy).Data.Inventory.GetResource(MeterDefinitionId);
+        ResourceItem progressIndicator = ((ViewProxy)ViewProxy).ModelProxy.C().C(MeterDefinitionId);
         long currentProgress = 0;
 
         if (progressIndicator != null)

@@ -32,7 +32,7 @@ public partial class ApplicationViewMonoBehaviour
                 _localPlaceholders = new Life.Model.I18nPlaceholders(new Life.Model.I18nPlaceholders[0]);
                 _localPlaceholders.Add(
                     za.bhw.gF(),
-                    base.ViewProxy.LocMan.GetItemName(repositoryItems.Definition.Type));
+                    base.ViewProxy.I18n.GetItemName(repositoryItems.Definition.Type));
                 UnityEngine.GameObject obj;
                 // The same name goes onto the tab header and onto the content linked to that
                 // header.
@@ -76,7 +76,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 return;
             }
-            this.I18nPlaceholders.Set(za.bhw.IN(), base.ViewProxy.LocMan.GetItemName(this.activeInventoryItem.Definition.Type));
+            this.I18nPlaceholders.Set(za.bhw.IN(), base.ViewProxy.I18n.GetItemName(this.activeInventoryItem.Definition.Type));
         }
         /// <summary>
         /// Grid cells are cached per root definition and never destroyed here; a definition absent
@@ -180,7 +180,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             if (ObjectHelper.IsOf<Life.Model.ResourceDefinition>(item.Definition))
             {
-                return this.ViewProxy.Player.GetItemCountByType().Get(item.Definition as Life.Model.ResourceDefinition);
+                return this.ViewProxy.ModelProxy.C().GetItemAmount(item.Definition as Life.Model.ResourceDefinition);
             }
 
             return 1L;

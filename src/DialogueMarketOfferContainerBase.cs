@@ -119,7 +119,7 @@ public partial class ApplicationViewMonoBehaviour
             bool isOfferPending = false;
             if (this.marketOffer != null)
             {
-                OfferState offerState = this.marketOffer.GetOfferState(base.ViewProxy.Player.GetPromotedNow());
+                OfferState offerState = this.marketOffer.GetOfferState(base.ViewProxy.ModelProxy.TimeStamp);
                 isOfferOk = (OfferState.OK == offerState);
                 // Any state other than OK or Pending counts as no charge balance.
                 hasNoChargeBalance = (offerState != OfferState.OK && OfferState.Pending != offerState);
@@ -221,7 +221,7 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         private object GetSecondsUntilFinish(object offer)
         {
-            TimeSpan timeSpan = new TimeSpan((offer as ViewMarketPlaceOfferHolder).DestructTimeFinish - base.ViewProxy.Player.GetPromotedNow());
+            TimeSpan timeSpan = new TimeSpan((offer as ViewMarketPlaceOfferHolder).DestructTimeFinish - base.ViewProxy.ModelProxy.TimeStamp);
             return (int)timeSpan.TotalSeconds;
         }
     }

@@ -217,7 +217,7 @@ public partial class ApplicationViewMonoBehaviour
                 Dictionary<RootDefinition, long> accumulatedRewards = new Dictionary<RootDefinition, long>();
                 foreach (OfferItem offerItem in Enumerable.Where(this.marketOffer.OfferItems, (OfferItem x) => null != x))
                 {
-                    foreach (RewardDefinition rewardDefinition in offerItem.Definition.Rewards.GetRewardInBuiltType(base.ViewProxy.Player))
+                    foreach (RewardDefinition rewardDefinition in offerItem.Definition.Rewards.GetRewardInBuiltType(base.ViewProxy.ModelProxy))
                     {
                         if (!accumulatedRewards.ContainsKey(rewardDefinition.RewardRootDefinition))
                         {
@@ -322,7 +322,7 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         private object GetSecondsUntilFinish(object offer)
         {
-            TimeSpan timeSpan = new TimeSpan((offer as ViewMarketPlaceOfferHolder).DestructTimeFinish - base.ViewProxy.Player.GetPromotedNow());
+            TimeSpan timeSpan = new TimeSpan((offer as ViewMarketPlaceOfferHolder).DestructTimeFinish - base.ViewProxy.ModelProxy.TimeStamp);
             return (int)timeSpan.TotalSeconds;
         }
 

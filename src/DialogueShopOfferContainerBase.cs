@@ -54,7 +54,7 @@ public partial class ApplicationViewMonoBehaviour
       this.PaymentProduct = paymentProduct;
 
       //チケットitem名文字列
-      this.GetI18nPlaceholders().Set(Resource.I18N_BOARD_NEWS_MIX, UnityUIHelper.GetOfferLocalizationTag(offer.GetDefinition()).I18n());
+      this.GetI18nPlaceholders().Set(Resource.I18N_BOARD_NEWS_MIX, UnityUIHelper.GetOfferLocalizationTag(offer.GetDefinition()).ToI18nPlaceholder());
 
       //下限枚数
       this.GetI18nPlaceholders().Set(Resource.I18N_CONTACT_UNBAN_NAME, offer.GetDefinition().LotCountToBuy);
@@ -75,7 +75,7 @@ public partial class ApplicationViewMonoBehaviour
 
     internal void SetComponents(OfferItem offer)
     {
-      var itemName = UnityUIHelper.GetOfferLocalizationTag(offer.GetDefinition()).I18n();
+      var itemName = UnityUIHelper.GetOfferLocalizationTag(offer.GetDefinition()).ToI18nPlaceholder();
       // If no enabled invoice exists, the price stays 0 and the icon sprite keeps its previous
       // value.
       long price = 0;

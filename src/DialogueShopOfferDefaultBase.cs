@@ -13,7 +13,7 @@ public partial class ApplicationViewMonoBehaviour
       base.Load(proxy);
       if (null != this.Offer)
       {
-        this.GetI18nPlaceholders().Set(Resource.I18N_BOARD_NEWS_MIX, UnityUIHelper.GetOfferLocalizationTag(this.Offer.GetDefinition()).I18n());
+        this.GetI18nPlaceholders().Set(Resource.I18N_BOARD_NEWS_MIX, UnityUIHelper.GetOfferLocalizationTag(this.Offer.GetDefinition()).ToI18nPlaceholder());
         this.GetI18nPlaceholders().Set(Resource.I18N_CONTACT_UNBAN_NAME, this.Offer.GetDefinition().LotCountToBuy);
         this.GetI18nPlaceholders().Add(this.GetI18nPlaceholders(this.Offer.GetDefinition().GetRootDefinition()));
         this.GetI18nPlaceholders().Add(this.GetI18nPlaceholders(this.Offer.GetDefinition()));

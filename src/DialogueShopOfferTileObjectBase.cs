@@ -51,7 +51,7 @@ public partial class ApplicationViewMonoBehaviour
         }
 
         var placeholders = new I18nPlaceholders();
-        placeholders.Add(Resource.I18N_BOARD_NEWS_MIX, UnityUIHelper.GetOfferLocalizationTag(this.Offer.GetDefinition()).I18n());
+        placeholders.Add(Resource.I18N_BOARD_NEWS_MIX, UnityUIHelper.GetOfferLocalizationTag(this.Offer.GetDefinition()).ToI18nPlaceholder());
         placeholders.Add(Resource.I18N_PONY_NAME_3, tileObject.SizeX);
         placeholders.Add(Resource.I18N_PONYLAND_BUSINESS_HOUR_5, tileObject.SizeZ);
         placeholders.Add(Resource.I18N_MY_PONY_TERM, harvestReward);
@@ -103,7 +103,7 @@ public partial class ApplicationViewMonoBehaviour
             }
             else
             {
-              placeholders.Set(suffixString + Resource.I18N_BOARD_NEWS_MIX, this.ViewProxy.View.GetI18nMessage(harvestRewardPoint.GetDefinition().LocalizationTag, harvestRewardPoint.Quantity));
+              placeholders.Set(suffixString + Resource.I18N_BOARD_NEWS_MIX, this.ViewProxy.I18n.GetValue(harvestRewardPoint.GetDefinition().LocalizationTag, harvestRewardPoint.Quantity));
             }
           }
 

@@ -26,7 +26,7 @@ public partial class ApplicationViewMonoBehaviour
     public override void Load(Life.Unity.Model.UnityViewProxy proxy)
     {
       base.Load(proxy);
-      this.GetI18nPlaceholders().Set(Resource.I18N_BOARD_NEWS_MIX, this.shopDefinition.LocalizationTag.I18n());
+      this.GetI18nPlaceholders().Set(Resource.I18N_BOARD_NEWS_MIX, this.shopDefinition.LocalizationTag.ToI18nPlaceholder());
       // Single requires exactly one grid with the category-grid name under this dialogue, and
       // throws otherwise.
       this.categoryGrid = UnityGameObjectHelper.FindComponentsRecursively<UIRepositionGrid>(this.gameObject, true).Single((grid) => grid.name == Resource.UI_NAME_CATEGORY_GRID);

@@ -65,7 +65,7 @@ public partial class ApplicationViewMonoBehaviour
       float noiseZ = (Mathf.PerlinNoise(Time.time * positionNoiseSpeed + 128f, randomStart) * 2.15f - 1f) * positionNoiseSize;
       displayObject.A(new Vector3F(position.X + overallNoiseX + noiseX, position.Y, position.Z + overallNoiseZ + noiseZ));
       // The shadow follows the butterfly's horizontal position but stays pinned at height 0.
-      displayObjectShadow.A(new Vector3F(displayObject.A().A(), 0f, displayObject.A().B()));
+      displayObjectShadow.A(new Vector3F(displayObject.A().X, 0f, displayObject.A().Z));
 
       transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.PerlinNoise(Time.time * 0.5f, randomStart) * 2f - 1f);
     }

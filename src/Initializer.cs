@@ -896,7 +896,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 			return false;
 		}
 
-		if(!unityViewProxy.GetItemManager().GetDefinitionManager().Get(9273u).VerifyRequirements(unityViewProxy.GetTime()))
+		if(!unityViewProxy.Definitions.Roots.Get(9273u).VerifyRequirements(unityViewProxy.ModelProxy.TimeStamp))
 		{
 			return false;
 		}
@@ -911,7 +911,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 			return false;
 		}
 		
-		if(!unityViewProxy.GetItemManager().GetDefinitionManager().Get(9273u).VerifyRequirements(unityViewProxy.GetTime()))
+		if(!unityViewProxy.Definitions.Roots.Get(9273u).VerifyRequirements(unityViewProxy.ModelProxy.TimeStamp))
 		{
 			return false;
 		}

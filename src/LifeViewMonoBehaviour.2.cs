@@ -48,7 +48,7 @@ public partial class LifeViewMonoBehaviour
 			UnityComponentHelper.FindComponent<UIAdvancedTexture>(this, true).material = null;
 			// The loader receives a one-name array; the callback shows only the first result it
 			// returns.
-			resourceLoadJob = GetViewProxy().GetResourceLoader().Load<Texture2D>(new[] {Asset}, new LoadCallback<Texture2D>(OnAssetLoaded), null, true);
+			resourceLoadJob = GetViewProxy().ResourceManager.Unity3dAssetBundleFileLoad<Texture2D>(new[] {Asset}, new LoadCallback<Texture2D>(OnAssetLoaded), null, true);
 		}
 		#endregion
 		#region MonoBehaviour hooks
@@ -330,7 +330,7 @@ public partial class LifeViewMonoBehaviour
 		public override void Load(UnityViewProxy viewProxy)
 		{
 			base.Load(viewProxy);
-			loadJob = viewProxy.GetResourceLoader().Load<GameObject>(Asset, new LoadCallback<GameObject>(OnParticleLoaded), true);
+			loadJob = viewProxy.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(Asset, new LoadCallback<GameObject>(OnParticleLoaded), true);
 		}
 		
 		/**
@@ -713,7 +713,7 @@ public partial class LifeViewMonoBehaviour
 
 			// The asset name must be set through Init before Load; this loader takes a
 			// single name, not an array.
-			loadJob = viewProxy.GetResourceLoader().Load<Texture2D>(asset, new LoadCallback<Texture2D>(OnAssetLoaded), true);
+			loadJob = viewProxy.ResourceManager.Unity3dAssetBundleFileLoad<Texture2D>(asset, new LoadCallback<Texture2D>(OnAssetLoaded), true);
 		}
 		#endregion
 		#region MonoBehaviour hooks
@@ -956,7 +956,7 @@ public partial class LifeViewMonoBehaviour
 		private CategoryDefinition CategoryForChargeInvoice(ChargeDefinition.ChargeInvoice deficiency)
 		{
 			// Only the first category of the first matching "take me there" offer is used.
-			var matchingOffer = ((ViewProxy)GetViewProxy()).GetGameData().GetOfferDefinitionGroup().FindOffer(deficiency.GetResource(), IsTakeMeThereOffer);
+			var matchingOffer = ((ViewProxy)GetViewProxy()).Definitions.Offers.FindOffer(deficiency.GetResource(), IsTakeMeThereOffer);
 			
 			if (null != matchingOffer) {
 				var firstCategories = Enumerable.FirstOrDefault<CategoryDefinition>(matchingOffer.GetCategories());

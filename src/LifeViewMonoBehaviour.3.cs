@@ -50,7 +50,7 @@ public partial class LifeViewMonoBehaviour
 
             // This runs outside the null check above, so it needs an offer bound before Render or
             // it throws.
-            I18nPlaceholders.Set("PROMPT:UI_PROMPT_CITIZENTASK_BODY", string.Format(ViewProxy.I.GetText("UI_PROMPT_CITIZENTASK_BODYTEMPLATE"), offerItem.Definition.Name).ToI18nPlaceholders());
+            I18nPlaceholders.Set("PROMPT:UI_PROMPT_CITIZENTASK_BODY", string.Format(ViewProxy.I18n.GetValue("UI_PROMPT_CITIZENTASK_BODYTEMPLATE"), offerItem.Definition.Name).ToI18nPlaceholders());
             RefreshButtons();
             RefreshContent();
         }
@@ -157,7 +157,7 @@ public partial class LifeViewMonoBehaviour
                 rewardsGridComponent.DestroyChildren();
                 // Rewards are expanded first and entries without an item are skipped; the reward
                 // root is hidden when none remain.
-                using (IEnumerator<RewardDefinition> enumerator = offerItem.Definition.Rewards.Explode(this.ViewProxy.R).Where((RewardDefinition f) => null != f.GainDefinition).GetEnumerator())
+                using (IEnumerator<RewardDefinition> enumerator = offerItem.Definition.Rewards.Explode(this.ViewProxy.ModelProxy).Where((RewardDefinition f) => null != f.GainDefinition).GetEnumerator())
                 {
                     bool rewardItemsRootGridVisible = false;
                     int rewardIndex = 0;
@@ -413,8 +413,8 @@ public partial class LifeViewMonoBehaviour
 
         private void RefreshWidget()
         {
-            ItemManager item = ViewProxy.I.I;
-            I18nManager i18n = ViewProxy.I.I18n;
+            ItemManager item = ViewProxy.ModelProxy;
+            I18nManager i18n = ViewProxy.I18n;
             // The quest is looked up once and then kept for the life of the widget; it is not
             // looked up again if the matching quest turns up later.
             if (null == achievementItem)
@@ -813,7 +813,7 @@ public partial class LifeViewMonoBehaviour
 
         private void OnEnable()
         {
-            if (hasLabel && null != ViewProxy && null != ViewProxy.I)
+            if (hasLabel && null != ViewProxy && null != ViewProxy.I18n)
             {
                 RefreshWidget();
             }
@@ -849,11 +849,11 @@ public partial class LifeViewMonoBehaviour
 
         public void RefreshWidget()
         {
-            if (ViewProxy.I == null)
+            if (ViewProxy.I18n == null)
             {
                 return;
             }
-            I18nManager i18n = ViewProxy.I.I18n;
+            I18nManager i18n = ViewProxy.I18n;
             // The widget's own placeholders are listed ahead of the dialogue's.
             I18nPlaceholders r = new I18nPlaceholders(new I18nPlaceholders[]
             {

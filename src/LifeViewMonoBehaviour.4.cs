@@ -91,7 +91,7 @@ public partial class LifeViewMonoBehaviour
         /// </summary>
         protected void Update ()
         {
-            if (this.RecommendToRefresh () == true)
+            if (this.RefreshFlag == true)
             {
                 UpdateItemManager (this.currentItemManager);
             }
@@ -103,7 +103,7 @@ public partial class LifeViewMonoBehaviour
         /// </summary>
         protected void RefreshSprite ()
         {
-            var LifeI18NPlaceholderManager = ((Life.Model.ViewProxy) this.ViewProxy).Resolver ().Placeholder ();
+            var LifeI18NPlaceholderManager = ((Life.Model.ViewProxy) this.ViewProxy).I18n.Placeholders;
 
 
 
@@ -194,7 +194,7 @@ public partial class LifeViewMonoBehaviour
 				// trigger.
 				if (isOver == true && this.trigger == Trigger.OnMouseOver || isOver == false && this.trigger == Trigger.OnMouseOut) 
 				{
-					this.ViewProxy.Audio ().PlayAudioGroup (this.audioGroupID);
+					this.ViewProxy.AudioManager.PlaySound (this.audioGroupID);
 				}
 			}
 		}
@@ -206,7 +206,7 @@ public partial class LifeViewMonoBehaviour
 			{
 				if (isPressed == true && this.trigger == Trigger.OnPress || isPressed == false && this.trigger == Trigger.OnRelease) 
 				{
-					this.ViewProxy.Audio ().PlayAudioGroup (this.audioGroupID);
+					this.ViewProxy.AudioManager.PlaySound (this.audioGroupID);
 				}
 			}
 		}
@@ -216,7 +216,7 @@ public partial class LifeViewMonoBehaviour
 		{
 			if (this.enabled == true)
 			{
-				if (this.trigger == Trigger.OnClick) this.ViewProxy.Audio ().PlayAudioGroup (this.audioGroupID);
+				if (this.trigger == Trigger.OnClick) this.ViewProxy.AudioManager.PlaySound (this.audioGroupID);
 			}
 		}
 	}
@@ -502,12 +502,12 @@ public partial class LifeViewMonoBehaviour
 
 		public override void OnProxyActive (UnityViewProxy proxy, bool noTween)
 		{
-			proxy.Audio ().PlayAudioGroup (this.ActivateAudioGroupID);
+			proxy.AudioManager.PlaySound (this.ActivateAudioGroupID);
 		}
 
 		public override void OnProxyDeactive (UnityViewProxy proxy, bool noTween)
 		{
-			proxy.Audio ().PlayAudioGroup (this.DeactivateAudioGroupID);
+			proxy.AudioManager.PlaySound (this.DeactivateAudioGroupID);
 		}
 	}
 

@@ -450,28 +450,28 @@ public partial class LifeViewMonoBehaviour
                 OfferDefinition offerDefinition = rootDefinition as OfferDefinition;
                 if (null != offerDefinition && !string.IsNullOrEmpty(offerDefinition.IconAsset) && offerDefinition.IconAsset.Contains('/'))
                 {
-                    resourceLoadJob = ViewProxy.ResourceLoader.LoadObjectsAsync<Texture2D>(new[] { rootDefinition.IconAsset }, OnLoadIcon);
+                    resourceLoadJob = ViewProxy.ResourceManager.Unity3dAssetBundleFileLoad<Texture2D>(new[] { rootDefinition.IconAsset }, OnLoadIcon, null);
                 }
                 else if (null != offerDefinition && null != offerDefinition.RootDefinition && offerDefinition.RootDefinition is TileObjectDefinition)
                 {
                     if (!string.IsNullOrEmpty(rootDefinition.IconAsset))
                     {
-                        resourceLoadJob = ViewProxy.ResourceLoader.LoadObjectsAsync<Texture2D>(new[] { string.Format(assetPatterns.ICON_TILE_OBJECT_MOCKUP_RELATIVE, rootDefinition.IconAsset) }, OnLoadIcon);
+                        resourceLoadJob = ViewProxy.ResourceManager.Unity3dAssetBundleFileLoad<Texture2D>(new[] { string.Format(assetPatterns.ICON_TILE_OBJECT_MOCKUP_RELATIVE, rootDefinition.IconAsset) }, OnLoadIcon, null);
                     }
                     else
                     {
                         // These mockup paths do not set resourceLoadJob, so Dispose does not
                         // cancel them.
-                        LoadJobs.Add(UnityTileObjectRepresentationFactory.CreateThumbnails(new[] { offerDefinition.RootDefinition as TileObjectDefinition }, OnLoadIcon, null, ViewProxy.ResourceLoader));
+                        LoadJobs.Add(UnityTileObjectRepresentationFactory.CreateThumbnails(new[] { offerDefinition.RootDefinition as TileObjectDefinition }, OnLoadIcon, null, ViewProxy.ResourceManager));
                     }
                 }
                 else if (typeof(TileObjectDefinition).IsInstanceOfType(rootDefinition))
                 {
-                    LoadJobs.Add(UnityTileObjectRepresentationFactory.CreateThumbnails(new[] { rootDefinition as TileObjectDefinition }, OnLoadIcon, null, ViewProxy.ResourceLoader));
+                    LoadJobs.Add(UnityTileObjectRepresentationFactory.CreateThumbnails(new[] { rootDefinition as TileObjectDefinition }, OnLoadIcon, null, ViewProxy.ResourceManager));
                 }
                 else if (!string.IsNullOrEmpty(rootDefinition.IconAsset))
                 {
-                    resourceLoadJob = ViewProxy.ResourceLoader.LoadObjectsAsync<Texture2D>(new[] { string.Format(assetPatterns.ICON_MOCKUP_RELATIVE, rootDefinition.IconAsset) }, OnLoadIcon);
+                    resourceLoadJob = ViewProxy.ResourceManager.Unity3dAssetBundleFileLoad<Texture2D>(new[] { string.Format(assetPatterns.ICON_MOCKUP_RELATIVE, rootDefinition.IconAsset) }, OnLoadIcon, null);
                 }
                 else
                 {

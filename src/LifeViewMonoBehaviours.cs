@@ -692,20 +692,20 @@ public partial class LifeViewMonoBehaviour {
     public void OnAdded() {
       // Requires Setup(ViewCustomDataSet) to have run first, since facade and parent are only
       // assigned there.
-      if ( !facade.DisplayObjectProvider.HasDisplayObject( parent ) ) {
+      if ( !facade.RepresentationManager.HasDisplayObject( parent ) ) {
         return;
       }
       // The animation is populated now and again when the provider invokes the callback.
-      facade.DisplayObjectProvider.PeekDisplayObject( parent, HandleFeedAnimationCallback );
+      facade.RepresentationManager.AddCallbackToRepresentationAdd( parent, HandleFeedAnimationCallback );
       PopulateFeedAnimation();
     }
 
     public void OnRemoved() {
-      if ( !facade.DisplayObjectProvider.HasDisplayObject( parent ) ) {
+      if ( !facade.RepresentationManager.HasDisplayObject( parent ) ) {
         return;
       }
-      facade.DisplayObjectProvider.PullDisplayObject( parent, HandleFeedAnimationCallback );
-      IDisplayObject displayObject = facade.DisplayObjectProvider.GetDisplayObject( parent );
+      facade.RepresentationManager.RemoveCallbackOnRepresentationAdd( parent, HandleFeedAnimationCallback );
+      IDisplayObject displayObject = facade.RepresentationManager.GetDisplayObject( parent );
       TileObjectMonsterDisplayObjectBase spriteBehaviour = displayObject.GameObject.FindComponentRecursively<TileObjectMonsterDisplayObjectBase>( true );
     }
 
@@ -731,7 +731,7 @@ public partial class LifeViewMonoBehaviour {
     }
 
     private void PopulateFeedAnimation() {
-      IDisplayObject displayObject = facade.DisplayObjectProvider.GetDisplayObject( parent );
+      IDisplayObject displayObject = facade.RepresentationManager.GetDisplayObject( parent );
       TileObjectMonsterDisplayObjectBase spriteBehaviour = displayObject.GameObject.FindComponentRecursively<TileObjectMonsterDisplayObjectBase>( true );
 
       spriteBehaviour.SetState( TileObjectMonsterDisplayObjectBase.State.FEED );
@@ -787,17 +787,17 @@ public partial class LifeViewMonoBehaviour {
         if ( objectState == TileObjectViewState.Constructing ) {
           // Each state reads its progress from the current UTC time of the facade's time provider.
           // States not listed leave the fill unchanged.
-          float normalizedProgressData = item.a( facade.getTimeProvider().getCurrentUtcTime() );
+          float normalizedProgressData = item.a( facade.ModelProxy.TimeStamp );
           ProgressIndicator.fillAmount = normalizedProgressData;
         }
         else if ( objectState == TileObjectViewState.Destructing ) {
-          float normalizedProgressData = item.A( facade.getTimeProvider().getCurrentUtcTime() );
+          float normalizedProgressData = item.A( facade.ModelProxy.TimeStamp );
           ProgressIndicator.fillAmount = normalizedProgressData;
         }
         else if ( objectState == TileObjectViewState.Repairing ) {
           // Repairing reads harvestBuildingItem, which is set only when the parent is a
           // HarvestBuildingItem.
-          float normalizedProgressData = harvestBuildingItem.UpdateStocks( facade.getTimeProvider().getCurrentUtcTime() );
+          float normalizedProgressData = harvestBuildingItem.UpdateStocks( facade.ModelProxy.TimeStamp );
           ProgressIndicator.fillAmount = normalizedProgressData;
         }
       }

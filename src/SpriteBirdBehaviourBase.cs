@@ -157,7 +157,7 @@ public partial class ApplicationViewMonoBehaviour
           DisplayObject.A(position);
           // The sprite is flipped horizontally based on the X + Z sign of the travel direction, so
           // it faces the way it moves.
-          if (direction.A() + direction.Z < 0f)
+          if (direction.X + direction.Z < 0f)
           {
             transform.localScale = new Vector3(1f, 1f, 1f);
           }
@@ -211,7 +211,7 @@ public partial class ApplicationViewMonoBehaviour
       // y is added to the height. The spot's parent must carry an IDisplayObject.
       if (localPosition.x < 0f)
       {
-        position.A(position.A() + spot.localPosition.x * 0.5f);
+        position.X = position.X + spot.localPosition.x * 0.5f;
       }
       else
       {

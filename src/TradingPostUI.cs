@@ -72,9 +72,9 @@ public class TradingPostUI : MonoBehaviour
                                               consumable.GetAmountInStock(), 
                                               consumable.GetDecayCursor());
 
-                available = (this.Facade.GetContext()
-                                        .GetResourcesData()
-                                        .GetAmount(resourceDefinition as ResourceDefinition));
+                available = (this.Facade.ModelProxy
+                                        .C()
+                                        .GetItemAmount(resourceDefinition as ResourceDefinition));
 
                 text = resourceDefinition.TemplateName + " - "
                                                        + yieldPerHour

@@ -13,8 +13,8 @@ public partial class ApplicationViewMonoBehaviour {
 		/// </summary>
 		void UpdateChargeInvoiceContainer() {
 			if( null != demandOfferItem ) {
-				ChargeInvoiceContainer.SetChargeInvoice( demandOfferItem.Parent.Invoices.FirstOrDefault( f => f.IsVisibleInRecipe ) );
-				ChargeInvoiceContainer.SetCustomOfferItemModels( new OfferItem[] { demandOfferItem.Parent } );
+				ChargeInvoiceContainer.SetChargeInvoice( demandOfferItem.ScenarioOffer.Invoices.FirstOrDefault( f => f.IsVisibleInRecipe ) );
+				ChargeInvoiceContainer.SetCustomOfferItemModels( new OfferItem[] { demandOfferItem.ScenarioOffer } );
 			} else {
 				ChargeInvoiceContainer.SetChargeInvoice( ( ChargeDefinition.ChargeInvoice )null );
 				ChargeInvoiceContainer.SetCustomOfferItemModels( ( IEnumerable<OfferItem> )null );

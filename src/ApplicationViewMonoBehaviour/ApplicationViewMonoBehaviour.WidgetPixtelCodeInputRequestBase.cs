@@ -11,7 +11,7 @@ public partial class ApplicationViewMonoBehaviour {
 		/// Delegates entirely to the SMS payment mediator; the button carries no state.
 		/// </summary>
 		public override void Trigger() {
-			CastleLife.View.PixtelSmsPaymentMediator.GetController();
+			CastleLife.View.PixtelSmsPaymentMediator.StartSms();
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using Life.Model;
 using Life.Model.Data;
+using Life.Unity.Utility;
 using static LifeViewMonoBehaviour;
 
 public partial class ApplicationViewMonoBehaviour {
@@ -11,7 +12,7 @@ public partial class ApplicationViewMonoBehaviour {
 			// The offer container is looked up from the parent; without one the tap does nothing.
 			var dialogue = transform.parent.gameObject.FindComponent<DialogueShopOfferContainerBase>( true );
 			if( null != dialogue ) {
-				CastleLife.View.PixtelSmsPaymentMediator.A( dialogue.D() );
+				CastleLife.View.PixtelSmsPaymentMediator.OpenPendingServerDialogue( dialogue.PaymentProduct );
 			}
 		}
 	}

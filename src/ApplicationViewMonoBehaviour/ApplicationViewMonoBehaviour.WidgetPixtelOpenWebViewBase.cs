@@ -14,7 +14,7 @@ public partial class ApplicationViewMonoBehaviour {
 		/// Opens the web view of the type configured on this button.
 		/// </summary>
 		public override void Trigger() {
-			CastleLife.View.PixtelSmsPaymentMediator.A( WebViewType );
+			CastleLife.View.PixtelSmsPaymentMediator.SetPixtelWebViewType( WebViewType );
 		}
 	}
 }

@@ -236,7 +236,7 @@ namespace CastleLife.View
 
             // Takes a snapshot of the widgets present at registration. Only later differences are
             // reported, so existing widgets are never counted as added.
-            foreach (var widget in ViewProxy.GetWidgetManager().Entries) {
+            foreach (var widget in Facade.ModelProxy.n()) {
                 listWidgets.Add(widget);
             }
 
@@ -406,7 +406,7 @@ namespace CastleLife.View
 
             // Also materialised first, because listWidgets changes inside the loop while
             // WidgetAddedPredicate reads it.
-            var addedWidgets = ViewProxy.GetWidgetManager().Entries.Where(WidgetAddedPredicate).ToList();
+            var addedWidgets = Facade.ModelProxy.n().Where(WidgetAddedPredicate).ToList();
             foreach (var widget in addedWidgets) {
                 Track(widget, SubCategoryWidgetAdded);
                 listWidgets.Add(widget);
@@ -525,10 +525,10 @@ namespace CastleLife.View
             var sessionRequest = new RemoteSessionRequestNotification {
                 SessionData = new SessionData {
                     Level = GetLevel(),
-                    SoftCurrencyAmount = ViewProxy.GetResourceManager().Entries.Get(SoftCurrencyResourceId),
-                    HardCurrencyAmount = ViewProxy.GetResourceManager().Entries.Get(HardCurrencyResourceId),
-                    MaterialResourceAmount = ViewProxy.GetResourceManager().Entries.Get(MaterialResourceId),
-                    AdvertiserId = ViewProxy.GetPlatform().GetAdvertiserId(),
+                    SoftCurrencyAmount = Facade.ModelProxy.C().GetItemAmount(SoftCurrencyResourceId),
+                    HardCurrencyAmount = Facade.ModelProxy.C().GetItemAmount(HardCurrencyResourceId),
+                    MaterialResourceAmount = Facade.ModelProxy.C().GetItemAmount(MaterialResourceId),
+                    AdvertiserId = Facade.E().GetAdvertiserId(),
                     ClientLocalTicks = DateTime.UtcNow.Ticks
                 }
             };
@@ -556,7 +556,7 @@ namespace CastleLife.View
                     OperatingSystem = SystemInfo.operatingSystem,
                     Memory = SystemInfo.systemMemorySize,
                     Extras = new Dictionary<string, string>(2) {
-                        { "dataPath", ViewProxy.GetPlatform().GetPersistentDataPath() }
+                        { "dataPath", Facade.E().GetPersistentDataPath() }
                     }
                 };
 
@@ -641,9 +641,9 @@ namespace CastleLife.View
                     var metricsData = new AnalyticsEventData {
                         Event = CreateCategory(customData, categories),
                         Level = userLevel,
-                        SoftCurrencyAmount = ViewProxy.GetResourceManager().Entries.Get(SoftCurrencyResourceId),
-                        HardCurrencyAmount = ViewProxy.GetResourceManager().Entries.Get(HardCurrencyResourceId),
-                        MaterialResourceAmount = ViewProxy.GetResourceManager().Entries.Get(MaterialResourceId)
+                        SoftCurrencyAmount = Facade.ModelProxy.C().GetItemAmount(SoftCurrencyResourceId),
+                        HardCurrencyAmount = Facade.ModelProxy.C().GetItemAmount(HardCurrencyResourceId),
+                        MaterialResourceAmount = Facade.ModelProxy.C().GetItemAmount(MaterialResourceId)
                     };
 
                     GetController().SendNotification(new RemoteEnqueueRequestNotification {
@@ -716,7 +716,7 @@ namespace CastleLife.View
         private bool WidgetRemovedPredicate(WidgetItem item)
         {
             // A snapshot entry counts as removed when the widget manager no longer holds it.
-            return !ViewProxy.GetWidgetManager().Entries.Contains(item);
+            return !Facade.ModelProxy.n().Contains(item);
         }
 
         #endregion

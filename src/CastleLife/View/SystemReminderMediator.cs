@@ -72,7 +72,7 @@ namespace CastleLife.View
 
 				// Only buildings whose production time is over 14 minutes are counted, so short
 				// cycles do not schedule reminders.
-				var harvestBuildingItems = this.Facade.D().k().Where(h => (h.C() == TileObjectViewState.Producing || h.C() == TileObjectViewState.WaitForHarvestHalf) && h.B().CN > 14 * 60f);
+				var harvestBuildingItems = this.Facade.D().k().Where(h => (h.State == TileObjectViewState.Producing || h.State == TileObjectViewState.WaitForHarvestHalf) && h.B().CN > 14 * 60f);
 				long bestHarvestTime = 0;
 
 				var currentTime = DateTime.UtcNow.Ticks;

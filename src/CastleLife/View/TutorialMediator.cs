@@ -100,7 +100,7 @@ namespace CastleLife.View
 					// still runs for them.
 					if (this.configuration.ContainsKey(questViewStateChangedNotification.QuestItem.c().X))
 					{
-						if (questViewStateChangedNotification.QuestItem.b() == QuestViewState.Running)
+						if (questViewStateChangedNotification.QuestItem.State == QuestViewState.Running)
 						{
 							// A newly running quest replaces the current observer without
 							// disabling the previous one; the previous step stays enabled until
@@ -116,7 +116,7 @@ namespace CastleLife.View
 							// Yield and Completed are handled alike: disable, drop as current if
 							// it is current, then forget the entry. Remove must come last because
 							// the earlier lines look the entry up by the same key.
-							if (questViewStateChangedNotification.QuestItem.b() == QuestViewState.Yield || questViewStateChangedNotification.QuestItem.b() == QuestViewState.Completed)
+							if (questViewStateChangedNotification.QuestItem.State == QuestViewState.Yield || questViewStateChangedNotification.QuestItem.State == QuestViewState.Completed)
 							{
 								if (this.configuration[questViewStateChangedNotification.QuestItem.c().X].Disable != null)
 								{

@@ -137,9 +137,9 @@ namespace CastleLife.View
 
         public override void OnRegister()
         {
-            marketPlaceDefinition = ViewProxy.DefinitionProxy.InherenceDefinitions[7677];
+            marketPlaceDefinition = Facade.c().Inherences.Get(7677);
             marketPlaceTileObjectItem = ViewProxy.ModelProxy.Inherence.GetFirstCivicBuilding(MarketPlaceTileObjectDefinitionId);
-            pearlsDefinition = ViewProxy.DefinitionProxy.ResourceDefinitions[PearlsDefinitionId];
+            pearlsDefinition = Facade.c().Resources.Get(PearlsDefinitionId);
 
             base.OnRegister();
         }
@@ -194,7 +194,7 @@ namespace CastleLife.View
         private void CreateMarketPlaceOffers()
         {
             var levelLength = ViewProxy.ModelProxy.CurrentGroup.GetPrize(LevelDefinitionId);
-            var definitions = ViewProxy.DefinitionProxy.OfferDefinitions.Values.Where(IsMarketPlaceOffer);
+            var definitions = Facade.c().Offers.Entries.Where(IsMarketPlaceOffer);
 
             totalAvailableOfferCount = 0;
             availableOfferScoresByOffered.Clear();            
@@ -250,14 +250,14 @@ namespace CastleLife.View
         private void UpdateMarketPlaceOffer(ViewMarketPlaceOfferHolder marketOfferHolder)
         {
             this.GetController().SendNotification(new OfferCreateSingleNotification {
-                Definition = ViewProxy.DefinitionProxy.OfferDefinitions[BoostDefinitionId],
+                Definition = Facade.c().Offers.Get(BoostDefinitionId),
                 Callback = offerItem => marketOfferHolder.Offer = offerItem
             });
             foreach(var offerEntity in marketOfferHolder.OfferEntities) {
                 var entity = offerEntity;
                 if(entity.OfferItem == null) {
                     this.GetController().SendNotification(new OfferCreateSingleNotification {
-                        Definition = ViewProxy.DefinitionProxy.OfferDefinitions[entity.DefinitionId],
+                        Definition = Facade.c().Offers.Get(entity.DefinitionId),
                         Callback = offerItem => entity.OfferItem = offerItem,
                         Count = entity.Count,
                         Share = entity.Share
@@ -393,7 +393,7 @@ namespace CastleLife.View
             SendUpdateMarketPlaceNotificationAfterThisDelay();
 
             if(viewComponent != null) {
-                viewComponent.Update(offerHolders, true);
+                viewComponent.Data(offerHolders, true);
             }
             foreach(var offerHolder in offerHolders) {
                 offerHolder.IsDirty = false;
@@ -482,21 +482,21 @@ namespace CastleLife.View
             foreach(var offerHolder in offerHolders) {
                 offerHolder.IsDirty = true;
             }
-            viewComponent.OpenView();
+            viewComponent.Open();
         }
 
         private void CloseMarketPlaceView()
         {
             if(viewComponent != null) {
-                viewComponent.CloseView();
+                viewComponent.Close();
             }
         }
 
         private void SendUpdateMarketPlaceNotification()
         {
             var behaviour = new UnityMarketPlaceOfferChangeBehaviour();
-            behaviour.SetOfferHolders(offerHolders);
-            ViewProxy.View.Notify(new UnityTileObjectFireEventNotification {
+            behaviour.Data = offerHolders;
+            GetView().NotifyObservers(new UnityTileObjectFireEventNotification {
                 BehaviourTreeEvent = behaviour,
                 Item = marketPlaceTileObjectItem
             });
@@ -518,7 +518,7 @@ namespace CastleLife.View
             }
             switch(e.Action) {
                 case ViewEventAction.SelectItem:
-                    viewComponent.Update(offerHolder, true);
+                    viewComponent.Data(offerHolder, true);
                     break;
                 case ViewEventAction.Buy:
                     // The items are copied first so the reward message still sees them after the
@@ -545,7 +545,7 @@ namespace CastleLife.View
                     CreateMarketPlaceOffers();
                     CreateRandomMarketPlaceOffers(offerHolder, GetRandomOfferReplacementTimeInSeconds());
                     UpdateOfferHolders();
-                    viewComponent.CloseView();
+                    viewComponent.Close();
                     break;
                 case ViewEventAction.Cancel:
                     CreateRandomMarketPlaceOffers(offerHolder, GetRandomOfferReplacementTimeInSeconds());
@@ -553,7 +553,7 @@ namespace CastleLife.View
                     // by its destruct time.
                     offerHolder.DestructTimeFinish = new DateTime(ViewProxy.ModelProxy.TimeStamp).AddSeconds(DefaultDestructDurationInSeconds).Ticks;
                     UpdateOfferHolders();
-                    viewComponent.CancelOffer(offerHolder);
+                    viewComponent.Data(offerHolder);
                     break;
                 case ViewEventAction.Boost:
                     BoostMarketPlaceOffer(offerHolder);
@@ -602,7 +602,7 @@ namespace CastleLife.View
                 // The view is refreshed only in the frame where a destruct time has just passed,
                 // not in every later frame.
                 if(holder.DestructTimeFinish <= ViewProxy.ModelProxy.TimeStamp && holder.DestructTimeFinish > ViewProxy.ModelProxy.TimeStamp - deltaTick) {
-                    viewComponent.Update(offerHolders, true);
+                    viewComponent.Data(offerHolders, true);
                     break;
                 }
             }
@@ -610,7 +610,7 @@ namespace CastleLife.View
 
         private string GetRandomMarketPlaceRefreshTextId()
         {
-            var availableTradeboostOffers = ViewProxy.DefinitionProxy.OfferDefinitions.Values.Where(IsMarketPlaceRefreshOffer);
+            var availableTradeboostOffers = Facade.c().Offers.Entries.Where(IsMarketPlaceRefreshOffer);
             // A text that no holder uses yet is preferred, so two holders do not show the same
             // refresh text.
             return RandomHelper.Between(availableTradeboostOffers.Where(definition => !offerHolders.Any(offerHolderDefinition => offerHolderDefinition.LocalizationTag == definition.LocalizationTag))).LocalizationTag;

@@ -256,7 +256,7 @@ namespace CastleLife.View
 				case ViewEventAction.Apply:
 					{
 						// only finish operation if definition reports success
-						bool isSuccess = tileObjectItem.b(parentMediator.Proxies.GetProxy<PlayfieldProxy>().Item, dragData.CurrentTile.X, dragData.CurrentTile.Z);
+						bool isSuccess = tileObjectItem.b(parentMediator.GetProxy<PlayfieldProxy>().c(), dragData.CurrentTile.X, dragData.CurrentTile.Z);
 						
 						// IsUsed is cleared on every Configure. Apply takes effect only while it
 						// is false and the check succeeded; otherwise the click does nothing.
@@ -388,7 +388,7 @@ namespace CastleLife.View
 		private void SetOperationStatus(TileObjectItem itemToManipulate, DragData status)
 		{
 			// get thee playfield definition
-			PlayfieldItem playfield = parentMediator.Proxies.GetProxy<PlayfieldProxy>().Item;
+			PlayfieldItem playfield = parentMediator.GetProxy<PlayfieldProxy>().c();
 
 			// find the items on the playfield which footprints are overlayed and any validation related
 			IEnumerable<TileObjectItem> toBeOverlayedItems = tileObjectItem.a(playfield.CollectionEntities.OfType<TileObjectItem>(), status.CurrentTile.X, status.CurrentTile.Z);
@@ -649,7 +649,7 @@ namespace CastleLife.View
 
 		private ViewPlayfieldTile AnalyzeExtendedPosition()
 		{
-			var playfield = parentMediator.Proxies.GetProxy<PlayfieldProxy>().Item;
+			var playfield = parentMediator.GetProxy<PlayfieldProxy>().c();
 			var playfieldTransform = UnityConfig.IsometricTransform;
 			var tilePosition = UnityConversionHelper.CommonToTile(dragData.Representation.Position);
 			var tilePositionInFloat = playfieldTransform.BackwardTransform(UnityConversionHelper.UnityToCommon(dragData.CurrentPosition));
@@ -670,7 +670,7 @@ namespace CastleLife.View
 
 		private bool IsOperationValid(int tileX, int tileZ)
 		{
-			var playfield = parentMediator.Proxies.GetProxy<PlayfieldProxy>().Item;
+			var playfield = parentMediator.GetProxy<PlayfieldProxy>().c();
 			return this.TileObjectItem.IsFootprintWithCollisionDetectionValid(playfield, tileX, tileZ);
 		}
 

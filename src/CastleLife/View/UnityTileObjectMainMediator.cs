@@ -151,7 +151,7 @@ namespace CastleLife.View
           if (!string.IsNullOrEmpty(castedNotif.Asset) &&
               HasTileObjectBehaviourTree(castedNotif.TileObjectItem))
           {
-            tileObjectsViewComponent.LoadItem(castedNotif.TileObjectItem, castedNotif.Asset, castedNotif.Level);
+            tileObjectsViewComponent.ItemChangeRepresentation(castedNotif.TileObjectItem, castedNotif.Asset, castedNotif.Level);
           }
         }
         else if (notification.GetID() == UnityTileObjectRegisterBehaviourNotification.ID)
@@ -218,7 +218,7 @@ namespace CastleLife.View
       {
         foreach (TileObjectItem item in addItems)
         {
-          tileObjectsViewComponent.AddTileObjectItem(item);
+          tileObjectsViewComponent.ItemAdd(item);
           AddTileObjectBehaviourTree(item);
         }
 
@@ -246,7 +246,7 @@ namespace CastleLife.View
           // The remove event is fired before the composite is taken away, so the item's tree still
           // has the chance to react to its own removal.
           behaviourTreesViewComponent.FireEvent(item, new TileObjectRemoveEvent());
-          tileObjectsViewComponent.RemoveTileObjectItem(item);
+          tileObjectsViewComponent.ItemRemove(item);
           RemoveTileObjectBehaviourTree(item);
         }
 
@@ -260,7 +260,7 @@ namespace CastleLife.View
       tileObjectsViewComponent = this.tileObjectsComponentDelegate(this);
       // Loaded is unsubscribed in OnRemove. Registering twice without unregistering in
       // between would deliver every load twice.
-      tileObjectsViewComponent.Loaded += OnRepresentationLoaded;
+      tileObjectsViewComponent.RepresentationLoaded += OnRepresentationLoaded;
 
       // get the current playfield
       activePlayfieldItem = GetProxy<PlayfieldProxy>().Playfield;
@@ -274,7 +274,7 @@ namespace CastleLife.View
       {
         foreach (TileObjectItem item in activePlayfieldItem.TileObjects.OfType<TileObjectItem>())
         {
-          tileObjectsViewComponent.AddTileObjectItem(item);
+          tileObjectsViewComponent.ItemAdd(item);
           AddTileObjectBehaviourTree(item);
         }
       }
@@ -287,7 +287,7 @@ namespace CastleLife.View
     public override void OnRemove()
     {
       // unbind event
-      tileObjectsViewComponent.Loaded -= OnRepresentationLoaded;
+      tileObjectsViewComponent.RepresentationLoaded -= OnRepresentationLoaded;
     }
 
     /// <summary>
@@ -464,11 +464,11 @@ namespace CastleLife.View
     {
       // The display-object change is sent before the RepresentationLoaded event, so listeners
       // already know the new display object when the tree reacts.
-      this.GetView().NotifyObservers(new UnityDisplayObjectChangedNotification() { Item = e.TileObjectItem, DisplayObject = e.DisplayObject });
+      this.GetView().NotifyObservers(new UnityDisplayObjectChangedNotification() { Item = e.Item, DisplayObject = e.Display });
       this.GetView().NotifyObservers(new UnityTileObjectFireEventNotification()
       {
-        BehaviourTreeEvent = new RepresentationLoadedEvent() { Item = e.TileObjectItem },
-        Item = e.TileObjectItem
+        BehaviourTreeEvent = new RepresentationLoadedEvent() { Item = e.Item },
+        Item = e.Item
       });
     }
   }

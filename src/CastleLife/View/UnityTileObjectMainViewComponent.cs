@@ -93,9 +93,9 @@ namespace CastleLife.View
 		{
 			// Snaps an owned display back to the item's model position, with Y fixed at 0, and to
 			// its rotation. Items without a display are ignored.
-			if (this.facade.WorldFacade().OwnsDisplay(item))
+			if (this.facade.RepresentationManager.HasDisplayObject(item))
 			{
-				Life.Unity.Model.IDisplayObject display = this.facade.WorldFacade().GetDisplay(item);
+				Life.Unity.Model.IDisplayObject display = this.facade.RepresentationManager.GetDisplayObject(item);
 				display.Position = new Common.Math.Vector3F(item.PositionTileX, 0.0f, item.PositionTileZ);
 				display.Rotation = LifeViewMonoBehaviour.TileObjectDisplayObjectBase.DegreeToDirection(item.Rotation);
 			}
@@ -108,7 +108,7 @@ namespace CastleLife.View
 		
 		internal Life.Unity.Model.IDisplayObject ItemGetDisplay(Life.Model.TileObjectItem item)
 		{
-			return this.facade.WorldFacade().GetDisplay(item);
+			return this.facade.RepresentationManager.GetDisplayObject(item);
 		}
 		
 		internal void ItemChangeRepresentation(Life.Model.TileObjectItem item, string bundle, ushort stage)
@@ -124,13 +124,13 @@ namespace CastleLife.View
         stage
       }, this.RepresentationLoadedCallback, new object[] {
         job
-      }, this.facade.AssetsFacade());
+      }, this.facade.ResourceManager);
 		}
 		
 		void ItemChangeRepresentation(Life.Model.TileObjectItem item, Life.Unity.Model.IDisplayObject display)
 		{
 			display.SetScene(this.scene);
-			this.facade.WorldFacade().AddDisplay(item, display);
+			this.facade.RepresentationManager.AddRepresentation(item, display);
 		}
 		
 		/// <summary>
@@ -140,9 +140,9 @@ namespace CastleLife.View
 		void ItemRemove(Life.Model.TileObjectItem item, bool remove)
 		{
 			this.invalidateLoadJob(item);
-			if (this.facade.WorldFacade().OwnsDisplay(item))
+			if (this.facade.RepresentationManager.HasDisplayObject(item))
 			{
-				Life.Unity.Model.IDisplayObject display = this.facade.WorldFacade().RemoveDisplay(item);
+				Life.Unity.Model.IDisplayObject display = this.facade.RepresentationManager.RemoveRepresentation(item);
 				if (remove)
 				{
 					display.Destroy();
@@ -152,9 +152,9 @@ namespace CastleLife.View
 		
 		void ItemChildAdd(Life.Model.TileObjectItem item, Life.Model.TileObjectItem itemNew)
 		{
-			if (this.facade.WorldFacade().OwnsDisplay(item))
+			if (this.facade.RepresentationManager.HasDisplayObject(item))
 			{
-				Life.Unity.Model.IDisplayObject display = this.facade.WorldFacade().GetDisplay(item);
+				Life.Unity.Model.IDisplayObject display = this.facade.RepresentationManager.GetDisplayObject(item);
 				// Detach without release, because the same display object is re-registered under
 				// the new item next.
 				this.ItemRemove(item, false);
@@ -176,7 +176,7 @@ namespace CastleLife.View
 					Life.Model.TileObjectItem item = display.Item;
 					// Clears any display already registered for the item before adding the new
 					// one. This call also drops the item from the list, so it is re-added below.
-					if (this.facade.WorldFacade().OwnsDisplay(item))
+					if (this.facade.RepresentationManager.HasDisplayObject(item))
 					{
 						this.ItemRemove(item);
 					}
@@ -205,8 +205,8 @@ namespace CastleLife.View
 		{
 			if ((eventArgs.Input.ClickTarget == Life.Unity.Controller.UnityInputHandler.EventTarget.World))
 			{
-				UnityEngine.Ray ray = this.facade.UnityView().UnityScene().ScreenPointToRay(eventArgs.Input.ClickPosition);
-				System.Collections.Generic.IEnumerable<Life.Unity.Common.Collision.UnityRaycastHit> result = Life.Unity.Common.Collision.UnityCollision.Raycast(ray, this.facade.UnityView().UnityScene().Collider());
+				UnityEngine.Ray ray = this.facade.GetCamera().ScreenPointToRay(eventArgs.Input.ClickPosition);
+				System.Collections.Generic.IEnumerable<Life.Unity.Common.Collision.UnityRaycastHit> result = Life.Unity.Common.Collision.UnityCollision.Raycast(ray, this.facade.GetCamera().CullingMask);
 				Life.Model.PlayfieldItem playfield = this.mediator.GetProxy<Life.Model.PlayfieldProxy>().Playfield;
 				foreach (Life.Unity.Common.Collision.UnityRaycastHit hit in result)
 				{

@@ -158,7 +158,7 @@ namespace CastleLife.View
                         job.ClosedEvent();
 
                     // die dialog war test stage bsw scoreboard konnten erst weitermachen wan das WebVIew geschossen wurde
-                    this.Facade.View.NotifyObservers(new UnityWebViewClosedNotification() { Sender = job.Sender });
+                    this.GetView().NotifyObservers(new UnityWebViewClosedNotification() { Sender = job.Sender });
 
                     if (0 < this.pendingWebViewJobs.Count)
                     {

@@ -152,6 +152,12 @@ namespace Life.Model
       }
     }
 
+    public RootDefinition Definition { get { return FeeDefinition; } }
+
+    public long Amount { get { return feeAmount; } }
+
+    internal RewardDefinition ToReward(DefinitionManager manager) { var reward = new RewardDefinition { GainAmount = feeAmount, GainDefinitionId = FeeDefinitionReference, IsInternal = isInternal }; reward.a(manager); return reward; }
+
     [DefaultValue(0)]
     [ProtoMember(30)]
     [Common.Serialization.Property(PropertyName = "P30")]
@@ -194,13 +200,32 @@ namespace Life.Model
       public long TotalFeeAmount;
       public ChargeDefinition ChargeDefinition;
 
-      /// <summary>
-      /// A null isInternal counts as true here, as does false; only an explicit true gives false.
-      /// </summary>
       public bool IsInternal
       {
-        get { return true != ChargeDefinition.isInternal; }
+        get { return true == ChargeDefinition.isInternal; }
       }
+
+      public bool IsVisible() { return !IsInternal; }
+
+      public bool IsPrimary() { return IsVisible(); }
+
+      public bool IsEnabled() { return IsVisible(); }
+
+      public bool IsDebitEvent() { return IsVisible(); }
+
+      public bool IsPurchase { get { return IsVisible(); } }
+
+      public bool HasPresentationData { get { return IsVisible(); } }
+
+      public bool b() { return IsVisible(); }
+
+      public long GetAmount() { return OriginalFeeAmount; }
+
+      public RootDefinition GetResource() { return FeeDefinition; }
+
+      public RootDefinition a() { return FeeDefinition; }
+
+      public long B() { return TotalFeeAmount; }
 
       public RootDefinition FeeDefinition
       {

@@ -12,5 +12,10 @@ namespace Life.Model
         /// </summary>
         public static IEnumerable<RewardDefinition> A(this IEnumerable<RewardDefinition> items, ItemManager itemManager) => 
             items.Where<RewardDefinition>(reward => (reward.IsInternal == false) && reward.A(itemManager, new Family[0]));
+
+        public static IEnumerable<RewardDefinition> ToRewards(IEnumerable<RootDefinition> items, DefinitionManager definitionManager) => 
+            items.Select(item => item as RewardDefinition ?? ((ChargeDefinition)item).ToReward(definitionManager));
+
+        public static IEnumerable<RewardDefinition> ToRewardDefinitions(this IEnumerable<RootDefinition> items, DefinitionManager definitionManager) => ToRewards(items, definitionManager);
     }
 }

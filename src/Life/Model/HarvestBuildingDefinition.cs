@@ -170,6 +170,12 @@ namespace Life.Model {
 
         public float HarvestDuration { get { return this.CN; } }
 
+        public float GatherDuration { get { return this.CN; } }
+
+        public float RunoutDuration { get { return this.CO; } }
+
+        public IList<OfferDefinition> CollectOfferDefinitions(Family family) { return this.A(family); }
+
         public ICollection<RewardDefinition> HarvestRewards { get { return this.B(); } }
         
         /// <summary>

@@ -138,6 +138,12 @@ namespace Life.Model {
         public RootDefinition AsCachedObject { get { return this.B(); } }
 
         public ICollection<RewardDefinition> Rewards { get { return this.G(); } }
+
+        public RootDefinition GetRootDefinition() { return this.B(); }
+
+        public uint LotCountToBuy { get { return this.bA; } }
+
+        public bool MatchesItem(ItemManager itemManager) { return this.A(itemManager); }
         
         /// <summary>
         /// Gets the identifier of the definition which is offered (default value = <value>0</value>).

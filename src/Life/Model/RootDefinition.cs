@@ -311,6 +311,18 @@ namespace Life.Model {
 
 		public string IconName { get { return Asset; } }
 
+		public string Description { get { return Asset; } }
+
+		public string BigIconKey { get { return Asset; } }
+
+		public string MenuSprite { get { return Asset; } }
+
+		public string LongDescription { get { return LocalizationTag; } }
+
+		public string Key { get { return LocalizationTag; } }
+
+		public string stringId { get { return LocalizationTag; } }
+
 		internal string ao { get { return Asset; } }
 
 		internal string aq { get { return LocalizationTag; } }

@@ -357,6 +357,21 @@ namespace Life.Model
         public uint Yrange { get { return BT; } }
         public string TileObjectAssetId { get { return Asset; } }
         public IEnumerable<TileObjectItem> Evaluate( PlayfieldItem playfield, bool includeChildren ) { return A( playfield, includeChildren ); }
+        public uint SizeX { get { return BS; } }
+        public uint SizeZ { get { return BT; } }
+        public int QuantityLimit { get { return Limit; } }
+        public float BuyDuration { get { return Bt; } }
+        public float UpgradeTime { get { return Bt; } }
+        public float ActionDuration { get { return BX; } }
+        public ICollection<RewardDefinition> PlaceRewards { get { return D(); } }
+        public ICollection<RewardDefinition> RemoveRewards { get { return h(); } }
+        public IEnumerable<RewardDefinition> PurchaseRewards { get { return GetBuyRewards(); } }
+        public IEnumerable<RewardDefinition> SellRewards { get { return GetActionRewards(); } }
+        private IEnumerable<OfferDefinition> ShopOffers() { return B().G().GetByFamily( Family.OfferShop ).Where( offer => offer.B() == this ); }
+        public IEnumerable<RewardDefinition> GetBuyRewards() { return ShopOffers().SelectMany( offer => offer.G(), ( offer, reward ) => reward ); }
+        public IEnumerable<ChargeDefinition> GetBuyCosts() { return ShopOffers().SelectMany( offer => offer.d(), ( offer, charge ) => charge ); }
+        public IEnumerable<RewardDefinition> GetActionRewards() { return A( Family.OfferDestruct ).SelectMany( offer => offer.G(), ( offer, reward ) => reward ); }
+        public IEnumerable<ChargeDefinition> GetActionCosts() { return A( Family.OfferDestruct ).SelectMany( offer => offer.d(), ( offer, charge ) => charge ); }
 
         public TileObjectDefinitionGroup a()
         {

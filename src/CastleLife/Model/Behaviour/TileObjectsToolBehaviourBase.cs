@@ -46,7 +46,7 @@ namespace CastleLife.Model.Behaviour
             // Constructor
             //---------------------------------------------------------------
             public IsActiveChoice(TileObjectsToolBehaviourBase behaviour, Composite<object> activeComposite, Composite<object> inactiveComposite)
-                : base(behaviourTreeEventArgs => behaviour.View.IsActive, activeComposite, inactiveComposite)
+                : base(behaviourTreeEventArgs => behaviour.View.Active, activeComposite, inactiveComposite)
             {
             }
         }
@@ -58,7 +58,7 @@ namespace CastleLife.Model.Behaviour
             // Constructor
             //---------------------------------------------------------------
             public HasNoEditItemDecorator(TileObjectsToolBehaviourBase behaviour, Composite<object> child)
-                : base(behaviourTreeEventArgs => null == behaviour.View.SelectedItem, child)
+                : base(behaviourTreeEventArgs => null == behaviour.View.TileObject, child)
             {
             }
         }
@@ -118,7 +118,7 @@ namespace CastleLife.Model.Behaviour
             public SetActiveAction(TileObjectsToolBehaviourBase behaviour, bool active)
                 : base(behaviourTreeEventArgs =>
                 {
-                    behaviour.View.SetActive(active);
+                    behaviour.View.Active = active;
                 })
             {
             }
@@ -165,7 +165,7 @@ namespace CastleLife.Model.Behaviour
                 : base(behaviourTreeEventArgs =>
                 {
                     var notification = ((behaviourTreeEventArgs as NotificationEvent).Notification as PlayfieldTileObjectActionStateChangedNotification);
-                    behaviour.View.SetSelectedItem(notification.TileObjectItem);
+                    behaviour.View.TileObject = notification.TileObjectItem;
                 })
             {
             }
@@ -181,12 +181,12 @@ namespace CastleLife.Model.Behaviour
                 {
                     // Does nothing when no item is selected, so ending edit twice sends only one
                     // exit event.
-                    if (null != behaviour.View.SelectedItem)
+                    if (null != behaviour.View.TileObject)
                     {
-                        var item = behaviour.View.SelectedItem;
+                        var item = behaviour.View.TileObject;
                         // Selection is cleared before the exit event is sent, so handlers of that
                         // event see the tool as having no edit item.
-                        behaviour.View.SetSelectedItem(null);
+                        behaviour.View.TileObject = null;
 
                         behaviour.View.GetController().SendNotification(new BehaviourFireEventRegisteredNotification()
                         {

@@ -55,7 +55,7 @@ namespace CastleLife.Model.Behaviour
 				{
 					// Opening only proceeds when the mediator holds no popups; a second open
 					// notification while one is showing is ignored by this branch.
-					return 0 == behaviour.DefaultItemMediator.getPopups().Count;
+					return 0 == behaviour.DefaultItemMediator.viewComponentsComputed.Count;
 				}
 			}
 		}
@@ -101,7 +101,7 @@ namespace CastleLife.Model.Behaviour
             private static Func<object, bool> condition = delegate( object evt )
 			{
 				OfferItem offerItem = ( evt as ExecuteOfferEvent ).OfferItem;
-				return null != offerItem && offerItem.getDefinition().getFamily() == Family.OfferConstruct;
+				return null != offerItem && offerItem.Definition.Family == Family.OfferConstruct;
 			};
 		}
 		
@@ -115,7 +115,7 @@ namespace CastleLife.Model.Behaviour
             private static Func<object, bool> condition = delegate( object evt )
 			{
 				OfferItem offerItem = ( evt as ExecuteOfferEvent ).OfferItem;
-				return null != offerItem && offerItem.getDefinition().getFamily() == Family.OfferProduce;
+				return null != offerItem && offerItem.Definition.Family == Family.OfferProduce;
 			};
 		}
 		
@@ -131,7 +131,7 @@ namespace CastleLife.Model.Behaviour
                 var offerItem = (evt as ExecuteOfferEvent).OfferItem;
                 // Matches any offer whose default item is a widget definition; offers without a
                 // default item fall through to the other branches.
-                return null != offerItem && null != offerItem.getDefinition().getDefaultItem() && offerItem.getDefinition().getDefaultItem() is WidgetDefinition;
+                return null != offerItem && null != offerItem.Definition.B() && offerItem.Definition.B() is WidgetDefinition;
             };
 		}
 		
@@ -155,7 +155,7 @@ namespace CastleLife.Model.Behaviour
 				{
 					// Counts only widgets whose definition is the same object as the current
 					// item's, not all widgets on the playfield.
-					return maxWidgets > behaviour.DefaultItemMediator.getItem().getPlayfield().getWidgetItems().Where(b => b.getDefinition() == behaviour.DefaultItemMediator.getItem().getDefinition()).Count();
+					return maxWidgets > ((EntityItemBase)behaviour.DefaultItemMediator.viewComputed).B().n().Where(b => b.Definition == behaviour.DefaultItemMediator.viewComputed.Definition).Count();
 				}
 			}
 		}
@@ -194,7 +194,7 @@ namespace CastleLife.Model.Behaviour
 				{
 					// An item with no definition family match, or no item at all, yields false
 					// instead of throwing.
-					return null != behaviour.DefaultItemMediator.getItem() && family == behaviour.DefaultItemMediator.getItem().getDefinition().getFamily();
+					return null != behaviour.DefaultItemMediator.viewComputed && family == behaviour.DefaultItemMediator.viewComputed.Definition.Family;
 				}
 			}
 		}
@@ -215,7 +215,7 @@ namespace CastleLife.Model.Behaviour
 					// The notification carries everything the popup needs; identifier, asset, item
 					// and placeholders are passed through unchanged.
 					var n = (obj as NotificationEvent).Notification as UnityOpenPopupTileObjectNotification;
-                    behaviour.DefaultItemMediator.openPopup(n.Identifier, n.Asset, n.Item, n.I18nPlaceholders);
+                    behaviour.DefaultItemMediator.CreateNewView(n.Identifier, n.Asset, n.Item, n.I18nPlaceholders);
 				}
 			}
 		}
@@ -238,7 +238,7 @@ namespace CastleLife.Model.Behaviour
 					
 					// The prompt's view component is the clicked view component cast to
 					// RootDefinition; anything else passes null to it.
-					behaviour.DefaultItemMediator.getNotifier().notify( new UnityOpenPromptNotification( new UnityPromptCurrencyInfoViewComponent( behaviour.DefaultItemMediator, behaviour.DefaultItemMediator.getConnection(), behaviour.DefaultItemMediator.getController(), asset, string.Empty, vea.ObjectParameter as RootDefinition ), behaviour.DefaultItemMediator, null ) );
+					((INotifier)behaviour.DefaultItemMediator.GetView()).NotifyObservers( new UnityOpenPromptNotification( new UnityPromptCurrencyInfoViewComponent( behaviour.DefaultItemMediator, behaviour.DefaultItemMediator.Facade, behaviour.DefaultItemMediator.GetController(), asset, string.Empty, vea.ObjectParameter as RootDefinition ), behaviour.DefaultItemMediator, null ) );
 				}
 			}
 		}
@@ -258,7 +258,7 @@ namespace CastleLife.Model.Behaviour
 				{
 					// Closes only the current popup, unlike the close-all action used after
 					// executing offers.
-					behaviour.DefaultItemMediator.closePopup();
+					behaviour.DefaultItemMediator.DestroyTool();
 				}
 			}
 		}
@@ -276,7 +276,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object evt )
 				{
-					behaviour.DefaultItemMediator.closeAll();
+					behaviour.DefaultItemMediator.OnRequestDestroyView();
 				}
 			}
 		}
@@ -296,7 +296,7 @@ namespace CastleLife.Model.Behaviour
 				{
 					// An empty request still produces an empty offer list, so the popup's offer
 					// state is reset rather than left as before.
-					behaviour.DefaultItemMediator.createOfferItems( new OfferItem[]{} );
+					behaviour.DefaultItemMediator.UpdateList( new OfferItem[]{} );
 				}
 			}
 		}
@@ -317,7 +317,7 @@ namespace CastleLife.Model.Behaviour
 					OfferCreatedNotification n = (obj as NotificationEvent).Notification as OfferCreatedNotification;
 					// Replaces the popup's offers with the ones from the notification addressed to
 					// this mediator.
-					behaviour.DefaultItemMediator.setOfferItems( n.OfferItems );
+					behaviour.DefaultItemMediator.UpdateList( n.OfferItems );
 				}
 			}
 		}
@@ -336,8 +336,8 @@ namespace CastleLife.Model.Behaviour
 				internal void execute( object obj )
 				{
 					OfferExecutedNotification n = (obj as NotificationEvent).Notification as OfferExecutedNotification;
-					// Builds the view for the booked item once the offer has run.
-					behaviour.DefaultItemMediator.createView( n.OfferItem, n.BookedItem, n.ParentOwner );
+					// Hands the executed offer and its booked item to the newest popup component.
+					behaviour.DefaultItemMediator.OnUpdateOffer( n.OfferItem, n.BookedItem, n.ParentOwner );
 				}
 			}
 		}
@@ -357,7 +357,7 @@ namespace CastleLife.Model.Behaviour
 				{
 					PlayfieldTileObjectViewStateChangedNotification notification = (obj as NotificationEvent).Notification as PlayfieldTileObjectViewStateChangedNotification;
 					
-					behaviour.DefaultItemMediator.closeDependingBrowserContent( notification.TileObjectItem, notification.PreviousViewState );
+					behaviour.DefaultItemMediator.OnUpdateView( notification.TileObjectItem, notification.PreviousViewState );
 				}
 			}
 		}
@@ -380,19 +380,19 @@ namespace CastleLife.Model.Behaviour
                     CreateOfferItemsEvent coie =evt as CreateOfferItemsEvent;
 				
 					// Create Offers #242184
-					var upgradeOfferDefinitions = coie.getOfferDefinitions().Where(b => b.getFamily() == Family.OfferConstruct).ToList();
+					var upgradeOfferDefinitions = coie.OfferDefinitions.Where(b => b.Family == Family.OfferConstruct).ToList();
 					
 					// Only upgrade requests carry the trade-ins; nothing is sent when the list is
 					// empty.
 					if( 0 < upgradeOfferDefinitions.Count ){
-						behaviour.DefaultItemMediator.getController().notify( new OfferCreateListNotification(){ Definitions = upgradeOfferDefinitions, Owner = behaviour.DefaultItemMediator, TradeIns = coie.getTradeIns() } ) ;
+						behaviour.DefaultItemMediator.GetController().SendNotification( new OfferCreateListNotification(){ Definitions = upgradeOfferDefinitions, Owner = behaviour.DefaultItemMediator, TradeIns = coie.RootItems } ) ;
                     }
                     
 					// Create Produce #242217
-					var produceOfferDefinitions = coie.getOfferDefinitions().Where(b => !upgradeOfferDefinitions.Contains( b ) ).ToList();
+					var produceOfferDefinitions = coie.OfferDefinitions.Where(b => !upgradeOfferDefinitions.Contains( b ) ).ToList();
 					
 					if( 0 < produceOfferDefinitions.Count ){
-						behaviour.DefaultItemMediator.getController().notify( new OfferCreateListNotification(){ Definitions = produceOfferDefinitions, Owner = behaviour.DefaultItemMediator } ) ;
+						behaviour.DefaultItemMediator.GetController().SendNotification( new OfferCreateListNotification(){ Definitions = produceOfferDefinitions, Owner = behaviour.DefaultItemMediator } ) ;
                     }
 				}
 			}
@@ -413,7 +413,7 @@ namespace CastleLife.Model.Behaviour
 				{
                     ExecuteOfferEvent eoe = obj as ExecuteOfferEvent;
                     
-					behaviour.DefaultItemMediator.execute( eoe.OfferItem, eoe.getParentOwner() );
+					behaviour.DefaultItemMediator.OnExecuteOffer( eoe.OfferItem, eoe.InnerEvent );
 				}
 			}
 		}
@@ -431,7 +431,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					behaviour.DefaultItemMediator.executeUpgradeOffer( ( obj as ExecuteOfferEvent ).OfferItem );
+					behaviour.DefaultItemMediator.OnRequestOfferConstructPlot( ( obj as ExecuteOfferEvent ).OfferItem );
 				}
 			}
 		}
@@ -449,7 +449,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					behaviour.DefaultItemMediator.executeProduceOffer( ( obj as ExecuteOfferEvent).OfferItem );
+					behaviour.DefaultItemMediator.OnRequestOfferProduce( ( obj as ExecuteOfferEvent).OfferItem );
 				}
 			}
 		}
@@ -467,7 +467,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					behaviour.DefaultItemMediator.executeWidgetOffer( (obj as ExecuteOfferEvent).OfferItem );
+					behaviour.DefaultItemMediator.OnRequestOfferGamble( (obj as ExecuteOfferEvent).OfferItem );
 				}
 			}
 		}
@@ -485,7 +485,7 @@ namespace CastleLife.Model.Behaviour
 				
                 internal void execute(object obj)
                 {
-                    behaviour.DefaultItemMediator.removeWidgetItem((obj as ViewEventArguments).ObjectParameter as WidgetItem);
+                    behaviour.DefaultItemMediator.OnRequestDestruct((obj as ViewEventArguments).ObjectParameter as WidgetItem);
 				}
 			}
 		}
@@ -503,7 +503,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					behaviour.DefaultItemMediator.apply( (obj as ViewEventArguments).ObjectParameter as OfferItem );
+					behaviour.DefaultItemMediator.OnRequestOfferUpdate( (obj as ViewEventArguments).ObjectParameter as OfferItem );
 				}
 			}
 		}
@@ -521,7 +521,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void execute( object obj )
 				{
-					behaviour.DefaultItemMediator.boost( (obj as ViewEventArguments).ObjectParameter as OfferItem );
+					behaviour.DefaultItemMediator.OnInvokeFastForwardHarvest( (obj as ViewEventArguments).ObjectParameter as OfferItem );
 				}
 			}
 		}
@@ -542,7 +542,7 @@ namespace CastleLife.Model.Behaviour
 					OfferItem offerItem = (obj as ViewEventArguments).ObjectParameter as OfferItem;
 					// Sent after boosting so listeners refresh this single offer with its boosted
 					// state.
-					behaviour.DefaultItemMediator.getController().notify( new OfferUpdateSingleNotification() { OfferItem = offerItem, Owner = behaviour.DefaultItemMediator } );
+					behaviour.DefaultItemMediator.GetController().SendNotification( new OfferUpdateSingleNotification() { OfferItem = offerItem, Owner = behaviour.DefaultItemMediator } );
 				}
 			}
 		}
@@ -564,7 +564,7 @@ namespace CastleLife.Model.Behaviour
 					OfferItem offerItem = (obj as ExecuteOfferEvent).OfferItem;
 					// The offer item goes into the prompt and also as the notification's argument,
 					// so the prompt can refer back to the offer that failed.
-					behaviour.DefaultItemMediator.getNotifier().notify( new UnityOpenPromptNotification( new UnityPromptChargeDeficienciesViewComponent( behaviour.DefaultItemMediator, behaviour.DefaultItemMediator.getConnection(), asset, icon, offerItem, null ), behaviour.DefaultItemMediator, new object[]{ offerItem } ) );
+					((INotifier)behaviour.DefaultItemMediator.GetView()).NotifyObservers( new UnityOpenPromptNotification( new UnityPromptChargeDeficienciesViewComponent( behaviour.DefaultItemMediator, behaviour.DefaultItemMediator.Facade, asset, icon, offerItem, null ), behaviour.DefaultItemMediator, new object[]{ offerItem } ) );
 				}
 			}
 		}

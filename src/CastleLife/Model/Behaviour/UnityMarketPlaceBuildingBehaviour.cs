@@ -62,12 +62,12 @@ namespace CastleLife.Model.Behaviour
 					System.Action<IList<ViewMarketPlaceOfferHolder>> setupSprites = delegate(IList<ViewMarketPlaceOfferHolder> offerHolders)
 					{
 						// Returns early when the building has no display object yet.
-						TileObjectDisplayObjectBase tileObjectDisplayObjectBase = behaviour.view.display.Get(behaviour.tileObjectData) as TileObjectDisplayObjectBase;
+						TileObjectDisplayObjectBase tileObjectDisplayObjectBase = behaviour.ViewProxy.RepresentationManager.GetDisplayObject(behaviour.ActorItem) as TileObjectDisplayObjectBase;
 						if (null == tileObjectDisplayObjectBase)
 						{
 							return;
 						}
-						foreach (Transform balloon in tileObjectDisplayObjectBase.Find(ObjectNames.Names.BalloonObject))
+						foreach (Transform balloon in tileObjectDisplayObjectBase.FindChildrenWithTag(ObjectNames.Names.BalloonObject))
 						{
 							balloon.gameObject.SetActive(0u < amountOffers);
 						}
@@ -79,7 +79,7 @@ namespace CastleLife.Model.Behaviour
 							// balloons 5 and 6 off.
 							if (i >= offerHolders.Count)
 							{
-								foreach (Transform offerBalloon in tileObjectDisplayObjectBase.Find(string.Format(ObjectNames.Wildcards.BalloonNrMarketPlaceOffer, objectName)))
+								foreach (Transform offerBalloon in tileObjectDisplayObjectBase.FindChildrenWithTag(string.Format(ObjectNames.Wildcards.BalloonNrMarketPlaceOffer, objectName)))
 								{
 									offerBalloon.gameObject.SetActive(false);
 								}
@@ -87,8 +87,8 @@ namespace CastleLife.Model.Behaviour
 							else
 							{
 								ViewMarketPlaceOfferHolder viewMarketPlaceOfferHolder = offerHolders[i];
-								bool isOfferOk = OfferState.OK == viewMarketPlaceOfferHolder.GetOfferState(((ViewProxy)behaviour.view).model.marketPlaceManager);
-								foreach (Transform offerBalloon in tileObjectDisplayObjectBase.Find(string.Format(ObjectNames.Wildcards.BalloonNrMarketPlaceOffer, objectName)))
+								bool isOfferOk = OfferState.OK == viewMarketPlaceOfferHolder.GetOfferState(behaviour.ViewProxy.Player.GetPromotedNow());
+								foreach (Transform offerBalloon in tileObjectDisplayObjectBase.FindChildrenWithTag(string.Format(ObjectNames.Wildcards.BalloonNrMarketPlaceOffer, objectName)))
 								{
 									offerBalloon.gameObject.SetActive(isOfferOk);
 								}
@@ -97,25 +97,25 @@ namespace CastleLife.Model.Behaviour
 					};
 					// Assumes the event is a UnityMarketPlaceOfferChangeBehaviour; any other type
 					// gives null here and throws on the member access.
-					IList<ViewMarketPlaceOfferHolder> notificationOfferHolders = (e as UnityMarketPlaceOfferChangeBehaviour).notificationOfferHolders;
+					IList<ViewMarketPlaceOfferHolder> notificationOfferHolders = (e as UnityMarketPlaceOfferChangeBehaviour).Data;
 					// Assigned null first so the delegate can refer to itself when it unregisters.
 					System.Action<RootItem, IDisplayObject> representationAdded = null;
 					representationAdded = delegate(RootItem asyncItem, IDisplayObject representation)
 					{
 						// The listener removes itself before drawing so it fires only once per
 						// change.
-						behaviour.view.display.RemoveRepresentationAddedListener(asyncItem, representationAdded);
+						behaviour.ViewProxy.RepresentationManager.RemoveCallbackOnRepresentationAdd(asyncItem, representationAdded);
 						setupSprites(notificationOfferHolders);
 					};
 					// If the representation is not shown yet, drawing waits until it is added;
 					// otherwise the balloons would be set on nothing.
-					if (behaviour.view.display.isisDisplayed((RootItem)behaviour.tileObjectData))
+					if (behaviour.ViewProxy.RepresentationManager.HasDisplayObject((RootItem)behaviour.ActorItem))
 					{
 						setupSprites(notificationOfferHolders);
 					}
 					else
 					{
-						behaviour.view.display.AddRepresentationAddedListener((RootItem)behaviour.tileObjectData, representationAdded);
+						behaviour.ViewProxy.RepresentationManager.AddCallbackToRepresentationAdd((RootItem)behaviour.ActorItem, representationAdded);
 					}
 				})
 			{
@@ -127,7 +127,7 @@ namespace CastleLife.Model.Behaviour
 			public SendOpenMarketPlaceAction(TileObjectCompositeBaseView behaviour, string actionName)
 				: base(e =>
 				{
-					((INotifier)behaviour.model).NotifyObservers(new UnityOpenMarketPlaceNotification());
+					((INotifier)behaviour.View).NotifyObservers(new UnityOpenMarketPlaceNotification());
 				})
 			{
 			}

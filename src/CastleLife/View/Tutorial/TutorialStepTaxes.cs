@@ -134,13 +134,13 @@ namespace CastleLife.View.Tutorial
 
         private static bool IsProducing ( HarvestBuildingItem c )
         {
-            return c.C ( ) == TileObjectViewState.Producing ;
+            return c.State == TileObjectViewState.Producing ;
         }
 
         private static bool IsWaitingForHarvest ( HarvestBuildingItem c )
         {
-            return c.C ( ) == TileObjectViewState.WaitForHarvestHalf
-                   || c.C ( ) == TileObjectViewState.WaitForHarvestFull ;
+            return c.State == TileObjectViewState.WaitForHarvestHalf
+                   || c.State == TileObjectViewState.WaitForHarvestFull ;
         }
     }
 }
