@@ -137,7 +137,7 @@ public partial class ApplicationViewMonoBehaviour
     {
       // Server time is taken as 100 ns ticks, so dividing by 10,000,000 gives seconds. Seconds mod
       // 3 gives 0, 1 or 2, which becomes a dash count of -1, 1 or 3.
-      int length = (int)(this.ViewProxy.Player.GetServerTime() / 10000000L % 3L) * 2 - 1;
+      int length = (int)(this.ViewProxy.ModelProxy.TimeStamp / 10000000L % 3L) * 2 - 1;
 
       // The -1 case is raised to 5, so the placeholder cycles through 5, 1 and 3 dashes once per
       // second.

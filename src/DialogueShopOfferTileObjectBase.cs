@@ -18,7 +18,7 @@ public partial class ApplicationViewMonoBehaviour
         // This assumes the offer's root definition is a TileObjectDefinition; any other type gives
         // null and the next line throws.
         var tileObject = this.Offer.GetDefinition().GetRootDefinition() as TileObjectDefinition;
-        var reward = tileObject.Rewards.ForPlayer(this.ViewProxy.Player).FirstOrDefault();
+        var reward = tileObject.Rewards.ForPlayer(this.ViewProxy.ModelProxy).FirstOrDefault();
         // These defaults, 0 and an empty icon, are shown when the player has no reward.
         var harvestReward = 0L;
         var harvestRewardIcon = string.Empty;
@@ -72,7 +72,7 @@ public partial class ApplicationViewMonoBehaviour
           int suffixBaseNumber = 1;
 
           //収穫報酬を追加
-          var harvestRewards = harvestBuilding.HarvestRewards.ForPlayer(this.ViewProxy.Player);
+          var harvestRewards = harvestBuilding.HarvestRewards.ForPlayer(this.ViewProxy.ModelProxy);
           // Only rewards in the resource-currency family are listed here. The first takes the base
           // suffix, and later ones take numbered suffixes starting at 2.
           foreach (var harvestRewardPoint in harvestRewards.Where(x => x.GetDefinition().Family == Family.ResourceCurrencies))

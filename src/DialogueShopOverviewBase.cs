@@ -133,14 +133,14 @@ public partial class ApplicationViewMonoBehaviour
       // The ids are passed along with the load so the callback can map each loaded texture back to
       // its category.
       this.thumbnailsResourceLoaderJob = this.ViewProxy
-                                             .GetResourceLoader()
-                                             .LoadAsync<Texture2D>(Common.Linq.Enumerable.ToReadOnlyCollection(urlByThumbnailIdDictionary.Keys), this.SetTextures, new object[] { urlByThumbnailIdDictionary }, true);
+                                             .ResourceManager
+                                             .Unity3dAssetBundleFileLoad<Texture2D>(Common.Linq.Enumerable.ToArray(urlByThumbnailIdDictionary.Keys), this.SetTextures, new object[] { urlByThumbnailIdDictionary }, true);
     }
 
     private Dictionary<CategoryDefinition, string> CollectThumbnailTags()
     {
       DialogueShopCategoryFilterDefaultBase template = UnityComponentHelper.FindComponent<DialogueShopCategoryFilterDefaultBase>(this, true);
-      return template.GetSubCategories(categoryDefinitions, shopDefinition, this.ViewProxy.Player);
+      return template.GetSubCategories(categoryDefinitions, shopDefinition, this.ViewProxy.ModelProxy);
     }
 
     private void SetTextures(Dictionary<string, Texture2D> textureByThumbnailId, object[] parameters)

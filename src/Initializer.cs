@@ -573,8 +573,8 @@ public sealed class Initializer : UnityLoaderBrickBase
 		unityLoader.RegisterMediator(new UnityIngameIconMediator(mediator => new UnityIngameIconViewComponent(mediator, statusIconsScene, rewardIconsScene, iconElements.ToArray()), unityLoader.ViewUpdateHandler, new DefaultIngameIconsBehaviour()), MediatorGroupName);
 		
 		unityLoader.RegisterMediator(new UnityTileObjectMainMediator(mediator => new UnityTileObjectMainViewComponent(mediator, playfieldScene, tileObjectElements.ToArray()), delegate(IUnityModuleMediator mediator) { return new UnityTileObjectBehaviourTreesViewComponent(); }), MediatorGroupName);
-		unityLoader.RegisterMediator(new UnityTileObjectOfferMediator(delegate(IUnityModuleMediator _unityModuleMediator) { return new UnityTileObjectOfferViewComponent(_unityModuleMediator); }, definitionManager, Family.OFFERABLES, new DefaultTileObjectsOfferBehaviour()), MediatorGroupName);
-		unityLoader.RegisterMediator(new UnityTileObjectPlaceMediator(definitionManager, Family.OFFERABLES), MediatorGroupName);
+		unityLoader.RegisterMediator(new UnityTileObjectOfferMediator(delegate(IUnityModuleMediator _unityModuleMediator) { return new UnityTileObjectOfferViewComponent(_unityModuleMediator); }, windowEditSelect, Family.WINDOW_EDIT_SELECT, new DefaultTileObjectsOfferBehaviour()), MediatorGroupName);
+		unityLoader.RegisterMediator(new UnityTileObjectPlaceMediator(windowEditSelect, Family.WINDOW_EDIT_SELECT), MediatorGroupName);
 		unityLoader.RegisterMediator(new UnityTileObjectEditMediator(mediator => new UnityTileObjectEditViewComponent(mediator, windowEdit, Family.WINDOW_EDIT, editScene, new FloatRange(0f, 3605f))), MediatorGroupName);
 		unityLoader.RegisterMediator(new UnityTileObjectOptionMediator(), MediatorGroupName);
 		unityLoader.RegisterMediator(new UnityHudToolMediator(mediator => new UnityHudToolViewComponent(mediator, windowEditSelect, Family.WINDOW_EDIT_SELECT), new DefaultTileObjectsToolBehaviour()), MediatorGroupName);
@@ -993,7 +993,6 @@ public sealed class Initializer : UnityLoaderBrickBase
 		public const string ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION = "ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION";
 		public const string ITEM_SELECTED_WITH_PROGRESS_IDLING = "ITEM_SELECTED_WITH_PROGRESS_IDLING";
 		public const string ITEM_SELECTED_WITH_PROGRESS_PRODUCTION = "ITEM_SELECTED_WITH_PROGRESS_PRODUCTION";
-		public const string OFFERABLES = "OFFERABLES";
 		public const string RESOLUTION_SCALE_SIZES = "RESOLUTION_SCALE_SIZES";
 		public const string WINDOW_CAMPAIGN = "WINDOW_CAMPAIGN";
 		public const string WINDOW_CAMPAIGN_BACKGROUND = "WINDOW_CAMPAIGN_BACKGROUND";

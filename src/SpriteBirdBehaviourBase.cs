@@ -81,6 +81,8 @@ public partial class ApplicationViewMonoBehaviour
       }
     }
 
+    public void LinkLogic(Bridge bridge) { Init(bridge); }
+
     private void HandleSpotsRemoved(TileObjectItem item, List<Transform> spots)
     {
       // Only picks a new target if the bird's current target was among the spots removed.
@@ -240,6 +242,16 @@ public partial class ApplicationViewMonoBehaviour
       {
         Widget = widget;
       }
+
+      public void SetFuncGetParentSpotOutOfEdit(System.Func<WidgetItem, Transform, Transform> f) { RequestHomeSpotEvent += f; }
+      public void RemoveFuncGetParentSpotOutOfEdit(System.Func<WidgetItem, Transform, Transform> f) { RequestHomeSpotEvent -= f; }
+      public void SetFuncTakeSpotInEdit(System.Func<WidgetItem, Transform, Transform> f) { RequestAvailableSpotEvent += f; }
+      public void RemoveFuncTakeSpotInEdit(System.Func<WidgetItem, Transform, Transform> f) { RequestAvailableSpotEvent -= f; }
+      public void SetFuncResetSpotInEdit(System.Func<WidgetItem, Transform, Transform> f) { RequestPrioritySpotEvent += f; }
+      public void RemoveFuncResetSpotInEdit(System.Func<WidgetItem, Transform, Transform> f) { RequestPrioritySpotEvent -= f; }
+      public void UpdateBirdSpots() { NotifySpotsAdded(); }
+      public void UpdateParentSpot(TileObjectItem item, List<Transform> spots) { NotifySpotsRemoved(item, spots); }
+      public void UpdatePrioritySpot() { NotifyPriorityListChanged(); }
 
       public void NotifySpotsAdded()
       {

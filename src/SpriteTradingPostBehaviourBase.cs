@@ -79,6 +79,12 @@ public partial class ApplicationViewMonoBehaviour
       Bird.GetComponent<Animation>().Play(AnimationBirdFlyEmpty.name);
     }
 
+    public void Wave() { StartIn(); }
+    public void ShowLaborer() { StartOut(); }
+    public void StartPartial() { FlyOutEmpty(); }
+    public void ShowLabor() { FlyOutFull(); }
+    public void Silent() { FlyOutEmpty(); }
+
     private void Update()
     {
       // Runs at most one queued task per frame, once the own animation is idle.

@@ -58,39 +58,39 @@ public class TradingPostUI : MonoBehaviour
             RootDefinition resourceDefinition = null;
             Int64 yieldPerHour = 0L, available = 0;
 
-            if (null != consumable.GetResource())
+            if (null != consumable.ScenarioOffer)
             {
                 // Only the first charge of the resource definition is used, both for the label and
                 // for the booked amount.
-                resourceDefinition = consumable.GetResource().Definition.GetCharges()
+                resourceDefinition = consumable.ScenarioOffer.Definition.d()
                                                .First()
-                                               .Resource;
+                                               .FeeDefinition;
 
                 // The hourly yield depends on the current stock and the decay cursor, so it is
                 // recomputed on every GUI pass.
-                yieldPerHour = consumable.GetResource().Definition.GetCharges().First().GetAmount(
-                                              consumable.GetAmountInStock(), 
-                                              consumable.GetDecayCursor());
+                yieldPerHour = consumable.ScenarioOffer.Definition.d().First().CalculateFee(
+                                              consumable.Count, 
+                                              consumable.Share);
 
                 available = (this.Facade.ModelProxy
                                         .C()
                                         .GetItemAmount(resourceDefinition as ResourceDefinition));
 
-                text = resourceDefinition.TemplateName + " - "
+                text = resourceDefinition.Name + " - "
                                                        + yieldPerHour
                                                        + "/hr, Available: "
                                                        + available;
             }
 
-            // Items flagged MakeEmpty, and items without a resource, get an empty row with no Buy
+            // Executed items, and items without an offer, get an empty row with no Buy
             // or Book buttons.
-            if (consumable.MakeEmpty.HasValue
-                    && consumable.MakeEmpty.Value)
+            if (consumable.Executed.HasValue
+                    && consumable.Executed.Value)
             {
             }
             else
             {
-                if (null == consumable.GetResource())
+                if (null == consumable.ScenarioOffer)
                 {
                 }
                 else
@@ -122,9 +122,9 @@ public class TradingPostUI : MonoBehaviour
             GUILayout.EndHorizontal();
         }
 
-        // A delete button appears only while the demand item allows deletion; otherwise a label is
+        // A delete button appears only once every offer of the demand was executed; otherwise a label is
         // shown in its place.
-        if (this.DemandItem.MayDelete())
+        if (this.DemandItem.FinishGuaranteed)
         {
             if (GUILayout.Button(Res.DSc))
             {

@@ -13,7 +13,7 @@ public partial class ApplicationViewMonoBehaviour {
 		/// </summary>
 		void UpdateChargeInvoiceContainer() {
 			if( null != demandOfferItem ) {
-				ChargeInvoiceContainer.SetChargeInvoice( demandOfferItem.ScenarioOffer.Invoices.FirstOrDefault( f => f.IsVisibleInRecipe ) );
+				ChargeInvoiceContainer.SetChargeInvoice( demandOfferItem.ScenarioOffer.Invoices.FirstOrDefault( f => f.IsVisible() ) );
 				ChargeInvoiceContainer.SetCustomOfferItemModels( new OfferItem[] { demandOfferItem.ScenarioOffer } );
 			} else {
 				ChargeInvoiceContainer.SetChargeInvoice( ( ChargeDefinition.ChargeInvoice )null );

@@ -13,23 +13,23 @@ namespace CastleLife
             // Looks up the fee of the given resource id in the first offer of a family that
             // targets the building; First throws when no such offer or cost exists, and the catch
             // below then drops the whole export.
-            Func<Family, HarvestBuildingDefinition, uint, Int64> fee = (family, building, feeType) => viewProxy.Model.OfferDefinitions.Definitions(family)
-                .First(definition => definition.Targets.Any(target => target == building)).Costs.First(cost => cost.Resource.Id == feeType)
-                .Fee;
+            Func<Family, HarvestBuildingDefinition, uint, Int64> fee = (family, building, feeType) => viewProxy.Definitions.Offers.GetByFamily(family)
+                .First(definition => definition.c().Any(target => target == building)).d().First(cost => cost.FeeDefinition.Id == feeType)
+                .Amount;
             try
             {
                 StringBuilder log = new StringBuilder();
                 // Header rows come first and "end" closes the file, so the rows sit between them.
                 log.AppendLine(@"enum,name,construct,repair,production,build_repair,build_upgrade");
                 log.AppendLine(@"csv,name,construct,repair,production,build_repair,build_upgrade");
-                foreach (OfferDefinition offer in viewProxy.Model.OfferDefinitions.Definitions(Family.OfferShop).Where(
-                    definition => null != definition.Object as HarvestBuildingDefinition
+                foreach (OfferDefinition offer in viewProxy.Definitions.Offers.GetByFamily(Family.OfferShop).Where(
+                    definition => null != definition.B() as HarvestBuildingDefinition
                 ))
                 {
                     HarvestBuildingDefinition harvestBuilding = offer.B() as HarvestBuildingDefinition;
                     // Only buildings that have a repair offer get a row; others are skipped
                     // silently.
-                    if (viewProxy.Model.OfferDefinitions.Definitions(Family.OfferRepair).Any(definition => definition.Targets.Any(target => target == harvestBuilding)))
+                    if (viewProxy.Definitions.Offers.GetByFamily(Family.OfferRepair).Any(definition => definition.c().Any(target => target == harvestBuilding)))
                     {
                         Int64 repairFee = fee(Family.OfferRepair, harvestBuilding, 12);
                         Int64 repairFeeBoost = fee(Family.OfferBoostRepair, harvestBuilding, 13);
@@ -42,7 +42,7 @@ namespace CastleLife
                             // Follows the construct offer that targets the current building to the
                             // next one; the loop ends only when no construct offer targets it, so
                             // a cycle in the offers would never end.
-                            OfferDefinition upgradeOffer = viewProxy.Model.OfferDefinitions.Definitions(Family.OfferConstruct).FirstOrDefault(definition => definition.Targets.Any(target => target == upgradeBuilding));
+                            OfferDefinition upgradeOffer = viewProxy.Definitions.Offers.GetByFamily(Family.OfferConstruct).FirstOrDefault(definition => definition.c().Any(target => target == upgradeBuilding));
                             // Cleared first so the loop stops when no upgrade offer exists.
                             upgradeBuilding = null;
                             if (null != upgradeOffer)
@@ -62,10 +62,10 @@ namespace CastleLife
                         // Production time stays 0 when no requirement targets id 100.
                         if (harvestBuilding.Requirements.Any(requirement => requirement.D().Any(target => target.Id == 100u)))
                         {
-                            time = harvestBuilding.Requirements.First(requirement => requirement.D().Any(target => target.Id == 100u)).HaveRequirement;
+                            time = harvestBuilding.Requirements.First(requirement => requirement.D().Any(target => target.Id == 100u)).MinimumAmount;
                         }
                         log.AppendLine(String.Format(@"building,{0},{1},{2},{3},{4},{5},{6}",
-                            viewProxy.ResourceDefinitions.Definitions(harvestBuilding.ResourceId), 
+                            viewProxy.Definitions.Resources.Get(harvestBuilding.B().First().GainDefinition.Id), 
                             harvestBuilding.Name, repairFee, repairFeeBoost,
                             time, repairFeeUpgrade, repairFeeBoostUpgrade)
                         );

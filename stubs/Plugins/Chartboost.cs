@@ -13,6 +13,7 @@ namespace ChartboostSDK
     {
         public static event Action<CBLocation> didCacheInterstitialEvent;
         public static event Action<CBLocation> didDisplayInterstitialEvent;
+        public static event Action<CBLocation> didDismissInterstitialEvent;
     }
 
     public static class CBExternal

@@ -44,7 +44,7 @@ namespace CastleLife.View
 					CustomNotificationBase<UserUpdateManagerEntryNotification>.ID,
 					CustomNotificationBase<PlayfieldTileObjectViewStateChangedNotification>.ID
 				});
-				QuestItem[] array = ((ViewProxy)this.Facade).Quests.List();
+				QuestItem[] array = ((ViewProxy)this.Facade).ModelProxy.J().ToArray();
 				foreach (QuestItem questItem in array)
 				{
 					HandleQuest(questItem);

@@ -159,7 +159,7 @@ namespace CastleLife.View
 			// Zones are scanned in the order the stage returns them, and X then Z ascending inside
 			// each zone; the first tile the definition accepts wins, so placement is deterministic
 			// for a given playfield.
-			IEnumerable<PlayfieldZoneDefinition> allDefinitions = PlayfieldZoneDefinition.GetZoneDefinitions (this.parentMediator.Facade.Stage ());
+			IEnumerable<PlayfieldZoneDefinition> allDefinitions = PlayfieldZoneDefinition.A (this.parentMediator.Facade.ModelProxy);
 
 			viewTile = new ViewPlayfieldTile ();
 			// This value is never read; viewTile keeps the default tile when no zone has a free
@@ -192,7 +192,7 @@ namespace CastleLife.View
 		{
 			var success = false;
 			// Only shop offers whose model is this exact definition instance are tried.
-			var placeableTileDefs = ViewModel ().Configuration.OfferShop.Where (def => def.Model == mTileObjectDefinition);
+			var placeableTileDefs = ViewModel ().Definitions.Offers.GetByFamily (Family.OfferShop).Where (def => def.Model == mTileObjectDefinition);
 			foreach (var offerDef in placeableTileDefs) {
 				// success is set inside the callback, so this break only stops the loop if the
 				// controller runs the callback before HandleNotification returns.
@@ -244,7 +244,7 @@ namespace CastleLife.View
 				    || tileObjectItem.State == TileObjectViewState.WaitForHarvestHalf 
 				    || tileObjectItem.State == TileObjectViewState.WaitForHarvestFull
 				    ) {
-					var updatableTileDefs = ViewModel ().Configuration.OfferConstruct.Where (def => def.Match (tileObjectItem.Model));
+					var updatableTileDefs = ViewModel ().Definitions.Offers.GetByFamily (Family.OfferConstruct).Where (def => def.Match (tileObjectItem.Model));
 					foreach (var offerDef in updatableTileDefs) {
 						if (success) {
 							break;
@@ -268,7 +268,7 @@ namespace CastleLife.View
 				}
 			} else {
 				// Same placement path as TryPlaceOffer.
-				var placeableTileDefs = ViewModel ().Configuration.OfferShop.Where (def => def.Model == mTileObjectDefinition);
+				var placeableTileDefs = ViewModel ().Definitions.Offers.GetByFamily (Family.OfferShop).Where (def => def.Model == mTileObjectDefinition);
 				foreach (var offerDef in placeableTileDefs) {
 					if (success) {
 						break;
@@ -319,7 +319,7 @@ namespace CastleLife.View
 				if(needExecuteBoost && mTileObjectItem.State == TileObjectViewState.Producing)
 				{
 					// search boostable
-					var boostableOfferDef = ViewModel().Configuration.OfferBoostProduce.FirstOrDefault();
+					var boostableOfferDef = ViewModel().Definitions.Offers.GetByFamily(Family.OfferBoostProduce).FirstOrDefault();
 
 					// create offer
 					if(null != boostableOfferDef)
@@ -392,7 +392,7 @@ namespace CastleLife.View
 				}).Where (tileObject => tileObject.IsDestructable (GetPlayfield ()));
 
 				foreach(var tileObjectItem in destructableTileObjects) {
-					var offerDefinitions = ViewModel().Configuration.OfferDestruct.Where(def => def.Match (tileObjectItem.Model));
+					var offerDefinitions = ViewModel().Definitions.Offers.GetByFamily(Family.OfferDestruct).Where(def => def.Match (tileObjectItem.Model));
 					
 					if(null != destructingTileObjectItem) {
 						break;

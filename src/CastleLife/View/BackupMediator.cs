@@ -87,10 +87,10 @@ namespace CastleLife.View
                 // The setting holds ticks and is compared against Timer.Now, so both must use the
                 // same tick scale; with the two-day interval, a save at tick T triggers again once
                 // Now reaches T + 2 * TicksPerDay.
-                var lastTime = (long)this.Facade.GameSetting.Get(Setting.LastProgressSavedRemote);
+                var lastTime = (long)this.Facade.SettingManager.Get(Setting.LastProgressSavedRemote);
                 var playerLevel = GetProxy<PlayerProxy>().Level;
                 // Level 10 is included, and an interval of exactly two days already triggers.
-                if (playerLevel >= AutoBackupLevelCap && lastTime + BackupInterval <= this.Facade.Timer.Now)
+                if (playerLevel >= AutoBackupLevelCap && lastTime + BackupInterval <= this.Facade.ModelProxy.TimeStamp)
                 {
                     // start backup automaticly
                     this.GetController().SendNotification(new ProgressBackupRemoteNotification
@@ -151,8 +151,8 @@ namespace CastleLife.View
             args.Add(Constants.LCodeArgname, code);
 
             mail.A(string.Empty
-                , ViewProxy.Localization.GetText(Constants.LTitle, args)
-                , ViewProxy.Localization.GetText(Constants.LBody, args)
+                , Facade.I18n.Format(Constants.LTitle, args)
+                , Facade.I18n.Format(Constants.LBody, args)
                 , false);
         }
 

@@ -95,7 +95,6 @@ namespace CastleLife.View
         public override void OnRegister()
         {
             this.AddAllBirds();
-            CacheTileObjectsThatCanOwnBirds();
         }
 
         public override void OnRemove()
@@ -110,7 +109,7 @@ namespace CastleLife.View
             allBirds.AddRange(spriteByWidget.Keys);
             // Despite the name these are birds whose widget has left the playfield, and they are
             // torn down.
-            var newItems = allBirds.Where(wi => !ViewProxy.Playfield.AllWidgets.Contains(wi)).ToList();
+            var newItems = allBirds.Where(wi => !this.GetProxy<PlayfieldProxy>().Playfield.Contains(wi)).ToList();
 
             foreach (WidgetItem bird in newItems)
             {
@@ -119,7 +118,7 @@ namespace CastleLife.View
 
             // Every widget not yet tracked is added here without the bird family filter used at
             // view start.
-            foreach (WidgetItem item in ViewProxy.Playfield.AllWidgets.Where(wi => !allBirds.Contains(wi)))
+            foreach (WidgetItem item in this.GetProxy<PlayfieldProxy>().Playfield.EnumerateStock().OfType<WidgetItem>().Where(wi => !allBirds.Contains(wi)))
             {
                 this.AddBird(item);
             }
@@ -127,7 +126,7 @@ namespace CastleLife.View
 
         private void AddMissingBirds()
         {
-            var widgets = ViewProxy.Playfield.AllWidgets;
+            var widgets = this.GetProxy<PlayfieldProxy>().Playfield.EnumerateStock().OfType<WidgetItem>();
             // Birds added via OnRegister are not tracked here, so this relies on loadJobs being
             // empty before the view starts.
             foreach (WidgetItem widget in widgets.Where(wi => BirdFilter(wi)))
@@ -140,12 +139,12 @@ namespace CastleLife.View
         {
             // Hooks are registered before the owner list is cached, so a display object created in
             // between is treated as a non-owner.
-            ViewProxy.Playfield.AddTileObjectDisplayObjectCreationCallback(OnDisplayObjectCreated);
-            ViewProxy.Playfield.AddTileObjectDisplayObjectDestructionCallback(OnTileObjectDisplayObjectDestroyed);
+            this.Facade.RepresentationManager.AddRepresentationAddHandler(OnDisplayObjectCreated);
+            this.Facade.RepresentationManager.AddRepresentationRemoveHandler(OnTileObjectDisplayObjectDestroyed);
 
-            foreach (var definition in ViewProxy.GameContext.DefinitionProxy.GetAllDefinitions(Family.WidgetBird))
+            foreach (var definition in this.Facade.Definitions.Roots.GetByFamily(Family.WidgetBird))
             {
-                foreach (OfferDefinition offer in ViewProxy.GameContext.Offer.GetAll(Family.OfferShop).Where(o => o.MainDefinition == definition))
+                foreach (OfferDefinition offer in this.Facade.Definitions.Offers.GetByFamily(Family.OfferShop).Where(o => o.Offered == definition))
                 {
                     foreach (RootDefinition tileObject in offer.c().Where(d => d is TileObjectDefinition))
                     {
@@ -180,9 +179,9 @@ namespace CastleLife.View
 
         private void LinkItemToBirdBehaviour(WidgetItem item)
         {
-            // PlaceStatus is matched against tile object IDs to find the owner building; only
+            // WidgetOwnerItemId is matched against tile object IDs to find the owner building; only
             // buildings whose spots are already known can match.
-            var tileObjectItem = birdSpotsByTileObject.Keys.FirstOrDefault(tof => tof.Id == item.PlaceStatus);
+            var tileObjectItem = birdSpotsByTileObject.Keys.FirstOrDefault(tof => tof.Id == item.WidgetOwnerItemId);
             Transform initialSpot;
             // if bird owner tof exists
             if (null != tileObjectItem)
@@ -211,7 +210,7 @@ namespace CastleLife.View
         {
             // The widget is passed as user data so the load callback knows which bird it belongs
             // to.
-            var job = ViewProxy.ResourceLoader.LoadAssets<GameObject>(new string[] { Constants.BirdsAddress + item.Definition.AssetName },
+            var job = this.Facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(new string[] { Constants.BirdsAddress + item.Definition.Asset },
                 OnBirdAssetLoaded,
                 new object[] { item },
                 true);
@@ -276,7 +275,7 @@ namespace CastleLife.View
             // Spots of a recreated display object are dropped first, so the dictionary Add below
             // cannot collide with stale entries.
             this.ClearBirdSpots(tof);
-            if (!this.Facade.Playfield.IsTileObjectItemExisted(tof))
+            if (!this.GetProxy<PlayfieldProxy>().Playfield.Contains(tof))
             {
                 return;
             }

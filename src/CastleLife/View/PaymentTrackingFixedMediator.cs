@@ -152,7 +152,7 @@ namespace CastleLife.View
                if (mobileAppTracking != null)
                {
                   // The value is scaled by 10000 from cents, so 199 is sent as 1990000.
-                  mobileAppTracking.TrackAction(productId, setCurrency, chargedPriceCents * 10000, null, null);
+                  mobileAppTracking.TrackBalanceChangedEvent(productId, setCurrency, chargedPriceCents * 10000, null, null);
                }
 
                if (gameAnalytics != null)

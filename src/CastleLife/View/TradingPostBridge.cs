@@ -35,6 +35,8 @@ namespace CastleLife.View
             private set;
         }
 
+        public DemandItem GetDemandItem() { return Demand; }
+
         public DemandOfferItem Selected
         {
             get;

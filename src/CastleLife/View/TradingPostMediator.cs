@@ -106,7 +106,7 @@ namespace CastleLife.View
                     // Matches by comparing the notification's ParentItem directly against the
                     // demand's offer items.
                     var demandOfferItem =
-                        bridge.GetDemandItem().DemandOfferItems.FirstOrDefault(
+                        bridge.GetDemandItem().Offers.FirstOrDefault(
                             i => i == castedNotification.ParentItem);
                     if (null != demandOfferItem)
                     {
@@ -130,7 +130,7 @@ namespace CastleLife.View
                 PrepareRewards(bridge);
                 PrepareSpent(bridge);
                 UpdateAmbassadorDisplayObject(castedNotification.DemandItem);
-                bridge.Update(castedNotification.PreviousViewState);
+                bridge.RaiseOnViewStateChangedEvent(castedNotification.PreviousViewState);
                 if (viewStarted)
                 {
                     if (griffinStarted)
@@ -184,7 +184,7 @@ namespace CastleLife.View
             {
                 viewStarted = true;
                 // Assumes the view is a ViewProxy; the cast throws otherwise.
-                var item = ((ViewProxy)this.Facade).DataProxy.PlayerItem.DemandItem;
+                var item = ((ViewProxy)this.Facade).ModelProxy.m().FirstOrDefault(i => Family.DemandCustom != i.Definition.y);
                 PrepareSubscriptions(item);
                 UpdateAmbassadorDisplayObject(item);
                 StartAmbassadorBehaviour(item);
@@ -204,7 +204,7 @@ namespace CastleLife.View
             // implies a bridge here.
             foreach (var item in rewardsByDemandOffer)
             {
-                bridge.Update(item.Key, item.Value);
+                bridge.SetOfferExecuted(item.Key, item.Value);
             }
 
             CleanReward();
@@ -252,20 +252,20 @@ namespace CastleLife.View
 
         private void UpdateDemandOfferItems()
         {
-            var offerItems = bridge.GetDemandItem().DemandOfferItems;
+            var offerItems = bridge.GetDemandItem().Offers;
             // Only offers not yet executed get refreshed counts and shares before the bridge
             // re-reads them.
-            foreach (var item in offerItems.Where(i => false == i.Execute))
+            foreach (var item in offerItems.Where(i => false == i.Executed))
             {
                 this.GetController().SendNotification(new OfferUpdateSingleNotification
                 {
-                    OfferItem = item.OfferItem,
+                    OfferItem = item.ScenarioOffer,
                     Count = item.Count,
                     Share = item.Share,
                 });
             }
 
-            bridge.RefreshDemandOfferItems();
+            bridge.Reset();
         }
 
         private void OnUIHandler(object sender, ViewEventArguments e)
@@ -283,7 +283,7 @@ namespace CastleLife.View
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_SELECT:
                 {
                     var demandOfferItem = GetDemandOfferItem(e.ObjectParameter as OfferItem);
-                    bridge.SelectDemandOfferItem(demandOfferItem);
+                    bridge.SetSelected(demandOfferItem);
                     break;
                 }
                 case NativeConstants.P31.SPRITETRADINGPOST_VIEW_HELP:
@@ -336,8 +336,8 @@ namespace CastleLife.View
             // This filter and the one in PrepareSpent differ only in the negated id check. Each of
             // the demand's reward items therefore ends up in exactly one of the rewards list or
             // the spent list.
-            var definitionItems = t.GetDemandItem().Model.RewardItems.Where(i => i.OwnerId == t.GetDemandItem().Id)
-                .Where(i => !hiddenRewardDefinitionIds.Contains(i.RewardDefinitionId));
+            var definitionItems = t.GetDemandItem().ItemManager.d().Where(i => i.RewardSourceItemId == t.GetDemandItem().Id)
+                .Where(i => !hiddenRewardDefinitionIds.Contains(i.GainUpfrontDefinitionId));
             var rewardStructs = new List<RewardDefinition.RewardStruct>();
             // If resolving a definition throws, the error is logged and the entries built so far
             // are still passed on.
@@ -347,8 +347,8 @@ namespace CastleLife.View
                 {
                     rewardStructs.Add(new RewardDefinition.RewardStruct
                     {
-                        Definition = t.GetDemandItem().Model.Definitions.All.Get(rewardItem.RewardDefinitionId),
-                        TotalAmount = rewardItem.TotalAmount,
+                        Definition = t.GetDemandItem().ItemManager.Definitions.Roots[rewardItem.GainUpfrontDefinitionId],
+                        TotalAmount = rewardItem.GainedAmount,
                     });
                 }
             }
@@ -357,13 +357,13 @@ namespace CastleLife.View
                 Log.Error(NativeConstants.Global.CHECK_EXCEPTION_SAFEGUARD, e);
             }
 
-            t.SetRewards(rewardStructs);
+            t.SetPublicRewards(rewardStructs);
         }
 
         private void PrepareSpent(TradingPostBridge t)
         {
-            var definitionItems = t.GetDemandItem().Model.RewardItems.Where(i => i.OwnerId == t.GetDemandItem().Id)
-                .Where(i => hiddenRewardDefinitionIds.Contains(i.RewardDefinitionId));
+            var definitionItems = t.GetDemandItem().ItemManager.d().Where(i => i.RewardSourceItemId == t.GetDemandItem().Id)
+                .Where(i => hiddenRewardDefinitionIds.Contains(i.GainUpfrontDefinitionId));
             var rewardStructs = new List<RewardDefinition.RewardStruct>();
             try
             {
@@ -371,8 +371,8 @@ namespace CastleLife.View
                 {
                     rewardStructs.Add(new RewardDefinition.RewardStruct
                     {
-                        Definition = t.GetDemandItem().Model.Definitions.All.Get(rewardItem.RewardDefinitionId),
-                        TotalAmount = rewardItem.TotalAmount,
+                        Definition = t.GetDemandItem().ItemManager.Definitions.Roots[rewardItem.GainUpfrontDefinitionId],
+                        TotalAmount = rewardItem.GainedAmount,
                     });
                 }
             }
@@ -381,7 +381,7 @@ namespace CastleLife.View
                 Log.Error(NativeConstants.Global.CHECK_EXCEPTION_SAFEGUARD, e);
             }
 
-            t.SetSpents(rewardStructs);
+            t.SetHiddenRewards(rewardStructs);
         }
 
         private void PrepareSubscriptions(DemandItem item)
@@ -391,8 +391,8 @@ namespace CastleLife.View
             if (bridge == null)
             {
                 OfferItem cancelOfferItem = null;
-                var offer = item.Model.Definitions.Offers.Find(Family.OfferDestruct)
-                    .Where(i => i.ConstrainedDefinitions.Contains(item.Definition)).FirstOrDefault();
+                var offer = item.ItemManager.Definitions.Offers.GetByFamily(Family.OfferDestruct)
+                    .Where(i => i.c().Contains(item.Definition)).FirstOrDefault();
                 if (null != offer)
                 {
                     this.GetController().SendNotification(new OfferCreateSingleNotification
@@ -403,8 +403,8 @@ namespace CastleLife.View
                 }
 
                 OfferItem boostOfferItem = null;
-                var boostOffer = item.Model.Definitions.Offers.Find(Family.OfferBoostConstruct)
-                    .Where(i => i.ConstrainedDefinitions.Contains(item.Definition)).FirstOrDefault();
+                var boostOffer = item.ItemManager.Definitions.Offers.GetByFamily(Family.OfferBoostConstruct)
+                    .Where(i => i.c().Contains(item.Definition)).FirstOrDefault();
                 if (null != boostOffer)
                 {
                     this.GetController().SendNotification(new OfferCreateSingleNotification
@@ -474,7 +474,7 @@ namespace CastleLife.View
                     BehaviourActor = item,
                     BehaviourTreeEvent = new BoostEvent
                     {
-                        BoostFactor = (offerItem.Definition.B() as BoosterDefinition).BoostFactor,
+                        BoostFactor = (offerItem.Definition.B() as BoosterDefinition).By,
                     },
                 });
             }
@@ -562,7 +562,7 @@ namespace CastleLife.View
                 return default(DemandOfferItem);
             }
 
-            return bridge.GetDemandItem().DemandOfferItems.FirstOrDefault(i => i.OfferItem == offerItem);
+            return bridge.GetDemandItem().Offers.FirstOrDefault(i => i.ScenarioOffer == offerItem);
         }
 
         /// <summary>
@@ -610,8 +610,8 @@ namespace CastleLife.View
             // Only the first loaded object is used. Both the display object and the behaviour come
             // from it.
             ambassadorDisplayObject = data.First().Value.GetComponent(typeof(IDisplayObject)) as IDisplayObject;
-            ambassadorDisplayObject.Position = ambassadorPosition;
-            ambassadorDisplayObject.Scene = scene;
+            ambassadorDisplayObject.SetPosition(ambassadorPosition);
+            ambassadorDisplayObject.SetScene(scene);
             ambassadorBehaviour = data.First().Value
                 .FindComponent<ApplicationViewMonoBehaviour.SpriteTradingPostBehaviourBase>(true);
 

@@ -56,7 +56,7 @@ namespace CastleLife.View
           else
           {
             ICollection<Common.Math.Vector3F> svgData = PlayfieldDefinition.A(SvgHelper.A(key.aY));
-            GameObject gameObject = Life.Unity.Model.UnityPlayfieldRepresentationFactory.a(svgData, new Common.Math.Vector3F(0.0f, 0.0f, 0.0f), this.groundSelectMaterial, Common.Math.Vector3F.One);
+            GameObject gameObject = Life.Unity.Model.UnityPlayfieldRepresentationFactory.CreateFlatMeshCorners(svgData, new Common.Math.Vector3F(0.0f, 0.0f, 0.0f), this.groundSelectMaterial, Common.Math.Vector3F.One);
             // Only the z coordinate is replaced, with a fixed depth; x and y stay as the factory
             // placed them.
             gameObject.transform.position = new Vector3(gameObject.transform.position.x, gameObject.transform.position.y, 3660.25f);

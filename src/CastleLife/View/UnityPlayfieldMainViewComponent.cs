@@ -221,7 +221,7 @@ namespace CastleLife.View
 								SvgHelper.ToSvgPathElements(zoneDefinition.SvgPathData)
 							);
 							var highlightZoneObject =
-								UnityPlayfieldRepresentationFactory.CreateHighlightMesh(
+								UnityPlayfieldRepresentationFactory.CreateFlatMesh(
 									svgCoordinates,
 									new Vector3F(),
 									zoneHighlightMaterial,

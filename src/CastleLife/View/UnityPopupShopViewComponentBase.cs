@@ -16,6 +16,8 @@ namespace CastleLife.View
 
 		protected readonly string Asset;
 
+		protected I18nManager I18n { get { return Facade.I18n; } }
+
 		public UnityPopupShopViewComponentBase(
 			IUnityModuleMediator parentMediator,
 			UnityViewProxy viewProxy,

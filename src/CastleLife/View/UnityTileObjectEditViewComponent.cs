@@ -142,7 +142,7 @@ namespace CastleLife.View
 			}
 		}
 
-		protected override void Activate()
+		protected override void OnLoadComplete()
 		{
 			// get a reference to the facade to make this command buffered
 			CommandSystem.ViewProxy = Facade;
@@ -307,7 +307,7 @@ namespace CastleLife.View
 			}
 		}
 
-		protected override void ViewMonoBehaviour_InputReceived(object sender, UnityWindowElement.InputEventArgs eventArguments)
+		protected override void OnInput(object sender, UnityWindowElement.InputEventArgs eventArguments)
 		{
 			// move the item if any exists
 			if (dragData.Representation != null)

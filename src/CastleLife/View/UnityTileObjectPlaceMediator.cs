@@ -76,7 +76,7 @@ namespace CastleLife.View
 			// The item must be stored before the representation loads, because later fire events
 			// are matched against it.
 			this.item = item;
-			this.Facade.WindowFacade().ToggleWindowElement(this.windowElement, this.parentWindowElement);
+			this.Facade.WindowManager.PriorAppend(this.windowElement, this.parentWindowElement);
 			this.viewComponent.SetActiveInternal(true);
 			this.viewComponent.SetTileObjectItem(item, true);
 		}
@@ -103,7 +103,7 @@ namespace CastleLife.View
 			// after the item has been placed.
 			this.viewComponent.SetTileObjectItem(null, false);
 			this.viewComponent.SetActiveInternal(false);
-			this.Facade.WindowFacade().CloseWindowElement(this.windowElement);
+			this.Facade.WindowManager.Detach(this.windowElement);
 		}
 		
 		void Cancel(Life.Model.TileObjectItem item)
@@ -121,7 +121,7 @@ namespace CastleLife.View
 			}
 			this.viewComponent.SetTileObjectItem(null, true);
 			this.viewComponent.SetActiveInternal(false);
-			this.Facade.WindowFacade().CloseWindowElement(this.windowElement);
+			this.Facade.WindowManager.Detach(this.windowElement);
 		}
 		
 		void PlaceRepresentationLoaded(object sender, Life.Unity.View.UnityTileObjectOfferViewComponent.LoadedEventArgs eventArguments)

@@ -158,7 +158,7 @@ namespace Common.Tree
 				this.container.ExecuteBehaviourTree(this.mvc, this.actor, currentBehaviourTreeEvent);
 				if (currentBehaviourTreeEvent != null)
 				{
-					this.module.BehaviourProxy.FireEvent(this.actor, currentBehaviourTreeEvent);
+					this.module.BehaviourProxy.A(this.actor, currentBehaviourTreeEvent);
 				}
 			}
 			catch (ThreadAbortException)

@@ -85,5 +85,9 @@ namespace Life.Model
         }
         
         private Dictionary<RewardDefinition, double> internalDemandExecuteRewardsList;
+
+        public ICollection<RewardDefinition> CapsuleRewards() { return B().Keys; }
+
+        public IList<OfferDefinition> OfferDefinitions() { return OwningOfferDefinitions; }
     }
 }

@@ -47,6 +47,14 @@ namespace Life.Model
 
 		public DemandViewState RunningStatus { get { return this.State; } }
 
+		public long Activated { get { return this.DemandTimeStart; } set { this.DemandTimeStart = value; } }
+
+		public long DurationTicks() { return this.DemandTimeStart; }
+
+		public long ExpirationTime { get { return this.RunningDuration; } set { this.RunningDuration = value; } }
+
+		public long Duration() { return this.RunningDuration; }
+
 		public DemandDefinition c() { return this.Definition; }
 
 		public ItemManager ItemManager { get { return this.Manager; } }

@@ -276,6 +276,9 @@ namespace Life.Model
             // Instance placeholders are copied first and globals second, so on a shared key the
             // global value overwrites the instance one.
             I18nPlaceholders mergedPlaceholders = new I18nPlaceholders(instancePlaceholders, this.Placeholders);
+            // While a view is registered as replacement listener, its placeholders take part too.
+            foreach (var listener in this.replacementListeners)
+                if (null != listener.GetPlaceholders()) mergedPlaceholders.Add(listener.GetPlaceholders());
 
             StringBuilder resultSb = new StringBuilder();
             Format(id, mergedPlaceholders, resultSb);
@@ -390,6 +393,12 @@ namespace Life.Model
         public string B(string id) { return GetValue(id); }
         public string b(string id) { return GetValueSimple(id); }
         public string A(string id, I18nPlaceholders placeholders) { return Format(id, placeholders); }
+
+        private readonly List<Life.Unity.View.UnityUIViewComponentBase> replacementListeners = new List<Life.Unity.View.UnityUIViewComponentBase>();
+
+        public void AddReplacementListener(Life.Unity.View.UnityUIViewComponentBase listener) { this.replacementListeners.Add(listener); }
+
+        public void RemoveReplacementListener(Life.Unity.View.UnityUIViewComponentBase listener) { this.replacementListeners.Remove(listener); }
 
         /// <summary>
         /// Returns TRUE if a translation exists for the given ID - Embedded keys extraction excluded

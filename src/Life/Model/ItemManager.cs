@@ -450,6 +450,10 @@ namespace Life.Model
             return internalRoots ?? (internalRoots = new RootItemGroup(this));
         }
 
+        public ResourceItemGroup AllResourceItem() { return C(); }
+
+        public RewardItemGroup AllRewardItem() { return d(); }
+
         public ResourceItemGroup C()
         {
             return internalResources ?? (internalResources = new ResourceItemGroup(this));

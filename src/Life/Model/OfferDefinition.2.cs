@@ -141,7 +141,11 @@ namespace Life.Model {
 
         public RootDefinition GetRootDefinition() { return this.B(); }
 
+        public ICollection<RootDefinition> Roots() { return this.c(); }
+
         public uint LotCountToBuy { get { return this.bA; } }
+
+        public ICollection<CategoryDefinition> GetCategories() { return this.e(); }
 
         public bool MatchesItem(ItemManager itemManager) { return this.A(itemManager); }
         

@@ -76,6 +76,10 @@ namespace Life.Model
 			}
 		}
 
+		public OfferDefinition FindOffer(RootDefinition rootDefinition, Func<OfferDefinition, bool> predicate) { return GetDefinition(rootDefinition, predicate); }
+
+		public OfferDefinition A(RootDefinition rootDefinition, Func<OfferDefinition, bool> predicate) { return GetDefinition(rootDefinition, predicate); }
+
 		private static bool IsPaidOffer(OfferDefinition definition)
 		{
 			return false == string.IsNullOrEmpty(definition.PaymentIdentifier);

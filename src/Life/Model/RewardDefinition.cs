@@ -40,6 +40,12 @@ namespace Life.Model {
 
 		public long Amount { get { return GainAmount; } }
 
+		public long NumberOfRandomRewards { get { return GainAmount; } }
+
+		public uint RewardDefinitionId { get { return Id; } }
+
+		public Dictionary<RewardDefinition, double> RandomRewards() { return SubRewardsList; }
+
 		public int Min { get { return GainMinimumAmount; } }
 
 		public RootDefinition ItemDefinition { get { return GainDefinition; } }

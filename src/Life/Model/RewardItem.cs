@@ -168,6 +168,8 @@ namespace Life.Model
 		/// Public setters store the value first and then raise UpdatedValue with the new value,
 		/// only when the item has an owner.
 		/// </summary>
+		public uint ParentId() { return this.InternalRewardSourceItemId; }
+
 		public long GainedAmount
 		{
 			get

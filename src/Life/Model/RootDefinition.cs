@@ -301,6 +301,8 @@ namespace Life.Model {
 
 		public string IdentificationName { get { return Name; } }
 
+		public bool HasSatisfiedRequirements(ItemManager itemManager) { return A(itemManager); }
+
 		public string Title { get { return Name; } }
 
 		public string IconAsset { get { return Asset; } }

@@ -95,6 +95,9 @@ namespace Life.Model
         public byte Rotation { get { return this.g(); } set { this.a(value); } }
         public bool IsPlaceable(PlayfieldItem playfield, int posX, int posZ) => this.b(playfield, posX, posZ);
         public bool IsFootprintWithCollisionDetectionValid(PlayfieldItem playfield, int posX, int posZ) => this.B(playfield, posX, posZ);
+        public bool IsInside(PlayfieldItem playfield) => this.A(playfield);
+        public ushort Level => this.F().BV;
+        public object TransformProperty(Func<object, object> transform) => transform(this);
 
         internal void A(TileObjectViewState state)
         {

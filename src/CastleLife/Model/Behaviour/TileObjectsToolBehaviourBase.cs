@@ -84,7 +84,7 @@ namespace CastleLife.Model.Behaviour
                     {
                         var tileObjectItem = zones[0];
                         var zoneSelected = behaviour.View.GetProxy<PlayfieldProxy>().Playfield;
-                        result = tileObjectItem.IsInside(zoneSelected);
+                        result = tileObjectItem.A(zoneSelected);
                     }
 
                     return result;

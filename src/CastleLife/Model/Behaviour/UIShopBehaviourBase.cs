@@ -581,7 +581,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void Execute(object context) {
 					var notif = (context as NotificationEvent).Notification as OfferCreatedNotification;
-					behaviour.B().A(behaviour.C(), behaviour.B().Facade[behaviour.b()], notif.OfferItems, behaviour.b(), asset, behaviour.c());
+					behaviour.B().ShowCategoryOffers(behaviour.C(), behaviour.B().SelectedCategoryIndexs[behaviour.b()], notif.OfferItems, behaviour.b(), asset, behaviour.c());
 				}
 			}
 		}
@@ -603,7 +603,7 @@ namespace CastleLife.Model.Behaviour
 					var data = context as ViewEventArguments;
 					var args = data.B() as object[];
 					var item = args[0] as OfferItem;
-					behaviour.B().A(item, behaviour.b(), asset);
+					behaviour.B().ShowOfferPurchase(item, behaviour.b(), asset);
 				}
 			}
 		}
@@ -680,7 +680,7 @@ namespace CastleLife.Model.Behaviour
 					// request. OpenCategoryAction reads this entry back when the matching
 					// OfferCreatedNotification arrives, so reordering these steps would show an
 					// older list.
-					behaviour.B().Facade[behaviour.b()] = visibleCategories;
+					behaviour.B().SelectedCategoryIndexs[behaviour.b()] = visibleCategories;
 					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetController();
 					var notif = new OfferCreateListNotification();
 					// The request holds every visible offer from all accepted categories, in the
@@ -738,7 +738,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void Execute(object context) {
 					var notif = (context as NotificationEvent).Notification as OfferUpdatedNotification;
-					behaviour.B().A(notif.OfferItem, notif.Owner);
+					behaviour.B().BuyItem(notif.OfferItem, notif.Owner);
 				}
 			}
 		}
@@ -957,7 +957,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void Execute(object context) {
 					var notif = (context as NotificationEvent).Notification as PaymentRetrievedNotification;
-					behaviour.B().A(notif.PaymentProducts, behaviour.b());
+					behaviour.B().ProcessPendingPaymentProducts(notif.PaymentProducts, behaviour.b());
 				}
 			}
 		}
@@ -1012,7 +1012,7 @@ namespace CastleLife.Model.Behaviour
 				internal UIShopBehaviourBase behaviour;
 				
 				internal void Execute(object context) {
-					behaviour.B().A(behaviour.b());
+					behaviour.B().GoBack(behaviour.b());
 				}
 			}
 		}
@@ -1029,7 +1029,7 @@ namespace CastleLife.Model.Behaviour
 				internal UIShopBehaviourBase behaviour;
 				
 				internal void Execute(object context) {
-					behaviour.B().a(behaviour.b());
+					behaviour.B().CleanupStack(behaviour.b());
 				}
 			}
 		}

@@ -87,7 +87,7 @@ namespace CastleLife.Model.Behaviour
 							else
 							{
 								ViewMarketPlaceOfferHolder viewMarketPlaceOfferHolder = offerHolders[i];
-								bool isOfferOk = OfferState.OK == viewMarketPlaceOfferHolder.GetOfferState(behaviour.ViewProxy.Player.GetPromotedNow());
+								bool isOfferOk = OfferState.OK == viewMarketPlaceOfferHolder.GetOfferState(behaviour.ViewProxy.ModelProxy.TimeStamp);
 								foreach (Transform offerBalloon in tileObjectDisplayObjectBase.FindChildrenWithTag(string.Format(ObjectNames.Wildcards.BalloonNrMarketPlaceOffer, objectName)))
 								{
 									offerBalloon.gameObject.SetActive(isOfferOk);

@@ -115,6 +115,32 @@ namespace Life.Controller.Behaviour
         protected sealed partial class ProductionLoopDecorator : Decorator<TileObjectBehaviourContext>
         {
             /// <summary>
+            /// Like the never-broken loop, but each harvest may break the building (BecomeBrokenChoice with
+            /// chance d); a broken one is reset to wait for repair (RepairDecorator), else the next cycle starts.
+            /// </summary>
+            public ProductionLoopDecorator(HarvestBuildingBehaviourBase b, float c, double d)
+                : base(new IsNotHarvestedCondition(b, new IsProducingChoice(b,
+                    new Sequence<TileObjectBehaviourContext>(
+                        new PrioritySelector<TileObjectBehaviourContext>(new IsProduceFinishCondition(b, null), new ProduceBoostAction(b)),
+                        new PrioritySelector<TileObjectBehaviourContext>(
+                            new Sequence<TileObjectBehaviourContext>(new IsReadyForHarvestCondition(b, c, null), new IsApplyEventCondition(
+                                new Sequence<TileObjectBehaviourContext>(new ProduceHarvestAndRewardsAction(b),
+                                    new Choice<TileObjectBehaviourContext>(IsLongRunning, Harvested(b, 1, 3, d), Harvested(b, 3, 13, d))))),
+                            new IsProduceFinishCondition(b, new SetViewStateDecoratorContinue(b, TileObjectViewState.WaitForHarvestFull)),
+                            new IsReadyForHarvestCondition(b, c, new SetViewStateDecoratorContinue(b, TileObjectViewState.WaitForHarvestHalf)),
+                            new SetViewStateDecoratorContinue(b, TileObjectViewState.Producing))),
+                    new ProductionStartSequence(b, ProduceRestartAction.Source.Constructing))))
+            {
+            }
+
+            private static Composite<TileObjectBehaviourContext> Harvested(HarvestBuildingBehaviourBase b, int min, int max, double d)
+            {
+                return new BecomeBrokenChoice(min, max, d,
+                    new Sequence<TileObjectBehaviourContext>(new RepairResetAction(b, 0u), new SetViewStateDecoratorContinue(b, TileObjectViewState.WaitForRepair)),
+                    new ProductionStartSequence(b, ProduceRestartAction.Source.Harvest));
+            }
+
+            /// <summary>
             /// Production counts as long-running from 900 seconds of ProductionDuration upward;
             /// durations are in seconds because they are added with AddSeconds.
             /// </summary>

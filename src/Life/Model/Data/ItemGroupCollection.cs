@@ -453,6 +453,8 @@ namespace Life.Model.Data
         /// <summary>
         /// 定義IDに対応するアイテムを取得します。
         /// </summary>
+        public T0 ItemById(uint definitionId) { return C(definitionId); }
+
         public T0 C(uint definitionId)
         {
             return this.GetCachedFromDefinition(definitionId);

@@ -38,6 +38,10 @@ namespace Life.Unity.Model
             remove { Chartboost.didDisplayInterstitialEvent -= value; }
         }
 
+        public void AddStoppedCallback(Action<CBLocation> callback) { Chartboost.didDismissInterstitialEvent += callback; }
+
+        public void RemoveStoppedCallback(Action<CBLocation> callback) { Chartboost.didDismissInterstitialEvent -= callback; }
+
         /// <summary>
         /// Caching comes before HasAdvertisement returns true for the same location.
         /// </summary>

@@ -35,7 +35,7 @@ namespace Life.Unity.Model
         /// quads along texture-element boundaries. Empty input leaves the bounds inverted, so
         /// neither loop runs and the mesh stays empty.
         /// </summary>
-        public static GameObject CreateMapShallow(IEnumerable<Vector3F> vertices, Vector3F UVOrigin, Material material, Vector3F UVElement)
+        public static GameObject CreateFlatMesh(IEnumerable<Vector3F> vertices, Vector3F UVOrigin, Material material, Vector3F UVElement)
         {
 			
             IsometricTransformation transformation = UnityConfig.IsometricTransform;
@@ -187,7 +187,7 @@ namespace Life.Unity.Model
             Left, Right, Up, Down
         }
         /// <summary>
-        /// Atlas offsets keyed by the quadrant bit mask built in CreateMapGround. The table is
+        /// Atlas offsets keyed by the quadrant bit mask built in CreateFlatMeshCorners. The table is
         /// filled once on the first call.
         /// </summary>
         private static Dictionary<ushort, Vector2> groundUVs;
@@ -195,7 +195,7 @@ namespace Life.Unity.Model
 
 
         // Factory Method
-		public static GameObject CreateMapGround(IEnumerable<Vector3F> vertices, Vector3F UVOrigin, Material material, Vector3F UVElement)
+		public static GameObject CreateFlatMeshCorners(IEnumerable<Vector3F> vertices, Vector3F UVOrigin, Material material, Vector3F UVElement)
 		{
 			// Filled lazily on the first call and shared by all later ground meshes.
 			if (groundUVs == null) {
@@ -364,7 +364,7 @@ namespace Life.Unity.Model
         }
 
         // Factory Method
-        public static GameObject CreateMapCap(IEnumerable<Vector3F> vertices, Vector3F UVOrigin, Material material, Vector3F UVElement)
+        public static GameObject CreateLineBox(IEnumerable<Vector3F> vertices, Vector3F UVOrigin, Material material, Vector3F UVElement)
         {
             IsometricTransformation transformation = UnityConfig.IsometricTransform;
             float minX = float.MaxValue;
@@ -505,7 +505,7 @@ namespace Life.Unity.Model
         /// Like the ground builder, but the bounds come in directly with no offset, there is no
         /// atlas lookup, and nextWidth is recomputed for each quad.
         /// </summary>
-        public static GameObject CreateMapCapV2(Vector3F min, Vector3F max, Vector3F UVOrigin, Material material, Vector3F UVElement)
+        public static GameObject CreateLineBox(Vector3F min, Vector3F max, Vector3F UVOrigin, Material material, Vector3F UVElement)
         {
 			IsometricTransformation transformation = UnityConfig.IsometricTransform;
 			IsometricTransformation scaler = new IsometricTransformation(1f, 1f);

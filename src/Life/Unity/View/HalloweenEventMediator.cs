@@ -109,13 +109,13 @@ namespace Life.Unity.View
 		}
 
 		/// <summary>
-		/// Requests as many characters as the definition's Amount. The event logic waits for
+		/// Requests as many characters as the definition's Limit. The event logic waits for
 		/// OnCharacterItemsCreated to fill characterItems.
 		/// </summary>
 		public override void OnRegister()
 		{
-			int characterAmount = base.Facade.GetCacheList().GetCharacters().Get(8271u).Amount;
-			CharacterDefinition characterDefinition = base.Facade.GetCacheList().GetCharacters().Get(8271u);
+			int characterAmount = base.Facade.Definitions.Characters.Get(8271u).Limit;
+			CharacterDefinition characterDefinition = base.Facade.Definitions.Characters.Get(8271u);
 			List<CharacterDefinition> definitions = new List<CharacterDefinition>(characterAmount);
 			for (int i = 0; i < characterAmount; i++)
 			{
@@ -127,7 +127,7 @@ namespace Life.Unity.View
 				Callback = OnCharacterItemsCreated
 			});
 			viewComponent = citizenComponentDelegate(this);
-			CreateSpawnPoints();
+			viewComponent.CreateSpawnPoints();
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace Life.Unity.View
 		/// </summary>
 		private void OnUpdate(float deltaTime)
 		{
-			if (spawnGhostEffectLoopEnabled && spawnGhostEffectTime < base.Facade.GetModel().GetCurrentAbsoluteUnixTimestamp())
+			if (spawnGhostEffectLoopEnabled && spawnGhostEffectTime < base.Facade.ModelProxy.a())
 			{
 				SpawnGhostIconEffects();
 			}
@@ -192,7 +192,7 @@ namespace Life.Unity.View
 		private bool CanSpawnCharacters()
 		{
 			CharacterItem characterItem = characterItems.First();
-			return characterItem.GetBlacklistCheck().CanBeActiveFor(base.Facade.GetModel(), new Family[0]);
+			return characterItem.Definition.A(base.Facade.ModelProxy, new Family[0]);
 		}
 
 		private bool CanHaveSpawnEvents()
@@ -208,7 +208,7 @@ namespace Life.Unity.View
 		{
 			spawnGhostEffectLoopEnabled = true;
 			PlayfieldItem playfield = base.GetProxy<PlayfieldProxy>().Playfield;
-			IEnumerable<TileObjectItem> tileObjects = playfield.GetItems().Cast<TileObjectItem>();
+			IEnumerable<TileObjectItem> tileObjects = playfield.EnumerateStock().Cast<TileObjectItem>();
 			foreach (TileObjectItem item in tileObjects.Where(t => ((EntityDefinitionBase)t.GetDefinition()).Id == 8131u || ((EntityDefinitionBase)t.GetDefinition()).Id == 8124u))
 			{
 				base.GetView().NotifyObservers(new UnityIngameIconOneShotItemNotification
@@ -218,7 +218,7 @@ namespace Life.Unity.View
 					Offset = Vector3F.Zero
 				});
 			}
-			spawnGhostEffectTime = base.Facade.GetModel().GetCurrentAbsoluteUnixTimestamp() + spawnGhostDelay;
+			spawnGhostEffectTime = base.Facade.ModelProxy.a() + spawnGhostDelay;
 		}
 
 		/// <summary>
@@ -232,8 +232,8 @@ namespace Life.Unity.View
 				characterItems.Add(item);
 			}
 			CharacterItem characterItem = items.First();
-			ICollection<RequirementDefinition> requirements = characterItem.GetBlacklistCheck().GetRequirements();
-			foreach (ICollection<RootDefinition> definitions in requirements.Select(r => r.GetTribalRequirement()))
+			ICollection<RequirementDefinition> requirements = characterItem.Definition.Requirements;
+			foreach (ICollection<RootDefinition> definitions in requirements.Select(r => r.D()))
 			{
 				affectedRequiredDefinitions.AddRange(definitions);
 			}

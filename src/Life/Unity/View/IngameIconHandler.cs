@@ -116,12 +116,11 @@ namespace Life.Unity.View {
 			Vector3F GetPosition() {
 				if (ParentDisplayObject == null) {
 					// With no display object yet, a tile object item falls back to its tile
-					// coordinates, with X and Y mapping to world X and Z, plus the scene object's
-					// height. Any other parent gives the zero vector.
+					// coordinates, with X and Y mapping to world X and Z, on the ground. Any other
+					// parent gives the zero vector.
 					if (ObjectHelper.IsOf<TileObjectItem>(Parent)) {
 						TileObjectItem tileObjectItem = Parent as TileObjectItem;
 						Vector3F tileObjectItemPosition = new Vector3F((float)tileObjectItem.PositionTileX, 0.0f, (float)tileObjectItem.PositionTileZ);
-						tileObjectItemPosition.Y += (float)tileObjectItem.AddressedSceneObject.Y;
 						return tileObjectItemPosition;
 					}
 				}
@@ -295,9 +294,9 @@ namespace Life.Unity.View {
                 LoadEffectPrefab(asset, args);
             }
             else {
-                // Waits for the item's scene object to load, except for animated items, which are
+                // Waits for the item's scene object to load, except for archived items, which are
                 // handled without a display object.
-                if (!facade.RepresentationManager.HasDisplayObject(args.ParentItem) && !args.ParentItem.IsAnimated()) {
+                if (!facade.RepresentationManager.HasDisplayObject(args.ParentItem) && !args.ParentItem.b()) {
                     Action<RootItem, IDisplayObject> callback =
                         (i, d) => { LoadEffectPrefab(asset, args); };
                     facade.RepresentationManager.AddCallbackToRepresentationAdd(args.ParentItem, callback);
@@ -366,14 +365,14 @@ namespace Life.Unity.View {
             if (loadArguments.ContainsKey(args.ParentItem) && loadArguments[args.ParentItem].Contains(args)) {
                 loadArguments[args.ParentItem].Remove(args);
             }
-            // A permanent effect on an animated item that has not been loaded is not created. Only
+            // A permanent effect on an archived item that has not been loaded is not created. Only
             // one-shot effects are allowed without a loaded scene object.
             if (facade.RepresentationManager.HasDisplayObject(args.ParentItem) ||
-                (args.ParentItem.IsAnimated() && args.IsOneShot)) {
+                (args.ParentItem.b() && args.IsOneShot)) {
                 GameObject gameObject = InstantiateIconFromPool(assetId);
 
                 IDisplayObject pItem;
-                if (!args.ParentItem.IsAnimated()) {
+                if (!args.ParentItem.b()) {
                     pItem = facade.RepresentationManager.GetDisplayObject(args.ParentItem);
                 }
                 else {

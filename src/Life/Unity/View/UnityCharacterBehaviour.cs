@@ -260,8 +260,8 @@ namespace Life.Unity.View
 					}
 				}
 
-				characterController.SetWalkStopAnimationName(randomWalkAnimationName + CachedStrings.SUFFIX_ANIMATION_STOP_WALKING);
-				characterController.SetWalkStartAnimationName(randomWalkAnimationName + CachedStrings.SUFFIX_ANIMATION_START_WALKING);
+				characterController._FullBodyDefaultLeftState = randomWalkAnimationName + CachedStrings.SUFFIX_ANIMATION_STOP_WALKING;
+				characterController._FullBodyDefaultRightState = randomWalkAnimationName + CachedStrings.SUFFIX_ANIMATION_START_WALKING;
 				
 				// Move speed is set again here from the final animationSpeed; the switch above
 				// assigned it while animationSpeed was still 0.
@@ -318,14 +318,14 @@ namespace Life.Unity.View
 			
 			public void OnExit()
 			{
-				if(!string.IsNullOrEmpty(characterController.GetWalkStartAnimationName()))
+				if(!string.IsNullOrEmpty(characterController._FullBodyDefaultRightState))
 				{
-					this.boneAnimation.Stop(characterController.GetWalkStartAnimationName());
+					this.boneAnimation.Stop(characterController._FullBodyDefaultRightState);
 				}
 				
-				if(!string.IsNullOrEmpty(characterController.GetWalkStopAnimationName()))
+				if(!string.IsNullOrEmpty(characterController._FullBodyDefaultLeftState))
 				{
-					this.boneAnimation.Stop(characterController.GetWalkStopAnimationName());
+					this.boneAnimation.Stop(characterController._FullBodyDefaultLeftState);
 				}
 			}
 		}

@@ -78,7 +78,7 @@ namespace Life.Unity.View
             // The custom params carry the item and behaviour name as a pair; OnGameObjectLoaded
             // reads them back two at a time in that order.
             IResourceLoaderJob handle = this.facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(
-                new[] { UnityScenePrefabPaths.UnityCitizenPrefabsPrefab + item.Definition.Prefab },
+                new[] { UnityScenePrefabPaths.UnityCitizenPrefabsPrefab + item.Definition.Asset },
                 new LoadCallback<GameObject>(
                     this.OnGameObjectLoaded),
                 new object[] { item, behaviourName },

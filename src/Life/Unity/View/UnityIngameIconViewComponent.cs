@@ -287,7 +287,7 @@ namespace Life.Unity.View
             {
                 LoadIcon(asset, loadArgs);
             }
-            else if(!facade.RepresentationManager.HasDisplayObject(loadArgs.ParentItem) && !loadArgs.ParentItem.IsDeleteInProcess())
+            else if(!facade.RepresentationManager.HasDisplayObject(loadArgs.ParentItem) && !loadArgs.ParentItem.b())
             {
                 Action<RootItem, IDisplayObject> action = (parent, display) => { LoadIcon(asset, loadArgs); };
                 facade.RepresentationManager.AddCallbackToRepresentationAdd(loadArgs.ParentItem, action);
@@ -389,11 +389,11 @@ namespace Life.Unity.View
 
             // only create the icon if the parent has a display, or for a one-shot icon while the parent is being deleted
             if (facade.RepresentationManager.HasDisplayObject(loadArgs.ParentItem) ||
-                (loadArgs.ParentItem.IsDeleteInProcess() && loadArgs.IsOneShot))
+                (loadArgs.ParentItem.b() && loadArgs.IsOneShot))
             {
                 GameObject gameObject = GetIconObject(asset);
                 IDisplayObject displayObject;
-                if (!loadArgs.ParentItem.IsDeleteInProcess())
+                if (!loadArgs.ParentItem.b())
                 {
                     displayObject = facade.RepresentationManager.GetDisplayObject(loadArgs.ParentItem) as IDisplayObject;
                 }
@@ -707,8 +707,8 @@ namespace Life.Unity.View
             Vector3F Calculate()
             {
                 // Without a parent display, a tile object is placed at its tile coordinates. Tile
-                // X and Y become world X and Z, and its world height becomes Y. Any other parent
-                // falls back to zero.
+                // X and Y become world X and Z, on the ground (Y 0). Any other parent falls back
+                // to zero.
                 if (Parent == null)
                 {
                     if (ObjectHelper.IsOf<TileObjectItem>(ParentItem))
@@ -716,7 +716,6 @@ namespace Life.Unity.View
                         // If TileObject has no displayObject create a position based on the ParcelTransferGround
                         var tileObject = ParentItem as TileObjectItem;
                         var tilePos = new Vector3F(tileObject.PositionTileX, 0.0f, tileObject.PositionTileZ);
-                        tilePos.Y = tilePos.Y + tileObject.WorldPosition.Height;
                         return tilePos;
                     }
                 }

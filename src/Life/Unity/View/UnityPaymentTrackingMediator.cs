@@ -35,7 +35,7 @@ namespace Life.Unity.View
 					var n = new TrackingPurchaseNotification();
 
 					// The player's level is read at the moment the notification is handled.
-					n.Level = GetProxy<PlayerProxy>().Level;
+					n.Level = GetProxy<PlayerProxy>().d();
 					n.VerifyData = notification.VerifyResult;
 
 					invoker.SendNotification(n);

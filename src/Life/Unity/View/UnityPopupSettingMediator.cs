@@ -170,7 +170,7 @@ namespace Life.Unity.View
         private void HandleViewEvent(object sender, ViewEventArguments e)
         {
             // This guards against a second request, or a close, while the code request and its
-            // procedure are still open.
+            // pending lock are still held.
             if (this.codeRequestRunning)
             {
                 return;
@@ -257,9 +257,9 @@ namespace Life.Unity.View
                     else
                     if (e.Parameter == Res.CjU)
                     {
-                        // The procedure opened here is closed only by CloseUnityWebView, when the
+                        // The pending lock taken here is released only by CloseUnityWebView, when the
                         // web view reports that it closed.
-                        this.Facade.GetProcedureManager().AddProcedure(this);
+                        this.Facade.WindowManager.A(this);
                         this.GetView().NotifyObservers(new UnityWebViewOpenAddressNotification
                             {
                                     Sender = this, 
@@ -320,10 +320,10 @@ namespace Life.Unity.View
                 parameter = string.Empty;
             }
 
-            // The flag is set and the procedure opened before the request is raised, so a reply
+            // The flag is set and the pending lock taken before the request is raised, so a reply
             // that arrives at once still finds them set.
             this.codeRequestRunning = true;
-            this.Facade.GetProcedureManager().AddProcedure(this);
+            this.Facade.WindowManager.A(this);
 
             this.viewComponent.OpenCodeRequested();
 
@@ -335,10 +335,10 @@ namespace Life.Unity.View
 
         private void HandleSupportRequestSucceeded(string code)
         {
-            // Both outcomes clear the flag and close the procedure that HandleViewSelectItem
+            // Both outcomes clear the flag and release the pending lock that HandleViewSelectItem
             // opened; each path must do both.
             this.codeRequestRunning = false; 
-            this.Facade.GetProcedureManager().CloseProcedure(this);
+            this.Facade.WindowManager.a(this);
             this.GetView().NotifyObservers(new UnityOpenPromptNotification(
                     new UnityPromptGenericAlertViewComponent(
                             this,
@@ -364,7 +364,7 @@ namespace Life.Unity.View
         private void HandleSupportRequestFailed(string code)
         {
             this.codeRequestRunning = false; 
-            this.Facade.GetProcedureManager().CloseProcedure(this);
+            this.Facade.WindowManager.a(this);
             if (null != this.viewComponent)
             {
                 this.viewComponent.OpenCodeErrored();
@@ -412,7 +412,7 @@ namespace Life.Unity.View
 
         private void CloseUnityWebView()
         {
-            this.Facade.GetProcedureManager().CloseProcedure(this);
+            this.Facade.WindowManager.a(this);
         }
         #endregion
     }

@@ -85,7 +85,7 @@ namespace Life.Unity.View
         {
             if (null != this.dialogue)
             {
-                this.dialogue.OpenAppPermissions();
+                this.dialogue.ShowWindowImprint();
             }
         }
 
@@ -93,7 +93,7 @@ namespace Life.Unity.View
         {
             if (null != this.dialogue)
             {
-                this.dialogue.OpenPlatformLinking();
+                this.dialogue.ShowWindowCodeInput();
             }
         }
 
@@ -117,7 +117,7 @@ namespace Life.Unity.View
         {
             if (null != this.dialogue)
             {
-                this.dialogue.OpenProfile();
+                this.dialogue.ShowWindowSupportOptions();
             }
         }
         #endregion

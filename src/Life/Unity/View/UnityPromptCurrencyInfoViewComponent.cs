@@ -36,7 +36,7 @@ namespace Life.Unity.View
 			ResourceDefinition resourceDefinition = this.definition as ResourceDefinition;
 			// Only a ResourceDefinition can count as a currency, so anything else goes to the
 			// offer path below even if it has categories.
-			bool hasCurrencyCategory = null != resourceDefinition && resourceDefinition.G().Contains(base.Facade.c().c().A(9117U));
+			bool hasCurrencyCategory = null != resourceDefinition && resourceDefinition.ResourceCategoryDefinitions.Contains(base.Facade.c().c().A(9117U));
 			using(IEnumerator<HarvestBuildingDefinition> enumerator = (from c in base.Facade.c().L().C() where (c.BV == 1 || c.y == Family.HarvestBuildingCrafting) && c.B().Any((RewardDefinition reward) => this.definition == reward.b()) select c).GetEnumerator())
 			{
 				while(enumerator.MoveNext())
@@ -77,7 +77,7 @@ namespace Life.Unity.View
 			// first category that has a non-empty ao value.
 			if(hasCurrencyCategory)
 			{
-				CategoryDefinition categoryDefinition = (from c in resourceDefinition.G()
+				CategoryDefinition categoryDefinition = (from c in resourceDefinition.ResourceCategoryDefinitions
 					where !string.IsNullOrEmpty(c.ao)
 					select c).FirstOrDefault<CategoryDefinition>();
 				Dictionary<string, object> customData;

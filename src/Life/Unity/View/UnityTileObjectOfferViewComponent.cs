@@ -122,9 +122,9 @@ namespace Life.Unity.View
 			{
 				tileObject = item.Value.GetComponent(typeof(IDisplayObject)) as IDisplayObject;
 
-				// The configuration has to be applied before placement and before listeners hear
+				// The representation has to be registered before placement and before listeners hear
 				// the load.
-				facade.Configuration.SetFor(tileObjectItem, tileObject);
+				facade.RepresentationManager.AddRepresentation(tileObjectItem, tileObject);
 				SetRepresentationAfterLoad(mode);
 
 				if (null != OnRepresentationLoaded)
@@ -158,7 +158,7 @@ namespace Life.Unity.View
 		private void SetInCenter()
 		{
 			var transformation = Life.Unity.Application.UnityConfig.IsometricTransform;
-			var commonCamPivot = facade.MainCamera.Pivot.WorldPosition;
+			var commonCamPivot = facade.GetCamera().Position;
 
 			commonCamPivot.z = 0;
 
@@ -254,7 +254,7 @@ namespace Life.Unity.View
 					tileObject.Destroy();
 				}
 
-				facade.Configuration.Remove(tileObjectItem);
+				facade.RepresentationManager.RemoveRepresentation(tileObjectItem);
 
 				tileObjectItem = null;
 			}

@@ -80,6 +80,8 @@ namespace Life.Unity.View
 			this.i18nPlaceholders = placeholders;
 		}
 
+		internal I18nPlaceholders GetPlaceholders() { return this.i18nPlaceholders; }
+
 		public void AddPlaceholders(I18nPlaceholders placeholders)
 		{
 			if(null != this.i18nPlaceholders) {

@@ -27,7 +27,7 @@ namespace Life.Unity.Model.Behaviour
 			public IsAddTaskEventOwnerDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
 				: base(delegate(object notification)
 				{
-					if (behaviour.B() != (notification as AddTaskEvent).A())
+					if (behaviour.B() != (notification as AddTaskEvent).TaskEntity)
 					{
 						return false;
 					}
@@ -155,7 +155,7 @@ namespace Life.Unity.Model.Behaviour
 					if (null != resource)
 					{
 						long num = behaviour.a().Facade.D().C()
-							.A(resource);
+							.GetItemAmount(resource);
 						// The range is inclusive at both ends. With min 5 and max 10, stock
 						// amounts of 5 and 10 pass, while 4 and 11 fail.
 						if (0 == ((min <= num && max >= num) ? 1 : 0))
@@ -260,7 +260,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					behaviour.a().GetController().SendNotification(new OfferCreateListNotification
 					{
-						Definitions = behaviour.a().Facade.c().G().A(Family.OfferSupport),
+						Definitions = behaviour.a().Facade.c().G().GetByFamily(Family.OfferSupport),
 						Owner = behaviour.B()
 					});
 				})

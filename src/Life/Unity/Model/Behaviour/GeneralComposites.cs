@@ -847,7 +847,7 @@ namespace Life.Unity.Model.Behaviour
 		}
 
 		/// <summary>
-		/// Any positive ExceededLimit counts as exceeding; zero or negative does not.
+		/// Passes when the updated offer is in state LimitExceeded.
 		/// </summary>
 		public sealed class IsUpdatedOfferExceedsLimitDecorator : Decorator
 		{
@@ -859,7 +859,7 @@ namespace Life.Unity.Model.Behaviour
 			private static bool OnEvaluate(object o)
 			{
 				var notification = (o as NotificationEvent).Notification as OfferUpdatedNotification;
-				return 0 < notification.OfferItem.ExceededLimit;
+				return OfferState.LimitExceeded == notification.OfferItem.State;
 			}
 		}
 

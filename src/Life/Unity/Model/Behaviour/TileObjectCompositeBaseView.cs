@@ -815,7 +815,7 @@ namespace Life.Unity.Model.Behaviour
 					notification.TileObjectItem	= behaviour.ActorItem;					
 					// Resetting re-sends the item's current stored position and rotation, so a
 					// preview moved during editing snaps back.
-					notification.PlayfieldItem	= behaviour.ActorItem.TileStateCollection.Playfield.Item as PlayfieldItem;					
+					notification.PlayfieldItem	= behaviour.Model.GetProxy<PlayfieldProxy>().Playfield;					
 					notification.PositionTileX	= behaviour.ActorItem.PositionTileX;
 					notification.PositionTileZ	= behaviour.ActorItem.PositionTileZ;
 					notification.Rotation		= behaviour.ActorItem.Rotation;
@@ -1031,11 +1031,11 @@ namespace Life.Unity.Model.Behaviour
 				(
 					e => 
 					{
-						 // The rewards are evaluated for the current server time. The check
+						 // The rewards are those the item manager can grant now. The check
 						 // matches when any harvested reward's asset equals the given name,
 						 // compared ordinally and case-sensitively.
-						 var results = ( behaviour.ActorItem as HarvestBuildingItem ).Definition.HarvestRewards.GetHarvest( behaviour.ViewProxy.LifeServerTime );
-						 return results.Any( r => string.Equals( r.Definition.Asset, asset ) );
+						 var results = ( behaviour.ActorItem as HarvestBuildingItem ).Definition.HarvestRewards.A( behaviour.ViewProxy.ModelProxy );
+						 return results.Any( r => string.Equals( r.GainDefinition.Asset, asset ) );
 					},
 					node
 				)
@@ -1146,7 +1146,7 @@ namespace Life.Unity.Model.Behaviour
 				{
 					// The offer definition is looked up by id in the root definition's group
 					// collection, not in the current definition.
-					var		definition 	= behaviour.ActorItem.RootDefinition.DefinitionGroupCollection.Offers.GetDefinition( offerId );
+					var		definition 	= behaviour.ActorItem.RootDefinition.Manager.Offers.GetDefinition( offerId );
 					OfferItem 			offerItem = null;
 					var 	notification			= new OfferCreateSingleNotification();
 					notification.Definition 		= definition;					
@@ -1483,7 +1483,7 @@ namespace Life.Unity.Model.Behaviour
 					// 0.1). For example, HarvestTime 100 gives 90 s before LastProduceTick. The
 					// check passes once server time is strictly past that point.
 					Int64 minProductionTime										= lastProcuceTime.AddSeconds( produceTime * -1f ).AddSeconds( produceTime * 0.1f ).Ticks;
-					return behaviour.ViewProxy.LifeServerTime.NowTicks > minProductionTime;
+					return behaviour.ViewProxy.ModelProxy.a() > minProductionTime;
 				},
 				node
 			)
@@ -1631,8 +1631,8 @@ namespace Life.Unity.Model.Behaviour
 				{
 					var i18nPlaceholders	= new I18nPlaceholders();
 					// Title and message keys are localised here and passed as placeholders.
-					i18nPlaceholders.Set( TileObjectActionIdSettings.I18N_TITLE, behaviour.ViewProxy.Locale.GetI18n( i18nTitle ) );
-					i18nPlaceholders.Set( TileObjectActionIdSettings.I18N_MESSAGE, behaviour.ViewProxy.Locale.GetI18n( i18nMessage ) );
+					i18nPlaceholders.Set( TileObjectActionIdSettings.I18N_TITLE, behaviour.ViewProxy.I18n.GetValue( i18nTitle ) );
+					i18nPlaceholders.Set( TileObjectActionIdSettings.I18N_MESSAGE, behaviour.ViewProxy.I18n.GetValue( i18nMessage ) );
 
 					var notification				= new UnityOpenPopupTileObjectNotification();
 					notification.Identifier			= id;
@@ -1712,10 +1712,10 @@ namespace Life.Unity.Model.Behaviour
 			(
 				e =>
 				{
-					var harvests													= ( behaviour.ActorItem as HarvestBuildingItem ).Definition.HarvestRewards.GetHarvest( behaviour.ViewProxy.LifeServerTime );
+					var harvests													= ( behaviour.ActorItem as HarvestBuildingItem ).Definition.HarvestRewards.A( behaviour.ViewProxy.ModelProxy );
 					// Only the first harvest reward with a non-empty asset name gets an icon.
 					// Without one, nothing is sent and any existing icon stays.
-					RewardDefinition harvest 												= harvests.FirstOrDefault( r => !string.IsNullOrEmpty( r.Definition.Asset ) );
+					RewardDefinition harvest 												= harvests.FirstOrDefault( r => !string.IsNullOrEmpty( r.GainDefinition.Asset ) );
 
 					if ( null != harvest )
 					{
@@ -1931,7 +1931,7 @@ namespace Life.Unity.Model.Behaviour
 					var definition 			= notification.OfferItems.FirstOrDefault( o => OfferState.OK == o.OfferState );
 					if ( null != definition )
 					{
-						Family offeredFamily		= definition.Offered.Family;
+						Family offeredFamily		= definition.Definition.Family;
 						if ( offeredFamily != Family.OfferConstruct )
 						{
 							return;
