@@ -430,7 +430,7 @@ namespace CastleLife.Controller
 		private int GetAchievementLevel(long i)
 		{
 			var j = unityLoader.Mvc.ModelHandler.GetProxy<UnityViewProxy>().c();
-			var k = Common.Linq.Enumerable.FirstOrDefault(j.J().A(Family.QuestAchievement), delegate (QuestDefinition l)
+			var k = Common.Linq.Enumerable.FirstOrDefault(j.J().GetByFamily(Family.QuestAchievement), delegate (QuestDefinition l)
 			{
 				return l.ao.Equals(za.bhw.fX());
 			});
@@ -468,7 +468,7 @@ namespace CastleLife.Controller
 			long n = i;
 
 			var l = unityLoader.Mvc.ModelHandler.GetProxy<UnityViewProxy>().c();
-			var m = Common.Linq.Enumerable.FirstOrDefault(l.J().A(Family.QuestAchievement), delegate (QuestDefinition o)
+			var m = Common.Linq.Enumerable.FirstOrDefault(l.J().GetByFamily(Family.QuestAchievement), delegate (QuestDefinition o)
 			{
 				return o.ao.Equals(za.bhw.fX());
 			});

@@ -369,7 +369,7 @@ namespace CastleLife.View
                 var customData = new Dictionary<string, string>(3) {
                     { "en", offerItem.Definition.Title },
                     { "eID", offerItem.Definition.DefinitionId.ToString() },
-                    { "eProd", offerItem.GetCurrencyPrice().ToString() }
+                    { "eProd", offerItem.Invoices.Sum(i => i.TotalFeeAmount).ToString() }
                 };
                 Track(level, customData, MainCategoryOffer, SubCategoryOfferExecuted);
             }
@@ -437,7 +437,7 @@ namespace CastleLife.View
             var level = GetLevel();
             var customData = new Dictionary<string, string>(2) {
                 { "eID", item.Definition.DefinitionId.ToString() },
-                { "eProd", item.Material.ToString() }
+                { "eProd", item.ItemManager.C().GetItemAmount(MaterialResourceId).ToString() }
             };
             Track(level, customData, MainCategoryDemand, SubCategoryDemandExecuted);
         }
@@ -476,7 +476,7 @@ namespace CastleLife.View
             var reward = GetDemandReward(itemm);
             // A demand with no matching reward still gets its event, just without "en" and "enID".
             if (reward != null) {
-                customData.Add("en", reward.Definition.Owner.Title);
+                customData.Add("en", reward.Definition.GainDefinition.Title);
                 customData.Add("enID", reward.Definition.DefinitionId.ToString());
             }
             Track(GetLevel(), customData, MainCategoryFortuneWheel, category);
@@ -486,7 +486,7 @@ namespace CastleLife.View
         {
             // A reward belongs to this demand when its payback item has the demand's ID. If
             // several match, only the first in list order is reported.
-            var demandPaybackRewards = item.Owner.GetRewards().Where(reward => reward.DemandPaybackItem.ID == item.Id).ToList();
+            var demandPaybackRewards = item.GetRewards().ToList();
             if (demandPaybackRewards.Count > 0) {
                 return demandPaybackRewards[0];
             }
@@ -498,12 +498,7 @@ namespace CastleLife.View
         {
             // The wheel meter value is reported as the next payback. If the owner has no such
             // resource, 0 is sent.
-            var wheelMeter = item.Owner.Resource_List.Get(FortuneWheelMeterDefinitionId);
-            if (wheelMeter != null) {
-                return wheelMeter.Value;
-            }
-
-            return 0;
+            return item.ItemManager.C().GetItemAmount(FortuneWheelMeterDefinitionId);
         }
 
         /// <summary>
@@ -535,7 +530,7 @@ namespace CastleLife.View
             // The session request is executed directly, not queued like the analytics events.
             GetController().SendNotification(sessionRequest);
 
-            if (settingManager.Is(Setting.DeviceTracked)) {
+            if (settingManager.HasDefaultValue(Setting.DeviceTracked)) {
                 SendAnalyticsDeviceInfo();
                 settingManager.Set(Setting.DeviceTracked, true);
             }
@@ -660,7 +655,7 @@ namespace CastleLife.View
         {
             // Read afresh on every event, so the level reported is the player's level at the time
             // the event happens.
-            return GetProxy<PlayerProxy>().GetLevel();
+            return GetProxy<PlayerProxy>().d();
         }
 
         private string CreateCategory(Dictionary<string, string> customData, string[] category)

@@ -107,10 +107,10 @@ namespace CastleLife.View
 				{
 					IncrementMeter(za.bhw.gY(), 1L);
 				}
-				else if (((EntityDefinitionBase)offerDefinition).Family == Family.OfferShop && String.IsNullOrEmpty(offerDefinition.DisabledBy))
+				else if (((EntityDefinitionBase)offerDefinition).Family == Family.OfferShop && String.IsNullOrEmpty(offerDefinition.PaymentIdentifier))
 				{
 					// For currency bought through a shop offer, pearls get their own meter and
-					// every other currency shares one. Shop offers with DisabledBy set are skipped
+					// every other currency shares one. Shop offers paid with real money are skipped
 					// entirely.
 					if ((EntityItemBase)null != (EntityItemBase)bookedItem && ((EntityDefinitionBase)bookedItem.Definition).Family == Family.ResourceCurrencies)
 					{
@@ -127,7 +127,7 @@ namespace CastleLife.View
 					{
 						// Only artifacts in category certCatId count. Any hard-currency charge in
 						// the list decides between the two deed meters.
-						CategoryDefinition categoryDefinition = ((EntityDefinitionBase)offerDefinition).Definitions.Categories.Get(certCatId);
+						CategoryDefinition categoryDefinition = ((EntityDefinitionBase)offerDefinition).Manager.Categories.Get(certCatId);
 						if (offerDefinition.e().Contains(categoryDefinition))
 						{
 							if (offerDefinition.d().Any(new Func<ChargeDefinition, Boolean>(IsHardCurrencyCharge)))
@@ -167,7 +167,7 @@ namespace CastleLife.View
 				HarvestBuildingItem harvestBuildingItem = (behaviourActor as HarvestBuildingItem);
 				// Counts a boost only on a crafting building that has upgrade levels and whose
 				// definition id differs from its family's id.
-				if ((EntityItemBase)null != (EntityItemBase)harvestBuildingItem && ((EntityDefinitionBase)harvestBuildingItem.Family).Family == Family.HarvestBuildingCrafting && 0 < harvestBuildingItem.UpgradingLevels.Count && ((EntityDefinitionBase)harvestBuildingItem.Family).Id != ((EntityDefinitionBase)harvestBuildingItem.Definition).Id)
+				if ((EntityItemBase)null != (EntityItemBase)harvestBuildingItem && ((EntityDefinitionBase)harvestBuildingItem.B()).Family == Family.HarvestBuildingCrafting && 0 < harvestBuildingItem.T().Count && ((EntityDefinitionBase)harvestBuildingItem.B()).Id != ((EntityDefinitionBase)harvestBuildingItem.Definition).Id)
 				{
 					IncrementMeter(za.bhw.HB(), 1L);
 				}

@@ -118,7 +118,7 @@ namespace CastleLife.View
 			// on.
 			foreach (TaskDefinition item in GetOpenTasks(questItem).Where(new Func<TaskDefinition, Boolean>(HasNoJob)))
 			{
-				switch ((ItemAction)item.Action)
+				switch ((ItemAction)item.ObservePropertyId)
 				{
 				case ItemAction.Construct:
 				case ItemAction.ConstructNew:

@@ -63,7 +63,7 @@ namespace CastleLife.View
 		/// <returns>The model.</returns>
 		protected IModel Model ()
 		{
-			return this.parentMediator.Model ();
+			return ((BaseMediator)this.parentMediator).Mvc.ModelHandler;
 		}
 
 		/// <summary>
@@ -118,7 +118,7 @@ namespace CastleLife.View
 		/// <returns>The count.</returns>
 		protected long GetJobCount ()
 		{
-			return this.taskDefinition.TotalProgress (this.questItem.Level, this.GetAchieveCount);
+			return this.taskDefinition.IsCompleted (((Life.Model.Data.EntityItemBase)this.questItem).B (), this.GetAchieveCount);
 		}
 
 		/// <summary>
@@ -128,15 +128,14 @@ namespace CastleLife.View
 		/// <param name="def">Def.</param>
 		long GetAchieveCount (TaskDefinition def)
 		{
-			// Definitions that do not save progress report long.MinValue so the progress
+			// Definitions that are not future-checked report long.MinValue so the progress
 			// calculation can tell them apart from a real count of zero.
-			if (true != def.SaveProgress) {
+			if (true != def.IsFutureCheck) {
 				return long.MinValue;
 			}
 
-			// A triggered quest reports progress since the trigger, otherwise the quest level's
-			// own value is used as the achieved count.
-			return this.questItem.IsTriggered ? this.questItem.ProgressDelta : this.questItem.Level.Level;
+			// A future-checked task counts progress from the quest's start.
+			return this.questItem.QuestTimeStart;
 		}
 
 		/// <summary>
@@ -169,8 +168,8 @@ namespace CastleLife.View
 			foreach (var zone in allDefinitions) {
 				// Bounds are inclusive and truncated to int, so a zone with X from 2.7 to 5.2
 				// scans columns 2 through 5.
-				for (int dX = (int)zone.X.Min; dX <= (int)zone.X.Max; dX ++) {
-					for (int dZ = (int)zone.Z.Min; dZ <= (int)zone.Z.Max; dZ ++) {
+				for (int dX = (int)zone.Points.X1; dX <= (int)zone.Points.X2; dX ++) {
+					for (int dZ = (int)zone.Points.Z1; dZ <= (int)zone.Points.Z2; dZ ++) {
 						var tile = new ViewPlayfieldTile (dX, 0, dZ);
 						if (mTileObjectDefinition.A (GetPlayfield (), tile.X, tile.Z)) {
 							viewTile = tile;
@@ -192,7 +191,7 @@ namespace CastleLife.View
 		{
 			var success = false;
 			// Only shop offers whose model is this exact definition instance are tried.
-			var placeableTileDefs = ViewModel ().Definitions.Offers.GetByFamily (Family.OfferShop).Where (def => def.Model == mTileObjectDefinition);
+			var placeableTileDefs = ViewModel ().Definitions.Offers.GetByFamily (Family.OfferShop).Where (def => def.Offered == mTileObjectDefinition);
 			foreach (var offerDef in placeableTileDefs) {
 				// success is set inside the callback, so this break only stops the loop if the
 				// controller runs the callback before HandleNotification returns.
@@ -244,7 +243,7 @@ namespace CastleLife.View
 				    || tileObjectItem.State == TileObjectViewState.WaitForHarvestHalf 
 				    || tileObjectItem.State == TileObjectViewState.WaitForHarvestFull
 				    ) {
-					var updatableTileDefs = ViewModel ().Definitions.Offers.GetByFamily (Family.OfferConstruct).Where (def => def.Match (tileObjectItem.Model));
+					var updatableTileDefs = ViewModel ().Definitions.Offers.GetByFamily (Family.OfferConstruct).Where (def => def.c ().Contains (tileObjectItem.Definition));
 					foreach (var offerDef in updatableTileDefs) {
 						if (success) {
 							break;
@@ -268,7 +267,7 @@ namespace CastleLife.View
 				}
 			} else {
 				// Same placement path as TryPlaceOffer.
-				var placeableTileDefs = ViewModel ().Definitions.Offers.GetByFamily (Family.OfferShop).Where (def => def.Model == mTileObjectDefinition);
+				var placeableTileDefs = ViewModel ().Definitions.Offers.GetByFamily (Family.OfferShop).Where (def => def.Offered == mTileObjectDefinition);
 				foreach (var offerDef in placeableTileDefs) {
 					if (success) {
 						break;
@@ -389,10 +388,10 @@ namespace CastleLife.View
 					   || TileObjectViewState.WaitForHarvestHalf == tileObject.State 
 					   || TileObjectViewState.WaitForHarvestFull == tileObject.State 
 					   || TileObjectViewState.Idle    == tileObject.State;
-				}).Where (tileObject => tileObject.IsDestructable (GetPlayfield ()));
+				}).Where (tileObject => tileObject.IsInside (GetPlayfield ()));
 
 				foreach(var tileObjectItem in destructableTileObjects) {
-					var offerDefinitions = ViewModel().Definitions.Offers.GetByFamily(Family.OfferDestruct).Where(def => def.Match (tileObjectItem.Model));
+					var offerDefinitions = ViewModel().Definitions.Offers.GetByFamily(Family.OfferDestruct).Where(def => def.c ().Contains (tileObjectItem.Definition));
 					
 					if(null != destructingTileObjectItem) {
 						break;

@@ -88,7 +88,7 @@ namespace CastleLife.View
                 // same tick scale; with the two-day interval, a save at tick T triggers again once
                 // Now reaches T + 2 * TicksPerDay.
                 var lastTime = (long)this.Facade.SettingManager.Get(Setting.LastProgressSavedRemote);
-                var playerLevel = GetProxy<PlayerProxy>().Level;
+                var playerLevel = GetProxy<PlayerProxy>().d();
                 // Level 10 is included, and an interval of exactly two days already triggers.
                 if (playerLevel >= AutoBackupLevelCap && lastTime + BackupInterval <= this.Facade.ModelProxy.TimeStamp)
                 {

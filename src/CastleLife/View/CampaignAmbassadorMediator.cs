@@ -142,15 +142,15 @@ namespace CastleLife.View
 		{
 			// The callback captures the entry. It sets the figure's position and scene only after
 			// the prefab has arrived, and uses the first loaded object.
-			campaignEntry.LoadJob = Facade.AssetRepository.LoadPrefab<GameObject>(campaignEntry.CampaignConfiguration.AmbassadorAsset,
+			campaignEntry.LoadJob = Facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(campaignEntry.CampaignConfiguration.AmbassadorAsset,
 				delegate(Dictionary<string, GameObject> loadedObjects, object[] parameters)
 				{
 					campaignEntry.LoadJob = null;
 					campaignEntry.DisplayObject = loadedObjects.First().Value.GetComponent(typeof(IDisplayObject)) as IDisplayObject;
 					
 					// set position and scene
-					campaignEntry.DisplayObject.Position = campaignEntry.CampaignConfiguration.AmbassadorPosition;
-					campaignEntry.DisplayObject.Scene = scene;
+					campaignEntry.DisplayObject.SetPosition(campaignEntry.CampaignConfiguration.AmbassadorPosition);
+					campaignEntry.DisplayObject.SetScene(scene);
 				}, true);
 		}
 		#endregion
@@ -160,11 +160,11 @@ namespace CastleLife.View
 			// Only clicks on the world are raycast; clicks on the UI are ignored.
 			if (UnityInputHandler.EventTarget.World == inputHandler.ClickTarget)
 			{
-				Ray ray = Facade.CurrentCamera.RaycastRay(inputHandler.ClickPosition);
+				Ray ray = Facade.GetCamera().ScreenPointToRay(inputHandler.ClickPosition);
 				UnityRaycastHit hit;
 				// A hit counts only if it is the transform of a loaded ambassador. Entries still
 				// loading have no DisplayObject and are skipped.
-				if (UnityCollision.Raycast(ray, out hit, Facade.CurrentCamera.Layers) &&
+				if (UnityCollision.Raycast(ray, out hit, Facade.GetCamera().CullingMask) &&
 				    campaignEntries.Any(entry => null != entry.Value.DisplayObject && entry.Value.DisplayObject.Transform == hit.Transform))
 				{
 					// find entry

@@ -78,12 +78,12 @@ namespace CastleLife.View
 		{
 			// The requirements are looked up here, so OnState relies on OnRegister having run before
 			// any notification arrives.
-			requirementLastQuestNotFinished = Facade.TownHall.Requirements.TryGetDefinition(9824);
-			requirementLastQuestStarted = Facade.TownHall.Requirements.TryGetDefinition(9849);
-			requirementForelastQuestFinished = Facade.TownHall.Requirements.TryGetDefinition(9850);
-			requirementMiddleQuestStarted = Facade.TownHall.Requirements.TryGetDefinition(9848);
-			requirementHasCampaign = Facade.TownHall.Requirements.TryGetDefinition(9818);
-			requirementHasSandPeak = Facade.TownHall.Requirements.TryGetDefinition(9819);
+			requirementLastQuestNotFinished = Facade.Definitions.Requirements.TryGetDefinition(9824);
+			requirementLastQuestStarted = Facade.Definitions.Requirements.TryGetDefinition(9849);
+			requirementForelastQuestFinished = Facade.Definitions.Requirements.TryGetDefinition(9850);
+			requirementMiddleQuestStarted = Facade.Definitions.Requirements.TryGetDefinition(9848);
+			requirementHasCampaign = Facade.Definitions.Requirements.TryGetDefinition(9818);
+			requirementHasSandPeak = Facade.Definitions.Requirements.TryGetDefinition(9819);
 			
 			base.OnRegister();
 		}
@@ -198,7 +198,7 @@ namespace CastleLife.View
 			}
 			else if (null == loadJob)
 			{
-				loadJob = Facade.AssetRepository.LoadPrefab<GameObject>(displayObjectName, SetDisplayObject, true);
+				loadJob = Facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(displayObjectName, SetDisplayObject, true);
 			}
 		}
 		#endregion

@@ -135,7 +135,7 @@ namespace CastleLife.View
       
       // A campaign is activated only if the proxy lists it, it is not already tracked, and its
       // definition reports itself active.
-      IEnumerable<CampaignItem> activatableItems = Enumerable.Where(ViewProxy.CampaignProxy.ActiveCampaignItems, this.IsCampaignItemInactive);
+      IEnumerable<CampaignItem> activatableItems = Enumerable.Where(Facade.ModelProxy.L(), this.IsCampaignItemInactive);
       activatableItems = Enumerable.Where(activatableItems, this.IsCampaignDefinitionActive);
       
       foreach (CampaignItem campaignItem in activatableItems)
@@ -237,7 +237,7 @@ namespace CastleLife.View
       {
         // evaluate with user which offers are (still) available to him and which should be seen in this campaign
         List<OfferDefinition> eligibleOffers =
-          Enumerable.ToList(Enumerable.Where(ViewProxy.OfferProxy.OfferDefinitions, p_ => Enumerable.Any(p_.Requirements, r_ => r_.Sources.Contains(data.Campaign.Definition) || Enumerable.Any(r_.Restrictions, re_ => re_.Sources.Contains(data.Campaign.Definition))) ));
+          Enumerable.ToList(Enumerable.Where(Facade.Definitions.Offers.Entries, p_ => Enumerable.Any(p_.Requirements, r_ => r_.ObserveDefinitions.Contains(data.Campaign.Definition) || Enumerable.Any(r_.SubRequirements, re_ => re_.ObserveDefinitions.Contains(data.Campaign.Definition))) ));
 
         // The teaser is shown unless the offer callback finds at least one offer with requirements
         // the player can meet.
@@ -264,17 +264,17 @@ namespace CastleLife.View
         
         
         // create & display campaign
-        string dialogueAsset = false == String.IsNullOrEmpty(customAsset) ? customAsset : campaignData.Definition.DialogueAsset;
+        string dialogueAsset = false == String.IsNullOrEmpty(customAsset) ? customAsset : campaignData.Definition.Asset;
         
         // For example, an asset named "Spring" loads "LifeTeaserSpring" here and
         // "LifeWindowSpring" in the other branch.
         if (showTeaser)
         {
-          this.viewComponent = new CampaignViewComponent(ViewProxy, String.Format(this.formatFilenameTeaser, dialogueAsset), data);
+          this.viewComponent = new CampaignViewComponent(Facade, String.Format(this.formatFilenameTeaser, dialogueAsset), data);
         }
         else
         {
-          this.viewComponent = new CampaignViewComponent(ViewProxy, String.Format(this.formatFilenameWindow, dialogueAsset), data);
+          this.viewComponent = new CampaignViewComponent(Facade, String.Format(this.formatFilenameWindow, dialogueAsset), data);
         }
 
         
@@ -328,11 +328,11 @@ namespace CastleLife.View
 
       // we want to preselect an offer category
       // the first offer with a new tileobject or inherenceshops as target is what we use
-      OfferItem selectOfferItem = Enumerable.FirstOrDefault(campaignData.Offers, p_ => p_.Definition.Target is TileObjectDefinition && Enumerable.Any(p_.Definition.Sources, s_ => Family.InherenceShop == s_.Family));
+      OfferItem selectOfferItem = Enumerable.FirstOrDefault(campaignData.Offers, p_ => p_.Definition.ReferencedItem is TileObjectDefinition && Enumerable.Any(p_.Definition.c(), s_ => Family.InherenceShop == s_.Family));
       // Falls back to any shop offer when no shop offer targets a tile object.
       if (null == selectOfferItem)
       {
-        selectOfferItem = Enumerable.FirstOrDefault(campaignData.Offers, p_ => Enumerable.Any(p_.Definition.Sources, s_ => Family.InherenceShop == s_.Family));
+        selectOfferItem = Enumerable.FirstOrDefault(campaignData.Offers, p_ => Enumerable.Any(p_.Definition.c(), s_ => Family.InherenceShop == s_.Family));
       }
       
       if (null == selectOfferItem)
@@ -413,7 +413,7 @@ namespace CastleLife.View
             continue;
           }
           
-          if (campaignData.Campaign.Definition.RequirementUnfilled(ViewProxy.CampaignProxy))
+          if (campaignData.Campaign.Definition.IsCompleted(Facade.ModelProxy))
           {
             if (null == stateChangedCampaigns)
             {
@@ -515,7 +515,7 @@ namespace CastleLife.View
     private bool IsCampaignItemOutOfDate(
       CampaignItem campaignItem)
     {
-      return false == Enumerable.Contains(ViewProxy.CampaignProxy.ActiveCampaignItems, campaignItem);
+      return false == Enumerable.Contains(Facade.ModelProxy.L(), campaignItem);
     }
     
     private bool IsCampaignItemInactive(
@@ -527,7 +527,7 @@ namespace CastleLife.View
     private bool IsCampaignDefinitionActive(
       CampaignItem campaignItem)
     {
-      return campaignItem.Definition.IsActive(ViewProxy.CampaignProxy);
+      return campaignItem.Definition.IsActive(Facade.ModelProxy);
     }
     
 

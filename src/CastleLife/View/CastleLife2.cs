@@ -65,7 +65,7 @@ namespace CastleLife.View
 
         private int check(uint id)
         {
-            CampaignFloatingDefinition definition = this.view().gameData().Definitions.Property(id);
+            CampaignFloatingDefinition definition = this.Facade.Definitions.CampaignsFloating.Get(id);
 
             if (null != definition)
             {
@@ -73,7 +73,7 @@ namespace CastleLife.View
 
                 // An unseen definition leaves known at 0, so any existing items count as new.
                 this.cached.TryGetValue(definition, out known);
-                ICollection<CampaignFloatingItem> item = this.view().player().campaigns().items((RootDefinition)definition, false);
+                ICollection<CampaignFloatingItem> item = this.Facade.ModelProxy.l().A((RootDefinition)definition, false);
 
                 // Counts that stay the same or shrink return 0 and leave the cached value
                 // unchanged.
@@ -93,8 +93,8 @@ namespace CastleLife.View
         /// </summary>
         private void update(long veil)
         {
-            TileObjectItemGroup landbase = this.view().player().landscape();
-            long now = this.view().player().now();
+            TileObjectItemGroup landbase = this.Facade.ModelProxy.G();
+            long now = this.Facade.ModelProxy.TimeStamp;
 
             foreach (TileObjectItem tileObjectItem in landbase)
             {

@@ -61,29 +61,29 @@ namespace CastleLife.View
             {
                 // The category and offer popups keep the offer in different parent containers, so
                 // Section must match the popup this object sits in.
-                offerItem = this.gameObject.FindParentComponent<DialogueShopOfferContainerBase>(true).c();
+                offerItem = this.gameObject.FindParentComponent<DialogueShopOfferContainerBase>(true).Offer;
             }
             else
             {
-                offerItem = this.gameObject.FindParentComponent<DialogueShopOfferBase>(true).c();
+                offerItem = this.gameObject.FindParentComponent<DialogueShopOfferBase>(true).Offer;
             }
 
             if (null != offerItem)
             {
                 // Only offers that charge a positive amount of market license need the
                 // merchant-house check.
-                ChargeDefinition chargeDefinition = offerItem.e().d().FirstOrDefault(d => MarketLicenseDefinitionId == d.B().X && 0L < d.A(1, 1f));
+                ChargeDefinition chargeDefinition = offerItem.e().d().FirstOrDefault(d => MarketLicenseDefinitionId == d.FeeDefinition.X && 0L < d.CalculateFee(1, 1f));
                 if (null != chargeDefinition)
                 {
                     // Owning at least one license skips the check; a missing item counts the same
                     // as owning zero.
                     ResourceItem marketLicenseResourceItem = unityViewProxy.D().C().C(MarketLicenseDefinitionId);
-                    if (null == marketLicenseResourceItem || 0L >= marketLicenseResourceItem.B())
+                    if (null == marketLicenseResourceItem || 0L >= marketLicenseResourceItem.Amount)
                     {
                         uint checkId = MerchantHouseDefinitionId;
                         // The merchant house counts if it is a placed object itself or if it
                         // appears among a placed object's children.
-                        bool hasMerchantHouse = unityViewProxy.D().c().a(d => (checkId == d.B().X) || d.T().a(d1 => (checkId == d1.F().X)));
+                        bool hasMerchantHouse = unityViewProxy.D().c().Any(d => (checkId == d.B().X) || d.T().Any(d1 => (checkId == d1.F().X)));
                         if (!hasMerchantHouse)
                         {
                             // The hint is filled with the merchant-house name so the player knows
@@ -91,7 +91,7 @@ namespace CastleLife.View
                             TileObjectDefinition merchantDefinition = unityViewProxy.c().g().A(checkId);
                             this.ContentLoader.Placeholders.Set(
                                 za.bhw.Zm(),
-                                merchantDefinition.aq.A());
+                                merchantDefinition.aq.ToI18nPlaceholder());
                         }
                     }
                 }

@@ -107,15 +107,15 @@ public partial class ApplicationViewMonoBehaviour
                 currentTaskDefinition = taskDefinitions.Last();
             }
 
-            long objectCount = currentTaskDefinition.A(itemManager, questItem.I());
+            long objectCount = currentTaskDefinition.IsCompleted(itemManager, t => true == t.IsFutureCheck ? questItem.I() : long.MinValue);
 
             // use resource-group if target is a resource
             if (97u == currentTaskDefinition.BH &&
-                currentTaskDefinition.D().a(r => r is ResourceDefinition))
+                currentTaskDefinition.D().Any(r => r is ResourceDefinition))
             {
                 // For this task kind with a resource target, progress shows the amount of the
                 // resource group instead of the task's own count.
-                objectCount = viewProxy.D().C().A(currentTaskDefinition.D().b(r => r is ResourceDefinition) as ResourceDefinition);
+                objectCount = viewProxy.D().C().GetItemAmount(currentTaskDefinition.D().FirstOrDefault(r => r is ResourceDefinition) as ResourceDefinition);
             }
 
             // parse requirement-value
@@ -127,7 +127,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Collectable-resource tasks are cumulative, so the previous goal is subtracted;
                 // for example, goals of 100 then 300 with 150 collected show 50 out of 200.
-                if (previousTaskDefinition.D().a(d => Family.ResourceCollectable == d.y))
+                if (previousTaskDefinition.D().Any(d => Family.ResourceCollectable == d.y))
                 {
                     maximumRequirementObjectValue -= previousTaskDefinition.Bg;
                     currentRequirementObjectValue -= previousTaskDefinition.Bg;
@@ -182,7 +182,7 @@ public partial class ApplicationViewMonoBehaviour
             if (null != this.RewardPrefab)
             {
                 index = 0;
-                foreach (RewardDefinition reward in currentTaskDefinition.C().b(r => r.Y))
+                foreach (RewardDefinition reward in currentTaskDefinition.FinishRewards.Where(r => true != r.IsInternal))
                 {
                     // Clones are added without removing the ones from earlier fills, so refilling
                     // the same item adds the rewards again.
@@ -190,7 +190,7 @@ public partial class ApplicationViewMonoBehaviour
                         .FindComponent<DialoguePromptAmountContainerBase>(true);
 
                     promptContainer.name = string.Format(za.bhw.xd(), index++);
-                    promptContainer.A(reward.BO, reward.b());
+                    promptContainer.Bind(reward.BO, reward.b());
                     promptContainer.A(viewProxy);
                     promptContainer.gameObject.SetActive(true);
                 }

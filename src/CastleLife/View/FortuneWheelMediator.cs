@@ -197,7 +197,7 @@ namespace CastleLife.View
 						this.bridge.A(this.CreateOffer(this.executeOfferFamily, this.bridge.B(), true), this.CreateOffer(this.boostOfferFamily, this.bridge.B(), true));
 						// The camera position and size are stored before zooming so that closing
 						// the view can restore them.
-						if (this.bridge.A() != null && this.bridge.A().a(((global::Life.Model.ViewProxy)this.Facade).D()))
+						if (this.bridge.A() != null && this.bridge.A().AreRequirementsMet(((global::Life.Model.ViewProxy)this.Facade).D()))
 						{
 							this.storedCameraPosition = this.Facade.d().A().A();
 							this.storedCameraOrthographicsize = this.Facade.d().A().a();
@@ -270,7 +270,7 @@ namespace CastleLife.View
 		private void ShowMissingResourceAlert(global::Life.Model.OfferItem offer)
 		{
 			// Definition id 100 is the same resource that RequiresPrimaryResource matches.
-			global::Life.Model.ResourceItem resourceItem = ((global::Life.Model.RootDefinition)((global::Life.Model.ViewProxy)this.Facade).c().B().A(100u)).aq;
+			string resourceItem = ((global::Life.Model.RootDefinition)((global::Life.Model.ViewProxy)this.Facade).c().B().A(100u)).aq;
 			this.i18nPlaceholders.A(global::za.bhw.Hm(), ((global::Life.Model.ViewProxy)this.Facade).d().B(resourceItem));
 			// This takes the first requirement that involves definition id 100. An offer without
 			// such a requirement does not fit this lookup.

@@ -199,7 +199,7 @@ namespace CastleLife.View
 
         private void OnVisitStore()
         {
-            this.Facade.GetSpecificTool().OpenMarket(this.referrer);
+            this.Facade.E().OpenMarket(this.referrer);
         }
 
         private void OnCancel()
@@ -222,8 +222,8 @@ namespace CastleLife.View
             new UnityNativeMailComposer().A
                 (
                     string.Empty,
-                    this.Facade.GetLocalization().Translate(PackageProvider.HelpMailTitle, frameData),
-                    this.Facade.GetLocalization().Translate(PackageProvider.HelpMailMessage, frameData),
+                    this.Facade.I18n.Format(PackageProvider.HelpMailTitle, frameData),
+                    this.Facade.I18n.Format(PackageProvider.HelpMailMessage, frameData),
                     false
                 );
         }

@@ -172,7 +172,7 @@ namespace CastleLife.View
                                                          Revenue = priceCents[0] / 100.0f,
                                                          OrderId = orderId,
                                                          Currency = AMA.Core.Release.EVER,
-                                                         Level = ViewProxy.Player.Progress.GetLevel(100u)
+                                                         Level = Facade.ModelProxy.C().GetItemAmount(100u)
                                                       };
 
                   GetController().SendNotification(new RemoteEnqueueRequestNotification { RequestData = requestData });

@@ -140,7 +140,7 @@ namespace CastleLife.View
             if (product != null)
             {
                // With no offer definition for the product, no dialog opens at all.
-               Life.Model.OfferDefinition offerDefinition = Facade.Meta.OfferDefinition.GetOfferDefinition(product.PaymentIdentifier);
+               Life.Model.OfferDefinition offerDefinition = Facade.Definitions.Offers.GetDefinition(product.PaymentIdentifier);
                if (null != offerDefinition)
                {
                   GetController().SendNotification(new OfferCreateSingleNotification

@@ -45,7 +45,7 @@ namespace CastleLife.View
 
         public bool CanPresentPromotion()
         {
-            return !this.campaignDefinition.IsOneTimeUsed(this.parentMediator.Facade.D());
+            return !this.campaignDefinition.IsCompleted(this.parentMediator.Facade.D());
         }
 
         public void HandleNotification(IViewNotification notification)
@@ -64,7 +64,7 @@ namespace CastleLife.View
             CampaignItem shouldRemove = parentMediator.Facade.D().L().C(campaignDefinition);
             // A new cycle starts only once the last wait has run out, no campaign item is present,
             // and the campaign is not yet used.
-            if (waitFinishTick < now && null == shouldRemove && !campaignDefinition.IsOneTimeUsed(parentMediator.Facade.D()))
+            if (waitFinishTick < now && null == shouldRemove && !campaignDefinition.IsCompleted(parentMediator.Facade.D()))
             {
                 // We need to wait and show an active state
                 Int32 waitTime = UnityEngine.Random.Range(DurationInactiveInSecondsMin, DurationInactiveInSecondsMax);

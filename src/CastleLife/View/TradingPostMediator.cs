@@ -625,7 +625,7 @@ namespace CastleLife.View
         {
             // Requests the ambassador asset; OnAmbassadorLoadComplete sets up the display object
             // and behaviour when it arrives.
-            this.Facade.Asset.Get<GameObject>(ambassadorAsset, OnAmbassadorLoadComplete, true);
+            this.Facade.ResourceManager.Unity3dAssetBundleFileLoad<GameObject>(ambassadorAsset, OnAmbassadorLoadComplete, true);
         }
 
         private void OnUpdate(UnityInputHandler inputHandler, Single timeBetweenFixedUpdate)
@@ -636,12 +636,12 @@ namespace CastleLife.View
                 return;
             }
 
-            var ray = this.Facade.Scene.Camera.ToWorldRay(inputHandler.ClickPosition);
+            var ray = this.Facade.GetCamera().ScreenPointToRay(inputHandler.ClickPosition);
             UnityRaycastHit hitInfo;
             if (!UnityCollision.Raycast(
                 ray,
                 out hitInfo,
-                this.Facade.Scene.Camera.CullingMask))
+                this.Facade.GetCamera().CullingMask))
             {
                 return;
             }

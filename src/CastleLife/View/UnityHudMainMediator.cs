@@ -76,7 +76,7 @@ namespace CastleLife.View {
         }
 
         public override void OnRegister() {
-            RepositoryItemGroup repositoryItemGroup = Facade.PlayerItem.RepositoryItemGroup;
+            RepositoryItemGroup repositoryItemGroup = Facade.ModelProxy.D();
             List<RepositoryItem> items = repositoryItemGroup.Where(IsHud).ToList();
             // The counter is set before any component is created, so a component that finishes
             // loading inside the delegate call still counts down from the full total.
@@ -153,7 +153,7 @@ namespace CastleLife.View {
         internal void OnOpenPopupWeb(string url) {
             // The lock is keyed to this mediator and released only in OnWebClosed, so input stays
             // locked until the web view reports closing.
-            Facade.InputLock.Lock(this);
+            Facade.WindowManager.A(this);
             GetView().NotifyObservers(new UnityWebViewOpenAddressNotification {
                 Url = url,
                 Sender = this,
@@ -164,7 +164,7 @@ namespace CastleLife.View {
         internal void OnOpenPopupShop(string shopAssetname, string categoryAssetname = null) {
             // The shop may be null when no InherenceShop definition matches the asset name; the
             // notification is sent either way.
-            InherenceDefinition inherenceShopDefinition = Facade.ApplicationProxy.InherenceRepository.All.FirstOrDefault(definition => (Family.InherenceShop == definition.Family && definition.Assetname.Equals(shopAssetname)));
+            InherenceDefinition inherenceShopDefinition = Facade.Definitions.Inherences.Entries.FirstOrDefault(definition => (Family.InherenceShop == definition.Family && definition.Assetname.Equals(shopAssetname)));
             // With no category name the shop opens on its overview; otherwise it opens on the
             // first category whose asset name matches, which may be null.
             if(null == categoryAssetname) {
@@ -173,7 +173,7 @@ namespace CastleLife.View {
                     ShopDefinition = inherenceShopDefinition
                 });
             } else {
-                CategoryDefinition categoryDefinition = Facade.ApplicationProxy.CategoryRepository.All.FirstOrDefault(definition => definition.Assetname.Equals(categoryAssetname));
+                CategoryDefinition categoryDefinition = Facade.Definitions.Categories.Entries.FirstOrDefault(definition => definition.Assetname.Equals(categoryAssetname));
                 GetView().NotifyObservers(new UnityShopEventNotification {
                     Event = ViewEventAction.SelectCategory,
                     ShopDefinition = inherenceShopDefinition,
@@ -185,7 +185,7 @@ namespace CastleLife.View {
         internal void OnOpenPopupHelp() {
             // Same locking rule as OnOpenPopupWeb, released in OnHelpClosed. No Url is set, so the
             // web view decides what to show.
-            Facade.InputLock.Lock(this);
+            Facade.WindowManager.A(this);
             GetView().NotifyObservers(new UnityWebViewOpenAddressNotification {
                 Sender = this,
                 ClosedEvent = OnHelpClosed
@@ -205,7 +205,7 @@ namespace CastleLife.View {
         internal void OnSave() {
             // The first save only shows the hint prompt; the save itself starts from the prompt's
             // OK callback, which also sets the setting so later saves go straight to the toast.
-            if(!(bool)Facade.CoreValueRepository.Get(Setting.GoogleCloudSaveHintDisplayed)) {
+            if(!(bool)Facade.SettingManager.Get(Setting.GoogleCloudSaveHintDisplayed)) {
                 UnityUISimpleViewComponent.Settings viewComponentSettings = new UnityUISimpleViewComponent.Settings();
                 viewComponentSettings.I18NPlaceholders = new I18nPlaceholders {
                     { I18N.TutorialDialogFSTitleName, Facade.d().GetValue(I18N.FsTitle) },
@@ -315,15 +315,15 @@ namespace CastleLife.View {
         }
 
         private void OnWebClosed() {
-            Facade.InputLock.Unlock(this);
+            Facade.WindowManager.a(this);
         }
 
         private void OnHelpClosed() {
-            Facade.InputLock.Unlock(this);
+            Facade.WindowManager.a(this);
         }
 
         private void OnGoogleCloudSaveHintOkButtonPressed(object source, ViewEventArguments viewEventArguments) {
-            Facade.CoreValueRepository.Set(Setting.GoogleCloudSaveHintDisplayed, true);
+            Facade.SettingManager.Set(Setting.GoogleCloudSaveHintDisplayed, true);
             EtceteraAndroid.showToast(Facade.d().GetValue(I18N.CloudSaveStartedHint), false);
             GetController().SendNotification(new ProgressSaveCloudNotification());
         }

@@ -56,12 +56,12 @@ namespace CastleLife.View
                         {
                             // Construccion del bolso
                             var items = new List<RepositoryItem>();
-                            var playerInventories = Facade.Player.Inventory;
+                            var playerInventories = Facade.ModelProxy.D();
                             // Lists only RespositoryInventory repositories whose definition Check
                             // passes for the player with no families.
                             foreach (var inventory in playerInventories.Where(x => x.Definition.family == Family.RespositoryInventory))
                             {
-                                if (!inventory.Definition.Check(Facade.Player, new Family[0]))
+                                if (!inventory.Definition.Check(Facade.ModelProxy, new Family[0]))
                                     continue;
 
                                 items.Add(inventory);
@@ -94,8 +94,8 @@ namespace CastleLife.View
             // Before activation, every non-static tile object that is in neither the playfield nor
             // this repository is moved silently into the repository. The repository is expected to
             // be in the player inventory.
-            var tileObjectsRepository = Facade.Player.Inventory.FirstOrDefault(x => x.Definition.id == TileObjectsRepositoryId);
-            var pendingTileObjects = Facade.Player.TileObjects.All().Where(item => !item.IsStatic
+            var tileObjectsRepository = Facade.ModelProxy.D().FirstOrDefault(x => x.Definition.id == TileObjectsRepositoryId);
+            var pendingTileObjects = Facade.ModelProxy.G().Where(item => !item.IsStatic
                 && !this.GetProxy<PlayfieldProxy>().Playfield.Items.Contains(item)
                 && !tileObjectsRepository.Items.Contains(item));
 

@@ -393,6 +393,7 @@ namespace Life.Model
         public string B(string id) { return GetValue(id); }
         public string b(string id) { return GetValueSimple(id); }
         public string A(string id, I18nPlaceholders placeholders) { return Format(id, placeholders); }
+        public string GetText(string id, I18nPlaceholders placeholders) { return Format(id, placeholders); }
 
         private readonly List<Life.Unity.View.UnityUIViewComponentBase> replacementListeners = new List<Life.Unity.View.UnityUIViewComponentBase>();
 
@@ -572,6 +573,8 @@ namespace Life.Model
         public void a(string name, object value) { Set(name, value); }
 
         public void SetValue(string name, object value) { Set(name, value); }
+
+        public object Get(string name) { return this[name]; }
 
         public void SetPlaceholderValue(string name, object value) { Set(name, value); }
 

@@ -396,6 +396,8 @@ namespace Life.Model
             return InternalCurrentTick;
         }
 
+        public Int64 TimeStamp { get { return InternalCurrentTick; } }
+
         /// <summary>
         /// Resources are counted through the resource group; other definitions are counted among
         /// root items, using the predicate when one is given. A null definition gives 0.

@@ -124,7 +124,7 @@ namespace Life.Model
 
 		public T F<T>() where T : RootItem
 		{
-			return Common.Linq.Enumerable.FirstOrDefault(Common.Linq.Enumerable.OfType<T>(this.A().b()));
+			return this.A<T>((T)Life.Model.Data.ItemFactory.A(typeof(T)));
 		}
 
 		public T A<T>(T item) where T : RootItem

@@ -83,6 +83,8 @@ namespace Life.Model
 
         public QuestViewState State { get { return this.QuestViewState; } }
 
+        public bool IsPeriodic { get { return 0u < this.c().Loops; } }
+
         public long I() { return this.QuestTimeStart; }
 
         internal QuestItem()

@@ -115,6 +115,8 @@ namespace Life.Model {
 
         internal long Amount { get { return StockAmount; } set { SetStockAmount(value); } }
 
+        public long Quantity { get { return GetStockAmount(); } }
+
         internal long PeakAmount { get { return StockPeakAmount; } set { SetStockPeakAmount(value); } }
 
         /// <summary>

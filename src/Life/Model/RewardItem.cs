@@ -164,6 +164,12 @@ namespace Life.Model
 			}
 		}
 
+		public RewardDefinition B() { return this.Definition; }
+
+		public long c() { return this.GainedAmount; }
+
+		public uint d() { return this.RewardSourceItemId; }
+
 		/// <summary>
 		/// Public setters store the value first and then raise UpdatedValue with the new value,
 		/// only when the item has an owner.

@@ -316,12 +316,12 @@ namespace CastleLife.Model.Behaviour
 				var requirements = offer.e().B().C();
 				// True when any requirement of the offered entity has a root in the QuestNpc
 				// family.
-				return requirements.a(hasNpcRootCache ?? (hasNpcRootCache = HasNpcRoot));
+				return requirements.Any(hasNpcRootCache ?? (hasNpcRootCache = HasNpcRoot));
 			}
 			
 			static bool HasNpcRoot(RequirementDefinition requirement) {
 				var roots = requirement.D();
-				return roots.a(isNpcCache ?? (isNpcCache = IsNpc));
+				return roots.Any(isNpcCache ?? (isNpcCache = IsNpc));
 			}
 			
 			static bool IsNpc(RootDefinition root) {
@@ -433,7 +433,7 @@ namespace CastleLife.Model.Behaviour
 				internal bool Evaluate(object context) {
 					// Either flag on the active category selects the multi-category branch. The
 					// active category must have been set before this runs.
-					return behaviour.C().a() || behaviour.C().B();
+					return behaviour.C().IsRoot() || behaviour.C().HasSubCategories();
 				}
 			}
 		}
@@ -454,7 +454,7 @@ namespace CastleLife.Model.Behaviour
 					var data = context as ViewEventArguments;
 					var args = data.B() as object[];
 					var category = args[0] as CategoryDefinition;
-					return category.B();
+					return category.HasSubCategories();
 				}
 				return false;
 			}
@@ -476,7 +476,7 @@ namespace CastleLife.Model.Behaviour
 					var data = context as ViewEventArguments;
 					var args = data.B() as object[];
 					var category = args[0] as CategoryDefinition;
-					return category.a();
+					return category.IsRoot();
 				}
 				return false;
 			}
@@ -554,14 +554,14 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void Execute(object context) {
 					var categories = behaviour.b().B().c().C();
-					// Keep only categories whose a() is false. The overview lists these and leaves
+					// Keep only categories whose IsRoot() is false. The overview lists these and leaves
 					// out the rest.
-					var list = categories.H(isRootCategoryCache ?? (isRootCategoryCache = IsRootCategory)).I();
-					behaviour.B().A(list, behaviour.b(), asset);
+					var list = categories.Where(isRootCategoryCache ?? (isRootCategoryCache = IsRootCategory)).ToList();
+					behaviour.B().ShowOverview(list, behaviour.b(), asset);
 				}
 				
 				static bool IsRootCategory(CategoryDefinition category) {
-					return !category.a();
+					return !category.IsRoot();
 				}
 			}
 		}
@@ -623,7 +623,7 @@ namespace CastleLife.Model.Behaviour
 					var data = context as ViewEventArguments;
 					var args = data.B() as object[];
 					var category = args[0] as CategoryDefinition;
-					var parent = category.b().D();
+					var parent = category.ParentCategories().FirstOrDefault();
 					// Rebuild the arguments around the parent category, keeping the original event
 					// action and parameter name. The shared CreateOfferListAction can then read
 					// the category from args[0] as usual.
@@ -645,7 +645,7 @@ namespace CastleLife.Model.Behaviour
 				var category = args[0] as CategoryDefinition;
 				// The 'as' cast yields null if the result is not this dictionary type, and the
 				// loop below would then throw.
-				var offerDefinitions = category.A(behaviour.b()) as IDictionary<CategoryDefinition, IEnumerable<OfferDefinition>>;
+				var offerDefinitions = category.GetAllOffersRelatedToOwner(behaviour.b()) as IDictionary<CategoryDefinition, IEnumerable<OfferDefinition>>;
 				var visibleCategories = new List<CategoryDefinition>();
 				var visibleItems = new LinkedList<OfferDefinition>();
 				var fetch = false;
@@ -665,7 +665,7 @@ namespace CastleLife.Model.Behaviour
 						visibleItems.AddLast(def);
 					}
 					numVisibleItems = visibleItems.Count - numVisibleItems; // number of added offers
-					var isLeaf = pair.Key.a();
+					var isLeaf = pair.Key.IsRoot();
 					if (!(0 >= numVisibleItems && isLeaf)) { // only add non-empty or top-level categories
 						visibleCategories.Add(pair.Key);
 						if (!fetch) { // fetch if any added category is top-level
@@ -673,7 +673,7 @@ namespace CastleLife.Model.Behaviour
 						}
 					}
 				}
-				// If no added category has a false a(), nothing is stored and no request is sent.
+				// If no added category has a false IsRoot(), nothing is stored and no request is sent.
 				// The stored list for this inherence then keeps its earlier value.
 				if (fetch) {
 					// Store the visible categories under this inherence before sending the
@@ -685,7 +685,7 @@ namespace CastleLife.Model.Behaviour
 					var notif = new OfferCreateListNotification();
 					// The request holds every visible offer from all accepted categories, in the
 					// order their categories were enumerated.
-					notif.Definitions = visibleItems.FirstOrDefault().i();
+					notif.Definitions = visibleItems;
 					notif.Owner = behaviour.b();
 					controller.SendNotification(notif);
 				}
@@ -926,7 +926,7 @@ namespace CastleLife.Model.Behaviour
 				internal void Execute(object context) {
 					var notif = (context as NotificationEvent).Notification as OfferCreatedNotification;
 					// Only offers in the RequiresPayment state are sent to the payment request.
-					var items = notif.OfferItems.Where(requiresPaymentCache ?? (requiresPaymentCache = RequiresPayment)).i();
+					var items = notif.OfferItems.Where(requiresPaymentCache ?? (requiresPaymentCache = RequiresPayment)).ToList();
 					// When no offer needs payment, no request is sent, so no
 					// PaymentRetrievedNotification should follow for this batch.
 					if (0 < items.Count) {

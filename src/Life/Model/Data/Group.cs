@@ -118,6 +118,8 @@ namespace Life.Model.Data
 
         public T Get(uint id) { return this[id]; }
 
+        public T TryGetDefinition(uint id) { return this[id]; }
+
         public ICollection<T> GetAll() { return Entries; }
 
         internal void Add(T definition) { A(definition); }

@@ -66,6 +66,8 @@ namespace Life.Unity.View
 								 this.buttonPositive, this.buttonNegative, this.buttonNeutral);
 		}
 
+		public void A() { this.Show(); }
+
 		private void OnButtonClicked(string promptButton)
 		{
 			if (null != this.callback) {

@@ -38,6 +38,8 @@ namespace Life.Unity.Common.Mvc
 			}
 		}
 
+		public UnityViewProxy ViewProxy { get { return Facade; } }
+
 		public virtual void PublishParameters()
 		{
 			Loaded();

@@ -1,3 +1,4 @@
+using System.Linq;
 using Common.Tree;
 using Life.Model;
 using Life.Unity.View;
@@ -37,6 +38,17 @@ namespace Life.Unity.Model.Behaviour
         {
             public SetCreateTaskTimerAction(CitizenTaskBehaviourBase behaviour, float min, float max)
                 : base(enterFrame => behaviour.Mediator.StartTaskCreateTimer(UnityEngine.Random.Range(min, max)))
+            {
+            }
+        }
+
+        /// <summary>
+        /// Updates the mediator's count of citizens that wait for a task.
+        /// </summary>
+        public sealed class UpdateMaxCitizensAction : TreeAction
+        {
+            public UpdateMaxCitizensAction(CitizenTaskBehaviourBase behaviour)
+                : base(enterFrame => behaviour.Mediator.PendingCitizenItems = behaviour.Mediator.GetTasksByCitizen().Count(pair => null == pair.Value))
             {
             }
         }
