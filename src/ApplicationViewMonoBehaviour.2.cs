@@ -802,7 +802,7 @@ public partial class ApplicationViewMonoBehaviour
             }
             else
             {
-                loadJob = proxy.c().A<global::UnityEngine.Texture2D>(za.bhw.xV() + questItem.c().ao, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.Texture2D>(OnTextureLoaded), true);
+                loadJob = proxy.ResourceManager.Unity3dAssetBundleFileLoad<global::UnityEngine.Texture2D>(za.bhw.xV() + questItem.c().ao, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.Texture2D>(OnTextureLoaded), true);
             }
         }
 

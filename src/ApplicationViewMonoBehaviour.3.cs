@@ -216,8 +216,8 @@ public partial class ApplicationViewMonoBehaviour
 		private Boolean IsTakeMeThereActive(TaskDefinition task)
 		{
 			return
-				null != task.TargetSceneProvider &&
-				null != task.TargetSourceProvider;
+				null != task.Shop &&
+				null != task.Category;
 		}
 
 		#endregion
@@ -253,7 +253,7 @@ public partial class ApplicationViewMonoBehaviour
 			this.OnPreloadCompleted();
 			// The localized long description is split into chunks of up to 100; the first chunk is
 			// dropped here, and each SelectCategory event shows and removes the next one.
-			this.dialogueSequenceTags = this.ViewProxy.Service.BrokenDescriptionSplit(this.ViewProxy.I18n.Format(this.questItem.Definition.LongDescription, this.I18nPlaceholders), 100);
+			this.dialogueSequenceTags = new List<String>(new Common.Maintain.Logger.LogChunks(this.ViewProxy.I18n.Format(this.questItem.Definition.LongDescription, this.I18nPlaceholders), 100));
 			this.dialogueSequenceTags.RemoveAt(0);
 
 			this.LoadPendingContent();
@@ -326,7 +326,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			base.Load(viewProxy);
 
-			this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, this.task.QuestTask.LongDescription.AsI18n());
+			this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, this.task.QuestTask.LongDescription.ToI18nPlaceholder());
 			if (this.task.HasOffer)
 			{
 				IEnumerable<ChargeInvoice> invoices = this.task.Offer.Invoices;
@@ -350,8 +350,8 @@ public partial class ApplicationViewMonoBehaviour
 			else
 			{
 				// Without an offer the row shows progress against the task's reach level.
-				this.I18nPlaceholders.Add(UnityConstants.TextTag_Amount, task.QuestTask.FormatRequirementDefinitionsValuesString(this.task.Entry.Definition, GetProgressRequirementValue));
-				this.I18nPlaceholders.Add(UnityConstants.TextTag_MaxAmount, this.task.QuestTask.ReachLevel);
+				this.I18nPlaceholders.Add(UnityConstants.TextTag_Amount, task.QuestTask.IsCompleted(this.ViewProxy.ModelProxy, GetProgressRequirementValue));
+				this.I18nPlaceholders.Add(UnityConstants.TextTag_MaxAmount, this.task.QuestTask.MinimumAmount);
 			}
 
 			var buttonCustomEvent = this.gameObject.FindComponentRecursively<LifeViewMonoBehaviour.ButtonCustomEventBase>(true);
@@ -387,25 +387,16 @@ public partial class ApplicationViewMonoBehaviour
 
 		private Int64 GetProgressRequirementValue(TaskDefinition requirement)
 		{
-			var valueValid = requirement.ProgressTracked ?? false;
+			var valueValid = requirement.IsFutureCheck ?? false;
 
 			if (valueValid == false)
 			{
-				// Int64.MinValue marks a requirement whose progress is not tracked, including when
-				// ProgressTracked is null.
+				// Int64.MinValue counts all progress, including when IsFutureCheck is null.
 				return Int64.MinValue;
 			}
 
-			// The live balance is used when the entry has one; otherwise the defined amount is
-			// used.
-			if (this.task.Entry.HasAmount)
-			{
-				return this.task.Entry.Balance;
-			}
-			else
-			{
-				return this.task.Entry.Definition.Amount;
-			}
+			// A future-checked task counts progress from the quest's start.
+			return this.task.QuestItem.QuestTimeStart;
 		}
 
 		#endregion
@@ -563,7 +554,7 @@ public partial class ApplicationViewMonoBehaviour
 			if (rootDefinition is OfferDefinition)
 				this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, UnityUIHelper.GetOfferLocalizationTag(rootDefinition as OfferDefinition).ToI18nPlaceholder());
 			else
-				this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, rootDefinition.LongDescription.AsI18n());
+				this.I18nPlaceholders.Add(UnityConstants.TextTag_Description, rootDefinition.LongDescription.ToI18nPlaceholder());
 		}
 
 		#endregion

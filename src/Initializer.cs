@@ -335,8 +335,8 @@ public sealed class Initializer : UnityLoaderBrickBase
 			new CloudProgressIO(cloud));
 		// The filter can suppress backups; see CheckProgressProgressBackupSupport.
 		progressManager.ValidatingProgressContent += CheckProgressProgressBackupSupport;
-		// The handler reads the inherence value, defaulting to 14 when none is set.
-		progressManager.CalculatingProgressValue += (progressItemManager) => progressItemManager.Inherence().GetValueOrDefault(14u);
+		// The progress value is the amount of resource 14.
+		progressManager.CalculatingProgressValue += (progressItemManager) => progressItemManager.C().GetItemAmount(14u);
 		// The second argument marks this loading step differently from the other calls; its
 		// meaning lives in UnityLoader.
 		unityLoader.RegisterLoadingStep(progressManager.GetType(), true);
@@ -518,7 +518,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		}
 
 		// Video ads need both the config flag and a backend for the mobile platform.
-		if(config.Plugins.Gan.Enabled && VideoAdMediator.HasBackendForMobile(Family.GAN_CONFIG_BACKEND_MOBILE))
+		if(config.Plugins.Gan.Enabled && VideoAdMediator.IsSupportedInCountry(Family.GAN_CONFIG_BACKEND_MOBILE))
 		{
 			unityLoader.RegisterMediator(new VideoAdMediator(config.Plugins.Gan.PublisherId, unityLoader.ViewUpdateHandler, Family.ASSET_VIDEO_AD_DIALOG, Family.ASSET_VIDEO_AD_BUTTON), MediatorGroupName);
 		}
@@ -725,7 +725,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		unityLoader.Mvc.GetController().SendNotification(new PlayerHandleTransactionsNotification{TransactionGroup = Config._TRANSACTION_GROUP_APPLICATION});
 		unityLoader.RegisterLoadingStep(typeof(PlayerHandleTransactionsNotification));
 
-		unityLoader.Mvc.GetController().SendNotification(new PlayfieldChangeActiveNotification {Item = unityLoader.Mvc.Proxy<PlayerProxy>().GetPlayer().GetPlayfield().GetMain()});
+		unityLoader.Mvc.GetController().SendNotification(new PlayfieldChangeActiveNotification {Item = unityLoader.Mvc.Proxy<PlayerProxy>().ItemManager.g().UniqueItem});
 		unityLoader.RegisterLoadingStep(typeof(PlayfieldChangeActiveNotification));
 
 		unityLoader.Mvc.GetController().SendNotification(new PlayerSetupRepositoriesNotification());
@@ -765,7 +765,6 @@ public sealed class Initializer : UnityLoaderBrickBase
 		// The tutorial and web view mediators are registered directly on the view, outside the
 		// "Load" group, so OnShutdown's group disposal does not include them.
 		mvcView.RegisterMediator(tutorialMediator);
-		tutorialMediator.SetupTutorialPopup();
 		
 		string mobileHelp = string.Empty;
 		if(!string.IsNullOrEmpty(config.Online.Web.MobileHelpPage))
@@ -777,11 +776,9 @@ public sealed class Initializer : UnityLoaderBrickBase
 		var promotions = new List<Func<IUnityModuleMediator, IPromotion>> { _mediator => new PromotionStarterPack(_mediator, m => new PromoStarterPackViewComponent(m, Family.ASSET_PROMO_STARTERPACK_DIALOG)), _mediator => new PromotionBundle(_mediator, m => new PromoBundleViewComponent(m, Family.ASSET_PROMO_BUNDLE_DIALOG)), _mediator => new PromotionOneTimeCampaign(_mediator, 9122u) };
 		var promotionsMediator = new PromotionsMediator(promotions);
 		mvcView.RegisterMediator(promotionsMediator, MediatorGroupName);
-		promotionsMediator.SetupHandler();
 
 		var campaignMediator = new CampaignMediator(unityLoader.ViewUpdateHandler);
 		mvcView.RegisterMediator(campaignMediator, MediatorGroupName);
-		campaignMediator.SetupHandler();
 		
 		return true;
 	}
@@ -834,7 +831,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 	{
 		// If flag 110 has more than one value, the backup is refused. The support notification
 		// goes out at most once per run, guarded by backupedProgressOnLoad.
-		if(itemManager.GetFlags().GetValues(110u, false).Count > 1)
+		if(itemManager.b().GetItemsFromDefinition(110u, false).Count > 1)
 		{
 			if(!backupedProgressOnLoad)
 			{
@@ -896,7 +893,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 			return false;
 		}
 
-		if(!unityViewProxy.Definitions.Roots.Get(9273u).VerifyRequirements(unityViewProxy.ModelProxy.TimeStamp))
+		if(!unityViewProxy.Definitions.Roots.Get(9273u).A(unityViewProxy.ModelProxy))
 		{
 			return false;
 		}
@@ -911,7 +908,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 			return false;
 		}
 		
-		if(!unityViewProxy.Definitions.Roots.Get(9273u).VerifyRequirements(unityViewProxy.ModelProxy.TimeStamp))
+		if(!unityViewProxy.Definitions.Roots.Get(9273u).A(unityViewProxy.ModelProxy))
 		{
 			return false;
 		}

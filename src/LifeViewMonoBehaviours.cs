@@ -501,7 +501,7 @@ public partial class LifeViewMonoBehaviour {
     }
 
     protected void LoadPendingContent() {
-      viewProxy.ViewManager.InitializeTranslation( this );
+      UpdatePlaceholders();
       if ( 0 < PendingLoadContent.Count ) {
         // Walk backwards because HandleLoadContentComplete removes entries from
         // PendingLoadContent, possibly while Load is still running; going down keeps the remaining
@@ -520,7 +520,7 @@ public partial class LifeViewMonoBehaviour {
     }
 
     protected virtual void MarkAsFullyLoaded() {
-      viewProxy.ViewManager.DoneLoading( this );
+      OnLoadCompleted();
     }
 
     protected void e() {

@@ -37,6 +37,8 @@ namespace SponsorPay
         public event BrandEngageRequestErrorReceivedHandler OnBrandEngageRequestErrorReceived;
         public event BrandEngageRequestResponseReceivedHandler OnBrandEngageRequestResponseReceived;
         public event BrandEngageResultHandler OnBrandEngageResultReceived;
+        public event System.Action<string> videoAdStartedCB;
+        public event System.Action<string> UserDidCompleteOfferCB;
 
         public void Start(string appId, string userId, string securityToken) { }
         public void LaunchOfferWall(string currencyId) { }
@@ -47,5 +49,7 @@ namespace SponsorPay
         public void RequestInterstitialAds(string currencyId) { }
         public void ShowInterstitialAd() { }
         public void ShowVCSNotifications(bool showNotification) { }
+        public void setVideoAdCaching(bool enabled) { }
+        public void setInterstitialAdCaching(bool enabled) { }
     }
 }

@@ -19,6 +19,7 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
+        public int cullingMask { get; set; } = -1;
 
         // Orthographic projection onto the fixed-size Screen.
         public Vector3 ScreenToWorldPoint(Vector3 p)

@@ -88,7 +88,7 @@ namespace CastleLife.View
 							global::Life.Model.IdleBuildingItem current = enumerator.Current;
 							if (list.Contains(new global::UnityEngine.Vector2((float)current.h(), (float)current.i())))
 							{
-								this.Facade.D().B(current).C().gameObject.SetActive(false);
+								this.Facade.RepresentationManager.GetDisplayObject(current).C().gameObject.SetActive(false);
 							}
 						}
 					}
@@ -98,8 +98,8 @@ namespace CastleLife.View
 
 		public override void OnRegister()
 		{
-			this.Facade.c().A(this.representationAssetName, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.GameObject>(this.OnRepresentationLoaded), true);
-			this.Facade.c().A(this.representationZoomedAssetName, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.GameObject>(this.OnRepresentationZoomedLoaded), true);
+			this.Facade.ResourceManager.Unity3dAssetBundleFileLoad<global::UnityEngine.GameObject>(this.representationAssetName, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.GameObject>(this.OnRepresentationLoaded), true);
+			this.Facade.ResourceManager.Unity3dAssetBundleFileLoad<global::UnityEngine.GameObject>(this.representationZoomedAssetName, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.GameObject>(this.OnRepresentationZoomedLoaded), true);
 		}
 
 		private void OnRepresentationLoaded(global::System.Collections.Generic.Dictionary<string, global::UnityEngine.GameObject> objectDictionary, object[] varArgs)
@@ -185,10 +185,10 @@ namespace CastleLife.View
 		{
 			if (inputHandler.ClickTarget == global::Life.Unity.Controller.UnityInputHandler.EventTarget.World)
 			{
-				UnityEngine.Ray ray = this.Facade.d().A().a(inputHandler.ClickPosition);
+				UnityEngine.Ray ray = this.Facade.GetCamera().ScreenPointToRay(inputHandler.ClickPosition);
 				global::Life.Unity.Common.Collision.UnityRaycastHit unityRaycastHit;
 				// Only a world tap whose ray hits the unzoomed wheel's transform counts.
-				if (global::Life.Unity.Common.Collision.UnityCollision.Raycast(ray, out unityRaycastHit, this.Facade.d().A().E()) && unityRaycastHit.Transform == this.representation.Transform)
+				if (global::Life.Unity.Common.Collision.UnityCollision.Raycast(ray, out unityRaycastHit, this.Facade.GetCamera().CullingMask) && unityRaycastHit.Transform == this.representation.Transform)
 				{
 					if (this.HasBridge())
 					{
@@ -199,9 +199,9 @@ namespace CastleLife.View
 						// the view can restore them.
 						if (this.bridge.A() != null && this.bridge.A().AreRequirementsMet(((global::Life.Model.ViewProxy)this.Facade).D()))
 						{
-							this.storedCameraPosition = this.Facade.d().A().A();
-							this.storedCameraOrthographicsize = this.Facade.d().A().a();
-							this.MoveCamera(new global::UnityEngine.Vector3(this.representation.Transform.position.x, this.representation.Transform.position.y, this.Facade.d().A().A().z), 3f, true);
+							this.storedCameraPosition = this.Facade.GetCamera().GetViewTransform().GetPosition();
+							this.storedCameraOrthographicsize = this.Facade.GetCamera().GetViewTransform().GetZoom();
+							this.MoveCamera(new global::UnityEngine.Vector3(this.representation.Transform.position.x, this.representation.Transform.position.y, this.Facade.GetCamera().GetViewTransform().GetPosition().z), 3f, true);
 							return;
 						}
 						// The execute offer exists but cannot be afforded, so the missing-resource
@@ -233,7 +233,7 @@ namespace CastleLife.View
 				// nothing left to animate.
 				this.representation.Transform.gameObject.SetActive(false);
 				this.representationZoomed.C().gameObject.SetActive(true);
-				this.Facade.d().A().c(orthographicsize);
+				this.Facade.GetCamera().GetViewTransform().SetZoom(orthographicsize);
 			}
 			else
 			{
@@ -242,16 +242,16 @@ namespace CastleLife.View
 			}
 			// The position and size tweens each last 0.5 seconds. Only the position tween reports
 			// completion.
-			global::DG.Tweening.TweenSettingsExtensions.OnComplete(global::DG.Tweening.DOTween.To(() => this.Facade.d().A().A(), delegate(global::UnityEngine.Vector3 x)
+			global::DG.Tweening.TweenSettingsExtensions.OnComplete(global::DG.Tweening.DOTween.To(() => this.Facade.GetCamera().GetViewTransform().GetPosition(), delegate(global::UnityEngine.Vector3 x)
 			{
-				this.Facade.d().A().A(x);
+				this.Facade.GetCamera().GetViewTransform().SetPosition(x);
 			}, targetPostion, num), delegate
 			{
 				this.OnCameraMoved(openView);
 			});
-			global::DG.Tweening.DOTween.To(() => this.Facade.d().A().a(), delegate(float x)
+			global::DG.Tweening.DOTween.To(() => this.Facade.GetCamera().GetViewTransform().GetZoom(), delegate(float x)
 			{
-				this.Facade.d().A().A(x);
+				this.Facade.GetCamera().GetViewTransform().SetZoom(x);
 			}, orthographicsize, num);
 		}
 

@@ -67,7 +67,7 @@ namespace CastleLife.View
                 // Failed session requests never open the overlay.
                 if (remoteSessionRequestedNotification.Result == RemoteResult.OK)
                 {
-                    if (triggerVersionCode == remoteSessionRequestedNotification.Session.versionCode)
+                    if (triggerVersionCode == remoteSessionRequestedNotification.Session.CodeVersion)
                     {
                         this.Open();
                     }

@@ -71,7 +71,7 @@ namespace CastleLife.View
             {
                 // String.Compare with two arguments is case-sensitive and culture-aware; the first
                 // matching identifier wins when there are duplicates.
-                return paymentProducts.FirstOrDefault(x => 0 == String.Compare(x.PaymentIdentifier, offerItem.getType().ProductIdentifier));
+                return paymentProducts.FirstOrDefault(x => 0 == String.Compare(x.PaymentIdentifier, offerItem.Definition.PaymentIdentifier));
             }
 
             return null;

@@ -149,8 +149,7 @@ namespace CastleLife.View
 
         public bool CanPresentPromotion()
         {
-            // Ready only while the player owns fewer of the artifact than its purchase
-            // requirement.
+            // Ready only while the player owns fewer of the artifact than its limit.
             return !IsArtifactInUnitCountReady();
         }
 
@@ -252,7 +251,7 @@ namespace CastleLife.View
                     new UnityShopEventNotification 
                     { 
                         Event = ViewEventAction.SelectCategory, 
-                        ShopDefinition = this.offerDefinition.e().FirstOrDefault() as InherenceDefinition, 
+                        ShopDefinition = this.offerDefinition.c().FirstOrDefault() as InherenceDefinition, 
                         ObjectParameters = new object[] 
                         { 
                             this.offerDefinition.e().FirstOrDefault(), 
@@ -273,7 +272,7 @@ namespace CastleLife.View
         private bool IsArtifactInUnitCountReady()
         {
             int currentCount = parentMediator.Facade.D().j().A(this.artifactDefinition).Count;
-            return currentCount >= this.artifactDefinition.PurchaseRequirements;
+            return currentCount >= this.artifactDefinition.Limit;
         }
 
         private void _RemovePointer()

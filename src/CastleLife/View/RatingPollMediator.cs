@@ -113,7 +113,7 @@ namespace CastleLife.View
 				var userUpdatedItem = notification as UserUpdateItemValueNotification;
 				if (userUpdatedItem != null && userUpdatedItem.AffectedItemTypes.Contains(typeof(ResourceItem)))
 				{
-					var avaliableXp = this.Facade.D().C().A(this.Facade.c().B().A(14u));
+					var avaliableXp = this.Facade.D().C().GetItemAmount(14u);
 
 					if (avaliableXp >= this.triggerLimitXp)
 					{
@@ -271,7 +271,7 @@ namespace CastleLife.View
 		private void DoNotRate()
 		{
 			/// Sets the rate status to disable any incoming further rater request
-			this.Facade.E().a(Setting.ApplicationRated, true);
+			this.Facade.SettingManager.Set(Setting.ApplicationRated, true);
 		}
 
 		/// <summary>
@@ -279,7 +279,7 @@ namespace CastleLife.View
 		/// </summary>
 		private bool CheckRatedApp()
 		{
-			return (bool)this.Facade.E().A(Setting.ApplicationRated);
+			return (bool)this.Facade.SettingManager.Get(Setting.ApplicationRated);
 		}
 
 		/// <summary>
@@ -424,7 +424,7 @@ namespace CastleLife.View
 			placeholders.A(Lbl.UnityPromptConfirm_Yes, this.Facade.d().B(Lbl.UnityPromptConfirm_Yes_1));
 			placeholders.A(Lbl.UnityPromptConfirm_No, this.Facade.d().B(Lbl.UnityPromptConfirm_No_1));
 
-			this.Facade.A().A(new UnityOpenPromptNotification(
+			GetView().NotifyObservers(new UnityOpenPromptNotification(
 				new UnityPromptSimpleViewComponent(
 				this,
 				this.Facade,

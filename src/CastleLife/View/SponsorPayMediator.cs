@@ -164,9 +164,9 @@ namespace CastleLife.View
 
         private void tryResolveCampaign()
         {
-            CampaignFloatingItem newCampaignItem = view().player().campaigns().findFloatingItem(videoAdCampaignId);
+            CampaignFloatingItem newCampaignItem = this.Facade.ModelProxy.l().C(videoAdCampaignId);
             CampaignFloatingItem newInterstitialCampaignItem =
-                view().player().campaigns().findFloatingItem(interstitialAdCampaignId);
+                this.Facade.ModelProxy.l().C(interstitialAdCampaignId);
             // The update method is registered only when the campaign goes from absent to present,
             // so it is never registered twice.
             if (null == videoCampaignItem)
@@ -218,7 +218,7 @@ namespace CastleLife.View
 
         private void showVideoAdAdperCurrentRequirements()
         {
-            bool videoAdRequirementCheckResult = videoCampaignItem.requirement().check(view().player());
+            bool videoAdRequirementCheckResult = videoCampaignItem.B().A(this.Facade.ModelProxy);
 
             // Rising edge requests a video; falling edge hides the button. An unchanged result
             // does nothing.
@@ -245,7 +245,7 @@ namespace CastleLife.View
             }
 
             bool interstitialAdRequirementCheckResult =
-                interstitialCampaignItem.requirement().check(view().player());
+                interstitialCampaignItem.B().A(this.Facade.ModelProxy);
 
             // Interstitial ads are only cached on a rising edge; a falling edge needs no action.
             if (!interstitialAdLastRequirementCheckResult)
@@ -302,9 +302,9 @@ namespace CastleLife.View
                 {
                     I18NPlaceholders = new I18nPlaceholders()
                     {
-                        {"$title", view().localization().localize("9681-0-UIOpenPrompt-Upsale_Personal_Space_Header")},
-                        {"$text", view().localization().localize(ApiKeys.PERSONALSPACE_DESCRIPTION)},
-                        {"$buttonText", view().localization().localize("morefreeoffers-0-UIText-CTA_continue")}
+                        {"$title", this.Facade.I18n.GetValue("9681-0-UIOpenPrompt-Upsale_Personal_Space_Header")},
+                        {"$text", this.Facade.I18n.GetValue(ApiKeys.PERSONALSPACE_DESCRIPTION)},
+                        {"$buttonText", this.Facade.I18n.GetValue("morefreeoffers-0-UIText-CTA_continue")}
                     },
                     Buttons = new[]
                     {

@@ -124,14 +124,14 @@ public partial class ApplicationViewMonoBehaviour
                         case UISection.ShopPopupSubCategory:
                             DialogueShopCategoryContainerBase dialogueShopCategoryContainerBase = ((RefreshableBase)this).a() as DialogueShopCategoryContainerBase;
                             if (null == dialogueShopCategoryContainerBase ||
-                                null == dialogueShopCategoryContainerBase.c())
+                                null == dialogueShopCategoryContainerBase.categoryDefinition)
                             {
                                 // The return leaves the visibility unchanged while the parent
                                 // container or its data is not ready yet.
                                 return;
                             }
 
-                            if (categoryDefinitionIds.Contains(dialogueShopCategoryContainerBase.c().X))
+                            if (categoryDefinitionIds.Contains(dialogueShopCategoryContainerBase.categoryDefinition.X))
                             {
                                 this.B();
                                 return;
@@ -142,19 +142,19 @@ public partial class ApplicationViewMonoBehaviour
                         case UISection.ShopPopupOffer:
                             DialogueShopOfferContainerBase dialogueShopOfferContainerBase = ((RefreshableBase)this).a() as DialogueShopOfferContainerBase;
                             if (null == dialogueShopOfferContainerBase ||
-                                null == dialogueShopOfferContainerBase.c())
+                                null == dialogueShopOfferContainerBase.Offer)
                             {
                                 return;
                             }
 
                             // An offer with no definition leaves the object as it is instead of
                             // hiding it.
-                            if (null == dialogueShopOfferContainerBase.c().e().B())
+                            if (null == dialogueShopOfferContainerBase.Offer.e().B())
                             {
                                 return;
                             }
 
-                            if (targetDefinitionIds.Contains(dialogueShopOfferContainerBase.c().e().B().X))
+                            if (targetDefinitionIds.Contains(dialogueShopOfferContainerBase.Offer.e().B().X))
                             {
                                 this.B();
                                 return;
@@ -165,14 +165,14 @@ public partial class ApplicationViewMonoBehaviour
                         case UISection.ShopPopupBuyButton:
                             DialogueShopOfferBase dialogueShopOfferBase = ((RefreshableBase)this).a() as DialogueShopOfferBase;
                             if (null == dialogueShopOfferBase ||
-                                null == dialogueShopOfferBase.c())
+                                null == dialogueShopOfferBase.Offer)
                             {
                                 return;
                             }
 
                             // Unlike the offer case, this chain has no null check on the
                             // definition, so an offer without one would throw here.
-                            if (targetDefinitionIds.Contains(dialogueShopOfferBase.c().e().B().X))
+                            if (targetDefinitionIds.Contains(dialogueShopOfferBase.Offer.e().B().X))
                             {
                                 this.B();
                                 return;
@@ -183,12 +183,12 @@ public partial class ApplicationViewMonoBehaviour
                         case UISection.PromptOfferBuyButton:
                             DialoguePromptPurchaseBase dialoguePromptPurchaseBase = ((RefreshableBase)this).a() as DialoguePromptPurchaseBase;
                             if (null == dialoguePromptPurchaseBase ||
-                                null == dialoguePromptPurchaseBase.c())
+                                null == dialoguePromptPurchaseBase.Offer)
                             {
                                 return;
                             }
 
-                            if (targetDefinitionIds.Contains(dialoguePromptPurchaseBase.c().e().B().X))
+                            if (targetDefinitionIds.Contains(dialoguePromptPurchaseBase.Offer.e().B().X))
                             {
                                 this.B();
                                 return;
@@ -199,12 +199,12 @@ public partial class ApplicationViewMonoBehaviour
                         case UISection.PromptDestructButton:
                             DialoguePromptDestructingBase dialoguePromptDestructingBase = ((RefreshableBase)this).a() as DialoguePromptDestructingBase;
                             if (null == dialoguePromptDestructingBase ||
-                                null == dialoguePromptDestructingBase.c())
+                                null == dialoguePromptDestructingBase.TileObjectOwner)
                             {
                                 return;
                             }
 
-                            if (targetDefinitionIds.Contains(dialoguePromptDestructingBase.c().F().X))
+                            if (targetDefinitionIds.Contains(dialoguePromptDestructingBase.TileObjectOwner.F().X))
                             {
                                 this.B();
                                 return;
@@ -217,13 +217,13 @@ public partial class ApplicationViewMonoBehaviour
                         case UISection.InfoPopupUpgradeButton:
                             DialogueTileObjectBase dialogueTileObjectBase = ((RefreshableBase)this).a() as DialogueTileObjectBase;
                             if (null == dialogueTileObjectBase ||
-                                null == dialogueTileObjectBase.c())
+                                null == dialogueTileObjectBase.TileObjectItem)
                             {
                                 return;
                             }
 
                             // accelerate production
-                            if (targetDefinitionIds.Contains(dialogueTileObjectBase.c().F().X))
+                            if (targetDefinitionIds.Contains(dialogueTileObjectBase.TileObjectItem.F().X))
                             {
                                 this.B();
                                 return;
@@ -241,12 +241,12 @@ public partial class ApplicationViewMonoBehaviour
                         case UISection.QuestBookItem:
                             DialogueQuestContainerBase dialogueQuestContainerBase = ((RefreshableBase)this).a() as DialogueQuestContainerBase;
                             if (null == dialogueQuestContainerBase ||
-                                null == dialogueQuestContainerBase.c())
+                                null == dialogueQuestContainerBase.Quest)
                             {
                                 return;
                             }
 
-                            if (targetDefinitionIds.Contains(dialogueQuestContainerBase.c().c().X))
+                            if (targetDefinitionIds.Contains(dialogueQuestContainerBase.Quest.c().X))
                             {
                                 this.B();
                                 return;
@@ -257,13 +257,13 @@ public partial class ApplicationViewMonoBehaviour
                         case UISection.CraftingPopupProduceButton:
                             DialogueOfferItemStatesContainerBase parentContent = ((RefreshableBase)this).a() as DialogueOfferItemStatesContainerBase;
                             if (null == parentContent ||
-                                null == parentContent.c())
+                                null == parentContent.Offer)
                             {
                                 return;
                             }
 
                             // contains resource
-                            if (targetDefinitionIds.Any(d => parentContent.c().e().c().a(d1 => d1.X == d)))
+                            if (targetDefinitionIds.Any(d => parentContent.Offer.e().c().Any(d1 => d1.X == d)))
                             {
                                 this.B();
                                 return;

@@ -462,8 +462,8 @@ namespace CastleLife.View
 		}
 		/// <summary>
 		/// Chooses the marketplace behaviour from the state of quest 6653. If the quest is missing
-		/// or C() is false, the tutorial behaviour is installed. If C() is true and this is not the
-		/// first setup, the standard marketplace behaviour is restored. If C() is true during
+		/// or QuestResult is false, the tutorial behaviour is installed. If QuestResult is true and this is not the
+		/// first setup, the standard marketplace behaviour is restored. If QuestResult is true during
 		/// initialization, nothing changes.
 		/// </summary>
 		private void UpdateMarketPlaceBehaviour(bool initializing)
@@ -471,7 +471,7 @@ namespace CastleLife.View
 			QuestItem questItem = ((ViewProxy)base.Facade).D().J().C(6653u);
 			IdleBuildingItem idleBuildingItem = ((ViewProxy)base.Facade).D().c().C(5185u);
 			// Unlike the main building, the building item is not null-checked here.
-			if (null == questItem || !questItem.C())
+			if (null == questItem || true != questItem.QuestResult)
 			{
 				base.GetView().NotifyObservers(new UnityTileObjectUnregisterBehaviourNotification
 				{
@@ -489,9 +489,9 @@ namespace CastleLife.View
 				// behaviour is installed.
 				return;
 			}
-			// The questItem.C() test is always true here, because the branch above returned
+			// The questItem.QuestResult test is always true here, because the branch above returned
 			// otherwise. What matters is the initializing flag.
-			if (!initializing && questItem.C())
+			if (!initializing && true == questItem.QuestResult)
 			{
 				base.GetView().NotifyObservers(new UnityTileObjectUnregisterBehaviourNotification
 				{

@@ -42,10 +42,8 @@ namespace CastleLife.View {
             }
             // Raises the icon two units above the item origin (-0.5 × 4 = -2 on Y).
             Vector3F Offset = new Vector3F(0f, (-0.5f * 4f), 0f);
-            // When showing markers, only items in production for the tutorial data are marked;
-            // when removing, all given items are. The query is lazy and is evaluated again by each
-            // use below.
-            IEnumerable<Life.Model.TileObjectItem> itemEnumerable = rootItems.Where(item => !state || item.IsInProductionById(ParentMediator.TutorialDataItems));
+            // Every given item is marked or unmarked; the steps pick the items they pass.
+            IEnumerable<Life.Model.TileObjectItem> itemEnumerable = rootItems;
 
             foreach (Life.Model.TileObjectItem item in itemEnumerable) {
                 AddMarkerIcon(state, item, Life.Model.TutorialData.TutorialMarkerIconSet, Offset);

@@ -28,7 +28,7 @@ namespace CastleLife.View
     {
       // The pItem argument is not read; the call only requests the highlight material, and zones
       // get drawn once it arrives.
-      this.facade.c().A<Material>(AssetGroundHighlight, new LoadCallback<Material>(this.OnGroundMaterialLoaded), true);
+      this.facade.ResourceManager.Unity3dAssetBundleFileLoad<Material>(AssetGroundHighlight, new LoadCallback<Material>(this.OnGroundMaterialLoaded), true);
     }
 
     internal void FinishEdit()
@@ -55,7 +55,7 @@ namespace CastleLife.View
           }
           else
           {
-            ICollection<Common.Math.Vector3F> svgData = PlayfieldDefinition.A(SvgHelper.A(key.aY));
+            ICollection<Common.Math.Vector3F> svgData = PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(key.SvgPathData));
             GameObject gameObject = Life.Unity.Model.UnityPlayfieldRepresentationFactory.CreateFlatMeshCorners(svgData, new Common.Math.Vector3F(0.0f, 0.0f, 0.0f), this.groundSelectMaterial, Common.Math.Vector3F.One);
             // Only the z coordinate is replaced, with a fixed depth; x and y stay as the factory
             // placed them.

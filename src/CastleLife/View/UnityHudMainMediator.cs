@@ -44,7 +44,7 @@ namespace CastleLife.View {
             // QuestTaskFinishedNotification is not registered here, so its branch in
             // HandleNotification only runs if that notification reaches this mediator some other
             // way.
-            GetView().RegisterMediator(this, QuestViewStateChangedNotification.ID, ViewStartedNotification.ID);
+            GetView().RegisterMediator(this, QuestViewStateChangedNotification.ID, ViewStartedNotification.ID, UnityTileObjectEditEnableNotification.ID, UnityTileObjectEditDisableNotification.ID);
         }
 
         public override void HandleNotification(IViewNotification viewNotification) {
@@ -65,6 +65,13 @@ namespace CastleLife.View {
                     // The flag is written after the views are updated, so a second notification in
                     // the same pass of this method cannot run before the flag is set.
                     AchievementDialogShown();
+                }
+            }
+
+            // While a tile object is edited the HUD is hidden; disabling the edit shows it again.
+            if(UnityTileObjectEditEnableNotification.ID == viewNotification.GetID() || UnityTileObjectEditDisableNotification.ID == viewNotification.GetID()) {
+                foreach(UnityHudMainViewComponent viewComponent in viewComponents) {
+                    viewComponent.SetActive(UnityTileObjectEditDisableNotification.ID == viewNotification.GetID());
                 }
             }
 
@@ -230,7 +237,7 @@ namespace CastleLife.View {
         internal void OnRewind() {
             // Fires an ApplyEvent on every tile object on the playfield; other root items are
             // skipped.
-            ICollection<RootItem> items = GetProxy<PlayfieldProxy>().Playfield.PlayfieldItemGroup;
+            ICollection<RootItem> items = GetProxy<PlayfieldProxy>().Playfield.D();
             foreach(RootItem item in items) {
                 TileObjectItem tileObjectItem = item as TileObjectItem;
                 if(null != tileObjectItem) {
@@ -298,7 +305,7 @@ namespace CastleLife.View {
         private bool IsAchievement(QuestItem questItem, TaskDefinition taskDefinition) {
             //Pre condition: the QuestAchievement exists, it's not the internal fallback quest
             //               and the active TaskDefinition contains Rewards.
-            return null != questItem && Family.QuestAchievement == questItem.Definition.Family && !string.Equals(UnityQuest.ID.Fallback, questItem.Definition.Asset) && null != taskDefinition.Rewards && taskDefinition.Rewards.GetByDescriptor(questItem.EntityDescriptor).Any();
+            return null != questItem && Family.QuestAchievement == questItem.Definition.Family && !string.Equals(UnityQuest.ID.Fallback, questItem.Definition.Asset) && null != taskDefinition.Rewards && taskDefinition.Rewards.Any();
         }
 
         /// <summary>

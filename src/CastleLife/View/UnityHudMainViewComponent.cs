@@ -113,7 +113,7 @@ namespace CastleLife.View {
         }
 
         private void updateMultiSprite(WidgetMultiSpriteBase widget) {
-            widget.SetEntityDescriptor(hudItem.EntityDescriptor);
+            widget.UpdateItemManager(Facade.ModelProxy);
         }
     }
 }

@@ -95,9 +95,9 @@ namespace CastleLife.View
             // this repository is moved silently into the repository. The repository is expected to
             // be in the player inventory.
             var tileObjectsRepository = Facade.ModelProxy.D().FirstOrDefault(x => x.Definition.id == TileObjectsRepositoryId);
-            var pendingTileObjects = Facade.ModelProxy.G().Where(item => !item.IsStatic
-                && !this.GetProxy<PlayfieldProxy>().Playfield.Items.Contains(item)
-                && !tileObjectsRepository.Items.Contains(item));
+            var pendingTileObjects = Facade.ModelProxy.G().Where(item => !new[] { Family.IdleBuildingQuestBuildingStatic, Family.IdleBuildingEnvironmentStatic, Family.StreetStatic, Family.TileObjectBuildingSiteStatic }.Contains(item.Definition.Family)
+                && !this.GetProxy<PlayfieldProxy>().Playfield.D().Contains(item)
+                && !tileObjectsRepository.D().Contains(item));
 
             foreach (var tileObject in pendingTileObjects)
             {

@@ -40,9 +40,6 @@ namespace CastleLife.View
             //--- Fields ---
             public readonly OfferDefinition OfferDefinition;
             public readonly int StartLevel;
-            /// <summary>
-            /// The initializer is overwritten by the constructor, so it never takes effect.
-            /// </summary>
             public readonly int LevelCap = 40;
             public readonly bool FulfilsRequirement;
 
@@ -53,8 +50,7 @@ namespace CastleLife.View
                 // Single throws unless the offer has exactly one progression requirement, and the
                 // constructor is only called for market place offers, so each of those needs
                 // exactly one.
-                StartLevel = (int)offerDefinition.Requirements.Single(def => def.Family == Family.RequirementProgression).Level;
-                LevelCap = offerDefinition.LevelCap;
+                StartLevel = (int)offerDefinition.Requirements.Single(def => def.Family == Family.RequirementProgression).MinimumAmount;
                 FulfilsRequirement = fulfilsRequirement;
             }
         }
@@ -138,7 +134,7 @@ namespace CastleLife.View
         public override void OnRegister()
         {
             marketPlaceDefinition = Facade.c().Inherences.Get(7677);
-            marketPlaceTileObjectItem = ViewProxy.ModelProxy.Inherence.GetFirstCivicBuilding(MarketPlaceTileObjectDefinitionId);
+            marketPlaceTileObjectItem = ViewProxy.ModelProxy.c().C(MarketPlaceTileObjectDefinitionId);
             pearlsDefinition = Facade.c().Resources.Get(PearlsDefinitionId);
 
             base.OnRegister();
@@ -193,7 +189,7 @@ namespace CastleLife.View
 
         private void CreateMarketPlaceOffers()
         {
-            var levelLength = ViewProxy.ModelProxy.CurrentGroup.GetPrize(LevelDefinitionId);
+            var levelLength = ViewProxy.ModelProxy.C().GetItemAmount(LevelDefinitionId);
             var definitions = Facade.c().Offers.Entries.Where(IsMarketPlaceOffer);
 
             totalAvailableOfferCount = 0;
@@ -270,7 +266,7 @@ namespace CastleLife.View
             }
             // A holder whose offer reports no requirements gets new entries and is updated again;
             // this repeats until the state changes.
-            if(marketOfferHolder.GetState(ViewProxy.ModelProxy.TimeStamp) == OfferState.NoRequirements) {
+            if(marketOfferHolder.GetOfferState(ViewProxy.ModelProxy.TimeStamp) == OfferState.NoRequirements) {
                 CreateRandomMarketPlaceOffers(marketOfferHolder, GetRandomOfferReplacementTimeInSeconds());
                 UpdateMarketPlaceOffer(marketOfferHolder);
             }
@@ -362,7 +358,7 @@ namespace CastleLife.View
         {
             // An empty setting falls back to the default preferences, and any parse error yields
             // an empty list so new holders get created.
-            var marketPlaceOffers = ViewProxy.SettingsProxy[Setting.MarketPlaceOffers] as string;
+            var marketPlaceOffers = ViewProxy.SettingManager.Get(Setting.MarketPlaceOffers) as string;
             if(string.IsNullOrEmpty(marketPlaceOffers)) {
                 marketPlaceOffers = defaultPreferences;
             }
@@ -380,7 +376,7 @@ namespace CastleLife.View
             try {
                 var jsonHandler = new JsonHandler();
                 var marketPlaceOffers = jsonHandler.Serialize(marketPlaceOfferHolders);
-                ViewProxy.SettingsProxy[Setting.MarketPlaceOffers] = marketPlaceOffers;
+                ViewProxy.SettingManager.Set(Setting.MarketPlaceOffers, marketPlaceOffers);
             }catch(Exception e) {
                 Log.Error(Resources.UnityMarketPlaceMediatorOfferHoldersSave, e);
             }
@@ -421,12 +417,12 @@ namespace CastleLife.View
                 );
             }
             foreach(var offerItem in offerItems) {
-                foreach(var prizeStruct in offerItem.Definition.Rewards.GetRewardStruct(ViewProxy.ModelProxy)) {
-                    if(!rewardCollectionStructs.ContainsKey(prizeStruct.Definition)) {
-                        rewardCollectionStructs.Add(prizeStruct.Definition, new RewardDefinition.RewardStruct { Definition = prizeStruct.Definition, TotalAmount = 0 });
+                foreach(var prizeStruct in offerItem.Definition.Rewards.A(ViewProxy.ModelProxy)) {
+                    if(!rewardCollectionStructs.ContainsKey(prizeStruct.GainDefinition)) {
+                        rewardCollectionStructs.Add(prizeStruct.GainDefinition, new RewardDefinition.RewardStruct { Definition = prizeStruct.GainDefinition, TotalAmount = 0 });
                     }
                     // Each reward is scaled by the item count times its share.
-                    rewardCollectionStructs[prizeStruct.Definition].TotalAmount += prizeStruct.GetAmount(offerItem.Count * offerItem.Share);
+                    rewardCollectionStructs[prizeStruct.GainDefinition].TotalAmount += (long)(prizeStruct.GainAmount * offerItem.Count * offerItem.Share);
                 }
             }
             var dataSet = new ViewCustomDataSet();
@@ -440,7 +436,7 @@ namespace CastleLife.View
 
         private int GetAvailableOfferCount()
         {
-            var levelLength = ViewProxy.ModelProxy.CurrentGroup.GetPrize(LevelDefinitionId);
+            var levelLength = ViewProxy.ModelProxy.C().GetItemAmount(LevelDefinitionId);
             // Example: with a prize of 7, 3 + (7 - 3) * 0.5 = 5 holders; at 9 or more the result
             // is capped at 6, and at 1 it floors to 2, below the minimum.
             var availableOfferCount = Math.Min((int)Math.Floor(MinOfferHoldersCount + (levelLength - MinOfferHoldersCount) * 0.5f), MaxOfferHoldersCount);
@@ -449,7 +445,7 @@ namespace CastleLife.View
         
         private int GetRandomOfferReplacementTimeInSeconds()
         {
-            var levelLength = (int)ViewProxy.ModelProxy.CurrentGroup.GetPrize(LevelDefinitionId);
+            var levelLength = (int)ViewProxy.ModelProxy.C().GetItemAmount(LevelDefinitionId);
 
             // Low levels give short fixed ranges; above 6 a weighted table favours 4, with weight
             // equal to the level, e.g. at 12 the weights are 4:12, 3:7, 2:5, 1:4.
@@ -508,9 +504,9 @@ namespace CastleLife.View
                 CloseMarketPlaceView();
                 return;
             }
-            var offerHolder = e.Data as ViewMarketPlaceOfferHolder;
+            var offerHolder = e.ObjectParameter as ViewMarketPlaceOfferHolder;
             if(e.Action == ViewEventAction.Open) {
-                this.GetView().NotifyObservers(new UnityOpenPromptNotification(new UnityPromptCurrencyInfoViewComponent(this, ViewProxy, this.GetController(), Resources.UnityMarketPlaceMediatorAssetPath, String.Empty, e.Data as RootDefinition), this, null));
+                this.GetView().NotifyObservers(new UnityOpenPromptNotification(new UnityPromptCurrencyInfoViewComponent(this, ViewProxy, this.GetController(), Resources.UnityMarketPlaceMediatorAssetPath, String.Empty, e.ObjectParameter as RootDefinition), this, null));
                 return;
             }
             if(offerHolder == null) {
@@ -624,7 +620,7 @@ namespace CastleLife.View
 
         private bool IsMarketPlaceRefreshOffer(OfferDefinition def)
         {
-            return def.Family == Family.OfferMarketPlace && !String.IsNullOrEmpty(def.LocalizationTag) && ViewProxy.LocalizationProxy.HasTextId(def.LocalizationTag);
+            return def.Family == Family.OfferMarketPlace && !String.IsNullOrEmpty(def.LocalizationTag) && ViewProxy.I18n.Exists(def.LocalizationTag);
         }
 
         private bool HolderHasOfferWithPearl(ViewMarketPlaceOfferHolder holder)

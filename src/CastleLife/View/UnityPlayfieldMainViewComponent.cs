@@ -133,14 +133,14 @@ namespace CastleLife.View
 			
 			// Both ground materials come back in one callback; OnZoneAssetsLoaded takes them in
 			// enumeration order, first as the fill and second as the border.
-			parentMediator.UnityModule.UnityLoader.Load<Material>(
+			parentMediator.Facade.ResourceManager.Unity3dAssetBundleFileLoad<Material>(
 				new string[]
 				{ AssetGroundPath, AssetGroundBorder },
 				OnZoneAssetsLoaded,
 				null,
 				true
 			);
-			parentMediator.UnityModule.UnityLoader.Load<Material>(
+			parentMediator.Facade.ResourceManager.Unity3dAssetBundleFileLoad<Material>(
 				AssetGroundHighlight,
 				OnZoneHighlightLoaded,
 				true
@@ -178,25 +178,25 @@ namespace CastleLife.View
 			var maxLengthSquared = Mathf.Pow(1.00001f, 2);
 			var svgCoordinates = PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(playfieldZone.SvgPathData));
 			var overlappingZoneDefinitions = new List<PlayfieldZoneDefinition>();
-			var placedZones = playfieldItem.BaseDefinition.Zones();
+			var placedZones = parentMediator.Facade.ModelProxy.h();
 			
 			foreach (var placedZone in placedZones) {
 				
-				if (placedZone.Definition == playfieldZone) {
+				if (placedZone.CastedDefinition == playfieldZone) {
 					// Don't check self
 					continue;
 				}
 				
-				var definedArea = PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(placedZone.Definition.Area));
+				var definedArea = PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(placedZone.CastedDefinition.SvgPathData));
 				var pointsNearDefinedArea = definedArea.Where(
 					(point) => svgCoordinates.Any(
-						(coordinate) => (coordinate - point).GetLengthSquared() < maxLengthSquared
+						(coordinate) => Mathf.Pow((coordinate - point).Magnitude, 2) < maxLengthSquared
 					)
 				);
 				// Count() runs the nested search once per point; with n and m points that is n
 				// times m distance checks for each zone.
 				if (pointsNearDefinedArea.Count() > 1) {
-					overlappingZoneDefinitions.Add(placedZone.Definition);
+					overlappingZoneDefinitions.Add(placedZone.CastedDefinition);
 				}
 			}
 			
@@ -323,7 +323,7 @@ namespace CastleLife.View
 			}
 			playfieldZoneBorders.Clear();
 			
-			var zones = PlayfieldZoneDefinition.AllWithinItem(playfieldItem.BaseDefinition);
+			var zones = parentMediator.Facade.Definitions.PlayfieldZones.Entries;
 			foreach (var playfieldZone in zones) {
 				
 				GameObject playfieldZoneBorderObject = null;
@@ -339,17 +339,6 @@ namespace CastleLife.View
 						playfieldZoneObject.transform.position.y,
 						depthRange.Calculate(0.75f)
 					);
-					
-					// The camera's bottom boundary only ever grows. It becomes the largest zone z
-					// plus 1 measured from the boundary centre.
-					parentMediator.UnityModule.UnityCameraDriver.Boundaries.Bottom =
-						Mathf.Max(
-							parentMediator.UnityModule.UnityCameraDriver.Boundaries.
-								Bottom,
-							playfieldZoneObject.transform.position.z + 1.0f -
-								parentMediator.UnityModule.UnityCameraDriver.
-									Boundaries.Center.z
-						);
 					
 					playfieldZones.Add(playfieldZone, playfieldZoneObject);
 					
@@ -402,7 +391,7 @@ namespace CastleLife.View
 			}
 			playfieldZoneOverlays.Clear();
 			
-			var definitions = PlayfieldZoneDefinition.Overlays(playfieldItem.BaseDefinition);
+			var definitions = parentMediator.Facade.Definitions.PlayfieldZones.Entries;
 			foreach (var definition in definitions) {
 				var playfieldZoneOverlay = UnityPlayfieldRepresentationFactory.CreateFlatMesh(
 					PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(definition.SvgPathData)),
@@ -430,13 +419,13 @@ namespace CastleLife.View
 		/// </summary>
 		private IEnumerable<PlayfieldZoneDefinition> DetermineVisiblePlayfieldZones()
 		{
-			var zones = playfieldItem.BaseDefinition.Zones();
+			var zones = parentMediator.Facade.ModelProxy.h();
 			
 			var playfieldZones =
-				zones.Where((zone) => playfieldZoneOverlays.ContainsKey(zone.Definition));
+				zones.Where((zone) => playfieldZoneOverlays.ContainsKey(zone.CastedDefinition));
 			IEnumerable<PlayfieldZoneDefinition> playfieldZoneDefinitions =
 				playfieldZones.Select(
-					(playfieldZone) => { return playfieldZone.Definition; }
+					(playfieldZone) => { return playfieldZone.CastedDefinition; }
 				);
 			
 			return playfieldZoneDefinitions;

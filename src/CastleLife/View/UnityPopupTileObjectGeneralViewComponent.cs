@@ -33,7 +33,7 @@ namespace CastleLife.View
     #region Protected Methods
     protected override void RequestOffers()
     {
-      var offerDefinitions = ((RootDefinition)this.tileObjectItemComputed.F()).a();
+      var offerDefinitions = ((RootDefinition)this.tileObjectItemComputed.F()).OwningOfferDefinitions;
 
       this.offerItems.Clear();
       this.invoiceOfferItems.Clear();
@@ -58,7 +58,7 @@ namespace CastleLife.View
 
       // Returns until all offers have arrived. Example: with 3 definitions, batches of 2 and then
       // 1 run the rest of this method on the second call.
-      if (this.offerItems.Count != ((RootDefinition)this.tileObjectItemComputed.F()).a().Count)
+      if (this.offerItems.Count != ((RootDefinition)this.tileObjectItemComputed.F()).OwningOfferDefinitions.Count)
         return;
 
       var notifications = new List<OfferCreateSingleNotification>();

@@ -107,14 +107,14 @@ namespace CastleLife.View
 				foreach (OfferItem oi in offerItemsJoin)
 				{
 					// Only absent charges need an offer for the missing material; invoices whose
-					// id has no definition are skipped.
+					// id has no definition or no shop offer are skipped.
 					foreach (ChargeDefinition.ChargeInvoice invoice in oi.Invoices.Where(i => i.Underflow))
 					{
-						if (null != invoice.FeeDefinition) 
+						if (null != invoice.FeeDefinition && 0 < invoice.FeeDefinition.GetOffers(Family.OfferShop).Count) 
 						{
 							notifications.Add (new OfferCreateSingleNotification ()
 								{
-									Definition=invoice.FeeDefinition,
+									Definition=invoice.FeeDefinition.GetOffers(Family.OfferShop)[0],
 									Count=(ushort)invoice.OriginalFeeAmount,
 									Callback=(OfferItem item)=>
 									{	

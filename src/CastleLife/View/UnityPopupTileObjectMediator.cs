@@ -288,10 +288,10 @@ namespace CastleLife.View
     {
       // Takes the first destruct offer that lists this widget's definition and passes the check on
       // the widget's data. If there is none, nothing is shown.
-      var destructOffer = ((DefinitionGroupCollection<OfferDefinition>)((EntityDefinitionBase)item.B()).B().G())
-                            .A(Family.OfferDestruct)
+      var destructOffer = item.Definition.Manager.Offers
+                            .GetByFamily(Family.OfferDestruct)
                             .FirstOrDefault(
-                              o => o.c().Contains((RootDefinition)item.B()) &&
+                              o => o.c().Contains(item.Definition) &&
                                    o.A(((EntityItemBase)item).B(), new Family[0]));
 
       if (null == destructOffer) return;

@@ -106,11 +106,11 @@ namespace CastleLife.View
 				{
 					foreach (ChargeDefinition.ChargeInvoice invoice in oi.Invoices.Where(i => i.Underflow))
 					{
-						if (null != invoice.FeeDefinition) 
+						if (null != invoice.FeeDefinition && 0 < invoice.FeeDefinition.GetOffers(Family.OfferShop).Count) 
 						{
 							notifications.Add (new OfferCreateSingleNotification ()
 								{
-									Definition=invoice.FeeDefinition,
+									Definition=invoice.FeeDefinition.GetOffers(Family.OfferShop)[0],
 									Count=(ushort)invoice.OriginalFeeAmount,
 									Callback=(OfferItem item)=>
 									{	

@@ -43,9 +43,9 @@ namespace CastleLife.View
                 // shop is null and is passed on as is.
                 InherenceDefinition shop =
                     this.Facade
-                        .GetGameDefinitionStorage()
-                        .GetShops()
-                        .Where(e => e.family == Family.InherenceShop && e.key.Equals(args.Parameter))
+                        .Definitions
+                        .Inherences.Entries
+                        .Where(e => e.Family == Family.InherenceShop && e.Name.Equals(args.Parameter))
                         .FirstOrDefault();
 
                 GetView().NotifyObservers(
@@ -78,9 +78,9 @@ namespace CastleLife.View
 
                             CategoryDefinition categoryDefinition =
                                 this.Facade
-                                    .GetGameDefinitionStorage()
-                                    .GetCategories()
-                                    .Where(e => e.id == PackageProvider.ShopResourceCategory)
+                                    .Definitions
+                                    .Categories.Entries
+                                    .Where(e => e.Name == PackageProvider.ShopResourceCategory)
                                     .FirstOrDefault();
 
                             // The recursive call also ends by closing the sender, so ClosePromptComponent runs
@@ -101,9 +101,9 @@ namespace CastleLife.View
                                     {
                                         Change = PlayfieldChangeFocusListNotification.ChangeMode.Set,
                                         Items = new[] {
-                                            this.Facade.GetIdle()
-                                                .GetAll()
-                                                .Where(e => e.GetEntityDefinition().key == PackageProvider.ShopOfferId)
+                                            this.Facade.ModelProxy
+                                                .c()
+                                                .Where(e => e.Definition.Name == PackageProvider.ShopOfferId)
                                                 .FirstOrDefault()
                                         },
                                     }
@@ -124,9 +124,9 @@ namespace CastleLife.View
                         case PackageProvider.TARGET_MARKET:
                         {
                             IdleBuildingItem idleBuildingItem = this.Facade
-                                .GetIdle()
-                                .GetAll()
-                                .Where(e => e.GetEntityDefinition().key == PackageProvider.ShopMarketId)
+                                .ModelProxy
+                                .c()
+                                .Where(e => e.Definition.Name == PackageProvider.ShopMarketId)
                                 .FirstOrDefault();
 
                             // If the market building is missing nothing is focused or closed, but
@@ -168,7 +168,7 @@ namespace CastleLife.View
                             // The first InherenceDefinition among the offer's translation
                             // definitions is taken as the shop to open.
                             InherenceDefinition inherenceDefinition =
-                                offerItem.GetEntityDefinition().GetTranslationDefinitions()
+                                offerItem.Definition.c()
                                     .Where(e => e is InherenceDefinition)
                                     .FirstOrDefault() as InherenceDefinition;
 
@@ -178,7 +178,7 @@ namespace CastleLife.View
                             }
 
                             CategoryDefinition categoryDefinition =
-                                offerItem.GetEntityDefinition().GetModifierDefinitions().FirstOrDefault();
+                                offerItem.Definition.e().FirstOrDefault();
 
                             if (null == categoryDefinition)
                             {
@@ -190,7 +190,7 @@ namespace CastleLife.View
                                 {
                                     Event = ViewEventAction.SelectCategory,
                                     ShopDefinition = inherenceDefinition,
-                                    ObjectParameters = new object[] {categoryDefinition, new[] {offerItem.GetEntityDefinition()}},
+                                    ObjectParameters = new object[] {categoryDefinition, new[] {offerItem.Definition}},
                                 }
                             );
 
@@ -201,9 +201,9 @@ namespace CastleLife.View
                         default:
                         {
                             IdleBuildingItem idleBuildingItem = this.Facade
-                                .GetIdle()
-                                .GetAll()
-                                .Where(e => e.GetEntityDefinition().key == PackageProvider.ShopWatchId)
+                                .ModelProxy
+                                .c()
+                                .Where(e => e.Definition.Name == PackageProvider.ShopWatchId)
                                 .FirstOrDefault();
 
                             this.GetController()

@@ -34,14 +34,14 @@ namespace CastleLife.View
         public UnityQuestBookViewComponent(UnityViewProxy viewProxy, string asset) : base(viewProxy)
         {
             // Listening starts at construction and stops either on load completion or on Dispose.
-            this.Facade.GetEvent().Listen(this);
+            this.Facade.WindowManager.A(this);
             this.asset = PackageProvider.DialogueAssetRoot + asset;
             this.LoadAsset(this.asset);
         }
 
         public override void Dispose()
         {
-            this.Facade.GetEvent().Unlisten(this);
+            this.Facade.WindowManager.a(this);
             base.Dispose();
         }
 
@@ -52,11 +52,11 @@ namespace CastleLife.View
         {
             var dialogueData = this.DisplayElement.GetComponentInWindowGameObject<IUnityQuestListProcessor>() as IUnityQuestListProcessor;
 
-            var source = this.Facade.GetIdle().GetQuests();
+            var source = this.Facade.ModelProxy.J();
 
             // Only story quests are listed; other quest families are left out.
             var items =
-                source.Where(e => e.GetEntityDefinition().family == Family.QuestStory)
+                source.Where(e => e.Definition.Family == Family.QuestStory)
                     .ToList<QuestItem>();
 
             dialogueData.UpdateList(items);
@@ -79,7 +79,7 @@ namespace CastleLife.View
             this.DisplayElement.Content.OnLoadComplete -= this.OnComponentLoaded;
             this.DisplayElement.SelectCompatibleManager(true);
             // Listening stops once loaded; Dispose unlistens again.
-            this.Facade.GetEvent().Unlisten(this);
+            this.Facade.WindowManager.a(this);
         }
     }
 }

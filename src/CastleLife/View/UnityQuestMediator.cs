@@ -32,7 +32,7 @@ namespace CastleLife.View
 
 		/// <summary>
 		/// Asset category ids whose resource rewards earn the sharing bonus; each is mapped through
-		/// AssetCategoryMapping before matching.
+		/// the category definitions before matching.
 		/// </summary>
 		private readonly uint[] rewardedCategoryDefinitions = { 5753 };
 
@@ -201,13 +201,12 @@ namespace CastleLife.View
 							// rewarded categories; non-resource rewards never get the bonus.
 							var rewardDefinitions = new List<RewardDefinition>(
 								from reward
-								in questItem.Definition.SuccessRewards.Join(
-									ViewProxy.Definition.RewardTypes)
+								in questItem.Definition.SuccessRewards
 								where
-									null != (reward.Asset as ResourceDefinition) &&
+									null != (reward.GainDefinition as ResourceDefinition) &&
 									rewardedCategoryDefinitions.Any(definition =>
-										(reward.Asset as ResourceDefinition).AssetCategoryDefinitions.Contains(
-											ViewProxy.Mapping.AssetCategoryMapping.Get(definition)))
+										(reward.GainDefinition as ResourceDefinition).ResourceCategoryDefinitions.Contains(
+											ViewProxy.Definitions.Categories.Get(definition)))
 								select reward);
 
 							this.GetController().SendNotification(

@@ -159,7 +159,7 @@ namespace CastleLife.View
 					googlePlayGamesAchievementsMapping[
 						questItem.Definition.Id];
 
-				googlePlayGamesService.UnlockAchievement(
+				googlePlayGamesService.Unlock(
 					achievementId,
 					OnGooglePlayGamesAchievementUnlockedCallback);
 			}
@@ -283,10 +283,10 @@ namespace CastleLife.View
 				var rewardDefinitions = new List<RewardDefinition>(
 					from reward in rewardVO.TaskDefinition.Rewards
 					where
-						null != (reward.Asset as ResourceDefinition) &&
+						null != (reward.GainDefinition as ResourceDefinition) &&
 						rewardedCategoryDefinitions.Any(definition =>
-							(reward.Asset as ResourceDefinition).AssetCategoryDefinitions.Contains(
-								ViewProxy.Mapping.AssetCategoryMapping.Get(definition)))
+							(reward.GainDefinition as ResourceDefinition).ResourceCategoryDefinitions.Contains(
+								ViewProxy.Definitions.Categories.Get(definition)))
 					select reward);
 
 				this.GetController().SendNotification(

@@ -52,13 +52,6 @@ namespace CastleLife.View
                 if (!tileObjectsEditComponent.IsActive)
                 {
                     tileObjectsEditComponent.Status(true);
-
-                    // While editing, the offer box and all HUD button groups are hidden; disabling
-                    // restores them in the same order.
-                    this.view().unity().ScreenLockOfferBox(ApiKeys.ITEM_HEADLINE).setActive(false);
-                    this.view().uiManager().setUiFunctionButtonsVisibility(false);
-                    this.view().uiManager().setUiFloatingButtonsVisibility(false);
-                    this.view().uiManager().setUiMiniMenuButtonsVisibility(false);
                 }
             }
             else if (e.GetID() == UnityTileObjectEditDisableNotification.ID)
@@ -66,11 +59,6 @@ namespace CastleLife.View
                 if (tileObjectsEditComponent.IsActive)
                 {
                     tileObjectsEditComponent.Status(false);
-
-                    this.view().unity().ScreenLockOfferBox(ApiKeys.ITEM_HEADLINE).setActive(true);
-                    this.view().uiManager().setUiFunctionButtonsVisibility(true);
-                    this.view().uiManager().setUiFloatingButtonsVisibility(true);
-                    this.view().uiManager().setUiMiniMenuButtonsVisibility(true);
                 }
             }
             else if (e.GetID() == UnityTileObjectEditSetItemNotification.ID)

@@ -64,7 +64,7 @@ namespace CastleLife.View
 		private DragData dragData;
 
 		public UnityTileObjectEditViewComponent(UnityTileObjectEditMediator mediator, UnityWindowElement windowElement, string parentWindowElement, IUnityScene highlightScene, FloatRange depthRange)
-			: base(mediator.CommandSystem)
+			: base(mediator.Facade)
 		{
 			this.parentMediator = mediator;
 			this.windowElement = windowElement;
@@ -144,9 +144,6 @@ namespace CastleLife.View
 
 		protected override void OnLoadComplete()
 		{
-			// get a reference to the facade to make this command buffered
-			CommandSystem.ViewProxy = Facade;
-
 			// register on the events to catch created messages
 			LifeViewMonoBehaviour.ButtonCustomEventBase[] allEntries = base.DisplayElement.Collection.GetComponentsInChildren<LifeViewMonoBehaviour.ButtonCustomEventBase>(true);
 			foreach (LifeViewMonoBehaviour.ButtonCustomEventBase entry in allEntries)
@@ -169,7 +166,7 @@ namespace CastleLife.View
 				}
 			}
 
-			parentMediator.AttachView(this);
+			parentMediator.OnComponentLoaded(this);
 		}
 
 		private void OnMaterialsLoaded(Dictionary<string, Material> assets, object[] optionalParameters)
@@ -298,7 +295,7 @@ namespace CastleLife.View
 						// Toggles between only two rotation states: 0 becomes 1 and 1 becomes 0,
 						// so any stored factor above 1 first maps to 0 or 1 by its parity.
 						dragData.CurrentRotation = (byte)((dragData.CurrentRotation + 1) % 2);
-						dragData.Representation.SetToRotationFactor(LifeViewMonoBehaviour.TileObjectDisplayObjectBase.GetRotation(dragData.CurrentRotation));
+						dragData.Representation.SetRotation(LifeViewMonoBehaviour.TileObjectDisplayObjectBase.GetRotationByMirror(dragData.CurrentRotation));
 					}
 					break;
 
@@ -330,7 +327,7 @@ namespace CastleLife.View
 					if (IsOperationValid(newTile.X, newTile.Z))
 					{
 						dragData.CurrentTile = newTile;
-						dragData.Representation.PlaceInSceneSelfRelatedAtGroundLevel(UnityConversionHelper.TileToCommon(dragData.CurrentTile));
+						dragData.Representation.SetPosition(UnityConversionHelper.TileToCommon(dragData.CurrentTile));
 						dragData.Representation.SetScene(highlightScene);
 						// Markers are rebuilt only when the tile actually changed, not on every
 						// sub-tile drag step.
@@ -346,7 +343,7 @@ namespace CastleLife.View
 						// with the old Z, and otherwise stays where it was.
 						var extendedPosition = AnalyzeExtendedPosition();
 						dragData.CurrentTile = extendedPosition;
-						dragData.Representation.PlaceInSceneSelfRelatedAtGroundLevel(UnityConversionHelper.TileToCommon(dragData.CurrentTile));
+						dragData.Representation.SetPosition(UnityConversionHelper.TileToCommon(dragData.CurrentTile));
 						dragData.Representation.SetScene(highlightScene);
 						if (formerPosition != dragData.CurrentTile)
 						{
@@ -374,10 +371,10 @@ namespace CastleLife.View
 		{
 			// Grids are created only for zones that have none yet, so repeated activation reuses
 			// them instead of duplicating them.
-			var zoneItems = from entry in Facade.ModelProxy.CollectionZones where !playfieldZoneGrids.ContainsKey(entry) select entry;
+			var zoneItems = from entry in Facade.ModelProxy.h() where !playfieldZoneGrids.ContainsKey(entry) select entry;
 			foreach (var zoneItem in zoneItems)
 			{
-				var points = PlayfieldDefinition.ParsePlayfieldBoundingBoxString(SvgHelper.ParseSvgString(zoneItem.ItemDefinition.ViewSpecification));
+				var points = PlayfieldDefinition.A(SvgHelper.ToSvgPathElements(zoneItem.CastedDefinition.SvgPathData));
 				GameObject lineBox = UnityPlayfieldRepresentationFactory.CreateLineBox(points, Vector3F.Zero, gridMaterial, Vector3F.One);
 				// Placed at one unit above the minimum of the depth range passed in.
 				UpdatePosition(lineBox.transform, depthRange.Min + 1f);
@@ -391,7 +388,7 @@ namespace CastleLife.View
 			PlayfieldItem playfield = parentMediator.GetProxy<PlayfieldProxy>().c();
 
 			// find the items on the playfield which footprints are overlayed and any validation related
-			IEnumerable<TileObjectItem> toBeOverlayedItems = tileObjectItem.a(playfield.CollectionEntities.OfType<TileObjectItem>(), status.CurrentTile.X, status.CurrentTile.Z);
+			IEnumerable<TileObjectItem> toBeOverlayedItems = tileObjectItem.a(playfield.D().OfType<TileObjectItem>(), status.CurrentTile.X, status.CurrentTile.Z);
 
 			// create all available and unavailable tiles if needed - they will be recycled to be displayed in red or green 
 			if (this.availableTiles.Count == 0)
@@ -539,7 +536,7 @@ namespace CastleLife.View
 		{
 			if (dragData.Representation != null)
 			{
-				if (dragData.Representation.IsGroundLevel())
+				if (dragData.Representation.IsValid)
 				{
 					// calculate the desired position - the top of the item, lowered by half of its mesh height
 					var anchor = dragData.Representation.Transform.gameObject.GetComponent<Renderer>().bounds.center;

@@ -130,13 +130,8 @@ namespace CastleLife.View
         {
           PlayfieldTileObjectPlacedNotification castedNotif = notification as PlayfieldTileObjectPlacedNotification;
 
-          // If a view of this item's type is still being loaded, the item joins that load straight
-          // away. Otherwise it waits for BecomeDeaf so that its view and behaviour tree are created
-          // together.
-          if (tileObjectsViewComponent.IsTypeItemBeingLoaded(castedNotif.TileObjectItem))
-            tileObjectsViewComponent.LoadItems(new[] { castedNotif.TileObjectItem });
-          else
-            addItems.Add(castedNotif.TileObjectItem);
+          // The item waits for BecomeDeaf so that its view and behaviour tree are created together.
+          addItems.Add(castedNotif.TileObjectItem);
 
           // A placed item that replaces another queues the old one for removal in the same frame.
           if (null != castedNotif.ReplacedTileObjectItem)
@@ -272,7 +267,7 @@ namespace CastleLife.View
       // they have views before the setup notification below is sent.
       if (null != activePlayfieldItem)
       {
-        foreach (TileObjectItem item in activePlayfieldItem.TileObjects.OfType<TileObjectItem>())
+        foreach (TileObjectItem item in activePlayfieldItem.D().OfType<TileObjectItem>())
         {
           tileObjectsViewComponent.ItemAdd(item);
           AddTileObjectBehaviourTree(item);
@@ -281,7 +276,6 @@ namespace CastleLife.View
 
       // set visibility to default state
       this.GetController().SendNotification(new PlayfieldSetupTileObjectsBehaviourNotification());
-      UpdateNotifyLevel();
     }
 
     public override void OnRemove()
@@ -309,12 +303,12 @@ namespace CastleLife.View
     private SharedComposite GetSharedBehaviour<T>() where T : TileObjectCompositeBaseView, new()
     {
       // There is one composite instance per view type, shared by every tile object that uses that
-      // type. Its View is set to this mediator when it is first created.
+      // type. Its Mediator is set to this mediator when it is first created.
       SharedComposite behaviour;
       if (!sharedBehaviourCache.TryGetValue(typeof(T), out behaviour))
       {
         T t = new T();
-        t.View = this;
+        t.Mediator = this;
         behaviour = new SharedComposite(t);
         sharedBehaviourCache.Add(typeof(T), behaviour);
       }

@@ -96,8 +96,8 @@ namespace CastleLife.View
 			if (this.facade.RepresentationManager.HasDisplayObject(item))
 			{
 				Life.Unity.Model.IDisplayObject display = this.facade.RepresentationManager.GetDisplayObject(item);
-				display.Position = new Common.Math.Vector3F(item.PositionTileX, 0.0f, item.PositionTileZ);
-				display.Rotation = LifeViewMonoBehaviour.TileObjectDisplayObjectBase.DegreeToDirection(item.Rotation);
+				display.SetPosition(new Common.Math.Vector3F(item.PositionTileX, 0.0f, item.PositionTileZ));
+				display.SetRotation(LifeViewMonoBehaviour.TileObjectDisplayObjectBase.GetRotationByMirror(item.Rotation));
 			}
 		}
 		
@@ -221,9 +221,9 @@ namespace CastleLife.View
 					// cannot claim the click.
 					if (((null != display) && (null != display.Item)))
 					{
-						if (display.Item.IsFirst(playfield))
+						if (playfield.D().Contains(display.Item))
 						{
-							// Only the item for which IsFirst holds takes the click. Blocking
+							// Only an item on the current playfield takes the click. Blocking
 							// stops other handlers from receiving it.
 							eventArgs.Finish();
 							UnityEngine.Vector3 v = ray.origin;
@@ -231,7 +231,7 @@ namespace CastleLife.View
 							// delta from the display's current position, not an absolute target.
 							v.z = 0f;
 							Common.Math.Vector3F newPosition = Life.Unity.Application.UnityConfig.IsometricTransform.BackwardTransform(Life.Unity.Utility.UnityConversionHelper.UnityToCommon(v));
-							this.mediator.UpdateItemPosition(display.Item, (newPosition - display.Position));
+							this.mediator.SelectTileObjectItem(display.Item, (newPosition - display.Position));
 							return;
 						}
 					}

@@ -53,7 +53,7 @@ namespace CastleLife.View
 			// Picks the one destruct offer whose required construction sites include this item's
 			// definition. Without a match nothing opens. SingleOrDefault throws on more than one
 			// match.
-			Life.Model.OfferDefinition offer = Common.Linq.Enumerable.SingleOrDefault<Life.Model.OfferDefinition>(item.Definition.Definitions.Offers(), ((Life.Model.OfferDefinition def) => 
+			Life.Model.OfferDefinition offer = Common.Linq.Enumerable.SingleOrDefault<Life.Model.OfferDefinition>(item.Definition.OwningOfferDefinitions, ((Life.Model.OfferDefinition def) => 
       def.Family == Life.Model.Family.OfferDestruct && def.c().Contains(item.Definition)
     ));
 			if ((null != offer))
@@ -77,7 +77,7 @@ namespace CastleLife.View
               });
               Life.Model.I18nPlaceholders description = new Life.Model.I18nPlaceholders(new Life.Model.I18nPlaceholders[0]);
               // Fills the description placeholder with the building's localized name.
-              description.Set(za.bhw.gF(), this.Facade.DefinitionFacade().LocaStringId2String(((Life.Model.RootDefinition)item.Definition).stringId));
+              description.Set(za.bhw.gF(), this.Facade.I18n.GetValue(((Life.Model.RootDefinition)item.Definition).stringId));
               prompt.AddPlaceholders(description);
               this.GetView().NotifyObservers(new Life.Unity.View.UnityOpenPromptNotification(prompt, this, new object[] {
               offer}

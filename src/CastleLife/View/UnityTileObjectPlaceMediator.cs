@@ -113,11 +113,11 @@ namespace CastleLife.View
       }
       );
 			this.GetView().NotifyObservers(new Life.Unity.View.UnityTileObjectEditDisableNotification());
-			if (this.Facade.WorldFacade().OwnsDisplay(item))
+			if (this.Facade.RepresentationManager.HasDisplayObject(item))
 			{
 				// The preview display is taken from the world only if it is registered, so a
 				// cancel before loading completes does nothing here.
-				this.Facade.WorldFacade().RemoveDisplay(item);
+				this.Facade.RepresentationManager.RemoveRepresentation(item);
 			}
 			this.viewComponent.SetTileObjectItem(null, true);
 			this.viewComponent.SetActiveInternal(false);

@@ -471,13 +471,13 @@ namespace CastleLife.View
             this.state.ViewsSession = 0;
             // For example, with the default settings the lockout ends 45 seconds of server time
             // after the reward, 450,000,000 ticks.
-            this.state.InterlockViewsFinishTime = base.Facade.GetContext().GetServerDateTicks() + this.settings.DurationInterlockViews;
+            this.state.InterlockViewsFinishTime = base.Facade.ModelProxy.TimeStamp + this.settings.DurationInterlockViews;
 
             this.ResetState(this.state);
 
             this.GetController().SendNotification(new PlayerRewardsNotification
                 {
-                    RewardDefinitions = new [] {this.Facade.GetFacade().GetDefinitionData().GetValue(this.settings.RewardDefinitionId) }
+                    RewardDefinitions = new [] {this.Facade.Definitions.Rewards.Get(this.settings.RewardDefinitionId) }
                 });
 
             this.UpdateState();
@@ -514,12 +514,12 @@ namespace CastleLife.View
         /// </summary>
         private bool CheckIfIntelockCompleted()
         {
-            return base.Facade.GetContext().GetServerDateTicks() >= this.state.InterlockViewsFinishTime;
+            return base.Facade.ModelProxy.TimeStamp >= this.state.InterlockViewsFinishTime;
         }
 
         private Int64 GetReloadTime()
         {
-            return state.InterlockViewsFinishTime  - base.Facade.GetContext().GetServerDateTicks();
+            return state.InterlockViewsFinishTime  - base.Facade.ModelProxy.TimeStamp;
         }
 
         #endregion

@@ -164,7 +164,7 @@ namespace CastleLife.View
         {
             // Until is compared with the data storage clock in ticks; for example 600,000,000
             // ticks left gives 60 seconds. A past Until gives a negative count.
-            long time = ((ViewProxy)this.Facade).DataStorage.UtcNowTicks;
+            long time = ((ViewProxy)this.Facade).ModelProxy.TimeStamp;
             // The cast to int truncates fractional seconds.
             return UnityUIHelper.GetTimeString((int)new TimeSpan(this.state.InterlockViewsFinishTime - time).TotalSeconds);
         }

@@ -70,7 +70,7 @@ namespace CastleLife.View
                     {
                         // The reward is granted only while the entry is missing, so opening the
                         // page again from the main HUD gives no second reward.
-                        if (null == this.Facade.DataStorage.HardCurrencyStorage.Get(WebViewMediator.NewsRewardDefinitionId))
+                        if (null == this.Facade.ModelProxy.C().C(WebViewMediator.NewsRewardDefinitionId))
                             this.GetController().SendNotification(new PlayerBookNotification() { DefinitionId = WebViewMediator.NewsRewardDefinitionId, Amount = +1 });
                     }
 
@@ -84,7 +84,7 @@ namespace CastleLife.View
                     // reward if user opened the fb page in apps main view area
                     if (json.Sender is UnityHudMainMediator)
                     {
-                        if (null == this.Facade.DataStorage.HardCurrencyStorage.Get(WebViewMediator.NewsRewardDefinitionId))
+                        if (null == this.Facade.ModelProxy.C().C(WebViewMediator.NewsRewardDefinitionId))
                             this.GetController().SendNotification(new PlayerBookNotification() { DefinitionId = WebViewMediator.NewsRewardDefinitionId, Amount = +1 });
                     }
 

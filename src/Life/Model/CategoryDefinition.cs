@@ -26,6 +26,8 @@ namespace Life.Model
       return Group.Categories.GetAll().Any(IsParent);
     }
 
+    public string asset { get { return Asset; } }
+
     public bool HasSubCategories()
     {
       return 0 < SubCategories.Count;

@@ -156,7 +156,7 @@ namespace Life.Model
 
     public long Amount { get { return feeAmount; } }
 
-    internal RewardDefinition ToReward(DefinitionManager manager) { var reward = new RewardDefinition { GainAmount = feeAmount, GainDefinitionId = FeeDefinitionReference, IsInternal = isInternal }; reward.a(manager); return reward; }
+    internal RewardDefinition ToReward(DefinitionManager manager) { var reward = new RewardDefinition { Id = Id, GainAmount = feeAmount, GainDefinitionId = FeeDefinitionReference, IsInternal = isInternal }; reward.a(manager); return reward; }
 
     [DefaultValue(0)]
     [ProtoMember(30)]

@@ -133,6 +133,8 @@ namespace Life.Model
     /// Every other definition also registers itself here when it gets its owner, so Roots can look
     /// up any definition by ID across groups.
     /// </summary>
+    public RootDefinitionGroup Root { get { return Roots; } }
+
     public RootDefinitionGroup Roots
     {
       // Lazy creation with ?? is not locked; the constructor creates every group up front, so this

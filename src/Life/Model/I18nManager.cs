@@ -394,6 +394,9 @@ namespace Life.Model
         public string b(string id) { return GetValueSimple(id); }
         public string A(string id, I18nPlaceholders placeholders) { return Format(id, placeholders); }
         public string GetText(string id, I18nPlaceholders placeholders) { return Format(id, placeholders); }
+        public string GetFormatted(string id, I18nPlaceholders placeholders) { return Format(id, placeholders); }
+        public string Get(string id) { return GetValue(id); }
+        public I18nPlaceholders WorldParameters { get { return this.Placeholders; } }
 
         private readonly List<Life.Unity.View.UnityUIViewComponentBase> replacementListeners = new List<Life.Unity.View.UnityUIViewComponentBase>();
 

@@ -62,6 +62,11 @@ public sealed class OfferItem : RootItem
 	/// Multiplies timeout by call count and the definition's bA, then passes the product through
 	/// MathFunctions.RoundUp before casting to uint.
 	/// </summary>
+	public ushort Count { get { return this.C( ); } }
+	public ushort Quantity { get { return this.C( ); } }
+	public float Share { get { return this.c( ); } }
+	public float Bundles { get { return this.c( ); } }
+	public uint ShareCount { get { return this.E( ); } }
 	public uint E( ) { return (uint)Math.MathFunctions.RoundUp( this.c( ) * this.C( ) * (float)this.	e( ).	bA );	}
 	public override string ToString( ) { return base.ToString( ) + string.Format( za.bhw.yk( ), this.	B( ), this.	C( ), this.	c( ) );	}
 

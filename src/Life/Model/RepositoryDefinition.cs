@@ -41,6 +41,10 @@ namespace Life.Model {
             // Return type of item
             return typeof(RepositoryItem);
         }
+
+        public uint id { get { return this.Id; } }
+
+        public Family family { get { return this.Family; } }
         
         /// <summary>
         /// Returns the group this definition belongs to.

@@ -58,6 +58,8 @@ namespace Life.Model
 
         public ICollection<RootItem> D() { return EnumerateStock(); }
 
+        public ICollection<RootItem> Items { get { return EnumerateStock(); } }
+
         /// <summary>
         /// This gives a read-only combined view, with persistent stock listed before floating
         /// stock.

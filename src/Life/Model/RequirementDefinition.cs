@@ -238,6 +238,8 @@ namespace Life.Model{
             set { automaticallyConvertPackagesInCyclesIfRequired = value; }
         }
 
+        public new bool Fulfilled(ItemManager itemManager) { return A(itemManager); }
+
         /// <summary>
         /// Checks if the requirement will be met, if the item count stay the same for the specified Definition and group, the sub requirements stays the same, too.
         /// </summary>

@@ -192,6 +192,8 @@ namespace Life.Model {
 		/// <summary>
 		/// 	Returns the value for this reward multiplied by the supplied amount, rounded up.
 		/// </summary>
+		public long GetFeeRandomAmount(float amount) { return GetGainAmount(amount); }
+
 		public long GetGainAmount(float amount) {
 			// Rounds up, so a GainAmount of 3 scaled by 0.5 gives 2, and any positive fraction of
 			// a reward grants at least one unit.

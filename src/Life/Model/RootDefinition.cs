@@ -303,6 +303,10 @@ namespace Life.Model {
 
 		public bool HasSatisfiedRequirements(ItemManager itemManager) { return A(itemManager); }
 
+		public bool Fulfilled(ItemManager itemManager) { return A(itemManager); }
+
+		public bool Check(ItemManager itemManager, params Family[] requirementFamilies) { return A(itemManager, requirementFamilies); }
+
 		public string Title { get { return Name; } }
 
 		public string IconAsset { get { return Asset; } }
@@ -316,6 +320,8 @@ namespace Life.Model {
 		public string Description { get { return Asset; } }
 
 		public string BigIconKey { get { return Asset; } }
+
+		public string Assetname { get { return Asset; } }
 
 		public string MenuSprite { get { return Asset; } }
 

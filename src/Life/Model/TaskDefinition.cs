@@ -92,6 +92,8 @@ namespace Life.Model
 
 		public bool A(ItemManager itemManager, long questStartTime) { return IsMissionStepCompleted(itemManager, questStartTime); }
 
+		public bool MatchesItem(ItemManager itemManager, long questStartTime) { return IsMissionStepCompleted(itemManager, questStartTime); }
+
 		/// <summary>
 		/// The caller decides the start time for this task alone; the delegate is invoked once with
 		/// this instance before the base check runs.

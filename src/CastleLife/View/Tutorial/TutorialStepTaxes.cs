@@ -38,10 +38,10 @@ namespace CastleLife.View.Tutorial
         internal override void A ( )
         {
             // Reads finished tasks so a restarted step skips parts already done.
-            doneCollectSC = B ( ).J ( ).b ( questId ).i ( ).Contains ( ( uint ) Tasks.CollectSC ) ;
+            doneCollectSC = B ( ).J ( ).C ( questId ).FinishedTaskIdsList.Contains ( ( uint ) Tasks.CollectSC ) ;
             
            // we are in the middle - this taxe step must be repeatable
-            if ( ! B ( ).J ( ).b ( questId ).i ( ).Contains ( ( uint ) Tasks.ConstructCabin ) )
+            if ( ! B ( ).J ( ).C ( questId ).FinishedTaskIdsList.Contains ( ( uint ) Tasks.ConstructCabin ) )
             {
                 // Cabin not built yet: run the shop step.
                 base.A ( ) ;

@@ -120,6 +120,8 @@ namespace Life.Model.Data
 
         public T TryGetDefinition(uint id) { return this[id]; }
 
+        public T Instantiate(uint id) { return this[id]; }
+
         public ICollection<T> GetAll() { return Entries; }
 
         internal void Add(T definition) { A(definition); }

@@ -449,6 +449,8 @@ namespace Life.Model.Data
             return this.GetItemsFromDefinition(definition.X, archived);
         }
 
+        public ICollection<T0> A(uint definitionId, bool archived) { return this.GetItemsFromDefinition(definitionId, archived); }
+
 
         /// <summary>
         /// 定義IDに対応するアイテムを取得します。

@@ -21,6 +21,9 @@ namespace Life.Unity.Model
         private event Action<string> InterstitialStatusCloseReceived;
         private event Action<string> InterstitialStatusErrorReceived;
 
+        public event Action<string> videoAdStartedCB;
+        public event Action<string> UserDidCompleteOfferCB;
+
         private readonly SponsorPayPlugin pluginInstance;
         private readonly string appId;
         private readonly string userId;
@@ -72,6 +75,8 @@ namespace Life.Unity.Model
                         new BrandEngageRequestResponseReceivedHandler(this.HandleBrandEngageRequestResponse);
                     this.pluginInstance.OnBrandEngageResultReceived +=
                         new BrandEngageResultHandler(this.HandleBrandEngageResult);
+                    this.pluginInstance.videoAdStartedCB += s => { if (this.videoAdStartedCB != null) this.videoAdStartedCB(s); };
+                    this.pluginInstance.UserDidCompleteOfferCB += s => { if (this.UserDidCompleteOfferCB != null) this.UserDidCompleteOfferCB(s); };
                     break;
             }
         }
@@ -292,6 +297,16 @@ namespace Life.Unity.Model
         public void SetBrandEngageRewardNotificationVisible(bool visible)
         {
             if (this.pluginInstance != null) this.pluginInstance.ShowBrandEngageRewardNotification(visible);
+        }
+
+        public void setVideoAdCaching(bool enabled)
+        {
+            if (this.pluginInstance != null) this.pluginInstance.setVideoAdCaching(enabled);
+        }
+
+        public void setInterstitialAdCaching(bool enabled)
+        {
+            if (this.pluginInstance != null) this.pluginInstance.setInterstitialAdCaching(enabled);
         }
 
         [UsedImplicitly]

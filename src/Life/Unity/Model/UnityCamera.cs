@@ -45,6 +45,21 @@ namespace Life.Unity.Model
 			viewTransform.SetZoom(viewTransform.GetZoom());
 		}
 
+		public int CullingMask
+		{
+			get { return camera.cullingMask; }
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 worldPoint)
+		{
+			return camera.WorldToScreenPoint(worldPoint);
+		}
+
+		public Ray ScreenPointToRay(Vector3 screenPoint)
+		{
+			return camera.ScreenPointToRay(screenPoint);
+		}
+
 		public Vector3 ScreenToViewport(Vector3 screenPoint)
 		{
 			return new Vector3(screenPoint.x / Screen.width, screenPoint.y / Screen.height, screenPoint.z);

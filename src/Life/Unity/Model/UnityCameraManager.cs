@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Life.Unity.Model
 {
 	/// <summary>
@@ -6,6 +8,8 @@ namespace Life.Unity.Model
 	public sealed class UnityCameraManager
 	{
 		private readonly UnityCamera camera;
+
+		public readonly Dictionary<string, object> Attributes = new Dictionary<string, object>();
 
 		public UnityCameraManager(UnityCamera camera)
 		{

@@ -132,7 +132,7 @@ namespace Life.Unity.Model
 
             // If either manager is not set, the alias is not written.
             if (this.CameraManager != null && SettingManager != null)
-                this.CameraManager.Attributes.SetAttribute(Unity3dAttribute.UserAlias.GetKeyName(), SettingManager.Get(Setting.ContactId) as string);
+                this.CameraManager.Attributes[Unity3dAttribute.UserAlias.GetKeyName()] = SettingManager.Get(Setting.ContactId) as string;
         }
 
         void ResourceDefinition_PropertyChanged(ResourceDefinition definition, long? amount = null)
@@ -148,7 +148,7 @@ namespace Life.Unity.Model
             // followed by "Wood".
             string targetKey = Unity3dMaterial.MATERIAL_DICTIONARY_KEY + definition.GuiResourceKeyName;
 
-            this.CameraManager.Attributes.SetAttribute(targetKey, count);
+            this.CameraManager.Attributes[targetKey] = count;
         }
     }
 }
