@@ -677,9 +677,9 @@ public partial class ApplicationViewMonoBehaviour
             global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem> enumerable = global::Common.Linq.Enumerable.OrderBy<global::Life.Model.QuestItem, string>((global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem>)list, quest => quest.c().ao);
             foreach (global::Life.Model.QuestItem item in enumerable)
             {
-                // Quests with Bc set and BD not set are skipped, and they do not consume a row
+                // Hidden quests not awaiting confirmation are skipped, and they do not consume a row
                 // number.
-                if (item.c().Bc == true && item.c().BD != true)
+                if (item.c().IsQuestHidden == true && item.c().AwaitsConfirmation != true)
                 {
                     continue;
                 }

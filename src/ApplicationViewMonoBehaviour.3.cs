@@ -693,7 +693,7 @@ public partial class ApplicationViewMonoBehaviour
 			UnityUIHelper.HidePrefabs(this.ItemPrefab);
 			if (null != this.taskDefinition)
 			{
-				IEnumerable<RewardDefinition> rewardDefinitions = this.taskDefinition.Rewards.ForPrestige(this.ViewProxy.ModelProxy);
+				IEnumerable<RewardDefinition> rewardDefinitions = this.taskDefinition.Rewards.A(this.ViewProxy.ModelProxy);
 				// Campaign rewards are left out of the level-up reward list.
 				rewardDefinitions = rewardDefinitions.Where(DialogueRewardLevelUpBase.RewardDefinitionIsNotCampaignDefinition);
 				foreach (RewardDefinition item in rewardDefinitions)
@@ -720,7 +720,7 @@ public partial class ApplicationViewMonoBehaviour
 			// Sorted by group id, then family, so the unlocked row order is stable for the same
 			// set of definitions.
 			IEnumerable<RootDefinition> unlockedRootDefinitions =
-				this.ViewProxy.ModelProxy.Definitions.QuestItems.AllItems.Where<RootDefinition>(UnlockPredicate)
+				this.ViewProxy.ModelProxy.Definitions.Roots.Entries.Where<RootDefinition>(UnlockPredicate)
 				.OrderBy<RootDefinition, GroupId>(DialogueRewardLevelUpBase.DefinitionGroupId)
 				.ThenBy<RootDefinition, Family>(DialogueRewardLevelUpBase.DefinitionFamily);
 
@@ -737,10 +737,10 @@ public partial class ApplicationViewMonoBehaviour
 					OfferDefinition offerDefinition = rootDefinition as OfferDefinition;
 					if (null != offerDefinition)
 					{
-						// Among offers, only shop-family offers without a hint bundle and whose
+						// Among offers, only shop-family offers without a payment id and whose
 						// spec is not a resource go on; everything else is dropped before the
 						// description check.
-						if (offerDefinition.Family != Family.OfferShop || !String.IsNullOrEmpty(offerDefinition.HintBundleName) || offerDefinition.Spec is ResourceDefinition)
+						if (offerDefinition.Family != Family.OfferShop || !String.IsNullOrEmpty(offerDefinition.PaymentIdentifier) || offerDefinition.Spec is ResourceDefinition)
 						{
 							continue;
 						}
@@ -755,8 +755,8 @@ public partial class ApplicationViewMonoBehaviour
 							// Only consulted for non-tutorial offers the context matches; the
 							// offer is hidden only when some tutorial offer exists and the context
 							// already has an entry for this offer's spec.
-							var unlocked = this.ViewProxy.Definitions.OfferItems.AllItems.FirstOrDefault(DialogueRewardLevelUpBase.OfferUnlocked);
-							if (null != unlocked && null != this.ViewProxy.ModelProxy.OfferEntries.GetEntry(offerDefinition.Spec))
+							var unlocked = this.ViewProxy.Definitions.Offers.Entries.FirstOrDefault(DialogueRewardLevelUpBase.OfferUnlocked);
+							if (null != unlocked && null != this.ViewProxy.ModelProxy.b().C(offerDefinition.Spec))
 							{
 								continue;
 							}
@@ -856,7 +856,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		private static GroupId DefinitionGroupId(RootDefinition definition)
 		{
-			return definition.Group.Id;
+			return definition.Manager.Groups.First(group => group.ItemType == definition.GetType()).GroupId;
 		}
 
 		private static Family DefinitionFamily(RootDefinition definition)
@@ -877,7 +877,7 @@ public partial class ApplicationViewMonoBehaviour
 			// passes null when it lists none.
 			return
 				requirementDefinition.Family == Family.RequirementProgression &&
-				requirementDefinition.ReachLevel == this.ViewProxy.ModelProxy.Progress.CurrentLevel(requirementDefinition.Specs.Cast<ResourceDefinition>().SingleOrDefault());
+				requirementDefinition.MinimumAmount == this.ViewProxy.ModelProxy.C().GetItemAmount(requirementDefinition.ObserveDefinitions.Cast<ResourceDefinition>().SingleOrDefault());
 		}
 
 		#endregion

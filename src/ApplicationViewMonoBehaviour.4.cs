@@ -152,19 +152,19 @@ public partial class ApplicationViewMonoBehaviour
             ICollection<ChargeDefinition> offerCharges = offerItem.e().d();
             // Only a market licence charge with a positive amount counts. A licence charge that
             // works out to zero leaves the proposed tag unchanged.
-            ChargeDefinition offerMarketLicence = offerCharges.FirstOrDefault(item => item.B().X == DialogueShopOfferCustomizerTileObjectBase.MarketLicenseDefinitionId && 0L < item.A((ushort)1, 1f));
+            ChargeDefinition offerMarketLicence = offerCharges.FirstOrDefault(item => item.FeeDefinition.X == DialogueShopOfferCustomizerTileObjectBase.MarketLicenseDefinitionId && 0L < item.CalculateFee(1, 1f));
 
             if (null != offerMarketLicence)
             {
                 ResourceItem resource = facade.D().C().C(DialogueShopOfferCustomizerTileObjectBase.MarketLicenseDefinitionId);
                 // The offer is only considered for locking when the player has no licence resource
                 // at all or a balance of zero or less.
-                if (null == resource || resource.B() <= 0L)
+                if (null == resource || resource.Amount <= 0L)
                 {
                     uint checkId = DialogueShopOfferCustomizerTileObjectBase.MerchantHouseDefinitionId;
                     // A merchant house counts whether it is a building itself or a tile object
                     // inside any building.
-                    bool any = facade.D().c().a((buildingItem) => buildingItem.B().X == checkId || buildingItem.T().a((tileObjectItem) => tileObjectItem.F().X == checkId));
+                    bool any = facade.D().c().Any((buildingItem) => buildingItem.B().X == checkId || buildingItem.T().Any((tileObjectItem) => tileObjectItem.F().X == checkId));
 
                     if (!any)
                     {

@@ -62,7 +62,7 @@ public partial class ApplicationViewMonoBehaviour
             this.selectedHarvestBuildingDefinition = objects.FirstOrDefault(o => o.IsOf<HarvestBuildingDefinition>()) as HarvestBuildingDefinition;
 
             // Show time placeholder
-            TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.IDLECRAFTINGBUILDING_SELECTEDHARVESTBUILDING_INFO_TIME.ToString(), selectedHarvestBuildingDefinition.TransformProperty(time => UnityUIHelper.GetTimeString(selectedHarvestBuildingDefinition.ProductionTimeSeconds)));
+            TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.IDLECRAFTINGBUILDING_SELECTEDHARVESTBUILDING_INFO_TIME.ToString(), UnityUIHelper.GetTimeString((int)selectedHarvestBuildingDefinition.HarvestDuration));
 
             CreateTileObjectPlaceholders(selectedHarvestBuildingDefinition, string.Empty);
 
@@ -244,7 +244,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Returns the offer definitions of the produce family keyed by the given harvest
             // definition; when no key matches, the default pair yields null.
-            return (GetTileObjectItem() as HarvestBuildingItem).A(Family.OfferProduce).FirstOrDefault(i => i.Key.Object == definition).Value;
+            return (GetTileObjectItem() as HarvestBuildingItem).A(Family.OfferProduce).FirstOrDefault(i => i.Key.Definition == definition).Value;
         }
 
         private IEnumerable<OfferItem> GetFilteredProductOfferItems(HarvestBuildingDefinition definition)
@@ -473,7 +473,7 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     // Rewards are resolved against the server clock, so the set may differ from
                     // call to call.
-                    var percentBasedRewards = new List<RewardDefinition>(harvestBuildingItem.TileObjectDefinition.PercentBasedRewards.GetRewardDefinitions(ViewProxy.ModelProxy));
+                    var percentBasedRewards = new List<RewardDefinition>(harvestBuildingItem.Definition.HarvestRewards.A(ViewProxy.ModelProxy));
 
                     // Keys are 1-based to match the localized text, so the first reward writes
                     // value, formatted value and icon under index 1.
@@ -483,7 +483,7 @@ public partial class ApplicationViewMonoBehaviour
 
                         // Overwrite placeholder values
                         TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_PREFIX + i + CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_VALUE_SUFFIX, r.GainAmount);
-                        TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_PREFIX + i + CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_FORMATTEDVALUE_SUFFIX, View.Proxy.Localization.GetFormattedValue(r.GainDefinition.ReferProperty, r.GainAmount));
+                        TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_PREFIX + i + CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_FORMATTEDVALUE_SUFFIX, ViewProxy.I18n.GetValue(r.GainDefinition.LocalizationTag, r.GainAmount));
                         TileObjectI18nPlaceholders.SetPlaceholderValue(CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_PREFIX + i + CastleLife.View.TEXKEY.PERCENTBASEDREWARDDEFINITION_ICON_SUFFIX, UnityUIHelper.GetIconString(r.GainDefinition.Icon));
                     }
                 }
@@ -768,7 +768,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Every button below this container gets the offer invoices rather than the offer
                 // itself, including buttons whose event is not Apply.
-                buttonCustomEventBase.ObjectParameter = demandOfferItem.Invoices;
+                buttonCustomEventBase.ObjectParameter = demandOfferItem.ScenarioOffer.Invoices;
             }
 
             this.demandOfferItem = demandOfferItem;
@@ -804,11 +804,11 @@ public partial class ApplicationViewMonoBehaviour
             }
 
             // Instantiate simple reward container
-            if (null != this.demandOfferItem.Invoices.Offered.ResultEntityDefinition.Object)
+            if (null != this.demandOfferItem.ScenarioOffer.Definition.Spec)
             {
                 var rewardItemPrefabInstance = rewardItemPrefabParentTransform.gameObject.CreateChild(RewardItemPrefab.gameObject, false).FindComponent<LifeViewMonoBehaviour.DialogueContainerRewardBase>(true);
                 rewardItemPrefabInstance.name = "RewardItemPrefab_Archetype";
-                rewardItemPrefabInstance.SetRootDefinition(this.demandOfferItem.Invoices.Offered.ResultEntityDefinition.Object, this.demandOfferItem.Invoices.ResultEntityCount);
+                rewardItemPrefabInstance.SetRootDefinition(this.demandOfferItem.ScenarioOffer.Definition.Spec, this.demandOfferItem.ScenarioOffer.Definition.bA);
                 rewardItemPrefabInstances.Add(rewardItemPrefabInstance);
                 // The proxy is set after the models, and the clone is shown only once both are in
                 // place.
@@ -817,14 +817,14 @@ public partial class ApplicationViewMonoBehaviour
             }
 
             //Instantiate additional percent based reward containers
-            var percentBasedRewards = new List<RewardDefinition>(this.demandOfferItem.Invoices.Offered.PercentBasedRewards.GetRewardDefinitions(this.ViewProxy.ModelProxy));
+            var percentBasedRewards = new List<RewardDefinition>(this.demandOfferItem.ScenarioOffer.Definition.Rewards.A(this.ViewProxy.ModelProxy));
 
             foreach (var reward in percentBasedRewards)
             {
                 var rewardItemPrefabInstance = rewardItemPrefabParentTransform.gameObject.CreateChild(RewardItemPrefab.gameObject, false).FindComponent<LifeViewMonoBehaviour.DialogueContainerRewardBase>(true);
                 rewardItemPrefabInstance.name = string.Format("RewardItemPrefab_{0}", reward.Id);
                 // Unit count is cast to int, so a value above int range would wrap.
-                rewardItemPrefabInstance.SetRewardDefinition(reward, (int)this.demandOfferItem.Invoices.UnitCount, this.demandOfferItem.Invoices.UnitDuration);
+                rewardItemPrefabInstance.SetRewardDefinition(reward, (int)this.demandOfferItem.ScenarioOffer.Count, this.demandOfferItem.ScenarioOffer.Share);
                 rewardItemPrefabInstances.Add(rewardItemPrefabInstance);
                 rewardItemPrefabInstance.Load(this.ViewProxy);
                 rewardItemPrefabInstance.gameObject.SetActive(true);

@@ -117,7 +117,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // Rewards are resolved against the current player before display; questItem must
             // already be set by this point.
-            var rewards = questItem.Definition.SuccessRewards.Concat(this.Facade.ModelProxy);
+            var rewards = questItem.Definition.SuccessRewards.A(this.Facade.ModelProxy);
 
             // The prefab itself is hidden so that only the clones created below appear in the
             // grid.
@@ -132,10 +132,10 @@ public partial class ApplicationViewMonoBehaviour
 
                 var iconContainer = item.FindComponentRecursively<LifeViewMonoBehaviour.DialogueInfoIconContainerBase>(true);
                 // The icon name is the item icon prefix followed by the item asset name.
-                iconContainer.Init(LifeHostBase.Instance.AssetBundles.ItemIconPrefix + reward.Item.asset);
+                iconContainer.Init(LifeHostBase.Instance.AssetBundles.ItemIconPrefix + reward.GainDefinition.Asset);
                 submodules.Add(iconContainer);
 
-                rewardItemContainer.I18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nArg1, reward.ItemAmount);
+                rewardItemContainer.I18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nArg1, reward.GainAmount);
                 
                 item.SetActive(true);
 

@@ -159,8 +159,8 @@ public partial class ApplicationViewMonoBehaviour
             // Title and description keys are built by joining the task's i18n prefix with the
             // configured tag, so each task gets its own texts.
             this.i18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.Description, I18nPlaceholderExtensions.AsI18nKey(this.taskDefinition.i18n + DescriptionTag, null));
-            this.i18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.Level, this.taskDefinition.LevelRequirement);
-            this.i18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.TimeLimit, this.taskDefinition.TimeLimit);
+            this.i18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.Level, this.taskDefinition.MinimumAmount);
+            this.i18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.TimeLimit, this.questItem.QuestTimeFinish);
         }
 
         void showRewards()
@@ -171,7 +171,7 @@ public partial class ApplicationViewMonoBehaviour
             // repositioned.
             if (null != this.taskDefinition)
             {
-                var rewards = this.taskDefinition.Rewards.Concat(this.Facade.ModelProxy);
+                var rewards = this.taskDefinition.Rewards.A(this.Facade.ModelProxy);
                 foreach (var reward in rewards)
                 {
                     var item = UnityUIHelper.CreateChild(this.ItemsGrid.gameObject, this.ItemPrefab, false);
@@ -180,10 +180,10 @@ public partial class ApplicationViewMonoBehaviour
                     submodules.Add(rewardItemContainer);
 
                     var iconContainer = item.FindComponentRecursively<LifeViewMonoBehaviour.DialogueInfoIconContainerBase>(true);
-                    iconContainer.Init(LifeHostBase.Instance.AssetBundles.ItemIconPrefix + reward.Item.asset);
+                    iconContainer.Init(LifeHostBase.Instance.AssetBundles.ItemIconPrefix + reward.GainDefinition.Asset);
                     submodules.Add(iconContainer);
 
-                    rewardItemContainer.I18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nArg1, reward.ItemAmount);
+                    rewardItemContainer.I18nPlaceholders.SetForPlaceholder(LifeHostBase.Instance.AssetBundles.I18nArg1, reward.GainAmount);
 
                     // Unlike the quest variant, every task reward item is shown here with the
                     // current facade.

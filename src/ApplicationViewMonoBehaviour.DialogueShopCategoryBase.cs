@@ -252,6 +252,7 @@ public partial class ApplicationViewMonoBehaviour
         public GameObject LoadingIndicator;
         public GameObject PrefabFriend;
         private readonly Dictionary<FriendAsset, DialogueSocialUserBase> gridItemByRootDefinition = new Dictionary<FriendAsset, DialogueSocialUserBase>();
+        public ICollection<FriendAsset> Friends { get { return gridItemByRootDefinition.Keys; } }
 
         private GameObject itemsParent;
         private UnityUIHelper.ResetScrollViewHelper resetScrollViewHelper;
@@ -309,19 +310,19 @@ public partial class ApplicationViewMonoBehaviour
 
             HashSet<string> userIds = new HashSet<string>();
 
-            // Friends are reduced to one per membership_id, and then again to one per user_id,
+            // Friends are reduced to one per ClientId, and then again to one per NetworkId,
             // since the two ids can repeat independently.
-            foreach (var entry in friends.Distinct(f => f.membership_id).ToArray())
+            foreach (var entry in System.Linq.Enumerable.DistinctBy(friends, f => f.ClientId).ToArray())
             {
                 // Ignore duplicates
-                if (userIds.Contains(entry.user_id))
+                if (userIds.Contains(entry.NetworkId))
                 {
                     continue;
                 }
 
                 GameObject container = UnityUIHelper.CreateChild(itemsParent, PrefabFriend, false);
 
-                container.name = string.Format("friendpanel.{0}", entry.membership_id);
+                container.name = string.Format("friendpanel.{0}", entry.ClientId);
 
                 DialogueSocialUserBase gridItem = UnityGameObjectHelper.FindComponentRecursively<DialogueSocialUserBase>(container, true);
                 // A row without a user component is destroyed and its user_id is not recorded, so
@@ -332,7 +333,7 @@ public partial class ApplicationViewMonoBehaviour
                     gridItem.Load(ViewProxy);
                     // The user_id is recorded only after the row displays, which keeps duplicates
                     // out and lets Clean find every row through the map.
-                    userIds.Add(entry.user_id);
+                    userIds.Add(entry.NetworkId);
                     gridItemByRootDefinition.Add(entry, gridItem);
                 }
                 else
@@ -448,8 +449,8 @@ public partial class ApplicationViewMonoBehaviour
                 // fits the slot.
                 this.controller.SendNotification(new Life.Controller.SocialRequestProfileSingleNotification()
                 {
-                    Network = user.social_source,
-                    NetworkId = user.user_id,
+                    Network = user.Network,
+                    NetworkId = user.NetworkId,
                     PictureDimension = new Common.Math.Vector2I(ProfileTexture.width, ProfileTexture.height),
                     Callback = OnFriendProfile
                 });
@@ -466,14 +467,14 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // The cast yields null when the picture is not a Texture2D, leaving the texture
                 // slot empty.
-                ProfileTexture.mainTexture = profile.Picture() as UnityEngine.Texture2D;
+                ProfileTexture.mainTexture = profile.Icon as UnityEngine.Texture2D;
 
                 I18nPlaceholders loadingPlaceholders = new I18nPlaceholders(3);
 
-                loadingPlaceholders.Add(I18nPlaceholderName.profile_username.ToString(), profile.Name());
-                loadingPlaceholders.Add(I18nPlaceholderName.@string.ToString(), profile.Username());
-                // The level placeholder is filled from membership_id, not from the profile.
-                loadingPlaceholders.Add(I18nPlaceholderName.level_number.ToString(), user.membership_id.ToString());
+                loadingPlaceholders.Add(I18nPlaceholderName.profile_username.ToString(), profile.Name);
+                loadingPlaceholders.Add(I18nPlaceholderName.@string.ToString(), profile.Key);
+                // The level placeholder is filled from the friend's level, not from the profile.
+                loadingPlaceholders.Add(I18nPlaceholderName.level_number.ToString(), user.Level.ToString());
 
                 AddI18nPlaceholders(loadingPlaceholders);
 

@@ -107,11 +107,11 @@ public partial class ApplicationViewMonoBehaviour
                     State state;
                     // Requirements are checked before offers, so a category that fails both is
                     // tagged NoRequirements.
-                    if (!category.AllRequirementsMet(shopGroupManager))
+                    if (!category.A(shopGroupManager))
                     {
                         state = State.NoRequirements;
                     }
-                    else if (!category.ContainsOffers(machine, shopGroupManager))
+                    else if (!category.HasOffers(machine, shopGroupManager))
                     {
                         state = State.NoOffers;
                     }
@@ -164,7 +164,7 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     if (null == category)
                     {
-                        Log.Error("DialogueShopCategoryFilterDefault", "CategoryDefinition is null in allCategories at index " + index + ": " + allCategories.WriteDescription());
+                        Log.Error("DialogueShopCategoryFilterDefault", "CategoryDefinition is null in allCategories at index " + index + ": " + string.Join(", ", allCategories));
                     }
 
                     ++index;

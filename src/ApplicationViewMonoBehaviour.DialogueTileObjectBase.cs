@@ -78,7 +78,7 @@ public partial class ApplicationViewMonoBehaviour
             TileObjectItem = item;
             // staff_quantity depends on the item's level, unlike the definition-level quantity set
             // below.
-            TileObjectI18nPlaceholders.Set(I18nPlaceholderName.staff_quantity.ToString(), item.TileObjectDefinition.GetQuantityLimit(item.Level));
+            TileObjectI18nPlaceholders.Set(I18nPlaceholderName.staff_quantity.ToString(), item.TileObjectDefinition.QuantityLimit);
             CreateTileObjectPlaceholders(item.TileObjectDefinition, string.Empty);
         }
 
@@ -165,7 +165,7 @@ public partial class ApplicationViewMonoBehaviour
                 // The booster value becomes a whole percentage truncated toward zero, e.g. 0.257
                 // becomes 25; the index is 1-based, so the first shown offer uses
                 // x_booster_1_percentage.
-                OfferDefinitionsI18nPlaceholders.Set("x_booster_" + (index + 1) + "_percentage", (int)(boosterDefinition.Booster * 100.0f));
+                OfferDefinitionsI18nPlaceholders.Set("x_booster_" + (index + 1) + "_percentage", (int)(boosterDefinition.By * 100.0f));
 
                 for (int i = 0; i < chargeInvoices.Count; i++)
                 {
@@ -176,12 +176,12 @@ public partial class ApplicationViewMonoBehaviour
                         // The amount is evaluated when the text is rendered; it first raises
                         // TriggerOfferUpdate with the remaining share, so the fee reflects the
                         // offer state at that moment. The event throws if it has no handler.
-                        OfferDefinitionsI18nPlaceholders.Set("x_booster_" + (index + 1) + "_charge_" + (i + 1) + "_amount", _offerItem.ToDeferredPlaceholder((target, args) =>
+                        OfferDefinitionsI18nPlaceholders.Set("x_booster_" + (index + 1) + "_charge_" + (i + 1) + "_amount", new I18nPlaceholderObject(_offerItem, (target, args) =>
                         {
                             var invoiceIndex = (int)args[0];
                             TriggerOfferUpdate(target as Life.Model.OfferItem, 1.0f - CalculateOfferShare());
                             return _offerItem.Invoices.ToList()[invoiceIndex].TotalFeeAmount;
-                        }, i));
+                        }, new object[] { i }));
                     }
                     else
                     {

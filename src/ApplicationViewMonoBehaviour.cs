@@ -171,9 +171,9 @@ public partial class ApplicationViewMonoBehaviour
 			foreach (Life.Model.RewardDefinition j in offerItem.e().G().A(a().D()))
 			{
 				LifeViewMonoBehaviour.DialogueContainerRewardBase k = (UnityUIHelper.CreateChild(rewardPrefabParentTransform.gameObject, RewardItemPrefab.gameObject, false)).FindComponent<LifeViewMonoBehaviour.DialogueContainerRewardBase>(true);
-				// Each row's name is formatted from the reward's Y value, which keeps the rows
+				// Each row's name is formatted from the reward's SortOrder value, which keeps the rows
 				// apart in the hierarchy.
-				k.name = string.Format(za.bhw.xq(), j.Y);
+				k.name = string.Format(za.bhw.xq(), j.SortOrder);
 				k.SetRewardDefinition(j, (int)offerItem.C(), offerItem.c());
 				rewardPrefabInstances.Add(k);
 				k.A(a());
@@ -189,7 +189,7 @@ public partial class ApplicationViewMonoBehaviour
 
 			// Only invoices that pass charge.A() get a row; each row sees a one-item list holding
 			// this offer.
-			foreach (Life.Model.ChargeDefinition.ChargeInvoice m in offerItem.Invoices.Where((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A()))
+			foreach (Life.Model.ChargeDefinition.ChargeInvoice m in offerItem.Invoices.Where((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.b()))
 			{
 				LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase n = (UnityUIHelper.CreateChild(chargePrefabParentTransform.gameObject, ChargeInvoicePrefab.gameObject, false)).FindComponent<LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase>(true);
 				n.SetChargeInvoice(m);
@@ -291,7 +291,7 @@ public partial class ApplicationViewMonoBehaviour
 			// The first invoice that passes charge.A() writes its total fee into the price key,
 			// and then a payment product's locale price overwrites it, so the product price wins
 			// over the fee and the fee over the dash mask.
-			Life.Model.ChargeDefinition.ChargeInvoice h = c().Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
+			Life.Model.ChargeDefinition.ChargeInvoice h = c().Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.b());
 			if (null != h)
 			{
 				A().a(za.bhw.Mn(), h.TotalFeeAmount.ToString());
@@ -346,7 +346,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		private void UpdateChargeInvoices(Life.Model.OfferItem f)
 		{
-			Life.Model.ChargeDefinition.ChargeInvoice h = f.Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
+			Life.Model.ChargeDefinition.ChargeInvoice h = f.Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.b());
 			if (h != null)
 			{
 				LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase[] g = Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase>(this, true);
@@ -461,7 +461,7 @@ public partial class ApplicationViewMonoBehaviour
 			{
 				// A null item writes an empty string for the label, so an empty slot shows no
 				// stale name.
-				A().a(za.bhw.gF(), null == f ? string.Empty : a().d().B(f.B().aq));
+				A().a(za.bhw.gF(), null == f ? string.Empty : a().d().B(f.Definition.aq));
 
 				foreach (LifeViewMonoBehaviour.WidgetLabelBase i in Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(this, true))
 				{

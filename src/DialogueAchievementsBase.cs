@@ -16,7 +16,7 @@ public partial class ApplicationViewMonoBehaviour {
             ItemManager itemManager = this.a().D();
 
             int count = 0;
-            foreach(QuestItem achievementItem in itemManager.J().H(a => a.c().y == Family.QuestAchievement && false == a.c().Bc).b(a => a.c().Y)) {
+            foreach(QuestItem achievementItem in itemManager.J().Where(a => a.c().y == Family.QuestAchievement && false == a.c().IsQuestHidden).OrderBy(a => a.c().SortOrder)) {
                 if(0 < achievementItem.c().f().Count) {
                     // check if any task is not completed
                     bool isCompleted = false;

@@ -280,7 +280,7 @@ public class DialogueFortuneWheelBase : DialogueBase
             // bought. FirstOrDefault on a struct invoice yields a default value when none has
             // presentation data, and that default reads as zero stock.
             activeBoostButton.SetActive(boostTimeSpan.TotalStockAmount == 0 &&
-                                        bridge.CurrentCoinsOfferItem.IsValidPurchase(((ViewProxy)ViewProxy).ModelProxy));
+                                        bridge.CurrentCoinsOfferItem.Definition.A(((ViewProxy)ViewProxy).ModelProxy));
 
             UpdateDragAbility();
             
@@ -387,8 +387,8 @@ public class DialogueFortuneWheelBase : DialogueBase
             }
 
             // Fill display elements depending on the selected item.
-            List<RewardItem> rewardItems = demandItem.Definition.Rewards
-                .Where(reward => reward.CoinType == ((EntityItemBase)demandItem).Id)
+            List<RewardItem> rewardItems = ((ViewProxy)ViewProxy).ModelProxy.d()
+                .Where(reward => reward.RewardSourceItemId == ((EntityItemBase)demandItem).Id)
                 .ToList();
 
             if (rewardItems == null || rewardItems.Count == 0)
@@ -408,7 +408,7 @@ public class DialogueFortuneWheelBase : DialogueBase
 
             for (index = 0; index < rewardItems.Count && index < possibleRewardsList.Count; index++)
             {
-                possibleRewardsList[index].SetValues(string.Empty, rewardItems[index].Item.Definition.BigIconKey);
+                possibleRewardsList[index].SetValues(string.Empty, rewardItems[index].Definition.GainDefinition.BigIconKey);
                 possibleRewardsList[index].gameObject.SetActive(true);
 
                 // Toggling the icon off and on over two frames restarts its animator, so the show

@@ -79,7 +79,7 @@ public partial class ApplicationViewMonoBehaviour
 		}
 
 		/// <summary>
-		/// Builds the level chain: the produce-offer buildings sorted by category, then each next
+		/// Builds the level chain: the produce-offer buildings sorted by level, then each next
 		/// upgrade found through the last level's construct offers.
 		/// </summary>
 		private IEnumerable<HarvestBuildingDefinition> GetHarvestBuildingsLevels()
@@ -88,7 +88,7 @@ public partial class ApplicationViewMonoBehaviour
 			HarvestBuildingItem[] array = dictionary.Keys.ToArray();
 			Array.Sort(array, delegate(HarvestBuildingItem a, HarvestBuildingItem b)
 			{
-				return a.Definition.Category.CompareTo(b.Definition.Category);
+				return a.Definition.Level.CompareTo(b.Definition.Level);
 			});
 			List<HarvestBuildingDefinition> list = new List<HarvestBuildingDefinition>();
 			HarvestBuildingItem[] array2 = array;

@@ -32,7 +32,7 @@ public partial class ApplicationViewMonoBehaviour
                 _localPlaceholders = new Life.Model.I18nPlaceholders(new Life.Model.I18nPlaceholders[0]);
                 _localPlaceholders.Add(
                     za.bhw.gF(),
-                    base.ViewProxy.I18n.GetItemName(repositoryItems.Definition.Type));
+                    base.ViewProxy.I18n.GetValue(repositoryItems.Definition.LocalizationTag));
                 UnityEngine.GameObject obj;
                 // The same name goes onto the tab header and onto the content linked to that
                 // header.
@@ -76,7 +76,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 return;
             }
-            this.I18nPlaceholders.Set(za.bhw.IN(), base.ViewProxy.I18n.GetItemName(this.activeInventoryItem.Definition.Type));
+            this.I18nPlaceholders.Set(za.bhw.IN(), base.ViewProxy.I18n.GetValue(this.activeInventoryItem.Definition.LocalizationTag));
         }
         /// <summary>
         /// Grid cells are cached per root definition and never destroyed here; a definition absent
@@ -93,7 +93,7 @@ public partial class ApplicationViewMonoBehaviour
 
             // Assumes an active storage is set; this runs only after SetActiveInventoryItem has
             // assigned a non-null one.
-            foreach (Life.Model.RootItem current in this.activeInventoryItem.Contains)
+            foreach (Life.Model.RootItem current in this.activeInventoryItem.Items)
             {
                 UnityEngine.GameObject gridItemContainerTemplate;
                 UnityEngine.Transform parentTransform;

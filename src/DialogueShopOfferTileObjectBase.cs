@@ -18,7 +18,7 @@ public partial class ApplicationViewMonoBehaviour
         // This assumes the offer's root definition is a TileObjectDefinition; any other type gives
         // null and the next line throws.
         var tileObject = this.Offer.GetDefinition().GetRootDefinition() as TileObjectDefinition;
-        var reward = tileObject.Rewards.ForPlayer(this.ViewProxy.ModelProxy).FirstOrDefault();
+        var reward = tileObject.PlaceRewards.A(this.ViewProxy.ModelProxy).FirstOrDefault();
         // These defaults, 0 and an empty icon, are shown when the player has no reward.
         var harvestReward = 0L;
         var harvestRewardIcon = string.Empty;
@@ -26,7 +26,7 @@ public partial class ApplicationViewMonoBehaviour
 
         if (null != reward)
         {
-          harvestReward = reward.Quantity;
+          harvestReward = reward.GainAmount;
           harvestRewardIcon = reward.GetDefinition().Icon;
         }
 
@@ -37,10 +37,7 @@ public partial class ApplicationViewMonoBehaviour
         // returns null.
         while (null == harvestBuilding)
         {
-          childDefinition = ((DefinitionGroupCollection<OfferDefinition>)childDefinition.GetRootDefinition()
-                                                                                        .GetContainer()
-                                                                                        .GetGroup())[Family.OfferConstruct]
-                                           .FirstOrDefault((o) => o.GetConstructs().Contains(childDefinition.GetRootDefinition()));
+          childDefinition = childDefinition.GetRootDefinition().A(Family.OfferConstruct).FirstOrDefault();
 
           if (null == childDefinition)
           {
@@ -72,7 +69,7 @@ public partial class ApplicationViewMonoBehaviour
           int suffixBaseNumber = 1;
 
           //収穫報酬を追加
-          var harvestRewards = harvestBuilding.HarvestRewards.ForPlayer(this.ViewProxy.ModelProxy);
+          var harvestRewards = harvestBuilding.HarvestRewards.A(this.ViewProxy.ModelProxy);
           // Only rewards in the resource-currency family are listed here. The first takes the base
           // suffix, and later ones take numbered suffixes starting at 2.
           foreach (var harvestRewardPoint in harvestRewards.Where(x => x.GetDefinition().Family == Family.ResourceCurrencies))
@@ -88,7 +85,7 @@ public partial class ApplicationViewMonoBehaviour
               suffixString = Resource.I18N_PONYLAND_BUSINESS_HOUR_3 + (++suffixBaseNumber) + Resource.I18N_PONYLAND_BUSINESS_HOUR_4;
             }
 
-            placeholders.Set(suffixString + Resource.I18N_PRICE, harvestRewardPoint.Quantity);
+            placeholders.Set(suffixString + Resource.I18N_PRICE, harvestRewardPoint.GainAmount);
             // The icon always comes from the first (denominator) reward, not from the current
             // reward.
             placeholders.Set(suffixString + Resource.I18N_ICON, UnityUIHelper.GetIconString(rewardDenominater.GetDefinition().Icon));
@@ -103,7 +100,7 @@ public partial class ApplicationViewMonoBehaviour
             }
             else
             {
-              placeholders.Set(suffixString + Resource.I18N_BOARD_NEWS_MIX, this.ViewProxy.I18n.GetValue(harvestRewardPoint.GetDefinition().LocalizationTag, harvestRewardPoint.Quantity));
+              placeholders.Set(suffixString + Resource.I18N_BOARD_NEWS_MIX, this.ViewProxy.I18n.GetValue(harvestRewardPoint.GetDefinition().LocalizationTag, harvestRewardPoint.GainAmount));
             }
           }
 

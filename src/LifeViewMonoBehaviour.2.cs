@@ -633,9 +633,9 @@ public partial class LifeViewMonoBehaviour
 					GetModel().Set(prefix + Life.Model.UnityTypes.Amounts.HarvestableRewardAmount + i + Life.Model.UnityTypes.Suffixes.IconString, UnityUIHelper.GetIconString(rewardDefinition.GetDefinition().Image));
 				}
 
-				GetModel().Set(prefix + Life.Model.UnityTypes.Keys.HavestableDuration, UnityUIHelper.GetTimeString((int)harvestBuilding.HavestableDuration));
+				GetModel().Set(prefix + Life.Model.UnityTypes.Keys.HavestableDuration, UnityUIHelper.GetTimeString((int)harvestBuilding.HarvestDuration));
 				GetModel().Set(prefix + Life.Model.UnityTypes.Keys.HarvestDuration, UnityUIHelper.GetTimeString((int)harvestBuilding.HarvestDuration));
-				GetModel().Set(prefix + Life.Model.UnityTypes.Keys.HarvestableRealDurationInSeconds, harvestBuilding.HavestableDuration);
+				GetModel().Set(prefix + Life.Model.UnityTypes.Keys.HarvestableRealDurationInSeconds, harvestBuilding.HarvestDuration);
 				GetModel().Set(prefix + Life.Model.UnityTypes.Keys.HarvestRealDurationInSeconds, harvestBuilding.HarvestDuration);
 			}
 
@@ -668,8 +668,8 @@ public partial class LifeViewMonoBehaviour
 			// Entry rewards and costs
 				rewards =
 					new List<RewardDefinition>(
-						Life.Model.Extensions.ToRewards(definition.GetEntryRewards(), ((ViewProxy)GetViewProxy()).GetDefinitions()));
-				rewards.AddRange(Life.Model.Extensions.ToRewards(definition.GetCosts(), ((ViewProxy)GetViewProxy()).GetDefinitions()));
+						Life.Model.Extensions.ToRewards(definition.GetBuyRewards(), ((ViewProxy)GetViewProxy()).GetDefinitions()));
+				rewards.AddRange(Life.Model.Extensions.ToRewards(definition.GetBuyCosts(), ((ViewProxy)GetViewProxy()).GetDefinitions()));
 				for (var i = 1; i <= rewards.Count; i++)
 			{
 				var rewardDefinition = rewards[i - 1];

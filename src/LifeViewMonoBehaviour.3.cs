@@ -50,7 +50,7 @@ public partial class LifeViewMonoBehaviour
 
             // This runs outside the null check above, so it needs an offer bound before Render or
             // it throws.
-            I18nPlaceholders.Set("PROMPT:UI_PROMPT_CITIZENTASK_BODY", string.Format(ViewProxy.I18n.GetValue("UI_PROMPT_CITIZENTASK_BODYTEMPLATE"), offerItem.Definition.Name).ToI18nPlaceholders());
+            I18nPlaceholders.Set("PROMPT:UI_PROMPT_CITIZENTASK_BODY", string.Format(ViewProxy.I18n.GetValue("UI_PROMPT_CITIZENTASK_BODYTEMPLATE"), offerItem.Definition.Name).ToI18nPlaceholder());
             RefreshButtons();
             RefreshContent();
         }
@@ -157,7 +157,7 @@ public partial class LifeViewMonoBehaviour
                 rewardsGridComponent.DestroyChildren();
                 // Rewards are expanded first and entries without an item are skipped; the reward
                 // root is hidden when none remain.
-                using (IEnumerator<RewardDefinition> enumerator = offerItem.Definition.Rewards.Explode(this.ViewProxy.ModelProxy).Where((RewardDefinition f) => null != f.GainDefinition).GetEnumerator())
+                using (IEnumerator<RewardDefinition> enumerator = offerItem.Definition.Rewards.A(this.ViewProxy.ModelProxy).Where((RewardDefinition f) => null != f.GainDefinition).GetEnumerator())
                 {
                     bool rewardItemsRootGridVisible = false;
                     int rewardIndex = 0;
@@ -419,13 +419,13 @@ public partial class LifeViewMonoBehaviour
             // looked up again if the matching quest turns up later.
             if (null == achievementItem)
             {
-                achievementItem = ((IEnumerable<QuestItem>)item.Quests).FirstOrDefault(new Func<QuestItem, bool>(IsMyAchievement));
+                achievementItem = ((IEnumerable<QuestItem>)item.J()).FirstOrDefault(new Func<QuestItem, bool>(IsMyAchievement));
             }
             // Requirements are read as cumulative steps: the progressing one is the first not yet
             // completed, and completedRequirement is the last completed one before it.
-            if (null != achievementItem && 0 < achievementItem.Definition.Requirements.Count)
+            if (null != achievementItem && 0 < achievementItem.Definition.QuestObserveTasks.Count)
             {
-                ICollection<TaskDefinition> requirements = achievementItem.Definition.Requirements;
+                ICollection<TaskDefinition> requirements = achievementItem.Definition.QuestObserveTasks;
                 TaskDefinition progressingRequirement = null;
                 TaskDefinition completedRequirement = null;
                 int progressingRequirementCount = 0;
@@ -436,7 +436,7 @@ public partial class LifeViewMonoBehaviour
                     // requirement always falls to the else branch and becomes the progressing one
                     // even when it is completed; with all done, the bar shows the final step
                     // rather than running past the list.
-                    if (r.HasBeenCompleted(item, achievementItem.BaseLevel) && ++progressingRequirementCount != requirements.Count)
+                    if (r.A(item, achievementItem.QuestTimeStart) && ++progressingRequirementCount != requirements.Count)
                     {
                         completedRequirement = r;
                     }
@@ -450,17 +450,17 @@ public partial class LifeViewMonoBehaviour
                 // progressingRequirement is never null here, because the loop always leaves
                 // through the else branch when the list is non-empty, which the guard above
                 // ensures.
-                long requirementValue = progressingRequirement.GrowingValue(item, achievementItem.BaseLevel);
-                maxValue = progressingRequirement.Amount;
+                long requirementValue = progressingRequirement.Amount(item, achievementItem.QuestTimeStart);
+                maxValue = progressingRequirement.MinimumAmount;
                 currentValue = requirementValue;
 
                 // Rebase onto the previous step so the bar measures only the current segment.
-                // Example: previous Amount 100, current Amount 250, growing value 160 gives 60 of
+                // Example: previous MinimumAmount 100, current MinimumAmount 250, growing value 160 gives 60 of
                 // 150.
                 if (null != completedRequirement)
                 {
-                    maxValue -= completedRequirement.Amount;
-                    currentValue -= completedRequirement.Amount;
+                    maxValue -= completedRequirement.MinimumAmount;
+                    currentValue -= completedRequirement.MinimumAmount;
                 }
                 RefreshWidget(i18n);
             }

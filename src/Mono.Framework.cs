@@ -587,7 +587,7 @@ public partial class LifeViewMonoBehaviour
 
         private void SetFadeText(GameObject fade, RewardStruct reward)
         {
-            string text = string.Format(RewardDisplayFormat, reward.TotalAmount, facade.I18n.GetStringWithCurrencyEnding(reward.Definition.Name, reward.TotalAmount)).ToUpper();
+            string text = string.Format(RewardDisplayFormat, reward.TotalAmount, facade.I18n.GetValue(reward.Definition.Name, reward.TotalAmount)).ToUpper();
 
             UILabel label = fade.FindComponentRecursively<UILabel>(true);
             if (null != label)

@@ -107,7 +107,7 @@ namespace CastleLife . View . Tutorial
                     // actually builds can be highlighted.
                     var categoryDefinition = B ( ).Definitions.c ( ).A ( ( uint ) categoryDefinitioId ) ;
                     
-                    var offers = categoryDefinition.A ( ( RootDefinition ) ParentMediator.Facade ) ;
+                    var offers = categoryDefinition.GetAllOffersRelatedToOwner ( ParentMediator.InherenceShopDefinition ) ;
 
                     var offerDefinitions = new List < OfferDefinition >() ;
                     foreach ( var offerDefinition in offers )

@@ -93,13 +93,13 @@ namespace CastleLife . View . Tutorial
             // already held.
             var budlings = Enumerable.ToList < HarvestBuildingItem > (
                     Enumerable.Where < HarvestBuildingItem > (
-                            ( ( ViewProxy ) ( ( UnityMediator < TutorialMediator > ) ParentMediator ).Facade ).D ( ).k ( ).E ( ) ,
+                            ( ( ViewProxy ) ( ( UnityMediator < TutorialMediator > ) ParentMediator ).Facade ).D ( ).k ( ) ,
                             IsHighlightCandidate ) ) ;
 
             foreach ( var unseenBudlingItem in budlings )
             {
                 highlightItems.Add ( unseenBudlingItem ) ;
-                A ( ParentMediator.D ( ) , unseenBudlingItem ) ;
+                A ( ParentMediator.MoveToolActive , unseenBudlingItem ) ;
                 // The stop is checked after adding, so exactly the cap is reached and never
                 // passed.
                 if ( maxHighlightTileObjects == highlightItems.Count )

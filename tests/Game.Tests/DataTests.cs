@@ -105,25 +105,17 @@ namespace Game.Tests
             }
         }
 
-        // Through the game's own definition loader, once it is in the build (UnityBootstrap does the same).
+        // Through the game's own definition loader, as UnityBootstrap.CreateDefinitionManager does.
         [Fact]
         public void DefinitionsLoadThroughJsonMapper()
         {
-            var managerType = Game.GetType("Life.Model.DefinitionManager");
-            var mapperType = Game.GetType("Life.Model.JsonMapper");
-            if (managerType == null || mapperType == null)
-                return;
-
             var files = Directory.GetFiles(Path.Combine(Root, "Config", "JSON")).ToDictionary(Path.GetFileNameWithoutExtension, File.ReadAllText);
-            var manager = Activator.CreateInstance(managerType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { 1u }, null);
-            mapperType.GetMethod("LoadFiles", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, new object[] { manager, files });
+            var manager = new DefinitionManager(1u);
+            JsonMapper.A(manager, files);
 
             // Each file filled the group named after it with all of its entries (some groups also
             // take entries of their subtypes: playfields are repositories, tasks are requirements).
-            var groupName = Game.GetType("Life.Model.Data.GroupNameAttribute", true).GetMethod("A", new[] { typeof(Type) });
-            var counts = new Dictionary<string, int>();
-            foreach (var group in (IEnumerable)managerType.GetProperty("Groups").GetValue(manager))
-                counts.Add((string)groupName.Invoke(null, new object[] { group.GetType() }), (int)group.GetType().GetProperty("Count").GetValue(group));
+            var counts = manager.Groups.ToDictionary(group => Life.Model.Data.GroupNameAttribute.A(group.GetType()), group => ((Life.Model.Data.GroupCollectionBase<DefinitionManager>)(object)group).Count);
             foreach (var file in files)
                 Assert.InRange(counts[file.Key], ((IList)new JsonHandler().Deserialize(file.Value)).Count, int.MaxValue);
         }

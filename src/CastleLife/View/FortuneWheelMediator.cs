@@ -264,7 +264,7 @@ namespace CastleLife.View
 			}
 			this.representation.Transform.gameObject.SetActive(true);
 			this.representationZoomed.C().gameObject.SetActive(false);
-			this.Facade.d().A().e();
+			this.Facade.GetCamera().SetCameraDistanceOffset(this.Facade.GetCamera().MinZoom, this.Facade.GetCamera().MaxZoom);
 		}
 
 		private void ShowMissingResourceAlert(global::Life.Model.OfferItem offer)

@@ -32,6 +32,8 @@ namespace Life.Model
 
         private float internalBoostFactor = 1F;
 
+        public float Booster { get { return By; } }
+
         public BoosterDefinitionGroup a()
         {
             return (null == B()) ? null : B().e();

@@ -168,7 +168,13 @@ namespace Life.Model {
             }
         }
 
-        public float HarvestDuration { get { return this.CN; } }
+        public override float HarvestDuration { get { return this.CN; } }
+
+        public override float CooldownDuration { get { return this.CO; } }
+
+        public float HavestableDuration { get { return this.CN; } }
+
+        public Family Category { get { return this.Family; } }
 
         public float GatherDuration { get { return this.CN; } }
 

@@ -44,6 +44,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 		return null != this.p() ? this.p().b() : this.b();
 	}
 
+	public float UpdateStocks(long time) { return this.a(time); }
+
 	/// <summary>Production progress at the given time, between 0 and 1.</summary>
 	public float A(long time) {
 		// Uses the parent's duration (via B()) but this building's own finish time. A finish time

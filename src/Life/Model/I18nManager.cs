@@ -429,6 +429,10 @@ namespace Life.Model
 
         public static I18nPlaceholderObject AsI18nKey(object obj, Func<object, object> callback) { return ToI18nPlaceholder(obj, callback); }
 
+        public static I18nPlaceholderObject ToLocalizedCountString(this string key) { return ToI18nPlaceholder(key); }
+
+        public static I18nPlaceholderObject ToDeferredPlaceholder(this object obj, Func<object, object[], object> callback, params object[] parameters) { return new I18nPlaceholderObject(obj, callback, parameters); }
+
         [Obsolete("Use ToI18nPlaceholder(this object obj, Func<I18nPlaceholderObject, object> callback, object[] parameters)")]
         public static I18nPlaceholderObject ToI18nPlaceholder(this object obj, Func<object, object[], object> callback, object[] parameters)
         {

@@ -456,6 +456,8 @@ namespace Life.Model
 
         public RewardItemGroup AllRewardItem() { return d(); }
 
+        public QuestItemGroup Quests { get { return J(); } }
+
         public ResourceItemGroup C()
         {
             return internalResources ?? (internalResources = new ResourceItemGroup(this));

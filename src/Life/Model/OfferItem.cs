@@ -67,6 +67,7 @@ public sealed class OfferItem : RootItem
 	public float Share { get { return this.c( ); } }
 	public float Bundles { get { return this.c( ); } }
 	public uint ShareCount { get { return this.E( ); } }
+	public bool IsValidPurchase( ItemManager itemManager ) { return this.e( ).A( itemManager ) && !Common.Linq.Enumerable.Any( this.Invoices, invoice => invoice.Underflow ); }
 	public uint E( ) { return (uint)Math.MathFunctions.RoundUp( this.c( ) * this.C( ) * (float)this.	e( ).	bA );	}
 	public override string ToString( ) { return base.ToString( ) + string.Format( za.bhw.yk( ), this.	B( ), this.	C( ), this.	c( ) );	}
 

@@ -87,6 +87,8 @@ namespace Life.Model
 
         public long I() { return this.QuestTimeStart; }
 
+        public long BaseLevel { get { return this.I(); } }
+
         internal QuestItem()
         {
         }

@@ -100,6 +100,12 @@ namespace Life.Model {
             return internalStockMaxLimit;
         }
 
+        public Family GetResourceType() { return Family; }
+
+        public bool IsQuestItem() { return Manager.Tasks.Entries.Any(task => task.ObserveDefinitions.Contains(this)); }
+
+        public string GuiResourceKeyName { get { return Name; } }
+
         /// <summary>
         /// Returns always typeof(ResourceItem).
         /// </summary>

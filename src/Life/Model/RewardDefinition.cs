@@ -40,6 +40,8 @@ namespace Life.Model {
 
 		public long Amount { get { return GainAmount; } }
 
+		public long Quantity { get { return GainAmount; } }
+
 		public long NumberOfRandomRewards { get { return GainAmount; } }
 
 		public uint RewardDefinitionId { get { return Id; } }

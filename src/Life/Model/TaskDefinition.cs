@@ -94,6 +94,10 @@ namespace Life.Model
 
 		public bool MatchesItem(ItemManager itemManager, long questStartTime) { return IsMissionStepCompleted(itemManager, questStartTime); }
 
+		public bool HasBeenCompleted(ItemManager itemManager, long questStartTime) { return IsMissionStepCompleted(itemManager, questStartTime); }
+
+		public long GrowingValue(ItemManager itemManager, long questStartTime) { return IsCompleted(itemManager, task => true == task.IsFutureCheck ? questStartTime : long.MinValue); }
+
 		/// <summary>
 		/// The caller decides the start time for this task alone; the delegate is invoked once with
 		/// this instance before the base check runs.

@@ -372,6 +372,21 @@ namespace Life.Model
         public IEnumerable<ChargeDefinition> GetBuyCosts() { return ShopOffers().SelectMany( offer => offer.d(), ( offer, charge ) => charge ); }
         public IEnumerable<RewardDefinition> GetActionRewards() { return A( Family.OfferDestruct ).SelectMany( offer => offer.G(), ( offer, reward ) => reward ); }
         public IEnumerable<ChargeDefinition> GetActionCosts() { return A( Family.OfferDestruct ).SelectMany( offer => offer.d(), ( offer, charge ) => charge ); }
+        public IEnumerable<RewardDefinition> GetEntryRewards() { return A( Family.OfferConstruct ).SelectMany( offer => offer.G(), ( offer, reward ) => reward ); }
+        public IEnumerable<ChargeDefinition> GetCosts() { return A( Family.OfferConstruct ).SelectMany( offer => offer.d(), ( offer, charge ) => charge ); }
+        public virtual float HarvestDuration { get { return 0f; } }
+        public virtual float CooldownDuration { get { return 0f; } }
+        // Each level is its own definition (BV), so the limit at the item's level is this one's Limit.
+        public int GetQuantityLimit( ushort level ) { return Limit; }
+        // No condition field exists: the plainest reading is that an object's condition runs out over its destruct time.
+        public float MaxCondition { get { return BX; } }
+        public ICollection<RewardDefinition> Rewards { get { return f(); } }
+        public ICollection<RewardDefinition> DropRewards { get { return g(); } }
+        public ICollection<RewardDefinition> ObjectRewards { get { return E(); } }
+        public ICollection<RewardDefinition> TimingBonusRewards { get { return j(); } }
+        // Experience is a meter resource: the meters that finishing its construction yields.
+        public long PoopExperienceValue { get { return f().Where( reward => Family.ResourceMeters == reward.GetDefinition().Family ).Sum( reward => reward.GainAmount ); } }
+        public string GetEnoughImage( TileObjectViewState state ) { return TileObjectViewState.Constructing == state && !string.IsNullOrEmpty( Bx ) ? Bx : Asset; }
 
         public TileObjectDefinitionGroup a()
         {

@@ -97,6 +97,9 @@ namespace Life.Model
         public bool IsFootprintWithCollisionDetectionValid(PlayfieldItem playfield, int posX, int posZ) => this.B(playfield, posX, posZ);
         public bool IsInside(PlayfieldItem playfield) => this.A(playfield);
         public ushort Level => this.F().BV;
+        public TileObjectViewState GetEntityState() => this.viewState;
+        public IEnumerable<WidgetItem> Contents => this.Manager.n().Where(widget => widget.WidgetOwnerItemId == this.Id);
+        public uint GenericContent => this.Id;
         public object TransformProperty(Func<object, object> transform) => transform(this);
 
         internal void A(TileObjectViewState state)

@@ -94,6 +94,8 @@ namespace Life.Model
 			}
 		}
 
+		public uint PlacedAt { get { return this.WidgetOwnerItemId; } }
+
 		/// <summary>
 		/// Stores a plain id, not a reference, and raises WidgetWidgetOwnerItemId after the store.
 		/// </summary>

@@ -54,6 +54,8 @@ namespace Life.Model.Data
 
         internal uint X { get { return Id; } }
 
+        public int Entry { get { return SortOrder; } }
+
         public uint DefinitionId { get { return Id; } }
 
         internal Family y { get { return Family; } }

@@ -96,6 +96,8 @@ namespace Life.Unity.Model
 			return null;
 		}
 
+		public string GetAnimationName(int frame) { return GetEventName(frame); }
+
 		/// <summary>
 		/// Returns a dictionary of event frames, keyed by event name.
 		/// </summary>

@@ -80,6 +80,10 @@ namespace Life.Unity.Model.Graphic
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private global::Common.Math.Vector2F _position;
 
+		public string SpritePath { get { return SourcePath; } }
+
+		public string[] TagList { get { return tags; } }
+
 		[Property(PropertyName = "asset", Required = Required.Always)]
 		public string SourcePath
 		{
