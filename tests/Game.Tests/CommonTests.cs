@@ -91,7 +91,7 @@ namespace Game.Tests
             Assert.Equal(true, Read(copy, "Google.GameServices.Storage.Enabled"));
         }
 
-        [Fact(Skip = "needs a concrete definition class in the build (Life.Model)")]
+        [Fact]
         public void JsonListFillsDefinitions()
         {
             // Every definition class in the build, filled the way JsonMapper fills a definition
