@@ -10,6 +10,7 @@ using System.Net;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading;
 
 namespace GameServer
 {
@@ -20,14 +21,33 @@ namespace GameServer
 
         public static void Main( string[] args )
         {
-            var port = args.Length > 0 ? int.Parse( args[0] ) : 8123;
+            Start( args.Length > 0 ? int.Parse( args[0] ) : 8123 );
+            Thread.Sleep( Timeout.Infinite );
+        }
+
+        public static HttpListener Start( int port )
+        {
             var listener = new HttpListener();
             listener.Prefixes.Add( "http://127.0.0.1:" + port + "/" );
             listener.Start();
             Console.WriteLine( "game server stand-in on 127.0.0.1:" + port );
+            new Thread( () => Serve( listener ) ) { IsBackground = true }.Start();
+            return listener;
+        }
+
+        static void Serve( HttpListener listener )
+        {
             while ( listener.IsListening )
             {
-                var context = listener.GetContext();
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch ( HttpListenerException )
+                {
+                    return;
+                }
                 try
                 {
                     Answer( context );

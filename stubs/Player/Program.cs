@@ -14,6 +14,12 @@ public static class Program
         Application.persistentDataPath = Path.Combine( AppContext.BaseDirectory, "persistent" );
         Resources.root = Path.Combine( AppContext.BaseDirectory, "Resources" );
 
+        // These stand for the scene: the UI root with its window widget and, as its first child, the UI camera.
+        var uiRoot = new GameObject( "UI Root (2D)" );
+        var window = uiRoot.AddComponent<SceneWindow>();
+        window.OnActivate = window.OnDeactivate = new LifeViewMonoBehaviour.WidgetWindowListenerBase[0];
+        new GameObject( "Camera" ).AddComponent<Camera>().transform.parent = uiRoot.transform;
+
         var host = new GameObject( "Game" ).AddComponent<LifeHostBase>();
         for ( var frame = 1; frame <= frames && !PlayerLoop.quitRequested; frame++ )
         {
@@ -30,3 +36,6 @@ public static class Program
         return 1;
     }
 }
+
+// Stands for the scene's root window widget.
+public class SceneWindow : LifeViewMonoBehaviour.WidgetWindowBase { }

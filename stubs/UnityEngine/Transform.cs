@@ -21,6 +21,7 @@ namespace UnityEngine
 
         internal void SetParent(Transform p, bool worldPositionStays)
         {
+            for (var t = p; t != null; t = t.parentT) if (t == this) return; // the engine refuses a parent inside its own subtree
             if (p == parentT) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;

@@ -1,6 +1,9 @@
 using Common.Utility;
 using Xunit;
 
+// The game's statics (the engine stand-in, PlayerPrefs, its reflection caches) are shared: tests run one at a time.
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
+
 namespace Game.Tests
 {
     public class UtilityTests

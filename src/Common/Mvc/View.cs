@@ -75,13 +75,20 @@ namespace Common.Mvc
 
 		public virtual void RegisterMediator(IViewMediator mediator, params string[] notifications)
 		{
+			// Subscribes the given mediator itself, not through the virtual AddNotification, which
+			// UnityView maps to the agent of a mediator.
 			foreach (var notification in notifications)
 			{
-				AddNotification(notification, mediator);
+				Subscribe(notification, mediator);
 			}
 		}
 
 		public virtual void AddNotification(string notificationName, IViewMediator mediator)
+		{
+			Subscribe(notificationName, mediator);
+		}
+
+		private void Subscribe(string notificationName, IViewMediator mediator)
 		{
 			lock (syncRoot)
 			{

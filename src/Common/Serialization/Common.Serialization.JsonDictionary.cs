@@ -14,11 +14,13 @@ namespace Common.Serialization
 		}
 
 		/// <summary>
-		/// Converts through Convert.ChangeType, so the stored value must be IConvertible.
+		/// Converts through Convert.ChangeType, so the stored value must be IConvertible. A missing
+		/// name gives default(T).
 		/// </summary>
 		public T Value<T>(string name)
 		{
-			return (T) Convert.ChangeType(this[name], typeof(T));
+			object value;
+			return TryGetValue(name, out value) ? (T) Convert.ChangeType(value, typeof(T)) : default(T);
 		}
 
 		public string Type { get; internal set; }

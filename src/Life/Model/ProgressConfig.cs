@@ -28,7 +28,7 @@ namespace Life.Model
             private set { _instanceId = value; }
         }
 
-        public string DefaultFileFormat = "progress_{0:D3}";
+        public string DefaultFileFormat = "progress_{0:D3}{1}";
 
         public string DefaultMetaSuffix = ";meta";
 

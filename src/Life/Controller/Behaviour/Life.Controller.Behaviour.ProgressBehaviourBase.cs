@@ -472,7 +472,7 @@ namespace Life.Controller.Behaviour
                 ProgressProxy proxy = context.MvcHandler.ModelHandler.GetProxy<ProgressProxy>();
 
                 // The proxy is not null-checked here, unlike in the setter and prompt actions.
-                return proxy.c().HasItems;
+                return proxy.c().IsInitialized;
             }
         }
 

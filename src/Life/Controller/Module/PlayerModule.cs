@@ -867,7 +867,7 @@ namespace Life.Controller.Module
                                     RepositoryItem repositoryItem = PlayerProxy.A().D()[item.RepositoryId];
                                     if (null != repositoryItem)
                                     {
-                                        repositoryItem.PersistentStock.Add(rootItem);
+                                        repositoryItem.PersistentStock.AddItem(rootItem);
                                     }
                                 }
 
@@ -951,7 +951,7 @@ namespace Life.Controller.Module
 
             RemoveFromRepositories(rootItem);
 
-            repositoryDefinition.PersistentStock.Add(rootItem);
+            repositoryDefinition.PersistentStock.AddItem(rootItem);
         }
 
         /// <summary>
@@ -988,7 +988,7 @@ namespace Life.Controller.Module
             {
                 foreach (TileObjectItem extensionObject in tileObject.T())
                 {
-                    extensionObject.B().Add(tileObject);
+                    extensionObject.B().AddItem(tileObject);
                 }
             }
         }
@@ -1021,7 +1021,7 @@ namespace Life.Controller.Module
 
                         foreach (RepositoryItem pointer in list)
                         {
-                            pointer.PersistentStock.Add(item);
+                            pointer.PersistentStock.AddItem(item);
                         }
                     }
                 }

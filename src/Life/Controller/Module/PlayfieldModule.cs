@@ -251,8 +251,8 @@ namespace Life.Controller.Module
                   // downgrade leaves no such link.
                   if (!isDowngrade)
               {
-                tileObjectItem.T ().Add (replaceTileObject);
-                replaceTileObject.B ().Add (tileObjectItem);
+                tileObjectItem.T ().AddItem (replaceTileObject);
+                replaceTileObject.B ().AddItem (tileObjectItem);
               }
 
                   // Create the new TileObject from the Offer as on TileObject.Placing

@@ -169,7 +169,7 @@ namespace Life.Controller.Module
       if (callback == null)
         throw new ArgumentNullException(za.bhw.qY());
       lock (this.syncRoot)
-        this.ProgressProxy.c().Initialize(this.PlayerProxy.A(), new Action(() => callback(this.ProgressProxy.c().HasItems)));
+        this.ProgressProxy.c().Initialize(this.PlayerProxy.A(), new Action(() => callback(this.ProgressProxy.c().IsInitialized)));
     }
 
     internal void FetchCompare(Action<bool, ProgressMeta> callback, ProgressSource source)

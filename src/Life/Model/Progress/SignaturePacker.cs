@@ -68,9 +68,9 @@ namespace Life.Model.Progress
                 // metaのみを走査します
                 foreach (var metaEntry in zip.Entries.Where(a => a.FileName.EndsWith(config.DefaultMetaSuffix)))
                 {
-                    var signatureFileName = metaEntry.FileName.Substring(0, metaEntry.FileName.LastIndexOf('.')) + config.DefaultSignatureSuffix;
-                    var prefFileName = metaEntry.FileName.Substring(0, metaEntry.FileName.LastIndexOf('.')) + config.DefaultPreferenceSuffix;
-                    var dataFileName = metaEntry.FileName.Substring(0, metaEntry.FileName.LastIndexOf('.')) + config.DefaultDataSuffix;
+                    var signatureFileName = metaEntry.FileName.Substring(0, metaEntry.FileName.LastIndexOf(';')) + config.DefaultSignatureSuffix;
+                    var prefFileName = metaEntry.FileName.Substring(0, metaEntry.FileName.LastIndexOf(';')) + config.DefaultPreferenceSuffix;
+                    var dataFileName = metaEntry.FileName.Substring(0, metaEntry.FileName.LastIndexOf(';')) + config.DefaultDataSuffix;
                     
                     var signatureEntry = zip.Entries.FirstOrDefault(a => a.FileName == signatureFileName);
                     var prefEntry = zip.Entries.FirstOrDefault(a => a.FileName == prefFileName);
