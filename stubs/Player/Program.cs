@@ -14,12 +14,7 @@ public static class Program
         Application.persistentDataPath = Path.Combine( AppContext.BaseDirectory, "persistent" );
         Resources.root = Path.Combine( AppContext.BaseDirectory, "Resources" );
 
-        // These stand for the scene: the UI root with its window widget and, as its first child, the UI camera.
-        var uiRoot = new GameObject( "UI Root (2D)" );
-        var window = uiRoot.AddComponent<SceneWindow>();
-        window.OnActivate = window.OnDeactivate = new LifeViewMonoBehaviour.WidgetWindowListenerBase[0];
-        new GameObject( "Camera" ).AddComponent<Camera>().transform.parent = uiRoot.transform;
-
+        CreateScene();
         var host = new GameObject( "Game" ).AddComponent<LifeHostBase>();
         for ( var frame = 1; frame <= frames && !PlayerLoop.quitRequested; frame++ )
         {
@@ -34,6 +29,15 @@ public static class Program
         Console.WriteLine( "not loaded after " + frames + " frames" );
         PlayerLoop.Quit();
         return 1;
+    }
+
+    // These stand for the scene: the UI root with its window widget and, as its first child, the UI camera.
+    public static void CreateScene()
+    {
+        var uiRoot = new GameObject( "UI Root (2D)" );
+        var window = uiRoot.AddComponent<SceneWindow>();
+        window.OnActivate = window.OnDeactivate = new LifeViewMonoBehaviour.WidgetWindowListenerBase[0];
+        new GameObject( "Camera" ).AddComponent<Camera>().transform.parent = uiRoot.transform;
     }
 }
 

@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using CastleLife.View;
+using Common.Mvc;
+using Life.Controller;
+using UnityEngine;
+using Resources = UnityEngine.Resources;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection( "Engine" )]
+    public class StartTests
+    {
+        // The start as the Player runs it: the scene, the start component, frames until the loaded state.
+        [Fact]
+        public void StartReachesTheLoadedStateWithModulesAndMediatorsRegistered()
+        {
+            HttpListener server;
+            try { server = GameServer.Program.Start( 8123 ); }
+            catch ( HttpListenerException e ) { throw new InvalidOperationException( "port 8123 (online.analytics in the settings) is busy", e ); }
+            var data = Path.Combine( Path.GetTempPath(), Path.GetRandomFileName() );
+            var (oldData, oldRoot) = ( Application.persistentDataPath, Resources.root );
+            try
+            {
+                Application.persistentDataPath = data;
+                Resources.root = Path.Combine( AppContext.BaseDirectory, "Resources" );
+                PlayerPrefs.DeleteAll();
+                // As in a fresh process: the settings not yet loaded (DataTests loads them without a context).
+                typeof( LifeHostBase ).Assembly.GetType( "Config" ).GetField( "config", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
+                Program.CreateScene();
+                var host = new GameObject( "Game" ).AddComponent<LifeHostBase>();
+                for ( var frame = 0; frame < 3000 && !( host.Game != null && host.Game.IsActive() ); frame++ ) PlayerLoop.Step();
+
+                Assert.True( host.Game.IsActive() );
+                var controller = host.Game.Mvc.GetController();
+                Assert.True( controller.IsRegistered( CustomNotificationBase<RemoteStartupNotification>.ID ) );
+                Assert.True( controller.IsRegistered( CustomNotificationBase<PlayerChargesDebitNotification>.ID ) );
+                Assert.True( controller.IsRegistered( CustomNotificationBase<PlayfieldTileObjectCreateNotification>.ID ) );
+                Assert.True( controller.IsRegistered( CustomNotificationBase<QuestFinishTaskNotification>.ID ) );
+                Assert.True( controller.IsRegistered( CustomNotificationBase<ProgressSaveNotification>.ID ) );
+                var view = host.Game.Mvc.GetView();
+                Assert.True( view.HasMediator<UnityHudMainMediator>() );
+                Assert.True( view.HasMediator<UnityQuestMediator>() );
+                Assert.True( view.HasMediator<UnityProgressMediator>() );
+            }
+            finally
+            {
+                PlayerLoop.Quit();
+                PlayerPrefs.DeleteAll();
+                server.Stop();
+                ( Application.persistentDataPath, Resources.root ) = ( oldData, oldRoot );
+                if ( Directory.Exists( data ) ) Directory.Delete( data, true );
+            }
+        }
+    }
+}
