@@ -11,12 +11,11 @@ using Xunit;
 
 namespace Game.Tests
 {
-    [Collection( "Engine" )]
-    public class StartTests
+    // The start as the Player runs it: the scene, the start component, frames until the loaded state;
+    // then the body, then everything put back.
+    internal static class GameStart
     {
-        // The start as the Player runs it: the scene, the start component, frames until the loaded state.
-        [Fact]
-        public void StartReachesTheLoadedStateWithModulesAndMediatorsRegistered()
+        public static void Run( Action<LifeHostBase> body )
         {
             HttpListener server;
             try { server = GameServer.Program.Start( 8123 ); }
@@ -33,8 +32,28 @@ namespace Game.Tests
                 Program.CreateScene();
                 var host = new GameObject( "Game" ).AddComponent<LifeHostBase>();
                 for ( var frame = 0; frame < 3000 && !( host.Game != null && host.Game.IsActive() ); frame++ ) PlayerLoop.Step();
-
                 Assert.True( host.Game.IsActive() );
+                body( host );
+            }
+            finally
+            {
+                PlayerLoop.Quit();
+                PlayerPrefs.DeleteAll();
+                server.Stop();
+                ( Application.persistentDataPath, Resources.root ) = ( oldData, oldRoot );
+                if ( Directory.Exists( data ) ) Directory.Delete( data, true );
+            }
+        }
+    }
+
+    [Collection( "Engine" )]
+    public class StartTests
+    {
+        [Fact]
+        public void StartReachesTheLoadedStateWithModulesAndMediatorsRegistered()
+        {
+            GameStart.Run( host =>
+            {
                 var controller = host.Game.Mvc.GetController();
                 Assert.True( controller.IsRegistered( CustomNotificationBase<RemoteStartupNotification>.ID ) );
                 Assert.True( controller.IsRegistered( CustomNotificationBase<PlayerChargesDebitNotification>.ID ) );
@@ -45,15 +64,7 @@ namespace Game.Tests
                 Assert.True( view.HasMediator<UnityHudMainMediator>() );
                 Assert.True( view.HasMediator<UnityQuestMediator>() );
                 Assert.True( view.HasMediator<UnityProgressMediator>() );
-            }
-            finally
-            {
-                PlayerLoop.Quit();
-                PlayerPrefs.DeleteAll();
-                server.Stop();
-                ( Application.persistentDataPath, Resources.root ) = ( oldData, oldRoot );
-                if ( Directory.Exists( data ) ) Directory.Delete( data, true );
-            }
+            } );
         }
     }
 }

@@ -1,0 +1,95 @@
+using System.Linq;
+using Common.Mvc;
+using Life.Controller;
+using Life.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // One test a job: the game started by its start class under the stand-in loop, the job's trigger sent
+    // as its sender sends it, the result read from the model.
+    [Collection( "Engine" )]
+    public class JobTests
+    {
+        private static PlayerProxy Player( LifeHostBase host ) { return host.Game.Mvc.Proxy<PlayerProxy>(); }
+        private static long Amount( LifeHostBase host, uint definitionId ) { return Player( host ).ItemManager.C().GetItemAmount( definitionId ); }
+        private static void Send( LifeHostBase host, IControllerNotification notification ) { host.Game.Mvc.GetController().SendNotification( notification ); }
+        private static void Frames( int count ) { for ( var i = 0; i < count; i++ ) PlayerLoop.Step(); }
+        private static PlayfieldItem Playfield( LifeHostBase host ) { return Player( host ).ItemManager.g().UniqueItem; }
+        private static TileObjectItem TileObject( LifeHostBase host, uint definitionId ) { return Player( host ).ItemManager.G().SingleOrDefault( t => t.Definition.Id == definitionId ); }
+
+        private static OfferItem Offer( LifeHostBase host, uint definitionId )
+        {
+            OfferItem offer = null;
+            Send( host, new OfferCreateSingleNotification { Definition = Player( host ).ItemManager.Definitions.Roots[definitionId] as OfferDefinition, Count = 1, Callback = o => offer = o } );
+            return offer;
+        }
+
+        // The shop's sawmill placed on a tile (TileObjectsOfferItemBehaviourBase's place event).
+        [Fact]
+        public void ShopPurchasePlacesTheBuildingAndCharges()
+        {
+            GameStart.Run( host =>
+            {
+                var coins = Amount( host, 101 );
+                Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, 700 ), PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
+                var sawmill = TileObject( host, 310 );
+                Assert.Equal( new[] { 14, 14 }, new[] { sawmill.PositionTileX, sawmill.PositionTileZ } );
+                Assert.True( Playfield( host ).Contains( sawmill ) );
+                Assert.Equal( coins - 50, Amount( host, 101 ) );
+            } );
+        }
+
+        // The quest book's task button (QuestBookBehaviourBase): the task's offer bought, the task and then the
+        // quest finished, its rewards booked on the following frames (100 coins, a level).
+        [Fact]
+        public void QuestTaskOfferFinishesTheQuestAndRewards()
+        {
+            GameStart.Run( host =>
+            {
+                var coins = Amount( host, 101 );
+                var quest = Player( host ).ItemManager.Quests.Single( q => q.Definition.Id == 1000 );
+                Send( host, new QuestTaskOfferExecuteNotification { OfferItem = Offer( host, 700 ), TaskDefinition = (TaskDefinition)Player( host ).ItemManager.Definitions.Roots[1100], ParentQuestItem = quest } );
+                Frames( 10 );
+                Assert.Contains( 1100u, quest.FinishedTaskIdsList );
+                Assert.Equal( QuestViewState.Completed, quest.QuestViewState );
+                Assert.True( quest.QuestTimeFinished > 0 );
+                Assert.Equal( coins - 50 + 100, Amount( host, 101 ) );
+                Assert.Equal( 2, Amount( host, 100 ) );
+            } );
+        }
+
+        // The market place's Buy (UnityMarketPlaceMediator): its offer executed, wheat paid, coins earned.
+        [Fact]
+        public void MarketPlaceOfferTradesWheatForCoins()
+        {
+            GameStart.Run( host =>
+            {
+                var (coins, wheat) = ( Amount( host, 101 ), Amount( host, 103 ) );
+                bool? executed = null;
+                Send( host, new OfferExecuteNotification { OfferItem = Offer( host, 720 ), Callback = ( success, items ) => executed = success } );
+                Assert.True( executed );
+                Assert.Equal( wheat - 2, Amount( host, 103 ) );
+                Assert.Equal( coins + 10, Amount( host, 101 ) );
+            } );
+        }
+
+        // The wheel UI's Apply (FortuneWheelMediator.ExecuteOffer): the spin offer executed by the wheel demand's
+        // behaviour, paid with one of the three wheel coins that the start's daily booking gives.
+        [Fact]
+        public void FortuneWheelSpinPaysAWheelCoin()
+        {
+            GameStart.Run( host =>
+            {
+                Assert.Equal( 3, Amount( host, 9583 ) );
+                var wheel = Player( host ).ItemManager.m().C( 9594 );
+                var spin = Offer( host, 740 );
+                Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = wheel, BehaviourTreeEvent = new ExecuteEvent { Item = spin } } );
+                Frames( 5 );
+                Assert.Equal( OfferState.Booked, spin.OfferState );
+                Assert.Equal( 2, Amount( host, 9583 ) );
+            } );
+        }
+    }
+}
