@@ -4,16 +4,20 @@ namespace Common.Tree
 	using System.Collections.Generic;
 
 	/// <summary>
-	/// Runs its children in order until one fails. A running child is resumed on the next tick.
+	/// Runs its children in order until one returns the stop status, which it then returns; when
+	/// none does it returns the other outcome. A running child is resumed on the next tick.
 	/// </summary>
-	public class Sequence<T> : Composite<T>
+	public abstract class OrderedComposite<T> : Composite<T>
 	{
 		private readonly Composite<T>[] children;
 
+		private readonly RunStatus stop;
+
 		private int current;
 
-		public Sequence(params Composite<T>[] children)
+		protected OrderedComposite(RunStatus stop, Composite<T>[] children)
 		{
+			this.stop = stop;
 			this.children = children;
 		}
 
@@ -27,7 +31,7 @@ namespace Common.Tree
 					return status;
 				}
 
-				if (RunStatus.Failure == status)
+				if (this.stop == status)
 				{
 					this.current = 0;
 					return status;
@@ -35,7 +39,18 @@ namespace Common.Tree
 			}
 
 			this.current = 0;
-			return RunStatus.Success;
+			return RunStatus.Failure == this.stop ? RunStatus.Success : RunStatus.Failure;
+		}
+	}
+
+	/// <summary>
+	/// Runs its children in order until one fails.
+	/// </summary>
+	public class Sequence<T> : OrderedComposite<T>
+	{
+		public Sequence(params Composite<T>[] children)
+			: base(RunStatus.Failure, children)
+		{
 		}
 	}
 
@@ -48,39 +63,13 @@ namespace Common.Tree
 	}
 
 	/// <summary>
-	/// Runs its children in order until one succeeds. A running child is resumed on the next
-	/// tick.
+	/// Runs its children in order until one succeeds.
 	/// </summary>
-	public class PrioritySelector<T> : Composite<T>
+	public class PrioritySelector<T> : OrderedComposite<T>
 	{
-		private readonly Composite<T>[] children;
-
-		private int current;
-
 		public PrioritySelector(params Composite<T>[] children)
+			: base(RunStatus.Success, children)
 		{
-			this.children = children;
-		}
-
-		public override RunStatus Tick(T context)
-		{
-			for (; this.current < this.children.Length; this.current++)
-			{
-				RunStatus status = this.children[this.current].Tick(context);
-				if (RunStatus.Running == status)
-				{
-					return status;
-				}
-
-				if (RunStatus.Success == status)
-				{
-					this.current = 0;
-					return status;
-				}
-			}
-
-			this.current = 0;
-			return RunStatus.Failure;
 		}
 	}
 
