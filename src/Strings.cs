@@ -20,3 +20,11 @@ public static class Strings
     public static string DemandOfferCountLabel() { return "DemandOfferCountLabel"; }
     public static string DemandOfferShareLabel() { return "DemandOfferShareLabel"; }
 }
+// the runtime's encoding for the table's keys that name one (ProgressManager's zip entry names): UTF-8; nothing decoded
+internal sealed class StringsEncodingProvider : System.Text.EncodingProvider
+{
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Register() { System.Text.Encoding.RegisterProvider(new StringsEncodingProvider()); }
+    public override System.Text.Encoding GetEncoding(int codepage) { return null; }
+    public override System.Text.Encoding GetEncoding(string name) { return name == Strings.C1584 || name == Strings.C1589 ? System.Text.Encoding.UTF8 : null; }
+}

@@ -1,6 +1,6 @@
 // Stand-in for the game's backend: a small HTTP server on 127.0.0.1 that answers the requests RemoteClient
 // sends (POST "/?name" with the JSON {cs,vc,vn,cont}; PUT "/?resource=..." with the request in the
-// X-Application-Content header) and keeps accounts and uploaded progress in memory.
+// X-Application-Content header) and keeps accounts, uploaded progress and analytics records in memory.
 // Response keys are the hidden string table's opaque keys, as the client reads them (za.bhw.RC() -> "RC").
 // Usage: dotnet run --project stubs/GameServer -- PORT
 using System;
@@ -17,7 +17,13 @@ namespace GameServer
     public static class Program
     {
         static readonly ConcurrentDictionary<string, string> AccountCodes = new ConcurrentDictionary<string, string>();
-        static readonly ConcurrentDictionary<string, (byte[] Data, string Meta)> Resources = new ConcurrentDictionary<string, (byte[], string)>();
+        public static readonly ConcurrentDictionary<string, (byte[] Data, string Meta)> Resources = new ConcurrentDictionary<string, (byte[], string)>();
+        // Support codes that support handed out, with the transactions they grant (upper case, as the client sends them).
+        public static readonly ConcurrentDictionary<string, string> SupportCodes = new ConcurrentDictionary<string, string>();
+        // Booking ids, unique like a database's (the client skips an id its transaction history already holds).
+        static long bookings = DateTime.UtcNow.Ticks;
+        // Analytics records as they arrive: account, request name, one entry of its data list.
+        public static readonly ConcurrentQueue<(string Account, string Name, JsonNode Data)> Analytics = new ConcurrentQueue<(string, string, JsonNode)>();
 
         public static void Main( string[] args )
         {
@@ -55,6 +61,12 @@ namespace GameServer
                 catch ( Exception e )
                 {
                     Console.WriteLine( "request failed: " + e.Message );
+                    // A client gone while its answer was written (a game that quit) gets nothing more.
+                    if ( e is IOException || e is HttpListenerException )
+                    {
+                        context.Response.Abort();
+                        continue;
+                    }
                     context.Response.StatusCode = 400;
                 }
                 context.Response.Close();
@@ -118,6 +130,11 @@ namespace GameServer
                         answer = new JsonObject { ["s"] = 0, ["b"] = (int)asset["vc"], ["cvc"] = (int)asset["vc"], ["suri"] = string.Empty };
                         break;
                     case "supportcode":
+                        var code = (string)data?["code"] ?? string.Empty;
+                        answer = SupportCodes.TryGetValue( code, out var grant )
+                            ? new JsonArray( new JsonObject { ["tid"] = Interlocked.Increment( ref bookings ), ["tc"] = grant, ["nc"] = code } )
+                            : new JsonArray();
+                        break;
                     case "bookingpromos":
                     case "friendlist":
                         answer = new JsonArray();
@@ -129,6 +146,10 @@ namespace GameServer
                         answer = new JsonObject { ["gr"] = false };
                         break;
                     default:
+                        if ( name.StartsWith( "analytics" ) && container["data"] is JsonArray records )
+                        {
+                            foreach ( var record in records ) Analytics.Enqueue( (account, name, record) );
+                        }
                         answer = new JsonObject();
                         break;
                 }

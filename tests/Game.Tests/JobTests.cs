@@ -12,14 +12,14 @@ namespace Game.Tests
     [Collection( "Engine" )]
     public class JobTests
     {
-        private static PlayerProxy Player( LifeHostBase host ) { return host.Game.Mvc.Proxy<PlayerProxy>(); }
-        private static long Amount( LifeHostBase host, uint definitionId ) { return Player( host ).ItemManager.C().GetItemAmount( definitionId ); }
-        private static void Send( LifeHostBase host, IControllerNotification notification ) { host.Game.Mvc.GetController().SendNotification( notification ); }
-        private static void Frames( int count ) { for ( var i = 0; i < count; i++ ) PlayerLoop.Step(); }
-        private static PlayfieldItem Playfield( LifeHostBase host ) { return Player( host ).ItemManager.g().UniqueItem; }
-        private static TileObjectItem TileObject( LifeHostBase host, uint definitionId ) { return Player( host ).ItemManager.G().SingleOrDefault( t => t.Definition.Id == definitionId ); }
+        internal static PlayerProxy Player( LifeHostBase host ) { return host.Game.Mvc.Proxy<PlayerProxy>(); }
+        internal static long Amount( LifeHostBase host, uint definitionId ) { return Player( host ).ItemManager.C().GetItemAmount( definitionId ); }
+        internal static void Send( LifeHostBase host, IControllerNotification notification ) { host.Game.Mvc.GetController().SendNotification( notification ); }
+        internal static void Frames( int count ) { for ( var i = 0; i < count; i++ ) PlayerLoop.Step(); }
+        internal static PlayfieldItem Playfield( LifeHostBase host ) { return Player( host ).ItemManager.g().UniqueItem; }
+        internal static TileObjectItem TileObject( LifeHostBase host, uint definitionId ) { return Player( host ).ItemManager.G().SingleOrDefault( t => t.Definition.Id == definitionId ); }
 
-        private static OfferItem Offer( LifeHostBase host, uint definitionId )
+        internal static OfferItem Offer( LifeHostBase host, uint definitionId )
         {
             OfferItem offer = null;
             Send( host, new OfferCreateSingleNotification { Definition = Player( host ).ItemManager.Definitions.Roots[definitionId] as OfferDefinition, Count = 1, Callback = o => offer = o } );
@@ -32,12 +32,12 @@ namespace Game.Tests
         {
             GameStart.Run( host =>
             {
-                var coins = Amount( host, 101 );
+                var coins = Amount( host, 12 );
                 Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, 700 ), PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
                 var sawmill = TileObject( host, 310 );
                 Assert.Equal( new[] { 14, 14 }, new[] { sawmill.PositionTileX, sawmill.PositionTileZ } );
                 Assert.True( Playfield( host ).Contains( sawmill ) );
-                Assert.Equal( coins - 50, Amount( host, 101 ) );
+                Assert.Equal( coins - 50, Amount( host, 12 ) );
             } );
         }
 
@@ -48,14 +48,15 @@ namespace Game.Tests
         {
             GameStart.Run( host =>
             {
-                var coins = Amount( host, 101 );
+                Frames( 10 ); // the market place quest, whose task the start's grants fulfil, rewards first
+                var coins = Amount( host, 12 );
                 var quest = Player( host ).ItemManager.Quests.Single( q => q.Definition.Id == 1000 );
                 Send( host, new QuestTaskOfferExecuteNotification { OfferItem = Offer( host, 700 ), TaskDefinition = (TaskDefinition)Player( host ).ItemManager.Definitions.Roots[1100], ParentQuestItem = quest } );
                 Frames( 10 );
                 Assert.Contains( 1100u, quest.FinishedTaskIdsList );
                 Assert.Equal( QuestViewState.Completed, quest.QuestViewState );
                 Assert.True( quest.QuestTimeFinished > 0 );
-                Assert.Equal( coins - 50 + 100, Amount( host, 101 ) );
+                Assert.Equal( coins - 50 + 100, Amount( host, 12 ) );
                 Assert.Equal( 2, Amount( host, 100 ) );
             } );
         }
@@ -66,12 +67,12 @@ namespace Game.Tests
         {
             GameStart.Run( host =>
             {
-                var (coins, wheat) = ( Amount( host, 101 ), Amount( host, 103 ) );
+                var (coins, wheat) = ( Amount( host, 12 ), Amount( host, 103 ) );
                 bool? executed = null;
                 Send( host, new OfferExecuteNotification { OfferItem = Offer( host, 720 ), Callback = ( success, items ) => executed = success } );
                 Assert.True( executed );
                 Assert.Equal( wheat - 2, Amount( host, 103 ) );
-                Assert.Equal( coins + 10, Amount( host, 101 ) );
+                Assert.Equal( coins + 4 + 10, Amount( host, 12 ) ); // the offered 4 coins and the reward's 10
             } );
         }
 

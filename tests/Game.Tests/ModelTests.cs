@@ -69,11 +69,11 @@ namespace Game.Tests
         public void ShopOfferBuysAndPlacesATileObject()
         {
             var game = new Game();
-            Assert.Equal(500, game.Amount(101));
+            Assert.Equal(500, game.Amount(12));
 
             game.Send(new PlayfieldTileObjectPlaceOfferNotification { OfferItem = game.Offer(700), PlayfieldItem = game.Playfield, PositionTileX = 10, PositionTileZ = 12 });
 
-            Assert.Equal(450, game.Amount(101));
+            Assert.Equal(450, game.Amount(12));
             var sawmill = game.TileObject(310);
             Assert.Equal(10, sawmill.PositionTileX);
             Assert.Equal(12, sawmill.PositionTileZ);
@@ -107,7 +107,7 @@ namespace Game.Tests
 
             game.Send(new PlayfieldTileObjectReplaceOfferNotification { OfferItem = game.Offer(714), PlayfieldItem = game.Playfield, ReplaceTileObjectItem = sawmill });
 
-            Assert.Equal(400, game.Amount(101));
+            Assert.Equal(400, game.Amount(12));
             Assert.Null(game.TileObject(310));
             var upgraded = game.TileObject(313);
             Assert.Equal(2, upgraded.Level);
@@ -139,7 +139,7 @@ namespace Game.Tests
         public void RefusedOffersAndPlacesChangeNothing()
         {
             var game = new Game();
-            var coins = game.Amount(101);
+            var coins = game.Amount(12);
 
             // Too few coins: eleven sawmills cost 550 of the 500.
             var tooMany = game.Offer(700, 11);
@@ -154,13 +154,13 @@ namespace Game.Tests
             game.Send(new OfferExecuteNotification { OfferItem = locked, Callback = (success, items) => executed = success });
             Assert.False(executed);
             Assert.Null(game.TileObject(312));
-            Assert.Equal(coins, game.Amount(101));
+            Assert.Equal(coins, game.Amount(12));
 
             // A booked offer cannot be executed again.
             var sawmillOffer = game.Offer(700);
             game.Send(new PlayfieldTileObjectPlaceOfferNotification { OfferItem = sawmillOffer, PlayfieldItem = game.Playfield, PositionTileX = 10, PositionTileZ = 12 });
             Assert.Throws<OfferModuleException>(() => game.Send(new OfferExecuteNotification { OfferItem = sawmillOffer }));
-            Assert.Equal(coins - 50, game.Amount(101));
+            Assert.Equal(coins - 50, game.Amount(12));
 
             // A tile taken by another building.
             var sawmill = game.TileObject(310);
@@ -170,7 +170,37 @@ namespace Game.Tests
             // An upgrade is one building at a time.
             Assert.Throws<PlayfieldModuleException>(() => game.Send(new PlayfieldTileObjectReplaceOfferNotification { OfferItem = game.Offer(714, 2), PlayfieldItem = game.Playfield, ReplaceTileObjectItem = sawmill }));
             Assert.Same(sawmill, game.TileObject(310));
-            Assert.Equal(coins - 50, game.Amount(101));
+            Assert.Equal(coins - 50, game.Amount(12));
+        }
+
+        // The save game as Initializer builds it (the settings' encryption pair, the file rotation under
+        // "progress"): the start's coins saved, then loaded back into an empty item manager.
+        [Fact]
+        public void ProgressSavedIsLoadedBack()
+        {
+            var game = new Game();
+            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            try
+            {
+                Assert.Equal(ProgressResult.ErrorStatus.OK, Progress(folder, game.Player.ItemManager).Save(ProgressSource.Local, game.Player.ItemManager, false).Status);
+                var loaded = new ItemManager(game.Definitions);
+                Assert.Equal(ProgressResult.ErrorStatus.OK, Progress(folder, loaded).Load(loaded).Status);
+                foreach (var group in loaded.Groups) group.c(); // as the adopt's PlayerProxy.D()
+                Assert.Equal(500, loaded.C().GetItemAmount(12));
+            }
+            finally { Directory.Delete(folder, true); }
+        }
+
+        private static ProgressManager Progress(string folder, ItemManager items)
+        {
+            UnityEngine.Resources.root = Root;
+            Func<object, string, object> field = (o, name) => o.GetType().GetField(name).GetValue(o);
+            var progress = field(typeof(ProgressManager).Assembly.GetType("Config").GetMethod("GetInstance").Invoke(null, new object[] { null }), "Progress");
+            var config = new ProgressConfig(1);
+            config.AddEncryptionPair((string)field(progress, "EncryptKey"), (string)field(progress, "EncryptIv"));
+            var manager = new ProgressManager(config, new SettingManager(new Life.Unity.Model.UnityPlayerPrefsSettingIO()), new FileSystemProgressIO(4, 2, folder, "progress"), new RemoteProgressIO(new RemoteProxy(null)), new CloudProgressIO());
+            manager.Initialize(items, null);
+            return manager;
         }
     }
 }

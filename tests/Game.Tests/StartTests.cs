@@ -15,20 +15,24 @@ namespace Game.Tests
     // then the body, then everything put back.
     internal static class GameStart
     {
-        public static void Run( Action<LifeHostBase> body )
+        public static void Run( Action<LifeHostBase> body, string folder = null )
         {
-            HttpListener server;
-            try { server = GameServer.Program.Start( 8123 ); }
-            catch ( HttpListenerException e ) { throw new InvalidOperationException( "port 8123 (online.analytics in the settings) is busy", e ); }
-            var data = Path.Combine( Path.GetTempPath(), Path.GetRandomFileName() );
+            // The settings point online.analytics at port 8123; another test run may hold it for a while.
+            HttpListener server = null;
+            for ( var wait = 0; server == null; wait++ )
+                try { server = GameServer.Program.Start( 8123 ); }
+                catch ( HttpListenerException ) when ( wait < 600 ) { System.Threading.Thread.Sleep( 200 ); }
+            var data = folder ?? Path.Combine( Path.GetTempPath(), Path.GetRandomFileName() );
             var (oldData, oldRoot) = ( Application.persistentDataPath, Resources.root );
             try
             {
                 Application.persistentDataPath = data;
                 Resources.root = Path.Combine( AppContext.BaseDirectory, "Resources" );
                 PlayerPrefs.DeleteAll();
-                // As in a fresh process: the settings not yet loaded (DataTests loads them without a context).
+                // As in a fresh process: the settings not yet loaded (DataTests loads them without a context), the
+                // persistent folder not yet cached.
                 typeof( LifeHostBase ).Assembly.GetType( "Config" ).GetField( "config", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
+                typeof( LifeHostBase ).Assembly.GetType( "Life.Unity.Application.UnityApplicationContextBase" ).GetField( "persistentDataPath", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
                 Program.CreateScene();
                 var host = new GameObject( "Game" ).AddComponent<LifeHostBase>();
                 for ( var frame = 0; frame < 3000 && !( host.Game != null && host.Game.IsActive() ); frame++ ) PlayerLoop.Step();
@@ -41,7 +45,7 @@ namespace Game.Tests
                 PlayerPrefs.DeleteAll();
                 server.Stop();
                 ( Application.persistentDataPath, Resources.root ) = ( oldData, oldRoot );
-                if ( Directory.Exists( data ) ) Directory.Delete( data, true );
+                if ( folder == null && Directory.Exists( data ) ) Directory.Delete( data, true );
             }
         }
     }
@@ -65,6 +69,25 @@ namespace Game.Tests
                 Assert.True( view.HasMediator<UnityQuestMediator>() );
                 Assert.True( view.HasMediator<UnityProgressMediator>() );
             } );
+        }
+
+        // Quitting saves the progress (Initializer.OnQuit); a second start in the same folder loads it, and does
+        // not book the start's grants again.
+        [Fact]
+        public void SecondStartLoadsTheProgressTheFirstSaved()
+        {
+            var folder = Path.Combine( Path.GetTempPath(), Path.GetRandomFileName() );
+            long coins = 0, wheat = 0;
+            try
+            {
+                GameStart.Run( host =>
+                {
+                    JobTests.Send( host, new OfferExecuteNotification { OfferItem = JobTests.Offer( host, 720 ) } );
+                    ( coins, wheat ) = ( JobTests.Amount( host, 12 ), JobTests.Amount( host, 103 ) );
+                }, folder );
+                GameStart.Run( host => Assert.Equal( new[] { coins, wheat }, new[] { JobTests.Amount( host, 12 ), JobTests.Amount( host, 103 ) } ), folder );
+            }
+            finally { if ( Directory.Exists( folder ) ) Directory.Delete( folder, true ); }
         }
     }
 }

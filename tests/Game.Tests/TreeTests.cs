@@ -129,8 +129,8 @@ namespace Game.Tests
             Assert.Equal( RunStatus.Success, sequence.Tick( log ) );
             Assert.Equal( new[] { "ran", "next" }, log );
 
-            // A decorator answers its child's status; without a child, the condition's.
-            Assert.Equal( RunStatus.Failure, new DecoratorContinue<List<string>>( l => true, Node( "f", RunStatus.Failure ) ).Tick( log ) );
+            // A continuing decorator lets the sequence go on after a failed child; a condition without a child answers itself.
+            Assert.Equal( RunStatus.Success, new DecoratorContinue<List<string>>( l => true, Node( "f", RunStatus.Failure ) ).Tick( log ) );
             Assert.Equal( RunStatus.Success, new Condition<List<string>>( l => true ).Tick( log ) );
             Assert.Equal( RunStatus.Failure, new Condition<List<string>>( l => false, Act( "never" ) ).Tick( log ) );
 

@@ -143,12 +143,12 @@ namespace CastleLife.View
         /// </summary>
         private bool MustRequestFacebook()
         {
-            return !(bool)Facade.SettingManager.Get(Setting.SocialFacebookConnected);
+            return (bool)Facade.SettingManager.Get(Setting.SocialFacebookConnected);
         }
 
         private void ConnectFacebook()
         {
-            // Login is sent only when no job is running and the setting reports connected.
+            // Login is sent only when no job is running and the setting reports not connected.
             if (currentJob == Job.NONE && !MustRequestFacebook())
             {
                 UpdateViewState(Job.CONNECTING);
@@ -190,7 +190,7 @@ namespace CastleLife.View
 
         private void RequestFriends()
         {
-            // Friends are requested only when no job is running and the setting reports not
+            // Friends are requested only when no job is running and the setting reports
             // connected.
             if (currentJob == Job.NONE && MustRequestFacebook())
             {

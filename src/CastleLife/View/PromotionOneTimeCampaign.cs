@@ -43,8 +43,7 @@ namespace CastleLife.View
                 // Matches any requirement of the executed offer that lists the campaign id.
                 if (arguments.OfferItem.Definition.RequirementsList.Any(_FilterCampaign))
                 {
-                    // The campaign id itself is sent as the item id for the debit.
-                    this.parentMediator.GetController().SendNotification(new PlayerDebitSingleNotification() {ItemId = this.campaignId, Silent = false});
+                    this.parentMediator.GetController().SendNotification(new PlayerDebitSingleNotification() {ItemId = this.parentMediator.Facade.D().L().ItemById(this.campaignId).Id, Silent = false});
                     removed = true;
                     // PromotionFinishedCallback is called without a null check, so a subscriber must be
                     // registered before a matching offer runs.

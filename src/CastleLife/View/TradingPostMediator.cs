@@ -507,6 +507,10 @@ namespace CastleLife.View
 
         private void StartAmbassadorBehaviour(DemandItem item)
         {
+            if (null == ambassadorBehaviour)
+            {
+                return;
+            }
             if (null != item)
             {
                 // Any status other than Undefined counts as started, so later state changes take

@@ -120,6 +120,8 @@ namespace CastleLife.View
                     updateHandler.Register(Update);
                 }
                 updateCallbackRegistered = true;
+                // The player's items exist only once the view has started (OnRegister runs before the progress load).
+                marketPlaceTileObjectItem = ViewProxy.ModelProxy.c().C(MarketPlaceTileObjectDefinitionId);
 
                 CreateMarketPlaceOffers();
                 AddOfferHolders(Math.Min(GetAvailableOfferCount(), totalAvailableOfferCount));
@@ -134,7 +136,6 @@ namespace CastleLife.View
         public override void OnRegister()
         {
             marketPlaceDefinition = Facade.c().Inherences.Get(7677);
-            marketPlaceTileObjectItem = ViewProxy.ModelProxy.c().C(MarketPlaceTileObjectDefinitionId);
             pearlsDefinition = Facade.c().Resources.Get(PearlsDefinitionId);
 
             base.OnRegister();

@@ -257,14 +257,17 @@ namespace CastleLife.View
       // between would deliver every load twice.
       tileObjectsViewComponent.RepresentationLoaded += OnRepresentationLoaded;
 
-      // get the current playfield
-      activePlayfieldItem = GetProxy<PlayfieldProxy>().Playfield;
-
       // set up components
       behaviourTreesViewComponent = this.behaviourTreesViewComponentDelegate(this);
+    }
 
-      // Items already on the playfield at registration are added at once rather than queued, so
-      // they have views before the setup notification below is sent.
+    public override void PublishParameters()
+    {
+      // get the current playfield (set by the loader's remote setup, after registration)
+      activePlayfieldItem = GetProxy<PlayfieldProxy>().Playfield;
+
+      // Items already on the playfield when the mediators load are added at once rather than
+      // queued, so they have views before the setup notification below is sent.
       if (null != activePlayfieldItem)
       {
         foreach (TileObjectItem item in activePlayfieldItem.D().OfType<TileObjectItem>())
@@ -276,6 +279,7 @@ namespace CastleLife.View
 
       // set visibility to default state
       this.GetController().SendNotification(new PlayfieldSetupTileObjectsBehaviourNotification());
+      base.PublishParameters();
     }
 
     public override void OnRemove()

@@ -83,8 +83,8 @@ namespace Common.Tree
 	}
 
 	/// <summary>
-	/// Like the decorator, but a failed condition reports success, so that a sequence
-	/// continues with its next child.
+	/// Like the decorator, but it reports success whether or not its condition holds or its child
+	/// fails, so that a sequence continues with its next child.
 	/// </summary>
 	public class DecoratorContinue<T> : Decorator<T>
 	{
@@ -103,9 +103,10 @@ namespace Common.Tree
 		{
 		}
 
+		// Only a running child holds the parent; otherwise the sequence continues with its next child.
 		public override RunStatus Tick(T context)
 		{
-			return this.Tick(context, RunStatus.Success);
+			return RunStatus.Running == this.Tick(context, RunStatus.Success) ? RunStatus.Running : RunStatus.Success;
 		}
 	}
 
@@ -135,6 +136,20 @@ namespace Common.Tree
 		public Condition(Func<T, bool> condition)
 			: base(condition)
 		{
+		}
+
+		private bool holds;
+
+		protected override bool Check(T context)
+		{
+			return this.holds = base.Check(context);
+		}
+
+		// A holding condition has taken the tick: its child's failure does not let a selector try the next branch.
+		public override RunStatus Tick(T context)
+		{
+			RunStatus status = base.Tick(context);
+			return this.holds && RunStatus.Failure == status ? RunStatus.Success : status;
 		}
 	}
 

@@ -441,10 +441,15 @@ namespace Common.Worker
 				// skipped.
 				if( w.Job.CanRun && w.Job.JobType == JobType.Infinity )
 					return;
-				// Removes any other queued copies of the same job.
-				if( w.Job.JobType == JobType.Sequencing && w.Job.CanRun )
-					Remove( w.Job );
+				var job = w.Job;
 				w.Idle();
+				// Removes any other queued copies of the same job and queues it once more behind
+				// the others, so a sequence job runs again on a later pass.
+				if( job.JobType == JobType.Sequencing && job.CanRun )
+				{
+					Remove( job );
+					Over( job );
+				}
 			}
 		}
 		#endregion

@@ -92,7 +92,7 @@ namespace Life.Model
 				throw new ArgumentException(FrameworkTexts.CreateItemNegativeAmount);
 			}
 
-			var item = Manager.B<ResourceItem>(definition);
+			var item = GetUniqueRemovableItemRef(Manager.B<ResourceItem>(definition));
 			AddAmountToResource(item, amount);
 			UpdateAssociation(definition);
 			return item;

@@ -6,19 +6,35 @@ namespace Life.Controller.Behaviour
 
     //
     // Default behaviour of a story quest: start it once available, check its tasks while it runs,
-    // then reward it by its result.
+    // then reward it by its result. A quest that awaits confirmation is offered (Unaccepted) until
+    // the player applies, and yields its result (Yield) until the player applies again.
     internal class DefaultStoryBehaviour : QuestBehaviourBase
     {
         public override Composite<QuestBehaviourContext> CreateComposite()
         {
+            var start = new Sequence<QuestBehaviourContext>
+            (
+                new RestartAction(this),
+                new FirstStartRewardAction(this),
+                new SetViewStateDecoratorContinue(this, QuestViewState.Running)
+            );
+            var finish = new Sequence<QuestBehaviourContext>
+            (
+                new StopAction(this),
+                new IsSuccessChoice(this, new SuccessRewardAction(this), new FailureRewardAction(this)),
+                new SetViewStateDecoratorContinue(this, QuestViewState.Completed),
+                new RemoveBehaviourAction(this)
+            );
+
             return new PrioritySelector<QuestBehaviourContext>
             (
-                new IsUnacceptedCondition(this, new IsAvailableCondition(this, new Sequence<QuestBehaviourContext>
-                (
-                    new RestartAction(this),
-                    new FirstStartRewardAction(this),
-                    new SetViewStateDecoratorContinue(this, QuestViewState.Running)
-                ))),
+                new IsUnacceptedCondition(this, new IsAvailableCondition(this, new IsAwaitingConfirmationChoice(this,
+                    new PrioritySelector<QuestBehaviourContext>
+                    (
+                        new IsApplyEventCondition(this, start),
+                        new SetViewStateDecoratorContinue(this, QuestViewState.Unaccepted)
+                    ),
+                    start))),
 
                 new IsWaitingCondition(this, new SetViewStateDecoratorContinue(this, QuestViewState.Waiting)),
 
@@ -40,13 +56,13 @@ namespace Life.Controller.Behaviour
                         new SetResultAction(this, true)
                     ))),
 
-                new IsUncompletedCondition(this, new Sequence<QuestBehaviourContext>
-                (
-                    new StopAction(this),
-                    new IsSuccessChoice(this, new SuccessRewardAction(this), new FailureRewardAction(this)),
-                    new SetViewStateDecoratorContinue(this, QuestViewState.Completed),
-                    new RemoveBehaviourAction(this)
-                ))
+                new IsUncompletedCondition(this, new IsAwaitingConfirmationChoice(this,
+                    new PrioritySelector<QuestBehaviourContext>
+                    (
+                        new IsApplyEventCondition(this, finish),
+                        new SetViewStateDecoratorContinue(this, QuestViewState.Yield)
+                    ),
+                    finish))
             );
         }
     }

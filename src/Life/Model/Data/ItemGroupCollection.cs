@@ -251,6 +251,7 @@ namespace Life.Model.Data
                 }
 
                 this.cachedCombined.Add(cachedItem);
+                base.Manager.A(ItemManager.Event.AddEntry, typeof(T0), cachedItem);
             }
         }
 

@@ -396,7 +396,7 @@ namespace Life.Unity.Model {
         private void OnPurchaseSucceededCallback(GooglePurchase purchase) {
 
             try {
-                String signData = purchase.GetToken();
+                String signData = purchase.GetProductId();
                 Boolean confirmedPurchase;
                 // Any state other than Purchased or Refunded is reported to the game as Canceled.
                 if(GooglePurchase.GooglePurchaseState.Purchased == purchase.GetPurchaseState()) {

@@ -432,8 +432,8 @@ namespace Life.Unity.Model
         public void PriorAppend(UnityWindowElement windowElement, string parentKey = null)
         {
             // Attaches under the first in-use element for parentKey; an empty, unknown or unused
-            // key attaches to the root.
-            if (!string.IsNullOrEmpty(parentKey) && activeCachedWindowElements.ContainsKey(parentKey) && 0 < activeCachedWindowElements[parentKey].Count)
+            // key, or one whose first element is this element itself, attaches to the root.
+            if (!string.IsNullOrEmpty(parentKey) && activeCachedWindowElements.ContainsKey(parentKey) && 0 < activeCachedWindowElements[parentKey].Count && windowElement != activeCachedWindowElements[parentKey][0])
             {
                 UnityWindowElement r = activeCachedWindowElements[parentKey][0];
                 r.Add(windowElement);

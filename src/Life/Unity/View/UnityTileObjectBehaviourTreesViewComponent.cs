@@ -15,12 +15,11 @@ namespace Life.Unity.View
 		public UnityTileObjectBehaviourTreesViewComponent() { }
 
 		/// <summary>
-		/// Dictionary Add throws if the item already has a tree, so remove it before adding
-		/// another.
+		/// Replaces the tree the item had, as a placed item that was moved comes back to it.
 		/// </summary>
 		public void SetComposite(TileObjectItem item, SharedComposite sharedComposite)
 		{
-			sharedBehaviour.Add(item, sharedComposite);
+			sharedBehaviour[item] = sharedComposite;
 		}
 
 		public void RemoveComposite(TileObjectItem item)
@@ -28,9 +27,6 @@ namespace Life.Unity.View
 			sharedBehaviour.Remove(item);
 		}
 
-		/// <summary>
-		/// Lets callers check for a tree first, because adding twice throws.
-		/// </summary>
 		public bool HasComposite(TileObjectItem item)
 		{
 			return sharedBehaviour.ContainsKey(item);

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using Common.Tree;
+using Life.Controller;
 using Life.Model;
 using Life.Unity.View;
 
@@ -43,13 +45,49 @@ namespace Life.Unity.Model.Behaviour
         }
 
         /// <summary>
-        /// Updates the mediator's count of citizens that wait for a task.
+        /// Brings the citizens that wait for tasks to what the pedestrian definitions allow: a definition
+        /// whose requirements the player meets allows its Limit. Missing citizens are created
+        /// (CharacterModule), registered and put on the street; surplus ones without a task are
+        /// unregistered and taken off the street.
         /// </summary>
         public sealed class UpdateMaxCitizensAction : TreeAction
         {
             public UpdateMaxCitizensAction(CitizenTaskBehaviourBase behaviour)
-                : base(enterFrame => behaviour.Mediator.PendingCitizenItems = behaviour.Mediator.GetTasksByCitizen().Count(pair => null == pair.Value))
+                : base(enterFrame => UpdateMaxCitizens(behaviour.Mediator))
             {
+            }
+
+            private static void UpdateMaxCitizens(UnityCitizenTaskMediator mediator)
+            {
+                foreach (CharacterDefinition definition in mediator.Facade.c().Characters.GetByFamily(Family.CharacterPedestrian))
+                {
+                    int allowed = definition.A(mediator.Facade.D()) ? definition.Limit : 0;
+                    int registered = mediator.PendingCharacterItemsOfType(definition);
+                    if (registered < allowed)
+                    {
+                        mediator.GetController().SendNotification(new CharacterCreateListNotification
+                        {
+                            Definitions = Enumerable.Repeat(definition, allowed - registered).ToList(),
+                            Owner = mediator,
+                            Callback = delegate(ICollection<CharacterItem> items)
+                            {
+                                foreach (CharacterItem item in items)
+                                {
+                                    mediator.RegisterTask(item);
+                                    mediator.GetView().NotifyObservers(new UnityCitizenAddNotification(item, string.Empty));
+                                }
+                            }
+                        });
+                    }
+
+                    foreach (CharacterItem item in mediator.GetTasksByCitizen().Where(pair => pair.Key.Definition == definition && null == pair.Value).Select(pair => pair.Key).Take(registered - allowed).ToList())
+                    {
+                        mediator.UnregisterTask(item);
+                        mediator.GetView().NotifyObservers(new UnityCitizenRemoveNotification(item));
+                    }
+                }
+
+                mediator.PendingCitizenItems = mediator.GetTasksByCitizen().Count;
             }
         }
 

@@ -1,0 +1,178 @@
+using System;
+using System.Linq;
+using Life.Controller;
+using Life.Model;
+using Xunit;
+using static Game.Tests.JobTests;
+
+namespace Game.Tests
+{
+    // The playfield's jobs from the start: the trigger sent as its sender sends it, the result read from the model.
+    [Collection( "Engine" )]
+    public class PlayfieldJobTests
+    {
+        static RepositoryItem Inventory( LifeHostBase host ) { return Player( host ).ItemManager.D().Single( r => r.Definition.Id == 9120 ); }
+        static HarvestBuildingItem Sawmill( LifeHostBase host )
+        {
+            Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, 700 ), PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
+            return (HarvestBuildingItem)TileObject( host, 310 );
+        }
+        static void Fire( LifeHostBase host, RootItem actor, IBehaviourTreeEvent e ) { Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = actor, BehaviourTreeEvent = e } ); }
+
+        // The place mediator's Apply for an item picked from the inventory (UnityTileObjectPlaceMediator.Apply; its
+        // Add before it loops on its window headless): the patch goes back onto the playfield and gets its behaviour.
+        [Fact]
+        public void InventoryItemIsPlacedOnThePlayfield()
+        {
+            GameStart.Run( host =>
+            {
+                var patch = TileObject( host, 302 );
+                Send( host, new PlayerSwitchRepositoryNotification { Item = patch, Target = Inventory( host ), Silent = true } );
+                Send( host, new PlayfieldTileObjectPlaceNotification { TileObjectItem = patch, PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14, SetBehaviour = true } );
+                Assert.True( Playfield( host ).Contains( patch ) );
+                Assert.False( Inventory( host ).Contains( patch ) );
+                Assert.Equal( new[] { 14, 14 }, new[] { patch.PositionTileX, patch.PositionTileZ } );
+                Fire( host, patch, new EditEnterEvent() );
+                Assert.Equal( TileObjectActionState.Editing, patch.ActionState );
+            } );
+        }
+
+        // The edit tool's request on a building of the start (RequestEditFocusedItemAction), then the edit tree's
+        // move (TileObjectCompositeBaseView.UpdateItemAction).
+        [Fact]
+        public void EditMovesTheBuilding()
+        {
+            GameStart.Run( host =>
+            {
+                var patch = TileObject( host, 302 );
+                Fire( host, patch, new EditEnterEvent() );
+                Assert.Equal( TileObjectActionState.Editing, patch.ActionState );
+                Send( host, new PlayfieldTileObjectPlaceNotification { TileObjectItem = patch, PlayfieldItem = Playfield( host ), PositionTileX = 5, PositionTileZ = 6, Rotation = 1 } );
+                Assert.Equal( new[] { 5, 6, 1 }, new[] { patch.PositionTileX, patch.PositionTileZ, patch.Rotation } );
+                Fire( host, patch, new EditExitEvent() );
+                Assert.Equal( TileObjectActionState.Default, patch.ActionState );
+            } );
+        }
+
+        // The popup's construct offer on a building (UnityPopupTileObjectMediator.OnRequestOfferConstructPlot): the
+        // sawmill replaced by its upgrade on the same tile, paid.
+        [Fact]
+        public void UpgradeReplacesTheBuilding()
+        {
+            GameStart.Run( host =>
+            {
+                var sawmill = Sawmill( host );
+                var coins = Amount( host, 12 );
+                Send( host, new PlayfieldTileObjectReplaceOfferNotification { OfferItem = Offer( host, 714 ), PlayfieldItem = Playfield( host ), ReplaceTileObjectItem = sawmill } );
+                var upgrade = TileObject( host, 313 );
+                Assert.True( Playfield( host ).Contains( upgrade ) );
+                Assert.False( Playfield( host ).Contains( sawmill ) );
+                Assert.Equal( new[] { 14, 14 }, new[] { upgrade.PositionTileX, upgrade.PositionTileZ } );
+                Assert.Equal( coins - 50, Amount( host, 12 ) );
+            } );
+        }
+
+        // The popup's boost (UnityPopupTileObjectMediator.OnInvokeFastForwardHarvest) finishes the sawmill's
+        // construction; the destruct offer's remove event (TileObjectCompositeBaseView.DestructItemAction) starts
+        // its demolition, a boost ends it, and the destructed tree's request (RequestRemoveItemAction) takes it off
+        // the playfield.
+        [Fact]
+        public void BoostedBuildingIsDestructedAndRemoved()
+        {
+            GameStart.Run( host =>
+            {
+                var sawmill = Sawmill( host );
+                Assert.Equal( TileObjectViewState.Constructing, sawmill.ViewState() );
+                Fire( host, sawmill, new BoostEvent() );
+                Assert.Equal( TileObjectViewState.Idle, sawmill.ViewState() );
+                Fire( host, sawmill, new RemoveEvent() );
+                Assert.Equal( TileObjectViewState.Destructing, sawmill.ViewState() );
+                Fire( host, sawmill, new BoostEvent() );
+                Assert.Equal( TileObjectViewState.Destructed, sawmill.ViewState() );
+                Send( host, new PlayfieldTileObjectRemoveNotification { TileObjectItem = sawmill } );
+                Assert.False( Playfield( host ).Contains( sawmill ) );
+            } );
+        }
+
+        // The popup's produce offer (UnityPopupTileObjectMediator.OnRequestOfferProduce) restarts the built sawmill's
+        // production for its 60 seconds.
+        [Fact]
+        public void ProduceOfferStartsTheProduction()
+        {
+            GameStart.Run( host =>
+            {
+                var sawmill = Sawmill( host );
+                Fire( host, sawmill, new BoostEvent() );
+                var offer = Offer( host, 710 );
+                Send( host, new PlayfieldHarvestBuildingExecuteProduceOfferNotification { OfferItem = offer, ParentHarvestBuildingItem = sawmill, OfferHarvestBuildingItem = sawmill.A( offer.Definition ) } );
+                Assert.Equal( OfferState.Booked, offer.OfferState );
+                Assert.Equal( TileObjectViewState.Producing, sawmill.ViewState() );
+                Assert.Equal( TimeSpan.FromSeconds( 60 ).Ticks, sawmill.D() - sawmill.E() );
+            } );
+        }
+
+        // The built sawmill produces on its own; a boost ends the cycle, the harvest tap (the popup's apply) books its
+        // wood.
+        [Fact]
+        public void HarvestBooksTheProduction()
+        {
+            GameStart.Run( host =>
+            {
+                var sawmill = Sawmill( host );
+                Fire( host, sawmill, new BoostEvent() );
+                Fire( host, sawmill, new BoostEvent() );
+                Assert.Equal( TileObjectViewState.Producing, sawmill.ViewState() );
+                Fire( host, sawmill, new BoostEvent() );
+                Fire( host, sawmill, new ApplyEvent() );
+                Assert.Equal( 1u, sawmill.K() );
+                Assert.Equal( 5, Amount( host, 104 ) );
+            } );
+        }
+
+        // The crafting popup's offer (UnityPopupTileObjectMediator.OnRequestOfferProduce) on a built workbench: two
+        // wood trunks paid, the workbench crafting.
+        [Fact]
+        public void CraftingOfferPaysAndStartsTheWorkbench()
+        {
+            GameStart.Run( host =>
+            {
+                Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 1 } );
+                Send( host, new PlayerBookNotification { DefinitionId = 104, Amount = 3 } );
+                Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, 703 ), PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
+                var workbench = (HarvestBuildingItem)TileObject( host, 312 );
+                Fire( host, workbench, new BoostEvent() );
+                Assert.Equal( TileObjectViewState.Idle, workbench.ViewState() );
+                var offer = Offer( host, 711 );
+                Send( host, new PlayfieldHarvestBuildingExecuteProduceOfferNotification { OfferItem = offer, ParentHarvestBuildingItem = workbench, OfferHarvestBuildingItem = workbench.A( offer.Definition ) } );
+                Assert.Equal( TileObjectViewState.Producing, workbench.ViewState() );
+                Assert.Equal( 1, Amount( host, 104 ) );
+            } );
+        }
+
+        // What placing and producing refuse: a tile taken by another building, a produce offer of another
+        // building, a craft the player can't pay (nothing charged, nothing started).
+        [Fact]
+        public void OccupiedTileForeignOfferAndMissingChargesAreRefused()
+        {
+            GameStart.Run( host =>
+            {
+                var patch = TileObject( host, 302 );
+                Assert.Throws<PlayfieldModuleException>( () => Send( host, new PlayfieldTileObjectPlaceNotification { TileObjectItem = patch, PlayfieldItem = Playfield( host ), PositionTileX = 20, PositionTileZ = 20 } ) );
+                Assert.Equal( new[] { 10, 10 }, new[] { patch.PositionTileX, patch.PositionTileZ } );
+                var sawmill = Sawmill( host );
+                Fire( host, sawmill, new BoostEvent() );
+                var wheat = Offer( host, 713 );
+                Assert.Throws<PlayfieldModuleException>( () => Send( host, new PlayfieldHarvestBuildingExecuteProduceOfferNotification { OfferItem = wheat, ParentHarvestBuildingItem = sawmill } ) );
+                Assert.NotEqual( OfferState.Booked, wheat.OfferState );
+                Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 1 } );
+                Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, 703 ), PlayfieldItem = Playfield( host ), PositionTileX = 5, PositionTileZ = 5 } );
+                var workbench = (HarvestBuildingItem)TileObject( host, 312 );
+                Fire( host, workbench, new BoostEvent() );
+                var craft = Offer( host, 711 );
+                Send( host, new PlayfieldHarvestBuildingExecuteProduceOfferNotification { OfferItem = craft, ParentHarvestBuildingItem = workbench, OfferHarvestBuildingItem = workbench.A( craft.Definition ) } );
+                Assert.NotEqual( OfferState.Booked, craft.OfferState );
+                Assert.Equal( TileObjectViewState.Idle, workbench.ViewState() );
+            } );
+        }
+    }
+}

@@ -1,0 +1,129 @@
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using CastleLife.View;
+using Common.Mvc;
+using Life.Controller;
+using Life.Model;
+using Life.Unity.Model;
+using Life.Unity.View;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Quests, rewards, citizens, tutorial and achievements from the start (GameStart.Run).
+    [Collection( "Engine" )]
+    public class QuestJobTests
+    {
+        private static QuestItem Quest( LifeHostBase host, uint id ) { return JobTests.Player( host ).ItemManager.Quests.Single( q => q.Definition.Id == id ); }
+        private static IViewMediator Mediator( LifeHostBase host, string name, string group = "Load" ) { return host.Game.Mvc.GetView().GetMediators( group ).Single( m => m.GetType().Name == name ); }
+        private static object Field( object owner, string name ) { return owner.GetType().GetField( name, BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( owner ); }
+        private static void Notify( LifeHostBase host, IViewNotification notification ) { host.Game.Mvc.GetView().NotifyObservers( notification ); JobTests.Frames( 2 ); }
+
+        // The behaviour pool's plain tick (BehaviourTickJob: BatchExecute with no event) for every quest.
+        private static void Tick( LifeHostBase host )
+        {
+            foreach ( var quest in JobTests.Player( host ).ItemManager.Quests.ToArray() ) JobTests.Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = quest } );
+            JobTests.Frames( 3 );
+        }
+
+        // Achievement quests (DefaultAchievementBehaviour) finish their tasks by the observed stock, not by an offer;
+        // the level achievement's task (10 experience) books its level and its reward popup is queued (UnityRewardMediator).
+        [Fact]
+        public void AchievementTasksFinishByStockAndTheLevelTaskRewards()
+        {
+            GameStart.Run( host =>
+            {
+                Tick( host );
+                Assert.Empty( Quest( host, 1001 ).FinishedTaskIdsList );
+                JobTests.Send( host, new PlayerBookNotification { DefinitionId = 104, Amount = 10 } );
+                JobTests.Send( host, new PlayerBookNotification { DefinitionId = 14, Amount = 10 } );
+                Tick( host );
+                Assert.Contains( 1101u, Quest( host, 1001 ).FinishedTaskIdsList );
+                Assert.Contains( 1104u, Quest( host, 1004 ).RewardedTaskIdsList );
+                Assert.Equal( 2, JobTests.Amount( host, 100 ) );
+                Assert.Single( (ICollection)Field( Mediator( host, "UnityRewardMediator" ), "rewardVOs" ) );
+            } );
+        }
+
+        // The HUD's quest book button and a citizen's quest (CitizenStoryEntityBehaviourBase): the book and the item open.
+        [Fact]
+        public void QuestBookAndQuestItemOpen()
+        {
+            GameStart.Run( host =>
+            {
+                var mediator = Mediator( host, "UnityQuestMediator" );
+                Notify( host, new UnityOpenQuestBookNotification { AssetName = "Story" } );
+                Notify( host, new UnityOpenQuestItemNotification { QuestItem = Quest( host, 1000 ), Asset = "Item" } );
+                Assert.NotNull( Field( mediator, "viewBookComponent" ) );
+                Assert.Single( (ICollection)Field( mediator, "itemViewComponents" ) );
+            } );
+        }
+
+        // Tutorial: the market place quest (6653) running enables its step; finished by its observed stock (the
+        // market place is owned), the step is dropped.
+        [Fact]
+        public void TutorialStepEndsWithItsQuest()
+        {
+            GameStart.Run( host =>
+            {
+                var tutorial = Mediator( host, "TutorialMediator", "" );
+                var steps = (IDictionary)Field( tutorial, "configuration" );
+                JobTests.Frames( 3 );
+                Assert.Same( steps[6653u], Field( tutorial, "currentObserver" ) );
+                Tick( host );
+                Tick( host );
+                Assert.Equal( QuestViewState.Completed, Quest( host, 6653 ).QuestViewState );
+                Assert.False( steps.Contains( 6653u ) );
+                Assert.Null( Field( tutorial, "currentObserver" ) );
+            } );
+        }
+
+        // The HUD's achievements button (CDE Open "Achievements_Popup"): the popup opens.
+        [Fact]
+        public void AchievementsPopupOpens()
+        {
+            GameStart.Run( host =>
+            {
+                Notify( host, new UnityDefaultCustomEventNotification { Event = ViewEventAction.Open, Parameter = "Achievements_Popup" } );
+                Assert.NotNull( Field( Mediator( host, "AchievementsMediator" ), "viewComponent" ) );
+            } );
+        }
+
+        // A citizen of a quest (CitizenStoryBehaviourBase): CharacterModule creates it, checked against its
+        // requirements, and the story mediator gets its entity; a citizen locked by level is created as such.
+        [Fact]
+        public void CitizenIsCreatedForItsQuestByItsRequirements()
+        {
+            GameStart.Run( host =>
+            {
+                var story = (UnityCitizenStoryMediator)Mediator( host, "UnityCitizenStoryMediator" );
+                var roots = JobTests.Player( host ).ItemManager.Definitions.Roots;
+                CharacterItem citizen = null, locked = null;
+                JobTests.Send( host, new CharacterCreateSingleNotification { Definition = (CharacterDefinition)roots[1200], Owner = story, Callback = c => { citizen = c; story.AddCitizenStoryEntity( Quest( host, 1000 ), c ); } } );
+                JobTests.Send( host, new CharacterCreateSingleNotification { Definition = (CharacterDefinition)roots[1201], Owner = story, Callback = c => locked = c } );
+                Assert.Equal( CharacterState.OK, citizen.CurrentLocation );
+                Assert.Equal( CharacterState.NoRequirements, locked.CurrentLocation );
+                Assert.True( ( (IDictionary)Field( story, "storyEntityTrees" ) ).Contains( Quest( host, 1000 ) ) );
+            } );
+        }
+
+        // The quest book's task button rests on the task's own offer and its price: another offer is refused,
+        // an offer the player cannot pay finishes no task.
+        [Fact]
+        public void QuestTaskOfferNeedsTheTasksOfferAndItsPrice()
+        {
+            GameStart.Run( host =>
+            {
+                var (quest, task) = ( Quest( host, 1000 ), (TaskDefinition)JobTests.Player( host ).ItemManager.Definitions.Roots[1100] );
+                var coins = JobTests.Amount( host, 12 );
+                Assert.Throws<QuestModuleException>( () => JobTests.Send( host, new QuestTaskOfferExecuteNotification { OfferItem = JobTests.Offer( host, 720 ), TaskDefinition = task, ParentQuestItem = quest } ) );
+                Assert.Equal( coins, JobTests.Amount( host, 12 ) );
+                while ( JobTests.Amount( host, 12 ) >= 50 ) JobTests.Send( host, new OfferExecuteNotification { OfferItem = JobTests.Offer( host, 701 ) } );
+                JobTests.Send( host, new QuestTaskOfferExecuteNotification { OfferItem = JobTests.Offer( host, 700 ), TaskDefinition = task, ParentQuestItem = quest } );
+                JobTests.Frames( 5 );
+                Assert.Empty( quest.FinishedTaskIdsList );
+            } );
+        }
+    }
+}

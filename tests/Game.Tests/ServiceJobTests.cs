@@ -1,0 +1,205 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using CastleLife.View;
+using Common.Mvc;
+using Common.Serialization;
+using Life.Controller;
+using Life.Model;
+using Life.Model.Remote;
+using Life.Unity.Common.Mvc;
+using Life.Unity.Model;
+using Life.Unity.View;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The service jobs (settings, support code, backup, account, friends, reminders, web view, prompts, analytics)
+    // from the start, each through its trigger as its sender sends it; the result read from the model, the settings
+    // or what the game server stand-in received.
+    [Collection( "Engine" )]
+    public class ServiceJobTests
+    {
+        private const string Grant = "[{\"DefinitionId\":13,\"TransactionAmount\":5}]";
+
+        // Records the view notifications of one kind that reach the view.
+        private sealed class Probe<T> : UnityMediator<Probe<T>> where T : IViewNotification
+        {
+            public readonly List<T> Seen = new List<T>();
+            public override void RegisterNotificationInterests() { GetView().RegisterMediator( this, new[] { CustomNotificationBase<T>.ID } ); }
+            public override void HandleNotification( IViewNotification notification ) { lock ( Seen ) Seen.Add( (T)notification ); }
+        }
+
+        private static Probe<T> Listen<T>( LifeHostBase host ) where T : IViewNotification
+        {
+            var probe = new Probe<T>();
+            host.Game.Mvc.GetView().RegisterMediator( probe, "Probe" );
+            return probe;
+        }
+
+        private static T Mediator<T>( LifeHostBase host, string group = "Load" ) { return host.Game.Mvc.GetView().GetMediators( group ).OfType<T>().Single(); }
+        private static SettingManager Settings( LifeHostBase host ) { return host.Game.Mvc.Proxy<UnityViewProxy>().SettingManager; }
+        private static void Notify( LifeHostBase host, IViewNotification notification ) { host.Game.Mvc.GetView().NotifyObservers( notification ); JobTests.Frames( 2 ); }
+
+        private static object Field( object owner, string name )
+        {
+            for ( var type = owner.GetType(); ; type = type.BaseType )
+            {
+                var field = type.GetField( name, BindingFlags.NonPublic | BindingFlags.Instance );
+                if ( field != null ) return field.GetValue( owner );
+            }
+        }
+
+        // A button of a dialog pressed: the view component's trigger event, as its widget raises it.
+        private static void Press( object component, ViewEventArguments args )
+        {
+            component.GetType().GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( component, new object[] { null, args } );
+            JobTests.Frames( 2 );
+        }
+
+        // Frames (and the server stand-in's thread) until the condition holds.
+        private static void Until( Func<bool> done )
+        {
+            for ( var i = 0; i < 400 && !done(); i++ ) { PlayerLoop.Step(); Thread.Sleep( 5 ); }
+            Assert.True( done() );
+        }
+
+        // HUD's settings button, then the code entry's selection: the support code sent to the server stand-in, its
+        // grant booked, the settings dialog told.
+        [Fact]
+        public void SettingsSupportCodeBooksTheGrant()
+        {
+            GameStart.Run( host =>
+            {
+                GameServer.Program.SupportCodes["SUPPORT1"] = Grant;
+                var gold = JobTests.Amount( host, 13 );
+                var answers = Listen<RemoteSupportRequestedNotification>( host );
+                Notify( host, new UnityOpenPopupSettingNotification { Asset = "PopupSetting" } );
+                var settings = Mediator<UnityPopupSettingMediator>( host );
+                Press( Field( settings, "viewComponent" ), new ViewEventArguments( ViewEventAction.SelectItem, string.Empty, "support1" ) );
+                Until( () => answers.Seen.Count == 1 );
+                Assert.Equal( RemoteResult.OK, answers.Seen[0].Result );
+                Until( () => JobTests.Amount( host, 13 ) == gold + 5 );
+                Assert.False( (bool)Field( settings, "codeRequestRunning" ) );
+            } );
+        }
+
+        // RemoteModule.SupportRequest's rules: a code under 8 characters is not sent; a code already granted in this
+        // session is not booked twice.
+        [Fact]
+        public void SupportCodeShortOrRepeatedGrantsNothing()
+        {
+            GameStart.Run( host =>
+            {
+                GameServer.Program.SupportCodes["SHORT"] = Grant;
+                GameServer.Program.SupportCodes["SUPPORT2"] = Grant;
+                var gold = JobTests.Amount( host, 13 );
+                var answers = Listen<RemoteSupportRequestedNotification>( host );
+                foreach ( var code in new[] { "short", "support2", "support2" } )
+                {
+                    var count = answers.Seen.Count;
+                    JobTests.Send( host, new RemoteSupportCodeRequestNotification { Code = code } );
+                    Until( () => answers.Seen.Count == count + 1 );
+                }
+                Assert.Equal( new[] { RemoteResult.Error, RemoteResult.OK, RemoteResult.Error }, answers.Seen.Select( a => a.Result ) );
+                Until( () => JobTests.Amount( host, 13 ) == gold + 5 );
+                JobTests.Frames( 10 );
+                Assert.Equal( gold + 5, JobTests.Amount( host, 13 ) );
+            } );
+        }
+
+        // The backup dialog's Open, then its backup button: the progress uploaded to the server stand-in, then an
+        // account code requested for sharing.
+        [Fact]
+        public void BackupUploadsTheProgressAndGetsAnAccountCode()
+        {
+            GameStart.Run( host =>
+            {
+                var key = Settings( host ).Get( Setting.AccountId ) + "/recent_progress";
+                Notify( host, new UnityDefaultCustomEventNotification { Event = ViewEventAction.Open, Parameter = Constants.ButtonOpen } );
+                var backup = Mediator<BackupMediator>( host );
+                Press( Field( backup, "viewComponent" ), new ViewEventArguments( ViewEventAction.Open, Constants.ButtonBackup ) );
+                Until( () => GameServer.Program.Resources.ContainsKey( key ) );
+                Until( () => Field( backup, "code" ) != null );
+            } );
+        }
+
+        // The settings dialog's Facebook entry: the disconnect sent to the server stand-in, the setting cleared.
+        [Fact]
+        public void SettingsFacebookEntryDisconnectsTheAccount()
+        {
+            GameStart.Run( host =>
+            {
+                Settings( host ).Set( Setting.SocialFacebookConnected, true );
+                var answers = Listen<RemoteAccountConnectedNotification>( host );
+                Notify( host, new UnityOpenPopupSettingNotification { Asset = "PopupSetting" } );
+                Press( Field( Mediator<UnityPopupSettingMediator>( host ), "viewComponent" ), new ViewEventArguments( ViewEventAction.Open, Res.Aiz ) );
+                Until( () => answers.Seen.Count == 1 );
+                Assert.Equal( RemoteResult.AccountDisconnected, answers.Seen[0].Result );
+                Assert.False( (bool)Settings( host ).Get( Setting.SocialFacebookConnected ) );
+            } );
+        }
+
+        // The HUD's friends button (CDE "FriendsList") with Facebook connected: the list asked from the server stand-in.
+        [Fact]
+        public void FriendsListRequestsTheFriends()
+        {
+            GameStart.Run( host =>
+            {
+                Settings( host ).Set( Setting.SocialFacebookConnected, true );
+                var answers = Listen<RemoteFriendListRequestedNotification>( host );
+                Notify( host, new UnityDefaultCustomEventNotification { Event = ViewEventAction.Open, Parameter = "FriendsList" } );
+                Until( () => answers.Seen.Count == 1 );
+                Assert.Equal( RemoteResult.OK, answers.Seen[0].Result );
+            } );
+        }
+
+        // A session answer with a newer code version: the update prompt opens; its Open goes to the store and shuts
+        // the game down.
+        [Fact]
+        public void UpdateReminderPromptShutsDownForTheStore()
+        {
+            GameStart.Run( host =>
+            {
+                var session = new JsonHandler( null ).Deserialize<SessionAsset>( "{\"cvc\":" + ( host.Game.Version.Code + 1 ) + "}" );
+                Notify( host, new RemoteSessionRequestedNotification { Result = RemoteResult.OK, Session = session } );
+                var prompts = (IDictionary)Field( Mediator<UnityPromptMediator>( host ), "viewComponents" );
+                Assert.Equal( 1, prompts.Count );
+                Press( prompts.Keys.Cast<object>().Single(), new ViewEventArguments( ViewEventAction.Open ) );
+                Assert.Equal( 0, prompts.Count );
+                Assert.False( host.Game.IsActive() );
+            } );
+        }
+
+        // The HUD's news page (UnityHudMainMediator.OnOpenPopupWeb): the web view opened, its news reward booked once.
+        [Fact]
+        public void NewsPageRewardsOnce()
+        {
+            GameStart.Run( host =>
+            {
+                var hud = Mediator<UnityHudMainMediator>( host );
+                Notify( host, new UnityWebViewOpenAddressNotification { Url = "http://127.0.0.1:8123/", Sender = hud } );
+                Notify( host, new UnityWebViewOpenAddressNotification { Url = "http://127.0.0.1:8123/", Sender = hud } );
+                Assert.Equal( 1, JobTests.Amount( host, 7954 ) );
+            } );
+        }
+
+        // A level reached (the quest book's task that finishes the first quest): its analytics event sent to the
+        // server stand-in with the level.
+        [Fact]
+        public void LevelUpSendsAnAnalyticsEvent()
+        {
+            GameStart.Run( host =>
+            {
+                var account = (string)Settings( host ).Get( Setting.AccountId );
+                var quest = JobTests.Player( host ).ItemManager.Quests.Single( q => q.Definition.Id == 1000 );
+                JobTests.Send( host, new QuestTaskOfferExecuteNotification { OfferItem = JobTests.Offer( host, 700 ), TaskDefinition = (TaskDefinition)JobTests.Player( host ).ItemManager.Definitions.Roots[1100], ParentQuestItem = quest } );
+                Until( () => GameServer.Program.Analytics.Any( a => a.Account == account && a.Name == "analyticsevent" && ( (string)a.Data["evt"] ).EndsWith( "/lvl-2" ) ) );
+            } );
+        }
+    }
+}
