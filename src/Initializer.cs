@@ -518,7 +518,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		}
 
 		// Video ads need both the config flag and a backend for the mobile platform.
-		if(config.Plugins.Gan.Enabled && VideoAdMediator.IsSupportedInCountry(Family.GAN_CONFIG_BACKEND_MOBILE))
+		if(config.Plugins.Gan.Enabled && VideoAdMediator.HasBackendForMobile(Family.GAN_CONFIG_BACKEND_MOBILE))
 		{
 			unityLoader.RegisterMediator(new VideoAdMediator(config.Plugins.Gan.PublisherId, unityLoader.ViewUpdateHandler, Family.ASSET_VIDEO_AD_DIALOG, Family.ASSET_VIDEO_AD_BUTTON), MediatorGroupName);
 		}

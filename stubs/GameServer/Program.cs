@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json;
@@ -20,6 +21,8 @@ namespace GameServer
         public static readonly ConcurrentDictionary<string, (byte[] Data, string Meta)> Resources = new ConcurrentDictionary<string, (byte[], string)>();
         // Support codes that support handed out, with the transactions they grant (upper case, as the client sends them).
         public static readonly ConcurrentDictionary<string, string> SupportCodes = new ConcurrentDictionary<string, string>();
+        // Promotions booked for every player, by booking id, with the transactions they grant.
+        public static readonly ConcurrentDictionary<long, string> Promos = new ConcurrentDictionary<long, string>();
         // Booking ids, unique like a database's (the client skips an id its transaction history already holds).
         static long bookings = DateTime.UtcNow.Ticks;
         // Analytics records as they arrive: account, request name, one entry of its data list.
@@ -136,6 +139,8 @@ namespace GameServer
                             : new JsonArray();
                         break;
                     case "bookingpromos":
+                        answer = new JsonArray( Promos.Select( p => (JsonNode)new JsonObject { ["tid"] = p.Key, ["tc"] = p.Value, ["nc"] = "promo" + p.Key } ).ToArray() );
+                        break;
                     case "friendlist":
                         answer = new JsonArray();
                         break;

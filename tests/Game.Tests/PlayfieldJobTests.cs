@@ -1,7 +1,12 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using CastleLife.View;
+using Common.Mvc;
 using Life.Controller;
 using Life.Model;
+using Life.Unity.Model;
+using Life.Unity.View;
 using Xunit;
 using static Game.Tests.JobTests;
 
@@ -18,9 +23,16 @@ namespace Game.Tests
             return (HarvestBuildingItem)TileObject( host, 310 );
         }
         static void Fire( LifeHostBase host, RootItem actor, IBehaviourTreeEvent e ) { Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = actor, BehaviourTreeEvent = e } ); }
+        static void Notify( LifeHostBase host, IViewNotification notification ) { host.Game.Mvc.GetView().NotifyObservers( notification ); Frames( 2 ); }
+        static T Mediator<T>( LifeHostBase host ) { return host.Game.Mvc.GetView().GetMediators( "Load" ).OfType<T>().Single(); }
+        static object Call( object owner, string method, params object[] args ) { return owner.GetType().GetMethod( method, BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( owner, args ); }
+        static object Field( object owner, string name ) { return owner.GetType().GetField( name, BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( owner ); }
+        // The edit tool's place button (UnityTileObjectEditMediator.Finish) on the item it edits.
+        static void Place( LifeHostBase host, TileObjectItem item ) { Notify( host, new UnityTileObjectFireEventNotification { Item = item, BehaviourTreeEvent = new TileObjectPlaceEvent { PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } } ); }
 
-        // The place mediator's Apply for an item picked from the inventory (UnityTileObjectPlaceMediator.Apply; its
-        // Add before it loops on its window headless): the patch goes back onto the playfield and gets its behaviour.
+        // The HUD's inventory button (UnityHudMainMediator.OnOpenPopupInventory) opens the popup; the patch picked in it
+        // (its "TileObjectItem" event) goes to the place mediator, whose edit tool's place puts it back onto the
+        // playfield with its behaviour.
         [Fact]
         public void InventoryItemIsPlacedOnThePlayfield()
         {
@@ -28,12 +40,40 @@ namespace Game.Tests
             {
                 var patch = TileObject( host, 302 );
                 Send( host, new PlayerSwitchRepositoryNotification { Item = patch, Target = Inventory( host ), Silent = true } );
-                Send( host, new PlayfieldTileObjectPlaceNotification { TileObjectItem = patch, PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14, SetBehaviour = true } );
+                Notify( host, new UnityInventoryEventNotification { Event = ViewEventAction.Open } );
+                Call( Field( Mediator<UnityInventoryMediator>( host ), "viewComponent" ), "OnViewEvent", null, new ViewEventArguments( ViewEventAction.SelectItem, "TileObjectItem", patch ) );
+                Frames( 2 );
+                Place( host, patch );
                 Assert.True( Playfield( host ).Contains( patch ) );
                 Assert.False( Inventory( host ).Contains( patch ) );
                 Assert.Equal( new[] { 14, 14 }, new[] { patch.PositionTileX, patch.PositionTileZ } );
                 Fire( host, patch, new EditEnterEvent() );
                 Assert.Equal( TileObjectActionState.Editing, patch.ActionState );
+            } );
+        }
+
+        // The shop's Buy on a building (UIShopBehaviourBase's PlaceOfferStart and PlaceOfferSetItem actions): the offer
+        // mediator's tree updates the offer and creates the sawmill's preview; once its representation has loaded (the
+        // art's callback, which never comes headless, called) the edit tool's place buys and places a sawmill.
+        [Fact]
+        public void ShopOfferIsPlacedThroughTheOfferMediator()
+        {
+            GameStart.Run( host =>
+            {
+                Frames( 10 ); // the market place quest's reward first
+                var coins = Amount( host, 12 );
+                Notify( host, new UnityTileObjectPlaceOfferEnableNotification() );
+                Notify( host, new UnityTileObjectPlaceOfferSetItemNotification { OfferItem = Offer( host, 700 ) } );
+                Frames( 2 ); // the offer updated, then the preview created
+                var offers = Mediator<UnityTileObjectOfferMediator>( host );
+                var preview = (TileObjectItem)Field( Field( offers, "viewComponent" ), "tileObjectItem" );
+                Call( offers, "OnRepresentationLoaded", null, new UnityTileObjectOfferViewComponent.LoadedEventArgs( preview ) );
+                Place( host, preview );
+                Frames( 3 );
+                var sawmill = TileObject( host, 310 );
+                Assert.True( Playfield( host ).Contains( sawmill ) );
+                Assert.Equal( new[] { 14, 14 }, new[] { sawmill.PositionTileX, sawmill.PositionTileZ } );
+                Assert.Equal( coins - 50 + 100, Amount( host, 12 ) ); // the sawmill quest's reward
             } );
         }
 

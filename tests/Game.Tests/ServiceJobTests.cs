@@ -18,9 +18,9 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The service jobs (settings, support code, backup, account, friends, reminders, web view, prompts, analytics)
-    // from the start, each through its trigger as its sender sends it; the result read from the model, the settings
-    // or what the game server stand-in received.
+    // The service jobs (cloud save, settings, support code and hotfix, promotions, backup, account, friends, reminders,
+    // web view, prompts, analytics) from the start, each through its trigger as its sender sends it; the result read
+    // from the model, the settings or what the game server stand-in received.
     [Collection( "Engine" )]
     public class ServiceJobTests
     {
@@ -68,6 +68,28 @@ namespace Game.Tests
             Assert.True( done() );
         }
 
+        // The HUD's save (UnityHudMainMediator.OnSave) the first time: the cloud-save hint, whose OK marks the hint shown
+        // and saves to the cloud. With no cloud service (storage off in the settings) the save goes Pending, then
+        // Completed, and no cloud copy is kept.
+        [Fact]
+        public void HudSaveWithoutCloudCompletesAndKeepsNoCloudCopy()
+        {
+            GameStart.Run( host =>
+            {
+                JobTests.Send( host, new OfferExecuteNotification { OfferItem = JobTests.Offer( host, 720 ) } ); // progress to save
+                var statuses = Listen<ProgressSaveStatusChangedNotification>( host );
+                var hud = Mediator<UnityHudMainMediator>( host );
+                hud.GetType().GetMethod( "OnSave", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, null );
+                JobTests.Frames( 2 );
+                Press( ( (IDictionary)Field( Mediator<UnityPromptMediator>( host ), "viewComponents" ) ).Keys.Cast<object>().Single(), new ViewEventArguments( ViewEventAction.Open ) );
+                Assert.True( (bool)Settings( host ).Get( Setting.GoogleCloudSaveHintDisplayed ) );
+                Func<ProgressStatus[]> cloud = () => { lock ( statuses.Seen ) return statuses.Seen.Where( s => ProgressSource.Cloud == s.Source ).Select( s => s.SaveStatus ).ToArray(); }; // the start's local autosave reports too
+                Until( () => cloud().Length == 2 );
+                Assert.Equal( new[] { ProgressStatus.Pending, ProgressStatus.Completed }, cloud() );
+                Assert.Null( host.Game.Mvc.Proxy<ProgressProxy>().c().GetMeta( ProgressSource.Cloud ) );
+            } );
+        }
+
         // HUD's settings button, then the code entry's selection: the support code sent to the server stand-in, its
         // grant booked, the settings dialog told.
         [Fact]
@@ -109,6 +131,43 @@ namespace Game.Tests
                 Until( () => JobTests.Amount( host, 13 ) == gold + 5 );
                 JobTests.Frames( 10 );
                 Assert.Equal( gold + 5, JobTests.Amount( host, 13 ) );
+            } );
+        }
+
+        // A support code that grants the hotfix campaign item 9353: SupportHotfixMediator sees the new entry and ends
+        // the timers of the freshly placed sawmill, whose construction then finishes.
+        [Fact]
+        public void SupportHotfixEndsTheConstruction()
+        {
+            GameStart.Run( host =>
+            {
+                GameServer.Program.SupportCodes["HOTFIX01"] = "[{\"DefinitionId\":9353,\"TransactionAmount\":1}]";
+                JobTests.Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = JobTests.Offer( host, 700 ), PlayfieldItem = JobTests.Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
+                var sawmill = JobTests.TileObject( host, 310 );
+                Assert.Equal( TileObjectViewState.Constructing, sawmill.ViewState() );
+                JobTests.Send( host, new RemoteSupportCodeRequestNotification { Code = "hotfix01" } );
+                Until( () => sawmill.ViewState() == TileObjectViewState.Idle );
+            } );
+        }
+
+        // The promotion poll (Initializer.OnViewLoaded's RemotePromoRequestNotification, here asked once at once): a
+        // promotion the server stand-in booked lands in the model, once.
+        [Fact]
+        public void ServerPromotionIsBookedOnce()
+        {
+            GameStart.Run( host =>
+            {
+                GameServer.Program.Promos[4711] = Grant;
+                try
+                {
+                    var gold = JobTests.Amount( host, 13 );
+                    JobTests.Send( host, new RemotePromoRequestNotification() );
+                    Until( () => JobTests.Amount( host, 13 ) == gold + 5 );
+                    JobTests.Send( host, new RemotePromoRequestNotification() );
+                    JobTests.Frames( 10 );
+                    Assert.Equal( gold + 5, JobTests.Amount( host, 13 ) );
+                }
+                finally { GameServer.Program.Promos.Clear(); }
             } );
         }
 

@@ -45,8 +45,16 @@ namespace Game.Tests
                 PlayerPrefs.DeleteAll();
                 server.Stop();
                 ( Application.persistentDataPath, Resources.root ) = ( oldData, oldRoot );
-                if ( folder == null && Directory.Exists( data ) ) Directory.Delete( data, true );
+                if ( folder == null ) Delete( data );
             }
+        }
+
+        // The progress observer may still be saving in the background for a moment.
+        internal static void Delete( string folder )
+        {
+            for ( var tries = 0; Directory.Exists( folder ); tries++ )
+                try { Directory.Delete( folder, true ); }
+                catch ( IOException ) when ( tries < 50 ) { System.Threading.Thread.Sleep( 100 ); }
         }
     }
 
@@ -87,7 +95,24 @@ namespace Game.Tests
                 }, folder );
                 GameStart.Run( host => Assert.Equal( new[] { coins, wheat }, new[] { JobTests.Amount( host, 12 ), JobTests.Amount( host, 103 ) } ), folder );
             }
-            finally { if ( Directory.Exists( folder ) ) Directory.Delete( folder, true ); }
+            finally { GameStart.Delete( folder ); }
+        }
+
+        // The start pushes an Immediate score (Initializer.OnViewLoaded): the progress observer saves in the
+        // background, with no quit.
+        [Fact]
+        public void ImmediateScoreSavesWithoutAQuit()
+        {
+            GameStart.Run( host =>
+            {
+                var progress = Path.Combine( Application.persistentDataPath, "progress" );
+                for ( var frame = 0; frame < 200 && !( Directory.Exists( progress ) && Directory.GetFiles( progress ).Length > 0 ); frame++ )
+                {
+                    PlayerLoop.Step();
+                    System.Threading.Thread.Sleep( 10 );
+                }
+                Assert.NotEmpty( Directory.GetFiles( progress ) );
+            } );
         }
     }
 }

@@ -87,6 +87,14 @@ namespace CastleLife.View
             return SupportedCountries.Contains(isoCountryCode);
         }
 
+        /// <summary>
+        /// Determines if the given GAN configuration names a backend for mobile devices.
+        /// </summary>
+        public static bool HasBackendForMobile(string backend)
+        {
+            return !string.IsNullOrEmpty(backend);
+        }
+
         #endregion
         #region Inherited methods.
 

@@ -49,6 +49,7 @@ namespace Life.Controller
         return;
       // The flag only ever moves from 0 to 1, so repeated Shutdown calls do nothing.
       Interlocked.Increment(ref this.shuttingDown);
+      this.executeLocker.Set();
       // At shutdown, local progress is saved only if the score has reached the threshold. Smaller
       // pending changes are not saved here.
       if (!this.IsScoreThresholdReached())
@@ -59,14 +60,16 @@ namespace Life.Controller
     internal void RequestScoreCheck()
     {
       Interlocked.Increment(ref this.tickScoreCheck);
+      this.executeLocker.Set();
     }
 
     private void Run()
     {
       try
       {
-        while (this.shuttingDown != 0)
+        while (this.shuttingDown == 0)
         {
+          this.executeLocker.WaitOne();
           if (this.tickScoreCheck != 0)
           {
             // The tick is cleared before the score is checked, so requests that arrive during the

@@ -1,0 +1,132 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using CastleLife.View;
+using Life.Controller;
+using Life.Unity.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The ad and review jobs from the start, with the plugins the shipped settings enable (GAN video ads, the
+    // SponsorPay offer wall, Google's review prompt, the polls). The ad stand-ins fire nothing: the test raises
+    // each callback itself, as the native plugin would.
+    [Collection( "Engine" )]
+    public class AdsJobTests
+    {
+        // The mediators are internal: found by name.
+        private static object Mediator( LifeHostBase host, string name, string group = "Load" ) { return host.Game.Mvc.GetView().GetMediators( group ).Single( m => m.GetType().Name == name ); }
+
+        private static object Field( object owner, string name )
+        {
+            for ( var type = owner.GetType(); ; type = type.BaseType )
+            {
+                var field = type.GetField( name, BindingFlags.NonPublic | BindingFlags.Instance );
+                if ( field != null ) return field.GetValue( owner );
+            }
+        }
+
+        // A button of the video ad's HUD or dialog pressed, as its widget raises it.
+        private static void Press( object component, ViewEventAction action )
+        {
+            component.GetType().GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( component, new object[] { null, new ViewEventArguments( action ) } );
+            JobTests.Frames( 2 );
+        }
+
+        // The HUD's video button, the plugin set up, then two videos watched to the end: Apply books the reward once.
+        [Fact]
+        public void VideoAdsWatchedBookTheRewardOnce()
+        {
+            GameStart.Run( host =>
+            {
+                var ads = Mediator( host, "VideoAdMediator" );
+                Press( Field( ads, "hudViewComponent" ), ViewEventAction.Open );
+                var gan = GameObject.Find( "GANSdkPlugin" ).GetComponent<GANSdkPlugin>();
+                gan.OnAdvertisingSetupFinished();
+                var coins = JobTests.Amount( host, 12 );
+                for ( var video = 0; video < 2; video++ )
+                {
+                    Press( Field( ads, "viewComponent" ), ViewEventAction.Apply );
+                    gan.OnAdvertisingPrefetchingDidComplete();
+                    gan.OnAdvertisingWillShow();
+                    gan.OnAdvertisingEventTracked( za.bhw.ji() );
+                    gan.OnAdvertisingDidHide();
+                }
+                Press( Field( ads, "viewComponent" ), ViewEventAction.Apply );
+                Assert.Equal( coins + 10, JobTests.Amount( host, 12 ) );
+                Assert.Null( Field( ads, "viewComponent" ) );
+                Press( Field( ads, "hudViewComponent" ), ViewEventAction.Open );
+                Press( Field( ads, "viewComponent" ), ViewEventAction.Apply );
+                Assert.Equal( coins + 10, JobTests.Amount( host, 12 ) );
+            } );
+        }
+
+        // The offer wall's coin answer (the wrapper's event, as the native plugin's delta raises it): the rounded
+        // coins booked as hard currency.
+        [Fact]
+        public void OfferWallCoinsAreBookedAsHardCurrency()
+        {
+            GameStart.Run( host =>
+            {
+                var wall = (UnityAdvertisementSponsorPay)Field( Mediator( host, "SponsorPayMediator" ), "plugin" );
+                var gold = JobTests.Amount( host, 13 );
+                ( (Delegate)Field( wall, "CoinDeltaReceived" ) ).DynamicInvoke( wall, new UnityAdvertisementSponsorPay.CoinDeltaArgs( 2.5, "t1" ) );
+                JobTests.Frames( 2 );
+                Assert.Equal( gold + 3, JobTests.Amount( host, 13 ) );
+            } );
+        }
+
+        // The rules the rewards rest on: a video closed before any progress counts no view, and a coin delta under
+        // half a coin books nothing.
+        [Fact]
+        public void UnwatchedVideoAndCoinFractionBookNothing()
+        {
+            GameStart.Run( host =>
+            {
+                var ads = Mediator( host, "VideoAdMediator" );
+                Press( Field( ads, "hudViewComponent" ), ViewEventAction.Open );
+                var gan = GameObject.Find( "GANSdkPlugin" ).GetComponent<GANSdkPlugin>();
+                gan.OnAdvertisingSetupFinished();
+                Press( Field( ads, "viewComponent" ), ViewEventAction.Apply );
+                gan.OnAdvertisingPrefetchingDidComplete();
+                gan.OnAdvertisingWillShow();
+                gan.OnAdvertisingDidHide();
+                Assert.Equal( 0, ( (VideoAdState)Field( ads, "state" ) ).ViewsSession );
+                var wall = (UnityAdvertisementSponsorPay)Field( Mediator( host, "SponsorPayMediator" ), "plugin" );
+                var gold = JobTests.Amount( host, 13 );
+                ( (Delegate)Field( wall, "CoinDeltaReceived" ) ).DynamicInvoke( wall, new UnityAdvertisementSponsorPay.CoinDeltaArgs( 0.4, "t2" ) );
+                JobTests.Frames( 2 );
+                Assert.Equal( gold, JobTests.Amount( host, 13 ) );
+            } );
+        }
+
+        // How often the Google review prompt was asked (each ask subscribes once to the plugin's remind-later event).
+        private static int ReviewAsks()
+        {
+            var asks = (Delegate)typeof( Prime31.EtceteraAndroidManager ).GetField( "askForReviewRemindMeLaterEvent", BindingFlags.NonPublic | BindingFlags.Static ).GetValue( null );
+            return asks == null ? 0 : asks.GetInvocationList().Length;
+        }
+
+        // XP booked past the limits (as a quest reward books it): the review prompt asks, the feedback poll is queued
+        // and the rating poll's display time stored; more XP later opens none of them again.
+        [Fact]
+        public void XpPastTheLimitOpensTheReviewPromptAndPollsOnce()
+        {
+            GameStart.Run( host =>
+            {
+                var asks = ReviewAsks();
+                JobTests.Send( host, new PlayerBookNotification { DefinitionId = 14, Amount = 2500 } );
+                JobTests.Frames( 2 );
+                var shown = PlayerPrefs.GetString( "poll_rating01_displayed", string.Empty );
+                Assert.Equal( asks + 1, ReviewAsks() );
+                Assert.Equal( 1, PlayerPrefs.GetInt( "poll_feedback01", 0 ) );
+                Assert.NotEmpty( shown );
+                JobTests.Send( host, new PlayerBookNotification { DefinitionId = 14, Amount = 100 } );
+                JobTests.Frames( 2 );
+                Assert.Equal( asks + 1, ReviewAsks() );
+                Assert.Equal( shown, PlayerPrefs.GetString( "poll_rating01_displayed", string.Empty ) );
+            } );
+        }
+    }
+}
