@@ -61,6 +61,11 @@ namespace GameServer
                 {
                     Answer( context );
                 }
+                catch ( ObjectDisposedException )
+                {
+                    // The listener was stopped (a test's end) while it answered.
+                    return;
+                }
                 catch ( Exception e )
                 {
                     Console.WriteLine( "request failed: " + e.Message );

@@ -171,7 +171,7 @@ namespace CastleLife.View
 				for (int dX = (int)zone.Points.X1; dX <= (int)zone.Points.X2; dX ++) {
 					for (int dZ = (int)zone.Points.Z1; dZ <= (int)zone.Points.Z2; dZ ++) {
 						var tile = new ViewPlayfieldTile (dX, 0, dZ);
-						if (mTileObjectDefinition.A (GetPlayfield (), tile.X, tile.Z)) {
+						if (mTileObjectDefinition.a (GetPlayfield (), tile.X, tile.Z)) {
 							viewTile = tile;
 							return true;
 						}

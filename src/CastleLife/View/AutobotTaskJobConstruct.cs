@@ -19,9 +19,9 @@ namespace CastleLife.View
 		{
 			base.Run ();
 
-			// Task IDs 55 and 174 go through the upgrade path and 75 through the construct path;
-			// every other ID does nothing.
-			switch (this.taskDefinition.Id) {
+			// Tasks observing property 55 or 174 go through the upgrade path and 75 through the
+			// construct path; every other property does nothing.
+			switch (this.taskDefinition.ObservePropertyId) {
 			case 55:
 			case 174:
 				HandleUpgradeTask (this.taskDefinition, this.questItem);

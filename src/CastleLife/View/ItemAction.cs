@@ -1,11 +1,12 @@
 // constant holder
 namespace CastleLife.View;
 
-public enum ItemAction
+// A task's action is the item property it observes (RequirementDefinition.ObservePropertyId).
+public enum ItemAction : uint
 {
-    Construct,
-    ConstructNew,
-    Craft,
-    Collect,
-    Destruct,
+    Construct = 75,
+    ConstructNew = 174,
+    Craft = 55,
+    Collect = 82,
+    Destruct = 132,
 }
