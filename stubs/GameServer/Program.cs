@@ -40,7 +40,8 @@ namespace GameServer
             listener.Prefixes.Add( "http://127.0.0.1:" + port + "/" );
             listener.Start();
             Console.WriteLine( "game server stand-in on 127.0.0.1:" + port );
-            new Thread( () => Serve( listener ) ) { IsBackground = true }.Start();
+            // A stop (a test's end) while a request is answered ends the serving thread.
+            new Thread( () => { try { Serve( listener ); } catch ( ObjectDisposedException ) { } } ) { IsBackground = true }.Start();
             return listener;
         }
 
@@ -60,11 +61,6 @@ namespace GameServer
                 try
                 {
                     Answer( context );
-                }
-                catch ( ObjectDisposedException )
-                {
-                    // The listener was stopped (a test's end) while it answered.
-                    return;
                 }
                 catch ( Exception e )
                 {

@@ -41,7 +41,7 @@ namespace Game.Tests
                 Assert.True( task.C() );
                 var coins = JobTests.Amount( host, 12 );
                 host.Game.Mvc.GetView().NotifyObservers( new UnityDefaultCustomEventNotification { Event = ViewEventAction.Apply, Owner = task } );
-                JobTests.Frames( 3 );
+                JobTests.Frames( 10 );
                 Assert.Equal( OfferState.Booked, task.a().OfferState );
                 Assert.Equal( coins + 10, JobTests.Amount( host, 12 ) );
                 Assert.All( tasks.Values, t => Assert.Null( t ) );

@@ -20,7 +20,7 @@ namespace Life.Unity.View
 
 		public override void RegisterNotificationInterests()
 		{
-			GetView().RegisterMediator(this, UnityCameraFocusTileObjectNotification.ID);
+			GetView().RegisterMediator(this, new[] { UnityCameraFocusTileObjectNotification.ID });
 		}
 
 		public override void OnRegister()
