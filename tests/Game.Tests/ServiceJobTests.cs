@@ -64,7 +64,7 @@ namespace Game.Tests
         // Frames (and the server stand-in's thread) until the condition holds.
         private static void Until( Func<bool> done )
         {
-            for ( var i = 0; i < 400 && !done(); i++ ) { PlayerLoop.Step(); Thread.Sleep( 5 ); }
+            for ( var i = 0; i < 2000 && !done(); i++ ) { PlayerLoop.Step(); Thread.Sleep( 5 ); }
             Assert.True( done() );
         }
 

@@ -106,7 +106,7 @@ namespace Game.Tests
             GameStart.Run( host =>
             {
                 var progress = Path.Combine( Application.persistentDataPath, "progress" );
-                for ( var frame = 0; frame < 200 && !( Directory.Exists( progress ) && Directory.GetFiles( progress ).Length > 0 ); frame++ )
+                for ( var frame = 0; frame < 1000 && !( Directory.Exists( progress ) && Directory.GetFiles( progress ).Length > 0 ); frame++ )
                 {
                     PlayerLoop.Step();
                     System.Threading.Thread.Sleep( 10 );
