@@ -133,6 +133,8 @@ namespace Game.Tests
             Assert.Equal( RunStatus.Success, new DecoratorContinue<List<string>>( l => true, Node( "f", RunStatus.Failure ) ).Tick( log ) );
             Assert.Equal( RunStatus.Success, new Condition<List<string>>( l => true ).Tick( log ) );
             Assert.Equal( RunStatus.Failure, new Condition<List<string>>( l => false, Act( "never" ) ).Tick( log ) );
+            // A holding condition takes the tick, so a selector tries no later branch after its failed child.
+            Assert.Equal( RunStatus.Success, new Condition<List<string>>( l => true, Node( "f", RunStatus.Failure ) ).Tick( log ) );
 
             // A choice runs one of two branches.
             log.Clear();

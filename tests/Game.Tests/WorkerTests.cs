@@ -12,6 +12,13 @@ namespace Game.Tests
         {
         }
 
+        // A sequence job (the behaviour trees' tick) that ends itself on its third run.
+        class Tick : SequenceJob
+        {
+            public int Runs;
+            public override void Run() { if ( ++Runs == 3 ) CanRun = false; }
+        }
+
         [Fact]
         public void CoroutinePoolRunsQueuedJobsOnThePlayerLoop()
         {
@@ -21,14 +28,18 @@ namespace Game.Tests
             pool.Resume();
             pool.Enqueue( new ActionJob( () => runs++ ) );
             pool.Enqueue( new ActionJob( () => runs += 10 ) );
+            var tick = new Tick();
+            pool.Enqueue( tick );
 
-            for ( var frame = 0; frame < 5; frame++ )
+            for ( var frame = 0; frame < 10; frame++ )
             {
                 pool.UpdateDeltaTime( Time.deltaTime );
                 PlayerLoop.Step();
             }
 
+            // Plain jobs run once; a sequence job runs again on later passes while it can run.
             Assert.Equal( 11, runs );
+            Assert.Equal( 3, tick.Runs );
             Object.Destroy( host.gameObject );
         }
     }
