@@ -118,6 +118,19 @@ namespace Game.Tests
         }
 
         // An item given a duration is debited by the player module's minute update once it is due.
+        // A resource the player has never held, booked twice before the item groups' caches are rebuilt: both land on
+        // the one item kept for it.
+        [Fact]
+        public void NewResourceBookedTwiceKeepsBoth()
+        {
+            var game = new Game();
+            var wood = game.Player.ItemManager.Definitions.Resources.GetDefinition(104);
+            game.Player.ItemManager.C().CreateItem(wood, 5);
+            game.Player.ItemManager.C().CreateItem(wood, 5);
+            game.Player.D();
+            Assert.Equal(10, game.Amount(104));
+        }
+
         [Fact]
         public void ExpiredItemIsDebited()
         {
