@@ -77,6 +77,18 @@ namespace Game.Tests
             } );
         }
 
+        // The shop's offer wall entry (UIShopBehaviourBase's item selection): one opening counted, the wall launched.
+        [Fact]
+        public void ShopOfferWallEntryCountsTheOpening()
+        {
+            GameStart.Run( host =>
+            {
+                host.Game.Mvc.GetView().NotifyObservers( new UnityShopOfferItemSelectedNotification { OfferItem = JobTests.Offer( host, 5310 ) } );
+                JobTests.Frames( 2 );
+                Assert.Equal( 1, JobTests.Amount( host, 9129 ) );
+            } );
+        }
+
         // The rules the rewards rest on: a video closed before any progress counts no view, and a coin delta under
         // half a coin books nothing.
         [Fact]
