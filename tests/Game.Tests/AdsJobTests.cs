@@ -6,6 +6,7 @@ using Life.Controller;
 using Life.Unity.Model;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.JobTests;
 
 namespace Game.Tests
 {
@@ -15,25 +16,6 @@ namespace Game.Tests
     [Collection( "Engine" )]
     public class AdsJobTests
     {
-        // The mediators are internal: found by name.
-        private static object Mediator( LifeHostBase host, string name, string group = "Load" ) { return host.Game.Mvc.GetView().GetMediators( group ).Single( m => m.GetType().Name == name ); }
-
-        private static object Field( object owner, string name )
-        {
-            for ( var type = owner.GetType(); ; type = type.BaseType )
-            {
-                var field = type.GetField( name, BindingFlags.NonPublic | BindingFlags.Instance );
-                if ( field != null ) return field.GetValue( owner );
-            }
-        }
-
-        // A button of the video ad's HUD or dialog pressed, as its widget raises it.
-        private static void Press( object component, ViewEventAction action )
-        {
-            component.GetType().GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( component, new object[] { null, new ViewEventArguments( action ) } );
-            JobTests.Frames( 2 );
-        }
-
         // The HUD's video button, the plugin set up, then two videos watched to the end: Apply books the reward once.
         [Fact]
         public void VideoAdsWatchedBookTheRewardOnce()
@@ -41,23 +23,23 @@ namespace Game.Tests
             GameStart.Run( host =>
             {
                 var ads = Mediator( host, "VideoAdMediator" );
-                Press( Field( ads, "hudViewComponent" ), ViewEventAction.Open );
+                Press( Field( ads, "hudViewComponent" ), new ViewEventArguments( ViewEventAction.Open ) );
                 var gan = GameObject.Find( "GANSdkPlugin" ).GetComponent<GANSdkPlugin>();
                 gan.OnAdvertisingSetupFinished();
                 var coins = JobTests.Amount( host, 12 );
                 for ( var video = 0; video < 2; video++ )
                 {
-                    Press( Field( ads, "viewComponent" ), ViewEventAction.Apply );
+                    Press( Field( ads, "viewComponent" ), new ViewEventArguments( ViewEventAction.Apply ) );
                     gan.OnAdvertisingPrefetchingDidComplete();
                     gan.OnAdvertisingWillShow();
                     gan.OnAdvertisingEventTracked( za.bhw.ji() );
                     gan.OnAdvertisingDidHide();
                 }
-                Press( Field( ads, "viewComponent" ), ViewEventAction.Apply );
+                Press( Field( ads, "viewComponent" ), new ViewEventArguments( ViewEventAction.Apply ) );
                 Assert.Equal( coins + 10, JobTests.Amount( host, 12 ) );
                 Assert.Null( Field( ads, "viewComponent" ) );
-                Press( Field( ads, "hudViewComponent" ), ViewEventAction.Open );
-                Press( Field( ads, "viewComponent" ), ViewEventAction.Apply );
+                Press( Field( ads, "hudViewComponent" ), new ViewEventArguments( ViewEventAction.Open ) );
+                Press( Field( ads, "viewComponent" ), new ViewEventArguments( ViewEventAction.Apply ) );
                 Assert.Equal( coins + 10, JobTests.Amount( host, 12 ) );
             } );
         }
@@ -97,10 +79,10 @@ namespace Game.Tests
             GameStart.Run( host =>
             {
                 var ads = Mediator( host, "VideoAdMediator" );
-                Press( Field( ads, "hudViewComponent" ), ViewEventAction.Open );
+                Press( Field( ads, "hudViewComponent" ), new ViewEventArguments( ViewEventAction.Open ) );
                 var gan = GameObject.Find( "GANSdkPlugin" ).GetComponent<GANSdkPlugin>();
                 gan.OnAdvertisingSetupFinished();
-                Press( Field( ads, "viewComponent" ), ViewEventAction.Apply );
+                Press( Field( ads, "viewComponent" ), new ViewEventArguments( ViewEventAction.Apply ) );
                 gan.OnAdvertisingPrefetchingDidComplete();
                 gan.OnAdvertisingWillShow();
                 gan.OnAdvertisingDidHide();

@@ -4,6 +4,7 @@ using Common.Mvc;
 using Life.Controller;
 using Life.Model;
 using Xunit;
+using static Game.Tests.JobTests;
 
 namespace Game.Tests
 {
@@ -11,8 +12,6 @@ namespace Game.Tests
     [Collection( "Engine" )]
     public class AutobotJobTests
     {
-        private static void Notify( LifeHostBase host, IViewNotification notification ) { host.Game.Mvc.GetView().NotifyObservers( notification ); JobTests.Frames( 5 ); }
-
         // Enabled, it accepts the unaccepted quest and keeps a job per open task: the construct task (1105, observing
         // ConstructTimeFinished) buys the shop's sawmill and places it once the coins allow. Disabled, an update
         // (the coins booked) no longer runs the job; enabled again, it does.
@@ -23,14 +22,14 @@ namespace Game.Tests
             {
                 JobTests.Frames( 10 );
                 while ( JobTests.Amount( host, 12 ) >= 50 ) JobTests.Send( host, new OfferExecuteNotification { OfferItem = JobTests.Offer( host, 701 ) } );
-                Notify( host, new AutobotEnableNotification() );
+                Notify( host, new AutobotEnableNotification(), 5 );
                 Assert.Equal( QuestViewState.Running, JobTests.Player( host ).ItemManager.Quests.Single( q => q.Definition.Id == 1002 ).State );
                 Assert.Null( JobTests.TileObject( host, 310 ) );
-                Notify( host, new AutobotDisableNotification() );
+                Notify( host, new AutobotDisableNotification(), 5 );
                 JobTests.Send( host, new PlayerBookNotification { DefinitionId = 12, Amount = 100 } );
                 JobTests.Frames( 5 );
                 Assert.Null( JobTests.TileObject( host, 310 ) );
-                Notify( host, new AutobotEnableNotification() );
+                Notify( host, new AutobotEnableNotification(), 5 );
                 Assert.True( JobTests.Playfield( host ).Contains( JobTests.TileObject( host, 310 ) ) );
             } );
         }

@@ -7,6 +7,7 @@ using Life.Model;
 using Life.Unity.View;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.JobTests;
 
 namespace Game.Tests
 {
@@ -15,9 +16,6 @@ namespace Game.Tests
     [Collection( "Engine" )]
     public class DeviceJobTests
     {
-        private static IViewMediator Mediator( LifeHostBase host, string name ) { return host.Game.Mvc.GetView().GetMediators( "Load" ).Single( m => m.GetType().Name == name ); }
-        private static object Field( object owner, string name ) { return owner.GetType().GetField( name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance ).GetValue( owner ); }
-
         // The quest book's "take me there" (QuestBookBehaviourBase) focuses a building: UnityCameraFocusMediator queues
         // a focus task on it in its view component (the camera moves once the building has a display object, i.e. art).
         [Fact]

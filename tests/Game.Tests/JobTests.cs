@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Reflection;
 using Common.Mvc;
 using Life.Controller;
 using Life.Model;
+using Life.Unity.Model;
 using UnityEngine;
 using Xunit;
 
@@ -16,8 +18,29 @@ namespace Game.Tests
         internal static long Amount( LifeHostBase host, uint definitionId ) { return Player( host ).ItemManager.C().GetItemAmount( definitionId ); }
         internal static void Send( LifeHostBase host, IControllerNotification notification ) { host.Game.Mvc.GetController().SendNotification( notification ); }
         internal static void Frames( int count ) { for ( var i = 0; i < count; i++ ) PlayerLoop.Step(); }
+        internal static void Notify( LifeHostBase host, IViewNotification notification, int frames = 2 ) { host.Game.Mvc.GetView().NotifyObservers( notification ); Frames( frames ); }
         internal static PlayfieldItem Playfield( LifeHostBase host ) { return Player( host ).ItemManager.g().UniqueItem; }
         internal static TileObjectItem TileObject( LifeHostBase host, uint definitionId ) { return Player( host ).ItemManager.G().SingleOrDefault( t => t.Definition.Id == definitionId ); }
+
+        // Reflection into the view side, where a UI's prefab never loads headless.
+        internal static IViewMediator Mediator( LifeHostBase host, string name, string group = "Load" ) { return host.Game.Mvc.GetView().GetMediators( group ).Single( m => m.GetType().Name == name ); }
+        internal static T Mediator<T>( LifeHostBase host, string group = "Load" ) { return host.Game.Mvc.GetView().GetMediators( group ).OfType<T>().Single(); }
+
+        internal static object Field( object owner, string name )
+        {
+            for ( var type = owner.GetType(); ; type = type.BaseType )
+            {
+                var field = type.GetField( name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance );
+                if ( field != null ) return field.GetValue( owner );
+            }
+        }
+
+        // A button of a view component pressed: its trigger event, as its widget raises it.
+        internal static void Press( object component, ViewEventArguments args )
+        {
+            component.GetType().GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( component, new object[] { null, args } );
+            Frames( 2 );
+        }
 
         internal static OfferItem Offer( LifeHostBase host, uint definitionId )
         {

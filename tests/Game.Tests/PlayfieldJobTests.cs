@@ -24,9 +24,7 @@ namespace Game.Tests
         }
         static void Fire( LifeHostBase host, RootItem actor, IBehaviourTreeEvent e ) { Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = actor, BehaviourTreeEvent = e } ); }
         static void Notify( LifeHostBase host, IViewNotification notification ) { host.Game.Mvc.GetView().NotifyObservers( notification ); Frames( 2 ); }
-        static T Mediator<T>( LifeHostBase host ) { return host.Game.Mvc.GetView().GetMediators( "Load" ).OfType<T>().Single(); }
         static object Call( object owner, string method, params object[] args ) { return owner.GetType().GetMethod( method, BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( owner, args ); }
-        static object Field( object owner, string name ) { return owner.GetType().GetField( name, BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( owner ); }
         // The edit tool's place button (UnityTileObjectEditMediator.Finish) on the item it edits.
         static void Place( LifeHostBase host, TileObjectItem item ) { Notify( host, new UnityTileObjectFireEventNotification { Item = item, BehaviourTreeEvent = new TileObjectPlaceEvent { PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } } ); }
 

@@ -8,6 +8,7 @@ using Life.Model;
 using Life.Unity.Model;
 using Life.Unity.View;
 using Xunit;
+using static Game.Tests.JobTests;
 
 namespace Game.Tests
 {
@@ -16,9 +17,6 @@ namespace Game.Tests
     public class QuestJobTests
     {
         private static QuestItem Quest( LifeHostBase host, uint id ) { return JobTests.Player( host ).ItemManager.Quests.Single( q => q.Definition.Id == id ); }
-        private static IViewMediator Mediator( LifeHostBase host, string name, string group = "Load" ) { return host.Game.Mvc.GetView().GetMediators( group ).Single( m => m.GetType().Name == name ); }
-        private static object Field( object owner, string name ) { return owner.GetType().GetField( name, BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( owner ); }
-        private static void Notify( LifeHostBase host, IViewNotification notification ) { host.Game.Mvc.GetView().NotifyObservers( notification ); JobTests.Frames( 2 ); }
 
         // The behaviour pool's plain tick (BehaviourTickJob: BatchExecute with no event) for every quest.
         private static void Tick( LifeHostBase host )

@@ -15,6 +15,7 @@ using Life.Unity.Model;
 using Life.Unity.View;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.JobTests;
 
 namespace Game.Tests
 {
@@ -41,25 +42,9 @@ namespace Game.Tests
             return probe;
         }
 
-        private static T Mediator<T>( LifeHostBase host, string group = "Load" ) { return host.Game.Mvc.GetView().GetMediators( group ).OfType<T>().Single(); }
         private static SettingManager Settings( LifeHostBase host ) { return host.Game.Mvc.Proxy<UnityViewProxy>().SettingManager; }
-        private static void Notify( LifeHostBase host, IViewNotification notification ) { host.Game.Mvc.GetView().NotifyObservers( notification ); JobTests.Frames( 2 ); }
 
-        private static object Field( object owner, string name )
-        {
-            for ( var type = owner.GetType(); ; type = type.BaseType )
-            {
-                var field = type.GetField( name, BindingFlags.NonPublic | BindingFlags.Instance );
-                if ( field != null ) return field.GetValue( owner );
-            }
-        }
 
-        // A button of a dialog pressed: the view component's trigger event, as its widget raises it.
-        private static void Press( object component, ViewEventArguments args )
-        {
-            component.GetType().GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( component, new object[] { null, args } );
-            JobTests.Frames( 2 );
-        }
 
         // Frames (and the server stand-in's thread) until the condition holds.
         private static void Until( Func<bool> done )

@@ -8,6 +8,7 @@ using Life.Unity.Model;
 using Life.Unity.View;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.JobTests;
 
 namespace Game.Tests
 {
@@ -15,8 +16,6 @@ namespace Game.Tests
     [Collection( "Engine" )]
     public class StoryJobTests
     {
-        private static object Field( object owner, string name ) { return owner.GetType().GetField( name, BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( owner ); }
-
         // The citizen task mediator registers the player's pedestrians (their definition's Limit); when the create-task
         // timer expires one of them gets a task with an offer; its icon selected, the task is locked and its prompt
         // opened; the prompt's Apply (UnityPromptMediator: a custom event owned by the task) executes the offer: its
