@@ -307,11 +307,6 @@ namespace UnityEngine
         }
 
 
-        public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in coroutines.ToArray()) if (co.routine == routine) co.Stop();
-        }
         public void StopAllCoroutines()
         {
             foreach (var co in coroutines.ToArray()) co.Stop();

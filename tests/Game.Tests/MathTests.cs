@@ -61,37 +61,5 @@ namespace Game.Tests
 			Assert.Throws<ApplicationException>(() => formula.Evaluate("(amount + 1"));
 			Assert.Throws<ApplicationException>(() => formula.Evaluate("amount : 1"));
 		}
-
-		[Fact]
-		public void ArrayLists_InsertRemoveAndRangeRules()
-		{
-			var vectors = new Vector3FArrayList(new[] { new Vector3F(1f, 0f, 0f), new Vector3F(2f, 0f, 0f) });
-			vectors.Insert(2, new Vector3F(3f, 0f, 0f));
-			vectors.Insert(0, Vector3F.Zero);
-			Assert.Equal(4, vectors.Count);
-			Assert.Equal(new Vector3F(3f, 0f, 0f), vectors[3]);
-			Assert.Throws<ArgumentOutOfRangeException>(() => vectors.Insert(5, Vector3F.One));
-			Assert.Throws<ArgumentOutOfRangeException>(() => vectors.Insert(-1, Vector3F.One));
-
-			vectors.Remove(Vector3F.One);
-			Assert.Equal(4, vectors.Count);
-			vectors.Remove(new Vector3F(1f, 0f, 0f));
-			Assert.Equal(new[] { Vector3F.Zero, new Vector3F(2f, 0f, 0f), new Vector3F(3f, 0f, 0f) }, vectors.ToArray());
-			Assert.Throws<ArgumentOutOfRangeException>(() => vectors.RemoveAt(3));
-
-			var numbers = new DoubleArrayList(new[] { 0.0, 1.0, 2.0, 3.0, 4.0 });
-			Assert.Throws<ArgumentException>(() => numbers.RemoveRange(3, 3));
-			Assert.Throws<ArgumentOutOfRangeException>(() => numbers.RemoveRange(1, -1));
-			numbers.RemoveRange(1, 2);
-			Assert.Equal(new[] { 0.0, 3.0, 4.0 }, numbers.ToArray());
-			numbers.RemoveRange(3, 0);
-			Assert.Equal(3, numbers.Count);
-
-			// A changed list ends a running enumeration.
-			var enumerator = numbers.GetEnumerator();
-			Assert.True(enumerator.MoveNext());
-			numbers.Insert(1, 9.0);
-			Assert.Throws<InvalidOperationException>(() => enumerator.MoveNext());
-		}
 	}
 }

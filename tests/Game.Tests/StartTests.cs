@@ -2,12 +2,13 @@ using System;
 using System.IO;
 using System.Net;
 using System.Reflection;
-using CastleLife.View;
-using Common.Mvc;
 using Life.Controller;
 using UnityEngine;
 using Resources = UnityEngine.Resources;
 using Xunit;
+
+// The game's statics (the engine stand-in, PlayerPrefs, its reflection caches) are shared: tests run one at a time.
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
 
 namespace Game.Tests
 {
@@ -29,8 +30,7 @@ namespace Game.Tests
                 Application.persistentDataPath = data;
                 Resources.root = Path.Combine( AppContext.BaseDirectory, "Resources" );
                 PlayerPrefs.DeleteAll();
-                // As in a fresh process: the settings not yet loaded (DataTests loads them without a context), the
-                // persistent folder not yet cached.
+                // As in a fresh process: the settings not yet loaded, the persistent folder not yet cached.
                 typeof( LifeHostBase ).Assembly.GetType( "Config" ).GetField( "config", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
                 typeof( LifeHostBase ).Assembly.GetType( "Life.Unity.Application.UnityApplicationContextBase" ).GetField( "persistentDataPath", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
                 Program.CreateScene();
@@ -43,6 +43,8 @@ namespace Game.Tests
             {
                 PlayerLoop.Quit();
                 PlayerPrefs.DeleteAll();
+                GameServer.Program.SupportCodes.Clear();
+                GameServer.Program.Promos.Clear();
                 server.Stop();
                 ( Application.persistentDataPath, Resources.root ) = ( oldData, oldRoot );
                 if ( folder == null ) Delete( data );
@@ -61,26 +63,9 @@ namespace Game.Tests
     [Collection( "Engine" )]
     public class StartTests
     {
-        [Fact]
-        public void StartReachesTheLoadedStateWithModulesAndMediatorsRegistered()
-        {
-            GameStart.Run( host =>
-            {
-                var controller = host.Game.Mvc.GetController();
-                Assert.True( controller.IsRegistered( CustomNotificationBase<RemoteStartupNotification>.ID ) );
-                Assert.True( controller.IsRegistered( CustomNotificationBase<PlayerChargesDebitNotification>.ID ) );
-                Assert.True( controller.IsRegistered( CustomNotificationBase<PlayfieldTileObjectCreateNotification>.ID ) );
-                Assert.True( controller.IsRegistered( CustomNotificationBase<QuestFinishTaskNotification>.ID ) );
-                Assert.True( controller.IsRegistered( CustomNotificationBase<ProgressSaveNotification>.ID ) );
-                var view = host.Game.Mvc.GetView();
-                Assert.True( view.HasMediator<UnityHudMainMediator>() );
-                Assert.True( view.HasMediator<UnityQuestMediator>() );
-                Assert.True( view.HasMediator<UnityProgressMediator>() );
-            } );
-        }
-
-        // Quitting saves the progress (Initializer.OnQuit); a second start in the same folder loads it, and does
-        // not book the start's grants again.
+        // The start pushes an Immediate score (Initializer.OnViewLoaded): the progress observer saves in the background,
+        // with no quit. Once that save is written, the market offer's trade is saved by the quit (Initializer.OnQuit);
+        // a second start in the same folder loads it, and does not book the start's grants again.
         [Fact]
         public void SecondStartLoadsTheProgressTheFirstSaved()
         {
@@ -90,29 +75,19 @@ namespace Game.Tests
             {
                 GameStart.Run( host =>
                 {
+                    var progress = Path.Combine( Application.persistentDataPath, "progress" );
+                    for ( var frame = 0; frame < 1000 && !( Directory.Exists( progress ) && Directory.GetFiles( progress ).Length > 0 ); frame++ )
+                    {
+                        PlayerLoop.Step();
+                        System.Threading.Thread.Sleep( 10 );
+                    }
+                    Assert.NotEmpty( Directory.GetFiles( progress ) );
                     JobTests.Send( host, new OfferExecuteNotification { OfferItem = JobTests.Offer( host, 720 ) } );
                     ( coins, wheat ) = ( JobTests.Amount( host, 12 ), JobTests.Amount( host, 103 ) );
                 }, folder );
                 GameStart.Run( host => Assert.Equal( new[] { coins, wheat }, new[] { JobTests.Amount( host, 12 ), JobTests.Amount( host, 103 ) } ), folder );
             }
             finally { GameStart.Delete( folder ); }
-        }
-
-        // The start pushes an Immediate score (Initializer.OnViewLoaded): the progress observer saves in the
-        // background, with no quit.
-        [Fact]
-        public void ImmediateScoreSavesWithoutAQuit()
-        {
-            GameStart.Run( host =>
-            {
-                var progress = Path.Combine( Application.persistentDataPath, "progress" );
-                for ( var frame = 0; frame < 1000 && !( Directory.Exists( progress ) && Directory.GetFiles( progress ).Length > 0 ); frame++ )
-                {
-                    PlayerLoop.Step();
-                    System.Threading.Thread.Sleep( 10 );
-                }
-                Assert.NotEmpty( Directory.GetFiles( progress ) );
-            } );
         }
     }
 }

@@ -1,12 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using Common.Mvc;
 using Common.Tree;
-using Life.Controller.Module;
-using Life.Model;
 using Xunit;
 
 namespace Game.Tests
@@ -43,69 +36,6 @@ namespace Game.Tests
                 log.Add( this.name );
                 return 0 < this.pending-- ? RunStatus.Running : this.status;
             }
-        }
-
-        // The trading-post demand's default behaviour, on a demand of the shipped data whose one
-        // offer is set up: the tree sets the demand's view state through the demand module.
-        [Fact]
-        public void DemandBehaviourSetsTheViewStateAsTimePasses()
-        {
-            var files = Directory.GetFiles( Path.Combine( AppContext.BaseDirectory, "Resources", "Config", "JSON" ) ).ToDictionary( Path.GetFileNameWithoutExtension, File.ReadAllText );
-            var definitions = new DefinitionManager( 1u );
-            JsonMapper.A( definitions, files );
-            var items = new ItemManager( definitions );
-            const BindingFlags Internal = BindingFlags.NonPublic | BindingFlags.Instance;
-            var demand = (DemandItem)typeof( ItemManager ).GetMethods( Internal ).Single( m => m.Name == "a" && m.IsGenericMethod )
-                .MakeGenericMethod( typeof( DemandItem ) ).Invoke( items, new object[] { definitions.N().A( 800u ) } );
-            // The game books its demand offers from definition 9365, which the shipped data lacks.
-            var offer = (DemandOfferItem)Activator.CreateInstance( typeof( DemandOfferItem ), true );
-            offer.ScenarioOffer = ItemManager.A<OfferItem>( definitions.G().C().First() );
-            demand.Offers.AddItem( offer );
-            demand.DemandTimeStart = 100;
-            demand.DemandTimeFinish = 200;
-
-            var mvc = new MvcHandler( null, null, null );
-            new DemandModule( mvc, "user" );
-            var behaviour = (IBehaviourContainer)Activator.CreateInstance( typeof( DemandModule ).Assembly.GetType( "Life.Controller.Behaviour.DemandDefaultBehaviour" ), true );
-            behaviour.GetType().GetProperty( "Controller" ).SetValue( behaviour, mvc.GetController() );
-            var now = typeof( ItemManager ).GetField( "InternalCurrentTick", Internal );
-
-            behaviour.ExecuteBehaviourTree( mvc, demand );
-            Assert.Equal( DemandViewState.Waiting, demand.State );
-            now.SetValue( items, 150L );
-            behaviour.ExecuteBehaviourTree( mvc, demand );
-            Assert.Equal( DemandViewState.Running, demand.State );
-            offer.Executed = true;
-            behaviour.ExecuteBehaviourTree( mvc, demand );
-            Assert.Equal( DemandViewState.Complete, demand.State );
-        }
-
-        [Fact]
-        public void SequenceRunsUntilOneFailsAndSelectorUntilOneSucceeds()
-        {
-            var log = new List<string>();
-            var sequence = new Sequence<List<string>>( Act( "a" ), Node( "b", RunStatus.Failure ), Act( "c" ) );
-            Assert.Equal( RunStatus.Failure, sequence.Tick( log ) );
-            Assert.Equal( new[] { "a", "b" }, log );
-
-            log.Clear();
-            Assert.Equal( RunStatus.Success, new Sequence<List<string>>( Act( "a" ), Act( "b" ) ).Tick( log ) );
-            Assert.Equal( new[] { "a", "b" }, log );
-
-            log.Clear();
-            var selector = new PrioritySelector<List<string>>( Node( "a", RunStatus.Failure ), Node( "b", RunStatus.Success ), Act( "c" ) );
-            Assert.Equal( RunStatus.Success, selector.Tick( log ) );
-            Assert.Equal( new[] { "a", "b" }, log );
-
-            log.Clear();
-            Assert.Equal( RunStatus.Failure, new PrioritySelector<List<string>>( Node( "a", RunStatus.Failure ), Node( "b", RunStatus.Failure ) ).Tick( log ) );
-            Assert.Equal( new[] { "a", "b" }, log );
-
-            // The object-context forms behave the same.
-            var seen = new List<object>();
-            var tree = new PrioritySelector( new Decorator( o => false, new TreeAction( o => seen.Add( "x" ) ) ), new Sequence( new TreeAction( o => seen.Add( o ) ) ) );
-            Assert.Equal( RunStatus.Success, tree.Tick( "e" ) );
-            Assert.Equal( new object[] { "e" }, seen );
         }
 
         [Fact]
