@@ -1,5 +1,8 @@
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using CastleLife.View;
 using Common.Mvc;
 using Life.Controller;
 using Life.Model;
@@ -49,14 +52,21 @@ namespace Game.Tests
             return offer;
         }
 
-        // The shop's sawmill placed on a tile (TileObjectsOfferItemBehaviourBase's place event).
+        // The HUD's shop entry with a category (UnityHudMainMediator.OnOpenPopupShop): the category view lists its
+        // offers; the listed sawmill placed on a tile (TileObjectsOfferItemBehaviourBase's place event).
         [Fact]
         public void ShopPurchasePlacesTheBuildingAndCharges()
         {
             GameStart.Run( host =>
             {
+                var hud = Mediator( host, "UnityHudMainMediator" );
+                hud.GetType().GetMethod( "OnOpenPopupShop", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, new object[] { "Shop", "OfferCategoryHomeResources" } );
+                Frames( 3 );
+                var view = ( (IDictionary)Field( Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single().Cast<UnityPopupShopCategoryViewComponent>().Single();
+                var offer = ( (IEnumerable<OfferItem>)Field( view, "offerItems" ) ).Single( o => o.Definition.Id == 700 );
+                Assert.True( host.Game.IsActive() );
                 var coins = Amount( host, 12 );
-                Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, 700 ), PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
+                Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = offer, PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
                 var sawmill = TileObject( host, 310 );
                 Assert.Equal( new[] { 14, 14 }, new[] { sawmill.PositionTileX, sawmill.PositionTileZ } );
                 Assert.True( Playfield( host ).Contains( sawmill ) );

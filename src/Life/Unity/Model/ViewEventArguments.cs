@@ -11,7 +11,7 @@ namespace Life.Unity.Model
 		{
 		}
 
-		public ViewEventArguments(ViewEventAction action, string parameter, params object[] objectParameters)
+		public ViewEventArguments(ViewEventAction action, string parameter, object objectParameters = null)
 		{
 			this.Action = action;
 			this.Parameter = parameter;
@@ -22,7 +22,7 @@ namespace Life.Unity.Model
 
 		public string Parameter { get; private set; }
 
-		public object[] ObjectParameters { get; private set; }
+		public object ObjectParameters { get; private set; }
 
 		public ViewEventAction A() { return Action; }
 
@@ -31,11 +31,11 @@ namespace Life.Unity.Model
 		public object B() { return ObjectParameter; }
 
 		/// <summary>
-		/// The first object parameter, or null when there is none.
+		/// The object parameter as the caller passed it, or null when there is none.
 		/// </summary>
 		public object ObjectParameter
 		{
-			get { return null != ObjectParameters && 0 < ObjectParameters.Length ? ObjectParameters[0] : null; }
+			get { return ObjectParameters; }
 		}
 	}
 }
