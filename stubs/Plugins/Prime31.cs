@@ -1,22 +1,61 @@
-// Stands in for the Prime31 plugins: Google IAB, Amazon IAP, StoreKit (global) and Etcetera, Facebook, Flurry (Prime31). Inert: stores stay unpaid, nothing is signed in, no event fires.
+// Stands in for the Prime31 plugins: Google IAB, Amazon IAP, StoreKit (global) and Etcetera, Facebook, Flurry (Prime31). Nothing is signed in (a Facebook sign-in answers failed); the Google store answers the products asked for and a purchase unpaid, paid only when a test's own call (GoogleIAB.PayNextPurchase) says so; other stores and plugins are inert.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public static class GoogleIAB
 {
+    private static bool payNext;
+
+    // The store's answers reach the game through its manager's events, as the native store's callbacks do.
+    private static GoogleIABManager Manager { get { return UnityEngine.Object.FindObjectOfType<GoogleIABManager>(); } }
+
     public static void Init(string publicKey) { }
     public static void SetAutoVerifySignatures(bool shouldVerify) { }
-    public static void QueryInventory(string[] skus) { }
-    public static void Purchase(string sku, string developerPayload) { }
-    public static void ConsumeProduct(string token) { }
-    public static void ConsumeProducts(string[] tokens) { }
+
+    // The products asked for (the stand-in knows no prices) and the owned purchases among them.
+    public static void QueryInventory(string[] skus)
+    {
+        var manager = Manager;
+        manager.QueryInventorySucceeded(manager.owned.FindAll(p => Array.IndexOf(skus, p.productId) >= 0), new List<GoogleSkuInfo>(Array.ConvertAll(skus, sku => new GoogleSkuInfo { productId = sku })));
+    }
+
+    // Unpaid, unless a test's own call said to pay this one: then the purchase is owned until consumed.
+    public static void Purchase(string sku, string developerPayload)
+    {
+        var manager = Manager;
+        if (!payNext)
+        {
+            manager.PurchaseFailed("unpaid: " + sku);
+            return;
+        }
+        payNext = false;
+        var purchase = new GooglePurchase { orderId = Guid.NewGuid().ToString(), productId = sku, developerPayload = developerPayload, purchaseTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), purchaseToken = Guid.NewGuid().ToString() };
+        manager.owned.Add(purchase);
+        manager.PurchaseCompleteAwaitingVerification("{\"orderId\":\"" + purchase.orderId + "\",\"productId\":\"" + sku + "\",\"purchaseTime\":" + purchase.purchaseTime + ",\"purchaseState\":" + (int)purchase.purchaseState + ",\"developerPayload\":\"" + developerPayload + "\",\"purchaseToken\":\"" + purchase.purchaseToken + "\"}", purchase.signature);
+        manager.PurchaseSucceeded(purchase);
+    }
+
+    public static void ConsumeProduct(string token)
+    {
+        var manager = Manager;
+        var purchase = manager.owned.Find(p => p.purchaseToken == token);
+        if (manager.owned.Remove(purchase)) manager.ConsumePurchaseSucceeded(purchase);
+        else manager.ConsumePurchaseFailed("not owned: " + token);
+    }
+
+    public static void ConsumeProducts(string[] tokens) { foreach (var token in tokens) ConsumeProduct(token); }
     public static void Permit(bool permit) { }
     public static void Dispose() { }
+
+    // A test's own call: the next purchase is paid.
+    public static void PayNextPurchase() { payNext = true; }
 }
 
 public class GoogleIABManager : MonoBehaviour
 {
+    internal readonly List<GooglePurchase> owned = new List<GooglePurchase>();
+
     public event Action OnBillingSupportedEvent;
     public event Action<string> OnBillingNotSupportedEvent;
     public event Action<List<GooglePurchase>, List<GoogleSkuInfo>> QueryInventorySucceededEvent;
@@ -26,26 +65,44 @@ public class GoogleIABManager : MonoBehaviour
     public event Action<string> PurchaseFailedEvent;
     public event Action<GooglePurchase> ConsumePurchaseSucceededEvent;
     public event Action<string> ConsumePurchaseFailedEvent;
+
+    internal void QueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) { QueryInventorySucceededEvent?.Invoke(purchases, skus); }
+    internal void PurchaseCompleteAwaitingVerification(string purchaseData, string signature) { PurchaseCompleteAwaitingVerificationEvent?.Invoke(purchaseData, signature); }
+    internal void PurchaseSucceeded(GooglePurchase purchase) { PurchaseSucceededEvent?.Invoke(purchase); }
+    internal void PurchaseFailed(string error) { PurchaseFailedEvent?.Invoke(error); }
+    internal void ConsumePurchaseSucceeded(GooglePurchase purchase) { ConsumePurchaseSucceededEvent?.Invoke(purchase); }
+    internal void ConsumePurchaseFailed(string error) { ConsumePurchaseFailedEvent?.Invoke(error); }
 }
 
 public class GooglePurchase
 {
     public enum GooglePurchaseState { Purchased, Canceled, Refunded }
 
-    public string GetNotificationId() { return null; }
-    public string GetOrderId() { return null; }
-    public string GetProductId() { return null; }
-    public string GetDeveloperPayload() { return null; }
-    public long GetPurchaseTime() { return 0; }
-    public string GetToken() { return null; }
-    public string GetSignature() { return null; }
-    public GooglePurchaseState GetPurchaseState() { return GooglePurchaseState.Canceled; }
+    public string orderId;
+    public string productId;
+    public string developerPayload;
+    public long purchaseTime;
+    public string purchaseToken;
+    public string signature;
+    public GooglePurchaseState purchaseState;
+
+    public string GetNotificationId() { return developerPayload; }
+    public string GetOrderId() { return orderId; }
+    public string GetProductId() { return productId; }
+    public string GetDeveloperPayload() { return developerPayload; }
+    public long GetPurchaseTime() { return purchaseTime; }
+    public string GetToken() { return purchaseToken; }
+    public string GetSignature() { return signature; }
+    public GooglePurchaseState GetPurchaseState() { return purchaseState; }
 }
 
 public class GoogleSkuInfo
 {
-    public string GetProductId() { return null; }
-    public string GetPrice() { return null; }
+    public string productId;
+    public string price;
+
+    public string GetProductId() { return productId; }
+    public string GetPrice() { return price; }
 }
 
 public static class AmazonIAP
@@ -144,7 +201,8 @@ namespace Prime31
         public static void init(bool printDebugLogs) { }
         public static void setSessionLoginBehavior(Enum loginBehavior) { }
         public static bool isSessionValid() { return false; }
-        public static void loginWithReadPermissions(string[] permissions) { }
+        // No one is signed in: the sign-in answers failed.
+        public static void loginWithReadPermissions(string[] permissions) { FacebookManager.LoginFailed(new P31Error()); }
         public static void showAppInviteDialog(string appLinkUrl, string previewImageUrl) { }
         public static void logout() { }
     }
@@ -155,6 +213,8 @@ namespace Prime31
         public static event Action<P31Error> loginFailedEvent;
         public static event Action<string> shareDialogSucceededEvent;
         public static event Action<P31Error> shareDialogFailedEvent;
+
+        internal static void LoginFailed(P31Error error) { loginFailedEvent?.Invoke(error); }
     }
 
     public class Facebook

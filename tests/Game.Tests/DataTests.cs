@@ -40,7 +40,7 @@ namespace Game.Tests
             Assert.Equal("127.0.0.1", Read(config, "Online.Analytics.Host"));
             Assert.Equal((ushort)8123, Read(config, "Online.Analytics.Port"));
             Assert.Equal(new[] { 40, 80 }, (IEnumerable<int>)Read(config, "Resources.Resolutions"));
-            Assert.Equal(false, Read(config, "Plugins.Facebook.Enabled"));
+            Assert.Equal(true, Read(config, "Plugins.Facebook.Enabled"));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -14,29 +15,29 @@ namespace Game.Tests
     [Collection( "Engine" )]
     public class EconomyJobTests
     {
-        // The store stand-in answers only here: one of its manager's events raised, as the store's callback would.
-        static void Store( string name, params object[] args )
-        {
-            var manager = UnityEngine.Object.FindObjectOfType<GoogleIABManager>();
-            ( (System.Delegate)typeof( GoogleIABManager ).GetField( name, BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( manager ) ).DynamicInvoke( args );
-        }
-
-        // The shop's product button (UIShopBehaviourBase): the store reports billing, the purchase and its
-        // completion; the backend's verification refuses it, so the purchase fails and the cash pack stays unpaid.
+        // The store reports billing (its manager's event, as the native store's callback raises it); the HUD's shop
+        // entry with a category asks the store for its paid offers and hands the view the store's products; the cash
+        // pack's product button, paid in the store on the test's call: the backend's verification refuses it, so the
+        // purchase fails and the cash pack stays unpaid.
         [Fact]
         public void RealMoneyPurchaseTheBackendDoesNotVerifyStaysUnpaid()
         {
             GameStart.Run( host =>
             {
-                var coins = JobTests.Amount( host, 12 );
-                Store( "OnBillingSupportedEvent" );
+                var manager = UnityEngine.Object.FindObjectOfType<GoogleIABManager>();
+                ( (System.Delegate)typeof( GoogleIABManager ).GetField( "OnBillingSupportedEvent", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( manager ) ).DynamicInvoke();
+                var hud = JobTests.Mediator( host, "UnityHudMainMediator" );
+                hud.GetType().GetMethod( "OnOpenPopupShop", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, new object[] { "Shop", "OfferCategoryHomeResources" } );
+                JobTests.Frames( 5 );
+                var view = ( (IDictionary)JobTests.Field( JobTests.Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single().Cast<UnityPopupShopCategoryViewComponent>().Single();
+                var products = (IEnumerable<PaymentProduct>)JobTests.Field( view, "pendingPaymentProducts" );
+                Assert.Equal( new[] { "bundle", "cashpack" }, products.Select( p => p.ProductId ).OrderBy( p => p ) );
                 var results = new List<PaymentResult>();
                 var store = (IPaymentImplementor)typeof( PaymentProxy ).GetField( "paymentImplementor", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( host.Game.Mvc.Proxy<PaymentProxy>() );
                 store.PurchaseResult += ( result, verifyData ) => results.Add( result );
-                Store( "QueryInventorySucceededEvent", new List<GooglePurchase>(), new List<GoogleSkuInfo>() );
-                JobTests.Send( host, new PaymentPurchaseNotification { PaymentProduct = new PaymentProduct { PaymentIdentifier = "cashpack", ProductId = "cashpack" } } );
-                Store( "PurchaseCompleteAwaitingVerificationEvent", "{}", "signature" );
-                Store( "PurchaseSucceededEvent", new GooglePurchase() );
+                var coins = JobTests.Amount( host, 12 );
+                GoogleIAB.PayNextPurchase();
+                JobTests.Press( view, new ViewEventArguments( ViewEventAction.SelectItem, string.Empty, products.Single( p => p.ProductId == "cashpack" ) ) );
                 Assert.Equal( new[] { PaymentResult.Failure }, results );
                 Assert.Equal( coins, JobTests.Amount( host, 12 ) );
             } );

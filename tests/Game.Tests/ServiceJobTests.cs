@@ -172,19 +172,26 @@ namespace Game.Tests
             } );
         }
 
-        // The settings dialog's Facebook entry: the disconnect sent to the server stand-in, the setting cleared.
+        // The settings dialog's Facebook entry: the disconnect sent to the server stand-in, the setting cleared, then
+        // the Facebook logout run by the social queue, once the player has cancelled the start's IxdeRix code prompt
+        // (the newest listener of the prompt's event: earlier starts in this process left theirs).
         [Fact]
         public void SettingsFacebookEntryDisconnectsTheAccount()
         {
             GameStart.Run( host =>
             {
-                Settings( host ).Set( Setting.SocialFacebookConnected, true );
+                var jobs = (ICollection)Field( ( (IEnumerable)Field( host.Game, "modules" ) ).OfType<Life.Controller.Module.SocialModule>().Single(), "jobs" );
                 var answers = Listen<RemoteAccountConnectedNotification>( host );
+                ( (Action)typeof( Prime31.EtceteraAndroidManager ).GetField( "promptCancelledEvent", BindingFlags.NonPublic | BindingFlags.Static ).GetValue( null ) ).GetInvocationList().Last().DynamicInvoke();
+                Until( () => answers.Seen.Count == 1 && jobs.Count == 0 );
+                Settings( host ).Set( Setting.SocialFacebookConnected, true );
                 Notify( host, new UnityOpenPopupSettingNotification { Asset = "PopupSetting" } );
                 Press( Field( Mediator<UnityPopupSettingMediator>( host ), "viewComponent" ), new ViewEventArguments( ViewEventAction.Open, Res.Aiz ) );
-                Until( () => answers.Seen.Count == 1 );
-                Assert.Equal( RemoteResult.AccountDisconnected, answers.Seen[0].Result );
+                Until( () => answers.Seen.Count == 2 );
+                Assert.Equal( RemoteResult.AccountDisconnected, answers.Seen[1].Result );
                 Assert.False( (bool)Settings( host ).Get( Setting.SocialFacebookConnected ) );
+                Until( () => jobs.Count == 0 );
+                Assert.True( host.Game.IsActive() );
             } );
         }
 
