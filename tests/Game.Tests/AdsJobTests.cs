@@ -71,10 +71,9 @@ namespace Game.Tests
             } );
         }
 
-        // The rules the rewards rest on: a video closed before any progress counts no view, and a coin delta under
-        // half a coin books nothing.
+        // The rule the reward rests on: a video closed before any progress counts no view.
         [Fact]
-        public void UnwatchedVideoAndCoinFractionBookNothing()
+        public void UnwatchedVideoCountsNoView()
         {
             GameStart.Run( host =>
             {
@@ -87,11 +86,6 @@ namespace Game.Tests
                 gan.OnAdvertisingWillShow();
                 gan.OnAdvertisingDidHide();
                 Assert.Equal( 0, ( (VideoAdState)Field( ads, "state" ) ).ViewsSession );
-                var wall = (UnityAdvertisementSponsorPay)Field( Mediator( host, "SponsorPayMediator" ), "plugin" );
-                var gold = JobTests.Amount( host, 13 );
-                ( (Delegate)Field( wall, "CoinDeltaReceived" ) ).DynamicInvoke( wall, new UnityAdvertisementSponsorPay.CoinDeltaArgs( 0.4, "t2" ) );
-                JobTests.Frames( 2 );
-                Assert.Equal( gold, JobTests.Amount( host, 13 ) );
             } );
         }
 

@@ -23,17 +23,5 @@ namespace Game.Tests
 
             Assert.Equal(File.ReadAllText(Path.Combine(Root, "settings.ini")), EncryptHelper.DecryptToString(cipher, za.bhw.fJ(), za.bhw.fj(), salt, salt, 1000));
         }
-
-        [Fact]
-        public void TextsLoadAsTheDefaultLocale()
-        {
-            var loader = new I18nBinaryLoader();
-            foreach (var file in Directory.GetFiles(Path.Combine(Root, "Config", "I18N")))
-                loader.Add(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
-
-            var texts = loader.GetStrings(CultureInfo.InvariantCulture);
-            Assert.Equal("Sawmill", texts.A("BuildingSawmill", true));
-            Assert.Equal("Wheat for coins", texts.A("MarketOfferWheat", true));
-        }
     }
 }

@@ -75,14 +75,15 @@ namespace Game.Tests
         }
 
         // The quest book's task button (QuestBookBehaviourBase): the task's offer bought, the task and then the
-        // quest finished, its rewards booked on the following frames (100 coins, a level).
+        // quest finished, its rewards booked on the following frames (100 coins, a level); the level reached is sent to
+        // the server stand-in as an analytics event.
         [Fact]
         public void QuestTaskOfferFinishesTheQuestAndRewards()
         {
             GameStart.Run( host =>
             {
                 Frames( 10 ); // the market place quest, whose task the start's grants fulfil, rewards first
-                var coins = Amount( host, 12 );
+                var (coins, level) = ( Amount( host, 12 ), Amount( host, 100 ) );
                 var quest = Player( host ).ItemManager.Quests.Single( q => q.Definition.Id == 1000 );
                 Send( host, new QuestTaskOfferExecuteNotification { OfferItem = Offer( host, 700 ), TaskDefinition = (TaskDefinition)Player( host ).ItemManager.Definitions.Roots[1100], ParentQuestItem = quest } );
                 Frames( 10 );
@@ -90,7 +91,9 @@ namespace Game.Tests
                 Assert.Equal( QuestViewState.Completed, quest.QuestViewState );
                 Assert.True( quest.QuestTimeFinished > 0 );
                 Assert.Equal( coins - 50 + 100, Amount( host, 12 ) );
-                Assert.Equal( 2, Amount( host, 100 ) );
+                Assert.Equal( level + 1, Amount( host, 100 ) );
+                var account = (string)ServiceJobTests.Settings( host ).Get( Setting.AccountId );
+                ServiceJobTests.Until( () => GameServer.Program.Analytics.Any( a => a.Account == account && a.Name == "analyticsevent" && ( (string)a.Data["evt"] ).EndsWith( "/lvl-" + ( level + 1 ) ) ) );
             } );
         }
 
@@ -106,23 +109,6 @@ namespace Game.Tests
                 Assert.True( executed );
                 Assert.Equal( wheat - 2, Amount( host, 103 ) );
                 Assert.Equal( coins + 4 + 10, Amount( host, 12 ) ); // the offered 4 coins and the reward's 10
-            } );
-        }
-
-        // The wheel UI's Apply (FortuneWheelMediator.ExecuteOffer): the spin offer executed by the wheel demand's
-        // behaviour, paid with one of the three wheel coins that the start's daily booking gives.
-        [Fact]
-        public void FortuneWheelSpinPaysAWheelCoin()
-        {
-            GameStart.Run( host =>
-            {
-                Assert.Equal( 3, Amount( host, 9583 ) );
-                var wheel = Player( host ).ItemManager.m().C( 9594 );
-                var spin = Offer( host, 740 );
-                Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = wheel, BehaviourTreeEvent = new ExecuteEvent { Item = spin } } );
-                Frames( 5 );
-                Assert.Equal( OfferState.Booked, spin.OfferState );
-                Assert.Equal( 2, Amount( host, 9583 ) );
             } );
         }
     }

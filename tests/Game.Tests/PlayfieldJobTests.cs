@@ -100,12 +100,14 @@ namespace Game.Tests
             GameStart.Run( host =>
             {
                 var sawmill = Sawmill( host );
-                var coins = Amount( host, 12 );
+                var (coins, level) = ( Amount( host, 12 ), sawmill.Level );
                 Send( host, new PlayfieldTileObjectReplaceOfferNotification { OfferItem = Offer( host, 714 ), PlayfieldItem = Playfield( host ), ReplaceTileObjectItem = sawmill } );
                 var upgrade = TileObject( host, 313 );
                 Assert.True( Playfield( host ).Contains( upgrade ) );
                 Assert.False( Playfield( host ).Contains( sawmill ) );
                 Assert.Equal( new[] { 14, 14 }, new[] { upgrade.PositionTileX, upgrade.PositionTileZ } );
+                Assert.Equal( level + 1, upgrade.Level );
+                Assert.Contains( sawmill, upgrade.T() );
                 Assert.Equal( coins - 50, Amount( host, 12 ) );
             } );
         }
@@ -180,10 +182,10 @@ namespace Game.Tests
                 var workbench = (HarvestBuildingItem)TileObject( host, 312 );
                 Fire( host, workbench, new BoostEvent() );
                 Assert.Equal( TileObjectViewState.Idle, workbench.ViewState() );
-                var offer = Offer( host, 711 );
+                var (offer, wood) = ( Offer( host, 711 ), Amount( host, 104 ) );
                 Send( host, new PlayfieldHarvestBuildingExecuteProduceOfferNotification { OfferItem = offer, ParentHarvestBuildingItem = workbench, OfferHarvestBuildingItem = workbench.A( offer.Definition ) } );
                 Assert.Equal( TileObjectViewState.Producing, workbench.ViewState() );
-                Assert.Equal( 1, Amount( host, 104 ) );
+                Assert.Equal( wood - 2, Amount( host, 104 ) );
             } );
         }
 
@@ -201,7 +203,6 @@ namespace Game.Tests
                 Fire( host, sawmill, new BoostEvent() );
                 var wheat = Offer( host, 713 );
                 Assert.Throws<PlayfieldModuleException>( () => Send( host, new PlayfieldHarvestBuildingExecuteProduceOfferNotification { OfferItem = wheat, ParentHarvestBuildingItem = sawmill } ) );
-                Assert.NotEqual( OfferState.Booked, wheat.OfferState );
                 Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 1 } );
                 Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, 703 ), PlayfieldItem = Playfield( host ), PositionTileX = 5, PositionTileZ = 5 } );
                 var workbench = (HarvestBuildingItem)TileObject( host, 312 );

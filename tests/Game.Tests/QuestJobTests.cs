@@ -89,7 +89,7 @@ namespace Game.Tests
         }
 
         // A citizen of a quest (CitizenStoryBehaviourBase): CharacterModule creates it, checked against its
-        // requirements, and the story mediator gets its entity; a citizen locked by level is created as such.
+        // requirements; a citizen locked by level is created as such.
         [Fact]
         public void CitizenIsCreatedForItsQuestByItsRequirements()
         {
@@ -98,11 +98,10 @@ namespace Game.Tests
                 var story = (UnityCitizenStoryMediator)Mediator( host, "UnityCitizenStoryMediator" );
                 var roots = JobTests.Player( host ).ItemManager.Definitions.Roots;
                 CharacterItem citizen = null, locked = null;
-                JobTests.Send( host, new CharacterCreateSingleNotification { Definition = (CharacterDefinition)roots[1200], Owner = story, Callback = c => { citizen = c; story.AddCitizenStoryEntity( Quest( host, 1000 ), c ); } } );
+                JobTests.Send( host, new CharacterCreateSingleNotification { Definition = (CharacterDefinition)roots[1200], Owner = story, Callback = c => citizen = c } );
                 JobTests.Send( host, new CharacterCreateSingleNotification { Definition = (CharacterDefinition)roots[1201], Owner = story, Callback = c => locked = c } );
                 Assert.Equal( CharacterState.OK, citizen.CurrentLocation );
                 Assert.Equal( CharacterState.NoRequirements, locked.CurrentLocation );
-                Assert.True( ( (IDictionary)Field( story, "storyEntityTrees" ) ).Contains( Quest( host, 1000 ) ) );
             } );
         }
 

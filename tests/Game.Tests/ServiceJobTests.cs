@@ -42,12 +42,12 @@ namespace Game.Tests
             return probe;
         }
 
-        private static SettingManager Settings( LifeHostBase host ) { return host.Game.Mvc.Proxy<UnityViewProxy>().SettingManager; }
+        internal static SettingManager Settings( LifeHostBase host ) { return host.Game.Mvc.Proxy<UnityViewProxy>().SettingManager; }
 
 
 
         // Frames (and the server stand-in's thread) until the condition holds.
-        private static void Until( Func<bool> done )
+        internal static void Until( Func<bool> done )
         {
             for ( var i = 0; i < 2000 && !done(); i++ ) { PlayerLoop.Step(); Thread.Sleep( 5 ); }
             Assert.True( done() );
@@ -236,20 +236,6 @@ namespace Game.Tests
                 Notify( host, new UnityWebViewOpenAddressNotification { Url = "http://127.0.0.1:8123/", Sender = hud } );
                 Notify( host, new UnityWebViewOpenAddressNotification { Url = "http://127.0.0.1:8123/", Sender = hud } );
                 Assert.Equal( 1, JobTests.Amount( host, 7954 ) );
-            } );
-        }
-
-        // A level reached (the quest book's task that finishes the first quest): its analytics event sent to the
-        // server stand-in with the level.
-        [Fact]
-        public void LevelUpSendsAnAnalyticsEvent()
-        {
-            GameStart.Run( host =>
-            {
-                var account = (string)Settings( host ).Get( Setting.AccountId );
-                var quest = JobTests.Player( host ).ItemManager.Quests.Single( q => q.Definition.Id == 1000 );
-                JobTests.Send( host, new QuestTaskOfferExecuteNotification { OfferItem = JobTests.Offer( host, 700 ), TaskDefinition = (TaskDefinition)JobTests.Player( host ).ItemManager.Definitions.Roots[1100], ParentQuestItem = quest } );
-                Until( () => GameServer.Program.Analytics.Any( a => a.Account == account && a.Name == "analyticsevent" && ( (string)a.Data["evt"] ).EndsWith( "/lvl-2" ) ) );
             } );
         }
     }

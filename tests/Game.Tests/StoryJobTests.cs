@@ -30,8 +30,8 @@ namespace Game.Tests
                 Assert.Equal( 2, tasks.Count );
                 var step = PlayerLoop.deltaTime;
                 PlayerLoop.deltaTime = 1f;
-                for ( var i = 0; i < 45 && tasks.Values.All( t => t == null ); i++ ) JobTests.Frames( 1 );
-                PlayerLoop.deltaTime = step;
+                try { for ( var i = 0; i < 45 && tasks.Values.All( t => t == null ); i++ ) JobTests.Frames( 1 ); }
+                finally { PlayerLoop.deltaTime = step; }
                 JobTests.Frames( 3 );
                 var task = tasks.Values.Single( t => t != null );
                 Assert.True( task.D() );
