@@ -1,4 +1,4 @@
-// hidden string table: every member returns its own name (its path in the table) as an opaque key
+// hidden string table: every member returns its own name (its path in the table) as an opaque key (a format: followed by the items the code fills)
 public static class AMA
 {
     public static class Core
@@ -51,7 +51,7 @@ public static class AMA
         public const string ADJUST_IO_EVENT_TOKEN_SkillCard = "Purchase.ADJUST_IO_EVENT_TOKEN_SkillCard";
         public const string ADJUST_IO_EVENT_TOKEN_SoldierPackage = "Purchase.ADJUST_IO_EVENT_TOKEN_SoldierPackage";
         public const string ADJUST_IO_EVENT_TOKEN_StandardResources = "Purchase.ADJUST_IO_EVENT_TOKEN_StandardResources";
-        public const string GA_successGA_PURCHASE_PRODUCT = "Purchase.GA_successGA_PURCHASE_PRODUCT";
+        public const string GA_successGA_PURCHASE_PRODUCT = "Purchase.GA_successGA_PURCHASE_PRODUCT{0}";
         public const string TUNISIAN_DINAR = "Purchase.TUNISIAN_DINAR";
         public static class BoyGuarantee15 { public const string ProductIdentifier = "Purchase.BoyGuarantee15.ProductIdentifier"; }
         public static class BoyGuarantee2000 { public const string ProductIdentifier = "Purchase.BoyGuarantee2000.ProductIdentifier"; }

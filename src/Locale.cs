@@ -1,7 +1,15 @@
-// hidden string table: every member returns its own name as an opaque key
+// hidden string table: every member returns its own name as an opaque key (a format: followed by the items the code fills)
 public static class Locale
 {
-    public static string Get(string key) { return key; }
+    // A key the code uses as a format answers its own name followed by the format items the code fills.
+    public static string Get(string key) { string format; return Formats.TryGetValue(key, out format) ? format : key; }
+    static readonly System.Collections.Generic.Dictionary<string, string> Formats = new System.Collections.Generic.Dictionary<string, string>
+    {
+        { "PLY_Secure_Setting", "PLY_Secure_Setting{0}{1}" },
+        { "PLY_SocialInviteBody", "PLY_SocialInviteBody{0}{1}{2}" },
+        { "PLY_SocialPublishBody", "PLY_SocialPublishBody{0}{1}{2}" },
+        { "PLY_TransactionItemBody", "PLY_TransactionItemBody{0}{1}{2}{3}" },
+    };
     public const string PLAYFIELD_BUILDINGOFFERITEM_IS_NULL = "PLAYFIELD_BUILDINGOFFERITEM_IS_NULL";
     public const string PLAYFIELD_BUILDINGOFFERITEM_WRONG_DEFINTION = "PLAYFIELD_BUILDINGOFFERITEM_WRONG_DEFINTION";
     public const string PLAYFIELD_BUILDINGOFFERITEM_WRONG_FAMILY = "PLAYFIELD_BUILDINGOFFERITEM_WRONG_FAMILY";

@@ -1,13 +1,13 @@
-// hidden string table: every member returns its own name as an opaque key
+// hidden string table: every member returns its own name as an opaque key (a format: followed by the items the code fills)
 public static class Logs
 {
-    public const string Quest_BookExecuteNotification = "Quest_BookExecuteNotification";
+    public const string Quest_BookExecuteNotification = "Quest_BookExecuteNotification{0}";
     public const string Quest_CreateBehavioursNotification = "Quest_CreateBehavioursNotification";
     public const string Quest_CreateExecuteNotification = "Quest_CreateExecuteNotification";
     public const string Quest_OfferExecuteNotification = "Quest_OfferExecuteNotification";
     public const string Quest_OfferExecuteTaskNotification = "Quest_OfferExecuteTaskNotification";
     public const string Quest_SetViewStatusNotification = "Quest_SetViewStatusNotification";
-    public const string Quest_TaskDefinitionNotFoundInOffer = "Quest_TaskDefinitionNotFoundInOffer";
+    public const string Quest_TaskDefinitionNotFoundInOffer = "Quest_TaskDefinitionNotFoundInOffer{0}{1}";
     public const string Remote_EnqueueRequestCommand = "Remote_EnqueueRequestCommand";
     public const string Remote_FriendRequestCommand = "Remote_FriendRequestCommand";
     public const string Remote_PromoRequestCommand = "Remote_PromoRequestCommand";

@@ -1,4 +1,4 @@
-// hidden string table: every member returns its own name as an opaque key
+// hidden string table: every member returns its own name as an opaque key (a format: followed by the items the code fills)
 public static class SR
 {
     public const string STR_00001 = "STR_00001";
@@ -15,7 +15,7 @@ public static class SR
     public const string STR_00013 = "STR_00013";
     public const string STR_00014 = "STR_00014";
     public const string STR_00016 = "STR_00016";
-    public const string STR_00017 = "STR_00017";
+    public const string STR_00017 = "STR_00017{0}";
     public const string STR_00018 = "STR_00018";
     public const string STR_00019 = "STR_00019";
     public const string STR_00020 = "STR_00020";

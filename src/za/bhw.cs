@@ -1,4 +1,4 @@
-// hidden string table: every member returns its own name as an opaque key
+// hidden string table: every member returns its own name as an opaque key (a format: followed by the items the code fills)
 namespace za;
 
 public static class bhw
@@ -141,17 +141,17 @@ public static class bhw
     public static string B() { return "B"; }
     public static string DL() { return "DL"; }
     public static string FA() { return "FA"; }
-    public static string FC() { return "FC"; }
+    public static string FC() { return "FC{0}{1}"; }
     public static string FD() { return "FD"; }
     public static string FF() { return "FF"; }
     public static string FV() { return "FV"; }
     public static string FW() { return "FW"; }
     public static string Fb() { return "Fb"; }
     public static string Fd() { return "Fd"; }
-    public static string Ff() { return "Ff"; }
+    public static string Ff() { return "Ff{0}"; }
     public static string Fu() { return "Fu"; }
     public static string Fv() { return "Fv"; }
-    public static string Fw() { return "Fw"; }
+    public static string Fw() { return "Fw{0}"; }
     public static string GA() { return "GA"; }
     public static string Ga() { return "Ga"; }
     public static string HA() { return "HA"; }
@@ -207,7 +207,7 @@ public static class bhw
     public static string RK() { return "RK"; }
     public static string RL() { return "RL"; }
     public static string RN() { return "RN"; }
-    public static string RO() { return "RO"; }
+    public static string RO() { return "RO{0}{1}{2}"; }
     public static string RP() { return "RP"; }
     public static string Ra() { return "Ra"; }
     public static string Rb() { return "Rb"; }
@@ -221,7 +221,7 @@ public static class bhw
     public static string Rj() { return "Rj"; }
     public static string Rk() { return "Rk"; }
     public static string Rn() { return "Rn"; }
-    public static string Ro() { return "Ro"; }
+    public static string Ro() { return "Ro{0}{1}"; }
     public static string Rp() { return "Rp"; }
     public static string S() { return "S"; }
     public static string SS() { return "SS"; }
@@ -234,8 +234,8 @@ public static class bhw
     public static string TD() { return "TD"; }
     public static string TE() { return "TE"; }
     public static string TF() { return "TF"; }
-    public static string TG() { return "TG"; }
-    public static string TH() { return "TH"; }
+    public static string TG() { return "TG{0}"; }
+    public static string TH() { return "TH{0}{1}"; }
     public static string TK() { return "TK"; }
     public static string TQ() { return "TQ"; }
     public static string Tb() { return "Tb"; }
@@ -249,7 +249,7 @@ public static class bhw
     public static string To() { return "To"; }
     public static string Tp() { return "Tp"; }
     public static string U() { return "U"; }
-    public static string UZ() { return "UZ"; }
+    public static string UZ() { return "UZ{0}"; }
     public static string Uz() { return "Uz"; }
     public static string V() { return "V"; }
     public static string W() { return "W"; }
@@ -259,7 +259,7 @@ public static class bhw
     public static string WI() { return "WI"; }
     public static string WJ() { return "WJ"; }
     public static string WK() { return "WK"; }
-    public static string WV() { return "WV"; }
+    public static string WV() { return "WV{0}"; }
     public static string WY() { return "WY"; }
     public static string We() { return "We"; }
     public static string Wf() { return "Wf"; }
@@ -269,8 +269,8 @@ public static class bhw
     public static string Wj() { return "Wj"; }
     public static string Wk() { return "Wk"; }
     public static string Wr() { return "Wr"; }
-    public static string Wu() { return "Wu"; }
-    public static string Wy() { return "Wy"; }
+    public static string Wu() { return "Wu{0}{1}"; }
+    public static string Wy() { return "Wy{0}{1}"; }
     public static string X() { return "X"; }
     public static string XY() { return "XY"; }
     public static string XZ() { return "XZ"; }
@@ -297,7 +297,7 @@ public static class bhw
     public static string cw() { return "cw"; }
     public static string dL() { return "dL"; }
     public static string dQ() { return "dQ"; }
-    public static string eU() { return "eU"; }
+    public static string eU() { return "eU{0}{1}{2}"; }
     public static string eX() { return "eX"; }
     public static string eY() { return "eY"; }
     public static string eZ() { return "eZ"; }
@@ -343,7 +343,7 @@ public static class bhw
     public static string fw() { return "fw"; }
     public static string fz() { return "fz"; }
     public static string gF() { return "gF"; }
-    public static string gH() { return "gH"; }
+    public static string gH() { return "gH{0}"; }
     public static string gX() { return "gX"; }
     public static string gY() { return "gY"; }
     public static string gZ() { return "gZ"; }
@@ -361,7 +361,7 @@ public static class bhw
     public static string iM() { return "iM"; }
     public static string ih() { return "ih"; }
     public static string ii() { return "ii"; }
-    public static string ij() { return "ij"; }
+    public static string ij() { return "ij{0}{1}"; }
     public static string ik() { return "ik"; }
     public static string il() { return "il"; }
     public static string im() { return "im"; }
@@ -463,22 +463,22 @@ public static class bhw
     public static string xa() { return "xa"; }
     public static string xb() { return "xb"; }
     public static string xc() { return "xc"; }
-    public static string xd() { return "xd"; }
+    public static string xd() { return "xd{0}"; }
     public static string xo() { return "xo"; }
     public static string xp() { return "xp"; }
-    public static string xq() { return "xq"; }
+    public static string xq() { return "xq{0}"; }
     public static string xr() { return "xr"; }
-    public static string xs() { return "xs"; }
-    public static string xt() { return "xt"; }
-    public static string xu() { return "xu"; }
+    public static string xs() { return "xs{0}"; }
+    public static string xt() { return "xt{0}"; }
+    public static string xu() { return "xu{0}"; }
     public static string xv() { return "xv"; }
     public static string xy() { return "xy"; }
     public static string xz() { return "xz"; }
     public static string y() { return "y"; }
     public static string yD() { return "yD"; }
-    public static string yE() { return "yE"; }
+    public static string yE() { return "yE{0}{1}"; }
     public static string yI() { return "yI"; }
-    public static string yL() { return "yL"; }
+    public static string yL() { return "yL{0}{1}{2}{3}{4}{5}"; }
     public static string yN() { return "yN"; }
     public static string yP() { return "yP"; }
     public static string yQ() { return "yQ"; }
@@ -490,8 +490,8 @@ public static class bhw
     public static string yd() { return "yd"; }
     public static string ye() { return "ye"; }
     public static string yh() { return "yh"; }
-    public static string yk() { return "yk"; }
-    public static string yl() { return "yl"; }
+    public static string yk() { return "yk{0}{1}{2}"; }
+    public static string yl() { return "yl{0}{1}{2}{3}"; }
     public static string ym() { return "ym"; }
     public static string yn() { return "yn"; }
     public static string yo() { return "yo"; }
