@@ -462,13 +462,13 @@ namespace Life.Model
 		}
 
 		/// <summary>
-		/// Only string values are parsed; any other stored object yields the default.
+		/// A stored value is parsed from its text, be it a string read from an io or a typed object passed to Set.
 		/// </summary>
 		private int ValueTo(object value, int defaultValue)
 		{
 			if (null != value)
 			{
-				string stringValue = value as string;
+				string stringValue = value.ToString();
 				int number;
 				if (null != stringValue && int.TryParse(stringValue, out number))
 				{
@@ -482,7 +482,7 @@ namespace Life.Model
 		{
 			if (null != value)
 			{
-				string stringValue = value as string;
+				string stringValue = value.ToString();
 				float number;
 				if (null != stringValue && float.TryParse(stringValue, out number))
 				{
@@ -496,7 +496,7 @@ namespace Life.Model
 		{
 			if (null != value)
 			{
-				string stringValue = value as string;
+				string stringValue = value.ToString();
 				long number;
 				if (null != stringValue && long.TryParse(stringValue, out number))
 				{
