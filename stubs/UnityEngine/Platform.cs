@@ -114,7 +114,12 @@ namespace UnityEngine
 
         public static void Save()
         {
-            lock (gate) File.WriteAllText(File_, JsonSerializer.Serialize(Values));
+            // Written beside the file, then put in its place: a write cut short (the process ending) keeps the old file.
+            lock (gate)
+            {
+                File.WriteAllText(File_ + ".tmp", JsonSerializer.Serialize(Values));
+                File.Move(File_ + ".tmp", File_, true);
+            }
         }
     }
 
