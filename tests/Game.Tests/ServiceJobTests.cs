@@ -157,18 +157,26 @@ namespace Game.Tests
         }
 
         // The backup dialog's Open, then its backup button: the progress uploaded to the server stand-in, then an
-        // account code requested for sharing.
+        // account code requested for sharing. The upload's time is kept, so a view start at level 10 right after
+        // (BackupMediator's automatic backup, every two days) uploads nothing again.
         [Fact]
         public void BackupUploadsTheProgressAndGetsAnAccountCode()
         {
             GameStart.Run( host =>
             {
                 var key = Settings( host ).Get( Setting.AccountId ) + "/recent_progress";
+                var saved = (long)Settings( host ).Get( Setting.LastProgressSavedRemote );
                 Notify( host, new UnityDefaultCustomEventNotification { Event = ViewEventAction.Open, Parameter = Constants.ButtonOpen } );
                 var backup = Mediator<BackupMediator>( host );
                 Press( Field( backup, "viewComponent" ), new ViewEventArguments( ViewEventAction.Open, Constants.ButtonBackup ) );
                 Until( () => GameServer.Program.Resources.ContainsKey( key ) );
                 Until( () => Field( backup, "code" ) != null );
+                Until( () => (long)Settings( host ).Get( Setting.LastProgressSavedRemote ) > saved );
+                Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 10 - Amount( host, 100 ) } );
+                GameServer.Program.Resources.TryRemove( key, out _ );
+                Notify( host, new ViewStartedNotification() );
+                for ( var i = 0; i < 200; i++ ) { PlayerLoop.Step(); Thread.Sleep( 5 ); }
+                Assert.False( GameServer.Program.Resources.ContainsKey( key ) );
             } );
         }
 

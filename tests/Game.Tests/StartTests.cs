@@ -5,6 +5,8 @@ using System.Reflection;
 using CastleLife.View;
 using Common.Mvc;
 using Life.Controller;
+using Life.Model;
+using Life.Unity.Model;
 using UnityEngine;
 using Resources = UnityEngine.Resources;
 using Xunit;
@@ -28,9 +30,9 @@ namespace Game.Tests
             {
                 Application.persistentDataPath = data;
                 Resources.root = Path.Combine( AppContext.BaseDirectory, "Resources" );
-                PlayerPrefs.DeleteAll();
-                // As in a fresh process: the settings not yet loaded (DataTests loads them without a context), the
-                // persistent folder not yet cached.
+                // As in a fresh process: PlayerPrefs not yet read from the folder, the settings not yet loaded
+                // (DataTests loads them without a context), the persistent folder not yet cached.
+                ForgetPlayerPrefs();
                 typeof( LifeHostBase ).Assembly.GetType( "Config" ).GetField( "config", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
                 typeof( LifeHostBase ).Assembly.GetType( "Life.Unity.Application.UnityApplicationContextBase" ).GetField( "persistentDataPath", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
                 Program.CreateScene();
@@ -42,11 +44,16 @@ namespace Game.Tests
             finally
             {
                 PlayerLoop.Quit();
-                PlayerPrefs.DeleteAll();
+                ForgetPlayerPrefs();
                 server.Stop();
                 ( Application.persistentDataPath, Resources.root ) = ( oldData, oldRoot );
                 if ( folder == null ) Delete( data );
             }
+        }
+
+        private static void ForgetPlayerPrefs()
+        {
+            typeof( PlayerPrefs ).GetField( "values", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
         }
 
         // The progress observer may still be saving in the background for a moment.
@@ -79,21 +86,33 @@ namespace Game.Tests
             } );
         }
 
-        // Quitting saves the progress (Initializer.OnQuit); a second start in the same folder loads it, and does
-        // not book the start's grants again.
+        // Quitting saves the progress (Initializer.OnQuit) and the settings (PlayerPrefs); a second start in the same
+        // folder loads them, and does not book the start's grants again.
         [Fact]
         public void SecondStartLoadsTheProgressTheFirstSaved()
         {
             var folder = Path.Combine( Path.GetTempPath(), Path.GetRandomFileName() );
             long coins = 0, wheat = 0;
+            object account = null, music = null;
             try
             {
                 GameStart.Run( host =>
                 {
                     JobTests.Send( host, new OfferExecuteNotification { OfferItem = JobTests.Offer( host, 720 ) } );
                     ( coins, wheat ) = ( JobTests.Amount( host, 12 ), JobTests.Amount( host, 103 ) );
+                    var settings = host.Game.Mvc.Proxy<UnityViewProxy>().SettingManager;
+                    music = (float)settings.Get( Setting.AudioMusicVolume ) / 2;
+                    settings.Set( Setting.AudioMusicVolume, music );
+                    account = settings.Get( Setting.AccountId );
+                    Assert.NotEqual( string.Empty, account );
+                    Assert.Equal( music, settings.Get( Setting.AudioMusicVolume ) );
                 }, folder );
-                GameStart.Run( host => Assert.Equal( new[] { coins, wheat }, new[] { JobTests.Amount( host, 12 ), JobTests.Amount( host, 103 ) } ), folder );
+                GameStart.Run( host =>
+                {
+                    Assert.Equal( new[] { coins, wheat }, new[] { JobTests.Amount( host, 12 ), JobTests.Amount( host, 103 ) } );
+                    var settings = host.Game.Mvc.Proxy<UnityViewProxy>().SettingManager;
+                    Assert.Equal( new[] { account, music }, new[] { settings.Get( Setting.AccountId ), settings.Get( Setting.AudioMusicVolume ) } );
+                }, folder );
             }
             finally { GameStart.Delete( folder ); }
         }
