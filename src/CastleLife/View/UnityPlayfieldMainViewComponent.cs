@@ -340,6 +340,17 @@ namespace CastleLife.View
 						depthRange.Calculate(0.75f)
 					);
 					
+					// The camera's bottom boundary only ever grows. It becomes the largest zone z
+					// plus 1 measured from the boundary centre.
+					parentMediator.Facade.GetCamera().Boundaries.Bottom =
+						Mathf.Max(
+							parentMediator.Facade.GetCamera().Boundaries.
+								Bottom,
+							playfieldZoneObject.transform.position.z + 1.0f -
+								parentMediator.Facade.GetCamera().
+									Boundaries.Center.z
+						);
+					
 					playfieldZones.Add(playfieldZone, playfieldZoneObject);
 					
 					

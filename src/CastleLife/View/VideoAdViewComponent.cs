@@ -132,13 +132,23 @@ namespace CastleLife.View
             this.dialogue.I18nPlaceholders.Set(bhw.XY(), this.ToI18nPlaceholder(RewardText));
             this.dialogue.I18nPlaceholders.Set(bhw.Xy(), this.ToI18nPlaceholder(AvailableText));
 
-            this.SetupWindow(this, EventArgs.Empty);
+            // in order to set up the window we need to wait until it is loaded
+            this.DisplayElement.Content.OnLoadComplete += this.SetupWindow;
+
+            // The load-complete handler must be attached before Load, otherwise a load that
+            // completes at once would never trigger SetupWindow.
+            this.DisplayElement.Content.Load(this.Facade);
+
 
             base.OnLoadComplete();
         }
 
         private void SetupWindow(object sender, EventArgs e)
         {
+            // Unsubscribed first so a later load of the same handler does not run the window setup
+            // again.
+            this.DisplayElement.Content.OnLoadComplete -= this.SetupWindow;
+
             this.ActivateWindow(this.state.State);
 
             // Showing the dialog only after the window is chosen avoids a frame with the wrong

@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Life.Unity.Model
 {
 	/// <summary>
-	/// The game world's camera: its position is held inside the constraint and its zoom, the
-	/// orthographic size, between MinZoom and MaxZoom.
+	/// The game world's camera: its position is held inside the constraint and the boundaries, and
+	/// its zoom, the orthographic size, between MinZoom and MaxZoom.
 	/// </summary>
 	public sealed class UnityCamera
 	{
@@ -19,7 +19,21 @@ namespace Life.Unity.Model
 			this.MinZoom = minZoom;
 			this.MaxZoom = maxZoom;
 			this.viewTransform = new ViewTransform(this);
+			this.Boundaries = new CameraBoundaries { Center = camera.transform.position };
 		}
+
+		/// <summary>
+		/// Center is the camera's start position; the camera's z goes no further than Center.z
+		/// plus Bottom (the playfield view widens Bottom to its zones).
+		/// </summary>
+		public sealed class CameraBoundaries
+		{
+			public Vector3 Center;
+
+			public float Bottom;
+		}
+
+		public CameraBoundaries Boundaries { get; private set; }
 
 		public float MinZoom { get; private set; }
 
@@ -89,6 +103,7 @@ namespace Life.Unity.Model
 
 			public void SetPosition(Vector3 position)
 			{
+				position.z = Mathf.Min(position.z, owner.Boundaries.Center.z + owner.Boundaries.Bottom);
 				owner.camera.transform.position = null != owner.constraint ? owner.constraint.Constrain(owner.camera, position) : position;
 			}
 

@@ -168,6 +168,17 @@ namespace Life.Unity.Model
 			return component;
 		}
 
+		/// <summary>
+		/// With true the window's game object gets its default scale (one) back.
+		/// </summary>
+		public void SetDefaultScale(bool value)
+		{
+			if (value)
+			{
+				Collection.transform.localScale = Vector3.one;
+			}
+		}
+
 		public void AddInputEventListener(EventHandler<InputEventArgs> function)
 		{
 			OnInputEvent = (EventHandler<InputEventArgs>)Delegate.Combine(OnInputEvent, function);

@@ -27,7 +27,7 @@ namespace Life.Unity.View
 			this.offerItem = offerItem;
 		}
 
-		protected override void OnLoadComplete()
+		protected override void OnViewRegistered()
 		{
 			// Only invoices reporting IsBroken are passed on, as a read-only snapshot.
 			ReadOnlyCollection<ChargeInvoice> deficiencies = offerItem.Invoices.Where((c) => c.Underflow).ToList().AsReadOnly();
@@ -36,8 +36,9 @@ namespace Life.Unity.View
 
 			processor.SetDeficiencies(deficiencies);
 
-			// Deficiencies are set before the base fills the prompt and shows it.
-			base.OnLoadComplete();
+			// Deficiencies are set before the base registration hides the representation and
+			// starts loading.
+			base.OnViewRegistered();
 		}
 	}
 }

@@ -24,18 +24,33 @@ namespace Life.Unity.View
 			LoadAsset(Common.Values.ASSETBUNDLES_PREFIX + asset);
         }
 
-		/// <summary>
-		/// Stays hidden until loading completes; an activation state requested before then has
-		/// been applied on load, otherwise the popup is shown.
-		/// </summary>
-        protected override void OnLoadComplete()
+        protected override void OnViewRegistered()
         {
-			base.OnLoadComplete();
+			base.OnViewRegistered();
 
-			if (active == null)
-			{
-				SetActive(true);
-			}
+			// Stays hidden until loading completes.
+			DisplayElement.SetActiveInSelf(false);
+			DisplayElement.SetDefaultScale(true);
+			DisplayElement.Content.OnLoadComplete += OnRepresentationLoaded;
+			DisplayElement.Content.Load(Facade);
         }
+
+		/// <summary>
+		/// The handler unsubscribes itself so it runs only once; a requested activation state is
+		/// applied, otherwise the popup is shown.
+		/// </summary>
+		private void OnRepresentationLoaded(object s, EventArgs e)
+		{
+			DisplayElement.Content.OnLoadComplete -= OnRepresentationLoaded;
+
+			if (active != null)
+			{
+				SetActiveInternal(active.Value);
+			}
+			else
+			{
+				SetActiveInternal(true);
+			}
+		}
     }
 }

@@ -98,6 +98,14 @@ namespace Life.Unity.View
 		public void SetActive(bool value)
 		{
 			this.active = new bool?(value);
+			this.SetActiveInternal(value);
+		}
+
+		/// <summary>
+		/// Shows or hides the window without recording the state.
+		/// </summary>
+		protected void SetActiveInternal(bool value)
+		{
 			if(null != this.DisplayElement) {
 				this.DisplayElement.SetActiveInSelf(value);
 				this.DisplayElement.SelectCompatibleManager(value);
@@ -155,6 +163,14 @@ namespace Life.Unity.View
 				this.SetActive(active.Value);
 			}
 			this.OnLoadComplete();
+			this.OnViewRegistered();
+		}
+
+		/// <summary>
+		/// Runs once the window is wired and its load handlers have run.
+		/// </summary>
+		protected virtual void OnViewRegistered()
+		{
 		}
 		
 		protected bool RaiseEvent(object sender, ViewEventArguments args) {
