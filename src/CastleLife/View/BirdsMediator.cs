@@ -95,6 +95,7 @@ namespace CastleLife.View
         public override void OnRegister()
         {
             this.AddAllBirds();
+            CacheTileObjectsThatCanOwnBirds();
         }
 
         public override void OnRemove()
@@ -141,7 +142,10 @@ namespace CastleLife.View
             // between is treated as a non-owner.
             this.Facade.RepresentationManager.AddRepresentationAddHandler(OnDisplayObjectCreated);
             this.Facade.RepresentationManager.AddRepresentationRemoveHandler(OnTileObjectDisplayObjectDestroyed);
+        }
 
+        private void CacheTileObjectsThatCanOwnBirds()
+        {
             foreach (var definition in this.Facade.Definitions.Roots.GetByFamily(Family.WidgetBird))
             {
                 foreach (OfferDefinition offer in this.Facade.Definitions.Offers.GetByFamily(Family.OfferShop).Where(o => o.Offered == definition))

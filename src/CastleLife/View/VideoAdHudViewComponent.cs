@@ -76,7 +76,10 @@ namespace CastleLife.View
         protected override void OnLoadComplete()
         {
             // The view starts hidden until an open request arrives and the asset has loaded.
-            HandleAssetSetup(this, EventArgs.Empty);
+            SetActive(false);
+
+            DisplayElement.Content.OnLoadComplete += HandleAssetSetup;
+            DisplayElement.Content.Load(Facade);
 
             base.OnLoadComplete();
         }
@@ -86,7 +89,9 @@ namespace CastleLife.View
 
         private void HandleAssetSetup(object sender, EventArgs e)
         {
-            // Applies whichever Open or Close came last.
+            // Load completion is handled once; the handler removes itself and applies whichever
+            // Open or Close came last.
+            DisplayElement.Content.OnLoadComplete -= HandleAssetSetup;
             isLoaded = true;
             SetActive(isOpen);
         }

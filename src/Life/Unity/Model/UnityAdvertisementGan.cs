@@ -179,6 +179,11 @@ namespace Life.Unity.Model
             this.plugin.playAdvertising();
         }
 
+        public void ShowInterstitialAdvertisement()
+        {
+            this.plugin.playAdvertising();
+        }
+
         public void PrefetchAdvertisements()
         {
             this.plugin.startPrefetch();

@@ -52,6 +52,7 @@ namespace Life.Unity.View
         {
             // The window is shown as soon as it is loaded, and the dialogue starts on the options
             // page.
+            this.DisplayElement.Content.Load(this.Facade);
             this.SetActive(true);
             this.dialogue = Life.Unity.Utility.UnityComponentHelper.FindComponentRecursively<ApplicationViewMonoBehaviour.DialogueSettingBase>(this.DisplayElement.Collection, true);
             this.dialogue.Show(this.setup);
