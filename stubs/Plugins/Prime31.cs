@@ -7,7 +7,7 @@ public static class GoogleIAB
 {
     private static bool payNext;
 
-    // The store's answers reach the game through its manager's events, as the native store's callbacks do.
+    // The store's answers reach the game through its manager's events on a later frame, as the native store's callbacks do.
     private static GoogleIABManager Manager { get { return UnityEngine.Object.FindObjectOfType<GoogleIABManager>(); } }
 
     public static void Init(string publicKey) { }
@@ -17,7 +17,7 @@ public static class GoogleIAB
     public static void QueryInventory(string[] skus)
     {
         var manager = Manager;
-        manager.QueryInventorySucceeded(manager.owned.FindAll(p => Array.IndexOf(skus, p.productId) >= 0), new List<GoogleSkuInfo>(Array.ConvertAll(skus, sku => new GoogleSkuInfo { productId = sku })));
+        manager.Answer(() => manager.QueryInventorySucceeded(manager.owned.FindAll(p => Array.IndexOf(skus, p.productId) >= 0), new List<GoogleSkuInfo>(Array.ConvertAll(skus, sku => new GoogleSkuInfo { productId = sku }))));
     }
 
     // Unpaid, unless a test's own call said to pay this one: then the purchase is owned until consumed.
@@ -26,22 +26,22 @@ public static class GoogleIAB
         var manager = Manager;
         if (!payNext)
         {
-            manager.PurchaseFailed("unpaid: " + sku);
+            manager.Answer(() => manager.PurchaseFailed("unpaid: " + sku));
             return;
         }
         payNext = false;
         var purchase = new GooglePurchase { orderId = Guid.NewGuid().ToString(), productId = sku, developerPayload = developerPayload, purchaseTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), purchaseToken = Guid.NewGuid().ToString() };
         manager.owned.Add(purchase);
-        manager.PurchaseCompleteAwaitingVerification("{\"orderId\":\"" + purchase.orderId + "\",\"productId\":\"" + sku + "\",\"purchaseTime\":" + purchase.purchaseTime + ",\"purchaseState\":" + (int)purchase.purchaseState + ",\"developerPayload\":\"" + developerPayload + "\",\"purchaseToken\":\"" + purchase.purchaseToken + "\"}", purchase.signature);
-        manager.PurchaseSucceeded(purchase);
+        manager.Answer(() => manager.PurchaseCompleteAwaitingVerification("{\"orderId\":\"" + purchase.orderId + "\",\"productId\":\"" + sku + "\",\"purchaseTime\":" + purchase.purchaseTime + ",\"purchaseState\":" + (int)purchase.purchaseState + ",\"developerPayload\":\"" + developerPayload + "\",\"purchaseToken\":\"" + purchase.purchaseToken + "\"}", purchase.signature));
+        manager.Answer(() => manager.PurchaseSucceeded(purchase));
     }
 
     public static void ConsumeProduct(string token)
     {
         var manager = Manager;
         var purchase = manager.owned.Find(p => p.purchaseToken == token);
-        if (manager.owned.Remove(purchase)) manager.ConsumePurchaseSucceeded(purchase);
-        else manager.ConsumePurchaseFailed("not owned: " + token);
+        if (manager.owned.Remove(purchase)) manager.Answer(() => manager.ConsumePurchaseSucceeded(purchase));
+        else manager.Answer(() => manager.ConsumePurchaseFailed("not owned: " + token));
     }
 
     public static void ConsumeProducts(string[] tokens) { foreach (var token in tokens) ConsumeProduct(token); }
@@ -65,6 +65,11 @@ public class GoogleIABManager : MonoBehaviour
     public event Action<string> PurchaseFailedEvent;
     public event Action<GooglePurchase> ConsumePurchaseSucceededEvent;
     public event Action<string> ConsumePurchaseFailedEvent;
+
+    // The store answers on a later frame, as the native store's callbacks come.
+    private readonly Queue<Action> answers = new Queue<Action>();
+    internal void Answer(Action answer) { answers.Enqueue(answer); }
+    private void Update() { while (answers.Count > 0) answers.Dequeue()(); }
 
     internal void QueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) { QueryInventorySucceededEvent?.Invoke(purchases, skus); }
     internal void PurchaseCompleteAwaitingVerification(string purchaseData, string signature) { PurchaseCompleteAwaitingVerificationEvent?.Invoke(purchaseData, signature); }
