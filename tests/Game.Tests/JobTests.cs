@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using CastleLife.View;
 using Common.Mvc;
 using Life.Controller;
 using Life.Model;
@@ -84,18 +85,27 @@ namespace Game.Tests
             } );
         }
 
-        // The market place's Buy (UnityMarketPlaceMediator): its offer executed, wheat paid, coins earned.
+        // The market place (UnityShopMediator.CloseAndMarketPlace's UnityOpenMarketPlaceNotification) lists the
+        // market place's offers in its holders; the view's Buy on a holder executes them: their charges paid, their
+        // coins earned, the trade counted.
         [Fact]
-        public void MarketPlaceOfferTradesWheatForCoins()
+        public void MarketPlaceBuyTradesTheHoldersOffers()
         {
             GameStart.Run( host =>
             {
-                var (coins, wheat) = ( Amount( host, 12 ), Amount( host, 103 ) );
-                bool? executed = null;
-                Send( host, new OfferExecuteNotification { OfferItem = Offer( host, 720 ), Callback = ( success, items ) => executed = success } );
-                Assert.True( executed );
-                Assert.Equal( wheat - 2, Amount( host, 103 ) );
-                Assert.Equal( coins + 4 + 10, Amount( host, 12 ) ); // the offered 4 coins and the reward's 10
+                Send( host, new PlayerBookNotification { DefinitionId = 104, Amount = 2 } ); // wood trunks for the trunk offer
+                var market = Mediator( host, "UnityMarketPlaceMediator" );
+                Notify( host, new UnityOpenMarketPlaceNotification() );
+                var holder = ( (System.Collections.Generic.List<ViewMarketPlaceOfferHolder>)Field( market, "offerHolders" ) ).First();
+                var offers = holder.OfferItems.ToList();
+                Assert.NotEmpty( offers );
+                Assert.All( offers, o => Assert.Equal( OfferState.OK, o.OfferState ) );
+                var (coins, wheat, trunks, trades) = ( Amount( host, 12 ), Amount( host, 103 ), Amount( host, 104 ), Amount( host, 7882 ) );
+                Press( Field( market, "viewComponent" ), new ViewEventArguments( ViewEventAction.Buy, string.Empty, holder ) );
+                Assert.All( offers, o => Assert.Equal( OfferState.Booked, o.OfferState ) );
+                Assert.Equal( coins + offers.Sum( o => o.Definition.bA ), Amount( host, 12 ) );
+                Assert.Equal( wheat + trunks - 2 * offers.Count, Amount( host, 103 ) + Amount( host, 104 ) );
+                Assert.Equal( trades + 1, Amount( host, 7882 ) );
             } );
         }
 
