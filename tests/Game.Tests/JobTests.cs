@@ -65,8 +65,9 @@ namespace Game.Tests
             } );
         }
 
-        // The quest book's task button (QuestBookBehaviourBase): the task's offer bought, the task and then the
-        // quest finished, its rewards booked on the following frames (100 coins, a level).
+        // The quest item's Buy on a task (QuestBookBehaviourBase): the task's offer (its OfferQuestTask offer, as
+        // UnityQuestItemViewComponent finds it) bought, the task and then the quest finished, its rewards booked on
+        // the following frames (100 coins, a level).
         [Fact]
         public void QuestTaskOfferFinishesTheQuestAndRewards()
         {
@@ -75,7 +76,8 @@ namespace Game.Tests
                 Frames( 10 ); // the market place quest, whose task the start's grants fulfil, rewards first
                 var coins = Amount( host, 12 );
                 var quest = Player( host ).ItemManager.Quests.Single( q => q.Definition.Id == 1000 );
-                Send( host, new QuestTaskOfferExecuteNotification { OfferItem = Offer( host, 700 ), TaskDefinition = (TaskDefinition)Player( host ).ItemManager.Definitions.Roots[1100], ParentQuestItem = quest } );
+                var task = (TaskDefinition)Player( host ).ItemManager.Definitions.Roots[1100];
+                Send( host, new QuestTaskOfferExecuteNotification { OfferItem = Offer( host, task.GetOfferListByFamily( Family.OfferQuestTask ).Single().Id ), TaskDefinition = task, ParentQuestItem = quest } );
                 Frames( 10 );
                 Assert.Contains( 1100u, quest.FinishedTaskIdsList );
                 Assert.Equal( QuestViewState.Completed, quest.QuestViewState );

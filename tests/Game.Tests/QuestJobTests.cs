@@ -106,19 +106,21 @@ namespace Game.Tests
             } );
         }
 
-        // The quest book's task button rests on the task's own offer and its price: another offer is refused,
-        // an offer the player cannot pay finishes no task.
+        // The quest item's Buy on a task (UnityQuestItemViewComponent shows it for the task's own OfferQuestTask offer;
+        // QuestBookBehaviourBase sends it) rests on that offer and its price: another offer is refused, the task's
+        // offer that the player cannot pay finishes no task.
         [Fact]
         public void QuestTaskOfferNeedsTheTasksOfferAndItsPrice()
         {
             GameStart.Run( host =>
             {
                 var (quest, task) = ( Quest( host, 1000 ), (TaskDefinition)JobTests.Player( host ).ItemManager.Definitions.Roots[1100] );
+                var buy = task.GetOfferListByFamily( Family.OfferQuestTask ).Single();
                 var coins = JobTests.Amount( host, 12 );
                 Assert.Throws<QuestModuleException>( () => JobTests.Send( host, new QuestTaskOfferExecuteNotification { OfferItem = JobTests.Offer( host, 720 ), TaskDefinition = task, ParentQuestItem = quest } ) );
                 Assert.Equal( coins, JobTests.Amount( host, 12 ) );
                 while ( JobTests.Amount( host, 12 ) >= 50 ) JobTests.Send( host, new OfferExecuteNotification { OfferItem = JobTests.Offer( host, 701 ) } );
-                JobTests.Send( host, new QuestTaskOfferExecuteNotification { OfferItem = JobTests.Offer( host, 700 ), TaskDefinition = task, ParentQuestItem = quest } );
+                JobTests.Send( host, new QuestTaskOfferExecuteNotification { OfferItem = JobTests.Offer( host, buy.Id ), TaskDefinition = task, ParentQuestItem = quest } );
                 JobTests.Frames( 5 );
                 Assert.Empty( quest.FinishedTaskIdsList );
             } );
