@@ -110,19 +110,27 @@ namespace Game.Tests
             } );
         }
 
-        // The popup's boost (UnityPopupTileObjectMediator.OnInvokeFastForwardHarvest) finishes the sawmill's
-        // construction; the destruct offer's remove event (TileObjectCompositeBaseView.DestructItemAction) starts
-        // its demolition, a boost ends it, and the destructed tree's request (RequestRemoveItemAction) takes it off
-        // the playfield.
+        // The popup of a building in progress lists the building's paid boost (its OfferBoostProduce offer of a
+        // booster); its Boost (UnityPopupTileObjectMediator.OnInvokeFastForwardHarvest) charges the boost's price and
+        // the booster's factor finishes the sawmill's construction. The destruct offer's remove event
+        // (TileObjectCompositeBaseView.DestructItemAction) starts its demolition, a boost ends it, and the destructed
+        // tree's request (RequestRemoveItemAction) takes it off the playfield.
         [Fact]
         public void BoostedBuildingIsDestructedAndRemoved()
         {
             GameStart.Run( host =>
             {
+                Send( host, new PlayerBookNotification { DefinitionId = 13, Amount = 5 } );
                 var sawmill = Sawmill( host );
                 Assert.Equal( TileObjectViewState.Constructing, sawmill.ViewState() );
-                Fire( host, sawmill, new BoostEvent() );
-                Assert.Equal( TileObjectViewState.Idle, sawmill.ViewState() );
+                var popups = Mediator<UnityPopupTileObjectMediator>( host );
+                Notify( host, new UnityOpenPopupTileObjectNotification { Identifier = "ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION", Item = sawmill } );
+                var popup = ( (System.Collections.IList)Field( popups, "viewComponents" ) ).Cast<object>().Last();
+                var boost = ( (System.Collections.Generic.List<OfferItem>)Field( popup, "BoostOfferItems" ) ).Single();
+                var gold = Amount( host, 13 );
+                Press( popup, new ViewEventArguments( ViewEventAction.Boost, string.Empty, boost ) );
+                Assert.Equal( gold - boost.Definition.d().Single().Amount, Amount( host, 13 ) );
+                Assert.Equal( TileObjectViewState.Producing, sawmill.ViewState() ); // built, its first cycle started
                 Fire( host, sawmill, new RemoveEvent() );
                 Assert.Equal( TileObjectViewState.Destructing, sawmill.ViewState() );
                 Fire( host, sawmill, new BoostEvent() );
