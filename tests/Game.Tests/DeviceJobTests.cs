@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using Common.Mvc;
 using Life.Controller;
 using Life.Model;
@@ -32,20 +31,21 @@ namespace Game.Tests
             } );
         }
 
-        // Focus lost (the engine's OnApplicationFocus(false) through UnityLoader) after a building started producing
-        // longer than 14 minutes: SystemReminderMediator schedules the harvest reminder at the production's end.
+        // Focus lost (the engine's OnApplicationFocus(false) through UnityLoader) while a building produces for longer
+        // than 14 minutes (the upgraded sawmill, an hour): SystemReminderMediator schedules the harvest reminder at the
+        // production's end.
         [Fact]
         public void FocusLostSchedulesTheHarvestReminderAtTheProductionsEnd()
         {
             GameStart.Run( host =>
             {
                 JobTests.Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = JobTests.Offer( host, 700 ), PlayfieldItem = JobTests.Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
-                var sawmill = (HarvestBuildingItem)JobTests.TileObject( host, 310 );
-                typeof( HarvestBuildingDefinition ).GetProperty( "CN" ).SetValue( sawmill.B(), 3600f ); // an hour's production
+                JobTests.Send( host, new PlayfieldTileObjectReplaceOfferNotification { OfferItem = JobTests.Offer( host, 714 ), PlayfieldItem = JobTests.Playfield( host ), ReplaceTileObjectItem = JobTests.TileObject( host, 310 ) } );
+                var sawmill = (HarvestBuildingItem)JobTests.TileObject( host, 313 );
                 JobTests.Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = sawmill, BehaviourTreeEvent = new BoostEvent() } );
-                var offer = JobTests.Offer( host, 710 );
-                JobTests.Send( host, new PlayfieldHarvestBuildingExecuteProduceOfferNotification { OfferItem = offer, ParentHarvestBuildingItem = sawmill, OfferHarvestBuildingItem = sawmill.A( offer.Definition ) } );
+                JobTests.Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = sawmill } );
                 JobTests.Frames( 2 );
+                Assert.Equal( TileObjectViewState.Producing, sawmill.ViewState() );
                 var reminders = Mediator( host, "SystemReminderMediator" );
                 Assert.Equal( 0L, Field( reminders, "eventProduceTimeFull" ) );
                 PlayerLoop.Focus( false );
