@@ -111,6 +111,25 @@ namespace Game.Tests
             } );
         }
 
+        // A level up that changes the number of holders rebuilds them from the saved ones (SaveOfferHolders,
+        // LoadOfferHolders): the holders shown before come back with their offers.
+        [Fact]
+        public void MarketPlaceHoldersComeBackAfterALevelUp()
+        {
+            GameStart.Run( host =>
+            {
+                var market = Mediator( host, "UnityMarketPlaceMediator" );
+                System.Func<string[]> shown = () => ( (System.Collections.Generic.List<ViewMarketPlaceOfferHolder>)Field( market, "offerHolders" ) ).Select( h => h.Index + ":" + string.Join( ",", h.OfferEntities.Select( e => e.DefinitionId ) ) ).ToArray();
+                Notify( host, new UnityOpenMarketPlaceNotification() );
+                var before = shown();
+                Assert.NotEmpty( before );
+                Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 2 } );
+                Frames( 2 );
+                Assert.Equal( before, shown().Take( before.Length ) );
+                Assert.All( (System.Collections.Generic.List<ViewMarketPlaceOfferHolder>)Field( market, "offerHolders" ), h => Assert.NotEmpty( h.OfferItems ) );
+            } );
+        }
+
         // The wheel UI's Apply (FortuneWheelMediator.ExecuteOffer): the spin offer executed by the wheel demand's
         // behaviour, paid with one of the three wheel coins that the start's daily booking gives.
         [Fact]

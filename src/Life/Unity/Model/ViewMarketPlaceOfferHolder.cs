@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Common.Linq;
+using Common.Serialization;
 using Life.Model;
 
 namespace Life.Unity.Model
@@ -12,17 +13,25 @@ namespace Life.Unity.Model
 	{
 		public sealed class OfferEntity
 		{
+			[Property]
 			public uint DefinitionId;
+			[Property]
 			public ushort Count = 1;
+			[Property]
 			public float Share = 1.0f;
 			[System.NonSerialized]
 			public OfferItem OfferItem;
 		}
 
+		[Property]
 		public int Index;
+		[Property]
 		public string LocalizationTag;
+		[Property]
 		public long DestructTimeFinish;
+		[Property]
 		public bool IsDirty;
+		[Property]
 		public List<OfferEntity> OfferEntities = new List<OfferEntity>();
 		[System.NonSerialized]
 		public OfferItem Offer;
