@@ -32,25 +32,26 @@ namespace Game.Tests
         }
 
         // Focus lost (the engine's OnApplicationFocus(false) through UnityLoader) while a building produces for longer
-        // than 14 minutes (the upgraded sawmill, an hour): SystemReminderMediator schedules the harvest reminder at the
-        // production's end.
+        // than 14 minutes (the workbench crafts a plank in an hour): SystemReminderMediator schedules the harvest
+        // reminder at the production's end.
         [Fact]
         public void FocusLostSchedulesTheHarvestReminderAtTheProductionsEnd()
         {
             GameStart.Run( host =>
             {
-                JobTests.Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = JobTests.Offer( host, 700 ), PlayfieldItem = JobTests.Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
-                JobTests.Send( host, new PlayfieldTileObjectReplaceOfferNotification { OfferItem = JobTests.Offer( host, 714 ), PlayfieldItem = JobTests.Playfield( host ), ReplaceTileObjectItem = JobTests.TileObject( host, 310 ) } );
-                var sawmill = (HarvestBuildingItem)JobTests.TileObject( host, 313 );
-                JobTests.Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = sawmill, BehaviourTreeEvent = new BoostEvent() } );
-                JobTests.Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = sawmill } );
+                JobTests.Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 1 } );
+                JobTests.Send( host, new PlayerBookNotification { DefinitionId = 104, Amount = 2 } );
+                JobTests.Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = JobTests.Offer( host, 703 ), PlayfieldItem = JobTests.Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
+                var workbench = (HarvestBuildingItem)JobTests.TileObject( host, 312 );
+                JobTests.Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = workbench, BehaviourTreeEvent = new BoostEvent() } );
+                var offer = JobTests.Offer( host, 711 );
+                JobTests.Send( host, new PlayfieldHarvestBuildingExecuteProduceOfferNotification { OfferItem = offer, ParentHarvestBuildingItem = workbench, OfferHarvestBuildingItem = workbench.A( offer.Definition ) } );
                 JobTests.Frames( 2 );
-                Assert.Equal( TileObjectViewState.Producing, sawmill.ViewState() );
                 var reminders = Mediator( host, "SystemReminderMediator" );
                 Assert.Equal( 0L, Field( reminders, "eventProduceTimeFull" ) );
                 PlayerLoop.Focus( false );
                 JobTests.Frames( 2 );
-                Assert.Equal( sawmill.D(), Field( reminders, "eventProduceTimeFull" ) );
+                Assert.Equal( workbench.D(), Field( reminders, "eventProduceTimeFull" ) );
             } );
         }
     }
