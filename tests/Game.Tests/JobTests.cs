@@ -88,25 +88,27 @@ namespace Game.Tests
         }
 
         // The market place (UnityShopMediator.CloseAndMarketPlace's UnityOpenMarketPlaceNotification) lists the
-        // market place's offers in its holders; the view's Buy on a holder executes them: their charges paid, their
-        // coins earned, the trade counted.
+        // market place's offers in its holders; the view's Buy on a holder executes them: each offer's charge paid,
+        // its goods booked, the trade counted.
         [Fact]
         public void MarketPlaceBuyTradesTheHoldersOffers()
         {
             GameStart.Run( host =>
             {
-                Send( host, new PlayerBookNotification { DefinitionId = 104, Amount = 2 } ); // wood trunks for the trunk offer
+                Send( host, new PlayerBookNotification { DefinitionId = 104, Amount = 2 } ); // goods for the offers that buy them
+                Send( host, new PlayerBookNotification { DefinitionId = 105, Amount = 1 } );
                 var market = Mediator( host, "UnityMarketPlaceMediator" );
                 Notify( host, new UnityOpenMarketPlaceNotification() );
                 var holder = ( (System.Collections.Generic.List<ViewMarketPlaceOfferHolder>)Field( market, "offerHolders" ) ).First();
                 var offers = holder.OfferItems.ToList();
                 Assert.NotEmpty( offers );
                 Assert.All( offers, o => Assert.Equal( OfferState.OK, o.OfferState ) );
-                var (coins, wheat, trunks, trades) = ( Amount( host, 12 ), Amount( host, 103 ), Amount( host, 104 ), Amount( host, 7882 ) );
+                var goods = new uint[] { 12, 103, 104, 105 };
+                var before = goods.Select( id => Amount( host, id ) ).ToArray();
+                var trades = Amount( host, 7882 );
                 Press( Field( market, "viewComponent" ), new ViewEventArguments( ViewEventAction.Buy, string.Empty, holder ) );
                 Assert.All( offers, o => Assert.Equal( OfferState.Booked, o.OfferState ) );
-                Assert.Equal( coins + offers.Sum( o => o.Definition.bA ), Amount( host, 12 ) );
-                Assert.Equal( wheat + trunks - 2 * offers.Count, Amount( host, 103 ) + Amount( host, 104 ) );
+                Assert.Equal( goods.Select( ( id, i ) => before[i] + offers.Sum( o => ( o.Definition.Offered.Id == id ? o.Definition.bA : 0 ) - o.Definition.d().Where( c => c.Definition.Id == id ).Sum( c => c.Amount ) ) ), goods.Select( id => Amount( host, id ) ) );
                 Assert.Equal( trades + 1, Amount( host, 7882 ) );
             } );
         }
