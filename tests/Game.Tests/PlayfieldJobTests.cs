@@ -124,6 +124,7 @@ namespace Game.Tests
                 var sawmill = Sawmill( host );
                 Assert.Equal( TileObjectViewState.Constructing, sawmill.ViewState() );
                 var popups = Mediator<UnityPopupTileObjectMediator>( host );
+                // Initializer's key of the construction-in-progress popup (the building's own tap sends TileObjectActionIdSettings' ids)
                 Notify( host, new UnityOpenPopupTileObjectNotification { Identifier = "ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION", Item = sawmill } );
                 var popup = ( (System.Collections.IList)Field( popups, "viewComponents" ) ).Cast<object>().Last();
                 var boost = ( (System.Collections.Generic.List<OfferItem>)Field( popup, "BoostOfferItems" ) ).Single();
