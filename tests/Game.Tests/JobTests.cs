@@ -74,9 +74,10 @@ namespace Game.Tests
             } );
         }
 
-        // The quest book's task button (QuestBookBehaviourBase): the task's offer bought, the task and then the
-        // quest finished, its rewards booked on the following frames (100 coins, a level); the level reached is sent to
-        // the server stand-in as an analytics event.
+        // The quest item's Buy on a task (QuestBookBehaviourBase): the task's offer (its OfferQuestTask offer, as
+        // UnityQuestItemViewComponent finds it) bought, the task and then the quest finished, its rewards booked on
+        // the following frames (100 coins, a level); the level reached is sent to the server stand-in as an analytics
+        // event.
         [Fact]
         public void QuestTaskOfferFinishesTheQuestAndRewards()
         {
@@ -85,7 +86,8 @@ namespace Game.Tests
                 Frames( 10 ); // the market place quest, whose task the start's grants fulfil, rewards first
                 var (coins, level) = ( Amount( host, 12 ), Amount( host, 100 ) );
                 var quest = Player( host ).ItemManager.Quests.Single( q => q.Definition.Id == 1000 );
-                Send( host, new QuestTaskOfferExecuteNotification { OfferItem = Offer( host, 700 ), TaskDefinition = (TaskDefinition)Player( host ).ItemManager.Definitions.Roots[1100], ParentQuestItem = quest } );
+                var task = (TaskDefinition)Player( host ).ItemManager.Definitions.Roots[1100];
+                Send( host, new QuestTaskOfferExecuteNotification { OfferItem = Offer( host, task.GetOfferListByFamily( Family.OfferQuestTask ).Single().Id ), TaskDefinition = task, ParentQuestItem = quest } );
                 Frames( 10 );
                 Assert.Contains( 1100u, quest.FinishedTaskIdsList );
                 Assert.Equal( QuestViewState.Completed, quest.QuestViewState );
@@ -97,18 +99,48 @@ namespace Game.Tests
             } );
         }
 
-        // The market place's Buy (UnityMarketPlaceMediator): its offer executed, wheat paid, coins earned.
+        // The market place (UnityShopMediator.CloseAndMarketPlace's UnityOpenMarketPlaceNotification) lists the
+        // market place's offers in its holders; the view's Buy on a holder executes them: each offer's charge paid,
+        // its goods booked, the trade counted.
         [Fact]
-        public void MarketPlaceOfferTradesWheatForCoins()
+        public void MarketPlaceBuyTradesTheHoldersOffers()
         {
             GameStart.Run( host =>
             {
-                var (coins, wheat) = ( Amount( host, 12 ), Amount( host, 103 ) );
-                bool? executed = null;
-                Send( host, new OfferExecuteNotification { OfferItem = Offer( host, 720 ), Callback = ( success, items ) => executed = success } );
-                Assert.True( executed );
-                Assert.Equal( wheat - 2, Amount( host, 103 ) );
-                Assert.Equal( coins + 4 + 10, Amount( host, 12 ) ); // the offered 4 coins and the reward's 10
+                Send( host, new PlayerBookNotification { DefinitionId = 104, Amount = 2 } ); // goods for the offers that buy them
+                Send( host, new PlayerBookNotification { DefinitionId = 105, Amount = 1 } );
+                var market = Mediator( host, "UnityMarketPlaceMediator" );
+                Notify( host, new UnityOpenMarketPlaceNotification() );
+                var holder = ( (System.Collections.Generic.List<ViewMarketPlaceOfferHolder>)Field( market, "offerHolders" ) ).First();
+                var offers = holder.OfferItems.ToList();
+                Assert.NotEmpty( offers );
+                Assert.All( offers, o => Assert.Equal( OfferState.OK, o.OfferState ) );
+                var goods = new uint[] { 12, 103, 104, 105 };
+                var before = goods.Select( id => Amount( host, id ) ).ToArray();
+                var trades = Amount( host, 7882 );
+                Press( Field( market, "viewComponent" ), new ViewEventArguments( ViewEventAction.Buy, string.Empty, holder ) );
+                Assert.All( offers, o => Assert.Equal( OfferState.Booked, o.OfferState ) );
+                Assert.Equal( goods.Select( ( id, i ) => before[i] + offers.Sum( o => ( o.Definition.Offered.Id == id ? o.Definition.bA : 0 ) - o.Definition.d().Where( c => c.Definition.Id == id ).Sum( c => c.Amount ) ) ), goods.Select( id => Amount( host, id ) ) );
+                Assert.Equal( trades + 1, Amount( host, 7882 ) );
+            } );
+        }
+
+        // A level up that changes the number of holders rebuilds them from the saved ones (SaveOfferHolders,
+        // LoadOfferHolders): the holders shown before come back with their offers.
+        [Fact]
+        public void MarketPlaceHoldersComeBackAfterALevelUp()
+        {
+            GameStart.Run( host =>
+            {
+                var market = Mediator( host, "UnityMarketPlaceMediator" );
+                System.Func<string[]> shown = () => ( (System.Collections.Generic.List<ViewMarketPlaceOfferHolder>)Field( market, "offerHolders" ) ).Select( h => h.Index + ":" + string.Join( ",", h.OfferEntities.Select( e => e.DefinitionId ) ) ).ToArray();
+                Notify( host, new UnityOpenMarketPlaceNotification() );
+                var before = shown();
+                Assert.NotEmpty( before );
+                Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 2 } );
+                Frames( 2 );
+                Assert.Equal( before, shown().Take( before.Length ) );
+                Assert.All( (System.Collections.Generic.List<ViewMarketPlaceOfferHolder>)Field( market, "offerHolders" ), h => Assert.NotEmpty( h.OfferItems ) );
             } );
         }
     }
