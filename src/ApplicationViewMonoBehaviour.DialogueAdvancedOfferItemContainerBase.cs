@@ -47,7 +47,19 @@ public partial class ApplicationViewMonoBehaviour
                 UnityUIHelper.HidePrefabs(ChargeInvoicePrefab.gameObject);
             }
 
+            DefinePlaceholders();
             UpdatePlaceholders();
+        }
+
+        /// <summary>
+        /// Sets the offer's placeholders once an offer is set; UpdatePlaceholders then refreshes the labels.
+        /// </summary>
+        private void DefinePlaceholders()
+        {
+            if (null != offerItem)
+            {
+                UpdatePlaceholders(offerItem, paymentProduct);
+            }
         }
 
         public override void Clear()

@@ -26,8 +26,9 @@ public partial class LifeViewMonoBehaviour
             CheckLogic();
         }
 
-        public void CheckLogic()
+        public override void CheckLogic()
         {
+            base.CheckLogic();
 
             bool validated = true;
 

@@ -25,8 +25,12 @@ public partial class LifeViewMonoBehaviour
             CheckLogic();
         }
 
-        public void CheckLogic()
+        /// <summary>
+        /// base.CheckLogic runs before this evaluation.
+        /// </summary>
+        public override void CheckLogic()
         {
+            base.CheckLogic();
 
             bool validation = false;
 

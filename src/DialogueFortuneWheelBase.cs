@@ -280,7 +280,7 @@ public class DialogueFortuneWheelBase : DialogueBase
             // bought. FirstOrDefault on a struct invoice yields a default value when none has
             // presentation data, and that default reads as zero stock.
             activeBoostButton.SetActive(boostTimeSpan.TotalStockAmount == 0 &&
-                                        bridge.CurrentCoinsOfferItem.Definition.A(((ViewProxy)ViewProxy).ModelProxy));
+                                        bridge.CurrentCoinsOfferItem.IsValidPurchase(((ViewProxy)ViewProxy).ModelProxy));
 
             UpdateDragAbility();
             

@@ -335,8 +335,8 @@ public sealed class Initializer : UnityLoaderBrickBase
 			new CloudProgressIO(cloud));
 		// The filter can suppress backups; see CheckProgressProgressBackupSupport.
 		progressManager.ValidatingProgressContent += CheckProgressProgressBackupSupport;
-		// The progress value is the amount of resource 14.
-		progressManager.CalculatingProgressValue += (progressItemManager) => progressItemManager.C().GetItemAmount(14u);
+		// The handler reads the inherence value of resource 14, 0 when none is held.
+		progressManager.CalculatingProgressValue += (progressItemManager) => progressItemManager.Inherence().GetValueOrDefault(14u);
 		// The second argument marks this loading step differently from the other calls; its
 		// meaning lives in UnityLoader.
 		unityLoader.RegisterLoadingStep(progressManager.GetType(), true);
@@ -765,6 +765,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		// The tutorial and web view mediators are registered directly on the view, outside the
 		// "Load" group, so OnShutdown's group disposal does not include them.
 		mvcView.RegisterMediator(tutorialMediator);
+		tutorialMediator.SetupTutorialPopup();
 		
 		string mobileHelp = string.Empty;
 		if(!string.IsNullOrEmpty(config.Online.Web.MobileHelpPage))
@@ -776,9 +777,11 @@ public sealed class Initializer : UnityLoaderBrickBase
 		var promotions = new List<Func<IUnityModuleMediator, IPromotion>> { _mediator => new PromotionStarterPack(_mediator, m => new PromoStarterPackViewComponent(m, Family.ASSET_PROMO_STARTERPACK_DIALOG)), _mediator => new PromotionBundle(_mediator, m => new PromoBundleViewComponent(m, Family.ASSET_PROMO_BUNDLE_DIALOG)), _mediator => new PromotionOneTimeCampaign(_mediator, 9122u) };
 		var promotionsMediator = new PromotionsMediator(promotions);
 		mvcView.RegisterMediator(promotionsMediator, MediatorGroupName);
+		promotionsMediator.SetupHandler();
 
 		var campaignMediator = new CampaignMediator(unityLoader.ViewUpdateHandler);
 		mvcView.RegisterMediator(campaignMediator, MediatorGroupName);
+		campaignMediator.SetupHandler();
 		
 		return true;
 	}

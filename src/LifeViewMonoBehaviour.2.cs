@@ -668,8 +668,8 @@ public partial class LifeViewMonoBehaviour
 			// Entry rewards and costs
 				rewards =
 					new List<RewardDefinition>(
-						Life.Model.Extensions.ToRewards(definition.GetBuyRewards(), ((ViewProxy)GetViewProxy()).GetDefinitions()));
-				rewards.AddRange(Life.Model.Extensions.ToRewards(definition.GetBuyCosts(), ((ViewProxy)GetViewProxy()).GetDefinitions()));
+						Life.Model.Extensions.ToRewards(definition.GetEntryRewards(), ((ViewProxy)GetViewProxy()).GetDefinitions()));
+				rewards.AddRange(Life.Model.Extensions.ToRewards(definition.GetCosts(), ((ViewProxy)GetViewProxy()).GetDefinitions()));
 				for (var i = 1; i <= rewards.Count; i++)
 			{
 				var rewardDefinition = rewards[i - 1];

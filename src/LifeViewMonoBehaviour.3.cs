@@ -450,7 +450,7 @@ public partial class LifeViewMonoBehaviour
                 // progressingRequirement is never null here, because the loop always leaves
                 // through the else branch when the list is non-empty, which the guard above
                 // ensures.
-                long requirementValue = progressingRequirement.Amount(item, achievementItem.QuestTimeStart);
+                long requirementValue = progressingRequirement.GrowingValue(item, achievementItem.QuestTimeStart);
                 maxValue = progressingRequirement.MinimumAmount;
                 currentValue = requirementValue;
 

@@ -112,6 +112,12 @@ public partial class LifeViewMonoBehaviour {
       base.Awake();
     }
 
+    /// <summary>
+    /// Evaluates the condition; the base has nothing of its own to check.
+    /// </summary>
+    public virtual void CheckLogic() {
+    }
+
     protected void TriggerOpen() {
       OnTrueAction();
     }

@@ -486,7 +486,7 @@ namespace CastleLife.View
         {
             // A reward belongs to this demand when its payback item has the demand's ID. If
             // several match, only the first in list order is reported.
-            var demandPaybackRewards = item.GetRewards().ToList();
+            var demandPaybackRewards = item.Manager.AllRewardItem().Where(reward => reward.RewardSourceItemId == item.Id).ToList();
             if (demandPaybackRewards.Count > 0) {
                 return demandPaybackRewards[0];
             }
@@ -530,7 +530,7 @@ namespace CastleLife.View
             // The session request is executed directly, not queued like the analytics events.
             GetController().SendNotification(sessionRequest);
 
-            if (settingManager.HasDefaultValue(Setting.DeviceTracked)) {
+            if (settingManager.Is(Setting.DeviceTracked)) {
                 SendAnalyticsDeviceInfo();
                 settingManager.Set(Setting.DeviceTracked, true);
             }
@@ -673,7 +673,7 @@ namespace CastleLife.View
                     result.AppendFormat("/{0}", eventData.Value);
                 }
             }
-            return result.ToString();
+            return result.Remove(result.Length - 1, 1).ToString();
         }
 
         private string CreateCategory(string[] category)

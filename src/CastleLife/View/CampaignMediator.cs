@@ -476,6 +476,14 @@ namespace CastleLife.View
     }
     
     ////////////////////////////////////////////////////////////////////////////////
+    // Registering on the view already ran Initialize, which set up the one second UpdateHandler;
+    // nothing is left to set up here.
+    internal void SetupHandler(
+      )
+    {
+    }
+
+    ////////////////////////////////////////////////////////////////////////////////
     private void UpdateHandler(
       float delta)
     {

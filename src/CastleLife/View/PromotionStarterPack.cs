@@ -331,6 +331,14 @@ namespace CastleLife.View
 		#endregion
 
 		/// <summary>
+		/// Registering on the view already ran OnRegister, which attached OnPromotionFinished to
+		/// every kept promotion; nothing is left to set up here.
+		/// </summary>
+		internal void SetupHandler()
+		{
+		}
+
+		/// <summary>
 		/// Called when a promotion has finished.
 		/// </summary>
 		/// <param name="promotion">The promotion that finished.</param>

@@ -437,6 +437,13 @@ namespace CastleLife.View
 			this.UpdateMarketPlaceBehaviour(true);
 		}
 		/// <summary>
+		/// Registering on the view already ran OnRegister, which built the steps whose prompts the
+		/// tutorial shows; nothing is left to set up for them here.
+		/// </summary>
+		internal void SetupTutorialPopup()
+		{
+		}
+		/// <summary>
 		/// Swaps the main building's behaviour for the tutorial composite. The unregister must come
 		/// first so the building never has two behaviours registered. Does nothing if building 4121
 		/// is not found.

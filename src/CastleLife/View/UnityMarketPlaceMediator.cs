@@ -40,6 +40,9 @@ namespace CastleLife.View
             //--- Fields ---
             public readonly OfferDefinition OfferDefinition;
             public readonly int StartLevel;
+            /// <summary>
+            /// The initializer is overwritten by the constructor, so it never takes effect.
+            /// </summary>
             public readonly int LevelCap = 40;
             public readonly bool FulfilsRequirement;
 
@@ -51,6 +54,7 @@ namespace CastleLife.View
                 // constructor is only called for market place offers, so each of those needs
                 // exactly one.
                 StartLevel = (int)offerDefinition.Requirements.Single(def => def.Family == Family.RequirementProgression).MinimumAmount;
+                LevelCap = offerDefinition.LevelCap;
                 FulfilsRequirement = fulfilsRequirement;
             }
         }

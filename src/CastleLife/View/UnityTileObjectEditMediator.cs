@@ -52,6 +52,13 @@ namespace CastleLife.View
                 if (!tileObjectsEditComponent.IsActive)
                 {
                     tileObjectsEditComponent.Status(true);
+
+                    // While editing, the offer box and all HUD button groups are hidden; disabling
+                    // restores them in the same order.
+                    this.Facade.WindowManager.ScreenLockOfferBox(ApiKeys.ITEM_HEADLINE).SetActiveInSelf(false);
+                    this.Facade.WindowManager.SetUiFunctionButtonsVisibility(false);
+                    this.Facade.WindowManager.SetUiFloatingButtonsVisibility(false);
+                    this.Facade.WindowManager.SetUiMiniMenuButtonsVisibility(false);
                 }
             }
             else if (e.GetID() == UnityTileObjectEditDisableNotification.ID)
@@ -59,6 +66,11 @@ namespace CastleLife.View
                 if (tileObjectsEditComponent.IsActive)
                 {
                     tileObjectsEditComponent.Status(false);
+
+                    this.Facade.WindowManager.ScreenLockOfferBox(ApiKeys.ITEM_HEADLINE).SetActiveInSelf(true);
+                    this.Facade.WindowManager.SetUiFunctionButtonsVisibility(true);
+                    this.Facade.WindowManager.SetUiFloatingButtonsVisibility(true);
+                    this.Facade.WindowManager.SetUiMiniMenuButtonsVisibility(true);
                 }
             }
             else if (e.GetID() == UnityTileObjectEditSetItemNotification.ID)

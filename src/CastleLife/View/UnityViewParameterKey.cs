@@ -3,5 +3,5 @@ namespace CastleLife.View;
 
 public static class UnityViewParameterKey
 {
-    public const string ItemTileFilter = "ItemTileFilter";
+    public const string ItemTileFilter = "selectedInventoryId";
 }

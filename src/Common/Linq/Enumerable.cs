@@ -206,11 +206,6 @@ namespace Common.Linq
 			return System.Linq.Enumerable.ToList(source);
 		}
 
-		public static System.Collections.ObjectModel.ReadOnlyCollection<TSource> ToReadOnlyCollection<TSource>(this IEnumerable<TSource> source)
-		{
-			return new List<TSource>(source).AsReadOnly();
-		}
-
 		/// <summary>
 		/// Items with a null key share one group; group order is not defined.
 		/// </summary>

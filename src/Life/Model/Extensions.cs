@@ -13,7 +13,6 @@ namespace Life.Model
         public static IEnumerable<RewardDefinition> A(this IEnumerable<RewardDefinition> items, ItemManager itemManager) => 
             items.Where<RewardDefinition>(reward => (reward.IsInternal == false) && reward.A(itemManager, new Family[0]));
 
-        public static IEnumerable<RewardDefinition> ForPlayer(this IEnumerable<RewardDefinition> items, ItemManager itemManager) => A(items, itemManager);
 
         public static IEnumerable<RewardDefinition> GetRewardInBuiltType(this IEnumerable<RewardDefinition> items, ItemManager itemManager) => A(items, itemManager);
 

@@ -276,9 +276,6 @@ namespace Life.Model
             // Instance placeholders are copied first and globals second, so on a shared key the
             // global value overwrites the instance one.
             I18nPlaceholders mergedPlaceholders = new I18nPlaceholders(instancePlaceholders, this.Placeholders);
-            // While a view is registered as replacement listener, its placeholders take part too.
-            foreach (var listener in this.replacementListeners)
-                if (null != listener.GetPlaceholders()) mergedPlaceholders.Add(listener.GetPlaceholders());
 
             StringBuilder resultSb = new StringBuilder();
             Format(id, mergedPlaceholders, resultSb);
@@ -309,9 +306,9 @@ namespace Life.Model
             // scanned for nested keys.
             if (mergedPlaceholders != null)
             {
-                // The count for plural texts is read from the placeholder named after the id plus
-                // ":"; without one it is 0.
-                long localeCrc64 = I18nFormatHelper.GetPlaceholderValue(id + ":", mergedPlaceholders);
+                // The hash covers the id plus the placeholders, so the same id with different
+                // placeholder values gets a different cache key.
+                long localeCrc64 = I18nFormatHelper.Get64BitHashCode(id + ":", mergedPlaceholders);
                 msg = this.resourceManager.GetString(this.culture, id, localeCrc64);
                 sb = sb.Append(msg);
             }
@@ -430,8 +427,6 @@ namespace Life.Model
         public static I18nPlaceholderObject AsI18nKey(object obj, Func<object, object> callback) { return ToI18nPlaceholder(obj, callback); }
 
         public static I18nPlaceholderObject ToLocalizedCountString(this string key) { return ToI18nPlaceholder(key); }
-
-        public static I18nPlaceholderObject ToDeferredPlaceholder(this object obj, Func<object, object[], object> callback, params object[] parameters) { return new I18nPlaceholderObject(obj, callback, parameters); }
 
         [Obsolete("Use ToI18nPlaceholder(this object obj, Func<I18nPlaceholderObject, object> callback, object[] parameters)")]
         public static I18nPlaceholderObject ToI18nPlaceholder(this object obj, Func<object, object[], object> callback, object[] parameters)

@@ -458,6 +458,11 @@ namespace Life.Model
 
         public QuestItemGroup Quests { get { return J(); } }
 
+        /// <summary>
+        /// The held amount of each resource, by definition id.
+        /// </summary>
+        public IReadOnlyDictionary<uint, long> Inherence() { return C().GroupBy(item => item.aO).ToDictionary(group => group.Key, group => group.Sum(item => item.Amount)); }
+
         public ResourceItemGroup C()
         {
             return internalResources ?? (internalResources = new ResourceItemGroup(this));

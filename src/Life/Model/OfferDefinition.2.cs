@@ -145,6 +145,8 @@ namespace Life.Model {
 
         public uint LotCountToBuy { get { return this.bA; } }
 
+        public int LevelCap { get { return this.ap; } }
+
         public ICollection<CategoryDefinition> GetCategories() { return this.e(); }
 
         public bool MatchesItem(ItemManager itemManager) { return this.A(itemManager); }

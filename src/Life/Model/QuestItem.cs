@@ -87,7 +87,10 @@ namespace Life.Model
 
         public long I() { return this.QuestTimeStart; }
 
-        public long BaseLevel { get { return this.I(); } }
+        /// <summary>
+        /// Only tile objects are destructed; a quest never has anything left to destroy.
+        /// </summary>
+        public long RemainingDestructionAmount { get { return 0L; } }
 
         internal QuestItem()
         {

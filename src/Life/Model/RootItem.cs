@@ -178,6 +178,14 @@ namespace Life.Model {
 		}
 
 		/// <summary>
+		/// 	Checks if the barrier (limit) requirements of the definition are satisfied.
+		/// </summary>
+		public bool HasRequirementsForLimits(ItemManager itemManager) {
+			return !Enumerable.Any<RequirementDefinition>(Definition.RequirementsList,
+				x => ((Life.Model.Data.EntityDefinitionBase)x).y == Family.RequirementBarrier && !x.A(itemManager, (Func<RequirementDefinition, long>)null));
+		}
+
+		/// <summary>
 		/// Returns the check if this item is Archived
 		/// </summary>		
 		public bool b() {

@@ -185,6 +185,14 @@ namespace Life.Model
 		}
 
 		/// <summary>
+		/// Returns the value of a bool setting.
+		/// </summary>
+		public bool Is(Setting setting)
+		{
+			return (bool)Get(setting);
+		}
+
+		/// <summary>
 		/// Returns whether the given setting is set to it's default value.
 		/// </summary>
 		/// <param name="setting">

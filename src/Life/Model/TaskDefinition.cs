@@ -94,8 +94,6 @@ namespace Life.Model
 
 		public bool MatchesItem(ItemManager itemManager, long questStartTime) { return IsMissionStepCompleted(itemManager, questStartTime); }
 
-		public bool HasBeenCompleted(ItemManager itemManager, long questStartTime) { return IsMissionStepCompleted(itemManager, questStartTime); }
-
 		public long GrowingValue(ItemManager itemManager, long questStartTime) { return IsCompleted(itemManager, task => true == task.IsFutureCheck ? questStartTime : long.MinValue); }
 
 		/// <summary>

@@ -376,8 +376,6 @@ namespace Life.Model
         public IEnumerable<ChargeDefinition> GetCosts() { return A( Family.OfferConstruct ).SelectMany( offer => offer.d(), ( offer, charge ) => charge ); }
         public virtual float HarvestDuration { get { return 0f; } }
         public virtual float CooldownDuration { get { return 0f; } }
-        // Each level is its own definition (BV), so the limit at the item's level is this one's Limit.
-        public int GetQuantityLimit( ushort level ) { return Limit; }
         // No condition field exists: the plainest reading is that an object's condition runs out over its destruct time.
         public float MaxCondition { get { return BX; } }
         public ICollection<RewardDefinition> Rewards { get { return f(); } }

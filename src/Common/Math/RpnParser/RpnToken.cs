@@ -61,12 +61,12 @@ namespace Common.Math.RpnParser
 	public static class BuiltIn
 	{
 		public const string OPEN_BRACKET = "(";
-		public const string MISSING_OPBRACKET = "Unmatched bracket: ";
-		public const string INVALID_HERE = "Comma outside a function call";
-		public const string MISPLACED_COMMA = "Comma inside brackets of a function argument";
-		public const string CONDITIONAL_SEQUENCE = "':' without '?'";
-		public const string UNTERMINATED_CONDITIONAL = "'?' without ':' before ')'";
-		public const string UNRECOGNISED_TOKEN = "Unrecognised token: ";
-		public const string UNMATCHED_QUESTION = "'?' without ':'";
+		public const string MISSING_OPBRACKET = "MISSING_OPBRACKET";
+		public const string INVALID_HERE = "INVALID_HERE";
+		public const string MISPLACED_COMMA = "MISPLACED_COMMA";
+		public const string CONDITIONAL_SEQUENCE = "CONDITIONAL_SEQUENCE";
+		public const string UNTERMINATED_CONDITIONAL = "UNTERMINATED_CONDITIONAL";
+		public const string UNRECOGNISED_TOKEN = "UNRECOGNISED_TOKEN";
+		public const string UNMATCHED_QUESTION = "UNMATCHED_QUESTION";
 	}
 }

@@ -58,9 +58,9 @@ namespace Life.Model.Data
 			{
 				return false;
 			}
-			// A quest counts only while started, never finished and without a result; startTime
-			// plays no part here.
-			result = items.OfType<QuestItem>().Count((QuestItem item) => item.IsPendingForStart() && item.QuestTimeFinished <= 0L && !item.QuestResult.HasValue);
+			// A quest counts only while running, never finished, with nothing left to destroy, not
+			// yet rewarded, and meeting its limit requirements; startTime plays no part here.
+			result = items.OfType<QuestItem>().Count((QuestItem item) => item.IsPendingForStart() && item.QuestTimeFinished <= 0L && item.RemainingDestructionAmount <= 0L && !item.QuestResult.HasValue && item.HasRequirementsForLimits(item.Manager));
 			return true;
 		}
 

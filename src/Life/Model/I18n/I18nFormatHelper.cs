@@ -72,6 +72,19 @@ namespace Life.Model.I18n
         }
 
         /// <summary>
+        /// Gets a 64-bit FNV-1a hash of the key and of every placeholder's name and value.
+        /// </summary>
+        internal static long Get64BitHashCode(string key, I18nPlaceholders placeholders)
+        {
+            ulong hash = 14695981039346656037UL;
+            foreach (char c in key + string.Concat(System.Linq.Enumerable.Select(System.Linq.Enumerable.OrderBy(placeholders, p => p.Key, StringComparer.Ordinal), p => p.Key + "=" + p.Value + ";")))
+            {
+                hash = (hash ^ c) * 1099511628211UL;
+            }
+            return (long)hash;
+        }
+
+        /// <summary>
         /// Gets all the subtags in a pattern.
         /// </summary>
         /// <param name="pattern">The pattern.</param>

@@ -662,6 +662,25 @@ namespace Life.Unity.Model
             return activeCachedWindowElements[key][0];
         }
 
+        /// <summary>
+        /// The window of the key (such as a screen lock's offer box), added under the root on first
+        /// use like the screen windows the Initializer adds.
+        /// </summary>
+        public UnityWindowElement ScreenLockOfferBox(string key)
+        {
+            return activeCachedWindowElements.ContainsKey(key) && 0 < activeCachedWindowElements[key].Count ? GetElement(key) : AddWindowSize(key, null);
+        }
+
+        private const string UiFunctionButtons = "UiFunctionButtons";
+        private const string UiFloatingButtons = "UiFloatingButtons";
+        private const string UiMiniMenuButtons = "UiMiniMenuButtons";
+
+        public void SetUiFunctionButtonsVisibility(bool value) { ScreenLockOfferBox(UiFunctionButtons).SetActiveInSelf(value); }
+
+        public void SetUiFloatingButtonsVisibility(bool value) { ScreenLockOfferBox(UiFloatingButtons).SetActiveInSelf(value); }
+
+        public void SetUiMiniMenuButtonsVisibility(bool value) { ScreenLockOfferBox(UiMiniMenuButtons).SetActiveInSelf(value); }
+
         public void C()
         {
             string s = "Pending loads: ";

@@ -80,7 +80,6 @@ namespace Life.Unity.View
 			this.i18nPlaceholders = placeholders;
 		}
 
-		internal I18nPlaceholders GetPlaceholders() { return this.i18nPlaceholders; }
 
 		public void AddPlaceholders(I18nPlaceholders placeholders)
 		{
