@@ -673,7 +673,7 @@ namespace CastleLife.View
                     result.AppendFormat("/{0}", eventData.Value);
                 }
             }
-            return result.Remove(result.Length - 1, 1).ToString();
+            return (0 < result.Length && '/' == result[result.Length - 1] ? result.Remove(result.Length - 1, 1) : result).ToString();
         }
 
         private string CreateCategory(string[] category)
