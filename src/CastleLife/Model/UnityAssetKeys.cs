@@ -1,8 +1,9 @@
 // constant holder
-namespace CastleLife.Model;
-
-public static class UnityAssetKeys
+namespace CastleLife.Model
 {
-    public const string Story = "Story";
-    public const string TemplatePrefix = "TemplatePrefix";
+    public static class UnityAssetKeys
+    {
+        public const string Story = "Story";
+        public const string TemplatePrefix = "TemplatePrefix";
+    }
 }

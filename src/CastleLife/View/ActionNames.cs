@@ -1,10 +1,11 @@
 // constant holder
-namespace CastleLife.View;
-
-public static class ActionNames
+namespace CastleLife.View
 {
-    public static class Names
+    public static class ActionNames
     {
-        public const string NameOpenMarketPlace = "NameOpenMarketPlace";
+        public static class Names
+        {
+            public const string NameOpenMarketPlace = "NameOpenMarketPlace";
+        }
     }
 }

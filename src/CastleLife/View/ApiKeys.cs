@@ -1,8 +1,9 @@
 // constant holder
-namespace CastleLife.View;
-
-public static class ApiKeys
+namespace CastleLife.View
 {
-    public const string ITEM_HEADLINE = "ITEM_HEADLINE";
-    public const string PERSONALSPACE_DESCRIPTION = "PERSONALSPACE_DESCRIPTION";
+    public static class ApiKeys
+    {
+        public const string ITEM_HEADLINE = "ITEM_HEADLINE";
+        public const string PERSONALSPACE_DESCRIPTION = "PERSONALSPACE_DESCRIPTION";
+    }
 }

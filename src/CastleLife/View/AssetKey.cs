@@ -1,7 +1,8 @@
 // constant holder
-namespace CastleLife.View;
-
-public static class AssetKey
+namespace CastleLife.View
 {
-    public const string PromptSimple = "PromptSimple";
+    public static class AssetKey
+    {
+        public const string PromptSimple = "PromptSimple";
+    }
 }

@@ -1,10 +1,11 @@
 // constant holder
-namespace CastleLife.View;
-
-public static class I18TextKey
+namespace CastleLife.View
 {
-    public const string Caption = "Caption";
-    public const string Close = "Close";
-    public const string Text = "Text";
-    public const string Timer = "Timer";
+    public static class I18TextKey
+    {
+        public const string Caption = "Caption";
+        public const string Close = "Close";
+        public const string Text = "Text";
+        public const string Timer = "Timer";
+    }
 }

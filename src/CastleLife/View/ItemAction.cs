@@ -1,12 +1,13 @@
 // constant holder
-namespace CastleLife.View;
-
-// A task's action is the item property it observes (RequirementDefinition.ObservePropertyId).
-public enum ItemAction : uint
+namespace CastleLife.View
 {
-    Construct = 75,
-    ConstructNew = 174,
-    Craft = 55,
-    Collect = 82,
-    Destruct = 132,
+    // A task's action is the item property it observes (RequirementDefinition.ObservePropertyId).
+    public enum ItemAction : uint
+    {
+        Construct = 75,
+        ConstructNew = 174,
+        Craft = 55,
+        Collect = 82,
+        Destruct = 132,
+    }
 }

@@ -1,7 +1,8 @@
 // constant holder
-namespace CastleLife.View;
-
-public static class IxdeRixConstants
+namespace CastleLife.View
 {
-    public const string OPERATION_LOGIN = "OPERATION_LOGIN";
+    public static class IxdeRixConstants
+    {
+        public const string OPERATION_LOGIN = "OPERATION_LOGIN";
+    }
 }

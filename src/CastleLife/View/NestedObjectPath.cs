@@ -1,7 +1,8 @@
 // constant holder
-namespace CastleLife.View;
-
-public static class NestedObjectPath
+namespace CastleLife.View
 {
-    public const string ParentOffer = "ParentOffer";
+    public static class NestedObjectPath
+    {
+        public const string ParentOffer = "ParentOffer";
+    }
 }

@@ -1,7 +1,8 @@
 // constant holder
-namespace CastleLife.View;
-
-public enum RemoteOperationResultType
+namespace CastleLife.View
 {
-    Success,
+    public enum RemoteOperationResultType
+    {
+        Success,
+    }
 }

@@ -1,7 +1,8 @@
 // constant holder
-namespace CastleLife.View;
-
-public static class SpriteKey
+namespace CastleLife.View
 {
-    public const string Close = "Close";
+    public static class SpriteKey
+    {
+        public const string Close = "Close";
+    }
 }

@@ -1,10 +1,11 @@
 // constant holder
-namespace CastleLife.View;
-
-public static class UnityQuest
+namespace CastleLife.View
 {
-    public static class ID
+    public static class UnityQuest
     {
-        public const string Fallback = "Fallback";
+        public static class ID
+        {
+            public const string Fallback = "Fallback";
+        }
     }
 }

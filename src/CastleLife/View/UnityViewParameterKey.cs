@@ -1,7 +1,8 @@
 // constant holder
-namespace CastleLife.View;
-
-public static class UnityViewParameterKey
+namespace CastleLife.View
 {
-    public const string ItemTileFilter = "selectedInventoryId";
+    public static class UnityViewParameterKey
+    {
+        public const string ItemTileFilter = "selectedInventoryId";
+    }
 }

@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Controller;
-
-public static class ProcessCmdException
+namespace Life.Controller
 {
-    public const string MESSAGE = "MESSAGE";
+    public static class ProcessCmdException
+    {
+        public const string MESSAGE = "MESSAGE";
+    }
 }

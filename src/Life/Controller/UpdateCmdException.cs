@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Controller;
-
-public static class UpdateCmdException
+namespace Life.Controller
 {
-    public const string MESSAGE = "MESSAGE";
+    public static class UpdateCmdException
+    {
+        public const string MESSAGE = "MESSAGE";
+    }
 }

@@ -1,8 +1,9 @@
 // constant holder
-namespace Life.Model;
-
-public static class FrameworkTexts
+namespace Life.Model
 {
-    public const string CreateItemNegativeAmount = "CreateItemNegativeAmount";
-    public const string RemoveItemNegativeAmount = "RemoveItemNegativeAmount";
+    public static class FrameworkTexts
+    {
+        public const string CreateItemNegativeAmount = "CreateItemNegativeAmount";
+        public const string RemoveItemNegativeAmount = "RemoveItemNegativeAmount";
+    }
 }

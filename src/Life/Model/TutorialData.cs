@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Model;
-
-public static class TutorialData
+namespace Life.Model
 {
-    public const string TutorialMarkerIconSet = "TutorialMarkerIconSet";
+    public static class TutorialData
+    {
+        public const string TutorialMarkerIconSet = "TutorialMarkerIconSet";
+    }
 }

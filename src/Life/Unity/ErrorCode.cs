@@ -1,12 +1,13 @@
 // constant holder
-namespace Life.Unity;
-
-public static class ErrorCode
+namespace Life.Unity
 {
-    public static class Keys
+    public static class ErrorCode
     {
-        public const string CacheQueueFull = "CacheQueueFull";
-        public const string UnityMediatorMustImplement_IUnityModuleMediator = "UnityMediatorMustImplement_IUnityModuleMediator";
-        public const string UnityViewLoadFinishComplexHandleFail = "UnityViewLoadFinishComplexHandleFail";
+        public static class Keys
+        {
+            public const string CacheQueueFull = "CacheQueueFull";
+            public const string UnityMediatorMustImplement_IUnityModuleMediator = "UnityMediatorMustImplement_IUnityModuleMediator";
+            public const string UnityViewLoadFinishComplexHandleFail = "UnityViewLoadFinishComplexHandleFail";
+        }
     }
 }

@@ -1,13 +1,14 @@
 // constant holder
-namespace CastleLife.Model.Behaviour;
-
-public static class AfxInGameIconName
+namespace CastleLife.Model.Behaviour
 {
-    public static class Convert
+    public static class AfxInGameIconName
     {
-        public const string Construction = "Construction";
-        public const string ConstructionMonster = "ConstructionMonster";
-        public const string ConstructionPatch = "ConstructionPatch";
-        public const string ConstructionPlant = "ConstructionPlant";
+        public static class Convert
+        {
+            public const string Construction = "Construction";
+            public const string ConstructionMonster = "ConstructionMonster";
+            public const string ConstructionPatch = "ConstructionPatch";
+            public const string ConstructionPlant = "ConstructionPlant";
+        }
     }
 }

@@ -1,10 +1,11 @@
 // constant holder
-namespace CastleLife.Model.Behaviour;
-
-public static class AudioClipName
+namespace CastleLife.Model.Behaviour
 {
-    public static class Convert
+    public static class AudioClipName
     {
-        public const string MonsterHouseConstruction = "MonsterHouseConstruction";
+        public static class Convert
+        {
+            public const string MonsterHouseConstruction = "MonsterHouseConstruction";
+        }
     }
 }

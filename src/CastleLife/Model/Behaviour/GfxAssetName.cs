@@ -1,13 +1,14 @@
 // constant holder
-namespace CastleLife.Model.Behaviour;
-
-public static class GfxAssetName
+namespace CastleLife.Model.Behaviour
 {
-    public static class Names
+    public static class GfxAssetName
     {
-        public const string UiPopupButtonMagicActive = "UiPopupButtonMagicActive";
-        public const string UiPopupButtonTutorialActive = "UiPopupButtonTutorialActive";
-        public const string UiPopupButtonUpgradeActive = "UiPopupButtonUpgradeActive";
-        public const string UiPopupMainPromptBackgroundTutorialActive = "UiPopupMainPromptBackgroundTutorialActive";
+        public static class Names
+        {
+            public const string UiPopupButtonMagicActive = "UiPopupButtonMagicActive";
+            public const string UiPopupButtonTutorialActive = "UiPopupButtonTutorialActive";
+            public const string UiPopupButtonUpgradeActive = "UiPopupButtonUpgradeActive";
+            public const string UiPopupMainPromptBackgroundTutorialActive = "UiPopupMainPromptBackgroundTutorialActive";
+        }
     }
 }

@@ -1,14 +1,15 @@
 // constant holder
-namespace CastleLife.Model.Behaviour;
-
-public static class ObjectNames
+namespace CastleLife.Model.Behaviour
 {
-    public static class Names
+    public static class ObjectNames
     {
-        public const string BalloonObject = "BalloonObject";
-    }
-    public static class Wildcards
-    {
-        public const string BalloonNrMarketPlaceOffer = "BalloonNrMarketPlaceOffer_{0}";
+        public static class Names
+        {
+            public const string BalloonObject = "BalloonObject";
+        }
+        public static class Wildcards
+        {
+            public const string BalloonNrMarketPlaceOffer = "BalloonNrMarketPlaceOffer_{0}";
+        }
     }
 }

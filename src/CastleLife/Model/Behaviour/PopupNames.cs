@@ -1,10 +1,11 @@
 // constant holder
-namespace CastleLife.Model.Behaviour;
-
-public static class PopupNames
+namespace CastleLife.Model.Behaviour
 {
-    public static class Names
+    public static class PopupNames
     {
-        public const string Building = "Building";
+        public static class Names
+        {
+            public const string Building = "Building";
+        }
     }
 }

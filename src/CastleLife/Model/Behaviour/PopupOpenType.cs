@@ -1,11 +1,12 @@
 // constant holder
-namespace CastleLife.Model.Behaviour;
-
-public static class PopupOpenType
+namespace CastleLife.Model.Behaviour
 {
-    public static class PopupOpenTypes
+    public static class PopupOpenType
     {
-        public const string FixBuilding = "FixBuilding";
-        public const string QuestOffer = "QuestOffer";
+        public static class PopupOpenTypes
+        {
+            public const string FixBuilding = "FixBuilding";
+            public const string QuestOffer = "QuestOffer";
+        }
     }
 }

@@ -1,7 +1,8 @@
 // constant holder
-namespace CastleLife.Model.Behaviour;
-
-public static class ProductionWarningType
+namespace CastleLife.Model.Behaviour
 {
-    public const string Normal = "Normal";
+    public static class ProductionWarningType
+    {
+        public const string Normal = "Normal";
+    }
 }

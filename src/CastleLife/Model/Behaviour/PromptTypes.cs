@@ -1,7 +1,8 @@
 // constant holder
-namespace CastleLife.Model.Behaviour;
-
-public static class PromptTypes
+namespace CastleLife.Model.Behaviour
 {
-    public const string ComingSoon = "ComingSoon";
+    public static class PromptTypes
+    {
+        public const string ComingSoon = "ComingSoon";
+    }
 }

@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Unity.Application;
-
-public static class Rest
+namespace Life.Unity.Application
 {
-    public const bool UseRelease = true;
+    public static class Rest
+    {
+        public const bool UseRelease = true;
+    }
 }

@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Unity.Common;
-
-public static class Values
+namespace Life.Unity.Common
 {
-    public const string ASSETBUNDLES_PREFIX = "ASSETBUNDLES_PREFIX";
+    public static class Values
+    {
+        public const string ASSETBUNDLES_PREFIX = "ASSETBUNDLES_PREFIX";
+    }
 }

@@ -1,8 +1,9 @@
 // constant holder
-namespace Life.Unity.Model;
-
-public static class OpsAuthorization
+namespace Life.Unity.Model
 {
-    public const string EventAuthorized = "EventAuthorized";
-    public const string EventRegistered = "EventRegistered";
+    public static class OpsAuthorization
+    {
+        public const string EventAuthorized = "EventAuthorized";
+        public const string EventRegistered = "EventRegistered";
+    }
 }

@@ -1,9 +1,10 @@
 // constant holder
-namespace Life.Unity.Model;
-
-public static class OpsPayment
+namespace Life.Unity.Model
 {
-    public const string EventInvoicedPayer = "EventInvoicedPayer";
-    public const string EventPurchase = "EventPurchase";
-    public const string EventTurnedPayer = "EventTurnedPayer";
+    public static class OpsPayment
+    {
+        public const string EventInvoicedPayer = "EventInvoicedPayer";
+        public const string EventPurchase = "EventPurchase";
+        public const string EventTurnedPayer = "EventTurnedPayer";
+    }
 }

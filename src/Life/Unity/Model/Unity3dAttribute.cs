@@ -1,10 +1,11 @@
 // constant holder
-namespace Life.Unity.Model;
-
-public static class Unity3dAttribute
+namespace Life.Unity.Model
 {
-    public static class UserAlias
+    public static class Unity3dAttribute
     {
-        public static string GetKeyName() { return "UserAlias"; }
+        public static class UserAlias
+        {
+            public static string GetKeyName() { return "UserAlias"; }
+        }
     }
 }

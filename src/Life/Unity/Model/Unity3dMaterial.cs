@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Unity.Model;
-
-public static class Unity3dMaterial
+namespace Life.Unity.Model
 {
-    public const string MATERIAL_DICTIONARY_KEY = "MATERIAL_DICTIONARY_KEY";
+    public static class Unity3dMaterial
+    {
+        public const string MATERIAL_DICTIONARY_KEY = "MATERIAL_DICTIONARY_KEY";
+    }
 }

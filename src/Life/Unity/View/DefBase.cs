@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Unity.View;
-
-public static class DefBase
+namespace Life.Unity.View
 {
-    public const string SimulationContextIdentifier = "SimulationContextIdentifier";
+    public static class DefBase
+    {
+        public const string SimulationContextIdentifier = "SimulationContextIdentifier";
+    }
 }

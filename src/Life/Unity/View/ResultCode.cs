@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Unity.View;
-
-public static class ResultCode
+namespace Life.Unity.View
 {
-    public const Life.Model.RemoteResult Success = Life.Model.RemoteResult.OK;
+    public static class ResultCode
+    {
+        public const Life.Model.RemoteResult Success = Life.Model.RemoteResult.OK;
+    }
 }

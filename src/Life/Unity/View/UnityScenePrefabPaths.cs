@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Unity.View;
-
-public static class UnityScenePrefabPaths
+namespace Life.Unity.View
 {
-    public const string UnityCitizenPrefabsPrefab = "UnityCitizenPrefabsPrefab";
+    public static class UnityScenePrefabPaths
+    {
+        public const string UnityCitizenPrefabsPrefab = "UnityCitizenPrefabsPrefab";
+    }
 }

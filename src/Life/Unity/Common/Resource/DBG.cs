@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Unity.Common.Resource;
-
-public static class DBG
+namespace Life.Unity.Common.Resource
 {
-    public const string ASSET = "ASSET";
+    public static class DBG
+    {
+        public const string ASSET = "ASSET";
+    }
 }

@@ -1,7 +1,8 @@
 // hidden string table: every member returns its own name as an opaque key
-namespace Life.Unity.Model.Behaviour;
-
-public static class EncryptedStrings
+namespace Life.Unity.Model.Behaviour
 {
-    public static string RewardedDataKey() { return "RewardedDataKey"; }
+    public static class EncryptedStrings
+    {
+        public static string RewardedDataKey() { return "RewardedDataKey"; }
+    }
 }

@@ -1,8 +1,9 @@
 // constant holder
-namespace Life.Unity.Model.Behaviour;
-
-public static class TileObjectAssetSettings
+namespace Life.Unity.Model.Behaviour
 {
-    public const string ASSET_THREAD = "ASSET_THREAD";
-    public const string ASSET_WORKBENCH = "ASSET_WORKBENCH";
+    public static class TileObjectAssetSettings
+    {
+        public const string ASSET_THREAD = "ASSET_THREAD";
+        public const string ASSET_WORKBENCH = "ASSET_WORKBENCH";
+    }
 }

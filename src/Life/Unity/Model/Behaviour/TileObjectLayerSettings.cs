@@ -1,7 +1,8 @@
 // constant holder
-namespace Life.Unity.Model.Behaviour;
-
-public static class TileObjectLayerSettings
+namespace Life.Unity.Model.Behaviour
 {
-    public const string TILEOBJECT_PRODUCING_EFFECT = "TILEOBJECT_PRODUCING_EFFECT";
+    public static class TileObjectLayerSettings
+    {
+        public const string TILEOBJECT_PRODUCING_EFFECT = "TILEOBJECT_PRODUCING_EFFECT";
+    }
 }
