@@ -45,7 +45,17 @@ namespace Life.Controller.Behaviour
                     (
                         new DynamicMultiplexSequence<QuestBehaviourContext, TaskDefinition>
                         (
-                            startup: new CheckTaskAndNotifyDecorator(this),
+                            // A task whose offer was bought (QuestModule's QuestTaskFinishEvent) is finished as
+                            // a completed one, then rewarded and announced.
+                            startup: new Sequence<QuestBehaviourContext>
+                            (
+                                new PrioritySelector<QuestBehaviourContext>
+                                (
+                                    new IsQuestTaskFinishEventCondition(this, new StopTaskAction(this)),
+                                    new TreeAction<QuestBehaviourContext>(context => { })
+                                ),
+                                new CheckTaskAndNotifyDecorator(this)
+                            ),
                             activator: delegate(TaskDefinition task, QuestBehaviourContext context)
                             {
                                 context.Task = task;
