@@ -21,7 +21,7 @@ public partial class ApplicationViewMonoBehaviour
       this.backButton.GetI18nPlaceholders().Add(Resource.I18N_SHOP, this.activeCategoryDefinition.LocalizationTag);
       base.Load(proxy);
       this.ApplyCategory(this.activeCategoryDefinition);
-      this.RefreshButtons();
+      this.RegisterBuyingEventHandler();
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ public partial class ApplicationViewMonoBehaviour
     public override void Load(Life.Unity.Model.UnityViewProxy proxy)
     {
       base.Load(proxy);
-      this.RefreshButtons();
+      this.ShowButton();
       this.RefreshParentPanels();
     }
 

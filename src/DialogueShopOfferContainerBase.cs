@@ -38,7 +38,7 @@ public partial class ApplicationViewMonoBehaviour
         this.SetComponents(this.Offer);
       }
 
-      this.RefreshButtons();
+      this.ShowButton();
       this.RefreshParentPanels();
     }
 
@@ -129,7 +129,7 @@ public partial class ApplicationViewMonoBehaviour
     {
       if (this.ViewProxy != null)
       {
-        this.RefreshButtons();
+        this.ShowButton();
       }
     }
 

@@ -22,8 +22,9 @@ public partial class ApplicationViewMonoBehaviour
         UnityBehaviourHelper<LifeViewMonoBehaviour.ButtonCustomEventBase>.Call(this.gameObject.transform, this.SetCallbackParam);
       }
 
-      this.RefreshButtons();
-      this.RefreshButtons();
+      this.ShowButton();
+
+      this.RegisterBuyingEventHandler();
     }
 
     public override void Clear()

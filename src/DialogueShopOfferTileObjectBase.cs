@@ -162,8 +162,9 @@ public partial class ApplicationViewMonoBehaviour
         });
       }
 
-      this.RefreshButtons();
-      this.RefreshButtons();
+      this.ShowButton();
+
+      this.RegisterBuyingEventHandler();
     }
 
     public override void Clear()

@@ -128,7 +128,7 @@ public partial class ApplicationViewMonoBehaviour
       // The grid is repositioned only after all children are active, so the layout includes every
       // item.
       this.categoryGrid.Reposition();
-      this.RefreshButtons();
+      this.ShowButton();
 
       // The ids are passed along with the load so the callback can map each loaded texture back to
       // its category.

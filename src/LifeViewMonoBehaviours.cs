@@ -24,6 +24,7 @@ public partial class LifeViewMonoBehaviour {
     };
 
     protected override void HandlePropertyChanged( object sender, EventArgs e ) {
+      base.HandlePropertyChanged( sender, e );
       Check();
     }
 
@@ -391,6 +392,21 @@ public partial class LifeViewMonoBehaviour {
     }
 
     protected void RefreshButtons() {
+      foreach ( var button in this.FindComponentsRecursively<ButtonCustomEventBase>( true ) ) {
+        AddHandler( button );
+      }
+    }
+
+    // Shows each button with the dialogue's current texts, such as a price set after loading.
+    protected void ShowButton() {
+      foreach ( var button in this.FindComponentsRecursively<ButtonCustomEventBase>( true ) ) {
+        foreach ( var label in button.FindComponentsRecursively<WidgetLabelBase>( true ) ) {
+          label.RefreshWidget();
+        }
+      }
+    }
+
+    protected void RegisterBuyingEventHandler() {
       foreach ( var button in this.FindComponentsRecursively<ButtonCustomEventBase>( true ) ) {
         AddHandler( button );
       }

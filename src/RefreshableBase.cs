@@ -18,7 +18,9 @@ public partial class LifeViewMonoBehaviour
 		private int seed;
 		public int RefreshIntervalInMilliSeconds;						//Time is specified per miliseconds - if it should be disabled enter negative or zero value
 
-		protected abstract void HandlePropertyChanged(object sender, EventArgs e);
+		protected virtual void HandlePropertyChanged(object sender, EventArgs e)
+		{
+		}
 		public IUnityWindowContentLoader ContentLoader { get { return this.contentLoader; } private set { this.contentLoader = value; } }
 		protected DialogueBase Substitute { get { return this.contentLoader as DialogueBase; } }
 		protected UnityViewProxy ViewProxy { get { return null != this.contentLoader ? this.contentLoader.Facade : null; } }

@@ -130,8 +130,13 @@ namespace CastleLife.View
         {
           PlayfieldTileObjectPlacedNotification castedNotif = notification as PlayfieldTileObjectPlacedNotification;
 
-          // The item waits for BecomeDeaf so that its view and behaviour tree are created together.
-          addItems.Add(castedNotif.TileObjectItem);
+          // If a view of this item's type is still being loaded, the item joins that load straight
+          // away. Otherwise it waits for BecomeDeaf so that its view and behaviour tree are created
+          // together.
+          if (tileObjectsViewComponent.IsTypeItemBeingLoaded(castedNotif.TileObjectItem))
+            tileObjectsViewComponent.LoadItems(new[] { castedNotif.TileObjectItem });
+          else
+            addItems.Add(castedNotif.TileObjectItem);
 
           // A placed item that replaces another queues the old one for removal in the same frame.
           if (null != castedNotif.ReplacedTileObjectItem)

@@ -16,6 +16,9 @@ namespace CastleLife.View
 		{
 			public Life.Model.TileObjectItem Item;
 			public bool IsValid;
+			public bool IsDone;
+			public string Bundle;
+			public ushort Stage;
 		}
 		
 		/// <summary>
@@ -116,6 +119,8 @@ namespace CastleLife.View
 			// Getting the job first invalidates any earlier pending load for this item. Only this
 			// newest result will be applied.
 			CastleLife.View.UnityTileObjectMainViewComponent.LoadJob job = this.GetLoadJobForItem(item);
+			job.Bundle = bundle;
+			job.Stage = stage;
 			Life.Unity.Model.UnityTileObjectRepresentationFactory.Create(new Life.Model.TileObjectItem[] {
         item
       }, new string[] {
@@ -125,6 +130,41 @@ namespace CastleLife.View
       }, this.RepresentationLoadedCallback, new object[] {
         job
       }, this.facade.ResourceManager);
+		}
+		
+		/// <summary>
+		/// True while the load of this item's type asset, started for this item, has not come back
+		/// (an item placed again before its view arrived).
+		/// </summary>
+		internal bool IsTypeItemBeingLoaded(Life.Model.TileObjectItem item)
+		{
+			return null != this.GetRunningLoadJob(item);
+		}
+		
+		/// <summary>
+		/// Each item's running load is started again with the same bundle and stage; items with no
+		/// running load are left as they are.
+		/// </summary>
+		internal void LoadItems(System.Collections.Generic.IEnumerable<Life.Model.TileObjectItem> items)
+		{
+			foreach (Life.Model.TileObjectItem item in items)
+			{
+				CastleLife.View.UnityTileObjectMainViewComponent.LoadJob running = this.GetRunningLoadJob(item);
+				if (null != running)
+				{
+					this.ItemChangeRepresentation(item, running.Bundle, running.Stage);
+				}
+			}
+		}
+		
+		CastleLife.View.UnityTileObjectMainViewComponent.LoadJob GetRunningLoadJob(Life.Model.TileObjectItem item)
+		{
+			CastleLife.View.UnityTileObjectMainViewComponent.LoadJob job;
+			if (this.loadJobs.TryGetValue(item, out job) && job.IsValid && !job.IsDone)
+			{
+				return job;
+			}
+			return null;
 		}
 		
 		void ItemChangeRepresentation(Life.Model.TileObjectItem item, Life.Unity.Model.IDisplayObject display)
@@ -170,6 +210,7 @@ namespace CastleLife.View
 			foreach (System.Collections.Generic.KeyValuePair<string, UnityEngine.GameObject> pair in results)
 			{
 				CastleLife.View.UnityTileObjectMainViewComponent.LoadJob job = data[dataIndex++] as CastleLife.View.UnityTileObjectMainViewComponent.LoadJob;
+				job.IsDone = true;
 				if (job.IsValid)
 				{
 					LifeViewMonoBehaviour.TileObjectDisplayObjectBase display = Life.Unity.Utility.UnityGameObjectHelper.FindComponent<LifeViewMonoBehaviour.TileObjectDisplayObjectBase>(pair.Value, true);

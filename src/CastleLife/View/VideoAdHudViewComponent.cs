@@ -77,6 +77,7 @@ namespace CastleLife.View
         {
             // The view starts hidden until an open request arrives and the asset has loaded.
             SetActive(false);
+            SettingLifecycle = true;
 
             DisplayElement.Content.OnLoadComplete += HandleAssetSetup;
             DisplayElement.Content.Load(Facade);

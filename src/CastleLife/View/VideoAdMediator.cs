@@ -137,6 +137,7 @@ namespace CastleLife.View
 
             if (null != plugin)
             {
+                plugin.Unregister();
                 plugin.OnAdvertisingSetupFinished -= OnInit;
                 plugin.OnAdvertisingSetupFailed -= OnInitErr;
                 plugin.OnAdvertisingWillShow -= OnShow;

@@ -121,6 +121,9 @@ namespace CastleLife.View
         {
             // do not show the dialog until we completed the setup of the data
             this.SetActive(false);
+            // Set together with Active = false so the dialog stays hidden until SetupWindow turns
+            // it on after loading.
+            this.DisableActiveContextCheck = true;
 
             //  Setup the active tabs 
             this.dialogue = this.DisplayElement.GetComponentInWindowGameObject<GameView>(false) as GameView;

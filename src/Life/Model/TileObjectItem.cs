@@ -92,6 +92,10 @@ namespace Life.Model
         public string ConstructAsset => this.D();
         public int PositionTileX { get { return this.h(); } set { this.a(value); } }
         public int PositionTileZ { get { return this.i(); } set { this.b(value); } }
+        /// <summary>
+        /// The object's height in tiles, as its definition gives it (DimensionTileHeight).
+        /// </summary>
+        public float Height { get { return this.F().Bs; } }
         public byte Rotation { get { return this.g(); } set { this.a(value); } }
         public bool IsPlaceable(PlayfieldItem playfield, int posX, int posZ) => this.b(playfield, posX, posZ);
         public bool IsFootprintWithCollisionDetectionValid(PlayfieldItem playfield, int posX, int posZ) => this.B(playfield, posX, posZ);

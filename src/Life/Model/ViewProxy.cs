@@ -68,6 +68,10 @@ namespace Life.Model
 			base.A().NotifyObservers(new ViewStartedNotification());
 		}
 
+		public virtual void UpdateData()
+		{
+		}
+
 		public override void OnRegister()
 		{
 			// Without an item manager set before this call, no subscription is made and the

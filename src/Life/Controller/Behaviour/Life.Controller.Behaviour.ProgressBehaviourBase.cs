@@ -799,6 +799,16 @@ namespace Life.Controller.Behaviour
         }
 
         //
+        // Context id: the progress actor is the game's only one and carries no id, so it is 0.
+        public long Id
+        {
+            get
+            {
+                return 0L;
+            }
+        }
+
+        //
         // Current tick.
         public long A()
         {

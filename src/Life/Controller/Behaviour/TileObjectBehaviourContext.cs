@@ -73,11 +73,16 @@ namespace Life.Controller.Behaviour
 		/// <summary>
 		/// 得到該Tileの種別標識。
 		/// </summary>
-		public long Id
+		public long ClassId
 		{
 			// Throws if the tile object has not been set, so call
-			// A(TileObjectItem) before reading Id.
+			// A(TileObjectItem) before reading ClassId.
 			get { return this.tileObjectItem.Id; }
+		}
+
+		public long Id
+		{
+			get { return this.ClassId; }
 		}
 
 		/// <summary>

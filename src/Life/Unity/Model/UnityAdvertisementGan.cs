@@ -174,6 +174,14 @@ namespace Life.Unity.Model
             this.plugin.registerWithPublisherID(this.publisherId);
         }
 
+        /// <summary>
+        /// Undoes Setup's registration for this wrapper: IsSetup is false until Setup succeeds again.
+        /// </summary>
+        public void Unregister()
+        {
+            this.IsSetup = false;
+        }
+
         public void DisplayRandomAd()
         {
             this.plugin.playAdvertising();

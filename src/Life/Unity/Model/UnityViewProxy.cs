@@ -94,7 +94,7 @@ namespace Life.Unity.Model
             base.OnRemove();
         }
 
-        public void UpdateData()
+        public override void UpdateData()
         {
             // Load resources
             foreach (var resourceDefinition in this.Definitions.Resources.GetAll())
@@ -102,6 +102,7 @@ namespace Life.Unity.Model
                 ResourceDefinition_PropertyChanged(resourceDefinition);
             }
 
+            base.UpdateData();
         }
 
         internal void HandleTimeUpdate(float time)

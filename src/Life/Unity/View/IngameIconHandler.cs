@@ -116,11 +116,12 @@ namespace Life.Unity.View {
 			Vector3F GetPosition() {
 				if (ParentDisplayObject == null) {
 					// With no display object yet, a tile object item falls back to its tile
-					// coordinates, with X and Y mapping to world X and Z, on the ground. Any other
-					// parent gives the zero vector.
+					// coordinates, with X and Y mapping to world X and Z, plus the scene object's
+					// height. Any other parent gives the zero vector.
 					if (ObjectHelper.IsOf<TileObjectItem>(Parent)) {
 						TileObjectItem tileObjectItem = Parent as TileObjectItem;
 						Vector3F tileObjectItemPosition = new Vector3F((float)tileObjectItem.PositionTileX, 0.0f, (float)tileObjectItem.PositionTileZ);
+						tileObjectItemPosition.Y += (float)tileObjectItem.Height;
 						return tileObjectItemPosition;
 					}
 				}

@@ -59,6 +59,17 @@ namespace Life.Unity.View
 			// The tree is created only after the behaviour has received the view component,
 			// so the tree can rely on that component.
 			treeExecuter = new Common.Tree.QueuedTreeExecuter(new Common.Tree.TreeExecuter(behaviour.BehaviourTree()), HandleOnTickFinished);
+			SubscribeGuiEvents();
+		}
+		
+		/// <summary>
+		/// Subscribes the handler of the view's icon taps once: taken off first, so a second
+		/// subscription never sends the selection twice.
+		/// </summary>
+		private void SubscribeGuiEvents()
+		{
+			ingameIconViewComponent.OnIconSelected -= HandleOnIconSelected;
+			ingameIconViewComponent.OnIconSelected += HandleOnIconSelected;
 		}
 		
 		public override void OnRemove()

@@ -707,8 +707,8 @@ namespace Life.Unity.View
             Vector3F Calculate()
             {
                 // Without a parent display, a tile object is placed at its tile coordinates. Tile
-                // X and Y become world X and Z, on the ground (Y 0). Any other parent falls back
-                // to zero.
+                // X and Y become world X and Z, and its world height becomes Y. Any other parent
+                // falls back to zero.
                 if (Parent == null)
                 {
                     if (ObjectHelper.IsOf<TileObjectItem>(ParentItem))
@@ -716,6 +716,7 @@ namespace Life.Unity.View
                         // If TileObject has no displayObject create a position based on the ParcelTransferGround
                         var tileObject = ParentItem as TileObjectItem;
                         var tilePos = new Vector3F(tileObject.PositionTileX, 0.0f, tileObject.PositionTileZ);
+                        tilePos.Y = tilePos.Y + tileObject.Height;
                         return tilePos;
                     }
                 }

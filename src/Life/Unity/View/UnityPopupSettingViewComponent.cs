@@ -54,6 +54,7 @@ namespace Life.Unity.View
             // page.
             this.DisplayElement.Content.Load(this.Facade);
             this.SetActive(true);
+            this.SettingLifecycle = true;
             this.dialogue = Life.Unity.Utility.UnityComponentHelper.FindComponentRecursively<ApplicationViewMonoBehaviour.DialogueSettingBase>(this.DisplayElement.Collection, true);
             this.dialogue.Show(this.setup);
             this.dialogue.ShowWindowOverview();

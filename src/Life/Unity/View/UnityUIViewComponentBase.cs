@@ -34,6 +34,10 @@ namespace Life.Unity.View
 
 		protected UnityWindowElement DisplayElement { get; set; }
 
+		public bool DisableActiveContextCheck { get; set; }
+
+		public bool SettingLifecycle { get; set; }
+
 		protected UnityWindowManager WindowManager
 		{
 			get { return this.Facade.WindowManager; }
