@@ -92,6 +92,7 @@ namespace Game.Tests
                         System.Threading.Thread.Sleep( 10 );
                     }
                     Assert.NotEmpty( Directory.GetFiles( progress ) );
+                    JobTests.Frames( 10 ); // the market place quest, whose task the start's grants fulfil, rewards first
                     JobTests.Send( host, new OfferExecuteNotification { OfferItem = JobTests.Offer( host, 720 ) } );
                     ( coins, wheat ) = ( JobTests.Amount( host, 12 ), JobTests.Amount( host, 103 ) );
                     var settings = host.Game.Mvc.Proxy<UnityViewProxy>().SettingManager;
