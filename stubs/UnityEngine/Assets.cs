@@ -1,7 +1,9 @@
-// Stands in for the Unity engine: assets (textures, materials, meshes, clips), Resources from a folder, AssetBundle, WWW.
+// Stands in for the Unity engine: assets (textures, materials, meshes, clips), Resources from a folder, AssetBundle, WWW; missing art as blank placeholders.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 
 namespace UnityEngine
@@ -116,41 +118,161 @@ namespace UnityEngine
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 
-    // A download: a file:// URL is read from disk at once, any other URL ends with an error (no network here).
+    // A download: a web URL ends with an error (no network here). Any other URL is a bundle of the game's art: no art
+    // ships, so the bundle is a blank placeholder under the file name that the URL ends with (see Placeholder).
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        readonly byte[] m_Bytes;
-        AssetBundle m_Bundle;
+        readonly AssetBundle m_Bundle;
 
         public WWW(string url)
         {
             this.url = url;
-            try
+            if (Uri.TryCreate(url, UriKind.Absolute, out var uri) && !uri.IsFile) error = "Cannot connect to destination host";
+            else
             {
-                var uri = new Uri(url);
-                if (!uri.IsFile) error = "Cannot connect to destination host";
-                else m_Bytes = File.ReadAllBytes(uri.LocalPath);
+                string name = url.Substring(url.LastIndexOfAny(new[] { '/', '\\' }) + 1);
+                m_Bundle = new AssetBundle { name = name, mainAsset = Placeholder.Asset(name) };
             }
-            catch (Exception e) { error = e.Message; }
         }
 
         public string url { get; }
         public string error { get; }
         public bool isDone { get { return true; } }
         public float progress { get { return 1f; } }
-        public int bytesDownloaded { get { return m_Bytes?.Length ?? 0; } }
-        public int size { get { return m_Bytes?.Length ?? 0; } }
-        public AssetBundle assetBundle
-        {
-            get
-            {
-                string name = Path.GetFileNameWithoutExtension(url);
-                if (m_Bundle == null && m_Bytes != null) m_Bundle = new AssetBundle { name = name, mainAsset = GameObject.Asset(name) };
-                return m_Bundle;
-            }
-        }
+        public int bytesDownloaded { get { return 0; } }
+        public int size { get { return 0; } }
+        public AssetBundle assetBundle { get { return m_Bundle; } }
         public override bool keepWaiting { get { return !isDone; } }
         public void Dispose() { }
+    }
+
+    // Missing art is a blank placeholder. A bundle's asset is a blank GameObject, unless a file of the bundle's name sits in
+    // Resources/Art: its extension then gives the asset's type (.txt a TextAsset of its text, .mat a blank Material). A
+    // placeholder GameObject (and each copy of it) carries what the code looks up on it, as a prefab would:
+    // the first lookup of a component type that it lacks adds a blank one (an abstract type gets an empty subclass, as the
+    // Unity project's own scripts give it), with empty arrays, lists and strings as the engine's deserializer leaves them,
+    // blank parts for the references a prefab wires, a renderer with a blank material and a mesh filter with a blank mesh.
+    internal static class Placeholder
+    {
+        static readonly Dictionary<Type, Type> made = new Dictionary<Type, Type>();
+        static readonly HashSet<Type> several = new HashSet<Type>();
+        static ModuleBuilder module;
+
+        internal static Object Asset(string name)
+        {
+            string dir = Path.Combine(Resources.root, "Art");
+            string file = Directory.Exists(dir) ? Array.Find(Directory.GetFiles(dir, name + ".*"), f => Path.GetFileNameWithoutExtension(f) == name) : null;
+            switch (file == null ? "" : Path.GetExtension(file))
+            {
+                case ".txt": return new TextAsset(name, File.ReadAllBytes(file));
+                case ".mat": return new Material((Shader)null) { name = name };
+                default:
+                    var go = GameObject.Asset(name);
+                    go.placeholder = true;
+                    return go;
+            }
+        }
+
+        // A lookup that may be for an optional part (one of all components of a type, or an interface that several classes
+        // implement) is answered with a new blank only by a placeholder that carries no blank script yet.
+        internal static Component Supply(GameObject go, Type type, bool all = false)
+        {
+            if (!go.placeholder || go.destroyed || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+            if (Concrete(type) is not Type concrete) return null;
+            if ((all || type.IsInterface && several.Contains(type)) && go.components.Exists(x => x.GetType().Assembly.IsDynamic)) return null;
+            var c = (Component)Activator.CreateInstance(concrete, true);
+            c.go = go;
+            // A blank script already made for a base of the type asked gives way to it (a prefab's one script): its state
+            // moves over, and the engine treats the old one as destroyed.
+            var old = go.components.Find(x => x.GetType().Assembly.IsDynamic && x.GetType().BaseType.IsAssignableFrom(concrete));
+            if (old != null)
+            {
+                for (var t = old.GetType().BaseType; t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) f.SetValue(c, f.GetValue(old));
+                go.components.Remove(old);
+                if (old is MonoBehaviour gone) PlayerLoop.behaviours.Remove(gone);
+                old.destroyed = true;
+            }
+            // Its serialized fields as the engine deserializes them before Awake; a reference to a part of the prefab (a
+            // GameObject, a Transform) is a blank child named after the field.
+            foreach (var f in Serialized(concrete))
+                if (f.GetValue(c) == null)
+                {
+                    if (f.FieldType == typeof(string)) f.SetValue(c, "");
+                    else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                    else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(go.transform, f.Name).gameObject);
+                    else if (f.FieldType == typeof(Transform)) f.SetValue(c, Child(go.transform, f.Name));
+                }
+            if (c is Renderer r) r.sharedMaterial = new Material((Shader)null) { name = go.name };
+            if (c is MeshFilter m) m.sharedMesh = new Mesh { name = go.name };
+            go.components.Add(c);
+            if (c is MonoBehaviour mb)
+            {
+                PlayerLoop.behaviours.Add(mb);
+                PlayerLoop.Refresh(mb);
+            }
+            return c;
+        }
+
+        // A child that the code finds by name under a placeholder: a blank placeholder of that name.
+        internal static Transform Child(Transform parent, string name)
+        {
+            var child = new GameObject(name) { placeholder = true };
+            child.transform.SetParent(parent, false);
+            return child.transform;
+        }
+
+        static List<FieldInfo> Serialized(Type type)
+        {
+            var list = new List<FieldInfo>();
+            for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) list.Add(f);
+            return list;
+        }
+
+        static Type Concrete(Type type)
+        {
+            if (type.IsInterface) return Implementer(type);
+            if (!typeof(Component).IsAssignableFrom(type)) return null;
+            if (!type.IsAbstract) return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null ? null : type;
+            lock (made)
+            {
+                if (made.TryGetValue(type, out var done)) return done;
+                Type sub = null;
+                bool open = Array.Exists(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), m => m.IsAbstract);
+                if (type.IsVisible && !open && !type.ContainsGenericParameters)
+                {
+                    module = module ?? AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("Placeholders"), AssemblyBuilderAccess.Run).DefineDynamicModule("Placeholders");
+                    var tb = module.DefineType("Placeholder." + type.FullName.Replace('+', '.'), TypeAttributes.Public | TypeAttributes.Class, type);
+                    tb.DefineDefaultConstructor(MethodAttributes.Public);
+                    sub = tb.CreateType();
+                }
+                return made[type] = sub;
+            }
+        }
+
+        // An interface: of the component classes that implement it first (none of their bases does), the plainest: the one
+        // with the fewest serialized fields, then by name.
+        static Type Implementer(Type type)
+        {
+            lock (made) if (made.TryGetValue(type, out var done)) return done;
+            var roots = new List<Type>();
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (a.IsDynamic) continue;
+                Type[] types;
+                try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (var t in types)
+                    if (t != null && t.IsClass && typeof(Component).IsAssignableFrom(t) && type.IsAssignableFrom(t) && !type.IsAssignableFrom(t.BaseType)) roots.Add(t);
+            }
+            roots.Sort((x, y) => Serialized(x).Count != Serialized(y).Count ? Serialized(x).Count - Serialized(y).Count : string.CompareOrdinal(x.FullName, y.FullName));
+            Type found = null;
+            if (roots.Count > 1) lock (made) several.Add(type);
+            foreach (var t in roots) if ((found = Concrete(t)) != null) break;
+            lock (made) return made[type] = found;
+        }
     }
 
     public class Mesh : Object

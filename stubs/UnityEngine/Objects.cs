@@ -118,7 +118,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal List<Component> components = new List<Component>();
         bool m_Active = true;
-        internal bool asset;
+        internal bool asset, placeholder;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -179,7 +179,7 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
-            return null;
+            return Placeholder.Supply(this, type);
         }
         public T GetComponentInChildren<T>() { return (T)(object)transform.GetComponentInChildren(typeof(T), false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)transform.GetComponentInChildren(typeof(T), includeInactive); }
@@ -241,6 +241,7 @@ namespace UnityEngine
         {
             var list = new List<Component>();
             Collect(transform, type, includeInactive, list);
+            if (list.Count == 0 && (includeInactive || go.activeInHierarchy) && Placeholder.Supply(go, type, true) is Component c) list.Add(c);
             return list.ToArray();
         }
 

@@ -73,6 +73,7 @@ namespace UnityEngine
             {
                 Transform found = null;
                 foreach (var c in t.children) if (c.go.name == part) { found = c; break; }
+                if (found == null && t.go.placeholder) found = Placeholder.Child(t, part);
                 if (found == null) return null;
                 t = found;
             }
