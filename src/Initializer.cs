@@ -982,14 +982,15 @@ public sealed class Initializer : UnityLoaderBrickBase
 		public const string ASSET_VIDEO_AD_BUTTON = "ASSET_VIDEO_AD_BUTTON";
 		public const string ASSET_VIDEO_AD_DIALOG = "ASSET_VIDEO_AD_DIALOG";
 		public const string GAN_CONFIG_BACKEND_MOBILE = "GAN_CONFIG_BACKEND_MOBILE";
-		public const string ITEM_SELECTED = "ITEM_SELECTED";
-		public const string ITEM_SELECTED_WAIT_FOR_REPAIR = "ITEM_SELECTED_WAIT_FOR_REPAIR";
+		// the popup nodes: the ids that the tile objects' view trees send with UnityOpenPopupTileObjectNotification
+		public const string ITEM_SELECTED = global::CastleLife.Model.Behaviour.PopupNames.Names.Building;
+		public const string ITEM_SELECTED_WAIT_FOR_REPAIR = global::Life.Unity.Model.Behaviour.TileObjectActionIdSettings.ID_REPAIR;
 		public const string ITEM_SELECTED_WITH_PENDING_CONSTRUCTION = "ITEM_SELECTED_WITH_PENDING_CONSTRUCTION";
-		public const string ITEM_SELECTED_WITH_PENDING_DESTRUCTION = "ITEM_SELECTED_WITH_PENDING_DESTRUCTION";
+		public const string ITEM_SELECTED_WITH_PENDING_DESTRUCTION = global::Life.Unity.Model.Behaviour.TileObjectActionIdSettings.ID_DECONSTRUCT;
 		public const string ITEM_SELECTED_WITH_PENDING_REPAIR = "ITEM_SELECTED_WITH_PENDING_REPAIR";
 		public const string ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION = "ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION";
-		public const string ITEM_SELECTED_WITH_PROGRESS_IDLING = "ITEM_SELECTED_WITH_PROGRESS_IDLING";
-		public const string ITEM_SELECTED_WITH_PROGRESS_PRODUCTION = "ITEM_SELECTED_WITH_PROGRESS_PRODUCTION";
+		public const string ITEM_SELECTED_WITH_PROGRESS_IDLING = global::Life.Unity.Model.Behaviour.TileObjectActionIdSettings.ID_PRODUCTION;
+		public const string ITEM_SELECTED_WITH_PROGRESS_PRODUCTION = global::Life.Unity.Model.Behaviour.TileObjectActionIdSettings.ID_PRODUCING;
 		public const string RESOLUTION_SCALE_SIZES = "RESOLUTION_SCALE_SIZES";
 		public const string WINDOW_CAMPAIGN = "WINDOW_CAMPAIGN";
 		public const string WINDOW_CAMPAIGN_BACKGROUND = "WINDOW_CAMPAIGN_BACKGROUND";
