@@ -75,7 +75,6 @@ namespace Game.Tests
                 var demand = JobTests.Player( host ).ItemManager.m().C( 9594 );
                 var prize = JobTests.Player( host ).ItemManager.d().Single( r => r.RewardSourceItemId == demand.Id );
                 var (resource, amount) = ( prize.Definition.b().Id, JobTests.Amount( host, prize.Definition.b().Id ) + prize.GainedAmount );
-                typeof( FortuneWheelMediator ).GetMethod( "HasBridge", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( wheel, null );
                 typeof( FortuneWheelMediator ).GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( wheel, new object[] { null, new ViewEventArguments( ViewEventAction.Apply ) } );
                 JobTests.Frames( 10 );
                 Assert.Equal( 2, JobTests.Amount( host, 9583 ) );

@@ -29,14 +29,15 @@ namespace Game.Tests
         static void Place( LifeHostBase host, TileObjectItem item ) { Notify( host, new UnityTileObjectFireEventNotification { Item = item, BehaviourTreeEvent = new TileObjectPlaceEvent { PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } } ); }
 
         // The HUD's inventory button (UnityHudMainMediator.OnOpenPopupInventory) opens the popup; the patch picked in it
-        // (its "TileObjectItem" event) goes to the place mediator, whose edit tool's place puts it back onto the
-        // playfield with its behaviour.
+        // (its "TileObjectItem" event) goes to the place mediator, whose edit tool's place puts it onto the playfield
+        // with its behaviour. The patch is one on no playfield, put into the inventory as the mediator's start sweep does.
         [Fact]
         public void InventoryItemIsPlacedOnThePlayfield()
         {
             GameStart.Run( host =>
             {
-                var patch = TileObject( host, 302 );
+                Send( host, new PlayerBookNotification { DefinitionId = 302, Amount = 1 } );
+                var patch = Player( host ).ItemManager.G().Last( t => t.Definition.Id == 302 );
                 Send( host, new PlayerSwitchRepositoryNotification { Item = patch, Target = Inventory( host ), Silent = true } );
                 Notify( host, new UnityInventoryEventNotification { Event = ViewEventAction.Open } );
                 Call( Field( Mediator<UnityInventoryMediator>( host ), "viewComponent" ), "OnViewEvent", null, new ViewEventArguments( ViewEventAction.SelectItem, "TileObjectItem", patch ) );
@@ -51,21 +52,20 @@ namespace Game.Tests
         }
 
         // The shop's Buy on a building (UIShopBehaviourBase's PlaceOfferStart and PlaceOfferSetItem actions): the offer
-        // mediator's tree updates the offer and creates the sawmill's preview; once its representation has loaded (the
-        // art's callback, which never comes headless, called) the edit tool's place buys and places a sawmill.
+        // mediator's tree updates the offer and creates the sawmill's preview; once its representation has loaded (a
+        // blank placeholder) the edit tool's place buys and places a sawmill.
         [Fact]
         public void ShopOfferIsPlacedThroughTheOfferMediator()
         {
             GameStart.Run( host =>
             {
-                Frames( 10 ); // the market place quest's reward first
+                Frames( 30 ); // the market place quest's reward first, the edit tool's window loaded
                 var coins = Amount( host, 12 );
                 Notify( host, new UnityTileObjectPlaceOfferEnableNotification() );
                 Notify( host, new UnityTileObjectPlaceOfferSetItemNotification { OfferItem = Offer( host, 700 ) } );
-                Frames( 2 ); // the offer updated, then the preview created
+                Frames( 10 ); // the offer updated, then the preview created and its representation loaded
                 var offers = Mediator<UnityTileObjectOfferMediator>( host );
                 var preview = (TileObjectItem)Field( Field( offers, "viewComponent" ), "tileObjectItem" );
-                Call( offers, "OnRepresentationLoaded", null, new UnityTileObjectOfferViewComponent.LoadedEventArgs( preview ) );
                 Place( host, preview );
                 Frames( 3 );
                 var sawmill = TileObject( host, 310 );

@@ -1,5 +1,12 @@
+using System.Collections;
 using System.Linq;
+using CastleLife.View;
+using Life.Controller;
+using Life.Model;
+using Life.Unity.Model;
+using Life.Unity.View;
 using Xunit;
+using static Game.Tests.JobTests;
 
 namespace Game.Tests
 {
@@ -19,6 +26,58 @@ namespace Game.Tests
                 Assert.True( host.Game.IsActive() );
                 Assert.True( items.TimeStamp > start );
                 Assert.DoesNotContain( items.Quests.GetIndexedArchiveItems(), q => q.QuestTimeFinished != 0 && !q.QuestResult.HasValue );
+            } );
+        }
+
+        // Missing art is a blank placeholder, so the views go on: a building's popup opened by a tap and closed, two
+        // buildings placed from the shop, one moved in the edit tool and one taken out of the inventory, one after
+        // the other in one game, which is still running (not in Hold) after each.
+        [Fact]
+        public void ViewFlowsOneAfterTheOtherKeepTheGameRunning()
+        {
+            GameStart.Run( host =>
+            {
+                Frames( 30 );
+                void Place( TileObjectItem item, int x, int z ) { Notify( host, new UnityTileObjectFireEventNotification { Item = item, BehaviourTreeEvent = new TileObjectPlaceEvent { PlayfieldItem = Playfield( host ), PositionTileX = x, PositionTileZ = z } }, 3 ); }
+                void Fire( RootItem item, IBehaviourTreeEvent e ) { Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = item, BehaviourTreeEvent = e } ); Frames( 4 ); }
+                Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, 700 ), PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
+                Frames( 4 );
+                var sawmill = TileObject( host, 310 );
+                Fire( sawmill, new BoostEvent() );
+                var popups = (IList)Field( Mediator<UnityPopupTileObjectMediator>( host ), "viewComponents" );
+                Notify( host, new UnityIngameIconSelectedNotification( null, sawmill, null ), 4 );
+                Assert.Single( popups );
+                Assert.True( host.Game.IsActive() );
+                Press( popups[0], new ViewEventArguments( ViewEventAction.Close ) );
+                Assert.Empty( popups );
+                Assert.True( host.Game.IsActive() );
+                foreach ( var (offer, definition, x, z) in new[] { (702u, 302u, 16, 2), (701u, 301u, 33, 35) } )
+                {
+                    Notify( host, new UnityTileObjectPlaceOfferEnableNotification() );
+                    Notify( host, new UnityTileObjectPlaceOfferSetItemNotification { OfferItem = Offer( host, offer ) }, 10 );
+                    var preview = (TileObjectItem)Field( Field( Mediator<UnityTileObjectOfferMediator>( host ), "viewComponent" ), "tileObjectItem" );
+                    Place( preview, x, z );
+                    Assert.Contains( Playfield( host ).D().OfType<TileObjectItem>(), t => t.Definition.Id == definition && t.PositionTileX == x && t.PositionTileZ == z );
+                    Notify( host, new UnityTileObjectPlaceOfferDisableNotification() );
+                    Assert.True( host.Game.IsActive() );
+                }
+                var patch = Player( host ).ItemManager.G().First( t => t.Definition.Id == 302 );
+                Notify( host, new UnityTileObjectEditEnableNotification() );
+                Fire( patch, new EditEnterEvent() );
+                Place( patch, 12, 2 );
+                Fire( patch, new EditExitEvent() );
+                Assert.Equal( new[] { 12, 2 }, new[] { patch.PositionTileX, patch.PositionTileZ } );
+                Assert.True( host.Game.IsActive() );
+                var inventory = Player( host ).ItemManager.D().Single( r => r.Definition.Id == 9120 );
+                Send( host, new PlayerBookNotification { DefinitionId = 301, Amount = 1 } );
+                var decoration = Player( host ).ItemManager.G().Last( t => t.Definition.Id == 301 );
+                Send( host, new PlayerSwitchRepositoryNotification { Item = decoration, Target = inventory, Silent = true } );
+                Notify( host, new UnityInventoryEventNotification { Event = ViewEventAction.Open } );
+                Press( Field( Mediator<UnityInventoryMediator>( host ), "viewComponent" ), new ViewEventArguments( ViewEventAction.SelectItem, "TileObjectItem", decoration ) );
+                Place( decoration, 5, 15 );
+                Assert.True( Playfield( host ).Contains( decoration ) );
+                Frames( 20 );
+                Assert.True( host.Game.IsActive() );
             } );
         }
     }

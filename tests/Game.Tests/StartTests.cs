@@ -33,6 +33,10 @@ namespace Game.Tests
                 // persistent folder not yet cached.
                 typeof( LifeHostBase ).Assembly.GetType( "Config" ).GetField( "config", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
                 typeof( LifeHostBase ).Assembly.GetType( "Life.Unity.Application.UnityApplicationContextBase" ).GetField( "persistentDataPath", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
+                // The art a former game loaded: the tile objects' prefab copies that its quit destroyed, and the UI builder
+                // with its resource manager and load queue.
+                ( (System.Collections.IDictionary)typeof( LifeHostBase ).Assembly.GetType( "Life.Unity.Model.UnityTileObjectRepresentationFactory" ).GetField( "gameObjectsCache", BindingFlags.NonPublic | BindingFlags.Static ).GetValue( null ) ).Clear();
+                typeof( LifeHostBase ).Assembly.GetType( "Life.Unity.Model.UnityUIBuilder" ).GetField( "staticBuilder", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
                 Program.CreateScene();
                 var host = new GameObject( "Game" ).AddComponent<LifeHostBase>();
                 for ( var frame = 0; frame < 3000 && !( host.Game != null && host.Game.IsActive() ); frame++ ) PlayerLoop.Step();
