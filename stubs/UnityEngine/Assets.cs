@@ -148,14 +148,15 @@ namespace UnityEngine
 
     // Missing art is a blank placeholder. A bundle's asset is a blank GameObject, unless a file of the bundle's name sits in
     // Resources/Art: its extension then gives the asset's type (.txt a TextAsset of its text, .mat a blank Material). A
-    // placeholder GameObject (and each copy of it) carries what the code looks up on it, as a prefab would:
-    // the first lookup of a component type that it lacks adds a blank one (an abstract type gets an empty subclass, as the
-    // Unity project's own scripts give it), with empty arrays, lists and strings as the engine's deserializer leaves them,
-    // blank parts for the references a prefab wires, a renderer with a blank material and a mesh filter with a blank mesh.
+    // placeholder GameObject (and each copy of it) carries what the code looks up on it, as a prefab would: the first
+    // lookup of a component type that it lacks adds a blank one (an abstract script gets an empty subclass, as the Unity
+    // project's own scripts give it), with empty arrays, lists and strings as the engine's deserializer leaves them, blank
+    // parts for the references a prefab wires, a renderer with a blank material and a mesh filter with a blank mesh.
     internal static class Placeholder
     {
         static readonly Dictionary<Type, Type> made = new Dictionary<Type, Type>();
         static readonly HashSet<Type> several = new HashSet<Type>();
+        static readonly Dictionary<(Type, Type), Type> chosen = new Dictionary<(Type, Type), Type>();
         static ModuleBuilder module;
 
         internal static Object Asset(string name)
@@ -174,12 +175,23 @@ namespace UnityEngine
         }
 
         // A lookup that may be for an optional part (one of all components of a type, or an interface that several classes
-        // implement) is answered with a new blank only by a placeholder that carries no blank script yet.
-        internal static Component Supply(GameObject go, Type type, bool all = false)
+        // implement) is answered with a new blank only by a placeholder's root that carries no blank script yet.
+        internal static Component Supply(GameObject go, Type type, bool all = false, bool wire = true)
         {
             if (!go.placeholder || go.destroyed || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
             if (Concrete(type) is not Type concrete) return null;
-            if ((all || type.IsInterface && several.Contains(type)) && go.components.Exists(x => x.GetType().Assembly.IsDynamic)) return null;
+            var blanks = go.components.FindAll(x => x.GetType().Assembly.IsDynamic);
+            if ((all || type.IsInterface && several.Contains(type)) && (go.part || blanks.Count > 0))
+            {
+                // ... unless a subclass of a blank script's type meets the interface (a prefab's one script serves them all).
+                if (all || go.part) return null;
+                concrete = null;
+                foreach (var b in blanks) if ((concrete = Implementer(type, b.GetType().BaseType)) != null) break;
+                if (concrete == null) return null;
+            }
+            // A prefab's one script per line of the game's scripts: none beside a blank script of a sibling type.
+            foreach (var b in blanks)
+                if (!b.GetType().BaseType.IsAssignableFrom(concrete) && Kin(b.GetType().BaseType, concrete)) return null;
             var c = (Component)Activator.CreateInstance(concrete, true);
             c.go = go;
             // A blank script already made for a base of the type asked gives way to it (a prefab's one script): its state
@@ -194,7 +206,8 @@ namespace UnityEngine
                 old.destroyed = true;
             }
             // Its serialized fields as the engine deserializes them before Awake; a reference to a part of the prefab (a
-            // GameObject, a Transform) is a blank child named after the field.
+            // GameObject, a Transform, for a blank script also a component of a concrete type) is a blank child named after
+            // the field.
             foreach (var f in Serialized(concrete))
                 if (f.GetValue(c) == null)
                 {
@@ -203,6 +216,8 @@ namespace UnityEngine
                     else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
                     else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(go.transform, f.Name).gameObject);
                     else if (f.FieldType == typeof(Transform)) f.SetValue(c, Child(go.transform, f.Name));
+                    else if (wire && concrete.Assembly.IsDynamic && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+                        f.SetValue(c, Supply(Child(go.transform, f.Name).gameObject, f.FieldType, false, false));
                 }
             if (c is Renderer r) r.sharedMaterial = new Material((Shader)null) { name = go.name };
             if (c is MeshFilter m) m.sharedMesh = new Mesh { name = go.name };
@@ -215,10 +230,18 @@ namespace UnityEngine
             return c;
         }
 
+        // Whether two script types share a base of the game's (one below the engine's MonoBehaviour).
+        static bool Kin(Type a, Type b)
+        {
+            for (var t = a; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                if (t.IsAssignableFrom(b)) return true;
+            return false;
+        }
+
         // A child that the code finds by name under a placeholder: a blank placeholder of that name.
         internal static Transform Child(Transform parent, string name)
         {
-            var child = new GameObject(name) { placeholder = true };
+            var child = new GameObject(name) { placeholder = true, part = true };
             child.transform.SetParent(parent, false);
             return child.transform;
         }
@@ -234,30 +257,44 @@ namespace UnityEngine
 
         static Type Concrete(Type type)
         {
-            if (type.IsInterface) return Implementer(type);
+            if (type.IsInterface) return Implementer(type, typeof(Component));
             if (!typeof(Component).IsAssignableFrom(type)) return null;
             if (!type.IsAbstract) return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null ? null : type;
             lock (made)
             {
                 if (made.TryGetValue(type, out var done)) return done;
                 Type sub = null;
-                bool open = Array.Exists(type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), m => m.IsAbstract);
-                if (type.IsVisible && !open && !type.ContainsGenericParameters)
+                if (type.IsVisible && !type.ContainsGenericParameters)
                 {
                     module = module ?? AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("Placeholders"), AssemblyBuilderAccess.Run).DefineDynamicModule("Placeholders");
                     var tb = module.DefineType("Placeholder." + type.FullName.Replace('+', '.'), TypeAttributes.Public | TypeAttributes.Class, type);
                     tb.DefineDefaultConstructor(MethodAttributes.Public);
-                    sub = tb.CreateType();
+                    // An abstract member does nothing and gives back its type's default.
+                    foreach (var m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        if (m.IsAbstract)
+                        {
+                            var mb = tb.DefineMethod(m.Name, (m.Attributes & MethodAttributes.MemberAccessMask) | MethodAttributes.Virtual | MethodAttributes.HideBySig,
+                                m.ReturnType, Array.ConvertAll(m.GetParameters(), p => p.ParameterType));
+                            var il = mb.GetILGenerator();
+                            if (m.ReturnType != typeof(void))
+                            {
+                                var local = il.DeclareLocal(m.ReturnType);
+                                il.Emit(OpCodes.Ldloc, local);
+                            }
+                            il.Emit(OpCodes.Ret);
+                            tb.DefineMethodOverride(mb, m);
+                        }
+                    try { sub = tb.CreateType(); } catch (TypeLoadException) { }
                 }
                 return made[type] = sub;
             }
         }
 
-        // An interface: of the component classes that implement it first (none of their bases does), the plainest: the one
-        // with the fewest serialized fields, then by name.
-        static Type Implementer(Type type)
+        // An interface: of the component classes (of a given base) that implement it first (none of their bases does), the
+        // plainest: the one with the fewest serialized fields, then by name.
+        static Type Implementer(Type type, Type within)
         {
-            lock (made) if (made.TryGetValue(type, out var done)) return done;
+            lock (made) if (chosen.TryGetValue((type, within), out var done)) return done;
             var roots = new List<Type>();
             foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
             {
@@ -265,13 +302,13 @@ namespace UnityEngine
                 Type[] types;
                 try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
                 foreach (var t in types)
-                    if (t != null && t.IsClass && typeof(Component).IsAssignableFrom(t) && type.IsAssignableFrom(t) && !type.IsAssignableFrom(t.BaseType)) roots.Add(t);
+                    if (t != null && t.IsClass && within.IsAssignableFrom(t) && type.IsAssignableFrom(t) && !type.IsAssignableFrom(t.BaseType)) roots.Add(t);
             }
             roots.Sort((x, y) => Serialized(x).Count != Serialized(y).Count ? Serialized(x).Count - Serialized(y).Count : string.CompareOrdinal(x.FullName, y.FullName));
             Type found = null;
-            if (roots.Count > 1) lock (made) several.Add(type);
+            if (roots.Count > 1 && within == typeof(Component)) lock (made) several.Add(type);
             foreach (var t in roots) if ((found = Concrete(t)) != null) break;
-            lock (made) return made[type] = found;
+            lock (made) return chosen[(type, within)] = found;
         }
     }
 

@@ -118,7 +118,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal List<Component> components = new List<Component>();
         bool m_Active = true;
-        internal bool asset, placeholder;
+        internal bool asset, placeholder, part;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
