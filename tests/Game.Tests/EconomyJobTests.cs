@@ -30,7 +30,7 @@ namespace Game.Tests
                 hud.GetType().GetMethod( "OnOpenPopupShop", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, new object[] { "Shop", "OfferCategoryHomeResources" } );
                 JobTests.Frames( 5 );
                 var view = ( (IDictionary)JobTests.Field( JobTests.Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single().Cast<UnityPopupShopCategoryViewComponent>().Single();
-                var products = (IEnumerable<PaymentProduct>)JobTests.Field( view, "pendingPaymentProducts" );
+                var products = (IEnumerable<PaymentProduct>)JobTests.Field( JobTests.Field( view, "paymentProductsProcessor" ), "paymentProducts" );
                 Assert.Equal( new[] { "bundle", "cashpack" }, products.Select( p => p.ProductId ).OrderBy( p => p ) );
                 var results = new List<PaymentResult>();
                 var store = (IPaymentImplementor)typeof( PaymentProxy ).GetField( "paymentImplementor", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( host.Game.Mvc.Proxy<PaymentProxy>() );
@@ -77,7 +77,6 @@ namespace Game.Tests
                 var prize = JobTests.Player( host ).ItemManager.d().Single( r => r.RewardSourceItemId == demand.Id );
                 var (resource, amount) = ( prize.Definition.b().Id, JobTests.Amount( host, prize.Definition.b().Id ) + prize.GainedAmount );
                 var wheelCoins = JobTests.Amount( host, 9583 );
-                typeof( FortuneWheelMediator ).GetMethod( "HasBridge", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( wheel, null );
                 typeof( FortuneWheelMediator ).GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( wheel, new object[] { null, new ViewEventArguments( ViewEventAction.Apply ) } );
                 JobTests.Frames( 10 );
                 Assert.Equal( wheelCoins - 1, JobTests.Amount( host, 9583 ) );
