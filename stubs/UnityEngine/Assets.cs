@@ -207,11 +207,13 @@ namespace UnityEngine
             }
             // Its serialized fields as the engine deserializes them before Awake; a reference to a part of the prefab (a
             // GameObject, a Transform, for a blank script also a component of a concrete type) is a blank child named after
-            // the field.
+            // the field; a string array holds one blank name (a walk animation is picked from it), a clip is blank.
             foreach (var f in Serialized(concrete))
                 if (f.GetValue(c) == null)
                 {
                     if (f.FieldType == typeof(string)) f.SetValue(c, "");
+                    else if (f.FieldType == typeof(string[])) f.SetValue(c, new[] { "" });
+                    else if (f.FieldType == typeof(AnimationClip)) f.SetValue(c, new AnimationClip { name = "" });
                     else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
                     else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
                     else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(go.transform, f.Name).gameObject);

@@ -190,6 +190,8 @@ namespace Game.Tests
             {
                 var jobs = (ICollection)Field( ( (IEnumerable)Field( host.Game, "modules" ) ).OfType<Life.Controller.Module.SocialModule>().Single(), "jobs" );
                 var answers = Listen<RemoteAccountConnectedNotification>( host );
+                // The login is sent when the mediators load, so its prompt opens a few frames after the start.
+                for ( var i = 0; i < 100; i++ ) { PlayerLoop.Step(); Thread.Sleep( 5 ); }
                 ( (Action)typeof( Prime31.EtceteraAndroidManager ).GetField( "promptCancelledEvent", BindingFlags.NonPublic | BindingFlags.Static ).GetValue( null ) ).GetInvocationList().Last().DynamicInvoke();
                 Until( () => answers.Seen.Count == 1 && jobs.Count == 0 );
                 Settings( host ).Set( Setting.SocialFacebookConnected, true );

@@ -52,6 +52,10 @@ namespace Common.Mvc
 		{
 		}
 
+		public virtual void Setup()
+		{
+		}
+
 		public virtual void Destroyed()
 		{
 		}
@@ -62,8 +66,8 @@ namespace Common.Mvc
 	}
 
 	/// <summary>
-	/// Base of the game's mediators: on registration it subscribes its notifications, then sets
-	/// itself up; it tears down when removed.
+	/// Base of the game's mediators: on registration it subscribes its notifications; it sets
+	/// itself up (OnRegister) when the view sets it up; it tears down when removed.
 	/// </summary>
 	public abstract class CustomMediator<T> : BaseMediator, IDisposable
 	{
@@ -74,6 +78,10 @@ namespace Common.Mvc
 		public override void Initialize()
 		{
 			RegisterNotificationInterests();
+		}
+
+		public override void Setup()
+		{
 			OnRegister();
 		}
 

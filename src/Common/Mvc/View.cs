@@ -20,6 +20,11 @@ namespace Common.Mvc
 		void Register(IMvcHandler mvc, string groupName);
 
 		/// <summary>
+		/// Called by the view when the mediator's group loads, or at registration once a group has loaded.
+		/// </summary>
+		void Setup();
+
+		/// <summary>
 		/// Called by the view when the mediator is removed.
 		/// </summary>
 		void Remove();
@@ -36,6 +41,8 @@ namespace Common.Mvc
 		void RemoveNotification(string notificationName, IViewMediator mediator);
 
 		IViewMediator RemoveView(string mediatorName);
+
+		void LoadGroup(string groupName);
 
 		IEnumerable<IViewMediator> GetMediators(string groupName);
 
@@ -57,6 +64,12 @@ namespace Common.Mvc
 		public IMvcHandler Mvc { get; set; }
 
 		/// <summary>
+		/// Until a group has loaded, mediators are set up when their group loads (after the model);
+		/// from then on at their registration.
+		/// </summary>
+		private bool groupLoaded;
+
+		/// <summary>
 		/// A mediator already registered under the same name stays; the new one is not registered.
 		/// </summary>
 		public virtual IViewMediator RegisterMediator(IViewMediator mediator, string groupName = "")
@@ -70,7 +83,14 @@ namespace Common.Mvc
 			}
 
 			mediator.Register(Mvc, groupName);
+			if (groupLoaded) mediator.Setup();
 			return mediator;
+		}
+
+		public void LoadGroup(string groupName)
+		{
+			groupLoaded = true;
+			foreach (var mediator in GetMediators(groupName)) mediator.Setup();
 		}
 
 		public virtual void RegisterMediator(IViewMediator mediator, params string[] notifications)

@@ -444,6 +444,7 @@ namespace Life.Unity.Application
 
 		public void LoadMediators(string groupName)
 		{
+			Mvc.GetView().LoadGroup(groupName);
 			// The enumeration is read twice, once for the set and once for subscribing.
 			var mediators = Mvc.GetView().GetMediators(groupName).OfType<IUnityModuleMediator>();
 
