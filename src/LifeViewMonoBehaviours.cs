@@ -413,9 +413,7 @@ public partial class LifeViewMonoBehaviour {
     }
 
     protected void RegisterBuyingEventHandler() {
-      foreach ( var button in this.FindComponentsRecursively<ButtonCustomEventBase>( true ) ) {
-        AddHandler( button );
-      }
+      RefreshButtons();
     }
 
     protected void UnregisterBuyingEventHandler() {
