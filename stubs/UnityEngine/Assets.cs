@@ -147,7 +147,8 @@ namespace UnityEngine
     }
 
     // Missing art is a blank placeholder. A bundle's asset is a blank GameObject, unless a file of the bundle's name sits in
-    // Resources/Art: its extension then gives the asset's type (.txt a TextAsset of its text, .mat a blank Material). A
+    // Resources/Art: its extension then gives the asset's type (.txt a TextAsset of its text, .mat a blank Material, .prefab
+    // a GameObject with the children it names). A
     // placeholder GameObject (and each copy of it) carries what the code looks up on it, as a prefab would: the first
     // lookup of a component type that it lacks adds a blank one (an abstract script gets an empty subclass, as the Unity
     // project's own scripts give it), with empty arrays, lists and strings as the engine's deserializer leaves them, blank
@@ -170,6 +171,8 @@ namespace UnityEngine
                 default:
                     var go = GameObject.Asset(name);
                     go.placeholder = true;
+                    // A .prefab file names the children that the code finds by name, one a line.
+                    if (file != null && file.EndsWith(".prefab")) foreach (var child in File.ReadAllLines(file)) Child(go.transform, child);
                     return go;
             }
         }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using CastleLife.View;
 using Life.Controller;
@@ -14,19 +15,28 @@ namespace Game.Tests
     public class RunTests
     {
         // After loading, the game keeps running: the loader does not fall into Hold (IsActive), the view update
-        // keeps the player's clock going, and the quest trees stop no quest that has no result yet.
+        // keeps the player's clock going, and the quest trees stop no quest that has no result yet. The start and
+        // what follows log no error (each figure's art loads, also a bundle asked for again after its release).
         [Fact]
         public void GameKeepsRunningAfterLoading()
         {
-            GameStart.Run( host =>
+            var errors = new List<string>();
+            UnityEngine.Application.LogCallback log = ( text, stack, type ) => { if ( type != UnityEngine.LogType.Log && type != UnityEngine.LogType.Warning ) errors.Add( text ); };
+            UnityEngine.Application.logMessageReceived += log;
+            try
             {
-                var items = JobTests.Player( host ).ItemManager;
-                var start = items.TimeStamp;
-                JobTests.Frames( 300 );
-                Assert.True( host.Game.IsActive() );
-                Assert.True( items.TimeStamp > start );
-                Assert.DoesNotContain( items.Quests.GetIndexedArchiveItems(), q => q.QuestTimeFinished != 0 && !q.QuestResult.HasValue );
-            } );
+                GameStart.Run( host =>
+                {
+                    var items = JobTests.Player( host ).ItemManager;
+                    var start = items.TimeStamp;
+                    JobTests.Frames( 300 );
+                    Assert.True( host.Game.IsActive() );
+                    Assert.True( items.TimeStamp > start );
+                    Assert.DoesNotContain( items.Quests.GetIndexedArchiveItems(), q => q.QuestTimeFinished != 0 && !q.QuestResult.HasValue );
+                } );
+            }
+            finally { UnityEngine.Application.logMessageReceived -= log; }
+            Assert.True( errors.Count == 0, string.Join( "\n", errors ) );
         }
 
         // Missing art is a blank placeholder, so the views go on: a building's popup opened by a tap and closed, two

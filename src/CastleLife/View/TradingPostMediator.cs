@@ -191,10 +191,10 @@ namespace CastleLife.View
             }
         }
 
-        public override void Dispose()
+        public override void Initialize()
         {
             DisposeAmbassador();
-            base.Dispose();
+            base.Initialize();
         }
 
         public override void OnRemove()
@@ -507,10 +507,6 @@ namespace CastleLife.View
 
         private void StartAmbassadorBehaviour(DemandItem item)
         {
-            if (null == ambassadorBehaviour)
-            {
-                return;
-            }
             if (null != item)
             {
                 // Any status other than Undefined counts as started, so later state changes take

@@ -166,10 +166,8 @@ namespace Life.Unity.Common.Resource
             {
                 Dispose(false);
                 asset = null;
-                url = null;
 
-                // IsDone goes back to false, but url was set to null above, so a later AddRef
-                // would start a WWW with a null url.
+                // IsDone goes back to false, so a later AddRef starts a new WWW for the same url.
                 IsDone = false;
 
                 return true;

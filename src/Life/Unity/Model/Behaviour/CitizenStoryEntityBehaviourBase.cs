@@ -268,12 +268,8 @@ namespace Life.Unity.Model.Behaviour
                     // The data key comes from EncryptedStrings and is expected to match the key
                     // the view reads back.
                     data.Add(EncryptedStrings.RewardedDataKey(), rewarded.Rewarded);
-                    // As in OneShotIconAction, the animation is skipped when the character has no
-                    // display object.
-                    if (!behaviour.Mediator.Facade.RepresentationManager.HasDisplayObject(behaviour.CharacterItem))
-                    {
-                        return;
-                    }
+                    // Unlike OneShotIconAction there is no Contains check, so the character must
+                    // already have a display object when this runs.
                     IDisplayObject displayObject = behaviour.Mediator.Facade.RepresentationManager.GetDisplayObject(behaviour.CharacterItem);
                     IView view = behaviour.Mediator.GetView();
                     var notification = new UnityIngameIconOneShotNotification();
