@@ -171,15 +171,22 @@ namespace UnityEngine
                 default:
                     var go = GameObject.Asset(name);
                     go.placeholder = true;
-                    // A .prefab file names the children that the code finds by name, one a line.
-                    if (file != null && file.EndsWith(".prefab")) foreach (var child in File.ReadAllLines(file)) Child(go.transform, child);
+                    // A .prefab file names, one a line, the prefab's script (a type of the game's), or a child that the code
+                    // finds by name, after it the type of a component that the child carries.
+                    if (file != null && file.EndsWith(".prefab"))
+                        foreach (var line in File.ReadAllLines(file))
+                        {
+                            var parts = line.Split(' ');
+                            if (Script(parts[0]) is Type script) Supply(go, script, script: true);
+                            else if (Child(go.transform, parts[0]) is var child && parts.Length > 1) Supply(child.gameObject, Script(parts[1]));
+                        }
                     return go;
             }
         }
 
         // A lookup that may be for an optional part (one of all components of a type, or an interface that several classes
         // implement) is answered with a new blank only by a placeholder's root that carries no blank script yet.
-        internal static Component Supply(GameObject go, Type type, bool all = false, bool wire = true)
+        internal static Component Supply(GameObject go, Type type, bool all = false, bool wire = true, bool script = false)
         {
             if (!go.placeholder || go.destroyed || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
             if (Concrete(type) is not Type concrete) return null;
@@ -221,7 +228,7 @@ namespace UnityEngine
                     else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
                     else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(go.transform, f.Name).gameObject);
                     else if (f.FieldType == typeof(Transform)) f.SetValue(c, Child(go.transform, f.Name));
-                    else if (wire && concrete.Assembly.IsDynamic && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+                    else if (wire && (concrete.Assembly.IsDynamic || script) && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                         f.SetValue(c, Supply(Child(go.transform, f.Name).gameObject, f.FieldType, false, false));
                 }
             if (c is Renderer r) r.sharedMaterial = new Material((Shader)null) { name = go.name };
@@ -233,6 +240,13 @@ namespace UnityEngine
                 PlayerLoop.Refresh(mb);
             }
             return c;
+        }
+
+        static Type Script(string name)
+        {
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+                if (!a.IsDynamic && a.GetType(name) is Type t && typeof(Component).IsAssignableFrom(t)) return t;
+            return null;
         }
 
         // Whether two script types share a base of the game's (one below the engine's MonoBehaviour).

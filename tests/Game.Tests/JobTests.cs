@@ -53,7 +53,8 @@ namespace Game.Tests
         }
 
         // The HUD's shop entry with a category (UnityHudMainMediator.OnOpenPopupShop): the category view lists its
-        // offers; the listed sawmill placed on a tile (TileObjectsOfferItemBehaviourBase's place event).
+        // offers, and its window reports it shown, so its tab (Cash) opens the next category view; the listed
+        // sawmill placed on a tile (TileObjectsOfferItemBehaviourBase's place event).
         [Fact]
         public void ShopPurchasePlacesTheBuildingAndCharges()
         {
@@ -62,7 +63,12 @@ namespace Game.Tests
                 var hud = Mediator( host, "UnityHudMainMediator" );
                 hud.GetType().GetMethod( "OnOpenPopupShop", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, new object[] { "Shop", "OfferCategoryHomeResources" } );
                 Frames( 3 );
-                var view = ( (IDictionary)Field( Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single().Cast<UnityPopupShopCategoryViewComponent>().Single();
+                var stack = ( (IDictionary)Field( Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single();
+                var tab = new ViewEventArguments( ViewEventAction.SelectCategory, string.Empty, Player( host ).ItemManager.Definitions.Categories.Entries.First( c => c.Id == 32 ) );
+                stack.Cast<UnityPopupShopCategoryViewComponent>().Single().GetType().GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( stack.Cast<object>().Single(), new object[] { null, tab } );
+                Frames( 3 );
+                var view = stack.Cast<UnityPopupShopCategoryViewComponent>().First();
+                Assert.Equal( 2, stack.Cast<object>().Count() );
                 var offer = ( (IEnumerable<OfferItem>)Field( view, "offerItems" ) ).Single( o => o.Definition.Id == 700 );
                 Assert.True( host.Game.IsActive() );
                 var coins = Amount( host, 12 );
