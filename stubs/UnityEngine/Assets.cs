@@ -171,14 +171,22 @@ namespace UnityEngine
                 default:
                     var go = GameObject.Asset(name);
                     go.placeholder = true;
-                    // A .prefab file names, one a line, the prefab's script (a type of the game's), or a child that the code
-                    // finds by name, after it the type of a component that the child carries.
+                    // A .prefab file names, one a line, the prefab's script (a type of the game's), or a part that the code
+                    // finds by name (a path of children), after it the type of a component that the part carries, and after
+                    // that the part that each of the component's GameObject array fields holds ("Field=path").
                     if (file != null && file.EndsWith(".prefab"))
                         foreach (var line in File.ReadAllLines(file))
                         {
                             var parts = line.Split(' ');
-                            if (Script(parts[0]) is Type script) Supply(go, script, script: true);
-                            else if (Child(go.transform, parts[0]) is var child && parts.Length > 1) Supply(child.gameObject, Script(parts[1]));
+                            if (Script(parts[0]) is Type script) { Supply(go, script, script: true); continue; }
+                            var part = Part(go.transform, parts[0]);
+                            if (parts.Length < 2) continue;
+                            var c = Supply(part.gameObject, Script(parts[1]), script: true);
+                            for (int i = 2; i < parts.Length; i++)
+                            {
+                                var field = parts[i].Split('=');
+                                c.GetType().GetField(field[0]).SetValue(c, new[] { Part(go.transform, field[1]).gameObject });
+                            }
                         }
                     return go;
             }
@@ -257,12 +265,21 @@ namespace UnityEngine
             return false;
         }
 
-        // A child that the code finds by name under a placeholder: a blank placeholder of that name.
+        // A child that the code finds by name under a placeholder: a blank placeholder of that name (one that a .prefab
+        // file named, if there is one).
         internal static Transform Child(Transform parent, string name)
         {
+            for (int i = 0; i < parent.childCount; i++)
+                if (parent.GetChild(i).name == name && parent.GetChild(i).gameObject.part) return parent.GetChild(i);
             var child = new GameObject(name) { placeholder = true, part = true };
             child.transform.SetParent(parent, false);
             return child.transform;
+        }
+
+        static Transform Part(Transform root, string path)
+        {
+            foreach (var name in path.Split('/')) root = Child(root, name);
+            return root;
         }
 
         static List<FieldInfo> Serialized(Type type)

@@ -53,8 +53,8 @@ namespace Game.Tests
         }
 
         // The HUD's shop entry with a category (UnityHudMainMediator.OnOpenPopupShop): the category view lists its
-        // offers, and its window reports it shown, so its tab (Cash) opens the next category view; the listed
-        // sawmill placed on a tile (TileObjectsOfferItemBehaviourBase's place event).
+        // offers, and each shop window reports it shown, so its tab (Cash) opens the next category view and an offer
+        // its purchase view; the listed sawmill placed on a tile (TileObjectsOfferItemBehaviourBase's place event).
         [Fact]
         public void ShopPurchasePlacesTheBuildingAndCharges()
         {
@@ -64,12 +64,14 @@ namespace Game.Tests
                 hud.GetType().GetMethod( "OnOpenPopupShop", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, new object[] { "Shop", "OfferCategoryHomeResources" } );
                 Frames( 3 );
                 var stack = ( (IDictionary)Field( Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single();
-                var tab = new ViewEventArguments( ViewEventAction.SelectCategory, string.Empty, Player( host ).ItemManager.Definitions.Categories.Entries.First( c => c.Id == 32 ) );
-                stack.Cast<UnityPopupShopCategoryViewComponent>().Single().GetType().GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( stack.Cast<object>().Single(), new object[] { null, tab } );
-                Frames( 3 );
+                void Press( ViewEventArguments e ) { typeof( UnityPopupShopCategoryViewComponent ).GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( stack.Cast<object>().First(), new object[] { null, e } ); Frames( 3 ); }
+                Press( new ViewEventArguments( ViewEventAction.SelectCategory, string.Empty, Player( host ).ItemManager.Definitions.Categories.Entries.First( c => c.Id == 32 ) ) );
                 var view = stack.Cast<UnityPopupShopCategoryViewComponent>().First();
                 Assert.Equal( 2, stack.Cast<object>().Count() );
                 var offer = ( (IEnumerable<OfferItem>)Field( view, "offerItems" ) ).Single( o => o.Definition.Id == 700 );
+                Press( new ViewEventArguments( ViewEventAction.SelectItem, string.Empty, offer ) );
+                Press( new ViewEventArguments( ViewEventAction.Back ) );
+                Assert.Equal( new[] { view }, stack.Cast<object>().Take( 1 ) );
                 Assert.True( host.Game.IsActive() );
                 var coins = Amount( host, 12 );
                 Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = offer, PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
