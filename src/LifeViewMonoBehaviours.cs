@@ -638,7 +638,7 @@ public partial class LifeViewMonoBehaviour {
         foreach ( RequirementDefinition requirement in definition.Requirements ) {
           if ( 0 < requirement.D().Count ) {
             RootDefinition content = requirement.D().First();
-            placeholders.Set( "R" + content.Id + "_CurrentCount", requirement.Amount( a().ModelProxy ) );
+            placeholders.Set( "R" + content.Id + "_CurrentCount", requirement.CurrentCount );
             placeholders.Set( "R" + content.Id + "_TargetCount", requirement.MinimumAmount );
           }
         }

@@ -172,8 +172,9 @@ namespace UnityEngine
                     var go = GameObject.Asset(name);
                     go.placeholder = true;
                     // A .prefab file names, one a line, the prefab's script (a type of the game's), or a part that the code
-                    // finds by name (a path of children), after it the type of a component that the part carries, and after
-                    // that the part that each of the component's GameObject array fields holds ("Field=path").
+                    // finds by name (a path of children, "." the root), after it the type of a component that the part
+                    // carries, and after that what each of the component's array fields holds ("Field=value": a name, or
+                    // for GameObjects the path of a part).
                     if (file != null && file.EndsWith(".prefab"))
                         foreach (var line in File.ReadAllLines(file))
                         {
@@ -185,7 +186,8 @@ namespace UnityEngine
                             for (int i = 2; i < parts.Length; i++)
                             {
                                 var field = parts[i].Split('=');
-                                c.GetType().GetField(field[0]).SetValue(c, new[] { Part(go.transform, field[1]).gameObject });
+                                var f = c.GetType().GetField(field[0]);
+                                f.SetValue(c, f.FieldType == typeof(string[]) ? new[] { field[1] } : (object)new[] { Part(go.transform, field[1]).gameObject });
                             }
                         }
                     return go;
@@ -278,7 +280,7 @@ namespace UnityEngine
 
         static Transform Part(Transform root, string path)
         {
-            foreach (var name in path.Split('/')) root = Child(root, name);
+            if (path != ".") foreach (var name in path.Split('/')) root = Child(root, name);
             return root;
         }
 

@@ -84,23 +84,31 @@ namespace Game.Tests
             } );
         }
 
-        // A campaign booked (as a promo booking grants it) opens its offer; buying it (10 coins for 5 gold) ends
-        // the one-time campaign 9122 (PromotionOneTimeCampaign on OfferExecutedNotification).
+        // A campaign booked (as a promo booking grants it) opens its offer; its window opens, closes and opens again
+        // (from the window cache) with no error; buying the offer (10 coins for 5 gold) ends the one-time campaign
+        // 9122 (PromotionOneTimeCampaign on OfferExecutedNotification).
         [Fact]
         public void CampaignOfferBoughtEndsTheOneTimeCampaign()
         {
-            GameStart.Run( host =>
+            RunTests.LogsNoError( () => GameStart.Run( host =>
             {
                 var campaigns = JobTests.Player( host ).ItemManager.L();
                 Assert.NotEqual( OfferState.OK, JobTests.Offer( host, 750 ).State );
                 JobTests.Send( host, new PlayerBookNotification { DefinitionId = 9122 } );
                 Assert.True( campaigns.Single().Definition.IsActive( JobTests.Player( host ).ItemManager ) );
+                var mediator = JobTests.Mediator( host, "CampaignMediator" );
+                for ( var i = 0; i < 2; i++ )
+                {
+                    JobTests.Notify( host, new CampaignOpenNotification { Campaign = campaigns.Single() }, 3 );
+                    mediator.GetType().GetMethod( "HandleEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( mediator, new object[] { null, new ViewEventArguments( ViewEventAction.Close ) } );
+                }
+                Assert.True( host.Game.IsActive() );
                 var gold = JobTests.Amount( host, 13 );
                 JobTests.Send( host, new OfferExecuteNotification { OfferItem = JobTests.Offer( host, 750 ) } );
                 JobTests.Frames( 5 );
                 Assert.Equal( gold + 5, JobTests.Amount( host, 13 ) );
                 Assert.Empty( campaigns );
-            } );
+            } ) );
         }
     }
 }

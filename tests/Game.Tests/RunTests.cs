@@ -20,21 +20,25 @@ namespace Game.Tests
         [Fact]
         public void GameKeepsRunningAfterLoading()
         {
+            LogsNoError( () => GameStart.Run( host =>
+            {
+                var items = JobTests.Player( host ).ItemManager;
+                var start = items.TimeStamp;
+                JobTests.Frames( 300 );
+                Assert.True( host.Game.IsActive() );
+                Assert.True( items.TimeStamp > start );
+                Assert.DoesNotContain( items.Quests.GetIndexedArchiveItems(), q => q.QuestTimeFinished != 0 && !q.QuestResult.HasValue );
+            } ) );
+        }
+
+        // Runs a game and fails on an error or exception that it logged (a window whose setup throws stops every
+        // window load after it).
+        internal static void LogsNoError( System.Action run )
+        {
             var errors = new List<string>();
             UnityEngine.Application.LogCallback log = ( text, stack, type ) => { if ( type != UnityEngine.LogType.Log && type != UnityEngine.LogType.Warning ) errors.Add( text ); };
             UnityEngine.Application.logMessageReceived += log;
-            try
-            {
-                GameStart.Run( host =>
-                {
-                    var items = JobTests.Player( host ).ItemManager;
-                    var start = items.TimeStamp;
-                    JobTests.Frames( 300 );
-                    Assert.True( host.Game.IsActive() );
-                    Assert.True( items.TimeStamp > start );
-                    Assert.DoesNotContain( items.Quests.GetIndexedArchiveItems(), q => q.QuestTimeFinished != 0 && !q.QuestResult.HasValue );
-                } );
-            }
+            try { run(); }
             finally { UnityEngine.Application.logMessageReceived -= log; }
             Assert.True( errors.Count == 0, string.Join( "\n", errors ) );
         }

@@ -19,11 +19,11 @@ namespace Game.Tests
         // The citizen task mediator registers the player's pedestrians (their definition's Limit); when the create-task
         // timer expires one of them gets a task with an offer; its icon selected, the task is locked and its prompt
         // opened; the prompt's Apply (UnityPromptMediator: a custom event owned by the task) executes the offer: its
-        // reward is booked and the citizen is free again.
+        // reward is booked and the citizen is free again; the prompt's window sets up without an error.
         [Fact]
         public void CitizenGetsATaskAndDoingItBooksItsReward()
         {
-            GameStart.Run( host =>
+            RunTests.LogsNoError( () => GameStart.Run( host =>
             {
                 var mediator = host.Game.Mvc.GetView().GetMediators( "Load" ).Single( m => m is UnityCitizenTaskMediator );
                 var tasks = (IDictionary<CharacterItem, ViewCitizenTaskEntity>)Field( Field( mediator, "citizenComponent" ), "tasksByCitizen" );
@@ -44,7 +44,7 @@ namespace Game.Tests
                 Assert.Equal( OfferState.Booked, task.a().OfferState );
                 Assert.Equal( coins + 10, JobTests.Amount( host, 12 ) );
                 Assert.All( tasks.Values, t => Assert.Null( t ) );
-            } );
+            } ) );
         }
 
         // A citizen's quest that awaits confirmation (1002, booked at the start) is offered: Unaccepted, and the citizen

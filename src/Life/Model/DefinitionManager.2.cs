@@ -7,6 +7,11 @@ namespace Life.Model
         /// </summary>
         private readonly object entryLock = new object();
 
+        /// <summary>
+        /// The player's items that these definitions describe (set when the item manager is made).
+        /// </summary>
+        internal ItemManager ItemManager { get; set; }
+
         // The groups under the names the callers use, in the order of the fields.
         internal uint A() { return GameVersion; }
         public RootDefinitionGroup a() { return Roots; }

@@ -43,6 +43,7 @@ namespace Life.Model
             // the same time can get the same number.
             instanceNumber = instanceCount;
             Definitions = definitions;
+            definitions.ItemManager = this;
         }
 
         [Serializable]

@@ -241,6 +241,11 @@ namespace Life.Model{
         public new bool Fulfilled(ItemManager itemManager) { return A(itemManager); }
 
         /// <summary>
+        /// The observed amount among the player's items that these definitions describe.
+        /// </summary>
+        public long CurrentCount { get { return Amount(Manager.ItemManager); } }
+
+        /// <summary>
         /// Checks if the requirement will be met, if the item count stay the same for the specified Definition and group, the sub requirements stays the same, too.
         /// </summary>
         /// <param name="itemManager"></param>
