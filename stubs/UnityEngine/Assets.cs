@@ -148,7 +148,7 @@ namespace UnityEngine
 
     // Missing art is a blank placeholder. A bundle's asset is a blank GameObject, unless a file of the bundle's name sits in
     // Resources/Art: its extension then gives the asset's type (.txt a TextAsset of its text, .mat a blank Material, .prefab
-    // a GameObject with the children it names). A
+    // a GameObject with the scripts, parts and components it names). A
     // placeholder GameObject (and each copy of it) carries what the code looks up on it, as a prefab would: the first
     // lookup of a component type that it lacks adds a blank one (an abstract script gets an empty subclass, as the Unity
     // project's own scripts give it), with empty arrays, lists and strings as the engine's deserializer leaves them, blank
@@ -173,8 +173,9 @@ namespace UnityEngine
                     go.placeholder = true;
                     // A .prefab file names, one a line, the prefab's script (a type of the game's), or a part that the code
                     // finds by name (a path of children, "." the root), after it the type of a component that the part
-                    // carries, and after that what each of the component's array fields holds ("Field=value": a name, or
-                    // for GameObjects the path of a part).
+                    // carries, and after that what the component's fields hold ("Field=value": for a string array a name,
+                    // for a GameObject array the path of a part, for a component the one of its type on that part); a
+                    // script's field refers to the component that a part of its name already carries.
                     if (file != null && file.EndsWith(".prefab"))
                         foreach (var line in File.ReadAllLines(file))
                         {
@@ -182,12 +183,13 @@ namespace UnityEngine
                             if (Script(parts[0]) is Type script) { Supply(go, script, script: true); continue; }
                             var part = Part(go.transform, parts[0]);
                             if (parts.Length < 2) continue;
-                            var c = Supply(part.gameObject, Script(parts[1]), script: true);
+                            var c = Supply(part.gameObject, Script(parts[1]));
                             for (int i = 2; i < parts.Length; i++)
                             {
                                 var field = parts[i].Split('=');
                                 var f = c.GetType().GetField(field[0]);
-                                f.SetValue(c, f.FieldType == typeof(string[]) ? new[] { field[1] } : (object)new[] { Part(go.transform, field[1]).gameObject });
+                                var target = f.FieldType == typeof(string[]) ? null : Part(go.transform, field[1]).gameObject;
+                                f.SetValue(c, target == null ? new[] { field[1] } : f.FieldType.IsArray ? new[] { target } : (object)target.GetComponent(f.FieldType));
                             }
                         }
                     return go;
@@ -238,8 +240,11 @@ namespace UnityEngine
                     else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
                     else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(go.transform, f.Name).gameObject);
                     else if (f.FieldType == typeof(Transform)) f.SetValue(c, Child(go.transform, f.Name));
-                    else if (wire && (concrete.Assembly.IsDynamic || script) && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
-                        f.SetValue(c, Supply(Child(go.transform, f.Name).gameObject, f.FieldType, false, false));
+                    else if (wire && (concrete.Assembly.IsDynamic || script) && typeof(Component).IsAssignableFrom(f.FieldType) && (!f.FieldType.IsAbstract || Named(go.transform, f.Name) != null))
+                    {
+                        var part = Child(go.transform, f.Name).gameObject;
+                        f.SetValue(c, part.components.Find(f.FieldType.IsInstanceOfType) ?? Supply(part, f.FieldType, false, false));
+                    }
                 }
             if (c is Renderer r) r.sharedMaterial = new Material((Shader)null) { name = go.name };
             if (c is MeshFilter m) m.sharedMesh = new Mesh { name = go.name };
@@ -271,11 +276,17 @@ namespace UnityEngine
         // file named, if there is one).
         internal static Transform Child(Transform parent, string name)
         {
-            for (int i = 0; i < parent.childCount; i++)
-                if (parent.GetChild(i).name == name && parent.GetChild(i).gameObject.part) return parent.GetChild(i);
+            if (Named(parent, name) is Transform named) return named;
             var child = new GameObject(name) { placeholder = true, part = true };
             child.transform.SetParent(parent, false);
             return child.transform;
+        }
+
+        static Transform Named(Transform parent, string name)
+        {
+            for (int i = 0; i < parent.childCount; i++)
+                if (parent.GetChild(i).name == name && parent.GetChild(i).gameObject.part) return parent.GetChild(i);
+            return null;
         }
 
         static Transform Part(Transform root, string path)

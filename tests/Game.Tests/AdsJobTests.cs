@@ -97,11 +97,12 @@ namespace Game.Tests
         }
 
         // XP booked past the limits (as a quest reward books it): the review prompt asks, the feedback poll is queued
-        // and the rating poll's display time stored; more XP later opens none of them again.
+        // and the rating poll's display time stored (its window sets up without an error); more XP later opens none of
+        // them again.
         [Fact]
         public void XpPastTheLimitOpensTheReviewPromptAndPollsOnce()
         {
-            GameStart.Run( host =>
+            RunTests.LogsNoError( () => GameStart.Run( host =>
             {
                 var asks = ReviewAsks();
                 JobTests.Send( host, new PlayerBookNotification { DefinitionId = 14, Amount = 2500 } );
@@ -114,7 +115,7 @@ namespace Game.Tests
                 JobTests.Frames( 2 );
                 Assert.Equal( asks + 1, ReviewAsks() );
                 Assert.Equal( shown, PlayerPrefs.GetString( "poll_rating01_displayed", string.Empty ) );
-            } );
+            } ) );
         }
     }
 }
