@@ -1,19 +1,16 @@
-using System;
 using Life.Unity.Model;
 
 public partial class ApplicationViewMonoBehaviour
 {
     /// <summary>
-    /// The shop category window's script: once its offers are set up, it loads their containers and reports the
-    /// window's content loaded.
+    /// The shop category window's script: once its offers are shown, it loads their containers and reports the window's
+    /// content loaded.
     /// </summary>
-    public class DialogueShopCategory : DialogueShopCategoryBase
+    public class DialogueShopCategory : DialogueShopCategorySingleBase
     {
-        public override event EventHandler<EventArgs> OnCategoryChanged;
-
-        public override void A(UnityViewProxy view)
+        public override void Load(UnityViewProxy proxy)
         {
-            base.A(view);
+            base.Load(proxy);
             this.e();
             this.E();
         }

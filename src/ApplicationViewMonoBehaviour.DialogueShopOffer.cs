@@ -6,7 +6,20 @@ public partial class ApplicationViewMonoBehaviour
     /// The shop purchase window's script: once its charges are listed, it loads them and reports the window's content
     /// loaded.
     /// </summary>
-    public class DialogueShopOffer : DialogueShopOfferBase
+    public class DialogueShopOffer : DialogueShopOfferDefaultBase
+    {
+        public override void Load(UnityViewProxy viewProxy)
+        {
+            base.Load(viewProxy);
+            this.e();
+            this.E();
+        }
+    }
+
+    /// <summary>
+    /// The purchase window's script for a tile object's offer: reports the window's content loaded as the one above.
+    /// </summary>
+    public class DialogueShopOfferTileObject : DialogueShopOfferTileObjectBase
     {
         public override void Load(UnityViewProxy viewProxy)
         {
