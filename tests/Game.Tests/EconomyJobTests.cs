@@ -18,7 +18,7 @@ namespace Game.Tests
         // The store reports billing (its manager's event, as the native store's callback raises it); the HUD's shop
         // entry with a category asks the store for its paid offers and hands the view the store's products; the cash
         // pack's product button, paid in the store on the test's call: the backend's verification refuses it, so the
-        // purchase fails and the cash pack stays unpaid.
+        // purchase fails and the cash pack stays unpaid; the shop reopened, the button reaches the store again.
         [Fact]
         public void RealMoneyPurchaseTheBackendDoesNotVerifyStaysUnpaid()
         {
@@ -26,20 +26,27 @@ namespace Game.Tests
             {
                 var manager = UnityEngine.Object.FindObjectOfType<GoogleIABManager>();
                 ( (System.Delegate)typeof( GoogleIABManager ).GetField( "OnBillingSupportedEvent", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( manager ) ).DynamicInvoke();
-                var hud = JobTests.Mediator( host, "UnityHudMainMediator" );
-                hud.GetType().GetMethod( "OnOpenPopupShop", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, new object[] { "Shop", "OfferCategoryHomeResources" } );
-                JobTests.Frames( 5 );
-                var view = ( (IDictionary)JobTests.Field( JobTests.Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single().Cast<UnityPopupShopCategoryViewComponent>().Single();
-                var products = (IEnumerable<PaymentProduct>)JobTests.Field( JobTests.Field( view, "paymentProductsProcessor" ), "paymentProducts" );
-                Assert.Equal( new[] { "bundle", "cashpack" }, products.Select( p => p.ProductId ).OrderBy( p => p ) );
                 var results = new List<PaymentResult>();
                 var store = (IPaymentImplementor)typeof( PaymentProxy ).GetField( "paymentImplementor", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( host.Game.Mvc.Proxy<PaymentProxy>() );
                 store.PurchaseResult += ( result, verifyData ) => results.Add( result );
-                var coins = JobTests.Amount( host, 12 );
-                GoogleIAB.PayNextPurchase();
-                JobTests.Press( view, new ViewEventArguments( ViewEventAction.SelectItem, string.Empty, products.Single( p => p.ProductId == "cashpack" ) ) );
-                Assert.Equal( new[] { PaymentResult.Failure }, results );
-                Assert.Equal( coins, JobTests.Amount( host, 12 ) );
+                // Once paid and refused, then again after the shop is reopened: the store reports the unconsumed
+                // purchase, whose refused verification releases the store's lock, so the press reaches the store.
+                foreach ( var pay in new[] { true, false } )
+                {
+                    var hud = JobTests.Mediator( host, "UnityHudMainMediator" );
+                    hud.GetType().GetMethod( "OnOpenPopupShop", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, new object[] { "Shop", "OfferCategoryHomeResources" } );
+                    JobTests.Frames( 5 );
+                    var view = ( (IDictionary)JobTests.Field( JobTests.Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single().Cast<UnityPopupShopCategoryViewComponent>().Single();
+                    var products = (IEnumerable<PaymentProduct>)JobTests.Field( JobTests.Field( view, "paymentProductsProcessor" ), "paymentProducts" );
+                    Assert.Equal( new[] { "bundle", "cashpack" }, products.Select( p => p.ProductId ).OrderBy( p => p ) );
+                    results.Clear();
+                    var coins = JobTests.Amount( host, 12 );
+                    if ( pay ) GoogleIAB.PayNextPurchase();
+                    JobTests.Press( view, new ViewEventArguments( ViewEventAction.SelectItem, string.Empty, products.Single( p => p.ProductId == "cashpack" ) ) );
+                    Assert.Equal( new[] { PaymentResult.Failure }, results );
+                    Assert.Equal( coins, JobTests.Amount( host, 12 ) );
+                    JobTests.Press( view, new ViewEventArguments( ViewEventAction.Close ) );
+                }
             } );
         }
 

@@ -519,10 +519,13 @@ namespace Life.Unity.Model {
                                 break;
                             }
                         }
-                        // When nothing passes verification, no consume call is made and the lock
-                        // taken above is not released here.
+                        // When nothing passes verification, no consume call is made, so the lock
+                        // taken above is released here.
                         if(0 < consume.Count) {
                             GoogleIAB.ConsumeProducts(consume.ToArray());
+                        }
+                        else {
+                            this.locker.Exit();
                         }
                     }
                     catch(Exception exception) {
