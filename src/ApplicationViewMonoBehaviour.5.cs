@@ -71,7 +71,7 @@ public partial class ApplicationViewMonoBehaviour
             foreach (var buildingLevelsContainer in BuildingLevelsContainers) buildingLevelsContainer.GetInheritedComponent<IUnitySelectedObjectsProcessor>(false).SetSelectedObjectModels(objects);
 
             // It has to be last
-            b();
+            UpdatePlaceholders();
         }
         #endregion
 

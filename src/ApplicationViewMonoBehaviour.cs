@@ -189,7 +189,7 @@ public partial class ApplicationViewMonoBehaviour
 
 			// Only invoices that pass charge.A() get a row; each row sees a one-item list holding
 			// this offer.
-			foreach (Life.Model.ChargeDefinition.ChargeInvoice m in offerItem.Invoices.Where((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.b()))
+			foreach (Life.Model.ChargeDefinition.ChargeInvoice m in offerItem.Invoices.Where((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A()))
 			{
 				LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase n = (UnityUIHelper.CreateChild(chargePrefabParentTransform.gameObject, ChargeInvoicePrefab.gameObject, false)).FindComponent<LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase>(true);
 				n.SetChargeInvoice(m);
@@ -291,7 +291,7 @@ public partial class ApplicationViewMonoBehaviour
 			// The first invoice that passes charge.A() writes its total fee into the price key,
 			// and then a payment product's locale price overwrites it, so the product price wins
 			// over the fee and the fee over the dash mask.
-			Life.Model.ChargeDefinition.ChargeInvoice h = c().Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.b());
+			Life.Model.ChargeDefinition.ChargeInvoice h = c().Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
 			if (null != h)
 			{
 				A().a(za.bhw.Mn(), h.TotalFeeAmount.ToString());
@@ -346,7 +346,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		private void UpdateChargeInvoices(Life.Model.OfferItem f)
 		{
-			Life.Model.ChargeDefinition.ChargeInvoice h = f.Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.b());
+			Life.Model.ChargeDefinition.ChargeInvoice h = f.Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
 			if (h != null)
 			{
 				LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase[] g = Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase>(this, true);

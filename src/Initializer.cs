@@ -991,7 +991,7 @@ public sealed class Initializer : UnityLoaderBrickBase
 		public const string ITEM_SELECTED_WITH_PENDING_CONSTRUCTION = "ITEM_SELECTED_WITH_PENDING_CONSTRUCTION";
 		public const string ITEM_SELECTED_WITH_PENDING_DESTRUCTION = global::Life.Unity.Model.Behaviour.TileObjectActionIdSettings.ID_DECONSTRUCT;
 		public const string ITEM_SELECTED_WITH_PENDING_REPAIR = "ITEM_SELECTED_WITH_PENDING_REPAIR";
-		public const string ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION = "ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION";
+		public static readonly string ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION = za.bhw.SW();
 		public const string ITEM_SELECTED_WITH_PROGRESS_IDLING = global::Life.Unity.Model.Behaviour.TileObjectActionIdSettings.ID_PRODUCTION;
 		public const string ITEM_SELECTED_WITH_PROGRESS_PRODUCTION = global::Life.Unity.Model.Behaviour.TileObjectActionIdSettings.ID_PRODUCING;
 		public const string RESOLUTION_SCALE_SIZES = "RESOLUTION_SCALE_SIZES";

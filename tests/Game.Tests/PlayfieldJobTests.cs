@@ -25,6 +25,15 @@ namespace Game.Tests
         static void Fire( LifeHostBase host, RootItem actor, IBehaviourTreeEvent e ) { Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = actor, BehaviourTreeEvent = e } ); }
         static void Notify( LifeHostBase host, IViewNotification notification ) { host.Game.Mvc.GetView().NotifyObservers( notification ); Frames( 2 ); }
         static object Call( object owner, string method, params object[] args ) { return owner.GetType().GetMethod( method, BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( owner, args ); }
+        // A tap on a building (its ingame icon selected): its view tree opens the popup of its state, whose window loads.
+        static UnityPopupTileObjectComponentBase Tap( LifeHostBase host, TileObjectItem item )
+        {
+            for ( var i = 0; i < 30 && !host.Game.Mvc.Proxy<UnityViewProxy>().RepresentationManager.HasDisplayObject( item ); i++ ) Frames( 1 );
+            host.Game.Mvc.GetView().NotifyObservers( new UnityIngameIconSelectedNotification( null, item, null ) );
+            Frames( 6 );
+            return ( (System.Collections.IList)Field( Mediator<UnityPopupTileObjectMediator>( host ), "viewComponents" ) ).Cast<UnityPopupTileObjectComponentBase>().LastOrDefault( p => p.tileObjectItemComputed == item );
+        }
+        static OfferItem Listed( object popup, string list, uint offer ) { return ( (System.Collections.Generic.List<OfferItem>)Field( popup, list ) ).Single( o => o.Definition.Id == offer ); }
         // The edit tool's place button (UnityTileObjectEditMediator.Finish) on the item it edits.
         static void Place( LifeHostBase host, TileObjectItem item ) { Notify( host, new UnityTileObjectFireEventNotification { Item = item, BehaviourTreeEvent = new TileObjectPlaceEvent { PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } } ); }
 
@@ -112,27 +121,33 @@ namespace Game.Tests
             } );
         }
 
-        // The popup of a building in progress lists the building's paid boost (its OfferBoostProduce offer of a
-        // booster); its Boost (UnityPopupTileObjectMediator.OnInvokeFastForwardHarvest) charges the boost's price and
-        // the booster's factor finishes the sawmill's construction. The destruct offer's remove event
-        // (TileObjectCompositeBaseView.DestructItemAction) starts its demolition, a boost ends it, and the destructed
-        // tree's request (RequestRemoveItemAction) takes it off the playfield.
+        // A tap on a building under construction (the construction trees' popup id, Initializer's construction popup)
+        // lists its paid boost (its OfferBoostProduce offer of a booster); its Boost charges the boost's price and
+        // the booster's factor finishes the construction: the workbench and the decoration, then the sawmill. The
+        // destruct offer's remove event (TileObjectCompositeBaseView.DestructItemAction) starts its demolition, a boost
+        // ends it, and the destructed tree's request (RequestRemoveItemAction) takes it off the playfield.
         [Fact]
         public void BoostedBuildingIsDestructedAndRemoved()
         {
             GameStart.Run( host =>
             {
-                Send( host, new PlayerBookNotification { DefinitionId = 13, Amount = 5 } );
+                Send( host, new PlayerBookNotification { DefinitionId = 13, Amount = 15 } );
+                Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 1 } );
+                foreach ( var (offer, definition, x) in new[] { (703u, 312u, 5), (701u, 301u, 25) } )
+                {
+                    Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, offer ), PlayfieldItem = Playfield( host ), PositionTileX = x, PositionTileZ = 5 } );
+                    var building = TileObject( host, definition );
+                    Assert.Equal( TileObjectViewState.Constructing, building.ViewState() );
+                    var (gold, popup) = ( Amount( host, 13 ), Tap( host, building ) );
+                    Press( popup, new ViewEventArguments( ViewEventAction.Boost, string.Empty, Listed( popup, "BoostOfferItems", 716 ) ) );
+                    Assert.Equal( gold - 5, Amount( host, 13 ) );
+                    Assert.NotEqual( TileObjectViewState.Constructing, building.ViewState() );
+                }
                 var sawmill = Sawmill( host );
                 Assert.Equal( TileObjectViewState.Constructing, sawmill.ViewState() );
-                var popups = Mediator<UnityPopupTileObjectMediator>( host );
-                // Initializer's key of the construction-in-progress popup (the building's own tap sends TileObjectActionIdSettings' ids)
-                Notify( host, new UnityOpenPopupTileObjectNotification { Identifier = "ITEM_SELECTED_WITH_PROGRESS_CONSTRUCTION", Item = sawmill } );
-                var popup = ( (System.Collections.IList)Field( popups, "viewComponents" ) ).Cast<object>().Last();
-                var boost = ( (System.Collections.Generic.List<OfferItem>)Field( popup, "BoostOfferItems" ) ).Single();
-                var gold = Amount( host, 13 );
-                Press( popup, new ViewEventArguments( ViewEventAction.Boost, string.Empty, boost ) );
-                Assert.Equal( gold - boost.Definition.d().Single().Amount, Amount( host, 13 ) );
+                var sawmillPopup = Tap( host, sawmill );
+                Press( sawmillPopup, new ViewEventArguments( ViewEventAction.Boost, string.Empty, Listed( sawmillPopup, "BoostOfferItems", 716 ) ) );
+                Assert.Equal( 0, Amount( host, 13 ) );
                 Assert.Equal( TileObjectViewState.Producing, sawmill.ViewState() ); // built, its first cycle started
                 Fire( host, sawmill, new RemoveEvent() );
                 Assert.Equal( TileObjectViewState.Destructing, sawmill.ViewState() );
@@ -141,6 +156,54 @@ namespace Game.Tests
                 Send( host, new PlayfieldTileObjectRemoveNotification { TileObjectItem = sawmill } );
                 Assert.False( Playfield( host ).Contains( sawmill ) );
             } );
+        }
+
+        // A tap on the built patch opens its popup (Initializer's general popup) with its construct offer, and beside
+        // none of the charges that the player can pay an offer for the charge's material; its Apply plants wheat.
+        [Fact]
+        public void PatchPopupPlantsWheat()
+        {
+            GameStart.Run( host =>
+            {
+                var patch = TileObject( host, 302 );
+                ServiceJobTests.Until( () => patch.ViewState() == TileObjectViewState.Idle ); // built (1 s)
+                var coins = Amount( host, 12 );
+                var popup = Tap( host, patch );
+                Assert.IsType<UnityPopupTileObjectGeneralViewComponent>( popup );
+                Assert.Empty( (System.Collections.IEnumerable)Field( popup, "invoiceOfferItems" ) );
+                Press( popup, new ViewEventArguments( ViewEventAction.Apply, string.Empty, Listed( popup, "offerItems", 712 ) ) );
+                Assert.False( Playfield( host ).Contains( patch ) );
+                Assert.Equal( new[] { 10, 10 }, new[] { TileObject( host, 311 ).PositionTileX, TileObject( host, 311 ).PositionTileZ } );
+                Assert.Equal( coins - 5, Amount( host, 12 ) );
+                Assert.True( host.Game.IsActive() );
+            } );
+        }
+
+        // A tap on the idle workbench opens its crafting popup, which sets up with nothing logged; its Apply crafts a
+        // plank for two trunks, a tap while it crafts opens the producing popup, whose Boost finishes it, and the
+        // harvest tap books the plank.
+        [Fact]
+        public void CraftingPopupCraftsAndTheHarvestTapBooksThePlank()
+        {
+            RunTests.LogsNoError( () => GameStart.Run( host =>
+            {
+                Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 1 } );
+                Send( host, new PlayerBookNotification { DefinitionId = 104, Amount = 2 } );
+                Send( host, new PlayerBookNotification { DefinitionId = 13, Amount = 5 } );
+                Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, 703 ), PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } );
+                var workbench = (HarvestBuildingItem)TileObject( host, 312 );
+                Fire( host, workbench, new BoostEvent() );
+                var popup = Tap( host, workbench );
+                Press( popup, new ViewEventArguments( ViewEventAction.Apply, string.Empty, Listed( popup, "produceOfferItems", 711 ) ) );
+                Assert.Equal( TileObjectViewState.Producing, workbench.ViewState() );
+                Assert.Equal( 0, Amount( host, 104 ) );
+                popup = Tap( host, workbench );
+                Assert.IsType<UnityPopupTileObjectProducingViewComponent>( popup );
+                Press( popup, new ViewEventArguments( ViewEventAction.Boost, string.Empty, Listed( popup, "BoostOfferItems", 716 ) ) );
+                Tap( host, workbench );
+                Assert.Equal( 1, Amount( host, 105 ) );
+                Assert.Equal( TileObjectViewState.Idle, workbench.ViewState() );
+            } ) );
         }
 
         // The popup's produce offer (UnityPopupTileObjectMediator.OnRequestOfferProduce) restarts the built sawmill's

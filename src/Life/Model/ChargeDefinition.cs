@@ -217,7 +217,9 @@ namespace Life.Model
 
       public bool HasPresentationData { get { return IsVisible(); } }
 
-      public bool b() { return IsVisible(); }
+      public bool A() { return IsVisible(); }
+
+      public bool b() { return Underflow; }
 
       public long GetAmount() { return OriginalFeeAmount; }
 
@@ -225,7 +227,7 @@ namespace Life.Model
 
       public RootDefinition a() { return FeeDefinition; }
 
-      public long B() { return TotalFeeAmount; }
+      public long B() { return GetAmount(); }
 
       public RootDefinition FeeDefinition
       {

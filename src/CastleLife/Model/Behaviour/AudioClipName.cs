@@ -5,7 +5,8 @@ namespace CastleLife.Model.Behaviour
     {
         public static class Convert
         {
-            public const string MonsterHouseConstruction = "MonsterHouseConstruction";
+            // the construction popup id, which the other construction trees send as za.bhw.SW()
+            public static readonly string MonsterHouseConstruction = za.bhw.SW();
         }
     }
 }
