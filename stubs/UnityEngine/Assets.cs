@@ -173,9 +173,10 @@ namespace UnityEngine
                     go.placeholder = true;
                     // A .prefab file names, one a line, the prefab's script (a type of the game's), or a part that the code
                     // finds by name (a path of children, "." the root), after it the type of a component that the part
-                    // carries, and after that what the component's fields hold ("Field=value": for a string array a name,
-                    // for a GameObject array the path of a part, for a component the one of its type on that part); a
-                    // script's field refers to the component that a part of its name already carries.
+                    // carries, and after that what the component's fields hold ("Field=value": for a string array names
+                    // split by commas, for an enum a member's name, for a GameObject array the path of a part, for a
+                    // component the one of its type on that part); a script's field refers to the component that a part
+                    // of its name already carries.
                     if (file != null && file.EndsWith(".prefab"))
                         foreach (var line in File.ReadAllLines(file))
                         {
@@ -188,8 +189,10 @@ namespace UnityEngine
                             {
                                 var field = parts[i].Split('=');
                                 var f = c.GetType().GetField(field[0]);
-                                var target = f.FieldType == typeof(string[]) ? null : Part(go.transform, field[1]).gameObject;
-                                f.SetValue(c, target == null ? new[] { field[1] } : f.FieldType.IsArray ? new[] { target } : (object)target.GetComponent(f.FieldType));
+                                if (f.FieldType == typeof(string[])) { f.SetValue(c, field[1].Split(',')); continue; }
+                                if (f.FieldType.IsEnum) { f.SetValue(c, Enum.Parse(f.FieldType, field[1])); continue; }
+                                var target = Part(go.transform, field[1]).gameObject;
+                                f.SetValue(c, f.FieldType.IsArray ? new[] { target } : (object)target.GetComponent(f.FieldType));
                             }
                         }
                     return go;

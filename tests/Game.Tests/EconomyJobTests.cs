@@ -16,7 +16,7 @@ namespace Game.Tests
     public class EconomyJobTests
     {
         // The store reports billing (its manager's event, as the native store's callback raises it); the HUD's shop
-        // entry with a category asks the store for its paid offers and hands the view the store's products; the cash
+        // button with a category asks the store for its paid offers and hands the view the store's products; the cash
         // pack's product button, paid in the store on the test's call: the backend's verification refuses it, so the
         // purchase fails and the cash pack stays unpaid; the shop reopened, the button reaches the store again.
         [Fact]
@@ -33,9 +33,8 @@ namespace Game.Tests
                 // purchase, whose refused verification releases the store's lock, so the press reaches the store.
                 foreach ( var pay in new[] { true, false } )
                 {
-                    var hud = JobTests.Mediator( host, "UnityHudMainMediator" );
-                    hud.GetType().GetMethod( "OnOpenPopupShop", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, new object[] { "Shop", "OfferCategoryHomeResources" } );
-                    JobTests.Frames( 5 );
+                    JobTests.PressHud( host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent.OpenShopPopupCategory );
+                    JobTests.Frames( 3 );
                     var view = ( (IDictionary)JobTests.Field( JobTests.Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single().Cast<UnityPopupShopCategoryViewComponent>().Single();
                     var products = (IEnumerable<PaymentProduct>)JobTests.Field( JobTests.Field( view, "paymentProductsProcessor" ), "paymentProducts" );
                     Assert.Equal( new[] { "bundle", "cashpack" }, products.Select( p => p.ProductId ).OrderBy( p => p ) );

@@ -38,6 +38,15 @@ namespace Game.Tests
             }
         }
 
+        // A HUD button tapped (its Trigger, as its widget calls it): the one button of that event on the loaded HUD window.
+        internal static void PressHud( LifeHostBase host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent hudEvent )
+        {
+            var hud = ( (IEnumerable)Field( Mediator( host, "UnityHudMainMediator" ), "viewComponents" ) ).Cast<object>().Single();
+            var window = (UnityWindowElement)Field( hud, "<DisplayElement>k__BackingField" );
+            Life.Unity.Utility.UnityGameObjectHelper.FindComponentsRecursively<LifeViewMonoBehaviour.ButtonHudEventBase>( window.Collection.gameObject, true ).Single( b => b.Event == hudEvent ).Trigger();
+            Frames( 2 );
+        }
+
         // A button of a view component pressed: its trigger event, as its widget raises it.
         internal static void Press( object component, ViewEventArguments args )
         {
@@ -52,7 +61,22 @@ namespace Game.Tests
             return offer;
         }
 
-        // The HUD's shop entry with a category (UnityHudMainMediator.OnOpenPopupShop): the category view lists its
+        // The start loads the HUD of the player's HUD repository item, whose window carries the buttons its view handles;
+        // the shop button opens the shop's overview.
+        [Fact]
+        public void HudShopButtonOpensTheShopOverview()
+        {
+            GameStart.Run( host =>
+            {
+                Assert.Equal( 0, Field( Mediator( host, "UnityHudMainMediator" ), "viewComponentsLoading" ) );
+                PressHud( host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent.OpenShopPopup );
+                Frames( 1 );
+                var stack = ( (IDictionary)Field( Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single();
+                Assert.IsType<UnityPopupShopOverviewViewComponent>( stack.Cast<object>().Single() );
+            } );
+        }
+
+        // The HUD's shop button with a category (UnityHudMainMediator.OnOpenPopupShop): the category view lists its
         // offers, and each shop window reports it shown, so its tab (Cash) opens the next category view and an offer
         // its purchase view; the listed sawmill placed on a tile (TileObjectsOfferItemBehaviourBase's place event).
         [Fact]
@@ -60,9 +84,8 @@ namespace Game.Tests
         {
             GameStart.Run( host =>
             {
-                var hud = Mediator( host, "UnityHudMainMediator" );
-                hud.GetType().GetMethod( "OnOpenPopupShop", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, new object[] { "Shop", "OfferCategoryHomeResources" } );
-                Frames( 3 );
+                PressHud( host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent.OpenShopPopupCategory );
+                Frames( 1 );
                 var stack = ( (IDictionary)Field( Mediator<UnityShopMediator>( host ), "stacks" ) ).Values.Cast<IEnumerable>().Single();
                 void Press( ViewEventArguments e ) { typeof( UnityPopupShopCategoryViewComponent ).GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( stack.Cast<object>().First(), new object[] { null, e } ); Frames( 3 ); }
                 Press( new ViewEventArguments( ViewEventAction.SelectCategory, string.Empty, Player( host ).ItemManager.Definitions.Categories.Entries.First( c => c.Id == 32 ) ) );

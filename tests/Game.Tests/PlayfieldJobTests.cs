@@ -48,7 +48,7 @@ namespace Game.Tests
                 Send( host, new PlayerBookNotification { DefinitionId = 302, Amount = 1 } );
                 var patch = Player( host ).ItemManager.G().Last( t => t.Definition.Id == 302 );
                 Send( host, new PlayerSwitchRepositoryNotification { Item = patch, Target = Inventory( host ), Silent = true } );
-                Notify( host, new UnityInventoryEventNotification { Event = ViewEventAction.Open } );
+                PressHud( host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent.OpenInventory );
                 Call( Field( Mediator<UnityInventoryMediator>( host ), "viewComponent" ), "OnViewEvent", null, new ViewEventArguments( ViewEventAction.SelectItem, "TileObjectItem", patch ) );
                 Frames( 2 );
                 Place( host, patch );

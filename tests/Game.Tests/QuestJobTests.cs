@@ -51,7 +51,7 @@ namespace Game.Tests
             GameStart.Run( host =>
             {
                 var mediator = Mediator( host, "UnityQuestMediator" );
-                Notify( host, new UnityOpenQuestBookNotification { AssetName = "Story" } );
+                JobTests.PressHud( host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent.OpenQuestBook );
                 Notify( host, new UnityOpenQuestItemNotification { QuestItem = Quest( host, 1000 ), Asset = "Item" } );
                 Assert.NotNull( Field( mediator, "viewBookComponent" ) );
                 Assert.Single( (ICollection)Field( mediator, "itemViewComponents" ) );

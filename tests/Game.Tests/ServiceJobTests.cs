@@ -53,7 +53,7 @@ namespace Game.Tests
             Assert.True( done() );
         }
 
-        // The HUD's save (UnityHudMainMediator.OnSave) the first time: the cloud-save hint, whose OK marks the hint shown
+        // The HUD's save button (UnityHudMainMediator.OnSave) the first time: the cloud-save hint, whose OK marks the hint shown
         // and saves to the cloud. With no cloud service (storage off in the settings) the save goes Pending, then
         // Completed, and no cloud copy is kept.
         [Fact]
@@ -63,9 +63,7 @@ namespace Game.Tests
             {
                 JobTests.Send( host, new OfferExecuteNotification { OfferItem = JobTests.Offer( host, 720 ) } ); // progress to save
                 var statuses = Listen<ProgressSaveStatusChangedNotification>( host );
-                var hud = Mediator<UnityHudMainMediator>( host );
-                hud.GetType().GetMethod( "OnSave", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( hud, null );
-                JobTests.Frames( 2 );
+                JobTests.PressHud( host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent.ActionSave );
                 Press( ( (IDictionary)Field( Mediator<UnityPromptMediator>( host ), "viewComponents" ) ).Keys.Cast<object>().Single(), new ViewEventArguments( ViewEventAction.Open ) );
                 Assert.True( (bool)Settings( host ).Get( Setting.GoogleCloudSaveHintDisplayed ) );
                 Func<ProgressStatus[]> cloud = () => { lock ( statuses.Seen ) return statuses.Seen.Where( s => ProgressSource.Cloud == s.Source ).Select( s => s.SaveStatus ).ToArray(); }; // the start's local autosave reports too
@@ -85,7 +83,7 @@ namespace Game.Tests
                 GameServer.Program.SupportCodes["SUPPORT1"] = Grant;
                 var gold = JobTests.Amount( host, 13 );
                 var answers = Listen<RemoteSupportRequestedNotification>( host );
-                Notify( host, new UnityOpenPopupSettingNotification { Asset = "PopupSetting" } );
+                JobTests.PressHud( host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent.OpenOptions );
                 var settings = Mediator<UnityPopupSettingMediator>( host );
                 Press( Field( settings, "viewComponent" ), new ViewEventArguments( ViewEventAction.SelectItem, string.Empty, "support1" ) );
                 Until( () => answers.Seen.Count == 1 );
@@ -195,7 +193,7 @@ namespace Game.Tests
                 ( (Action)typeof( Prime31.EtceteraAndroidManager ).GetField( "promptCancelledEvent", BindingFlags.NonPublic | BindingFlags.Static ).GetValue( null ) ).GetInvocationList().Last().DynamicInvoke();
                 Until( () => answers.Seen.Count == 1 && jobs.Count == 0 );
                 Settings( host ).Set( Setting.SocialFacebookConnected, true );
-                Notify( host, new UnityOpenPopupSettingNotification { Asset = "PopupSetting" } );
+                JobTests.PressHud( host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent.OpenOptions );
                 Press( Field( Mediator<UnityPopupSettingMediator>( host ), "viewComponent" ), new ViewEventArguments( ViewEventAction.Open, Res.Aiz ) );
                 Until( () => answers.Seen.Count == 2 );
                 Assert.Equal( RemoteResult.AccountDisconnected, answers.Seen[1].Result );
@@ -236,15 +234,17 @@ namespace Game.Tests
             } );
         }
 
-        // The HUD's news page (UnityHudMainMediator.OnOpenPopupWeb): the web view opened, its news reward booked once.
+        // The HUD's web button (UnityHudMainMediator.OnOpenPopupWeb), with no page of its own, opens the homepage (blank in
+        // the settings), then its help button opens the web view with no page: the news reward booked once.
         [Fact]
         public void NewsPageRewardsOnce()
         {
             GameStart.Run( host =>
             {
-                var hud = Mediator<UnityHudMainMediator>( host );
-                Notify( host, new UnityWebViewOpenAddressNotification { Url = "http://127.0.0.1:8123/", Sender = hud } );
-                Notify( host, new UnityWebViewOpenAddressNotification { Url = "http://127.0.0.1:8123/", Sender = hud } );
+                var urls = Listen<UnityWebViewOpenAddressNotification>( host );
+                JobTests.PressHud( host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent.OpenWeb );
+                JobTests.PressHud( host, LifeViewMonoBehaviour.ButtonHudEventBase.HudEvent.OpenHelp );
+                Assert.Equal( new[] { "", null }, urls.Seen.Select( n => n.Url ) );
                 Assert.Equal( 1, JobTests.Amount( host, 7954 ) );
             } );
         }

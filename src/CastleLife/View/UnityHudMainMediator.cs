@@ -98,6 +98,11 @@ namespace CastleLife.View {
             }
         }
 
+        // The HUD reports loaded once its view components have loaded (OnComponentLoaded), not when the loader asks, so
+        // the view starts with its windows there.
+        public override void PublishParameters() {
+        }
+
         public override void OnRemove() {
             foreach(UnityHudMainViewComponent viewComponent in viewComponents) {
                 viewComponent.Dispose();
