@@ -158,8 +158,9 @@ namespace Game.Tests
             } );
         }
 
-        // A tap on the built patch opens its popup (Initializer's general popup) with its construct offer, and beside
-        // none of the charges that the player can pay an offer for the charge's material; its Apply plants wheat.
+        // A tap on the built patch opens its popup (Initializer's general popup) with its construct offer; beside the
+        // Cash charge that the player is short of, the first offer of coins, none beside one the player can pay. Its
+        // Apply plants wheat.
         [Fact]
         public void PatchPopupPlantsWheat()
         {
@@ -168,8 +169,13 @@ namespace Game.Tests
                 var patch = TileObject( host, 302 );
                 ServiceJobTests.Until( () => patch.ViewState() == TileObjectViewState.Idle ); // built (1 s)
                 var coins = Amount( host, 12 );
+                Player( host ).ItemManager.C().RemoveItem( (ResourceDefinition)Player( host ).ItemManager.Definitions.Roots[12], coins - 2 );
                 var popup = Tap( host, patch );
                 Assert.IsType<UnityPopupTileObjectGeneralViewComponent>( popup );
+                Assert.Equal( 12u, ( (System.Collections.Generic.List<OfferItem>)Field( popup, "invoiceOfferItems" ) ).Single().Definition.Offered.Id );
+                Press( popup, new ViewEventArguments( ViewEventAction.Close ) );
+                Send( host, new PlayerBookNotification { DefinitionId = 12, Amount = coins - 2 } );
+                popup = Tap( host, patch );
                 Assert.Empty( (System.Collections.IEnumerable)Field( popup, "invoiceOfferItems" ) );
                 Press( popup, new ViewEventArguments( ViewEventAction.Apply, string.Empty, Listed( popup, "offerItems", 712 ) ) );
                 Assert.False( Playfield( host ).Contains( patch ) );

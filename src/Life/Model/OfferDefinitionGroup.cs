@@ -76,9 +76,12 @@ namespace Life.Model
 			}
 		}
 
-		public OfferDefinition FindOffer(RootDefinition rootDefinition, Func<OfferDefinition, bool> predicate) { return GetDefinition(rootDefinition, predicate); }
+		/// <summary>
+		/// Gets the first offer for a specified category item that passes the predicate, if one is given.
+		/// </summary>
+		public OfferDefinition FindOffer(RootDefinition rootDefinition, Func<OfferDefinition, bool> predicate) { return Common.Linq.Enumerable.FirstOrDefault<OfferDefinition>(Entries, d => ((d.B() == rootDefinition) && (null == predicate || predicate(d)))); }
 
-		public OfferDefinition A(RootDefinition rootDefinition, Func<OfferDefinition, bool> predicate) { return GetDefinition(rootDefinition, predicate); }
+		public OfferDefinition A(RootDefinition rootDefinition, Func<OfferDefinition, bool> predicate) { return FindOffer(rootDefinition, predicate); }
 
 		private static bool IsPaidOffer(OfferDefinition definition)
 		{
