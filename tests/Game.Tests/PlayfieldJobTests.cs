@@ -133,9 +133,9 @@ namespace Game.Tests
             {
                 Send( host, new PlayerBookNotification { DefinitionId = 13, Amount = 15 } );
                 Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 1 } );
-                foreach ( var (offer, definition, x) in new[] { (703u, 312u, 5), (701u, 301u, 25) } )
+                foreach ( var (offer, definition, x) in new[] { (703u, 312u, 5), (701u, 301u, 25), (700u, 310u, 14) } )
                 {
-                    Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, offer ), PlayfieldItem = Playfield( host ), PositionTileX = x, PositionTileZ = 5 } );
+                    Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, offer ), PlayfieldItem = Playfield( host ), PositionTileX = x, PositionTileZ = 14 } );
                     var building = TileObject( host, definition );
                     Assert.Equal( TileObjectViewState.Constructing, building.ViewState() );
                     var (gold, popup) = ( Amount( host, 13 ), Tap( host, building ) );
@@ -143,11 +143,7 @@ namespace Game.Tests
                     Assert.Equal( gold - 5, Amount( host, 13 ) );
                     Assert.NotEqual( TileObjectViewState.Constructing, building.ViewState() );
                 }
-                var sawmill = Sawmill( host );
-                Assert.Equal( TileObjectViewState.Constructing, sawmill.ViewState() );
-                var sawmillPopup = Tap( host, sawmill );
-                Press( sawmillPopup, new ViewEventArguments( ViewEventAction.Boost, string.Empty, Listed( sawmillPopup, "BoostOfferItems", 716 ) ) );
-                Assert.Equal( 0, Amount( host, 13 ) );
+                var sawmill = TileObject( host, 310 );
                 Assert.Equal( TileObjectViewState.Producing, sawmill.ViewState() ); // built, its first cycle started
                 Fire( host, sawmill, new RemoveEvent() );
                 Assert.Equal( TileObjectViewState.Destructing, sawmill.ViewState() );
