@@ -175,11 +175,11 @@ public partial class ApplicationViewMonoBehaviour
                     {
                         // The amount is evaluated when the text is rendered; it first raises
                         // TriggerOfferUpdate with the remaining share, so the fee reflects the
-                        // offer state at that moment. The event throws if it has no handler.
+                        // offer state at that moment. Nothing is raised if the event has no handler.
                         OfferDefinitionsI18nPlaceholders.Set("x_booster_" + (index + 1) + "_charge_" + (i + 1) + "_amount", new I18nPlaceholderObject(_offerItem, (target, args) =>
                         {
                             var invoiceIndex = (int)args[0];
-                            TriggerOfferUpdate(target as Life.Model.OfferItem, 1.0f - CalculateOfferShare());
+                            OnTriggerBoostUpdate(target as Life.Model.OfferItem, 1.0f - CalculateOfferShare());
                             return _offerItem.Invoices.ToList()[invoiceIndex].TotalFeeAmount;
                         }, new object[] { i }));
                     }
