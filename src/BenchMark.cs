@@ -36,6 +36,7 @@ public static class Benchmark
             syncRoot = new object();
             lastMilestoneLabel = string.Empty;
             lastMilestoneStageLabel = string.Empty;
+            ClearBuffers();
         }
 
         /// <summary>
@@ -70,9 +71,9 @@ public static class Benchmark
                 }
                 else
                 {
-                    // For a repeated label, Reset zeroes the existing stopwatch and leaves it
-                    // stopped.
-                    stopwatches[label].Reset();
+                    // For a repeated label, Restart zeroes the existing stopwatch and starts it
+                    // again.
+                    stopwatches[label].Restart();
                 }
             }
         }
