@@ -124,9 +124,8 @@ namespace CastleLife.Controller.Behaviour
                         fillBorder = 15;
                     }
 
-                    // firstPick is set on both branches, so every slot draws uniformly over the
-                    // whole filtered list.
-                    firstPick=true;
+                    // Later slots draw from the capped top window of the filtered list.
+                    firstPick=false;
 
                     foreach(var reward in buffer.Where(Temp=>Temp.Value<= fillBorder))
                     {
