@@ -15,7 +15,7 @@ namespace CastleLife.View
 	internal sealed class CampaignHudMediator : UnityMediator<CampaignHudMediator>
 	{
 		#region Variables
-		private readonly string										formatFilenameUIHud = "UI/GUIHUD/widgets/GUI_Hud_%s";
+		private readonly string										formatFilenameUIHud = "UI/GUIHUD/widgets/GUI_Hud_{0}";
 		private Dictionary<CampaignItem, CampaignHudViewComponent>	viewComponentsByCampaign = new Dictionary<CampaignItem, CampaignHudViewComponent>();
 		#endregion
 		#region Constructor
