@@ -156,6 +156,13 @@ namespace CastleLife.View
             plugin.OnAdvertisingInterstitialRequestResponseReceived -= onOfferWallFetchErrorCB;
             plugin.OnAdvertisingBrandEngageRequestErrorReceived -= onVideoUnavailableCB;
             plugin.UserDidCompleteOfferCB -= onVideoCompletedCB;
+            if (null != videoCampaignItem)
+            {
+                updateHandler.Unregister(OptimizedUpdateMethod);
+                videoCampaignItem = null;
+                interstitialCampaignItem = null;
+            }
+            VideoAdRevealTest(false);
             // Handlers are detached before Dispose so no callback reaches this mediator during
             // teardown.
             plugin.Dispose();

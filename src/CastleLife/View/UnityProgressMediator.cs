@@ -119,6 +119,7 @@ namespace CastleLife.View
 
         public override void OnRemove()
         {
+            CancelRecheckForCloudProgress();
             base.OnRemove();
         }
 
