@@ -43,7 +43,7 @@ namespace CastleLife.View
                 // Refresh is deferred here because the null update below refreshes the list once
                 // for both calls.
                 this.Data(this.offerHolders, false);
-                this.Data((ViewMarketPlaceOfferHolder)null, false);
+                this.Data((ViewMarketPlaceOfferHolder)null, true);
 
                 // Open and Close do nothing visible before load; OnComponentLoaded applies isOpen
                 // when load finishes.
