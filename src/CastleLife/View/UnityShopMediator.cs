@@ -201,11 +201,18 @@ namespace CastleLife.View
         /// </summary>
         public override void OnRemove()
         {
-            // The stacks are not cleared here, so pushed views stay alive. Any call that reaches
+            // Pushed views are disposed and the stacks are cleared here. Any call that reaches
             // SelectedCategoryIndexs after this gets null.
             this.SelectedCategoryIndexs.Clear();
             this.SelectedCategoryIndexs = null;
             this.trees.Clear();
+
+            foreach (var shop in this.stacks.Keys.ToList())
+            {
+                this.CleanupStack(shop);
+            }
+
+            this.stacks.Clear();
         }
 
         #endregion Public Methods
