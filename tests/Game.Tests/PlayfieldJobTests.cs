@@ -37,6 +37,28 @@ namespace Game.Tests
         // The edit tool's place button (UnityTileObjectEditMediator.Finish) on the item it edits.
         static void Place( LifeHostBase host, TileObjectItem item ) { Notify( host, new UnityTileObjectFireEventNotification { Item = item, BehaviourTreeEvent = new TileObjectPlaceEvent { PlayfieldItem = Playfield( host ), PositionTileX = 14, PositionTileZ = 14 } } ); }
 
+        // The move tool switched from the patch (its EditEnterEvent) to a building of another kind (the edit notification
+        // that StartEditItemAction sends): that building is the one dragged, and the patch has its own material back.
+        [Fact]
+        public void EditToolSwitchedToAnotherBuildingDragsThatOne()
+        {
+            GameStart.Run( host =>
+            {
+                Frames( 30 ); // the displays loaded
+                var patch = TileObject( host, 302 );
+                var building = TileObject( host, 5185 );
+                var patchRenderer = ( (UnityEngine.Component)host.Game.Mvc.Proxy<UnityViewProxy>().RepresentationManager.GetDisplayObject( patch ) ).GetComponent<UnityEngine.Renderer>();
+                var patchMaterial = patchRenderer.material;
+                Notify( host, new UnityTileObjectEditEnableNotification() );
+                Fire( host, patch, new EditEnterEvent() );
+                Frames( 4 );
+                JobTests.Notify( host, new UnityTileObjectEditSetItemNotification { Item = building, Options = new[] { ViewEventAction.Apply } }, 4 );
+                var edit = Field( Mediator<UnityTileObjectEditMediator>( host ), "tileObjectsEditComponent" );
+                Assert.Same( host.Game.Mvc.Proxy<UnityViewProxy>().RepresentationManager.GetDisplayObject( building ), Field( Field( edit, "dragData" ), "Representation" ) );
+                Assert.Same( patchMaterial, patchRenderer.material );
+            } );
+        }
+
         // The HUD's inventory button (UnityHudMainMediator.OnOpenPopupInventory) opens the popup; the patch picked in it
         // (its "TileObjectItem" event) goes to the place mediator, whose edit tool's place puts it onto the playfield
         // with its behaviour. The patch is one on no playfield, put into the inventory as the mediator's start sweep does.

@@ -119,7 +119,7 @@ namespace CastleLife.View
 			{
 				editOptions = options;
 				// if the item was not null yet but shall be updated
-				if (null != tileObjectItem)
+				if (null != tileObjectItem && tileObjectItem.TileObjectDefinition == itemToManipulate.TileObjectDefinition)
 				{
 					tileObjectItem = itemToManipulate;
 					// update the operation status of the item
@@ -128,6 +128,11 @@ namespace CastleLife.View
 				// if the item to show differs from the item currently operated with
 				if ((null == tileObjectItem || tileObjectItem.TileObjectDefinition != itemToManipulate.TileObjectDefinition))
 				{
+					// restore the display of the item edited so far
+					if (null != tileObjectItem)
+					{
+						Reset();
+					}
 					tileObjectItem = itemToManipulate;
 					// create a display for the item - if necessary
 					if (Facade.RepresentationManager.HasDisplayObject(itemToManipulate))
