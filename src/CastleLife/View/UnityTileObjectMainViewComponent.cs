@@ -88,7 +88,7 @@ namespace CastleLife.View
 		{
 			foreach (Life.Model.TileObjectItem item in items)
 			{
-				this.ItemRemoveRequest(item);
+				this.ItemRemove(item);
 			}
 		}
 		
