@@ -131,7 +131,10 @@ namespace CastleLife.View
 
             // The current state is written to PlayerPrefs before the view and the plugin are
             // released.
-            this.ResetState(this.state);
+            if (null != this.state)
+            {
+                this.ResetState(this.state);
+            }
 
             this.ResetView();
 
