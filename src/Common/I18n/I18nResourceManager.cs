@@ -174,7 +174,7 @@ namespace Common.I18n
                 Monitor.Enter(cacheResourceSets);
                 try
                 {
-                    if (!CacheResourceSets.TryGetValue(culture, out result))
+                    if (skipCache || !CacheResourceSets.TryGetValue(culture, out result))
                     {
                         List<II18nResourceSet> list = new List<II18nResourceSet>();
                         // InvariantCulture ends the recursion because it is its own parent.
