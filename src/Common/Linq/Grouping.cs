@@ -62,9 +62,14 @@ namespace Common.Linq
 
         public IEnumerable<T> ApplyResultSelector<T>(Func<TFirst, IEnumerable<TSecond>, T> resultSelector)
         {
-            // Only keyed groups are yielded here and in GetEnumerator, while Count and Contains
-            // include the null grouping. Order follows Dictionary enumeration, which is not
+            // The null grouping, when present, is yielded first here and in GetEnumerator.
+            // Order of the keyed groups follows Dictionary enumeration, which is not
             // defined.
+            if (nullGrouping != null)
+            {
+                yield return resultSelector(nullGrouping.Key, nullGrouping);
+            }
+
             foreach (IGrouping<TFirst, TSecond> g in groups.Values)
             {
                 yield return resultSelector(g.Key, g);
@@ -78,6 +83,11 @@ namespace Common.Linq
 
         public IEnumerator<IGrouping<TFirst, TSecond>> GetEnumerator()
         {
+            if (nullGrouping != null)
+            {
+                yield return nullGrouping;
+            }
+
             foreach (var item in groups.Values)
             {
                 yield return item;
