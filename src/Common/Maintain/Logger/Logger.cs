@@ -109,10 +109,13 @@ namespace Common.Maintain.Logger
                 int currentId = System.Threading.Thread.CurrentThread.ManagedThreadId;
                 ContextStack pipe;
 
-                if (!this.contexts.TryGetValue(currentId, out pipe))
+                lock (this.contexts)
                 {
-                    pipe = new ContextStack();
-                    this.contexts.Add(currentId, pipe);
+                    if (!this.contexts.TryGetValue(currentId, out pipe))
+                    {
+                        pipe = new ContextStack();
+                        this.contexts.Add(currentId, pipe);
+                    }
                 }
 
                 return pipe;
