@@ -61,6 +61,7 @@ namespace Common.Math.RpnParser
 						currFuncStack.Push(cf);
 						cf.elemCnt = 0;
 						cf.func = new RpnFunction(tok);
+						cf.argCondCnt = condStack.Count;
 						opcStack.Push(tok);         // (*) Add function to opcstack
 						break;
 					case ElementType.Argument:
@@ -83,8 +84,9 @@ namespace Common.Math.RpnParser
 						{
 							throw new ApplicationException(BuiltIn.MISPLACED_COMMA);
 						}
-						// A comma ends every pending false branch at the current output position.
-						while (condStack.Count > 0)
+						// A comma ends every false branch opened inside this call at the current
+						// output position.
+						while (condStack.Count > cf.argCondCnt)
 						{
 							tok = condStack.Pop();
 							int p = tok.index;
@@ -167,7 +169,12 @@ namespace Common.Math.RpnParser
 								}
 							}
 						}
+						int groupElemCnt = cf.elemCnt;
 						cf = currFuncStack.Pop();    // check any functions or condCnts terminated
+						if (t == ElementType.GroupStart)
+						{
+							cf.elemCnt = groupElemCnt;
+						}
 						while (condStack.Count > cf.condCnt)
 						{
 							tok = condStack.Pop();
@@ -319,12 +326,14 @@ namespace Common.Math.RpnParser
 
 		/// <summary>
 		/// elemCnt counts operands since the last comma. condCnt is the condStack depth when the
-		/// call or group opened.
+		/// call or group opened; argCondCnt the depth when this call opened, which nested brackets
+		/// leave unchanged.
 		/// </summary>
 		private struct CurrFunc
 		{
 			internal int elemCnt;
 			internal int condCnt;
+			internal int argCondCnt;
 			internal RpnFunction func;
 		}
 	}
