@@ -145,6 +145,7 @@ namespace Common.Network.Http.Client {
         private void EndAsyncConnect(IAsyncResult connectResult) {
             var state = (ExecuteState)connectResult.AsyncState;
             try {
+                client.EndConnect(connectResult);
                 var response = ExecuteResponsePipe();
                 PostExecuteCompleteAsync(state, response, null);
             }
