@@ -61,7 +61,7 @@ namespace Common.Network.Http.Client {
             string requestLine = GetLine(networkStream);
             var rawMessage = requestLine.Split(new[] { ' ' }, 3);
             // A malformed status line ends parsing with no headers and a null BodyStream.
-            if(rawMessage.Length < 3 || !Int32.TryParse(rawMessage[1], out statusCode)) return;
+            if(rawMessage.Length < 2 || !Int32.TryParse(rawMessage[1], out statusCode)) return;
 
             // The reason phrase is everything after the code, for example "404 Not Found" gives
             // "Not Found".
