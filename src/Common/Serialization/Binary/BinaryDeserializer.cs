@@ -38,7 +38,15 @@ namespace Common.Serialization.Binary {
       }
 
       if (typeof(IList).IsAssignableFrom(objectType)) {
-        return DeserializeList();
+        IList list = DeserializeList();
+        if (objectType.IsInstanceOfType(list) || objectType.IsInterface || objectType.IsAbstract) {
+          return list;
+        }
+        IList typedList = (IList)Activator.CreateInstance(objectType);
+        foreach (object item in list) {
+          typedList.Add(item);
+        }
+        return typedList;
       }
 
       if (typeof(IDictionary).IsAssignableFrom(objectType)) {
