@@ -95,7 +95,7 @@ namespace Common.Serialization.Binary
 
 			try
 			{
-				SerializeObject(obj);
+				SerializeObject(obj, targetType);
 			}
 			catch (Exception ex)
 			{
@@ -225,10 +225,8 @@ namespace Common.Serialization.Binary
 			}
 		}
 
-		private void SerializeObject(object obj)
+		private void SerializeObject(object obj, Type targetType)
 		{
-			Type targetType = obj.GetType();
-
 			// Fields come before properties, and each group is in ordinal name order, so renaming
 			// a member can change where it sits in the stream.
 			var fields = SerializationReflectionHelper.GetFields(targetType);
