@@ -33,15 +33,18 @@ namespace Common.Serialization.Core
             }
             else if (obj is DecodedList && ReflectionHelper.IsAssignableFrom(targetType, typeof (IList)))
             {
-                // List elements are assumed to be dictionaries; an entry that is not one arrives
-                // here as null.
+                // Dictionary elements are deserialized as dictionaries; other entries are
+                // converted to the element type.
                 Type[] gtypes = targetType.GetGenericArguments();
+                Type elementType = gtypes.Length > 0 ? gtypes[0] : typeof(Object);
 
                 var o = (IList)ReflectionHelper.CreateInstance(targetType);
 
                 foreach (var entry in (IList)obj)
                 {
-                    var instance = DictionaryDeserialize(entry as DecodedDictionary, gtypes[0], null);
+                    var instance = (entry == null || entry is DecodedDictionary)
+                        ? DictionaryDeserialize(entry as DecodedDictionary, elementType, null)
+                        : (elementType == typeof(Object) ? entry : Convert(entry, elementType));
                     
                     o.Add(instance);
                 }
@@ -75,9 +78,10 @@ namespace Common.Serialization.Core
                 instance = (IDictionary)ReflectionHelper.CreateInstance(type);
             }
 
-            // The first generic argument is used as the value type, so this suits dictionaries
-            // with one type argument, and a non-generic type gives null here.
-            Type valueType = type.GetGenericArguments().FirstOrDefault();
+            // The last generic argument is used as the value type, so this suits dictionaries
+            // with one or two type arguments, and a non-generic type gives null here.
+            Type[] valueArgs = type.GetGenericArguments();
+            Type valueType = valueArgs.Length > 0 ? valueArgs[valueArgs.Length - 1] : null;
 
             foreach (var entry in dic)
             {
