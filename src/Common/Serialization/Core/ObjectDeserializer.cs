@@ -48,7 +48,8 @@ namespace Common.Serialization.Core
 		}
 
 		/// <summary>
-		/// Shared by every deserializer and keyed by the type's full name. The member set is built
+		/// Shared by every deserializer and keyed by the type's full name and whether case is
+		/// ignored, with member names lowered in the latter. The member set is built
 		/// once under the options of whichever instance first sees a type, and stays until
 		/// ClearReflectionCache rebuilds it.
 		/// </summary>
@@ -155,7 +156,8 @@ namespace Common.Serialization.Core
 				newInfo.CanWrite = pi.CanWrite;
 				newInfo.Setter = SerializationReflectionHelper.CreateSetter(type, pi);
 				newInfo.Getter = SerializationReflectionHelper.CreateGetter(type, pi);
-				propertyNameDic.Add(propertyName, newInfo);
+				string propertyKey = DeserializeOptions.IgnoreCase ? propertyName.ToLower() : propertyName;
+				propertyNameDic.Add(propertyKey, newInfo);
 			}
 			FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			foreach (FieldInfo fi in fields)
@@ -183,7 +185,8 @@ namespace Common.Serialization.Core
 				pis.Required = required2;
 				pis.Setter = SerializationReflectionHelper.CreateSetter(type, fi);
 				pis.Getter = SerializationReflectionHelper.CreateGetter(type, fi);
-				propertyNameDic.Add(propertyName2, pis);
+				string propertyKey2 = DeserializeOptions.IgnoreCase ? propertyName2.ToLower() : propertyName2;
+				propertyNameDic.Add(propertyKey2, pis);
 			}
 			// The type is cached only after both passes, so its entry always lists properties and
 			// fields together.
@@ -275,17 +278,18 @@ namespace Common.Serialization.Core
 		private object GeneraticList(IList list, Type type)
 		{
 			Type[] types = type.GetGenericArguments();
+			Type elementType = types.Length > 0 ? types[0] : typeof(object);
 			IList instance = (IList)ReflectionHelper.CreateInstance(type, null, new object[0]);
 			foreach (object v in list)
 			{
 				object currentValue;
 				if (v is DecodedDictionary)
 				{
-					currentValue = this.GetDictionary(v as DecodedDictionary, null, types[0], null);
+					currentValue = this.GetDictionary(v as DecodedDictionary, null, elementType, null);
 				}
 				else
 				{
-					currentValue = base.Convert(v, types[0]);
+					currentValue = base.Convert(v, elementType);
 				}
 				instance.Add(currentValue);
 			}
@@ -354,7 +358,7 @@ namespace Common.Serialization.Core
 			{
 				throw new Exception("Type is not set");
 			}
-			string cacheKey = type.FullName;
+			string cacheKey = DeserializeOptions.IgnoreCase ? type.FullName + "|ignorecase" : type.FullName;
 			if (instance == null)
 			{
 				instance = ReflectionHelper.CreateInstance(type, null, new object[0]);
@@ -365,22 +369,22 @@ namespace Common.Serialization.Core
 				string key = k;
 				if (DeserializeOptions.IgnoreCase)
 				{
-					// reader[key] is then read with the lowered key. This finds the entry only
-					// when the reader compares keys case-insensitively.
+					// Members are then looked up by the lowered key, while the reader is still
+					// read with the original key.
 					key = key.ToLower();
 				}
 				// "$types" maps member names to type names and is applied after conversion instead
 				// of as a member.
 				if (key == "$types")
 				{
-					this.FillCustomProperties(instance, readerProperties, (IDictionary<string, object>)reader[key]);
+					this.FillCustomProperties(instance, readerProperties, (IDictionary<string, object>)reader[k]);
 				}
 				else
 				{
 					PropertyInfoStruct property;
 					if (readerProperties.TryGetValue(key, out property) && property.Filled && property.CanWrite)
 					{
-						object value = reader[key];
+						object value = reader[k];
 						if (value != null)
 						{
 							object newValue = null;
@@ -545,7 +549,7 @@ namespace Common.Serialization.Core
 		{
 			foreach (KeyValuePair<string, object> current in props)
 			{
-				PropertyInfoStruct property = readerProperties[current.Key];
+				PropertyInfoStruct property = readerProperties[DeserializeOptions.IgnoreCase ? current.Key.ToLower() : current.Key];
 				object obj = property.Getter(instance);
 				Type type = Type.GetType((string)current.Value);
 				if (type == typeof(Guid))
