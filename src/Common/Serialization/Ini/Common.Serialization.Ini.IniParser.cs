@@ -341,13 +341,12 @@ namespace Common.Serialization.Ini
 					char lastNumberChar = c;
 
 					// Have to check max indexes so we don't run past the end of the array.
-					for (int j = i + 1; j < json.Length; j++)
+					for (int j = i + 1; j <= json.Length; j++)
 					{
 						expectingNumber = false;
-						char cCurrent = json[j];
+						char cCurrent = j < json.Length ? json[j] : '\n';
 
-						if (cCurrent == '\n' ||    // End of line ends number.
-						    j == json.Length - 1)
+						if (cCurrent == '\n')    // End of line ends number.
 						{
 							// If we're at the end of the file, then set expectingNumber so the method will return true if
 							// lastCharNum is  a valid character for the end of a number.
@@ -610,7 +609,11 @@ namespace Common.Serialization.Ini
 					if (c == endDelimiter)
 						endTrimLength = -1;
 					else if (atEnd)
+					{
 						endTrimLength = 0;
+						if (runIndex == -1)
+							runIndex = index - 1;
+					}
 
 					if (runIndex != -1)
 					{
@@ -677,6 +680,9 @@ namespace Common.Serialization.Ini
 
 						index += 4;
 
+						break;
+					default:
+						stringBuilder.Append('\\').Append(chars[index - 1]);
 						break;
 				}
 			}
