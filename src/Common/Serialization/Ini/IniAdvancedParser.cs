@@ -48,9 +48,14 @@ namespace Common.Serialization.Ini
 							}
 							else
 							{
-								// If the root already holds a non-dictionary under this name, dict
-								// becomes null, and the next key throws ArgumentNullException.
+								// If the root already holds a non-dictionary under this name, it
+								// is replaced by a new dictionary.
 								dict = (decodedDictionary[section] as DecodedDictionary);
+								if (dict == null)
+								{
+									dict = new DecodedDictionary(this.ignoreCase);
+									decodedDictionary.SetValue(section, dict);
+								}
 							}
 							break;
 						}
@@ -96,7 +101,13 @@ namespace Common.Serialization.Ini
 					if (this.index < this.chars.Length)
 					{
 						DecodedDictionary t = new DecodedDictionary(this.ignoreCase);
-						curDecodedDictionaryRef = (curDecodedDictionaryRef.TrySetValue(parsedKey, t) as DecodedDictionary);
+						DecodedDictionary next = (curDecodedDictionaryRef.TrySetValue(parsedKey, t) as DecodedDictionary);
+						if (next == null)
+						{
+							curDecodedDictionaryRef.SetValue(parsedKey, t);
+							next = t;
+						}
+						curDecodedDictionaryRef = next;
 					}
 					else
 					{
