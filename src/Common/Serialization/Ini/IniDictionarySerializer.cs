@@ -41,12 +41,17 @@ namespace Common.Serialization.Ini
 				this.iniEntries.Add(new IniEntry(IniEntry.IniEntryType.WhiteLine));
 				this.iniEntries.Add(new IniEntry(IniEntry.IniEntryType.Section, key.ToString()));
 			}
+			List<string> sectionKeys = new List<string>();
 			foreach (string k in data.Keys)
 			{
 				string currentKey = k;
 				object value = data[currentKey];
 				DecodedDictionary d1 = value as DecodedDictionary;
-				if (d1 != null)
+				if (d1 != null && depth == 0)
+				{
+					sectionKeys.Add(currentKey);
+				}
+				else if (d1 != null)
 				{
 					this.Deserialize(d1, depth + 1, currentKey, composedKey);
 				}
@@ -54,6 +59,10 @@ namespace Common.Serialization.Ini
 				{
 					this.iniEntries.Add(new IniEntry(IniEntry.IniEntryType.KeyValue, value, (!string.IsNullOrEmpty(composedKey)) ? (composedKey + "." + currentKey) : currentKey));
 				}
+			}
+			foreach (string sectionKey in sectionKeys)
+			{
+				this.Deserialize((DecodedDictionary)data[sectionKey], depth + 1, sectionKey, composedKey);
 			}
 		}
 	}
