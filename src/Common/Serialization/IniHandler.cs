@@ -25,9 +25,8 @@ namespace Common.Serialization
 		{
 			foreach (IniEntry iniEntry in iniEntries)
 			{
-				// Each entry is written with no line separator, unlike the string overload, which
-				// ends every entry with a line break.
-				StreamHelper.WriteUTF8(originalStream, IniSerializer.GetString(iniEntry));
+				// Each entry ends with a line break, as in the string overload.
+				StreamHelper.WriteUTF8(originalStream, IniSerializer.GetString(iniEntry) + Environment.NewLine);
 			}
 		}
 
@@ -155,13 +154,13 @@ namespace Common.Serialization
 
 		public object Parse(Stream source)
 		{
-			// The buffer is sized from Length, so the stream must support it. Disposing the reader
+			// The whole stream is read to its end. Disposing the reader
 			// also closes source.
-			char[] buffer = new char[source.Length];
+			char[] buffer;
 			object result;
 			using (StreamReader sr = new StreamReader(source))
 			{
-				sr.Read(buffer, 0, (int)source.Length);
+				buffer = sr.ReadToEnd().ToCharArray();
 				IniAdvancedParser iNIParser = new IniAdvancedParser(this.deserializerOptions.IgnoreCase, new char[][]
 				{
 					buffer
