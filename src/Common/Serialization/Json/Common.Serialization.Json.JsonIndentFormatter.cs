@@ -76,7 +76,7 @@ namespace Common.Serialization.Json
 						builder.Append(c);
 						if (isInsideString != null)
 						{
-							if (!IsValueIsInString(builder, builder.Length - 1))
+							if (isInsideString == c && !IsValueIsInString(builder, builder.Length - 1))
 								isInsideString = null;
 						}
 						else
