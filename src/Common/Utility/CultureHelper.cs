@@ -27,7 +27,7 @@ namespace Common.Utility
 			string result = value.ToString("C", ci);
 
             // Euro
-            if ("DE" == territory)
+            if ("DE" == territory && result.StartsWith("€", StringComparison.Ordinal))
             {
                 result = result.Substring(1) + " €";
             }
