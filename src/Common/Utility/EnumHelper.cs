@@ -30,6 +30,8 @@ namespace Common.Utility
 			{
 				// Look for our 'StringValueAttribute' in the field's custom attributes
 				FieldInfo field = type.GetField(value.ToString());
+				if (field == null)
+					return output;
 				StringValueAttribute[] attribute = field.GetCustomAttributes(
 					typeof(StringValueAttribute), false) as StringValueAttribute[];
 				if (attribute.Length > 0)
@@ -77,7 +79,7 @@ namespace Common.Utility
 				if (test == null)
 						throw new ArgumentNullException(@"test must be an enum value.");
 
-				if (!Enum.IsDefined(value.GetType(), test))
+				if (test.GetType() != value.GetType())
 						throw new ArgumentException(string.Format(@"test must be of type {0}; type was {1}.", test.GetType(), value.GetType()));
 
 				ulong num = Convert.ToUInt64(test);
