@@ -51,7 +51,7 @@ namespace Common.Utility
 				foreach (var subDir in subDirs)
 				{
 					string sPath = Path.Combine(destDirName, subDir.Name);
-					CopyDirectory(subDir.FullName, sPath, recursive, "*", true);
+					CopyDirectory(subDir.FullName, sPath, recursive, searchPatterns, overwrite, onErrorResume);
 				}
 			}
 		}
