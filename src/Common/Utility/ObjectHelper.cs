@@ -105,14 +105,14 @@ namespace Common.Utility
         {
             Delegate DynamicCtorInvoker;
 
-            // One generated copier is cached per static type A, but it is built from the runtime
-            // type of the first instance seen and is reused for every later call with that A.
-            if ( !cachedIL.TryGetValue( typeof( A ), out DynamicCtorInvoker ) )
+            // One generated copier is cached per runtime type of the instance, and is rebuilt when
+            // the cached one was created for a different static type A.
+            if ( !cachedIL.TryGetValue( c.GetType(), out DynamicCtorInvoker ) || !( DynamicCtorInvoker is Func<A, A> ) )
             {
                 var iLGenerator    = new DynamicMethod( "CreateInstance", typeof( A ), new Type[] { typeof( A ) }, true );
-                // Only a non-public parameterless constructor is looked up; a type with only a
-                // public one gives null here, and Emit then fails.
-                var constructorA   = c.GetType().GetConstructor( BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null );
+                // A public or non-public parameterless constructor is looked up; a type without
+                // one gives null here, and Emit then fails.
+                var constructorA   = c.GetType().GetConstructor( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null );
                 var constructorIL  = iLGenerator.GetILGenerator();
 
                 constructorIL.DeclareLocal( typeof( A ) );
@@ -133,9 +133,9 @@ namespace Common.Utility
                 constructorIL.Emit( OpCodes.Ret );
 
                 DynamicCtorInvoker = iLGenerator.CreateDelegate( typeof( Func<A, A> ) );
-                // The dictionary is not locked, so concurrent first calls for the same type can
-                // both build a copier and then throw on Add.
-                cachedIL.Add( typeof( A ), DynamicCtorInvoker );
+                // The dictionary is not locked, so concurrent first calls can both build a copier
+                // and write the dictionary at the same time.
+                cachedIL[ c.GetType() ] = DynamicCtorInvoker;
             }
 
             return ( (Func<A, A>) DynamicCtorInvoker ).Invoke( c );
