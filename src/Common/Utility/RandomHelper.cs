@@ -15,9 +15,10 @@ namespace Common.Utility
     public static class RandomHelper
     {
         /// <summary>
-        /// The instance is created lazily without locking and is shared by every caller;
+        /// The instance is created lazily once per thread, because
         /// System.Random is not thread-safe.
         /// </summary>
+        [ThreadStatic]
         private static Random randomInstance;
 
         /// <summary>
@@ -37,7 +38,7 @@ namespace Common.Utility
         public static byte[] GetSecureRandomBytes( int length )
         {
             var bytes    = new byte[ length ];
-            // Uses a cryptographic generator, unlike the shared System.Random used by the other
+            // Uses a cryptographic generator, unlike the per-thread System.Random used by the other
             // methods.
             var rngCrypt = RandomNumberGenerator.Create();
             rngCrypt.GetBytes( bytes );
