@@ -182,9 +182,9 @@ namespace Common.Utility
         {
             var type      = element.GetType();
             // The enum value is mapped to its declared field by name; a combined flags value or an
-            // undefined number has no such field, and fi is then null.
+            // undefined number has no such field, and null is then returned.
             var fi        = type.GetField( element.ToString() );
-            var attribute = fi.GetCustomAttributes( typeof( A ), false ).FirstOrDefault() as A;
+            var attribute = fi == null ? null : fi.GetCustomAttributes( typeof( A ), false ).FirstOrDefault() as A;
 
             return attribute;
         }
@@ -229,8 +229,14 @@ namespace Common.Utility
                 Func<object[], object> compiledCtor;
 
                 // The cache is keyed on the closed type only, so calls with different argument
-                // lists share one delegate; it is not locked.
-                if ( constructorCache.TryGetValue( makeme, out compiledCtor ) )
+                // lists share one delegate; access to it is locked.
+                bool found;
+                lock ( constructorCache )
+                {
+                    found = constructorCache.TryGetValue( makeme, out compiledCtor );
+                }
+
+                if ( found )
                 {
                     return compiledCtor( constructorParameters );
                 }
@@ -244,7 +250,10 @@ namespace Common.Utility
                                    : Activator.CreateInstance( makeme, args );
                     };
 
-                constructorCache.Add( makeme, compiledCtor );
+                lock ( constructorCache )
+                {
+                    constructorCache[ makeme ] = compiledCtor;
+                }
 
                 return compiledCtor( constructorParameters );
             }
