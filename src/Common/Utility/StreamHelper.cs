@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+using System.Text;
 
 #endregion
 
@@ -57,7 +58,6 @@ namespace Common.Utility
         /// </summary>
         /// <param name="stream">The stream.</param>
         /// <param name="encoded">The encoded data.</param>
-        /// <exception cref="System.ArgumentException">Unity/mono is throwing an argument exception at base64Transform.TransformBlock</exception>
         [Obsolete( "Unity/mono is throwing an argument exception at base64Transform.TransformBlock" )]
         public static void ToBase64( Stream stream, ref Stream encoded )
         {
@@ -77,12 +77,17 @@ namespace Common.Utility
                 
                 while ( buffer.Length - inputOffset > inputBlockSize )
                 {
-                    base64Transform.TransformBlock( buffer, inputOffset, buffer.Length - inputOffset, outBlockBytes, 0 );
+                    base64Transform.TransformBlock( buffer, inputOffset, inputBlockSize, outBlockBytes, 0 );
                     inputOffset += inputBlockSize;
                     encoded.Write( outBlockBytes, 0, base64Transform.OutputBlockSize );
                 }
 
                 outBlockBytes = base64Transform.TransformFinalBlock( buffer, inputOffset, buffer.Length - inputOffset );
+                encoded.Write( outBlockBytes, 0, outBlockBytes.Length );
+            }
+            else
+            {
+                outBlockBytes = Encoding.ASCII.GetBytes( Convert.ToBase64String( buffer ) );
                 encoded.Write( outBlockBytes, 0, outBlockBytes.Length );
             }
 
