@@ -53,8 +53,8 @@ namespace Common.Utility
 		public static IEnumerable<SvgPathElement> ToSvgPathElements(string data)
 		{
 			// The lookahead split keeps each command letter at the start of its own chunk;
-			// lowercase letters other than z do not start a new chunk.
-			string pattern = @"(?=[LMZHVCSQTAz])";
+			// uppercase and lowercase command letters both start a new chunk.
+			string pattern = @"(?=[LMZHVCSQTAlmzhvcsqta])";
 			string[] elements = Regex.Split(data, pattern);
 			// The empty chunk produced before a leading command letter is discarded.
 			var realElements = elements.Where(e => !string.IsNullOrEmpty(e));
@@ -86,7 +86,7 @@ namespace Common.Utility
 								svgEl.Type = PathType.Line;
 								svgEl.X = convertedEl.Arguments[i];
 								svgEl.Y = convertedEl.Arguments[i + 1];
-								svgEl.IsRelative = true;
+								svgEl.IsRelative = char.IsLower(convertedEl.OpCode);
 							}
 						}
 						break;
