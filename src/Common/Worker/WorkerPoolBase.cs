@@ -314,7 +314,11 @@ namespace Common.Worker
 		{
 			var worker = new T0();
 			if( worker.Start( this ) )
+			{
 				worker.AppendCompleteListener( WorkerEnd );
+				if( paused )
+					worker.Supend();
+			}
 			else
 			{
 				// A failed worker is still returned as null and added to Workers by ReorderQueue.
