@@ -64,8 +64,8 @@ public partial class LifeViewMonoBehaviour
             }
 
             ICollection<CategoryDefinition> categoryDefinitions = dialogueView.Categories;
-            // Duplicate ids in DefinitionIds are counted once each, which affects the ContainsAll
-            // count.
+            // Duplicate ids in DefinitionIds are counted once per occurrence, on both sides of the
+            // ContainsAll comparison.
             IEnumerable<int> containsCategories = DefinitionIds.Where(id => categoryDefinitions.Any(d => d.Id == id));
 
             switch (Comparison)
@@ -75,9 +75,9 @@ public partial class LifeViewMonoBehaviour
                 case ComparisonType.ContainsAny:
                     return 0 < containsCategories.Count();
                 case ComparisonType.ContainsAll:
-                    // ContainsAll compares against the number of dialogue entities, not the number
-                    // of ids: it passes when every entity's id was matched.
-                    return categoryDefinitions.Count == containsCategories.Count();
+                    // ContainsAll compares against the number of ids: it passes when every id in
+                    // DefinitionIds was matched.
+                    return DefinitionIds.Length == containsCategories.Count();
             }
 
             return false;
