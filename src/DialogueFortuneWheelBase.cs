@@ -498,6 +498,13 @@ public class DialogueFortuneWheelBase : DialogueBase
     {
         List<RewardDefinition.RewardStruct> dropReward = new List<RewardDefinition.RewardStruct>();
 
+        // The lock taken by the buy trigger is released here, so the cycles and drops started
+        // below can take it again.
+        if (bridge != null)
+        {
+            bridge.AnimationRunning = false;
+        }
+
         for (int i = 0; i < rewards.Count; i++)
         {
             // Wheel coins are skipped. Meter rewards start a full reward cycle, and everything
