@@ -86,9 +86,8 @@ public partial class ApplicationViewMonoBehaviour
             }
 
             placeholders.Set(suffixString + Resource.I18N_PRICE, harvestRewardPoint.GainAmount);
-            // The icon always comes from the first (denominator) reward, not from the current
-            // reward.
-            placeholders.Set(suffixString + Resource.I18N_ICON, UnityUIHelper.GetIconString(rewardDenominater.GetDefinition().Icon));
+            // The icon comes from the current reward.
+            placeholders.Set(suffixString + Resource.I18N_ICON, UnityUIHelper.GetIconString(harvestRewardPoint.GetDefinition().Icon));
 
             // For these three reward ids the name slot shows the icon string instead of a
             // localized message.
