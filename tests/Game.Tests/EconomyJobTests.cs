@@ -67,6 +67,11 @@ namespace Game.Tests
                 JobTests.Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = post, BehaviourTreeEvent = new ApplyEvent() } );
                 JobTests.Frames( 5 );
                 Assert.Equal( coins + 10, JobTests.Amount( host, 12 ) );
+                // Renewed, the demand waits for its next start; a boost (TryBoostOffer's event) brings that start forward.
+                var start = post.DemandTimeStart;
+                JobTests.Send( host, new BehaviourFireEventRegisteredNotification { BehaviourActor = post, BehaviourTreeEvent = new BoostEvent { BoostFactor = 0.5f } } );
+                JobTests.Frames( 5 );
+                Assert.True( post.DemandTimeStart < start );
             } );
         }
 

@@ -46,7 +46,7 @@ namespace Life.Controller.Behaviour
 									new AllOffersExecutedChoice( this,
 										new SetViewStateDecoratorContinue( this, DemandViewState.Complete ),
 										new SetViewStateDecoratorContinue( this, DemandViewState.Running ) ) ) ),
-							new PrioritySelector<DemandBehaviourContext>(
+							new Sequence<DemandBehaviourContext>(
 								new SetViewStateDecoratorContinue( this, DemandViewState.Waiting ),
 								new AbsenceBoostAction( this ) ) ) ) ) );
 		}
