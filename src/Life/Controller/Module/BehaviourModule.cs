@@ -154,11 +154,17 @@ namespace Life.Controller.Module
 			this.mvc.GetController().RemoveCommand(BehaviourRegisterTileObjectNotification.ID, BehaviourUnregisterTileObjectNotification.ID, BehaviourRegisterQuestNotification.ID, BehaviourUnregisterQuestNotification.ID, BehaviourRegisterPlayfieldZoneNotification.ID, BehaviourUnregisterPlayfieldZoneNotification.ID, BehaviourFireEventRegisteredNotification.ID, BehaviourFireEventUnregisteredNotification.ID);
 			this.mvc.ModelHandler.RemoveModelProxy<BehaviourProxy>();
 
+			List<BehaviourTickJob> jobs;
 			lock (this.jobList)
 			{
-				// This only forgets the jobs; it does not call Destroy on them or take them out of
-				// their worker pools.
+				// The jobs are forgotten here and stopped below, as on unregister, so their pools drop them.
+				jobs = new List<BehaviourTickJob>(this.jobList.Values);
 				this.jobList.Clear();
+			}
+
+			foreach (BehaviourTickJob job in jobs)
+			{
+				job.CanRun = false;
 			}
 		}
 
