@@ -288,6 +288,11 @@ namespace Life.Controller.Module
                 // Collect them.
                 foreach (RewardDefinition reward in rewards)
                 {
+                    if (null == reward.ItemDefinition)
+                    {
+                        continue;
+                    }
+
                     long availableAmount = reward.GetGainAmount(chance);
 
                     if (availableAmount < reward.GainMinimumAmount)
@@ -879,10 +884,9 @@ namespace Life.Controller.Module
 
                                 if (DepositExist(definitionId))
                                 {
-                                    // This call books deposits for the whole rootItems list, and
-                                    // it sits inside the per-item loop. With N created items,
-                                    // every item's deposits are booked N times.
-                                    BookLoans(rootItems, 1f, transactionId);
+                                    // This call books deposits for the current item only, so each
+                                    // created item's deposits are booked once.
+                                    BookLoans(new RootItem[] { rootItem }, 1f, transactionId);
                                 }
                             }
                         }
@@ -1035,8 +1039,8 @@ namespace Life.Controller.Module
             Action<uint, long, int> collectDelegate = null;
             collectDelegate = delegate(uint itemId, long amount, int depth)
             {
-                // Pre-increment: the first call passes depth 1, so the root definition is checked
-                // at depth 2. That leaves four nested deposit levels before the limit of 5 throws.
+                // Pre-increment: the first call passes depth -1, so the root definition is checked
+                // at depth 0. That leaves five nested deposit levels before the limit of 5 throws.
                 // A deposit cycle in the definitions therefore ends in this exception rather than
                 // in endless recursion.
                 if (++depth > MaxBookLoanDepth)
@@ -1062,7 +1066,7 @@ namespace Life.Controller.Module
                 }
             };
 
-            collectDelegate(definitionId, 1, 1);
+            collectDelegate(definitionId, 1, -1);
 
             return b;
         }
