@@ -10,7 +10,7 @@ namespace Life.Controller.Module
 {
 	/// <summary>
 	/// Queues social jobs and runs at most one at a time. Each job leaves the head of the queue
-	/// only through FinishProgress.
+	/// only through FinishProgress, or when its network has no implementor.
 	/// </summary>
 	public sealed class SocialModule : IModule, IDisposable
 	{
@@ -83,9 +83,15 @@ namespace Life.Controller.Module
 				if (0 < jobs.Count && !isRunningProgress) {
 					isRunningProgress = true;
 					ISocialJob socialJob = jobs.First.Value;
-					ISocialNetworkImplementor socialNetworkImplementor = Proxy.A(socialJob.Network);
-					if (socialNetworkImplementor == null) {
-						return;
+					ISocialNetworkImplementor socialNetworkImplementor;
+					try {
+						socialNetworkImplementor = Proxy.A(socialJob.Network);
+					} catch {
+						// A job for a network without an implementor leaves the queue, so the
+						// next job can run.
+						jobs.RemoveFirst();
+						isRunningProgress = false;
+						throw;
 					}
 					// The job starts directly when the network is logged in or the job needs no
 					// login; otherwise the module logs in first.
