@@ -86,6 +86,7 @@ namespace Life.Controller
 		public void Update(float deltaTime)
 		{
 			UpdateLists();
+			updateList.RemoveAll(target => target.Callback == null);
 			using (List<UpdateTarget>.Enumerator enumerator = updateList.GetEnumerator()) {
 				while (enumerator.MoveNext()) {
 					UpdateTarget current = enumerator.Current;
@@ -97,13 +98,13 @@ namespace Life.Controller
 					// the extra time carries over.
 					current.Timer -= current.Interval;
 					current.Callback(deltaTime);
-					// Decrements only positive loop counts. A count that reaches 0 queues an
-					// unregister.
+					// Decrements only positive loop counts. A count that reaches 0 marks this
+					// target for removal.
 					if (0 >= current.Loops || (current.Loops -= 1) != 0) {
 						continue;
 					}
-					// Removes every target that uses the same callback, not just this one.
-					Unregister(current.Callback);
+					// Removes only this target, at the start of the next Update.
+					current.Callback = null;
 				}
 			}
 		}
