@@ -39,6 +39,7 @@ namespace Life.Controller
 				Handler = handler
 			};
 			Thread thread = new Thread(UpdateRunner.HandleLoop);
+			thread.IsBackground = true;
 			// The thread starts before it is added to the dictionary, so if the name is already
 			// used, Add throws while the thread keeps running.
 			thread.Start(threadLoopParameters);
