@@ -58,7 +58,7 @@ namespace Life.Model
 		public void GetUserInfo(BackendUserMetaObject userMeta, Action<BackendResponseState, BackendUserMetaObject> callback)
 		{
             Life.Model.Backend.Dorrilio.UserMessage um = new Life.Model.Backend.Dorrilio.UserMessage(Strings.USERGET);
-            um.UserId = 177L;
+            um.UserId = userMeta.UserId;
 
 			SendDirectRequest(um, OnGetUserInfoCompleted);
 		}
