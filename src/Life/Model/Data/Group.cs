@@ -48,12 +48,12 @@ namespace Life.Model.Data
                     {
                         cachedEntityList = entryList.ToSortedList();
                     }
+                    return cachedEntityList;
                 }
                 finally
                 {
                     Monitor.Exit(EntryListSyncRoot);
                 }
-                return cachedEntityList;
             }
         }
 
@@ -253,7 +253,7 @@ namespace Life.Model.Data
         /// <summary>
         /// The states only move upward, from Clean to Touched to Update, until a rebuild resets
         /// them to Clean. Add, Remove and Touch raise the state to at least Touched. Only
-        /// MarkForUpdate promotes it to Update, and only Update triggers a rebuild.
+        /// MarkForUpdate promotes it to Update, and only Update or a forced Rebuild triggers a rebuild.
         /// </summary>
         private volatile DirtyState dirty;
 
@@ -426,7 +426,7 @@ namespace Life.Model.Data
                 Monitor.Enter(syncRootRebuild);
                 try
                 {
-                    if (dirty < DirtyState.Update)
+                    if (dirty < DirtyState.Update && !force)
                     {
                         return;
                     }
