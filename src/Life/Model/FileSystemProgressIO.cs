@@ -250,7 +250,7 @@ namespace Life.Model
 				try
 				{
 					// This takes the three characters before ".bin" as the index.
-					var index = file.Substring(file.Length - 8, 3);
+					var index = file.Substring(file.Length - 7, 3);
 					var bin = file.Replace(".bin", ".dat");
 					using (var zipFile = new ZipFile())
 					{
