@@ -178,10 +178,9 @@ namespace Life.Model.I18n
                 // if all didn't work out keep the placeholders as they were before
                 if (value == null)
                 {
-                    // When no function gives a value, the whole match is appended, including its
-                    // leading character, which has already been copied. That leading character
-                    // then appears twice.
-                    sb.Append(m.Value);
+                    // When no function gives a value, the match is appended without its leading
+                    // character, which has already been copied.
+                    sb.Append(m.Value.Substring(m.Groups[1].Length));
                 }
             }
 
