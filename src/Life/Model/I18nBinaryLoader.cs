@@ -144,9 +144,9 @@ namespace Life.Model
                                         length = br.ReadInt32();
                                         if (0 < length)
                                         {
-                                            // Loading the invariant culture a second time adds the
-                                            // same hashes again and throws.
-                                            followTags.Add(hash, Encoding.UTF8.GetString(br.ReadBytes(length)));
+                                            // Loading the invariant culture a second time sets the
+                                            // same hashes again.
+                                            followTags[hash] = Encoding.UTF8.GetString(br.ReadBytes(length));
                                         }
                                     }
 
