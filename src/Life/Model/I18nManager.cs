@@ -200,9 +200,8 @@ namespace Life.Model
             }
             finally
             {
-                // A neutral culture such as "it" has no region, so it is replaced by the fallback;
-                // this also covers the case where GetCultureInfo threw before any culture was set.
-                if (this.culture == null || this.culture.IsNeutralCulture)
+                // The fallback is used when GetCultureInfo threw before any culture was set.
+                if (this.culture == null)
                 {
                     localeUsed = FallbackLocale;
                     this.culture = CultureInfo.GetCultureInfo(localeUsed);
