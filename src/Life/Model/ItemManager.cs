@@ -271,10 +271,10 @@ namespace Life.Model
             uint id;
             try
             {
-                // Marks only generated ids as taken; a requested id that is granted is not added
-                // to the pool, so the same id can be handed out again later.
+                // Marks both granted requested ids and generated ids as taken.
                 if ((requestedId > 0) && !idsPool.Contains(requestedId))
                 {
+                    A(requestedId);
                     id = requestedId;
                 }
                 else
