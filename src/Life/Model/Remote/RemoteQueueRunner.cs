@@ -95,7 +95,12 @@ namespace Life.Model.Remote {
                         this.queues = new Common.Collection.SafeAutoDictionary<string, System.Collections.Generic.Queue<IRequestData>>(queues.Count);
                     }
 
-                    ExecuteQueues(queues);
+                    try {
+                        ExecuteQueues(queues);
+                    }
+                    catch (System.Exception ex) {
+                        global::Log.Warn(ex.ToString(), "Remote");
+                    }
                 }
             }
             catch (System.Threading.ThreadAbortException) {
