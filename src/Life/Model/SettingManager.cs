@@ -415,9 +415,10 @@ namespace Life.Model
 					}
 					if (null != this.AfterSave)
 					{
-						// Listeners get a read-only wrapper over the pending list.
-						this.AfterSave(new ReadOnlyList<Setting>(this.pendingSettings));
+						// Listeners get a read-only wrapper over a copy of the pending list.
+						this.AfterSave(new ReadOnlyList<Setting>(new List<Setting>(this.pendingSettings)));
 					}
+					this.pendingSettings.Clear();
 				}
 			}
 		}
