@@ -201,7 +201,7 @@ namespace Life.Model
         {
             // Orders this footprint against another item's. 0 means the two overlap on both axes,
             // and callers treat that as a collision. The X test uses the other item's definition
-            // width and the Z test uses BS rather than BT, so both axes compare by width.
+            // width and the Z test uses BT, so the Z axis compares by depth.
             if( posX <= other.h() - other.F().BS )
             {
                 return 1;
@@ -210,11 +210,11 @@ namespace Life.Model
             {
                 return -1;
             }
-            if( posZ + def.BS <= other.i() )
+            if( posZ + def.BT <= other.i() )
             {
                 return -1;
             }
-            if( posZ >= other.i() + other.F().BS )
+            if( posZ >= other.i() + other.F().BT )
             {
                 return 1;
             }
