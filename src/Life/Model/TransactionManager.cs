@@ -35,11 +35,11 @@ namespace Life.Model
 		/// </returns>
 		public ICollection<TransactionContainer> GetTransactions(string key)
 		{
-			// Returns the stored list itself, so later additions show up in it after the lock is
-			// released.
+			// Returns a copy of the stored list taken under the lock, so later additions do not
+			// show up in it.
 			lock (syncRoot)
 			{
-				return this.transactions[key];
+				return new List<TransactionContainer>(this.transactions[key]);
 			}
 		}
 
