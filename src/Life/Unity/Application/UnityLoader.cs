@@ -454,8 +454,8 @@ namespace Life.Unity.Application
 				List = list,
 				Total = list.Count
 			};
-			// Add throws if the same group is loaded twice without its entry being removed.
-			loadingMediators.Add(groupName, group);
+			// Any entry left from an earlier load of the same group is replaced.
+			loadingMediators[groupName] = group;
 
 			// PublishParameters may raise LoadFinished synchronously, so the group must be
 			// recorded before subscribing.
