@@ -196,7 +196,7 @@ namespace Life.Unity.Model
 
         /// <summary>
         /// state is ignored here; sender is what gets echoed back in the event args. When the
-        /// server holds a conflicting version, callback receives (server data, local data) and
+        /// server holds a conflicting version, callback receives (local data, server data) and
         /// picks the winner.
         /// </summary>
         public void Upload(string state, byte[] bytes, object sender, Func<byte[], byte[], byte[]> callback)
