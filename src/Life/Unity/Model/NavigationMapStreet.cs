@@ -117,6 +117,11 @@ namespace Life.Unity.Model
 			float _distance = float.MaxValue;
 			NavigationMapStreet.Node _closestNode = null;
 			
+			if (Nodes == null)
+			{
+				return null;
+			}
+			
 			foreach (NavigationMapStreet.Node node in Nodes)
 			{
 				float _measurement = (position - new Vector3F(node.GetX(), 0.0f, node.GetZ())).Magnitude;
