@@ -18,7 +18,7 @@ namespace Life.Unity.Model
         private readonly RestClient restClient;
         private readonly SettingManager settingManager;
         /// <summary>
-        /// Never set to true in this class, so LoggedIn stays false even after a successful Login.
+        /// Set to true after a successful Login and cleared again by Logout.
         /// </summary>
         private bool isLoggedIn;
         public string locaTitle;
@@ -96,6 +96,7 @@ namespace Life.Unity.Model
                             JsonDictionary dictionary = handler.DecodeDictionary(request.Response.Content, null);
                             networkId = dictionary[za.bhw.ye()] as string;
                             result = SocialResult.Success;
+                            this.isLoggedIn = true;
                         }
                         if (null != callback)
                         {
