@@ -201,8 +201,8 @@ namespace Life.Unity.Model
 			if (groundUVs == null) {
 				groundUVs = new Dictionary<ushort, Vector2> ();
 				
-                // The keys are decimal (010 is 10 in C#, not octal). Only these twelve masks are
-                // present, so any other mask throws KeyNotFoundException at the lookup below.
+                // The keys are decimal (010 is 10 in C#, not octal). Every mask from 0 to 15 is
+                // present; strip ends (1, 2, 4, 8) reuse the strip middle pieces.
                 groundUVs.Add(010, new Vector2(0f, .25f));
                 groundUVs.Add(011, new Vector2(.25f, .25f));
                 groundUVs.Add(009, new Vector2(.5f, .25f));
@@ -217,6 +217,11 @@ namespace Life.Unity.Model
                 groundUVs.Add(007, new Vector2(.25f, 0f));
                 groundUVs.Add(005, new Vector2(.5f, 0f));
                 groundUVs.Add(003, new Vector2(.75f, -1/2f));
+                
+                groundUVs.Add(001, groundUVs[003]);
+                groundUVs.Add(002, groundUVs[003]);
+                groundUVs.Add(004, groundUVs[012]);
+                groundUVs.Add(008, groundUVs[012]);
                 
 			}
 
