@@ -116,6 +116,11 @@ namespace Life.Unity.Model
 			{
 				if (null == worker)
 				{
+					lock (syncRoot)
+					{
+						components.Remove(typeof(CoroutineWorker));
+					}
+
 					worker = RefComponent<CoroutineWorker>();
 				}
 
