@@ -22,7 +22,7 @@ namespace Life.Unity.Model {
                 this.appToken = token;
             } else
             {
-                this.initialized = true;
+                this.initialized = false;
             }
 
             if(UnityEngine.Application.platform != RuntimePlatform.Android)
@@ -106,7 +106,7 @@ namespace Life.Unity.Model {
                     {
                     } else
                     {
-                        this.trackerClass.CallStatic("trackEvent", new object[]
+                        this.trackerClass.CallStatic("trackRevenue", new object[]
                             {
                                 amount * 100.0,
                                 eventToken
