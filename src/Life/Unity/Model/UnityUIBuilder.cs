@@ -232,9 +232,9 @@ namespace Life.Unity.Model
                 {
                     uiAtlasInstances.Add(resource.Key, resource.Value.FindComponent<UIAtlas>(true));
 
-                    // This loop does not skip dynamic fonts, unlike the collection step above, so
-                    // a dynamic font's atlas name also goes through the suffix stripping.
-                    foreach (KeyValuePair<string, UIFont> pair in uiFontInstances)
+                    // This loop skips dynamic fonts, like the collection step above, since they
+                    // have no atlas name to strip.
+                    foreach (KeyValuePair<string, UIFont> pair in uiFontInstances.Where(pair => !pair.Value.isDynamic))
                     {
                         pair.Value.atlas = uiAtlasInstances[AssetNamePath + pair.Value.atlas.name.Substring(
                             0, pair.Value.atlas.name.IndexOf(qualitySuffixStart))];
