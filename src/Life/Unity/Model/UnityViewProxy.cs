@@ -11,7 +11,7 @@ namespace Life.Unity.Model
     /// </summary>
     public sealed class UnityViewProxy : ViewProxy
     {
-        public static readonly string ID = CustomProxy<ViewProxy>.NameOf(typeof(PlayerProxy));
+        public static readonly string ID = CustomProxy<ViewProxy>.NameOf(typeof(UnityViewProxy));
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private UnityResourceManager resourceManager;
