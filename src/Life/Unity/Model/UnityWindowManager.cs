@@ -101,7 +101,6 @@ namespace Life.Unity.Model
             // and the next line throws.
             GameObject elementRoot = GameObject.Find("UI Root (2D)");
             elementRoot.gameObject.layer = elementRoot.gameObject.layer;
-            elementRoot.transform.parent = elementRoot.transform.GetChild(0);
             elementRoot.transform.localPosition = Vector3.zero;
             elementRoot.transform.localRotation = Quaternion.identity;
             elementRoot.transform.localScale = Vector3.one;
