@@ -490,9 +490,9 @@ namespace Life.Unity.View {
             if (cache.ContainsKey(asset)) {
                 GameObject gameObject = null;
 
-                // The first instance loaded is kept in the list as a template. Only extra
-                // instances are handed out, so with one entry a new clone is made and the template
-                // itself is never shown.
+                // With more than one entry the first is handed out and removed; with one entry it
+                // is cloned instead, so the list never empties. The loaded entry is itself an
+                // instance (the resource manager instantiates cached GameObjects).
                 if (cache[asset].Count > 1) {
                     gameObject = cache[asset][0];
                     cache[asset].Remove(gameObject);
