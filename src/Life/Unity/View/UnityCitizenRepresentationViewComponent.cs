@@ -99,6 +99,7 @@ namespace Life.Unity.View
                 this.facade.RepresentationManager.RemoveRepresentation(behaviour.CharacterData.ParentItem);
                 behaviour.CharacterData.DisplayObject.Destroy();
                 this.citizenBehaviours.Remove(item);
+                this.citizenOneShotBehaviours.Remove(item);
             }
 
             if (this.jobByParentItem.ContainsKey(item))
