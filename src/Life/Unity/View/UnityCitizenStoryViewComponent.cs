@@ -125,9 +125,9 @@ namespace Life.Unity.View
 
         internal void Update(float deltaTime)
         {
-            // Fires once, on the frame the timer goes from positive to below zero; e.g. timer 0.5
+            // Fires once, on the frame the timer goes from positive to zero or below; e.g. timer 0.5
             // with delta 0.7 fires and leaves -0.2.
-            if (this.createTaskTimer > 0f && (this.createTaskTimer - deltaTime) < 0f)
+            if (this.createTaskTimer > 0f && (this.createTaskTimer - deltaTime) <= 0f)
             {
                 this.OnCreateTaskTimerExpired(this, null);
             }

@@ -97,10 +97,10 @@ namespace Life.Unity.View
 
 		internal void Update(float deltaTime)
 		{
-			// Fires once, on the tick where a positive timer would drop below zero. Example: timer
-			// 0.3, delta 0.5 gives -0.2, so the event fires; later ticks see a value at or below
-			// zero and stay silent.
-			if (createTaskTimer > 0f && createTaskTimer - deltaTime < 0f)
+			// Fires once, on the tick where a positive timer would drop to zero or below. Example:
+			// timer 0.3, delta 0.5 gives -0.2, so the event fires; later ticks see a value at or
+			// below zero and stay silent.
+			if (createTaskTimer > 0f && createTaskTimer - deltaTime <= 0f)
 			{
 				CreateTaskTimerExpired(this, null);
 			}
