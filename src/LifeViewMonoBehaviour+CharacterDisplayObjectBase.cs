@@ -122,7 +122,7 @@ public partial class LifeViewMonoBehaviour
             /// </summary>
             public void Update(float detla, Direction direction)
             {
-                if (Time.time > this.animationChangeTime)
+                if (this.Animation != null && Time.time > this.animationChangeTime)
                 {
                     var frame = this.animationCurrentFrame + 1;
                     if (this.Animation.WrapMode == AnimationWrapMode.ONCE)
@@ -350,8 +350,8 @@ public partial class LifeViewMonoBehaviour
         public void SetRotation(float directionAngle)
         {
             // Radians are converted to whole degrees and rounded; e.g. 1.0 rad gives 57°, which is
-            // NORTHEAST. A negative angle gives a negative remainder and falls to EAST.
-            var a = (int)System.Math.Floor(57.29578f * directionAngle + 0.5f) % 360;
+            // NORTHEAST. A negative angle is wrapped into the 0–359 range.
+            var a = (((int)System.Math.Floor(57.29578f * directionAngle + 0.5f) % 360) + 360) % 360;
             // Each sector is 45° centred on a multiple of 45°; above 337 wraps round to EAST like
             // the 0–22 range.
             if (a > 337)
