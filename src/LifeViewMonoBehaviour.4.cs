@@ -131,11 +131,10 @@ public partial class LifeViewMonoBehaviour
                 // chosen.
                 var p = (this.currentValue / this.MaxFixedValue);
 
-                // If the ratio is above every offset, no index is set and the sprite shown before
-                // stays.
-                for (var i = 0; i < this.SpritesOffsets.Length; i++)
+                // If the ratio is above every offset, the last sprite is shown.
+                for (var i = 0; i <= this.SpritesOffsets.Length; i++)
                 {
-                    if (p <= this.SpritesOffsets [i])
+                    if (i == this.SpritesOffsets.Length || p <= this.SpritesOffsets [i])
                     {
                         this.target.SetSpriteIndex (i);
 
