@@ -39,8 +39,9 @@ public partial class LifeViewMonoBehaviour
                     Vector2 offset = this.transform.InverseTransformPoint(_bounds.center) - this.transform.InverseTransformPoint(ray.GetPoint(distance));
                     // Offset becomes a fraction of the bounds size, in the range -0.5 to 0.5
                     // across the sprite.
-                    offset.x /= _bounds.size.x;
-                    offset.y /= _bounds.size.y;
+                    Vector3 localSize = this.transform.InverseTransformVector(_bounds.size);
+                    offset.x /= Mathf.Abs(localSize.x);
+                    offset.y /= Mathf.Abs(localSize.y);
 
                     // recalculate offset for uv pixel data 
 

@@ -66,6 +66,12 @@ namespace UnityEngine
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
 
+        public Vector3 InverseTransformVector(Vector3 p)
+        {
+            Vector3 v = Quaternion.Inverse(rotation) * p, s = lossyScale;
+            return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
+        }
+
         public Transform FindChild(string name)
         {
             var t = this;
