@@ -10,6 +10,8 @@ public partial class LifeViewMonoBehaviour
 
 		protected override void Awake()
 		{
+			if (isInitialized)
+				return;
 			base.Awake();
 
 			// Objects with no UIButton still get base setup but never call Trigger from a click.

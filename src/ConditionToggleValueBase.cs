@@ -14,6 +14,8 @@ public partial class LifeViewMonoBehaviour
 
         protected override void Awake()
         {
+            if (isInitialized)
+                return;
             // Subscribes before base.Awake; the toggle group must be assigned.
             ToggleGroup.StateChangeEvent += HandleStateChangeEvent;
 

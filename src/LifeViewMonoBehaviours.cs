@@ -102,6 +102,9 @@ public partial class LifeViewMonoBehaviour {
     }
 
     protected override void Awake() {
+      if ( isInitialized ) {
+        return;
+      }
       // An empty Children array falls back to this GameObject, so the condition shows or hides
       // itself.
       if ( Children.Length == 0 ) {

@@ -14,7 +14,7 @@ public partial class LifeViewMonoBehaviour
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		private IUnityWindowContentLoader contentLoader;
-		private bool isInitialized;
+		protected bool isInitialized;
 		private int seed;
 		public int RefreshIntervalInMilliSeconds;						//Time is specified per miliseconds - if it should be disabled enter negative or zero value
 
@@ -31,14 +31,15 @@ public partial class LifeViewMonoBehaviour
 
 		protected virtual void Init()
 		{
-			// Allows setup before Unity has called Awake. A later Unity Awake still runs the setup
-			// again.
+			// Allows setup before Unity has called Awake. A later Unity Awake skips the setup.
 			if (!isInitialized)
 				Awake();
 		}
 
 		protected virtual void Awake()
 		{
+			if (isInitialized)
+				return;
 			// A random offset of -50 to 49 ms, used to spread refreshes of sibling objects over
 			// different frames.
 			seed = UnityEngine.Random.Range(-50, 50);
