@@ -199,24 +199,24 @@ namespace Life.Controller.Module
         }
 
         /// <summary>
-        /// Reacts to setting changes. The stored value is read before the new one is applied, so a
-        /// differing non-empty pair is treated as an account switch.
+        /// Reacts to setting changes. The handler gets the former value, while the stored value is
+        /// already the new one, so a differing non-empty pair is treated as an account switch.
         /// </summary>
         private void OnSettingUpdated(Setting setting, object value)
         {
             if (setting == Setting.AccountId)
             {
-                var previousAccountId = this.settingManager.Get(setting) as string;
-                var accountId = value as string;
-                if (!string.IsNullOrEmpty(previousAccountId))
+                var accountId = this.settingManager.Get(setting) as string;
+                var previousAccountId = value as string;
+                if (!string.IsNullOrEmpty(accountId))
                 {
-                    metaData.AccountId = previousAccountId;
+                    metaData.AccountId = accountId;
                     // The comparison ignores case, so ids differing only in letter case do not
                     // count as a switch.
-                    if (!string.IsNullOrEmpty(accountId) && !string.IsNullOrEmpty(previousAccountId) && string.Compare(accountId, previousAccountId, true) != 0)
+                    if (!string.IsNullOrEmpty(previousAccountId) && !string.IsNullOrEmpty(accountId) && string.Compare(previousAccountId, accountId, true) != 0)
                     {
                         var switchAccount = new AccountSwitchData();
-                        switchAccount.PreviousAccountId = accountId;
+                        switchAccount.PreviousAccountId = previousAccountId;
                         this.a().A(switchAccount);
                     }
                 }
