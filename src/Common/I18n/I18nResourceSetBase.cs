@@ -43,9 +43,9 @@ namespace Common.I18n
         /// </summary>
         public virtual string A(string name, bool skipParents)
         {
-            IList<string> str1 = this.OnGetStrings(name, skipParents);
+            IList<string> forms = this.OnGetStrings(name, skipParents);
             // A null list and an empty list both give null.
-            if (str1 != null && 0 < str1.Count) { return str1[0]; }
+            if (forms != null && 0 < forms.Count) { return forms[0]; }
             return null;
         }
 
@@ -54,13 +54,13 @@ namespace Common.I18n
         /// </summary>
         public virtual string A(string name, bool skipParents, long n)
         {
-            IList<string> list = OnGetStrings(name, skipParents);
-            if(list != null)
+            IList<string> forms = OnGetStrings(name, skipParents);
+            if(forms != null)
             {
-                int num = A(n);
+                int formIndex = A(n);
                 // An index below 0 or past the last form falls back to form 0.
-                int num2 = num < 0 || num >= list.Count ? 0 : num;
-                return list[num2];
+                int safeIndex = formIndex < 0 || formIndex >= forms.Count ? 0 : formIndex;
+                return forms[safeIndex];
             }
             return null;
         }

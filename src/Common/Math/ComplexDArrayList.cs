@@ -711,8 +711,8 @@ namespace Common.Math
 			/// Like CheckValue(value), but an equal value at the target index itself is allowed.
 			/// </summary>
 			private void CheckValue(int index, ComplexD value) {
-				int num = IndexOf(value);
-				if (num < 0 || num == index) return;
+				int existingIndex = IndexOf(value);
+				if (existingIndex < 0 || existingIndex == index) return;
 				throw new NotSupportedException(InnerError.INT043);
 			}
 
@@ -782,9 +782,9 @@ namespace Common.Math
 			// example, TrimToSize on an empty list leaves capacity 16.
 			if (value == 0) _array = new ComplexD[_defaultCapacity];
 			else {
-				ComplexD[] array = new ComplexD[value];
-				global::System.Array.Copy(_array, array, _count);
-				_array = array;
+				ComplexD[] newArray = new ComplexD[value];
+				global::System.Array.Copy(_array, newArray, _count);
+				_array = newArray;
 			}
 		}
 
@@ -908,12 +908,12 @@ namespace Common.Math
 		/// tied to the list they were created from.
 		/// </summary>
 		public virtual object Clone() {
-			ComplexDArrayList list = new
+			ComplexDArrayList copy = new
 			 ComplexDArrayList(_count);
-			global::System.Array.Copy(_array, 0, list._array, 0, _count);
-			list._count = _count;
-			list._version = _version;
-			return list;
+			global::System.Array.Copy(_array, 0, copy._array, 0, _count);
+			copy._count = _count;
+			copy._version = _version;
+			return copy;
 		}
 
 		public bool Contains(ComplexD value) {
@@ -925,12 +925,12 @@ namespace Common.Math
 		}
 
 		public virtual ComplexDArrayList Clone2() {
-			ComplexDArrayList list = new
+			ComplexDArrayList copy = new
 			 ComplexDArrayList(_count);
-			global::System.Array.Copy(_array, 0, list._array, 0, _count);
-			list._count = _count;
-			list._version = _version;
-			return list;
+			global::System.Array.Copy(_array, 0, copy._array, 0, _count);
+			copy._count = _count;
+			copy._version = _version;
+			return copy;
 		}
 
 		/// <summary>
@@ -1152,9 +1152,9 @@ namespace Common.Math
 		/// 56.
 		/// </summary>
 		private void EnsureCapacity(int min) {
-			int value = _array.Length != 0 ? _array.Length * 2 : _defaultCapacity;
-			if (value < min) value = min;
-			SetCapacity(value);
+			int newCapacity = _array.Length != 0 ? _array.Length * 2 : _defaultCapacity;
+			if (newCapacity < min) newCapacity = min;
+			SetCapacity(newCapacity);
 		}
 
 		/// <summary>

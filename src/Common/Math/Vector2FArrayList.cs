@@ -1324,11 +1324,11 @@ namespace Common.Math
                 IVector2FEnumerator enumerator = list.GetEnumerator();
                 try
                 {
-                    Vector2F num;
+                    Vector2F incoming;
                     while (enumerator.MoveNext())
                     {
-                        num = enumerator.Current;
-                        this.CheckUnique(num);
+                        incoming = enumerator.Current;
+                        this.CheckUnique(incoming);
                     }
                 }
                 finally
@@ -1345,9 +1345,9 @@ namespace Common.Math
             public override void AddRange(Vector2F[] array)
             {
                 // The array is checked entirely before AddRange, so a rejected batch adds nothing.
-                foreach (Vector2F num in array)
+                foreach (Vector2F incoming in array)
                 {
-                    this.CheckUnique(num);
+                    this.CheckUnique(incoming);
                 }
                 this._collection.AddRange(array);
             }
@@ -1460,8 +1460,8 @@ namespace Common.Math
             /// </summary>
             private void CheckUnique(int index, Vector2F value)
             {
-                int num = this.IndexOf(value);
-                if ((num >= 0) && (num != index))
+                int matchIndex = this.IndexOf(value);
+                if ((matchIndex >= 0) && (matchIndex != index))
                 {
                     throw new NotSupportedException(za.bhw.yI());
                 }

@@ -41,9 +41,9 @@ namespace Common.Math
                 }
                 // Only the first _count elements are copied. The spare slots in the new array
                 // start at default.
-                Vector3D[] array = new Vector3D[value];
-                Array.Copy(this._array, array, this._count);
-                this._array = array;
+                Vector3D[] newArray = new Vector3D[value];
+                Array.Copy(this._array, newArray, this._count);
+                this._array = newArray;
             }
         }
 
@@ -285,11 +285,11 @@ namespace Common.Math
         {
             // With Count 0 this asks for capacity 0, which the constructor keeps as a zero-length
             // array.
-            Vector3DArrayList list = new Vector3DArrayList(this._count);
-            Array.Copy(this._array, 0, list._array, 0, this._count);
-            list._count = this._count;
-            list._version = this._version;
-            return list;
+            Vector3DArrayList copy = new Vector3DArrayList(this._count);
+            Array.Copy(this._array, 0, copy._array, 0, this._count);
+            copy._count = this._count;
+            copy._version = this._version;
+            return copy;
         }
 
         /// <summary>
@@ -605,12 +605,12 @@ namespace Common.Math
         /// </summary>
         private void EnsureCapacity(int min)
         {
-            int num = (this._array.Length == 0) ? _defaultCapacity : (this._array.Length * 2);
-            if (num < min)
+            int newCapacity = (this._array.Length == 0) ? _defaultCapacity : (this._array.Length * 2);
+            if (newCapacity < min)
             {
-                num = min;
+                newCapacity = min;
             }
-            this.Capacity = num;
+            this.Capacity = newCapacity;
         }
 
         private void CheckIndex(int index)
@@ -1311,8 +1311,8 @@ namespace Common.Math
             /// </summary>
             private void Validate(int index, Vector3D v)
             {
-                int num = this._collection.IndexOf(v);
-                if ((num >= 0) && (num != index))
+                int existingIndex = this._collection.IndexOf(v);
+                if ((existingIndex >= 0) && (existingIndex != index))
                 {
                     throw new NotSupportedException(za.bhw.yI());
                 }

@@ -82,8 +82,8 @@ namespace Common.Utility
 				if (test.GetType() != value.GetType())
 						throw new ArgumentException(string.Format(@"test must be of type {0}; type was {1}.", test.GetType(), value.GetType()));
 
-				ulong num = Convert.ToUInt64(test);
-				return ((Convert.ToUInt64(value) & num) == num);
+				ulong testBits = Convert.ToUInt64(test);
+				return ((Convert.ToUInt64(value) & testBits) == testBits);
 		}
 
 		[AttributeUsage(AttributeTargets.Field)]

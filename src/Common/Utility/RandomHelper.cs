@@ -270,9 +270,9 @@ namespace Common.Utility
                 throw new InvalidOperationException( "The supplied enumerable cannot be empty." );
             }
 
-            var num = Between( 0, list.Count );
+            var randomIndex = Between( 0, list.Count );
 
-            return list[ num ];
+            return list[ randomIndex ];
         }
     }
 }

@@ -187,11 +187,11 @@ namespace Common.Utility
 
             using ( memoryStream = new MemoryStream() )
             {
-                int num;
+                int bytesRead;
 
-                while ( ( num = stream.Read( buffer, 0, buffer.Length ) ) > 0 )
+                while ( ( bytesRead = stream.Read( buffer, 0, buffer.Length ) ) > 0 )
                 {
-                    memoryStream.Write( buffer, 0, num );
+                    memoryStream.Write( buffer, 0, bytesRead );
                 }
 
                 return memoryStream.ToArray();

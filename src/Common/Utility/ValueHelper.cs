@@ -79,10 +79,10 @@ namespace Common.Utility
 
             // The tolerance is about one double epsilon scaled by the sizes of both values plus
             // 10, so values near zero still get an absolute margin of about 2.2e-15.
-            var num = (Math.Abs(f1) + Math.Abs(f2) + 10.0) * 2.2204460492503131E-16;
-            var num2 = f1 - f2;
+            var tolerance = (Math.Abs(f1) + Math.Abs(f2) + 10.0) * 2.2204460492503131E-16;
+            var difference = f1 - f2;
 
-            return -num < num2 && num > num2;
+            return -tolerance < difference && tolerance > difference;
         }
 
         /// <summary>Determines whether the specified type is an integral numeric type.</summary>

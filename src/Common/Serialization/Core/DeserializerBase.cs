@@ -72,7 +72,7 @@ namespace Common.Serialization.Core
         /// </summary>
         protected long ParseInt(string s)
         {
-            long num = 0;
+            long magnitude = 0;
             bool neg = false;
             foreach (char cc in s)
             {
@@ -85,13 +85,13 @@ namespace Common.Serialization.Core
                         neg = false;
                         break;
                     default:
-                        num *= 10;
-                        num += cc - '0';
+                        magnitude *= 10;
+                        magnitude += cc - '0';
                         break;
                 }
             }
 
-            return neg ? -num : num;
+            return neg ? -magnitude : magnitude;
         }
 
         protected object CreateEnum(Type targetType, object token)
