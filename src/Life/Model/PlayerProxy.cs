@@ -159,25 +159,25 @@ namespace Life.Model
 		{
 			if (((EntityItemBase)item).B() == this.A())
 			{
-				long num = this.A().a();
+				long archiveTick = this.A().a();
 				if (0 < delaySeconds)
 				{
-					num = new DateTime(num).AddSeconds((double)delaySeconds).Ticks;
+					archiveTick = new DateTime(archiveTick).AddSeconds((double)delaySeconds).Ticks;
 				}
-				item.ArchivedTime = num;
+				item.ArchivedTime = archiveTick;
 				this.A().A(new RootItem[]
 				{
 					item
 				});
-				object obj = this.expirationCandidates;
-				System.Threading.Monitor.Enter(obj);
+				object lockObject = this.expirationCandidates;
+				System.Threading.Monitor.Enter(lockObject);
 				try
 				{
 					this.expirationCandidates.Remove(item);
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(obj);
+					System.Threading.Monitor.Exit(lockObject);
 				}
 			}
 		}
@@ -187,15 +187,15 @@ namespace Life.Model
 			if (((EntityItemBase)item).B() == this.A())
 			{
 				this.A().A(item);
-				object obj = this.expirationCandidates;
-				System.Threading.Monitor.Enter(obj);
+				object lockObject = this.expirationCandidates;
+				System.Threading.Monitor.Enter(lockObject);
 				try
 				{
 					this.expirationCandidates.Remove(item);
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(obj);
+					System.Threading.Monitor.Exit(lockObject);
 				}
 			}
 		}
@@ -236,8 +236,8 @@ namespace Life.Model
 			{
 				group.c();
 			}
-			object obj = this.notificationLock;
-			System.Threading.Monitor.Enter(obj);
+			object lockObject = this.notificationLock;
+			System.Threading.Monitor.Enter(lockObject);
 			try
 			{
 				// Nothing is sent when no change was collected. The set is replaced, not cleared,
@@ -261,7 +261,7 @@ namespace Life.Model
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj);
+				System.Threading.Monitor.Exit(lockObject);
 			}
 		}
 
@@ -292,15 +292,15 @@ namespace Life.Model
 			// The set is chosen before the lock is taken. If the flush swaps sets in between, this
 			// type goes into the set that was just sent and is lost.
 			EnhancedHashSet<Type> typeList = enhancedHashSet;
-			object obj = this.notificationLock;
-			System.Threading.Monitor.Enter(obj);
+			object lockObject = this.notificationLock;
+			System.Threading.Monitor.Enter(lockObject);
 			try
 			{
 				typeList.Add(args.Type);
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj);
+				System.Threading.Monitor.Exit(lockObject);
 			}
 		}
 
@@ -334,8 +334,8 @@ namespace Life.Model
 		public bool A(out List<RootItem> expiredItems)
 		{
 			expiredItems = new List<RootItem>();
-			object obj = this.expirationCandidates;
-			System.Threading.Monitor.Enter(obj);
+			object lockObject = this.expirationCandidates;
+			System.Threading.Monitor.Enter(lockObject);
 			try
 			{
 				if (0 < this.expirationCandidates.Count)
@@ -346,15 +346,15 @@ namespace Life.Model
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj);
+				System.Threading.Monitor.Exit(lockObject);
 			}
 			return false;
 		}
 
 		private void CollectExpirationCandidates()
 		{
-			object obj = this.expirationCandidates;
-			System.Threading.Monitor.Enter(obj);
+			object lockObject = this.expirationCandidates;
+			System.Threading.Monitor.Enter(lockObject);
 			try
 			{
 				// Only items with a positive expiry tick that are not resource items become
@@ -373,7 +373,7 @@ namespace Life.Model
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(obj);
+				System.Threading.Monitor.Exit(lockObject);
 			}
 		}
 
@@ -388,30 +388,30 @@ namespace Life.Model
 				{
 					if (null != sourceItem && 0L < sourceItem.ExpiredTime && !(sourceItem is ResourceItem))
 					{
-						object obj = this.expirationCandidates;
-						System.Threading.Monitor.Enter(obj);
+						object lockObject = this.expirationCandidates;
+						System.Threading.Monitor.Enter(lockObject);
 						try
 						{
 							this.expirationCandidates.Add(sourceItem);
 						}
 						finally
 						{
-							System.Threading.Monitor.Exit(obj);
+							System.Threading.Monitor.Exit(lockObject);
 						}
 					}
 				}
 			}
 			else
 			{
-				object obj = this.expirationCandidates;
-				System.Threading.Monitor.Enter(obj);
+				object lockObject = this.expirationCandidates;
+				System.Threading.Monitor.Enter(lockObject);
 				try
 				{
 					this.expirationCandidates.Remove(sourceItem);
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(obj);
+					System.Threading.Monitor.Exit(lockObject);
 				}
 			}
 		}

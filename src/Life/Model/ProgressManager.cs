@@ -441,7 +441,7 @@ namespace Life.Model {
 
                 for (var i = 0; i < this.cachedPersistentGroups.Count; ++i) {
                     var group = this.cachedPersistentGroups[i];
-                    var items = (System.Collections.IList) group.C();
+                    var items = group.C();
 
                     table.Add(group, items);
                 }
@@ -452,11 +452,11 @@ namespace Life.Model {
 
         public void CleanJunk(ProgressSource source) {
             var time = DateTime.UtcNow;
-            var weekday = DateTimeHelper.GetWeekOfYear(time);
+            var weekOfYear = DateTimeHelper.GetWeekOfYear(time);
 
             // Produces a slot from 0 to 13, for example DayOfWeek 3 with an odd helper value gives
             // 3 + 7 = 10, so the key rotates over a two-week cycle.
-            var target = (Int32) time.DayOfWeek + (weekday % 2 * 7);
+            var target = (Int32) time.DayOfWeek + (weekOfYear % 2 * 7);
 
             var key = String.Format(Strings.C4750, target);
 

@@ -71,8 +71,8 @@ namespace Life.Model
                 return false;
             }
             var current = itemManager.G().A( this, true );
-            var num = Enumerable.Count<TileObjectItem>( current, c => c.E() );
-            return Limit < num + quantity;
+            var existingCount = Enumerable.Count<TileObjectItem>( current, c => c.E() );
+            return Limit < existingCount + quantity;
         }
 
         /// <summary>
@@ -81,18 +81,18 @@ namespace Life.Model
         /// </summary>
         public ushort A( ItemManager itemManager )
         {
-            ushort result2;
+            ushort lastLevel;
             var tileObjectDefinition = this;
-            TileObjectDefinition tileObjectDefinition2;
+            TileObjectDefinition nextDefinition;
             // The loop stops because each step must raise the level strictly, so the chain cannot
             // cycle.
             do
             {
-                result2 = tileObjectDefinition.BV;
-                tileObjectDefinition2 = GetNextUpgrade( tileObjectDefinition, itemManager );
-                tileObjectDefinition = tileObjectDefinition2;
-            } while( null != tileObjectDefinition2 );
-            return result2;
+                lastLevel = tileObjectDefinition.BV;
+                nextDefinition = GetNextUpgrade( tileObjectDefinition, itemManager );
+                tileObjectDefinition = nextDefinition;
+            } while( null != nextDefinition );
+            return lastLevel;
         }
 
         /// <summary>
@@ -137,8 +137,7 @@ namespace Life.Model
             {
                 return Enumerable.Cast<TileObjectItem>( ( Enumerable.Where<RootItem>( objects, IsOfThisDefinition ) ) );
             }
-            var result = Enumerable.Cast<TileObjectItem>( ( Enumerable.Where<RootItem>( objects, IsOfThisDefinitionOrHoldsIt ) ) );
-            return result;
+            return Enumerable.Cast<TileObjectItem>( ( Enumerable.Where<RootItem>( objects, IsOfThisDefinitionOrHoldsIt ) ) );
         }
 
         /// <summary>
@@ -175,9 +174,9 @@ namespace Life.Model
             foreach( var item in offers )
             {
                 var targets = Enumerable.Where<RootDefinition>( item.c(), ObjectHelper.IsOf<TileObjectDefinition> );
-                foreach( var item2 in targets )
+                foreach( var targetDefinition in targets )
                 {
-                    var target = item2;
+                    var target = targetDefinition;
                     var tileObjectItem = ( Enumerable.FirstOrDefault<RootItem>( items, c => c.C() == target || ( ObjectHelper.IsOf<TileObjectItem>( c ) && Enumerable.Any<TileObjectItem>( ( c as TileObjectItem ).T(), child => null != child && child.F() == target ) ) ) as TileObjectItem );
                     if( null != tileObjectItem )
                     {
@@ -276,8 +275,8 @@ namespace Life.Model
         {
             if( FitsInZones( PlayfieldZoneDefinition.A( ((EntityItemBase)playfield).B() ), posX, posZ, false ) )
             {
-                var playfield2 = PlayfieldZoneDefinition.a( ((EntityItemBase)playfield).B() );
-                return !OverlapsZones( playfield2, posX, posZ );
+                var zones = PlayfieldZoneDefinition.a( ((EntityItemBase)playfield).B() );
+                return !OverlapsZones( zones, posX, posZ );
             }
             return false;
         }
@@ -302,38 +301,38 @@ namespace Life.Model
             // Without ensureFits the zones are merged into one bounding rectangle and the
             // footprint must lie wholly inside it. Gaps between zones are not checked here. With
             // no zones the bounds stay at int.MaxValue and int.MinValue, so the result is false.
-            var num = ( int.MaxValue );
-            var num2 = ( int.MinValue );
-            var num3 = ( int.MaxValue );
-            var num4 = ( int.MinValue );
-            foreach( var playfieldZoneDefinition2 in zones )
+            var minX = ( int.MaxValue );
+            var maxX = ( int.MinValue );
+            var minZ = ( int.MaxValue );
+            var maxZ = ( int.MinValue );
+            foreach( var zoneDefinition in zones )
             {
-                var zonePoints = playfieldZoneDefinition2.a();
-                var num5 = ( int )( zonePoints.A() );
-                var num6 = ( int )( zonePoints.B() );
-                var num7 = ( int )( zonePoints.a() );
-                var num8 = ( int )( zonePoints.b() );
-                if( num5 < num )
+                var zonePoints = zoneDefinition.a();
+                var zoneMinX = ( int )( zonePoints.A() );
+                var zoneMaxX = ( int )( zonePoints.B() );
+                var zoneMinZ = ( int )( zonePoints.a() );
+                var zoneMaxZ = ( int )( zonePoints.b() );
+                if( zoneMinX < minX )
                 {
-                    num = num5;
+                    minX = zoneMinX;
                 }
-                if( num6 > num2 )
+                if( zoneMaxX > maxX )
                 {
-                    num2 = num6;
+                    maxX = zoneMaxX;
                 }
-                if( num7 < num3 )
+                if( zoneMinZ < minZ )
                 {
-                    num3 = num7;
+                    minZ = zoneMinZ;
                 }
-                if( num8 > num4 )
+                if( zoneMaxZ > maxZ )
                 {
-                    num4 = num8;
+                    maxZ = zoneMaxZ;
                 }
             }
             // The footprint grows toward lower X and higher Z from (posX, posZ). With BS = 2, BT =
             // 3 at (5, 5) it covers X 4..5 and Z 5..7, and each edge must lie within the merged
             // bounds.
-            return posX <= num2 && posX - ( int )( BS - 1u ) >= num && posZ >= num3 && posZ + ( int )( BT - 1u ) <= num4;
+            return posX <= maxX && posX - ( int )( BS - 1u ) >= minX && posZ >= minZ && posZ + ( int )( BT - 1u ) <= maxZ;
         }
 
         private bool OverlapsZones( IEnumerable<PlayfieldZoneDefinition> zones, int posX, int posZ )
@@ -492,9 +491,9 @@ namespace Life.Model
                 {
                     if( null == internalConstructStartRewardsList )
                     {
-                        var num = null == BU ? 0 : BU.Length;
-                        var list = new List<RewardDefinition>( num );
-                        for( var i = 0; i < num; i++ )
+                        var idCount = null == BU ? 0 : BU.Length;
+                        var list = new List<RewardDefinition>( idCount );
+                        for( var i = 0; i < idCount; i++ )
                         {
                             var rewardDefinition = B().D().A( BU[ i ] );
                             if( null != rewardDefinition )
@@ -534,9 +533,9 @@ namespace Life.Model
                 {
                     if( null == internalInventoryPendingRewardsList )
                     {
-                        var num = null == Bu ? 0 : Bu.Length;
-                        var list = new List<RewardDefinition>( num );
-                        for( var i = 0; i < num; i++ )
+                        var idCount = null == Bu ? 0 : Bu.Length;
+                        var list = new List<RewardDefinition>( idCount );
+                        for( var i = 0; i < idCount; i++ )
                         {
                             var rewardDefinition = B().D().A( Bu[ i ] );
                             if( null != rewardDefinition )
@@ -591,9 +590,9 @@ namespace Life.Model
                 {
                     if( null == internalConstructFinishRewardsList )
                     {
-                        var num = null == Bv ? 0 : Bv.Length;
-                        var list = new List<RewardDefinition>( num );
-                        for( var i = 0; i < num; i++ )
+                        var idCount = null == Bv ? 0 : Bv.Length;
+                        var list = new List<RewardDefinition>( idCount );
+                        for( var i = 0; i < idCount; i++ )
                         {
                             var rewardDefinition = B().D().A( Bv[ i ] );
                             if( null != rewardDefinition )
@@ -633,9 +632,9 @@ namespace Life.Model
                 {
                     if( null == internalDestructStartRewardsList )
                     {
-                        var num = null == BW ? 0 : BW.Length;
-                        var list = new List<RewardDefinition>( num );
-                        for( var i = 0; i < num; i++ )
+                        var idCount = null == BW ? 0 : BW.Length;
+                        var list = new List<RewardDefinition>( idCount );
+                        for( var i = 0; i < idCount; i++ )
                         {
                             var rewardDefinition = B().D().A( BW[ i ] );
                             if( null != rewardDefinition )
@@ -675,9 +674,9 @@ namespace Life.Model
                 {
                     if( null == internalDestructFinishRewardsList )
                     {
-                        var num = null == Bw ? 0 : Bw.Length;
-                        var list = new List<RewardDefinition>( num );
-                        for( var i = 0; i < num; i++ )
+                        var idCount = null == Bw ? 0 : Bw.Length;
+                        var list = new List<RewardDefinition>( idCount );
+                        for( var i = 0; i < idCount; i++ )
                         {
                             var rewardDefinition = B().D().A( Bw[ i ] );
                             if( null != rewardDefinition )
@@ -747,9 +746,9 @@ namespace Life.Model
                 {
                     if( null == internalConstructFinishRewardLoansList )
                     {
-                        var num = null == BY ? 0 : BY.Length;
-                        var list = new List<RewardDefinition>( num );
-                        for( var i = 0; i < num; i++ )
+                        var idCount = null == BY ? 0 : BY.Length;
+                        var list = new List<RewardDefinition>( idCount );
+                        for( var i = 0; i < idCount; i++ )
                         {
                             var rewardDefinition = B().D().A( BY[ i ] );
                             if( null != rewardDefinition )

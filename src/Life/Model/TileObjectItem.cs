@@ -398,13 +398,13 @@ namespace Life.Model
         /// </summary>
         public IEnumerable<TileObjectItem> A(IEnumerable<TileObjectItem> currentTileObjects)
         {
-            List<TileObjectItem> list = new List<TileObjectItem>();
+            List<TileObjectItem> neighbours = new List<TileObjectItem>();
             // The uint arithmetic is widened to long before subtraction, so a BS of 0 wraps to a
             // large value rather than giving -1.
-            long num = this.h() - (((uint) this.F().BS) - 1);
-            int num2 = this.h();
-            int num3 = this.i();
-            long num4 = this.i() + (((uint) this.F().BT) - 1);
+            long minX = this.h() - (this.F().BS - 1);
+            int maxX = this.h();
+            int minZ = this.i();
+            long maxZ = this.i() + (this.F().BT - 1);
             using (IEnumerator<TileObjectItem> enumerator = currentTileObjects.GetEnumerator())
             {
                 while (enumerator.MoveNext())
@@ -412,18 +412,18 @@ namespace Life.Model
                     TileObjectItem current = enumerator.Current;
                     if (this != current)
                     {
-                        long num5 = current.h() - (((uint) current.F().BS) - 1);
-                        int num6 = current.h();
-                        int num7 = current.i();
-                        long num8 = current.i() + (((uint) current.F().BT) - 1);
-                        if ((((num6 >= (num - 1L)) && (num5 <= (num2 + 1))) && (num8 >= (num3 - 1))) && (num7 <= (num4 + 1L)))
+                        long otherMinX = current.h() - (current.F().BS - 1);
+                        int otherMaxX = current.h();
+                        int otherMinZ = current.i();
+                        long otherMaxZ = current.i() + (current.F().BT - 1);
+                        if ((((otherMaxX >= (minX - 1L)) && (otherMinX <= (maxX + 1))) && (otherMaxZ >= (minZ - 1))) && (otherMinZ <= (maxZ + 1L)))
                         {
-                            list.Add(current);
+                            neighbours.Add(current);
                         }
                     }
                 }
             }
-            return list;
+            return neighbours;
         }
 
         internal override Type[] A() => 

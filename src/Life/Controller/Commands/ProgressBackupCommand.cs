@@ -40,8 +40,8 @@ namespace Life.Controller.Commands
             return;
           // This is a plain save to Remote, not a backup, and it honours the notification's Silent
           // flag.
-          ProgressBackupRemoteNotification notification1 = notification as ProgressBackupRemoteNotification;
-          this.module.Save(ProgressSource.Remote, notification1.Silent);
+          ProgressBackupRemoteNotification remoteNotification = notification as ProgressBackupRemoteNotification;
+          this.module.Save(ProgressSource.Remote, remoteNotification.Silent);
         }
       }
       catch (Exception ex)

@@ -125,7 +125,7 @@ namespace Life.Controller.Module
             {
                 this.UpdateOfferItem(offerItem, new ushort?(offerItem.C()), new float?(offerItem.c()), owner, false);
             }
-            List<RootItem> bookedItems2 = new List<RootItem>();
+            List<RootItem> newlyBookedItems = new List<RootItem>();
             // Any state other than OK or Purchased is a refusal: nothing is charged and the proxy
             // is told with no booked item.
             if ((offerItem.B() != OfferState.OK) && (offerItem.B() != OfferState.Purchased))
@@ -151,8 +151,8 @@ namespace Life.Controller.Module
                             action = delegate (IList<RootItem> i) {
                                 if (0 < i.Count)
                                 {
-                                    bookedItems2.AddRange(i);
-                                    bookedItems2.Where<RootItem>(r => !(r is ResourceItem)).ToList().ForEach(delegate (RootItem b) {
+                                    newlyBookedItems.AddRange(i);
+                                    newlyBookedItems.Where<RootItem>(r => !(r is ResourceItem)).ToList().ForEach(delegate (RootItem b) {
                                         this.mvc.GetController().SendNotification(new PlayerChargesBailmentNotification { ChargeDefinitions = offerItem.e().d(), Share = offerItem.c(), LinkedItem = b });
                                     });
                                 }
@@ -181,19 +181,19 @@ namespace Life.Controller.Module
                 }
                 // The proxy is always notified at least once, with index 0 and no item when
                 // nothing was booked.
-                if (bookedItems2.Count == 0)
+                if (newlyBookedItems.Count == 0)
                 {
                     this.offerProxy.A(offerItem, null, 0, owner);
                 }
                 else
                 {
-                    for (int i = 0; i < bookedItems2.Count; i++)
+                    for (int i = 0; i < newlyBookedItems.Count; i++)
                     {
-                        this.offerProxy.A(offerItem, bookedItems2[i], i, owner);
+                        this.offerProxy.A(offerItem, newlyBookedItems[i], i, owner);
                     }
                 }
             }
-            bookedItems = bookedItems2;
+            bookedItems = newlyBookedItems;
             return (OfferState.Booked == offerItem.B());
         }
 
@@ -207,25 +207,25 @@ namespace Life.Controller.Module
             // keeps its previous value.
             if (((null == offerItem.e().B()) || (this.UserProxy.ItemManager == null)) ? false : true)
             {
-                long num = 0L;
+                long limit = 0L;
                 ResourceDefinition requiredResourceDefinition = offerItem.e().B() as ResourceDefinition;
                 if (null != requiredResourceDefinition)
                 {
                     if (requiredResourceDefinition.HasMaximumStockLimit())
                     {
-                        num = requiredResourceDefinition.GetMaximumStockLimit();
+                        limit = requiredResourceDefinition.GetMaximumStockLimit();
                     }
                 }
                 else
                 {
-                    num = offerItem.e().B().Limit;
+                    limit = offerItem.e().B().Limit;
                 }
                 // A limit of 0, including a non-countable resource, means no limit.
-                if (num != 0L)
+                if (limit != 0L)
                 {
                     uint requestedCount = offerItem.E();
-                    long num3 = this.offerProxy.A(offerItem, this.UserProxy.ItemManager);
-                    offerItem.A(Math.Max((long)0L, (long)((num3 + requestedCount) - num)));
+                    long offeredCount = this.offerProxy.A(offerItem, this.UserProxy.ItemManager);
+                    offerItem.A(Math.Max(0L, (offeredCount + requestedCount) - limit));
                 }
             }
         }
@@ -274,7 +274,7 @@ namespace Life.Controller.Module
         /// </summary>
         private OfferState RetrieveState(OfferItem offerItem)
         {
-            OfferState unknown = OfferState.Unknown;
+            OfferState state = OfferState.Unknown;
             OfferDefinition definition = offerItem.e();
             ushort count = offerItem.C();
             int amount = Common.Math.MathFunctions.Clamp((float)count);
@@ -282,34 +282,34 @@ namespace Life.Controller.Module
             {
                 if (!this.CheckRequirements(definition))
                 {
-                    unknown = OfferState.NoRequirements;
+                    state = OfferState.NoRequirements;
                 }
                 else if (!this.CheckRequirements(definition.B()))
                 {
-                    unknown = OfferState.NoOfferedRequirements;
+                    state = OfferState.NoOfferedRequirements;
                 }
                 else if (this.ReachedOfferLimit(definition, amount, offerItem.D()))
                 {
-                    unknown = OfferState.LimitExceeded;
+                    state = OfferState.LimitExceeded;
                 }
                 else if (!this.SufficientChargeBalance(offerItem))
                 {
-                    unknown = OfferState.NoChargeBalance;
+                    state = OfferState.NoChargeBalance;
                 }
                 else if (!this.SufficientRepositorySpace(definition, amount))
                 {
-                    unknown = OfferState.NoRepositorySpace;
+                    state = OfferState.NoRepositorySpace;
                 }
                 else if (!string.IsNullOrEmpty(definition.PaymentIdentifier))
                 {
-                    unknown = OfferState.RequiresPayment;
+                    state = OfferState.RequiresPayment;
                 }
                 else
                 {
-                    unknown = OfferState.OK;
+                    state = OfferState.OK;
                 }
             }
-            return unknown;
+            return state;
         }
 
         private bool SufficientRepositorySpace(OfferDefinition offerDefinition, int countNum)
@@ -333,12 +333,12 @@ namespace Life.Controller.Module
         /// </summary>
         private bool ReachedOfferLimit(OfferDefinition offerDefinition, int countNum, short limitOffset)
         {
-            int num = (countNum * (int) offerDefinition.bA) + limitOffset;
-            if (0 >= num)
+            int limitAmount = (countNum * (int) offerDefinition.bA) + limitOffset;
+            if (0 >= limitAmount)
             {
                 return false;
             }
-            return ((null != offerDefinition.B()) && offerDefinition.B().ExceedsLimit(this.UserProxy.ItemManager, num));
+            return ((null != offerDefinition.B()) && offerDefinition.B().ExceedsLimit(this.UserProxy.ItemManager, limitAmount));
         }
 
         /// <summary>
@@ -346,8 +346,7 @@ namespace Life.Controller.Module
         /// </summary>
         private bool CheckRequirements(RootDefinition requirements)
         {
-            bool flag = (null == requirements) || requirements.A(this.UserProxy.ItemManager, new Family[0]);
-            return flag;
+            return (null == requirements) || requirements.A(this.UserProxy.ItemManager, new Family[0]);
         }
 
         private static bool IsPayable(ChargeDefinition.ChargeInvoice invoice)

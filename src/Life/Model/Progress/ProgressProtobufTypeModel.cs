@@ -57,38 +57,38 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
 
   protected override int GetKeyImpl(Type type)
   {
-    int num;
+    int typeKey;
     // Types without ProtoContract report -1.
-    return !ProgressProtobufTypeModel.knownTypes.TryGetValue(type, out num) ? -1 : num;
+    return !ProgressProtobufTypeModel.knownTypes.TryGetValue(type, out typeKey) ? -1 : typeKey;
   }
 
   protected override void Serialize(int i, object j, ProtoWriter k)
   {
-    List<ProgressProtobufTypeModel.GetterStruct> fromCacheOrCreate = this.CreateGettersFromCacheOrCreate(j.GetType());
+    List<ProgressProtobufTypeModel.GetterStruct> getters = this.CreateGettersFromCacheOrCreate(j.GetType());
     // The definition id always goes out first under tag 181. Deserialize reads the first header
     // and gives up unless it is 181, so nothing may be written before this.
     ProtoWriter.WriteFieldHeader(181, WireType.Variant, k);
     ProtoWriter.WriteUInt32((j as EntityItemBase).DefinitionId, k);
-    foreach (ProgressProtobufTypeModel.GetterStruct getterStruct in fromCacheOrCreate)
+    foreach (ProgressProtobufTypeModel.GetterStruct getterStruct in getters)
     {
       // Tag 181 is already written above. A member that also carries tag 181 is skipped so the id
       // is not emitted twice.
       if (getterStruct.FieldNumber != 181)
       {
-        object obj = getterStruct.Function(j);
+        object memberValue = getterStruct.Function(j);
         // Options are all false, so members equal to their default are left out. On load such
         // members keep whatever the constructed instance holds.
-        if (this.options.SerializeDefaultValues || !ValueHelper.AreEqual(obj, getterStruct.DefaultValue))
+        if (this.options.SerializeDefaultValues || !ValueHelper.AreEqual(memberValue, getterStruct.DefaultValue))
         {
           WireType wireType = getterStruct.WireType;
           // A long whose top 16 bits are zero is written as a varint, which is shorter. For
           // example, 1000 >> 48 == 0 takes at most 7 varint bytes instead of a fixed 8. Negative
           // values shift to a non-zero result and stay Fixed64. The reader takes the wire type
           // from the header, so both forms load.
-          if (wireType == WireType.Fixed64 && obj is long && (long) obj >> 48 == 0L)
+          if (wireType == WireType.Fixed64 && memberValue is long && (long) memberValue >> 48 == 0L)
             wireType = WireType.Variant;
           ProtoWriter.WriteFieldHeader(getterStruct.FieldNumber, wireType, k);
-          getterStruct.WriteFunction(obj, k);
+          getterStruct.WriteFunction(memberValue, k);
         }
       }
     }
@@ -100,7 +100,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
     // object is returned untouched.
     if (k.ReadFieldHeader() != 181)
       return j;
-    Type type1;
+    Type itemType;
     uint definitionId = k.ReadUInt32();
     // A non-zero id names a global definition, and that definition's item type is created. Id 0
     // means the item belongs to the item group of groupId and takes the group's item type instead.
@@ -112,7 +112,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
       {
         // The true argument lets item types with non-public parameterless constructors be created.
         j = Activator.CreateInstance(definition.A(), true);
-        type1 = definition.A();
+        itemType = definition.A();
       }
       else
         return (object) null;
@@ -124,25 +124,25 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
       if (itemGroupCollection != null)
       {
         j = Activator.CreateInstance(itemGroupCollection.ItemType, true);
-        type1 = itemGroupCollection.ItemType;
+        itemType = itemGroupCollection.ItemType;
       }
       else
         return (object) null;
     }
-    Dictionary<int, ProgressProtobufTypeModel.SetterStruct> fromCacheOrCreate = this.CreateSettersFromCacheOrCreate(type1);
+    Dictionary<int, ProgressProtobufTypeModel.SetterStruct> setters = this.CreateSettersFromCacheOrCreate(itemType);
     EntityItemBase entityItemBase = j as EntityItemBase;
     // The id is restored here because the loop below never sees tag 181 again.
     entityItemBase.DefinitionId = definitionId;
-    int num;
+    int fieldNumber;
     // Fields are read until the sub-message ends, when the header is 0. Only tags with a setter on
     // this type are applied.
-    while ((num = k.ReadFieldHeader()) > 0)
+    while ((fieldNumber = k.ReadFieldHeader()) > 0)
     {
-      ProgressProtobufTypeModel.SetterStruct result;
-      if (fromCacheOrCreate.TryGetValue(num, out result))
+      ProgressProtobufTypeModel.SetterStruct setterStruct;
+      if (setters.TryGetValue(fieldNumber, out setterStruct))
       {
-        object obj = result.ReadFunction(k);
-        result.Function(j, obj);
+        object fieldValue = setterStruct.ReadFunction(k);
+        setterStruct.Function(j, fieldValue);
       }
     }
     // This runs only after every field is set, so the hook sees the fully loaded state together
@@ -158,12 +158,12 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
   /// </summary>
   private List<ProgressProtobufTypeModel.GetterStruct> CreateGettersFromCacheOrCreate(Type type)
   {
-    List<ProgressProtobufTypeModel.GetterStruct> fromCacheOrCreate;
-    if (ProgressProtobufTypeModel.gettersCache.TryGetValue(type, out fromCacheOrCreate))
-      return fromCacheOrCreate;
+    List<ProgressProtobufTypeModel.GetterStruct> cached;
+    if (ProgressProtobufTypeModel.gettersCache.TryGetValue(type, out cached))
+      return cached;
     // NonPublic is included so private members marked ProtoMember are saved too.
     PropertyInfo[] properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-    List<ProgressProtobufTypeModel.GetterStruct> globalAccessory = new List<ProgressProtobufTypeModel.GetterStruct>();
+    List<ProgressProtobufTypeModel.GetterStruct> getters = new List<ProgressProtobufTypeModel.GetterStruct>();
     foreach (PropertyInfo propertyInfo in properties)
     {
       // SkipReadOnlyProperties is false, so read-only properties are also written.
@@ -172,12 +172,12 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
         ProtoMemberAttribute attribute = ReflectionHelper.GetAttribute<ProtoMemberAttribute>((MemberInfo) propertyInfo);
         if (attribute != null)
         {
-          SerializationReflectionHelper.GenericGetter field = SerializationReflectionHelper.CreateGetter(type, propertyInfo);
-          if (field != null)
-            globalAccessory.Add(new ProgressProtobufTypeModel.GetterStruct()
+          SerializationReflectionHelper.GenericGetter getter = SerializationReflectionHelper.CreateGetter(type, propertyInfo);
+          if (getter != null)
+            getters.Add(new ProgressProtobufTypeModel.GetterStruct()
             {
               FieldNumber = attribute.Tag,
-              Function = field,
+              Function = getter,
               WriteFunction = ProgressProtobufTypeModel.CreateWriteFunction(propertyInfo.PropertyType),
               WireType = ProgressProtobufTypeModel.CreateWireType(propertyInfo.PropertyType),
               DefaultValue = SerializationReflectionHelper.GetDefaultValue(propertyInfo)
@@ -191,20 +191,20 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
       ProtoMemberAttribute attribute = ReflectionHelper.GetAttribute<ProtoMemberAttribute>((MemberInfo) fieldInfo);
       if (attribute != null)
       {
-        SerializationReflectionHelper.GenericGetter field = SerializationReflectionHelper.CreateGetter(type, fieldInfo);
-        if (field != null)
-          globalAccessory.Add(new ProgressProtobufTypeModel.GetterStruct()
+        SerializationReflectionHelper.GenericGetter getter = SerializationReflectionHelper.CreateGetter(type, fieldInfo);
+        if (getter != null)
+          getters.Add(new ProgressProtobufTypeModel.GetterStruct()
           {
             FieldNumber = attribute.Tag,
-            Function = field,
+            Function = getter,
             WriteFunction = ProgressProtobufTypeModel.CreateWriteFunction(fieldInfo.FieldType),
             WireType = ProgressProtobufTypeModel.CreateWireType(fieldInfo.FieldType),
             DefaultValue = SerializationReflectionHelper.GetDefaultValue(fieldInfo)
           });
       }
     }
-    ProgressProtobufTypeModel.gettersCache.Add(type, globalAccessory);
-    return globalAccessory;
+    ProgressProtobufTypeModel.gettersCache.Add(type, getters);
+    return getters;
   }
 
   /// <summary>
@@ -213,11 +213,11 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
   /// </summary>
   private Dictionary<int, ProgressProtobufTypeModel.SetterStruct> CreateSettersFromCacheOrCreate(Type type)
   {
-    Dictionary<int, ProgressProtobufTypeModel.SetterStruct> fromCacheOrCreate;
-    if (ProgressProtobufTypeModel.settersCache.TryGetValue(type, out fromCacheOrCreate))
-      return fromCacheOrCreate;
+    Dictionary<int, ProgressProtobufTypeModel.SetterStruct> cached;
+    if (ProgressProtobufTypeModel.settersCache.TryGetValue(type, out cached))
+      return cached;
     PropertyInfo[] properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-    Dictionary<int, ProgressProtobufTypeModel.SetterStruct> globalAccessory = new Dictionary<int, ProgressProtobufTypeModel.SetterStruct>();
+    Dictionary<int, ProgressProtobufTypeModel.SetterStruct> setters = new Dictionary<int, ProgressProtobufTypeModel.SetterStruct>();
     foreach (PropertyInfo propertyInfo in properties)
     {
       if (propertyInfo.CanWrite || !this.options.SkipReadOnlyProperties)
@@ -225,12 +225,12 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
         ProtoMemberAttribute attribute = ReflectionHelper.GetAttribute<ProtoMemberAttribute>((MemberInfo) propertyInfo);
         if (attribute != null)
         {
-          SerializationReflectionHelper.GenericSetter field = SerializationReflectionHelper.CreateSetter(type, propertyInfo);
-          if (field != null)
-            globalAccessory.Add(attribute.Tag, new ProgressProtobufTypeModel.SetterStruct()
+          SerializationReflectionHelper.GenericSetter setter = SerializationReflectionHelper.CreateSetter(type, propertyInfo);
+          if (setter != null)
+            setters.Add(attribute.Tag, new ProgressProtobufTypeModel.SetterStruct()
             {
               FieldNumber = attribute.Tag,
-              Function = field,
+              Function = setter,
               ReadFunction = ProgressProtobufTypeModel.CreateReadFunction(propertyInfo.PropertyType),
               DefaultValue = SerializationReflectionHelper.GetDefaultValue(propertyInfo)
             });
@@ -243,19 +243,19 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
       ProtoMemberAttribute attribute = ReflectionHelper.GetAttribute<ProtoMemberAttribute>((MemberInfo) fieldInfo);
       if (attribute != null)
       {
-        SerializationReflectionHelper.GenericSetter field = SerializationReflectionHelper.CreateSetter(type, fieldInfo);
-        if (field != null)
-          globalAccessory.Add(attribute.Tag, new ProgressProtobufTypeModel.SetterStruct()
+        SerializationReflectionHelper.GenericSetter setter = SerializationReflectionHelper.CreateSetter(type, fieldInfo);
+        if (setter != null)
+          setters.Add(attribute.Tag, new ProgressProtobufTypeModel.SetterStruct()
           {
             FieldNumber = attribute.Tag,
-            Function = field,
+            Function = setter,
             ReadFunction = ProgressProtobufTypeModel.CreateReadFunction(fieldInfo.FieldType),
             DefaultValue = SerializationReflectionHelper.GetDefaultValue(fieldInfo)
           });
       }
     }
-    ProgressProtobufTypeModel.settersCache.Add(type, globalAccessory);
-    return globalAccessory;
+    ProgressProtobufTypeModel.settersCache.Add(type, setters);
+    return setters;
   }
 
   /// <summary>
@@ -406,7 +406,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
     // StartSubItem and EndSubItem must pair up so the length prefix covers exactly these entries.
     SubItemToken subItemToken = ProtoWriter.StartSubItem(value, writer);
     ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
-    ProgressProtobufTypeModel.Write_Int32((object) src.Length, writer);
+    ProgressProtobufTypeModel.Write_Int32(src.Length, writer);
     IEnumerator enumerator = src.GetEnumerator();
     try
     {
@@ -433,7 +433,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
     IList source = value as IList;
     SubItemToken subItemToken = ProtoWriter.StartSubItem(value, writer);
     ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
-    ProgressProtobufTypeModel.Write_Int32((object) source.Count, writer);
+    ProgressProtobufTypeModel.Write_Int32(source.Count, writer);
     IEnumerator enumerator = source.GetEnumerator();
     try
     {
@@ -530,7 +530,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
     // Tag 1 and its count are consumed here. The count is not used, and the values are collected
     // until the sub-item ends. Any tag after the first is treated as a value.
     i.ReadFieldHeader();
-    int num = i.ReadInt32();
+    int declaredCount = i.ReadInt32();
     List<uint> items = new List<uint>();
     int fieldNumber;
     while ((fieldNumber = i.ReadFieldHeader()) > 0)
@@ -540,15 +540,14 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
     }
     ProtoReader.EndSubItem(subItemToken, i);
     // Values are gathered in a list first because the count is not relied on to size the array.
-    uint[] inner = items.ToArray();
-    return (object) inner;
+    return items.ToArray();
   }
 
   public static object Read_UInt32_List(ProtoReader i)
   {
     SubItemToken subItemToken = ProtoReader.StartSubItem(i);
     i.ReadFieldHeader();
-    int num = i.ReadInt32();
+    int declaredCount = i.ReadInt32();
     List<uint> inner = new List<uint>();
     int fieldNumber;
     while ((fieldNumber = i.ReadFieldHeader()) > 0)

@@ -232,14 +232,14 @@ namespace Life.Unity.Model
                 return;
             }
 
-            LoadJob result = new LoadJob();
-            result.A(true);
-            result.Asset = asset;
-            result.Callback = D;
+            LoadJob loadJob = new LoadJob();
+            loadJob.A(true);
+            loadJob.Asset = asset;
+            loadJob.Callback = D;
             UnityUIWindowRepresentationFactory.Load(asset, (assetObject, args) => A(assetObject, args), new object[]
             {
                 asset,
-                result
+                loadJob
             }, a());
         }
 
@@ -258,16 +258,16 @@ namespace Life.Unity.Model
                 }
                 return null;
             }
-            LoadJob result = new LoadJob();
-            result.A(true);
-            result.Asset = asset;
-            result.Callback = windowElementCallback;
+            LoadJob loadJob = new LoadJob();
+            loadJob.A(true);
+            loadJob.Asset = asset;
+            loadJob.Callback = windowElementCallback;
             UnityUIWindowRepresentationFactory.Load(asset, (assetObject, args) => A(assetObject, args), new object[]
             {
                 asset,
-                result
+                loadJob
             }, a());
-            return result;
+            return loadJob;
         }
 
         public void ChangeOrthographicSize(float cameraOrthographicSize)
@@ -341,11 +341,11 @@ namespace Life.Unity.Model
         private void A(GameObject view, object[] args)
         {
             string assetPath = args[0] as string;
-            LoadJob item = args[1] as LoadJob;
-            item.A(false);
-            if (!item.a())
+            LoadJob loadJob = args[1] as LoadJob;
+            loadJob.A(false);
+            if (!loadJob.a())
             {
-                Action<UnityWindowElement> callback = item.Callback;
+                Action<UnityWindowElement> callback = loadJob.Callback;
                 WidgetWindowBase[] elements = view.FindComponentsRecursively<WidgetWindowBase>(true);
                 UnityWindowElement windowElement = null;
                 // Every widget in the loaded view becomes an element under the asset path; only
@@ -506,32 +506,32 @@ namespace Life.Unity.Model
             });
             foreach (UnityWindowElement windowElement in A().Children)
             {
-                A(windowElement, windowElement1 =>
+                A(windowElement, visitedElement =>
                 {
-                    if (visibilityElement != null && windowElement1 == visibilityElement.Parent)
+                    if (visibilityElement != null && visitedElement == visibilityElement.Parent)
                     {
-                        windowElement1.SetActiveInHierarchy(true, false);
+                        visitedElement.SetActiveInHierarchy(true, false);
                         return true;
                     }
                     // Elements whose order path comes before visibilityElement are hidden and made
                     // non-interactive.
-                    if (visibilityElement != null && 0 < A(visibilityElement.Id, windowElement1.Id))
+                    if (visibilityElement != null && 0 < A(visibilityElement.Id, visitedElement.Id))
                     {
-                        windowElement1.SetActiveInHierarchy(false, false);
-                        windowElement1.IsFocused = false;
+                        visitedElement.SetActiveInHierarchy(false, false);
+                        visitedElement.IsFocused = false;
                         return true;
                     }
-                    if (visibilityElement == windowElement1)
+                    if (visibilityElement == visitedElement)
                     {
-                        windowElement1.SetActiveInHierarchy(true, false);
+                        visitedElement.SetActiveInHierarchy(true, false);
                     }
                     else
                     {
-                        windowElement1.SetActiveInHierarchy(windowElement1.Parent.IsActiveInSelf && windowElement1.Parent.IsActiveInHierarchy, false);
+                        visitedElement.SetActiveInHierarchy(visitedElement.Parent.IsActiveInSelf && visitedElement.Parent.IsActiveInHierarchy, false);
                     }
-                    if (windowElement1.IsActiveInSelf && windowElement1.IsActiveInHierarchy)
+                    if (visitedElement.IsActiveInSelf && visitedElement.IsActiveInHierarchy)
                     {
-                        sortedActiveWindowElements.Add(windowElement1);
+                        sortedActiveWindowElements.Add(visitedElement);
                     }
                     return true;
                 });
@@ -548,17 +548,17 @@ namespace Life.Unity.Model
             }
             foreach (UnityWindowElement windowElement in A().Children)
             {
-                A(windowElement, windowElement1 =>
+                A(windowElement, visitedElement =>
                 {
                     // Everything ordered before the blocking window loses interaction; active
                     // windows from it onward get it back.
-                    if (blockingElement != null && 0 < A(blockingElement.Id, windowElement1.Id))
+                    if (blockingElement != null && 0 < A(blockingElement.Id, visitedElement.Id))
                     {
-                        windowElement1.IsFocused = false;
+                        visitedElement.IsFocused = false;
                     }
-                    else if (windowElement1.IsActiveInHierarchy)
+                    else if (visitedElement.IsActiveInHierarchy)
                     {
-                        windowElement1.IsFocused = true;
+                        visitedElement.IsFocused = true;
                     }
                     return true;
                 });

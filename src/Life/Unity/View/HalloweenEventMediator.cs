@@ -140,13 +140,13 @@ namespace Life.Unity.View
 			{
 				return;
 			}
-			bool flag = CanSpawnCharacters();
+			bool canSpawn = CanSpawnCharacters();
 			if (viewComponent.IsCharactersSpawned)
 			{
 				// When the requirements stop holding, this tears everything down for good:
 				// listeners, view objects, subscriptions and the ghost loop. It then marks the
 				// event finished.
-				if (!flag)
+				if (!canSpawn)
 				{
 					updateHandler.Unregister(OnUpdate);
 					updateHandler.Unregister(viewComponent.Update);
@@ -160,7 +160,7 @@ namespace Life.Unity.View
 					isFinished = true;
 				}
 			}
-			else if (flag)
+			else if (canSpawn)
 			{
 				// Both the mediator loop and the view's character movement are driven by the
 				// shared update handler.

@@ -112,17 +112,17 @@ namespace Life.Unity.View
 			navigationMap = new NavigationMapStreet(facade.D());
 			foreach (DisplayObjectData key in displayObjects.Keys)
 			{
-				bool flag = key.NavigationPath.IsRemainingPathInAreas(key.Delta, navigationMap.Nodes);
-				if (!flag)
+				bool pathInMap = key.NavigationPath.IsRemainingPathInAreas(key.Delta, navigationMap.Nodes);
+				if (!pathInMap)
 				{
 					NavigationMapPath navigationMapPath = CreateNavigationPath();
-					Vector3F[] array = new Vector3F[navigationMapPath.GetNodes().Length];
+					Vector3F[] points = new Vector3F[navigationMapPath.GetNodes().Length];
 					for (int i = 0; i < navigationMapPath.GetNodes().Length; i++)
 					{
 						NavigationMapStreet.Node node = navigationMapPath.GetNodes()[i];
-						array.SetValue(new Vector3F(node.GetX(), 0f, node.GetZ()), i);
+						points.SetValue(new Vector3F(node.GetX(), 0f, node.GetZ()), i);
 					}
-					key.Points = new Vector3FList(array);
+					key.Points = new Vector3FList(points);
 					key.NavigationPath = navigationMapPath;
 					key.Delta = Random.value;
 				}
@@ -150,16 +150,16 @@ namespace Life.Unity.View
 		private void SetupDisplayObject(IDisplayObject displayObject)
 		{
 			NavigationMapPath navigationMapPath = CreateNavigationPath();
-			Vector3F[] array = new Vector3F[navigationMapPath.GetNodes().Length];
+			Vector3F[] points = new Vector3F[navigationMapPath.GetNodes().Length];
 			for (int i = 0; i < navigationMapPath.GetNodes().Length; i++)
 			{
 				NavigationMapStreet.Node node = navigationMapPath.GetNodes()[i];
-				array.SetValue(new Vector3F(node.GetX(), 0f, node.GetZ()), i);
+				points.SetValue(new Vector3F(node.GetX(), 0f, node.GetZ()), i);
 			}
 			DisplayObjectData key = new DisplayObjectData
 			{
 				DisplayObject = displayObject,
-				Points = new Vector3FList(array),
+				Points = new Vector3FList(points),
 				NavigationPath = navigationMapPath,
 				Delta = Random.value
 			};
@@ -176,8 +176,8 @@ namespace Life.Unity.View
 		private NavigationMapPath CreateNavigationPath()
 		{
 			NavigationMapStreet.Node node = navigationMap.Nodes[Random.Range(0, navigationMap.Nodes.Length)];
-			NavigationMapStreet.Node node2 = navigationMap.GetNode(node.Connections[Random.Range(0, node.Connections.Length)]);
-			return new NavigationMapPath(new NavigationMapStreet.Node[2] { node, node2 });
+			NavigationMapStreet.Node neighbourNode = navigationMap.GetNode(node.Connections[Random.Range(0, node.Connections.Length)]);
+			return new NavigationMapPath(new NavigationMapStreet.Node[2] { node, neighbourNode });
 		}
 
 		/// <summary>
@@ -190,9 +190,9 @@ namespace Life.Unity.View
 			{
 				NavigationMapStreet.Node nodeLast = navigationMap.GetNode(lastNode);
 				NavigationMapStreet.Node nodeSecondLast = navigationMap.GetNode(secondLastNode);
-				List<NavigationMapStreet.Node> list = new List<NavigationMapStreet.Node>();
-				list.Add(nodeLast);
-				Func<NavigationMapStreet.Node> func = delegate
+				List<NavigationMapStreet.Node> walkNodes = new List<NavigationMapStreet.Node>();
+				walkNodes.Add(nodeLast);
+				Func<NavigationMapStreet.Node> pickNextNode = delegate
 				{
 					if (nodeLast.Connections.Length == 1)
 					{
@@ -203,19 +203,19 @@ namespace Life.Unity.View
 				};
 				// The walk stops at 10 nodes, or earlier at the first crossing or dead end that is
 				// added.
-				int num = 10;
-				while (list.Count < num)
+				int maxNodeCount = 10;
+				while (walkNodes.Count < maxNodeCount)
 				{
-					NavigationMapStreet.Node node = func.Invoke();
-					list.Add(node);
+					NavigationMapStreet.Node node = pickNextNode.Invoke();
+					walkNodes.Add(node);
 					if (IsCrossing(node))
 					{
 						break;
 					}
-					nodeLast = list[list.Count - 1];
-					nodeSecondLast = list[list.Count - 2];
+					nodeLast = walkNodes[walkNodes.Count - 1];
+					nodeSecondLast = walkNodes[walkNodes.Count - 2];
 				}
-				return new NavigationMapPath(list.ToArray());
+				return new NavigationMapPath(walkNodes.ToArray());
 			}
 			return null;
 		}

@@ -116,9 +116,9 @@ namespace Life.Unity.Model.Behaviour
 			public IsSelectedIconParentDecorator(CitizenTaskEntityBehaviourBase behaviour, Composite<object> child)
 				: base(delegate(object notification)
 				{
-					EntityItemBase obj = behaviour.B().CitizenOfferReceiver;
+					EntityItemBase offerReceiver = behaviour.B().CitizenOfferReceiver;
 					EntityItemBase entityItemBase = ((notification as NotificationEvent).Notification as UnityIngameIconSelectedNotification).Item;
-					if (obj != entityItemBase)
+					if (offerReceiver != entityItemBase)
 					{
 						return false;
 					}
@@ -154,11 +154,11 @@ namespace Life.Unity.Model.Behaviour
 					ResourceDefinition resource = Enumerable.FirstOrDefault<ResourceDefinition>(behaviour.a().Facade.c().B().C(), (ResourceDefinition ri) => 0 == string.Compare(ri.ao, name));
 					if (null != resource)
 					{
-						long num = behaviour.a().Facade.D().C()
+						long stockAmount = behaviour.a().Facade.D().C()
 							.GetItemAmount(resource);
 						// The range is inclusive at both ends. With min 5 and max 10, stock
 						// amounts of 5 and 10 pass, while 4 and 11 fail.
-						if (0 == ((min <= num && max >= num) ? 1 : 0))
+						if (0 == ((min <= stockAmount && max >= stockAmount) ? 1 : 0))
 						{
 							return false;
 						}

@@ -730,8 +730,7 @@ namespace Life.Unity.Model.Behaviour
 				ICollection<OfferItem> offerItems = ((o as NotificationEvent).Notification as OfferCreatedNotification).OfferItems;
 				// An invoice counts only when it lacks currency and its currency asset is one of
 				// the configured assets; an empty asset list never reports a deficiency.
-				bool deficienciesExist = offerItems.First().Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
-				return deficienciesExist;
+				return offerItems.First().Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
 			}
 		}
 
@@ -752,8 +751,7 @@ namespace Life.Unity.Model.Behaviour
 			protected override bool Check(object o)
 			{
 				OfferItem offerItem = (o as ExecuteOfferEvent).OfferItem;
-				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
-				return deficienciesExist;
+				return offerItem.Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
 			}
 		}
 
@@ -876,8 +874,7 @@ namespace Life.Unity.Model.Behaviour
 			protected override bool Check(object o)
 			{
 				OfferItem offerItem = ((o as NotificationEvent).Notification as OfferUpdatedNotification).OfferItem;
-				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
-				return deficienciesExist;
+				return offerItem.Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
 			}
 		}
 
@@ -971,8 +968,7 @@ namespace Life.Unity.Model.Behaviour
 			protected override bool Check(object o)
 			{
 				OfferItem offerItem = (o as ViewEventArguments).ObjectParameter as OfferItem;
-				bool deficienciesExist = offerItem.Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
-				return deficienciesExist;
+				return offerItem.Invoices.Any(invoice => invoice.Underflow && this.currencyAssets.Any(u => u == invoice.FeeDefinition.Asset));
 			}
 		}
 
