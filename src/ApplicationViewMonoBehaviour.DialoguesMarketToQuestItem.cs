@@ -7,13 +7,13 @@ public partial class ApplicationViewMonoBehaviour
     {
         /// <summary>
         /// Rebuilds the offer rows by reusing pooled containers first and creating new ones only
-        /// when the pool runs out. num counts how many pooled containers are in use, so it also
+        /// when the pool runs out. usedCount counts how many pooled containers are in use, so it also
         /// marks where the unused tail starts.
         /// </summary>
         private void PrepareDialogue()
         {
             dialogueByMarketOffer.Clear();
-            int num = 0;
+            int usedCount = 0;
             if (marketOffers != null)
             {
                 foreach (global::Life.Unity.Model.ViewMarketPlaceOfferHolder item in (global::System.Collections.Generic.IEnumerable<global::Life.Unity.Model.ViewMarketPlaceOfferHolder>)marketOffers)
@@ -21,11 +21,11 @@ public partial class ApplicationViewMonoBehaviour
                     global::ApplicationViewMonoBehaviour.DialogueMarketOfferContainerBase dialogueMarketOfferContainerBase = null;
                     // A reused container already has its parent wiring, so only its name, data and
                     // labels are refreshed here.
-                    if (num < marketOfferDialogueInstances.Count)
+                    if (usedCount < marketOfferDialogueInstances.Count)
                     {
-                        dialogueMarketOfferContainerBase = marketOfferDialogueInstances[num];
-                        num++;
-                        dialogueMarketOfferContainerBase.name = string.Format(za.bhw.xq(), (object)item.Index);
+                        dialogueMarketOfferContainerBase = marketOfferDialogueInstances[usedCount];
+                        usedCount++;
+                        dialogueMarketOfferContainerBase.name = string.Format(za.bhw.xq(), item.Index);
                         dialogueMarketOfferContainerBase.SetOffer(item);
                         // Labels in a reused container still show the previous offer's text until
                         // they are refreshed after A(item).
@@ -41,8 +41,8 @@ public partial class ApplicationViewMonoBehaviour
                         // Pool exhausted: a new row is created under the grid from the prefab. It
                         // joins the pool so that later rebuilds reuse it.
                         dialogueMarketOfferContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueMarketOfferContainerBase>(global::Life.Unity.Utility.UnityUIHelper.CreateChild(MarketOffersGrid.gameObject, MarketOfferPrefab.gameObject, false), true);
-                        dialogueMarketOfferContainerBase.name = string.Format(za.bhw.xq(), (object)item.Index);
-                        num++;
+                        dialogueMarketOfferContainerBase.name = string.Format(za.bhw.xq(), item.Index);
+                        usedCount++;
                         dialogueMarketOfferContainerBase.SetOffer(item);
                         marketOfferDialogueInstances.Add(dialogueMarketOfferContainerBase);
                         // A new container must be attached to a parent dialogue. When a() is set
@@ -65,8 +65,8 @@ public partial class ApplicationViewMonoBehaviour
             }
             // Hides the pooled containers left over when there are fewer offers than instances.
             // For example, with 5 pooled and 3 offers, indices 3 and 4 are hidden. When
-            // marketOffers is null, num stays 0 and every pooled container is hidden.
-            for (int i = num; i < marketOfferDialogueInstances.Count; i++)
+            // marketOffers is null, usedCount stays 0 and every pooled container is hidden.
+            for (int i = usedCount; i < marketOfferDialogueInstances.Count; i++)
             {
                 marketOfferDialogueInstances[i].gameObject.SetActive(false);
             }
@@ -166,13 +166,13 @@ public partial class ApplicationViewMonoBehaviour
             else if (dataSet.Contains(za.bhw.Hg()))
             {
                 global::Life.Model.RemoteResult remoteResult = (global::Life.Model.RemoteResult)dataSet[za.bhw.Hg()];
-                string text = dataSet[za.bhw.He()] as string;
+                string returnedValue = dataSet[za.bhw.He()] as string;
                 // Result values below 400 count as success. The returned value is stored as a
                 // placeholder, and labels are refreshed before the upload prompt is shown so that
                 // it displays the new value.
                 if ((int)remoteResult < 400)
                 {
-                    A().a(za.bhw.He(), (object)text);
+                    A().a(za.bhw.He(), (object)returnedValue);
                     b();
                     ShowDialogue(DialoguePromptUpload);
                 }
@@ -533,31 +533,31 @@ public partial class ApplicationViewMonoBehaviour
                 }
                 else if (data.ContainsKey(za.bhw.ys()))
                 {
-                    global::System.Collections.Generic.IEnumerable<global::Life.Model.OfferItem> enumerable2 = data[za.bhw.ys()] as global::System.Collections.Generic.IEnumerable<global::Life.Model.OfferItem>;
-                    if (enumerable2 == null)
+                    global::System.Collections.Generic.IEnumerable<global::Life.Model.OfferItem> offerItems = data[za.bhw.ys()] as global::System.Collections.Generic.IEnumerable<global::Life.Model.OfferItem>;
+                    if (offerItems == null)
                     {
                         Log.Error(za.bhw.yp(), za.bhw.yT());
                     }
                     // Offer rows are named by a running index that starts at 0, so three offers
                     // produce the indices 0, 1 and 2.
-                    int num = 0;
-                    foreach (global::Life.Model.OfferItem item2 in enumerable2)
+                    int offerIndex = 0;
+                    foreach (global::Life.Model.OfferItem offerItem in offerItems)
                     {
                         global::ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase dialogueShopOfferContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueShopOfferContainerBase>(global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, ItemPrefab, false), true);
                         if (null == dialogueShopOfferContainerBase)
                         {
                             Log.Error(za.bhw.yp(), za.bhw.yt());
                         }
-                        dialogueShopOfferContainerBase.name = string.Format(za.bhw.gH(), (object)num++);
-                        dialogueShopOfferContainerBase.SetComponents(item2);
+                        dialogueShopOfferContainerBase.name = string.Format(za.bhw.gH(), offerIndex++);
+                        dialogueShopOfferContainerBase.SetComponents(offerItem);
                         global::LifeViewMonoBehaviour.ButtonCustomEventBase buttonCustomEventBase = global::Life.Unity.Utility.UnityComponentHelper.FindComponent<global::LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueShopOfferContainerBase, true);
                         // The button is optional in the row prefab. When present, it carries the
                         // offer so that a click identifies that offer.
                         if (null != buttonCustomEventBase)
                         {
-                            buttonCustomEventBase.ObjectParameter = item2;
+                            buttonCustomEventBase.ObjectParameter = offerItem;
                         }
-                        AddInstance(dialogueShopOfferContainerBase, item2.e());
+                        AddInstance(dialogueShopOfferContainerBase, offerItem.e());
                     }
                     CategoryObjects.SetActive(false);
                     OffersObjects.SetActive(true);
@@ -671,8 +671,8 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         protected void c()
         {
-            int num = 0;
-            GameObject gameObject = null;
+            int rowNumber = 0;
+            GameObject rowPrefab = null;
             global::System.Collections.Generic.IList<global::Life.Model.QuestItem> list = questItems;
             global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem> enumerable = global::Common.Linq.Enumerable.OrderBy<global::Life.Model.QuestItem, string>((global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem>)list, quest => quest.c().ao);
             foreach (global::Life.Model.QuestItem item in enumerable)
@@ -690,13 +690,13 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     // The indexer throws KeyNotFoundException if the prefab list has no entry for
                     // this state's tag.
-                    gameObject = gridItemPrefabByTag[za.bhw.xS()];
-                    // num is shared by all states and pre-incremented, so the row numbers run 1,
+                    rowPrefab = gridItemPrefabByTag[za.bhw.xS()];
+                    // rowNumber is shared by all states and pre-incremented, so the row numbers run 1,
                     // 2, 3 across the whole list, whatever each quest's state.
-                    string text = string.Format(za.bhw.xs(), (object)++num);
-                    GameObject gameObject2 = global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, gameObject, false);
-                    gameObject2.name = text;
-                    global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(gameObject2.gameObject, true);
+                    string rowName = string.Format(za.bhw.xs(), ++rowNumber);
+                    GameObject row = global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, rowPrefab, false);
+                    row.name = rowName;
+                    global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(row.gameObject, true);
                     dialogueQuestContainerBase.UpdateItem(item);
                     // The quest must be set before the parent so that the container can read Quest
                     // when it initialises.
@@ -707,16 +707,16 @@ public partial class ApplicationViewMonoBehaviour
                     {
                         widgetSpriteBase.A(new string[1] { item.c().ao });
                     }
-                    gameObject2.SetActive(true);
+                    row.SetActive(true);
                     break;
                 }
                 case global::Life.Model.QuestViewState.Unaccepted:
                 {
-                    gameObject = gridItemPrefabByTag[za.bhw.xT()];
-                    string text = string.Format(za.bhw.xt(), (object)++num);
-                    GameObject gameObject2 = global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, gameObject, false);
-                    gameObject2.name = text;
-                    global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(gameObject2.gameObject, true);
+                    rowPrefab = gridItemPrefabByTag[za.bhw.xT()];
+                    string rowName = string.Format(za.bhw.xt(), ++rowNumber);
+                    GameObject row = global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, rowPrefab, false);
+                    row.name = rowName;
+                    global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(row.gameObject, true);
                     dialogueQuestContainerBase.UpdateItem(item);
                     dialogueQuestContainerBase.A(a());
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetSpriteBase>(dialogueQuestContainerBase, true);
@@ -725,16 +725,16 @@ public partial class ApplicationViewMonoBehaviour
                     {
                         widgetSpriteBase.A(new string[1] { item.c().ao });
                     }
-                    gameObject2.SetActive(true);
+                    row.SetActive(true);
                     break;
                 }
                 case global::Life.Model.QuestViewState.Running:
                 {
-                    gameObject = gridItemPrefabByTag[za.bhw.xU()];
-                    string text = string.Format(za.bhw.xu(), (object)++num);
-                    GameObject gameObject2 = global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, gameObject, false);
-                    gameObject2.name = text;
-                    global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(gameObject2.gameObject, true);
+                    rowPrefab = gridItemPrefabByTag[za.bhw.xU()];
+                    string rowName = string.Format(za.bhw.xu(), ++rowNumber);
+                    GameObject row = global::Life.Unity.Utility.UnityUIHelper.CreateChild(ItemsGrid.gameObject, rowPrefab, false);
+                    row.name = rowName;
+                    global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(row.gameObject, true);
                     dialogueQuestContainerBase.UpdateItem(item);
                     dialogueQuestContainerBase.A(a());
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetSpriteBase>(dialogueQuestContainerBase, true);
@@ -743,7 +743,7 @@ public partial class ApplicationViewMonoBehaviour
                     {
                         widgetSpriteBase.A(new string[1] { item.c().ao });
                     }
-                    gameObject2.SetActive(true);
+                    row.SetActive(true);
                     break;
                 }
                 }

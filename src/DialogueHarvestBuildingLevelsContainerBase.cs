@@ -19,12 +19,12 @@ public partial class ApplicationViewMonoBehaviour
 			}
 			// Existing tab views are snapshotted before the map is cleared so they can be reused
 			// in order; new ones are created only when there are more levels than old tabs.
-			DialogueHarvestBuildingLevelTabContainerBase[] array = dialogueByHarvestBuildingDefinition.Values.ToArray();
+			DialogueHarvestBuildingLevelTabContainerBase[] oldTabs = dialogueByHarvestBuildingDefinition.Values.ToArray();
 			// Levels are re-read each refresh, so the tab count follows the building's current
 			// offers.
 			harvestBuildingDefinitions = GetHarvestBuildingsLevels();
 			dialogueByHarvestBuildingDefinition.Clear();
-			int num = 0;
+			int tabIndex = 0;
 			foreach (HarvestBuildingDefinition harvestBuildingDefinition in harvestBuildingDefinitions)
 			{
 				// A selected level becomes SELECTED, another level in the produce offers becomes
@@ -49,9 +49,9 @@ public partial class ApplicationViewMonoBehaviour
 				DialogueHarvestBuildingLevelTabContainerBase dialogueHarvestBuildingLevelTabContainerBase = null;
 				// Reused tabs keep their old name and are not added to PendingLoadContent again; only new
 				// tabs are named and added.
-				if (num < array.Length)
+				if (tabIndex < oldTabs.Length)
 				{
-					dialogueHarvestBuildingLevelTabContainerBase = array[num++];
+					dialogueHarvestBuildingLevelTabContainerBase = oldTabs[tabIndex++];
 					action(dialogueHarvestBuildingLevelTabContainerBase);
 					dialogueHarvestBuildingLevelTabContainerBase.b();
 				}
@@ -60,7 +60,7 @@ public partial class ApplicationViewMonoBehaviour
 					dialogueHarvestBuildingLevelTabContainerBase = UnityGameObjectHelper.FindComponent<DialogueHarvestBuildingLevelTabContainerBase>(UnityUIHelper.CreateChild(ItemsGrid.gameObject, ItemPrefab.gameObject), true);
 					// Names get a two-digit running index, for example the third tab becomes
 					// "<TypeName>-02".
-					dialogueHarvestBuildingLevelTabContainerBase.name = string.Format(GetType().Name + "-{0:00}", num++);
+					dialogueHarvestBuildingLevelTabContainerBase.name = string.Format(GetType().Name + "-{0:00}", tabIndex++);
 					action(dialogueHarvestBuildingLevelTabContainerBase);
 					PendingLoadContent.Add(dialogueHarvestBuildingLevelTabContainerBase);
 				}
@@ -84,32 +84,32 @@ public partial class ApplicationViewMonoBehaviour
 		/// </summary>
 		private IEnumerable<HarvestBuildingDefinition> GetHarvestBuildingsLevels()
 		{
-			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> dictionary = harvestBuildingItem.A(Family.OfferProduce);
-			HarvestBuildingItem[] array = dictionary.Keys.ToArray();
-			Array.Sort(array, delegate(HarvestBuildingItem a, HarvestBuildingItem b)
+			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> produceOffers = harvestBuildingItem.A(Family.OfferProduce);
+			HarvestBuildingItem[] sortedItems = produceOffers.Keys.ToArray();
+			Array.Sort(sortedItems, delegate(HarvestBuildingItem a, HarvestBuildingItem b)
 			{
 				return a.Definition.Level.CompareTo(b.Definition.Level);
 			});
-			List<HarvestBuildingDefinition> list = new List<HarvestBuildingDefinition>();
-			HarvestBuildingItem[] array2 = array;
-			foreach (HarvestBuildingItem harvestBuildingItem in array2)
+			List<HarvestBuildingDefinition> levelDefinitions = new List<HarvestBuildingDefinition>();
+			HarvestBuildingItem[] array2 = sortedItems;
+			foreach (HarvestBuildingItem sortedItem in array2)
 			{
-				list.Add(harvestBuildingItem.Definition);
+				levelDefinitions.Add(sortedItem.Definition);
 			}
 			// The loop stops only when the last level has no construct offer leading to a building
 			// definition, so a cycle in the data would never end. An empty produce-offer map makes
 			// Last() throw.
 			while (true)
 			{
-				IList<OfferDefinition> offerDefinitions = ((HarvestBuildingDefinition)list.Last()).CollectOfferDefinitions(Family.OfferConstruct);
+				IList<OfferDefinition> offerDefinitions = levelDefinitions.Last().CollectOfferDefinitions(Family.OfferConstruct);
 				OfferDefinition offerDefinition = offerDefinitions.FirstOrDefault((OfferDefinition o) => o.AsCachedObject is HarvestBuildingDefinition);
 				if (null == offerDefinition)
 				{
 					break;
 				}
-				list.Add(offerDefinition.AsCachedObject as HarvestBuildingDefinition);
+				levelDefinitions.Add(offerDefinition.AsCachedObject as HarvestBuildingDefinition);
 			}
-			return list;
+			return levelDefinitions;
 		}
 
 		/// <summary>
@@ -117,8 +117,8 @@ public partial class ApplicationViewMonoBehaviour
 		/// </summary>
 		private bool IsCurrentlySelected(HarvestBuildingDefinition harvestBuildingDefinition)
 		{
-			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> dictionary = harvestBuildingItem.A(Family.OfferProduce);
-			return dictionary.Any(delegate(KeyValuePair<HarvestBuildingItem, IList<OfferDefinition>> i)
+			IDictionary<HarvestBuildingItem, IList<OfferDefinition>> produceOffers = harvestBuildingItem.A(Family.OfferProduce);
+			return produceOffers.Any(delegate(KeyValuePair<HarvestBuildingItem, IList<OfferDefinition>> i)
 			{
 				return i.Key.Definition == harvestBuildingDefinition;
 			});

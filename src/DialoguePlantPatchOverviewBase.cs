@@ -85,21 +85,21 @@ public partial class ApplicationViewMonoBehaviour
 
 		private void RefreshContent()
 		{
-			int num = 0;
+			int offerIndex = 0;
 			// Keys are copied first because the loop writes into the map while it iterates.
-			OfferItem[] array = objectByItem.Keys.ToArray();
+			OfferItem[] offerKeys = objectByItem.Keys.ToArray();
 			// Offers are sorted by definition entry, giving a stable display order.
-			foreach (OfferItem item2 in array.OrderBy(delegate(OfferItem item)
+			foreach (OfferItem offerItem in offerKeys.OrderBy(delegate(OfferItem item)
 			{
 				return ((EntityDefinitionBase)item.OfferDefinition).Entry;
 			}))
 			{
 				DialogueShopOfferTileObjectBase dialogueShopOfferTileObjectBase;
-				if (item2.State == OfferState.NoOfferedRequirements)
+				if (offerItem.State == OfferState.NoOfferedRequirements)
 				{
 					dialogueShopOfferTileObjectBase = UnityGameObjectHelper.FindComponent<DialogueShopOfferTileObjectBase>(UnityUIHelper.CreateChild(parentObject, OfferNoRequirementPrefab.gameObject), true);
 				}
-				else if (item2.State == OfferState.LimitExceeded)
+				else if (offerItem.State == OfferState.LimitExceeded)
 				{
 					dialogueShopOfferTileObjectBase = UnityGameObjectHelper.FindComponent<DialogueShopOfferTileObjectBase>(UnityUIHelper.CreateChild(parentObject, OfferLimitExceededPrefab.gameObject), true);
 				}
@@ -111,12 +111,12 @@ public partial class ApplicationViewMonoBehaviour
 				// which offer was chosen.
 				if (null != UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueShopOfferTileObjectBase, true))
 				{
-					UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueShopOfferTileObjectBase, true).ObjectParameter = item2;
+					UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueShopOfferTileObjectBase, true).ObjectParameter = offerItem;
 				}
-				dialogueShopOfferTileObjectBase.name = string.Format(GetType().Name + "-{0:00}", num++);
-				dialogueShopOfferTileObjectBase.Bind(item2, null);
+				dialogueShopOfferTileObjectBase.name = string.Format(GetType().Name + "-{0:00}", offerIndex++);
+				dialogueShopOfferTileObjectBase.Bind(offerItem, null);
 				dialogueShopOfferTileObjectBase.gameObject.SetActive(true);
-				objectByItem[item2] = dialogueShopOfferTileObjectBase;
+				objectByItem[offerItem] = dialogueShopOfferTileObjectBase;
 				PendingLoadContent.Add(dialogueShopOfferTileObjectBase);
 			}
 		}

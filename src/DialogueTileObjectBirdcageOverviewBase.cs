@@ -123,16 +123,16 @@ public partial class ApplicationViewMonoBehaviour
 		/// </summary>
 		private void RefreshWidgets()
 		{
-			int num = 0;
+			int filledCount = 0;
 			foreach (WidgetItem item in from w in TileObjectItem.Contents
 				where w.PlacedAt == TileObjectItem.GenericContent
 				select w)
 			{
-				if (num >= WidgetItemContainers.Length)
+				if (filledCount >= WidgetItemContainers.Length)
 				{
 					break;
 				}
-				DialogueWidgetItemContainerBase dialogueWidgetItemContainerBase = WidgetItemContainers[num];
+				DialogueWidgetItemContainerBase dialogueWidgetItemContainerBase = WidgetItemContainers[filledCount];
 				dialogueWidgetItemContainerBase.SetWidget(item, DialogueWidgetItemContainerBase.State.Normal);
 				// With a content parent, slots are attached to it rather than added to this
 				// dialog's PendingLoadContent.
@@ -144,9 +144,9 @@ public partial class ApplicationViewMonoBehaviour
 				{
 					PendingLoadContent.Add(dialogueWidgetItemContainerBase);
 				}
-				num++;
+				filledCount++;
 			}
-			for (int i = num; i < WidgetItemContainers.Length; i++)
+			for (int i = filledCount; i < WidgetItemContainers.Length; i++)
 			{
 				DialogueWidgetItemContainerBase dialogueWidgetItemContainerBase2 = WidgetItemContainers[i];
 				dialogueWidgetItemContainerBase2.SetWidget(null, DialogueWidgetItemContainerBase.State.Empty);
@@ -176,18 +176,18 @@ public partial class ApplicationViewMonoBehaviour
 
 		private void RefreshContent()
 		{
-			int num = 0;
-			foreach (OfferItem item2 in GetDialogueKeys().OrderBy(delegate(OfferItem item)
+			int offerIndex = 0;
+			foreach (OfferItem offerItem in GetDialogueKeys().OrderBy(delegate(OfferItem item)
 			{
 				return ((EntityDefinitionBase)item.OfferDefinition).Entry;
 			}))
 			{
 				DialogueAdvancedOfferItemContainerBase dialogueAdvancedOfferItemContainerBase;
-				if (item2.State == OfferState.NoOfferedRequirements)
+				if (offerItem.State == OfferState.NoOfferedRequirements)
 				{
 					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferNoRequirementPrefab.gameObject), true);
 				}
-				else if (item2.State == OfferState.LimitExceeded)
+				else if (offerItem.State == OfferState.LimitExceeded)
 				{
 					dialogueAdvancedOfferItemContainerBase = UnityGameObjectHelper.FindComponent<DialogueAdvancedOfferItemContainerBase>(UnityUIHelper.CreateChild(offerPrefabParentTransform.gameObject, OfferLimitExceededPrefab.gameObject), true);
 				}
@@ -197,12 +197,12 @@ public partial class ApplicationViewMonoBehaviour
 				}
 				if (null != UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueAdvancedOfferItemContainerBase, true))
 				{
-					UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueAdvancedOfferItemContainerBase, true).ObjectParameter = item2;
+					UnityComponentHelper.FindComponent<LifeViewMonoBehaviour.ButtonCustomEventBase>(dialogueAdvancedOfferItemContainerBase, true).ObjectParameter = offerItem;
 				}
-				dialogueAdvancedOfferItemContainerBase.name = string.Format(GetType().Name + "-{0:00}", num++);
-				dialogueAdvancedOfferItemContainerBase.SetOfferItem(item2, null, item2.OfferDefinition.Rewards.CollectRewardDefinitions());
+				dialogueAdvancedOfferItemContainerBase.name = string.Format(GetType().Name + "-{0:00}", offerIndex++);
+				dialogueAdvancedOfferItemContainerBase.SetOfferItem(offerItem, null, offerItem.OfferDefinition.Rewards.CollectRewardDefinitions());
 				dialogueAdvancedOfferItemContainerBase.gameObject.SetActive(true);
-				objectByItem[item2] = dialogueAdvancedOfferItemContainerBase;
+				objectByItem[offerItem] = dialogueAdvancedOfferItemContainerBase;
 				if (base.ContentParent != null)
 				{
 					dialogueAdvancedOfferItemContainerBase.SetContentParent(base.ContentParent);

@@ -254,8 +254,8 @@ public partial class LifeViewMonoBehaviour
             if (null != this.TileObjectOwner)
             {
                 // Maximum condition is truncated to an int for display.
-                int num = (int) this.TileObjectOwner.Definition.MaxCondition;
-                I18nPlaceholders.Set("S_DEST_C2", num);
+                int maxCondition = (int) this.TileObjectOwner.Definition.MaxCondition;
+                I18nPlaceholders.Set("S_DEST_C2", maxCondition);
             }
             base.BindingCharges();
         }
@@ -532,38 +532,38 @@ public partial class LifeViewMonoBehaviour
             }
             // Horizontal visible span of the panel in panel space, widened on both sides by
             // Tolerance.x. Example: clip centre 0, width 400 and tolerance 50 gives -250 to 250.
-            float num = this.panel.finalClipRegion.x - this.panel.finalClipRegion.z * 0.5f - this.Tolerance.x;
-            float num2 = this.panel.finalClipRegion.x + this.panel.finalClipRegion.z * 0.5f + this.Tolerance.x;
+            float visibleMinX = this.panel.finalClipRegion.x - this.panel.finalClipRegion.z * 0.5f - this.Tolerance.x;
+            float visibleMaxX = this.panel.finalClipRegion.x + this.panel.finalClipRegion.z * 0.5f + this.Tolerance.x;
             // Panel position divided by its lossy scale, so the estimates in the fixed-cell branch
             // below are compared in unscaled units.
-            Vector3 vector = new Vector3(this.panel.transform.position.x * (1f / this.panel.transform.lossyScale.x), this.panel.transform.position.y * (1f / this.panel.transform.lossyScale.y), this.panel.transform.position.z * (1f / this.panel.transform.lossyScale.z));
-            foreach (UIDragScrollView current in this.scrollViews)
+            Vector3 panelUnscaledPosition = new Vector3(this.panel.transform.position.x * (1f / this.panel.transform.lossyScale.x), this.panel.transform.position.y * (1f / this.panel.transform.lossyScale.y), this.panel.transform.position.z * (1f / this.panel.transform.lossyScale.z));
+            foreach (UIDragScrollView entry in this.scrollViews)
             {
                 if (this.CalculateSize)
                 {
-                    Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(this.panel.transform, current.transform, true);
-                    float num3 = bounds.center.x - bounds.extents.x;
-                    float num4 = bounds.center.x + bounds.extents.x;
+                    Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(this.panel.transform, entry.transform, true);
+                    float entryMinX = bounds.center.x - bounds.extents.x;
+                    float entryMaxX = bounds.center.x + bounds.extents.x;
                     // An entry stays active while any part of its bounds overlaps the widened
                     // span.
-                    bool shouldBeActive = num4 >= num && num3 <= num2;
-                    if (current.gameObject.activeSelf != shouldBeActive)
+                    bool shouldBeActive = entryMaxX >= visibleMinX && entryMinX <= visibleMaxX;
+                    if (entry.gameObject.activeSelf != shouldBeActive)
                     {
                         // The silent variant is used so that hiding off-screen entries does not
                         // itself raise the notifications a normal activation would.
-                        UnityUIHelper.SetActiveSilent(current.gameObject, shouldBeActive);
+                        UnityUIHelper.SetActiveSilent(entry.gameObject, shouldBeActive);
                     }
                 }
                 else
                 {
                     // Without measured bounds, the entry is taken to reach CellWidth on each side
                     // of its pivot, so the span checked is twice CellWidth wide.
-                    float num5 = current.transform.position.x * (1f / current.transform.lossyScale.x) - vector.x - this.CellWidth;
-                    float num6 = current.transform.position.x * (1f / current.transform.lossyScale.x) - vector.x + this.CellWidth;
-                    bool shouldBeActive2 = num6 >= num && num5 <= num2;
-                    if (current.gameObject.activeSelf != shouldBeActive2)
+                    float cellMinX = entry.transform.position.x * (1f / entry.transform.lossyScale.x) - panelUnscaledPosition.x - this.CellWidth;
+                    float cellMaxX = entry.transform.position.x * (1f / entry.transform.lossyScale.x) - panelUnscaledPosition.x + this.CellWidth;
+                    bool cellShouldBeActive = cellMaxX >= visibleMinX && cellMinX <= visibleMaxX;
+                    if (entry.gameObject.activeSelf != cellShouldBeActive)
                     {
-                        UnityUIHelper.SetActiveSilent(current.gameObject, shouldBeActive2);
+                        UnityUIHelper.SetActiveSilent(entry.gameObject, cellShouldBeActive);
                     }
                 }
             }
@@ -879,12 +879,12 @@ public partial class LifeViewMonoBehaviour
                 }
                 // Tag processing runs before the letter-case step, so the NGUI colour codes
                 // produced here are already in place before Upper case is applied.
-                string text = targetLabel.text;
+                string previousText = targetLabel.text;
                 targetLabel.text = HandleLettercase(i18nStr);
 
                 // When the text is unchanged the label is notified explicitly, since the
                 // assignment alone may not lead to a refresh.
-                if (string.Compare(text, targetLabel.text) == 0)
+                if (string.Compare(previousText, targetLabel.text) == 0)
                 {
                     targetLabel.gameObject.NotifyStateChanged();
                 }
@@ -893,46 +893,46 @@ public partial class LifeViewMonoBehaviour
 
         private string HandleBCodeNonBreakingTags(string textValue)
         {
-            string text = string.Format(BCodeOpenFormat, BCodeNonBreakingTag);
-            if (0 > textValue.IndexOf(text))
+            string openTag = string.Format(BCodeOpenFormat, BCodeNonBreakingTag);
+            if (0 > textValue.IndexOf(openTag))
             {
                 return textValue;
             }
             StringBuilder stringBuilder = new StringBuilder();
-            string text2 = string.Format(BCodeCloseFormat, BCodeNonBreakingTag);
-            string[] array = textValue.Split(new string[]
+            string closeTag = string.Format(BCodeCloseFormat, BCodeNonBreakingTag);
+            string[] pieces = textValue.Split(new string[]
             {
-                text
+                openTag
             }, StringSplitOptions.None);
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < pieces.Length; i++)
             {
-                string text3 = array[i];
-                char[] array3 = text3.ToCharArray();
+                string piece = pieces[i];
+                char[] pieceChars = piece.ToCharArray();
                 // Only the first close tag in a piece is honoured, so text after it keeps ordinary
                 // spaces and any later close tag in the same piece is emitted as written.
-                int num2 = text3.IndexOf(text2);
-                for (int j = 0; j < array3.Length; j++)
+                int closeTagIndex = piece.IndexOf(closeTag);
+                for (int j = 0; j < pieceChars.Length; j++)
                 {
-                    if (-1 < num2)
+                    if (-1 < closeTagIndex)
                     {
-                        if (j == num2)
+                        if (j == closeTagIndex)
                         {
                             // Skip the rest of the close tag; the loop's own increment steps past
                             // its last character.
-                            j += text2.Length - 1;
+                            j += closeTag.Length - 1;
                         }
-                        else if (j < num2 && array3[j] == ' ')
+                        else if (j < closeTagIndex && pieceChars[j] == ' ')
                         {
                             stringBuilder.Append('\u00A0');
                         }
                         else
                         {
-                            stringBuilder.Append(array3[j]);
+                            stringBuilder.Append(pieceChars[j]);
                         }
                     }
                     else
                     {
-                        stringBuilder.Append(array3[j]);
+                        stringBuilder.Append(pieceChars[j]);
                     }
                 }
             }
@@ -944,10 +944,10 @@ public partial class LifeViewMonoBehaviour
             StringBuilder stringBuilder = new StringBuilder(textValue);
             // Plain text replacement in the order the sets were added; a tag missing from the text
             // is left alone.
-            foreach (string[][] current in colorsTags)
+            foreach (string[][] tagSet in colorsTags)
             {
-                stringBuilder.Replace(current[0][0], current[0][1]);
-                stringBuilder.Replace(current[1][0], current[1][1]);
+                stringBuilder.Replace(tagSet[0][0], tagSet[0][1]);
+                stringBuilder.Replace(tagSet[1][0], tagSet[1][1]);
             }
             return stringBuilder.ToString();
         }
@@ -959,32 +959,32 @@ public partial class LifeViewMonoBehaviour
             {
                 case LettercaseMode.Upper:
                     {
-                        char[] array = textValue.ToCharArray();
-                        int num = 0;
-                        for (int i = 0; i < array.Length; i++)
+                        char[] upperChars = textValue.ToCharArray();
+                        int tagDepth = 0;
+                        for (int i = 0; i < upperChars.Length; i++)
                         {
-                            char c = array[i];
+                            char c = upperChars[i];
                             // Upper case skips characters between the placeholder open and close
                             // tags, so placeholder names and colour codes inside them keep their
                             // case; nesting is counted, and a stray close tag never drives the
                             // depth below zero.
                             if (I18nPlaceholders.OpenTag == c)
                             {
-                                num++;
+                                tagDepth++;
                             }
                             else if (I18nPlaceholders.CloseTag == c)
                             {
-                                if (0 < num)
+                                if (0 < tagDepth)
                                 {
-                                    num--;
+                                    tagDepth--;
                                 }
                             }
-                            else if (num == 0)
+                            else if (tagDepth == 0)
                             {
-                                array[i] = char.ToUpper(c);
+                                upperChars[i] = char.ToUpper(c);
                             }
                         }
-                        return new string(array);
+                        return new string(upperChars);
                     }
 
                 case LettercaseMode.Lower:
@@ -994,22 +994,22 @@ public partial class LifeViewMonoBehaviour
 
                 case LettercaseMode.UCFirst:
                     {
-                        char[] array2 = textValue.ToCharArray();
+                        char[] titleChars = textValue.ToCharArray();
                         // Title case: the first character and every lower-case letter that follows
                         // a plain space are raised; no-break spaces produced above do not count as
                         // word breaks.
-                        if (1 <= array2.Length && char.IsLower(array2[0]))
+                        if (1 <= titleChars.Length && char.IsLower(titleChars[0]))
                         {
-                            array2[0] = char.ToUpper(array2[0]);
+                            titleChars[0] = char.ToUpper(titleChars[0]);
                         }
-                        for (int j = 1; j < array2.Length; j++)
+                        for (int j = 1; j < titleChars.Length; j++)
                         {
-                            if (array2[j - 1] == ' ' && char.IsLower(array2[j]))
+                            if (titleChars[j - 1] == ' ' && char.IsLower(titleChars[j]))
                             {
-                                array2[j] = char.ToUpper(array2[j]);
+                                titleChars[j] = char.ToUpper(titleChars[j]);
                             }
                         }
-                        return new string(array2);
+                        return new string(titleChars);
                     }
             }
             return textValue;

@@ -74,21 +74,21 @@ namespace CastleLife.View
 				}
 				if (viewNotification.GetID().Equals(global::Life.Model.ViewStartedNotification.ID))
 				{
-					global::System.Collections.Generic.List<global::UnityEngine.Vector2> list = new global::System.Collections.Generic.List<global::UnityEngine.Vector2>();
-					list.Add(new global::UnityEngine.Vector2(19f, 1f));
-					list.Add(new global::UnityEngine.Vector2(16f, 2f));
-					list.Add(new global::UnityEngine.Vector2(17f, 4f));
-					// Once the view has started, environment tiles at the three grid cells in the
-					// list are hidden. The cells are compared as float Vector2 values built from
+					global::System.Collections.Generic.List<global::UnityEngine.Vector2> hiddenCells = new global::System.Collections.Generic.List<global::UnityEngine.Vector2>();
+					hiddenCells.Add(new global::UnityEngine.Vector2(19f, 1f));
+					hiddenCells.Add(new global::UnityEngine.Vector2(16f, 2f));
+					hiddenCells.Add(new global::UnityEngine.Vector2(17f, 4f));
+					// Once the view has started, environment tiles at the three grid cells in
+					// hiddenCells are hidden. The cells are compared as float Vector2 values built from
 					// the tile's integer coordinates, so only an exact cell match counts.
 					using (global::System.Collections.Generic.IEnumerator<global::Life.Model.IdleBuildingItem> enumerator = global::Common.Linq.Enumerable.Where(((global::Life.Model.ViewProxy)this.Facade).D().c(), new global::System.Func<global::Life.Model.IdleBuildingItem, bool>(global::CastleLife.View.FortuneWheelMediator.IsHiddenEnvironmentTile)).GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{
-							global::Life.Model.IdleBuildingItem current = enumerator.Current;
-							if (list.Contains(new global::UnityEngine.Vector2((float)current.h(), (float)current.i())))
+							global::Life.Model.IdleBuildingItem hiddenTile = enumerator.Current;
+							if (hiddenCells.Contains(new global::UnityEngine.Vector2((float)hiddenTile.h(), (float)hiddenTile.i())))
 							{
-								this.Facade.RepresentationManager.GetDisplayObject(current).C().gameObject.SetActive(false);
+								this.Facade.RepresentationManager.GetDisplayObject(hiddenTile).C().gameObject.SetActive(false);
 							}
 						}
 					}
@@ -225,7 +225,7 @@ namespace CastleLife.View
 
 		private void MoveCamera(global::UnityEngine.Vector3 targetPostion, float orthographicsize, bool openView)
 		{
-			float num = 0.5f;
+			float tweenDuration = 0.5f;
 			if (openView)
 			{
 				// On opening, the zoomed model is swapped in before the tween. The size is also
@@ -245,14 +245,14 @@ namespace CastleLife.View
 			global::DG.Tweening.TweenSettingsExtensions.OnComplete(global::DG.Tweening.DOTween.To(() => this.Facade.GetCamera().GetViewTransform().GetPosition(), delegate(global::UnityEngine.Vector3 x)
 			{
 				this.Facade.GetCamera().GetViewTransform().SetPosition(x);
-			}, targetPostion, num), delegate
+			}, targetPostion, tweenDuration), delegate
 			{
 				this.OnCameraMoved(openView);
 			});
 			global::DG.Tweening.DOTween.To(() => this.Facade.GetCamera().GetViewTransform().GetZoom(), delegate(float x)
 			{
 				this.Facade.GetCamera().GetViewTransform().SetZoom(x);
-			}, orthographicsize, num);
+			}, orthographicsize, tweenDuration);
 		}
 
 		private void OnCameraMoved(bool productionContainerOpened)
@@ -354,26 +354,26 @@ namespace CastleLife.View
 		private void GrantRandomReward(global::Life.Model.DemandItem demandItem)
 		{
 			// The reward candidates are the entries whose d() equals the demand's an value.
-			global::System.Collections.Generic.List<global::Life.Model.RewardItem> list = global::Common.Linq.Enumerable.ToList<global::Life.Model.RewardItem>(global::Common.Linq.Enumerable.Where(demandItem.B().d(), new global::System.Func<global::Life.Model.RewardItem, bool>(delegate(global::Life.Model.RewardItem r)
+			global::System.Collections.Generic.List<global::Life.Model.RewardItem> rewardCandidates = global::Common.Linq.Enumerable.ToList<global::Life.Model.RewardItem>(global::Common.Linq.Enumerable.Where(demandItem.B().d(), new global::System.Func<global::Life.Model.RewardItem, bool>(delegate(global::Life.Model.RewardItem r)
 			{
 				return r.d() == demandItem.an;
 			})));
-			if (list.Count > 0)
+			if (rewardCandidates.Count > 0)
 			{
 				// If RandomHelper.A has an inclusive upper bound, every index from 0 to Count-1
 				// can be picked. With one reward, the index is always 0.
-				int num = global::Common.Utility.RandomHelper.Between(0, list.Count - 1);
+				int rewardIndex = global::Common.Utility.RandomHelper.Between(0, rewardCandidates.Count - 1);
 				this.GetController().SendNotification(new global::Life.Controller.PlayerBookNotification
 				{
-					Amount = list[num].c(),
-					DefinitionId = list[num].B().b().X
+					Amount = rewardCandidates[rewardIndex].c(),
+					DefinitionId = rewardCandidates[rewardIndex].B().b().X
 				});
 				this.bridge.A(new global::System.Collections.Generic.List<global::Life.Model.RewardDefinition.RewardStruct>
 				{
 					new global::Life.Model.RewardDefinition.RewardStruct
 					{
-						TotalAmount = list[num].c(),
-						Definition = list[num].B().b()
+						TotalAmount = rewardCandidates[rewardIndex].c(),
+						Definition = rewardCandidates[rewardIndex].B().b()
 					}
 				});
 			}

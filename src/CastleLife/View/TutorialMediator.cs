@@ -200,39 +200,39 @@ namespace CastleLife.View
 			this.InherenceShopDefinition = Common.Linq.Enumerable.FirstOrDefault(((ViewProxy)base.Facade).D().Definitions.f().C(), _ => _.y == Family.InherenceShop);
 			// Must be set before the steps are created, in case their constructors read it.
 			this.Playfield = base.GetProxy<PlayfieldProxy>().c();
-			TutorialStepUpgradeCastle tutorialStepUpgradeCastle = new TutorialStepUpgradeCastle(this);
-			TutorialStepQuestBook tutorialStepQuestBook = new TutorialStepQuestBook(this, new TutorialStepBase.TargetDefinitionId[]
+			TutorialStepUpgradeCastle firstUpgradeCastleStep = new TutorialStepUpgradeCastle(this);
+			TutorialStepQuestBook cabinStoryQuestBookStep = new TutorialStepQuestBook(this, new TutorialStepBase.TargetDefinitionId[]
 			{
 				TutorialStepBase.TargetDefinitionId.ACabinStory
 			});
-			TutorialStepBuyFromMarket tutorialStepBuyFromMarket = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Industrial, new TutorialStepBase.TargetDefinitionId[]
+			TutorialStepBuyFromMarket buyCabinStep = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Industrial, new TutorialStepBase.TargetDefinitionId[]
 			{
 				TutorialStepBase.TargetDefinitionId.Cabin
 			});
 			TutorialStepTaxes tutorialStepTaxes = new TutorialStepTaxes(this, TutorialStepBase.CategoryDefinitionId.Industrial, TutorialStepBase.TargetDefinitionId.Cabin);
-			TutorialStepBuyFromMarket tutorialStepBuyFromMarket2 = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.Bakery01, new TutorialStepBase.CategoryDefinitionId[]
+			TutorialStepBuyFromMarket buyBakeryStep = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.Bakery01, new TutorialStepBase.CategoryDefinitionId[]
 			{
 				TutorialStepBase.CategoryDefinitionId.Crafting
 			});
 			TutorialStepMoveTool tutorialStepMoveTool = new TutorialStepMoveTool(this);
-			TutorialStepBuyFromMarket tutorialStepBuyFromMarket3 = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.ClayPit, new TutorialStepBase.CategoryDefinitionId[]
+			TutorialStepBuyFromMarket buyClayPitStep = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.ClayPit, new TutorialStepBase.CategoryDefinitionId[]
 			{
 				TutorialStepBase.CategoryDefinitionId.ProductionMaterials,
 				TutorialStepBase.CategoryDefinitionId.Production
 			});
 			TutorialStepBoostConstructing tutorialStepBoostConstructing = new TutorialStepBoostConstructing(this, TutorialStepBase.TargetDefinitionId.ClayPit);
 			TutorialStepBoostProducing tutorialStepBoostProducing = new TutorialStepBoostProducing(this, TutorialStepBase.TargetDefinitionId.ClayPit);
-			TutorialStepBuyFromMarket tutorialStepBuyFromMarket4 = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Industrial, new TutorialStepBase.TargetDefinitionId[]
+			TutorialStepBuyFromMarket buyIndustrialStep = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Industrial, new TutorialStepBase.TargetDefinitionId[]
 			{
 				TutorialStepBase.TargetDefinitionId.All
 			});
-			TutorialStepUpgradeCastle tutorialStepUpgradeCastle2 = new TutorialStepUpgradeCastle(this);
-			TutorialStepBuyFromMarket tutorialStepBuyFromMarket5 = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.Farm, new TutorialStepBase.CategoryDefinitionId[]
+			TutorialStepUpgradeCastle secondUpgradeCastleStep = new TutorialStepUpgradeCastle(this);
+			TutorialStepBuyFromMarket buyFarmStep = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.Farm, new TutorialStepBase.CategoryDefinitionId[]
 			{
 				TutorialStepBase.CategoryDefinitionId.ProductionProducts,
 				TutorialStepBase.CategoryDefinitionId.Production
 			});
-			TutorialStepBuyFromMarket tutorialStepBuyFromMarket6 = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.Cistern, new TutorialStepBase.CategoryDefinitionId[]
+			TutorialStepBuyFromMarket buyCisternStep = new TutorialStepBuyFromMarket(this, TutorialStepBase.TargetDefinitionId.Cistern, new TutorialStepBase.CategoryDefinitionId[]
 			{
 				TutorialStepBase.CategoryDefinitionId.ProductionProducts,
 				TutorialStepBase.CategoryDefinitionId.Production
@@ -240,26 +240,26 @@ namespace CastleLife.View
 			TutorialStepBakeBread tutorialStepBakeBread = new TutorialStepBakeBread(this, TutorialStepBase.TargetDefinitionId.Bakery01);
 			TutorialStepHighlight tutorialStepHighlight = new TutorialStepHighlight(this, TutorialStepBase.TargetDefinitionId.OrkShop);
 			TutorialStepHudButton tutorialStepHudButton = new TutorialStepHudButton(this, ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.NewsHudButton);
-			TutorialStepUpgradeBuilding tutorialStepUpgradeBuilding = new TutorialStepUpgradeBuilding(this, TutorialStepBase.TargetDefinitionId.Cabin, TutorialStepBase.TargetDefinitionId.CabinLevel2, 1);
-			TutorialStepUpgradeBuilding tutorialStepUpgradeBuilding2 = new TutorialStepUpgradeBuilding(this, TutorialStepBase.TargetDefinitionId.Farm, TutorialStepBase.TargetDefinitionId.FarmLevel2, 1);
-			TutorialStepUpgradeBuilding tutorialStepUpgradeBuilding3 = new TutorialStepUpgradeBuilding(this, TutorialStepBase.TargetDefinitionId.Cistern, TutorialStepBase.TargetDefinitionId.CisternLevel2, 1);
-			TutorialStepBuyFromMarket tutorialStepBuyFromMarket7 = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Decoration, new TutorialStepBase.TargetDefinitionId[]
+			TutorialStepUpgradeBuilding upgradeCabinStep = new TutorialStepUpgradeBuilding(this, TutorialStepBase.TargetDefinitionId.Cabin, TutorialStepBase.TargetDefinitionId.CabinLevel2, 1);
+			TutorialStepUpgradeBuilding upgradeFarmStep = new TutorialStepUpgradeBuilding(this, TutorialStepBase.TargetDefinitionId.Farm, TutorialStepBase.TargetDefinitionId.FarmLevel2, 1);
+			TutorialStepUpgradeBuilding upgradeCisternStep = new TutorialStepUpgradeBuilding(this, TutorialStepBase.TargetDefinitionId.Cistern, TutorialStepBase.TargetDefinitionId.CisternLevel2, 1);
+			TutorialStepBuyFromMarket buyPathStep = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Decoration, new TutorialStepBase.TargetDefinitionId[]
 			{
 				TutorialStepBase.TargetDefinitionId.Path
 			});
-			TutorialStepDestruct tutorialStepDestruct = new TutorialStepDestruct(this, new TutorialStepBase.TargetDefinitionId[]
+			TutorialStepDestruct destructShroomStep = new TutorialStepDestruct(this, new TutorialStepBase.TargetDefinitionId[]
 			{
 				TutorialStepBase.TargetDefinitionId.Shroom01
 			});
-			TutorialStepQuestBook tutorialStepQuestBook2 = new TutorialStepQuestBook(this, new TutorialStepBase.TargetDefinitionId[]
+			TutorialStepQuestBook incomeStoryQuestBookStep = new TutorialStepQuestBook(this, new TutorialStepBase.TargetDefinitionId[]
 			{
 				TutorialStepBase.TargetDefinitionId.Income01Story
 			});
 			TutorialStepPlayfieldZone tutorialStepPlayfieldZone = new TutorialStepPlayfieldZone(this);
-			TutorialStepRefreshBuilding tutorialStepRefreshBuilding = new TutorialStepRefreshBuilding(this, TutorialStepBase.TargetDefinitionId.SwampCottage);
-			TutorialStepRefreshBuilding tutorialStepRefreshBuilding2 = new TutorialStepRefreshBuilding(this, TutorialStepBase.TargetDefinitionId.WizardTower);
-			TutorialStepRefreshBuilding tutorialStepRefreshBuilding3 = new TutorialStepRefreshBuilding(this, TutorialStepBase.TargetDefinitionId.GoblinMainBuildingBuildingSite01);
-			TutorialStepBuyFromMarket tutorialStepBuyFromMarket8 = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Decoration, new TutorialStepBase.TargetDefinitionId[]
+			TutorialStepRefreshBuilding refreshSwampCottageStep = new TutorialStepRefreshBuilding(this, TutorialStepBase.TargetDefinitionId.SwampCottage);
+			TutorialStepRefreshBuilding refreshWizardTowerStep = new TutorialStepRefreshBuilding(this, TutorialStepBase.TargetDefinitionId.WizardTower);
+			TutorialStepRefreshBuilding refreshGoblinSiteStep = new TutorialStepRefreshBuilding(this, TutorialStepBase.TargetDefinitionId.GoblinMainBuildingBuildingSite01);
+			TutorialStepBuyFromMarket buyDecorationsStep = new TutorialStepBuyFromMarket(this, TutorialStepBase.CategoryDefinitionId.Decoration, new TutorialStepBase.TargetDefinitionId[]
 			{
 				TutorialStepBase.TargetDefinitionId.Hedge,
 				TutorialStepBase.TargetDefinitionId.Fence,
@@ -267,7 +267,7 @@ namespace CastleLife.View
 				TutorialStepBase.TargetDefinitionId.DragonSkeletonPremium,
 				TutorialStepBase.TargetDefinitionId.Flowers01
 			});
-			TutorialStepDestruct tutorialStepDestruct2 = new TutorialStepDestruct(this, new TutorialStepBase.TargetDefinitionId[]
+			TutorialStepDestruct destructTreasureBoxesStep = new TutorialStepDestruct(this, new TutorialStepBase.TargetDefinitionId[]
 			{
 				TutorialStepBase.TargetDefinitionId.BoxTrasure01,
 				TutorialStepBase.TargetDefinitionId.BoxTrasure02,
@@ -283,18 +283,18 @@ namespace CastleLife.View
 			});
 			this.configuration.Add(4452u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepUpgradeCastle.A),
-				Disable = new Action(tutorialStepUpgradeCastle.a)
+				Enable = new Action(firstUpgradeCastleStep.A),
+				Disable = new Action(firstUpgradeCastleStep.a)
 			});
 			this.configuration.Add(7962u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepQuestBook.A),
-				Disable = new Action(tutorialStepQuestBook.a)
+				Enable = new Action(cabinStoryQuestBookStep.A),
+				Disable = new Action(cabinStoryQuestBookStep.a)
 			});
 			this.configuration.Add(4434u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepBuyFromMarket.A),
-				Disable = new Action(tutorialStepBuyFromMarket.a)
+				Enable = new Action(buyCabinStep.A),
+				Disable = new Action(buyCabinStep.a)
 			});
 			this.configuration.Add(4440u, new TutorialObserver
 			{
@@ -305,9 +305,9 @@ namespace CastleLife.View
 			});
 			this.configuration.Add(6659u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepBuyFromMarket2.A),
-				Disable = new Action(tutorialStepBuyFromMarket2.a),
-				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepBuyFromMarket2.A)
+				Enable = new Action(buyBakeryStep.A),
+				Disable = new Action(buyBakeryStep.a),
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(buyBakeryStep.A)
 			});
 			this.configuration.Add(9178u, new TutorialObserver
 			{
@@ -317,8 +317,8 @@ namespace CastleLife.View
 			});
 			this.configuration.Add(4436u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepBuyFromMarket3.A),
-				Disable = new Action(tutorialStepBuyFromMarket3.a)
+				Enable = new Action(buyClayPitStep.A),
+				Disable = new Action(buyClayPitStep.a)
 			});
 			this.configuration.Add(4447u, new TutorialObserver
 			{
@@ -333,23 +333,23 @@ namespace CastleLife.View
 			});
 			this.configuration.Add(4443u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepBuyFromMarket4.A),
-				Disable = new Action(tutorialStepBuyFromMarket4.a)
+				Enable = new Action(buyIndustrialStep.A),
+				Disable = new Action(buyIndustrialStep.a)
 			});
 			this.configuration.Add(4461u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepUpgradeCastle2.A),
-				Disable = new Action(tutorialStepUpgradeCastle2.a)
+				Enable = new Action(secondUpgradeCastleStep.A),
+				Disable = new Action(secondUpgradeCastleStep.a)
 			});
 			this.configuration.Add(6651u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepBuyFromMarket5.A),
-				Disable = new Action(tutorialStepBuyFromMarket5.a)
+				Enable = new Action(buyFarmStep.A),
+				Disable = new Action(buyFarmStep.a)
 			});
 			this.configuration.Add(6665u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepBuyFromMarket6.A),
-				Disable = new Action(tutorialStepBuyFromMarket6.a)
+				Enable = new Action(buyCisternStep.A),
+				Disable = new Action(buyCisternStep.a)
 			});
 			this.configuration.Add(7816u, new TutorialObserver
 			{
@@ -371,32 +371,32 @@ namespace CastleLife.View
 			// alike.
 			TutorialMediator.TutorialObserver tutorialObserver = new TutorialMediator.TutorialObserver
 			{
-				Enable = new Action(tutorialStepUpgradeBuilding.A),
-				Disable = new Action(tutorialStepUpgradeBuilding.a),
-				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepUpgradeBuilding.A)
+				Enable = new Action(upgradeCabinStep.A),
+				Disable = new Action(upgradeCabinStep.a),
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(upgradeCabinStep.A)
 			};
-			tutorialObserver.Enable += new Action(tutorialStepUpgradeBuilding2.A);
-			tutorialObserver.Disable += new Action(tutorialStepUpgradeBuilding2.a);
-			tutorialObserver.TileObjectViewStateChanged += new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepUpgradeBuilding2.A);
-			tutorialObserver.Enable += new Action(tutorialStepUpgradeBuilding3.A);
-			tutorialObserver.Disable += new Action(tutorialStepUpgradeBuilding3.a);
-			tutorialObserver.TileObjectViewStateChanged += new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepUpgradeBuilding3.A);
+			tutorialObserver.Enable += new Action(upgradeFarmStep.A);
+			tutorialObserver.Disable += new Action(upgradeFarmStep.a);
+			tutorialObserver.TileObjectViewStateChanged += new Action<PlayfieldTileObjectViewStateChangedNotification>(upgradeFarmStep.A);
+			tutorialObserver.Enable += new Action(upgradeCisternStep.A);
+			tutorialObserver.Disable += new Action(upgradeCisternStep.a);
+			tutorialObserver.TileObjectViewStateChanged += new Action<PlayfieldTileObjectViewStateChangedNotification>(upgradeCisternStep.A);
 			this.configuration.Add(4059u, tutorialObserver);
 			this.configuration.Add(5193u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepBuyFromMarket7.A),
-				Disable = new Action(tutorialStepBuyFromMarket7.a)
+				Enable = new Action(buyPathStep.A),
+				Disable = new Action(buyPathStep.a)
 			});
 			this.configuration.Add(5171u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepDestruct.A),
-				Disable = new Action(tutorialStepDestruct.a),
-				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepDestruct.A)
+				Enable = new Action(destructShroomStep.A),
+				Disable = new Action(destructShroomStep.a),
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(destructShroomStep.A)
 			});
 			this.configuration.Add(5205u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepQuestBook2.A),
-				Disable = new Action(tutorialStepQuestBook2.a)
+				Enable = new Action(incomeStoryQuestBookStep.A),
+				Disable = new Action(incomeStoryQuestBookStep.a)
 			});
 			this.configuration.Add(5179u, new TutorialObserver
 			{
@@ -405,29 +405,29 @@ namespace CastleLife.View
 			});
 			this.configuration.Add(5181u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepBuyFromMarket8.A),
-				Disable = new Action(tutorialStepBuyFromMarket8.a)
+				Enable = new Action(buyDecorationsStep.A),
+				Disable = new Action(buyDecorationsStep.a)
 			});
 			this.configuration.Add(5219u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepDestruct2.A),
-				Disable = new Action(tutorialStepDestruct2.a),
-				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(tutorialStepDestruct2.A)
+				Enable = new Action(destructTreasureBoxesStep.A),
+				Disable = new Action(destructTreasureBoxesStep.a),
+				TileObjectViewStateChanged = new Action<PlayfieldTileObjectViewStateChangedNotification>(destructTreasureBoxesStep.A)
 			});
 			this.configuration.Add(5405u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepRefreshBuilding.A),
-				Disable = new Action(tutorialStepRefreshBuilding.a)
+				Enable = new Action(refreshSwampCottageStep.A),
+				Disable = new Action(refreshSwampCottageStep.a)
 			});
 			this.configuration.Add(5404u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepRefreshBuilding2.A),
-				Disable = new Action(tutorialStepRefreshBuilding2.a)
+				Enable = new Action(refreshWizardTowerStep.A),
+				Disable = new Action(refreshWizardTowerStep.a)
 			});
 			this.configuration.Add(5516u, new TutorialObserver
 			{
-				Enable = new Action(tutorialStepRefreshBuilding3.A),
-				Disable = new Action(tutorialStepRefreshBuilding3.a)
+				Enable = new Action(refreshGoblinSiteStep.A),
+				Disable = new Action(refreshGoblinSiteStep.a)
 			});
 			// Runs after the table is filled, so the behaviours can refer to a fully configured
 			// mediator.

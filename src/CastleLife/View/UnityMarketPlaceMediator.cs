@@ -444,8 +444,7 @@ namespace CastleLife.View
             var levelLength = ViewProxy.ModelProxy.C().GetItemAmount(LevelDefinitionId);
             // Example: with a prize of 7, 3 + (7 - 3) * 0.5 = 5 holders; at 9 or more the result
             // is capped at 6, and at 1 it floors to 2, below the minimum.
-            var availableOfferCount = Math.Min((int)Math.Floor(MinOfferHoldersCount + (levelLength - MinOfferHoldersCount) * 0.5f), MaxOfferHoldersCount);
-            return availableOfferCount;
+            return Math.Min((int)Math.Floor(MinOfferHoldersCount + (levelLength - MinOfferHoldersCount) * 0.5f), MaxOfferHoldersCount);
         }
         
         private int GetRandomOfferReplacementTimeInSeconds()

@@ -503,12 +503,12 @@ namespace CastleLife.View
 				}
 				else if (Input.touchCount == 2)
 				{
-					var half1 = Input.touches[0].position - Input.touches[1].position;
-					var half2 = Input.touches[0].position - Input.touches[0].deltaPosition - (Input.touches[1].position - Input.touches[1].deltaPosition);
+					var touchSpan = Input.touches[0].position - Input.touches[1].position;
+					var previousTouchSpan = Input.touches[0].position - Input.touches[0].deltaPosition - (Input.touches[1].position - Input.touches[1].deltaPosition);
 					// Positive when the fingers spread compared to the last frame. For example,
 					// 200 px apart now and 180 before gives 20, which lowers the zoom value by 60
 					// times the frame seconds.
-					var distanceModifier = half1.magnitude - half2.magnitude;
+					var distanceModifier = touchSpan.magnitude - previousTouchSpan.magnitude;
 					Facade.GetCamera().GetViewTransform().SetZoom(Facade.GetCamera().GetViewTransform().GetZoom() - distanceModifier * 3 * deltaInSec);
 				}
 			}

@@ -207,10 +207,10 @@ namespace CastleLife.Model.Behaviour
 			/// </summary>
 			private bool AreAllEmpty(object arguments)
 			{
-				string[] array = this.names;
-				for (int i = 0; i < array.Length; i++)
+				string[] containerNames = this.names;
+				for (int i = 0; i < containerNames.Length; i++)
 				{
-					string containerName = array[i];
+					string containerName = containerNames[i];
 					if (0 != ((HierarchyGroup<UnityWindowElement, WidgetWindowBase>)
 						         ((UnityMediator<UnityQuestMediator>)this.behaviour.Mediator).Facade.WindowManager.FindElement(containerName))
 					         .Children.Count)
@@ -561,10 +561,10 @@ namespace CastleLife.Model.Behaviour
 							PlayfieldItem playfield = this.behaviour.Mediator.GetProxy<Life.Model.PlayfieldProxy>().c();
 							// Only tile object definitions among the requirements are tried. The
 							// first one that resolves to an item on the playfield wins.
-							foreach (RootDefinition current in Common.Linq.Enumerable.Where<RootDefinition>(
+							foreach (RootDefinition observedDefinition in Common.Linq.Enumerable.Where<RootDefinition>(
 								((RequirementDefinition)task).ObserveDefinitions, ObjectHelper.IsOf<TileObjectDefinition>))
 							{
-								tileObjectItem = (current as TileObjectDefinition).a(playfield, true);
+								tileObjectItem = (observedDefinition as TileObjectDefinition).a(playfield, true);
 								if (null != tileObjectItem)
 								{
 									break;

@@ -556,8 +556,8 @@ namespace CastleLife.Model.Behaviour
 					var categories = behaviour.b().B().c().C();
 					// Keep only categories whose IsRoot() is false. The overview lists these and leaves
 					// out the rest.
-					var list = categories.Where(isRootCategoryCache ?? (isRootCategoryCache = IsRootCategory)).ToList();
-					behaviour.B().ShowOverview(list, behaviour.b(), asset);
+					var overviewCategories = categories.Where(isRootCategoryCache ?? (isRootCategoryCache = IsRootCategory)).ToList();
+					behaviour.B().ShowOverview(overviewCategories, behaviour.b(), asset);
 				}
 				
 				static bool IsRootCategory(CategoryDefinition category) {
