@@ -48,13 +48,13 @@ public partial class ApplicationViewMonoBehaviour
                         // A new container must be attached to a parent dialogue. When a() is set
                         // it is used as that parent; otherwise the row goes into this dialogue's
                         // own child list.
-                        if (a() != null)
+                        if (viewProxy != null)
                         {
-                            ((global::LifeViewMonoBehaviour.DialogueBase)dialogueMarketOfferContainerBase).A(a());
+                            ((global::LifeViewMonoBehaviour.DialogueBase)dialogueMarketOfferContainerBase).A(viewProxy);
                         }
                         else
                         {
-                            base.D().Add((global::LifeViewMonoBehaviour.DialogueBase)dialogueMarketOfferContainerBase);
+                            base.PendingLoadContent.Add((global::LifeViewMonoBehaviour.DialogueBase)dialogueMarketOfferContainerBase);
                         }
                     }
                     // Reused containers may have been hidden by an earlier rebuild with fewer
@@ -172,7 +172,7 @@ public partial class ApplicationViewMonoBehaviour
                 // it displays the new value.
                 if ((int)remoteResult < 400)
                 {
-                    A().a(za.bhw.He(), (object)returnedValue);
+                    I18nPlaceholders.a(za.bhw.He(), (object)returnedValue);
                     b();
                     ShowDialogue(DialoguePromptUpload);
                 }
@@ -252,7 +252,7 @@ public partial class ApplicationViewMonoBehaviour
                 foreach (global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase dialogueDefinitionIconContainerBase in array2)
                 {
                     dialogueDefinitionIconContainerBase.A(offerItem.e());
-                    dialogueDefinitionIconContainerBase.A(a());
+                    dialogueDefinitionIconContainerBase.A(viewProxy);
                 }
             }
             dialogues.Add(DialogueConfirm);
@@ -314,24 +314,24 @@ public partial class ApplicationViewMonoBehaviour
             offerItem = offer;
             if (paymentProduct != null)
             {
-                A().a(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)global::Life.Unity.Utility.UnityUIHelper.GetOfferLocalizationTag(offer.e()), (global::System.Func<object, object>)null));
-                A().a(za.bhw.Mn(), (object)product.LocalePrice);
+                I18nPlaceholders.a(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)global::Life.Unity.Utility.UnityUIHelper.GetOfferLocalizationTag(offer.e()), (global::System.Func<object, object>)null));
+                I18nPlaceholders.a(za.bhw.Mn(), (object)product.LocalePrice);
             }
             else
             {
-                A().a(za.bhw.gF(), (object)string.Empty);
-                A().a(za.bhw.Mn(), (object)string.Empty);
+                I18nPlaceholders.a(za.bhw.gF(), (object)string.Empty);
+                I18nPlaceholders.a(za.bhw.Mn(), (object)string.Empty);
             }
             // Icons are bound only once a parent a() is available. Until then, the binding in
             // A(proxy) covers them.
-            if (null != offer && a() != null)
+            if (null != offer && viewProxy != null)
             {
                 global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(this, true);
                 global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] array2 = array;
                 foreach (global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase dialogueDefinitionIconContainerBase in array2)
                 {
                     dialogueDefinitionIconContainerBase.A(offer.e());
-                    dialogueDefinitionIconContainerBase.A(a());
+                    dialogueDefinitionIconContainerBase.A(viewProxy);
                 }
             }
             // Every custom-event button carries the product, including null, so that a click
@@ -571,7 +571,7 @@ public partial class ApplicationViewMonoBehaviour
                 }
                 // The title comes from the root definition in all three sections. The grid
                 // reposition is optional because the component may be absent.
-                A().a(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)rootDefinition.aq, (global::System.Func<object, object>)null));
+                I18nPlaceholders.a(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)rootDefinition.aq, (global::System.Func<object, object>)null));
                 UIRepositionGrid uIRepositionGrid = global::Life.Unity.Utility.UnityComponentHelper.FindComponent<UIRepositionGrid>(ItemsGrid, true);
                 if (null != uIRepositionGrid)
                 {
@@ -601,13 +601,13 @@ public partial class ApplicationViewMonoBehaviour
         {
             dialogue.gameObject.SetActive(true);
             instances.Add(dialogue);
-            D().Add(dialogue);
+            PendingLoadContent.Add(dialogue);
             global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(dialogue, true);
             global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase> enumerable = global::Common.Linq.Enumerable.Where<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>)array, iconContainer => null == iconContainer.c());
             foreach (global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase item in enumerable)
             {
                 item.A(definition);
-                D().Add(item);
+                PendingLoadContent.Add(item);
             }
         }
     }
@@ -700,7 +700,7 @@ public partial class ApplicationViewMonoBehaviour
                     dialogueQuestContainerBase.UpdateItem(item);
                     // The quest must be set before the parent so that the container can read Quest
                     // when it initialises.
-                    dialogueQuestContainerBase.A(a());
+                    dialogueQuestContainerBase.A(viewProxy);
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetSpriteBase>(dialogueQuestContainerBase, true);
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array2 = array;
                     foreach (global::LifeViewMonoBehaviour.WidgetSpriteBase widgetSpriteBase in array2)
@@ -718,7 +718,7 @@ public partial class ApplicationViewMonoBehaviour
                     row.name = rowName;
                     global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(row.gameObject, true);
                     dialogueQuestContainerBase.UpdateItem(item);
-                    dialogueQuestContainerBase.A(a());
+                    dialogueQuestContainerBase.A(viewProxy);
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetSpriteBase>(dialogueQuestContainerBase, true);
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array2 = array;
                     foreach (global::LifeViewMonoBehaviour.WidgetSpriteBase widgetSpriteBase in array2)
@@ -736,7 +736,7 @@ public partial class ApplicationViewMonoBehaviour
                     row.name = rowName;
                     global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase dialogueQuestContainerBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponent<global::ApplicationViewMonoBehaviour.DialogueQuestContainerBase>(row.gameObject, true);
                     dialogueQuestContainerBase.UpdateItem(item);
-                    dialogueQuestContainerBase.A(a());
+                    dialogueQuestContainerBase.A(viewProxy);
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array = global::Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.WidgetSpriteBase>(dialogueQuestContainerBase, true);
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array2 = array;
                     foreach (global::LifeViewMonoBehaviour.WidgetSpriteBase widgetSpriteBase in array2)
@@ -766,7 +766,7 @@ public partial class ApplicationViewMonoBehaviour
         public override void A(global::Life.Unity.Model.UnityViewProxy proxy)
         {
             base.A(proxy);
-            A().a(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)Quest.c().aq, (global::System.Func<object, object>)null));
+            I18nPlaceholders.a(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)Quest.c().aq, (global::System.Func<object, object>)null));
             global::LifeViewMonoBehaviour.ButtonCustomEventBase buttonCustomEventBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponentRecursively<global::LifeViewMonoBehaviour.ButtonCustomEventBase>(base.gameObject, true);
             if (null != buttonCustomEventBase)
             {
@@ -872,7 +872,7 @@ public partial class ApplicationViewMonoBehaviour
             }
             requestedCategories.AddRange((global::System.Collections.Generic.IEnumerable<global::Life.Model.CategoryDefinition>)questItem.c().Categories);
             c();
-            D().Clear();
+            PendingLoadContent.Clear();
             base.A(proxy);
             // Containers and icons get the quest before they are registered as children, which
             // guarantees that each one has its quest when it initialises.
@@ -882,14 +882,14 @@ public partial class ApplicationViewMonoBehaviour
             {
                 dialogueQuestContainerBase.UpdateItem(questItem);
             }
-            D().AddRange((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueBase>)array);
+            PendingLoadContent.AddRange((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueBase>)array);
             global::ApplicationViewMonoBehaviour.DialogueQuestGiverIconContainerBase[] array3 = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponentsRecursively<global::ApplicationViewMonoBehaviour.DialogueQuestGiverIconContainerBase>(base.gameObject, true);
             global::ApplicationViewMonoBehaviour.DialogueQuestGiverIconContainerBase[] array4 = array3;
             foreach (global::ApplicationViewMonoBehaviour.DialogueQuestGiverIconContainerBase dialogueQuestGiverIconContainerBase in array4)
             {
                 dialogueQuestGiverIconContainerBase.UpdateItem(questItem);
             }
-            D().AddRange((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueBase>)array3);
+            PendingLoadContent.AddRange((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueBase>)array3);
             global::LifeViewMonoBehaviour.ButtonCustomEventBase[] array5 = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponentsRecursively<global::LifeViewMonoBehaviour.ButtonCustomEventBase>(base.gameObject, true);
             global::LifeViewMonoBehaviour.ButtonCustomEventBase[] array6 = array5;
             foreach (global::LifeViewMonoBehaviour.ButtonCustomEventBase buttonCustomEventBase in array6)
@@ -936,16 +936,16 @@ public partial class ApplicationViewMonoBehaviour
 
         private void c()
         {
-            A().a(TagName, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)questItem.c().aq, (global::System.Func<object, object>)null));
+            I18nPlaceholders.a(TagName, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)questItem.c().aq, (global::System.Func<object, object>)null));
             // UseOutro chooses which key builds the description: Be when it is set, otherwise aq,
             // each suffixed by DescriptionTag.
             if (UseOutro)
             {
-                A().a(TagDescription, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)A(questItem.c().Be), (global::System.Func<object, object>)null));
+                I18nPlaceholders.a(TagDescription, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)A(questItem.c().Be), (global::System.Func<object, object>)null));
             }
             else
             {
-                A().a(TagDescription, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)A(questItem.c().aq), (global::System.Func<object, object>)null));
+                I18nPlaceholders.a(TagDescription, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)A(questItem.c().aq), (global::System.Func<object, object>)null));
             }
         }
     }

@@ -168,7 +168,7 @@ public partial class ApplicationViewMonoBehaviour
 
                     if (!any)
                     {
-                        var tileObject = facade.c().g().A(checkId);
+                        var tileObject = facade.c().TileObjects.A(checkId);
                         // The locked tag is returned only when four things hold together: a
                         // licence is charged, none is owned, no merchant house exists, and this
                         // field on the merchant house definition is non-empty.
@@ -217,7 +217,7 @@ public partial class ApplicationViewMonoBehaviour
 
         private bool ContainsNpcQuestRequirement(OfferItem offerItem)
         {
-            ICollection<RequirementDefinition> offerRequirementDefinitions = offerItem.e().B().C();
+            ICollection<RequirementDefinition> offerRequirementDefinitions = offerItem.e().B().RequirementsList;
 
             return offerRequirementDefinitions.Any(ContainsNpcQuestRequirement);
         }
@@ -231,7 +231,7 @@ public partial class ApplicationViewMonoBehaviour
 
         private static bool ContainsNpcQuestRequirement(RequirementDefinition a)
         {
-            return a.D().Any(ContainsNpcQuestRequirement);
+            return a.ObserveDefinitions.Any(ContainsNpcQuestRequirement);
         }
 
         private static bool ContainsNpcQuestRequirement(RootDefinition a)
@@ -489,7 +489,7 @@ public partial class ApplicationViewMonoBehaviour
                 }
 
                 // Containers are registered with D() whether they were shown or hidden.
-                this.D().Add(offerContainer);
+                this.PendingLoadContent.Add(offerContainer);
             }
         }
         #endregion
@@ -622,8 +622,8 @@ public partial class ApplicationViewMonoBehaviour
                    }
                };
 
-            this.A().a(za.bhw.fL(), this.harvestBuildingDefinition.BV);
-            this.A().a(za.bhw.Mn(), this.harvestBuildingDefinition.B().First().BO);
+            this.I18nPlaceholders.a(za.bhw.fL(), this.harvestBuildingDefinition.BV);
+            this.I18nPlaceholders.a(za.bhw.Mn(), this.harvestBuildingDefinition.B().First().BO);
             setBuildings(this.LockedItem);
             setBuildings(this.UnselectedItem);
             setBuildings(this.SelectedItem);
@@ -633,7 +633,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Every sprite widget under this dialogue, in any state object, gets the same
                 // single-name array.
-                sprite.A(new string[] { this.harvestBuildingDefinition.B().First().b().ao });
+                sprite.A(new string[] { this.harvestBuildingDefinition.B().First().GainDefinition.ao });
             }
 
             this.ProcessOffers();

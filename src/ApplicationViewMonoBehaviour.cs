@@ -34,9 +34,9 @@ public partial class ApplicationViewMonoBehaviour
 			{
 				// Only the first reward whose definition is a resource feeds the amount and icon
 				// placeholders; with none, they become 0 and an empty string.
-				Life.Model.RewardDefinition l = h.FirstOrDefault(( Life.Model.RewardDefinition reward ) => reward.b() is Life.Model.ResourceDefinition);
+				Life.Model.RewardDefinition l = h.FirstOrDefault(( Life.Model.RewardDefinition reward ) => reward.GainDefinition is Life.Model.ResourceDefinition);
 				i18nPlaceholders.a(za.bhw.xP(), ( null != l ? l.BO : 0 ));
-				i18nPlaceholders.a(za.bhw.xp(), ( null != l ? Life.Unity.Utility.UnityUIHelper.GetIconString(l.b().ao) : string.Empty ));
+				i18nPlaceholders.a(za.bhw.xp(), ( null != l ? Life.Unity.Utility.UnityUIHelper.GetIconString(l.GainDefinition.ao) : string.Empty ));
 			}
 
 			// The offer and product are only stored here; the rewards and labels are rebuilt
@@ -103,17 +103,17 @@ public partial class ApplicationViewMonoBehaviour
 
 			// The price placeholder first gets a live dash mask; it stays only when no payment
 			// product sets a real locale price below.
-			A().a(za.bhw.Mn(), new Life.Model.I18nPlaceholderObject(new Func<Life.Model.I18nPlaceholderObject, object>(GetPriceMask), null));
+			I18nPlaceholders.a(za.bhw.Mn(), new Life.Model.I18nPlaceholderObject(new Func<Life.Model.I18nPlaceholderObject, object>(GetPriceMask), null));
 
 			// With a payment product its locale price replaces the mask under the same key, so
 			// this must run after the mask is set.
 			if (null != g)
 			{
-				A().a(za.bhw.Mn(), g.LocalePrice);
+				I18nPlaceholders.a(za.bhw.Mn(), g.LocalePrice);
 			}
 
-			A().a(za.bhw.gF(), l);
-			A().a(za.bhw.xQ(), f.E());
+			I18nPlaceholders.a(za.bhw.gF(), l);
+			I18nPlaceholders.a(za.bhw.xQ(), f.E());
 
 			// The reward definition's placeholders are added before the offer definition's, so on
 			// a shared key the offer's value is applied last.
@@ -122,7 +122,7 @@ public partial class ApplicationViewMonoBehaviour
 
 			// Labels are refreshed only when a() is set; without it the placeholders are stored
 			// but not shown.
-			if (null != a())
+			if (null != viewProxy)
 			{
 				foreach (LifeViewMonoBehaviour.WidgetLabelBase i in Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(this, true))
 				{
@@ -144,7 +144,7 @@ public partial class ApplicationViewMonoBehaviour
 			LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] g = Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(this, true);
 			foreach (LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase h in g) {
 				h.A(f.e());
-				h.A(a());
+				h.A(viewProxy);
 			}
 		}
 
@@ -152,7 +152,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			// Without a(), a prefab or an offer item no rows are built, and the lists stay empty
 			// after the clear in RefreshContent.
-			if (null == a()) return;
+			if (null == viewProxy) return;
 			if (null == RewardItemPrefab) return;
 			if (null == offerItem) return;
 
@@ -164,11 +164,11 @@ public partial class ApplicationViewMonoBehaviour
 				i.name = za.bhw.dL();
 				i.SetRootDefinition(offerItem.e().B(), offerItem.E());
 				rewardPrefabInstances.Add(i);
-				i.A(a());
+				i.A(viewProxy);
 				i.gameObject.SetActive(true);
 			}
 
-			foreach (Life.Model.RewardDefinition j in offerItem.e().G().A(a().D()))
+			foreach (Life.Model.RewardDefinition j in offerItem.e().G().A(viewProxy.D()))
 			{
 				LifeViewMonoBehaviour.DialogueContainerRewardBase k = (UnityUIHelper.CreateChild(rewardPrefabParentTransform.gameObject, RewardItemPrefab.gameObject, false)).FindComponent<LifeViewMonoBehaviour.DialogueContainerRewardBase>(true);
 				// Each row's name is formatted from the reward's SortOrder value, which keeps the rows
@@ -176,14 +176,14 @@ public partial class ApplicationViewMonoBehaviour
 				k.name = string.Format(za.bhw.xq(), j.SortOrder);
 				k.SetRewardDefinition(j, (int)offerItem.C(), offerItem.c());
 				rewardPrefabInstances.Add(k);
-				k.A(a());
+				k.A(viewProxy);
 				k.gameObject.SetActive(true);
 			}
 		}
 
 		private void CreateChargeInvoiceItems()
 		{
-			if (null == a()) return;
+			if (null == viewProxy) return;
 			if (null == ChargeInvoicePrefab) return;
 			if (null == offerItem) return;
 
@@ -198,7 +198,7 @@ public partial class ApplicationViewMonoBehaviour
 					offerItem
 				});
 				chargePrefabInstances.Add(n);
-				((LifeViewMonoBehaviour.DialogueBase)n).A(a());
+				((LifeViewMonoBehaviour.DialogueBase)n).A(viewProxy);
 				n.gameObject.SetActive(true);
 			}
 		}
@@ -207,7 +207,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			// The dash count cycles with whole seconds: seconds mod 3 of 0, 1, 2 gives -1, 1, 3,
 			// and -1 is raised to 5, so the mask shows 5, 1 or 3 dashes as time passes.
-			int stringLength = ((int)(( a().D().a() / System.TimeSpan.TicksPerSecond ) % 3L) * 2) - 1;
+			int stringLength = ((int)(( viewProxy.D().a() / System.TimeSpan.TicksPerSecond ) % 3L) * 2) - 1;
 			if( stringLength < 1 )
 				stringLength = 5;
 
@@ -278,8 +278,8 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			Life.Model.I18nPlaceholderObject l = Life.Unity.Utility.UnityUIHelper.GetOfferLocalizationTag(f.e()).ToI18nPlaceholder(null);
 
-			A().a(za.bhw.Mn(), new Life.Model.I18nPlaceholderObject(new Func<Life.Model.I18nPlaceholderObject, object>(delegate(Life.Model.I18nPlaceholderObject o) {
-				int stringLength = ((int)(( a().D().a() / System.TimeSpan.TicksPerSecond ) % 3L) * 2) - 1;
+			I18nPlaceholders.a(za.bhw.Mn(), new Life.Model.I18nPlaceholderObject(new Func<Life.Model.I18nPlaceholderObject, object>(delegate(Life.Model.I18nPlaceholderObject o) {
+				int stringLength = ((int)(( viewProxy.D().a() / System.TimeSpan.TicksPerSecond ) % 3L) * 2) - 1;
 				if( stringLength < 1 )
 					stringLength = 5;
 
@@ -294,27 +294,27 @@ public partial class ApplicationViewMonoBehaviour
 			Life.Model.ChargeDefinition.ChargeInvoice h = c().Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
 			if (null != h)
 			{
-				A().a(za.bhw.Mn(), h.TotalFeeAmount.ToString());
+				I18nPlaceholders.a(za.bhw.Mn(), h.TotalFeeAmount.ToString());
 				// The invoice's resource icon is pushed into every sprite widget under this
 				// transform.
 				Life.Unity.Utility.UnityBehaviourHelper<LifeViewMonoBehaviour.WidgetSpriteBase>.Call(transform, delegate(LifeViewMonoBehaviour.WidgetSpriteBase i)
 				{
-					i.A(new string[]{ h.a().ao });
+					i.A(new string[]{ h.FeeDefinition.ao });
 				});
 			}
 
 			if (null != g)
 			{
-				A().a(za.bhw.Mn(), g.LocalePrice);
+				I18nPlaceholders.a(za.bhw.Mn(), g.LocalePrice);
 			}
 
-			A().a(za.bhw.gF(), l);
-			A().a(za.bhw.xQ(), f.E());
+			I18nPlaceholders.a(za.bhw.gF(), l);
+			I18nPlaceholders.a(za.bhw.xQ(), f.E());
 
 			i18nPlaceholders.A(base.A(c().e().B()));
 			i18nPlaceholders.A(base.A(c().e()));
 
-			if (null != a())
+			if (null != viewProxy)
 			{
 				foreach (LifeViewMonoBehaviour.WidgetLabelBase i in Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(this, true))
 				{
@@ -338,8 +338,8 @@ public partial class ApplicationViewMonoBehaviour
 				h.A(f.e());
 				// The Contains check stops repeated calls from adding the same icon container to
 				// D() twice.
-				if (! D().Contains(h)) {
-					D().Add(h);
+				if (! PendingLoadContent.Contains(h)) {
+					PendingLoadContent.Add(h);
 				}
 			}
 		}
@@ -457,11 +457,11 @@ public partial class ApplicationViewMonoBehaviour
 
 		private void UpdateLabels(Life.Model.WidgetItem f)
 		{
-			if (null != a())
+			if (null != viewProxy)
 			{
 				// A null item writes an empty string for the label, so an empty slot shows no
 				// stale name.
-				A().a(za.bhw.gF(), null == f ? string.Empty : a().d().B(f.Definition.aq));
+				I18nPlaceholders.a(za.bhw.gF(), null == f ? string.Empty : viewProxy.d().B(f.Definition.aq));
 
 				foreach (LifeViewMonoBehaviour.WidgetLabelBase i in Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(this, true))
 				{
@@ -486,9 +486,9 @@ public partial class ApplicationViewMonoBehaviour
 				LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] g = Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(this, true);
 				foreach (LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase h in g)
 				{
-					h.A(f.C());
-					if (! D().Contains(h)) {
-						D().Add(h);
+					h.A(f.Definition);
+					if (! PendingLoadContent.Contains(h)) {
+						PendingLoadContent.Add(h);
 					}
 				}
 			}
@@ -530,7 +530,7 @@ public partial class ApplicationViewMonoBehaviour
 				Life.Model.QuestViewState h = f.State;
 				// The count of story quests that are unaccepted, running or yielding is taken
 				// before the early return, so QuestsOpened() can still show the pending icon.
-				totalQuests = a().D().J().Count(( Life.Model.QuestItem item ) => Life.Model.Family.QuestStory == item.c().y && ( QuestViewState.Unaccepted == item.State || QuestViewState.Running == item.State || QuestViewState.Yield == item.State ));
+				totalQuests = viewProxy.D().J().Count(( Life.Model.QuestItem item ) => Life.Model.Family.QuestStory == item.c().y && ( QuestViewState.Unaccepted == item.State || QuestViewState.Running == item.State || QuestViewState.Yield == item.State ));
 
 				// When the old state equals the item's current state nothing changed, so the icon
 				// is left as it is.

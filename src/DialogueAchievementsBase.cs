@@ -13,17 +13,17 @@ public partial class ApplicationViewMonoBehaviour {
         /// quests with no tasks get no tile.
         /// </summary>
         private void Setup() {
-            ItemManager itemManager = this.a().D();
+            ItemManager itemManager = this.viewProxy.D();
 
             int count = 0;
             foreach(QuestItem achievementItem in itemManager.J().Where(a => a.c().y == Family.QuestAchievement && false == a.c().IsQuestHidden).OrderBy(a => a.c().SortOrder)) {
-                if(0 < achievementItem.c().f().Count) {
+                if(0 < achievementItem.c().QuestObserveTasks.Count) {
                     // check if any task is not completed
                     bool isCompleted = false;
-                    foreach(TaskDefinition taskDefinition in achievementItem.c().f()) {
+                    foreach(TaskDefinition taskDefinition in achievementItem.c().QuestObserveTasks) {
                         // The flag is set when any task check fails, so "isCompleted" true
                         // actually selects the unfinished prefab below.
-                        if(false == taskDefinition.A(itemManager, achievementItem.I())) {
+                        if(false == taskDefinition.A(itemManager, achievementItem.QuestTimeStart)) {
                             isCompleted = true;
 
                             break;
@@ -42,8 +42,8 @@ public partial class ApplicationViewMonoBehaviour {
                     // Names run "_0", "_1", ... in creation order; the counter only advances for
                     // quests that received a tile.
                     achievementItemObject.name = string.Format("_{0}", count++);
-                    achievementItemObject.A(achievementItem, this.a());
-                    achievementItemObject.A(this.a());
+                    achievementItemObject.A(achievementItem, this.viewProxy);
+                    achievementItemObject.A(this.viewProxy);
 
                     achievementItemObject.gameObject.SetActive(true);
 

@@ -42,7 +42,7 @@ public partial class ApplicationViewMonoBehaviour {
                 // The recursive search includes this component itself, which must not become its
                 // own child.
                 if (dialogue != this) {
-                    this.D().Add(dialogue);
+                    this.PendingLoadContent.Add(dialogue);
                 }
             }
 

@@ -50,7 +50,7 @@ public partial class ApplicationViewMonoBehaviour {
         public override void A(UnityViewProxy view) {
             // Child lists and pending queue are reset before the base attach, since tiles from an
             // earlier opening are registered again below.
-            base.D().Clear();
+            base.PendingLoadContent.Clear();
             this.pendingOfferItems.Clear();
 
             base.A(view);
@@ -132,7 +132,7 @@ public partial class ApplicationViewMonoBehaviour {
                 // Assumes every pending offer got a tile in Prompt; the indexer throws for one
                 // that did not.
                 foreach(LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase iconContainer in this.categoryGridItemByOffer[offerItem].View.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(true)) {
-                    iconContainer.A(this.a());
+                    iconContainer.A(this.viewProxy);
                 }
             }
             this.pendingOfferItems.Clear();
@@ -323,7 +323,7 @@ public partial class ApplicationViewMonoBehaviour {
 
             // triggers prepare
             offerItemContainer.SetComponents(source, this.HandleOfferContainerEvent);
-            base.D().Add(offerItemContainer);
+            base.PendingLoadContent.Add(offerItemContainer);
 
             var decorativeTagContainer =
                 gridItem.View
@@ -335,7 +335,7 @@ public partial class ApplicationViewMonoBehaviour {
                 foreach (var decorativeTagIcon in decorativeTagContainer) {
                     decorativeTagIcon.A(source.e());
 
-                    base.D().Add(decorativeTagIcon);
+                    base.PendingLoadContent.Add(decorativeTagIcon);
                 }
             } else if (false == this.pendingOfferItems.Contains(source)) {     // queue add
                 this.pendingOfferItems.Add(source);
@@ -354,12 +354,12 @@ public partial class ApplicationViewMonoBehaviour {
             if (null != filter) {
                 var offerItems = this.unfilteredOfferItems.Where(item => item.e().e().Contains(category));
 
-                filter.SetFacade(this.a());
-                Dictionary<OfferItem, string> displayItemsTags = filter.Filter(offerItems, this.a().D());
+                filter.SetFacade(this.viewProxy);
+                Dictionary<OfferItem, string> displayItemsTags = filter.Filter(offerItems, this.viewProxy.D());
 
                 // customize item tags
                 foreach (var customizer in this.FindComponents<ApplicationViewMonoBehaviour.DialogueShopOfferCustomizerBase>(true)) {
-                    customizer.Customize(displayItemsTags, this.a());
+                    customizer.Customize(displayItemsTags, this.viewProxy);
                 }
 
                 return displayItemsTags;

@@ -639,8 +639,8 @@ public partial class LifeViewMonoBehaviour {
       // "R42_TargetCount" for content Id 42.
       if ( null != definition && 0 < definition.Requirements.Count ) {
         foreach ( RequirementDefinition requirement in definition.Requirements ) {
-          if ( 0 < requirement.D().Count ) {
-            RootDefinition content = requirement.D().First();
+          if ( 0 < requirement.ObserveDefinitions.Count ) {
+            RootDefinition content = requirement.ObserveDefinitions.First();
             placeholders.Set( "R" + content.Id + "_CurrentCount", requirement.CurrentCount );
             placeholders.Set( "R" + content.Id + "_TargetCount", requirement.MinimumAmount );
           }

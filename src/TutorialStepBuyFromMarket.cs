@@ -105,7 +105,7 @@ namespace CastleLife . View . Tutorial
                 {
                     // With All, the offers are resolved per category so that only offers the shop
                     // actually builds can be highlighted.
-                    var categoryDefinition = B ( ).Definitions.c ( ).A ( ( uint ) categoryDefinitioId ) ;
+                    var categoryDefinition = gameItemCollectionProxy.Definitions.Categories.A ( ( uint ) categoryDefinitioId ) ;
                     
                     var offers = categoryDefinition.GetAllOffersRelatedToOwner ( ParentMediator.InherenceShopDefinition ) ;
 

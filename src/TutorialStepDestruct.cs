@@ -59,7 +59,7 @@ namespace CastleLife . View . Tutorial
             var targetBuildings = new List < TileObjectItem >() ;
             foreach ( var definitionIds in CurrentTileObjectDefinitionIds )
             {
-                targetBuildings.AddRange ( B ( ).G ( ).A ( ( uint ) definitionIds , false ) ) ;
+                targetBuildings.AddRange ( gameItemCollectionProxy.G ( ).A ( ( uint ) definitionIds , false ) ) ;
             }
             return targetBuildings ;
         }

@@ -23,7 +23,7 @@ namespace CastleLife . View . Tutorial
         {
             // The array is kept so the end step unhighlights the same set even if more such
             // buildings appear meanwhile.
-            tileObjects = Enumerable.ToArray < TileObjectItem > ( B ( ).G ( ).A ( ( uint ) CurrentTileObjectDefinitionId , false ) ) ;
+            tileObjects = Enumerable.ToArray < TileObjectItem > ( gameItemCollectionProxy.G ( ).A ( ( uint ) CurrentTileObjectDefinitionId , false ) ) ;
             A ( true , tileObjects ) ;
         }
 

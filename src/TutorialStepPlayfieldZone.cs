@@ -34,7 +34,7 @@ namespace CastleLife . View . Tutorial
         internal override void A ( )
         {
             // Source building looked up by a fixed definition id; the markers are attached to it.
-            sourceHighlightItem = B ( ).G ( ).C ( 5185 ) ;
+            sourceHighlightItem = gameItemCollectionProxy.G ( ).C ( 5185 ) ;
             foreach ( var pair in availablePlayfieldZones )
             {
                 // The marker key is a text prefix plus the plot id, so the end step can rebuild

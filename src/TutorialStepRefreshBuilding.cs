@@ -24,7 +24,7 @@ namespace CastleLife . View . Tutorial
         internal override void A ( )
         {
             var targetBuildings = Enumerable.ToArray < TileObjectItem > (
-                    Enumerable.Where < TileObjectItem > ( B ( ).G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ,
+                    Enumerable.Where < TileObjectItem > ( gameItemCollectionProxy.G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ,
                                                       b => b.C ( ) == TileObjectViewState.Producing
                                                            || b.C ( ) == TileObjectViewState.Idle ) ) ;
             foreach ( var targetbuilding in targetBuildings )

@@ -22,7 +22,7 @@ namespace CastleLife . View . Tutorial
         {
             // The castle is the first idle building whose family is IdleBuildingMainBuilding; if
             // none is found the lines after it fail on null.
-            castle = Enumerable.FirstOrDefault < IdleBuildingItem > ( B ( ).c ( ) ,
+            castle = Enumerable.FirstOrDefault < IdleBuildingItem > ( gameItemCollectionProxy.c ( ) ,
                                                          b => ( ( EntityDefinitionBase ) b.B ( ) ).y == Family.IdleBuildingMainBuilding ) ;
 
             A ( true , castle ) ;

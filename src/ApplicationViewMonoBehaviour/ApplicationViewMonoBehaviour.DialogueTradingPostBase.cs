@@ -156,8 +156,8 @@ public partial class ApplicationViewMonoBehaviour {
 		/// countdown, side containers, animator state, rewards, and clears the selection.
 		/// </summary>
 		void UpdateDemandItem( DemandItem item ) {
-			this.i18nPlaceholders.A( za.bhw.Hm(), ( (ViewProxy)DialogueParent ).d().B( ( (RootDefinition)( (ViewProxy)DialogueParent ).c().B().A( 100u ) ).aq ) );
-			this.i18nPlaceholders.A( za.bhw.HN(), ( item.c().C().FirstOrDefault( f => f.D().Any( g => ((Life.Model.Data.EntityDefinitionBase)g).X == 100u ) ).Bg));
+			this.i18nPlaceholders.A( za.bhw.Hm(), ( (ViewProxy)DialogueParent ).d().B( ( (RootDefinition)( (ViewProxy)DialogueParent ).c().Resources.A( 100u ) ).aq ) );
+			this.i18nPlaceholders.A( za.bhw.HN(), ( item.Definition.RequirementsList.FirstOrDefault( f => f.ObserveDefinitions.Any( g => ((Life.Model.Data.EntityDefinitionBase)g).X == 100u ) ).Bg));
 			this.RewardUnhideEffect.gameObject.SetActive(false);
 			// Waiting hides all offer containers; running and complete refill them first, because
 			// the active set depends on the map that filling rebuilds.
@@ -166,17 +166,17 @@ public partial class ApplicationViewMonoBehaviour {
 				SetItemStateWaiting();
 				// Countdown seconds are clamped at zero, so a time already passed shows 0 rather
 				// than a negative value.
-				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.DemandTimeStart - ( (Life.Model.Data.EntityItemBase)item ).B().a() ).TotalSeconds ) ) ) );
+				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.DemandTimeStart - ( (Life.Model.Data.EntityItemBase)item ).Manager.a() ).TotalSeconds ) ) ) );
 				break;
 			case DemandViewState.Running:
 				this.HandleItemOfferItemsUpdated( item );
 				SetItemStateStartedOrDone();
-				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.DemandTimeFinish - ( (Life.Model.Data.EntityItemBase)item ).B().a() ).TotalSeconds ) ) ) );
+				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.DemandTimeFinish - ( (Life.Model.Data.EntityItemBase)item ).Manager.a() ).TotalSeconds ) ) ) );
 				break;
 			case DemandViewState.Complete:
 				this.HandleItemOfferItemsUpdated( item );
 				SetItemStateStartedOrDone();
-				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.DemandTimeFinish - ( (Life.Model.Data.EntityItemBase)item ).B().a() ).TotalSeconds ) ) ) );
+				this.TextDataItemDescription.SetTextData( za.bhw.To(), I18nPlaceholderExtensions.A( this, ( o => Math.Max( 0L, ( long )TimeSpan.FromTicks( item.DemandTimeFinish - ( (Life.Model.Data.EntityItemBase)item ).Manager.a() ).TotalSeconds ) ) ) );
 				this.RewardUnhideEffect.gameObject.SetActive(true);
 				this.RewardUnhideEffect.ShowImmediate( Common.Linq.Enumerable.First( bridge.HiddenRewards ) );
 				break;

@@ -60,9 +60,9 @@ namespace CastleLife
                         repairFeeBoostUpgrade = (Int64)((float)repairFeeBoostUpgrade / (1 + repairUpgradeCount));
                         Int64 time = 0;
                         // Production time stays 0 when no requirement targets id 100.
-                        if (harvestBuilding.Requirements.Any(requirement => requirement.D().Any(target => target.Id == 100u)))
+                        if (harvestBuilding.Requirements.Any(requirement => requirement.ObserveDefinitions.Any(target => target.Id == 100u)))
                         {
-                            time = harvestBuilding.Requirements.First(requirement => requirement.D().Any(target => target.Id == 100u)).MinimumAmount;
+                            time = harvestBuilding.Requirements.First(requirement => requirement.ObserveDefinitions.Any(target => target.Id == 100u)).MinimumAmount;
                         }
                         log.AppendLine(String.Format(@"building,{0},{1},{2},{3},{4},{5},{6}",
                             viewProxy.Definitions.Resources.Get(harvestBuilding.B().First().GainDefinition.Id), 

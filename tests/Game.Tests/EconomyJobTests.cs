@@ -86,7 +86,7 @@ namespace Game.Tests
                 var wheel = host.Game.Mvc.GetView().GetMediators( "Load" ).OfType<FortuneWheelMediator>().Single();
                 var demand = JobTests.Player( host ).ItemManager.m().C( 9594 );
                 var prize = JobTests.Player( host ).ItemManager.d().Single( r => r.RewardSourceItemId == demand.Id );
-                var (resource, amount) = ( prize.Definition.b().Id, JobTests.Amount( host, prize.Definition.b().Id ) + prize.GainedAmount );
+                var (resource, amount) = ( prize.Definition.GainDefinition.Id, JobTests.Amount( host, prize.Definition.GainDefinition.Id ) + prize.GainedAmount );
                 var wheelCoins = JobTests.Amount( host, 9583 );
                 typeof( FortuneWheelMediator ).GetMethod( "OnViewEvent", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( wheel, new object[] { null, new ViewEventArguments( ViewEventAction.Apply ) } );
                 JobTests.Frames( 10 );

@@ -430,7 +430,7 @@ namespace CastleLife.Controller
 		private int GetAchievementLevel(long i)
 		{
 			var j = unityLoader.Mvc.ModelHandler.GetProxy<UnityViewProxy>().c();
-			var k = Common.Linq.Enumerable.FirstOrDefault(j.J().GetByFamily(Family.QuestAchievement), delegate (QuestDefinition l)
+			var k = Common.Linq.Enumerable.FirstOrDefault(j.Quests.GetByFamily(Family.QuestAchievement), delegate (QuestDefinition l)
 			{
 				return l.ao.Equals(za.bhw.fX());
 			});
@@ -438,9 +438,9 @@ namespace CastleLife.Controller
 			var m = 1;
 
 			// If no matching achievement quest exists, or it has no tasks, the level stays 1.
-			if (null != k && 0 < k.f().Count)
+			if (null != k && 0 < k.QuestObserveTasks.Count)
 			{
-				foreach (var q in k.f())
+				foreach (var q in k.QuestObserveTasks)
 				{
 					if (q.Bg <= i)
 					{
@@ -468,14 +468,14 @@ namespace CastleLife.Controller
 			long n = i;
 
 			var l = unityLoader.Mvc.ModelHandler.GetProxy<UnityViewProxy>().c();
-			var m = Common.Linq.Enumerable.FirstOrDefault(l.J().GetByFamily(Family.QuestAchievement), delegate (QuestDefinition o)
+			var m = Common.Linq.Enumerable.FirstOrDefault(l.Quests.GetByFamily(Family.QuestAchievement), delegate (QuestDefinition o)
 			{
 				return o.ao.Equals(za.bhw.fX());
 			});
 
-			if (null != m && 0 < m.f().Count)
+			if (null != m && 0 < m.QuestObserveTasks.Count)
 			{
-				var p = Common.Linq.Enumerable.LastOrDefault(m.f(), delegate (TaskDefinition q)
+				var p = Common.Linq.Enumerable.LastOrDefault(m.QuestObserveTasks, delegate (TaskDefinition q)
 				{
 					return q.Bg < n;
 				});

@@ -118,7 +118,7 @@ namespace CastleLife.View
 		/// <returns>The count.</returns>
 		protected long GetJobCount ()
 		{
-			return this.taskDefinition.IsCompleted (((Life.Model.Data.EntityItemBase)this.questItem).B (), this.GetAchieveCount);
+			return this.taskDefinition.IsCompleted (((Life.Model.Data.EntityItemBase)this.questItem).Manager, this.GetAchieveCount);
 		}
 
 		/// <summary>

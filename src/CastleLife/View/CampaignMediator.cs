@@ -154,7 +154,7 @@ namespace CastleLife.View
       // source re-checks only those campaigns.
       foreach (RequirementDefinition requirementDefinition in campaignItem.Definition.Requirements)
       {
-        foreach (RootDefinition rootDefinition in requirementDefinition.D())
+        foreach (RootDefinition rootDefinition in requirementDefinition.ObserveDefinitions)
         {
           if (false == this.stateChangeDefinitions.ContainsKey(rootDefinition))
           {

@@ -88,7 +88,7 @@ namespace CastleLife.View
                         {
                             // The hint is filled with the merchant-house name so the player knows
                             // which building unlocks the offer.
-                            TileObjectDefinition merchantDefinition = unityViewProxy.c().g().A(checkId);
+                            TileObjectDefinition merchantDefinition = unityViewProxy.c().TileObjects.A(checkId);
                             this.ContentLoader.Placeholders.Set(
                                 za.bhw.Zm(),
                                 merchantDefinition.aq.ToI18nPlaceholder());

@@ -74,7 +74,7 @@ public partial class ApplicationViewMonoBehaviour
             long currentRequirementObjectValue = 0L;
             long maximumRequirementObjectValue = 0L;
 
-            ICollection<TaskDefinition> taskDefinitions = questItem.c().f();
+            ICollection<TaskDefinition> taskDefinitions = questItem.c().QuestObserveTasks;
 
             TaskDefinition currentTaskDefinition = null;
             TaskDefinition previousTaskDefinition = null;
@@ -83,7 +83,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // The current task is the first unfinished one; if all are finished it is the last
                 // one, and previousTaskDefinition is the task before it.
-                if (!taskDefinition.A(itemManager, questItem.I()))
+                if (!taskDefinition.A(itemManager, questItem.QuestTimeStart))
                 {
                     currentTaskDefinition = taskDefinition;
                     break;
@@ -107,15 +107,15 @@ public partial class ApplicationViewMonoBehaviour
                 currentTaskDefinition = taskDefinitions.Last();
             }
 
-            long objectCount = currentTaskDefinition.IsCompleted(itemManager, t => true == t.IsFutureCheck ? questItem.I() : long.MinValue);
+            long objectCount = currentTaskDefinition.IsCompleted(itemManager, t => true == t.IsFutureCheck ? questItem.QuestTimeStart : long.MinValue);
 
             // use resource-group if target is a resource
             if (97u == currentTaskDefinition.BH &&
-                currentTaskDefinition.D().Any(r => r is ResourceDefinition))
+                currentTaskDefinition.ObserveDefinitions.Any(r => r is ResourceDefinition))
             {
                 // For this task kind with a resource target, progress shows the amount of the
                 // resource group instead of the task's own count.
-                objectCount = viewProxy.D().C().GetItemAmount(currentTaskDefinition.D().FirstOrDefault(r => r is ResourceDefinition) as ResourceDefinition);
+                objectCount = viewProxy.D().C().GetItemAmount(currentTaskDefinition.ObserveDefinitions.FirstOrDefault(r => r is ResourceDefinition) as ResourceDefinition);
             }
 
             // parse requirement-value
@@ -127,7 +127,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Collectable-resource tasks are cumulative, so the previous goal is subtracted;
                 // for example, goals of 100 then 300 with 150 collected show 50 out of 200.
-                if (previousTaskDefinition.D().Any(d => Family.ResourceCollectable == d.y))
+                if (previousTaskDefinition.ObserveDefinitions.Any(d => Family.ResourceCollectable == d.y))
                 {
                     maximumRequirementObjectValue -= previousTaskDefinition.Bg;
                     currentRequirementObjectValue -= previousTaskDefinition.Bg;
@@ -153,7 +153,7 @@ public partial class ApplicationViewMonoBehaviour
             int index = 0;
             foreach (TaskDefinition taskDefinition in taskDefinitions)
             {
-                if (taskDefinition.A(itemManager, questItem.I()))
+                if (taskDefinition.A(itemManager, questItem.QuestTimeStart))
                 {
                     // Completed tasks get their placeholders cleared, numbered by completion order
                     // and not by task position.
@@ -161,22 +161,22 @@ public partial class ApplicationViewMonoBehaviour
                 }
             }
 
-            this.A().a(za.bhw.Xz(), currentRequirementObjectValue);
-            this.A().a(za.bhw.xA(), maximumRequirementObjectValue);
-            this.A().a(za.bhw.xa(), currentRequirementObjectValue);
-            this.A().a(za.bhw.xB(), maximumRequirementObjectValue);
+            this.I18nPlaceholders.a(za.bhw.Xz(), currentRequirementObjectValue);
+            this.I18nPlaceholders.a(za.bhw.xA(), maximumRequirementObjectValue);
+            this.I18nPlaceholders.a(za.bhw.xa(), currentRequirementObjectValue);
+            this.I18nPlaceholders.a(za.bhw.xB(), maximumRequirementObjectValue);
 
-            this.A().a(za.bhw.xb(), maximumRequirementObjectValue);
+            this.I18nPlaceholders.a(za.bhw.xb(), maximumRequirementObjectValue);
 
             index = 0;
-            foreach (RootDefinition rootDefinition in currentTaskDefinition.D())
+            foreach (RootDefinition rootDefinition in currentTaskDefinition.ObserveDefinitions)
             {
                 // Target names are numbered from 1, one placeholder for each target definition.
-                this.A().a(za.bhw.xC() + ++index, i18nManager.B(rootDefinition.aq));
+                this.I18nPlaceholders.a(za.bhw.xC() + ++index, i18nManager.B(rootDefinition.aq));
             }
 
-            this.A().a(za.bhw.IN(), i18nManager.A(currentTaskDefinition.aq + za.bhw.xc(), this.A()));
-            this.A().a(za.bhw.IO(), i18nManager.A(currentTaskDefinition.aq + za.bhw.xD(), this.A()));
+            this.I18nPlaceholders.a(za.bhw.IN(), i18nManager.A(currentTaskDefinition.aq + za.bhw.xc(), this.I18nPlaceholders));
+            this.I18nPlaceholders.a(za.bhw.IO(), i18nManager.A(currentTaskDefinition.aq + za.bhw.xD(), this.I18nPlaceholders));
 
             // build reward-container
             if (null != this.RewardPrefab)
@@ -190,7 +190,7 @@ public partial class ApplicationViewMonoBehaviour
                         .FindComponent<DialoguePromptAmountContainerBase>(true);
 
                     promptContainer.name = string.Format(za.bhw.xd(), index++);
-                    promptContainer.Bind(reward.BO, reward.b());
+                    promptContainer.Bind(reward.BO, reward.GainDefinition);
                     promptContainer.A(viewProxy);
                     promptContainer.gameObject.SetActive(true);
                 }

@@ -55,20 +55,20 @@ namespace CastleLife.View
 					global::Life.Model.OfferExecutedNotification offerExecutedNotification = viewNotification as global::Life.Model.OfferExecutedNotification;
 					// HasBridge may build the bridge here as a side effect. Both offers must
 					// exist, because their families are needed to recreate them.
-					if (this.HasBridge() && this.bridge.A() != null && this.bridge.a() != null)
+					if (this.HasBridge() && this.bridge.CurrentCoinsOfferItem != null && this.bridge.BoostOfferItem != null)
 					{
 						// The reward is granted only when the executed offer is one of the
 						// bridge's two current offers, and this check runs before they are
 						// replaced.
-						if (offerExecutedNotification.OfferItem == this.bridge.A() || offerExecutedNotification.OfferItem == this.bridge.a())
+						if (offerExecutedNotification.OfferItem == this.bridge.CurrentCoinsOfferItem || offerExecutedNotification.OfferItem == this.bridge.BoostOfferItem)
 						{
-							this.GrantRandomReward(this.bridge.B());
+							this.GrantRandomReward(this.bridge.CurrentDemandItem);
 						}
 						// Both offers are rebuilt after every executed offer, not only the wheel's
 						// own, so their availability follows any resource change. Reading the
 						// families back from the old offers keeps the execute and boost slots in
 						// order.
-						this.bridge.A(this.CreateOffer(this.bridge.A().e().y, this.bridge.B(), true), this.CreateOffer(this.bridge.a().e().y, this.bridge.B(), true));
+						this.bridge.A(this.CreateOffer(this.bridge.CurrentCoinsOfferItem.e().y, this.bridge.CurrentDemandItem, true), this.CreateOffer(this.bridge.BoostOfferItem.e().y, this.bridge.CurrentDemandItem, true));
 					}
 					return;
 				}
@@ -159,12 +159,12 @@ namespace CastleLife.View
 		private global::Life.Model.OfferItem CreateOffer(global::Life.Model.Family family, global::Life.Model.DemandItem item, bool haveToFulFillRequirements = true)
 		{
 			global::Life.Model.OfferItem offer = null;
-			global::Life.Model.OfferDefinition offerDefinition = global::Common.Linq.Enumerable.FirstOrDefault(((global::Life.Model.ViewProxy)this.Facade).D().Definitions.G().C(), new global::System.Func<global::Life.Model.OfferDefinition, bool>(delegate(global::Life.Model.OfferDefinition d)
+			global::Life.Model.OfferDefinition offerDefinition = global::Common.Linq.Enumerable.FirstOrDefault(((global::Life.Model.ViewProxy)this.Facade).D().Definitions.Offers.Entries, new global::System.Func<global::Life.Model.OfferDefinition, bool>(delegate(global::Life.Model.OfferDefinition d)
 			{
 				// A definition qualifies when its family matches, one of its requirements is the
 				// demand's definition, and its requirements are met. With
 				// haveToFulFillRequirements set to false, the last condition is skipped.
-				return d.y == family && global::Common.Linq.Enumerable.Any(d.c(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition requirementItem) => requirementItem == item.c())) && (d.A(((global::Life.Model.ViewProxy)this.Facade).D(), new global::Life.Model.Family[0]) || !haveToFulFillRequirements);
+				return d.y == family && global::Common.Linq.Enumerable.Any(d.c(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition requirementItem) => requirementItem == item.Definition)) && (d.A(((global::Life.Model.ViewProxy)this.Facade).D(), new global::Life.Model.Family[0]) || !haveToFulFillRequirements);
 			}));
 			if (offerDefinition != null)
 			{
@@ -194,10 +194,10 @@ namespace CastleLife.View
 					{
 						// The offers are rebuilt on every tap so the affordability check below
 						// sees current resources.
-						this.bridge.A(this.CreateOffer(this.executeOfferFamily, this.bridge.B(), true), this.CreateOffer(this.boostOfferFamily, this.bridge.B(), true));
+						this.bridge.A(this.CreateOffer(this.executeOfferFamily, this.bridge.CurrentDemandItem, true), this.CreateOffer(this.boostOfferFamily, this.bridge.CurrentDemandItem, true));
 						// The camera position and size are stored before zooming so that closing
 						// the view can restore them.
-						if (this.bridge.A() != null && this.bridge.A().AreRequirementsMet(((global::Life.Model.ViewProxy)this.Facade).D()))
+						if (this.bridge.CurrentCoinsOfferItem != null && this.bridge.CurrentCoinsOfferItem.AreRequirementsMet(((global::Life.Model.ViewProxy)this.Facade).D()))
 						{
 							this.storedCameraPosition = this.Facade.GetCamera().GetViewTransform().GetPosition();
 							this.storedCameraOrthographicsize = this.Facade.GetCamera().GetViewTransform().GetZoom();
@@ -206,9 +206,9 @@ namespace CastleLife.View
 						}
 						// The execute offer exists but cannot be afforded, so the missing-resource
 						// prompt opens instead of the zoom.
-						if (this.bridge.A() != null)
+						if (this.bridge.CurrentCoinsOfferItem != null)
 						{
-							this.ShowMissingResourceAlert(this.bridge.A());
+							this.ShowMissingResourceAlert(this.bridge.CurrentCoinsOfferItem);
 							return;
 						}
 					}
@@ -270,11 +270,11 @@ namespace CastleLife.View
 		private void ShowMissingResourceAlert(global::Life.Model.OfferItem offer)
 		{
 			// Definition id 100 is the same resource that RequiresPrimaryResource matches.
-			string resourceItem = ((global::Life.Model.RootDefinition)((global::Life.Model.ViewProxy)this.Facade).c().B().A(100u)).aq;
+			string resourceItem = ((global::Life.Model.RootDefinition)((global::Life.Model.ViewProxy)this.Facade).c().Resources.A(100u)).aq;
 			this.i18nPlaceholders.A(global::za.bhw.Hm(), ((global::Life.Model.ViewProxy)this.Facade).d().B(resourceItem));
 			// This takes the first requirement that involves definition id 100. An offer without
 			// such a requirement does not fit this lookup.
-			this.i18nPlaceholders.A(global::za.bhw.HN(), global::Common.Linq.Enumerable.FirstOrDefault(offer.e().C(), new global::System.Func<global::Life.Model.RequirementDefinition, bool>(global::CastleLife.View.FortuneWheelMediator.RequiresPrimaryResource)).Bg);
+			this.i18nPlaceholders.A(global::za.bhw.HN(), global::Common.Linq.Enumerable.FirstOrDefault(offer.e().RequirementsList, new global::System.Func<global::Life.Model.RequirementDefinition, bool>(global::CastleLife.View.FortuneWheelMediator.RequiresPrimaryResource)).Bg);
 			this.GetView().NotifyObservers(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptGenericAlertViewComponent(this, this.Facade, global::za.bhw.Hn(), ((global::Life.Model.ViewProxy)this.Facade).d().A(global::za.bhw.HO(), this.i18nPlaceholders), global::za.bhw.Ho(), global::za.bhw.HP(), global::za.bhw.Ga()), this, null));
 		}
 
@@ -300,7 +300,7 @@ namespace CastleLife.View
 			}
 			this.GetController().SendNotification(new global::Life.Controller.OfferUpdateSingleNotification
 			{
-				OfferItem = this.bridge.A()
+				OfferItem = this.bridge.CurrentCoinsOfferItem
 			});
 			this.uiComponent.SetActive(true);
 		}
@@ -319,7 +319,7 @@ namespace CastleLife.View
 			// offers cannot be executed mid-spin.
 			if (!this.bridge.AnimationRunning)
 			{
-				switch (args.A())
+				switch (args.Action)
 				{
 				case global::Life.Unity.Model.ViewEventAction.Close:
 				case global::Life.Unity.Model.ViewEventAction.Back:
@@ -327,21 +327,21 @@ namespace CastleLife.View
 					this.MoveCamera(this.storedCameraPosition, this.storedCameraOrthographicsize, false);
 					break;
 				case global::Life.Unity.Model.ViewEventAction.Apply:
-					this.ExecuteOffer(this.bridge.A());
+					this.ExecuteOffer(this.bridge.CurrentCoinsOfferItem);
 					break;
 				case global::Life.Unity.Model.ViewEventAction.Boost:
 					// Boost executes only when the offer state is OK. Any other state opens the
 					// charge-deficiency prompt for that offer.
-					if (this.bridge.a().B() == global::Life.Model.OfferState.OK)
+					if (this.bridge.BoostOfferItem.B() == global::Life.Model.OfferState.OK)
 					{
 						this.bridge.b();
-						this.ExecuteOffer(this.bridge.a());
+						this.ExecuteOffer(this.bridge.BoostOfferItem);
 					}
 					else
 					{
-						this.GetView().NotifyObservers(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptChargeDeficienciesViewComponent(this, this.Facade, global::za.bhw.HQ(), global::za.bhw.Hq(), this.bridge.a(), null), null, new object[]
+						this.GetView().NotifyObservers(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptChargeDeficienciesViewComponent(this, this.Facade, global::za.bhw.HQ(), global::za.bhw.Hq(), this.bridge.BoostOfferItem, null), null, new object[]
 						{
-							this.bridge.a()
+							this.bridge.BoostOfferItem
 						}));
 					}
 					break;
@@ -354,9 +354,9 @@ namespace CastleLife.View
 		private void GrantRandomReward(global::Life.Model.DemandItem demandItem)
 		{
 			// The reward candidates are the entries whose d() equals the demand's an value.
-			global::System.Collections.Generic.List<global::Life.Model.RewardItem> rewardCandidates = global::Common.Linq.Enumerable.ToList<global::Life.Model.RewardItem>(global::Common.Linq.Enumerable.Where(demandItem.B().d(), new global::System.Func<global::Life.Model.RewardItem, bool>(delegate(global::Life.Model.RewardItem r)
+			global::System.Collections.Generic.List<global::Life.Model.RewardItem> rewardCandidates = global::Common.Linq.Enumerable.ToList<global::Life.Model.RewardItem>(global::Common.Linq.Enumerable.Where(demandItem.Manager.d(), new global::System.Func<global::Life.Model.RewardItem, bool>(delegate(global::Life.Model.RewardItem r)
 			{
-				return r.d() == demandItem.an;
+				return r.RewardSourceItemId == demandItem.an;
 			})));
 			if (rewardCandidates.Count > 0)
 			{
@@ -365,15 +365,15 @@ namespace CastleLife.View
 				int rewardIndex = global::Common.Utility.RandomHelper.Between(0, rewardCandidates.Count - 1);
 				this.GetController().SendNotification(new global::Life.Controller.PlayerBookNotification
 				{
-					Amount = rewardCandidates[rewardIndex].c(),
-					DefinitionId = rewardCandidates[rewardIndex].B().b().X
+					Amount = rewardCandidates[rewardIndex].GainedAmount,
+					DefinitionId = rewardCandidates[rewardIndex].Definition.GainDefinition.X
 				});
 				this.bridge.A(new global::System.Collections.Generic.List<global::Life.Model.RewardDefinition.RewardStruct>
 				{
 					new global::Life.Model.RewardDefinition.RewardStruct
 					{
-						TotalAmount = rewardCandidates[rewardIndex].c(),
-						Definition = rewardCandidates[rewardIndex].B().b()
+						TotalAmount = rewardCandidates[rewardIndex].GainedAmount,
+						Definition = rewardCandidates[rewardIndex].Definition.GainDefinition
 					}
 				});
 			}
@@ -383,7 +383,7 @@ namespace CastleLife.View
 		{
 			this.GetController().SendNotification(new global::Life.Controller.BehaviourFireEventRegisteredNotification
 			{
-				BehaviourActor = this.bridge.B(),
+				BehaviourActor = this.bridge.CurrentDemandItem,
 				BehaviourTreeEvent = new global::Life.Model.ExecuteEvent
 				{
 					Item = offer
@@ -400,17 +400,17 @@ namespace CastleLife.View
 
 		private static bool IsBridgeDemand(global::Life.Model.DemandItem demandItem)
 		{
-			return demandItem.c().y == global::Life.Model.Family.DemandCustom;
+			return demandItem.Definition.y == global::Life.Model.Family.DemandCustom;
 		}
 
 		private static bool IsFallbackDemand(global::Life.Model.DemandItem demandItem)
 		{
-			return demandItem.c().y == global::Life.Model.Family.DemandCustom;
+			return demandItem.Definition.y == global::Life.Model.Family.DemandCustom;
 		}
 
 		private static bool RequiresPrimaryResource(global::Life.Model.RequirementDefinition req)
 		{
-			return global::Common.Linq.Enumerable.Any(req.D(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition item) => item.X == 100u));
+			return global::Common.Linq.Enumerable.Any(req.ObserveDefinitions, new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition item) => item.X == 100u));
 		}
 	}
 }

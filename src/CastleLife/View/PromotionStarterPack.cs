@@ -53,10 +53,10 @@ namespace CastleLife.View
 		{
 			this.parentMediator = parentMediator;
 			this.viewComponentDelegate = viewComponentDelegate;
-			this.offerPackageBundle01Definition = this.parentMediator.Facade.c().G().A(this.offerPackageBundle01Id);
-			this.artifactStartPackDefinition = this.parentMediator.Facade.c().K().A(this.artifactStarterPackId);
-			this.categoryResourcesDefinition = this.parentMediator.Facade.c().c().A(this.categoryResourcesId);
-			this.taskAchievementLevelDefinition = this.parentMediator.Facade.c().j().A(this.taskAchievementLevel03Id);
+			this.offerPackageBundle01Definition = this.parentMediator.Facade.c().Offers.A(this.offerPackageBundle01Id);
+			this.artifactStartPackDefinition = this.parentMediator.Facade.c().Artifacts.A(this.artifactStarterPackId);
+			this.categoryResourcesDefinition = this.parentMediator.Facade.c().Categories.A(this.categoryResourcesId);
+			this.taskAchievementLevelDefinition = this.parentMediator.Facade.c().Tasks.A(this.taskAchievementLevel03Id);
 		}
 
 		#endregion

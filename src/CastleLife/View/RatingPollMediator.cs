@@ -143,23 +143,23 @@ namespace CastleLife.View
 		/// <param name="eventData">The event data class.</param>
 		private void HandleActionBarEvent(object sender, ViewEventArguments eventData)
 		{
-			var eventAction = eventData.A();
+			var eventAction = eventData.Action;
 			switch (eventAction)
 			{
 				case ViewEventAction.None:
-					if (eventData.a() == Lbl.UnityRatePoll_Present_Btn_Name_1)
+					if (eventData.Parameter == Lbl.UnityRatePoll_Present_Btn_Name_1)
 					{
 						// Option 0 and option 1 only open confirm pages; only option 2 ends the
 						// poll straight away, sends the answer and opens the store.
 						this.selectedOption = 0;
 						this.viewComponent.ButtonStar01Selected();
 					}
-					else if (eventData.a() == Lbl.UnityRatePoll_Present_Btn_Name_2)
+					else if (eventData.Parameter == Lbl.UnityRatePoll_Present_Btn_Name_2)
 					{
 						this.selectedOption = 1;
 						this.viewComponent.ButtonStar05Selected();
 					}
-					else if (eventData.a() == Lbl.UnityRatePoll_Present_Btn_Name_3)
+					else if (eventData.Parameter == Lbl.UnityRatePoll_Present_Btn_Name_3)
 					{
 						this.selectedOption = 2;
 						this.DoNotRate();
@@ -319,7 +319,7 @@ namespace CastleLife.View
 		/// <param name="eventData">Event data class</param>
 		private void ButtonPromptEventHandler(object sender, ViewEventArguments eventData)
 		{
-			if (eventData.A() == ViewEventAction.Apply)
+			if (eventData.Action == ViewEventAction.Apply)
 			{
 				this.DoNotRate();
 				SendRatingPollAnswer(string.Empty);

@@ -83,7 +83,7 @@ namespace CastleLife.View
       if (!enumerator.MoveNext())
         return;
       this.groundSelectMaterial = enumerator.Current.Value;
-      this.ShowZones((IEnumerable<PlayfieldZoneDefinition>) ((ViewProxy) this.facade).c().I().C(), true);
+      this.ShowZones((IEnumerable<PlayfieldZoneDefinition>) ((ViewProxy) this.facade).c().PlayfieldZones.Entries, true);
       // Reactivates every cached zone, including ones FinishEdit switched off earlier.
       foreach (KeyValuePair<PlayfieldZoneDefinition, GameObject> keyValuePair in this.playfieldZoneHighlighted)
         keyValuePair.Value.SetActive(true);

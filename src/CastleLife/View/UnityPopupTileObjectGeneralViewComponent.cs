@@ -66,7 +66,7 @@ namespace CastleLife.View
       {
         foreach(var invoice in offerItem.Invoices.Where(IsSelectedInvoice))
         {
-          var invoiceOfferDefinition = ((Life.Model.ViewProxy)this.Facade).c().G().A(invoice.a(), (Func<OfferDefinition, bool>)null);
+          var invoiceOfferDefinition = ((Life.Model.ViewProxy)this.Facade).c().Offers.A(invoice.FeeDefinition, (Func<OfferDefinition, bool>)null);
           // Invoices with no matching offer definition are skipped. They are not counted in the
           // expected total.
           if(null == invoiceOfferDefinition)
@@ -74,7 +74,7 @@ namespace CastleLife.View
 
           notifications.Add(new OfferCreateSingleNotification
           {
-            Definition = ((Life.Model.ViewProxy)this.Facade).c().G().A(invoice.a(), (Func<OfferDefinition, bool>)null),
+            Definition = ((Life.Model.ViewProxy)this.Facade).c().Offers.A(invoice.FeeDefinition, (Func<OfferDefinition, bool>)null),
             Count = (ushort)invoice.B(),
             Callback = (OfferItem item) =>
             {
@@ -150,7 +150,7 @@ namespace CastleLife.View
 
     private static bool IsSelectedInvoice(Life.Model.ChargeDefinition.ChargeInvoice inv)
     {
-      return inv.b();
+      return inv.Underflow;
     }
 
     private void OnLoad(object sender, EventArgs eventArgs)

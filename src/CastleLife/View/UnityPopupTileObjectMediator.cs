@@ -265,7 +265,7 @@ namespace CastleLife.View
         {
           // Only Apply books the widget. Any other answer leaves things unchanged. After booking,
           // every popup component is closed.
-          if (args.A() == ViewEventAction.Apply)
+          if (args.Action == ViewEventAction.Apply)
           {
             this.GetController().SendNotification(new PlayfieldTileObjectBookWidgetNotification { OfferItem = offerItem, Owner = this.viewComputed as TileObjectItem });
             this.OnRequestDestroyView();
@@ -292,7 +292,7 @@ namespace CastleLife.View
                             .GetByFamily(Family.OfferDestruct)
                             .FirstOrDefault(
                               o => o.c().Contains(item.Definition) &&
-                                   o.A(((EntityItemBase)item).B(), new Family[0]));
+                                   o.A(((EntityItemBase)item).Manager, new Family[0]));
 
       if (null == destructOffer) return;
 
@@ -307,7 +307,7 @@ namespace CastleLife.View
         
       Action<object, ViewEventArguments> onRequestOfferDestructCompletion = (snds, args) =>
         {
-          if (args.A() != ViewEventAction.Apply) return;
+          if (args.Action != ViewEventAction.Apply) return;
 
           this.GetController().SendNotification(new OfferCreateSingleNotification
                               {

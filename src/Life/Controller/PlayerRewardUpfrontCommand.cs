@@ -54,7 +54,7 @@ namespace Life.Controller.Commands
         var n = notification as PlayerRewardUpfrontNotification;
         module.PlayerProxy.B();
 
-        var rewards = ((Life.Model.Data.EntityItemBase) n.ParentItem).B().d().Where(r => 2 == r.RewardType && r.RewardSourceItemId == n.ParentItem.Id).ToList();
+        var rewards = ((Life.Model.Data.EntityItemBase) n.ParentItem).Manager.d().Where(r => 2 == r.RewardType && r.RewardSourceItemId == n.ParentItem.Id).ToList();
 
         if (0 < rewards.Count)
         {

@@ -20,7 +20,7 @@ namespace Life.Model
 
         public ArtifactDefinitionGroup a()
         {
-            return (null == B()) ? null : B().K();
+            return (null == Manager) ? null : Manager.Artifacts;
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Life.Model
                 ((Data.EntityDefinitionBase) this).a(manager);
                 // Throws if the group lookup returns null, so the manager must be bound first.
                 a().A(this);
-                manager.a().A(this);
+                manager.Roots.A(this);
             }
         }
     }

@@ -33,7 +33,7 @@ namespace Life.Model
         public ArtifactItemGroup b()
         {
             // Returns null when the item has no item manager, so callers must check the result.
-            return (((EntityItemBase)this).B() == null) ? null : ((EntityItemBase)this).B().j();
+            return (((EntityItemBase)this).Manager == null) ? null : ((EntityItemBase)this).Manager.j();
         }
 
         internal override System.Type[] A()
@@ -55,7 +55,7 @@ namespace Life.Model
                 // A definition id of zero or less skips the lookup and binds no definition.
                 if (0 < this.aO)
                 {
-                    castedDefinition = itemManager.Definitions.K().A(this.aO);
+                    castedDefinition = itemManager.Definitions.Artifacts.A(this.aO);
                     if (null == castedDefinition)
                     {
                         // An id that is set but unknown stops the whole attach, so the item is

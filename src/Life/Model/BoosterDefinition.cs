@@ -36,7 +36,7 @@ namespace Life.Model
 
         public BoosterDefinitionGroup a()
         {
-            return (null == B()) ? null : B().e();
+            return (null == Manager) ? null : Manager.Boosters;
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Life.Model
             {
                 ((Data.EntityDefinitionBase) this).a(manager);
                 a().A(this);
-                manager.a().A(this);
+                manager.Roots.A(this);
             }
         }
     }

@@ -32,7 +32,7 @@ namespace Life.Model
         public BoosterItemGroup b()
         {
             // Returns null when the item has no item manager.
-            return (((EntityItemBase)this).B() == null) ? null : ((EntityItemBase)this).B().e();
+            return (((EntityItemBase)this).Manager == null) ? null : ((EntityItemBase)this).Manager.e();
         }
 
         internal override System.Type[] A()
@@ -54,7 +54,7 @@ namespace Life.Model
                 // An id of zero or less skips the lookup; an unknown id aborts the attach.
                 if (0 < this.aO)
                 {
-                    castedDefinition = itemManager.Definitions.e().A(this.aO);
+                    castedDefinition = itemManager.Definitions.Boosters.A(this.aO);
                     if (null == castedDefinition)
                     {
                         return;

@@ -17,7 +17,7 @@ namespace Life.Model
 
         public CampaignFloatingDefinitionGroup a()
         {
-            return (null == B()) ? null : B().M();
+            return (null == Manager) ? null : Manager.CampaignsFloating;
         }
 
         /// <summary>
@@ -30,8 +30,8 @@ namespace Life.Model
             {
                 ((Data.EntityDefinitionBase) this).a(manager);
                 a().A(this);
-                manager.l().A(this);
-                manager.a().A(this);
+                manager.Campaigns.A(this);
+                manager.Roots.A(this);
             }
         }
     }

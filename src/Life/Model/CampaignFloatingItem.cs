@@ -33,7 +33,7 @@ namespace Life.Model
         public CampaignFloatingItemGroup b()
         {
             // Returns null when the item has no item manager.
-            return (((EntityItemBase)this).B() == null) ? null : ((EntityItemBase)this).B().l();
+            return (((EntityItemBase)this).Manager == null) ? null : ((EntityItemBase)this).Manager.l();
         }
 
         internal override System.Type[] A()
@@ -55,7 +55,7 @@ namespace Life.Model
                 // An id of zero or less skips the lookup; an unknown id aborts the attach.
                 if (0 < this.aO)
                 {
-                    castedDefinition = itemManager.Definitions.M().A(this.aO);
+                    castedDefinition = itemManager.Definitions.CampaignsFloating.A(this.aO);
                     if (null == castedDefinition)
                     {
                         return;

@@ -30,7 +30,7 @@ namespace Life.Model
 
         public CampaignItemGroup b()
         {
-            return (((EntityItemBase)this).B() == null) ? null : ((EntityItemBase)this).B().L();
+            return (((EntityItemBase)this).Manager == null) ? null : ((EntityItemBase)this).Manager.L();
         }
 
         internal override System.Type[] A()
@@ -52,7 +52,7 @@ namespace Life.Model
                 // An id of zero or less skips the lookup; an unknown id aborts the attach.
                 if (0 < this.aO)
                 {
-                    castedDefinition = itemManager.Definitions.l().A(this.aO);
+                    castedDefinition = itemManager.Definitions.Campaigns.A(this.aO);
                     if (null == castedDefinition)
                     {
                         return;

@@ -35,7 +35,7 @@ namespace Life.Model
 
     public CharacterItemGroup ItemGroup
     {
-      get { return B() == null ? null : B().K(); }
+      get { return Manager == null ? null : Manager.K(); }
     }
 
     internal override System.Type[] A()

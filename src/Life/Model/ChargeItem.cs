@@ -35,7 +35,7 @@ namespace Life.Model
 
         public ChargeItemGroup b()
         {
-            return (((EntityItemBase)this).B() == null) ? null : ((EntityItemBase)this).B().E();
+            return (((EntityItemBase)this).Manager == null) ? null : ((EntityItemBase)this).Manager.E();
         }
 
         internal override System.Type[] A()
@@ -57,7 +57,7 @@ namespace Life.Model
                 // An id of zero or less skips the lookup; an unknown id aborts the attach.
                 if (0 < this.aO)
                 {
-                    castedDefinition = itemManager.Definitions.d().A(this.aO);
+                    castedDefinition = itemManager.Definitions.Charges.A(this.aO);
                     if (null == castedDefinition)
                     {
                         return;
@@ -104,9 +104,9 @@ namespace Life.Model
         public void a(long value)
         {
             this.Co = value;
-            if (((EntityItemBase)this).B() != null)
+            if (((EntityItemBase)this).Manager != null)
             {
-                ((EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.ChargeChargedAmount, value);
+                ((EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.ChargeChargedAmount, value);
             }
         }
 
@@ -137,9 +137,9 @@ namespace Life.Model
         public void a(uint value)
         {
             this.CP = value;
-            if (((EntityItemBase)this).B() != null)
+            if (((EntityItemBase)this).Manager != null)
             {
-                ((EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.ChargeChargedDefinitionId, value);
+                ((EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.ChargeChargedDefinitionId, value);
             }
         }
 
@@ -170,9 +170,9 @@ namespace Life.Model
         public void b(uint value)
         {
             this.Cp = value;
-            if (((EntityItemBase)this).B() != null)
+            if (((EntityItemBase)this).Manager != null)
             {
-                ((EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.ChargeChargeSourceItemId, value);
+                ((EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.ChargeChargeSourceItemId, value);
             }
         }
 
@@ -204,9 +204,9 @@ namespace Life.Model
         public void a(bool? value)
         {
             this.CQ = value;
-            if (((EntityItemBase)this).B() != null)
+            if (((EntityItemBase)this).Manager != null)
             {
-                ((EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.ChargeIsBailment, value);
+                ((EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.ChargeIsBailment, value);
             }
         }
     }

@@ -28,7 +28,7 @@ namespace Life.Model
 
         public DemandDefinitionGroup a()
         {
-            return (null == ((Data.EntityDefinitionBase) this).B()) ? null : ((Data.EntityDefinitionBase) this).B().N();
+            return (null == ((Data.EntityDefinitionBase) this).Manager) ? null : ((Data.EntityDefinitionBase) this).Manager.Demands;
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace Life.Model
             {
                 ((Data.EntityDefinitionBase) this).a(manager);
                 a().A(this);
-                manager.a().A(this);
+                manager.Roots.A(this);
             }
         }
 
@@ -66,7 +66,7 @@ namespace Life.Model
                             {
                                 // Throws if two ids resolve to the same RewardDefinition; the
                                 // manager must be bound before the first call.
-                                rewards.Add(((Data.EntityDefinitionBase) this).B().D().A(entry.Key), entry.Value);
+                                rewards.Add(((Data.EntityDefinitionBase) this).Manager.Rewards.A(entry.Key), entry.Value);
                             }
                         }
 

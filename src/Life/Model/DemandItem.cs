@@ -154,7 +154,7 @@ namespace Life.Model
 		public DemandItemGroup Group
 		{
 			// This is null until an item manager is attached.
-			get { return this.B() == null ? null : this.B().m(); }
+			get { return this.Manager == null ? null : this.Manager.m(); }
 		}
 		
 		#endregion
@@ -206,7 +206,7 @@ namespace Life.Model
 			if (null != (itemManager)) {
 				DemandDefinition definition = null;
 				if (0u < this.aO) {
-					definition = (itemManager).Definitions.N().A(this.aO);
+					definition = (itemManager).Definitions.Demands.A(this.aO);
 					// An id with no matching definition returns before anything is attached, so
 					// the item is neither grouped nor registered. An id of zero skips the lookup
 					// and attaches no definition.
@@ -253,8 +253,8 @@ namespace Life.Model
 				// The value is stored before listeners are notified, so they read the new value.
 				// An item without a manager raises nothing.
 				AbsenceTimeStartedValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandAbsenceTimeStarted, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandAbsenceTimeStarted, value);
 				}
 			}
 		}
@@ -285,8 +285,8 @@ namespace Life.Model
 			get { return DemandTimeFinishValue; }
 			set {
 				DemandTimeFinishValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeFinish, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeFinish, value);
 				}
 			}
 		}
@@ -314,8 +314,8 @@ namespace Life.Model
 			get { return DemandTimeFinishedValue; }
 			set {
 				DemandTimeFinishedValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeFinished, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeFinished, value);
 				}
 			}
 		}
@@ -331,14 +331,14 @@ namespace Life.Model
 			get {
 				// A QuestId of zero means no quest and never touches the manager. A nonzero id
 				// needs an attached ItemManager, and an id the manager does not know yields null.
-				return 0u < this.QuestId && this.B().J().Contains(this.QuestId) ? this.B().J()[this.QuestId] : null;
+				return 0u < this.QuestId && this.Manager.J().Contains(this.QuestId) ? this.Manager.J()[this.QuestId] : null;
 			}
 			set {
 				// Only the id is stored, so every read looks the quest up again. The event carries
 				// Property.None and no value, unlike the other setters.
 				QuestId = (null != (value)) ? (value).Id : 0u;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.None, null);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.None, null);
 				}
 			}
 		}
@@ -427,8 +427,8 @@ namespace Life.Model
 			get { return DemandTimeStartValue; }
 			set {
 				DemandTimeStartValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeStart, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandTimeStart, value);
 				}
 			}
 		}
@@ -456,8 +456,8 @@ namespace Life.Model
 			get { return ExecutedCountValue; }
 			set {
 				ExecutedCountValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandExecutedCount, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandExecutedCount, value);
 				}
 			}
 		}
@@ -485,8 +485,8 @@ namespace Life.Model
 			get { return AbsenceDurationValue; }
 			set {
 				AbsenceDurationValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandAbsenceDuration, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandAbsenceDuration, value);
 				}
 			}
 		}
@@ -514,8 +514,8 @@ namespace Life.Model
 			get { return RunningDurationValue; }
 			set {
 				RunningDurationValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandRunningDuration, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandDemandRunningDuration, value);
 				}
 			}
 		}

@@ -17,7 +17,7 @@ namespace Life.Model
 
         public DemandOfferDefinitionGroup a()
         {
-            return (null == B()) ? null : B().n();
+            return (null == Manager) ? null : Manager.DemandOffers;
         }
 
         internal override void A(DefinitionManager manager)
@@ -26,7 +26,7 @@ namespace Life.Model
             {
                 ((Data.EntityDefinitionBase) this).a(manager);
                 a().A(this);
-                manager.a().A(this);
+                manager.Roots.A(this);
             }
         }
     }

@@ -84,7 +84,7 @@ namespace Life.Model
 		public DemandOfferItemGroup Group
 		{
 			// This is null until an item manager is attached.
-			get { return this.B() == null ? null : this.B().N(); }
+			get { return this.Manager == null ? null : this.Manager.N(); }
 		}
 		
 		#endregion
@@ -135,7 +135,7 @@ namespace Life.Model
 			if (null != (itemManager)) {
 				DemandOfferDefinition definition = null;
 				if (0u < this.aO) {
-					definition = (itemManager).Definitions.n().A(this.aO);
+					definition = (itemManager).Definitions.DemandOffers.A(this.aO);
 					// An id with no matching definition returns before anything is attached, so
 					// the offer is neither grouped nor registered.
 					if (null == definition) {
@@ -178,8 +178,8 @@ namespace Life.Model
 			get { return DemandOfferDefinitionIdValue; }
 			set {
 				DemandOfferDefinitionIdValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferDefinitionId, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferDefinitionId, value);
 				}
 			}
 		}
@@ -209,8 +209,8 @@ namespace Life.Model
 			get { return CountValue; }
 			set {
 				CountValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferCount, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferCount, value);
 				}
 			}
 		}
@@ -240,8 +240,8 @@ namespace Life.Model
 			get { return ShareValue; }
 			set {
 				ShareValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferShare, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferShare, value);
 				}
 			}
 		}
@@ -272,8 +272,8 @@ namespace Life.Model
 			set {
 				// The value is stored before listeners are notified, so they read the new value.
 				ExecutedValue = value;
-				if (this.B() != null) {
-					this.B().A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferExecuted, value);
+				if (this.Manager != null) {
+					this.Manager.A(ItemManager.Event.UpdatedValue, this.TypeStack, this, Property.DemandOfferDemandOfferExecuted, value);
 				}
 			}
 		}

@@ -58,7 +58,7 @@ namespace Life.Model {
         /// </summary>
         public HarvestBuildingDefinitionGroup a() {
             // Return definition group (if any)
-            return ((null == ((EntityDefinitionBase)this).B()) ? (null) : (((EntityDefinitionBase)this).B().L()));
+            return ((null == ((EntityDefinitionBase)this).Manager) ? (null) : (((EntityDefinitionBase)this).Manager.HarvestBuildings));
         }
         
         /// <summary>
@@ -76,10 +76,10 @@ namespace Life.Model {
                 this.a().A(this);
                 
                 // Add definition group
-                definitionManager.g().A(this);
+                definitionManager.TileObjects.A(this);
                 
                 // Add to root definitions
-                definitionManager.a().A(this);
+                definitionManager.Roots.A(this);
             }
         }
         
@@ -113,7 +113,7 @@ namespace Life.Model {
                         // an empty list, never null.
                         for (int i = 0; (i < length); i = (i + 1)) {
                             // Try to add definition
-                            RewardDefinition definition = ((EntityDefinitionBase)this).B().D().A(array[i]);
+                            RewardDefinition definition = ((EntityDefinitionBase)this).Manager.Rewards.A(array[i]);
                             // A repeated identifier adds its match again; the list is not
                             // deduplicated.
                             if ((null != definition)) {
@@ -210,7 +210,7 @@ namespace Life.Model {
                         // unknown identifiers are skipped.
                         for (int i = 0; (i < length); i = (i + 1)) {
                             // Try to add definition
-                            RewardDefinition definition = ((EntityDefinitionBase)this).B().D().A(array[i]);
+                            RewardDefinition definition = ((EntityDefinitionBase)this).Manager.Rewards.A(array[i]);
                             if ((null != definition)) {
                                 rewardList.Add(definition);
                             }

@@ -117,7 +117,7 @@ public sealed class HarvestBuildingItem : TileObjectItem
 	}
 
 	public HarvestBuildingItemGroup C() {
-		return null == ((Data.EntityItemBase)this).B() ? null : ((Data.EntityItemBase)this).B().k();
+		return null == ((Data.EntityItemBase)this).Manager ? null : ((Data.EntityItemBase)this).Manager.k();
 	}
 
 	internal override Type[] A() { return types; }
@@ -132,7 +132,7 @@ public sealed class HarvestBuildingItem : TileObjectItem
 		if (null != manager) {
 			HarvestBuildingDefinition definition = null;
 			if (0u < this.aO) {
-				definition = manager.Definitions.L().A(this.aO);
+				definition = manager.Definitions.HarvestBuildings.A(this.aO);
 				if (null == (Data.EntityDefinitionBase)definition)
 					return;
 			}
@@ -160,8 +160,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 	/// </summary>
 	public void b(long value) {
 		this.Cy = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceTimeFinish, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceTimeFinish, value);
 	}
 	
 	[ProtoMember(67), Common.Serialization.Property(PropertyName = "P67"), DefaultValue(0)]
@@ -171,8 +171,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void c(long value) {
 		this.CZ = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceTimeStart, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceTimeStart, value);
 	}
 	
 	[ProtoMember(69), Common.Serialization.Property(PropertyName = "P69"), DefaultValue(0)]
@@ -182,8 +182,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void d(long value) {
 		this.Cz = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingRepairStartRewarded, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingRepairStartRewarded, value);
 	}
 	
 	[ProtoMember(72), Common.Serialization.Property(PropertyName = "P72"), DefaultValue(long.MinValue)]
@@ -193,8 +193,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void e(long value) {
 		this.cA = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingRepairTimeFinish, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingRepairTimeFinish, value);
 	}
 	
 	[ProtoMember(76), Common.Serialization.Property(PropertyName = "P76"), DefaultValue(0)]
@@ -204,8 +204,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void f(long value) {
 		this.ca = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingRepairTimeFinished, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingRepairTimeFinished, value);
 	}
 	
 	[ProtoMember(78), Common.Serialization.Property(PropertyName = "P78"), DefaultValue(0)]
@@ -215,8 +215,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void g(long value) {
 		this.cB = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceTimeFinished, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceTimeFinished, value);
 	}
 	
 	[ProtoMember(82), Common.Serialization.Property(PropertyName = "P82"), DefaultValue(0)]
@@ -226,8 +226,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void h(long value) {
 		this.cb = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceRewarded, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceRewarded, value);
 	}
 	
 	[ProtoMember(98), Common.Serialization.Property(PropertyName = "P98"), DefaultValue(0)]
@@ -237,8 +237,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void a(uint value) {
 		this.cC = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceRewardedCount, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceRewardedCount, value);
 	}
 	
 	[ProtoMember(133), Common.Serialization.Property(PropertyName = "P133"), DefaultValue(0)]
@@ -248,8 +248,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void b(uint value) {
 		this.cc = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProducePartialRewardedCount, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProducePartialRewardedCount, value);
 	}
 	
 	[ProtoMember(139), Common.Serialization.Property(PropertyName = "P139"), DefaultValue(0)]
@@ -259,8 +259,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void c(uint value) {
 		this.cD = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceBoostedCount, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceBoostedCount, value);
 	}
 	
 	[ProtoMember(142), Common.Serialization.Property(PropertyName = "P142"), DefaultValue(0)]
@@ -270,8 +270,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void d(uint value) {
 		this.cd = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingRepairBoostedCount, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingRepairBoostedCount, value);
 	}
 	
 	[ProtoMember(167), Common.Serialization.Property(PropertyName = "P167"), DefaultValue(0)]
@@ -281,8 +281,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void i(long value) {
 		this.cE = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceBoosted, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceBoosted, value);
 	}
 	
 	[ProtoMember(169), Common.Serialization.Property(PropertyName = "P169"), DefaultValue(0)]
@@ -292,16 +292,16 @@ public sealed class HarvestBuildingItem : TileObjectItem
 
 	public void e(uint value) {
 		this.ce = value;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceRewardedSinceRepairCount, value);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.HarvestBuildingProduceRewardedSinceRepairCount, value);
 	}
 
 	/// <summary>The parent building, or null if there is none.</summary>
 	public HarvestBuildingItem p() {
 		// A parent id of 0, or an id unknown to the group, gives null. When cF is nonzero, B()
 		// must be non-null here.
-		if (0u < this.cF && ((Data.EntityItemBase)this).B().k().Contains(this.cF))
-			return ((Data.EntityItemBase)this).B().k()[this.cF];
+		if (0u < this.cF && ((Data.EntityItemBase)this).Manager.k().Contains(this.cF))
+			return ((Data.EntityItemBase)this).Manager.k()[this.cF];
 		return null;
 	}
 
@@ -309,8 +309,8 @@ public sealed class HarvestBuildingItem : TileObjectItem
 		// Passing null stores 0, which means no parent. The event carries Property.None rather
 		// than a specific property.
 		this.cF = null != parent ? ((Data.EntityItemBase)parent).an : 0u;
-		if (null != ((Data.EntityItemBase)this).B())
-			((Data.EntityItemBase)this).B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.None, null);
+		if (null != ((Data.EntityItemBase)this).Manager)
+			((Data.EntityItemBase)this).Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.None, null);
 	}
 
 	[ProtoMember(189), Common.Serialization.Property(PropertyName = "P189"), DefaultValue(0)]

@@ -90,7 +90,7 @@ namespace Life.Model {
         /// </summary>
         public OfferDefinitionGroup a() {
             // Return definition group (if any)
-            return ((null == ((EntityDefinitionBase)this).B()) ? (null) : (((EntityDefinitionBase)this).B().G()));
+            return ((null == ((EntityDefinitionBase)this).Manager) ? (null) : (((EntityDefinitionBase)this).Manager.Offers));
         }
         
         /// <summary>
@@ -106,7 +106,7 @@ namespace Life.Model {
                 this.a().A(this);
                 
                 // Add to root definitions
-                definitionManager.a().A(this);
+                definitionManager.Roots.A(this);
             }
         }
         
@@ -121,7 +121,7 @@ namespace Life.Model {
                 // Identifier 0 always yields null. A lookup that returns null is retried on every
                 // call, because the field stays null. Once a definition is cached, a later change
                 // to Bz is ignored.
-                this.internalOfferedDefinition = ((EntityDefinitionBase)this).B().a().A(this.Bz);
+                this.internalOfferedDefinition = ((EntityDefinitionBase)this).Manager.Roots.A(this.Bz);
             }
             // Return definition
             return this.internalOfferedDefinition;
@@ -213,7 +213,7 @@ namespace Life.Model {
                         // skipped, so [3, 8] with 8 unknown gives one owner.
                         for (int i = 0; (i < length); i = (i + 1)) {
                             // Try to add definition
-                            RootDefinition definition = ((EntityDefinitionBase)this).B().a().A(array[i]);
+                            RootDefinition definition = ((EntityDefinitionBase)this).Manager.Roots.A(array[i]);
                             if ((null != definition)) {
                                 // Owners and categories go into an EnhancedHashSet, while charges
                                 // and rewards go into a List. Only the List-based getters are
@@ -278,7 +278,7 @@ namespace Life.Model {
                         // twice. Unknown identifiers are skipped.
                         for (int i = 0; (i < length); i = (i + 1)) {
                             // Try to add definition
-                            ChargeDefinition definition = ((EntityDefinitionBase)this).B().d().A(array[i]);
+                            ChargeDefinition definition = ((EntityDefinitionBase)this).Manager.Charges.A(array[i]);
                             if ((null != definition)) {
                                 chargeList.Add(definition);
                             }
@@ -336,7 +336,7 @@ namespace Life.Model {
                         // never null.
                         for (int i = 0; (i < length); i = (i + 1)) {
                             // Try to add definition
-                            CategoryDefinition definition = ((EntityDefinitionBase)this).B().c().A(array[i]);
+                            CategoryDefinition definition = ((EntityDefinitionBase)this).Manager.Categories.A(array[i]);
                             if ((null != definition)) {
                                 categorieSet.Add(definition);
                             }
@@ -413,7 +413,7 @@ namespace Life.Model {
                         // identifiers are skipped, and a null array gives an empty list.
                         for (int i = 0; (i < length); i = (i + 1)) {
                             // Try to add definition
-                            RewardDefinition definition = ((EntityDefinitionBase)this).B().D().A(array[i]);
+                            RewardDefinition definition = ((EntityDefinitionBase)this).Manager.Rewards.A(array[i]);
                             if ((null != definition)) {
                                 rewardList.Add(definition);
                             }
@@ -470,7 +470,7 @@ namespace Life.Model {
                         // Resolved the same way as G(), but from bD.
                         for (int i = 0; (i < length); i = (i + 1)) {
                             // Try to add definition
-                            RewardDefinition definition = ((EntityDefinitionBase)this).B().D().A(array[i]);
+                            RewardDefinition definition = ((EntityDefinitionBase)this).Manager.Rewards.A(array[i]);
                             if ((null != definition)) {
                                 rewardList.Add(definition);
                             }

@@ -79,7 +79,7 @@ public sealed class OfferItem : RootItem
 			(	this.		castedDefinition =  (	OfferDefinition )	this.		definition )	// Assignment important / darf nicht entfernt werden
 		:	(	OfferDefinition )	this.	castedDefinition;	}
 	/// <summary>Die (eindeutige) Gruppe, welcher die Instanz innerhalb der zugehörigen <code>ItemManager</code>-Instanz angehört.</summary>
-	public OfferItemGroup			F( ) { return ( null == ( (	Data.EntityItemBase )	this ).	B( ) ) ? default( OfferItemGroup ) :	(	OfferItemGroup )	( (	Data.EntityItemBase )	this ).	B( ).	f( );	}
+	public OfferItemGroup			F( ) { return ( null == ( (	Data.EntityItemBase )	this ).	Manager ) ? default( OfferItemGroup ) :	(	OfferItemGroup )	( (	Data.EntityItemBase )	this ).	Manager.	f( );	}
 
 	private static Type[] types = new Type[] { typeof(RootItem), typeof( OfferItem ) };
 	internal override Type[] A( ) { return types; }
@@ -90,7 +90,7 @@ public sealed class OfferItem : RootItem
 			OfferDefinition definition = default(OfferDefinition);
 			// An id that is set but missing from the definitions stops the attach before the item
 			// joins any group.
-			if ( 0 < this.aO && ( null == ( definition = ( (	Data.DefinitionGroupCollection<OfferDefinition> )	manager.	Definitions.	G( ) ).	A( this.	aO ) ) ) )
+			if ( 0 < this.aO && ( null == ( definition = ( (	Data.DefinitionGroupCollection<OfferDefinition> )	manager.	Definitions.	Offers ).	A( this.	aO ) ) ) )
 				return;	// Neuer Id will nicht in alter Datenbank auftauchen. Hier breche ich lieber 'hart' ab.
 			this.a( manager );
 			if ( 0 < this.aO && null != manager )

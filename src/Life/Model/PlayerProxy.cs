@@ -144,7 +144,7 @@ namespace Life.Model
 		public void A(EntityItemBase item, string value)
 		{
 			// Items owned by a different item manager are ignored without any error.
-			if (item.B() == this.A())
+			if (item.Manager == this.A())
 			{
 				this.A().A(item, value);
 			}
@@ -157,7 +157,7 @@ namespace Life.Model
 		/// </summary>
 		public void A(RootItem item, int delaySeconds = 0)
 		{
-			if (((EntityItemBase)item).B() == this.A())
+			if (((EntityItemBase)item).Manager == this.A())
 			{
 				long archiveTick = this.A().a();
 				if (0 < delaySeconds)
@@ -184,7 +184,7 @@ namespace Life.Model
 
 		public void A(RootItem item)
 		{
-			if (((EntityItemBase)item).B() == this.A())
+			if (((EntityItemBase)item).Manager == this.A())
 			{
 				this.A().A(item);
 				object lockObject = this.expirationCandidates;

@@ -35,14 +35,14 @@ public sealed class PlayfieldDefinition : RepositoryDefinition
 	}
 
 	public override Type A( ) { return typeof( PlayfieldItem ); }	
-	 public PlayfieldDefinitionGroup	a( ) { return ( null == this.	Manager ) ? default( PlayfieldDefinitionGroup ) :	this.	Manager.	H( );	}
+	 public PlayfieldDefinitionGroup	a( ) { return ( null == this.	Manager ) ? default( PlayfieldDefinitionGroup ) :	this.	Manager.	Playfields;	}
 
 	internal override void		A(DefinitionManager manager) {
 		if (null != manager) {
 			this.	a(manager);
 			this.	a( ).	A( this );
-			manager.	C( ).	A( this );
-			manager.	a( ).	A( this );
+			manager.	Repositories.	A( this );
+			manager.	Roots.	A( this );
 		}
 	}
 }

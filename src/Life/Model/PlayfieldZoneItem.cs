@@ -64,7 +64,7 @@ namespace Life.Model
         /// bound to any <see cref="ItemManager"/> yet.</returns>
         public PlayfieldZoneItemGroup GetPlayfieldZoneItemGroup()
         {
-            return (null == this.B()) ? null : this.B().h();
+            return (null == this.Manager) ? null : this.Manager.h();
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace Life.Model
                 // is registered.
                 if (0 < this.aO)
                 {
-                    definition = itemManager.Definitions.I().A(this.aO);
+                    definition = itemManager.Definitions.PlayfieldZones.A(this.aO);
                     if (null == definition)
                     {
                         return;
@@ -152,9 +152,9 @@ namespace Life.Model
             // new value.
             this.UnlockRewarded = unlockRewarded;
             // With no manager the value is set without any notification.
-            if (null != this.B())
+            if (null != this.Manager)
             {
-                this.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.PlayfieldZoneUnlockRewarded, unlockRewarded);
+                this.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.PlayfieldZoneUnlockRewarded, unlockRewarded);
             }
         }
         #endregion

@@ -33,7 +33,7 @@ namespace Life.Model {
         /// </summary>
         public ProbabilityDefinitionGroup a() {
             // Return definition group (if any)
-            return ((null == this.B()) ? (null) : (this.B().m()));
+            return ((null == this.Manager) ? (null) : (this.Manager.Probabilities));
         }
         
         /// <summary>
@@ -49,7 +49,7 @@ namespace Life.Model {
                 this.a().A(this);
                 
                 // Add to root definitions
-                definitionManager.a().A(this);
+                definitionManager.Roots.A(this);
             }
         }
         

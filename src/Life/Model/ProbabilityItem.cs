@@ -34,7 +34,7 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.B() == null) ? null : base.B().M();
+				return (base.Manager == null) ? null : base.Manager.M();
 			}
 		}
 
@@ -67,7 +67,7 @@ namespace Life.Model
 				ProbabilityDefinition probabilityDefinition = null;
 				if (0u < base.aO)
 				{
-					probabilityDefinition = owner.Definitions.m().A(base.aO);
+					probabilityDefinition = owner.Definitions.Probabilities.A(base.aO);
 					if (null == probabilityDefinition)
 					{
 						return;

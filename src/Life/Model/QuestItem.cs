@@ -136,7 +136,7 @@ namespace Life.Model
         {
             get
             {
-                return (base.B() != null) ? base.B().J() : null;
+                return (base.Manager != null) ? base.Manager.J() : null;
             }
         }
 
@@ -163,7 +163,7 @@ namespace Life.Model
                 QuestDefinition questDefinition = null;
                 if (0u < base.aO)
                 {
-                    questDefinition = itemManager.Definitions.J().A(base.aO);
+                    questDefinition = itemManager.Definitions.Quests.A(base.aO);
                     if (null == questDefinition)
                     {
                         return;
@@ -214,9 +214,9 @@ namespace Life.Model
         public void SetQuestTimeFinish(long value)
         {
             this.QuestTimeFinishInternal = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeFinish, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeFinish, value);
             }
         }
 
@@ -244,9 +244,9 @@ namespace Life.Model
         public void SetQuestTimeFinished(long value)
         {
             this.QuestTimeFinishedInternal = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeFinished, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeFinished, value);
             }
         }
 
@@ -278,9 +278,9 @@ namespace Life.Model
         public void SetQuestResult(bool? value)
         {
             this.QuestResultInternal = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestResult, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestResult, value);
             }
         }
 
@@ -312,9 +312,9 @@ namespace Life.Model
         public void SetQuestFinishedCount(uint value)
         {
             this.QuestFinishedCountInternal = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestFinishedCount, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestFinishedCount, value);
             }
         }
 
@@ -342,9 +342,9 @@ namespace Life.Model
         public void SetQuestTimeStart(long value)
         {
             this.QuestTimeStartInternal = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeStart, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeStart, value);
             }
         }
 
@@ -432,9 +432,9 @@ namespace Life.Model
         public void SetQuestTimeDeclined(long value)
         {
             this.QuestTimeDeclinedInternal = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeDeclined, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestTimeDeclined, value);
             }
         }
 
@@ -516,9 +516,9 @@ namespace Life.Model
         public void SetQuestFirstStartRewarded(long value)
         {
             this.QuestFirstStartRewardedInternal = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestFirstStartRewarded, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.GetTypes(), this, Property.QuestQuestFirstStartRewarded, value);
             }
         }
     }

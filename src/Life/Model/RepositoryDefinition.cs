@@ -51,7 +51,7 @@ namespace Life.Model {
         /// </summary>
         public RepositoryDefinitionGroup a() {
             // Return definition group (if any)
-            return ((null == ((EntityDefinitionBase)this).B()) ? (null) : (((EntityDefinitionBase)this).B().C()));
+            return ((null == ((EntityDefinitionBase)this).Manager) ? (null) : (((EntityDefinitionBase)this).Manager.Repositories));
         }
         
         /// <summary>
@@ -68,7 +68,7 @@ namespace Life.Model {
                 this.a().A(this);
                 
                 // Add to root definitions
-                definitionManager.a().A(this);
+                definitionManager.Roots.A(this);
             }
         }
         
@@ -99,7 +99,7 @@ namespace Life.Model {
                         // skipped, and a null array gives an empty set, never null.
                         for (int i = 0; (i < length); i = (i + 1)) {
                             // Try to add definition
-                            UserDefinition definition = ((EntityDefinitionBase)this).B().h().A(array[i]);
+                            UserDefinition definition = ((EntityDefinitionBase)this).Manager.Users.A(array[i]);
                             if ((null != definition)) {
                                 definitionSet.Add(definition);
                             }

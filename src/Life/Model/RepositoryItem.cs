@@ -98,7 +98,7 @@ namespace Life.Model
         {
             get
             {
-                return (base.B() != null) ? base.B().D() : null;
+                return (base.Manager != null) ? base.Manager.D() : null;
             }
         }
 
@@ -124,7 +124,7 @@ namespace Life.Model
                 RepositoryDefinition definition = null;
                 if (0u < base.aO)
                 {
-                    definition = itemManager.Definitions.C().A(base.aO);
+                    definition = itemManager.Definitions.Repositories.A(base.aO);
                     if (null == definition)
                     {
                         return;

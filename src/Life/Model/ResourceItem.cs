@@ -70,7 +70,7 @@ namespace Life.Model {
         /// </summary>
         /// <returns></returns>
         public ResourceItemGroup GetItemGroup() {
-            return this.B() == null ? null : this.B().C();
+            return this.Manager == null ? null : this.Manager.C();
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace Life.Model {
 				// Zero means no linked definition; the lookup runs only until it succeeds, so a
 				// missing id is retried on every read and yields null.
 				if (0 < GainDefinitionId && null == internalGainDefinition) {
-					internalGainDefinition = base.B().a().A(GainDefinitionId);
+					internalGainDefinition = base.Manager.Roots.A(GainDefinitionId);
 				}
 				return internalGainDefinition;
 			}
@@ -113,7 +113,7 @@ namespace Life.Model {
 								foreach (var entry in SubRewards) {
 									// Add throws if two ids resolve to the same definition, and a
 									// null resolved definition throws as a key.
-									myList.Add(base.B().D().A(entry.Key), entry.Value);
+									myList.Add(base.Manager.Rewards.A(entry.Key), entry.Value);
 								}
 							}
 							// Assigned only once fully filled, so readers outside the lock never
@@ -143,7 +143,7 @@ namespace Life.Model {
 				// Same lazy lookup as GainDefinition: an id of zero never resolves, and a failed
 				// lookup is retried on the next read.
 				if (0u < SubRewardsChanceId && null == internalSubRewardsChance) {
-					internalSubRewardsChance = base.B().m().A(SubRewardsChanceId);
+					internalSubRewardsChance = base.Manager.Probabilities.A(SubRewardsChanceId);
 				}
 				return internalSubRewardsChance;
 			}
@@ -224,7 +224,7 @@ namespace Life.Model {
 				// Registers with the reward group first, then with the set of all definitions.
 				ParentGroup.A(this);
 				// Add the definition to all definitions
-				definitionManager.a().A(this);
+				definitionManager.Roots.A(this);
 			}
 		}
 		#endregion
@@ -234,7 +234,7 @@ namespace Life.Model {
 		public new RewardDefinitionGroup ParentGroup {
 			// Hides the base ParentGroup so reward definitions register with the reward group
 			// instead of the root group.
-			get { return null == base.B() ? null : base.B().D(); }
+			get { return null == base.Manager ? null : base.Manager.Rewards; }
 		}
 
 		public class RewardStruct {

@@ -46,7 +46,7 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.B() == null) ? null : base.B().d();
+				return (base.Manager == null) ? null : base.Manager.d();
 			}
 		}
 
@@ -79,7 +79,7 @@ namespace Life.Model
 				RewardDefinition rewardDefinition = null;
 				if (0u < base.aO)
 				{
-					rewardDefinition = owner.Definitions.D().A(base.aO);
+					rewardDefinition = owner.Definitions.Rewards.A(base.aO);
 					if (null == rewardDefinition)
 					{
 						return;
@@ -185,9 +185,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalGainedAmount = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainedAmount, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainedAmount, value);
 				}
 			}
 		}
@@ -201,9 +201,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalRewardSourceItemId = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardRewardSourceItemId, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardRewardSourceItemId, value);
 				}
 			}
 		}
@@ -217,9 +217,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalGainedItemId = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainedItemId, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainedItemId, value);
 				}
 			}
 		}
@@ -233,9 +233,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalRewardType = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardRewardType, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardRewardType, value);
 				}
 			}
 		}
@@ -249,9 +249,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalGainUpfrontDefinitionId = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainUpfrontDefinitionId, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.RewardGainUpfrontDefinitionId, value);
 				}
 			}
 		}

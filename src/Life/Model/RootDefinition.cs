@@ -69,7 +69,7 @@ namespace Life.Model {
 							for (int index = 0; index < initialCapacity; index++) {
 								// Ids that do not resolve are skipped, so the list may be shorter
 								// than the id array.
-								RequirementDefinition requirement = base.B().E().A(requirementIds[index]);
+								RequirementDefinition requirement = base.Manager.Requirements.A(requirementIds[index]);
 								if (null != requirement) {
 									myList.Add(requirement);
 								}
@@ -108,7 +108,7 @@ namespace Life.Model {
 							int initialCapacity = null == loanIds ? 0 : loanIds.Length;
 							var myList = new List<RewardDefinition>(initialCapacity);
 							for (int index = 0; index < initialCapacity; index++) {
-								var loanDefinition = base.B().D().A(loanIds[index]);
+								var loanDefinition = base.Manager.Rewards.A(loanIds[index]);
 								if (null != loanDefinition) {
 									myList.Add(loanDefinition);
 								}
@@ -154,7 +154,7 @@ namespace Life.Model {
 							int initialCapacity = null == repositoryDefinitionIds ? 0 : repositoryDefinitionIds.Length;
 							var myList = new List<RepositoryDefinition>(initialCapacity);
 							for (int index = 0; index < initialCapacity; index++) {
-								RepositoryDefinition repository = base.B().C().A(repositoryDefinitionIds[index]);
+								RepositoryDefinition repository = base.Manager.Repositories.A(repositoryDefinitionIds[index]);
 								if (null != repository) {
 									myList.Add(repository);
 								}
@@ -346,7 +346,7 @@ namespace Life.Model {
 				if (null == cacheOwningOfferDefinitons) {
 					// Scans every offer definition once; the result is kept for the lifetime of
 					// this definition.
-					cacheOwningOfferDefinitons = Enumerable.ToList<OfferDefinition>(Enumerable.Where<OfferDefinition>(((Life.Model.Data.DefinitionGroupCollection<OfferDefinition>)base.B().G()).C(), IsIncludedIn)).AsReadOnly();
+					cacheOwningOfferDefinitons = Enumerable.ToList<OfferDefinition>(Enumerable.Where<OfferDefinition>(((Life.Model.Data.DefinitionGroupCollection<OfferDefinition>)base.Manager.Offers).Entries, IsIncludedIn)).AsReadOnly();
 				}
 				return cacheOwningOfferDefinitons;
 			}
@@ -369,7 +369,7 @@ namespace Life.Model {
 		#endregion
 
 		public RootDefinitionGroup ParentGroup {
-			get { return null == base.B() ? null : base.B().a(); }
+			get { return null == base.Manager ? null : base.Manager.Roots; }
 		}
 
 		internal override void A(DefinitionManager definitionManager) {

@@ -49,7 +49,7 @@ namespace Life.Model {
 		public RootDefinition GetDefinition() { return Definition; }
 
 		public RootItemGroup ParentGroup {
-			get { return null == base.B() ? null : base.B().b(); }
+			get { return null == base.Manager ? null : base.Manager.b(); }
 		}
 
 		[global::ProtoBuf.ProtoMember(137)]
@@ -66,10 +66,10 @@ namespace Life.Model {
 			get { return Archived; }
 			set {
 				Archived = value;
-				if (null != base.B()) {
+				if (null != base.Manager) {
 					// An update event is raised only when the item is attached to a manager;
 					// setting the raw Archived member never raises one.
-					base.B().A(ItemManager.Event.UpdatedValue, A(), this, Property.RootArchived, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, A(), this, Property.RootArchived, value);
 				}
 			}
 		}
@@ -88,10 +88,10 @@ namespace Life.Model {
 			get { return Expired; }
 			set {
 				Expired = value;
-				if (null != base.B()) {
+				if (null != base.Manager) {
 					// An update event is raised only when the item is attached to a manager;
 					// setting the raw Expired member never raises one.
-					base.B().A(ItemManager.Event.UpdatedValue, A(), this, Property.RootExpired, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, A(), this, Property.RootExpired, value);
 				}
 			}
 		}
@@ -128,7 +128,7 @@ namespace Life.Model {
 				// An id of zero means the item has no definition and is still registered; a
 				// nonzero id that cannot be resolved stops registration.
 				if (0u < base.aO) {
-					definition = itemManager.Definitions.a().A(base.aO);
+					definition = itemManager.Definitions.Roots.A(base.aO);
 					if (null == definition) {
 						// Abort: this item lacks a definition.
 						return;
@@ -157,7 +157,7 @@ namespace Life.Model {
 		public IEnumerable<RewardItem> GetRewards() {
 			// Enumerated lazily, so the rewards are read from the manager each time the result is
 			// iterated.
-			return Enumerable.Where<RewardItem>(base.B().d(), IsRewardOf);
+			return Enumerable.Where<RewardItem>(base.Manager.d(), IsRewardOf);
 		}
 
 		private bool IsRewardOf(RewardItem reward) {

@@ -28,7 +28,7 @@ namespace Life.Model {
         /// </summary>
         public StreetDefinitionGroup a() {
             // Return definition group (if any)
-            return ((null == this.B()) ? (null) : (this.B().F()));
+            return ((null == this.Manager) ? (null) : (this.Manager.Streets));
         }
         
         /// <summary>
@@ -44,10 +44,10 @@ namespace Life.Model {
                 this.a().A(this);
                 
                 // Add definition group
-                definitionManager.g().A(this);
+                definitionManager.TileObjects.A(this);
                 
                 // Add to root definitions
-                definitionManager.a().A(this);
+                definitionManager.Roots.A(this);
             }
         }
     }

@@ -36,7 +36,7 @@ namespace Life.Model
 		{
 			get
 			{
-				return (((Data.EntityItemBase)this).B() == null) ? null : ((Data.EntityItemBase)this).B().F();
+				return (((Data.EntityItemBase)this).Manager == null) ? null : ((Data.EntityItemBase)this).Manager.F();
 			}
 		}
 
@@ -65,7 +65,7 @@ namespace Life.Model
 				StreetDefinition streetDefinition = null;
 				if (0u < base.aO)
 				{
-					streetDefinition = owner.Definitions.F().A(base.aO);
+					streetDefinition = owner.Definitions.Streets.A(base.aO);
 					if (null == streetDefinition)
 					{
 						return;

@@ -58,7 +58,7 @@ namespace Life.Model {
         /// </summary>
         public TestDefinitionGroup a() {
             // Return definition group (if any)
-            return ((null == ((EntityDefinitionBase)this).B()) ? (null) : (((EntityDefinitionBase)this).B().i()));
+            return ((null == ((EntityDefinitionBase)this).Manager) ? (null) : (((EntityDefinitionBase)this).Manager.Tests));
         }
         
         /// <summary>
@@ -74,7 +74,7 @@ namespace Life.Model {
                 this.a().A(this);
                 
                 // Add to root definitions
-                definitionManager.a().A(this);
+                definitionManager.Roots.A(this);
             }
         }
         
@@ -88,7 +88,7 @@ namespace Life.Model {
                 // Looked up only for a non-zero identifier while nothing is cached. Identifier 0
                 // yields null, and a null lookup result is retried on the next call. Once a value
                 // is cached, later changes to bF are ignored.
-                this.internalTestResourceItemReadonly = ((EntityDefinitionBase)this).B().B().A(this.bF);
+                this.internalTestResourceItemReadonly = ((EntityDefinitionBase)this).Manager.Resources.A(this.bF);
             }
             // Return definition
             return this.internalTestResourceItemReadonly;
@@ -136,7 +136,7 @@ namespace Life.Model {
                         // never null.
                         for (int i = 0; (i < length); i = (i + 1)) {
                             // Try to add definition
-                            ResourceDefinition definition = ((EntityDefinitionBase)this).B().B().A(array[i]);
+                            ResourceDefinition definition = ((EntityDefinitionBase)this).Manager.Resources.A(array[i]);
                             if ((null != definition)) {
                                 definitionSet.Add(definition);
                             }

@@ -52,7 +52,7 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.B() == null) ? null : base.B().I();
+				return (base.Manager == null) ? null : base.Manager.I();
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace Life.Model
 				TestDefinition testDefinition = null;
 				if (0u < base.aO)
 				{
-					testDefinition = owner.Definitions.i().A(base.aO);
+					testDefinition = owner.Definitions.Tests.A(base.aO);
 					if (null == testDefinition)
 					{
 						return;
@@ -140,9 +140,9 @@ namespace Life.Model
 		{
 			get
 			{
-				if (0u < this.InternalTestResourceId && base.B().C().Contains(this.InternalTestResourceId))
+				if (0u < this.InternalTestResourceId && base.Manager.C().Contains(this.InternalTestResourceId))
 				{
-					return base.B().C()[this.InternalTestResourceId];
+					return base.Manager.C()[this.InternalTestResourceId];
 				}
 				return null;
 			}
@@ -151,9 +151,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalTestResourceId = ((null != value) ? value.Id : 0u);
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.None, null);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.None, null);
 				}
 			}
 		}
@@ -193,9 +193,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalTestDescriptorValue = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TestTestDescriptorValue, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TestTestDescriptorValue, value);
 				}
 			}
 		}

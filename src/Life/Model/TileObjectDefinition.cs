@@ -170,14 +170,14 @@ namespace Life.Model
         /// </summary>
         private TileObjectItem FindUpgradedItem( TileObjectDefinition def, ICollection<RootItem> items )
         {
-            var offers = Enumerable.Where<OfferDefinition>( B().G().GetByFamily( Family.OfferConstruct ), offer => offer.B() == def );
+            var offers = Enumerable.Where<OfferDefinition>( Manager.Offers.GetByFamily( Family.OfferConstruct ), offer => offer.B() == def );
             foreach( var item in offers )
             {
                 var targets = Enumerable.Where<RootDefinition>( item.c(), ObjectHelper.IsOf<TileObjectDefinition> );
                 foreach( var targetDefinition in targets )
                 {
                     var target = targetDefinition;
-                    var tileObjectItem = ( Enumerable.FirstOrDefault<RootItem>( items, c => c.C() == target || ( ObjectHelper.IsOf<TileObjectItem>( c ) && Enumerable.Any<TileObjectItem>( ( c as TileObjectItem ).T(), child => null != child && child.F() == target ) ) ) as TileObjectItem );
+                    var tileObjectItem = ( Enumerable.FirstOrDefault<RootItem>( items, c => c.Definition == target || ( ObjectHelper.IsOf<TileObjectItem>( c ) && Enumerable.Any<TileObjectItem>( ( c as TileObjectItem ).T(), child => null != child && child.F() == target ) ) ) as TileObjectItem );
                     if( null != tileObjectItem )
                     {
                         return tileObjectItem;
@@ -268,14 +268,14 @@ namespace Life.Model
 
         public bool B( PlayfieldItem playfield, int posX, int posZ )
         {
-            return FitsInZones( PlayfieldZoneDefinition.A( ((EntityItemBase)playfield).B() ), posX, posZ, true );
+            return FitsInZones( PlayfieldZoneDefinition.A( ((EntityItemBase)playfield).Manager ), posX, posZ, true );
         }
 
         public bool b( PlayfieldItem playfield, int posX, int posZ )
         {
-            if( FitsInZones( PlayfieldZoneDefinition.A( ((EntityItemBase)playfield).B() ), posX, posZ, false ) )
+            if( FitsInZones( PlayfieldZoneDefinition.A( ((EntityItemBase)playfield).Manager ), posX, posZ, false ) )
             {
-                var zones = PlayfieldZoneDefinition.a( ((EntityItemBase)playfield).B() );
+                var zones = PlayfieldZoneDefinition.a( ((EntityItemBase)playfield).Manager );
                 return !OverlapsZones( zones, posX, posZ );
             }
             return false;
@@ -291,7 +291,7 @@ namespace Life.Model
                     // spans from posX - (BS - 1) up to posX, Z spans from posZ up to posZ + (BT -
                     // 1). For example, BS = 3 at posX = 10 covers X 8..10, so a zone with X 0..8
                     // already qualifies.
-                    if( posX >= ( int )playfieldZoneDefinition.a().A() && posX - (int)( BS - 1u ) <= ( int )playfieldZoneDefinition.a().B() && posZ <= ( int )playfieldZoneDefinition.a().b() && posZ + (int)( BT - 1u ) >= ( int )playfieldZoneDefinition.a().a() )
+                    if( posX >= ( int )playfieldZoneDefinition.Points.A() && posX - (int)( BS - 1u ) <= ( int )playfieldZoneDefinition.Points.B() && posZ <= ( int )playfieldZoneDefinition.Points.b() && posZ + (int)( BT - 1u ) >= ( int )playfieldZoneDefinition.Points.a() )
                     {
                         return true;
                     }
@@ -307,7 +307,7 @@ namespace Life.Model
             var maxZ = ( int.MinValue );
             foreach( var zoneDefinition in zones )
             {
-                var zonePoints = zoneDefinition.a();
+                var zonePoints = zoneDefinition.Points;
                 var zoneMinX = ( int )( zonePoints.A() );
                 var zoneMaxX = ( int )( zonePoints.B() );
                 var zoneMinZ = ( int )( zonePoints.a() );
@@ -341,7 +341,7 @@ namespace Life.Model
             // the four ways of being fully apart. With BS or BT at 0, BS - 1u wraps to
             // uint.MaxValue and the int cast gives -1, so the footprint is empty but the test
             // shifts by one tile.
-            return Enumerable.Any<PlayfieldZoneDefinition>( zones, c => 0 == ( ( ( int )( c.a().B() ) < posX - ( int )( BS - 1u ) || ( int )( c.a().A() ) > posX || ( int )( c.a().a() ) > posZ + ( int )( BT - 1u ) || ( int )( c.a().b() ) < posZ ) ? 1 : 0 ) );
+            return Enumerable.Any<PlayfieldZoneDefinition>( zones, c => 0 == ( ( ( int )( c.Points.B() ) < posX - ( int )( BS - 1u ) || ( int )( c.Points.A() ) > posX || ( int )( c.Points.a() ) > posZ + ( int )( BT - 1u ) || ( int )( c.Points.b() ) < posZ ) ? 1 : 0 ) );
         }
 
         public override Type A()
@@ -366,7 +366,7 @@ namespace Life.Model
         public ICollection<RewardDefinition> RemoveRewards { get { return h(); } }
         public IEnumerable<RewardDefinition> PurchaseRewards { get { return GetBuyRewards(); } }
         public IEnumerable<RewardDefinition> SellRewards { get { return GetActionRewards(); } }
-        private IEnumerable<OfferDefinition> ShopOffers() { return B().G().GetByFamily( Family.OfferShop ).Where( offer => offer.B() == this ); }
+        private IEnumerable<OfferDefinition> ShopOffers() { return Manager.Offers.GetByFamily( Family.OfferShop ).Where( offer => offer.B() == this ); }
         public IEnumerable<RewardDefinition> GetBuyRewards() { return ShopOffers().SelectMany( offer => offer.G(), ( offer, reward ) => reward ); }
         public IEnumerable<ChargeDefinition> GetBuyCosts() { return ShopOffers().SelectMany( offer => offer.d(), ( offer, charge ) => charge ); }
         public IEnumerable<RewardDefinition> GetActionRewards() { return A( Family.OfferDestruct ).SelectMany( offer => offer.G(), ( offer, reward ) => reward ); }
@@ -387,9 +387,9 @@ namespace Life.Model
 
         public TileObjectDefinitionGroup a()
         {
-            if( B() != null )
+            if( Manager != null )
             {
-                return B().g();
+                return Manager.TileObjects;
             }
             return null;
         }
@@ -407,7 +407,7 @@ namespace Life.Model
                 // a() returns null when B() is null, so this line depends on a(defMana) having set
                 // B().
                 a().A( this );
-                defMana.a().A( this );
+                defMana.Roots.A( this );
             }
         }
 
@@ -495,7 +495,7 @@ namespace Life.Model
                         var list = new List<RewardDefinition>( idCount );
                         for( var i = 0; i < idCount; i++ )
                         {
-                            var rewardDefinition = B().D().A( BU[ i ] );
+                            var rewardDefinition = Manager.Rewards.A( BU[ i ] );
                             if( null != rewardDefinition )
                             {
                                 list.Add( rewardDefinition );
@@ -537,7 +537,7 @@ namespace Life.Model
                         var list = new List<RewardDefinition>( idCount );
                         for( var i = 0; i < idCount; i++ )
                         {
-                            var rewardDefinition = B().D().A( Bu[ i ] );
+                            var rewardDefinition = Manager.Rewards.A( Bu[ i ] );
                             if( null != rewardDefinition )
                             {
                                 list.Add( rewardDefinition );
@@ -594,7 +594,7 @@ namespace Life.Model
                         var list = new List<RewardDefinition>( idCount );
                         for( var i = 0; i < idCount; i++ )
                         {
-                            var rewardDefinition = B().D().A( Bv[ i ] );
+                            var rewardDefinition = Manager.Rewards.A( Bv[ i ] );
                             if( null != rewardDefinition )
                             {
                                 list.Add( rewardDefinition );
@@ -636,7 +636,7 @@ namespace Life.Model
                         var list = new List<RewardDefinition>( idCount );
                         for( var i = 0; i < idCount; i++ )
                         {
-                            var rewardDefinition = B().D().A( BW[ i ] );
+                            var rewardDefinition = Manager.Rewards.A( BW[ i ] );
                             if( null != rewardDefinition )
                             {
                                 list.Add( rewardDefinition );
@@ -678,7 +678,7 @@ namespace Life.Model
                         var list = new List<RewardDefinition>( idCount );
                         for( var i = 0; i < idCount; i++ )
                         {
-                            var rewardDefinition = B().D().A( Bw[ i ] );
+                            var rewardDefinition = Manager.Rewards.A( Bw[ i ] );
                             if( null != rewardDefinition )
                             {
                                 list.Add( rewardDefinition );
@@ -750,7 +750,7 @@ namespace Life.Model
                         var list = new List<RewardDefinition>( idCount );
                         for( var i = 0; i < idCount; i++ )
                         {
-                            var rewardDefinition = B().D().A( BY[ i ] );
+                            var rewardDefinition = Manager.Rewards.A( BY[ i ] );
                             if( null != rewardDefinition )
                             {
                                 list.Add( rewardDefinition );
@@ -779,22 +779,22 @@ namespace Life.Model
 
         private bool IsOfThisDefinition( RootItem item )
         {
-            return item.C() == this;
+            return item.Definition == this;
         }
 
         private bool IsOfThisDefinitionOrHoldsIt( RootItem item )
         {
-            return item.C() == this || ( ObjectHelper.IsOf<TileObjectItem>( item ) && Enumerable.Any<TileObjectItem>( ( item as TileObjectItem ).T(), IsChildOfThisDefinition ) );
+            return item.Definition == this || ( ObjectHelper.IsOf<TileObjectItem>( item ) && Enumerable.Any<TileObjectItem>( ( item as TileObjectItem ).T(), IsChildOfThisDefinition ) );
         }
 
         private bool MatchesThisDefinition( RootItem item )
         {
-            return item.C() == this;
+            return item.Definition == this;
         }
 
         private bool MatchesThisDefinitionOrHoldsIt( RootItem item )
         {
-            return item.C() == this || ( ObjectHelper.IsOf<TileObjectItem>( item ) && Enumerable.Any<TileObjectItem>( ( item as TileObjectItem ).T(), ChildMatchesThisDefinition ) );
+            return item.Definition == this || ( ObjectHelper.IsOf<TileObjectItem>( item ) && Enumerable.Any<TileObjectItem>( ( item as TileObjectItem ).T(), ChildMatchesThisDefinition ) );
         }
 
         private bool IsChildOfThisDefinition( TileObjectItem item )

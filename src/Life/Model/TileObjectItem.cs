@@ -185,7 +185,7 @@ namespace Life.Model
                 TileObjectDefinition definition = null;
                 if (0 < base.aO)
                 {
-                    definition = itemManager.Definitions.g().A(base.aO);
+                    definition = itemManager.Definitions.TileObjects.A(base.aO);
                     if (null == definition)
                     {
                         return;
@@ -231,7 +231,7 @@ namespace Life.Model
             {
                 foreach (PlayfieldZoneDefinition zone in zones)
                 {
-                    if ((posX >= (int) zone.a().A()) && ((posX - (int) (this.F().BS - 1u)) <= (int) zone.a().B()) && (posZ <= (int) zone.a().b()) && ((posZ + (int) (this.F().BT - 1u)) >= (int) zone.a().a()))
+                    if ((posX >= (int) zone.Points.A()) && ((posX - (int) (this.F().BS - 1u)) <= (int) zone.Points.B()) && (posZ <= (int) zone.Points.b()) && ((posZ + (int) (this.F().BT - 1u)) >= (int) zone.Points.a()))
                     {
                         return true;
                     }
@@ -244,7 +244,7 @@ namespace Life.Model
             int maxZ = -2147483648;
             foreach (PlayfieldZoneDefinition definition in zones)
             {
-                PlayfieldZoneDefinition.ZonePoints points = definition.a();
+                PlayfieldZoneDefinition.ZonePoints points = definition.Points;
                 int zoneMinX = (int) points.A();
                 int zoneMaxX = (int) points.B();
                 int zoneMinZ = (int) points.a();
@@ -278,7 +278,7 @@ namespace Life.Model
         /// footprint on X or Z. An empty set gives false.
         /// </summary>
         private bool IntersectsAnyZone(IEnumerable<PlayfieldZoneDefinition> zones, int overridePosX, int overridePosZ) => 
-            zones.Any<PlayfieldZoneDefinition>(zone => !(((int) zone.a().B() < (overridePosX - (int) (this.F().BS - 1u))) || ((int) zone.a().A() > overridePosX) || ((int) zone.a().a() > (overridePosZ + (int) (this.F().BT - 1u))) || ((int) zone.a().b() < overridePosZ)));
+            zones.Any<PlayfieldZoneDefinition>(zone => !(((int) zone.Points.B() < (overridePosX - (int) (this.F().BS - 1u))) || ((int) zone.Points.A() > overridePosX) || ((int) zone.Points.a() > (overridePosZ + (int) (this.F().BT - 1u))) || ((int) zone.Points.b() < overridePosZ)));
 
         public bool A(PlayfieldZoneItem zoneItem) => 
             this.IntersectsAnyZone(new PlayfieldZoneDefinition[] { zoneItem.CastedDefinition }, this.h(), this.i());
@@ -287,7 +287,7 @@ namespace Life.Model
             this.A(playfield, this.h(), this.i());
 
         public bool A(PlayfieldItem playfield, int overridePosX, int overridePosZ) => 
-            this.MatchesZones(PlayfieldZoneDefinition.A(((EntityItemBase) playfield).B()), overridePosX, overridePosZ, true);
+            this.MatchesZones(PlayfieldZoneDefinition.A(((EntityItemBase) playfield).Manager), overridePosX, overridePosZ, true);
 
         /// <summary>
         /// The footprint must fit inside the allowed zones and must not touch any blocked zone. The
@@ -295,9 +295,9 @@ namespace Life.Model
         /// </summary>
         public bool a(PlayfieldItem playfield, int overridePosX, int overridePosZ)
         {
-            if (this.MatchesZones(PlayfieldZoneDefinition.A(((EntityItemBase) playfield).B()), overridePosX, overridePosZ, false))
+            if (this.MatchesZones(PlayfieldZoneDefinition.A(((EntityItemBase) playfield).Manager), overridePosX, overridePosZ, false))
             {
-                IEnumerable<PlayfieldZoneDefinition> blockedZones = PlayfieldZoneDefinition.a(((EntityItemBase) playfield).B());
+                IEnumerable<PlayfieldZoneDefinition> blockedZones = PlayfieldZoneDefinition.a(((EntityItemBase) playfield).Manager);
                 return !this.IntersectsAnyZone(blockedZones, overridePosX, overridePosZ);
             }
             return false;
@@ -330,7 +330,7 @@ namespace Life.Model
         }
 
         public bool e() => 
-            this.OverlapsAnyZone((IEnumerable<PlayfieldZoneDefinition>) base.B().Definitions.I().C());
+            this.OverlapsAnyZone((IEnumerable<PlayfieldZoneDefinition>) base.Manager.Definitions.PlayfieldZones.Entries);
 
         /// <summary>
         /// Demolish progress from 0 to 1. BX is in seconds and is scaled to 100 ns ticks (×1e7).
@@ -390,7 +390,7 @@ namespace Life.Model
         }
 
         public TileObjectItemGroup f() => 
-            (base.B() == null) ? null : base.B().G();
+            (base.Manager == null) ? null : base.Manager.G();
 
         /// <summary>
         /// Collects objects whose footprint touches or lies within one tile of this one, diagonals
@@ -451,9 +451,9 @@ namespace Life.Model
         public void a(byte value)
         {
             this.Cd = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectRotation, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectRotation, value);
             }
         }
 
@@ -472,9 +472,9 @@ namespace Life.Model
         public void a(int value)
         {
             this.CE = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectPositionTileX, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectPositionTileX, value);
             }
         }
 
@@ -493,9 +493,9 @@ namespace Life.Model
         public void b(int value)
         {
             this.Ce = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectPositionTileZ, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectPositionTileZ, value);
             }
         }
 
@@ -514,9 +514,9 @@ namespace Life.Model
         public void b(long value)
         {
             this.CF = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructTimeFinish, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructTimeFinish, value);
             }
         }
 
@@ -535,9 +535,9 @@ namespace Life.Model
         public void c(long value)
         {
             this.Cf = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructFinishRewarded, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructFinishRewarded, value);
             }
         }
 
@@ -556,9 +556,9 @@ namespace Life.Model
         public void d(long value)
         {
             this.CG = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructStartRewarded, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructStartRewarded, value);
             }
         }
 
@@ -577,9 +577,9 @@ namespace Life.Model
         public void e(long value)
         {
             this.Cg = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectDestructFinishRewarded, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectDestructFinishRewarded, value);
             }
         }
 
@@ -598,9 +598,9 @@ namespace Life.Model
         public void f(long value)
         {
             this.CH = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectDestructStartRewarded, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectDestructStartRewarded, value);
             }
         }
 
@@ -619,9 +619,9 @@ namespace Life.Model
         public void g(long value)
         {
             this.Ch = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructTimeFinished, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructTimeFinished, value);
             }
         }
 
@@ -640,9 +640,9 @@ namespace Life.Model
         public void h(long value)
         {
             this.CI = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectDestructTimeFinish, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectDestructTimeFinish, value);
             }
         }
 
@@ -661,9 +661,9 @@ namespace Life.Model
         public void a(uint value)
         {
             this.Ci = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectRepairTimeFinishedCount, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectRepairTimeFinishedCount, value);
             }
         }
 
@@ -682,9 +682,9 @@ namespace Life.Model
         public void b(uint value)
         {
             this.CJ = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectPlacedOnPlayfieldCount, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectPlacedOnPlayfieldCount, value);
             }
         }
 
@@ -703,9 +703,9 @@ namespace Life.Model
         public void i(long value)
         {
             this.Cj = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectDestructTimeFinished, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectDestructTimeFinished, value);
             }
         }
 
@@ -750,9 +750,9 @@ namespace Life.Model
         public void c(uint value)
         {
             this.Ck = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructBoostedCount, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructBoostedCount, value);
             }
         }
 
@@ -771,9 +771,9 @@ namespace Life.Model
         public void d(uint value)
         {
             this.CL = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectDestructBoostedCount, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectDestructBoostedCount, value);
             }
         }
 
@@ -792,9 +792,9 @@ namespace Life.Model
         public void j(long value)
         {
             this.Cl = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructInitialTimeFinished, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructInitialTimeFinished, value);
             }
         }
 
@@ -813,9 +813,9 @@ namespace Life.Model
         public void k(long value)
         {
             this.CM = value;
-            if (base.B() != null)
+            if (base.Manager != null)
             {
-                base.B().A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructVanillaTimeFinished, value);
+                base.Manager.A(ItemManager.Event.UpdatedValue, this.A(), this, Property.TileObjectConstructVanillaTimeFinished, value);
             }
         }
 

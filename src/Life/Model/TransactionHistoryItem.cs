@@ -35,7 +35,7 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.B() == null) ? null : base.B().i();
+				return (base.Manager == null) ? null : base.Manager.i();
 			}
 		}
 
@@ -96,9 +96,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalTransactionId = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionId, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionId, value);
 				}
 			}
 		}
@@ -129,9 +129,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalTransactionBooked = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionBooked, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionBooked, value);
 				}
 			}
 		}
@@ -162,9 +162,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalTransactionItemCount = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionItemCount, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.TransactionHistoryTransactionItemCount, value);
 				}
 			}
 		}

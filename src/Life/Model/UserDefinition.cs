@@ -28,7 +28,7 @@ namespace Life.Model {
         /// </summary>
         public UserDefinitionGroup a() {
             // Return definition group (if any)
-            return ((null == this.B()) ? (null) : (this.B().h()));
+            return ((null == this.Manager) ? (null) : (this.Manager.Users));
         }
         
         /// <summary>
@@ -45,7 +45,7 @@ namespace Life.Model {
                 this.a().A(this);
                 
                 // Add to root definitions
-                definitionManager.a().A(this);
+                definitionManager.Roots.A(this);
             }
         }
     }

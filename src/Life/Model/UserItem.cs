@@ -38,7 +38,7 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.B() == null) ? null : base.B().H();
+				return (base.Manager == null) ? null : base.Manager.H();
 			}
 		}
 
@@ -71,7 +71,7 @@ namespace Life.Model
 				UserDefinition userDefinition = null;
 				if (0u < base.aO)
 				{
-					userDefinition = owner.Definitions.h().A(base.aO);
+					userDefinition = owner.Definitions.Users.A(base.aO);
 					if (null == userDefinition)
 					{
 						return;
@@ -109,9 +109,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalUsername = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.UserUsername, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.UserUsername, value);
 				}
 			}
 		}
@@ -142,9 +142,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalCurrentTick = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.UserCurrentTick, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.UserCurrentTick, value);
 				}
 			}
 		}

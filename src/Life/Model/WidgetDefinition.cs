@@ -28,7 +28,7 @@ namespace Life.Model {
         /// </summary>
         public WidgetDefinitionGroup a() {
             // Return definition group (if any)
-            return ((null == this.B()) ? (null) : (this.B().O()));
+            return ((null == this.Manager) ? (null) : (this.Manager.Widgets));
         }
         
         /// <summary>
@@ -45,7 +45,7 @@ namespace Life.Model {
                 this.a().A(this);
                 
                 // Add to root definitions
-                definitionManager.a().A(this);
+                definitionManager.Roots.A(this);
             }
         }
     }

@@ -33,7 +33,7 @@ namespace Life.Model
 		{
 			get
 			{
-				return (base.B() == null) ? null : base.B().n();
+				return (base.Manager == null) ? null : base.Manager.n();
 			}
 		}
 
@@ -65,7 +65,7 @@ namespace Life.Model
 				WidgetDefinition widgetDefinition = null;
 				if (0u < base.aO)
 				{
-					widgetDefinition = owner.Definitions.O().A(base.aO);
+					widgetDefinition = owner.Definitions.Widgets.A(base.aO);
 					if (null == widgetDefinition)
 					{
 						return;
@@ -108,9 +108,9 @@ namespace Life.Model
 			set
 			{
 				this.InternalWidgetOwnerItemId = value;
-				if (base.B() != null)
+				if (base.Manager != null)
 				{
-					base.B().A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.WidgetWidgetOwnerItemId, value);
+					base.Manager.A(ItemManager.Event.UpdatedValue, this.InternalTypes, this, Property.WidgetWidgetOwnerItemId, value);
 				}
 			}
 		}

@@ -59,12 +59,12 @@ namespace CastleLife.Model.Behaviour
 
 			protected override bool Check(object arguments)
 			{
-				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				QuestItem questItem = (arguments as ViewEventArguments).ObjectParameter as QuestItem;
 				if (null == questItem)
 				{
 					// This path is taken when the parameter is a task rather than a quest. The
 					// task's parent quest supplies the state.
-					questItem = ((arguments as ViewEventArguments).B() as ViewQuestTaskEntity).A();
+					questItem = ((arguments as ViewEventArguments).ObjectParameter as ViewQuestTaskEntity).QuestItem;
 				}
 				return null != questItem && this.state == questItem.QuestViewState;
 			}
@@ -83,10 +83,10 @@ namespace CastleLife.Model.Behaviour
 
 			private static bool Evaluate(object arguments)
 			{
-				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				QuestItem questItem = (arguments as ViewEventArguments).ObjectParameter as QuestItem;
 				if (null == questItem)
 				{
-					questItem = ((arguments as ViewEventArguments).B() as ViewQuestTaskEntity).A();
+					questItem = ((arguments as ViewEventArguments).ObjectParameter as ViewQuestTaskEntity).QuestItem;
 				}
 				return null != questItem && !string.IsNullOrEmpty(questItem.c().QuestLocalizationOutroTag);
 			}
@@ -101,7 +101,7 @@ namespace CastleLife.Model.Behaviour
 
 			private static bool Evaluate(object arguments)
 			{
-				return (arguments as ViewEventArguments).B() is ViewQuestTaskEntity;
+				return (arguments as ViewEventArguments).ObjectParameter is ViewQuestTaskEntity;
 			}
 		}
 
@@ -114,7 +114,7 @@ namespace CastleLife.Model.Behaviour
 
 			private static bool Evaluate(object arguments)
 			{
-				return (arguments as ViewEventArguments).B() is QuestItem;
+				return (arguments as ViewEventArguments).ObjectParameter is QuestItem;
 			}
 		}
 
@@ -340,7 +340,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				QuestItem questItem = (arguments as ViewEventArguments).ObjectParameter as QuestItem;
 				this.behaviour.selectedQuestItem = questItem;
 			}
 		}
@@ -397,7 +397,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				QuestItem questItem = (arguments as ViewEventArguments).ObjectParameter as QuestItem;
 				Common.Mvc.IController controller = this.behaviour.Mediator.GetController();
 				BehaviourFireEventRegisteredNotification notification = new BehaviourFireEventRegisteredNotification();
 				notification.BehaviourTreeEvent = new ApplyEvent();
@@ -420,7 +420,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				QuestItem questItem = (arguments as ViewEventArguments).ObjectParameter as QuestItem;
 				this.behaviour.Mediator.OpenItem(questItem, this.asset);
 			}
 		}
@@ -479,7 +479,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				QuestItem questItem = (arguments as ViewEventArguments).ObjectParameter as QuestItem;
 				this.behaviour.Mediator.OpenReward(questItem, this.asset);
 			}
 		}
@@ -515,16 +515,16 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				ViewQuestTaskEntity taskEntity = (arguments as ViewEventArguments).B() as ViewQuestTaskEntity;
+				ViewQuestTaskEntity taskEntity = (arguments as ViewEventArguments).ObjectParameter as ViewQuestTaskEntity;
 				// Offers are sent only when the entity's b() is true. Otherwise the click does
 				// nothing.
-				if (taskEntity != null && taskEntity.b())
+				if (taskEntity != null && taskEntity.HasOffer)
 				{
 					Common.Mvc.IController controller = this.behaviour.Mediator.GetController();
 					QuestTaskOfferExecuteNotification notification = new QuestTaskOfferExecuteNotification();
-					notification.OfferItem = taskEntity.B();
-					notification.TaskDefinition = taskEntity.a();
-					notification.ParentQuestItem = taskEntity.A();
+					notification.OfferItem = taskEntity.Offer;
+					notification.TaskDefinition = taskEntity.QuestTask;
+					notification.ParentQuestItem = taskEntity.QuestItem;
 					controller.SendNotification(notification);
 				}
 			}
@@ -545,10 +545,10 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				ViewQuestTaskEntity taskEntity = (arguments as ViewEventArguments).B() as ViewQuestTaskEntity;
+				ViewQuestTaskEntity taskEntity = (arguments as ViewEventArguments).ObjectParameter as ViewQuestTaskEntity;
 				if (taskEntity != null)
 				{
-					TaskDefinition task = taskEntity.a();
+					TaskDefinition task = taskEntity.QuestTask;
 					// Both values are required up front because the shop fallback uses Shop as the
 					// shop and Category as the category. Without them neither branch runs.
 					if (null != task.Shop && null != task.Category)
@@ -556,7 +556,7 @@ namespace CastleLife.Model.Behaviour
 						TileObjectItem tileObjectItem = null;
 						// The playfield is searched only for QuestNpc quests. Every other family
 						// goes straight to the shop.
-						if (taskEntity.A().c().y == Life.Model.Family.QuestNpc)
+						if (taskEntity.QuestItem.c().y == Life.Model.Family.QuestNpc)
 						{
 							PlayfieldItem playfield = this.behaviour.Mediator.GetProxy<Life.Model.PlayfieldProxy>().c();
 							// Only tile object definitions among the requirements are tried. The
@@ -618,7 +618,7 @@ namespace CastleLife.Model.Behaviour
 
 			protected override void Execute(object arguments)
 			{
-				QuestItem questItem = (arguments as ViewEventArguments).B() as QuestItem;
+				QuestItem questItem = (arguments as ViewEventArguments).ObjectParameter as QuestItem;
 				this.behaviour.Mediator.ShareQuestItem(questItem);
 			}
 		}

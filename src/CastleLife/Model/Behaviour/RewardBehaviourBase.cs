@@ -35,7 +35,7 @@ namespace CastleLife.Model.Behaviour
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
 				return notification.TaskDefinition.FinishRewards != null &&
 				       Common.Linq.Enumerable.Any<RewardDefinition>(Life.Model.Extensions.A(notification.TaskDefinition.FinishRewards,
-					       ((EntityItemBase)notification.ParentQuestItem).B()));
+					       ((EntityItemBase)notification.ParentQuestItem).Manager));
 			}
 		}
 

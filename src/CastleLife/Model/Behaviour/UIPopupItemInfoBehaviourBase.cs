@@ -155,7 +155,7 @@ namespace CastleLife.Model.Behaviour
 				{
 					// Counts only widgets whose definition is the same object as the current
 					// item's, not all widgets on the playfield.
-					return maxWidgets > ((EntityItemBase)behaviour.DefaultItemMediator.viewComputed).B().n().Where(b => b.Definition == behaviour.DefaultItemMediator.viewComputed.Definition).Count();
+					return maxWidgets > ((EntityItemBase)behaviour.DefaultItemMediator.viewComputed).Manager.n().Where(b => b.Definition == behaviour.DefaultItemMediator.viewComputed.Definition).Count();
 				}
 			}
 		}

@@ -156,7 +156,7 @@ namespace CastleLife.Model.Behaviour
 				internal bool Evaluate(object context) {
 					// The type test comes first, so any other context returns false instead of
 					// throwing.
-					return context is ViewEventArguments && evt == (context as ViewEventArguments).A();
+					return context is ViewEventArguments && evt == (context as ViewEventArguments).Action;
 				}
 			}
 		}
@@ -175,7 +175,7 @@ namespace CastleLife.Model.Behaviour
 				internal bool Evaluate(object context) {
 					// The type test comes first, so any other context returns false instead of
 					// throwing.
-					return context is ViewEventArguments && name.Equals((context as ViewEventArguments).a());
+					return context is ViewEventArguments && name.Equals((context as ViewEventArguments).Parameter);
 				}
 			}
 		}
@@ -219,7 +219,7 @@ namespace CastleLife.Model.Behaviour
 			
 			static bool Evaluate(object context) {
 				var data = context as ViewEventArguments;
-				var args = data.B() as object[];
+				var args = data.ObjectParameter as object[];
 				var evt = args[0] as OfferItem;
 				return evt.e().B() is TileObjectDefinition;
 			}
@@ -238,7 +238,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal bool Evaluate(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var evt = args[0] as OfferItem;
 					// Without this null check, reading y would throw for offers that have no
 					// entity definition. Such offers never match any family.
@@ -262,7 +262,7 @@ namespace CastleLife.Model.Behaviour
 			
 			static bool Evaluate(object context) {
 				var data = context as ViewEventArguments;
-				var args = data.B() as object[];
+				var args = data.ObjectParameter as object[];
 				var evt = args[0] as OfferItem;
 				return evt.e().B() is ResourceDefinition;
 			}
@@ -281,7 +281,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal bool Evaluate(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var evt = args[0] as OfferItem;
 					// Offers without an entity definition never match, which avoids reading X from
 					// null.
@@ -311,16 +311,16 @@ namespace CastleLife.Model.Behaviour
 			
 			static bool Evaluate(object context) {
 				var data = context as ViewEventArguments;
-				var args = data.B() as object[];
+				var args = data.ObjectParameter as object[];
 				var offer = args[0] as OfferItem;
-				var requirements = offer.e().B().C();
+				var requirements = offer.e().B().RequirementsList;
 				// True when any requirement of the offered entity has a root in the QuestNpc
 				// family.
 				return requirements.Any(hasNpcRootCache ?? (hasNpcRootCache = HasNpcRoot));
 			}
 			
 			static bool HasNpcRoot(RequirementDefinition requirement) {
-				var roots = requirement.D();
+				var roots = requirement.ObserveDefinitions;
 				return roots.Any(isNpcCache ?? (isNpcCache = IsNpc));
 			}
 			
@@ -342,7 +342,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal bool Evaluate(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var offer = args[0] as OfferItem;
 					// Treat an empty or null asset on both sides as a match. If only one side is
 					// empty, the check below returns false.
@@ -367,7 +367,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal bool Evaluate(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var offer = args[0] as OfferItem;
 					return offer.e().X == definitionId;
 				}
@@ -387,7 +387,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal bool Evaluate(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var offer = args[0] as OfferItem;
 					return offer.B() == state;
 				}
@@ -407,7 +407,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal bool Evaluate(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var offer = args[0] as OfferItem;
 					// True when any root returned by c() has the configured definition id.
 					return offer.e().c().Any(new System.Func<RootDefinition, bool>(HasDefinitionId));
@@ -452,7 +452,7 @@ namespace CastleLife.Model.Behaviour
 				// A null context or one of another type counts as having no sub-category.
 				if (null != context && context is ViewEventArguments) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var category = args[0] as CategoryDefinition;
 					return category.HasSubCategories();
 				}
@@ -474,7 +474,7 @@ namespace CastleLife.Model.Behaviour
 				// A null context or one of another type counts as not being a sub-category.
 				if (null != context && context is ViewEventArguments) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var category = args[0] as CategoryDefinition;
 					return category.IsRoot();
 				}
@@ -495,7 +495,7 @@ namespace CastleLife.Model.Behaviour
 			
 			static bool Evaluate(object context) {
 				var data = context as ViewEventArguments;
-				var args = data.B() as object[];
+				var args = data.ObjectParameter as object[];
 				var paymentProduct = args[0] as PaymentProduct;
 				// The choice depends only on whether args[0] is a PaymentProduct. Any other type,
 				// or null, takes the other branch.
@@ -517,7 +517,7 @@ namespace CastleLife.Model.Behaviour
 				internal void Execute(object context) {
 					if (null != context && context is ViewEventArguments) {
 						var data = context as ViewEventArguments;
-						var args = data.B() as object[];
+						var args = data.ObjectParameter as object[];
 						// The category is only replaced when the first argument really is a
 						// CategoryDefinition. Otherwise the previous category stays active.
 						if (0 < args.Length && args[0] is CategoryDefinition) {
@@ -553,7 +553,7 @@ namespace CastleLife.Model.Behaviour
 				static System.Func<CategoryDefinition, bool> isRootCategoryCache;
 				
 				internal void Execute(object context) {
-					var categories = behaviour.b().B().c().C();
+					var categories = behaviour.b().Manager.Categories.Entries;
 					// Keep only categories whose IsRoot() is false. The overview lists these and leaves
 					// out the rest.
 					var overviewCategories = categories.Where(isRootCategoryCache ?? (isRootCategoryCache = IsRootCategory)).ToList();
@@ -601,7 +601,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void Execute(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var item = args[0] as OfferItem;
 					behaviour.B().ShowOfferPurchase(item, behaviour.b(), asset);
 				}
@@ -621,13 +621,13 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void Execute(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var category = args[0] as CategoryDefinition;
 					var parent = category.ParentCategories().FirstOrDefault();
 					// Rebuild the arguments around the parent category, keeping the original event
 					// action and parameter name. The shared CreateOfferListAction can then read
 					// the category from args[0] as usual.
-					CreateOfferListAction.Execute(behaviour, new ViewEventArguments(data.A(), data.a(), new object[] { parent }));
+					CreateOfferListAction.Execute(behaviour, new ViewEventArguments(data.Action, data.Parameter, new object[] { parent }));
 				}
 			}
 		}
@@ -641,7 +641,7 @@ namespace CastleLife.Model.Behaviour
 
 			internal static void Execute(UIShopBehaviourBase behaviour, object context) {
 				var data = context as ViewEventArguments;
-				var args = data.B() as object[];
+				var args = data.ObjectParameter as object[];
 				var category = args[0] as CategoryDefinition;
 				// The 'as' cast yields null if the result is not this dictionary type, and the
 				// loop below would then throw.
@@ -714,7 +714,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void Execute(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var item = args[0] as OfferItem;
 					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetController();
 					var notif = new OfferUpdateSingleNotification();
@@ -757,7 +757,7 @@ namespace CastleLife.Model.Behaviour
 				internal void Execute(object context) {
 					// The payload here is the OfferItem itself, not an object[] with the item at
 					// index 0 as in the other handlers.
-					var evt = (context as ViewEventArguments).B() as OfferItem;
+					var evt = (context as ViewEventArguments).ObjectParameter as OfferItem;
 					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetController();
 					var notif = new OfferExecuteNotification();
 					notif.OfferItem = evt;
@@ -780,7 +780,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void Execute(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var item = args[0] as PaymentProduct;
 					var controller = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetController();
 					var notif = new PaymentPurchaseNotification();
@@ -803,7 +803,7 @@ namespace CastleLife.Model.Behaviour
 				
 				internal void Execute(object context) {
 					var data = context as ViewEventArguments;
-					var args = data.B() as object[];
+					var args = data.ObjectParameter as object[];
 					var item = args[0] as OfferItem;
 					var presenter = ((CustomMediator<UnityShopMediator>) behaviour.B()).GetView();
 					var notif = new UnityShopOfferItemSelectedNotification();
@@ -902,7 +902,7 @@ namespace CastleLife.Model.Behaviour
 				internal void Execute(object context) {
 					// The payload is read directly as an OfferItem, as in
 					// ExecuteViewEventOfferAction.
-					var evt = (context as ViewEventArguments).B() as OfferItem;
+					var evt = (context as ViewEventArguments).ObjectParameter as OfferItem;
 					behaviour.A().NotifyObservers(new UnityOpenPromptNotification(
 						new UnityPromptChargeDeficienciesViewComponent(behaviour.B(), ((UnityMediator<UnityShopMediator>) behaviour.B()).Facade, asset, icon, evt, null),
 						behaviour.b(), new object[] { evt }));
@@ -991,7 +991,7 @@ namespace CastleLife.Model.Behaviour
 				internal UIShopBehaviourBase behaviour;
 				
 				internal void Execute(object context) {
-					var item = (context as ViewEventArguments).B() as OfferItem;
+					var item = (context as ViewEventArguments).ObjectParameter as OfferItem;
 					var view = behaviour.A();
 					var notif = new UnityTileObjectPlaceOfferSetItemNotification();
 					notif.OfferItem = item;

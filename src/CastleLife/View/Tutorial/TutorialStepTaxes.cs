@@ -38,10 +38,10 @@ namespace CastleLife.View.Tutorial
         internal override void A ( )
         {
             // Reads finished tasks so a restarted step skips parts already done.
-            doneCollectSC = B ( ).J ( ).C ( questId ).FinishedTaskIdsList.Contains ( ( uint ) Tasks.CollectSC ) ;
+            doneCollectSC = gameItemCollectionProxy.J ( ).C ( questId ).FinishedTaskIdsList.Contains ( ( uint ) Tasks.CollectSC ) ;
             
            // we are in the middle - this taxe step must be repeatable
-            if ( ! B ( ).J ( ).C ( questId ).FinishedTaskIdsList.Contains ( ( uint ) Tasks.ConstructCabin ) )
+            if ( ! gameItemCollectionProxy.J ( ).C ( questId ).FinishedTaskIdsList.Contains ( ( uint ) Tasks.ConstructCabin ) )
             {
                 // Cabin not built yet: run the shop step.
                 base.A ( ) ;
@@ -73,7 +73,7 @@ namespace CastleLife.View.Tutorial
 
                 if ( ! doneCollectSC )
                 {
-                    var targets = B ( ).k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ;
+                    var targets = gameItemCollectionProxy.k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ;
                     // A producing cabin gets a boost event so it becomes harvestable without
                     // waiting.
                     var harvestCabin = Enumerable.FirstOrDefault < HarvestBuildingItem > ( targets , IsProducing ) ;
@@ -117,7 +117,7 @@ namespace CastleLife.View.Tutorial
 
         private void HighlightHarvestTargets ( )
         {
-            var targets = B ( ).k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ;
+            var targets = gameItemCollectionProxy.k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ;
             var harvestTargets = Enumerable.ToArray < HarvestBuildingItem > (
                     Enumerable.Where < HarvestBuildingItem > ( targets , IsWaitingForHarvest ) ) ;
             // The array cast assumes the cabins are tile object items; HarvestBuildingItem is used
@@ -128,7 +128,7 @@ namespace CastleLife.View.Tutorial
         private void ClearHarvestTargets ( )
         {
             // Unhighlights all cabins, whatever state they are in.
-            var targets = Enumerable.ToArray < HarvestBuildingItem > ( B ( ).k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ) ;
+            var targets = Enumerable.ToArray < HarvestBuildingItem > ( gameItemCollectionProxy.k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ) ;
             A ( false , ( TileObjectItem [ ] ) targets ) ;
         }
 

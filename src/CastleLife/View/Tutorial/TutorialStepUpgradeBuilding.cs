@@ -28,7 +28,7 @@ namespace CastleLife.View.Tutorial
             this.targetTileObjectDefinitionId = targetTileObjectDefinitionId ;
             // Target buildings that already exist count as done; for example count 2 with one
             // target built leaves 1, and count 0 or less skips the step.
-            this.count -= B ( ).G ( ).A ( ( uint ) this.targetTileObjectDefinitionId , false ).Count ;
+            this.count -= gameItemCollectionProxy.G ( ).A ( ( uint ) this.targetTileObjectDefinitionId , false ).Count ;
         }
 
         internal override void A ( )
@@ -95,7 +95,7 @@ namespace CastleLife.View.Tutorial
         {
             // Idle is included here, unlike the notification handler, so idle buildings are
             // highlighted at start.
-            var targetBuildings = Enumerable.Where < TileObjectItem > ( B ( ).G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ,
+            var targetBuildings = Enumerable.Where < TileObjectItem > ( gameItemCollectionProxy.G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ,
                                                                    c => c.C ( ) == TileObjectViewState.Producing
                                                                         || c.C ( ) == TileObjectViewState.Idle
                                                                         || c.C ( ) == TileObjectViewState.WaitForHarvestHalf
@@ -106,7 +106,7 @@ namespace CastleLife.View.Tutorial
 
         private void ClearCurrentBuildings ( )
         {
-            var targetBuildings = Enumerable.ToArray < TileObjectItem > ( B ( ).G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ) ;
+            var targetBuildings = Enumerable.ToArray < TileObjectItem > ( gameItemCollectionProxy.G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ) ;
             A ( false , targetBuildings ) ;
         }
     }

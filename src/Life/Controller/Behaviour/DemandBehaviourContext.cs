@@ -17,7 +17,7 @@ namespace Life.Controller.Behaviour
 		{
 			// Time comes from the demand's root model, so all demands under one root share a
 			// clock.
-			get { return Demand.B().a(); }
+			get { return Demand.Manager.a(); }
 		}
 
 		#endregion

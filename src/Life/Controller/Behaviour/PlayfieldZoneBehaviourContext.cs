@@ -8,7 +8,7 @@ namespace Life.Controller.Behaviour
 		public long CurrentTime
 		{
 			// Time is read from the zone's root model, which Zone must have when this is read.
-			get { return Zone.B().a(); }
+			get { return Zone.Manager.a(); }
 		}
 
 		#region members

@@ -228,10 +228,10 @@ namespace Life.Controller.Behaviour
 					else
 					{
 						return iqQuestItem.c().SuccessRewards.
-							   A(context.Quest.B()).
+							   A(context.Quest.Manager).
 							   Any() ||
 							   iqQuestItem.c().FailureRewards.
-							   A(context.Quest.B()).
+							   A(context.Quest.Manager).
 							   Any();
 					}
 				}, child)

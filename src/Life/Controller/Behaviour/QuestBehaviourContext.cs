@@ -16,7 +16,7 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		public long A()
 		{
-			return Quest.B().a();
+			return Quest.Manager.a();
 		}
 		public long Id
 		{

@@ -778,7 +778,7 @@ namespace Life.Controller.Behaviour
           // Looks up the offer definition by id, then asks the controller to create a single
           // offer. The result arrives through the callback; if no offer comes back, the match
           // fails.
-          OfferDefinition offerDefinition = ((DefinitionGroupCollection<OfferDefinition>) context.a().F().B().G()).A(this.offerId);
+          OfferDefinition offerDefinition = ((DefinitionGroupCollection<OfferDefinition>) context.a().F().Manager.Offers).A(this.offerId);
           receiver.offerItem = (OfferItem) null;
           IController controller1 = this.behaviour.a();
           OfferCreateSingleNotification offerCreateSingleNotification = new OfferCreateSingleNotification();
@@ -824,7 +824,7 @@ namespace Life.Controller.Behaviour
           executor.context = context;
           // Booking is two steps. An offer is created from the definition, then the callback
           // executes it, with this tile object as the owner.
-          OfferDefinition offerDefinition = ((DefinitionGroupCollection<OfferDefinition>) executor.context.a().F().B().G()).A(this.offerId);
+          OfferDefinition offerDefinition = ((DefinitionGroupCollection<OfferDefinition>) executor.context.a().F().Manager.Offers).A(this.offerId);
           IController controller1 = this.behaviour.a();
           OfferCreateSingleNotification offerCreateSingleNotification = new OfferCreateSingleNotification();
           offerCreateSingleNotification.Definition = offerDefinition;
@@ -893,13 +893,13 @@ namespace Life.Controller.Behaviour
           // it stops if either is missing.
           if (0 >= filter.context.a().T().Count)
             return;
-          OfferDefinition offerDefinition1 = Enumerable.FirstOrDefault<OfferDefinition>((IEnumerable<OfferDefinition>) ((DefinitionGroupCollection<OfferDefinition>) filter.context.a().F().B().G()).GetByFamily(Life.Model.Family.OfferConstruct), new Func<OfferDefinition, bool>(filter.ContainsDefinition));
+          OfferDefinition offerDefinition1 = Enumerable.FirstOrDefault<OfferDefinition>((IEnumerable<OfferDefinition>) ((DefinitionGroupCollection<OfferDefinition>) filter.context.a().F().Manager.Offers).GetByFamily(Life.Model.Family.OfferConstruct), new Func<OfferDefinition, bool>(filter.ContainsDefinition));
           if ((EntityDefinitionBase) null == (EntityDefinitionBase) offerDefinition1)
             return;
           TileObjectBehaviourBase.DowngradeBehaviourAction.DowngradeHandler.ReplaceHandler replace = new TileObjectBehaviourBase.DowngradeBehaviourAction.DowngradeHandler.ReplaceHandler();
           replace.owner = this;
           replace.filter = filter;
-          replace.playfieldItem = Enumerable.FirstOrDefault<PlayfieldItem>((IEnumerable<PlayfieldItem>) ((EntityItemBase) filter.context.a()).B().g(), new Func<PlayfieldItem, bool>(replace.ContainsItem));
+          replace.playfieldItem = Enumerable.FirstOrDefault<PlayfieldItem>((IEnumerable<PlayfieldItem>) ((EntityItemBase) filter.context.a()).Manager.g(), new Func<PlayfieldItem, bool>(replace.ContainsItem));
           if ((EntityItemBase) null == (EntityItemBase) replace.playfieldItem)
             return;
           IController controller1 = this.behaviour.a();

@@ -67,7 +67,7 @@ namespace Life.Controller.Behaviour
 		/// </summary>
 		internal long GetUnixTimeStamp()
 		{
-			return ((Life.Model.Data.EntityItemBase)this.tileObjectItem).B().a();
+			return ((Life.Model.Data.EntityItemBase)this.tileObjectItem).Manager.a();
 		}
 
 		/// <summary>

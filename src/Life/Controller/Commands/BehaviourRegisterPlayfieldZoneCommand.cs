@@ -51,7 +51,7 @@ namespace Life.Controller.Commands
 							||
 							pza.Id == 3436u)
 						{
-							IdleBuildingItemGroup group = item.PlayfieldZoneItem.B().c();
+							IdleBuildingItemGroup group = item.PlayfieldZoneItem.Manager.c();
 							foreach (IdleBuildingItem tileObject in group.Where<IdleBuildingItem>((value) =>
 							{
 								return value.Definition.Family == Family.IdleBuildingQuestBuildingStatic;

@@ -110,7 +110,7 @@ namespace Life.Controller.Module
         internal void B()
         {
             // Uses the first non-custom demand definition; if none exists, nothing is booked.
-            DemandDefinition demandDefinition = (from c in this.A().ItemManager.Definitions.N().C() where c.y != Family.DemandCustom select c).FirstOrDefault();
+            DemandDefinition demandDefinition = (from c in this.A().ItemManager.Definitions.Demands.Entries where c.y != Family.DemandCustom select c).FirstOrDefault();
             if (null == demandDefinition)
             {
                 return;
@@ -143,7 +143,7 @@ namespace Life.Controller.Module
 
             foreach (DemandOfferItem entry in item.Offers)
             {
-                OfferDefinition definition = this.A().ItemManager.Definitions.G().A(entry.DemandOfferDefinitionId);
+                OfferDefinition definition = this.A().ItemManager.Definitions.Offers.A(entry.DemandOfferDefinitionId);
                 this.mvc.GetController().SendNotification(new OfferCreateSingleNotification {
                                     Definition = definition, 
                                     Count = entry.Count, 
@@ -179,7 +179,7 @@ namespace Life.Controller.Module
 
             foreach (DemandOfferItem entry in item.Offers)
             {
-                OfferDefinition definition = this.A().ItemManager.Definitions.G().A(entry.DemandOfferDefinitionId);
+                OfferDefinition definition = this.A().ItemManager.Definitions.Offers.A(entry.DemandOfferDefinitionId);
                 this.mvc.GetController().SendNotification(new OfferCreateSingleNotification {
                                     Definition = definition, 
                                     Count = entry.Count, 
@@ -202,7 +202,7 @@ namespace Life.Controller.Module
         private bool GenerateOffers(DemandItem item)
         {
             // A false return leaves the item without new offers and without a reward.
-            if (!item.Definition.A(item.B()))
+            if (!item.Definition.A(item.Manager))
             {
                 return false;
             }
@@ -211,7 +211,7 @@ namespace Life.Controller.Module
             uint rarityDefinitionId = 12;
             int levelSpread = 6;
             long level = this.A().ItemManager.C().GetItemAmount(levelDefintionId);
-            IEnumerable<OfferDefinition> offerDefinitions = from c in this.A().ItemManager.Definitions.G().C()
+            IEnumerable<OfferDefinition> offerDefinitions = from c in this.A().ItemManager.Definitions.Offers.Entries
                                                             where Family.OfferMarketPlace == c.y
                                                             select c;
             int supportCount = 0;
@@ -275,7 +275,7 @@ namespace Life.Controller.Module
 
             // Only the scores grouped under the rarity definition with id 12 take part in the
             // selection; scores grouped under other keys are built but never read here.
-            RandomList<MarketPlaceOfferScore> r = scoreDefinitions[this.A().ItemManager.Definitions.B().A(rarityDefinitionId)];
+            RandomList<MarketPlaceOfferScore> r = scoreDefinitions[this.A().ItemManager.Definitions.Resources.A(rarityDefinitionId)];
             r.SortByPropability();
             // Min and Max throw on an empty sequence, so this needs at least one score under that
             // rarity key.
@@ -369,7 +369,7 @@ namespace Life.Controller.Module
             // Rewards are walked from the highest threshold down, and the first one below the
             // selected total and accepted for this item is granted. First throws if none
             // qualifies, and Add above throws if two rewards share a threshold.
-            KeyValuePair<double, RewardDefinition> selectedReward = rewards.Reverse().First(c => c.Key < selectedScoresTotalScore && c.Value.A(item.B()));
+            KeyValuePair<double, RewardDefinition> selectedReward = rewards.Reverse().First(c => c.Key < selectedScoresTotalScore && c.Value.A(item.Manager));
             this.mvc.GetController().SendNotification(new PlayerRewardsNotification
                                     {
                                         ParentItem = item,

@@ -425,7 +425,7 @@ namespace Life.Controller.Module
         /// </summary>
         internal void DebitRewards(RootItem parentItem, bool silent = true)
         {
-            List<RewardItem> rewards = ((Life.Model.Data.EntityItemBase) parentItem).B().d().
+            List<RewardItem> rewards = ((Life.Model.Data.EntityItemBase) parentItem).Manager.d().
                 Where(reward => reward.RewardSourceItemId == parentItem.Id).
                 ToList();
 
@@ -631,7 +631,7 @@ namespace Life.Controller.Module
             // missing is still deleted, and it is logged and reported as false.
             debitLoansDelegate = delegate(RootItem item)
             {
-                IEnumerable<RewardItem> rewards = ((Life.Model.Data.EntityItemBase) item).B().d().Where(r => r.RewardSourceItemId == item.Id);
+                IEnumerable<RewardItem> rewards = ((Life.Model.Data.EntityItemBase) item).Manager.d().Where(r => r.RewardSourceItemId == item.Id);
 
                 foreach (RewardItem reward in rewards)
                 {

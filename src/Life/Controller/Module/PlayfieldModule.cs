@@ -304,7 +304,7 @@ namespace Life.Controller.Module
 
       // Only widgets whose Owner is this object are debited. ToList takes a snapshot before
       // debiting starts, so the debits cannot change the collection while it is being walked.
-      foreach (WidgetItem widget in ((Life.Model.Data.EntityItemBase) tileObjectItem).B ().n ().Where (x => x.WidgetOwnerItemId == tileObjectItem.Id).ToList ())
+      foreach (WidgetItem widget in ((Life.Model.Data.EntityItemBase) tileObjectItem).Manager.n ().Where (x => x.WidgetOwnerItemId == tileObjectItem.Id).ToList ())
       {
         this.mvc.GetController().SendNotification (new PlayerDebitSingleNotification {
           ItemId = widget.Id,

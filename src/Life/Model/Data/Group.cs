@@ -63,7 +63,7 @@ namespace Life.Model.Data
         /// </summary>
         internal void A(T definition)
         {
-            if (0 < definition.Packages.Count && !definition.Packages.Contains(Manager.A()))
+            if (0 < definition.Packages.Count && !definition.Packages.Contains(Manager.GameVersion))
             {
                 return;
             }

@@ -44,9 +44,9 @@ namespace Life.Model.Data
 		private void NotifySubscribers()
 		{
 			// With no owner yet, changes are kept but nobody is told.
-			if (((EntityItemBase)parentItem).B() != null)
+			if (((EntityItemBase)parentItem).Manager != null)
 			{
-				((EntityItemBase)parentItem).B().A(ItemManager.Event.UpdatedValue, parentType, parentItem, Property.None, null);
+				((EntityItemBase)parentItem).Manager.A(ItemManager.Event.UpdatedValue, parentType, parentItem, Property.None, null);
 			}
 		}
 

@@ -44,10 +44,10 @@ namespace Life.Model.Progress {
                             Type type;
 
                             if (0u < root.DefinitionId) {
-                                var rootDef = itemManager.Definitions.a().A(root.DefinitionId);
+                                var rootDef = itemManager.Definitions.Roots.A(root.DefinitionId);
 
                                 if (null != rootDef) {
-                                    type = itemManager.Definitions.a().A(root.DefinitionId).A();
+                                    type = itemManager.Definitions.Roots.A(root.DefinitionId).A();
                                 } else {
                                     continue;
                                 }

@@ -233,7 +233,7 @@ namespace Life.Unity.View
 			}
 			CharacterItem characterItem = items.First();
 			ICollection<RequirementDefinition> requirements = characterItem.Definition.Requirements;
-			foreach (ICollection<RootDefinition> definitions in requirements.Select(r => r.D()))
+			foreach (ICollection<RootDefinition> definitions in requirements.Select(r => r.ObserveDefinitions))
 			{
 				affectedRequiredDefinitions.AddRange(definitions);
 			}

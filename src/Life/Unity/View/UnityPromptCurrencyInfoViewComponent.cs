@@ -36,13 +36,13 @@ namespace Life.Unity.View
 			ResourceDefinition resourceDefinition = this.definition as ResourceDefinition;
 			// Only a ResourceDefinition can count as a currency, so anything else goes to the
 			// offer path below even if it has categories.
-			bool hasCurrencyCategory = null != resourceDefinition && resourceDefinition.ResourceCategoryDefinitions.Contains(base.Facade.c().c().A(9117U));
-			using(IEnumerator<HarvestBuildingDefinition> enumerator = (from c in base.Facade.c().L().C() where (c.BV == 1 || c.y == Family.HarvestBuildingCrafting) && c.B().Any((RewardDefinition reward) => this.definition == reward.b()) select c).GetEnumerator())
+			bool hasCurrencyCategory = null != resourceDefinition && resourceDefinition.ResourceCategoryDefinitions.Contains(base.Facade.c().Categories.A(9117U));
+			using(IEnumerator<HarvestBuildingDefinition> enumerator = (from c in base.Facade.c().HarvestBuildings.Entries where (c.BV == 1 || c.y == Family.HarvestBuildingCrafting) && c.B().Any((RewardDefinition reward) => this.definition == reward.GainDefinition) select c).GetEnumerator())
 			{
 				while(enumerator.MoveNext())
 				{
 					HarvestBuildingDefinition item = enumerator.Current;
-					OfferDefinition offerDefinition = (from c in base.Facade.c().G().C()
+					OfferDefinition offerDefinition = (from c in base.Facade.c().Offers.Entries
 						where c.B() == item && c.y == Family.OfferShop
 						select c).FirstOrDefault<OfferDefinition>();
 					RootDefinition iteratedBuilding = item;
@@ -51,7 +51,7 @@ namespace Life.Unity.View
 					// with no construct offer ends the walk with no offer.
 					while(null == offerDefinition)
 					{
-						OfferDefinition constructOffer = (from c in base.Facade.c().G().C()
+						OfferDefinition constructOffer = (from c in base.Facade.c().Offers.Entries
 							where c.y == Family.OfferConstruct && c.B() == iteratedBuilding
 							select c).FirstOrDefault<OfferDefinition>();
 						if(null == constructOffer)
@@ -63,7 +63,7 @@ namespace Life.Unity.View
 						iteratedBuilding = (from c in constructOffer.c()
 							where c.y == iteratedBuilding.y
 							select c).FirstOrDefault<RootDefinition>();
-						offerDefinition = (from c in base.Facade.c().G().C()
+						offerDefinition = (from c in base.Facade.c().Offers.Entries
 							where c.B() == iteratedBuilding && c.y == Family.OfferShop
 							select c).FirstOrDefault<OfferDefinition>();
 					}
