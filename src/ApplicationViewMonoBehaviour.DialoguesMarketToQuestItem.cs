@@ -172,7 +172,7 @@ public partial class ApplicationViewMonoBehaviour
                 // it displays the new value.
                 if ((int)remoteResult < 400)
                 {
-                    I18nPlaceholders.a(za.bhw.He(), (object)returnedValue);
+                    I18nPlaceholders.Set(za.bhw.He(), (object)returnedValue);
                     b();
                     ShowDialogue(DialoguePromptUpload);
                 }
@@ -251,7 +251,7 @@ public partial class ApplicationViewMonoBehaviour
                 global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] array2 = array;
                 foreach (global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase dialogueDefinitionIconContainerBase in array2)
                 {
-                    dialogueDefinitionIconContainerBase.A(offerItem.e());
+                    dialogueDefinitionIconContainerBase.SetDefinition(offerItem.e());
                     dialogueDefinitionIconContainerBase.A(viewProxy);
                 }
             }
@@ -314,13 +314,13 @@ public partial class ApplicationViewMonoBehaviour
             offerItem = offer;
             if (paymentProduct != null)
             {
-                I18nPlaceholders.a(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)global::Life.Unity.Utility.UnityUIHelper.GetOfferLocalizationTag(offer.e()), (global::System.Func<object, object>)null));
-                I18nPlaceholders.a(za.bhw.Mn(), (object)product.LocalePrice);
+                I18nPlaceholders.Set(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)global::Life.Unity.Utility.UnityUIHelper.GetOfferLocalizationTag(offer.e()), (global::System.Func<object, object>)null));
+                I18nPlaceholders.Set(za.bhw.Mn(), (object)product.LocalePrice);
             }
             else
             {
-                I18nPlaceholders.a(za.bhw.gF(), (object)string.Empty);
-                I18nPlaceholders.a(za.bhw.Mn(), (object)string.Empty);
+                I18nPlaceholders.Set(za.bhw.gF(), (object)string.Empty);
+                I18nPlaceholders.Set(za.bhw.Mn(), (object)string.Empty);
             }
             // Icons are bound only once a parent a() is available. Until then, the binding in
             // A(proxy) covers them.
@@ -330,7 +330,7 @@ public partial class ApplicationViewMonoBehaviour
                 global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] array2 = array;
                 foreach (global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase dialogueDefinitionIconContainerBase in array2)
                 {
-                    dialogueDefinitionIconContainerBase.A(offer.e());
+                    dialogueDefinitionIconContainerBase.SetDefinition(offer.e());
                     dialogueDefinitionIconContainerBase.A(viewProxy);
                 }
             }
@@ -571,7 +571,7 @@ public partial class ApplicationViewMonoBehaviour
                 }
                 // The title comes from the root definition in all three sections. The grid
                 // reposition is optional because the component may be absent.
-                I18nPlaceholders.a(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)rootDefinition.aq, (global::System.Func<object, object>)null));
+                I18nPlaceholders.Set(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)rootDefinition.LocalizationTag, (global::System.Func<object, object>)null));
                 UIRepositionGrid uIRepositionGrid = global::Life.Unity.Utility.UnityComponentHelper.FindComponent<UIRepositionGrid>(ItemsGrid, true);
                 if (null != uIRepositionGrid)
                 {
@@ -606,7 +606,7 @@ public partial class ApplicationViewMonoBehaviour
             global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase> enumerable = global::Common.Linq.Enumerable.Where<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>((global::System.Collections.Generic.IEnumerable<global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>)array, iconContainer => null == iconContainer.c());
             foreach (global::LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase item in enumerable)
             {
-                item.A(definition);
+                item.SetDefinition(definition);
                 PendingLoadContent.Add(item);
             }
         }
@@ -674,7 +674,7 @@ public partial class ApplicationViewMonoBehaviour
             int rowNumber = 0;
             GameObject rowPrefab = null;
             global::System.Collections.Generic.IList<global::Life.Model.QuestItem> list = questItems;
-            global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem> enumerable = global::Common.Linq.Enumerable.OrderBy<global::Life.Model.QuestItem, string>((global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem>)list, quest => quest.c().ao);
+            global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem> enumerable = global::Common.Linq.Enumerable.OrderBy<global::Life.Model.QuestItem, string>((global::System.Collections.Generic.IEnumerable<global::Life.Model.QuestItem>)list, quest => quest.c().Asset);
             foreach (global::Life.Model.QuestItem item in enumerable)
             {
                 // Hidden quests not awaiting confirmation are skipped, and they do not consume a row
@@ -705,7 +705,7 @@ public partial class ApplicationViewMonoBehaviour
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array2 = array;
                     foreach (global::LifeViewMonoBehaviour.WidgetSpriteBase widgetSpriteBase in array2)
                     {
-                        widgetSpriteBase.A(new string[1] { item.c().ao });
+                        widgetSpriteBase.SetSprite(new string[1] { item.c().Asset });
                     }
                     row.SetActive(true);
                     break;
@@ -723,7 +723,7 @@ public partial class ApplicationViewMonoBehaviour
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array2 = array;
                     foreach (global::LifeViewMonoBehaviour.WidgetSpriteBase widgetSpriteBase in array2)
                     {
-                        widgetSpriteBase.A(new string[1] { item.c().ao });
+                        widgetSpriteBase.SetSprite(new string[1] { item.c().Asset });
                     }
                     row.SetActive(true);
                     break;
@@ -741,7 +741,7 @@ public partial class ApplicationViewMonoBehaviour
                     global::LifeViewMonoBehaviour.WidgetSpriteBase[] array2 = array;
                     foreach (global::LifeViewMonoBehaviour.WidgetSpriteBase widgetSpriteBase in array2)
                     {
-                        widgetSpriteBase.A(new string[1] { item.c().ao });
+                        widgetSpriteBase.SetSprite(new string[1] { item.c().Asset });
                     }
                     row.SetActive(true);
                     break;
@@ -766,7 +766,7 @@ public partial class ApplicationViewMonoBehaviour
         public override void A(global::Life.Unity.Model.UnityViewProxy proxy)
         {
             base.A(proxy);
-            I18nPlaceholders.a(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)Quest.c().aq, (global::System.Func<object, object>)null));
+            I18nPlaceholders.Set(za.bhw.gF(), (object)global::Life.Model.I18nPlaceholderExtensions.A((object)Quest.c().LocalizationTag, (global::System.Func<object, object>)null));
             global::LifeViewMonoBehaviour.ButtonCustomEventBase buttonCustomEventBase = global::Life.Unity.Utility.UnityGameObjectHelper.FindComponentRecursively<global::LifeViewMonoBehaviour.ButtonCustomEventBase>(base.gameObject, true);
             if (null != buttonCustomEventBase)
             {
@@ -802,7 +802,7 @@ public partial class ApplicationViewMonoBehaviour
             }
             else
             {
-                loadJob = proxy.ResourceManager.Unity3dAssetBundleFileLoad<global::UnityEngine.Texture2D>(za.bhw.xV() + questItem.c().ao, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.Texture2D>(OnTextureLoaded), true);
+                loadJob = proxy.ResourceManager.Unity3dAssetBundleFileLoad<global::UnityEngine.Texture2D>(za.bhw.xV() + questItem.c().Asset, new global::Life.Unity.Model.LoadCallback<global::UnityEngine.Texture2D>(OnTextureLoaded), true);
             }
         }
 
@@ -936,16 +936,16 @@ public partial class ApplicationViewMonoBehaviour
 
         private void c()
         {
-            I18nPlaceholders.a(TagName, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)questItem.c().aq, (global::System.Func<object, object>)null));
+            I18nPlaceholders.Set(TagName, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)questItem.c().LocalizationTag, (global::System.Func<object, object>)null));
             // UseOutro chooses which key builds the description: Be when it is set, otherwise aq,
             // each suffixed by DescriptionTag.
             if (UseOutro)
             {
-                I18nPlaceholders.a(TagDescription, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)A(questItem.c().Be), (global::System.Func<object, object>)null));
+                I18nPlaceholders.Set(TagDescription, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)A(questItem.c().QuestLocalizationOutroTag), (global::System.Func<object, object>)null));
             }
             else
             {
-                I18nPlaceholders.a(TagDescription, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)A(questItem.c().aq), (global::System.Func<object, object>)null));
+                I18nPlaceholders.Set(TagDescription, (object)global::Life.Model.I18nPlaceholderExtensions.A((object)A(questItem.c().LocalizationTag), (global::System.Func<object, object>)null));
             }
         }
     }

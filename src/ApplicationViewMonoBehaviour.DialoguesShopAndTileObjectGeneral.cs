@@ -172,7 +172,7 @@ public partial class ApplicationViewMonoBehaviour
                         // The locked tag is returned only when four things hold together: a
                         // licence is charged, none is owned, no merchant house exists, and this
                         // field on the merchant house definition is non-empty.
-                        bool completed = !string.IsNullOrEmpty(tileObject.aq);
+                        bool completed = !string.IsNullOrEmpty(tileObject.LocalizationTag);
                         if (completed)
                         {
                             return this.LockedTag;
@@ -236,7 +236,7 @@ public partial class ApplicationViewMonoBehaviour
 
         private static bool ContainsNpcQuestRequirement(RootDefinition a)
         {
-            return Family.QuestNpc == a.y;
+            return Family.QuestNpc == a.Family;
         }
     }
 
@@ -269,7 +269,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             // The match is an exact, case-sensitive ordinal comparison against the category's
             // field.
-            return this.SupportedCategories.Any(o => 0 == string.Compare(o, category.ao));
+            return this.SupportedCategories.Any(o => 0 == string.Compare(o, category.Asset));
         }
 
         public void SetFacade(UnityViewProxy facade)
@@ -316,13 +316,13 @@ public partial class ApplicationViewMonoBehaviour
             foreach (OfferItem offerItem in offerItems)
             {
                 // The marker is searched case-insensitively anywhere in the offer's field.
-                bool contains = offerItem.e().ao.IndexOf(za.bhw.xX(), StringComparison.OrdinalIgnoreCase) > -1;
+                bool contains = offerItem.e().Asset.IndexOf(za.bhw.xX(), StringComparison.OrdinalIgnoreCase) > -1;
                 // An unmarked offer in state NoRequirements is dropped when a marked offer for the
                 // same definition has reached LimitExceeded. All other offers pass through,
                 // including that marked one.
                 if (!contains && offerItem.B() == OfferState.NoRequirements)
                 {
-                    OfferItem sameExcludedOffer = offerItems.FirstOrDefault(otherOfferItem => otherOfferItem.e().B() == offerItem.e().B() && otherOfferItem.e().ao.IndexOf(za.bhw.xX(), StringComparison.OrdinalIgnoreCase) > -1);
+                    OfferItem sameExcludedOffer = offerItems.FirstOrDefault(otherOfferItem => otherOfferItem.e().B() == offerItem.e().B() && otherOfferItem.e().Asset.IndexOf(za.bhw.xX(), StringComparison.OrdinalIgnoreCase) > -1);
                     if (null != sameExcludedOffer && sameExcludedOffer.B() == OfferState.LimitExceeded)
                     {
                         continue;
@@ -415,7 +415,7 @@ public partial class ApplicationViewMonoBehaviour
             int offerIndex = 0;
             // Only construct offers are walked. Each one produces an action name and, when
             // accepted, a call to A(...).
-            foreach (OfferItem offerItem in this.offerItems.Where((item) => item.e().y == Family.OfferConstruct))
+            foreach (OfferItem offerItem in this.offerItems.Where((item) => item.e().Family == Family.OfferConstruct))
             {
                 // The index is incremented before the state check, so skipped offers still use up
                 // a number. If the second of three construct offers is skipped, the third still
@@ -450,7 +450,7 @@ public partial class ApplicationViewMonoBehaviour
                 {
                     // With a filter, the button takes an offer whose family wrapper is in
                     // OfferFamiliesFilter.
-                    offerButton.GetCustomEvent().ObjectParameter = (this.offerItems.FirstOrDefault((item) => offerButton.OfferFamiliesFilter.Contains(item.e().y)));
+                    offerButton.GetCustomEvent().ObjectParameter = (this.offerItems.FirstOrDefault((item) => offerButton.OfferFamiliesFilter.Contains(item.e().Family)));
                 }
                 else
                 {
@@ -622,8 +622,8 @@ public partial class ApplicationViewMonoBehaviour
                    }
                };
 
-            this.I18nPlaceholders.a(za.bhw.fL(), this.harvestBuildingDefinition.BV);
-            this.I18nPlaceholders.a(za.bhw.Mn(), this.harvestBuildingDefinition.B().First().BO);
+            this.I18nPlaceholders.Set(za.bhw.fL(), this.harvestBuildingDefinition.BV);
+            this.I18nPlaceholders.Set(za.bhw.Mn(), this.harvestBuildingDefinition.B().First().GainAmount);
             setBuildings(this.LockedItem);
             setBuildings(this.UnselectedItem);
             setBuildings(this.SelectedItem);
@@ -633,7 +633,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Every sprite widget under this dialogue, in any state object, gets the same
                 // single-name array.
-                sprite.A(new string[] { this.harvestBuildingDefinition.B().First().GainDefinition.ao });
+                sprite.SetSprite(new string[] { this.harvestBuildingDefinition.B().First().GainDefinition.Asset });
             }
 
             this.ProcessOffers();

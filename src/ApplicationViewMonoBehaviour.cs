@@ -35,8 +35,8 @@ public partial class ApplicationViewMonoBehaviour
 				// Only the first reward whose definition is a resource feeds the amount and icon
 				// placeholders; with none, they become 0 and an empty string.
 				Life.Model.RewardDefinition l = h.FirstOrDefault(( Life.Model.RewardDefinition reward ) => reward.GainDefinition is Life.Model.ResourceDefinition);
-				i18nPlaceholders.a(za.bhw.xP(), ( null != l ? l.BO : 0 ));
-				i18nPlaceholders.a(za.bhw.xp(), ( null != l ? Life.Unity.Utility.UnityUIHelper.GetIconString(l.GainDefinition.ao) : string.Empty ));
+				i18nPlaceholders.Set(za.bhw.xP(), ( null != l ? l.GainAmount : 0 ));
+				i18nPlaceholders.Set(za.bhw.xp(), ( null != l ? Life.Unity.Utility.UnityUIHelper.GetIconString(l.GainDefinition.Asset) : string.Empty ));
 			}
 
 			// The offer and product are only stored here; the rewards and labels are rebuilt
@@ -103,22 +103,22 @@ public partial class ApplicationViewMonoBehaviour
 
 			// The price placeholder first gets a live dash mask; it stays only when no payment
 			// product sets a real locale price below.
-			I18nPlaceholders.a(za.bhw.Mn(), new Life.Model.I18nPlaceholderObject(new Func<Life.Model.I18nPlaceholderObject, object>(GetPriceMask), null));
+			I18nPlaceholders.Set(za.bhw.Mn(), new Life.Model.I18nPlaceholderObject(new Func<Life.Model.I18nPlaceholderObject, object>(GetPriceMask), null));
 
 			// With a payment product its locale price replaces the mask under the same key, so
 			// this must run after the mask is set.
 			if (null != g)
 			{
-				I18nPlaceholders.a(za.bhw.Mn(), g.LocalePrice);
+				I18nPlaceholders.Set(za.bhw.Mn(), g.LocalePrice);
 			}
 
-			I18nPlaceholders.a(za.bhw.gF(), l);
-			I18nPlaceholders.a(za.bhw.xQ(), f.E());
+			I18nPlaceholders.Set(za.bhw.gF(), l);
+			I18nPlaceholders.Set(za.bhw.xQ(), f.E());
 
 			// The reward definition's placeholders are added before the offer definition's, so on
 			// a shared key the offer's value is applied last.
-			i18nPlaceholders.A(base.A(offerItem.e().B()));
-			i18nPlaceholders.A(base.A(offerItem.e()));
+			i18nPlaceholders.Add(base.A(offerItem.e().B()));
+			i18nPlaceholders.Add(base.A(offerItem.e()));
 
 			// Labels are refreshed only when a() is set; without it the placeholders are stored
 			// but not shown.
@@ -143,7 +143,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] g = Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(this, true);
 			foreach (LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase h in g) {
-				h.A(f.e());
+				h.SetDefinition(f.e());
 				h.A(viewProxy);
 			}
 		}
@@ -189,7 +189,7 @@ public partial class ApplicationViewMonoBehaviour
 
 			// Only invoices that pass charge.A() get a row; each row sees a one-item list holding
 			// this offer.
-			foreach (Life.Model.ChargeDefinition.ChargeInvoice m in offerItem.Invoices.Where((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A()))
+			foreach (Life.Model.ChargeDefinition.ChargeInvoice m in offerItem.Invoices.Where((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.IsVisible()))
 			{
 				LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase n = (UnityUIHelper.CreateChild(chargePrefabParentTransform.gameObject, ChargeInvoicePrefab.gameObject, false)).FindComponent<LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase>(true);
 				n.SetChargeInvoice(m);
@@ -278,7 +278,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			Life.Model.I18nPlaceholderObject l = Life.Unity.Utility.UnityUIHelper.GetOfferLocalizationTag(f.e()).ToI18nPlaceholder(null);
 
-			I18nPlaceholders.a(za.bhw.Mn(), new Life.Model.I18nPlaceholderObject(new Func<Life.Model.I18nPlaceholderObject, object>(delegate(Life.Model.I18nPlaceholderObject o) {
+			I18nPlaceholders.Set(za.bhw.Mn(), new Life.Model.I18nPlaceholderObject(new Func<Life.Model.I18nPlaceholderObject, object>(delegate(Life.Model.I18nPlaceholderObject o) {
 				int stringLength = ((int)(( viewProxy.D().a() / System.TimeSpan.TicksPerSecond ) % 3L) * 2) - 1;
 				if( stringLength < 1 )
 					stringLength = 5;
@@ -291,28 +291,28 @@ public partial class ApplicationViewMonoBehaviour
 			// The first invoice that passes charge.A() writes its total fee into the price key,
 			// and then a payment product's locale price overwrites it, so the product price wins
 			// over the fee and the fee over the dash mask.
-			Life.Model.ChargeDefinition.ChargeInvoice h = c().Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
+			Life.Model.ChargeDefinition.ChargeInvoice h = c().Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.IsVisible());
 			if (null != h)
 			{
-				I18nPlaceholders.a(za.bhw.Mn(), h.TotalFeeAmount.ToString());
+				I18nPlaceholders.Set(za.bhw.Mn(), h.TotalFeeAmount.ToString());
 				// The invoice's resource icon is pushed into every sprite widget under this
 				// transform.
 				Life.Unity.Utility.UnityBehaviourHelper<LifeViewMonoBehaviour.WidgetSpriteBase>.Call(transform, delegate(LifeViewMonoBehaviour.WidgetSpriteBase i)
 				{
-					i.A(new string[]{ h.FeeDefinition.ao });
+					i.SetSprite(new string[]{ h.FeeDefinition.Asset });
 				});
 			}
 
 			if (null != g)
 			{
-				I18nPlaceholders.a(za.bhw.Mn(), g.LocalePrice);
+				I18nPlaceholders.Set(za.bhw.Mn(), g.LocalePrice);
 			}
 
-			I18nPlaceholders.a(za.bhw.gF(), l);
-			I18nPlaceholders.a(za.bhw.xQ(), f.E());
+			I18nPlaceholders.Set(za.bhw.gF(), l);
+			I18nPlaceholders.Set(za.bhw.xQ(), f.E());
 
-			i18nPlaceholders.A(base.A(c().e().B()));
-			i18nPlaceholders.A(base.A(c().e()));
+			i18nPlaceholders.Add(base.A(c().e().B()));
+			i18nPlaceholders.Add(base.A(c().e()));
 
 			if (null != viewProxy)
 			{
@@ -335,7 +335,7 @@ public partial class ApplicationViewMonoBehaviour
 		{
 			LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] g = Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(this, true);
 			foreach (LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase h in g) {
-				h.A(f.e());
+				h.SetDefinition(f.e());
 				// The Contains check stops repeated calls from adding the same icon container to
 				// D() twice.
 				if (! PendingLoadContent.Contains(h)) {
@@ -346,7 +346,7 @@ public partial class ApplicationViewMonoBehaviour
 
 		private void UpdateChargeInvoices(Life.Model.OfferItem f)
 		{
-			Life.Model.ChargeDefinition.ChargeInvoice h = f.Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.A());
+			Life.Model.ChargeDefinition.ChargeInvoice h = f.Invoices.FirstOrDefault((Life.Model.ChargeDefinition.ChargeInvoice charge) => charge.IsVisible());
 			if (h != null)
 			{
 				LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase[] g = Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueChargeInvoiceContainerBase>(this, true);
@@ -461,7 +461,7 @@ public partial class ApplicationViewMonoBehaviour
 			{
 				// A null item writes an empty string for the label, so an empty slot shows no
 				// stale name.
-				I18nPlaceholders.a(za.bhw.gF(), null == f ? string.Empty : viewProxy.d().B(f.Definition.aq));
+				I18nPlaceholders.Set(za.bhw.gF(), null == f ? string.Empty : viewProxy.d().GetValue(f.Definition.LocalizationTag));
 
 				foreach (LifeViewMonoBehaviour.WidgetLabelBase i in Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.WidgetLabelBase>(this, true))
 				{
@@ -486,7 +486,7 @@ public partial class ApplicationViewMonoBehaviour
 				LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase[] g = Life.Unity.Utility.UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(this, true);
 				foreach (LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase h in g)
 				{
-					h.A(f.Definition);
+					h.SetDefinition(f.Definition);
 					if (! PendingLoadContent.Contains(h)) {
 						PendingLoadContent.Add(h);
 					}
@@ -525,12 +525,12 @@ public partial class ApplicationViewMonoBehaviour
 		public void QuestStateUpdate(Life.Model.QuestItem f, Life.Model.QuestViewState g)
 		{
 			// Only story quests change the marker; other quest families are ignored.
-			if (Life.Model.Family.QuestStory == f.c().y)
+			if (Life.Model.Family.QuestStory == f.c().Family)
 			{
 				Life.Model.QuestViewState h = f.State;
 				// The count of story quests that are unaccepted, running or yielding is taken
 				// before the early return, so QuestsOpened() can still show the pending icon.
-				totalQuests = viewProxy.D().J().Count(( Life.Model.QuestItem item ) => Life.Model.Family.QuestStory == item.c().y && ( QuestViewState.Unaccepted == item.State || QuestViewState.Running == item.State || QuestViewState.Yield == item.State ));
+				totalQuests = viewProxy.D().J().Count(( Life.Model.QuestItem item ) => Life.Model.Family.QuestStory == item.c().Family && ( QuestViewState.Unaccepted == item.State || QuestViewState.Running == item.State || QuestViewState.Yield == item.State ));
 
 				// When the old state equals the item's current state nothing changed, so the icon
 				// is left as it is.
@@ -607,7 +607,7 @@ public partial class ApplicationViewMonoBehaviour
 				widgetSprite.gameObject.SetActive(active);
 				if (active)
 				{
-					widgetSprite.A(new string[]
+					widgetSprite.SetSprite(new string[]
 					{
 						f
 					});

@@ -16,14 +16,14 @@ public partial class ApplicationViewMonoBehaviour {
             ItemManager itemManager = this.viewProxy.D();
 
             int count = 0;
-            foreach(QuestItem achievementItem in itemManager.J().Where(a => a.c().y == Family.QuestAchievement && false == a.c().IsQuestHidden).OrderBy(a => a.c().SortOrder)) {
+            foreach(QuestItem achievementItem in itemManager.J().Where(a => a.c().Family == Family.QuestAchievement && false == a.c().IsQuestHidden).OrderBy(a => a.c().SortOrder)) {
                 if(0 < achievementItem.c().QuestObserveTasks.Count) {
                     // check if any task is not completed
                     bool isCompleted = false;
                     foreach(TaskDefinition taskDefinition in achievementItem.c().QuestObserveTasks) {
                         // The flag is set when any task check fails, so "isCompleted" true
                         // actually selects the unfinished prefab below.
-                        if(false == taskDefinition.A(itemManager, achievementItem.QuestTimeStart)) {
+                        if(false == taskDefinition.IsMissionStepCompleted(itemManager, achievementItem.QuestTimeStart)) {
                             isCompleted = true;
 
                             break;

@@ -88,7 +88,7 @@ public partial class ApplicationViewMonoBehaviour {
                 if((int) result < 400) {
                     // The pass must be stored before b() so the refreshed labels read the new
                     // value.
-                    I18nPlaceholders.a("BackupCodeRequestAccountRemotePass", accountRemotePass);
+                    I18nPlaceholders.Set("BackupCodeRequestAccountRemotePass", accountRemotePass);
                     b();
                     CodeRequestCompleted();
                 } else if(result == RemoteResult.NoConnection) {

@@ -262,7 +262,7 @@ public partial class ApplicationViewMonoBehaviour {
                         var itemSelectorSibling = DialogueShopCategoryBase.Pool.Restore(tagsByOfferItem.Value);
                         if (null != iconContainer) {
                             foreach (LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase childIconContainer in gridItem.View.FindComponentsRecursively<LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase>(true)) {
-                                childIconContainer.A(iconContainer.c());
+                                childIconContainer.SetDefinition(iconContainer.c());
                             }
                         }
 
@@ -333,7 +333,7 @@ public partial class ApplicationViewMonoBehaviour {
             // prepare directly
             if (prepare) {
                 foreach (var decorativeTagIcon in decorativeTagContainer) {
-                    decorativeTagIcon.A(source.e());
+                    decorativeTagIcon.SetDefinition(source.e());
 
                     base.PendingLoadContent.Add(decorativeTagIcon);
                 }
@@ -341,7 +341,7 @@ public partial class ApplicationViewMonoBehaviour {
                 this.pendingOfferItems.Add(source);
 
                 foreach (var decorativeTagIcon in decorativeTagContainer) {
-                    decorativeTagIcon.A(source.e());
+                    decorativeTagIcon.SetDefinition(source.e());
                 }
             }
         }

@@ -436,7 +436,7 @@ public partial class LifeViewMonoBehaviour
                     // requirement always falls to the else branch and becomes the progressing one
                     // even when it is completed; with all done, the bar shows the final step
                     // rather than running past the list.
-                    if (r.A(item, achievementItem.QuestTimeStart) && ++progressingRequirementCount != requirements.Count)
+                    if (r.IsMissionStepCompleted(item, achievementItem.QuestTimeStart) && ++progressingRequirementCount != requirements.Count)
                     {
                         completedRequirement = r;
                     }

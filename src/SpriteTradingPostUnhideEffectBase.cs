@@ -35,7 +35,7 @@ public partial class ApplicationViewMonoBehaviour
       // tweener sampled at its end state.
       SpriteHidden.transform.localScale = Vector3.zero;
       SpritePublic.transform.localScale = Vector3.one;
-      SpritePublic.A(new string[] { reward.Definition.ao });
+      SpritePublic.SetSprite(new string[] { reward.Definition.Asset });
       Tweener.ResetToBeginning();
       Tweener.Sample(1f, true);
     }

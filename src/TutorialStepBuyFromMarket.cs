@@ -145,7 +145,7 @@ namespace CastleLife . View . Tutorial
                                                                                        .UISection.ShopPopupBuyButton
                                                                        } ) ;
             // The HUD button highlight is removed again in HideShopHighlight.
-            A ( true , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.ShopHudButton ) ;
+            SetTutorialConditionUIState ( true , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.ShopHudButton ) ;
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace CastleLife . View . Tutorial
         protected void HideShopHighlight ( )
         {
             ApplicationViewMonoBehaviour.TutorialConditionBase.a ( ) ;
-            A ( false , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.ShopHudButton ) ;
+            SetTutorialConditionUIState ( false , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.ShopHudButton ) ;
         }
 
         /// <summary>

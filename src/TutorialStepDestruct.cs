@@ -31,7 +31,7 @@ namespace CastleLife . View . Tutorial
         {
             // Unhighlights every matching building, not only the ones highlighted at start, so
             // buildings whose state changed since are covered too.
-            A ( false , Enumerable.ToArray < TileObjectItem > ( GetTargetBuildings ( ) ) ) ;
+            AddMarkerIcon ( false , Enumerable.ToArray < TileObjectItem > ( GetTargetBuildings ( ) ) ) ;
             ApplicationViewMonoBehaviour.TutorialConditionBase.a ( ) ;
         }
 
@@ -46,7 +46,7 @@ namespace CastleLife . View . Tutorial
             {
                 var targetBuildings = GetTargetBuildings ( ) ;
                 // Once one target is destructing, all targets lose their highlight together.
-                A ( false , Enumerable.ToArray < TileObjectItem > ( targetBuildings ) ) ;
+                AddMarkerIcon ( false , Enumerable.ToArray < TileObjectItem > ( targetBuildings ) ) ;
             }
         }
 
@@ -73,7 +73,7 @@ namespace CastleLife . View . Tutorial
                                                                         || c.C ( ) == TileObjectViewState.Repairing
                                                                         || c.C ( ) == TileObjectViewState.Producing ) ;
 
-            A ( true , Enumerable.ToArray < TileObjectItem > ( targetBuildings ) ) ;
+            AddMarkerIcon ( true , Enumerable.ToArray < TileObjectItem > ( targetBuildings ) ) ;
 
             foreach ( var definitionId in CurrentTileObjectDefinitionIds )
             {

@@ -24,12 +24,12 @@ namespace CastleLife . View . Tutorial
             // The array is kept so the end step unhighlights the same set even if more such
             // buildings appear meanwhile.
             tileObjects = Enumerable.ToArray < TileObjectItem > ( gameItemCollectionProxy.G ( ).A ( ( uint ) CurrentTileObjectDefinitionId , false ) ) ;
-            A ( true , tileObjects ) ;
+            AddMarkerIcon ( true , tileObjects ) ;
         }
 
         internal override void a ( )
         {
-            A ( false , tileObjects ) ;
+            AddMarkerIcon ( false , tileObjects ) ;
         }
     }
 }

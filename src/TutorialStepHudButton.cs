@@ -15,12 +15,12 @@ namespace CastleLife . View . Tutorial
 
         internal override void A ( )
         {
-            A ( true , section ) ;
+            SetTutorialConditionUIState ( true , section ) ;
         }
 
         internal override void a ( )
         {
-            A ( false , section ) ;
+            SetTutorialConditionUIState ( false , section ) ;
         }
     }
 }

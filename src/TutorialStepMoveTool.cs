@@ -28,7 +28,7 @@ namespace CastleLife . View . Tutorial
 
         internal override void A ( )
         {
-            A ( true , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.MoveToolHudButton ) ;
+            SetTutorialConditionUIState ( true , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.MoveToolHudButton ) ;
             HighlightNextItems ( ) ;
             ApplicationViewMonoBehaviour.TutorialConditionBase.A ( new [ ]
                                                                        {
@@ -40,7 +40,7 @@ namespace CastleLife . View . Tutorial
 
         internal override void a ( )
         {
-            A ( false , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.MoveToolHudButton ) ;
+            SetTutorialConditionUIState ( false , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.MoveToolHudButton ) ;
             ClearHighlights ( ) ;
             ApplicationViewMonoBehaviour.TutorialConditionBase.a ( ) ;
         }
@@ -99,7 +99,7 @@ namespace CastleLife . View . Tutorial
             foreach ( var unseenBudlingItem in budlings )
             {
                 highlightItems.Add ( unseenBudlingItem ) ;
-                A ( ParentMediator.MoveToolActive , unseenBudlingItem ) ;
+                AddMarkerIcon ( ParentMediator.MoveToolActive , unseenBudlingItem ) ;
                 // The stop is checked after adding, so exactly the cap is reached and never
                 // passed.
                 if ( maxHighlightTileObjects == highlightItems.Count )
@@ -113,13 +113,13 @@ namespace CastleLife . View . Tutorial
         {
             foreach ( var item in highlightItems )
             {
-                A ( enable , item ) ;
+                AddMarkerIcon ( enable , item ) ;
             }
         }
 
         private void RemoveHighlight ( TileObjectItem item )
         {
-            A ( false , item ) ;
+            AddMarkerIcon ( false , item ) ;
             highlightItems.Remove ( item ) ;
         }
 

@@ -28,7 +28,7 @@ namespace CastleLife . View . Tutorial
                                                                                        .TutorialConditionBase
                                                                                        .UISection.QuestBookItem
                                                                        } ) ;
-            A ( true , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.QuestBookHudButton ) ;
+            SetTutorialConditionUIState ( true , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.QuestBookHudButton ) ;
         }
 
         internal override void a ( )
@@ -45,7 +45,7 @@ namespace CastleLife . View . Tutorial
             {
                 ApplicationViewMonoBehaviour.TutorialConditionBase.B ( ( uint ) highlightId ) ;
             }
-            A ( false , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.QuestBookHudButton ) ;
+            SetTutorialConditionUIState ( false , ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.QuestBookHudButton ) ;
         }
     }
 }

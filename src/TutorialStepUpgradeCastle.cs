@@ -23,9 +23,9 @@ namespace CastleLife . View . Tutorial
             // The castle is the first idle building whose family is IdleBuildingMainBuilding; if
             // none is found the lines after it fail on null.
             castle = Enumerable.FirstOrDefault < IdleBuildingItem > ( gameItemCollectionProxy.c ( ) ,
-                                                         b => ( ( EntityDefinitionBase ) b.B ( ) ).y == Family.IdleBuildingMainBuilding ) ;
+                                                         b => ( ( EntityDefinitionBase ) b.B ( ) ).Family == Family.IdleBuildingMainBuilding ) ;
 
-            A ( true , castle ) ;
+            AddMarkerIcon ( true , castle ) ;
 
             ApplicationViewMonoBehaviour.TutorialConditionBase.a ( ( ( EntityDefinitionBase ) castle.B ( ) ).X ) ;
 
@@ -41,7 +41,7 @@ namespace CastleLife . View . Tutorial
         {
             // The castle found at start is unhighlighted even if other buildings have changed
             // since.
-            A ( false , castle ) ;
+            AddMarkerIcon ( false , castle ) ;
 
             ApplicationViewMonoBehaviour.TutorialConditionBase.a ( ) ;
         }

@@ -156,8 +156,8 @@ public partial class ApplicationViewMonoBehaviour {
 		/// countdown, side containers, animator state, rewards, and clears the selection.
 		/// </summary>
 		void UpdateDemandItem( DemandItem item ) {
-			this.i18nPlaceholders.A( za.bhw.Hm(), ( (ViewProxy)DialogueParent ).d().B( ( (RootDefinition)( (ViewProxy)DialogueParent ).c().Resources.A( 100u ) ).aq ) );
-			this.i18nPlaceholders.A( za.bhw.HN(), ( item.Definition.RequirementsList.FirstOrDefault( f => f.ObserveDefinitions.Any( g => ((Life.Model.Data.EntityDefinitionBase)g).X == 100u ) ).Bg));
+			this.i18nPlaceholders.Set( za.bhw.Hm(), ( (ViewProxy)DialogueParent ).d().GetValue( ( (RootDefinition)( (ViewProxy)DialogueParent ).c().Resources.A( 100u ) ).LocalizationTag ) );
+			this.i18nPlaceholders.Set( za.bhw.HN(), ( item.Definition.RequirementsList.FirstOrDefault( f => f.ObserveDefinitions.Any( g => ((Life.Model.Data.EntityDefinitionBase)g).X == 100u ) ).MinimumAmount));
 			this.RewardUnhideEffect.gameObject.SetActive(false);
 			// Waiting hides all offer containers; running and complete refill them first, because
 			// the active set depends on the map that filling rebuilds.
@@ -355,7 +355,7 @@ public partial class ApplicationViewMonoBehaviour {
 				var conditionTimedDestruction = newRewardEffect.FindComponent<ConditionTimedDestructionBase>( true );
 				this.timedDestructors.Add( conditionTimedDestruction );
 				newRewardEffect.FindComponentRecursively<UILabel>( true ).text = za.bhw.ACW() + reward.GainedAmount;
-				newRewardEffect.FindComponentRecursively<WidgetSpriteBase>( true ).SetSprite( new[] { reward.GainedDefinition.ao } );
+				newRewardEffect.FindComponentRecursively<WidgetSpriteBase>( true ).SetSprite( new[] { reward.GainedDefinition.Asset } );
 				newRewardEffect.SetActive( true );
 
 				newRewardEffect.FindComponent<Animator>( true ).SetLayerWeight( 1, animatorNextDelay );

@@ -71,7 +71,7 @@ namespace Game.Tests
                     Notify( host, new UnityTileObjectPlaceOfferSetItemNotification { OfferItem = Offer( host, offer ) }, 10 );
                     var preview = (TileObjectItem)Field( Field( Mediator<UnityTileObjectOfferMediator>( host ), "viewComponent" ), "tileObjectItem" );
                     Place( preview, x, z );
-                    Assert.Contains( Playfield( host ).D().OfType<TileObjectItem>(), t => t.Definition.Id == definition && t.PositionTileX == x && t.PositionTileZ == z );
+                    Assert.Contains( Playfield( host ).EnumerateStock().OfType<TileObjectItem>(), t => t.Definition.Id == definition && t.PositionTileX == x && t.PositionTileZ == z );
                     Notify( host, new UnityTileObjectPlaceOfferDisableNotification() );
                     Assert.True( host.Game.IsActive() );
                 }

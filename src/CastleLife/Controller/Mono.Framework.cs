@@ -42,10 +42,10 @@ namespace CastleLife.Controller
 			m = new I18nPlaceholders(new I18nPlaceholders[0]);
 			// A null meta still fills every placeholder: empty owner, level 1 and experience 0, so
 			// the message text always resolves.
-			m.A(za.bhw.fK(), k == null ? string.Empty : k.PublicOwner);
-			m.A(za.bhw.fk(), l == null ? string.Empty : l.PublicOwner);
-			m.A(za.bhw.fL(), l == null ? 1 : GetAchievementLevel(l.Value));
-			m.A(za.bhw.fl(), l == null ? 0L : GetLevelExperience(l.Value));
+			m.Set(za.bhw.fK(), k == null ? string.Empty : k.PublicOwner);
+			m.Set(za.bhw.fk(), l == null ? string.Empty : l.PublicOwner);
+			m.Set(za.bhw.fL(), l == null ? 1 : GetAchievementLevel(l.Value));
+			m.Set(za.bhw.fl(), l == null ? 0L : GetLevelExperience(l.Value));
 
 			switch (i)
 			{
@@ -115,9 +115,9 @@ namespace CastleLife.Controller
 			I18nPlaceholders k;
 
 			k = new I18nPlaceholders(new I18nPlaceholders[0]);
-			k.A(za.bhw.fk(), j == null ? string.Empty : j.PublicOwner);
-			k.A(za.bhw.fL(), j == null ? 1 : GetAchievementLevel(j.Value));
-			k.A(za.bhw.fl(), j == null ? 0L : GetLevelExperience(j.Value));
+			k.Set(za.bhw.fk(), j == null ? string.Empty : j.PublicOwner);
+			k.Set(za.bhw.fL(), j == null ? 1 : GetAchievementLevel(j.Value));
+			k.Set(za.bhw.fl(), j == null ? 0L : GetLevelExperience(j.Value));
 
 			ShowSyncProgress(i, null, j, k);
 			return true;
@@ -126,7 +126,7 @@ namespace CastleLife.Controller
 		private void ShowProgressReset(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fM(), l), false, i18nManager.b(za.bhw.fm()), i18nManager.b(za.bhw.fN()), string.Empty, delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fM(), l), false, i18nManager.GetValueSimple(za.bhw.fm()), i18nManager.GetValueSimple(za.bhw.fN()), string.Empty, delegate (UnityNativeDialogChoice.Button n)
 			{
 				// The flag is cleared before the follow-up dialog is shown. That dialog sets it
 				// again, so a chained flow never sees itself as busy.
@@ -142,13 +142,13 @@ namespace CastleLife.Controller
 						break;
 				}
 			});
-			m.A();
+			m.Show();
 		}
 
 		private void ShowConfirmPrompt(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fn(), l), false, i18nManager.b(za.bhw.fm()), i18nManager.b(za.bhw.fO()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fn(), l), false, i18nManager.GetValueSimple(za.bhw.fm()), i18nManager.GetValueSimple(za.bhw.fO()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 				switch (n)
@@ -162,7 +162,7 @@ namespace CastleLife.Controller
 						break;
 				}
 			});
-			m.A();
+			m.Show();
 		}
 
 		private void ShowRegisterSource(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
@@ -170,7 +170,7 @@ namespace CastleLife.Controller
 			IsPromptOpen = true;
 			// This is the only three-button dialog. Neutral cancels outright, while the other two
 			// buttons lead to a second confirmation.
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fo(), l), false, i18nManager.b(za.bhw.fm()), i18nManager.b(za.bhw.fN()), i18nManager.b(za.bhw.fO()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fo(), l), false, i18nManager.GetValueSimple(za.bhw.fm()), i18nManager.GetValueSimple(za.bhw.fN()), i18nManager.GetValueSimple(za.bhw.fO()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 				switch (n)
@@ -188,7 +188,7 @@ namespace CastleLife.Controller
 						break;
 				}
 			});
-			m.A();
+			m.Show();
 		}
 
 		private void ShowRegisterSourceRemoved(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
@@ -196,18 +196,18 @@ namespace CastleLife.Controller
 			IsPromptOpen = true;
 			// The single button always emits RemoveEvent, so the removal cannot be backed out of
 			// at this step.
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fP(), l), false, i18nManager.b(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fP(), l), false, i18nManager.GetValueSimple(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 				i(new RemoveEvent());
 			});
-			m.A();
+			m.Show();
 		}
 
 		private void ShowRegisterSourceKept(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fQ(), l), false, i18nManager.b(za.bhw.fm()), i18nManager.b(za.bhw.fN()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fQ(), l), false, i18nManager.GetValueSimple(za.bhw.fm()), i18nManager.GetValueSimple(za.bhw.fN()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 				switch (n)
@@ -221,13 +221,13 @@ namespace CastleLife.Controller
 						break;
 				}
 			});
-			m.A();
+			m.Show();
 		}
 
 		private void ShowConnectCloud(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fq(), l), false, i18nManager.b(za.bhw.fR()), i18nManager.b(za.bhw.fO()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fq(), l), false, i18nManager.GetValueSimple(za.bhw.fR()), i18nManager.GetValueSimple(za.bhw.fO()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 				switch (n)
@@ -241,7 +241,7 @@ namespace CastleLife.Controller
 						break;
 				}
 			});
-			m.A();
+			m.Show();
 		}
 
 		/// <summary>
@@ -251,17 +251,17 @@ namespace CastleLife.Controller
 		private void ShowOfflineHint(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fr(), l), false, i18nManager.b(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fr(), l), false, i18nManager.GetValueSimple(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 			});
-			m.A();
+			m.Show();
 		}
 
 		private void ShowLoadSource(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fS(), l), false, i18nManager.b(za.bhw.fm()), i18nManager.b(za.bhw.fN()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fS(), l), false, i18nManager.GetValueSimple(za.bhw.fm()), i18nManager.GetValueSimple(za.bhw.fN()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 				switch (n)
@@ -275,7 +275,7 @@ namespace CastleLife.Controller
 						break;
 				}
 			});
-			m.A();
+			m.Show();
 		}
 
 		private void ShowLoadSourceRemove(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
@@ -283,7 +283,7 @@ namespace CastleLife.Controller
 			IsPromptOpen = true;
 			// The button roles are reversed here: Negative confirms the removal and Positive
 			// returns to the source choice.
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fs(), l), false, i18nManager.b(za.bhw.fO()), i18nManager.b(za.bhw.fm()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fs(), l), false, i18nManager.GetValueSimple(za.bhw.fO()), i18nManager.GetValueSimple(za.bhw.fm()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 
@@ -300,7 +300,7 @@ namespace CastleLife.Controller
 				}
 			});
 
-			m.A();
+			m.Show();
 		}
 
 		private void ShowLoadSourceApply(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
@@ -308,7 +308,7 @@ namespace CastleLife.Controller
 			IsPromptOpen = true;
 			// As in the removal dialog, Negative confirms and Positive goes back to the source
 			// choice.
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fT(), l), false, i18nManager.b(za.bhw.fO()), i18nManager.b(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fT(), l), false, i18nManager.GetValueSimple(za.bhw.fO()), i18nManager.GetValueSimple(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 
@@ -325,13 +325,13 @@ namespace CastleLife.Controller
 				}
 			});
 
-			m.A();
+			m.Show();
 		}
 
 		private void ShowSyncProgress(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.ft(), l), false, i18nManager.b(za.bhw.fm()), i18nManager.b(za.bhw.fN()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.ft(), l), false, i18nManager.GetValueSimple(za.bhw.fm()), i18nManager.GetValueSimple(za.bhw.fN()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 
@@ -346,29 +346,29 @@ namespace CastleLife.Controller
 						break;
 				}
 			});
-			m.A();
+			m.Show();
 		}
 
 		private void ShowSyncApplied(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fU(), l), false, i18nManager.b(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fU(), l), false, i18nManager.GetValueSimple(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 				i(new ApplyEvent());
 			});
-			m.A();
+			m.Show();
 		}
 
 		private void ShowSyncCancelled(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fu(), l), false, i18nManager.b(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fu(), l), false, i18nManager.GetValueSimple(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 				i(new CancelEvent());
 			});
-			m.A();
+			m.Show();
 		}
 
 		private void ShowDisconnectCloud(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
@@ -376,7 +376,7 @@ namespace CastleLife.Controller
 			IsPromptOpen = true;
 			// Only Negative leads on to the logout notice. Any other button just closes and sends
 			// no event.
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fV(), l), false, i18nManager.b(za.bhw.fN()), i18nManager.b(za.bhw.fv()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fV(), l), false, i18nManager.GetValueSimple(za.bhw.fN()), i18nManager.GetValueSimple(za.bhw.fv()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 
@@ -386,18 +386,18 @@ namespace CastleLife.Controller
 				}
 			});
 
-			m.A();
+			m.Show();
 		}
 
 		private void ShowLogoutNotice(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fW(), l), false, i18nManager.b(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fW(), l), false, i18nManager.GetValueSimple(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 				i(new LogoutEvent());
 			});
-			m.A();
+			m.Show();
 		}
 
 		/// <summary>
@@ -406,11 +406,11 @@ namespace CastleLife.Controller
 		private void ShowLoginFailedHint(Action<IBehaviourTreeEvent> i, ProgressMeta j, ProgressMeta k, I18nPlaceholders l)
 		{
 			IsPromptOpen = true;
-			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fw(), l), false, i18nManager.b(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
+			UnityNativeDialogChoice m = new UnityNativeDialogChoice(string.Empty, Translate(za.bhw.fw(), l), false, i18nManager.GetValueSimple(za.bhw.fp()), delegate (UnityNativeDialogChoice.Button n)
 			{
 				IsPromptOpen = false;
 			});
-			m.A();
+			m.Show();
 		}
 
 		/// <summary>
@@ -419,7 +419,7 @@ namespace CastleLife.Controller
 		/// </summary>
 		private string Translate(string i, I18nPlaceholders j)
 		{
-			return i18nManager.A(string.Format(i, progressCloudTag), j);
+			return i18nManager.Format(string.Format(i, progressCloudTag), j);
 		}
 
 		/// <summary>
@@ -432,7 +432,7 @@ namespace CastleLife.Controller
 			var j = unityLoader.Mvc.ModelHandler.GetProxy<UnityViewProxy>().c();
 			var k = Common.Linq.Enumerable.FirstOrDefault(j.Quests.GetByFamily(Family.QuestAchievement), delegate (QuestDefinition l)
 			{
-				return l.ao.Equals(za.bhw.fX());
+				return l.Asset.Equals(za.bhw.fX());
 			});
 
 			var m = 1;
@@ -442,7 +442,7 @@ namespace CastleLife.Controller
 			{
 				foreach (var q in k.QuestObserveTasks)
 				{
-					if (q.Bg <= i)
+					if (q.MinimumAmount <= i)
 					{
 						m++;
 					}
@@ -470,19 +470,19 @@ namespace CastleLife.Controller
 			var l = unityLoader.Mvc.ModelHandler.GetProxy<UnityViewProxy>().c();
 			var m = Common.Linq.Enumerable.FirstOrDefault(l.Quests.GetByFamily(Family.QuestAchievement), delegate (QuestDefinition o)
 			{
-				return o.ao.Equals(za.bhw.fX());
+				return o.Asset.Equals(za.bhw.fX());
 			});
 
 			if (null != m && 0 < m.QuestObserveTasks.Count)
 			{
 				var p = Common.Linq.Enumerable.LastOrDefault(m.QuestObserveTasks, delegate (TaskDefinition q)
 				{
-					return q.Bg < n;
+					return q.MinimumAmount < n;
 				});
 
 				if (null != p)
 				{
-					n -= p.Bg;
+					n -= p.MinimumAmount;
 				}
 			}
 

@@ -91,7 +91,7 @@ namespace CastleLife.View
                             TileObjectDefinition merchantDefinition = unityViewProxy.c().TileObjects.A(checkId);
                             this.ContentLoader.Placeholders.Set(
                                 za.bhw.Zm(),
-                                merchantDefinition.aq.ToI18nPlaceholder());
+                                merchantDefinition.LocalizationTag.ToI18nPlaceholder());
                         }
                     }
                 }

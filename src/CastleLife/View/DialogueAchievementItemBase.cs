@@ -83,7 +83,7 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // The current task is the first unfinished one; if all are finished it is the last
                 // one, and previousTaskDefinition is the task before it.
-                if (!taskDefinition.A(itemManager, questItem.QuestTimeStart))
+                if (!taskDefinition.IsMissionStepCompleted(itemManager, questItem.QuestTimeStart))
                 {
                     currentTaskDefinition = taskDefinition;
                     break;
@@ -110,7 +110,7 @@ public partial class ApplicationViewMonoBehaviour
             long objectCount = currentTaskDefinition.IsCompleted(itemManager, t => true == t.IsFutureCheck ? questItem.QuestTimeStart : long.MinValue);
 
             // use resource-group if target is a resource
-            if (97u == currentTaskDefinition.BH &&
+            if (97u == currentTaskDefinition.ObservePropertyId &&
                 currentTaskDefinition.ObserveDefinitions.Any(r => r is ResourceDefinition))
             {
                 // For this task kind with a resource target, progress shows the amount of the
@@ -119,7 +119,7 @@ public partial class ApplicationViewMonoBehaviour
             }
 
             // parse requirement-value
-            maximumRequirementObjectValue = currentTaskDefinition.Bg;
+            maximumRequirementObjectValue = currentTaskDefinition.MinimumAmount;
             currentRequirementObjectValue = objectCount;
 
             // if previous task with family definition - rest of current task
@@ -127,10 +127,10 @@ public partial class ApplicationViewMonoBehaviour
             {
                 // Collectable-resource tasks are cumulative, so the previous goal is subtracted;
                 // for example, goals of 100 then 300 with 150 collected show 50 out of 200.
-                if (previousTaskDefinition.ObserveDefinitions.Any(d => Family.ResourceCollectable == d.y))
+                if (previousTaskDefinition.ObserveDefinitions.Any(d => Family.ResourceCollectable == d.Family))
                 {
-                    maximumRequirementObjectValue -= previousTaskDefinition.Bg;
-                    currentRequirementObjectValue -= previousTaskDefinition.Bg;
+                    maximumRequirementObjectValue -= previousTaskDefinition.MinimumAmount;
+                    currentRequirementObjectValue -= previousTaskDefinition.MinimumAmount;
                 }
             }
 
@@ -153,30 +153,30 @@ public partial class ApplicationViewMonoBehaviour
             int index = 0;
             foreach (TaskDefinition taskDefinition in taskDefinitions)
             {
-                if (taskDefinition.A(itemManager, questItem.QuestTimeStart))
+                if (taskDefinition.IsMissionStepCompleted(itemManager, questItem.QuestTimeStart))
                 {
                     // Completed tasks get their placeholders cleared, numbered by completion order
                     // and not by task position.
-                    this.i18nPlaceholders.a(za.bhw.XZ() + index++, string.Empty);
+                    this.i18nPlaceholders.Set(za.bhw.XZ() + index++, string.Empty);
                 }
             }
 
-            this.I18nPlaceholders.a(za.bhw.Xz(), currentRequirementObjectValue);
-            this.I18nPlaceholders.a(za.bhw.xA(), maximumRequirementObjectValue);
-            this.I18nPlaceholders.a(za.bhw.xa(), currentRequirementObjectValue);
-            this.I18nPlaceholders.a(za.bhw.xB(), maximumRequirementObjectValue);
+            this.I18nPlaceholders.Set(za.bhw.Xz(), currentRequirementObjectValue);
+            this.I18nPlaceholders.Set(za.bhw.xA(), maximumRequirementObjectValue);
+            this.I18nPlaceholders.Set(za.bhw.xa(), currentRequirementObjectValue);
+            this.I18nPlaceholders.Set(za.bhw.xB(), maximumRequirementObjectValue);
 
-            this.I18nPlaceholders.a(za.bhw.xb(), maximumRequirementObjectValue);
+            this.I18nPlaceholders.Set(za.bhw.xb(), maximumRequirementObjectValue);
 
             index = 0;
             foreach (RootDefinition rootDefinition in currentTaskDefinition.ObserveDefinitions)
             {
                 // Target names are numbered from 1, one placeholder for each target definition.
-                this.I18nPlaceholders.a(za.bhw.xC() + ++index, i18nManager.B(rootDefinition.aq));
+                this.I18nPlaceholders.Set(za.bhw.xC() + ++index, i18nManager.GetValue(rootDefinition.LocalizationTag));
             }
 
-            this.I18nPlaceholders.a(za.bhw.IN(), i18nManager.A(currentTaskDefinition.aq + za.bhw.xc(), this.I18nPlaceholders));
-            this.I18nPlaceholders.a(za.bhw.IO(), i18nManager.A(currentTaskDefinition.aq + za.bhw.xD(), this.I18nPlaceholders));
+            this.I18nPlaceholders.Set(za.bhw.IN(), i18nManager.Format(currentTaskDefinition.LocalizationTag + za.bhw.xc(), this.I18nPlaceholders));
+            this.I18nPlaceholders.Set(za.bhw.IO(), i18nManager.Format(currentTaskDefinition.LocalizationTag + za.bhw.xD(), this.I18nPlaceholders));
 
             // build reward-container
             if (null != this.RewardPrefab)
@@ -190,7 +190,7 @@ public partial class ApplicationViewMonoBehaviour
                         .FindComponent<DialoguePromptAmountContainerBase>(true);
 
                     promptContainer.name = string.Format(za.bhw.xd(), index++);
-                    promptContainer.Bind(reward.BO, reward.GainDefinition);
+                    promptContainer.Bind(reward.GainAmount, reward.GainDefinition);
                     promptContainer.A(viewProxy);
                     promptContainer.gameObject.SetActive(true);
                 }

@@ -68,7 +68,7 @@ namespace CastleLife.View
 						// own, so their availability follows any resource change. Reading the
 						// families back from the old offers keeps the execute and boost slots in
 						// order.
-						this.bridge.A(this.CreateOffer(this.bridge.CurrentCoinsOfferItem.e().y, this.bridge.CurrentDemandItem, true), this.CreateOffer(this.bridge.BoostOfferItem.e().y, this.bridge.CurrentDemandItem, true));
+						this.bridge.A(this.CreateOffer(this.bridge.CurrentCoinsOfferItem.e().Family, this.bridge.CurrentDemandItem, true), this.CreateOffer(this.bridge.BoostOfferItem.e().Family, this.bridge.CurrentDemandItem, true));
 					}
 					return;
 				}
@@ -164,7 +164,7 @@ namespace CastleLife.View
 				// A definition qualifies when its family matches, one of its requirements is the
 				// demand's definition, and its requirements are met. With
 				// haveToFulFillRequirements set to false, the last condition is skipped.
-				return d.y == family && global::Common.Linq.Enumerable.Any(d.c(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition requirementItem) => requirementItem == item.Definition)) && (d.A(((global::Life.Model.ViewProxy)this.Facade).D(), new global::Life.Model.Family[0]) || !haveToFulFillRequirements);
+				return d.Family == family && global::Common.Linq.Enumerable.Any(d.c(), new global::System.Func<global::Life.Model.RootDefinition, bool>((global::Life.Model.RootDefinition requirementItem) => requirementItem == item.Definition)) && (d.A(((global::Life.Model.ViewProxy)this.Facade).D(), new global::Life.Model.Family[0]) || !haveToFulFillRequirements);
 			}));
 			if (offerDefinition != null)
 			{
@@ -270,12 +270,12 @@ namespace CastleLife.View
 		private void ShowMissingResourceAlert(global::Life.Model.OfferItem offer)
 		{
 			// Definition id 100 is the same resource that RequiresPrimaryResource matches.
-			string resourceItem = ((global::Life.Model.RootDefinition)((global::Life.Model.ViewProxy)this.Facade).c().Resources.A(100u)).aq;
-			this.i18nPlaceholders.A(global::za.bhw.Hm(), ((global::Life.Model.ViewProxy)this.Facade).d().B(resourceItem));
+			string resourceItem = ((global::Life.Model.RootDefinition)((global::Life.Model.ViewProxy)this.Facade).c().Resources.A(100u)).LocalizationTag;
+			this.i18nPlaceholders.Set(global::za.bhw.Hm(), ((global::Life.Model.ViewProxy)this.Facade).d().GetValue(resourceItem));
 			// This takes the first requirement that involves definition id 100. An offer without
 			// such a requirement does not fit this lookup.
-			this.i18nPlaceholders.A(global::za.bhw.HN(), global::Common.Linq.Enumerable.FirstOrDefault(offer.e().RequirementsList, new global::System.Func<global::Life.Model.RequirementDefinition, bool>(global::CastleLife.View.FortuneWheelMediator.RequiresPrimaryResource)).Bg);
-			this.GetView().NotifyObservers(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptGenericAlertViewComponent(this, this.Facade, global::za.bhw.Hn(), ((global::Life.Model.ViewProxy)this.Facade).d().A(global::za.bhw.HO(), this.i18nPlaceholders), global::za.bhw.Ho(), global::za.bhw.HP(), global::za.bhw.Ga()), this, null));
+			this.i18nPlaceholders.Set(global::za.bhw.HN(), global::Common.Linq.Enumerable.FirstOrDefault(offer.e().RequirementsList, new global::System.Func<global::Life.Model.RequirementDefinition, bool>(global::CastleLife.View.FortuneWheelMediator.RequiresPrimaryResource)).MinimumAmount);
+			this.GetView().NotifyObservers(new global::Life.Unity.View.UnityOpenPromptNotification(new global::Life.Unity.View.UnityPromptGenericAlertViewComponent(this, this.Facade, global::za.bhw.Hn(), ((global::Life.Model.ViewProxy)this.Facade).d().Format(global::za.bhw.HO(), this.i18nPlaceholders), global::za.bhw.Ho(), global::za.bhw.HP(), global::za.bhw.Ga()), this, null));
 		}
 
 		private void ShowView()
@@ -395,17 +395,17 @@ namespace CastleLife.View
 		{
 			// Tiles qualify only in the default environment family, with column strictly between
 			// 10 and 30, row strictly between 0 and 10, and the tag from za.bhw.HR().
-			return idleBuildingItem.B().y == global::Life.Model.Family.IdleBuildingEnvironmentDefault && idleBuildingItem.h() > 10 && idleBuildingItem.h() < 30 && idleBuildingItem.i() > 0 && idleBuildingItem.i() < 10 && idleBuildingItem.B().ao.Contains(global::za.bhw.HR());
+			return idleBuildingItem.B().Family == global::Life.Model.Family.IdleBuildingEnvironmentDefault && idleBuildingItem.h() > 10 && idleBuildingItem.h() < 30 && idleBuildingItem.i() > 0 && idleBuildingItem.i() < 10 && idleBuildingItem.B().Asset.Contains(global::za.bhw.HR());
 		}
 
 		private static bool IsBridgeDemand(global::Life.Model.DemandItem demandItem)
 		{
-			return demandItem.Definition.y == global::Life.Model.Family.DemandCustom;
+			return demandItem.Definition.Family == global::Life.Model.Family.DemandCustom;
 		}
 
 		private static bool IsFallbackDemand(global::Life.Model.DemandItem demandItem)
 		{
-			return demandItem.Definition.y == global::Life.Model.Family.DemandCustom;
+			return demandItem.Definition.Family == global::Life.Model.Family.DemandCustom;
 		}
 
 		private static bool RequiresPrimaryResource(global::Life.Model.RequirementDefinition req)

@@ -209,7 +209,7 @@ namespace CastleLife.View
 			// Used means either a click in this session or a queued count that reaches the
 			// artifact's ap limit; for example, with ap 1 a single queued artifact hides the
 			// promotion.
-			return this.clickCount > 0 || queuedCount >= this.artifactStartPackDefinition.ap;
+			return this.clickCount > 0 || queuedCount >= this.artifactStartPackDefinition.Limit;
 		}
 
 		/// <summary>

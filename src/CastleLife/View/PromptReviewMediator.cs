@@ -63,7 +63,7 @@ namespace CastleLife.View
 					// open it twice.
 					this.shown = true;
 					var i18n = this.Facade.d();
-					this.prompt.Show(i18n.B(this.titleTag), i18n.B(this.messageTag));
+					this.prompt.Show(i18n.GetValue(this.titleTag), i18n.GetValue(this.messageTag));
 					// Unsubscribing stops any further checks after the single display.
 					this.GetView().RemoveNotification(CustomNotificationBase<UserUpdateItemValueNotification>.ID, this);
 				}

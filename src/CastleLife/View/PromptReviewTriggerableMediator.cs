@@ -44,7 +44,7 @@ namespace CastleLife.View
 			// Every UnityShowReviewNotification opens the prompt again, each time with freshly
 			// translated title and message.
 			var i18n = this.Facade.d();
-			this.prompt.Show(i18n.B(this.titleTag), i18n.B(this.messageTag));
+			this.prompt.Show(i18n.GetValue(this.titleTag), i18n.GetValue(this.messageTag));
 		}
 	}
 }

@@ -419,10 +419,10 @@ namespace CastleLife.View
 			this.showConfirmPrompt = false;
 
 			var placeholders = new I18nPlaceholders();
-			placeholders.A(Lbl.UnityPromptConfirm_Text, this.Facade.d().B(Lbl.UnityPromptConfirm_Text_1));
-			placeholders.A(Lbl.UnityPromptConfirm_Title, this.Facade.d().B(Lbl.UnityPromptConfirm_Title_1));
-			placeholders.A(Lbl.UnityPromptConfirm_Yes, this.Facade.d().B(Lbl.UnityPromptConfirm_Yes_1));
-			placeholders.A(Lbl.UnityPromptConfirm_No, this.Facade.d().B(Lbl.UnityPromptConfirm_No_1));
+			placeholders.Set(Lbl.UnityPromptConfirm_Text, this.Facade.d().GetValue(Lbl.UnityPromptConfirm_Text_1));
+			placeholders.Set(Lbl.UnityPromptConfirm_Title, this.Facade.d().GetValue(Lbl.UnityPromptConfirm_Title_1));
+			placeholders.Set(Lbl.UnityPromptConfirm_Yes, this.Facade.d().GetValue(Lbl.UnityPromptConfirm_Yes_1));
+			placeholders.Set(Lbl.UnityPromptConfirm_No, this.Facade.d().GetValue(Lbl.UnityPromptConfirm_No_1));
 
 			GetView().NotifyObservers(new UnityOpenPromptNotification(
 				new UnityPromptSimpleViewComponent(

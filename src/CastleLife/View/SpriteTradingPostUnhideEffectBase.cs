@@ -87,13 +87,13 @@ public partial class ApplicationViewMonoBehaviour
                     // spin stops.
                     if (time > this.IncreaseDuration)
                     {
-                        this.SpritePublic.A(reward.Definition.MenuSprite);
+                        this.SpritePublic.SetSprite(reward.Definition.MenuSprite);
                     }
                     else
                     {
                         // Pre-increment skips index 0 on the first flip; for example, with 3
                         // sprites the order is 1, 2, 0, 1 and so on.
-                        this.SpritePublic.A(this.RandomSprites[++count % this.RandomSprites.Length]);
+                        this.SpritePublic.SetSprite(this.RandomSprites[++count % this.RandomSprites.Length]);
                     }
                 }
 

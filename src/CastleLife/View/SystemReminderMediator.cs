@@ -96,9 +96,9 @@ namespace CastleLife.View
 					if (durationLeft.TotalSeconds > 15 * 60)
 					{
 						this.eventProduceTimeFull = bestHarvestTime;
-						this.reminder.AddNotification(this.Facade.d().B(Lbl.UnityAppReminder_NextHarvest_Title),
-							this.Facade.d().b(Lbl.UnityAppReminder_NextHarvest_Body),
-							this.Facade.d().b(Lbl.UnityAppReminder_NextHarvest_Body), (int)new TimeSpan(eventProduceTimeFull - currentTime).TotalSeconds, HarvestReminderId);
+						this.reminder.AddNotification(this.Facade.d().GetValue(Lbl.UnityAppReminder_NextHarvest_Title),
+							this.Facade.d().GetValueSimple(Lbl.UnityAppReminder_NextHarvest_Body),
+							this.Facade.d().GetValueSimple(Lbl.UnityAppReminder_NextHarvest_Body), (int)new TimeSpan(eventProduceTimeFull - currentTime).TotalSeconds, HarvestReminderId);
 					}
 					else
 					{
@@ -117,9 +117,9 @@ namespace CastleLife.View
 			// repeating every 86,400 seconds.
 			this.reminder.RecancelAlarm(new[] { HarvestReminderId }, new[] { DailyReminderId });
 			this.reminder.AddNotification(
-				this.Facade.d().B(Lbl.UnityAppReminder_PlopPlop_Title),
-				this.Facade.d().b(Lbl.UnityAppReminder_PlopPlop_Body),
-				this.Facade.d().b(Lbl.UnityAppReminder_PlopPlop_Body),
+				this.Facade.d().GetValue(Lbl.UnityAppReminder_PlopPlop_Title),
+				this.Facade.d().GetValueSimple(Lbl.UnityAppReminder_PlopPlop_Body),
+				this.Facade.d().GetValueSimple(Lbl.UnityAppReminder_PlopPlop_Body),
 				60 * 60 * 24,
 				60 * 60 * 24,
 				DailyReminderId,

@@ -184,7 +184,7 @@ namespace CastleLife.View
             {
                 viewStarted = true;
                 // Assumes the view is a ViewProxy; the cast throws otherwise.
-                var item = ((ViewProxy)this.Facade).ModelProxy.m().FirstOrDefault(i => Family.DemandCustom != i.Definition.y);
+                var item = ((ViewProxy)this.Facade).ModelProxy.m().FirstOrDefault(i => Family.DemandCustom != i.Definition.Family);
                 PrepareSubscriptions(item);
                 UpdateAmbassadorDisplayObject(item);
                 StartAmbassadorBehaviour(item);

@@ -197,7 +197,7 @@ namespace CastleLife.View
 		{
 			// Takes the shop definition whose family is InherenceShop; steps can reach it through
 			// this mediator.
-			this.InherenceShopDefinition = Common.Linq.Enumerable.FirstOrDefault(((ViewProxy)base.Facade).D().Definitions.Inherences.Entries, _ => _.y == Family.InherenceShop);
+			this.InherenceShopDefinition = Common.Linq.Enumerable.FirstOrDefault(((ViewProxy)base.Facade).D().Definitions.Inherences.Entries, _ => _.Family == Family.InherenceShop);
 			// Must be set before the steps are created, in case their constructors read it.
 			this.Playfield = base.GetProxy<PlayfieldProxy>().c();
 			TutorialStepUpgradeCastle firstUpgradeCastleStep = new TutorialStepUpgradeCastle(this);

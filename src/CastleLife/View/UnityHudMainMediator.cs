@@ -242,7 +242,7 @@ namespace CastleLife.View {
         internal void OnRewind() {
             // Fires an ApplyEvent on every tile object on the playfield; other root items are
             // skipped.
-            ICollection<RootItem> items = GetProxy<PlayfieldProxy>().Playfield.D();
+            ICollection<RootItem> items = GetProxy<PlayfieldProxy>().Playfield.EnumerateStock();
             foreach(RootItem item in items) {
                 TileObjectItem tileObjectItem = item as TileObjectItem;
                 if(null != tileObjectItem) {

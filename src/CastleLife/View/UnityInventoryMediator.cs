@@ -96,8 +96,8 @@ namespace CastleLife.View
             // be in the player inventory.
             var tileObjectsRepository = Facade.ModelProxy.D().FirstOrDefault(x => x.Definition.id == TileObjectsRepositoryId);
             var pendingTileObjects = Facade.ModelProxy.G().Where(item => !new[] { Family.IdleBuildingQuestBuildingStatic, Family.IdleBuildingEnvironmentStatic, Family.StreetStatic, Family.TileObjectBuildingSiteStatic }.Contains(item.Definition.Family)
-                && !this.GetProxy<PlayfieldProxy>().Playfield.D().Contains(item)
-                && !tileObjectsRepository.D().Contains(item));
+                && !this.GetProxy<PlayfieldProxy>().Playfield.EnumerateStock().Contains(item)
+                && !tileObjectsRepository.EnumerateStock().Contains(item));
 
             foreach (var tileObject in pendingTileObjects)
             {

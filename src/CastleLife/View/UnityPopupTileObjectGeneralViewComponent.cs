@@ -66,7 +66,7 @@ namespace CastleLife.View
       {
         foreach(var invoice in offerItem.Invoices.Where(IsSelectedInvoice))
         {
-          var invoiceOfferDefinition = ((Life.Model.ViewProxy)this.Facade).c().Offers.A(invoice.FeeDefinition, (Func<OfferDefinition, bool>)null);
+          var invoiceOfferDefinition = ((Life.Model.ViewProxy)this.Facade).c().Offers.FindOffer(invoice.FeeDefinition, (Func<OfferDefinition, bool>)null);
           // Invoices with no matching offer definition are skipped. They are not counted in the
           // expected total.
           if(null == invoiceOfferDefinition)
@@ -74,8 +74,8 @@ namespace CastleLife.View
 
           notifications.Add(new OfferCreateSingleNotification
           {
-            Definition = ((Life.Model.ViewProxy)this.Facade).c().Offers.A(invoice.FeeDefinition, (Func<OfferDefinition, bool>)null),
-            Count = (ushort)invoice.B(),
+            Definition = ((Life.Model.ViewProxy)this.Facade).c().Offers.FindOffer(invoice.FeeDefinition, (Func<OfferDefinition, bool>)null),
+            Count = (ushort)invoice.GetAmount(),
             Callback = (OfferItem item) =>
             {
               invoiceOfferItems.Add(item);

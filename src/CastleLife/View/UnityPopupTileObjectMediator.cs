@@ -232,7 +232,7 @@ namespace CastleLife.View
     internal void OnRequestOfferConstructPlot(OfferItem offerItem)
     {
       // Offers of the wrong family are rejected before any notification is sent.
-      if (((EntityDefinitionBase)offerItem.e()).y != Family.OfferConstruct) throw new ArgumentException(za.bhw.Jk());
+      if (((EntityDefinitionBase)offerItem.e()).Family != Family.OfferConstruct) throw new ArgumentException(za.bhw.Jk());
 
       this.GetController().SendNotification(new PlayfieldTileObjectReplaceOfferNotification
                     {
@@ -244,7 +244,7 @@ namespace CastleLife.View
 
     internal void OnRequestOfferProduce(OfferItem offerItem)
     {
-      if (((EntityDefinitionBase)offerItem.e()).y != Family.OfferProduce) throw new ArgumentException(za.bhw.Jk());
+      if (((EntityDefinitionBase)offerItem.e()).Family != Family.OfferProduce) throw new ArgumentException(za.bhw.Jk());
 
       // A cast with 'as': a viewComputed that is not a HarvestBuildingItem gives null, and the
       // next line then throws.
@@ -326,10 +326,10 @@ namespace CastleLife.View
 
       // The prompt text is filled from four localized strings.
       var placeholders = new I18nPlaceholders(new I18nPlaceholders[0]);
-      placeholders.A(za.bhw.IN(), ((Life.Model.ViewProxy)this.Facade).d().B(za.bhw.Jl()));
-      placeholders.A(za.bhw.IO(), ((Life.Model.ViewProxy)this.Facade).d().B(za.bhw.JM()));
-      placeholders.A(za.bhw.IW(), ((Life.Model.ViewProxy)this.Facade).d().B(za.bhw.fm()));
-      placeholders.A(za.bhw.IP(), ((Life.Model.ViewProxy)this.Facade).d().B(za.bhw.fN()));
+      placeholders.Set(za.bhw.IN(), ((Life.Model.ViewProxy)this.Facade).d().GetValue(za.bhw.Jl()));
+      placeholders.Set(za.bhw.IO(), ((Life.Model.ViewProxy)this.Facade).d().GetValue(za.bhw.JM()));
+      placeholders.Set(za.bhw.IW(), ((Life.Model.ViewProxy)this.Facade).d().GetValue(za.bhw.fm()));
+      placeholders.Set(za.bhw.IP(), ((Life.Model.ViewProxy)this.Facade).d().GetValue(za.bhw.fN()));
 
       ((INotifier)this.GetView())
         .NotifyObservers(

@@ -393,7 +393,7 @@ namespace CastleLife.View
 			PlayfieldItem playfield = parentMediator.GetProxy<PlayfieldProxy>().c();
 
 			// find the items on the playfield which footprints are overlayed and any validation related
-			IEnumerable<TileObjectItem> toBeOverlayedItems = tileObjectItem.a(playfield.D().OfType<TileObjectItem>(), status.CurrentTile.X, status.CurrentTile.Z);
+			IEnumerable<TileObjectItem> toBeOverlayedItems = tileObjectItem.a(playfield.EnumerateStock().OfType<TileObjectItem>(), status.CurrentTile.X, status.CurrentTile.Z);
 
 			// create all available and unavailable tiles if needed - they will be recycled to be displayed in red or green 
 			if (this.availableTiles.Count == 0)

@@ -275,7 +275,7 @@ namespace CastleLife.View
       // queued, so they have views before the setup notification below is sent.
       if (null != activePlayfieldItem)
       {
-        foreach (TileObjectItem item in activePlayfieldItem.D().OfType<TileObjectItem>())
+        foreach (TileObjectItem item in activePlayfieldItem.EnumerateStock().OfType<TileObjectItem>())
         {
           tileObjectsViewComponent.ItemAdd(item);
           AddTileObjectBehaviourTree(item);

@@ -262,7 +262,7 @@ namespace CastleLife.View
 					// cannot claim the click.
 					if (((null != display) && (null != display.Item)))
 					{
-						if (playfield.D().Contains(display.Item))
+						if (playfield.EnumerateStock().Contains(display.Item))
 						{
 							// Only an item on the current playfield takes the click. Blocking
 							// stops other handlers from receiving it.

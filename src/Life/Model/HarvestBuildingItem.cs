@@ -102,7 +102,7 @@ public sealed class HarvestBuildingItem : TileObjectItem
 	/// contains the definition.
 	/// </summary>
 	public HarvestBuildingItem A(OfferDefinition offerDefinition) {
-		IDictionary<HarvestBuildingItem, IList<OfferDefinition>> offers = this.A(((Data.EntityDefinitionBase)offerDefinition).y);
+		IDictionary<HarvestBuildingItem, IList<OfferDefinition>> offers = this.A(((Data.EntityDefinitionBase)offerDefinition).Family);
 		return Common.Linq.Enumerable.FirstOrDefault<KeyValuePair<HarvestBuildingItem, IList<OfferDefinition>>>(offers, entry => entry.Value.Contains(offerDefinition)).Key;
 	}
 

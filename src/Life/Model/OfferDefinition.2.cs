@@ -145,7 +145,7 @@ namespace Life.Model {
 
         public uint LotCountToBuy { get { return this.bA; } }
 
-        public int LevelCap { get { return this.ap; } }
+        public int LevelCap { get { return this.Limit; } }
 
         public ICollection<CategoryDefinition> GetCategories() { return this.e(); }
 

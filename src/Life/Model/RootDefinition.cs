@@ -253,7 +253,7 @@ namespace Life.Model {
 				foreach (var requirement in RequirementsList) {
 					// An empty family list checks every requirement; otherwise only requirements
 					// of a listed family are checked.
-					if (requirementFamilies.Length == 0 || Enumerable.Contains<Family>(requirementFamilies, ((Life.Model.Data.EntityDefinitionBase)requirement).y)) {
+					if (requirementFamilies.Length == 0 || Enumerable.Contains<Family>(requirementFamilies, ((Life.Model.Data.EntityDefinitionBase)requirement).Family)) {
 						// Stops at the first unmet requirement; a definition with no requirements
 						// always passes.
 						if (!requirement.A(itemManager, (Func<RequirementDefinition, long>)null)) {
@@ -281,7 +281,7 @@ namespace Life.Model {
 				if (!cacheOfferListByFamily.TryGetValue(id, out cachedResult)) {
 					var cacheOwners = OwningOfferDefinitions;
 					// Filtered by the family of each owning offer, not of this definition.
-					cachedResult = Enumerable.ToList<OfferDefinition>(Enumerable.Where<OfferDefinition>(cacheOwners, o => ((Life.Model.Data.EntityDefinitionBase)o).y == family)).AsReadOnly();
+					cachedResult = Enumerable.ToList<OfferDefinition>(Enumerable.Where<OfferDefinition>(cacheOwners, o => ((Life.Model.Data.EntityDefinitionBase)o).Family == family)).AsReadOnly();
 					// Each result is stored on first request and never refreshed, so offers added
 					// later are not reflected.
 					cacheOfferListByFamily.Add(id, cachedResult);

@@ -173,7 +173,7 @@ namespace Life.Model {
 			// Only state and progression requirements count; other families are ignored, unlike
 			// the definition's check, which can run all of them.
 			return !Enumerable.Any<RequirementDefinition>(Definition.RequirementsList,
-				x => (((Life.Model.Data.EntityDefinitionBase)x).y == Family.RequirementState || ((Life.Model.Data.EntityDefinitionBase)x).y == Family.RequirementProgression)
+				x => (((Life.Model.Data.EntityDefinitionBase)x).Family == Family.RequirementState || ((Life.Model.Data.EntityDefinitionBase)x).Family == Family.RequirementProgression)
 					&& !x.A(itemManager, (Func<RequirementDefinition, long>)null));
 		}
 
@@ -182,7 +182,7 @@ namespace Life.Model {
 		/// </summary>
 		public bool HasRequirementsForLimits(ItemManager itemManager) {
 			return !Enumerable.Any<RequirementDefinition>(Definition.RequirementsList,
-				x => ((Life.Model.Data.EntityDefinitionBase)x).y == Family.RequirementBarrier && !x.A(itemManager, (Func<RequirementDefinition, long>)null));
+				x => ((Life.Model.Data.EntityDefinitionBase)x).Family == Family.RequirementBarrier && !x.A(itemManager, (Func<RequirementDefinition, long>)null));
 		}
 
 		/// <summary>

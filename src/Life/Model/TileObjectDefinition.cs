@@ -226,7 +226,7 @@ namespace Life.Model
         /// </summary>
         public bool A( PlayfieldItem playfield, int posX, int posZ )
         {
-            var items = Enumerable.OfType<TileObjectItem>( playfield.D() );
+            var items = Enumerable.OfType<TileObjectItem>( playfield.EnumerateStock() );
             if( !A( items, posX, posZ ) )
             {
                 return false;
@@ -240,7 +240,7 @@ namespace Life.Model
         /// </summary>
         public bool a( PlayfieldItem playfield, int posX, int posZ )
         {
-            var items = Enumerable.OfType<TileObjectItem>( playfield.D() );
+            var items = Enumerable.OfType<TileObjectItem>( playfield.EnumerateStock() );
             if( !A( items, posX, posZ ) )
             {
                 return false;

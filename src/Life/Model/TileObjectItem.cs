@@ -153,7 +153,7 @@ namespace Life.Model
         /// </summary>
         internal bool E()
         {
-            if (((EntityDefinitionBase) this.F()).y == Family.HarvestBuildingPlantDecay)
+            if (((EntityDefinitionBase) this.F()).Family == Family.HarvestBuildingPlantDecay)
             {
                 return !base.b();
             }
@@ -206,7 +206,7 @@ namespace Life.Model
         /// does not hold this item yet; any one of these counts as a change.
         /// </summary>
         public bool A(int overridePosX, int overridePosZ, byte overrideRotation, PlayfieldItem playfield) => 
-            (((this.g() != overrideRotation) || (this.h() != overridePosX)) || ((this.i() != overridePosZ) || !playfield.D().Contains(this)));
+            (((this.g() != overrideRotation) || (this.h() != overridePosX)) || ((this.i() != overridePosZ) || !playfield.EnumerateStock().Contains(this)));
 
         /// <summary>
         /// True when no other object overlaps this footprint at the override position. The object
@@ -319,13 +319,13 @@ namespace Life.Model
         /// </summary>
         public bool B(PlayfieldItem playfield, int overridePosX, int overridePosZ)
         {
-            IEnumerable<TileObjectItem> enumerable = playfield.D().OfType<TileObjectItem>();
+            IEnumerable<TileObjectItem> enumerable = playfield.EnumerateStock().OfType<TileObjectItem>();
             return (this.A(enumerable, overridePosX, overridePosZ) && this.A(playfield, overridePosX, overridePosZ));
         }
 
         public bool b(PlayfieldItem playfield, int overridePosX, int overridePosZ)
         {
-            IEnumerable<TileObjectItem> enumerable = playfield.D().OfType<TileObjectItem>();
+            IEnumerable<TileObjectItem> enumerable = playfield.EnumerateStock().OfType<TileObjectItem>();
             return (this.A(enumerable, overridePosX, overridePosZ) && this.a(playfield, overridePosX, overridePosZ));
         }
 

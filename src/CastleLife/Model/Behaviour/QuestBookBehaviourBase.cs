@@ -556,7 +556,7 @@ namespace CastleLife.Model.Behaviour
 						TileObjectItem tileObjectItem = null;
 						// The playfield is searched only for QuestNpc quests. Every other family
 						// goes straight to the shop.
-						if (taskEntity.QuestItem.c().y == Life.Model.Family.QuestNpc)
+						if (taskEntity.QuestItem.c().Family == Life.Model.Family.QuestNpc)
 						{
 							PlayfieldItem playfield = this.behaviour.Mediator.GetProxy<Life.Model.PlayfieldProxy>().c();
 							// Only tile object definitions among the requirements are tried. The

@@ -54,7 +54,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
-				return null != notification.ParentQuestItem && notification.ParentQuestItem.c().y == Family.QuestAchievement;
+				return null != notification.ParentQuestItem && notification.ParentQuestItem.c().Family == Family.QuestAchievement;
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace CastleLife.Model.Behaviour
 			{
 				QuestTaskFinishedNotification notification =
 					(arguments as NotificationEvent).Notification as QuestTaskFinishedNotification;
-				return string.Equals(this.asset, notification.ParentQuestItem.c().ao);
+				return string.Equals(this.asset, notification.ParentQuestItem.c().Asset);
 			}
 		}
 

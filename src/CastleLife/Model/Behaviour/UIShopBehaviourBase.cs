@@ -245,7 +245,7 @@ namespace CastleLife.Model.Behaviour
 					if ((EntityDefinitionBase) null == (EntityDefinitionBase) evt.e().B()) {
 						return false;
 					}
-					return family == evt.e().B().y;
+					return family == evt.e().B().Family;
 				}
 			}
 		}
@@ -325,7 +325,7 @@ namespace CastleLife.Model.Behaviour
 			}
 			
 			static bool IsNpc(RootDefinition root) {
-				return root.y==Family.QuestNpc;
+				return root.Family==Family.QuestNpc;
 			}
 		}
 		
@@ -346,10 +346,10 @@ namespace CastleLife.Model.Behaviour
 					var offer = args[0] as OfferItem;
 					// Treat an empty or null asset on both sides as a match. If only one side is
 					// empty, the check below returns false.
-					if (string.IsNullOrEmpty(asset) && string.IsNullOrEmpty(offer.e().ao)) {
+					if (string.IsNullOrEmpty(asset) && string.IsNullOrEmpty(offer.e().Asset)) {
 						return true;
 					}
-					return !string.IsNullOrEmpty(offer.e().ao) && offer.e().ao.Equals(asset);
+					return !string.IsNullOrEmpty(offer.e().Asset) && offer.e().Asset.Equals(asset);
 				}
 			}
 		}

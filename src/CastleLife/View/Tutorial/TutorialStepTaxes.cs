@@ -109,7 +109,7 @@ namespace CastleLife.View.Tutorial
                     if ( notification.TileObjectItem.C ( ) == TileObjectViewState.WaitForHarvestFull
                          || notification.TileObjectItem.C ( ) == TileObjectViewState.WaitForHarvestHalf )
                     {
-                        A ( true , notification.TileObjectItem ) ;
+                        AddMarkerIcon ( true , notification.TileObjectItem ) ;
                     }
                 }
             }
@@ -122,14 +122,14 @@ namespace CastleLife.View.Tutorial
                     Enumerable.Where < HarvestBuildingItem > ( targets , IsWaitingForHarvest ) ) ;
             // The array cast assumes the cabins are tile object items; HarvestBuildingItem is used
             // as one elsewhere in these files.
-            A ( true , ( TileObjectItem [ ] ) harvestTargets ) ;
+            AddMarkerIcon ( true , ( TileObjectItem [ ] ) harvestTargets ) ;
         }
 
         private void ClearHarvestTargets ( )
         {
             // Unhighlights all cabins, whatever state they are in.
             var targets = Enumerable.ToArray < HarvestBuildingItem > ( gameItemCollectionProxy.k ( ).A ( ( uint ) CurrentOfferedDefinitionId , false ) ) ;
-            A ( false , ( TileObjectItem [ ] ) targets ) ;
+            AddMarkerIcon ( false , ( TileObjectItem [ ] ) targets ) ;
         }
 
         private static bool IsProducing ( HarvestBuildingItem c )

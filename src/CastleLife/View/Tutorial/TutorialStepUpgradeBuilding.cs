@@ -67,11 +67,11 @@ namespace CastleLife.View.Tutorial
                          || notification.TileObjectItem.C ( ) == TileObjectViewState.WaitForHarvestHalf
                          || notification.TileObjectItem.C ( ) == TileObjectViewState.WaitForHarvestFull )
                     {
-                        A ( true , notification.TileObjectItem ) ;
+                        AddMarkerIcon ( true , notification.TileObjectItem ) ;
                     }
                     else
                     {
-                        A ( false , notification.TileObjectItem ) ;
+                        AddMarkerIcon ( false , notification.TileObjectItem ) ;
                     }
                 }
                 else if ( ( ( EntityDefinitionBase ) notification.TileObjectItem.F ( ) ).X
@@ -101,13 +101,13 @@ namespace CastleLife.View.Tutorial
                                                                         || c.C ( ) == TileObjectViewState.WaitForHarvestHalf
                                                                         || c.C ( ) == TileObjectViewState.WaitForHarvestFull ) ;
 
-            A ( true , Enumerable.ToArray < TileObjectItem > ( targetBuildings ) ) ;
+            AddMarkerIcon ( true , Enumerable.ToArray < TileObjectItem > ( targetBuildings ) ) ;
         }
 
         private void ClearCurrentBuildings ( )
         {
             var targetBuildings = Enumerable.ToArray < TileObjectItem > ( gameItemCollectionProxy.G ( ).A ( ( uint ) currentTileObjectDefinitionId , false ) ) ;
-            A ( false , targetBuildings ) ;
+            AddMarkerIcon ( false , targetBuildings ) ;
         }
     }
 }

@@ -359,7 +359,7 @@ namespace Life.Controller.Behaviour
 
 			private static Family Evaluate(QuestBehaviourContext c)
 			{
-				return c.Task.y;
+				return c.Task.Family;
 			}
 		}
 		/// <summary>
@@ -368,7 +368,7 @@ namespace Life.Controller.Behaviour
 		protected sealed class IsTaskFamilyCondition : Condition<QuestBehaviourContext>
 		{
 			public IsTaskFamilyCondition(QuestBehaviourBase behaviour, Family targetFamily, Composite<QuestBehaviourContext> child) :
-				base(context => context.Task.y == targetFamily, child)
+				base(context => context.Task.Family == targetFamily, child)
 			{
 			}
 		}

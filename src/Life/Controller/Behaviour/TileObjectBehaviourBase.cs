@@ -162,12 +162,12 @@ namespace Life.Controller.Behaviour
 
       private static bool IsNotBuildingSite(TileObjectItem item)
       {
-        return item.F().y != Life.Model.Family.TileObjectBuildingSites && !(item.F().y == Life.Model.Family.TileObjectBuildingSiteStatic);
+        return item.F().Family != Life.Model.Family.TileObjectBuildingSites && !(item.F().Family == Life.Model.Family.TileObjectBuildingSiteStatic);
       }
 
       private static bool IsNotBuildingSiteForMax(TileObjectItem item)
       {
-        return item.F().y != Life.Model.Family.TileObjectBuildingSites && !(item.F().y == Life.Model.Family.TileObjectBuildingSiteStatic);
+        return item.F().Family != Life.Model.Family.TileObjectBuildingSites && !(item.F().Family == Life.Model.Family.TileObjectBuildingSiteStatic);
       }
 
       private static long SelectTicks(TileObjectItem item)
@@ -238,8 +238,8 @@ namespace Life.Controller.Behaviour
 
         private static bool IsBuildingSite(TileObjectItem item)
         {
-          if (item.F().y != Life.Model.Family.TileObjectBuildingSites)
-            return item.F().y == Life.Model.Family.TileObjectBuildingSiteStatic;
+          if (item.F().Family != Life.Model.Family.TileObjectBuildingSites)
+            return item.F().Family == Life.Model.Family.TileObjectBuildingSiteStatic;
           return true;
         }
       }

@@ -80,9 +80,9 @@ namespace Life.Controller.Module
                 this.OfferDefinition = definition;
                 // First throws when the definition has no progression requirement.
                 this.StartLevel = (int)(from r in definition.RequirementsList
-                                        where r.y == Family.RequirementProgression
+                                        where r.Family == Family.RequirementProgression
                                         select r).First().MinimumAmount;
-                this.LevelCap = definition.ap;
+                this.LevelCap = definition.Limit;
             }
         }
         
@@ -97,7 +97,7 @@ namespace Life.Controller.Module
                 this.B();
             }
 
-            foreach (DemandItem item in this.A().ItemManager.m().Where(c => Family.DemandCustom != c.Definition.y))
+            foreach (DemandItem item in this.A().ItemManager.m().Where(c => Family.DemandCustom != c.Definition.Family))
             {
                 this.mvc.GetController().SendNotification(new BehaviourRegisterDemandNotification {
                                     DemandItem = item, 
@@ -110,7 +110,7 @@ namespace Life.Controller.Module
         internal void B()
         {
             // Uses the first non-custom demand definition; if none exists, nothing is booked.
-            DemandDefinition demandDefinition = (from c in this.A().ItemManager.Definitions.Demands.Entries where c.y != Family.DemandCustom select c).FirstOrDefault();
+            DemandDefinition demandDefinition = (from c in this.A().ItemManager.Definitions.Demands.Entries where c.Family != Family.DemandCustom select c).FirstOrDefault();
             if (null == demandDefinition)
             {
                 return;
@@ -212,7 +212,7 @@ namespace Life.Controller.Module
             int levelSpread = 6;
             long level = this.A().ItemManager.C().GetItemAmount(levelDefintionId);
             IEnumerable<OfferDefinition> offerDefinitions = from c in this.A().ItemManager.Definitions.Offers.Entries
-                                                            where Family.OfferMarketPlace == c.y
+                                                            where Family.OfferMarketPlace == c.Family
                                                             select c;
             int supportCount = 0;
             SafeAutoDictionary<RootDefinition, RandomList<MarketPlaceOfferScore>> scoreDefinitions = new SafeAutoDictionary<RootDefinition, RandomList<MarketPlaceOfferScore>>();

@@ -14,7 +14,7 @@ namespace Life.Unity.Model
         {
             // Rejects any other family up front so handlers can rely on the offer being
             // destructive.
-            if (((EntityDefinitionBase)offerItem.e()).y != Family.OfferDestruct)
+            if (((EntityDefinitionBase)offerItem.e()).Family != Family.OfferDestruct)
             {
                 throw new ArgumentException("[ViewDestructEvent] Offer item must be a destructible family");
             }

@@ -37,13 +37,13 @@ namespace Life.Unity.View
 			// Only a ResourceDefinition can count as a currency, so anything else goes to the
 			// offer path below even if it has categories.
 			bool hasCurrencyCategory = null != resourceDefinition && resourceDefinition.ResourceCategoryDefinitions.Contains(base.Facade.c().Categories.A(9117U));
-			using(IEnumerator<HarvestBuildingDefinition> enumerator = (from c in base.Facade.c().HarvestBuildings.Entries where (c.BV == 1 || c.y == Family.HarvestBuildingCrafting) && c.B().Any((RewardDefinition reward) => this.definition == reward.GainDefinition) select c).GetEnumerator())
+			using(IEnumerator<HarvestBuildingDefinition> enumerator = (from c in base.Facade.c().HarvestBuildings.Entries where (c.BV == 1 || c.Family == Family.HarvestBuildingCrafting) && c.B().Any((RewardDefinition reward) => this.definition == reward.GainDefinition) select c).GetEnumerator())
 			{
 				while(enumerator.MoveNext())
 				{
 					HarvestBuildingDefinition item = enumerator.Current;
 					OfferDefinition offerDefinition = (from c in base.Facade.c().Offers.Entries
-						where c.B() == item && c.y == Family.OfferShop
+						where c.B() == item && c.Family == Family.OfferShop
 						select c).FirstOrDefault<OfferDefinition>();
 					RootDefinition iteratedBuilding = item;
 					// Walks back through construct offers, from each building to the one it is
@@ -52,7 +52,7 @@ namespace Life.Unity.View
 					while(null == offerDefinition)
 					{
 						OfferDefinition constructOffer = (from c in base.Facade.c().Offers.Entries
-							where c.y == Family.OfferConstruct && c.B() == iteratedBuilding
+							where c.Family == Family.OfferConstruct && c.B() == iteratedBuilding
 							select c).FirstOrDefault<OfferDefinition>();
 						if(null == constructOffer)
 						{
@@ -61,10 +61,10 @@ namespace Life.Unity.View
 						// The step before keeps the same family as the current building. If none
 						// matches, the next lookup compares against null and finds nothing.
 						iteratedBuilding = (from c in constructOffer.c()
-							where c.y == iteratedBuilding.y
+							where c.Family == iteratedBuilding.Family
 							select c).FirstOrDefault<RootDefinition>();
 						offerDefinition = (from c in base.Facade.c().Offers.Entries
-							where c.B() == iteratedBuilding && c.y == Family.OfferShop
+							where c.B() == iteratedBuilding && c.Family == Family.OfferShop
 							select c).FirstOrDefault<OfferDefinition>();
 					}
 					if(null != offerDefinition)
@@ -78,7 +78,7 @@ namespace Life.Unity.View
 			if(hasCurrencyCategory)
 			{
 				CategoryDefinition categoryDefinition = (from c in resourceDefinition.ResourceCategoryDefinitions
-					where !string.IsNullOrEmpty(c.ao)
+					where !string.IsNullOrEmpty(c.Asset)
 					select c).FirstOrDefault<CategoryDefinition>();
 				Dictionary<string, object> customData;
 				if(null != categoryDefinition)

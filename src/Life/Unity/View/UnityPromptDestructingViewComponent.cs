@@ -19,7 +19,7 @@ namespace Life.Unity.View
 		{
 			// Only OfferDestruct offers are accepted. A null offer fails here with a null
 			// reference rather than an ArgumentException.
-			if(destructOfferItem.e().y != Family.OfferDestruct)
+			if(destructOfferItem.e().Family != Family.OfferDestruct)
 			{
 				throw new ArgumentException("UnityPromptDestructingViewComponent needs OfferDestruct as its source.");
 			}

@@ -15,9 +15,9 @@ namespace Life.Unity.View
 			: base(ownerRef, facade, asset, iconAsset, null, null)
 		{
 			I18nPlaceholders i18nPlaceholders = new I18nPlaceholders();
-			i18nPlaceholders.Set("message", facade.d().B(titleId));
-			i18nPlaceholders.Set("messageName", facade.d().B(messageId));
-			i18nPlaceholders.Set("buttonLabel", facade.d().B(approveButtonLabelId));
+			i18nPlaceholders.Set("message", facade.d().GetValue(titleId));
+			i18nPlaceholders.Set("messageName", facade.d().GetValue(messageId));
+			i18nPlaceholders.Set("buttonLabel", facade.d().GetValue(approveButtonLabelId));
 			this.SetPlaceholders(i18nPlaceholders);
 		}
 	}

@@ -125,7 +125,7 @@ namespace Life.Unity.View
 					dialogue.b();
 				}
 				foreach(RefreshableBase refreshable in UnityComponentHelper.FindComponentsRecursively<RefreshableBase>(this.DisplayElement.Collection, true)) {
-					refreshable.A();
+					refreshable.Refresh();
 				}
 			}
 		}

@@ -151,7 +151,7 @@ namespace Life.Unity.Model.Behaviour
 					// Resources are matched by exact, case-sensitive name. If no definition has
 					// that name, the decorator returns false rather than treating the stock as
 					// zero.
-					ResourceDefinition resource = Enumerable.FirstOrDefault<ResourceDefinition>(behaviour.a().Facade.c().Resources.Entries, (ResourceDefinition ri) => 0 == string.Compare(ri.ao, name));
+					ResourceDefinition resource = Enumerable.FirstOrDefault<ResourceDefinition>(behaviour.a().Facade.c().Resources.Entries, (ResourceDefinition ri) => 0 == string.Compare(ri.Asset, name));
 					if (null != resource)
 					{
 						long stockAmount = behaviour.a().Facade.D().C()
@@ -231,13 +231,13 @@ namespace Life.Unity.Model.Behaviour
 				{
 					// A requirement is matched by the name of the first root definition it holds.
 					// An unknown name yields false.
-					RequirementDefinition requirement = Enumerable.FirstOrDefault<RequirementDefinition>(behaviour.B().a().e().RequirementsList, (RequirementDefinition ri) => 0 == string.Compare(Enumerable.First<RootDefinition>(ri.ObserveDefinitions).ao, name));
+					RequirementDefinition requirement = Enumerable.FirstOrDefault<RequirementDefinition>(behaviour.B().a().e().RequirementsList, (RequirementDefinition ri) => 0 == string.Compare(Enumerable.First<RootDefinition>(ri.ObserveDefinitions).Asset, name));
 					if (null != requirement)
 					{
 						// This also uses an inclusive range: with Bg 2 and BI 4, amounts 2 to 4
 						// pass. Note that the requirement's bounds are checked against the given
 						// amount, not the other way round.
-						if (0 == ((requirement.Bg <= amount && requirement.BI >= amount) ? 1 : 0))
+						if (0 == ((requirement.MinimumAmount <= amount && requirement.MaximumAmount >= amount) ? 1 : 0))
 						{
 							return false;
 						}

@@ -116,9 +116,9 @@ namespace Life.Unity.Model.Behaviour
                 // Assumes the event is a RepresentationLoadedEvent; any other event type makes the
                 // cast null and this line throws. Only decorations, default environment and basic
                 // streets count as multi-place.
-                return ((EntityDefinitionBase)representationLoadedEvent.Item.Definition).y == Family.IdleBuildingDecorations
-                       || ((EntityDefinitionBase)representationLoadedEvent.Item.Definition).y == Family.IdleBuildingEnvironmentDefault
-                       || ((EntityDefinitionBase)representationLoadedEvent.Item.Definition).y == Family.StreetBasic;
+                return ((EntityDefinitionBase)representationLoadedEvent.Item.Definition).Family == Family.IdleBuildingDecorations
+                       || ((EntityDefinitionBase)representationLoadedEvent.Item.Definition).Family == Family.IdleBuildingEnvironmentDefault
+                       || ((EntityDefinitionBase)representationLoadedEvent.Item.Definition).Family == Family.StreetBasic;
             }
         }
 
@@ -139,7 +139,7 @@ namespace Life.Unity.Model.Behaviour
                     RepresentationLoadedEvent representationLoadedEvent = treeEvent as RepresentationLoadedEvent;
                     // Compares the configured limit against the item's definition value; like the
                     // check above, this expects a RepresentationLoadedEvent.
-                    return this.limit == representationLoadedEvent.Item.Definition.ap;
+                    return this.limit == representationLoadedEvent.Item.Definition.Limit;
                 }
             }
         }
