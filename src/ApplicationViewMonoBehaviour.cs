@@ -28,9 +28,8 @@ public partial class ApplicationViewMonoBehaviour
 				buttonCustomEventBase.ObjectParameter = f;
 			}
 
-			// A null h is dereferenced here, so callers that rely on the null default reach this
-			// line with nothing to count.
-			if ( 0 < h.Count() )
+			// A null h, the default, sets no reward placeholders, as an empty list does.
+			if ( null != h && 0 < h.Count() )
 			{
 				// Only the first reward whose definition is a resource feeds the amount and icon
 				// placeholders; with none, they become 0 and an empty string.

@@ -24,7 +24,7 @@ public partial class ApplicationViewMonoBehaviour
     public void SetData(PollData pollData)
     {
       data = pollData;
-      data.setMessage(FeedbackLabel.label.text);
+      data.setMessage(FeedbackLabel.value);
       data.setSelection(PollToggle.InternalValue);
     }
 

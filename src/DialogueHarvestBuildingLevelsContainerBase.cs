@@ -65,10 +65,14 @@ public partial class ApplicationViewMonoBehaviour
 					PendingLoadContent.Add(dialogueHarvestBuildingLevelTabContainerBase);
 				}
 				// Reused tabs may have been hidden, so every tab used this round is activated
-				// again. Surplus old tabs beyond the level count are left as they are.
+				// again. Surplus old tabs beyond the level count are hidden after the loop.
 				dialogueHarvestBuildingLevelTabContainerBase.gameObject.SetActive(true);
 				// Add throws if the same definition appears twice in the level list.
 				dialogueByHarvestBuildingDefinition.Add(harvestBuildingDefinition, dialogueHarvestBuildingLevelTabContainerBase);
+			}
+			for (int i = tabIndex; i < oldTabs.Length; i++)
+			{
+				oldTabs[i].gameObject.SetActive(false);
 			}
 			ItemsGrid.Reposition();
 		}

@@ -65,7 +65,10 @@ public partial class ApplicationViewMonoBehaviour
                 UnityEngine.Object.Destroy(current.gameObject);
             }
             this.marketOfferDialogueInstances.Clear();
-            this.SelectedOfferContainer.Clear();
+            if (null != this.SelectedOfferContainer)
+            {
+                this.SelectedOfferContainer.Clear();
+            }
             this.dialogueByMarketOffer.Clear();
             base.Clear();
         }
@@ -93,7 +96,10 @@ public partial class ApplicationViewMonoBehaviour
         /// </summary>
         public void UpdateData(ViewMarketPlaceOfferHolder offer)
         {
-            this.SelectedOfferContainer.SetOffer(offer);
+            if (null != this.SelectedOfferContainer)
+            {
+                this.SelectedOfferContainer.SetOffer(offer);
+            }
             foreach (LifeViewMonoBehaviour.ButtonCustomEventBase current in UnityComponentHelper.FindComponentsRecursively<LifeViewMonoBehaviour.ButtonCustomEventBase>(this, true))
             {
                 current.ObjectParameter = offer;

@@ -38,11 +38,15 @@ public partial class ApplicationViewMonoBehaviour
 
     public override void Clear()
     {
-      // Each item's container is cleaned up before its object is destroyed, and the map is cleared
-      // so setting up again starts from an empty grid.
+      // Each item's container, if it has one, is cleaned up before its object is destroyed, and
+      // the map is cleared so setting up again starts from an empty grid.
       foreach (var gridItem in this.categoryGridItemByCategory)
       {
-        UnityGameObjectHelper.FindComponent<DialogueShopCategoryContainerBase>(gridItem.Value, true).Clear();
+        DialogueShopCategoryContainerBase dialogueShopCategoryContainerBase = UnityGameObjectHelper.FindComponent<DialogueShopCategoryContainerBase>(gridItem.Value, true);
+        if (null != dialogueShopCategoryContainerBase)
+        {
+          dialogueShopCategoryContainerBase.Clear();
+        }
         UnityEngine.Object.Destroy(gridItem.Value);
       }
 

@@ -54,13 +54,15 @@ public partial class LifeViewMonoBehaviour
 							else
 							{
 								// With no view proxy yet, the new dialogue is added to the child
-								// dialogues here and again below, so it appears twice in that
-								// list.
+								// dialogues here, so the add below skips it.
 								GetChildDialogues().Add(dialogue);
 							}
 
 							dialogueInstances.Add(dialogue);
-							GetChildDialogues().Add(dialogue);
+							if (false == GetChildDialogues().Contains(dialogue))
+							{
+								GetChildDialogues().Add(dialogue);
+							}
 						}
 
 						dialogue.gameObject.SetActive(true);

@@ -68,9 +68,9 @@ public class UnityAnimatorObserverBase : MonoBehaviour
 	[Obfuscation(Exclude = true)]
 	public virtual void AnimationReady()
 	{
-		// isReady is true between AnimationStarted and AnimationReady, i.e. while the clip is
+		// isReady is false between AnimationStarted and AnimationReady, i.e. while the clip is
 		// running.
-		this.isReady = false;
+		this.isReady = true;
 		// Listeners run synchronously inside the animation event; a null delegate means nobody is
 		// listening.
 		if (this.AnimationReadyEvent != null)
@@ -81,7 +81,7 @@ public class UnityAnimatorObserverBase : MonoBehaviour
 	[Obfuscation(Exclude = true)]
 	public virtual void AnimationStarted()
 	{
-		this.isReady = true;
+		this.isReady = false;
 		if (this.AnimationStartedEvent != null)
 		{
 			this.AnimationStartedEvent();

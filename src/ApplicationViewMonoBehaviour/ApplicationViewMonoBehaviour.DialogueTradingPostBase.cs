@@ -106,6 +106,14 @@ public partial class ApplicationViewMonoBehaviour {
 		}
 
 		public override void Clear() {
+			if( null != bridge ) {
+				bridge.OnViewStateChangedEvent -= HandleItemStateShowRewards;
+				bridge.OnPublicRewardsChangedEvent -= HandleItemStateWaiting;
+				bridge.OnHiddenRewardsChangedEvent -= HandleItemStateAccelerate;
+				bridge.OnOfferExecutedEvent -= HandleItemRewardsGainedEvent;
+				bridge.OnResetEvent -= HandleItemBoostNowAmountStateChanged;
+				bridge.OnSelectedOfferChangedEvent -= HandleItemsStateChanged;
+			}
 			base.Clear();
 		}
 
@@ -137,8 +145,8 @@ public partial class ApplicationViewMonoBehaviour {
 		}
 
 		public override void Setup(ViewCustomDataSet customData) {
-			// The bridge listeners are added each time this data arrives, with no matching removal
-			// here, so repeated data adds repeated listeners.
+			// The bridge listeners are added each time this data arrives and removed in Clear, so
+			// repeated data without a Clear between adds repeated listeners.
 			if( customData.Contains( za.bhw.Hp() ) ) {
 				bridge = customData[ za.bhw.Hp() ] as CastleLife.View.TradingPostBridge;
 				bridge.OnViewStateChangedEvent += HandleItemStateShowRewards;

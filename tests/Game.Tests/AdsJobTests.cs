@@ -117,5 +117,22 @@ namespace Game.Tests
                 Assert.Equal( shown, PlayerPrefs.GetString( "poll_rating01_displayed", string.Empty ) );
             } ) );
         }
+
+        // The feedback poll's answer set up while its input is empty and the label shows the input's hint: the
+        // message is the input's empty value, not the hint.
+        [Fact]
+        public void PollFeedbackStartsFromTheInputNotItsHint()
+        {
+            GameStart.Run( host =>
+            {
+                JobTests.Send( host, new PlayerBookNotification { DefinitionId = 14, Amount = 2500 } );
+                JobTests.Frames( 10 );
+                var bridge = (ApplicationViewMonoBehaviour.BridgePollDataBase)Field( Field( Mediator( host, "PollMediator", "" ), "viewComponent" ), "pollBridge" );
+                bridge.FeedbackLabel.label.text = "Tell us what you think";
+                var data = new PollData( "PollFeedback01" );
+                bridge.SetData( data );
+                Assert.Equal( string.Empty, data.Message );
+            } );
+        }
     }
 }

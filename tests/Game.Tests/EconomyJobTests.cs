@@ -121,5 +121,20 @@ namespace Game.Tests
                 Assert.Empty( campaigns );
             } ) );
         }
+
+        class AdvancedOffer : ApplicationViewMonoBehaviour.DialogueAdvancedOfferItemContainerBase { }
+
+        // The advanced offer row set up without a reward list (its parameter's null default): the offer is stored.
+        [Fact]
+        public void AdvancedOfferRowTakesAnOfferWithoutRewards()
+        {
+            GameStart.Run( host =>
+            {
+                var offer = JobTests.Offer( host, 700 );
+                var row = new UnityEngine.GameObject( "offer" ).AddComponent<AdvancedOffer>();
+                row.SetOfferItem( offer, null );
+                Assert.Same( offer, JobTests.Field( row, "offerItem" ) );
+            } );
+        }
     }
 }

@@ -174,5 +174,63 @@ namespace Game.Tests
                 Assert.All( (System.Collections.Generic.List<ViewMarketPlaceOfferHolder>)Field( market, "offerHolders" ), h => Assert.NotEmpty( h.OfferItems ) );
             } );
         }
+
+        class MarketOffers : ApplicationViewMonoBehaviour.DialogueMarketOffersBase { }
+
+        // The market place dialogue with no selected-offer container: an offer update (UnityMarketPlaceViewComponent.Open's
+        // null update) and its cleanup run through, the cleanup to its end (the base empties the pending content).
+        [Fact]
+        public void MarketOffersWithoutASelectedContainerUpdateAndClear()
+        {
+            var offers = new GameObject( "offers" ).AddComponent<MarketOffers>();
+            offers.UpdateData( null );                                   // NullReferenceException without the mend
+            var row = new GameObject( "row" ).AddComponent<MarketOffers>();
+            offers.PendingLoadContent.Add( row );
+            offers.Clear();                                              // NullReferenceException without the mend
+            Assert.Empty( offers.PendingLoadContent );
+            Object.Destroy( row.gameObject );
+            Object.Destroy( offers.gameObject );
+        }
+
+        [Fact]
+        public void ShopOverviewClearsAGridItemWithoutACategoryContainer()
+        {
+            var overview = new GameObject( "overview" ).AddComponent<ApplicationViewMonoBehaviour.DialogueShopOverview>();
+            var category = (CategoryDefinition)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject( typeof( CategoryDefinition ) );
+            var items = (IDictionary)Field( overview, "categoryGridItemByCategory" );
+            items.Add( category, new GameObject( "GridItem_1" ) );
+            overview.Clear();                                            // NullReferenceException without the mend
+            Assert.Empty( items );
+            Object.Destroy( overview.gameObject );
+        }
+
+        // An offer items container with an item prefab that carries the two processors Refresh feeds.
+        public class OfferItemsContainer : LifeViewMonoBehaviour.DialogueGenericOfferItemsContainerBase { }
+        public class ChargeItem : LifeViewMonoBehaviour.DialogueBase, Life.Unity.View.IUnityChargeInvoiceProcessor, Life.Unity.View.IUnityCustomOfferItemsProcessor
+        {
+            public void SetChargeInvoice( ChargeDefinition.ChargeInvoice invoice ) { }
+            public void SetCustomOfferItemModels( IEnumerable<OfferItem> offers ) { }
+        }
+
+        // Refreshed before its Load (no view proxy), the container lists each new item dialogue once among the
+        // child dialogues that its Load then loads.
+        [Fact]
+        public void OfferItemsContainerRefreshedBeforeItsLoadListsEachItemOnce()
+        {
+            GameStart.Run( host =>
+            {
+                var offer = Offer( host, 700 );
+                offer.Invoices = new[] { new ChargeDefinition.ChargeInvoice(), new ChargeDefinition.ChargeInvoice() };
+                var container = new GameObject( "Container" ).AddComponent<OfferItemsContainer>();
+                container.ItemsGrid = new GameObject( "Grid" ).AddComponent<UIRepositionGrid>();
+                container.ItemPrefab = new GameObject( "Item" );
+                container.ItemPrefab.AddComponent<ChargeItem>();
+                container.OfferFamiliesFilter = new Family[0];
+                container.SetGeneralOfferItemModels( new[] { offer } );
+                container.Refresh();
+                Assert.Equal( 2, container.GetChildDialogues().Count );
+                Assert.Equal( 2, container.GetChildDialogues().Distinct().Count() );
+            } );
+        }
     }
 }

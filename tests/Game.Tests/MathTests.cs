@@ -61,5 +61,43 @@ namespace Game.Tests
 			Assert.Throws<ApplicationException>(() => formula.Evaluate("(amount + 1"));
 			Assert.Throws<ApplicationException>(() => formula.Evaluate("amount : 1"));
 		}
+
+		[Fact]
+		public void UniqueLists_RejectARangeThatRepeatsANewValue()
+		{
+			var doubles = DoubleArrayList.GetUnique(new DoubleArrayList());
+			Assert.Throws<NotSupportedException>(() => doubles.AddRange(new[] { 1.0, 1.0 }));
+			Assert.Throws<NotSupportedException>(() => doubles.AddRange(new DoubleArrayList(new[] { 1.0, 1.0 })));
+			Assert.Empty(doubles);
+
+			var complex = ComplexDArrayList.Unique(new ComplexDArrayList());
+			Assert.Throws<NotSupportedException>(() => complex.AddRange(new[] { new ComplexD(1, 2), new ComplexD(1, 2) }));
+			Assert.Throws<NotSupportedException>(() => complex.AddRange(new ComplexDArrayList(new[] { new ComplexD(1, 2), new ComplexD(1, 2) })));
+			Assert.Empty(complex);
+
+			var points = Vector2DArrayList.Unique(new Vector2DArrayList());
+			Assert.Throws<NotSupportedException>(() => points.AddRange(new[] { new Vector2D(1, 2), new Vector2D(1, 2) }));
+			Assert.Throws<NotSupportedException>(() => points.AddRange(new Vector2DArrayList(new[] { new Vector2D(1, 2), new Vector2D(1, 2) })));
+			Assert.Empty(points);
+
+			var pointsF = Vector2FArrayList.Unique(new Vector2FArrayList());
+			Assert.Throws<NotSupportedException>(() => pointsF.AddRange(new[] { new Vector2F(1, 2), new Vector2F(1, 2) }));
+			Assert.Throws<NotSupportedException>(() => pointsF.AddRange(new Vector2FArrayList(new[] { new Vector2F(1, 2), new Vector2F(1, 2) })));
+			Assert.Empty(pointsF);
+
+			var vectors = Vector3DArrayList.Unique(new Vector3DArrayList());
+			Assert.Throws<NotSupportedException>(() => vectors.AddRange(new[] { new Vector3D(1, 2, 3), new Vector3D(1, 2, 3) }));
+			Assert.Throws<NotSupportedException>(() => vectors.AddRange(new Vector3DArrayList(new[] { new Vector3D(1, 2, 3), new Vector3D(1, 2, 3) })));
+			Assert.Empty(vectors);
+
+			var vectorsF = Vector3FArrayList.Unique(new Vector3FArrayList());
+			Assert.Throws<NotSupportedException>(() => vectorsF.AddRange(new[] { new Vector3F(1f, 2f, 3f), new Vector3F(1f, 2f, 3f) }));
+			Assert.Throws<NotSupportedException>(() => vectorsF.AddRange(new Vector3FArrayList(new[] { new Vector3F(1f, 2f, 3f), new Vector3F(1f, 2f, 3f) })));
+			Assert.Empty(vectorsF);
+
+			// A range of distinct new values still goes in whole.
+			vectorsF.AddRange(new[] { new Vector3F(1f, 2f, 3f), new Vector3F(4f, 5f, 6f) });
+			Assert.Equal(2, vectorsF.Count);
+		}
 	}
 }

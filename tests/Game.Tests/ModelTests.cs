@@ -110,5 +110,43 @@ namespace Game.Tests
             Assert.Same(sawmill, game.TileObject(310));
             Assert.Equal(coins - 50, game.Amount(12));
         }
+
+        // The stand-in network answers every profile request, as it answers every login and publish.
+        [Fact]
+        public void NullSocialNetworkAnswersEveryProfileRequest()
+        {
+            var network = new NullSocialNetwork();
+            for (var request = 0; request < 2; request++)
+            {
+                var result = SocialResult.Failure;
+                ISocialProfile profile = null;
+                network.Request((r, p) => { result = r; profile = p; }, null, default(Common.Math.Vector2I));
+                Assert.Equal(SocialResult.Success, result);
+                Assert.NotNull(profile);
+            }
+        }
+
+        // A saved item with a field that its type no longer has: that field's payload is passed over and the fields after it load.
+        [Fact]
+        public void ProgressLoadSkipsAFieldTheItemTypeNoLongerHas()
+        {
+            var game = new Game();
+            var model = (ProtoBuf.Meta.TypeModel)Activator.CreateInstance(typeof(ItemManager).Assembly.GetType("Life.Model.Progress.ProgressProtobufTypeModel"), game.Player.ItemManager, null);
+            // Tag 181 (varint): the charge definition 600; tag 999 (length-delimited): "abc", which no member has; tag 182 (fixed32): the id 7.
+            var bytes = new byte[] { 0xA8, 0x0B, 0xD8, 0x04, 0xBA, 0x3E, 3, (byte)'a', (byte)'b', (byte)'c', 0xB5, 0x0B, 7, 0, 0, 0 };
+            var item = (ChargeItem)model.Deserialize(new MemoryStream(bytes), null, typeof(Life.Model.Data.EntityItemBase));
+            Assert.Equal(7u, item.Id);
+        }
+
+        // A requirement counting a group id that the item manager has no group for (2) skips it, as its property path does.
+        [Fact]
+        public void RequirementSkipsAGroupTheItemManagerLacks()
+        {
+            var game = new Game();
+            var requirement = (RequirementDefinition)Activator.CreateInstance(typeof(RequirementDefinition), true);
+            requirement.ObserveGroupIds.Add(2);
+            Assert.Equal(0L, requirement.Amount(game.Player.ItemManager));
+            Assert.True(requirement.A(game.Player.ItemManager));
+        }
     }
 }

@@ -309,5 +309,60 @@ namespace Game.Tests
                 Assert.Equal( TileObjectViewState.Idle, workbench.ViewState() );
             } );
         }
+
+        class Levels : ApplicationViewMonoBehaviour.DialogueHarvestBuildingLevelsContainerBase { }
+        class LevelTab : ApplicationViewMonoBehaviour.DialogueHarvestBuildingLevelTabContainerBase { }
+
+        // The level tabs refreshed for the two-level sawmill, then for the one-level workbench: one tab still shows.
+        [Fact]
+        public void LevelTabsBeyondTheLevelCountAreHidden()
+        {
+            GameStart.Run( host =>
+            {
+                var sawmill = Sawmill( host );
+                Send( host, new PlayerBookNotification { DefinitionId = 100, Amount = 1 } );
+                Send( host, new PlayfieldTileObjectPlaceOfferNotification { OfferItem = Offer( host, 703 ), PlayfieldItem = Playfield( host ), PositionTileX = 5, PositionTileZ = 5 } );
+                var tab = new UnityEngine.GameObject( "tab" ).AddComponent<LevelTab>();
+                tab.LockedItem = new UnityEngine.GameObject( "locked" );
+                tab.UnselectedItem = new UnityEngine.GameObject( "unselected" );
+                tab.SelectedItem = new UnityEngine.GameObject( "selected" );
+                var levels = new UnityEngine.GameObject( "levels" ).AddComponent<Levels>();
+                levels.ItemPrefab = tab;
+                levels.ItemsGrid = new UnityEngine.GameObject( "grid" ).AddComponent<UIRepositionGrid>();
+                levels.SetSelectedObjectModels( new object[0] );
+                foreach ( var building in new[] { sawmill, (HarvestBuildingItem)TileObject( host, 312 ) } )
+                {
+                    levels.SetTileObjectItemModels( new TileObjectItem[] { building } );
+                    typeof( ApplicationViewMonoBehaviour.DialogueHarvestBuildingLevelsContainerBase ).GetMethod( "RefreshGrids", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( levels, null );
+                }
+                Assert.Equal( 1, levels.ItemsGrid.transform.Cast<UnityEngine.Transform>().Count( t => t.gameObject.activeSelf ) );
+            } );
+        }
+
+        // The shop's offer preview released (the tree's Unload: SetTileObjectItem(null, true)) while its art is still
+        // loading: no exception at the release, and the load that ends afterwards is dropped (no error logged, no
+        // display registered for the released item).
+        [Fact]
+        public void OfferPreviewReleasedWhileItsArtLoads()
+        {
+            RunTests.LogsNoError( () => GameStart.Run( host =>
+            {
+                Frames( 30 );
+                Notify( host, new UnityTileObjectPlaceOfferEnableNotification() );
+                Notify( host, new UnityTileObjectPlaceOfferSetItemNotification { OfferItem = Offer( host, 700 ) } );
+                Frames( 10 ); // the preview created and its representation loaded
+                var view = (UnityTileObjectOfferViewComponent)Field( Mediator<UnityTileObjectOfferMediator>( host ), "viewComponent" );
+                var preview = (TileObjectItem)Field( view, "tileObjectItem" );
+                Notify( host, new UnityTileObjectPlaceOfferDisableNotification() ); // the preview released with its display
+                foreach ( var cache in new[] { "descriptionsCache", "gameObjectsCache" } )
+                    ( (System.Collections.IDictionary)typeof( UnityTileObjectRepresentationFactory ).GetField( cache, BindingFlags.NonPublic | BindingFlags.Static ).GetValue( null ) ).Clear();
+                view.SetTileObjectItem( preview, true ); // its art loads again, over the next frames
+                view.SetTileObjectItem( null, true );    // released before it has loaded
+                Frames( 20 );
+                Assert.Null( Field( view, "tileObjectItem" ) );
+                Assert.False( host.Game.Mvc.Proxy<UnityViewProxy>().RepresentationManager.HasDisplayObject( preview ) );
+                Assert.True( host.Game.IsActive() );
+            } ) );
+        }
     }
 }

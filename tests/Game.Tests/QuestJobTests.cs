@@ -124,5 +124,28 @@ namespace Game.Tests
                 Assert.Empty( quest.FinishedTaskIdsList );
             } );
         }
+
+        // Tutorial sections: enabling the move tool's HUD section sets its own bit only; the certificate-deficiency
+        // prompt button, which shows on its bit alone, stays off.
+        [Fact]
+        public void MoveToolSectionEnablesNoOtherSection()
+        {
+            var type = typeof( ApplicationViewMonoBehaviour.TutorialConditionBase );
+            var flags = BindingFlags.NonPublic | BindingFlags.Static;
+            var reset = type.GetMethod( "a", flags, null, System.Type.EmptyTypes, null );
+            reset.Invoke( null, null );
+            try
+            {
+                type.GetMethod( "A", flags, null, new[] { typeof( ApplicationViewMonoBehaviour.TutorialConditionBase.UISection[] ) }, null )
+                    .Invoke( null, new object[] { new[] { ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.MoveToolHudButton } } );
+                var mask = (int)type.GetField( "activeBitMask", flags ).GetValue( null );
+                Assert.Equal( (int)ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.MoveToolHudButton, mask );
+                Assert.Equal( 0, mask & (int)ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.PromptCertificateDeficiencyButton );
+            }
+            finally
+            {
+                reset.Invoke( null, null );
+            }
+        }
     }
 }

@@ -94,5 +94,28 @@ namespace Game.Tests
                 Assert.True( host.Game.IsActive() );
             } );
         }
+
+        // The factory's item array with two items of one asset and level (the start's two streets): both are
+        // created and handed back, while the asset loads (its caches emptied) and again from the caches.
+        [Fact]
+        public void TwoItemsOfOneAssetAreBothCreated()
+        {
+            GameStart.Run( host =>
+            {
+                Frames( 30 ); // the displays loaded
+                var streets = Playfield( host ).EnumerateStock().OfType<TileObjectItem>().Where( t => t.Definition.Id == 330 ).ToArray();
+                Assert.Equal( 2, streets.Length );
+                foreach ( var cache in new[] { "descriptionsCache", "gameObjectsCache" } )
+                    ( (IDictionary)typeof( UnityTileObjectRepresentationFactory ).GetField( cache, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static ).GetValue( null ) ).Clear();
+                for ( var pass = 0; pass < 2; pass++ )
+                {
+                    Dictionary<string, UnityEngine.GameObject> created = null;
+                    UnityTileObjectRepresentationFactory.Create( streets, ( result, args ) => created = result, null, host.Game.Mvc.Proxy<UnityViewProxy>().ResourceManager );
+                    for ( var i = 0; i < 30 && created == null; i++ ) Frames( 1 );
+                    Assert.NotNull( created );
+                    Assert.Equal( streets, created.Values.Select( g => Life.Unity.Utility.UnityGameObjectHelper.FindComponent<LifeViewMonoBehaviour.TileObjectDisplayObjectBase>( g, true ).Item ) );
+                }
+            } );
+        }
     }
 }

@@ -248,5 +248,18 @@ namespace Game.Tests
                 Assert.Equal( 1, JobTests.Amount( host, 7954 ) );
             } );
         }
+
+        // A view start on a device not yet tracked (AnalyticEventsMediator.TrackDevice): the device information is
+        // sent once and the device marked tracked.
+        [Fact]
+        public void ViewStartMarksTheDeviceTracked()
+        {
+            GameStart.Run( host =>
+            {
+                Settings( host ).Set( Setting.DeviceTracked, false );
+                Notify( host, new ViewStartedNotification() );
+                Assert.True( Settings( host ).Is( Setting.DeviceTracked ) );
+            } );
+        }
     }
 }

@@ -42,5 +42,23 @@ namespace Game.Tests
             Assert.Equal( 3, tick.Runs );
             Object.Destroy( host.gameObject );
         }
+
+        // A job enqueued while the frame pool's queue still holds work runs once that work is done, with no later Enqueue.
+        [Fact]
+        public void FpsPoolRunsJobsHeldWhileItsQueueWasBusy()
+        {
+            var pool = new UnityFpsWorkerPool( System.Threading.ThreadPriority.Normal );
+            var started = new System.Threading.ManualResetEventSlim();
+            var gate = new System.Threading.ManualResetEventSlim();
+            var ran = new System.Threading.CountdownEvent( 2 );
+            pool.Resume();
+            pool.Enqueue( new ActionJob( () => { started.Set(); gate.Wait(); } ) );
+            Assert.True( started.Wait( 5000 ) );
+            pool.Enqueue( new ActionJob( () => ran.Signal() ) ); // waits in the base queue behind the running job
+            pool.Enqueue( new ActionJob( () => ran.Signal() ) ); // held back: the base queue is not empty
+            gate.Set();
+            Assert.True( ran.Wait( 5000 ) );
+            pool.Dispose();
+        }
     }
 }

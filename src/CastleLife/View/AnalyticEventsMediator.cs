@@ -530,7 +530,7 @@ namespace CastleLife.View
             // The session request is executed directly, not queued like the analytics events.
             GetController().SendNotification(sessionRequest);
 
-            if (settingManager.Is(Setting.DeviceTracked)) {
+            if (!settingManager.Is(Setting.DeviceTracked)) {
                 SendAnalyticsDeviceInfo();
                 settingManager.Set(Setting.DeviceTracked, true);
             }

@@ -65,13 +65,13 @@ public partial class ApplicationViewMonoBehaviour
             ShopPopupSubCategory = 0x1000,
 
             /// <summary>HUD - news button</summary>
-            NewsHudButton = 0x23E8,
+            NewsHudButton = 0x2000,
 
             /// <summary>Crafting popup - produce button</summary>
-            CraftingPopupProduceButton = 0x47D0,
+            CraftingPopupProduceButton = 0x4000,
 
             /// <summary>HUD - move tool button</summary>
-            MoveToolHudButton = 0x8FA0
+            MoveToolHudButton = 0x8000
         }
 
         #endregion Definition
@@ -329,8 +329,7 @@ public partial class ApplicationViewMonoBehaviour
         {
             foreach (UISection uiSection in sections)
             {
-                // Several calls combine their bits; NewsHudButton and the values after it are not
-                // single bits, so their bits overlap those of other sections.
+                // Several calls combine their bits.
                 IntegerHelper.Set(ref activeBitMask, (int)uiSection);
             }
         }

@@ -611,12 +611,19 @@ namespace Common.Math
 			public override void AddRange(ComplexDArrayList collection) {
 				// Every value is checked before anything is added, so a rejected range leaves the
 				// list unchanged.
-				foreach (ComplexD ptr in collection) CheckValue(ptr);
+				int index = 0;
+				foreach (ComplexD ptr in collection) {
+					CheckValue(ptr);
+					if (collection.IndexOf(ptr) < index++) throw new NotSupportedException(InnerError.INT043);
+				}
 				_collection.AddRange(collection);
 			}
 
 			public override void AddRange(ComplexD[] array) {
-				foreach (ComplexD ptr in array) CheckValue(ptr);
+				foreach (ComplexD ptr in array) {
+					CheckValue(ptr);
+					if (global::System.Array.IndexOf(array, ptr) != global::System.Array.LastIndexOf(array, ptr)) throw new NotSupportedException(InnerError.INT043);
+				}
 				_collection.AddRange(array);
 			}
 

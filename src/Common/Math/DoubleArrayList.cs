@@ -651,11 +651,14 @@ namespace Common.Math
 			/// </summary>
 			public override void AddRange(DoubleArrayList collection)
 			{
-				// Values are compared only against the current contents, not against each other,
-				// so repeats inside the incoming collection are not caught here.
+				// Values are compared against the current contents and against the values before
+				// them in the incoming collection, so repeats inside it are caught too.
+				int i = 0;
 				foreach(double v in collection)
 				{
 					ValidateUniqueness(v);
+					if (collection.IndexOf(v) < i++)
+						throw new NotSupportedException(za.bhw.yI());
 				}
 				_collection.AddRange(collection);
 			}
@@ -665,6 +668,8 @@ namespace Common.Math
 				foreach(double v in values)
 				{
 					ValidateUniqueness(v);
+					if (Array.IndexOf(values, v) != Array.LastIndexOf(values, v))
+						throw new NotSupportedException(za.bhw.yI());
 				}
 				_collection.AddRange(values);
 			}

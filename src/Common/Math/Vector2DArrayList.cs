@@ -1143,8 +1143,10 @@ namespace Common.Math {
       public override void AddRange(Vector2DArrayList c) {
         // All values are checked before any is added, so a rejected duplicate leaves the list
         // unchanged.
+        int i = 0;
         foreach (Vector2D value in c) {
           IsUnique(value);
+          if (c.IndexOf(value) < i++) throw new NotSupportedException(Res.NotSupported_SetOnUniqueArrayList);
         }
         _collection.AddRange(c);
       }
@@ -1152,6 +1154,7 @@ namespace Common.Math {
       public override void AddRange(Vector2D[] array) {
         foreach (Vector2D value in array) {
           IsUnique(value);
+          if (Array.IndexOf(array, value) != Array.LastIndexOf(array, value)) throw new NotSupportedException(Res.NotSupported_SetOnUniqueArrayList);
         }
         _collection.AddRange(array);
       }

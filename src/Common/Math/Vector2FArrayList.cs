@@ -1321,6 +1321,7 @@ namespace Common.Math
             {
                 // Every incoming element is checked against current contents before anything is
                 // added. A single conflict rejects the whole batch and leaves the list unchanged.
+                int index = 0;
                 IVector2FEnumerator enumerator = list.GetEnumerator();
                 try
                 {
@@ -1329,6 +1330,10 @@ namespace Common.Math
                     {
                         incoming = enumerator.Current;
                         this.CheckUnique(incoming);
+                        if (list.IndexOf(incoming) < index++)
+                        {
+                            throw new NotSupportedException(za.bhw.yI());
+                        }
                     }
                 }
                 finally
@@ -1348,6 +1353,10 @@ namespace Common.Math
                 foreach (Vector2F incoming in array)
                 {
                     this.CheckUnique(incoming);
+                    if (Array.IndexOf(array, incoming) != Array.LastIndexOf(array, incoming))
+                    {
+                        throw new NotSupportedException(za.bhw.yI());
+                    }
                 }
                 this._collection.AddRange(array);
             }

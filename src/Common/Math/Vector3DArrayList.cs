@@ -1192,9 +1192,14 @@ namespace Common.Math
             /// </summary>
             public override void AddRange(Vector3DArrayList c)
             {
+                int index = 0;
                 foreach (Vector3D vectord in c)
                 {
                     this.Validate(vectord);
+                    if (c.IndexOf(vectord) < index++)
+                    {
+                        throw new NotSupportedException(za.bhw.yI());
+                    }
                 }
                 this._collection.AddRange(c);
             }
@@ -1204,6 +1209,10 @@ namespace Common.Math
                 foreach (Vector3D vectord in array)
                 {
                     this.Validate(vectord);
+                    if (Array.IndexOf(array, vectord) != Array.LastIndexOf(array, vectord))
+                    {
+                        throw new NotSupportedException(za.bhw.yI());
+                    }
                 }
                 this._collection.AddRange(array);
             }

@@ -1258,8 +1258,12 @@ namespace Common.Math
             {
                 // Every element is checked against the current contents before any is added, so a
                 // rejected range leaves the list unchanged.
+                int index = 0;
                 foreach (Vector3F element in value) {
                     CheckUnique(element);
+                    if (value.IndexOf(element) < index++) {
+                        throw new NotSupportedException();
+                    }
                 }
                 _collection.AddRange(value);
             }
@@ -1269,6 +1273,9 @@ namespace Common.Math
                 // As above, all elements are checked before the wrapped list is touched.
                 foreach (Vector3F element in value) {
                     CheckUnique(element);
+                    if (Array.IndexOf(value, element) != Array.LastIndexOf(value, element)) {
+                        throw new NotSupportedException();
+                    }
                 }
                 _collection.AddRange(value);
             }

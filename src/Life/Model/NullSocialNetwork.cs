@@ -76,7 +76,7 @@ namespace Life.Model
         }
 
         /// <summary>
-        /// Profiles are dequeued, not copied, so each one is handed out only once.
+        /// Profiles are peeked, not dequeued, so the first one is handed out on every request.
         /// </summary>
         private readonly System.Collections.Generic.Queue<ISocialProfile> pool = new System.Collections.Generic.Queue<ISocialProfile>();
         private bool isLoggedIn;
@@ -86,8 +86,7 @@ namespace Life.Model
         /// </summary>
         public NullSocialNetwork()
         {
-            // The pool starts with a single profile: the first Request succeeds and
-            // every later call fails.
+            // The pool starts with a single profile: every Request succeeds with it.
             this.pool.Enqueue(new SocialNullProfile { TranslationKey = Locale.Get("Base_EveryMan"), Name = Locale.Get("Base_Anonyomous"), ProfileUrl = Locale.Get("Base_Null"), Gender = SocialProfileGender.Male });
         }
 
@@ -150,7 +149,7 @@ namespace Life.Model
             {
                 if (0 < this.pool.Count)
                 {
-                    completitionCallback(SocialResult.Success, this.pool.Dequeue());
+                    completitionCallback(SocialResult.Success, this.pool.Peek());
                 }
                 else
                 {

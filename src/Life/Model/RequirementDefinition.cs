@@ -156,8 +156,8 @@ namespace Life.Model{
                     if(0 < observeGroupIds.Count){
                         foreach (var observeGroupId in observeGroupIds){
                             var observeGroup = itemManager.GetGroup(new GroupId(observeGroupId));
-                            // Group ids that resolve to no group are skipped here, but the
-                            // counting path below dereferences the group without this check.
+                            // Group ids that resolve to no group are skipped here, as in the
+                            // counting path below.
                             if (null == observeGroup) continue;
                             // Only ObserveExplicit equal to true selects explicit contents; false
                             // and null both take the deep observation.
@@ -178,6 +178,7 @@ namespace Life.Model{
 
                     if(0 < observeGroupIds.Count){
                         foreach(var observeGroupId in observeGroupIds){
+                            if (null == itemManager.GetGroup(new GroupId(observeGroupId))) continue;
                             // Without a filter the group's BaseAmount is used directly. With a
                             // filter the matching items are counted one by one, so the result is
                             // an item count, not a summed amount.

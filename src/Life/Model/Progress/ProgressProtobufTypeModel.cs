@@ -135,7 +135,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
     entityItemBase.DefinitionId = definitionId;
     int fieldNumber;
     // Fields are read until the sub-message ends, when the header is 0. Only tags with a setter on
-    // this type are applied.
+    // this type are applied; the payload of any other tag is skipped.
     while ((fieldNumber = k.ReadFieldHeader()) > 0)
     {
       ProgressProtobufTypeModel.SetterStruct setterStruct;
@@ -144,6 +144,8 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
         object fieldValue = setterStruct.ReadFunction(k);
         setterStruct.Function(j, fieldValue);
       }
+      else
+        k.SkipField();
     }
     // This runs only after every field is set, so the hook sees the fully loaded state together
     // with the item manager.

@@ -188,9 +188,10 @@ namespace Life.Unity.Model
 				
 			for (int i = 0; i < loadJob.Assets.Length; i++)
 			{
-				// Duplicate assets in one job are requested once per occurrence; the load callback
-				// skips ones already cached.
-				if (false == descriptionsCache.ContainsKey(loadJob.Assets[i]))
+				// Duplicate assets in one job are requested once, since the resource manager takes each
+				// path only once.
+				if (false == descriptionsCache.ContainsKey(loadJob.Assets[i]) && 
+				    false == pendingAssets.Contains(loadJob.Assets[i]))
 				{
 					pendingAssets.Add(loadJob.Assets[i]);
 					pendingDescriptionPaths.Add(string.Format(descriptionPath, loadJob.Assets[i], 
@@ -250,7 +251,8 @@ namespace Life.Unity.Model
 				loadJob.Descriptions[i] = level.Value;
 				string assetPath = string.Format(UnityTileObjectRepresentationFactory.assetPath, level.Value.Asset);
 
-				if (false == gameObjectsCache.ContainsKey(assetPath))
+				if (false == pendingAssets.Contains(assetPath) && 
+				    false == gameObjectsCache.ContainsKey(assetPath))
 				{
 					pendingAssets.Add(assetPath);
 				}
@@ -353,10 +355,10 @@ namespace Life.Unity.Model
 			{
 				TileObjectLevelAsset description = loadJob.Descriptions[i];
 				string assetPath = string.Format(UnityTileObjectRepresentationFactory.assetPath, description.Asset);
-				// Two items with the same asset produce the same key, and assets.Add then throws.
+				// A further item with the same asset gets its instance under the path and its index.
 				GameObject instance = GameObject.Instantiate(gameObjectsCache[assetPath]) as GameObject;
 				instance.SetActive(true);
-				assets.Add(assetPath, instance);
+				assets.Add(assets.ContainsKey(assetPath) ? assetPath + "#" + i : assetPath, instance);
 				LifeViewMonoBehaviour.TileObjectDisplayObjectBase graphic = instance.FindComponent<LifeViewMonoBehaviour.TileObjectDisplayObjectBase>(true);
 
 				graphic.Item = loadJob.Items[i];
@@ -380,7 +382,8 @@ namespace Life.Unity.Model
 				instance.transform.parent = containerGameObject.transform;
 			}
 			
-			// The callback gets instances keyed by asset path, not in item order.
+			// The callback gets instances keyed by asset path (a repeated asset by path and index), not
+			// in item order.
 			loadJob.Callback(assets, loadJob.Arguments);
 		}
 		

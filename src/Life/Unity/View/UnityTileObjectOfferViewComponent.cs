@@ -101,9 +101,9 @@ namespace Life.Unity.View
 				// skips it meanwhile.
 				tileObject = null;
 
-				// Loading is asynchronous; the placement mode travels as the single callback
-				// argument.
-				UnityTileObjectRepresentationFactory.Create(new TileObjectItem[] { newItem }, OnTileObjectRepresentationCreated, new object[] { mode }, facade.ResourceManager);
+				// Loading is asynchronous; the placement mode and the item travel as the callback
+				// arguments.
+				UnityTileObjectRepresentationFactory.Create(new TileObjectItem[] { newItem }, OnTileObjectRepresentationCreated, new object[] { mode, newItem }, facade.ResourceManager);
 			}
 			else
 			{
@@ -120,6 +120,13 @@ namespace Life.Unity.View
 
 			if (null != item.Value)
 			{
+				// A load that ends after its item was released or replaced is dropped with its object.
+				if (!ReferenceEquals(args[1], tileObjectItem))
+				{
+					GameObject.Destroy(item.Value);
+					return;
+				}
+
 				tileObject = item.Value.GetComponent(typeof(IDisplayObject)) as IDisplayObject;
 
 				// The representation has to be registered before placement and before listeners hear
@@ -243,13 +250,14 @@ namespace Life.Unity.View
 		}
 
 		/// <summary>
-		/// Destroy is only requested for a current item; a null item makes this do nothing.
+		/// Destroy is only requested for a current item whose display object has loaded; a null item
+		/// makes this do nothing.
 		/// </summary>
 		private void ReleaseTileObject(bool destroy)
 		{
 			if (null != tileObjectItem)
 			{
-				if (destroy)
+				if (destroy && null != tileObject)
 				{
 					tileObject.Destroy();
 				}
