@@ -45,31 +45,12 @@ namespace Life.Unity.Common.Worker
 
             base.InternalWorkStart (worker);
 
-            // Jobs held back while the base queue was busy are handed on, as Enqueue hands them on,
-            // once the base queue is empty; otherwise they would wait for a later Enqueue.
-            lock (this.requeueHandler)
-            {
-                Queue<IJob> clone = null;
-
-                var full = false;
-                lock (this.QueueSyncRoot) full = 0 == this.queueList.Count;
-
-                lock (this.requeueSyncRoot)
-                {
-                    if (full && 0 < this.requeueList.Count)
-                    {
-                        clone = this.requeueList;
-                        this.requeueList = new Queue<IJob> (clone.Count);
-                    }
-                }
-
-                if (clone == null) return;
-
-                var sleepTime = ((long) (this.delta * 10000000)) - (DateTime.UtcNow.Ticks - Interlocked.Exchange (ref this.lastStart, 0));
-                if (0 < sleepTime) Thread.Sleep (new TimeSpan (sleepTime));
-
-                base.Enqueue (clone);
-            }
+            // Held jobs are handed on by an Enqueue that finds the base queue empty; one of them goes
+            // through Enqueue again, so they do not wait for a later call.
+            IJob held = null;
+            var any = false;
+            lock (this.requeueSyncRoot) if (any = 0 < this.requeueList.Count) held = this.requeueList.Dequeue ();
+            if (any) Enqueue (held);
         }
 
         public override bool Enqueue (IJob job)
@@ -88,7 +69,7 @@ namespace Life.Unity.Common.Worker
                 var full = false;
 
                 // Jobs are only moved on when the base queue is empty; otherwise they wait in the
-                // requeue list until a worker empties the base queue (InternalWorkStart).
+                // requeue list for a later Enqueue (InternalWorkStart makes one after each job).
                 lock (this.QueueSyncRoot) full = 0 == this.queueList.Count;
 
 
