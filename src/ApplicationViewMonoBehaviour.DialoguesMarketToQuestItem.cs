@@ -795,7 +795,7 @@ public partial class ApplicationViewMonoBehaviour
         public override void A(global::Life.Unity.Model.UnityViewProxy proxy)
         {
             base.A(proxy);
-            if (null == GetComponent<UIAdvancedTexture>())
+            if (null == GetComponent<UIAdvancedTexture>(true))
             {
                 e();
                 F();

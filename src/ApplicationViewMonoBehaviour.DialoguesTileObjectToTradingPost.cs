@@ -243,8 +243,8 @@ public partial class ApplicationViewMonoBehaviour
         private IEnumerable<OfferDefinition> GetProduceOfferDefinitions(HarvestBuildingDefinition definition)
         {
             // Returns the offer definitions of the produce family keyed by the given harvest
-            // definition; when no key matches, the default pair yields null.
-            return (GetTileObjectItem() as HarvestBuildingItem).A(Family.OfferProduce).FirstOrDefault(i => i.Key.Definition == definition).Value;
+            // definition; when no key matches (a locked level), none.
+            return (GetTileObjectItem() as HarvestBuildingItem).A(Family.OfferProduce).FirstOrDefault(i => i.Key.Definition == definition).Value ?? new List<OfferDefinition>();
         }
 
         private IEnumerable<OfferItem> GetFilteredProductOfferItems(HarvestBuildingDefinition definition)
@@ -573,9 +573,9 @@ public partial class ApplicationViewMonoBehaviour
         private void RefreshTaskCostContainer()
         {
             var filteredOfferItems = upgradeOfferItems;
-            // Counts the upgrade offers, so a null list from no call to SetCustomOfferItemModels
-            // fails here; an empty list hides every container.
-            var isAnyOfferItem = 0 < filteredOfferItems.Count();
+            // Counts the upgrade offers; no call to SetCustomOfferItemModels yet (null) or an empty
+            // list hides every container.
+            var isAnyOfferItem = null != filteredOfferItems && 0 < filteredOfferItems.Count();
 
             // Show or hide the task cost container depending on if we have available item
             foreach (var upgradeOfferItemsContainer in UpgradeOfferItemsContainers)

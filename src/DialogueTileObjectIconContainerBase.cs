@@ -28,7 +28,7 @@ public partial class ApplicationViewMonoBehaviour
 			base.Load(viewProxy);
 			// Without a texture nothing is loaded and buttons and animations are refreshed at
 			// once. Otherwise they wait for the load callback.
-			if (null == GetComponent<UIAdvancedTexture>())
+			if (null == GetComponent<UIAdvancedTexture>(true))
 			{
 				RefreshButtons();
 				RefreshAnimations();

@@ -521,6 +521,11 @@ public partial class LifeViewMonoBehaviour
             SetActiveScrollViews();
         }
 
+        private void LateUpdate()
+        {
+            OptimizeScrollViews();
+        }
+
         /// <summary>
         /// Only horizontal clipping is checked; vertical position never hides an entry.
         /// </summary>
@@ -674,9 +679,7 @@ public partial class LifeViewMonoBehaviour
 
         private void CreateSiblingMask()
         {
-            // The container is instantiated twice, once by Instantiate and once by AddChild, and
-            // only the AddChild copy is kept.
-            container = NGUITools.AddChild(gameObject, Instantiate(ContainerPrefab) as GameObject);
+            container = NGUITools.AddChild(gameObject, ContainerPrefab);
             IconObject.transform.parent = container.transform;
             IconObject.transform.localPosition = Vector3.zero;
             container.transform.parent = transform;

@@ -436,9 +436,9 @@ public partial class LifeViewMonoBehaviour
         public override void Load(UnityViewProxy model)
         {
             base.Load(model);
-            // This checks only this GameObject, while the lookups elsewhere search children too. A
-            // texture that sits only on a child therefore takes this early path.
-            if (null == GetComponent<UIAdvancedTexture>())
+            // This checks only this GameObject, as the texture lookups below do. A texture that
+            // sits only on a child therefore takes this early path.
+            if (null == GetComponent<UIAdvancedTexture>(true))
             {
                 OnPreloadCompleted();
                 C();
@@ -482,7 +482,7 @@ public partial class LifeViewMonoBehaviour
         }
 
         /// <summary>
-        /// This assumes a UIAdvancedTexture exists among the children.
+        /// Without a UIAdvancedTexture on this GameObject, as in Load, there is no texture to clear.
         /// </summary>
         public override void Destroy()
         {
@@ -490,8 +490,11 @@ public partial class LifeViewMonoBehaviour
             {
                 resourceLoadJob.Cancel(true); resourceLoadJob = null;
             }
-            UnityComponentHelper.FindComponent<UIAdvancedTexture>(this, true).material = null;
-            UnityComponentHelper.FindComponent<UIAdvancedTexture>(this, true).mainTexture = null;
+            if (null != GetComponent<UIAdvancedTexture>(true))
+            {
+                UnityComponentHelper.FindComponent<UIAdvancedTexture>(this, true).material = null;
+                UnityComponentHelper.FindComponent<UIAdvancedTexture>(this, true).mainTexture = null;
+            }
 
             base.Destroy();
         }

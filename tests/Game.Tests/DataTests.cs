@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -22,6 +23,28 @@ namespace Game.Tests
             var cipher = Convert.FromBase64String(File.ReadAllText(Path.Combine(Root, "fg.txt")));
 
             Assert.Equal(File.ReadAllText(Path.Combine(Root, "settings.ini")), EncryptHelper.DecryptToString(cipher, za.bhw.fJ(), za.bhw.fj(), salt, salt, 1000));
+        }
+
+        private sealed class Entry
+        {
+            [Property] public string Name;
+        }
+
+        // A plain (not decoded) dictionary fills an object of the target type, as a decoded one does.
+        [Fact]
+        public void PlainDictionaryFillsTheTargetObject()
+        {
+            var entry = (Entry)new JsonHandler().Deserialize((object)new Dictionary<string, object> { { "Name", "Mill" } }, typeof(Entry));
+            Assert.Equal("Mill", entry.Name);
+        }
+
+        // An open generic base class matches a type derived from it, as an open generic interface matches its implementers.
+        [Fact]
+        public void OpenGenericBaseClassMatchesItsDerivedTypes()
+        {
+            Assert.True(ReflectionHelper.IsAssignableFrom(typeof(DecodedList), typeof(List<>)));
+            Assert.True(ReflectionHelper.IsAssignableFrom(typeof(DecodedList), typeof(IList<>)));
+            Assert.False(ReflectionHelper.IsAssignableFrom(typeof(DecodedList), typeof(Dictionary<,>)));
         }
     }
 }

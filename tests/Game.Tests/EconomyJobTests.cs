@@ -5,6 +5,8 @@ using System.Reflection;
 using CastleLife.View;
 using Life.Controller;
 using Life.Model;
+using Life.Unity.Common.Collision;
+using Life.Unity.Controller;
 using Life.Unity.Model;
 using Xunit;
 
@@ -135,6 +137,34 @@ namespace Game.Tests
                 row.SetOfferItem( offer, null );
                 Assert.Same( offer, JobTests.Field( row, "offerItem" ) );
             } );
+        }
+
+        class Hit : IUnityCollider
+        {
+            public bool TestRaycast( UnityEngine.Ray ray, out UnityRaycastHit hit, int layerMask ) { hit = new UnityRaycastHit { Collider = this, Transform = new UnityEngine.GameObject( "hit" ).transform }; return true; }
+            public UnityEngine.Bounds bounds { get { return default( UnityEngine.Bounds ); } }
+        }
+
+        // A trading post mediator whose ambassador is still loading (asked for at its registration): the view's start
+        // and a tap on the world that hits a collider pass the figure over; it loads frames later and waves.
+        [Fact]
+        public void TradingPostViewStartAndTapBeforeTheAmbassadorHasLoaded()
+        {
+            RunTests.LogsNoError( () => GameStart.Run( host =>
+            {
+                var input = new UnityInputHandler();
+                typeof( UnityInputHandler ).GetProperty( "ClickTarget" ).SetValue( input, UnityInputHandler.EventTarget.World );
+                var post = new TradingPostMediator( (IUnityScene)JobTests.Field( JobTests.Mediator<TradingPostMediator>( host ), "scene" ), input );
+                post.Register( host.Game.Mvc, "Load" );
+                Assert.Null( JobTests.Field( post, "ambassadorBehaviour" ) );
+                post.HandleNotification( new ViewStartedNotification() );  // NullReferenceException without the mend
+                var hit = new Hit();
+                UnityCollision.Add( hit );
+                try { typeof( TradingPostMediator ).GetMethod( "OnUpdate", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( post, new object[] { input, 0f } ); }  // NullReferenceException without the mend
+                finally { UnityCollision.Remove( hit ); }
+                JobTests.Frames( 10 );
+                Assert.NotNull( JobTests.Field( post, "ambassadorBehaviour" ) );
+            } ) );
         }
     }
 }

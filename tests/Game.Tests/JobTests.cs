@@ -232,5 +232,69 @@ namespace Game.Tests
                 Assert.Equal( 2, container.GetChildDialogues().Distinct().Count() );
             } );
         }
+
+        class IconContainer : LifeViewMonoBehaviour.DialogueDefinitionIconContainerBase { }
+        class TileObjectIconContainer : ApplicationViewMonoBehaviour.DialogueTileObjectIconContainerBase { }
+
+        // An offer's and a tile object's icon dialogue without a texture of their own: their Load completes them at
+        // once, the offer icon's Destroy runs through to the base.
+        [Fact]
+        public void IconDialogueWithoutATextureLoadsAndIsDestroyed()
+        {
+            var icon = new GameObject( "icon" ).AddComponent<IconContainer>();
+            var loaded = false;
+            icon.OnPreloadComplete += ( sender, e ) => loaded = true;
+            icon.Load( null );                                           // NullReferenceException without the mend
+            Assert.True( loaded );
+            icon.Destroy();                                              // NullReferenceException without the mend
+            var tileObjectIcon = new GameObject( "tileObjectIcon" ).AddComponent<TileObjectIconContainer>();
+            tileObjectIcon.Load( null );                                 // NullReferenceException without the mend
+            Object.Destroy( icon.gameObject );
+            Object.Destroy( tileObjectIcon.gameObject );
+        }
+
+        class HighlightIcon : LifeViewMonoBehaviour.WidgetHighlightIconBase { }
+
+        // An offer row's highlight icon shown, hidden and shown again (ShowHighlightStatus): each container it builds
+        // is its own and goes with it.
+        [Fact]
+        public void HighlightIconLeavesNoContainerBehind()
+        {
+            var widget = new GameObject( "highlight" );
+            widget.SetActive( false );
+            var highlight = widget.AddComponent<HighlightIcon>();
+            highlight.ContainerPrefab = new GameObject( "Mask" );
+            highlight.IconObject = new GameObject( "Icon" );
+            for ( var i = 0; i < 2; i++ ) { widget.SetActive( true ); widget.SetActive( false ); }
+            Object.DestroyImmediate( widget );
+            Assert.Null( GameObject.Find( "Mask(Clone)" ) );            // the containers left at the root without the mend
+            Object.DestroyImmediate( highlight.ContainerPrefab );
+        }
+
+        class ScrollOptimizer : LifeViewMonoBehaviour.WidgetClippedScrollViewOptimizerBase { }
+
+        // The shop category's scroll view optimizer on a panel clipped 400 wide: the next frame hides the entry off
+        // the panel and keeps the one on it.
+        [Fact]
+        public void ScrollViewOptimizerHidesTheEntriesOffThePanel()
+        {
+            var scroll = new GameObject( "scroll" );
+            scroll.SetActive( false );
+            var panel = scroll.AddComponent<UIPanel>();
+            panel.clipping = UIDrawCall.Clipping.SoftClip;
+            panel.finalClipRegion = new Vector4( 0, 0, 400, 400 );
+            scroll.AddComponent<ScrollOptimizer>().Parent = scroll.transform;
+            var entries = new[] { 0f, 1000f }.Select( x =>
+            {
+                var entry = new GameObject( "entry", typeof( UIDragScrollView ) );
+                entry.transform.parent = scroll.transform;
+                entry.transform.localPosition = new Vector3( x, 0, 0 );
+                return entry;
+            } ).ToArray();
+            scroll.SetActive( true );
+            Frames( 1 );
+            Assert.Equal( new[] { true, false }, entries.Select( e => e.activeSelf ) ); // both shown without the mend
+            Object.Destroy( scroll );
+        }
     }
 }

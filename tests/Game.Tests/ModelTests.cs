@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Common.Mvc;
 using Life.Controller;
 using Life.Controller.Module;
 using Life.Model;
+using Life.Model.Progress;
 using Xunit;
 
 namespace Game.Tests
@@ -126,6 +129,35 @@ namespace Game.Tests
             }
         }
 
+        // Facebook profile requests answered as the plugin answers them (the stand-in plugin keeps no handler, so the
+        // requestor's handlers are called here): a failed request with no result, and two requests for one profile, made
+        // before either is answered, without a picture and then with one: each caller hears its answer, with the picture
+        // that it asked for.
+        [Fact]
+        public void FacebookProfileRequestsAnswerTheirCallers()
+        {
+            var type = typeof(Life.Unity.Model.UnityFacebookSocialNetwork).GetNestedType("ProfileRequestor", BindingFlags.NonPublic);
+            var results = new List<string>();
+            object Request(int size) { return Activator.CreateInstance(type, new Common.Serialization.JsonHandler(null), new Action<SocialResult, ISocialProfile>((r, p) => results.Add(r + (null != ((Life.Unity.Model.UnitySocialProfile)p).ProfileImage ? " picture" : ""))), "4143", new Common.Math.Vector2I(size, size)); }
+            void Answer(object requestor, string handler, params object[] args) { type.GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(requestor, args); }
+
+            Answer(Request(0), "OnProfileRequestComplete", "error", null);
+            Assert.Equal(new[] { "Failure" }, results);
+
+            var profile = string.Format("{{\"{0}\":\"4143\",\"{1}\":\"u\",\"{2}\":\"n\",\"{3}\":\"{4}\"}}", za.bhw.Aak(), za.bhw.xO(), za.bhw.xo(), za.bhw.MP(), za.bhw.yD());
+            foreach (var size in new[] { 0, 8 })
+            {
+                results.Clear();
+                foreach (var requestor in new[] { Request(size), Request(size) })
+                {
+                    Answer(requestor, "OnProfileRequestComplete", null, profile);
+                    if (0 < size) Answer(requestor, "OnImageRequestComplete", new UnityEngine.Texture2D());
+                }
+                var answer = 0 < size ? "Success picture" : "Success";
+                Assert.Equal(new[] { answer, answer }, results);
+            }
+        }
+
         // A saved item with a field that its type no longer has: that field's payload is passed over and the fields after it load.
         [Fact]
         public void ProgressLoadSkipsAFieldTheItemTypeNoLongerHas()
@@ -147,6 +179,73 @@ namespace Game.Tests
             requirement.ObserveGroupIds.Add(2);
             Assert.Equal(0L, requirement.Amount(game.Player.ItemManager));
             Assert.True(requirement.A(game.Player.ItemManager));
+        }
+
+        // A progress handler that holds no copy (Count 1, as the local and remote ones) and counts the copies saved to it;
+        // as the settings' store, it holds no setting.
+        private sealed class ProgressCopies : IProgressIO, ISettingIO
+        {
+            public int Saved;
+            public int Count { get { return 1; } }
+            public void Initialize(ProgressConfig config) { }
+            public void Save(Stream input, ProgressMeta header, IList<ProgressPreferenceItem> options, Action<bool, IProgressIO, IProgressSlot> process) { Saved++; process(true, this, null); }
+            public void Load(Action<IEnumerable<IProgressSlot>> invokation) { invokation(new IProgressSlot[0]); }
+            public void Backup(IEnumerable<ProgressEntity> items, params string[] subfolders) { }
+            public bool TryReveal(out Stream source, out ProgressSerializationType contentEncoding, params string[] subfolders) { source = null; contentEncoding = ProgressSerializationType.ProtoBuf; return false; }
+            public void Cleanup() { }
+            public bool Set(string key, string value) { return true; }
+            public string Get(string key) { return null; }
+            public bool Save() { return true; }
+            public void Clear() { }
+        }
+
+        // The progress module's commands: its disposal removes each one that it registered, the cloud save too.
+        [Fact]
+        public void DisposedProgressModuleLeavesNoCommand()
+        {
+            var mvc = new MvcHandler(null, null, null);
+            new ProgressModule(mvc, PlayerProxy.ID, null).Dispose();
+            Assert.False(mvc.GetController().IsRegistered(CustomNotificationBase<ProgressSaveNotification>.ID));
+            Assert.False(mvc.GetController().IsRegistered(CustomNotificationBase<ProgressSaveCloudNotification>.ID));
+        }
+
+        // A silent synchronous save writes the progress (it only reports nothing); a comparison before any copy is
+        // loaded (a first start) answers its callback with no copy found.
+        [Fact]
+        public void SilentSaveWritesAndCompareWithoutCopiesAnswers()
+        {
+            var game = new Game();
+            var copies = new ProgressCopies();
+            var manager = new ProgressManager(new ProgressConfig(1), new SettingManager(copies), copies, copies, copies);
+            new ProgressModule(game.Mvc, PlayerProxy.ID, manager);
+            var runnerType = typeof(ProgressManager).Assembly.GetType("Life.Controller.ProgressObserverRunner");
+            var runner = Activator.CreateInstance(runnerType, game.Player, game.Mvc.Proxy<ProgressProxy>());
+            runnerType.GetField("IsLoaded", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(runner, true);
+            runnerType.GetMethod("SaveSync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(runner, new object[] { ProgressSource.Local, true });
+            Assert.Equal(1, copies.Saved);
+
+            var answered = false;
+            ProgressMeta found = null;
+            new ProgressManager(new ProgressConfig(1), new SettingManager(copies), copies, copies, copies).Compare((newer, meta, source) => { answered = !newer; found = meta; }, ProgressSource.Cloud);
+            Assert.True(answered);
+            Assert.Null(found);
+        }
+
+        // A charge whose bailment flag is null: the progress saves it (a null has no payload, so the field is left
+        // out) and it loads back as a bailment, as the charge group already counts a null one.
+        [Fact]
+        public void ProgressSavesAChargeWithANullBailmentFlag()
+        {
+            var game = new Game();
+            var model = (ProtoBuf.Meta.TypeModel)Activator.CreateInstance(typeof(ItemManager).Assembly.GetType("Life.Model.Progress.ProgressProtobufTypeModel"), game.Player.ItemManager, null);
+            var charge = game.Player.A<ChargeItem>(game.Player.ItemManager.Definitions.Roots[600u]);
+            charge.a((bool?)null);
+            var stream = new MemoryStream();
+            model.Serialize(stream, charge);
+            stream.Position = 0;
+            var item = (ChargeItem)model.Deserialize(stream, null, typeof(Life.Model.Data.EntityItemBase));
+            Assert.Equal(charge.Id, item.Id);
+            Assert.True(item.f());
         }
     }
 }

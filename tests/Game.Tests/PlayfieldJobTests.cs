@@ -265,6 +265,22 @@ namespace Game.Tests
             } );
         }
 
+        // A HUD window's collect-all event (UnityHudMainMediator's custom event handler): every building on the
+        // playfield gets its apply, so the ready sawmill's wood is booked.
+        [Fact]
+        public void HudCollectAllEventHarvestsTheBuildings()
+        {
+            GameStart.Run( host =>
+            {
+                var sawmill = Sawmill( host );
+                for ( var i = 0; i < 3; i++ ) Fire( host, sawmill, new BoostEvent() );
+                var hud = ( (System.Collections.IEnumerable)Field( Mediator( host, "UnityHudMainMediator" ), "viewComponents" ) ).Cast<object>().Single();
+                ( (UnityWindowElement)Field( hud, "<DisplayElement>k__BackingField" ) ).Content.RaiseEvent( new ViewEventArguments( ViewEventAction.Apply, "CollectAll" ) );
+                Frames( 2 );
+                Assert.Equal( 5, Amount( host, 104 ) );
+            } );
+        }
+
         // The crafting popup's offer (UnityPopupTileObjectMediator.OnRequestOfferProduce) on a built workbench: two
         // wood trunks paid, the workbench crafting.
         [Fact]
@@ -363,6 +379,55 @@ namespace Game.Tests
                 Assert.False( host.Game.Mvc.Proxy<UnityViewProxy>().RepresentationManager.HasDisplayObject( preview ) );
                 Assert.True( host.Game.IsActive() );
             } ) );
+        }
+
+        class IdleCrafting : ApplicationViewMonoBehaviour.DialogueTileObjectIdleCraftingBase { }
+        class MonsterProduction : ApplicationViewMonoBehaviour.DialogueTileObjectProductionMonsterBase { }
+        class Container : LifeViewMonoBehaviour.DialogueBase { }
+        class Button : LifeViewMonoBehaviour.ButtonCustomEventBase { }
+
+        // The sawmill's crafting dialogue updated with its locked next level picked (a level tab's SelectItem, which
+        // UnityPopupTileObjectIdleCraftingViewComponent.OnItemSelected hands on): no produce offer is that level's, so
+        // the apply button gets none and the produce container is hidden.
+        [Fact]
+        public void CraftingDialogueWithItsLockedLevelPickedShowsNoProduceOffer()
+        {
+            GameStart.Run( host =>
+            {
+                var sawmill = Sawmill( host );
+                var dialogue = new UnityEngine.GameObject( "dialogue" ).AddComponent<IdleCrafting>();
+                var apply = new UnityEngine.GameObject( "apply" ).AddComponent<Button>();
+                apply.OnClickEvent = ViewEventAction.Apply;
+                apply.transform.parent = dialogue.transform;
+                var produce = new UnityEngine.GameObject( "produce" ).AddComponent<Container>();
+                dialogue.ProduceOfferItemsContainers = new LifeViewMonoBehaviour.DialogueBase[] { produce };
+                dialogue.UpgradeOfferItemsContainers = new LifeViewMonoBehaviour.DialogueBase[0];
+                dialogue.BuildingLevelsContainers = new ApplicationViewMonoBehaviour.DialogueHarvestBuildingLevelsContainerBase[0];
+                dialogue.Init( host.Game.Mvc.Proxy<UnityViewProxy>() );
+                dialogue.SetTileObjectItemModels( new TileObjectItem[] { sawmill } );
+                dialogue.SetUpgradeOfferItemsModel( new OfferItem[0] );
+                dialogue.SetProduceOfferItemsModel( new[] { Offer( host, 710 ) } );
+                dialogue.SetCustomOfferItemModels( new OfferItem[0] );
+                dialogue.SetSelectedObjectModels( new object[] { Player( host ).ItemManager.Definitions.Roots[313] } );
+                dialogue.b();                                        // NullReferenceException without the mend
+                Assert.Null( apply.ObjectParameter );
+                Assert.False( produce.gameObject.activeSelf );
+            } );
+        }
+
+        // The monster production dialogue loaded before any custom (upgrade) offers were set: it loads as one with no
+        // upgrade offers, its task cost container hidden.
+        [Fact]
+        public void MonsterProductionDialogueLoadedBeforeItsCustomOffers()
+        {
+            GameStart.Run( host =>
+            {
+                var dialogue = new UnityEngine.GameObject( "dialogue" ).AddComponent<MonsterProduction>();
+                var taskCost = new UnityEngine.GameObject( "taskCost" ).AddComponent<Container>();
+                dialogue.UpgradeOfferItemsContainers = new LifeViewMonoBehaviour.DialogueBase[] { taskCost };
+                dialogue.Load( host.Game.Mvc.Proxy<UnityViewProxy>() );  // NullReferenceException without the mend
+                Assert.False( taskCost.gameObject.activeSelf );
+            } );
         }
     }
 }

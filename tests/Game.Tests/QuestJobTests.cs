@@ -147,5 +147,45 @@ namespace Game.Tests
                 reset.Invoke( null, null );
             }
         }
+
+        class QuestGiverIcon : ApplicationViewMonoBehaviour.DialogueQuestGiverIconContainerBase { }
+
+        // A quest giver's icon dialogue without a texture of its own completes at once.
+        [Fact]
+        public void QuestGiverIconWithoutATextureCompletesAtOnce()
+        {
+            var icon = new UnityEngine.GameObject( "questGiver" ).AddComponent<QuestGiverIcon>();
+            var loaded = false;
+            icon.OnLoadComplete += ( sender, e ) => loaded = true;
+            icon.A( (UnityViewProxy)null );                              // NullReferenceException without the mend
+            Assert.True( loaded );
+            UnityEngine.Object.Destroy( icon.gameObject );
+        }
+
+        // Tutorial steps that set their target building (TutorialConditionBase's target) on start enable the section
+        // of the button the step asks for, as the other steps do, so its condition shows on that building's popup.
+        [Theory]
+        [InlineData( "TutorialStepUpgradeSeriesBuilding", ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupUpgradeButton )]
+        [InlineData( "TutorialStepBoostConstructing", ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupConstructionBoostButton )]
+        [InlineData( "TutorialStepBoostProducing", ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupProducingBoostButton )]
+        [InlineData( "TutorialStepBakeBread", ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.CraftingPopupProduceButton )]
+        public void TutorialStepStartEnablesItsSection( string step, ApplicationViewMonoBehaviour.TutorialConditionBase.UISection section )
+        {
+            GameStart.Run( host =>
+            {
+                var type = typeof( ApplicationViewMonoBehaviour.TutorialConditionBase );
+                var flags = BindingFlags.NonPublic | BindingFlags.Static;
+                type.GetMethod( "a", flags, null, System.Type.EmptyTypes, null ).Invoke( null, null );
+                var stepType = typeof( UnityHudMainMediator ).Assembly.GetType( "CastleLife.View.Tutorial." + step );
+                var ids = System.Array.CreateInstance( typeof( UnityHudMainMediator ).Assembly.GetType( "CastleLife.View.TutorialStepBase+TargetDefinitionId" ), 2 );
+                ids.SetValue( System.Enum.ToObject( ids.GetType().GetElementType(), 178L ), 0 );
+                ids.SetValue( System.Enum.ToObject( ids.GetType().GetElementType(), 1609L ), 1 );
+                var instance = System.Activator.CreateInstance( stepType, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { Mediator( host, "TutorialMediator", "" ), step.EndsWith( "SeriesBuilding" ) ? ids : ids.GetValue( 0 ) }, null );
+                stepType.GetMethod( "A", BindingFlags.NonPublic | BindingFlags.Instance, null, System.Type.EmptyTypes, null ).Invoke( instance, null );
+                var mask = (int)type.GetField( "activeBitMask", flags ).GetValue( null );
+                type.GetMethod( "a", flags, null, System.Type.EmptyTypes, null ).Invoke( null, null );
+                Assert.Equal( (int)section, mask & (int)section );
+            } );
+        }
     }
 }

@@ -117,5 +117,28 @@ namespace Game.Tests
                 }
             } );
         }
+
+        // The factory's thumbnails for two definitions whose levels share one thumbnail file (the sawmill and its second
+        // level, of one asset): the load ends and hands the shared thumbnail back, while the description and thumbnail
+        // load (their caches emptied) and again from the caches.
+        [Fact]
+        public void TwoDefinitionsOfOneThumbnailGetIt()
+        {
+            GameStart.Run( host =>
+            {
+                Frames( 30 );
+                var definitions = new[] { 310u, 313u }.Select( id => (TileObjectDefinition)Player( host ).ItemManager.Definitions.Roots[id] ).ToArray();
+                foreach ( var cache in new[] { "descriptionsCache", "thumbnailsCache" } )
+                    ( (IDictionary)typeof( UnityTileObjectRepresentationFactory ).GetField( cache, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static ).GetValue( null ) ).Clear();
+                for ( var pass = 0; pass < 2; pass++ )
+                {
+                    Dictionary<string, UnityEngine.Texture2D> loaded = null;
+                    UnityTileObjectRepresentationFactory.CreateThumbnails( definitions, ( result, args ) => loaded = result, null, host.Game.Mvc.Proxy<UnityViewProxy>().ResourceManager );
+                    for ( var i = 0; i < 30 && loaded == null; i++ ) Frames( 1 );
+                    Assert.NotNull( loaded );
+                    Assert.Single( loaded );
+                }
+            } );
+        }
     }
 }

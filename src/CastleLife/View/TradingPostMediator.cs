@@ -57,7 +57,7 @@ namespace CastleLife.View
         {
             scene = g;
             // The tap handler is registered at construction, before the ambassador object exists.
-            // Taps before loading completes reach OnUpdate with no display object.
+            // Taps before loading completes reach OnUpdate with no display object and are passed over.
             h.AddOnUpdateCallback(OnUpdate);
         }
 
@@ -507,6 +507,10 @@ namespace CastleLife.View
 
         private void StartAmbassadorBehaviour(DemandItem item)
         {
+            if (null == ambassadorBehaviour)
+            {
+                return;
+            }
             if (null != item)
             {
                 // Any status other than Undefined counts as started, so later state changes take
@@ -648,7 +652,7 @@ namespace CastleLife.View
 
             // Only a hit on the root transform counts. A collider on a child object would not
             // match.
-            if (ambassadorDisplayObject.Transform == hitInfo.Transform)
+            if (null != ambassadorDisplayObject && ambassadorDisplayObject.Transform == hitInfo.Transform)
             {
                 // Creates the view once; after that the call returns early and only visibility
                 // changes.

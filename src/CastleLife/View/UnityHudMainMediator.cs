@@ -265,9 +265,9 @@ namespace CastleLife.View {
         /// Handles custom events of the view components.
         /// </summary>
         private void HandleCustomPromptEvent(object source, ViewEventArguments viewEventArguments) {
-            // The fast-forward confirm parameter is handled here as a rewind; every other custom
-            // event is passed on with no owner.
-            if(string.Equals(viewEventArguments.Parameter, UnityI18N.DialogFSConfirm)) {
+            // The collect-all event is handled here as a rewind; every other custom event is
+            // passed on with no owner.
+            if(string.Equals(viewEventArguments.Parameter, EventCollectAll)) {
                 OnRewind();
             }
             else {

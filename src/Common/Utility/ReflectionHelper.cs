@@ -50,10 +50,18 @@ namespace Common.Utility
         {
             var tmpType = t2;
 
-            // For an open generic definition, only implemented interfaces are compared, so a
-            // generic base class such as List<> is never matched.
+            // For an open generic definition, a class such as List<> is compared with the type and
+            // its base classes, and an interface with the implemented interfaces.
             if ( tmpType.IsGenericTypeDefinition && tmpType.IsGenericType )
             {
+                for ( var baseType = t1; tmpType.IsClass && baseType != null; baseType = baseType.BaseType )
+                {
+                    if ( baseType.IsGenericType && baseType.GetGenericTypeDefinition() == tmpType )
+                    {
+                        return true;
+                    }
+                }
+
                 return t1.GetInterfaces().Any( c => c.IsGenericType && c.GetGenericTypeDefinition() == tmpType );
             }
 

@@ -151,10 +151,11 @@ namespace Life.Controller
         try
         {
           this.playerProxy.B();
+          ProgressResult progressResult = this.progressProxy.c().Save(source, this.playerProxy.A(), silent);
           if (silent)
             return;
           // The result is passed to OnSaveResult synchronously, on the calling thread.
-          this.OnSaveResult(this.progressProxy.c().Save(source, this.playerProxy.A(), silent));
+          this.OnSaveResult(progressResult);
         }
         finally
         {

@@ -14,8 +14,8 @@ namespace Life.Model
         private uint internalChargedDefinitionId;
         private uint internalChargeSourceItemId;
         /// <summary>
-        /// Bailment starts as true to match DefaultValue(true); with null it is still a valid third
-        /// state.
+        /// Bailment starts as true to match DefaultValue(true); null is a third state in memory only:
+        /// it is not saved, so it loads back as true, which the charge group counts it as anyway.
         /// </summary>
         private bool? internalIsBailment = true;
         private static System.Type[] types = new System.Type[] { typeof(RootItem), typeof(ChargeItem) };

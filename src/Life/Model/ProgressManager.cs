@@ -282,8 +282,8 @@ namespace Life.Model {
                 if (state.Counter.Lock()) {
                     var newer = false;
 
-                    // Assumes the list is not empty; an empty list would throw here.
-                    var latestEntity = this.progressList.First.Value;
+                    // With no entity loaded yet, no fetched copy counts as newer.
+                    var latestEntity = null == this.progressList.First ? null : this.progressList.First.Value;
                     ProgressMeta foundEntity = null;
                     ProgressMeta firstEntity = null;
 

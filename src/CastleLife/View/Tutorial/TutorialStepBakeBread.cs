@@ -4,8 +4,8 @@ namespace CastleLife.View.Tutorial
 	
 	using Common.Linq;
 	/// <summary>
-	/// Tutorial step that highlights idle buildings of the target definition and blocks the
-	/// crafting produce button.
+	/// Tutorial step that highlights idle buildings of the target definition and enables the
+	/// crafting produce button section.
 	/// </summary>
 	internal class TutorialStepBakeBread : CastleLife.View.TutorialStepBase
 	{
@@ -53,7 +53,7 @@ namespace CastleLife.View.Tutorial
       )));
 			this.AddMarkerIcon(true, tileObjects);
 			ApplicationViewMonoBehaviour.TutorialConditionBase.a((uint)(this.currentTileObjectDefinitionId));
-			ApplicationViewMonoBehaviour.TutorialConditionBase.a(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.CraftingPopupProduceButton);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.A(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.CraftingPopupProduceButton);
 		}
 	}
 }

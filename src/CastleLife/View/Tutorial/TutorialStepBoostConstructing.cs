@@ -24,7 +24,7 @@ namespace CastleLife.View.Tutorial
       )));
 			this.AddMarkerIcon(true, this.tileObjects);
 			ApplicationViewMonoBehaviour.TutorialConditionBase.a((uint)(this.CurrentTileObjectDefinitionId));
-			ApplicationViewMonoBehaviour.TutorialConditionBase.a(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupConstructionBoostButton);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.A(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupConstructionBoostButton);
 		}
 		
 		internal override void a()

@@ -5,8 +5,8 @@ namespace CastleLife.View.Tutorial
 	using Common.Linq;
 	
 	/// <summary>
-	/// Tutorial step that highlights producing buildings of the target definition and blocks the
-	/// producing boost button.
+	/// Tutorial step that highlights producing buildings of the target definition and enables the
+	/// producing boost button section.
 	/// </summary>
 	internal class TutorialStepBoostProducing : CastleLife.View.TutorialStepBase
 	{
@@ -55,7 +55,7 @@ namespace CastleLife.View.Tutorial
       )));
 			this.AddMarkerIcon(true, tileObjects);
 			ApplicationViewMonoBehaviour.TutorialConditionBase.a((uint)(this.CurrentTileObjectDefinitionId));
-			ApplicationViewMonoBehaviour.TutorialConditionBase.a(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupProducingBoostButton);
+			ApplicationViewMonoBehaviour.TutorialConditionBase.A(ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupProducingBoostButton);
 		}
 	}
 }

@@ -46,8 +46,8 @@ namespace CastleLife.View.Tutorial {
 
 			// 가격을 보여줌
 			ApplicationViewMonoBehaviour.TutorialConditionBase.a((uint)currentTileObjectDefinitionId);
-			// Hides the upgrade button in the info popup while the price is shown.
-			ApplicationViewMonoBehaviour.TutorialConditionBase.a(new ApplicationViewMonoBehaviour.TutorialConditionBase.UISection[] {
+			// Enables the upgrade button section of the info popup while the price is shown.
+			ApplicationViewMonoBehaviour.TutorialConditionBase.A(new ApplicationViewMonoBehaviour.TutorialConditionBase.UISection[] {
 				ApplicationViewMonoBehaviour.TutorialConditionBase.UISection.InfoPopupUpgradeButton,
 			});
 		}

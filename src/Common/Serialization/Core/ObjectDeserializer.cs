@@ -78,9 +78,20 @@ namespace Common.Serialization.Core
 				{
 					return GenericDictionary(value, type);
 				}
+				// A plain dictionary is copied into a DecodedDictionary, so it fills the object as a
+				// decoded one does.
+				DecodedDictionary decoded = value as DecodedDictionary;
+				if (decoded == null)
+				{
+					decoded = new DecodedDictionary();
+					foreach (DictionaryEntry entry in (IDictionary)value)
+					{
+						decoded.Add((string)entry.Key, entry.Value);
+					}
+				}
 				// GetDictionary throws "Type is not set" when type is null, so a dictionary with
 				// no target type fails here.
-				return GetDictionary(value as DecodedDictionary, null, type, null);
+				return GetDictionary(decoded, null, type, null);
 			}
 			DecodedList decodedList = value as DecodedList;
 			if (decodedList != null)

@@ -88,9 +88,10 @@ namespace Life.Controller.Module
     {
       // Unregisters the commands, removes the proxy, and then stops the observer if one was
       // created.
-      this.mvc.GetController().RemoveCommand(new string[13]
+      this.mvc.GetController().RemoveCommand(new string[14]
       {
         CustomNotificationBase<ProgressSaveNotification>.ID,
+        CustomNotificationBase<ProgressSaveCloudNotification>.ID,
         CustomNotificationBase<ProgressPushScoreNotification>.ID,
         CustomNotificationBase<ProgressFetchCompareNotification>.ID,
         CustomNotificationBase<ProgressFetchNotification>.ID,

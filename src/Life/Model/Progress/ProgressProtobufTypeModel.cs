@@ -76,9 +76,10 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
       if (getterStruct.FieldNumber != 181)
       {
         object memberValue = getterStruct.Function(j);
-        // Options are all false, so members equal to their default are left out. On load such
-        // members keep whatever the constructed instance holds.
-        if (this.options.SerializeDefaultValues || !ValueHelper.AreEqual(memberValue, getterStruct.DefaultValue))
+        // Options are all false, so members equal to their default are left out, as are null
+        // members, which have no payload. On load such members keep whatever the constructed
+        // instance holds.
+        if (memberValue != null && (this.options.SerializeDefaultValues || !ValueHelper.AreEqual(memberValue, getterStruct.DefaultValue)))
         {
           WireType wireType = getterStruct.WireType;
           // A long whose top 16 bits are zero is written as a varint, which is shorter. For
@@ -388,7 +389,7 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
   }
 
   /// <summary>
-  /// A null value writes no payload of its own.
+  /// A null value writes no payload of its own; Serialize leaves null members out.
   /// </summary>
   public static void Write_Boolean_Nullable(object value, ProtoWriter writer)
   {

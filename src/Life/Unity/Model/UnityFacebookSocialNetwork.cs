@@ -22,7 +22,7 @@ namespace Life.Unity.Model
 
             public ProfileCompareWrapper(string networkId, Vector2I pictureDimension)
             {
-                this.hash = ObjectHelper.CombineHashCodes(new object[]
+                this.hash = ObjectHelper.CombineHashCodes2(new object[]
                 {
                     networkId,
                     pictureDimension.X,
@@ -83,10 +83,11 @@ namespace Life.Unity.Model
 
             private void OnProfileRequestComplete(string error, object result)
             {
-                // The JSON is parsed, and its fields are read, before the error is checked.
-                JsonDictionary resultString = this.jsonHandler.DecodeDictionary(result.ToString(), null);
+                // The JSON is parsed, and its fields are read, only when no error came back; a failed
+                // request gets a profile with the asked id alone.
+                JsonDictionary resultString = string.IsNullOrEmpty(error) ? this.jsonHandler.DecodeDictionary(result.ToString(), null) : null;
                 SocialResult success = (!string.IsNullOrEmpty(error)) ? SocialResult.Failure : SocialResult.Success;
-                this.profile = new UnitySocialProfile
+                this.profile = (null == resultString) ? new UnitySocialProfile { Network = SocialNetwork.Facebook, NetworkId = this.networkId } : new UnitySocialProfile
                 {
                     Network = SocialNetwork.Facebook,
                     NetworkId = resultString[za.bhw.Aak()].ToString(),
@@ -104,9 +105,9 @@ namespace Life.Unity.Model
                 {
                     if (success == SocialResult.Success)
                     {
-                        // Add throws if the key already exists, for example when two requests for
-                        // the same key were made before either finished.
-                        UnityFacebookSocialNetwork.ProfileRequestor.cachedProfiles.Add(this.key, this.profile);
+                        // Two requests for the same key made before either finished both store their
+                        // profile; the later one stays.
+                        UnityFacebookSocialNetwork.ProfileRequestor.cachedProfiles[this.key] = this.profile;
                     }
                     if (null != this.callback)
                     {
@@ -129,7 +130,7 @@ namespace Life.Unity.Model
                 this.profile.ProfileImage = texture;
                 if (success == SocialResult.Success)
                 {
-                    UnityFacebookSocialNetwork.ProfileRequestor.cachedProfiles.Add(this.key, this.profile);
+                    UnityFacebookSocialNetwork.ProfileRequestor.cachedProfiles[this.key] = this.profile;
                 }
                 if (null != this.callback)
                 {

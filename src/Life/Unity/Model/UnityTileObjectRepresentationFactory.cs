@@ -403,10 +403,12 @@ namespace Life.Unity.Model
 		
 		private static void LoadThumbnailData(ThumbnailLoadJob loadJob)
 		{
-			// Only definitions whose descriptions are not yet cached are fetched. The cache check
-			// uses the raw asset id, while the path uses the mapped id.
+			// Only definitions whose descriptions are not yet cached are fetched, one per asset id, since
+			// the resource manager takes each path only once. The cache check uses the raw asset id,
+			// while the path uses the mapped id.
 			TileObjectDefinition[] descriptions = 
-				loadJob.Definitions.Where(tileObjectDefinition => false == descriptionsCache.ContainsKey(tileObjectDefinition.TileObjectAssetId)).ToArray();
+				loadJob.Definitions.Where(tileObjectDefinition => false == descriptionsCache.ContainsKey(tileObjectDefinition.TileObjectAssetId))
+					.GroupBy(tileObjectDefinition => tileObjectDefinition.TileObjectAssetId).Select(group => group.First()).ToArray();
 			
 			List<string> pendingAssets = new List<string>();
 			
@@ -478,14 +480,15 @@ namespace Life.Unity.Model
 				KeyValuePair<int, TileObjectLevelAsset> level = asset.LevelAssets.First(l => tileObjectDefinition.Level >= l.Key);
 				string assetPath = string.Format(UnityTileObjectRepresentationFactory.assetPath, Path.GetFileName(level.Value.Thumbnail));
 				
-				if (false == thumbnailsCache.ContainsKey(assetPath))
+				if (false == thumbnailsCache.ContainsKey(assetPath) &&
+				    false == pendingAssets.Contains(assetPath))
 				{
 					pendingAssets.Add(assetPath);
 				}
 				
-				// Throws when two definitions share a thumbnail; the null placeholder is filled
+				// Definitions that share a thumbnail share its entry; the null placeholder is filled
 				// once the texture is cached.
-				loadJob.Assets.Add(assetPath, null);
+				loadJob.Assets[assetPath] = null;
 			}
 			
 			if (0 < pendingAssets.Count)
