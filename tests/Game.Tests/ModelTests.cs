@@ -247,5 +247,28 @@ namespace Game.Tests
             Assert.Equal(charge.Id, item.Id);
             Assert.True(item.f());
         }
+
+        // A loaded assembly with a type that fails to load (its base class's assembly is not to be found): the progress
+        // model still builds its table of known types, from the types that load.
+        [Fact]
+        public void ProgressModelBuildsBesideAnAssemblyWithATypeThatFailsToLoad()
+        {
+            var missing = new System.Reflection.Emit.PersistedAssemblyBuilder(new AssemblyName("MissingBase"), typeof(object).Assembly);
+            missing.DefineDynamicModule("MissingBase").DefineType("Base", TypeAttributes.Public).CreateType();
+            var bytes = new MemoryStream();
+            missing.Save(bytes);
+            var baseType = new System.Runtime.Loader.AssemblyLoadContext(null).LoadFromStream(new MemoryStream(bytes.ToArray())).GetType("Base");
+            var broken = new System.Reflection.Emit.PersistedAssemblyBuilder(new AssemblyName("BrokenDerived"), typeof(object).Assembly);
+            broken.DefineDynamicModule("BrokenDerived").DefineType("Derived", TypeAttributes.Public, baseType).CreateType();
+            bytes = new MemoryStream();
+            broken.Save(bytes);
+            Assert.Throws<ReflectionTypeLoadException>(() => Assembly.Load(bytes.ToArray()).GetTypes());
+
+            var type = typeof(ItemManager).Assembly.GetType("Life.Model.Progress.ProgressProtobufTypeModel");
+            var knownTypes = type.GetField("knownTypes", BindingFlags.NonPublic | BindingFlags.Static);
+            knownTypes.SetValue(null, null);
+            Activator.CreateInstance(type, new Game().Player.ItemManager, null);
+            Assert.True(((Dictionary<Type, int>)knownTypes.GetValue(null)).ContainsKey(typeof(ChargeItem)));
+        }
     }
 }

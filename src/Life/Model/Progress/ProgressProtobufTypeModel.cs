@@ -563,10 +563,20 @@ internal sealed class ProgressProtobufTypeModel : TypeModel
   }
 
   /// <summary>
-  /// GetTypes throws ReflectionTypeLoadException if an assembly has types that cannot be loaded,
-  /// which would abort building the table.
+  /// GetTypes throws ReflectionTypeLoadException if an assembly has types that cannot be loaded;
+  /// the types that did load are taken, so the table is still built.
   /// </summary>
-  private static IEnumerable<Type> GetAssemblyTypes(Assembly assembly) => (IEnumerable<Type>) assembly.GetTypes();
+  private static IEnumerable<Type> GetAssemblyTypes(Assembly assembly)
+  {
+    try
+    {
+      return (IEnumerable<Type>) assembly.GetTypes();
+    }
+    catch (ReflectionTypeLoadException ex)
+    {
+      return ((IEnumerable<Type>) ex.Types).Where<Type>(type => type != null);
+    }
+  }
 
   private static Pair<Assembly, Type> CreatePair(Assembly assembly, Type type)
   {

@@ -75,7 +75,7 @@ namespace Life.Unity.View
 
 		internal void OnRemoveTaskDone(CharacterItem citizen)
 		{
-			// Throws for a citizen never added; a null task is still passed to OnRemoveTask.
+			// Throws for a citizen never added; a null task is still passed to RemoveTask.
 			ViewCitizenTaskEntity task = tasksByCitizen[citizen];
 			tasksByCitizen[citizen] = null;
 			RemoveTask(this, new TaskEventArgs(task));
